@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Baking
+{
+    /// <summary>
+    /// Marker attribute with no data, used only to tag a member.
+    /// </summary>
+    public class BakingTutorialNameAttribute : PropertyAttribute
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace Baking.Cream
+{
+	public enum CreamShapeType
+	{
+		/// <summary>
+		/// Line is 0, the default, and Shape is 1.
+		/// </summary>
+		Line,
+		Shape
+	}
+}

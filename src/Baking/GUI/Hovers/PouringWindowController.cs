@@ -1,0 +1,16 @@
+using CS.GUI;
+using UnityEngine;
+
+namespace Baking.GUI.Hovers
+{
+	public class PouringWindowController : GUIPouringMonitor
+	{
+		[SerializeField]
+		private PouringAutoHoverPrefabField autoHoverPrefab;
+
+		/// <summary>
+		/// Exposes the configured hover prefab as the monitor's instantiated window.
+		/// </summary>
+		protected override GameObject TargetPrefab => autoHoverPrefab.gameObject;
+	}
+}

@@ -1,0 +1,11 @@
+namespace Baking
+{
+	public enum InternalBakeState
+	{
+		/// <summary>
+		/// Has no Overbaked value, unlike OuterBakeState.
+		/// </summary>
+		Underbaked,
+		Baked
+	}
+}

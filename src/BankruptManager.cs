@@ -1,0 +1,30 @@
+using DataTypes;
+using UnityEngine;
+using BC.GamingPlatforms;
+using CS.GUI;
+using DevTools;
+using Game;
+
+public class BankruptManager : LanleTix.TemporalSingleton<BankruptManager>
+{
+    /// <summary>
+    /// Bankruptcy happens only when no plate can be taken. Every such call repeats all three steps.
+    /// </summary>
+    public void CheckConditionsAndExecute()
+    {
+        if (!PlateCounter.Me.IsPossibleToTakePlate())
+        {
+            ExecuteBankrupt();
+        }
+    }
+
+    /// <summary>
+    /// Shows the animation, unlocks the "BUNKRUPT" achievement and locks kitchen input.
+    /// </summary>
+    private void ExecuteBankrupt()
+    {
+        BankruptAnimation.Me.Appear(null);
+        GamingPlatformManager.StatsAchievements.UnlockAchievement("BUNKRUPT");
+        KitchenServices.KitchenInput.IsLocked = true;
+    }
+}

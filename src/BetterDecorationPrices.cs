@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class BetterDecorationPrices : BasicSkill
+{
+    /// <summary>
+    /// Discount multiplier; for example a value of 0.1 gives 0.9.
+    /// </summary>
+    public float GetMultipler()
+    {
+        return 1 - MainValues[UpgradeLevel];
+    }
+}

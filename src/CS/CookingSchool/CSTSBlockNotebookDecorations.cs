@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using System.Linq;
+using CS.GUI.ScreenUI;
+using UnityEngine;
+
+namespace CS.CookingSchool
+{
+    /// <summary>
+    /// Leaves only the decoration buttons listed in exceptIds interactable.
+    /// </summary>
+    public class CSTSBlockNotebookDecorations : MonoBehaviour, ICookSchoolTaskSetupElement
+    {
+        public List<int> exceptIds;
+
+        public bool on;
+
+        public void Apply()
+        {
+            ScreenGUIButtonOfDecorationChoice[] array = Object.FindObjectsOfType<ScreenGUIButtonOfDecorationChoice>();
+            foreach (ScreenGUIButtonOfDecorationChoice screenGUIButtonOfDecorationChoice in array)
+            {
+                // Every button not in exceptIds becomes non-interactable; the on field plays no
+                // part.
+                screenGUIButtonOfDecorationChoice.SetInteractable(exceptIds.Contains(screenGUIButtonOfDecorationChoice.DecoID));
+            }
+        }
+    }
+}

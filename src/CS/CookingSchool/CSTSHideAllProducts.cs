@@ -1,0 +1,19 @@
+using UnityEngine;
+
+namespace CS.CookingSchool
+{
+    /// <summary>
+    /// Hides every product in every product storage.
+    /// </summary>
+    public class CSTSHideAllProducts : MonoBehaviour, ICookSchoolTaskSetupElement
+    {
+        public void Apply()
+        {
+            ProductsStorageBase[] array = Object.FindObjectsOfType<ProductsStorageBase>();
+            for (int i = 0; i < array.Length; i++)
+            {
+                array[i].HideAllProducts();
+            }
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using System.Linq;
+using UnityEngine;
+
+namespace CS.CookingSchool
+{
+    /// <summary>
+    /// Deactivates every stack that is not a child of the enclosing cook-school class.
+    /// </summary>
+    public class CSTSHideAllStacksOutsideThisClass : MonoBehaviour, ICookSchoolTaskSetupElement
+    {
+        public void Apply()
+        {
+            // Needs a CookSchoolClass among this object's parents.
+            Stack[] componentsInChildren = base.GetComponentInParent<CookSchoolClass>().GetComponentsInChildren<Stack>();
+            foreach (Stack stack in Object.FindObjectsOfType<Stack>())
+            {
+                if (!componentsInChildren.Contains(stack))
+                {
+                    ((Component)stack).gameObject.SetActive(false);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+namespace CS.CookingSchool
+{
+    /// <summary>
+    /// Asks every product storage to hide the listed product ids.
+    /// </summary>
+    public class CSTSHideSomeProducts : MonoBehaviour, ICookSchoolTaskSetupElement
+    {
+        public int[] productsToHide;
+
+        public void Apply()
+        {
+            ProductsStorageBase[] array = Object.FindObjectsOfType<ProductsStorageBase>();
+            for (int i = 0; i < array.Length; i++)
+            {
+                array[i].HideSomeProducts(productsToHide);
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace CS.GUI
+{
+	/// <summary>
+	/// Carries no state value, only instant; the state itself is exposed as CurrentSelectionState.
+	/// </summary>
+	public delegate void ExtendableSelectableStateChangedDelegate(bool instant);
+}

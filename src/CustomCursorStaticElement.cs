@@ -1,0 +1,9 @@
+using Unity.BakingTycoon.GUI.CustomCursor;
+using UnityEngine;
+
+/// <summary>
+/// Marker component with no members of its own; its presence on a GameObject is all it carries.
+/// </summary>
+public class CustomCursorStaticElement : MonoBehaviour
+{
+}

@@ -1,0 +1,13 @@
+using DevConsole;
+using lorravoWIDev;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using LanleTix;
+
+/// <summary>
+/// Singleton with no members of its own.
+/// </summary>
+public class DebugManager : Singleton<DebugManager>
+{
+}

@@ -1,0 +1,10 @@
+namespace DebugOptions {
+    /// <summary>
+    /// Pairs a GameState with an AvailableInMenu flag.
+    /// </summary>
+    public interface IContentDebugOptions
+    {
+        GameState ContentState { get; }
+        bool AvailableInMenu { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace DebugOptions {
+    /// <summary>
+    /// Adds a CanDraw flag to the base IDebugDrawer contract.
+    /// </summary>
+    public interface IDependableDebugDrawer : IDebugDrawer
+    {
+        bool CanDraw { get; }
+    }}

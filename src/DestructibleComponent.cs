@@ -1,0 +1,136 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// ID links save data to scene objects, so it must be unique across all DestructibleComponents.
+/// </summary>
+public class DestructibleComponent : MonoBehaviour
+{
+    [Header("DestructibleComponent")]
+    public int ID;
+    [Tooltip("Uses GetComponent during Awake")]
+    public DestructibleBase destructibleBase;
+    [SerializeField]
+    public bool IsBeingRepaired;
+
+    private void Reset()
+    {
+        this.GenerateUniqueID();
+    }
+
+    /// <summary>
+    /// Leaderboards mode disables every destructible so no wear is applied.
+    /// </summary>
+    protected virtual void Awake()
+    {
+        if (!LanleTix.Singleton<GameManager>.Me.GameState.HasFlag((System.Enum) GameState.Leaderboards))
+            return;
+        this.enabled = false;
+    }
+
+    /// <summary>
+    /// Only objects in duplicate groups are renumbered, and all members of a group are renumbered,
+    /// each getting max+1, max+2 and so on. For example, IDs {1,3,3} become {1,4,5}.
+    /// </summary>
+    public void GenerateUniqueID()
+    {
+        DestructibleComponent[] objectsOfType = Object.FindObjectsOfType<DestructibleComponent>();
+        int num = 0;
+        foreach (DestructibleComponent destructibleComponent in objectsOfType)
+        {
+            if (num < destructibleComponent.ID)
+                num = destructibleComponent.ID;
+        }
+        foreach (DestructibleComponent destructibleComponent1 in ((IEnumerable<IGrouping<int, DestructibleComponent>>) ((IEnumerable<DestructibleComponent>) objectsOfType).GroupBy<DestructibleComponent, int>((System.Func<DestructibleComponent, int>) (x => x.ID)).Where<IGrouping<int, DestructibleComponent>>((System.Func<IGrouping<int, DestructibleComponent>, bool>) (c => ((IEnumerable<DestructibleComponent>) c).Count<DestructibleComponent>() > 1))).SelectMany<IGrouping<int, DestructibleComponent>, DestructibleComponent>((System.Func<IGrouping<int, DestructibleComponent>, IEnumerable<DestructibleComponent>>) (v => (IEnumerable<DestructibleComponent>) v)))
+        {
+            ++num;
+            destructibleComponent1.ID = num;
+        }
+    }
+
+    /// <summary>
+    /// Runtime IDs are random negatives, which keeps them apart from editor-assigned IDs of zero or
+    /// more. It retries until unused.
+    /// </summary>
+    public void RuntimeAssignUniqueID()
+    {
+        DestructibleComponent[] objectsOfType = Object.FindObjectsOfType<DestructibleComponent>();
+        HashSet<int> intSet = new HashSet<int>();
+        foreach (DestructibleComponent destructibleComponent in objectsOfType)
+            intSet.Add(destructibleComponent.ID);
+        int num;
+        do
+        {
+            num = Random.Range(int.MinValue, -1);
+        }
+        while (intSet.Contains(num));
+        this.ID = num;
+    }
+
+    public virtual void OnRepairStart()
+    {
+        this.IsBeingRepaired = true;
+    }
+
+    public virtual void OnRepairEnd()
+    {
+        this.IsBeingRepaired = false;
+        DarkTonic.MasterAudio.MasterAudio.PlaySound("RepairEnd", 1f, new float?(), 0.0f, (string) null, new double?(), false, false);
+    }
+
+    [ContextMenu("Log duplicated DestructibleComponent IDs")]
+    public void LogDuplicatedSwitchIds()
+    {
+        List<DestructibleComponent> list = ((IEnumerable<DestructibleComponent>) Object.FindObjectsOfType<DestructibleComponent>()).ToList<DestructibleComponent>();
+        Dictionary<int, int> dictionary = new Dictionary<int, int>();
+        foreach (DestructibleComponent destructibleComponent in list)
+        {
+            if (dictionary.ContainsKey(destructibleComponent.ID))
+            {
+                dictionary[destructibleComponent.ID] = dictionary[destructibleComponent.ID] + 1;
+            }
+            else
+                dictionary.Add(destructibleComponent.ID, 1);
+        }
+        foreach (KeyValuePair<int, int> keyValuePair in dictionary)
+        {
+            if (keyValuePair.Value > 1)
+            {
+                Debug.LogError((object) ("DUplicated DestructibleComponent ID with ID: " + keyValuePair.Key.ToString()));
+                foreach (DestructibleComponent destructibleComponent in ((IEnumerable<DestructibleComponent>) list).Where<DestructibleComponent>((System.Func<DestructibleComponent, bool>) (d => keyValuePair.Key == d.ID)))
+                    Debug.LogError((object) destructibleComponent.name);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Walks the sorted IDs until the first gap. IDs {2,3,5} give 4. The search starts after the
+    /// lowest ID, so an empty list reports 0.
+    /// </summary>
+    [ContextMenu("FindFirstFree DestructibleComponent ID")]
+    public void FindFirstFreeTVDestructionID()
+    {
+        List<DestructibleComponent> list = ((IEnumerable<DestructibleComponent>) Object.FindObjectsOfType<DestructibleComponent>()).ToList<DestructibleComponent>();
+        List<DestructibleComponent> destructibleComponentList = ((IEnumerable<DestructibleComponent>) list.OrderBy<DestructibleComponent, int>((System.Func<DestructibleComponent, int>) (p => p.ID))).ToList<DestructibleComponent>();
+        int num = 0;
+        if (list.Count > 0)
+        {
+            num = destructibleComponentList[0].ID + 1;
+            for (int index = 1; index < list.Count; ++index)
+            {
+                if (destructibleComponentList[index].ID > num)
+                    break;
+                num = destructibleComponentList[index].ID + 1;
+            }
+        }
+        Debug.Log((object) ("Free id: " + num.ToString()));
+    }
+
+    public enum Reason
+    {
+        Destruction,
+        Powerless,
+        Repair,
+    }
+}

@@ -1,0 +1,6 @@
+using NORBEFEN.KitchenServices;
+
+public class DisableWorkstand : BaseCsimEventAction
+{
+    public WorkStand workstandToDisable;
+}

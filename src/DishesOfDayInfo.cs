@@ -1,0 +1,10 @@
+using UnityEngine;
+using System;
+
+[Serializable]
+public class DishesOfDayInfo 
+{
+    public int recipesMin;
+
+    public int dishesOfDaySpawns;
+}

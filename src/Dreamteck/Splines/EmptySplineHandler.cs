@@ -1,0 +1,6 @@
+namespace Dreamteck.Splines {
+    /// <summary>
+    /// Parameterless callback; handlers must capture any spline context they need.
+    /// </summary>
+    public delegate void EmptySplineHandler();
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// A marker component with no behaviour of its own.
+/// </summary>
+public class Filling : MonoBehaviour
+{
+}

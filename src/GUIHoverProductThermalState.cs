@@ -1,0 +1,227 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class GUIHoverProductThermalState : MonoBehaviour
+{
+	public Image productTemperatureImage;
+
+	private ProductPart tracked;
+
+	private float lastTemperature;
+
+	[SerializeField]
+	private GameObject goodnessIconsParent;
+
+	[SerializeField]
+	private Color[] temperatureColors;
+
+	[SerializeField]
+	private Color[] goodnessColors;
+
+	[SerializeField]
+	private List<GoodnesType> goodnessOrder;
+
+	[SerializeField]
+	private List<Image> iconsOrder;
+
+	[SerializeField]
+	private GameObject mainPanel;
+
+	private List<ProductPart> otherTracked = new List<ProductPart>();
+
+	private float lastTemperatureUpdateTime;
+
+	[SerializeField]
+	private bool blinkWhenHeating = true;
+
+	/// <summary>
+	/// Checks the icons' own active flags, so it depends on GoodnessesUpdate having run this frame.
+	/// </summary>
+	private bool AnyIconActive => iconsOrder.Any((Image x) => x.gameObject.activeSelf);
+
+	private void Update()
+	{
+		if ((bool)tracked)
+		{
+			UpdateTemperature(tracked);
+			GoodnessesUpdate();
+			// Samples the temperature every 3 seconds; UpdateTemperature compares against it to
+			// tell warming from cooling.
+			if (Time.unscaledTime - lastTemperatureUpdateTime > 3f)
+			{
+				lastTemperatureUpdateTime = Time.unscaledTime;
+				lastTemperature = tracked.Temperature;
+			}
+		}
+	}
+
+	public void SetTrackedProductPart(ProductPart pp, List<ProductPart> others = null)
+	{
+		tracked = pp;
+		otherTracked = others;
+		if ((bool)tracked)
+		{
+			if (others == null)
+			{
+				SetTemperature(pp);
+				lastTemperature = pp.Temperature;
+				return;
+			}
+			float num = pp.Temperature;
+			foreach (ProductPart other in others)
+			{
+				num += other.Temperature;
+			}
+			// Plain average over 1 + others.Count parts, unweighted by mass, e.g. 20 and 80 give
+			// 50.
+			num /= 1 + others.Count;
+			SetTemperatureRange(ProductPart.GetTemperatureRange(num));
+			return;
+		}
+		productTemperatureImage.color = Color.grey;
+	}
+
+	private void UpdateTemperature(ProductPart pp, List<ProductPart> others = null)
+	{
+		float num = 0f;
+		if (others == null)
+		{
+			num = pp.Temperature;
+		}
+		else
+		{
+			float num2 = pp.GetMass();
+			float num3 = pp.Temperature * num2;
+			foreach (ProductPart other in others)
+			{
+				float mass = other.GetMass();
+				num2 += mass;
+				num3 += other.Temperature * mass;
+			}
+			if (num2 > 0f)
+			{
+				num3 /= num2;
+			}
+			num = num3;
+		}
+		// The byte cast is used as an index into temperatureColors, so that array needs an entry
+		// for every range value.
+		byte b = (byte)ProductPart.GetTemperatureRange(num);
+		float fuzzyTemperatureRange = PresentationUtils.GetFuzzyTemperatureRange(num);
+		int num4 = Mathf.FloorToInt(fuzzyTemperatureRange);
+		int num5 = Mathf.CeilToInt(fuzzyTemperatureRange);
+		int num6 = Mathf.RoundToInt(fuzzyTemperatureRange);
+		int num7 = -1;
+		// Rising temperature leans toward the upper range, falling toward the lower, and steady
+		// uses the current range.
+		num7 = ((pp.Temperature - lastTemperature > 0f) ? num5 : ((!(pp.Temperature - lastTemperature < 0f)) ? b : num4));
+		float num8 = fuzzyTemperatureRange - (float)num4;
+		float num9 = Mathf.Abs(fuzzyTemperatureRange - (float)num6) * 0.7f;
+		// When the chosen range differs from the current one the color is blended between the
+		// neighbouring range colors; otherwise it eases 20% a frame toward the range color.
+		if (b != num7)
+		{
+			if (num4 >= 0 && num5 < temperatureColors.Length)
+			{
+				Color color = temperatureColors[num4];
+				Color color2 = temperatureColors[num5];
+				Color a = Color.Lerp(color, color2, num8 - num9);
+				Color b2 = Color.Lerp(color, color2, num8 + num9);
+				productTemperatureImage.color = Color.Lerp(a, b2, num8);
+			}
+			else
+			{
+				productTemperatureImage.color = Color.white;
+			}
+		}
+		else
+		{
+			productTemperatureImage.color = Color.Lerp(productTemperatureImage.color, temperatureColors[b], 0.2f);
+		}
+	}
+
+	public void SetTemperature(ProductPart pp)
+	{
+		TemperatureRange temperatureRange = pp.TemperatureRange;
+		SetTemperatureRange(temperatureRange);
+	}
+
+	public void SetTemperatureRange(TemperatureRange tr)
+	{
+		byte b = (byte)tr;
+		// A range with no matching color entry shows white instead of throwing.
+		try
+		{
+			productTemperatureImage.color = temperatureColors[b];
+		}
+		catch (IndexOutOfRangeException)
+		{
+			productTemperatureImage.color = Color.white;
+		}
+	}
+
+	private void GoodnessesUpdate()
+	{
+		for (int i = 0; i < goodnessOrder.Count && i < iconsOrder.Count; i++)
+		{
+			float averageVisualValue = tracked.stats.thermalGoodness.GetAverageVisualValue(goodnessOrder[i]);
+			bool flag = averageVisualValue > 0.001f;
+			iconsOrder[i].gameObject.SetActive(flag);
+			if (flag && blinkWhenHeating)
+			{
+				Color color;
+				Color color2;
+				if (averageVisualValue >= 199f)
+				{
+					color = (color2 = goodnessColors[2]);
+				}
+				if (averageVisualValue >= 180f)
+				{
+					// From 180 to 200 the blend factor rises quadratically, e.g. 190 gives 0.25.
+					float num = (averageVisualValue - 180f) / 20f;
+					num *= num;
+					float num2 = Mathf.Abs(num - Mathf.Round(num));
+					color = Color.Lerp(goodnessColors[1], goodnessColors[2], num - 0.3f * num2);
+					color2 = Color.Lerp(goodnessColors[1], goodnessColors[2], num + 0.3f * num2);
+				}
+				else if (averageVisualValue >= 100.3f)
+				{
+					color = (color2 = goodnessColors[1]);
+				}
+				else if ((double)averageVisualValue > 99.7)
+				{
+					color = goodnessColors[0];
+					color2 = goodnessColors[1];
+				}
+				else
+				{
+					color = (color2 = goodnessColors[0]);
+				}
+				// The icon oscillates between the two colors once a second and eases 30% per frame
+				// toward that target.
+				iconsOrder[i].color = Color.Lerp(iconsOrder[i].color, Color.Lerp(color, color2, 0.5f + Mathf.Sin(Time.unscaledTime * (float)Math.PI * 2f) * 0.5f), 0.3f);
+			}
+		}
+		if (goodnessIconsParent != null)
+		{
+			goodnessIconsParent.SetActive(AnyIconActive);
+		}
+		if (mainPanel != null)
+		{
+			mainPanel.SetActive(AnyIconActive);
+		}
+	}
+
+	private void OnDisable()
+	{
+		// Icons are switched off on disable, so stale goodness icons are not shown when the panel
+		// is reopened.
+		foreach (Image icons in iconsOrder)
+		{
+			icons.gameObject.SetActive(value: false);
+		}
+	}
+}

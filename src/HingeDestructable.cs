@@ -1,0 +1,201 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+[Serializable]
+public class HingeInfo
+{
+    public HingeJoint joint;
+    public Door door;
+
+    public HingeInfo(HingeJoint j, Door d)
+    {
+        this.joint = j;
+        this.door = d;
+    }
+}
+
+/// <summary>
+/// Wears the linked DestructibleBase each time a door opens or closes, and can break off every door
+/// once condition is low.
+/// </summary>
+public class HingeDestructable : DestructibleComponent, ISaveable
+{
+    [Header("HingeDestructable")]
+    public GameObject WorkingGameObject;
+    public List<GameObject> WorkingsDoors;
+    public List<HingeInfo> Hinges;
+    public float damagePerDoorAction = 1f;
+    public Action OnStartRepair;
+
+    public bool SaveInDefaultSave => true;
+
+    public int SavePriority => 204;
+
+    protected override void Awake()
+    {
+        base.Awake();
+        // Registered in ObjectContainer because save AfterLoad finds instances there by ID.
+        Game.KitchenServices?.ObjectContainer?.RegisterObject<HingeDestructable>(this);
+        Game.SaveLoadManager.RegisterToSave((ISaveable) this);
+        this.destructibleBase = this.GetComponent<DestructibleBase>();
+    }
+
+    private void Start()
+    {
+        this.Hinges.RemoveAll((Predicate<HingeInfo>) (d => d == null));
+        this.WorkingsDoors.RemoveAll((Predicate<GameObject>) (d => (UnityEngine.Object) d == (UnityEngine.Object) null));
+        // Handlers are attached only for hinges present at Start. Hinges added later by repair are
+        // not subscribed here.
+        foreach (HingeInfo hinge in this.Hinges)
+        {
+            hinge.door.OnDoorOpen += new Action(this.OnActionDoor);
+            hinge.door.OnDoorClose += new Action(this.OnActionDoor);
+        }
+    }
+
+    private void OnDestroy()
+    {
+        Game.KitchenServices?.ObjectContainer?.UnRegisterObject<HingeDestructable>(this);
+        Game.SaveLoadManager.UnregisterFromSave((ISaveable) this);
+    }
+
+    public void UnregisterDoors(Door doorsTounregister)
+    {
+        this.WorkingsDoors.RemoveAll((Predicate<GameObject>) (d => (UnityEngine.Object) d == (UnityEngine.Object) doorsTounregister.gameObject));
+        this.Hinges.RemoveAll((Predicate<HingeInfo>) (d => (UnityEngine.Object) d.door == (UnityEngine.Object) doorsTounregister));
+    }
+
+    public void OnActionDoor()
+    {
+        if (!this.enabled || this.IsBeingRepaired)
+            return;
+        this.destructibleBase.CurrentHP -= this.damagePerDoorAction;
+        // Breaking is possible only below ThersholdToActivateDestroyChance percent. Range(0,101)
+        // gives 0..100, so DestroyChance works as a percent.
+        if ((double) this.destructibleBase.PercentageCondition < (double) Constants.Me.ThersholdToActivateDestroyChance / 100.0 && UnityEngine.Random.Range(0, 101) < Constants.Me.DestroyChance)
+        {
+            // Iterates backwards because Destruct may remove entries from Hinges through
+            // UnregisterDoors.
+            for (int index = this.Hinges.Count - 1; index >= 0; --index)
+            {
+                DoorDestruction component = this.Hinges[index].door.GetComponent<DoorDestruction>();
+                if ((UnityEngine.Object) component == (UnityEngine.Object) null)
+                {
+                    Debug.LogError((object) ("Attached door to HingeDestructable (GameObject: " + this.Hinges[index].door.name + ") isn't a DoorDestruction"));
+                    continue;
+                }
+                component.Destruct();
+            }
+        }
+    }
+
+    public ISavePack SaveYourself()
+    {
+        return (ISavePack) new HingeDestructable.HingeDestructableSave().Set(this);
+    }
+
+    /// <summary>
+    /// Repair reactivates each stored door, puts its renderer back in the mask list, rewires the
+    /// matching DoorAutoclose and adds a hinge. A door with no matching DoorAutoclose is
+    /// reactivated but gets no HingeInfo.
+    /// </summary>
+    public override void OnRepairStart()
+    {
+        if (!this.enabled)
+            return;
+        this.IsBeingRepaired = true;
+        if (this.WorkingsDoors.Count <= 0)
+            return;
+        DoorAutoclose[] componentsInChildren = this.GetComponentsInChildren<DoorAutoclose>();
+        foreach (GameObject workingsDoor in this.WorkingsDoors)
+        {
+            Door component1 = workingsDoor.GetComponent<Door>();
+            this.destructibleBase.DoorMeshRenderersWithVisualDestruction.Add(workingsDoor.GetComponentInChildren<MeshRenderer>());
+            workingsDoor.SetActive(true);
+            if ((UnityEngine.Object) component1 != (UnityEngine.Object) null && ((IEnumerable<DoorAutoclose>) componentsInChildren).Any<DoorAutoclose>((Func<DoorAutoclose, bool>) (d => d.DoorId == component1.id)))
+            {
+                DoorAutoclose doorAutoclose = ((IEnumerable<DoorAutoclose>) componentsInChildren).FirstOrDefault<DoorAutoclose>((Func<DoorAutoclose, bool>) (d => d.DoorId == component1.id));
+                if ((UnityEngine.Object) doorAutoclose != (UnityEngine.Object) null)
+                {
+                    doorAutoclose.door = component1;
+                    Collider collider = ((IEnumerable<Collider>) workingsDoor.GetComponents<Collider>()).FirstOrDefault<Collider>((Func<Collider, bool>) (c => c.isTrigger));
+                    if ((UnityEngine.Object) collider != (UnityEngine.Object) null)
+                        doorAutoclose.doorCollider = collider;
+                }
+                HingeJoint component2 = component1.GetComponent<HingeJoint>();
+                if ((UnityEngine.Object) component2 == (UnityEngine.Object) null)
+                    component2 = component1.gameObject.AddComponent<HingeJoint>();
+                this.Hinges.Add(new HingeInfo(component2, component1));
+            }
+        }
+        this.WorkingsDoors.Clear();
+        if (this.OnStartRepair == null)
+            return;
+        this.OnStartRepair();
+    }
+
+    private class HingeDestructableSave : ISavePack
+    {
+        public List<int> workingDoorIds = new List<int>();
+        public int ID;
+        public bool isRepaired;
+
+        public HingeDestructable.HingeDestructableSave Set(HingeDestructable hinge)
+        {
+            // The isRepaired field holds IsBeingRepaired, and AfterLoad does not read it.
+            this.isRepaired = hinge.IsBeingRepaired;
+            this.ID = hinge.ID;
+            foreach (HingeInfo hinge1 in hinge.Hinges)
+            {
+                Door door = hinge1.door;
+                if ((UnityEngine.Object) door != (UnityEngine.Object) null)
+                    this.workingDoorIds.Add(door.id);
+            }
+            return this;
+        }
+
+        /// <summary>
+        /// Any current hinge whose door ID was not saved is treated as broken. It is unregistered,
+        /// hidden and queued in WorkingsDoors for repair.
+        /// </summary>
+        public void AfterLoad()
+        {
+            List<HingeDestructable> objects = Game.KitchenServices?.ObjectContainer.GetObjects<HingeDestructable>((Func<HingeDestructable, bool>) (d => d.ID == this.ID), true);
+            if (objects.Count > 1)
+                Debug.LogError((object) ("Duplicated HingeDestructable with ID: " + this.ID.ToString()));
+            HingeDestructable hinge = ((IEnumerable<HingeDestructable>) objects).FirstOrDefault<HingeDestructable>();
+            List<HingeInfo> list = new List<HingeInfo>();
+            if (!((UnityEngine.Object) hinge != (UnityEngine.Object) null))
+                return;
+            foreach (HingeInfo hinge1 in hinge.Hinges)
+            {
+                if (!this.workingDoorIds.Contains(hinge1.door.id))
+                    list.Add(hinge1);
+            }
+            list.ForEach((Action<HingeInfo>) (p =>
+            {
+                Debug.LogError((object) string.Format("There was a problem with loading this save. Door {0} with id {1} is being turned off.", (object) p.door.name, (object) p.door.id));
+                hinge.UnregisterDoors(p.door);
+                p.door.gameObject.SetActive(false);
+                hinge.WorkingsDoors.Add(p.door.gameObject);
+            }));
+        }
+
+        public void BeforeSave()
+        {
+        }
+
+        public bool BinaryData(out int id, out byte[] data)
+        {
+            id = this.ID;
+            data = (byte[]) null;
+            return false;
+        }
+
+        public void DeserializeBinary(Dictionary<int, byte[]> data)
+        {
+        }
+    }
+}

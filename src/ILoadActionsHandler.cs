@@ -1,0 +1,7 @@
+public interface ILoadActionsHandler
+{
+	/// <summary>
+	/// Runs after every save pack has loaded.
+	/// </summary>
+	void HandleAfterLoadAll();
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface ILockableByCamera
+{
+	ILockableByCameraData LockableComponent { get; }
+}

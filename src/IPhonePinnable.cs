@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IPhonePinnable
+{
+	int ID { get; }
+}

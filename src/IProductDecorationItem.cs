@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IProductDecorationItem : IDecorationItem
+{
+	int ID { get; }
+}

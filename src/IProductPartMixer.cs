@@ -1,0 +1,4 @@
+public interface IProductPartMixer
+{
+	bool MixActive { get; }
+}

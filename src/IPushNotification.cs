@@ -1,0 +1,8 @@
+public interface IPushNotification
+{
+	bool PushedNotification { get; }
+
+	void OnPushNotification();
+
+	void MarkAsRead();
+}

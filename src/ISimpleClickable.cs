@@ -1,0 +1,4 @@
+internal interface ISimpleClickable
+{
+	void Click();
+}

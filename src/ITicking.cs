@@ -1,0 +1,4 @@
+public interface ITicking
+{
+	void Tick();
+}

@@ -1,0 +1,6 @@
+public interface ITiltableProduct
+{
+	string FluidStrategyHintKey { get; }
+
+	MovablePhysics PhysicsController { get; }
+}

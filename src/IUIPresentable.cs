@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface IUIPresentable
+{
+	string PresentationNameLocalizationKey { get; }
+
+	Sprite PresentationIcon { get; }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface IVirtualSphereHitHandler
+{
+	void OnVirtualProductSphereHit(VirtualProductSphereTrigger sphere);
+
+	bool IsSphereHitColliderValid(Collider collider);
+}

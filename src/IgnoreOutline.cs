@@ -1,0 +1,6 @@
+using CS.Outline.NormalOutline;
+using UnityEngine;
+
+public class IgnoreOutline : MonoBehaviour
+{
+}

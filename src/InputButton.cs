@@ -1,0 +1,78 @@
+using UnityEngine;
+using Rewired;
+using CS.GUI;
+using Game.Input;
+
+public class InputButton
+{
+    public string ActionName { get; }
+
+    public InputButton(string actionName)
+    {
+        ActionName = actionName;
+    }
+
+
+    public bool GetButton(bool showLabel, string labelLocID = "")
+    {
+        bool isPressed = PlayerInput.GetButton(ActionName);
+
+        if (showLabel)
+        {
+            Icons.ShowUIForAction(ActionName, labelLocID, isPressed);
+        }
+
+        return isPressed;
+    }
+
+
+    public bool GetButtonDown(bool showLabel, string labelLocID = "")
+    {
+        bool wasPressed = PlayerInput.GetButtonDown(ActionName);
+
+        if (showLabel)
+        {
+            Icons.ShowUIForAction(ActionName, labelLocID, wasPressed);  
+        }
+
+        return wasPressed;
+    }
+
+
+    public bool GetButtonUp(bool showLabel, string labelLocID = "")
+    {
+        bool wasReleased = PlayerInput.GetButtonUp(ActionName);
+
+        if (showLabel)
+        {
+            
+            Icons.ShowUIForAction(ActionName, labelLocID, wasReleased);
+        }
+
+        return wasReleased;
+    }
+
+
+    public bool GetButtonTimedPressDown(bool showLabel, string labelLocID = "", float time = 0.5f)
+    {
+        bool isPressed = PlayerInput.GetButton(ActionName);
+
+        if (Mathf.Approximately(time, 0f))
+        { 
+            return GetButtonDown(showLabel, labelLocID);
+        }
+
+        if (showLabel)
+        {
+            Icons.ShowUIForAction(ActionName, labelLocID, isPressed);
+        }
+
+        return PlayerInput.GetButtonTimedPressDown(ActionName, time);
+    }
+
+    public void ShowUIHint(string labelLocID)
+    {
+        bool isPressed = PlayerInput.GetButton(ActionName);
+        Icons.ShowUIForAction(ActionName, labelLocID, isPressed);
+    }
+}

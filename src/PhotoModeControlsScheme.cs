@@ -1,0 +1,6 @@
+public enum PhotoModeControlsScheme
+{
+	Common,
+	GeneralPhotoMode,
+	CheckoutPhotoMode
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Pizza
+{
+    /// <summary>
+    /// Holds no members or behaviour.
+    /// </summary>
+    public class DebugDoughAndSauceCreator : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,23 @@
+using Baking.GUI.PhoneUI;
+using UnityEngine;
+
+namespace Pizza.GUI.PhoneUI
+{
+    /// <summary>
+    /// Settings phone app; under joystick control the current view shows a toggle hint with
+    /// selecting disabled.
+    /// </summary>
+    public class SettingsApp : MobileApp
+    {
+        protected override void Update()
+        {
+            base.Update();
+
+            if (Game.Input.JoystickControl)
+            {
+                CurrentView.ShowHintsForGamepad(allowSwitch: true, allowSelect: false,
+                    allowCancel: false, "button_toggle");
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Pizza
+{
+    /// <summary>
+    /// A marker type that code elsewhere looks up by type.
+    /// </summary>
+    public class PizzaioloEyePizzaPerk : BasicPerk
+    {
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Units are grams or kilograms and millilitres or litres.
+/// </summary>
+public enum ProductQuantityType
+{
+	None,
+	GKg,
+	MlL
+}

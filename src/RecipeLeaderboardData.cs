@@ -1,0 +1,13 @@
+/// <summary>
+/// Scores for one recipe, kept by recipe id.
+/// </summary>
+public class RecipeLeaderboardData
+{
+    public int recipeID;
+
+    public int topGlobalScore;
+
+    public int topLocalScore;
+
+    public int userScore;
+}

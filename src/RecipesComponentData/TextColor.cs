@@ -1,0 +1,12 @@
+namespace RecipesComponentData {
+    /// <summary>
+    /// Normal is 0 and the default colour.
+    /// </summary>
+    public enum TextColor {
+        Normal,
+        Orange,
+        Green,
+        Grey,
+        ShelterOrange
+    }
+}

@@ -1,0 +1,6 @@
+public enum RotationAxis
+{
+	X,
+	Y,
+	Z
+}

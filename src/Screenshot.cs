@@ -1,0 +1,12 @@
+using DarkTonic.MasterAudio;
+using UnityEngine;
+using UnityEngine.TextCore;
+using LanleTix;
+
+/// <summary>
+/// Singleton with an empty Update.
+/// </summary>
+public class Screenshot:Singleton<Screenshot>{
+    void Update() {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Shelter.EnvironmentScene {
+    
+    /// <summary>
+    /// Kind of environment scene reported by EnvironmentChanged.
+    /// </summary>
+    public enum EnvironmentSceneType {
+        Indoor, Outdoor, Satellite
+    }
+}

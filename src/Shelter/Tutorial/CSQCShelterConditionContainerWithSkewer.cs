@@ -1,0 +1,98 @@
+using System.Collections.Generic;
+using System.Linq;
+using CS;
+using CS.GUI;
+using CS.Quests;
+using LibUtils;
+using UnityEngine;
+
+namespace Shelter.Tutorial
+{
+
+    /// <summary>
+    /// With requireInHand set, only the held container is checked. Otherwise the tracked scene and
+    /// bought containers are checked.
+    /// </summary>
+    public class CSQCShelterConditionContainerWithSkewer : CSQuestCondition
+    {
+        [SerializeField] private bool requireInHand = true;
+        
+        [SerializeField]
+        private int[] containersIDs = null;
+
+        [SerializeField]
+        private CSShelterExtensions.ProductWithQuantity[] productsOnSkewer;
+
+        private List<Container> containersToCheck = new List<Container>();
+
+        private void OnEnable()
+        {
+            GUIBoxOfStuff.OnBuy += UpdateContainerList;
+            Stack.OnBuy += UpdateContainerList;
+        }
+
+        private void OnDisable()
+        {
+            GUIBoxOfStuff.OnBuy -= UpdateContainerList;
+            Stack.OnBuy -= UpdateContainerList;
+        }
+
+        public override void Apply()
+        {
+            containersToCheck = FindObjectsOfType<Container>().Where(containerData => containersIDs.Contains(containerData.id)).ToList();
+            base.Apply();
+        }
+
+        public override bool Check()
+        {
+            var result = CheckCondition();
+            if (result)
+                InvokeOnAnyQuestFinished();
+            return result;
+        }
+
+        private bool CheckCondition()
+        {
+            if (requireInHand)
+            {
+                if (Player.Me.ActiveMovable == null)
+                {
+                    return false;
+                }
+
+                var con = Player.Me.ActiveMovable as Container;
+                if (con == null) return false;
+                if (!containersIDs.Contains(con.id)) return false;
+                // All three rules must hold for the held container: it is a Container, its id is
+                // listed, and it has a skewer with the wanted products.
+                if (!con.ContainerHasSkewerWithProducts(productsOnSkewer)) return false;
+                return true;
+            }
+
+            // Destroyed Unity objects compare equal to null, so they are removed before the loop.
+            containersToCheck.RemoveAll(x => x == null);
+            
+            // Every branch inside the loop returns, so only the first tracked container is ever
+            // looked at. A later matching container is never reached.
+            foreach (var c in containersToCheck)
+            {
+                if (c == null)
+                    return false;
+                if (!containersIDs.Contains(c.id)) return false;
+                if (!c.ContainerHasSkewerWithProducts(productsOnSkewer)) return false;
+                return true;
+            }
+
+            // Reached only when nothing is tracked.
+            return false;
+        }
+
+        private void UpdateContainerList(Clickable obj)
+        {
+            if (obj is Container c)
+            {
+                containersToCheck.Add(c);
+            }
+        }
+    }
+}

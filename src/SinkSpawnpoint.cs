@@ -1,0 +1,12 @@
+using Action.Movable.Spawn;
+using Configuration;
+using JetBrains.Annotations;
+using Presentation;
+using UnityEngine;
+
+/// <summary>
+/// Drop spot in the sink using the default SpawnPoint behaviour.
+/// </summary>
+public class SinkSpawnPoint : SpawnPoint
+{
+}

@@ -1,0 +1,11 @@
+using TheTimeManipulators;
+using UnityEngine;
+
+
+/// <summary>
+/// Marker perk; only its unlock state is used.
+/// </summary>
+[AddComponentMenu("Slow Motion Perk")]
+public class SlowMotion : BasicPerk
+{
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Work stands move between these two states through UpdateStandState.
+/// </summary>
+public enum StandState
+{
+	Broken,
+	Fixed
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Sushi
+{
+    public class BePatient : BasicPerk
+    {
+        public float OrderTimePercentageAddition => orderTimePercentageAddition;
+
+        [SerializeField] private float orderTimePercentageAddition;
+    }
+}

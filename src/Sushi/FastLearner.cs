@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Sushi
+{
+    public class FastLearner : BasicPerk
+    {
+        public float EarningExperiencePercentageAddition => earningExperiencePercentageAddition;
+
+        [SerializeField] private float earningExperiencePercentageAddition;
+    }
+}

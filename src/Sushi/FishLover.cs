@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Sushi
+{
+    public class FishLover : BasicPerk
+    {
+        public float PricePercentageDiscount => pricePercentageDiscount;
+
+        [SerializeField] private float pricePercentageDiscount;
+    }
+}

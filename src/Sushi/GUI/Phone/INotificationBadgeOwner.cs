@@ -1,0 +1,9 @@
+using MyBox;
+using UnityEngine;
+
+namespace Sushi.GUI.Phone {
+    public interface INotificationBadgeOwner {
+        void SetBadgeActive(bool value);
+    }
+
+}

@@ -1,0 +1,15 @@
+namespace Sushi.GUI.Phone
+{
+    using Baking.GUI.PhoneUI;
+    using Baking.GUI.PhoneUI.QuestApp;
+    using UnityEngine;
+    using UnityEngine.UI;
+
+    /// <summary>
+    /// View for the quests app; behaviour comes entirely from MobileAppView.
+    /// </summary>
+    public class SushiQuestsAppView : MobileAppView
+    {
+        
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Sushi
+{
+    public class LuckyPulls : BasicPerk
+    {
+        public float GuaranteedPrizeRequiredCoinsPercentageDecrease => guaranteedPrizeRequiredCoinsPercentageDecrease;
+
+        [SerializeField] private float guaranteedPrizeRequiredCoinsPercentageDecrease;
+    }
+}

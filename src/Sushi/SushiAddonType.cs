@@ -1,0 +1,14 @@
+using Configuration;
+using Shelter;
+using Shelter.Tutorial;
+using Systems;
+using UnityEngine;
+
+namespace Sushi {
+    /// <summary>
+    /// Unknown is the default value 0.
+    /// </summary>
+    public enum SushiAddonType {
+        Unknown, SoySauce, Wasabi
+    }
+}

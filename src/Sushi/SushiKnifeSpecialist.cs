@@ -1,0 +1,6 @@
+namespace Sushi
+{
+    public class SushiKnifeSpecialist : BasicPerk
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker perk; only its unlock state is used.
+/// </summary>
+public class ThermalVision : BasicPerk
+{
+}

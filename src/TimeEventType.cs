@@ -1,0 +1,10 @@
+/// <summary>
+/// Used with ITimeService.Register.
+/// </summary>
+public enum TimeEventType
+{
+	NextSecond,
+	NextMinute,
+	NextHour,
+	NextDay
+}

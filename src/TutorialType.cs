@@ -1,0 +1,31 @@
+/// <summary> Holds the options for the range tutorial type. </summary>
+public enum TutorialType
+{
+	Primary,
+	Secondary,
+	Scroll,
+	Alternative,
+	OneNine,
+	Space,
+	Shift,
+	ClickScroll,
+	One,
+	Two,
+	Three,
+	KeyW,
+	KeyS,
+	KeyA,
+	KeyD,
+	Taste,
+	KeyQ,
+	KeyE,
+	HAxis,
+	Gravity,
+	PickRange,
+	PickType,
+	BlenderContextUp,
+	BlenderContextDown,
+	VAxis,
+	Left,
+	Right
+}

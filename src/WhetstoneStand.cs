@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// No additions; behaves exactly as a WorkStand.
+/// </summary>
+public class WhetstoneStand : WorkStand
+{
+}
