@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Game.Utils.Extensions;
 using UnityEngine;
 
 

@@ -1,8 +1,5 @@
 using BC.GamingPlatforms;
 using DorvatraTemplates;
-using Game.Kitchen;
-using Game.KitchenServices;
-using Game.KitchenServices.Stands;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using BC.GamingPlatforms;
-using Game.Services;
 using UnityEngine;
 using UnityEngine.UI;
 using Baking;

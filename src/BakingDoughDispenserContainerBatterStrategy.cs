@@ -3,7 +3,6 @@ using UnityEngine;
 using DG.Tweening;
 using Baking;
 using LanleTix;
-using Game.Utils.Extensions;
 
 /// <summary>
 /// 

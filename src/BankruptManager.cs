@@ -3,7 +3,6 @@ using UnityEngine;
 using BC.GamingPlatforms;
 using CS.GUI;
 using DevTools;
-using Game;
 
 public class BankruptManager : LanleTix.TemporalSingleton<BankruptManager>
 {

@@ -1,4 +1,3 @@
-using Game.Configurations.Sushi;
 using Sushi.Minigames;
 using UnityEngine;
 using CS.GUI;

@@ -7,7 +7,6 @@ using UnityEngine;
 
 using LanleTix;
 
-using Game;
 
 
 #region CameraData

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
 
-using Game;
-using Game.KitchenServices;
 
 using NewtonsoftJson = Newtonsoft.Json.JsonConvert;
 

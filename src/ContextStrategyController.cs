@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using LanleTix;
-using Game;
 using Baking;
 using Sushi;
 using Shelter.Farm;

@@ -1,6 +1,5 @@
 using Configuration;
 using DG.Tweening;
-using Game.Contexts.BaseContextStrategyNameSpace;
 using GamePart.Contexts;
 using UnityEngine;
 using UnityStandardAssets.CinematicEffects;

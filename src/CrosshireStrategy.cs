@@ -6,7 +6,6 @@ using CS.GUI;
 using DarkTonic.MasterAudio;
 using DG.Tweening;
 using FlatKit;
-using Game.Logic;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -1,5 +1,4 @@
 using System;
-using Game.Configurations.Sushi;
 using Sushi;
 using UnityEngine;
 

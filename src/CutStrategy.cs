@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using DarkTonic.MasterAudio;
 using DG.Tweening;
-using Game.PhysicsCore;
 using UnityEngine;
 using UnityEngine.Assertions;
 

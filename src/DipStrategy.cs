@@ -1,5 +1,4 @@
 using System.Linq;
-using Game.Configurations.Sushi;
 using Sushi;
 using Sushi.Minigames;
 using LanleTix;

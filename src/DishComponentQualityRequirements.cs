@@ -2,7 +2,6 @@ using Assets.Scripts.Shop;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Game.Configurations.Common;
 
 [Serializable]
 public class GoodnessTypeValue

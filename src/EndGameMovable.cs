@@ -1,4 +1,3 @@
-using Game.Gameplay.Movables; // Dependent on Dummy Movables.
 
 using DarkTonic.MasterAudio;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using CS.GUI;
-using Game;
 using Rewired;
 using System;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CS.GUI;
-using Game.KitchenServices;
 using UnityEngine;
 using UnityEngine.UI;
 using LanleTix;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Game.Utils.Extensions;
 using LanleTix;
 
 #pragma warning disable 0618

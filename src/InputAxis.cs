@@ -1,8 +1,6 @@
 using UnityEngine;
 using Rewired;
 using CS.GUI;
-using Game.Input;
-using Game.KitchenServices;
 
 public class InputAxis
 {

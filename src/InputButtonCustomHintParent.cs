@@ -1,7 +1,6 @@
 using UnityEngine;
 using Rewired;
 using CS.GUI;
-using Game.Input;
 
 public class InputButtonCustomHintParent : InputButton
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using CS.GUI;
-using Game;
 using Rewired;
 using UnityEngine;
 using UnityEngine.Serialization;

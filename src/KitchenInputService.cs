@@ -6,7 +6,6 @@ using Baking;
 using CS.GUI;
 using CS.Helpers;
 using CS.SliceAndDice;
-using Game;
 using Initialization;
 using LanleTix;
 using LanleTix.Items;

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Game;
-using Game.Types;
 using Initialization;
 using LanleTix;
 using Baking.Phone;

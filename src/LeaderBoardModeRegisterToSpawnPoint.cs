@@ -1,5 +1,3 @@
-using Game;
-using Game.Types;
 using Baking;
 
 public class LeaderBoardModeRegisterToSpawnPoint : RegisterToSpawnPoint

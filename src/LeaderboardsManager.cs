@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using CS.GUI;
 using DG.Tweening;
-using Game.Leaderboards;
-using Game.MicrowavesAppliance;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Serialization;

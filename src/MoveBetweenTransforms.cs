@@ -7,7 +7,6 @@ using DarkTonic.MasterAudio;
 using UnityEngine;
 using UnityEngine.Serialization;
 	
-using Game.KitchenServices;
 	
 
 /// <summary>

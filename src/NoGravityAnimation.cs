@@ -1,6 +1,5 @@
 using DG.Tweening;
 using DarkTonic.MasterAudio;
-using Game;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;

@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 using UnityEngine;
 using LanleTix;
 using System.Collections.ObjectModel;
-using Game.Infrastructure.GameServices.CurrentGameServices.ObjectsContainerService;
 using Recipes;
 
 [System.Serializable]

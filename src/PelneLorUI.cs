@@ -2,7 +2,6 @@ using System.Collections;
 using CS.GUI;
 using CS.GUI.ScreenUI;
 using DarkTonic.MasterAudio;
-using Game;
 using UnityEngine;
 using UnityEngine.UI;
 using LanleTix;

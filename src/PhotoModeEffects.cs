@@ -6,8 +6,6 @@ using System.Linq;
 using EvteVex.Steam;
 using CS.GUI;
 using DarkTonic.MasterAudio;
-using Game;
-using Game.KitchenServices;
 using UnityEngine;
 using UnityStandardAssets.CinematicEffects;
 using LanleTix;

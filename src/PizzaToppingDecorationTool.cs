@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Baking;
 using DarkTonic.MasterAudio;
-using Game.Configurations.Pizza;
 using UnityEngine;
 using LanleTix;
 

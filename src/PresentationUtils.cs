@@ -6,9 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using Game.ContentPack;
 using System;
-using Game.ContentPack.Virtual;
 using LanleTix;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Game.Configurations.Common;
 using System.Collections.Generic;
 using UnityEngine;
 using LanleTix;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Game.Configurations.Common;
 using LanleTix;
 
 [ExecuteInEditMode]

@@ -1,5 +1,4 @@
 using Baking;
-using Game.Configurations.Common;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

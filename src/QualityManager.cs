@@ -1,13 +1,11 @@
 using UnityEngine;
 using LanleTix;
-using Game.Configurations.Visual.PostProcessing;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using eageramoeba.DeviceRating;
 using CS.Settings;
 using System;
-using Game.Configurations.Common;
 using Initialization;
 using UnityEngine.PostProcessing;
 

@@ -1,4 +1,3 @@
-using Action.Movable.Spawn;
 using Baking;
 using Configuration;
 using JetBrains.Annotations;

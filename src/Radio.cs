@@ -4,7 +4,6 @@ using DarkTonic.MasterAudio;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Game.SaveLoad;
 using UnityEngine;
 
 /// <summary>

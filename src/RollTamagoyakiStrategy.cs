@@ -1,5 +1,3 @@
-using Game.Configurations.Common;
-using Game.Configurations.Sushi;
 using Sushi;
 using System;
 using LanleTix;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Baking;
-using Game;
 using GarnoTro.Common;
 using UnityEngine;
 using LanleTix = GarnoTro.Common.Utils;

@@ -1,5 +1,3 @@
-using Game;
-using Game.Gameplay.Movables;
 using ITS.AuditorSystem;
 using DarkTonic.MasterAudio;
 using UnityEngine;

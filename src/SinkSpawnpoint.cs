@@ -1,4 +1,3 @@
-using Action.Movable.Spawn;
 using Configuration;
 using JetBrains.Annotations;
 using Presentation;

@@ -1,4 +1,3 @@
-using Game;
 
 /// <summary>
 /// Creates one container of the given ID on this point at start.

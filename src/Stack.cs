@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CS.GUI;
 using DarkTonic.MasterAudio;
-using Game;
 using UnityEngine;
 
 public class Stack : SpawnPoint, ICost

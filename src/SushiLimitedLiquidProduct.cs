@@ -1,4 +1,3 @@
-using Game.Configurations.Sushi.Constants;
 using LanleTix;
 using Cooking;
 using Spawnpoints;

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Game.Configurations;
 using Rewired;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using System.Linq;
 
 using UnityEngine;
 
-using Game.Configurations;
 using Sushi;
 using LanleTix;
 

@@ -1,4 +1,3 @@
-using Game.Configurations.Pizza.Constants;
 using Pizza;
 using Sushi;
 using UnityEngine;

@@ -4,8 +4,6 @@ using TMPro;
 using Baking;
 using System;
 using Baking.Configurations;
-using Game.Configurations.Baking;
-using Game;
 
 /// <summary>
 /// Shows the bake-point cost of one content unlock and raises UnlockClicked. The unlock itself is

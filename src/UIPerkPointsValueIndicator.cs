@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using Baking;
-using Game;
 
 /// <summary>
 /// Shows perk points from the BakingService player stats and hides itself in sandbox mode.

@@ -1,7 +1,5 @@
 using System;
 
-using Game;
-using Game.KitchenServices;
 
 using UnityEngine;
 

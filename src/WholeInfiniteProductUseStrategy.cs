@@ -6,7 +6,6 @@ using UnityEngine;
 
 using LanleTix;
 
-using Game;
 
 
 /// <summary>

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using Game;
-using Game.KitchenServices;
 using System;
 
 using LanleTix;

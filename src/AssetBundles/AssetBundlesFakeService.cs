@@ -7,8 +7,6 @@ namespace AssetBundles
 
 	using BC.GamingPlatforms;
 
-	using Game;
-	using Game.Configurations;
 
 	using Initialization;
 

@@ -8,8 +8,6 @@ namespace AssetBundles
 
 	using BC.GamingPlatforms;
 
-	using Game;
-	using Game.Configurations;
 
 	using Initialization;
 

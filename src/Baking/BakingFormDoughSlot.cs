@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using DarkTonic.MasterAudio;
-using Game.Configurations.Baking;
 using UnityEngine;
 using LanleTix;
 

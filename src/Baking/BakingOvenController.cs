@@ -3,7 +3,6 @@ using Baking.GUI.PhoneUI;
 using CS;
 using CS.GUI;
 using DarkTonic.MasterAudio;
-using Game;
 using System;
 using UnityEngine;
 using LanleTix;

@@ -1,5 +1,4 @@
 using Baking.Data;
-using Game;
 using Initialization;
 using Parcel;
 using System;

@@ -1,5 +1,4 @@
 using CS.GUI;
-using Game.Configurations.Baking;
 using System.Collections.Generic;
 using UnityEngine;
 

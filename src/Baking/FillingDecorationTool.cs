@@ -1,7 +1,5 @@
 using CS.GUI;
 using DG.Tweening;
-using Game.Configurations.Common;
-using Game.Configurations.Items;
 using UnityEngine;
 using Grid = Game.SpatialGrid.Grid;
 using CS.SaveLoad.DataReference;

@@ -1,5 +1,3 @@
-using Game.Configurations.Baking;
-using Game.Configurations.Common;
 
 namespace Baking
 {

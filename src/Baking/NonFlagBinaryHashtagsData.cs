@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System;
-using Game.Data;
 using System.Linq;
-using Game.Configurations.Baking;
 
 namespace Baking
 {

@@ -4,9 +4,7 @@ using System.Linq;
 using DG.Tweening;
 using Newtonsoft.Json;
 using LanleTix;
-using Game.KitchenServices;
 using System;
-using Game.Configurations.Baking;
 using CS.GUI;
 
 namespace Baking

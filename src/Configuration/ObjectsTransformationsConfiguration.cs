@@ -3,7 +3,6 @@ namespace Configuration
 	using System;
 	using System.Collections.Generic;
 	using AssetBundles;
-	using Game.Configurations.Common;
 	using LanleTix;
 
 	/// <summary>Configuration for all objects transformations, including list of product groups locked at configuration node level</summary>

@@ -3,7 +3,6 @@ namespace Configuration
 	using System;
 	using System.Collections.Generic;
 	using System.Linq;
-    using Game.Configurations.Common;
     using UnityEngine;
 
 	[Serializable]

@@ -1,4 +1,3 @@
-using Game.Cooking;
 
 using Shelter;
 using Shelter.Mutants;

@@ -1,7 +1,3 @@
-using Game.Configurations.Managers;
-using Game.Configurations.Pizza;
-using Game.Configurations.Pizza.Decoration;
-using Game.KitchenCore;
 using HeightMapMeshDisplacement;
 using Pizza.Configuration;
 using Pizza.Decoration;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Game.Configurations.Pizza.Products;
 using static Pizza.OrderSummaryData;
 
 namespace Pizza

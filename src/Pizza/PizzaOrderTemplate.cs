@@ -5,7 +5,6 @@ using System.Linq;
 using Unity.BC.GamingPlatform;
 using UnityEngine;
 using LanleTix;
-using Game.Configurations.Pizza.Constants;
 
 namespace Pizza
 {

@@ -1,4 +1,3 @@
-using Game.Configurations.Pizza.Constants;
 using System;
 using System.Collections.Generic;
 using System.Linq;

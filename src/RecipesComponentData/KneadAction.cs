@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Baking;
-using Game.Configurations.Baking;
 using System.Linq;
 using String = System.String;
-using Game.CatalogComponents;
 
 namespace RecipesComponentData 
 {

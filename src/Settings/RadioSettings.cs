@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using CS.Settings.INI;
-using Game;
 using UnityEngine;
 
 namespace Settings

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using Game.KitchenServices;
 using LanleTix;
 using Object = UnityEngine.Object;
 

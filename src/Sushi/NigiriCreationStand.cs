@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using BA;
 using Baking.GUI.PhoneUI;
 using CS.GUI;
-using Game;
 using Sushi.NigiriCreation;
 using Spawnpoints;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using BA;
-using Game;
 using Sushi.NigiriCreation;
 using UnityEngine;
 

@@ -5,8 +5,6 @@ using System.Linq;
 using Application;
 using CS.GUI;
 using Configuration;
-using Game;
-using Game.UI.Notifications;
 using Lean.Pool;
 using Sushi.Extensions;
 using UnityEngine;

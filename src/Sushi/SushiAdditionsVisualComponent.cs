@@ -1,6 +1,5 @@
 using System;
 using CS.AssetBundles;
-using Game.GameplayEntities.StatsRandomization;
 using JetBrains.Annotations;
 using Pizza;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using Configuration;
-using Game;
 using ProductsTransformation;
 using System.Collections.Generic;
 using System.Linq;

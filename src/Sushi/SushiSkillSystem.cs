@@ -1,6 +1,5 @@
 using BA;
 using CS.GUI;
-using Game;
 using UnityEngine;
 using LanleTix;
 

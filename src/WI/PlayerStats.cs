@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 using CS.CookingSchool;
 using CS.Survey;
 using LanleTix;
-using Game;
 using TMPro;
 
 using CS.GUI;

@@ -5,7 +5,6 @@ namespace CS.DebugInternal
     using UnityEngine;
     using ProductsTransformation;
     using Recipes;
-    using Game.Configurations.Common;
     using Coroutines;
     using LanleTix;
 

@@ -1,6 +1,5 @@
 using DarkTonic.MasterAudio;
 using DG.Tweening;
-using Game;
 using System;
 using System.Collections;
 using UnityEngine;

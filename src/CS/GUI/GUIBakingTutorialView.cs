@@ -1,5 +1,4 @@
 using Baking;
-using Game;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Video;

@@ -6,7 +6,6 @@ namespace CS.GUI
     using System.Linq;
     using BC.GamingPlatforms;
     using Configuration;
-    using Game;
     using Rewired;
     using UnityEngine;
     using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Baking;
-using Game;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using Game;
 using Recipes;
 using Recipes.Scoring;
 using TooltipsEnums;

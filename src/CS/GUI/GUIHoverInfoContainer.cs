@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Game.KitchenServices;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Linq;

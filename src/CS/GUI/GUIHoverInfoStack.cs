@@ -1,4 +1,3 @@
-using Game.KitchenServices;
 using UnityEngine;
 using UnityEngine.UI;
 

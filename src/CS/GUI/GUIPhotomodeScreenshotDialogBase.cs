@@ -1,8 +1,6 @@
 using System.IO;
 
 using DG.Tweening;
-using Game;
-using Game.KitchenServices;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,8 +1,6 @@
 using System;
 using DG.Tweening;
 using System.Collections.Generic;
-using Game;
-using Game.KitchenServices;
 using Rewired;
 using TMPro;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Game.Save;
 using LanleTix;
 
 namespace CS.GUI

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using Game;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using Configuration;
-using Game;
 
 namespace CS.GUI
 {

@@ -1,6 +1,5 @@
 using System;
 using Baking;
-using Game;
 using UnityEngine;
 using Shelter.GUI;
 using Object = UnityEngine.Object;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Baking;
-using Game;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using Baking;
 using Baking.PhotoOfTheDay;
 using Baking.PhotoOfTheDay.PhotoOfTheDayDataComponent;
-using Game;
 using UnityEngine;
 using UnityEngine.UI;
 using LanleTix;

@@ -1,5 +1,4 @@
 using CS.GUI;
-using Game.Configurations.Common;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -7,7 +7,6 @@ using UnityEngine.UI;
 
 namespace CS.Quests
 {
-    using Game;
     using Localization;
     using GUI.ScreenUI;
     using Input;

@@ -9,8 +9,6 @@ using UnityEngine.UI;
 
 namespace CS.Quests
 {
-    using Game;
-    using Game.Input;
     using LanleTix;
     using GUI;
     using GUI.ScreenUI;

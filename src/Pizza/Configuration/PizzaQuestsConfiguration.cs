@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Configuration;
-using Game;
 using UnityEngine;
 using UnityEngine.Assertions;
 using System;

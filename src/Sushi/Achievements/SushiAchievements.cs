@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using Game.Configurations;
 using Initialization;
 
 namespace Sushi.Achievements

@@ -1,5 +1,4 @@
 using BC.GamingPlatforms;
-using Game.Configurations;
 using Sushi.Delivery;
 using Sushi.Dlc;
 using LanleTix;

@@ -1,6 +1,5 @@
 using StructExtensions = LanleTix.DrameTo.CreateStructEnumExtensions;
 using UnityEngine.Pool;
-using Game.Configurations.Sushi;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,7 +3,6 @@ using CS.GUI;
 using CS.GUI.Popups;
 using LanleTix;
 using DarkTonic.MasterAudio;
-using Game;
 using Baking.GUI.PhoneUI;
 using System;
 using System.Linq;

@@ -12,7 +12,6 @@ using Baking.GUI.Hovers;
 
 using CS.GUI;
 
-using Game.Configurations.Baking;
 
 namespace Baking.GUI.Hovers
 {

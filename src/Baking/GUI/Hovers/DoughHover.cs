@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Serialization;
 
-using Game.Configurations.Baking;
 using CS.GUI;
 
 namespace Baking.GUI.Hovers

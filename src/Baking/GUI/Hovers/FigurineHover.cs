@@ -6,7 +6,6 @@ using UnityEngine.UI;
 
 using CS.GUI;
 
-using Game.Configurations.Common;
 
 namespace Baking.GUI.Hovers
 {

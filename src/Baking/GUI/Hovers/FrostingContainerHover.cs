@@ -3,7 +3,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-using Game.Configurations.Baking;
 
 namespace Baking.GUI.Hovers
 {

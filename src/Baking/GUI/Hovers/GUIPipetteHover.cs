@@ -10,7 +10,6 @@ using CS.GUI;
 
 using Shelter.GUI.Hovers;
 
-using Game.Configurations.Baking;
 
 namespace Baking.GUI.Hovers
 {

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
 
-using Game.Configurations.Baking;
 
 using CS.GUI;
 

@@ -5,9 +5,7 @@ using CS.GUI;
 using LanleTix;
 using System.Collections.Generic;
 using System.Linq;
-using Game.Configurations.Baking;
 using Baking.ProductSpawner;
-using Game;
 
 namespace Baking.GUI.Hovers
 {

@@ -1,4 +1,3 @@
-using Game.Configurations.Baking;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 using System;
 using DG.Tweening;
-using Game.DI;
 using Rewired;
 using UnityEngine;
 using UnityEngine.EventSystems;

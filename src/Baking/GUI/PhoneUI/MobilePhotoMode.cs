@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Baking.PhotoOfTheDay;
 using CS.GUI;
-using Game.DI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

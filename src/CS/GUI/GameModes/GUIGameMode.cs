@@ -3,10 +3,6 @@ namespace CS.GUI.GameModes
     using System;
     using System.Collections.Generic;
     using DG.Tweening;
-    using Game;
-    using Game.GameFlow;
-    using Game.Logic;
-    using Game.UI;
     using UnityEngine;
     using UnityEngine.Events;
     using UnityEngine.UI;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 using UnityEngine.UI;
-using Game.Configurations;
 using LanleTix;
 using CS.GUI;
 

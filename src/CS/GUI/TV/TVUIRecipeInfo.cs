@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CS.GUI.ScreenUI;
 using DG.Tweening;
-using Game;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

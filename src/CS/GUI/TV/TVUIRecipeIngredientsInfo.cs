@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Game;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,3 @@
-using Game;
-using Game.Interface;
 using UnityEngine;
 using UnityEngine.UI;
 

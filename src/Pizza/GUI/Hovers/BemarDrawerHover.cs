@@ -1,7 +1,5 @@
 using CS.GUI;
 using CS.Pizza.Decoration;
-using Game.Cooking.Pizza;
-using Game.Input;
 using Pizza.Decoration;
 using Pizza.Pstop;
 using System.Collections.Generic;

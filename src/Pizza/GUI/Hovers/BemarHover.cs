@@ -1,6 +1,5 @@
 using CS.GUI;
 using CS.Pizza.Decoration;
-using Game.Cooking.Pizza;
 using Pizza.Pstop;
 using System;
 using System.Collections.Generic;

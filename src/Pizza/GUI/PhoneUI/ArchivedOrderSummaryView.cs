@@ -7,7 +7,6 @@ namespace Pizza.GUI.PhoneUI
     using UnityEngine;
     using UnityEngine.UI;
 
-    using Game;
     
     /// <summary>
     /// Shows an archived order's per-ingredient results, with a link to its full details.

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using Game.Configurations.Pizza.Quests;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,5 +1,4 @@
 using Assets.Scripts.Shop;
-using Game.Configurations.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;

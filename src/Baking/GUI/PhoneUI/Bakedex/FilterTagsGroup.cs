@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using Game;
 using System.Text;
 using System.Linq;
-using Game.Configurations.Baking;
 using TMPro;
 using UnityEngine;
 

@@ -1,5 +1,3 @@
-using Game;
-using Game.Configurations.Baking;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using CS.GUI;
-using Game;
-using Game.Configurations.Baking;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

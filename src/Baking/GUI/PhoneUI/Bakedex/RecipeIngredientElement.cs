@@ -1,4 +1,3 @@
-using Game;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Game;
 using UnityEngine;
 
 namespace Baking.GUI.PhoneUI.Bakedex

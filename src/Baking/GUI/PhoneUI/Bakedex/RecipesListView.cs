@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CS.GUI;
 using DG.Tweening;
-using Game;
-using Game.Configurations.Baking;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Baking.GUI.PhoneUI;
 using CS.GUI;
-using Game.Configurations;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

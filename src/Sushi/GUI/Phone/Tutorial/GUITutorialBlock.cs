@@ -1,6 +1,5 @@
 using CS.GUI;
 using DG.Tweening;
-using Game.Configurations;
 using UnityEngine;
 using UnityEngine.UI;
 
