@@ -8,8 +8,6 @@ using System.Linq;
 using UnityEngine;
 using LanleTix;
 
-public delegate void OnMoveEndCallback();
-
 public class ActionsManager : Singleton<ActionsManager>
 {
     public float defaultSpeedMod;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using StandsServices = Game.KitchenServices.Stands;
 
 using DG.Tweening;
 using LanleTix;

@@ -1,5 +1,4 @@
 using LanleTix;
-using GameManager = Game.GameManager;
 using UnityEngine;
 
 namespace Sushi

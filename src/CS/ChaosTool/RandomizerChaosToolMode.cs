@@ -1,5 +1,4 @@
 using ProductsTransformation;
-using Configurations = Game.Configurations;
 using UnityEngine;
 using LanleTix;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BakingOvenTemperatureInteractable = Game.Interactables.BakingOvenTemperatureInteractable;
-using BakingOvenTimerInteractable = Game.Interactables.BakingOvenTimerInteractable;
 using BakingOvenController = Baking.BakingOvenController;
 using ContainerBakingForm = Baking.ContainerBakingForm;
 using CakeCoveringDispenser = Baking.CakeCoveringDispenser;

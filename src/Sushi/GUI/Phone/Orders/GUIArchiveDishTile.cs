@@ -7,11 +7,6 @@ using UnityEngine.UI;
 
 namespace Sushi.GUI.Phone.Orders
 {
-    public interface IArchiveTileData
-    {
-        int Id { get; }
-    }
-    
     /// <summary>
     /// Base tile for archived dishes; the info button is pressed from the gamepad only while the
     /// tile is selected and the button visible.

@@ -4,13 +4,6 @@ using UnityEngine.EventSystems;
 
 namespace Sushi.GUI.Phone.Orders
 {
-    public interface IOrderTileData
-    {
-        int OrderId { get; }
-        float RemainingTime { get; }
-        float MaxDuration { get; }
-    }
-
     /// <summary>
     /// Non-generic base so lists can handle tiles without knowing their data type.
     /// </summary>
