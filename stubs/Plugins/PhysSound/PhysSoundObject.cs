@@ -1,0 +1,21 @@
+// Stand-in for PhysSound: an object that would play impact and slide sounds; each tick it tracks its rigidbody's speed, plays nothing.
+using UnityEngine;
+
+namespace PhysSound
+{
+	public class PhysSoundObject : MonoBehaviour
+	{
+		public bool playImpactSounds = true;
+		public bool playSlideSounds = true;
+
+		public int TickCount { get; private set; }
+		public float LastSpeed { get; private set; }
+
+		public void Tick()
+		{
+			TickCount++;
+			var body = GetComponent<Rigidbody>();
+			LastSpeed = body != null ? body.velocity.magnitude : 0f;
+		}
+	}
+}
