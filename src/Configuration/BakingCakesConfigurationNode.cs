@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Baking;
-using MultiWindowUI2;
 using UnityEngine;
 
 namespace Configuration

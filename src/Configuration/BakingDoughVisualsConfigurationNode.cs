@@ -4,7 +4,6 @@ using UnityEngine;
 
 using Baking;
 
-using SollaNia.Newtonsoft.Json;
 
 namespace Configuration
 {

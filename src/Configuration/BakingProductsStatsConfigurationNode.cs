@@ -5,7 +5,6 @@ using UnityEngine;
 
 using Baking;
 
-using SollaNia.Newtonsoft.Json;
 
 namespace Configuration
 {

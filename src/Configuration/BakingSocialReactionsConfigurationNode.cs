@@ -2,7 +2,6 @@ using UnityEngine;
 
 using Baking;
 
-using SollaNia.Newtonsoft.Json;
 
 namespace Configuration
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Configuration;
-using Loading;
 
 namespace Configuration
 {

@@ -1,5 +1,4 @@
 using Configuration;
-using Loading;
 using System.Collections.Generic;
 using UnityEngine;
 

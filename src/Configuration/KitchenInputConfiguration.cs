@@ -1,5 +1,4 @@
 using Configuration;
-using Loading;
 using UnityEngine;
 
 namespace Configuration

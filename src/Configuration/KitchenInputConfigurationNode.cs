@@ -1,4 +1,3 @@
-using Kitchen;
 using UnityEngine;
 
 

@@ -1,5 +1,4 @@
 using CS.GUI;
-using Loading;
 using Configuration;
 using UnityEngine;
 

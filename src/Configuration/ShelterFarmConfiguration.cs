@@ -1,4 +1,3 @@
-using Shelter.LocationBooster;
 
 using System.Collections.Generic;
 

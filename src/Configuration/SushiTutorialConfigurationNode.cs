@@ -1,5 +1,4 @@
 using Sushi;
-using Sushi.Tutorial;
 
 using System.Collections.Generic;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using LanleTix;
+using Assets.Scripts.UI.Editor;
 
 namespace RecipesComponentData
 {

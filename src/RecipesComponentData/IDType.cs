@@ -5,6 +5,7 @@ namespace RecipesComponentData {
     public enum IdType
     {
         Custom,
+        None = Custom,
         Recipe,
         Product,
         Component,

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 using LanleTix;
+using Assets.Scripts.UI.Editor;
 
 namespace RecipesComponentData 
 {

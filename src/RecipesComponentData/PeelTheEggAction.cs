@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Assets.Scripts.UI.Editor;
 
 namespace RecipesComponentData
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Object = UnityEngine.Object;
+using Assets.Scripts.UI.Editor;
 
 namespace RecipesComponentData
 {

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using UnityEngine;
 using LanleTix;
+using Assets.Scripts.UI.Editor;
 
 namespace RecipesComponentData
 {
@@ -445,7 +446,7 @@ namespace RecipesComponentData
                 float thermalTimeAdded;
                 switch (ProductPartStats.PrepareFluid(allProducts, AdditionalEditorData.GetProductGroup(Constants.Me.fluidInfos.MixtureID).stats, out thermalTimeAdded, AdditionalEditorData.GameLogicMode).FluidGoodnesType)
                 {
-                    case GoodnesType.Boil:
+                    case GoodnesType.ThermalBoiling:
                         result.Add(typeof(BoilAction));
                         break;
                     case GoodnesType.ThermalFrying:

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using LanleTix;
+using Assets.Scripts.UI.Editor;
 
 namespace RecipesComponentData
 {

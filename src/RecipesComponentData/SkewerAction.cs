@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Assets.Scripts.UI.Editor;
 
 namespace RecipesComponentData
 {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using LanleTix;
+using Assets.Scripts.UI.Editor;
 
 
 namespace RecipesComponentData

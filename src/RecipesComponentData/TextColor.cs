@@ -4,6 +4,7 @@ namespace RecipesComponentData {
     /// </summary>
     public enum TextColor {
         Normal,
+        None = Normal,
         Orange,
         Green,
         Grey,

@@ -3,8 +3,6 @@ using CS.GUI;
 using UnityEngine;
 using UnityEngine.UI;
 using LanleTix;
-using CS.Pizza.Decoration;
-using Pizza.Assets;
 
 namespace CS.CookingSchool
 {

@@ -1,4 +1,3 @@
-using CS.Game.KitchenServices;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

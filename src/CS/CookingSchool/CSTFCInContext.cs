@@ -1,4 +1,3 @@
-using CS.Game;
 using UnityEngine;
 
 namespace CS.CookingSchool

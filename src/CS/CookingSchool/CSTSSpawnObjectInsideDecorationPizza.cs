@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Pizza;
-using Pizza.Assets;
 using Pizza.Decoration;
 using UnityEngine;
 using Object = UnityEngine.Object;

@@ -1,4 +1,3 @@
-using CookSchool.GameData.Quests;
 using Pizza;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using CS.General;
 using CS.Quests;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,21 +1,12 @@
 using System;
-using Assets.Scripts.Camera;
 using Baking.GUI.PhoneUI;
 using UnityEngine;
 using Settings;
 using CS.ChaosTool;
-using Kitchen;
 using CS.Quests;
-using Subtegral.JSONDialogue;
 using Baking;
-using Chaos;
-using Typography;
-using Settings.INI;
 using Shelter;
-using Timers;
 using UnityEngine.Video;
-using Kitchen.Modifiers;
-using MyBox;
 using LanleTix;
 
 

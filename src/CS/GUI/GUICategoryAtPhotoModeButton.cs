@@ -1,15 +1,6 @@
-using GameCamera;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using Dirties;
-using FD.Dev;
-using Kitchen;
-using Kitchen.Cookbook;
-using Kitchen.Customers;
-using MyBox;
-using PlateEntries;
-using RootMotion.Dynamics;
 
 namespace CS.GUI
 {

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using Recipes;
 using Recipes.Scoring;
-using TooltipsEnums;
-using UI;
 using UnityEngine;
 using UnityEngine.UI;
 

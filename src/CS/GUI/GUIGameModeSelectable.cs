@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using DG.Tweening;
-using Events;
 using Recipes;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,4 +1,3 @@
-using CS.ConstantsSpace;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;

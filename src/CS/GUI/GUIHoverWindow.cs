@@ -15,7 +15,7 @@ using Cake = Baking.Cake;
 using RawDough = Baking.RawDough;
 using BakingFormDoughSlot = Baking.BakingFormDoughSlot;
 using DummyBakingForm = Baking.DummyBakingForm;
-using GUIObjectHover = Baking.GUI.Hovers.GUIObjectHover;
+using GUIObjectHover = CS.GUI.GUIObjectHover;
 using CakeCoveringDispenserHover = Baking.GUI.Hovers.CakeCoveringDispenserHover;
 using LooseProductsDispenserHover = Baking.GUI.Hovers.LooseProductsDispenserHover;
 using BemarBase = Pizza.BemarBase;
@@ -29,17 +29,13 @@ using RollingMat = Sushi.RollingMat;
 using NigiriCreationStand = Sushi.NigiriCreationStand;
 using SushiCuttingMachine = Sushi.SushiCuttingMachine;
 using RiceCooker = Sushi.RiceCooker;
-using Skewer = Shelter.Skewer;
 using ShelterCheckoutDish = Shelter.ShelterCheckoutDish;
 using PlantPot = Shelter.Farm.PlantPot;
 using Rifle = Shelter.Rifle;
-using Pipette = Baking.Pipette;
 using Booster = Shelter.Booster;
 using GUIPipetteHover = Shelter.GUI.Hovers.GUIPipetteHover;
 using BoosterSpawnSpot = Shelter.BoosterSpawnSpot;
 using AmmoSpawner = Shelter.AmmoSpawner;
-using PopulationInfoHoverable = GUI.PopulationInfoHoverable;
-using CloudKitchens;
 using UnityEngine;
 using SeedlingMonster = Shelter.Farm.SeedlingMonster;
 
@@ -219,7 +215,7 @@ namespace CS.GUI {
 
 		bool ignorePositionOffset = false;
 
-		List<Baking.GUI.Hovers.GUIObjectHover> allHovers;
+		List<GUIObjectHover> allHovers;
 
 		public Clickable CurrentDisplayed
 		{
@@ -227,7 +223,7 @@ namespace CS.GUI {
 			private set;
 		}
 
-		public Baking.GUI.Hovers.GUIObjectHover CurrentHover
+		public GUIObjectHover CurrentHover
 		{
 			get;
 			private set;
@@ -253,7 +249,7 @@ namespace CS.GUI {
 
 		void Awake()
 		{
-			allHovers = new List<Baking.GUI.Hovers.GUIObjectHover>
+			allHovers = new List<GUIObjectHover>
 						{
 							productWindow,
 							stackWindow,

@@ -4,7 +4,6 @@ using TMPro;
 
 using UnityEngine;
 using UnityEngine.UI;
-using Rewired.UI.ControlMapper;
 
 using static GameManager;
 using static Game.Input.ButtonExtensions;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using SquadLib;
 using TMPro;
 using UnityEngine;
 using DarkTonic.MasterAudio;

@@ -1,4 +1,3 @@
-using BC.Web;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

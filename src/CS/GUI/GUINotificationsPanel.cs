@@ -2,9 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using FD.Dev;
-using Kitchen;
-using MyBox;
 using UnityEngine;
 
 namespace CS.GUI

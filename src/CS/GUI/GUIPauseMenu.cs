@@ -6,7 +6,6 @@ using Shelter;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using FD.Dev;
 using System.Linq;
 using CS.ChaosTool;
 using LanleTix;

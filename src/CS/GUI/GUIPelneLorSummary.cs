@@ -1,5 +1,4 @@
 using System;
-using DataEvents;
 using Rewired;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -6,7 +6,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using LanleTix;
-using TelvaTecStencil;
 using Random = UnityEngine.Random;
 using Toggle = UnityEngine.UI.Toggle;
 using CS.GUI;

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using CS.GUI.Popups;
 using DarkTonic.MasterAudio;
-using Shelter.ShelterParameters;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

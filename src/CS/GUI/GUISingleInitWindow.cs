@@ -1,8 +1,6 @@
 using Rewired;
 using System;
 using UnityEngine;
-using FENRATRA.Analytics.Core;
-using FENRATRA.Analytics.Data;
 
 namespace CS.GUI
 {

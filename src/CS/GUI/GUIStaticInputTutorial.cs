@@ -1,7 +1,6 @@
 using UnityEngine;
 using Rewired;
 using System.Collections.Generic;
-using Rewired.UI.ControlMapper;
 
 namespace CS.GUI
 {

@@ -1,5 +1,4 @@
 using System;
-using CS.DebugSystems;
 using UnityEngine;
 using UnityEngine.UI;
 

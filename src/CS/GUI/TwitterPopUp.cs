@@ -2,7 +2,6 @@ using Twitter;
 using UnityEngine;
 using UnityEngine.Events;
 using LanleTix;
-using ShowWhenAttribute;
 using CS.GUI.Popups;
 
 namespace CS.GUI

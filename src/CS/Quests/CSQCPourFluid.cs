@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using CS.GUI;
 using LanleTix;
-using CS.Sound;
 
 namespace CS.Quests
 {

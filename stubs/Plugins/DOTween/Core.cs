@@ -115,15 +115,15 @@ namespace DG.Tweening.Core
 	{
 		internal static readonly FloatPlugin Instance = new FloatPlugin();
 
-		internal override float ToStart(TweenerCore<float, float, FloatOptions> t, float value) { return value; }
+		internal override float ToStart(TweenerCore<float, float, FloatOptions> t, float value) => value;
 
-		internal override float Add(float a, float b) { return a + b; }
+		internal override float Add(float a, float b) => a + b;
 
-		internal override float Change(float start, float end) { return end - start; }
+		internal override float Change(float start, float end) => end - start;
 
-		internal override float Shift(float value, float change, int times) { return value + change * times; }
+		internal override float Shift(float value, float change, int times) => value + change * times;
 
-		internal override float Distance(float start, float end) { return Math.Abs(end - start); }
+		internal override float Distance(float start, float end) => Math.Abs(end - start);
 
 		internal override float Evaluate(TweenerCore<float, float, FloatOptions> t, float start, float end, float eased)
 		{
@@ -136,15 +136,15 @@ namespace DG.Tweening.Core
 	{
 		internal static readonly IntPlugin Instance = new IntPlugin();
 
-		internal override int ToStart(TweenerCore<int, int, NoOptions> t, int value) { return value; }
+		internal override int ToStart(TweenerCore<int, int, NoOptions> t, int value) => value;
 
-		internal override int Add(int a, int b) { return a + b; }
+		internal override int Add(int a, int b) => a + b;
 
-		internal override int Change(int start, int end) { return end - start; }
+		internal override int Change(int start, int end) => end - start;
 
-		internal override int Shift(int value, int change, int times) { return value + change * times; }
+		internal override int Shift(int value, int change, int times) => value + change * times;
 
-		internal override float Distance(int start, int end) { return Math.Abs(end - start); }
+		internal override float Distance(int start, int end) => Math.Abs(end - start);
 
 		internal override int Evaluate(TweenerCore<int, int, NoOptions> t, int start, int end, float eased)
 		{
@@ -156,15 +156,15 @@ namespace DG.Tweening.Core
 	{
 		internal static readonly Vector2Plugin Instance = new Vector2Plugin();
 
-		internal override Vector2 ToStart(TweenerCore<Vector2, Vector2, VectorOptions> t, Vector2 value) { return value; }
+		internal override Vector2 ToStart(TweenerCore<Vector2, Vector2, VectorOptions> t, Vector2 value) => value;
 
-		internal override Vector2 Add(Vector2 a, Vector2 b) { return a + b; }
+		internal override Vector2 Add(Vector2 a, Vector2 b) => a + b;
 
-		internal override Vector2 Change(Vector2 start, Vector2 end) { return end - start; }
+		internal override Vector2 Change(Vector2 start, Vector2 end) => end - start;
 
-		internal override Vector2 Shift(Vector2 value, Vector2 change, int times) { return value + change * times; }
+		internal override Vector2 Shift(Vector2 value, Vector2 change, int times) => value + change * times;
 
-		internal override float Distance(Vector2 start, Vector2 end) { return (end - start).magnitude; }
+		internal override float Distance(Vector2 start, Vector2 end) => (end - start).magnitude;
 
 		internal override Vector2 Evaluate(TweenerCore<Vector2, Vector2, VectorOptions> t, Vector2 start, Vector2 end, float eased)
 		{
@@ -195,15 +195,15 @@ namespace DG.Tweening.Core
 	{
 		internal static readonly Vector3Plugin Instance = new Vector3Plugin();
 
-		internal override Vector3 ToStart(TweenerCore<Vector3, Vector3, VectorOptions> t, Vector3 value) { return value; }
+		internal override Vector3 ToStart(TweenerCore<Vector3, Vector3, VectorOptions> t, Vector3 value) => value;
 
-		internal override Vector3 Add(Vector3 a, Vector3 b) { return a + b; }
+		internal override Vector3 Add(Vector3 a, Vector3 b) => a + b;
 
-		internal override Vector3 Change(Vector3 start, Vector3 end) { return end - start; }
+		internal override Vector3 Change(Vector3 start, Vector3 end) => end - start;
 
-		internal override Vector3 Shift(Vector3 value, Vector3 change, int times) { return value + change * times; }
+		internal override Vector3 Shift(Vector3 value, Vector3 change, int times) => value + change * times;
 
-		internal override float Distance(Vector3 start, Vector3 end) { return (end - start).magnitude; }
+		internal override float Distance(Vector3 start, Vector3 end) => (end - start).magnitude;
 
 		internal override Vector3 Evaluate(TweenerCore<Vector3, Vector3, VectorOptions> t, Vector3 start, Vector3 end, float eased)
 		{
@@ -238,13 +238,13 @@ namespace DG.Tweening.Core
 	{
 		internal static readonly Vector4Plugin Instance = new Vector4Plugin();
 
-		internal override Vector4 ToStart(TweenerCore<Vector4, Vector4, VectorOptions> t, Vector4 value) { return value; }
+		internal override Vector4 ToStart(TweenerCore<Vector4, Vector4, VectorOptions> t, Vector4 value) => value;
 
-		internal override Vector4 Add(Vector4 a, Vector4 b) { return a + b; }
+		internal override Vector4 Add(Vector4 a, Vector4 b) => a + b;
 
-		internal override Vector4 Change(Vector4 start, Vector4 end) { return end - start; }
+		internal override Vector4 Change(Vector4 start, Vector4 end) => end - start;
 
-		internal override Vector4 Shift(Vector4 value, Vector4 change, int times) { return value + change * times; }
+		internal override Vector4 Shift(Vector4 value, Vector4 change, int times) => value + change * times;
 
 		internal override Vector4 Evaluate(TweenerCore<Vector4, Vector4, VectorOptions> t, Vector4 start, Vector4 end, float eased)
 		{
@@ -256,13 +256,13 @@ namespace DG.Tweening.Core
 	{
 		internal static readonly ColorPlugin Instance = new ColorPlugin();
 
-		internal override Color ToStart(TweenerCore<Color, Color, ColorOptions> t, Color value) { return value; }
+		internal override Color ToStart(TweenerCore<Color, Color, ColorOptions> t, Color value) => value;
 
-		internal override Color Add(Color a, Color b) { return a + b; }
+		internal override Color Add(Color a, Color b) => a + b;
 
-		internal override Color Change(Color start, Color end) { return end - start; }
+		internal override Color Change(Color start, Color end) => end - start;
 
-		internal override Color Shift(Color value, Color change, int times) { return value + change * times; }
+		internal override Color Shift(Color value, Color change, int times) => value + change * times;
 
 		internal override Color Evaluate(TweenerCore<Color, Color, ColorOptions> t, Color start, Color end, float eased)
 		{
@@ -288,9 +288,9 @@ namespace DG.Tweening.Core
 			return value.eulerAngles;
 		}
 
-		internal override Vector3 Add(Vector3 a, Vector3 b) { return a + b; }
+		internal override Vector3 Add(Vector3 a, Vector3 b) => a + b;
 
-		internal override Vector3 Change(Vector3 start, Vector3 end) { return end - start; }
+		internal override Vector3 Change(Vector3 start, Vector3 end) => end - start;
 
 		internal override Quaternion Evaluate(TweenerCore<Quaternion, Vector3, QuaternionOptions> t, Vector3 start, Vector3 end, float eased)
 		{
@@ -332,9 +332,9 @@ namespace DG.Tweening.Core
 	{
 		internal static readonly QuaternionPlugin Instance = new QuaternionPlugin();
 
-		internal override Quaternion ToStart(TweenerCore<Quaternion, Quaternion, NoOptions> t, Quaternion value) { return value; }
+		internal override Quaternion ToStart(TweenerCore<Quaternion, Quaternion, NoOptions> t, Quaternion value) => value;
 
-		internal override Quaternion Add(Quaternion a, Quaternion b) { return a * b; }
+		internal override Quaternion Add(Quaternion a, Quaternion b) => a * b;
 
 		internal override Quaternion Evaluate(TweenerCore<Quaternion, Quaternion, NoOptions> t, Quaternion start, Quaternion end, float eased)
 		{
@@ -342,14 +342,14 @@ namespace DG.Tweening.Core
 		}
 	}
 
-	/// <summary>Text written over the old one letter by letter; rich text tags count as one step.</summary>
+	/// <summary>Text written over the old one letter by letter; a rich text tag is written whole.</summary>
 	internal sealed class StringPlugin : TweenPlugin<string, string, StringOptions>
 	{
 		internal static readonly StringPlugin Instance = new StringPlugin();
 
-		internal override string ToStart(TweenerCore<string, string, StringOptions> t, string value) { return value ?? string.Empty; }
+		internal override string ToStart(TweenerCore<string, string, StringOptions> t, string value) => value ?? string.Empty;
 
-		internal override string Add(string a, string b) { return a + b; }
+		internal override string Add(string a, string b) => a + b;
 
 		internal override string Evaluate(TweenerCore<string, string, StringOptions> t, string start, string end, float eased)
 		{
@@ -364,8 +364,11 @@ namespace DG.Tweening.Core
 					count = end.IndexOf('>', open) + 1;
 				}
 			}
+			// The old text's rest shrinks while the new one is written, so the end value is exact.
 			string head = end.Substring(0, count);
-			return start.Length > count ? head + start.Substring(count) : head;
+			int total = (int)Math.Round(start.Length + (end.Length - start.Length) * Math.Min(Math.Max(eased, 0f), 1f));
+			int rest = Math.Min(start.Length - Math.Min(count, start.Length), total - count);
+			return rest > 0 ? head + start.Substring(count, rest) : head;
 		}
 	}
 
@@ -374,11 +377,11 @@ namespace DG.Tweening.Core
 	{
 		internal static readonly VibratePlugin Instance = new VibratePlugin();
 
-		internal override Vector3 ToStart(TweenerCore<Vector3, Vector3, Vector3ArrayOptions> t, Vector3 value) { return value; }
+		internal override Vector3 ToStart(TweenerCore<Vector3, Vector3, Vector3ArrayOptions> t, Vector3 value) => value;
 
-		internal override Vector3 Add(Vector3 a, Vector3 b) { return a + b; }
+		internal override Vector3 Add(Vector3 a, Vector3 b) => a + b;
 
-		internal override Vector3 Change(Vector3 start, Vector3 end) { return end; }
+		internal override Vector3 Change(Vector3 start, Vector3 end) => end;
 
 		internal override Vector3 Evaluate(TweenerCore<Vector3, Vector3, Vector3ArrayOptions> t, Vector3 start, Vector3 strength, float eased)
 		{
@@ -429,11 +432,20 @@ namespace DG.Tweening.Core
 			return t.endValue;
 		}
 
-		internal override Path Add(Path a, Path b) { return b; }
+		internal override Path Add(Path a, Path b) => b;
 
 		internal override Vector3 Evaluate(TweenerCore<Vector3, Path, PathOptions> t, Path start, Path path, float eased)
 		{
 			Vector3 position = path.PointAt(eased);
+			int waypoint = path.WaypointAt(eased);
+			if (waypoint != t.plugOptions.lastWaypoint)
+			{
+				t.plugOptions.lastWaypoint = waypoint;
+				if (t.onWaypointChange != null)
+				{
+					t.onWaypointChange(waypoint);
+				}
+			}
 			Transform transform = t.target as Transform;
 			PathOptions o = t.plugOptions;
 			if (transform != null && (o.hasLookAtPosition || o.lookAtTransform != null || o.lookAhead > 0f))
@@ -472,6 +484,7 @@ namespace DG.Tweening.Plugins.Core.PathCore
 		private Vector3[] points;
 		private float[] lengths;
 		private float length;
+		private const int Samples = 20;
 
 		internal Path(PathType type, Vector3[] waypoints)
 		{
@@ -487,9 +500,8 @@ namespace DG.Tweening.Plugins.Core.PathCore
 			{
 				points[i + 1] = relative ? start + waypoints[i] : waypoints[i];
 			}
-			const int samples = 20;
 			int segments = points.Length - 1;
-			lengths = new float[segments * samples + 1];
+			lengths = new float[segments * Samples + 1];
 			Vector3 previous = points[0];
 			for (int i = 1; i < lengths.Length; i++)
 			{
@@ -521,6 +533,25 @@ namespace DG.Tweening.Plugins.Core.PathCore
 			float b = lengths[index];
 			float f = b > a ? (wanted - a) / (b - a) : 0f;
 			return Raw((index - 1 + f) / (lengths.Length - 1));
+		}
+
+		/// <summary>The index of the last point reached at t (0 is the start, 1 the first waypoint...).</summary>
+		internal int WaypointAt(float t)
+		{
+			if (points == null || points.Length < 2)
+			{
+				return 0;
+			}
+			float wanted = Math.Min(Math.Max(t, 0f), 1f) * length;
+			int index = 0;
+			for (int i = 1; i < points.Length; i++)
+			{
+				if (lengths[i * Samples] <= wanted + 1e-5f)
+				{
+					index = i;
+				}
+			}
+			return index;
 		}
 
 		/// <summary>The point at t, where each segment takes an equal share of t.</summary>
@@ -643,9 +674,11 @@ namespace DG.Tweening.Plugins.Options
 		internal Vector3 lookAtPosition;
 		internal Transform lookAtTransform;
 		internal float lookAhead;
+		internal int lastWaypoint;
 
 		public void Reset()
 		{
+			lastWaypoint = 0;
 			mode = PathMode.Ignore;
 			hasLookAtPosition = false;
 			lookAtTransform = null;

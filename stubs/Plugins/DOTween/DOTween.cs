@@ -1,4 +1,4 @@
-// Stand-in for DOTween (DG.Tweening.DOTween): the tween list, its driver on the player loop, and the ease curves.
+// Stand-in for DOTween (DG.Tweening.DOTween): the tween list, stepped by the engine's player loop, and the ease curves.
 using System;
 using System.Collections.Generic;
 using DG.Tweening.Core;
@@ -139,26 +139,6 @@ namespace DG.Tweening
 			return false;
 		}
 
-		public static int Pause(object targetOrId)
-		{
-			List<Tween> found = TweenManager.Find(targetOrId);
-			foreach (Tween tween in found)
-			{
-				tween.Pause();
-			}
-			return found.Count;
-		}
-
-		public static int Play(object targetOrId)
-		{
-			List<Tween> found = TweenManager.Find(targetOrId);
-			foreach (Tween tween in found)
-			{
-				tween.Play();
-			}
-			return found.Count;
-		}
-
 		/// <summary>Steps the tweens set to UpdateType.Manual.</summary>
 		public static void ManualUpdate(float deltaTime, float unscaledDeltaTime)
 		{
@@ -166,18 +146,34 @@ namespace DG.Tweening
 		}
 	}
 
-	/// <summary>The live tweens that are not inside a sequence, stepped by a hidden component each frame.</summary>
+	/// <summary>
+	/// The live tweens that are not inside a sequence. The player loop steps them after the Update calls
+	/// (Normal), after LateUpdate (Late) and after each fixed step (Fixed); a reset of the loop drops them.
+	/// </summary>
 	internal static class TweenManager
 	{
 		private static readonly List<Tween> tweens = new List<Tween>();
-		private static DOTweenComponent driver;
 		private static int seed = 1;
+
+		static TweenManager()
+		{
+			EngineLoop.OnUpdate += () => Update(UpdateType.Normal, Time.deltaTime, Time.unscaledDeltaTime);
+			EngineLoop.OnLateUpdate += () => Update(UpdateType.Late, Time.deltaTime, Time.unscaledDeltaTime);
+			EngineLoop.OnFixedUpdate += () => Update(UpdateType.Fixed, Time.fixedDeltaTime, Time.fixedUnscaledDeltaTime);
+			EngineLoop.OnReset += () =>
+			{
+				foreach (Tween tween in tweens)
+				{
+					tween.active = false;
+				}
+				tweens.Clear();
+			};
+		}
 
 		internal static T Add<T>(T tween) where T : Tween
 		{
 			tween.autoKill = DOTween.defaultAutoKill;
 			tweens.Add(tween);
-			EnsureDriver();
 			return tween;
 		}
 
@@ -208,17 +204,6 @@ namespace DG.Tweening
 			return found;
 		}
 
-		private static void EnsureDriver()
-		{
-			if (driver != null)
-			{
-				return;
-			}
-			GameObject host = new GameObject("[DOTween]");
-			UnityEngine.Object.DontDestroyOnLoad(host);
-			driver = host.AddComponent<DOTweenComponent>();
-		}
-
 		internal static void Update(UpdateType type, float deltaTime, float unscaledDeltaTime)
 		{
 			Tween[] snapshot = tweens.ToArray();
@@ -234,28 +219,22 @@ namespace DG.Tweening
 					continue;
 				}
 				float step = (tween.isIndependentUpdate ? unscaledDeltaTime : deltaTime) * tween.timeScale * DOTween.timeScale;
-				tween.Advance(step);
+				try
+				{
+					tween.Advance(step);
+				}
+				catch (Exception e)
+				{
+					// A failing setter or callback stops its own tween only, as the player loop does for scripts.
+					tween.active = false;
+					if (EngineLoop.RethrowExceptions)
+					{
+						throw;
+					}
+					Debug.LogException(e);
+				}
 			}
 			tweens.RemoveAll(t => !t.active);
-		}
-	}
-
-	/// <summary>The hidden component whose player-loop calls step the tweens.</summary>
-	public sealed class DOTweenComponent : MonoBehaviour
-	{
-		private void Update()
-		{
-			TweenManager.Update(UpdateType.Normal, Time.deltaTime, Time.unscaledDeltaTime);
-		}
-
-		private void LateUpdate()
-		{
-			TweenManager.Update(UpdateType.Late, Time.deltaTime, Time.unscaledDeltaTime);
-		}
-
-		private void FixedUpdate()
-		{
-			TweenManager.Update(UpdateType.Fixed, Time.fixedDeltaTime, Time.fixedUnscaledDeltaTime);
 		}
 	}
 

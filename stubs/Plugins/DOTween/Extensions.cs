@@ -151,6 +151,13 @@ namespace DG.Tweening
 			return t;
 		}
 
+		/// <summary>For path tweens: called with the index of each waypoint reached (0 is the start).</summary>
+		public static T OnWaypointChange<T>(this T t, TweenCallback<int> action) where T : Tween
+		{
+			t.onWaypointChange = action;
+			return t;
+		}
+
 		public static T OnKill<T>(this T t, TweenCallback action) where T : Tween
 		{
 			t.onKill = action;

@@ -72,6 +72,7 @@ namespace DG.Tweening
 		public TweenCallback onComplete;
 		public TweenCallback onKill;
 		internal TweenCallback onStart;
+		internal TweenCallback<int> onWaypointChange;
 
 		internal float delay;
 		internal float duration;
@@ -97,11 +98,6 @@ namespace DG.Tweening
 		internal float delayElapsed;
 		internal float fullPosition;
 		internal int completedLoops;
-
-		public bool isBackwardsPlaying
-		{
-			get { return isBackwards; }
-		}
 
 		internal float FullDuration
 		{
@@ -440,6 +436,10 @@ namespace DG.Tweening
 					continue;
 				}
 				Tween tween = item.tween;
+				if (tween.TargetIsDestroyed())
+				{
+					continue;
+				}
 				float local = time - item.start - tween.delay;
 				if (local < 0f && !tween.started)
 				{

@@ -1,4 +1,4 @@
-// Stand-in for the gaming-platform layer (BC.GamingPlatforms): leaderboards hold the local user's scores, answered a frame later.
+// Stand-in for the gaming-platform layer (BC.GamingPlatforms): leaderboards hold the local user's scores, answered on the next frame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -77,7 +77,19 @@ namespace BC.GamingPlatforms
 	public class GPLeaderboards
 	{
 		private readonly Dictionary<string, long> localScores = new Dictionary<string, long>();
-		private readonly List<GPLeaderboardRequest> pending = new List<GPLeaderboardRequest>();
+		private readonly List<(GPLeaderboardRequest request, int frame)> pending = new List<(GPLeaderboardRequest, int)>();
+
+		public GPLeaderboards()
+		{
+			EngineLoop.OnUpdate += DeliverPending;
+			EngineLoop.OnReset += pending.Clear;
+		}
+
+		internal void Detach()
+		{
+			EngineLoop.OnUpdate -= DeliverPending;
+			EngineLoop.OnReset -= pending.Clear;
+		}
 
 		/// <summary>Raised once per accepted request, on a later frame.</summary>
 		public event Action<GPLeaderboard> LeaderboardRequested;
@@ -119,8 +131,7 @@ namespace BC.GamingPlatforms
 			{
 				return false;
 			}
-			pending.Add(request);
-			GamingPlatformPump.Ensure(DeliverPending);
+			pending.Add((request, Time.frameCount));
 			return true;
 		}
 
@@ -132,7 +143,7 @@ namespace BC.GamingPlatforms
 				return;
 			}
 			var ids = new HashSet<string>(leaderboardIds);
-			pending.RemoveAll(r => ids.Contains(r.LeaderboardId));
+			pending.RemoveAll(p => ids.Contains(p.request.LeaderboardId));
 		}
 
 		public void ShowNativeLeaderboardUi(string leaderboardId)
@@ -163,58 +174,14 @@ namespace BC.GamingPlatforms
 			return board;
 		}
 
-		/// <summary>Answers every waiting request; returns false when none was waiting.</summary>
-		internal bool DeliverPending()
+		/// <summary>Answers, once per frame of the player loop, the requests made before this frame.</summary>
+		internal void DeliverPending()
 		{
-			if (pending.Count == 0)
+			var due = pending.Where(p => p.frame < Time.frameCount).ToList();
+			foreach (var item in due)
 			{
-				return false;
-			}
-			var requests = pending.ToList();
-			pending.Clear();
-			foreach (var request in requests)
-			{
-				LeaderboardRequested?.Invoke(BuildLeaderboard(request));
-			}
-			return true;
-		}
-	}
-
-	/// <summary>Runs the platform's deferred work once per frame of the player loop.</summary>
-	internal class GamingPlatformPump : MonoBehaviour
-	{
-		private static GamingPlatformPump instance;
-		private readonly List<Func<bool>> work = new List<Func<bool>>();
-		private int addedFrame;
-
-		internal static void Ensure(Func<bool> job)
-		{
-			if (instance == null)
-			{
-				var go = new GameObject("GamingPlatformPump");
-				DontDestroyOnLoad(go);
-				instance = go.AddComponent<GamingPlatformPump>();
-			}
-			if (!instance.work.Contains(job))
-			{
-				instance.work.Add(job);
-			}
-			instance.addedFrame = Time.frameCount;
-		}
-
-		private void Update()
-		{
-			// Work added during this frame waits for the next one, as a platform answer would.
-			if (Time.frameCount == addedFrame)
-			{
-				return;
-			}
-			foreach (var job in work.ToArray())
-			{
-				if (!job())
-				{
-					work.Remove(job);
-				}
+				pending.Remove(item);
+				LeaderboardRequested?.Invoke(BuildLeaderboard(item.request));
 			}
 		}
 	}

@@ -45,6 +45,7 @@ namespace BC.GamingPlatforms
 			GamingPlatform = new GamingPlatform();
 			Settings = new GamingPlatformSettings();
 			StatsAchievements = new GPStatsAchievements();
+			Leaderboards?.Detach();
 			Leaderboards = new GPLeaderboards();
 			InAppPurchases = new GPInAppPurchases();
 			UserInformation = new GPUserInformation();

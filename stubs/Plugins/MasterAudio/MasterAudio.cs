@@ -9,7 +9,8 @@ namespace DarkTonic.MasterAudio
 	/// <summary>
 	/// The sound groups by name, each with a few voices (variations). Playing takes a free voice of the
 	/// group, or restarts the oldest one when all are busy; a voice plays until it is stopped or faded out.
-	/// Every group name is known, since nothing in the game creates groups at run time.
+	/// Every group name is known, since nothing in the game creates groups at run time. A reset of the
+	/// player loop forgets all groups and volumes.
 	/// </summary>
 	public static class MasterAudio
 	{
@@ -19,6 +20,18 @@ namespace DarkTonic.MasterAudio
 		private static readonly Dictionary<string, float> busVolumes = new Dictionary<string, float>();
 		private static float masterVolumeLevel = 1f;
 		private static long playCounter;
+
+		static MasterAudio()
+		{
+			EngineLoop.OnReset += () =>
+			{
+				groups.Clear();
+				busVolumes.Clear();
+				masterVolumeLevel = 1f;
+				MixerMuted = false;
+				IsPaused = false;
+			};
+		}
 
 		public static float MasterVolumeLevel
 		{

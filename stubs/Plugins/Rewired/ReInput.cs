@@ -155,7 +155,8 @@ namespace Rewired
 	/// "negativeDescriptiveName", "categoryId" } ], "mapCategories": [ { "id", "name" } ],
 	/// "layouts": { "Keyboard": [ { "id", "name" } ], "Mouse": [...], "Joystick": [...] } }.
 	/// Layout "Default" (0) and map category "Default" (0) always exist. An action a player reads by a name
-	/// the file does not list is added then, with the type of that read.
+	/// the file does not list is added then, with the type of that read. A reset of the player loop forgets
+	/// players, maps and joysticks.
 	/// </summary>
 	public static class ReInput
 	{
@@ -166,6 +167,11 @@ namespace Rewired
 		internal static readonly Mouse mouse = new Mouse { id = 0, name = "Mouse", hardwareName = "Mouse", type = ControllerType.Mouse };
 		internal static readonly List<Joystick> joysticks = new List<Joystick>();
 		private static int nextJoystickId;
+
+		static ReInput()
+		{
+			EngineLoop.OnReset += Reset;
+		}
 
 		public static event Action<ControllerStatusChangedEventArgs> ControllerConnectedEvent;
 

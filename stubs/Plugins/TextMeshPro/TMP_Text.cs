@@ -246,6 +246,7 @@ namespace TMPro
 		private Bounds m_bounds;
 		private Vector2 m_preferredSize;
 		private bool m_isOverflowing;
+		private bool autoSizeContainer;
 
 		public virtual string text
 		{
@@ -281,6 +282,28 @@ namespace TMPro
 					m_fontSize = value;
 					MarkDirty();
 				}
+			}
+		}
+
+		public float alpha
+		{
+			get { return color.a; }
+			set
+			{
+				Color c = color;
+				c.a = value;
+				color = c;
+			}
+		}
+
+		/// <summary>When set, the rect is resized to the text's preferred size (now and when the text changes).</summary>
+		public bool autoSizeTextContainer
+		{
+			get { return autoSizeContainer; }
+			set
+			{
+				autoSizeContainer = value;
+				FitContainer();
 			}
 		}
 
@@ -560,6 +583,23 @@ namespace TMPro
 			layoutDirty = true;
 			SetVerticesDirty();
 			SetLayoutDirty();
+			FitContainer();
+		}
+
+		private void FitContainer()
+		{
+			RectTransform rt = rectTransform;
+			if (!autoSizeContainer || rt == null)
+			{
+				return;
+			}
+			bool wrap = enableWordWrapping;
+			enableWordWrapping = false;
+			layoutDirty = true;
+			EnsureLayout();
+			enableWordWrapping = wrap;
+			layoutDirty = true;
+			rt.sizeDelta = m_preferredSize;
 		}
 
 		private void EnsureLayout()

@@ -44,11 +44,14 @@ namespace UnityEngine
 
 		public Object()
 		{
-			instanceId = nextInstanceId++;
-			registry[instanceId] = new WeakReference<Object>(this);
-			if (registry.Count > 4096 && registry.Count % 4096 == 0)
+			lock (registry)
 			{
-				PruneRegistry();
+				instanceId = nextInstanceId++;
+				registry[instanceId] = new WeakReference<Object>(this);
+				if (registry.Count > 4096 && registry.Count % 4096 == 0)
+				{
+					PruneRegistry();
+				}
 			}
 		}
 
@@ -149,22 +152,25 @@ namespace UnityEngine
 		internal static IEnumerable<Object> AllLiveObjects()
 		{
 			List<Object> result = new List<Object>();
-			List<int> dead = new List<int>();
-			foreach (KeyValuePair<int, WeakReference<Object>> pair in registry)
+			lock (registry)
 			{
-				Object o;
-				if (pair.Value.TryGetTarget(out o) && !o.isDestroyed)
+				List<int> dead = new List<int>();
+				foreach (KeyValuePair<int, WeakReference<Object>> pair in registry)
 				{
-					result.Add(o);
+					Object o;
+					if (pair.Value.TryGetTarget(out o) && !o.isDestroyed)
+					{
+						result.Add(o);
+					}
+					else
+					{
+						dead.Add(pair.Key);
+					}
 				}
-				else
+				foreach (int id in dead)
 				{
-					dead.Add(pair.Key);
+					registry.Remove(id);
 				}
-			}
-			foreach (int id in dead)
-			{
-				registry.Remove(id);
 			}
 			result.Sort((x, y) => x.instanceId.CompareTo(y.instanceId));
 			return result;
@@ -174,9 +180,12 @@ namespace UnityEngine
 		{
 			WeakReference<Object> w;
 			Object o;
-			if (registry.TryGetValue(id, out w) && w.TryGetTarget(out o) && !o.isDestroyed)
+			lock (registry)
 			{
-				return o;
+				if (registry.TryGetValue(id, out w) && w.TryGetTarget(out o) && !o.isDestroyed)
+				{
+					return o;
+				}
 			}
 			return null;
 		}

@@ -222,7 +222,7 @@ namespace UnityEngine.SceneManagement
 		public static event UnityAction<Scene, Scene> activeSceneChanged;
 
 		// Stand-in only: the name of the scene EngineLoop.Start loads first (build index 0 if the build list is empty).
-		public static string firstSceneName = "Main";
+		public static string firstSceneName = "main";
 
 		// Stand-in only: the scene names of the build settings, in build-index order.
 		public static void SetBuildScenes(params string[] names)

@@ -1416,6 +1416,11 @@ namespace UnityEngine
 		}
 	}
 
+	public interface IAnimationClipSource
+	{
+		void GetAnimationClips(List<AnimationClip> results);
+	}
+
 	public enum AnimationCullingType
 	{
 		AlwaysAnimate,

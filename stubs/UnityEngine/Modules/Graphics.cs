@@ -69,14 +69,34 @@ namespace UnityEngine
 			Texture.CopyPixels(src, 0, 0, src.width, src.height, dst, 0, 0, dst.width, dst.height);
 		}
 
+		/// Copies one slice (element) of src into one slice of dst; sizes must match.
 		public static void CopyTexture(Texture src, int srcElement, Texture dst, int dstElement)
 		{
-			CopyTexture(src, dst);
+			if (src == null || dst == null)
+			{
+				throw new ArgumentNullException(src == null ? "src" : "dst");
+			}
+			if (src.width != dst.width || src.height != dst.height)
+			{
+				Debug.LogError("Graphics.CopyTexture called with mismatching texture sizes");
+				return;
+			}
+			Color[] from = src is Texture2DArray ? ((Texture2DArray)src).Slice(srcElement) : src.PixelBuffer();
+			Color[] to = dst is Texture2DArray ? ((Texture2DArray)dst).Slice(dstElement) : dst.PixelBuffer();
+			if (from == null || to == null)
+			{
+				return;
+			}
+			for (int i = 0; i < to.Length && i < from.Length; i++)
+			{
+				to[i] = dst.Store(from[i]);
+			}
+			dst.IncrementUpdateCount();
 		}
 
 		public static void CopyTexture(Texture src, int srcElement, int srcMip, Texture dst, int dstElement, int dstMip)
 		{
-			CopyTexture(src, dst);
+			CopyTexture(src, srcElement, dst, dstElement);
 		}
 
 		public static void CopyTexture(Texture src, int srcElement, int srcMip, int srcX, int srcY, int srcWidth, int srcHeight, Texture dst, int dstElement, int dstMip, int dstX, int dstY)

@@ -975,6 +975,56 @@ namespace UnityEngine
 			}
 		}
 
+		public struct ColorOverLifetimeModule
+		{
+			private GenericModule module;
+
+			internal ColorOverLifetimeModule(Settings s)
+			{
+				module = new GenericModule(s, "colorOverLifetime");
+			}
+
+			public bool enabled
+			{
+				get { return module.enabled; }
+				set { module.enabled = value; }
+			}
+
+			public MinMaxGradient color
+			{
+				get { return module.color; }
+				set { module.color = value; }
+			}
+		}
+
+		public struct ColorBySpeedModule
+		{
+			private GenericModule module;
+
+			internal ColorBySpeedModule(Settings s)
+			{
+				module = new GenericModule(s, "colorBySpeed");
+			}
+
+			public bool enabled
+			{
+				get { return module.enabled; }
+				set { module.enabled = value; }
+			}
+
+			public MinMaxGradient color
+			{
+				get { return module.color; }
+				set { module.color = value; }
+			}
+
+			public Vector2 range
+			{
+				get { return module.range; }
+				set { module.range = value; }
+			}
+		}
+
 		/// A module known here only by its switch and the curves or colours callers set on it.
 		public struct GenericModule
 		{
@@ -1092,14 +1142,14 @@ namespace UnityEngine
 			get { return new ShapeModule(settings); }
 		}
 
-		public GenericModule colorOverLifetime
+		public ColorOverLifetimeModule colorOverLifetime
 		{
-			get { return new GenericModule(settings, "colorOverLifetime"); }
+			get { return new ColorOverLifetimeModule(settings); }
 		}
 
-		public GenericModule colorBySpeed
+		public ColorBySpeedModule colorBySpeed
 		{
-			get { return new GenericModule(settings, "colorBySpeed"); }
+			get { return new ColorBySpeedModule(settings); }
 		}
 
 		public GenericModule sizeOverLifetime
@@ -1158,6 +1208,13 @@ namespace UnityEngine
 		}
 
 		public bool useAutoRandomSeed { get; set; } = true;
+
+		/// The old single-colour form of main.startColor.
+		public Color startColor
+		{
+			get { return settings.startColor.color; }
+			set { settings.startColor = new MinMaxGradient(value); }
+		}
 		public uint randomSeed { get; set; }
 
 		private float Clock()

@@ -941,6 +941,32 @@ namespace UnityEngine
 		}
 	}
 
+	/// What OnControllerColliderHit receives (nothing sends it: Move does not collide here).
+	public class ControllerColliderHit
+	{
+		public CharacterController controller { get; internal set; }
+		public Collider collider { get; internal set; }
+		public Vector3 point { get; internal set; }
+		public Vector3 normal { get; internal set; }
+		public Vector3 moveDirection { get; internal set; }
+		public float moveLength { get; internal set; }
+
+		public Rigidbody rigidbody
+		{
+			get { return collider != null ? collider.attachedRigidbody : null; }
+		}
+
+		public GameObject gameObject
+		{
+			get { return collider != null ? collider.gameObject : null; }
+		}
+
+		public Transform transform
+		{
+			get { return collider != null ? collider.transform : null; }
+		}
+	}
+
 	/// Moves by Move/SimpleMove straight to where it is asked (nothing blocks it).
 	public class CharacterController : Collider
 	{
@@ -1181,6 +1207,16 @@ namespace UnityEngine
 		public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
 		{
 			AddTorque(this.transform.TransformDirection(torque), mode);
+		}
+
+		public void AddRelativeTorque(float x, float y, float z, ForceMode mode = ForceMode.Force)
+		{
+			AddRelativeTorque(new Vector3(x, y, z), mode);
+		}
+
+		public void AddRelativeForce(float x, float y, float z, ForceMode mode = ForceMode.Force)
+		{
+			AddRelativeForce(new Vector3(x, y, z), mode);
 		}
 
 		public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)

@@ -350,8 +350,53 @@ namespace UnityEngine.PostProcessing
 		}
 	}
 
+	[Serializable]
+	public class DepthOfFieldModel : PostProcessingModel
+	{
+		public enum KernelSize
+		{
+			Small,
+			Medium,
+			Large,
+			VeryLarge
+		}
+
+		[Serializable]
+		public struct Settings
+		{
+			public float focusDistance;
+			public float aperture;
+			public float focalLength;
+			public bool useCameraFov;
+			public KernelSize kernelSize;
+
+			public static Settings defaultSettings
+			{
+				get
+				{
+					return new Settings { focusDistance = 10f, aperture = 5.6f, focalLength = 50f, useCameraFov = false, kernelSize = KernelSize.Medium };
+				}
+			}
+		}
+
+		[SerializeField]
+		private Settings m_Settings = Settings.defaultSettings;
+
+		public Settings settings
+		{
+			get { return m_Settings; }
+			set { m_Settings = value; }
+		}
+
+		public override void Reset()
+		{
+			m_Settings = Settings.defaultSettings;
+		}
+	}
+
 	public class PostProcessingProfile : ScriptableObject
 	{
+		public DepthOfFieldModel depthOfField = new DepthOfFieldModel();
 		public AntialiasingModel antialiasing = new AntialiasingModel();
 		public AmbientOcclusionModel ambientOcclusion = new AmbientOcclusionModel();
 		public ScreenSpaceReflectionModel screenSpaceReflection = new ScreenSpaceReflectionModel();

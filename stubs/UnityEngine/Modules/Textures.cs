@@ -148,6 +148,8 @@ namespace UnityEngine
 		}
 
 		public static int masterTextureLimit { get; set; }
+		public static bool streamingTextureDiscardUnusedMips { get; set; }
+		public static bool streamingTextureForceLoadAll { get; set; }
 		public static AnisotropicFiltering anisotropicFiltering { get; set; } = AnisotropicFiltering.Enable;
 
 		/// The pixel buffer of textures that have one (Texture2D, RenderTexture); others are blank.
@@ -280,6 +282,17 @@ namespace UnityEngine
 		public bool alphaIsTransparency { get; set; }
 		public int requestedMipmapLevel { get; set; }
 		public bool streamingMipmaps { get; set; }
+
+		/// Every mip is in memory here, so a requested level is always loaded.
+		public bool IsRequestedMipmapLevelLoaded()
+		{
+			return true;
+		}
+
+		public void ClearRequestedMipmapLevel()
+		{
+			requestedMipmapLevel = 0;
+		}
 
 		public override int width
 		{
@@ -1234,6 +1247,138 @@ namespace UnityEngine
 		}
 
 		public TextureFormat format { get; private set; }
+	}
+
+	/// Slices of equal size, each a real pixel buffer (CopyTexture fills them).
+	public sealed class Texture2DArray : Texture
+	{
+		private Color[][] slices;
+
+		private Texture2DArray() : this(4, 4, 1, TextureFormat.RGBA32, false, false)
+		{
+		}
+
+		public Texture2DArray(int width, int height, int depth, TextureFormat textureFormat, bool mipChain) : this(width, height, depth, textureFormat, mipChain, false)
+		{
+		}
+
+		public Texture2DArray(int width, int height, int depth, TextureFormat textureFormat, bool mipChain, bool linear)
+		{
+			if (depth <= 0)
+			{
+				throw new ArgumentException("Texture2DArray depth must be positive");
+			}
+			this.width = width;
+			this.height = height;
+			this.depth = depth;
+			format = textureFormat;
+			this.linear = linear;
+			dimension = Rendering.TextureDimension.Tex2DArray;
+			slices = new Color[depth][];
+			for (int i = 0; i < depth; i++)
+			{
+				slices[i] = new Color[width * height];
+			}
+		}
+
+		public int depth { get; private set; }
+		public TextureFormat format { get; private set; }
+		public bool linear { get; private set; }
+
+		internal override Color[] PixelBuffer()
+		{
+			return slices[0];
+		}
+
+		internal Color[] Slice(int element)
+		{
+			return slices[element];
+		}
+
+		public Color[] GetPixels(int arrayElement)
+		{
+			return (Color[])slices[arrayElement].Clone();
+		}
+
+		public Color[] GetPixels(int arrayElement, int miplevel)
+		{
+			return GetPixels(arrayElement);
+		}
+
+		public void SetPixels(Color[] colors, int arrayElement)
+		{
+			if (colors == null || colors.Length != slices[arrayElement].Length)
+			{
+				throw new ArgumentException("SetPixels: the array must hold width*height colours");
+			}
+			Array.Copy(colors, slices[arrayElement], colors.Length);
+		}
+
+		public void SetPixels(Color[] colors, int arrayElement, int miplevel)
+		{
+			SetPixels(colors, arrayElement);
+		}
+
+		public void Apply()
+		{
+			IncrementUpdateCount();
+		}
+
+		public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false)
+		{
+			IncrementUpdateCount();
+		}
+	}
+
+	/// The old movie texture: plays silently for its duration.
+	public sealed class MovieTexture : Texture
+	{
+		private float startTime;
+		private float pausedAt;
+		private bool playing;
+
+		public AudioClip audioClip { get; set; }
+		public bool loop { get; set; }
+		public float duration { get; set; }
+
+		public bool isReadyToPlay
+		{
+			get { return true; }
+		}
+
+		public bool isPlaying
+		{
+			get
+			{
+				if (playing && !loop && duration > 0f && Time.time - startTime >= duration)
+				{
+					playing = false;
+				}
+				return playing;
+			}
+		}
+
+		public void Play()
+		{
+			startTime = Time.time - pausedAt;
+			pausedAt = 0f;
+			playing = true;
+		}
+
+		public void Pause()
+		{
+			if (playing)
+			{
+				pausedAt = Time.time - startTime;
+				playing = false;
+			}
+		}
+
+		public void Stop()
+		{
+			playing = false;
+			pausedAt = 0f;
+		}
 	}
 
 	public sealed class Sprite : Object

@@ -58,10 +58,6 @@ namespace UnityEngine
 		}
 
 		public int fontSize { get; set; } = 16;
-
-		public bool dynamic { get; set; } = true;
-
-		public int lineHeight => fontSize;
 	}
 
 	/// The root of a UI tree. A screen-space canvas (overlay or camera) is laid out in screen pixels: its
@@ -92,13 +88,7 @@ namespace UnityEngine
 
 		public bool overrideSorting { get; set; }
 
-		public string sortingLayerName { get; set; } = "Default";
-
 		public int sortingLayerID { get; set; }
-
-		public float planeDistance { get; set; } = 100f;
-
-		public bool pixelPerfect { get; set; }
 
 		public float referencePixelsPerUnit { get; set; } = 100f;
 
@@ -216,12 +206,6 @@ namespace UnityEngine
 		private readonly List<Material> materials = new List<Material>();
 
 		public bool cull { get; set; }
-
-		public bool cullTransparentMesh { get; set; }
-
-		public bool hasMoved => false;
-
-		public int absoluteDepth => -1;
 
 		public int materialCount
 		{

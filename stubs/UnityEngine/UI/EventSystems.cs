@@ -106,6 +106,23 @@ namespace UnityEngine.EventSystems
 	/// The base of every UI component: the engine's messages as overridable methods.
 	public abstract class UIBehaviour : MonoBehaviour
 	{
+		/// The canvases update after every frame's LateUpdate, as before rendering; a reset of the loop
+		/// forgets the UI's shared state.
+		static UIBehaviour()
+		{
+			EngineLoop.OnLateUpdate += Canvas.ForceUpdateCanvases;
+			EngineLoop.OnReset += ResetShared;
+		}
+
+		private static void ResetShared()
+		{
+			EventSystem.ClearAll();
+			BaseRaycaster.active.Clear();
+			UI.Selectable.ClearAll();
+			UI.LayoutRebuilder.ClearAll();
+			UI.Graphic.ClearAll();
+		}
+
 		protected virtual void Awake()
 		{
 		}
@@ -373,11 +390,10 @@ namespace UnityEngine.EventSystems
 		[SerializeField]
 		private GameObject m_FirstSelected;
 
-		[SerializeField]
-		private bool m_sendNavigationEvents = true;
-
-		[SerializeField]
-		private int m_DragThreshold = 10;
+		internal static void ClearAll()
+		{
+			systems.Clear();
+		}
 
 		public static EventSystem current
 		{
@@ -396,30 +412,6 @@ namespace UnityEngine.EventSystems
 			}
 		}
 
-		public bool sendNavigationEvents
-		{
-			get
-			{
-				return m_sendNavigationEvents;
-			}
-			set
-			{
-				m_sendNavigationEvents = value;
-			}
-		}
-
-		public int pixelDragThreshold
-		{
-			get
-			{
-				return m_DragThreshold;
-			}
-			set
-			{
-				m_DragThreshold = value;
-			}
-		}
-
 		public GameObject firstSelectedGameObject
 		{
 			get
@@ -435,8 +427,6 @@ namespace UnityEngine.EventSystems
 		public GameObject currentSelectedGameObject => selected;
 
 		public bool alreadySelecting { get; private set; }
-
-		public bool isFocused => true;
 
 		private BaseEventData baseEventDataCache
 		{

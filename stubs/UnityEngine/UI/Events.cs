@@ -26,11 +26,7 @@ namespace UnityEngine.Events
 
 		protected void RemoveDelegate(Delegate call)
 		{
-			int index = listeners.FindIndex(x => x.Equals(call));
-			if (index >= 0)
-			{
-				listeners.RemoveAt(index);
-			}
+			listeners.RemoveAll(x => x.Equals(call));
 		}
 
 		protected Delegate[] Snapshot()
@@ -42,8 +38,6 @@ namespace UnityEngine.Events
 		{
 			listeners.Clear();
 		}
-
-		internal int ListenerCount => listeners.Count;
 	}
 
 	[Serializable]

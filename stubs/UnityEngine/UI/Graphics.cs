@@ -129,8 +129,6 @@ namespace UnityEngine.UI
 
 		private CanvasRenderer cachedCanvasRenderer;
 		private UnityAction dirtyLayoutCallback;
-		private UnityAction dirtyVertsCallback;
-		private UnityAction dirtyMaterialCallback;
 		private Coroutine fadeRoutine;
 		private readonly VertexHelper mesh = new VertexHelper();
 
@@ -235,9 +233,6 @@ namespace UnityEngine.UI
 			}
 		}
 
-		/// The mesh built by the last rebuild.
-		public VertexHelper lastMesh => mesh;
-
 		public virtual void SetAllDirty()
 		{
 			SetLayoutDirty();
@@ -257,13 +252,11 @@ namespace UnityEngine.UI
 		public virtual void SetVerticesDirty()
 		{
 			dirtyGraphics.Add(this);
-			dirtyVertsCallback?.Invoke();
 		}
 
 		public virtual void SetMaterialDirty()
 		{
 			dirtyGraphics.Add(this);
-			dirtyMaterialCallback?.Invoke();
 		}
 
 		public void RegisterDirtyLayoutCallback(UnityAction action)
@@ -274,26 +267,6 @@ namespace UnityEngine.UI
 		public void UnregisterDirtyLayoutCallback(UnityAction action)
 		{
 			dirtyLayoutCallback -= action;
-		}
-
-		public void RegisterDirtyVerticesCallback(UnityAction action)
-		{
-			dirtyVertsCallback += action;
-		}
-
-		public void UnregisterDirtyVerticesCallback(UnityAction action)
-		{
-			dirtyVertsCallback -= action;
-		}
-
-		public void RegisterDirtyMaterialCallback(UnityAction action)
-		{
-			dirtyMaterialCallback += action;
-		}
-
-		public void UnregisterDirtyMaterialCallback(UnityAction action)
-		{
-			dirtyMaterialCallback -= action;
 		}
 
 		/// Builds the mesh and lets every enabled mesh effect on the object change it.
@@ -312,6 +285,11 @@ namespace UnityEngine.UI
 				}
 			}
 			canvasRenderer.SetMaterial(materialForRendering, 0);
+		}
+
+		internal static void ClearAll()
+		{
+			dirtyGraphics.Clear();
 		}
 
 		internal static void RebuildDirty()
@@ -425,16 +403,8 @@ namespace UnityEngine.UI
 
 	public abstract class MaskableGraphic : Graphic
 	{
-		[Serializable]
-		public class CullStateChangedEvent : UnityEvent<bool>
-		{
-		}
-
 		[SerializeField]
 		private bool m_Maskable = true;
-
-		[SerializeField]
-		private CullStateChangedEvent m_OnCullStateChanged = new CullStateChangedEvent();
 
 		public bool maskable
 		{
@@ -447,20 +417,6 @@ namespace UnityEngine.UI
 				m_Maskable = value;
 			}
 		}
-
-		public CullStateChangedEvent onCullStateChanged
-		{
-			get
-			{
-				return m_OnCullStateChanged;
-			}
-			set
-			{
-				m_OnCullStateChanged = value;
-			}
-		}
-
-		public bool isMaskingGraphic => GetComponent<Mask>() != null;
 	}
 
 	public class Image : MaskableGraphic, ILayoutElement
@@ -660,8 +616,6 @@ namespace UnityEngine.UI
 
 		public float alphaHitTestMinimumThreshold { get; set; }
 
-		public bool useSpriteMesh { get; set; }
-
 		public float pixelsPerUnitMultiplier
 		{
 			get
@@ -673,8 +627,6 @@ namespace UnityEngine.UI
 				m_PixelsPerUnitMultiplier = Mathf.Max(0.01f, value);
 			}
 		}
-
-		public bool hasBorder => overrideSprite != null && overrideSprite.border.sqrMagnitude > 0f;
 
 		/// Sprite pixels per canvas unit.
 		public float pixelsPerUnit
@@ -960,14 +912,6 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public bool resizeTextForBestFit { get; set; }
-
-		public int resizeTextMinSize { get; set; } = 10;
-
-		public int resizeTextMaxSize { get; set; } = 40;
-
-		public bool alignByGeometry { get; set; }
-
 		public override Texture mainTexture => null;
 
 		/// The text without rich-text tags, as it would show.
@@ -1058,11 +1002,6 @@ namespace UnityEngine.UI
 
 		public Graphic graphic => GetComponent<Graphic>();
 
-		public virtual bool MaskEnabled()
-		{
-			return IsActive() && graphic != null;
-		}
-
 		/// Points outside the mask's rect are masked away.
 		public virtual bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera)
 		{
@@ -1073,10 +1012,6 @@ namespace UnityEngine.UI
 	public class RectMask2D : UIBehaviour
 	{
 		public RectTransform rectTransform => transform as RectTransform;
-
-		public Vector4 padding { get; set; }
-
-		public Vector2Int softness { get; set; }
 
 		public virtual bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera)
 		{
@@ -1223,44 +1158,6 @@ namespace UnityEngine.UI
 	[RequireComponent(typeof(Canvas))]
 	public class GraphicRaycaster : BaseRaycaster
 	{
-		public enum BlockingObjects
-		{
-			None,
-			TwoD,
-			ThreeD,
-			All
-		}
-
-		[SerializeField]
-		private bool m_IgnoreReversedGraphics = true;
-
-		[SerializeField]
-		private BlockingObjects m_BlockingObjects;
-
-		public bool ignoreReversedGraphics
-		{
-			get
-			{
-				return m_IgnoreReversedGraphics;
-			}
-			set
-			{
-				m_IgnoreReversedGraphics = value;
-			}
-		}
-
-		public BlockingObjects blockingObjects
-		{
-			get
-			{
-				return m_BlockingObjects;
-			}
-			set
-			{
-				m_BlockingObjects = value;
-			}
-		}
-
 		private Canvas canvas => GetComponent<Canvas>();
 
 		public override int sortOrderPriority => canvas != null && canvas.renderMode == RenderMode.ScreenSpaceOverlay ? canvas.sortingOrder : base.sortOrderPriority;

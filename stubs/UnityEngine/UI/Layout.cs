@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: the UI auto-layout. Layout elements report min/preferred/flexible sizes,
-// layout groups place their children from them, and a rebuild runs when asked for (ForceRebuildLayoutImmediate,
-// or the marked ones on Canvas.ForceUpdateCanvases).
+// layout groups place their children from them; a rebuild runs on ForceRebuildLayoutImmediate, and the marked
+// ones on each canvas update (after every frame's LateUpdate, or Canvas.ForceUpdateCanvases).
 using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
@@ -182,6 +182,11 @@ namespace UnityEngine.UI
 			{
 				pending.Add(layoutRoot);
 			}
+		}
+
+		internal static void ClearAll()
+		{
+			pending.Clear();
 		}
 
 		internal static void RebuildPending()
@@ -620,9 +625,6 @@ namespace UnityEngine.UI
 		[SerializeField]
 		protected bool m_ChildControlHeight = true;
 
-		[SerializeField]
-		protected bool m_ReverseArrangement;
-
 		public float spacing
 		{
 			get
@@ -684,19 +686,6 @@ namespace UnityEngine.UI
 			set
 			{
 				m_ChildControlHeight = value;
-				SetDirty();
-			}
-		}
-
-		public bool reverseArrangement
-		{
-			get
-			{
-				return m_ReverseArrangement;
-			}
-			set
-			{
-				m_ReverseArrangement = value;
 				SetDirty();
 			}
 		}
@@ -766,15 +755,10 @@ namespace UnityEngine.UI
 			bool childForceExpandSize = axis == 0 ? m_ChildForceExpandWidth : m_ChildForceExpandHeight;
 			float alignmentOnAxis = GetAlignmentOnAxis(axis);
 			bool alongOtherAxis = isVertical ^ (axis == 1);
-			List<RectTransform> ordered = new List<RectTransform>(rectChildren);
-			if (m_ReverseArrangement)
-			{
-				ordered.Reverse();
-			}
 			if (alongOtherAxis)
 			{
 				float innerSize = size - (axis == 0 ? padding.horizontal : padding.vertical);
-				foreach (RectTransform child in ordered)
+				foreach (RectTransform child in rectChildren)
 				{
 					float min;
 					float preferred;
@@ -813,7 +797,7 @@ namespace UnityEngine.UI
 			{
 				minMaxLerp = Mathf.Clamp01((size - GetTotalMinSize(axis)) / (GetTotalPreferredSize(axis) - GetTotalMinSize(axis)));
 			}
-			foreach (RectTransform child in ordered)
+			foreach (RectTransform child in rectChildren)
 			{
 				float min;
 				float preferred;

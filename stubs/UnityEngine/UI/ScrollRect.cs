@@ -15,13 +15,6 @@ namespace UnityEngine.UI
 			Clamped
 		}
 
-		public enum ScrollbarVisibility
-		{
-			Permanent,
-			AutoHide,
-			AutoHideAndExpandViewport
-		}
-
 		[Serializable]
 		public class ScrollRectEvent : UnityEvent<Vector2>
 		{
@@ -59,12 +52,6 @@ namespace UnityEngine.UI
 
 		[SerializeField]
 		private Scrollbar m_VerticalScrollbar;
-
-		[SerializeField]
-		private ScrollbarVisibility m_HorizontalScrollbarVisibility;
-
-		[SerializeField]
-		private ScrollbarVisibility m_VerticalScrollbarVisibility;
 
 		[SerializeField]
 		private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
@@ -225,30 +212,6 @@ namespace UnityEngine.UI
 				{
 					m_VerticalScrollbar.onValueChanged.AddListener(SetVerticalNormalizedPosition);
 				}
-			}
-		}
-
-		public ScrollbarVisibility horizontalScrollbarVisibility
-		{
-			get
-			{
-				return m_HorizontalScrollbarVisibility;
-			}
-			set
-			{
-				m_HorizontalScrollbarVisibility = value;
-			}
-		}
-
-		public ScrollbarVisibility verticalScrollbarVisibility
-		{
-			get
-			{
-				return m_VerticalScrollbarVisibility;
-			}
-			set
-			{
-				m_VerticalScrollbarVisibility = value;
 			}
 		}
 

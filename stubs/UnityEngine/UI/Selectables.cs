@@ -340,6 +340,11 @@ namespace UnityEngine.UI
 
 		public static Selectable[] allSelectablesArray => selectables.ToArray();
 
+		internal static void ClearAll()
+		{
+			selectables.Clear();
+		}
+
 		public static int allSelectableCount => selectables.Count;
 
 		public Navigation navigation
@@ -1730,19 +1735,10 @@ namespace UnityEngine.UI
 		}
 
 		[SerializeField]
-		private RectTransform m_Template;
-
-		[SerializeField]
 		private Text m_CaptionText;
 
 		[SerializeField]
 		private Image m_CaptionImage;
-
-		[SerializeField]
-		private Text m_ItemText;
-
-		[SerializeField]
-		private Image m_ItemImage;
 
 		[SerializeField]
 		private int m_Value;
@@ -1754,18 +1750,6 @@ namespace UnityEngine.UI
 		private DropdownEvent m_OnValueChanged = new DropdownEvent();
 
 		private bool expanded;
-
-		public RectTransform template
-		{
-			get
-			{
-				return m_Template;
-			}
-			set
-			{
-				m_Template = value;
-			}
-		}
 
 		public Text captionText
 		{
@@ -1790,30 +1774,6 @@ namespace UnityEngine.UI
 			{
 				m_CaptionImage = value;
 				RefreshShownValue();
-			}
-		}
-
-		public Text itemText
-		{
-			get
-			{
-				return m_ItemText;
-			}
-			set
-			{
-				m_ItemText = value;
-			}
-		}
-
-		public Image itemImage
-		{
-			get
-			{
-				return m_ItemImage;
-			}
-			set
-			{
-				m_ItemImage = value;
 			}
 		}
 
@@ -2001,8 +1961,6 @@ namespace UnityEngine.UI
 		{
 		}
 
-		public delegate char OnValidateInput(string text, int charIndex, char addedChar);
-
 		[SerializeField]
 		protected Text m_TextComponent;
 
@@ -2026,9 +1984,6 @@ namespace UnityEngine.UI
 
 		[SerializeField]
 		protected string m_Text = string.Empty;
-
-		[SerializeField]
-		private bool m_ReadOnly;
 
 		private bool focused;
 
@@ -2097,18 +2052,6 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public bool readOnly
-		{
-			get
-			{
-				return m_ReadOnly;
-			}
-			set
-			{
-				m_ReadOnly = value;
-			}
-		}
-
 		public SubmitEvent onEndEdit
 		{
 			get
@@ -2132,8 +2075,6 @@ namespace UnityEngine.UI
 				m_OnValueChanged = value;
 			}
 		}
-
-		public OnValidateInput onValidateInput { get; set; }
 
 		public string text
 		{
@@ -2163,12 +2104,12 @@ namespace UnityEngine.UI
 			{
 				input = input.Replace("\r", string.Empty).Replace("\n", string.Empty);
 			}
-			if (onValidateInput != null || m_ContentType == ContentType.IntegerNumber || m_ContentType == ContentType.DecimalNumber || m_ContentType == ContentType.Alphanumeric || m_ContentType == ContentType.Pin)
+			if (m_ContentType == ContentType.IntegerNumber || m_ContentType == ContentType.DecimalNumber || m_ContentType == ContentType.Alphanumeric || m_ContentType == ContentType.Pin)
 			{
 				System.Text.StringBuilder kept = new System.Text.StringBuilder();
 				foreach (char c in input)
 				{
-					char result = onValidateInput != null ? onValidateInput(kept.ToString(), kept.Length, c) : Validate(kept.ToString(), c);
+					char result = Validate(kept.ToString(), c);
 					if (result != '\0')
 					{
 						kept.Append(result);
@@ -2218,12 +2159,6 @@ namespace UnityEngine.UI
 			}
 		}
 
-		/// Shows the text in the text component (stars for a password) and the placeholder when empty.
-		public void ForceLabelUpdate()
-		{
-			UpdateLabel();
-		}
-
 		private void UpdateLabel()
 		{
 			if (m_TextComponent != null)
@@ -2255,16 +2190,6 @@ namespace UnityEngine.UI
 			}
 			focused = false;
 			m_OnEndEdit.Invoke(m_Text);
-		}
-
-		public void MoveTextEnd(bool shift)
-		{
-			caretPosition = m_Text.Length;
-		}
-
-		public void MoveTextStart(bool shift)
-		{
-			caretPosition = 0;
 		}
 
 		public override void OnSelect(BaseEventData eventData)

@@ -1,8 +1,6 @@
 using BC.GamingPlatforms;
 using FENRATRA.Analytics;
 using System.Collections.Generic;
-using BC.GamingPlatforms.DLC;
-using BC.GamingPlatforms.Core.Data;
 
 namespace CS.Analytics.Events
 {

@@ -1,4 +1,3 @@
-using NanoVJ.Twitter;
 using UnityEngine;
 
 namespace CS.GUI.Popups

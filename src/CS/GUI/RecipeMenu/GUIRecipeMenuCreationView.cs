@@ -1,14 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
 using CS.GUI.ScreenUI;
-using CS.Input;
-using ExtensionMethods.Rewired;
 using Rewired;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using RecipesManager = WorldItems.RecipesManager;
 
 namespace CS.GUI.RecipeMenu
 {

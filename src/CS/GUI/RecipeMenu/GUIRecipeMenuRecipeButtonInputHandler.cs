@@ -4,7 +4,6 @@ using Rewired;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using WorldItems;
 
 namespace CS.GUI.RecipeMenu
 {

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using ExtensionMethods.Rewired;
 using Rewired;
 using UnityEngine;
 using UnityEngine.UI;
 using Color = UnityEngine.Color;
-using RecipesManager = WorldItems.RecipesManager;
 
 namespace CS.GUI.RecipeMenu
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Unity.BC.GamingPlatform;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using UI.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 using LanleTix;

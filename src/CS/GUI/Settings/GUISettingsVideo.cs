@@ -1,4 +1,3 @@
-using CS.Settings;
 using System;
 using System.Linq;
 using UnityEngine;

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CookingSchool;
-using Rewired.UI;
 using UnityEngine;
 using UnityEngine.UI;
 

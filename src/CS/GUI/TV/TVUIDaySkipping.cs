@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Linq;
-using CookingSchool;
 using CS.GUI;
 using TMPro;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Anima2D;
 using CS.GUI;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CS.GUI.Lib;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
