@@ -1,3 +1,4 @@
+using WI;
 public class AchieveMilestoneAction : BaseCsimEventAction
 {
     public PlayerStats.Milestones F_Milestone;

@@ -1,11 +1,11 @@
 using BC.GamingPlatforms;
-using DorvatraTemplates;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using static Recipes;
+using Recipes;
+using WI;
 
 /// <summary>
 /// Routes gameplay events to platform achievements and stats; counters and decoration flags persist

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using CS.GUI.Catalog;
 using UnityEngine;
 using UnityEngine.Rendering;
 using LanleTix;

@@ -9,9 +9,9 @@ using System.Linq;
 using LanleTix;
 using Initialization;
 using CS.GUI;
-using Zenject;
 using CS.CookingSchool;
 using System;
+using WI;
 
 public class AnalyticsManager : LanleTix.Singleton<AnalyticsManager>, ISaveable
 {

@@ -3,7 +3,6 @@ using DG.Tweening;
 using Shelter;
 using Shelter.Farm;
 using LanleTix;
-using RotaryHeart.Lib.SerializableDictionary;
 
 /// <summary>
 /// 

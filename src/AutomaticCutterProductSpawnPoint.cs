@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using LanleTix;
 
 /// <summary>
 /// A spawn point for product parts that is bound to a container. 

@@ -7,6 +7,7 @@ using CS.GUI;
 using CS.GUI.ScreenUI;
 using DarkTonic.MasterAudio;
 using UnityEngine;
+using WI;
 
 public class BakingDayFlowManager : DayFlowManager
 {

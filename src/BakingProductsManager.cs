@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Baking;
-using Baking.Abilities;
-using Intercom;
+using static Intercom;
 
 public class BakingProductsManager : ProductsManager
 {

@@ -1,8 +1,6 @@
-using DataTypes;
 using UnityEngine;
 using BC.GamingPlatforms;
 using CS.GUI;
-using DevTools;
 
 public class BankruptManager : LanleTix.TemporalSingleton<BankruptManager>
 {

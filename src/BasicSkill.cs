@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using LanleTix;
+using WI;
 
 /// <summary>
 /// Levelled skill: level 0 is not bought, level 3 is the maximum. MainValues and SkillPointsCost

@@ -1,5 +1,5 @@
 using DG.Tweening;
-using Stand;
+using static Stand;
 using UnityEngine;
 
 

@@ -1,3 +1,4 @@
+using WI;
 public class ChangeCash : BaseCsimEventAction
 {
     public float F_CashMod;

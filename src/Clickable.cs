@@ -5,7 +5,6 @@ using UnityEngine;
 using cakeslice;
 using DarkTonic.MasterAudio;
 using LanleTix;
-using CS.UI.Managers;
 
 /// <summary>
 /// Base for clickable scene objects: click gating through the collider, hover state, outline

@@ -1,8 +1,6 @@
 using UnityEngine;
-using Common;
 using Configuration;
 using Sushi;
-using OpenSubsystems;
 
 /// <summary>
 /// Turns the grated wasabi on a grater into a blob product in a container, for either order of

@@ -4,7 +4,6 @@ using System.Linq;
 using DarkTonic.MasterAudio;
 using UnityEngine;
 using LanleTix;
-using ContextUtils;
 
 /// <summary>
 /// Attaches ingredients that enter a container's trigger volume and detaches those that drift away,

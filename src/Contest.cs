@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Assertions;
+using WI;
 
 [CreateAssetMenu(fileName = "Contest", menuName = "CS/Contest", order = 99)]
 public class Contest : ScriptableObjectExtended<Contest> {

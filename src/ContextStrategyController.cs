@@ -847,7 +847,7 @@ public class ContextStrategyController : Singleton<ContextStrategyController>
             {
                 if (destObject is LooseProductsDispenser dispenser)
                 {
-                    var dispenserData = Configurations.Baking.LooseProducts.FindLooseProductDispenserData(dispenser.LooseProductID);
+                    var dispenserData = Game.Configurations.Baking.LooseProducts.FindLooseProductDispenserData(dispenser.LooseProductID);
 
                     // A ratio of 1 or more means the cup is full, so it can take no more.
                     if (measuringCup.ToolGramsCapacityRatio >= 1)
@@ -962,7 +962,7 @@ public class ContextStrategyController : Singleton<ContextStrategyController>
             {
                 return !bakingDispenserDestObject.IsFull
                        && container1.GetFluid() != null
-                       && container1.GetContainerFluidId() == Configurations.Baking.Common.BatterID;
+                       && container1.GetContainerFluidId() == Game.Configurations.Baking.Common.BatterID;
             }
 
             //Filling decoration tool

@@ -1,5 +1,3 @@
-using CS.General_Scripts.AttachToPoint;
-using CS.General_Scripts.AttachToPoint.Events;
 using DG.Tweening;
 using UnityEngine;
 using UnityStandardAssets.ImageEffects;

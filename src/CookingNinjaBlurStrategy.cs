@@ -1,6 +1,5 @@
 using Configuration;
 using DG.Tweening;
-using GamePart.Contexts;
 using UnityEngine;
 using UnityStandardAssets.CinematicEffects;
 using LanleTix;

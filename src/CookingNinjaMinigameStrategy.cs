@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Configuration;
 using CS.GUI;
 using DarkTonic.MasterAudio;
-using NativeScripts;
 using Rewired;
 using UnityEngine;
 using UnityEngine.EventSystems;

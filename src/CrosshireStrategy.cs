@@ -1,11 +1,9 @@
 using System;
 using System.Collections;
 using System.Linq;
-using CleverCrow.Fluid.UniqueIds;
 using CS.GUI;
 using DarkTonic.MasterAudio;
 using DG.Tweening;
-using FlatKit;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -1,4 +1,3 @@
-using Unity.BakingTycoon.GUI.CustomCursor;
 using UnityEngine;
 
 /// <summary>

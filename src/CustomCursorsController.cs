@@ -14,6 +14,7 @@ using Spawnpoints.Baking;
 using UnityEngine;
 using LanleTix;
 using Object = UnityEngine.Object;
+using WI;
 
 public class CustomCursorsController : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using Baking;
-using Logic.Fluid;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using TimeService;
 using UnityEngine;
 
 /// <summary>

@@ -6,9 +6,7 @@ using DG.Tweening;
 using Rewired.Integration.UnityUI;
 using Initialization;
 using UnityEngine;
-using WorldInteraction;
 using LanleTix;
-using static AreWeDFStatics;
 
 /// <summary>
 /// A base class for the administration of the Day Flow. Everyone relying on what is done on the transition form day to 

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using WI;
 
 /// <summary>
 /// Sends the last finished day's stats under the "PlayerInfoEvent" name, not "DayInfoEvent".

@@ -1,5 +1,3 @@
-using DevConsole;
-using lorravoWIDev;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

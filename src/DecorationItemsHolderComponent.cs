@@ -1,7 +1,5 @@
 using System;
-using WorldInteraction;
 using System.Collections.Generic;
-using CS.AnalyticsButler;
 using UnityEngine;
 using LanleTix;
 

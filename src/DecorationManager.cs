@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
-using CS.AnalyticsButler;
 using CS.GUI;
 using System.Linq;
-using GoogleAnalyticsV4;
 using Rewired.Integration.UnityUI;
 using UnityEngine;
 using LanleTix;
-using WorldInteraction;
+using WI;
 
 public class DecorationManager : MonoBehaviour, ISaveable
 {

@@ -2,8 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Unity.BC.GamingPlatform;
 using UnityEngine;
+using WI;
 
 /// <summary>
 /// Shared condition store for a piece of equipment. Condition is CurrentHP / MaxHP, and the named

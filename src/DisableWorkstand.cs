@@ -1,4 +1,3 @@
-using NORBEFEN.KitchenServices;
 
 public class DisableWorkstand : BaseCsimEventAction
 {

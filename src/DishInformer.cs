@@ -1,4 +1,4 @@
-using NORBEFEN.KitchenServices;
+using WI;
 
 public class DishInformer : BaseCsimEventAction
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DarkTonic.MasterAudio;
 using UnityEngine;
-using WorldItems.Furniture;
 
 /// <summary>
 /// Breaking a door switches on its DummyMovable, and saves restore broken doors through that

@@ -3,7 +3,6 @@ using System.Linq;
 using BC.GamingPlatforms;
 using CS.GUI;
 using UnityEngine;
-using NORBEFEN.KitchenServices;
 
 public class DoorThermalVision : MonoBehaviour
 {

@@ -1,5 +1,6 @@
 using CS.GUI;
 using UnityEngine;
+using WI;
 
 /// <summary>
 /// Sells one dummy movable per click and places it straight into the player's hand. With

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DarkTonic.MasterAudio;
-using SickDev.SaveSystem;
 
 /// <summary>
 /// Fluid used as a dye. When customizable, it gets its own brush asset so its colour can be changed

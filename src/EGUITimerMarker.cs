@@ -1,7 +1,6 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using NORBEFEN.KitchenServices;
 
 public class EGUITimerMarker : EGUIMarker
 {

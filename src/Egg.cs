@@ -2,10 +2,7 @@ using DarkTonic.MasterAudio;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Ubisoft.DistantContent;
 using UnityEngine;
-using WICommon;
-using WICommon.Paint;
 
 public class Egg : ProductPart
 {

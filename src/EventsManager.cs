@@ -5,6 +5,7 @@ using System.Collections;
 using System.Linq;
 using CS.GUI;
 using CS.CookingSchool;
+using WI;
 
 public class EventsManager : LanleTix.Singleton<EventsManager>
 {

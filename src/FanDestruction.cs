@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using WorldItems.Furniture;
 
 /// <summary>
 /// A fan falls on the third hard hit. Every hard hit before that makes it shake.

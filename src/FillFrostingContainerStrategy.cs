@@ -2,6 +2,7 @@ using System.Collections;
 using Baking;
 using Baking.Checkout;
 using UnityEngine;
+using WI;
 
 /// <summary>
 /// Fills a frosting container from a covering dispenser in timed steps, charging the player for

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Linq;
-using ManageState;
 using UnityEngine;
 using LanleTix;
 

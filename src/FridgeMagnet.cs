@@ -1,12 +1,9 @@
 using UnityEngine;
 using System;
-using GamingIsLove.Makeover;
 using Newtonsoft.Json;
 using Random = System.Random;
 using static FridgeMagnet;
-using GUIFridgeMagnetRelated;
 using LanleTix;
-using static WISFE;
 
 /// <summary>
 /// Add script to object to mark it as a fridge magnet

@@ -1,4 +1,3 @@
-using Unity.BakingTycoon.GUI;
 using UnityEngine;
 using UnityEngine.UI;
 

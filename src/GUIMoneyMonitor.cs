@@ -2,6 +2,7 @@ using System.Collections;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using WI;
 
 /// <summary>
 /// Cash counter that rolls from the old to the new amount, tinted by the sign of the change, and

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using WI;
 
 public class GUIPlayerStats : MonoBehaviour
 {

@@ -1,20 +1,17 @@
 using BC.GamingPlatforms;
 using BehaviorDesigner.Runtime;
-using CJTools;
-using Configuration.Corporations.Factions;
 using CS;
 using CS.GUI;
 using CS.Settings;
 using DarkTonic.MasterAudio;
 using Steamworks;
-using StandType;
-using Superhot;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using LanleTix;
+using WI;
 using static CJTools.InfoToPlayer;
 
 public class GameManager : Singleton<GameManager>, ISaveable

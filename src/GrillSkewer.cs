@@ -4,7 +4,6 @@ using System.Linq;
 
 using System;
 using DarkTonic.MasterAudio;
-using GarnoTro.Common;
 
 /// <summary>
 /// A skewer that plays sounds on attach and detach, and sizes its attach point from the product's

@@ -1,4 +1,3 @@
-using CS.Outline.NormalOutline;
 using UnityEngine;
 
 public class IgnoreOutline : MonoBehaviour

@@ -1,7 +1,5 @@
 using UnityEngine;
-using Baking.Generic;
 using DarkTonic.MasterAudio;
-using SickDev.SaveSystem;
 
 /// <summary>
 /// Infinite bottle of liquid. Tilting it sets the pour rate and sound, and a thrown bottle can

@@ -10,6 +10,10 @@ public class InputAxis
     protected bool useMouseSensitivity = false;
     protected bool isInverted = false;
 
+    protected Rewired.Player PlayerInput => Game.Input.PlayerInput;
+    protected InputIconsManager Icons => Game.Input.Icons;
+    protected IKitchenInputService KitchenInput => Game.KitchenServices.KitchenInput;
+
     public InputAxis(string inputAction, bool affectedByMouseSensivity = false)
     {
         InputActionName = inputAction;
@@ -20,7 +24,7 @@ public class InputAxis
     /// <summary>
     /// Returns true if the AxisRange given, is triggered.
     /// </summary>
-    public bool GetButton(AxisRange axisContribution, bool showLabel, string labelLocID = "")
+    public bool GetButton(AxisRange axisContribution, bool showLabel = false, string labelLocID = "")
     {
         float val = PlayerInput.GetAxisRaw(InputActionName);
         bool btnVal = false;
@@ -47,7 +51,7 @@ public class InputAxis
     }
 
 
-    public bool GetButtonDown(AxisRange axisContribution, bool showLabel, string labelLocID = "")
+    public bool GetButtonDown(AxisRange axisContribution, bool showLabel = false, string labelLocID = "")
     {
         bool wasPressed = false;
 
@@ -76,7 +80,7 @@ public class InputAxis
     }
 
 
-    public bool GetButtonUp(AxisRange axisContribution, bool showLabel, string labelLocID = "")
+    public bool GetButtonUp(AxisRange axisContribution, bool showLabel = false, string labelLocID = "")
     {
         bool wasReleased = false;
 

@@ -6,13 +6,16 @@ public class InputButton
 {
     public string ActionName { get; }
 
+    protected Rewired.Player PlayerInput => Game.Input.PlayerInput;
+    protected InputIconsManager Icons => Game.Input.Icons;
+
     public InputButton(string actionName)
     {
         ActionName = actionName;
     }
 
 
-    public bool GetButton(bool showLabel, string labelLocID = "")
+    public bool GetButton(bool showLabel = false, string labelLocID = "")
     {
         bool isPressed = PlayerInput.GetButton(ActionName);
 
@@ -25,7 +28,7 @@ public class InputButton
     }
 
 
-    public bool GetButtonDown(bool showLabel, string labelLocID = "")
+    public bool GetButtonDown(bool showLabel = false, string labelLocID = "")
     {
         bool wasPressed = PlayerInput.GetButtonDown(ActionName);
 
@@ -38,7 +41,7 @@ public class InputButton
     }
 
 
-    public bool GetButtonUp(bool showLabel, string labelLocID = "")
+    public bool GetButtonUp(bool showLabel = false, string labelLocID = "")
     {
         bool wasReleased = PlayerInput.GetButtonUp(ActionName);
 
@@ -52,7 +55,7 @@ public class InputButton
     }
 
 
-    public bool GetButtonTimedPressDown(bool showLabel, string labelLocID = "", float time = 0.5f)
+    public bool GetButtonTimedPressDown(bool showLabel = false, string labelLocID = "", float time = 0.5f)
     {
         bool isPressed = PlayerInput.GetButton(ActionName);
 

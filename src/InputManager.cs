@@ -482,7 +482,7 @@ public class InputManager : IInitializable
         }
     }
 
-    public Player PlayerInput => ReInput.players.GetPlayer(0);
+    public Rewired.Player PlayerInput => ReInput.players.GetPlayer(0);
 
     public Controller CurrentController => PlayerInput.controllers.GetLastActiveController();
 

@@ -1,6 +1,5 @@
 using CS.GUI;
 using UnityEngine;
-using NORBEFEN.KitchenServices;
 
 public class IntercomeNotify : BaseCsimEventAction
 {

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using WI;
 
 public class JurorExam : BaseCsimEventAction
 {

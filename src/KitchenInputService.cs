@@ -4,11 +4,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Baking;
 using CS.GUI;
-using CS.Helpers;
-using CS.SliceAndDice;
 using Initialization;
 using LanleTix;
-using LanleTix.Items;
 using CS.Settings;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -145,21 +142,21 @@ public class KitchenInputService : IKitchenInputService
     /// </summary>
     public void Initialize(Action initialized)
     {
-        Coroutines.StartCoroutine(SetupJoystickLibrary());
+        Game.Coroutines.StartCoroutine(SetupJoystickLibrary());
         IsForceFeedbackEnabled = INI.GlobalConfig.GetBool("pad", "vibration", false);
 
 
         // Config values arrive later, so the throw and hover settings keep their field defaults
         // until Configurations reports it is ready.
-        Coroutines.StartWaitForPredicate(() => Configurations.Initialized, () =>
+        Game.Coroutines.StartWaitForPredicate(() => Game.Configurations.Initialized, () =>
         {
-            clickableLayer = Configurations.Common.KitchenInput.ClickableLayer;
+            clickableLayer = Game.Configurations.Common.KitchenInput.ClickableLayer;
 
-            maxHoverRange = Configurations.Common.KitchenInput.MaxHoverRange;
-            hoverRangeStep = Configurations.Common.KitchenInput.HoverRangeStep;
-            throwForceAddSpeed = Configurations.Common.KitchenInput.ThrowForceAddSpeed;
-            throwForceMin = Configurations.Common.KitchenInput.ThrowForceMin;
-            throwForceMax = Configurations.Common.KitchenInput.ThrowForceMax;
+            maxHoverRange = Game.Configurations.Common.KitchenInput.MaxHoverRange;
+            hoverRangeStep = Game.Configurations.Common.KitchenInput.HoverRangeStep;
+            throwForceAddSpeed = Game.Configurations.Common.KitchenInput.ThrowForceAddSpeed;
+            throwForceMin = Game.Configurations.Common.KitchenInput.ThrowForceMin;
+            throwForceMax = Game.Configurations.Common.KitchenInput.ThrowForceMax;
 
             Initialized = true;
             if (initialized != null)
@@ -380,7 +377,7 @@ public class KitchenInputService : IKitchenInputService
                     IMovable ToThrow = Player.Me.ActiveMovable;
                     Player.Me.MainSpawnPoint.UnregisterMovable();
                     float forceMod = throwForce;
-                    Coroutines.StartWaitForNextFrame(() => LanleTix.Singleton<ActionsManager>.Me.Throw(ToThrow, Camera.main.transform.forward, true, forceMod, false));
+                    Game.Coroutines.StartWaitForNextFrame(() => LanleTix.Singleton<ActionsManager>.Me.Throw(ToThrow, Camera.main.transform.forward, true, forceMod, false));
                 }
                 else
                 {
@@ -662,7 +659,7 @@ public class KitchenInputService : IKitchenInputService
             }
             // The new range and the highlight are applied at the end of the frame, after the
             // previous object was unhighlighted at once.
-            Coroutines.StartWaitForEndOfFrame(() =>
+            Game.Coroutines.StartWaitForEndOfFrame(() =>
             {
                 if (newHoverRange >= 0f)
                     hoverRange = newHoverRange;

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-using BezierSplinesSystem;
 
 using DG.Tweening;
 
@@ -12,11 +11,8 @@ using UnityEngine.SceneManagement;
 using LanleTix;
 
 using CS.GUI;
-using CS.GUI.GUIResults.Jobs;
-using CS.GUI.MiniGames;
-using CS.GUI.PrintingReport;
 using CS.GUI.ScreenUI;
-using CS.Platform.Steam.CloudSaves;
+using WI;
 
 public class KitchenSceneSetter : MonoBehaviour
 {
@@ -79,7 +75,7 @@ public class KitchenSceneSetter : MonoBehaviour
 	/// Swaps from the loading state to the kitchen; decorations are applied before the after-load
 	/// objects are shown, so the old look is never visible.
 	/// </summary>
-	public IEnumerator SetKitchen(bool active)
+	public IEnumerator SetKitchen(bool active = true)
 	{
         yield return null;
 		if (!inactiveAfterLoad.IsNullOrEmpty())

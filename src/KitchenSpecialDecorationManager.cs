@@ -1,18 +1,14 @@
 using System.Collections;
 using System.Collections.Generic;
 
-using BezierSplinesSystem;
 
 using UnityEngine;
 
-using WorldGameplayEntities;
 
 using LanleTix;
 
 using CS.GUI;
-using CS.GUI.PrintingReport;
 using CS.GUI.ScreenUI;
-using CS.Platform.Steam.CloudSaves;
 
 using System;
 using System.Linq;

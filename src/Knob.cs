@@ -1,5 +1,4 @@
 using System;
-using RengeGames.HealthBars;
 using UnityEngine;
 using CS.SwitchSpace;
 using LanleTix;

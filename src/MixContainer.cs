@@ -6,7 +6,6 @@ using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
 using LanleTix;
-using UniRx;
 
 /// <summary>
 /// Blender jug that collects product parts, turns fluid-producing parts into target volume, and

@@ -1,6 +1,7 @@
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
+using WI;
 
 /// <summary>
 /// Shows the player's cash on whichever labels are assigned. The panel hides itself in sandbox

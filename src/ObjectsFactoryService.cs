@@ -1,6 +1,7 @@
 using System;
 
 using UnityEngine;
+using WI;
 
 /// <summary>
 /// Spawns tools, containers, dummies and assets from bundle templates keyed by id.ToString(),

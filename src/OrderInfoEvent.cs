@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Recipes;
+using WI;
 
 /// <summary>
 /// Sends the scores and rewards of one finished order.

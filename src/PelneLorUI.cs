@@ -198,7 +198,7 @@ public class PelneLorUI : MonoBehaviour
             return;
         }
 
-        Coroutines.StartCoroutine(TimeAndStarsFade(active ? 1 : 0, duration));
+        Game.Coroutines.StartCoroutine(TimeAndStarsFade(active ? 1 : 0, duration));
     }
 
     IEnumerator TimeAndStarsFade(float toAlpha, float duration) {

@@ -167,7 +167,7 @@ public class PhotoModeEffects : Singleton<PhotoModeEffects>
 			// the focus target.
 			dofTarget = new GameObject().transform;
 			dofTarget.parent = photoCamera.transform;
-			KitchenInput.TurnOffHover();
+			Game.KitchenServices.KitchenInput.TurnOffHover();
 			GUIKitchen.Me.PhotoMode(onoff: true);
 			if (PhotoModeEffects.OnTurnOn != null)
 			{
@@ -334,11 +334,11 @@ public class PhotoModeEffects : Singleton<PhotoModeEffects>
 			}
 			if (GUIKitchen.Me.photoMode.RequireCursor)
 			{
-				KitchenInput.SetCursor(on: false, bForced: true);
+				Game.KitchenServices.KitchenInput.SetCursor(on: false, bForced: true);
 			}
 			else
 			{
-				KitchenInput.SetCursor(on: true);
+				Game.KitchenServices.KitchenInput.SetCursor(on: true);
 			}
 		}
 		else
@@ -352,11 +352,11 @@ public class PhotoModeEffects : Singleton<PhotoModeEffects>
 			GUIKitchen.Me.photoMode.CancelScreenshotAction();
 			if (GUIKitchen.Me.photoMode.RequireCursor)
 			{
-				KitchenInput.SetCursor(on: false);
+				Game.KitchenServices.KitchenInput.SetCursor(on: false);
 			}
 			else
 			{
-				KitchenInput.SetCursor(on: true);
+				Game.KitchenServices.KitchenInput.SetCursor(on: true);
 			}
 		}
 	}

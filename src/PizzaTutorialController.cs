@@ -10,7 +10,6 @@ using CS.CookingSchool;
 using CS.Quests;
 
 using LanleTix;
-using LanleTix.Popups;
 
 using Pizza;
 

@@ -8,6 +8,7 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using System;
 using LanleTix;
+using WI;
 
 /// <summary>
 /// Display helpers for shop prices, icons, amount strings, easing curves and UI fades.

@@ -4,6 +4,7 @@ using System;
 using DarkTonic.MasterAudio;
 using LanleTix;
 using CS.GUI;
+using WI;
 
 public class Product : Clickable, IInstantiable<Product>, SoundGenerator, ICost {
 	public enum SoundTypeOnSpawn {

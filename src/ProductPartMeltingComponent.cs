@@ -58,9 +58,9 @@ public class ProductPartMeltingComponent : MonoBehaviour
     private void TryToMelt()
     {
         // Melting only advances on simulation ticks, by the tick length, not by frame time.
-        if (StandsServices.SimTick && this.targetProductPart.stats.quantity >= 0.0f)
+        if (Game.KitchenServices.Stands.SimTick && this.targetProductPart.stats.quantity >= 0.0f)
         {
-            float simTickTime = StandsServices.SimTickTime;
+            float simTickTime = Game.KitchenServices.Stands.SimTickTime;
             float quantityDifference = this.targetProductPart.stats.EvaluateMeltQuantity(simTickTime);
 
             // No melt this tick, so no fluid, taste loss or shrink happens.

@@ -1,9 +1,9 @@
-using Configurations.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using LanleTix;
+using WI;
 
 /// <summary>
 /// Base catalogue of product groups and fluid data; derived classes decide how unlocks are stored

@@ -1,10 +1,8 @@
 using UnityEngine;
 using UnityEngine.Events;
 using System.Collections;
-using ObreTec.Resources;
 using DarkTonic.MasterAudio;
 using DG.Tweening;
-using ObreTec.Controls;
 
 /// <summary>
 /// Clickable machine button that slides in and back out on click, plays a sound and shows a

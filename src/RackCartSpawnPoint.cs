@@ -1,7 +1,6 @@
 using Baking;
 using Configuration;
 using JetBrains.Annotations;
-using Presentation;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using CS.FurnitureDetail;
 using CS.Settings.INI;
 using DarkTonic.MasterAudio;
 using System;

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using Newtonsoft.Json;
 using UnityEngine;
+using WI;
 
 [CreateAssetMenu(fileName = "Recipe", menuName = "CS/Recipe", order = 114)]
 public class Recipe : ScriptableObjectExtended<Recipe>, JsonSerializable

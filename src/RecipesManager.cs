@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using BC.GamingPlatforms;
-using Cyletra.Prefs;
 using CS.CookingSchool;
 using CS.GUI;
 using CS.GUI.RecipeMenu;
@@ -15,10 +14,9 @@ using UnityEngine;
 using LanleTix;
 using Random = UnityEngine.Random;
 using Debug = UnityEngine.Debug;
-using static GameController;
-using Menu;
 
 using Object = UnityEngine.Object;
+using WI;
 
 public class RecipesManager : TemporalSingleton<RecipesManager>, ISaveable
 {

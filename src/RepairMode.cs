@@ -4,9 +4,9 @@ using System.Linq;
 using CS;
 using CS.GUI;
 using DG.Tweening;
-using ModestTree;
 using UnityEngine;
 using LanleTix;
+using WI;
 
 /// <summary>
 /// Handles hovering, pricing and hiring for repairs. CountOfRepair keeps one running-job counter

@@ -1,5 +1,6 @@
 using UnityEngine;
 using LanleTix;
+using WI;
 
 /// <summary>
 /// Swaps a recipe for a newly drawn one of the same workload intensity.

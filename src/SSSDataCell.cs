@@ -1,4 +1,3 @@
-using CI.QuickSave.Core.Settings;
 using UnityEngine;
 
 /// <summary>

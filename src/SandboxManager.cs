@@ -1,5 +1,6 @@
 using UnityEngine;
 using LanleTix;
+using WI;
 
 /// <summary>
 /// Applies sandbox setup for the current GameState. Game states not listed in the switch get no

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using CS.GUI.GUISaveLoad;
+using static CS.GUI.GUISaveLoad;
 using Newtonsoft.Json;
 using DG.Tweening;
 using Ionic.Zip;
@@ -16,6 +16,7 @@ using Initialization;
 using Pizza;
 using SaveLoad;
 using ZipEntry = Ionic.Zip.ZipEntry;
+using WI;
 
 public class SaveLoadManager : ISaveLoadManager, IInitializable
 {

@@ -1,5 +1,3 @@
-using Common;
-using OpenSubsystems;
 using Sushi;
 using UnityEngine;
 

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CookAndBake.FirstPlayTutorial;
 using CS.CookingSchool;
-using GarnoTro.Common;
 using UnityEngine;
-using LanleTix = GarnoTro.Common.Utils;
 
 /// <summary>
 /// Tracks which ingredient groups are unlocked in the shelter and shows only those products in the

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Baking;
-using GarnoTro.Common;
 using UnityEngine;
-using LanleTix = GarnoTro.Common.Utils;
 
 /// <summary>
 /// Adds shelter perks with their three icon states to the skill system and pays perk points when a

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.Serialization;
 using LanleTix;
 using DarkTonic.MasterAudio;
-using Environment;
 
 public class ShelterTrashBin : TrashSpawnPoint
 {

@@ -1,4 +1,3 @@
-using ITS.AuditorSystem;
 using DarkTonic.MasterAudio;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using Configuration;
 using JetBrains.Annotations;
-using Presentation;
 using UnityEngine;
 
 /// <summary>

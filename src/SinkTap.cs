@@ -1,6 +1,5 @@
 using UnityEngine;
 using DarkTonic.MasterAudio;
-using ObreTec;
 
 /// <summary>
 /// Tap that runs water while its switch is on, with temperature, particles and looping sound.

@@ -7,7 +7,6 @@ using UnityEngine;
 
 using LanleTix;
 
-using CS.ContourOutline;
 
 public class Skewer : MovableTool
 {

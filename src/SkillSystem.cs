@@ -4,6 +4,7 @@ using System.Linq;
 using DG.Tweening;
 using LanleTix;
 using UnityEngine;
+using WI;
 
 /// <summary>
 /// Singleton skill and perk store that saves and restores points, skill levels, bought perks and

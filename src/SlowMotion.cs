@@ -1,4 +1,3 @@
-using TheTimeManipulators;
 using UnityEngine;
 
 

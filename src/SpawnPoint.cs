@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Spawnpoints;
+using LanleTix;
 using CS.GUI;
 using DarkTonic.MasterAudio;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using DarkTonic.MasterAudio;
-using NaughtyAttributes;
 using Configuration;
 using UnityEngine;
 using DG.Tweening;

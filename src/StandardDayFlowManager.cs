@@ -1,14 +1,14 @@
 using CS.CookingSchool;
 using CS.GUI;
-using CS.GUI.GUIControllers;
 using CS.GUI.ScreenUI;
 using DarkTonic.MasterAudio;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using static PlayerStats;
-using static RecipeMenu;
+using static WI.PlayerStats;
+using RecipeMenu;
+using WI;
 
 /// <summary>
 /// Runs the end-of-day sequence and then starts the next day; EndOfDayBegan and EndOfDayEnded

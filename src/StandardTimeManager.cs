@@ -5,6 +5,7 @@ using CS.CookingSchool;
 using CS.GUI.TV;
 using Newtonsoft.Json;
 using UnityEngine;
+using WI;
 
 public class StandardTimeManager : TimeManager
 {

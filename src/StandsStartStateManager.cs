@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using LanleTix;
+using WI;
 public class StandsStartStateManager : MonoBehaviour
 {
 	public class StandsStartStateManagerSave : ISavePack

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Miscellaneous;
 using Sushi;
 using UnityEngine;
 using LanleTix;

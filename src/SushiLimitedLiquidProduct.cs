@@ -1,5 +1,4 @@
 using LanleTix;
-using Cooking;
 using Spawnpoints;
 using UnityEngine;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using DarkTonic.MasterAudio;
 using DG.Tweening;
 using UnityEngine;
-using PrilaFen;
 
 public class Switch : Tool, IDisableOnDestruction, ISaveable
 {

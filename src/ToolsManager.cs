@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CS.Tools;
 using UnityEngine;
 using LanleTix;
 using Object = UnityEngine.Object;
+using WI;
 
 /// <summary>
 /// Scene-lifetime registry of tools with a non-zero id.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CS.Tools;
 using UnityEngine;
 using Initialization;
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Spawnpoints;
 using UnityEngine;
 using LanleTix;
-using LanleTix.Tilemaps;
-using WorldGame;
 
 public class TransferBetweenSpawnPointManagers : BaseContextStrategy {
     public float Context_SwapSrcDst { get; set; }

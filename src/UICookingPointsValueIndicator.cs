@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
+using WI;
 
 /// <summary>
 /// Shows cooking points and hides itself in sandbox mode.

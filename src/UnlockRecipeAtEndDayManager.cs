@@ -6,6 +6,7 @@ using Newtonsoft.Json;
 using LanleTix;
 using CS;
 using CS.GUI;
+using WI;
 
 /// <summary>
 /// Decides at day end whether to offer locked recipes for unlocking, and shows the offer window.

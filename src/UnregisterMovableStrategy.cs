@@ -87,11 +87,11 @@ public class UnregisterMovableStrategy : BaseContextStrategy
         }
 
         // Unregistering only happens when the source is currently held by the player.
-        if (_movableObject != null && KitchenInput.IsInPlayerHand(_movableObject))
+        if (_movableObject != null && Game.KitchenServices.KitchenInput.IsInPlayerHand(_movableObject))
         {
             // Deferred one frame so the physics changes above are applied before the movable
             // leaves the hand spawn point.
-            Coroutines.StartWaitForNextFrame(() =>
+            Game.Coroutines.StartWaitForNextFrame(() =>
             {
                 Player.Me.MainSpawnPoint.UnregisterMovable();
                 Initialize(true);

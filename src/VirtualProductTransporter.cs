@@ -7,7 +7,7 @@ using CS.GUI.ShopScreen;
 using CS.Monetization.Catalog;
 using System.Collections;
 using LanleTix;
-using Configuration.StandsConfiguration;
+using static Configuration.StandsConfiguration;
 
 /// <summary>
 /// Class responsible for transporting <see cref="VirtualProductSphere"/>'s from their starting point.

@@ -114,7 +114,7 @@ public class WholeInfiniteProductUseStrategy : BaseContextStrategy
         if (Mathf.Approximately((float)InfiniteProduct.Quantity, 0) && !IsClosingContext)
         {
             IsClosingContext = true;
-            Coroutines.StartWaitForSeconds(
+            Game.Coroutines.StartWaitForSeconds(
                 () => { ContextStrategyController.Me.CloseCurrentContext(); },
                 Context_EndFillingSecondsDelay);
         }

@@ -1,6 +1,5 @@
 using DarkTonic.MasterAudio;
 using DG.Tweening;
-using NaughtyAttributes;
 using Configuration;
 using System;
 using System.Collections.Generic;

@@ -155,7 +155,7 @@ namespace AssetBundles
 		public List<string> GetAllAssetNames(AssetBundleType bundleType)
 		{
 			List<string> result = new List<string>();
-			List<string> bundles = AssetBundles.AssetBundleTypeMapping[bundleType];
+			List<string> bundles = Game.Configurations.AssetBundles.AssetBundleTypeMapping[bundleType];
 			foreach(string assetBundleName in bundles)
 			{
 				if(IsAssetBundleLoaded(assetBundleName))
@@ -168,13 +168,13 @@ namespace AssetBundles
 
 		public T LoadAsset<T>(AssetBundleType type, string name) where T : UnityEngine.Object
 		{
-			if(!AssetBundles.AssetBundleTypeMapping.ContainsKey(type))
+			if(!Game.Configurations.AssetBundles.AssetBundleTypeMapping.ContainsKey(type))
 			{
 				Debug.LogErrorFormat("AssetBundle names mapping for type [{0}] not found.", type);
 				return null;
 			}
 
-			List<string> bundles = AssetBundles.AssetBundleTypeMapping[type];
+			List<string> bundles = Game.Configurations.AssetBundles.AssetBundleTypeMapping[type];
 			T asset = null;
 
 			foreach(string assetBundleName in bundles)

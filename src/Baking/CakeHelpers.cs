@@ -106,8 +106,8 @@ namespace Baking
 
             CakeBakeState bakeState = new CakeBakeState
                 (
-                     !bakePointsBelowThreshold && temperaturePenetrationIsHighEnough ? InternalBakeState.BAKED_INSIDE_OUT : InternalBakeState.NOT_BAKED_INSIDE_OUT,
-                     bakePointsBetweenThresholds ? OuterBakeState.BAKED_OUTSIDE_IN : (bakePointsAboveThreshold ? OuterBakeState.BURNED_OUTSIDE_IN : OuterBakeState.NOT_BAKED_OUTSIDE_IN)
+                     !bakePointsBelowThreshold && temperaturePenetrationIsHighEnough ? InternalBakeState.Baked : InternalBakeState.Underbaked,
+                     bakePointsBetweenThresholds ? OuterBakeState.Baked : (bakePointsAboveThreshold ? OuterBakeState.Overbaked : OuterBakeState.Underbaked)
                );
 
             return bakeState;

@@ -1,6 +1,7 @@
 using System;
 using Shelter.Requirements;
 using UnityEngine;
+using Shelter;
 
 namespace Configuration {
 

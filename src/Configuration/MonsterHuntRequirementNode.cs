@@ -1,4 +1,5 @@
 using UnityEngine;
+using Shelter;
 
 namespace Configuration {
 using Shelter.Mutants;

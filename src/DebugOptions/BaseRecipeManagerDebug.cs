@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Shelter;
 using UnityEngine;
+using WI;
 
 namespace DebugOptions
 {

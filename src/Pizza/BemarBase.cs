@@ -1,17 +1,8 @@
 using BehaviorDesigner.Runtime;
-using CS.Audio;
-using CS.FMOD;
 using CS.GUI;
-using CS.Tutorial;
 using DG.Tweening;
 using Pizza.Decoration;
-using Pizza.HintHandlers;
-using Pizza.Minigames.CreativeOven;
 using Pizza.Saves;
-using Pizza.Upgrades;
-using Pizza.Upgrades.Input;
-using Pizza.Upgrades.Perks;
-using Pizza.Wardrobe;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

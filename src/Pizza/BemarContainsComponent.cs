@@ -1,6 +1,4 @@
 using Pizza.Saves;
-using Pizza.Upgrades;
-using Pizza.Upgrades.Perks;
 using System;
 using System.Collections.Generic;
 using System.Linq;

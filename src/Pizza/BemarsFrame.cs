@@ -1,6 +1,4 @@
-using CertifiedServant;
 using CS.GUI;
-using CSLocalize;
 using DG.Tweening;
 using UnityEngine;
 using LanleTix;

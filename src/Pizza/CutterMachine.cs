@@ -8,7 +8,6 @@ using DG.Tweening;
 using Sushi;
 using UnityEngine;
 using UnityEngine.UI;
-using Wi;
 
 namespace Pizza
 {

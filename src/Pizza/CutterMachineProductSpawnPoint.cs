@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Wi;
 
 namespace Pizza
 {
@@ -168,7 +167,7 @@ namespace Pizza
 
 		private bool IsProductInSliceConfiguration(int id)
 		{
-			return Sushi.Game.Configurations.Pizza.SlicedProducts.TryFindSlicedProductDefinition(id, out var _);
+			return Game.Configurations.Pizza.SlicedProducts.TryFindSlicedProductDefinition(id, out var _);
 		}
 
 		protected override IEnumerator MoveProductsToAutomaticCutter(List<ProductPart> productPartsInContainer, OnMoveEndCallback callback)

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Wi;
 
 namespace Pizza
 {

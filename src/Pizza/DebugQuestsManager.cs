@@ -38,7 +38,7 @@ namespace Pizza
             if (showGUI)
             {
                 // Draws the whole overlay at 1.2 times scale from the top-left corner.
-                GUI.matrix = Matrix4x4.TRS(new Vector3(0f, 0f, 0f), Quaternion.identity, Vector3.one * 1.2f);
+                UnityEngine.GUI.matrix = Matrix4x4.TRS(new Vector3(0f, 0f, 0f), Quaternion.identity, Vector3.one * 1.2f);
                 drawDebugAction?.Invoke();
             }
         }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Pizza;
 using System.Collections.Generic;
-using Pizza.Cooking;
 using System.Text;
 using System.Linq;
 

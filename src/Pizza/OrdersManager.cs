@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CS.Configurations;
-using CS.Configurations.BalanceDefinition;
 using CS.GUI;
 using Pizza.GUI.PhoneUI;
 using UnityEngine;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BC;
-using Pizza.Configurations.DayFlow.ChallengeDayFlow;
-using Pizza.Configurations.DayFlow.Results;
 using Pizza.GUI.PhoneUI;
 using UnityEngine;
 

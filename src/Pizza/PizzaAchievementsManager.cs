@@ -3,11 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using LanleTix;
-using PizzaGameConfiguration;
 
 namespace Pizza
 {
-    using Pizza.Configurations.Common.Products;
     using static GamingPlatformSettings;
 
     public class PizzaAchievementsManager

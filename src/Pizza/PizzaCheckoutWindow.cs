@@ -6,6 +6,7 @@ using DarkTonic.MasterAudio;
 using DG.Tweening;
 using Pizza.GUI.PhoneUI;
 using UnityEngine;
+using WI;
 using Sequence = DG.Tweening.Sequence;
 
 namespace Pizza

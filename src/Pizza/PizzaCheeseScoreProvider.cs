@@ -103,6 +103,22 @@ namespace Pizza
             return false;
         }
 
+        /// <summary>
+        /// True when every cheese of the order lies on the pizza and no other cheese does.
+        /// </summary>
+        private bool HasCorrectCheeseOnPizza(PizzaOrder pizzaOrder)
+        {
+            var cheeseIdList = Game.Configurations.Common.Products
+                .GetProductsCategoriesByContentID(PIZZA_CONTENT_ID)
+                .Find(value => value.GroupName == PIZZA_CHEESE_PRODUCT_CATEGORY_NAME).ProductsIDs;
+
+            var cheeseIngredientsInOrder = pizzaOrder.Ingredients.Intersect(cheeseIdList).ToList();
+            var cheeseOnPizza = pizzaBase.PizzaIngredientsComponent.AttachedProducts
+                .OfType<IPizzaDecorationCheeseProduct>().Select(value => value.ProductID).Distinct().ToList();
+
+            return cheeseIngredientsInOrder.All(cheeseOnPizza.Contains) && cheeseOnPizza.All(cheeseIngredientsInOrder.Contains);
+        }
+
         private float AverageCheeseMeltValue()
         {
             var cheeseProducts = pizzaBase.PizzaIngredientsComponent.AttachedProducts

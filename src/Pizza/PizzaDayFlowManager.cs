@@ -5,6 +5,7 @@ using CS.GUI;
 using CS.GUI.ScreenUI;
 using Pizza.GUI.DaySummary;
 using LanleTix;
+using WI;
 
 namespace Pizza
 {

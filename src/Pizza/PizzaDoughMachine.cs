@@ -6,7 +6,6 @@ using DarkTonic.MasterAudio;
 using Pizza.Configuration;
 using TMPro;
 using UnityEngine;
-using WorldGraph;
 
 namespace Pizza
 {

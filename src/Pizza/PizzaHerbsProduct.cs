@@ -1,4 +1,3 @@
-using CS.Audio;
 using CS.GUI;
 using Pizza.Decoration;
 using UnityEngine;

@@ -1,8 +1,6 @@
-using RecipeScore;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Unity.BC.GamingPlatform;
 using UnityEngine;
 using LanleTix;
 

@@ -147,7 +147,7 @@ namespace Pizza
         {
             // Clicks stay off until exit restores them, so the oven input and the world click
             // never both act.
-            KitchenServices.KitchenInput.DisableClick();
+            Game.KitchenServices.KitchenInput.DisableClick();
             // The peel must leave the hand first; the tween below would otherwise fight the hand's
             // positioning.
             DeattachPizzaPeel();
@@ -288,7 +288,7 @@ namespace Pizza
 
         private bool HandleOvenExit()
         {
-            if (Input.RightClick.GetButtonDown(true, "DLC_Pizza_exit_oven"))
+            if (Game.Input.RightClick.GetButtonDown(true, "DLC_Pizza_exit_oven"))
             {
                 var currentPizzaSpot = GetCurrentOvenSpot();
                 if (currentPizzaSpot.CurrentPizza != null)
@@ -310,7 +310,7 @@ namespace Pizza
                     {
                         AttachPizzaPeel();
                     });
-                    KitchenServices.KitchenInput.RestoreClick(true);
+                    Game.KitchenServices.KitchenInput.RestoreClick(true);
                 }, 0.7f);
                 return true;
             }
@@ -326,7 +326,7 @@ namespace Pizza
             {
                 pizzaOvenHologram.TriggerHologram(true, ovenSpot.transform.position);
 
-                if (Input.LeftClick.GetButtonDown(true, "pizza_put"))
+                if (Game.Input.LeftClick.GetButtonDown(true, "pizza_put"))
                 {
                     // The click counts as handled even with no pizza on the peel, so it does not
                     // fall through to other input.
@@ -376,7 +376,7 @@ namespace Pizza
 
             ovenSpot.CurrentPizza.ShowOutline(true, false);
 
-            if (Input.LeftClick.GetButtonDown(true, "tut_pickup"))
+            if (Game.Input.LeftClick.GetButtonDown(true, "tut_pickup"))
             {
                 ovenSpot.CurrentPizza.ShowOutline(false, false);
 

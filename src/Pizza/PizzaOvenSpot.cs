@@ -50,7 +50,7 @@ namespace Pizza
 
             // Hover alone is not enough: the spot needs a pizza, and the special action has to be
             // pressed with a peel in hand.
-            if (KitchenServices.KitchenInput.hoveredClickable == this && InternalCanInteract() && CanInteract())
+            if (Game.KitchenServices.KitchenInput.hoveredClickable == this && InternalCanInteract() && CanInteract())
             {
                 TriggerInteraction();
             }
@@ -95,7 +95,7 @@ namespace Pizza
 
         private bool CanInteract()
         {
-            return Player.Me.ActiveMovable is PizzaPeel && Input.SpecialAction.GetButtonDown(true, "pizza_decorate");
+            return Player.Me.ActiveMovable is PizzaPeel && Game.Input.SpecialAction.GetButtonDown(true, "pizza_decorate");
         }
         
         private bool InternalCanInteract()

@@ -17,7 +17,7 @@ namespace Pizza
         public override void Awake()
         {
             base.Awake();
-            KitchenServices?.ObjectContainer?.RegisterObject<PizzaOvenStand>(this);
+            Game.KitchenServices?.ObjectContainer?.RegisterObject<PizzaOvenStand>(this);
         }
         
         public override void Start()
@@ -30,7 +30,7 @@ namespace Pizza
 
         private void OnDestroy()
         {
-            KitchenServices?.ObjectContainer?.UnRegisterObject<PizzaOvenStand>(this);
+            Game.KitchenServices?.ObjectContainer?.UnRegisterObject<PizzaOvenStand>(this);
             PizzaOvenFlowManager?.IncinerationComponent?.TrashTrigger?.AssignCountOfObjectsChangedAction(RefreshHoverOnIncineration, false);
         }
 
@@ -62,9 +62,9 @@ namespace Pizza
 
         private void Update()
         {
-            if (KitchenServices.KitchenInput.CurrentHovered == this)
+            if (Game.KitchenServices.KitchenInput.CurrentHovered == this)
             {
-                if (Input.SortPrevious.GetButtonDown(true,"DLC_Pizza_oven_incinerate"))
+                if (Game.Input.SortPrevious.GetButtonDown(true,"DLC_Pizza_oven_incinerate"))
                 {
                     // RefreshHover runs after the burn so the hover window stops showing the trash
                     // state.
@@ -72,11 +72,11 @@ namespace Pizza
                 }
             }
             
-            if (KitchenServices.KitchenInput.CurrentHovered == this && Player.Me.ActiveMovable is PizzaPeel)
+            if (Game.KitchenServices.KitchenInput.CurrentHovered == this && Player.Me.ActiveMovable is PizzaPeel)
             {
                 // The return value is dropped; the call only raises the inspect prompt for this
                 // binding.
-                Input.LeftClick.GetButtonDown(true, "DLC_Pizza_oven_inspect");
+                Game.Input.LeftClick.GetButtonDown(true, "DLC_Pizza_oven_inspect");
             }
         }
 
@@ -98,7 +98,7 @@ namespace Pizza
         
         protected void RefreshHover()
         {
-            if (KitchenServices.KitchenInput.CurrentHovered == this)
+            if (Game.KitchenServices.KitchenInput.CurrentHovered == this)
             {
                 sendInfoToHoverWindow();
             }

@@ -3,7 +3,6 @@ using DarkTonic.MasterAudio;
 using DG.Tweening;
 using UnityEngine;
 using LanleTix;
-using WorkInProgress.MiniGames.Pizza;
 
 namespace Pizza
 {

@@ -247,7 +247,7 @@ namespace Pizza
         }
 
         /// <inheritdoc cref="IInitializable.Initialize(Action)"/>
-        public void Initialize(Action initialized)
+        public void Initialize(Action initialized = null)
         {
             // Repeat calls return early so GPU buffers, the material and render textures are
             // created once per component.
@@ -333,7 +333,7 @@ namespace Pizza
         /// <summary>
         /// Sets sauce stage materials and its color based on current sauce recipe id and current sauce stage of <see cref="PizzaSauceHeatTakerComponent"/>
         /// </summary>
-        public void SetMaterial(int sauceRecipeID, int stageIndex)
+        public void SetMaterial(int sauceRecipeID, int stageIndex = 0)
         {
             var pizzaSauceConfiguration = Game.Configurations.Pizza.Sauce;
             var sauceMaterial = pizzaSauceConfiguration.GetPizzaSauceMaterialByRecipeID(sauceRecipeID, stageIndex);

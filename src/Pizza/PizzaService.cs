@@ -1,4 +1,3 @@
-using WICore;
 
 namespace Pizza
 {

@@ -6,7 +6,7 @@ namespace Pizza
     using System.Linq;
     using CS.GUI;
     using Baking.GUI.PhoneUI;
-    using Configuration;
+    using global::Configuration;
     
     /// <summary>
     /// Tracks level-up picks, diploma visibility and quest rewards. Only unlocked diploma ids are

@@ -1,4 +1,3 @@
-using GameplayIngredients;
 
 namespace Pizza
 {

@@ -6,7 +6,6 @@ using UnityEngine;
 using DarkTonic.MasterAudio;
 
 using DG.Tweening;
-using Pizza.Ingredients;
 
 using Pizza.Decoration;
 

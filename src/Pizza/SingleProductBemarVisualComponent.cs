@@ -1,4 +1,3 @@
-using Stoody;
 using DarkTonic.MasterAudio;
 using UnityEngine;
 using Pizza.Saves;

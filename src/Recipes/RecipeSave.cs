@@ -15,7 +15,7 @@ namespace Recipes {
 		public int id;
 		public float estimatedTime;
 		public float currentTime;
-		public Recipes.RecipeModifiers modifiers;
+		public RecipeModifiers modifiers;
 		public bool JurorRecipe;
 		public bool ShouldDiscardNotification;
 		

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Cysharp.Threading.Tasks;
 using CS.GUI;
 using Newtonsoft.Json;
 using UnityEngine;

@@ -280,7 +280,7 @@ namespace Spawnpoints
             FetchExistingMovablesBounds(Movables, existingBounds);
             
             // The hovered point keeps its height here, unlike GetBoundsFitSetup.
-            var localPreferredPosition = transform.InverseTransformPoint(KitchenInput.hoveredHitPoint);
+            var localPreferredPosition = transform.InverseTransformPoint(Game.KitchenServices.KitchenInput.hoveredHitPoint);
             if (TryFitBounds(movable.LocalSpaceBounds, localPreferredPosition, existingBounds, out var localPosition, out var localRotation, out _))
             {
                 WhereTo.position = transform.TransformPoint(localPosition);

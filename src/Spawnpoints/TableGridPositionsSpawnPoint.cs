@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using PointsGrid;
 using UnityEngine;
 
 namespace Spawnpoints

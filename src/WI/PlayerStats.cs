@@ -6,13 +6,11 @@ using UnityEngine;
 using DG.Tweening;
 using Newtonsoft.Json;
 using CS.CookingSchool;
-using CS.Survey;
 using LanleTix;
 using TMPro;
 
 using CS.GUI;
 using UnityEngine.UI;
-using MMii;
 
 namespace WI
 {

@@ -2,6 +2,7 @@ using System.Linq;
 using Pizza;
 
 using UnityEngine;
+using WI;
 
 namespace CS.CookingSchool
 {

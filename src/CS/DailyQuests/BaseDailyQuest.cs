@@ -1,4 +1,5 @@
 using System.Text;
+using WI;
 
 namespace CS.DailyQuests
 {

@@ -1,3 +1,4 @@
+using WI;
 namespace CS.DailyQuests
 {
     public class DailyQuestTwo : BaseDailyQuest

@@ -27,7 +27,7 @@ namespace CS.GUI
             text.SetAlpha(0f);
             // Runs on the shared coroutine runner, so the sequence keeps going even if this object
             // is deactivated by Hide.
-            Coroutines.StartCoroutine(Show(onComplete));
+            Game.Coroutines.StartCoroutine(Show(onComplete));
         }
 
         IEnumerator Show(Action onComplete = null)
@@ -67,7 +67,7 @@ namespace CS.GUI
             // later regardless.
             onComplete?.Invoke();
 
-            Coroutines.StartWaitForSecondsRealtime(() =>
+            Game.Coroutines.StartWaitForSecondsRealtime(() =>
             {
                 LanleTix.Singleton<GameManager>.Me.OpenMainMenu(null);
                 // Kitchen input is unlocked only after the main menu is requested.

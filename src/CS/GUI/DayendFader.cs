@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using LanleTix;
+using WI;
 
 namespace CS.GUI
 {

@@ -48,7 +48,7 @@ namespace CS.GUI
 
 			// Runs whether or not playback starts now, so that a later call to PlayVideoClip finds
 			// frame 1 already decoded.
-			Coroutines.StartCoroutine(StepForwardVideoPlayer());
+			Game.Coroutines.StartCoroutine(StepForwardVideoPlayer());
 			
 			if (playVideoClip)
 			{
@@ -58,7 +58,7 @@ namespace CS.GUI
 
 		public void PlayVideoClip()
 		{
-			Coroutines.StartCoroutine(PlayVideoClipAfterPrepared());
+			Game.Coroutines.StartCoroutine(PlayVideoClipAfterPrepared());
 		}
 		
 		private System.Collections.IEnumerator PlayVideoClipAfterPrepared()

@@ -138,7 +138,7 @@ namespace CS.GUI
 		private void OnGamepadInputReceived(string desiredText)
 		{
 			nameInputField.text = desiredText;
-			Coroutines.StartWaitForNextFrame(() => 
+			Game.Coroutines.StartWaitForNextFrame(() => 
 			{
 				UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(acceptSaveNameButton.gameObject);
 			});

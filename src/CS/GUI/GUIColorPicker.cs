@@ -2,6 +2,7 @@ using System;
 using Baking.GUI.PhoneUI;
 using UnityEngine;
 using UnityEngine.UI;
+using LanleTix;
 
 namespace CS.GUI
 {

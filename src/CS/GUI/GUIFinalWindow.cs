@@ -6,6 +6,7 @@ using Recipes;
 using Recipes.Scoring;
 using UnityEngine;
 using UnityEngine.UI;
+using WI;
 
 namespace CS.GUI
 {

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BakingOvenController = Baking.BakingOvenController;
+using BakingOvenTimerInteractable = Baking.BakingOvenTimerInteractable;
+using BakingOvenTemperatureInteractable = Baking.BakingOvenTemperatureInteractable;
 using ContainerBakingForm = Baking.ContainerBakingForm;
 using CakeCoveringDispenser = Baking.CakeCoveringDispenser;
 using LooseProductsDispenser = Baking.LooseProductsDispenser;

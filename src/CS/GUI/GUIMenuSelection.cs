@@ -5,6 +5,7 @@ using System.Linq;
 
 using UnityEngine;
 using UnityEngine.UI;
+using WI;
 
 namespace CS.GUI
 {

@@ -1,3 +1,4 @@
+using WI;
 namespace CS.GUI
 {
     using System;

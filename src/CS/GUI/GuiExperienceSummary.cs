@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using LanleTix;
 using Debug = UnityEngine.Debug;
+using WI;
 
 namespace CS.GUI
 {

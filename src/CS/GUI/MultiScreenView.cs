@@ -216,7 +216,7 @@ namespace CS.GUI
             }
             
             // Closing waits until the open fade has completed.
-            Coroutines.StartWaitForPredicate(() => FullyVisible, CloseWindow);
+            Game.Coroutines.StartWaitForPredicate(() => FullyVisible, CloseWindow);
         }
     }
 }

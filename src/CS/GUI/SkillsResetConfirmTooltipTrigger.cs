@@ -1,4 +1,5 @@
 using UnityEngine.EventSystems;
+using WI;
 
 namespace CS.GUI
 {

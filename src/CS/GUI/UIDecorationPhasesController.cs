@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Baking;
 using Baking.PhotoOfTheDay;
-using Baking.PhotoOfTheDay.PhotoOfTheDayDataComponent;
+using static Baking.PhotoOfTheDay.PhotoOfTheDayDataComponent;
 using UnityEngine;
 using UnityEngine.UI;
 using LanleTix;
@@ -87,7 +87,7 @@ namespace CS.GUI
         private void Initialize()
         {
             // Event subscription waits until BakingService exists.
-            Coroutines.StartWaitForPredicate(() => Services.GetService<BakingService>() != null, InitializeInternal);
+            Game.Coroutines.StartWaitForPredicate(() => Services.GetService<BakingService>() != null, InitializeInternal);
         }
         
         private void InitializeInternal()

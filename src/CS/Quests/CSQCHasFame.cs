@@ -1,4 +1,5 @@
 using LanleTix;
+using WI;
 
 namespace CS.Quests
 {
@@ -23,11 +24,11 @@ namespace CS.Quests
 			bool condition = false;
 
 			if ((this.condition & CookingSchool.EqualityCondition.Equal) > 0)
-				condition |= CS.GUI.PlayerStats.Me.fame == targetFame;
+				condition |= PlayerStats.Me.fame == targetFame;
 			if ((this.condition & CookingSchool.EqualityCondition.GreaterThan) > 0)
-				condition |= CS.GUI.PlayerStats.Me.fame > targetFame;
+				condition |= PlayerStats.Me.fame > targetFame;
 			if ((this.condition & CookingSchool.EqualityCondition.LessThan) > 0)
-				condition |= CS.GUI.PlayerStats.Me.fame < targetFame;
+				condition |= PlayerStats.Me.fame < targetFame;
 
 			if (condition)
 				FinishQuests();

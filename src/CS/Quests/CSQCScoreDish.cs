@@ -2,6 +2,7 @@ using CS.CookingSchool;
 using Recipes;
 using UnityEngine;
 using System.Linq;
+using WI;
 
 namespace CS.Quests
 {

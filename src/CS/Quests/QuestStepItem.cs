@@ -109,7 +109,7 @@ namespace CS.Quests
                 }
             }
 
-            Coroutines.StartWaitForNextFrame(() => // because AutoLocalizedTextMeshProUGUI from header gets initiated later than OnEnable, if we use DescriptionID directly the text from quest prefab and not from quest dictionary is shown
+            Game.Coroutines.StartWaitForNextFrame(() => // because AutoLocalizedTextMeshProUGUI from header gets initiated later than OnEnable, if we use DescriptionID directly the text from quest prefab and not from quest dictionary is shown
             {
                 ReloadDescription("");
             });
@@ -138,7 +138,7 @@ namespace CS.Quests
             // Only one reveal coroutine runs per step. Items added while it runs are picked up by
             // its loop.
             if (!isAppearing)
-                Coroutines.StartCoroutine(ShowQuests());
+                Game.Coroutines.StartCoroutine(ShowQuests());
         }
 
         IEnumerator ShowQuests()

@@ -227,7 +227,7 @@ namespace CS.Quests
             // Stops a pending deactivation, so a Hide followed quickly by Show does not switch the
             // object off once the alpha reaches zero.
             if (disactivation != null)
-                Coroutines.StopCoroutine(disactivation);
+                Game.Coroutines.StopCoroutine(disactivation);
 
             gameObject.SetActive(true);
 
@@ -249,7 +249,7 @@ namespace CS.Quests
             Visible = false;
             // Update lowers panelFader.alpha while Visible is false. This coroutine only waits for
             // that fade to reach 0 and then deactivates the object.
-            disactivation = Coroutines.StartCoroutine(DisactivateRoutine());
+            disactivation = Game.Coroutines.StartCoroutine(DisactivateRoutine());
         }
 
         IEnumerator DisactivateRoutine()
@@ -373,10 +373,10 @@ namespace CS.Quests
         void ShowActive(bool active)
         {
             if (animation != null)
-                Coroutines.StopCoroutine(animation);
+                Game.Coroutines.StopCoroutine(animation);
             // Only one transition runs at a time. A new one starts from the current mid-animation
             // values instead of jumping.
-            animation = Coroutines.StartCoroutine(ShowActive(active, animationDuration));
+            animation = Game.Coroutines.StartCoroutine(ShowActive(active, animationDuration));
         }
 
         IEnumerator ShowActive(bool active, float time)

@@ -102,16 +102,16 @@ namespace CS.Timer
         {
             if (Game.Input.JoystickControl)
             {
-                if (Game.Input.TimerMinutesUp.GetButtonDown(keyConfigurationAction: key_rotateLeft))
+                if (Game.Input.TimerMinutesUp.GetButtonDown(true, key_rotateLeft))
                     Set(true);
-                else if (Game.Input.TimerSecondsUp.GetButtonDown(keyConfigurationAction: key_rotateRight))
+                else if (Game.Input.TimerSecondsUp.GetButtonDown(true, key_rotateRight))
                     Set(false);
             }
             else
             {
-                if (Game.Input.TimerMinutesUp.GetButtonDown(keyConfigurationAction: key_rotateLeft))
+                if (Game.Input.TimerMinutesUp.GetButtonDown(true, key_rotateLeft))
                     Set(true);
-                else if (Game.Input.SpecialAction.GetButtonDown(keyConfigurationAction: key_rotateRight))
+                else if (Game.Input.SpecialAction.GetButtonDown(true, key_rotateRight))
                     Set(false);
             }
         }
@@ -147,7 +147,7 @@ namespace CS.Timer
                 HandleInput();
 
                 // Resetting with zero also raises OnEnd through the RemainingTime setter.
-                if (Game.Input.WalkRun.GetButtonDown(keyConfigurationAction: "DLC_CC_UI_ovenreset"))
+                if (Game.Input.WalkRun.GetButtonDown(true, "DLC_CC_UI_ovenreset"))
                     ResetCounting(0);
             }
             

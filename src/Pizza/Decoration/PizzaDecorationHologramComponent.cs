@@ -2,11 +2,8 @@ using System;
 using UnityEngine;
 
 using Pizza;
-using Pizza.ScriptableData;
 using LanleTix;
-using CS.Input;
 using CS.GUI;
-using CSMapEditor;
 
 namespace Pizza.Decoration
 {

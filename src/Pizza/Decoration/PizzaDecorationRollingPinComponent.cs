@@ -2,8 +2,6 @@ using System;
 using UnityEngine;
 
 using Pizza;
-using Utilities;
-using ViewUtilities;
 
 namespace Pizza.Decoration
 {

@@ -1,5 +1,4 @@
 using System;
-using CS.Common;
 using DarkTonic.MasterAudio;
 using DG.Tweening;
 using UnityEngine;

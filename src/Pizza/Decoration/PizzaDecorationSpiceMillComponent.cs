@@ -1,4 +1,3 @@
-using CS.Common;
 using DG.Tweening;
 using System;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Clockwork.GamingPlatform.Platform;
 using System;
 using UnityEngine;
 using LanleTix;

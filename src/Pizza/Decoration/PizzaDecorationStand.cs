@@ -1,4 +1,3 @@
-using Clockwork.GamingPlatform.Platform;
 using UnityEngine;
 
 namespace Pizza.Decoration

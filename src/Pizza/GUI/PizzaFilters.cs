@@ -4,7 +4,6 @@ using System.Linq;
 using CS.GUI;
 using DG.Tweening;
 using Pizza.GUI.PhoneUI;
-using Pizza.Products;
 using Rewired;
 using TMPro;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using ScriptableObjectsData.Recipes;
 using LanleTix;
 
 namespace Recipes.Scoring

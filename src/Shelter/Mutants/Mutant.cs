@@ -272,7 +272,7 @@ namespace Shelter.Mutants
 			{
 				IsSupposedToHideDueToLure = true;
 			}
-			BehaviorTree behA = this.behaviorTree as BehaviorTree;
+			BehaviorDesigner.Runtime.BehaviorTree behA = this.behaviorTree as BehaviorDesigner.Runtime.BehaviorTree;
 			if (behA != null)
 			{
 				behA.SendEvent(HIDE_DUE_TO_LURE_EVENT_NAME);
@@ -378,7 +378,7 @@ namespace Shelter.Mutants
 				}
 				else
 				{
-					BehaviorTree behA = this.behaviorTree as BehaviorTree;
+					BehaviorDesigner.Runtime.BehaviorTree behA = this.behaviorTree as BehaviorDesigner.Runtime.BehaviorTree;
 					if (behA != null)
 					{
 						behA.SendEvent(GOT_DAMAGE);

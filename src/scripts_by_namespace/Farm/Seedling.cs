@@ -1,5 +1,4 @@
 using DarkTonic.MasterAudio;
-using Shelter.GUI.KitchenGUI;
 using UnityEngine;
 
 namespace Shelter.Farm

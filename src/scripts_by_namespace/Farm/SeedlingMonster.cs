@@ -1,7 +1,5 @@
 using System.Collections;
 using DarkTonic.MasterAudio;
-using Shelter.GUI.Common;
-using Shelter.UI;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

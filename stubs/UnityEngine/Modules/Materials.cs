@@ -75,6 +75,15 @@ namespace UnityEngine
 		private static readonly HashSet<string> globalKeywords = new HashSet<string>();
 		private readonly HashSet<int> declared = new HashSet<int>();
 
+		static Shader()
+		{
+			EngineLoop.OnReset += () =>
+			{
+				globals.values.Clear();
+				globalKeywords.Clear();
+			};
+		}
+
 		public Shader()
 		{
 		}

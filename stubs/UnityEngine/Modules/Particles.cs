@@ -1237,7 +1237,7 @@ namespace UnityEngine
 			get { return Math.Max(0f, settings.startLifetime.Max); }
 		}
 
-		private void Update()
+		private void Refresh()
 		{
 			if (!playing)
 			{
@@ -1277,7 +1277,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				Update();
+				Refresh();
 				return playing && !paused;
 			}
 		}
@@ -1286,7 +1286,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				Update();
+				Refresh();
 				return playing && emitting && !paused;
 			}
 		}
@@ -1295,7 +1295,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				Update();
+				Refresh();
 				return !playing;
 			}
 		}

@@ -1576,8 +1576,19 @@ namespace UnityEngine
 		public const int AllLayers = -1;
 
 		private static readonly HashSet<long> ignoredPairs = new HashSet<long>();
-		private static readonly Dictionary<Collider, List<Collider>> ignoredByCollider = new Dictionary<Collider, List<Collider>>();
 		private static readonly bool[,] ignoredLayers = new bool[32, 32];
+
+		static Physics()
+		{
+			EngineLoop.OnReset += () =>
+			{
+				ignoredPairs.Clear();
+				Array.Clear(ignoredLayers, 0, ignoredLayers.Length);
+				gravity = new Vector3(0f, -9.81f, 0f);
+				queriesHitTriggers = true;
+				queriesHitBackfaces = false;
+			};
+		}
 
 		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 		public static int defaultSolverIterations { get; set; } = 6;

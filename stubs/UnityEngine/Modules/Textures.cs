@@ -960,6 +960,18 @@ namespace UnityEngine
 	public class RenderTexture : Texture
 	{
 		private static readonly List<RenderTexture> pool = new List<RenderTexture>();
+
+		static RenderTexture()
+		{
+			EngineLoop.OnReset += () =>
+			{
+				lock (pool)
+				{
+					pool.Clear();
+				}
+				active = null;
+			};
+		}
 		private Color[] pixels;
 		private RenderTextureDescriptor desc;
 		private bool created;

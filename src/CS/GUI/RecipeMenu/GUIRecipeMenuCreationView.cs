@@ -6,6 +6,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using WI;
 
 namespace CS.GUI.RecipeMenu
 {
@@ -157,7 +158,7 @@ namespace CS.GUI.RecipeMenu
                 }
             }
 
-            if (Game.Input.RecipeMenuJumpToFilters.GetButtonDown(customHintLocKey: "custom_menu_jump_to_filters",
+            if (Game.Input.RecipeMenuJumpToFilters.GetButtonDown(true, "custom_menu_jump_to_filters",
                                                    customPrefab: customPrefab,
                                                    customParent: customParent,
                                                    enableDefaultKeyboardCheck: true))
@@ -169,8 +170,7 @@ namespace CS.GUI.RecipeMenu
             else
             {
                 if (availableRecipesPanel.AnyFilterActive &&
-                    Game.Input.RecipeMenuRemoveFilters.GetButtonDown(
-                        customHintLocKey: "custom_menu_clear_filters",
+                    Game.Input.RecipeMenuRemoveFilters.GetButtonDown(true, "custom_menu_clear_filters",
                         customPrefab: customPrefab,
                         customParent: customParent,
                         enableDefaultKeyboardCheck: true))

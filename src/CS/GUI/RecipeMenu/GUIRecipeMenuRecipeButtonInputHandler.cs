@@ -91,7 +91,7 @@ namespace CS.GUI.RecipeMenu
 
             if (hasUpgrade || isVersionSwitchable)
             {
-                if (Game.Input.RecipeLevelChanged.GetButtonDown(customHintLocKey: "ui_customMenu_hint_swap",
+                if (Game.Input.RecipeLevelChanged.GetButtonDown(true, "ui_customMenu_hint_swap",
                                                                 customPrefab: customPrefab,
                                                                 customParent: customParent))
                 {
@@ -105,7 +105,7 @@ namespace CS.GUI.RecipeMenu
                 return;
             }
 
-            if (Game.Input.RecipeMoreDetails.GetButtonDown(customHintLocKey: "ui_customMenu_hint_see",
+            if (Game.Input.RecipeMoreDetails.GetButtonDown(true, "ui_customMenu_hint_see",
                                                            customPrefab: customPrefab,
                                                            customParent: customParent))
             {
@@ -133,7 +133,7 @@ namespace CS.GUI.RecipeMenu
                     ? "ui_customMenu_hint_remove"
                     : "ui_customMenu_hint_add";
 
-                if (Game.Input.RecipeSelected.GetButtonDown(customHintLocKey: keyLocKey,
+                if (Game.Input.RecipeSelected.GetButtonDown(true, keyLocKey,
                                                         customPrefab: customPrefab,
                                                         customParent: customParent))
                 {
@@ -149,7 +149,7 @@ namespace CS.GUI.RecipeMenu
             if (!recipeMenuSelectionButton.IsAvailableForMenu)
             {
                 if (recipeMenuSelectionButton.BuyRecipeButton.recipe.CanAfford()
-                    && Game.Input.RecipeBuy.GetButtonDown(customHintLocKey: "ui_customMenu_hint_buy",
+                    && Game.Input.RecipeBuy.GetButtonDown(true, "ui_customMenu_hint_buy",
                                                         customPrefab: customPrefab,
                                                         customParent: customParent))
                 {
@@ -163,7 +163,7 @@ namespace CS.GUI.RecipeMenu
                     .GetRecipesByContentID(LanleTix.Singleton<GameManager>.Me.CurrentContentIDs)
                     .FirstOrDefault(x => x.ID == recipeMenuSelectionButton.Recipe.UpgradeID).CanBeUnlocked())
                 {
-                    if (Game.Input.RecipeBuy.GetButtonDown(customHintLocKey: "ui_customMenu_hint_upgradeDish",
+                    if (Game.Input.RecipeBuy.GetButtonDown(true, "ui_customMenu_hint_upgradeDish",
                         customPrefab: customPrefab,
                         customParent: customParent))
                     {
@@ -181,7 +181,7 @@ namespace CS.GUI.RecipeMenu
 
             if (hasUpgrade || isVersionSwitchable)
             {
-                if (Game.Input.RecipeLevelChanged.GetButtonDown(customHintLocKey: "ui_customMenu_hint_swap",
+                if (Game.Input.RecipeLevelChanged.GetButtonDown(true, "ui_customMenu_hint_swap",
                                                                 customPrefab: customPrefab,
                                                                 customParent: customParent,
                                                                 enableDefaultKeyboardCheck: true))
@@ -191,7 +191,7 @@ namespace CS.GUI.RecipeMenu
             }
 
             // Details open on button release rather than press.
-            if (Game.Input.RecipeMoreDetails.GetButtonUp(customHintLocKey: "ui_customMenu_hint_see",
+            if (Game.Input.RecipeMoreDetails.GetButtonUp(true, "ui_customMenu_hint_see",
                                                           customPrefab: customPrefab,
                                                           customParent: customParent,
                                                           enableDefaultKeyboardCheck: true))

@@ -188,8 +188,7 @@ namespace CS.GUI.RecipeMenu
             if (!removeDishButton.interactable)
                 return;
 
-            if (Game.Input.RecipeSelected.GetButtonDown(
-                                                        customHintLocKey: "ui_customMenu_hint_remove",
+            if (Game.Input.RecipeSelected.GetButtonDown(true, "ui_customMenu_hint_remove",
                                                         customPrefab: customPrefab,
                                                         customParent: customParent)
                 && GUIKitchen.Me.BasicCustomMenu.GUIRecipeMenuCreationView.CanModifySelectedList)
@@ -203,8 +202,7 @@ namespace CS.GUI.RecipeMenu
                     ? "ui_customMenu_hint_toggleDishOfTheDay_off"
                     : "ui_customMenu_hint_toggleDishOfTheDay_on";
 
-                if (Game.Input.SelectDishOfTheDay.GetButtonDown(
-                                                                 customHintLocKey: keyLocKey, customPrefab: customPrefab, customParent: customParent))
+                if (Game.Input.SelectDishOfTheDay.GetButtonDown(true, keyLocKey, customPrefab: customPrefab, customParent: customParent))
                 {
                     SetDishOfTheDay();
                 }

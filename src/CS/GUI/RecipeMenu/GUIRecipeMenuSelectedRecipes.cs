@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Navigation = UnityEngine.UI.Navigation;
+using WI;
 
 namespace CS.GUI.RecipeMenu
 {

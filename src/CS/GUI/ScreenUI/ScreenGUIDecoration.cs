@@ -4,6 +4,7 @@ using Rewired;
 using UnityEngine;
 using UnityEngine.UI;
 using LanleTix;
+using WI;
 
 namespace CS.GUI.ScreenUI
 {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using LanleTix;
+using WI;
 
 namespace CS.GUI.ScreenUI {
 	public class ScreenGUIRecipes : ScreenGUIWindowBase {

@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using LanleTix;
+using WI;
 
 namespace CS.GUI.ScreenUI
 {

@@ -5,6 +5,7 @@ using CS.GUI.Popups;
 using UnityEngine;
 using UnityEngine.UI;
 using LanleTix;
+using WI;
 
 namespace CS.GUI.ScreenUI
 {

@@ -5,6 +5,7 @@ using CS.GUI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using LanleTix;
 
 namespace CS.GUI.TV
 {

@@ -1,6 +1,7 @@
 using CS.GUI;
 using UnityEngine;
 using UnityEngine.UI;
+using LanleTix;
 
 namespace CS.GUI.TV
 {

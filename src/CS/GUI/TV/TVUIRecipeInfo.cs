@@ -76,7 +76,7 @@ namespace CS.GUI.TV
 		{
 			// The fitters get one second to lay out the new content before they are turned off
 			// again.
-			Coroutines.StartCoroutine(DisableFitterAfterTime());
+			Game.Coroutines.StartCoroutine(DisableFitterAfterTime());
 
 			Recipe = r;
 			// Clear runs after Recipe is set and before new components spawn, so rows from the

@@ -31,7 +31,7 @@ namespace CS.GUI.TV
 				contentFitter.enabled = value;
 				if (contentFitter.enabled)
 				{
-					Coroutines.StartWaitForSeconds(SaveAndDisableContentFitter, 0.1f);
+					Game.Coroutines.StartWaitForSeconds(SaveAndDisableContentFitter, 0.1f);
 				}
 			}
 		}

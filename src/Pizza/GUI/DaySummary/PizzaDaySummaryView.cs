@@ -5,6 +5,7 @@ namespace Pizza.GUI.DaySummary
     using UnityEngine;
     using UnityEngine.UI;
     using LanleTix;
+    using WI;
 
     /// <summary>
     /// End-of-day window; closing it either leads into the custom menu or fades out and sets Ended.

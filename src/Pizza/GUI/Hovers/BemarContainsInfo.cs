@@ -1,4 +1,3 @@
-using CS.Animals;
 using UnityEngine;
 using UnityEngine.UI;
 

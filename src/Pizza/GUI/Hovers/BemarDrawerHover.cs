@@ -1,7 +1,5 @@
 using CS.GUI;
-using CS.Pizza.Decoration;
 using Pizza.Decoration;
-using Pizza.Pstop;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

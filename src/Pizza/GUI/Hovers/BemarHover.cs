@@ -1,6 +1,4 @@
 using CS.GUI;
-using CS.Pizza.Decoration;
-using Pizza.Pstop;
 using System;
 using System.Collections.Generic;
 using System.Linq;

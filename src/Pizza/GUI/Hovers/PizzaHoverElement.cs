@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Rewired.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

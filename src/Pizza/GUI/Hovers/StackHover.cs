@@ -50,7 +50,7 @@ namespace Pizza.GUI.Hovers
         {
             // Sandbox mode and free stacks hide the price objects and return before priceText is
             // set.
-            if (Game.GameManager.GameState.HasFlag(GameState.Sandbox) || content.Cost == 0)
+            if (GameManager.Me.GameState.HasFlag(GameState.Sandbox) || content.Cost == 0)
             {
                 toTurnOffOnSandbox.ForEach(dataObj =>
                 {

@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using Unity.BC.GamingPlatform;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Baking.GUI.PhoneUI;
-using EditorAttributes;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Baking.GUI.PhoneUI;
-using EditorAttributes;
 using Rewired;
 using UnityEngine;
 using UnityEngine.EventSystems;

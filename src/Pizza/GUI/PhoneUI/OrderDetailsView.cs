@@ -1,6 +1,5 @@
 using System.Linq;
 using Baking.GUI.PhoneUI;
-using EditorAttributes;
 using Rewired;
 using TMPro;
 using UnityEngine;

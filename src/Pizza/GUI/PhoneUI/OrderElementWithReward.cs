@@ -1,4 +1,3 @@
-using EditorAttributes;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using System.Linq;
-using EditorAttributes;
 using UnityEngine;
 using UnityEngine.UI;
 

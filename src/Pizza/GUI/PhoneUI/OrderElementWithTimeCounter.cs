@@ -1,4 +1,3 @@
-using EditorAttributes;
 using UnityEngine;
 using UnityEngine.UI;
 using LanleTix;

@@ -7,7 +7,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using TMPro;
-using Unity.BC.GamingPlatform;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,4 +1,3 @@
-using Assets.Scripts.Shop;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -65,7 +64,7 @@ namespace Assets.Scripts.UI.Editor
         /// </summary>
         public static ProductGroup GetProductGroup(int id)
         {
-            return Products.AllProducts.FirstOrDefault(x => x.id == id);
+            return Game.Configurations.Common.Products.AllProducts.FirstOrDefault(x => x.id == id);
         }
     }
 }

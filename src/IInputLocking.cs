@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a stand that blocks kitchen clicks while it is the locked stand.
+/// </summary>
+public interface IInputLocking
+{
+}
