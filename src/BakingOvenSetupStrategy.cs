@@ -1,4 +1,5 @@
 using System;
+using Baking;
 using Baking.GUI;
 using Baking.GUI.PhoneUI;
 using Rewired;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
+using LanleTix;
 
 /// <summary>
 /// Keeps at least one box of stuff in the scene, respawning one at a remembered start position when

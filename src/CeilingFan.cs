@@ -90,7 +90,7 @@ public class CeilingFan : MonoBehaviour
 
     protected virtual void Update()
     {
-        if (fanDestructibleBase != null && fanDestructibleBase.actualState == DestructibleBase.States.Broken)
+        if (fanDestructibleBase != null && fanDestructibleBase.actualState == DestructibleBase.States.destroyed)
             return;
 
         // Input rises by one per second when switched on and falls when off, so the fan speeds up
@@ -127,7 +127,7 @@ public class CeilingFan : MonoBehaviour
     private void UpdateLightState( DestructibleBase.States fanDestructibleState )
     {
         // A broken fan forces the light off whatever the switch says.
-        if (fanDestructibleBase != null && fanDestructibleState == DestructibleBase.States.Broken)
+        if (fanDestructibleBase != null && fanDestructibleState == DestructibleBase.States.destroyed)
         {
             lightSwitch.Sw_OnSwitchOff();
             return;

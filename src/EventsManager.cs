@@ -6,6 +6,7 @@ using System.Linq;
 using CS.GUI;
 using CS.CookingSchool;
 using WI;
+using LanleTix;
 
 public class EventsManager : LanleTix.Singleton<EventsManager>
 {

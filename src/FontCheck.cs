@@ -72,14 +72,14 @@ public class FontCheck : MonoBehaviour
 
         Text[] toCheck;
 
-        if (textType != TextType.UITextOnly)
+        if (textType != TextType.Unity_Text)
             toCheck = Resources.FindObjectsOfTypeAll<AutoLocalizedText>();
         else
             toCheck = Resources.FindObjectsOfTypeAll<Text>();
 
         foreach (var textComp in toCheck)
         {
-            if (textType == TextType.UITextOnly && textComp is AutoLocalizedText)
+            if (textType == TextType.Unity_Text && textComp is AutoLocalizedText)
                 continue;
 
             if (!res.ContainsKey(textComp.font.name))
@@ -108,14 +108,14 @@ public class FontCheck : MonoBehaviour
 
         Text[] toCheck;
 
-        if (textType != TextType.UITextOnly)
+        if (textType != TextType.Unity_Text)
             toCheck = objectToCheck.GetComponentsInChildren<AutoLocalizedText>(true);
         else
             toCheck = objectToCheck.GetComponentsInChildren<Text>(true);
 
         foreach (var textComp in toCheck)
         {
-            if (textType == TextType.UITextOnly && textComp is AutoLocalizedText)
+            if (textType == TextType.Unity_Text && textComp is AutoLocalizedText)
                 continue;
 
             if (!res.ContainsKey(textComp.font.name))

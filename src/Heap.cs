@@ -90,6 +90,11 @@ public partial class Heap<T> where T : IHeapItem<T>
         }
     }
 
+    bool IsRightChildWithHigherPriority(int childLeftIndex, int childRightIndex)
+    {
+        return childRightIndex < Count && items[childLeftIndex].CompareTo(items[childRightIndex]) < 0;
+    }
+
     int GetParentIndex(T item)
     {
         return (item.Index - 1) / 2;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DarkTonic.MasterAudio;
 using UnityEngine;
+using LanleTix;
 
 /// <summary>
 /// A container that pours its product as a particle stream while its lowest spawn point sits below

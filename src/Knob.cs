@@ -58,22 +58,22 @@ public class Knob : Clickable
         {
             // The else-if means one press turns the knob by at most one step per frame, with left
             // taking precedence.
-            if (Game.Input.TimerMinutesUp.GetButtonDown(xOne: true, key_rotateLeft))
+            if (Game.Input.TimerMinutesUp.GetButtonDown(true, key_rotateLeft))
             {
                 SwitchComponent.ChangeMode(true);
             }
-            else if (Game.Input.TimerSecondsUp.GetButtonDown(xOne: true, key_rotateRight))
+            else if (Game.Input.TimerSecondsUp.GetButtonDown(true, key_rotateRight))
             {
                 SwitchComponent.ChangeMode(false);
             }
         }
         else
         {
-            if (Game.Input.TimerMinutesUp.GetButtonDown(xOne: true, key_rotateLeft))
+            if (Game.Input.TimerMinutesUp.GetButtonDown(true, key_rotateLeft))
             {
                 SwitchComponent.ChangeMode(true);
             }
-            else if (Game.Input.SpecialAction.GetButtonDown(xOne: true, key_rotateRight))
+            else if (Game.Input.SpecialAction.GetButtonDown(true, key_rotateRight))
             {
                 SwitchComponent.ChangeMode(false);
             }

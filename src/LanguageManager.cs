@@ -136,7 +136,7 @@ public class LanguageManager : Singleton<LanguageManager>
 
         // The cache file name is a hash of the language name, so any language string yields a
         // valid file name.
-        var dataPath = Path.Combine(Application.persistentDataPath, Extensions.MD5(lang));
+        var dataPath = Path.Combine(Application.persistentDataPath, LanleTix.Extensions.MD5(lang));
 
         yield return DownloadData
         (

@@ -29,14 +29,14 @@ public class LightSetManager : MonoBehaviour, ISaveable
 
     private void Awake()
     {
-        GameServices kitchenServices = Game.KitchenServices;
+        KitchenServices kitchenServices = Game.KitchenServices;
         kitchenServices?.ObjectContainer?.RegisterObject(this);
         Game.SaveLoadManager.RegisterToSave(this);
     }
 
     private void OnDestroy()
     {
-        GameServices kitchenServices = Game.KitchenServices;
+        KitchenServices kitchenServices = Game.KitchenServices;
         kitchenServices?.ObjectContainer?.UnRegisterObject(this);
         Game.SaveLoadManager.UnregisterFromSave(this);
     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using UnityEngine;
+using LanleTix;
 using static Configuration.BakingProductsStatsConfigurationNode;
 using static Container;
 using static UnityEngine.ParticleSystem;

@@ -152,7 +152,7 @@ public class MoveBetweenTransforms : MonoBehaviour
     private void Update()
     {
 		// Input is read only while this object is hovered and not moving.
-		if (KitchenInput.CurrentHovered == this && !isMoving)
+		if (Game.KitchenServices.KitchenInput.CurrentHovered == this && !isMoving)
 		{
 			if (Game.Input.SpecialAction.GetButtonDown(true, "move_decoration_drawer"))
 			{

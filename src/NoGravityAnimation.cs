@@ -41,7 +41,7 @@ public class NoGravityAnimation : MonoBehaviour
 
         // This uses a shared coroutine runner, not this object's, so the child routines keep
         // running after Hide deactivates the object.
-        Coroutines.StartCoroutine(Show());
+        Game.Coroutines.StartCoroutine(Show());
     }
 
     private IEnumerator Show()
@@ -50,10 +50,10 @@ public class NoGravityAnimation : MonoBehaviour
         float startTime = Time.unscaledTime;
         float currTime = startTime;
 
-        Coroutines.StartCoroutine(ShowBg());
-        Coroutines.StartCoroutine(ShowText());
-        Coroutines.StartCoroutine(ShowBlink());
-        Coroutines.StartCoroutine(ShowStar());
+        Game.Coroutines.StartCoroutine(ShowBg());
+        Game.Coroutines.StartCoroutine(ShowText());
+        Game.Coroutines.StartCoroutine(ShowBlink());
+        Game.Coroutines.StartCoroutine(ShowStar());
 
         do
         {

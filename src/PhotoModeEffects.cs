@@ -496,8 +496,8 @@ public class PhotoModeEffects : Singleton<PhotoModeEffects>
 		byte[] array = tex.EncodeToJPG(90);
 		string path = Game.Saves.BaseGameDataDirectory + "\\Screenshots";
 		string fileName = prefix + "screen." + DateTime.Now.ToString("yyyy-MM-dd.HH-mm-ss-ff");
-		SaveLoadManager.CreateDirectoryIfNotExist(path);
-		string text = path + "\\" + fileName + SaveLoadManager.ScreenshotExtension;
+		Game.SaveLoadManager.CreateDirectoryIfNotExist(path);
+		string text = path + "\\" + fileName + Game.SaveLoadManager.ScreenshotExtension;
 		Debug.Log("SCREENSHOT SAVED TO " + text);
 		try
 		{

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Baking;
-using I2.Loc;
 using UnityEngine;
 
 /// <summary>

@@ -3,6 +3,7 @@ using UnityEngine;
 
 using DG.Tweening;
 using LanleTix;
+using Assets.Scripts.UI.Editor;
 
 /// <summary>
 /// Shrinks a part as its quantity melts away, sends the melted fluid into a container or stains the

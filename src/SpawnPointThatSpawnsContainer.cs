@@ -10,6 +10,6 @@ public class SpawnPointThatSpawnsContainer : SpawnPoint
     {
         base.Start();
         
-        KitchenServices.ObjectsFactory.CreateContainer(idToCreate, this, false, false, false); 
+        Game.KitchenServices.ObjectsFactory.CreateContainer(idToCreate, this, false, false, false); 
     }
 }

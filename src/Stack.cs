@@ -32,9 +32,9 @@ public class Stack : SpawnPoint, ICost
                 case StackType.Product:
                     return 0;
                 case StackType.Container:
-                    return Configurations.Common.Prices.GetPrice(idToCreate, AssetBundleType.CONTAINERS);
+                    return Game.Configurations.Common.Prices.GetPrice(idToCreate, AssetBundleType.CONTAINERS);
                 case StackType.Dummy:
-                    return Configurations.Common.Prices.GetPrice(idToCreate, AssetBundleType.DUMMY);
+                    return Game.Configurations.Common.Prices.GetPrice(idToCreate, AssetBundleType.DUMMY);
                 default:
                     return 0;
             }
@@ -62,7 +62,7 @@ public class Stack : SpawnPoint, ICost
                     didGetPayment = true;
                 }
 
-                Container container = KitchenServices.ObjectsFactory.CreateContainer(idToCreate, this, false, didGetPayment, false);
+                Container container = Game.KitchenServices.ObjectsFactory.CreateContainer(idToCreate, this, false, didGetPayment, false);
                 ActionsManager.Me.Pick(container);
                 
                 MasterAudio.PlaySound3DAtTransform(customPickSound, transform);
@@ -87,7 +87,7 @@ public class Stack : SpawnPoint, ICost
             }
             else if (type == StackType.Dummy)
             {
-                DummyMovable dummyMovable = KitchenServices.ObjectsFactory.CreateDummy(idToCreate, this, false, true);
+                DummyMovable dummyMovable = Game.KitchenServices.ObjectsFactory.CreateDummy(idToCreate, this, false, true);
                 ActionsManager.Me.Pick(dummyMovable);
             }
         }

@@ -39,7 +39,7 @@ public class StandLockStrategy : BaseContextStrategy
 		if (Mathf.Approximately(Context_ForceCreateTemporaryStand, 0f) && 
 			((_dstClickable as ProductPart) == null && 
 				(_dstClickable as Stand) == null && 
-				DestData.GetComponent<BakingOvenController>() == null && 
+				DestData.GetComponent<Baking.BakingOvenController>() == null && 
 				(_dstClickable as Skewer == null) && 
 				_dstClickable as CookingNinjaMinigameTrigger == null
 		    ))

@@ -82,6 +82,6 @@ public class UIBakingContentUnlockControl : MonoBehaviour
 
     private bool HasEnoughBakePointsForUnlock()
     {
-        return Services.GetService<BakingService>().ContentUnlock.HasEnoughBakePointsToUnlock(UnlockType, UnlockID);
+        return Game.Services.GetService<BakingService>().ContentUnlock.HasEnoughBakePointsToUnlock(UnlockType, UnlockID);
     }
 }

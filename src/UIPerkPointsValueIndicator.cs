@@ -24,7 +24,7 @@ public class UIPerkPointsValueIndicator : MonoBehaviour
     protected virtual void OnEnable()
     {
         // Without a BakingService nothing is subscribed, but the label is still drawn.
-        if (Services.TryGetService<BakingService>(out var bakingService))
+        if (Game.Services.TryGetService<BakingService>(out var bakingService))
         {
             bakingService.PlayerStats.PerkPointsChanged += HandleOnPerkPointsChanged;
             bakingService.PlayerStats.OnStatsLoaded += HandleOnStatsLoaded;
@@ -43,7 +43,7 @@ public class UIPerkPointsValueIndicator : MonoBehaviour
 
     protected virtual void OnDisable()
     {
-        if (Services.TryGetService<BakingService>(out var bakingService))
+        if (Game.Services.TryGetService<BakingService>(out var bakingService))
         {
             bakingService.PlayerStats.PerkPointsChanged -= HandleOnPerkPointsChanged;
             bakingService.PlayerStats.OnStatsLoaded -= HandleOnStatsLoaded;
@@ -56,12 +56,12 @@ public class UIPerkPointsValueIndicator : MonoBehaviour
 
         if (addSpacingInBigNumbers)
         {
-            moneyText = PresentationUtils.FormatPriceWithSpaces(Services.GetService<BakingService>().PlayerStats.PerkPoints);
+            moneyText = PresentationUtils.FormatPriceWithSpaces(Game.Services.GetService<BakingService>().PlayerStats.PerkPoints);
         }
         else
         {
             // When the service or its stats are missing, this path shows "0".
-            moneyText = Services.GetService<BakingService>()?.PlayerStats?.PerkPoints.ToString("F0") ?? "0";
+            moneyText = Game.Services.GetService<BakingService>()?.PlayerStats?.PerkPoints.ToString("F0") ?? "0";
         }
 
         if (perkPointsLabel != null)

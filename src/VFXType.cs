@@ -15,6 +15,7 @@
 [EnumSubmenu("Sushi", 901, 1000)]
 public enum VFXType
 {
+	None = -1,
 	#region Powders
 	#region Spice
 	/// <summary>

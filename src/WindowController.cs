@@ -145,7 +145,7 @@ public class WindowController : Singleton<WindowController>, ISaveable
 		// Applies the last static quality at once; Start replaces it with the preset when a
 		// QualityManager exists.
 		SetQuality(SelectedQuality);
-		SaveLoadManager.RegisterToSave(this);
+		Game.SaveLoadManager.RegisterToSave(this);
 	}
 
 	private void Start()
@@ -162,7 +162,7 @@ public class WindowController : Singleton<WindowController>, ISaveable
 		if (me == this)
 		{
 			me = null;
-			SaveLoadManager.UnregisterFromSave(this);
+			Game.SaveLoadManager.UnregisterFromSave(this);
 		}
 	}
 
@@ -201,7 +201,7 @@ public class WindowController : Singleton<WindowController>, ISaveable
 				MasterAudio.PlaySound3DAtTransformAndForget("WindowCollision", base.transform);
 			}
 			timeOfLastHit = Time.time;
-			KitchenServices.KitchenInput.ForceFeedbackImpulse(num / 4f, 0.3f);
+			Game.KitchenServices.KitchenInput.ForceFeedbackImpulse(num / 4f, 0.3f);
 		}
 	}
 

@@ -449,7 +449,7 @@ namespace Baking
             
             // When stock is above 10 portions and cake is dominant, the guest count equals the
             // biggest stack's portions, floored.
-            if (BakingCheckoutAnalyzer.GetDominant(checkoutCakes) == BakingCheckout.CakesType.Cake)
+            if (BakingCheckoutAnalyzer.GetDominant(checkoutCakes) == IdentifyCakeTypesByClient.Cake)
                 return Mathf.FloorToInt(BakingCheckoutAnalyzer.FindBiggestCake(checkoutCakes).WholeStackCurrentPortionCount);
             
             // Gives 5 to 14 guests.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using LanleTix;
-using LanleTix.Extensions;
 
 namespace Baking
 {

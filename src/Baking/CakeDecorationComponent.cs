@@ -122,7 +122,7 @@ namespace Baking
         {
             Dictionary<string, float> hashtags = new Dictionary<string, float>();
 
-            foreach (BakingHashtag hashtag in Game.Configurations.Baking.Products.FindProductHashtags(cakeID) ?? new List<BakingHashtag>())
+            foreach (BakingHashtag hashtag in Game.Configurations.Baking.Products.FindProductHashtags(cakeID))
             {
                 AddHashtag(hashtags, hashtag.Hashtag, hashtag.HashtagIntensity);
             }
@@ -140,11 +140,6 @@ namespace Baking
             AddHashtags(hashtags, Decorations.GetHashtags(false));
 
             return hashtags;
-        }
-
-        public override CakeSave.CakeComponentBinarySave BinarySave()
-        {
-            return null;
         }
 
         protected override CakeComponentSave CreateSaveInstance()

@@ -14,7 +14,7 @@ namespace Baking
         /// <summary>
         /// The instance of the client asset.
         /// </summary>
-        public Checkout.BakingClient client;
+        public BakingClient client;
 
         /// <summary>
         /// The number of hashtags that are flagged as MetOnCheckout and are present on the cake on checkout.
@@ -48,7 +48,7 @@ namespace Baking
         {
         }
 
-        public CakeScore(Cake cakeInstance, Checkout.BakingClient clientInstance, int metHashtags)
+        public CakeScore(Cake cakeInstance, BakingClient clientInstance, int metHashtags)
         {
             cake = cakeInstance;
             client = clientInstance;

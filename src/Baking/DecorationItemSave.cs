@@ -1,4 +1,3 @@
-using CS.SaveLoad;
 using Newtonsoft.Json;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using CS.GUI;
 using DG.Tweening;
 using UnityEngine;
-using CS.SaveLoad.DataReference;
 
 namespace Baking
 {

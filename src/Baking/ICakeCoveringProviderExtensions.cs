@@ -1,3 +1,4 @@
+using WI;
 
 namespace Baking
 {
@@ -12,7 +13,7 @@ namespace Baking
             if (provider.GetCakeCoveringDefinitionInstance() == null)
                 return false;
 
-            return PlayerStats.Me.Cash >= Prices.GetPrice(provider.GetCakeCoveringDefinitionInstance().OriginalDefinition.ID, AssetBundleType.PRODUCTS);
+            return PlayerStats.Me.Cash >= Game.Configurations.Common.Prices.GetPrice(provider.GetCakeCoveringDefinitionInstance().OriginalDefinition.ID, AssetBundleType.PRODUCTS);
         }
     }
 }

@@ -1,7 +1,6 @@
 namespace Baking
 {
     using DarkTonic.MasterAudio;
-    using Data.CloudService;
     using Newtonsoft.Json;
     using System;
     using System.Collections;

@@ -1,3 +1,4 @@
+using WI;
 using System.Collections;
 using System.Collections.Generic;
 using CS.GUI;

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using CS;
-using CS.General;
-using CS.Steam;
 using CS.GUI;
 using DarkTonic.MasterAudio;
 

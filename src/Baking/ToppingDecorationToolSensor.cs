@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using KitchenLibrary.Kitchen;
-using KitchenLibrary.General;
 
 namespace Baking
 {

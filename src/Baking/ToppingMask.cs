@@ -1,4 +1,3 @@
-using KitchenLibrary.Kitchen;
 using UnityEngine;
 
 namespace Baking

@@ -212,7 +212,7 @@ namespace Configuration
                 assetBundleNames.Add(configurationNodes[i].RecipesAssetBundleName);
             }
 
-            AssetBundles.LoadAssetBundles(assetBundleNames, RecipeAssetBundlesLoaded);
+            Game.AssetBundles.LoadAssetBundles(assetBundleNames, RecipeAssetBundlesLoaded);
         }
 
         /// <summary>
@@ -256,7 +256,7 @@ namespace Configuration
                     RecipePackageLocalizationMapping.Add(localizationMap.Key, localizationMap.Value);
             }
 
-            ContentIDGroupedRecipes[configurationNode.ContentID].AddRange(AssetBundles.LoadAllAssets<Recipe>(configurationNode.RecipesAssetBundleName));
+            ContentIDGroupedRecipes[configurationNode.ContentID].AddRange(Game.AssetBundles.LoadAllAssets<Recipe>(configurationNode.RecipesAssetBundleName));
         }
     }
 }

@@ -1,4 +1,5 @@
 using Sushi;
+using Sushi.Tutorial;
 
 using System.Collections.Generic;
 

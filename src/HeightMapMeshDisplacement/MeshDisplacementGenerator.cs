@@ -265,7 +265,7 @@ namespace HeightMapMeshDisplacement
             
 
             // All objects, ignored ones included, are baked into the new height map.
-            var vec = objectsToDisplace.Select(x => x.MeshRenderer).ToList();
+            var vec = objectsToDisplace.Select(x => (Renderer)x.MeshRenderer).ToList();
             
             if(BaseHeightMap != null)
                 Destroy(BaseHeightMap);

@@ -141,6 +141,11 @@ namespace LanleTix
 			return text.FormatColor(ColorUtility.ToHtmlStringRGBA(color));
 		}
 
+		public static bool IsNullOrEmpty(this string text)
+		{
+			return string.IsNullOrEmpty(text);
+		}
+
 		public static bool IsNotNullOrEmpty(this string text)
 		{
 			return !string.IsNullOrEmpty(text);
@@ -500,7 +505,7 @@ namespace LanleTix
 		/// Links the selectables in their order with explicit navigation: left/right when horizontal,
 		/// else up/down; with loop the last one leads back to the first.
 		/// </summary>
-		public static void SetAutoNavigation<T>(this IEnumerable<T> selectables, bool horizontal, bool loop) where T : Selectable
+		public static void SetAutoNavigation<T>(this IEnumerable<T> selectables, bool horizontal = false, bool loop = false) where T : Selectable
 		{
 			var list = new List<T>();
 			foreach (T selectable in selectables)
@@ -550,6 +555,83 @@ namespace LanleTix
 				Navigation navigation = new Navigation();
 				navigation.mode = Navigation.Mode.None;
 				selectable.navigation = navigation;
+			}
+		}
+
+		/// <summary>
+		/// Formats the text with the arguments; a text that does not fit them is returned unchanged.
+		/// </summary>
+		public static bool TryFormat(this string format, out string result, params object[] args)
+		{
+			if (format == null || args == null || args.Length == 0)
+			{
+				result = format;
+				return true;
+			}
+
+			try
+			{
+				result = string.Format(format, args);
+				return true;
+			}
+			catch (FormatException)
+			{
+				result = format;
+				return false;
+			}
+		}
+
+		/// <summary>
+		/// Gives the object and each of its children a component of type T (an existing one is
+		/// reused) and passes it to onComponent; condition, when given, picks the objects.
+		/// </summary>
+		public static void AddComponentRecursive<T>(this GameObject gameObject, Action<T> onComponent, Func<GameObject, bool> condition) where T : Component
+		{
+			if (condition == null || condition(gameObject))
+			{
+				T component = gameObject.GetComponent<T>();
+				if (component == null)
+				{
+					component = gameObject.AddComponent<T>();
+				}
+
+				onComponent?.Invoke(component);
+			}
+
+			foreach (Transform child in gameObject.transform)
+			{
+				child.gameObject.AddComponentRecursive(onComponent, condition);
+			}
+		}
+
+		/// <summary>
+		/// Removes at once every component that is none of the kept types, from the object and,
+		/// when recursive, from its children.
+		/// </summary>
+		public static void RemoveComponentsExcluding(this GameObject gameObject, Type[] keptTypes, bool recursive)
+		{
+			Component[] components = recursive ? gameObject.GetComponentsInChildren<Component>(true) : gameObject.GetComponents<Component>();
+			foreach (Component component in components)
+			{
+				if (component == null)
+				{
+					continue;
+				}
+
+				bool kept = false;
+				foreach (Type type in keptTypes)
+				{
+					if (type.IsInstanceOfType(component))
+					{
+						kept = true;
+						break;
+					}
+				}
+
+				if (!kept)
+				{
+					UnityEngine.Object.DestroyImmediate(component);
+				}
 			}
 		}
 	}

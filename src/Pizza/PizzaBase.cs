@@ -35,7 +35,7 @@ namespace Pizza
         public List<IPizzaComponent> Components { get; private set; } = new List<IPizzaComponent>();
         public List<IScorablePizzaComponent> ScorableComponents { get; private set; } = new List<IScorablePizzaComponent>();
 
-        private string ColorPizzaPropertyName => PizzaGenerator.ColorPizzaShaderVariableName;
+        private string ColorPizzaPropertyName => Game.Configurations.Pizza.PizzaGenerator.ColorPizzaShaderVariableName;
 
         public event Action PizzaLoaded;
 
@@ -229,7 +229,7 @@ namespace Pizza
 
             // Finds the material by dough type and volume level. If there is no match for the
             // dough type, the chain throws.
-            var cell = PizzaGenerator.PizzaMaterialData
+            var cell = Game.Configurations.Pizza.PizzaGenerator.PizzaMaterialData
                 .Find(x => x.DoughType == PizzaDoughStats.DoughType)
                 .PizzaMaterials.Find(x => x.volume == VolumeLevel);
 

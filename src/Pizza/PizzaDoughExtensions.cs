@@ -39,7 +39,7 @@ namespace Pizza
         /// <summary>
         /// The table read here is the mass table, which GetMass uses.
         /// </summary>
-        public static float GetDoughVolumeFromVolumeLevel(int volumeLevel, float defaultValue = 0)
+        public static float GetDoughVolumeFromVolumeLevel(this int volumeLevel, float defaultValue = 0)
         {
             var sizeData = Game.Configurations?.Pizza?.PizzaDoughInfo?.doughVolumeLevelToMass;
             if (sizeData != null && sizeData.TryGetValue(volumeLevel, out var result))

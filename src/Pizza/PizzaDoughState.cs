@@ -5,6 +5,7 @@ namespace Pizza {
     public enum PizzaDoughState {
         Pulp,
         Spoiled,
-        Perfect
+        Perfect,
+        Uncalculated
     }
 }

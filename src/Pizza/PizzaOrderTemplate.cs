@@ -175,7 +175,7 @@ namespace Pizza
             }
 
             //how many slices?
-            PizzaSizeConstants pizzaSizeConfig = PizzaOrdersConstants.GetPizzaSizeConfig(wantedPizzaSize);
+            PizzaSizeConstants pizzaSizeConfig = Game.Configurations.Pizza.Constants.PizzaOrdersConstants.GetPizzaSizeConfig(wantedPizzaSize);
 
             return new PizzaOrder(template.orderID, globalId, wantedPizzaSize, chosenDough, chosenSauce,
                 choosenIngredients, template.GetReward(wantedPizzaSize), pizzaSizeConfig != null ? pizzaSizeConfig.PossibleSlicesCount.RandomElement() : 4);

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using LanleTix;
 using DarkTonic.MasterAudio;
 using UnityEngine;
 using UnityEngine.Events;

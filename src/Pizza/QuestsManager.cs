@@ -326,6 +326,11 @@ namespace Pizza
 			bool result = true;
 			foreach (PizzaQuestCategory category in Enum.GetValues(typeof(PizzaQuestCategory)))
 			{
+				if (category == PizzaQuestCategory.Invalid)
+				{
+					continue;
+				}
+
 				result &= IsCategoryCompleted(category);
 			}
 

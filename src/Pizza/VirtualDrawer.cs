@@ -96,7 +96,7 @@ namespace Pizza
 
             // Every preset gets one empty spot per spawn point id, so later lookups by id do not
             // throw.
-            for (int i = 0; i < PizzaBemarsConstants.BemarDrawerPresetCount; i++)
+            for (int i = 0; i < Game.Configurations.Pizza.Constants.PizzaBemarsConstants.BemarDrawerPresetCount; i++)
             {
                 DrawerPreset drawerPreset = new DrawerPreset()
                 {

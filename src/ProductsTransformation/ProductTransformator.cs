@@ -2,7 +2,6 @@ using Baking;
 using BELLATIX;
 using System;
 using UnityEngine;
-using WICommons;
 using LanleTix;
 
 namespace ProductsTransformation

@@ -1,4 +1,3 @@
-using RecipesUtils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -58,7 +58,7 @@ namespace Shelter {
 
         private void TakeAmmo() {
             // Plays before the amount is worked out, after the optional delay.
-            DarkTonic.MasterAudio.MasterAudio.PlaySound3DAtTransform(ammoPickupSound, transform, delay: ammoPickupSoundDelay);
+            DarkTonic.MasterAudio.MasterAudio.PlaySound3DAtTransform(ammoPickupSound, transform, delaySoundTime: ammoPickupSoundDelay);
 
             // Takes at most SingleUseAmmo per click, e.g. 5 left with 12 per use gives 5. Only
             // held rifle ammo is increased here.

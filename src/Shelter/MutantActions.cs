@@ -4,6 +4,7 @@ using DG.Tweening.Core;
 using DG.Tweening;
 using UnityEngine;
 using LanleTix;
+using BehaviorTree;
 
 namespace Shelter
 {

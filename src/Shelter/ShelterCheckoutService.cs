@@ -8,6 +8,7 @@ using Recipes.Scoring;
 using Shelter.Requirements;
 using UnityEngine;
 using LanleTix;
+using WI;
 
 namespace Shelter
 {

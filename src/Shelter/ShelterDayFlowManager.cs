@@ -7,6 +7,7 @@ using CS.GUI.ScreenUI;
 using Shelter.GUI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using WI;
 
 namespace Shelter
 {

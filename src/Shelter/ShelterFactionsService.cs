@@ -5,6 +5,7 @@ using System.Linq;
 using Initialization;
 using Configuration;
 using Newtonsoft.Json;
+using WI;
 
 namespace Shelter
 {

@@ -1,6 +1,3 @@
-using Cysharp.Threading.Tasks;
-using EasyBuildSystem.Runtimes.Ingame.Visual;
-using MyBox;
 using UnityEngine;
 using UnityEngine.Serialization;
 

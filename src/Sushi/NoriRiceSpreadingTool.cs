@@ -1,5 +1,4 @@
 using System;
-using ch.sycoforge.Decal.Projectors.Gpu;
 using UnityEngine;
 
 namespace Sushi

@@ -1,4 +1,3 @@
-using ch.sycoforge.Decal.Projectors.Gpu;
 using UnityEngine;
 
 namespace Sushi

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Rewired;
-using LanleTix.Extensions;
+using LanleTix;
 
 namespace Sushi
 {

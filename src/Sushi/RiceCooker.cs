@@ -2,11 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Application;
 using CS.GUI;
 using Configuration;
-using Lean.Pool;
-using Sushi.Extensions;
+using LanleTix;
 using UnityEngine;
 using UnityEngine.Events;
 

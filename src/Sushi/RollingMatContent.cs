@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
-using LanleTix.Extensions;
+using LanleTix;
 using Object = UnityEngine.Object;
 
 namespace Sushi

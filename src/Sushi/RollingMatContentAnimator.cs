@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using LanleTix.Extensions;
+using LanleTix;
 using UnityEngine;
 using System;
 

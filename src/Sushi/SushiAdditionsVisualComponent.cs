@@ -1,5 +1,4 @@
 using System;
-using CS.AssetBundles;
 using JetBrains.Annotations;
 using Pizza;
 using UnityEngine;

@@ -1,5 +1,3 @@
-using CS.AssetBundles;
-using CS.Messages;
 using Pizza;
 using System.Collections.Generic;
 using UnityEngine;

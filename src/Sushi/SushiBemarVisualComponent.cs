@@ -1,4 +1,3 @@
-using CS.AssetBundles;
 using Pizza;
 using Sushi.Configuration;
 using UnityEngine;

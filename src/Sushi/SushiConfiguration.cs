@@ -1,5 +1,3 @@
-using CS.AssetBundles;
-using CS.Messages;
 using Configuration;
 using Newtonsoft.Json;
 using Sushi.Configuration;

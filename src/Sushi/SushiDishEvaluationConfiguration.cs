@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using CS.AssetBundles;
 using CS.GUI;
-using CS.Messages;
 using Configuration;
 using Newtonsoft.Json;
 

@@ -1,4 +1,3 @@
-using CS.AssetBundles;
 using Configuration;
 using Newtonsoft.Json;
 using Sushi.Configuration;

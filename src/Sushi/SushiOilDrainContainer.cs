@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using CS.Messages;
 using LanleTix;
 
 namespace Sushi

@@ -1,6 +1,4 @@
-using CS.AssetBundles;
 using UnityEngine;
-using CS.Messages;
 using LanleTix;
 
 namespace Sushi

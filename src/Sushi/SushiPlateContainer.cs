@@ -1,8 +1,6 @@
 using System;
 using Pizza.Decoration;
 using UnityEngine;
-using CS.AssetBundles;
-using CS.Messages;
 using LanleTix;
 
 namespace Sushi

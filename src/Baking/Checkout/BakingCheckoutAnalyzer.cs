@@ -9,6 +9,8 @@ namespace Baking.Checkout
     /// </summary>
     public static class BakingCheckoutAnalyzer
     {
+        private static global::Configuration.CheckoutAttributes CheckoutAttributes => Game.Configurations.Baking.Common.CheckoutAttributes;
+
         /// <summary>
         /// An empty list returns true here and also from IsCakeOnly.
         /// </summary>

@@ -1,3 +1,4 @@
+using WI;
 using Baking.GUI.PhoneUI;
 using Baking.GUI.PhoneUI.CookBay;
 using Initialization;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Configuration.PricesConfigurationData;
+using static Configuration.PricesConfigurationData;
 
 namespace Baking.Phone
 {

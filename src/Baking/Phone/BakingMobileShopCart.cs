@@ -1,7 +1,8 @@
+using WI;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Configuration.PricesConfigurationData;
+using static Configuration.PricesConfigurationData;
 using Parcel;
 
 namespace Baking.Phone

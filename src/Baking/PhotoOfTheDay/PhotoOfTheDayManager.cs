@@ -1,4 +1,3 @@
-using Baking.StackingSystem;
 using CS.GUI;
 using System;
 using System.Collections.Generic;

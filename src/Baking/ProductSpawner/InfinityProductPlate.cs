@@ -1,3 +1,4 @@
+using WI;
 using UnityEngine;
 
 namespace Baking.ProductSpawner

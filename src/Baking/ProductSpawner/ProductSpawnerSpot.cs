@@ -1,4 +1,4 @@
-using Configuration.PricesConfigurationData;
+using static Configuration.PricesConfigurationData;
 using UnityEngine;
 using System.Linq;
 using System.Collections.Generic;

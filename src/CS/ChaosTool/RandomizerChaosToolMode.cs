@@ -25,16 +25,16 @@ namespace CS.ChaosTool
             // spawner must be initialized before it gets the collection.
             var collection = new ObjectsIDCollection();
             
-            Configurations.Common.ObjectsTransformations
+            Game.Configurations.Common.ObjectsTransformations
                 .GetAllAvailableProductsIDs()
                 .ForEach(o => collection.AddID(ObjectType.Product, o));
-            Configurations.Common.ObjectsTransformations
+            Game.Configurations.Common.ObjectsTransformations
                 .GetAllAvailableContainersIDs()
                 .ForEach(o => collection.AddID(ObjectType.Container, o));
-            Configurations.Common.ObjectsTransformations
+            Game.Configurations.Common.ObjectsTransformations
                 .GetAllAvailableToolsIDs()
                 .ForEach(o => collection.AddID(ObjectType.Tool, o));
-            Configurations.Common.ObjectsTransformations
+            Game.Configurations.Common.ObjectsTransformations
                 .GetAllAvailableDummyMovablesIDs()
                 .ForEach(o => collection.AddID(ObjectType.DummyMovable, o));
                 

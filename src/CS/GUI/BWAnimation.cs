@@ -71,7 +71,7 @@ namespace CS.GUI
             {
                 LanleTix.Singleton<GameManager>.Me.OpenMainMenu(null);
                 // Kitchen input is unlocked only after the main menu is requested.
-                KitchenServices.KitchenInput.IsLocked = false;
+                Game.KitchenServices.KitchenInput.IsLocked = false;
             }, TimeToLoadMainMenu);
         }
 

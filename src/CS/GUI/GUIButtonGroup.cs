@@ -112,12 +112,12 @@ namespace CS.GUI
 	    {
 		    // Mod wraps around, so from index 0 this goes to the last button; with nothing
 		    // selected SelectedIndex is -1 and SelectNext lands on 0.
-		    SelectIndex(Utils.Mod(SelectedIndex - 1, ButtonsCount));
+		    SelectIndex(LanleTix.Utils.Mod(SelectedIndex - 1, ButtonsCount));
 	    }
 
 	    public void SelectNext()
 	    {
-		    SelectIndex(Utils.Mod(SelectedIndex + 1, ButtonsCount));
+		    SelectIndex(LanleTix.Utils.Mod(SelectedIndex + 1, ButtonsCount));
 	    }
 
 	    public void AddListenerToButtons(UnityAction action)

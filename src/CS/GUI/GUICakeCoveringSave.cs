@@ -52,7 +52,7 @@ namespace CS.GUI
 			
 			// The SetCursor arguments are passed as they stand; their effect is defined in
 			// KitchenInput.
-			KitchenServices.KitchenInput.SetCursor(false, true);
+			Game.KitchenServices.KitchenInput.SetCursor(false, true);
 			
 			UsedNames = usedNames;
 			NameSelectedCallback = nameSelectedCallback;

@@ -6,9 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using static GameManager;
-using static Game.Input.ButtonExtensions;
 
-using Button = Rewired.Button;
 
 namespace CS.GUI
 {

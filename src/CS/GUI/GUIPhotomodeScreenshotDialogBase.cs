@@ -36,7 +36,7 @@ namespace CS.GUI
 		public virtual void Show(Texture2D tex)
 		{
 			// Locks the photo camera while the dialog is open; Hide unlocks it.
-			KitchenServices.KitchenInput.PhotoCamera.isLocked = true;
+			Game.KitchenServices.KitchenInput.PhotoCamera.isLocked = true;
 			texture = tex;
 			image.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.zero);
 			gameObject.SetActive(true);
@@ -44,7 +44,7 @@ namespace CS.GUI
 
 		public virtual void Hide()
 		{
-			KitchenServices.KitchenInput.PhotoCamera.isLocked = false;
+			Game.KitchenServices.KitchenInput.PhotoCamera.isLocked = false;
 			gameObject.SetActive(false);
 
 			PhotoModeEffects.Me.WaitingForScreenshotAction = false;

@@ -1,6 +1,5 @@
 namespace CS.GUI
 {
-    using CS.Utils.Presentation;
     using DG.Tweening;
     using System;
     using System.Collections;
@@ -407,7 +406,7 @@ namespace CS.GUI
                         // amount.
                         bool cantFillAnyMore = mixtureData.quantity >= TargetContainer.FluidsMaxVolume;
 
-                        if (fluidElement.PouredProducts.type.Is(CS.ProductType.Spice))
+                        if (fluidElement.PouredProducts.type.Is(ProductType.Spice))
                         {
                             if (mixtureData.takenFlavours.ContainsKey(fluidElement.PouredProducts.id))
                             {

@@ -1,6 +1,5 @@
 namespace CS.GUI
 {
-    using CS.Utils.Presentation;
     using DG.Tweening;
     using System.Collections.Generic;
     using UnityEngine;

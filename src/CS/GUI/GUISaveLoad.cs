@@ -9,7 +9,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using LanleTix;
 using Object = UnityEngine.Object;
-using Savegame = System.Collections.Generic.Dictionary<string, Game.SaveLoadManager.Saveable>;
 
 namespace CS.GUI
 {
@@ -184,7 +183,7 @@ namespace CS.GUI
 		}
 		private List<BasicSavegameData> GetSavesToDisplay()
 		{
-			string[] saveFiles = SaveLoadManager.GetSaveFiles();
+			string[] saveFiles = Game.SaveLoadManager.GetSaveFiles();
 			List<BasicSavegameData> displayedData = new();
 
 			for (int i = 0; i < saveFiles.Length; i++)
@@ -296,12 +295,12 @@ namespace CS.GUI
 				{
 					toClear = "/ST";
 				}
-				string firstSave = SaveLoadManager.GetFirstSave(toClear);
-				SaveLoadManager.CopySave(firstSave, selectedElement.Data.name);
+				string firstSave = Game.SaveLoadManager.GetFirstSave(toClear);
+				Game.SaveLoadManager.CopySave(firstSave, selectedElement.Data.name);
 				return;
 			}
 
-			SaveLoadManager.Save(selectedElement.Data.name);
+			Game.SaveLoadManager.Save(selectedElement.Data.name);
 		}
 		public void SetNewFileNameAndSave(string filename)
 		{
@@ -324,7 +323,7 @@ namespace CS.GUI
 		}
 		public void ApplyDelete()
 		{
-			SaveLoadManager.RemoveSaveFile(selectedElement.Data.path);
+			Game.SaveLoadManager.RemoveSaveFile(selectedElement.Data.path);
 			RemoveElement(selectedElement);
 		}
 		private void RemoveElement(GUISaveLoadElement element)
@@ -374,7 +373,7 @@ namespace CS.GUI
 			string savedPath = CopySave(selectedElement.Data.path, copyName);
 			// CopySave returns a path without extension, so the extension is added back to read
 			// the file's time.
-			var copyData = new BasicSavegameData(copyName, savedPath, File.GetLastWriteTime(savedPath + SaveLoadManager.SaveFileExtension), SaveLoadManager.LoadSavesPic(savedPath));
+			var copyData = new BasicSavegameData(copyName, savedPath, File.GetLastWriteTime(savedPath + Game.SaveLoadManager.SaveFileExtension), Game.SaveLoadManager.LoadSavesPic(savedPath));
 
 			var newCopyElement = InstantiateElement(copyData, false);
 			// The copy is placed directly below its source, not in date order.
@@ -409,7 +408,7 @@ namespace CS.GUI
 
 		private string CopySave(string fromPath, string copyName)
 		{
-			return SaveLoadManager.CopySave(fromPath, copyName);
+			return Game.SaveLoadManager.CopySave(fromPath, copyName);
 		}
 		#endregion
 

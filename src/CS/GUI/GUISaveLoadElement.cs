@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using LanleTix;
-using Savegame = System.Collections.Generic.Dictionary<string, Game.SaveLoadManager.Saveable>;
 
 namespace CS.GUI
 {

@@ -128,7 +128,7 @@ namespace CS.GUI
 
         private IDecorable TryGetCurrentHoveredDecorable()
         {
-            var hovered = KitchenServices.KitchenInput.CurrentHovered;
+            var hovered = Game.KitchenServices.KitchenInput.CurrentHovered;
             
             if (hovered is CakeCovering cakeCovering)
             {

@@ -1,5 +1,4 @@
 using System;
-using Gameplay.Interactivity;
 using Initialization;
 
 namespace Shelter.EnvironmentScene {

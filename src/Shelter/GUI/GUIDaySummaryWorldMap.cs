@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using CS.GUI;
 using UnityEngine;
-using Configuration.Factions;
-using CS.MapSystem;
 
 namespace Shelter.GUI
 {

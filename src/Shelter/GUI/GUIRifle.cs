@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using JetBrains.Annotations;
-using Shelter.Achievements;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

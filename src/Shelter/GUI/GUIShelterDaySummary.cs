@@ -4,6 +4,7 @@ using LanleTix;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using WI;
 
 namespace Shelter.GUI
 {

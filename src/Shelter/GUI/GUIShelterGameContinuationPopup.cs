@@ -1,4 +1,3 @@
-using Shelter.Achievements;
 using UnityEngine;
 using UnityEngine.UI;
 

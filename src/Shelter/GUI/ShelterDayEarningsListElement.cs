@@ -1,4 +1,3 @@
-using Shelter.Parcel;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

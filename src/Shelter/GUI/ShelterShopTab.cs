@@ -1,4 +1,3 @@
-using MyBox;
 using Shelter.Tutorial;
 using Sushi;
 using UnityEngine;

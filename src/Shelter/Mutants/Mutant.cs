@@ -392,7 +392,7 @@ namespace Shelter.Mutants
 			canMove = false;
 			isPerformingGotDamageAnimation = true;
 			UpdateMovementState();
-			mutantAnimator.SetInteger("State", (int)MutantAnimatorState.GotDamage);
+			mutantAnimator.SetInteger("State", (int)MutantAnimation.GotHit);
 		}
 		
 		public void NotifyGotDamageAnimationFinished()
@@ -406,7 +406,7 @@ namespace Shelter.Mutants
 		{
 			MasterAudio.PlaySound3DAtTransform(deathSound, transform, 1, null, deathSoundDelay);
 			ShelterMutantSpawnersManager.Me.LowerMutantsSpawnedCount(mutantType);
-			mutantAnimator.SetInteger("State", (int) MutantAnimatorState.Disappear);
+			mutantAnimator.SetInteger("State", (int) MutantAnimation.Died);
 			SpawnDeathParticles();
 			if (!releasedSpawnPoint)
 			{
@@ -620,7 +620,7 @@ namespace Shelter.Mutants
 			MutantDestPoint nextDestPoint = null;
 			// The previous and present points are excluded so the route does not bounce straight
 			// back.
-			List<MutantDestPoint> destPointsCpy = ShelterMutantsManager.Me.GetDestPoints()
+			List<MutantDestPoint> destPointsCpy = ShelterMutantsManager.Me.GetDestPoints(this is FlyingMutant)
 				.Where(destPoint => destPoint != previousDestPoint && destPoint != presentDestPoint).ToList();
 			Vector3 presentDestPointPos = new Vector3(presentDestPoint.Position.x, 0, presentDestPoint.Position.z);
 			Vector3 endSpawnPointPos = new Vector3(EndSpawnPoint.Position.x, 0, EndSpawnPoint.Position.z);

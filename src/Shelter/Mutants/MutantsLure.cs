@@ -3,7 +3,6 @@ using System.Collections;
 using CS.GUI;
 using DG.Tweening;
 using DarkTonic.MasterAudio;
-using Shelter.Audio;
 using Shelter.EnvironmentScene;
 using Shelter.Sounds;
 using UnityEngine;
@@ -188,7 +187,7 @@ namespace Shelter.Mutants
                 // outdoors.
                 TemporalSingleton<ShelterSoundsManager>.Me.SoundEnviroChanged += HandleSoundEnviroChanged;
             }
-            MasterAudio.PlaySound3DFollowTransform(workSound, transform, 1, null, workSoundDelay, stickToGameObject: false);
+            MasterAudio.PlaySound3DAtTransform(workSound, transform, 1, null, workSoundDelay);
             if (disableSoundAfterTime > 0.0f)
             {
                 StartCoroutine(StopSoundCoroutine());

@@ -1,4 +1,3 @@
-using Steamworks;
 using System;
 using System.Collections;
 using System.Collections.Generic;

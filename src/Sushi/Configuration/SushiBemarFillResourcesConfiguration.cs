@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Configuration;
-using Core.Patterns.Pooling.MonoBehaviourComponents;
 using Pizza;
 
 namespace Sushi.Configuration

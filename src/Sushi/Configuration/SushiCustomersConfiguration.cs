@@ -1,10 +1,7 @@
 using System.Collections.Generic;
-using CustomerStates;
 using Configuration;
-using FMODUnity;
 using AssetBundles;
 using UnityEngine;
-using Upgrades;
 
 namespace Sushi.Configuration
 {

@@ -1,10 +1,9 @@
-using StructExtensions = LanleTix.DrameTo.CreateStructEnumExtensions;
 using UnityEngine.Pool;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using LanleTix.DrameTo;
+using LanleTix.WILinq;
 
 namespace Sushi.DishEvaluation
 {

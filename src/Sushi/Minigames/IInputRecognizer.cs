@@ -1,6 +1,3 @@
-using Core;
-using Cysharp.Threading.Tasks;
-using MyBox;
 using Rewired;
 using UnityEngine;
 using UnityEngine.Serialization;

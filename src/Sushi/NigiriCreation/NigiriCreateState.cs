@@ -2,7 +2,8 @@ using Buildings;
 using Sushi.NigiriCreation.HelperClasses;
 using JetBrains.Annotations;
 using UnityEngine;
-using LanleTix.FSM;
+using LanleTix;
+using static LanleTix.FSM;
 
 namespace Sushi.NigiriCreation
 {

@@ -1,6 +1,7 @@
 using JetBrains.Annotations;
 using UnityEngine;
-using LanleTix.FSM;
+using LanleTix;
+using static LanleTix.FSM;
 
 namespace Sushi.NigiriCreation
 {

@@ -1,6 +1,6 @@
 using JetBrains.Annotations;
 using LanleTix;
-using LanleTix.FSM;
+using static LanleTix.FSM;
 
 namespace Sushi.NigiriCreation
 {

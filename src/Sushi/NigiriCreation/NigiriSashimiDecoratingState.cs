@@ -1,5 +1,6 @@
 using JetBrains.Annotations;
-using LanleTix.FSM;
+using LanleTix;
+using static LanleTix.FSM;
 
 namespace Sushi.NigiriCreation
 {

@@ -50,7 +50,7 @@ namespace Shelter.Farm
         {
             MasterAudio.PlaySound3DAtVector3AndForget (applyBoosterSound,
                                                        transform.position,
-                                                       delaySound:
+                                                       delaySoundTime:
                                                        applyBoosterSoundDelay);
         }
 
@@ -188,7 +188,7 @@ namespace Shelter.Farm
 
             MasterAudio.PlaySound3DAtVector3AndForget (C60BoosterSound,
                                                        transform.position,
-                                                       delaySound:
+                                                       delaySoundTime:
                                                        C60BoosterSoundDelay);
 
             StartedCookingViaBooster?.Invoke ();

@@ -84,7 +84,7 @@ namespace Shelter.Farm
         public void ProcessMonsterDeath ()
         {
             IsDead = true;
-            MasterAudio.PlaySound3DAtVector3AndForget(deathSound, transform.position, delaySound: deathSoundDelay);
+            MasterAudio.PlaySound3DAtVector3AndForget(deathSound, transform.position, delaySoundTime: deathSoundDelay);
             monsterPlantAnimator.SetBool (Dead, true);
             liveMonsterPlantCollider.enabled = false;
             deadMonsterColliders.SetActive (true);
@@ -92,7 +92,7 @@ namespace Shelter.Farm
 
         public void PlayHissingSound (float animationEventValue)
         {
-            MasterAudio.PlaySound3DAtTransform (hissingSound, transform, delaySound: hissingSoundDelay);
+            MasterAudio.PlaySound3DAtTransform (hissingSound, transform, delaySoundTime: hissingSoundDelay);
         }
 
         /// <summary>

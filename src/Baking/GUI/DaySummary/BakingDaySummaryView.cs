@@ -1,4 +1,3 @@
-using Baking.GUI.FinalScreenUI;
 using CS.GUI;
 using UnityEngine;
 using LanleTix;

@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
 using Baking.Checkout;
-using Baking.Checkout.BakingClient;
+using static Baking.BakingClient;
 using CS.Baking.Utilities.Extensions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using LanleTix.Extensions;
+using LanleTix;
 
 namespace Baking.GUI.DaySummary
 {

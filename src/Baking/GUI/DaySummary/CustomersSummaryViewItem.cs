@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using LanleTix.Extensions;
+using LanleTix;
 
 namespace Baking.GUI.DaySummary
 {

@@ -1,3 +1,4 @@
+using WI;
 using CS.GUI;
 using TMPro;
 using UnityEngine;
@@ -6,7 +7,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using LanleTix;
 using System.Linq;
-using Baking.PerkSystem;
 
 namespace Baking.GUI.DaySummary
 {

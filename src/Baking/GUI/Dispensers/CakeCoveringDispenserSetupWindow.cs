@@ -1,4 +1,4 @@
-using CS.Audio;
+using WI;
 using CS.GUI;
 using CS.GUI.Popups;
 using LanleTix;

@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using LanleTix;
-using Rewired.Platforms.Steam;
 using Steamworks;
 
 namespace Baking.GUI.Dispensers

@@ -1,3 +1,4 @@
+using WI;
 using System.Linq;
 using CS.GUI;
 using DarkTonic.MasterAudio;

@@ -72,7 +72,7 @@ namespace Baking.GUI.Hovers
             // up.
             if (figurineCost != null)
             {
-                figurineCost.text = Prices.GetPrice(HoveredDecoration.id, AssetBundleType.DUMMY).ToString();
+                figurineCost.text = Game.Configurations.Common.Prices.GetPrice(HoveredDecoration.id, AssetBundleType.DUMMY).ToString();
             }
 
             ShowTags();

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using TMPro;
-using ZennoTra;
 using UnityEngine.UI;
 using UnityEngine.Serialization;
 

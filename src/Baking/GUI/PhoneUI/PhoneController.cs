@@ -1,5 +1,3 @@
-using BakedexUI;
-using Baking.Bakedex;
 using Baking.GUI.PhoneUI.Bakedex;
 using Baking.Phone;
 using CS.GUI;
@@ -7,8 +5,6 @@ using DarkTonic.MasterAudio;
 using Pizza;
 using Pizza.GUI.PhoneUI;
 using Rewired;
-using Rewired.UI.ControlMapper;
-using RewiredTools;
 using Sushi;
 using Sushi.GUI.Phone;
 using Sushi.GUI.Phone.RecipeDetails;
@@ -19,7 +15,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using static Baking.GUI.Phone.BakedexUI.BaseUIBakedex;
 
 namespace Baking.GUI.PhoneUI
 {

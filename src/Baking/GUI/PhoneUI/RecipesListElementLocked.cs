@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Baking.Game.Configurations.Baking;
-using Baking.Network;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

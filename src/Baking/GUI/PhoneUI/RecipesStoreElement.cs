@@ -1,4 +1,3 @@
-using Baking.Network;
 using TMPro;
 using UnityEngine;
 

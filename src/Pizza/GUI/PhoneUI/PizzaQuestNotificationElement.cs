@@ -66,6 +66,8 @@ namespace Pizza.GUI.PhoneUI
 
 		private List<BarFillSize> newBarFillSizes = new List<BarFillSize>();
 
+		private static PizzaQuestsConstants Constants => Game.Configurations.Pizza.Quests.Constants;
+
 		[System.Serializable]
 		private class BarFillSize
 		{

@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using TMPro;
 using System.Collections.Generic;
+using WI;
 
 namespace Shelter.GUI.CaravanTrade
 {

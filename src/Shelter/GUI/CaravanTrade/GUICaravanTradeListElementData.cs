@@ -1,4 +1,5 @@
 using UnityEngine;
+using WI;
 
 namespace Shelter.GUI.CaravanTrade
 {

@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using LanleTix;
+using WI;
 
 namespace Shelter.GUI.CaravanTrade
 {

@@ -1,12 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Configuration.PricesConfigurationData;
+using static Configuration.PricesConfigurationData;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using LanleTix;
+using WI;
 
 namespace Shelter.GUI.CaravanTrade
 {

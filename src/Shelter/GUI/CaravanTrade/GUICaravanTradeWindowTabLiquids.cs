@@ -1,4 +1,4 @@
-using Configuration.PricesConfigurationData;
+using static Configuration.PricesConfigurationData;
 
 namespace Shelter.GUI.CaravanTrade
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using CS.GUI;
-using Shelter.ShelterRooms;
 using TMPro;
-using Unity.BC.GamingPlatform.SharedEvents;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

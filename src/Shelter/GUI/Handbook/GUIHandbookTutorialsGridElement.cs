@@ -1,7 +1,6 @@
 using System;
 using Rewired;
 using Shelter.Tutorial;
-using Unity.BC.GamingPlatform.QoS;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;

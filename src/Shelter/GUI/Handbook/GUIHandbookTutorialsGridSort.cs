@@ -1,5 +1,4 @@
 using System;
-using BinaryStorage;
 using UnityEngine;
 using UnityEngine.Rendering;
 using LanleTix;

@@ -1,13 +1,12 @@
 using TMPro;
 using System;
 using System.Linq;
-using Pizza.Utils;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using UnityEngine;
 using CS.GUI;
-using ProductQuantityPair = Pizza.GUI.Hovers.ContainerHover.ProductQuantityPair;
-using ProductPartMassPair = Pizza.GUI.Hovers.ContainerHover.ProductPartMassPair;
+using ProductQuantityPair = Baking.GUI.Hovers.ContainerHover.ProductQuantityPair;
+using ProductPartMassPair = Baking.GUI.Hovers.ContainerHover.ProductPartMassPair;
 
 namespace Shelter.GUI.Hovers
 {

@@ -1,6 +1,5 @@
 using TMPro;
 using System.Linq;
-using Pizza.Utils;
 using UnityEngine.UI;
 using CS.GUI;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using BehaviorDesigner.Runtime.Tasks;
 using CS.GUI;
 using Shelter;
 using Shelter.Farm;

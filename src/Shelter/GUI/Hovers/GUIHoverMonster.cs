@@ -1,5 +1,4 @@
 using Shelter.Farm;
-using Pizza.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 using CS.GUI;

@@ -1,3 +1,4 @@
+using WI;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,3 @@
-using GamingPlatform.Events;
 
 namespace Baking.GUI.PhoneUI.PerkHub
 {

@@ -1,4 +1,3 @@
-using MyBox;
 using UnityEngine;
 
 namespace Sushi.GUI.Phone.Tutorial {
