@@ -529,7 +529,7 @@ public class AchievementsManager : LanleTix.Singleton<AchievementsManager>
         {
             GamingPlatformManager.StatsAchievements.UnlockAchievement("DESTROY");
 
-            if (BrokenStands.Count >= 5)
+            if (Game.KitchenServices.Stands.BrokenStands.Count >= 5)
             {
                 GamingPlatformManager.StatsAchievements.UnlockAchievement("DESTROY_5");
             }
@@ -636,7 +636,7 @@ public class AchievementsManager : LanleTix.Singleton<AchievementsManager>
         // which is exempt.
         foreach (var i in EventsManager.Me.Contests)
         {
-            if (i.acquiredPrize != ContestInfo.Prize.GoldenTrophy && i.rewardID != Constants.Me.contestInfos.ratRewardID)
+            if (i.acquiredPrize != PrizeType.Gold && i.rewardID != Constants.Me.contestInfos.ratRewardID)
                 return;
         }
 

@@ -349,7 +349,7 @@ public class ActionsManager : Singleton<ActionsManager>
         yield return StartCoroutine(WaitForMoveEnd(what));
     }
 
-    public void Move(IMovable what, SpawnPoint where, OnMoveEndCallback moveSuccessful, OnMoveEndCallback moveUnsuccessful, float speedMod = -1f)
+    public void Move(IMovable what, SpawnPoint where, OnMoveEndCallback moveSuccessful = null, OnMoveEndCallback moveUnsuccessful = null, float speedMod = -1f)
     {
         // A non-positive speedMod means the default is used. A rejected move calls only the
         // unsuccessful callback.
@@ -1007,7 +1007,7 @@ public class ActionsManager : Singleton<ActionsManager>
             callback();
     }
 
-    public void Throw(IMovable movable, bool addForce, float throwForceModifier = 1f, bool withoutSound = false)
+    public void Throw(IMovable movable, bool addForce = false, float throwForceModifier = 1f, bool withoutSound = false)
     {
         if (movable.CanThrow && multiPickCoroutine == null && !StandardActionsAreLocked)
         {

@@ -35,6 +35,7 @@ public abstract class BaseContextStrategy : MonoBehaviour
 
     public bool IsDestData { get { return DestData != null; } }
     public bool IsSrcData { get { return SrcData != null; } }
+    public bool IsCS { get { return Strategy != null; } }
 
     /// <summary>
     /// Stores the inputs, subscribes to the strategy's completion and returns this so calls can be
@@ -123,7 +124,7 @@ public abstract class BaseContextStrategy : MonoBehaviour
         }
 
         // A strategy with no input skips the check that it is the controller's current strategy.
-        if (Strategy.Input == InputType.None)
+        if ((InputType)Strategy.Input == InputType.Empyt)
         {
             return true;
         }

@@ -4,5 +4,8 @@ public enum BrushType
 	// Token: 0x04003574 RID: 13684
 	Draw,
 	// Token: 0x04003575 RID: 13685
-	Clear
+	Clear,
+	MopBrush,
+	Water,
+	MapaPasta
 }

@@ -289,7 +289,7 @@ public class Clickable : MonoBehaviour, IClickable
     public int OutlineID = 0;
     public List<CustomOutlineManager.Mode> OnWhichHandModeShouldBlockOutline;
     
-    public virtual void ShowOutline(bool over, bool beforeClick)
+    public virtual void ShowOutline(bool over, bool beforeClick = false)
     {
         StopOutlineCoroutine();
         // Outline changes only on a hover state change, so repeated hover calls do not rebuild it.

@@ -2413,6 +2413,18 @@ public class Container : WorkStand, IInstantiable<Container>, IFluidContainer, I
         return this.virtualProductPartStats.Find(x => x.productID == Constants.Me.fluidInfos.MixtureID);
     }
 
+    /// <summary>
+    /// Empties the container before it is destroyed: the fluid first, then every part, movable and
+    /// virtual product entry.
+    /// </summary>
+    public void ClearAllContains()
+    {
+        this.ClearContaierFromFluid();
+        this.parts.Clear();
+        this.movables.Clear();
+        this.virtualProductPartStats.Clear();
+    }
+
     public void ClearContaierFromFluid()
     {
         ProductPartStats fluid = this.GetFluid();

@@ -98,8 +98,8 @@ public static class ContainerHelpers
 				// finishing or breaking moves on to the target.
 				var from = SetStartMoveSpawnPoint(productPart);
 				LanleTix.Singleton<ActionsManager>.Me.Move(productPart, from,
-					afterMove: () => { productPart.IsMoving = false; LanleTix.Singleton<ActionsManager>.Me.Move(productPart, moveTo); },
-					onBreak: () => { productPart.IsMoving = false; LanleTix.Singleton<ActionsManager>.Me.Move(productPart, moveTo); });
+					moveSuccessful: () => { productPart.IsMoving = false; LanleTix.Singleton<ActionsManager>.Me.Move(productPart, moveTo); },
+					moveUnsuccessful: () => { productPart.IsMoving = false; LanleTix.Singleton<ActionsManager>.Me.Move(productPart, moveTo); });
 
 				// Removed from the list right away while the move runs on its own.
 				container.parts.Remove(productPart);

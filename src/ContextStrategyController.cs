@@ -1103,17 +1103,17 @@ public class ContextStrategyController : Singleton<ContextStrategyController>
 
     private bool CanExecutePastrySyringeToolContext(Cake cake)
     {
-        return cake.DecorationPhase.GetMaxFlag() <= DecorationPhase.Fillings;
+        return cake.DecorationPhase.GetMaxFlag() <= DecorationPhase.WhippedCream;
     }
 
     private bool CanExecuteCakeCoveringToolContext(Cake cake)
     {
-        return cake.DecorationPhase.GetMaxFlag() <= DecorationPhase.SprayCove;
+        return cake.DecorationPhase.GetMaxFlag() <= DecorationPhase.Frosting;
     }
 
     private bool CanExecuteCakeToppingToolContext(Cake cake)
     {
-        return cake.StackingComponent.StackTopCake.DecorationPhase.GetMaxFlag() <= DecorationPhase.DecoItems
+        return cake.StackingComponent.StackTopCake.DecorationPhase.GetMaxFlag() <= DecorationPhase.Topping
                && cake.InteractionEnabled;
     }
 

@@ -25,7 +25,7 @@ public class EndGameMovable : DummyMovable
         if (spawnPoint is not EndGameSpawnPoint) return;
         
         // SOUND
-        MasterAudio.PlaySound3DAtTransform(putAwaySound, transform, customPitch: 1, delaySound:putAwaySoundDelay);
+        MasterAudio.PlaySound3DAtTransform(putAwaySound, transform, pitch: 1, delaySoundTime:putAwaySoundDelay);
         
         // FLAGS
         cantPickup = true;

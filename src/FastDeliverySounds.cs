@@ -45,11 +45,11 @@ public class FastDeliverySounds : MonoBehaviour
     private void PlayPurchaseSound()
     {
         // Delay is in seconds before playback; nothing keeps a handle to the sound.
-        MasterAudio.PlaySoundAndForget(purchaseSound, soundPlayDelay: purchaseSoundDelay);
+        MasterAudio.PlaySoundAndForget(purchaseSound, delaySoundTime: purchaseSoundDelay);
     }
 
     private void PlaySellSound()
     {
-        MasterAudio.PlaySoundAndForget(sellSound, soundPlayDelay: sellSoundDelay);
+        MasterAudio.PlaySoundAndForget(sellSound, delaySoundTime: sellSoundDelay);
     }
 }

@@ -90,7 +90,7 @@ public class Knob : Clickable
         if (!Singleton<ContextStrategyController>.Me.IsCurrentContextMode)
         {
             HandleInput();
-            if (Game.Input.WalkRun.GetButtonDown(xOne:true, "DLC_CC_UI_ovenreset"))
+            if (Game.Input.WalkRun.GetButtonDown(true, "DLC_CC_UI_ovenreset"))
             {
                 SwitchComponent.TurnOff();
             }

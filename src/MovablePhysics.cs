@@ -102,6 +102,10 @@ public class MovablePhysics : MonoBehaviour
 			}
 			return moveRigidbody;
 		}
+		set
+		{
+			SetMoveRigidbody(value);
+		}
 	}
 
 	/// <summary>

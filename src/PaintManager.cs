@@ -373,7 +373,7 @@ public class PaintManager : LanleTix.Singleton<PaintManager>, ISaveable
 
 		var textureCoord = hit.textureCoord * data.Resolution;
 
-		var mat = brush.Type == BrushType.Stain ? DrawMaterial : _clearMaterial;
+		var mat = brush.Type == BrushType.Draw ? DrawMaterial : _clearMaterial;
 		if (mat.HasProperty("_Color"))
 		{
 			mat.SetColor("_Color", brush.BrushColor * customColor ?? Color.white);

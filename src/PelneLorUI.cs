@@ -138,7 +138,7 @@ public class PelneLorUI : MonoBehaviour
     }
 
     public void EndGame(bool win) {
-        AchievementsManager.Me.ExecuteEvent(win ? AchievementsManager.Action.FN_ReachedGoal : AchievementsManager.Action.FN_Timeout);
+        AchievementsManager.Me.ExecuteEvent(win ? AchievementsManager.Action.WinFN : AchievementsManager.Action.LoseFN);
         // Star achievements are only sent on a win.
         if(win)StarConditionChecker();
         PlayEndGameSound(win);

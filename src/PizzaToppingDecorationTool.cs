@@ -71,6 +71,8 @@ public class PizzaToppingDecorationTool : MonoBehaviour
     };
 
     private ParticleSystemCircleVolumeSpawner ParticlesCircleSpawner { get; set; }
+    private Pizza.Configuration.PizzaConstantsConfiguration Constants => Game.Configurations.Pizza.Constants;
+    private Pizza.Configuration.PizzaSlicedProductsConfiguration SlicedProducts => Game.Configurations.Pizza.SlicedProducts;
     public DecorationPhase AssignDecorationPhase => DecorationPhase.Topping;
 
     /// <summary>

@@ -81,7 +81,7 @@ public class PumpkinLanternVisualController : MonoBehaviour
         {
             CoverGameObject.SetActive(true);
             // The close sound is delayed by 0.25 s.
-            MasterAudio.PlaySound3DAtTransform(closeCoverSoundName, transform, delay: 0.25f);
+            MasterAudio.PlaySound3DAtTransform(closeCoverSoundName, transform, delaySoundTime: 0.25f);
             
             if (CoverAnimationController != null)
             {

@@ -52,7 +52,7 @@ public class SightController : MonoBehaviour, IInitializable
 		projector.ignoreLayers = -1082659842;
 	}
 
-	public void Initialize(Action initialized)
+	public void Initialize(Action initialized = null)
 	{
 		Initialize(Movable, RaycastTresholdDistance);
 		initialized?.Invoke();

@@ -34,7 +34,7 @@ public class SpringOnion : ProductPart
 
         this.SpawnOnionGreens();
 
-        MasterAudio.PlaySound3DAtTransformAndForget("Onion", transform, sfxName: "SFX_CrackOnion");
+        MasterAudio.PlaySound3DAtTransformAndForget("Onion", transform, variationName: "SFX_CrackOnion");
         Destroy(this.gameObject);
     }
 

@@ -71,24 +71,24 @@ namespace AssetBundles
 			unloadedAssetBundleNames.ForEach(assetBundleName => LoadedAssetBundlesReferenceCount.Remove(assetBundleName));
 		}
 
-		public void LoadAssetBundle(string assetBundleName, Action completed)
+		public void LoadAssetBundle(string assetBundleName, Action completed = null)
 		{
 			LoadAssetBundles(new List<string> { assetBundleName }, completed);
 		}
 
-		public void LoadAssetBundles(List<string> assetBundleNames, Action completed)
+		public void LoadAssetBundles(List<string> assetBundleNames, Action completed = null)
 		{
 			assetBundleNames = new List<string>(assetBundleNames);
 			InsertAssetBundleDependencies(assetBundleNames);
 			TryLoadAssetBundles(assetBundleNames, completed);
 		}
 
-		public void DecreaseAssetBundleReferenceCount(string assetBundleName, Action completed)
+		public void DecreaseAssetBundleReferenceCount(string assetBundleName, Action completed = null)
 		{
 			DecreaseAssetBundlesReferenceCount(new List<string> { assetBundleName }, completed);
 		}
 
-		public void DecreaseAssetBundlesReferenceCount(List<string> assetBundleNames, Action completed)
+		public void DecreaseAssetBundlesReferenceCount(List<string> assetBundleNames, Action completed = null)
 		{
 			assetBundleNames = new List<string>(assetBundleNames);
 			// Expands with dependencies, mirroring LoadAssetBundles, so counts stay balanced.

@@ -61,12 +61,12 @@ namespace AssetBundles
 			return new List<string>(LoadedAssetBundleManifest.GetAllDependencies(assetBundleName));
 		}
 
-		public void LoadAssetBundle(string assetBundleName, Action completed)
+		public void LoadAssetBundle(string assetBundleName, Action completed = null)
 		{
 			LoadAssetBundles(new List<string> { assetBundleName }, completed);
 		}
 
-		public void LoadAssetBundles(List<string> assetBundleNames, Action completed)
+		public void LoadAssetBundles(List<string> assetBundleNames, Action completed = null)
 		{
 			// Copies the list so the caller's list is not extended with dependencies.
 			assetBundleNames = new List<string>(assetBundleNames);
@@ -74,12 +74,12 @@ namespace AssetBundles
 			TryLoadAssetBundles(assetBundleNames, completed);
 		}
 
-		public void DecreaseAssetBundleReferenceCount(string assetBundleName, Action completed)
+		public void DecreaseAssetBundleReferenceCount(string assetBundleName, Action completed = null)
 		{
 			DecreaseAssetBundlesReferenceCount(new List<string> { assetBundleName }, completed);
 		}
 
-		public void DecreaseAssetBundlesReferenceCount(List<string> assetBundleNames, Action completed)
+		public void DecreaseAssetBundlesReferenceCount(List<string> assetBundleNames, Action completed = null)
 		{
 			assetBundleNames = new List<string>(assetBundleNames);
 			// Dependencies are decremented too, matching the increments made when the same list

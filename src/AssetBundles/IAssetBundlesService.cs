@@ -20,13 +20,13 @@ namespace AssetBundles
 
         void UnloadUnusedAssetBundles();
 
-        void LoadAssetBundle(string assetBundleName, Action completed);
+        void LoadAssetBundle(string assetBundleName, Action completed = null);
 
-        void LoadAssetBundles(List<string> assetBundleNames, Action completed);
+        void LoadAssetBundles(List<string> assetBundleNames, Action completed = null);
 
-        void DecreaseAssetBundleReferenceCount(string assetBundleName, Action completed);
+        void DecreaseAssetBundleReferenceCount(string assetBundleName, Action completed = null);
 
-        void DecreaseAssetBundlesReferenceCount(List<string> assetBundleNames, Action completed);
+        void DecreaseAssetBundlesReferenceCount(List<string> assetBundleNames, Action completed = null);
 
         /// <summary>
         /// This returns an IEnumerator, so it is meant to be yielded from a Unity coroutine.

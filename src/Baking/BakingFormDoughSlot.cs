@@ -43,10 +43,10 @@ public class BakingFormDoughSlot : Clickable, IRangeMultiSelectable
     /// All form dimensions are read from FormDefinitions using the type and id given to Init, so
     /// Init must run before any of these are read.
     /// </summary>
-    public float FormPortionMaxCount => FormDefinitions.GetFormMaxPortionCount(formType, formID);
-    public float FormMaximumHeightCentimeters => FormDefinitions.GetFormMaxHeight(formType, formID);
-    private float FormWidthInCenitmeters => FormDefinitions.GetFormWidth(formType, formID);
-    private float FormDepthInCenitmeters => FormDefinitions.GetFormDepth(formType, formID);
+    public float FormPortionMaxCount => Game.Configurations.Baking.FormDefinitions.GetFormMaxPortionCount(formType, formID);
+    public float FormMaximumHeightCentimeters => Game.Configurations.Baking.FormDefinitions.GetFormMaxHeight(formType, formID);
+    private float FormWidthInCenitmeters => Game.Configurations.Baking.FormDefinitions.GetFormWidth(formType, formID);
+    private float FormDepthInCenitmeters => Game.Configurations.Baking.FormDefinitions.GetFormDepth(formType, formID);
     private float FormBaseSquare => FormDepthInCenitmeters * FormWidthInCenitmeters;
     /// <summary>
     /// Volume is in cubic centimetres, which the code compares directly with milliliter volumes.
@@ -439,12 +439,12 @@ public class BakingFormDoughSlot : Clickable, IRangeMultiSelectable
     {
         if (CurrentCake == null)
         {
-            var cake = CakeHelpers.CreateCake(FormDefinitions.GetCakeId(formType, formID),
+            var cake = CakeHelpers.CreateCake(Game.Configurations.Baking.FormDefinitions.GetCakeId(formType, formID),
                                               CakeSpawnPosition.position, CakeSpawnPosition.rotation,
                                               AssetBundleType.DUMMY);
             cake.Initialize(FormWidthInCenitmeters, FormDepthInCenitmeters, FormMaximumHeightCentimeters,
-                            FormDefinitions.GetFormPreferredTime(formType, formID),
-                            FormDefinitions.GetFormHashtag(formType, formID), FormPortionMaxCount);
+                            Game.Configurations.Baking.FormDefinitions.GetFormPreferredTime(formType, formID),
+                            Game.Configurations.Baking.FormDefinitions.GetFormHashtag(formType, formID), FormPortionMaxCount);
             SetCake(cake);
         }
     }

@@ -13,7 +13,7 @@ namespace Baking
         /// False when there is no binding ingredient. The ratio is by volume, so 30 ml binding in
         /// 100 ml total is 0.3, which is then compared to the configured minimum.
         /// </summary>
-        public static bool IsMinimumPercentageOfBindingProducts(List<BakingProductStats> bakingStats)
+        public static bool IsMinimumPercentageOfBindingProducts(this List<BakingProductStats> bakingStats)
         {
             if (!bakingStats.Any(stat => stat.IsBinding))
                 return false;
@@ -28,7 +28,7 @@ namespace Baking
         /// The range is inclusive at both ends, so a consistency equal to either bound still
         /// kneads.
         /// </summary>
-        public static bool CanKneadWithAttachment(KneadingMachineTool attachment, List<BakingProductStats> bakingStats)
+        public static bool CanKneadWithAttachment(this KneadingMachineTool attachment, List<BakingProductStats> bakingStats)
         {
             float consistency = DoughStats.CalculateConsistencyValue(bakingStats);
             if (consistency > attachment.UpperConsistencyCheck)
@@ -71,7 +71,7 @@ namespace Baking
         /// half of every spice quantity, scaled by 100. With no spice or no loose product the
         /// result is empty, and the spices themselves are never returned.
         /// </summary>
-        public static List<ProductPartStats> MixLooseProductsAndSpices(List<ProductPartStats> inputProducts)
+        public static List<ProductPartStats> MixLooseProductsAndSpices(this List<ProductPartStats> inputProducts)
         {
             IEnumerable<ProductPartStats> spicesEnumerable = inputProducts.Where(prod => prod.type == ProductType.Spice);
             IEnumerable<ProductPartStats> looseProductsEnumerable = inputProducts.Where(prod => prod.type == ProductType.LooseProduct);
@@ -99,7 +99,7 @@ namespace Baking
         /// replaced by the dough's final volume, and the batter ID is tagged as a zero-amount
         /// taste.
         /// </summary>
-        public static ProductPartStats CreateFluid(List<ProductPartStats> productStats, bool isBatter = false)
+        public static ProductPartStats CreateFluid(this List<ProductPartStats> productStats, bool isBatter = false)
         {
             ProductPartStats mixtureStats = ProductPartStatsExtensions.BlendProducts(productStats, Game.Configurations.Common.Products.AllProducts.First(group => group.id == Constants.Me.fluidInfos.MixtureID).stats, out float addedQuantity, GameLogicMode.Baking);
             if (isBatter)
@@ -124,7 +124,7 @@ namespace Baking
             rawDough.DoScale(rawDough.VisualScale, blendingTime);
         }
         
-        public static RawDough KneadDough(List<BakingProductStats> bakingStats, SpawnPoint where)
+        public static RawDough KneadDough(this List<BakingProductStats> bakingStats, SpawnPoint where)
         {
             RawDough rawDough = Game.KitchenServices.ObjectsFactory.CreateDummy(Game.Configurations.Baking.Common.DoughTemplateID, where).gameObject.GetComponent<RawDough>();
             if (rawDough != null)
@@ -140,7 +140,7 @@ namespace Baking
         /// A recognised semi-processed product always wins over the regular knead evaluation. -1
         /// means no match.
         /// </summary>
-        public static KneadingResult TryKnead(List<BakingProductStats> bakingStats)
+        public static KneadingResult TryKnead(this List<BakingProductStats> bakingStats)
         {
             int semiProcessedProductID = Game.Configurations.Baking.SemiProcessedProducts.IsSemiProcessedProduct(bakingStats);
             if (semiProcessedProductID != -1)

@@ -119,7 +119,7 @@ namespace Baking
             Dictionary<string, float> hashtags = new Dictionary<string, float>();
             foreach (ToppingBase toppingElement in Toppings)
             {
-                List<BakingHashtag> toppingHashtags = Game.Configurations.Baking.Products.FindProductHashtags(toppingElement.ID);
+                IReadOnlyList<BakingHashtag> toppingHashtags = Game.Configurations.Baking.Products.FindProductHashtags(toppingElement.ID);
                 foreach (BakingHashtag toppingHashtag in toppingHashtags)
                 {
                     if (!hashtags.ContainsKey(toppingHashtag.Hashtag))

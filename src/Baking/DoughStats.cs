@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using LanleTix;
 using UnityEngine;
 using System.Linq;
 

@@ -218,7 +218,7 @@ namespace Baking
 
         private void SetLayerOnColliders(DummyMovable dummyMovable, string layerName)
         {
-            for (var index = 0; index < dummyMovable.PhysicsController.colliders.Length; index++)
+            for (var index = 0; index < dummyMovable.PhysicsController.colliders.Count; index++)
             {
                 Collider c = dummyMovable.PhysicsController.colliders[index];
                 c.gameObject.layer = LayerMask.NameToLayer(layerName);
@@ -297,7 +297,7 @@ namespace Baking
                 Game.Services.GetService<BakingService>()?.KneadingMachineEvents
                     ?.NotifyKneadingMachineDoughMade(this);
             }
-            else if (kneadingResult == KneadingResult.Error)
+            else if (kneadingResult == KneadingResult.SemiProcessedProduct)
             {
                 DestroyContainerMovables(container, container.movables);
                 ClearContainerVirtualProducts(container);

@@ -42,7 +42,7 @@ namespace Baking
         {
             // An unknown category, or fewer hashtags than the computed index, yields an empty
             // string rather than an exception.
-            HashtagCategoryData categoryData = HashtagsConfiguration.GetCategoryData( ComplexityCategoryName );
+            HashtagCategoryData categoryData = Game.Configurations.Baking.HashtagsConfiguration.GetCategoryData( ComplexityCategoryName );
             int cakeMasterpieceIndex = GetCakeMasterpieceIndex( interactionPoints );
             if ( categoryData != null && categoryData.AvailableHashtags != null && categoryData.AvailableHashtags.Count > cakeMasterpieceIndex )
                 return categoryData.AvailableHashtags.ElementAt( cakeMasterpieceIndex ).Key;
@@ -56,7 +56,7 @@ namespace Baking
         public List<string> GetComplexityHashtagsAscending()
         {
             List<string> tags = new List<string>();
-            HashtagCategoryData categoryData = HashtagsConfiguration.GetCategoryData( ComplexityCategoryName );
+            HashtagCategoryData categoryData = Game.Configurations.Baking.HashtagsConfiguration.GetCategoryData( ComplexityCategoryName );
             if ( categoryData != null )
                 tags.AddRange( categoryData.AvailableHashtags.Keys );
             return tags;
@@ -72,13 +72,13 @@ namespace Baking
                 tags.Add( cakeHasNumberOfTopHashtags );
 
             // Check if includes all geometric hashtags from recipe or not
-            int recipeId = Recipes.EvaluateCakeWithRecipes( cakeData );
+            int recipeId = Game.Configurations.Baking.Recipes.EvaluateCakeWithRecipes( cakeData );
             // Recipes.EvaluateCakeWithRecipes returns -1 when no recipe matches; exactly one of
             // the match or no-match tags is always added.
             if ( recipeId != -1 )
             {
                 tags.Add( cakeMachesRecipeTag );
-                IReadOnlyList<string> recipeExtraHashtags = Recipes.GetRecipeHashtags( recipeId );
+                IReadOnlyList<string> recipeExtraHashtags = Game.Configurations.Baking.Recipes.GetRecipeHashtags( recipeId );
                 if ( recipeExtraHashtags.Count > 0 )
                     tags.AddRange( recipeExtraHashtags );
             }

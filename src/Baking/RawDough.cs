@@ -101,8 +101,8 @@ namespace Baking
         [SerializeField] MeshRenderer doughMeshRenderer;
         [SerializeField] Transform scalingParent;
 
-        private string ColorPropertyName => DoughVisuals.DoughMaterialColorPropertyName;
-        private string GlossinessPropertyName => DoughVisuals.DoughMaterialGlossinessPropertyName;
+        private string ColorPropertyName => Game.Configurations.Baking.DoughVisuals.DoughMaterialColorPropertyName;
+        private string GlossinessPropertyName => Game.Configurations.Baking.DoughVisuals.DoughMaterialGlossinessPropertyName;
 
         private Material DoughMaterialInstance { get; set; }
 
@@ -194,7 +194,7 @@ namespace Baking
         }
 
         private bool IsHoveredDoughForm()
-            => KitchenInput.CurrentHovered is BakingFormDoughSlot || KitchenInput.CurrentHovered is DummyBakingForm || KitchenInput.CurrentHovered is ContainerBakingForm;
+            => Game.KitchenServices.KitchenInput.CurrentHovered is BakingFormDoughSlot || Game.KitchenServices.KitchenInput.CurrentHovered is DummyBakingForm || Game.KitchenServices.KitchenInput.CurrentHovered is ContainerBakingForm;
 
         /// <summary>
         /// The list is stored by reference, not copied, so later changes to it by the caller also
@@ -291,8 +291,8 @@ namespace Baking
 
             List<BakingProductStats> cakeDoughBakingStats = BakingProductStats.GetBakingProductStats(ingredientsDictionary);
             
-            Material doughMaterial = DoughVisuals.FindDoughMaterial(cakeDoughBakingStats);
-            float glossiness = DoughVisuals.EvaluateDoughMaterialGlossiness(cakeDoughBakingStats);
+            Material doughMaterial = Game.Configurations.Baking.DoughVisuals.FindDoughMaterial(cakeDoughBakingStats);
+            float glossiness = Game.Configurations.Baking.DoughVisuals.EvaluateDoughMaterialGlossiness(cakeDoughBakingStats);
      
             // Each refresh makes a new material copy, so the previous one is destroyed to keep
             // copies from piling up.
@@ -313,7 +313,7 @@ namespace Baking
 
             // Raw dough is shown paler than its ingredient colour by cutting saturation by the
             // configured fraction.
-            saturation = (1 - DoughVisuals.UnderbakedColorSaturationPercentageDecrease) * saturation;
+            saturation = (1 - Game.Configurations.Baking.DoughVisuals.UnderbakedColorSaturationPercentageDecrease) * saturation;
             
             return Color.HSVToRGB(hue, saturation, brightness);
         }

@@ -8,7 +8,7 @@ namespace Baking
         /// <summary>
         /// Handles the physicall aspect of spawning the product
         /// </summary>
-        public static void HandleSemiProcessedProductCreation( Container container, List<BakingProductStats> bakingStats )
+        public static void HandleSemiProcessedProductCreation( this Container container, List<BakingProductStats> bakingStats )
         {
             // Calculate stat data based on baking contents
             ProductPartStats stats = CreateSemiProcessedProductStats( bakingStats );

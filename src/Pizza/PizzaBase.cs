@@ -189,7 +189,7 @@ namespace Pizza
             }
         }
 
-        public override void ShowOutline(bool over, bool beforeClick)
+        public override void ShowOutline(bool over, bool beforeClick = false)
         {
             // On a plate with empty hands, hover outlines the plate and skips the pizza's own
             // outline.
@@ -400,7 +400,7 @@ namespace Pizza
             }
         }
 
-        public void SetRigidbody(bool isKinematic, bool resetPosition)
+        public void SetRigidbody(bool isKinematic, bool resetPosition = false)
         {
             PhysicsController.MoveRigidbody.isKinematic = isKinematic;
             // Gravity is always the opposite of kinematic.

@@ -50,7 +50,7 @@ namespace Pizza
         }
 
         // used to move rolling pin to stand
-        public void MoveToPosition(Vector3 destination, float moveTime, Action OnComplete)
+        public void MoveToPosition(Vector3 destination, float moveTime, Action OnComplete = null)
         {
             this.IsMoving = true;
             // Kills any running tween first so two moves never fight over the transform.

@@ -124,7 +124,7 @@ namespace Shelter
 		private IEnumerator CapCoroutine(int state = 0, Action onEnd = null)
 		{
 			MovableBackup mb = capGameobject.GetComponent<MovableBackup>();
-			mb.SetLayer(LayerMask.NameToLayer("InMove"));
+			mb.SetLayer(LayerMask.NameToLayer("InMove"), null);
 			// An open request flips to a close when the cap object is already hidden, i.e. the cap
 			// is already off.
 			if (state == 0) state = capGameobject.activeSelf ? 0 : 1;

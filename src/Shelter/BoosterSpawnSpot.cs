@@ -38,7 +38,7 @@ namespace Shelter
 				// does nothing.
 				if (Player.Me.ActiveMovable == null && !LanleTix.Singleton<ActionsManager>.Me.PickIsLocked)
 				{
-                    var boosterObject = Game.KitchenServices.ObjectsFactory.CreateDummy(boosterPrefabID, transform.position) as Booster;
+                    var boosterObject = Game.KitchenServices.ObjectsFactory.CreateDummy(boosterPrefabID, transform.position, Quaternion.identity) as Booster;
                     LanleTix.Singleton<ActionsManager>.Me.Pick(boosterObject, () => {
 						Game.CurrentShelterGameService?.Farm.NotifyBoosterPicked();
 					});

@@ -96,9 +96,9 @@ namespace Shelter
             {
                 element = new GUICaravanTradeListElementWithPriceData(
                 priceData: priceData,
-                itemOwnership: ShopItemOwnership.Cart,
-                guiCaravanTradeListElementButton_OnClick: RemoveItemFromCart,
-                quantity: count);
+                ownership: ShopItemOwnership.Cart,
+                action: RemoveItemFromCart,
+                count: count);
 
                 // The multiplier is set only for a new row; when merging, the existing row keeps
                 // its own multiplier.
@@ -142,7 +142,7 @@ namespace Shelter
 
                 RemoveItem(count);
                 HandleItemRemovedSound?.Invoke();
-            }, force: true);
+            }, isBuying: true);
         }
     }
 }

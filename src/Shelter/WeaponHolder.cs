@@ -108,7 +108,7 @@ namespace Shelter
 
         private void ChangeRifleLayer()
         {
-            MovableBackup.SetLayer(currentWeapon, LayerMask.NameToLayer("InMove"));
+            MovableBackup.SetLayer(currentWeapon, LayerMask.NameToLayer("InMove"), null);
         }
 
         private void RevertRifleLayer()

@@ -124,7 +124,7 @@ namespace Spawnpoints
                 // Play unregister sound if there is one
                 if (!string.IsNullOrEmpty(onUnregisterMovableSound))
                 {
-                    DarkTonic.MasterAudio.MasterAudio.PlaySound3DAtTransformAndForget(onUnregisterMovableSound, transform, soundDelay: onUnregisterMovableSoundDelay);
+                    DarkTonic.MasterAudio.MasterAudio.PlaySound3DAtTransformAndForget(onUnregisterMovableSound, transform, delaySoundTime: onUnregisterMovableSoundDelay);
                 }
             }
 

@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
 using Configuration;
-using RestaurantGame;
 using Sushi;
-using UI;
 using UnityEngine;
 using Spawnpoints;
 using LanleTix;

@@ -5,7 +5,7 @@ namespace Sushi
         /// <summary>
         /// Relies on belt enum order: a lower or equal belt counts as contained.
         /// </summary>
-        public static bool IsContainedIn(MasteryBelt beltA, MasteryBelt beltB)
+        public static bool IsContainedIn(this MasteryBelt beltA, MasteryBelt beltB)
         {
             return beltA <= beltB;
         }

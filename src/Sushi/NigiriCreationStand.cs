@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BA;
 using Baking.GUI.PhoneUI;
 using CS.GUI;
 using Sushi.NigiriCreation;

@@ -1,5 +1,4 @@
 using System;
-using BA;
 using Sushi.NigiriCreation;
 using UnityEngine;
 

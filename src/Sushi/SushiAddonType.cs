@@ -1,7 +1,6 @@
 using Configuration;
 using Shelter;
 using Shelter.Tutorial;
-using Systems;
 using UnityEngine;
 
 namespace Sushi {

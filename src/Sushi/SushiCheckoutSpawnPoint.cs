@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Annotations;
-using SushiSaga.Saving;
 using Spawnpoints;
 using UnityEngine;
 using LanleTix;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SushiSaga.Saving;
 using UnityEngine;
 using LanleTix;
 

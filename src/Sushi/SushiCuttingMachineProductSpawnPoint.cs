@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Kitchen;
 using UnityEngine;
 using LanleTix;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Shelter.Utils;
 using CS.GUI;
 using LanleTix;
 using CS.GUI.ScreenUI;

@@ -4,7 +4,6 @@ using Parcel;
 using Sushi.Achievements;
 using Sushi.DataArchive;
 using Sushi.Tutorial;
-using Shelter.Utils;
 
 namespace Sushi
 {

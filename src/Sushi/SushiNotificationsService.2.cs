@@ -5,7 +5,6 @@ using System.Linq;
 using CS.GUI.ScreenUI;
 using DarkTonic.MasterAudio;
 using Parcel;
-using Shelter.Utils;
 using Sushi.GUI.Notifications;
 using Initialization;
 using Sushi.DataArchive;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using Configuration;
 using Initialization;
-using IO.Saving;
 using Newtonsoft.Json;
 using Sushi.Configuration;
 using LanleTix;

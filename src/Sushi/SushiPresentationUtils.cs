@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Sushi.DishEvaluation;
-using UI.PlayerHints;
 using UnityEngine;
 
 namespace Sushi

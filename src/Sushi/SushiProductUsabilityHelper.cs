@@ -1,6 +1,5 @@
 using System.Linq;
 using Configuration;
-using Configuration.SushiDLC;
 
 namespace Sushi
 {

@@ -1,5 +1,4 @@
 using Pizza;
-using RestaurantGame;
 using UnityEngine;
 using LanleTix;
 

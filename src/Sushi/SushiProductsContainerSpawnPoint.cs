@@ -1,4 +1,3 @@
-using RestaurantGame;
 using UnityEngine;
 
 namespace Sushi

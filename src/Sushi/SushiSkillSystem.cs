@@ -1,4 +1,3 @@
-using BA;
 using CS.GUI;
 using UnityEngine;
 using LanleTix;

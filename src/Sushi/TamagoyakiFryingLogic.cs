@@ -1,6 +1,5 @@
 using System;
 using Sushi.Configuration;
-using UI.PlayerHints;
 using UnityEngine;
 
 namespace Sushi

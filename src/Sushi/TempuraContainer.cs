@@ -1,6 +1,5 @@
 using System.Linq;
 using Configuration;
-using RestaurantGame;
 using Sushi;
 using UnityEngine;
 using LanleTix;

@@ -125,7 +125,7 @@ namespace Baking.Checkout
         void AchievementCheck(IMovable obj)
         {
             Cake cake = obj.gameObject?.GetComponent<Cake>();
-            List<Recipe> recipes= Game.Configurations.Baking.Recipes.AllRecipes;
+            List<CakeRecipe> recipes= Game.Configurations.Baking.Recipes.AllRecipes;
             if (cake == null)
                 return;
 

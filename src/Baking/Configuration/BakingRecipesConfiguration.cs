@@ -176,7 +176,7 @@ namespace Baking.Configuration
             List<BakingRecipesConfigurationNode> configurationNodes = Game.Configurations.ConfigurationNodesCollection.GetNodes<BakingRecipesConfigurationNode>();
             foreach (BakingRecipesConfigurationNode node in configurationNodes)
             {
-                CakeRecipe[] allRecipes = Game.AssetBundles.LoadAllAssets<CakeRecipe>(node.RecipesAssetBundleName);
+                List<CakeRecipe> allRecipes = Game.AssetBundles.LoadAllAssets<CakeRecipe>(node.RecipesAssetBundleName);
                 foreach (CakeRecipe recipe in allRecipes)
                 {
                     // Each recipe asset is copied so runtime changes never touch the asset in the

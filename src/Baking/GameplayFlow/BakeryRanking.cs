@@ -6,6 +6,7 @@ using Initialization;
 using System.Linq;
 using System;
 using BC.GamingPlatforms;
+using Assets.Scripts.Bakery;
 
 namespace Baking.GameplayFlow
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using LanleTix;
 
 namespace Baking.GameplayFlow
 {

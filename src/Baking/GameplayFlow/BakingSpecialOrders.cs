@@ -124,7 +124,7 @@ namespace Baking.GameplayFlow
 				CurrentCheckoutSpecialOrder = null;
 				// Clears the current order before reopening the app so the view no longer shows it
 				// as due.
-				PhoneController.Me.ForceOpenApp<PastryExpress.PastryExpressApp, SpecialOrdersView>();
+				PhoneController.Me.ForceOpenApp<GUI.PhoneUI.PastryExpress.PastryExpressApp, SpecialOrdersView>();
 			}
 		}
 
@@ -141,7 +141,7 @@ namespace Baking.GameplayFlow
 				SpecialOrdersCheckoutDataCollection.Add(item);
 				CurrentCheckoutSpecialOrder.SetOrderFailed();
 				CurrentCheckoutSpecialOrder = null;
-				PhoneController.Me.ForceOpenApp<PastryExpress.PastryExpressApp, SpecialOrdersView>();
+				PhoneController.Me.ForceOpenApp<GUI.PhoneUI.PastryExpress.PastryExpressApp, SpecialOrdersView>();
 				// The order is held in a local because the property is cleared before the event
 				// fires.
 				this.SpecialOrderNotRealized?.Invoke(failedOrder);

@@ -41,7 +41,7 @@ namespace Baking.ProductSpawner
         /// Works on SelectedProductSpawner, which must be set first; the selection is cleared only
         /// on success.
         /// </summary>
-        public void CreateProductSpawner(Parcel.ParcelElementData data, bool forceBigSpawner = false)
+        public void CreateProductSpawner(global::Parcel.ParcelElementData data, bool forceBigSpawner = false)
         {
             GameObject assetToInstantiate;
             int productId = data.PriceData.Id;

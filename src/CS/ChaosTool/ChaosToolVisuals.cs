@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 using Object = UnityEngine.Object;
+using CS.GUI;
 
 namespace CS.ChaosTool {
 	public class ChaosToolVisuals : MonoBehaviour {

@@ -52,7 +52,7 @@ namespace CS.GUI
         {
             // Pad tab switching is gated by a player ability, so nothing here runs until that
             // ability is granted.
-            if (!Player.Me.HasAbilityForSchool(PlayerActionAbility.ShopPadSwitchTabs)) return;
+            if (!global::Player.Me.HasAbilityForSchool(PlayerActionAbility.ShopPadSwitchTabs)) return;
             bool boxOpenWithGamepad = Game.Input.JoystickControl;
             bool dpadButtonRight = Game.Input.MoveHorizontal.GetButtonDown(AxisRange.Positive);
             bool dpadButtonLeft = Game.Input.MoveHorizontal.GetButtonDown(AxisRange.Negative);

@@ -87,7 +87,7 @@ namespace CS.GUI
         private void Initialize()
         {
             // Event subscription waits until BakingService exists.
-            Game.Coroutines.StartWaitForPredicate(() => Services.GetService<BakingService>() != null, InitializeInternal);
+            Game.Coroutines.StartWaitForPredicate(() => Game.Services.GetService<BakingService>() != null, InitializeInternal);
         }
         
         private void InitializeInternal()

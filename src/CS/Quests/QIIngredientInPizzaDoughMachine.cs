@@ -57,7 +57,7 @@ namespace CS.Quests
                 return;
             }
 
-            var productType = LanleTix.TemporalSingleton<ProductsManager>.Me.GetProductGroup(RequiredIngredientID).type == ProductType.Liquid ? ProductQuantityType.Volume : ProductQuantityType.Weight;
+            var productType = LanleTix.TemporalSingleton<ProductsManager>.Me.GetProductGroup(RequiredIngredientID).type == ProductType.Liquid ? ProductQuantityType.MlL : ProductQuantityType.GKg;
             string targetNumString = PresentationUtils.ProductQuantityToString(TargetQuantity, productType, 0);
             string actualNumString = PresentationUtils.ProductQuantityToString(Counter, productType, 0);
             string localizedTargetName = LocalizedTargetName().FormatColor(RecipesComponentData.RecipeDescription.Colors[RecipesComponentData.TextColor.Orange]);

@@ -57,7 +57,7 @@ namespace CS.Quests
 
             // Liquids are shown as volume and everything else as mass, so the same counter reads
             // in the right unit.
-            ProductQuantityType type = LanleTix.TemporalSingleton<ProductsManager>.Me.GetProductGroup(RequiredIngredientID).type == ProductType.Liquid ? ProductQuantityType.Liquid : ProductQuantityType.Mass;
+            ProductQuantityType type = LanleTix.TemporalSingleton<ProductsManager>.Me.GetProductGroup(RequiredIngredientID).type == ProductType.Liquid ? ProductQuantityType.MlL : ProductQuantityType.GKg;
             string requiredQuantity = PresentationUtils.ProductQuantityToString(TargetQuantity, type);
             string actualQuantity = PresentationUtils.ProductQuantityToString(Counter, type);
 

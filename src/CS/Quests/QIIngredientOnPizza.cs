@@ -22,7 +22,7 @@ namespace CS.Quests
 
         protected override void ReloadDescription(string lang)
         {
-            ProductQuantityType type = LanleTix.TemporalSingleton<ProductsManager>.Me.GetProductGroup(RequiredIngredientID).type == ProductType.Liquid ? ProductQuantityType.Liquid : ProductQuantityType.Mass;
+            ProductQuantityType type = LanleTix.TemporalSingleton<ProductsManager>.Me.GetProductGroup(RequiredIngredientID).type == ProductType.Liquid ? ProductQuantityType.MlL : ProductQuantityType.GKg;
             string quantity = PresentationUtils.ProductQuantityToString(TargetQuantity, type);
             string ingridientInPizza = PresentationUtils.ProductQuantityToString(Counter, type);
 

@@ -57,7 +57,7 @@ namespace CS.Quests
                 return;
             }
 
-            ProductQuantityType type = LanleTix.TemporalSingleton<ProductsManager>.Me.GetProductGroup(RequiredIngredientID).type == ProductType.Liquid ? ProductQuantityType.Liquid : ProductQuantityType.Mass;
+            ProductQuantityType type = LanleTix.TemporalSingleton<ProductsManager>.Me.GetProductGroup(RequiredIngredientID).type == ProductType.Liquid ? ProductQuantityType.MlL : ProductQuantityType.GKg;
             string requiredQuantity = PresentationUtils.ProductQuantityToString(TargetQuantity, type);
             string actualQuantity = PresentationUtils.ProductQuantityToString(Counter, type);
 

@@ -7,9 +7,7 @@ using UnityEngine.UI;
 
 namespace CS.Quests
 {
-    using Localization;
     using GUI.ScreenUI;
-    using Input;
 
     /// <summary>
     /// A single step in the quest panel. It holds that step's condition items and reveals them one

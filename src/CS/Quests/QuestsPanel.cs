@@ -13,9 +13,6 @@ namespace CS.Quests
     using GUI;
     using GUI.ScreenUI;
     using GUI.TV;
-    using Input;
-    using __BaseGame;
-    using __Project;
 
     /// <summary>
     /// Task panel that lists tutorial steps with their conditions. It either fades and scales or
@@ -852,19 +849,19 @@ namespace CS.Quests
             {
                 if (holdButtonImage != null)
                 {
-                    if (TutorialWindow.GetButtonDown(false, ""))
+                    if (Game.Input.TutorialWindow.GetButtonDown(false, ""))
                     {
                         // The fill shows hold progress and resets to empty when the tween finishes
                         // or the key is released early.
                         holdButtonImage.DOFillAmount(1f, holdButtonTime).OnComplete(() => holdButtonImage.fillAmount = 0f);
                     }
-                    else if (TutorialWindow.GetButtonUp(false, ""))
+                    else if (Game.Input.TutorialWindow.GetButtonUp(false, ""))
                     {
                         holdButtonImage.DOKill();
                         holdButtonImage.fillAmount = 0f;
                     }
                 }
-                if (TutorialWindow.GetButtonTimedPressDown(showMinimizeHintLabel, "tut_tutorial_window", holdButtonTime))
+                if (Game.Input.TutorialWindow.GetButtonTimedPressDown(showMinimizeHintLabel, "tut_tutorial_window", holdButtonTime))
                 {
                     // Toggles the size after the key has been held for holdButtonTime.
                     Active = !Active;

@@ -61,10 +61,10 @@ namespace Shelter.GUI
             switch (greater)
             {
                 case ComparisonType.GreaterEqual:
-                    this.descriptionText.text = "shelter_requirementLabel_radiationMax";
+                    this.descriptionText.text = "shelter_requirementLabel_radiationMin";
                     break;
                 case ComparisonType.LessEqual:
-                    this.descriptionText.text = "shelter_requirementLabel_radiationMin";
+                    this.descriptionText.text = "shelter_requirementLabel_radiationMax";
                     break;
                 default:
                     this.descriptionText.text = "NOT IMPLEMENTED";

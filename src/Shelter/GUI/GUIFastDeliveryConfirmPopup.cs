@@ -55,11 +55,11 @@ namespace Shelter.GUI
 		/// </summary>
 		public void HandleInput()
 		{
-			if (Game.Input.UIAccept2.GetButtonDown(safe: false))
+			if (Game.Input.UIAccept2.GetButtonDown(showLabel: false))
 			{
 				Confirm();
 			}
-			else if (Game.Input.UICancel.GetButtonDown(safe: false))
+			else if (Game.Input.UICancel.GetButtonDown(showLabel: false))
 			{
 				Cancel();
 			}

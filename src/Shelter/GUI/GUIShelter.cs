@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Shelter.Farm;
 using UnityEngine;
+using CS.GUI;
 
 namespace Shelter.GUI
 {

@@ -142,7 +142,7 @@ namespace Shelter.GUI {
                             element.SetProductType(req.ProductIds, typeMet);
                             break;
                         case OrderRequirements.RequirementType.Radiation:
-                            element.SetRadiationType(req.RadiationLevel, req.RadiationBelow ? ComparisonType.Less : ComparisonType.Greater, typeMet);
+                            element.SetRadiationType(req.RadiationLevel, req.RadiationBelow ? ComparisonType.LessEqual : ComparisonType.GreaterEqual, typeMet);
                             break;
                         case OrderRequirements.RequirementType.Vegetarian:
                             element.SetVegetarianType(typeMet);

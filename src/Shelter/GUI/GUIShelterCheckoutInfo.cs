@@ -6,6 +6,7 @@ using Rewired;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Shelter.Requirements;
 
 namespace Shelter.GUI {
     /// <summary>

@@ -36,7 +36,7 @@ namespace Shelter.GUI
         /// </summary>
         private void Update()
         {
-            if ((Game.Input.JoystickControl ? Game.Input.UIAccept : Game.Input.UIAccept2).GetButtonDown(safe: false))
+            if ((Game.Input.JoystickControl ? Game.Input.UIAccept : Game.Input.UIAccept2).GetButtonDown(showLabel: false))
             {
                 acceptButton?.onClick.Invoke();
             }

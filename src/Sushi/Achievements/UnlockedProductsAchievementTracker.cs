@@ -1,6 +1,5 @@
 using BC.GamingPlatforms;
-using Sushi.Delivery;
-using Sushi.Dlc;
+using Sushi.Configuration;
 using LanleTix;
 
 namespace Sushi.Achievements

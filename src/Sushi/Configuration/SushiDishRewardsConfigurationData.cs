@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Configuration;
-using DevelopmentSettingsSystem;
 using Sushi.DishEvaluation;
 using UnityEngine;
 using LanleTix;

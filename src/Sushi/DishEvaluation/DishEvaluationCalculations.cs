@@ -224,8 +224,8 @@ namespace Sushi.DishEvaluation
         /// </summary>
         public static float CalculateMakiPortionPreferredMass(int baseProductId, IReadOnlyList<SushiProductData> makiProducts)
         {
-            int numberOfProductsInMaki = SushiMaki.GetMakiProductCountByProductId(baseProductId);
-            int numberOfCutProducts = MakiCuts.GetNumberOfCutProductsForNumberIngredients(numberOfProductsInMaki);
+            int numberOfProductsInMaki = Game.Configurations.Sushi.SushiMaki.GetMakiProductCountByProductId(baseProductId);
+            int numberOfCutProducts = Game.Configurations.Sushi.MakiCuts.GetNumberOfCutProductsForNumberIngredients(numberOfProductsInMaki);
 
             float totalWeight = 0;
             foreach (SushiProductData makiProduct in makiProducts.ToStructEnumerator())

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using CS.GUI;
-using Server;
 using UnityEngine;
 using UnityEngine.UI.Extensions;
 

@@ -1,5 +1,4 @@
 using CS.GUI;
-using Sushi.Cooking;
 using UnityEngine;
 
 namespace Sushi.GUI {

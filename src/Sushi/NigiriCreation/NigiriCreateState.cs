@@ -1,5 +1,3 @@
-using Buildings;
-using Sushi.NigiriCreation.HelperClasses;
 using JetBrains.Annotations;
 using UnityEngine;
 using LanleTix;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Baking.Checkout;
 using static Baking.BakingClient;
-using CS.Baking.Utilities.Extensions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

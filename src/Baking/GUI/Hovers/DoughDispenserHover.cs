@@ -261,8 +261,8 @@ namespace Baking.GUI.Hovers
         {
             // An ID of -1 still reaches FindDoughDefinition; when that finds a definition, the
             // home-made key is used as the name.
-            int doughDefinitionID = DoughDefinitions.EvaluateDoughWithKnownRecipes(HoveredDispenser.CurrentRawDoughIngredients);
-            DoughDefinition doughDefinition = DoughDefinitions.FindDoughDefinition(doughDefinitionID);
+            int doughDefinitionID = Game.Configurations.Baking.DoughDefinitions.EvaluateDoughWithKnownRecipes(HoveredDispenser.CurrentRawDoughIngredients);
+            DoughDefinition doughDefinition = Game.Configurations.Baking.DoughDefinitions.FindDoughDefinition(doughDefinitionID);
             
             // The icon and labels are hidden for an empty dispenser even when a definition is
             // found.
@@ -274,7 +274,7 @@ namespace Baking.GUI.Hovers
             {
                 float volume = BakingProductStats.GetBakingProductStats(HoveredDispenser.CurrentRawDoughIngredients).Sum(element => element.Volume);
 
-                string nameKey = doughDefinitionID == -1 ? Game.Configurations.Baking.Common.HomeMadeLockKey: $"{BakingRecipeComponent.prefix}{Recipes.GetDoughComponent(doughDefinitionID)}";
+                string nameKey = doughDefinitionID == -1 ? Game.Configurations.Baking.Common.HomeMadeLockKey: $"{BakingRecipeComponent.prefix}{Game.Configurations.Baking.Recipes.GetDoughComponent(doughDefinitionID)}";
                 doughNameLabel.text = nameKey;
                 doughGramsLabel.text = $"{PresentationUtils.GetProductCountString(volume, true, false, shouldPutSpaceWhenNoSuffix: false)}";
             }

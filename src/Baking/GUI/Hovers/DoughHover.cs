@@ -74,11 +74,11 @@ namespace Baking.GUI.Hovers
         public void Show(RawDough rawdough)
         {
             HoveredDough = rawdough;
-            int knownRecipeIndex = DoughDefinitions.EvaluateDoughWithKnownRecipes(rawdough.DoughIngredients);
+            int knownRecipeIndex = Game.Configurations.Baking.DoughDefinitions.EvaluateDoughWithKnownRecipes(rawdough.DoughIngredients);
             cakeQuantity.text = $"{PresentationUtils.GetProductCountString(rawdough.MillilitersVolume, true, false, shouldPutSpaceWhenNoSuffix: false)}";
             // A dough with no known recipe (-1) gets a per-dough id key instead of a recipe
             // component key.
-            cakeName.text = knownRecipeIndex == -1 ? $"dummy_{rawdough.id}" : $"{BakingRecipeComponent.prefix}{Recipes.GetDoughComponent(knownRecipeIndex)}";
+            cakeName.text = knownRecipeIndex == -1 ? $"dummy_{rawdough.id}" : $"{BakingRecipeComponent.prefix}{Game.Configurations.Baking.Recipes.GetDoughComponent(knownRecipeIndex)}";
             cakeIcon.sprite = rawdough.Icon;
             // The image is disabled when there is no sprite, so an empty image is not drawn.
             cakeIcon.enabled = cakeIcon.sprite != null;

@@ -338,7 +338,7 @@ namespace Baking.GUI.Hovers
 					var setQuantity = actualStats.quantity;
 					// Liquid amounts are divided by 1000 for display, but startMixtureAmount keeps
 					// the raw, unscaled value.
-					if (actualStats.type == ProductPartStats.PartType.Liquid)
+					if (actualStats.type == ProductType.Liquid)
 						setQuantity /= 1000f;
 					
 					mixtureElement.SetMixtureData(actualStats.productID, setQuantity);

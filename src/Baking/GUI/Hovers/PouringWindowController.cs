@@ -6,7 +6,7 @@ namespace Baking.GUI.Hovers
 	public class PouringWindowController : GUIPouringMonitor
 	{
 		[SerializeField]
-		private PouringAutoHoverPrefabField autoHoverPrefab;
+		private PouringAutoHover autoHoverPrefab;
 
 		/// <summary>
 		/// Exposes the configured hover prefab as the monitor's instantiated window.

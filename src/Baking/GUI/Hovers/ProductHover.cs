@@ -284,14 +284,14 @@ namespace Baking.GUI.Hovers
         protected virtual void TryDisplayHint()
         {
             // The fill tool hint wins over the pickup hint.
-            if (Player.Me.ActiveMovable is FillingDecorationTool && KitchenServices.KitchenInput.CurrentHovered is InfiniteFluidProductWithFill)
+            if (Player.Me.ActiveMovable is FillingDecorationTool && Game.KitchenServices.KitchenInput.CurrentHovered is InfiniteFluidProductWithFill)
             {
                 Game.Input.LeftClick.ShowUIHint("DLC_CC_fillgun_fill");
                 return;
             }
 
             // The pickup hint is shown only when nothing is held.
-            if (KitchenServices.KitchenInput.CurrentHovered is Product && Player.Me.ActiveMovable.IsNull())
+            if (Game.KitchenServices.KitchenInput.CurrentHovered is Product && Player.Me.ActiveMovable.IsNull())
             {
                 Game.Input.LeftClick.ShowUIHint("tut_pickup");
             }

@@ -44,7 +44,7 @@ namespace Baking.GUI.Hovers
         {
             // Looks up one product ID, wrapped in a list because the lookup takes a list of
             // products.
-            List<string> hashtags = HashtagsConfiguration.GetBinaryHashtagsFromProducts(new List<int>() { ID });
+            List<string> hashtags = Game.Configurations.Baking.HashtagsConfiguration.GetBinaryHashtagsFromProducts(new List<int>() { ID });
             UpdateView(hashtags);
         }
 

@@ -188,7 +188,7 @@ namespace Baking.GUI.PhoneUI
 			return null;
 		}
 
-		public override void Show(Action onBack, Action onHide)
+		public override void Show(Action onBack = null, Action onHide = null)
 		{
 			OnOpenApp();
 			base.Show(onBack, onHide);

@@ -184,7 +184,7 @@ namespace Baking.GUI.PhoneUI
             scrollRect.content.transform.DOLocalMoveY(lockedPos, 0.3f);
         }
 
-        public virtual void Show(bool fromRight)
+        public virtual void Show(bool fromRight = true)
         {
             OnShowView();
 

@@ -47,7 +47,7 @@ namespace Baking.GUI.PhoneUI
 			{
 				// Sets the cost only while locked; it uses CurrentRecipeID, so SetData has to
 				// assign that ID first.
-				cost.SetText(ContentUnlock.GetContentUnlockBakePoints(ContentUnlockType.Recipe, CurrentRecipeID).ToString());
+				cost.SetText(Game.Configurations.Baking.ContentUnlock.GetContentUnlockBakePoints(ContentUnlockType.Recipe, CurrentRecipeID).ToString());
 			}
 		}
 

@@ -1,3 +1,4 @@
+using Baking.GUI.PhoneUI.Sweetgram;
 using System;
 using Baking.PhotoOfTheDay;
 using UnityEngine;

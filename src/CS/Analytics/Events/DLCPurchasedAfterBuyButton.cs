@@ -8,7 +8,7 @@ namespace CS.Analytics.Events
     /// Analytics event sent once a player is seen owning a DLC after pressing a buy button; the
     /// payload holds only the DLC name under one key.
     /// </summary>
-    public class DLCPurchasedAfterBuyButton : IAnalyticsEvent
+    public class DLCPurchasedAfterBuyButton : FENRATRA.Analytics.IAnalyticsEvent
     {
         private const string DLC_Purchased_KEY = "dlc_bought_during_game";
 

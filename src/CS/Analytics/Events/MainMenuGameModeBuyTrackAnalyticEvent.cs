@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace CS.Analytics.Events
 {
-    public class MainMenuGameModeBuyTrackAnalyticEvent : IAnalyticsEvent
+    public class MainMenuGameModeBuyTrackAnalyticEvent : FENRATRA.Analytics.IAnalyticsEvent
     {
         public MainMenuGameModeBuyTrackAnalyticEvent(string dlcID)
         {

@@ -51,7 +51,7 @@ namespace CS.GUI.ScreenUI
             highestTip.text = PlayerStats.Me.GetHighestTip().ToString("F2");
 
 #pragma warning disable XS1003 // Use of SelectMany
-            if (GameManager.IsS(GameState.Sandbox) == false)
+            if (GameManager.Me.GameStateHasFlag(GameState.Sandbox) == false)
             {
                 // Unlocked dishes are known plus upgraded recipes, over the full recipe list.
                 txtUnlockedDishes.text = (RecipesManager.Me.knownRecipes.Count + RecipesManager.Me.upgradedRecipes.Count).ToString() + "/" + RecipesManager.Me.GetRecipes().Count.ToString();
@@ -74,7 +74,7 @@ namespace CS.GUI.ScreenUI
             var allLiquids = products.Where(x => x.type.Is(ProductType.Liquid)).Select(x => x.id).Except(GUIKitchen.Me.boxOfStuff.productsToIgnore);
             var allSpices = products.Where(x => x.type.Is(ProductType.Spice)).Select(x => x.id).Except(GUIKitchen.Me.boxOfStuff.productsToIgnore);
 
-            if (GameManager.IsS(GameState.Sandbox) == false)
+            if (GameManager.Me.GameStateHasFlag(GameState.Sandbox) == false)
             {
                 // Outside sandbox, totals include only products some recipe needs; the owned count
                 // is then intersected with that reduced set.
@@ -82,13 +82,13 @@ namespace CS.GUI.ScreenUI
             }
             var kitchenBasicProducts = allBasicProducts.Intersect(allKitchensIds);
 
-            if (GameManager.IsS(GameState.Sandbox) == false)
+            if (GameManager.Me.GameStateHasFlag(GameState.Sandbox) == false)
             {
                 allLiquids = HideUnusedProducts(allLiquids);
             }
             var kitchenLiquids = allLiquids.Intersect(allKitchensIds);
 
-            if (GameManager.IsS(GameState.Sandbox) == false)
+            if (GameManager.Me.GameStateHasFlag(GameState.Sandbox) == false)
             {
                 allSpices = HideUnusedProducts(allSpices);
             }
@@ -105,7 +105,7 @@ namespace CS.GUI.ScreenUI
             imgUnlockedSpices.fillAmount = (float)kitchenSpices.Count() / (float)allSpices.Count();
 
 
-            if (GameManager.IsS(GameState.Sandbox) == false)
+            if (GameManager.Me.GameStateHasFlag(GameState.Sandbox) == false)
             {
                 // The decoration total is the level count of the first kitchen scene decoration
                 // times five.

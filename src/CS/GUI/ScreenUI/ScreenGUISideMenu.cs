@@ -78,7 +78,7 @@ namespace CS.GUI.ScreenUI
                 return;
             }
 
-            if (GameManager.IsS(GameState.Sandbox) && !CookingSchool.CookSchoolManager.Active)
+            if (GameManager.Me.GameStateHasFlag(GameState.Sandbox) && !CookingSchool.CookSchoolManager.Active)
             {
                 sandboxDefaultBtn.Click();
                 return; 
@@ -125,7 +125,7 @@ namespace CS.GUI.ScreenUI
         {
             // Sandbox outside cooking school has no level, experience or fame; those elements are
             // hidden and not updated.
-            if (GameManager.IsS(GameState.Sandbox) && !CookingSchool.CookSchoolManager.Active)
+            if (GameManager.Me.GameStateHasFlag(GameState.Sandbox) && !CookingSchool.CookSchoolManager.Active)
             {
                 if (playerLevel.gameObject.activeSelf)
                 {
@@ -149,7 +149,7 @@ namespace CS.GUI.ScreenUI
 
         private void TogglePlayerExpBar()
         {
-            if (GameManager.IsS(GameState.Sandbox) && !CookingSchool.CookSchoolManager.Active)
+            if (GameManager.Me.GameStateHasFlag(GameState.Sandbox) && !CookingSchool.CookSchoolManager.Active)
             {
                 if (expArea.gameObject.activeSelf)
                 {
@@ -180,7 +180,7 @@ namespace CS.GUI.ScreenUI
 
         private void TogglePlayerFameBar()
         {
-            if (GameManager.IsS(GameState.Sandbox) && !CookingSchool.CookSchoolManager.Active)
+            if (GameManager.Me.GameStateHasFlag(GameState.Sandbox) && !CookingSchool.CookSchoolManager.Active)
             {
                 if (fameEmpty.gameObject.activeSelf)
                 {
@@ -232,13 +232,13 @@ namespace CS.GUI.ScreenUI
 
         private void ShowAppButtons()
         {
-            if (GameManager.IsS(GameState.Sandbox))
+            if (GameManager.Me.GameStateHasFlag(GameState.Sandbox))
             {
-                if (GameManager.IsS(GameState.PelneLor))
+                if (GameManager.Me.GameStateHasFlag(GameState.PelneLor))
                 {
                     ShowPelneLorButtons();
                 }
-                else if (GameManager.IsS(GameState.Leaderboards))
+                else if (GameManager.Me.GameStateHasFlag(GameState.Leaderboards))
                 {
                     ShowLeaderboardsButtons();
                 }

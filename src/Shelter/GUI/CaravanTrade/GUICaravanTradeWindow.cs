@@ -396,7 +396,7 @@ public class GUICaravanTradeWindow : GUIShelterDaySummaryScreen
             return;
         }
 
-        if (arg1.Ownership == GUICaravanTradeListElementData.OwnershipType.Player)
+        if (arg1.Ownership == ShopItemOwnership.Player)
         {
             playerInventoryList.RemoveElement(arg1);
         }
@@ -415,7 +415,7 @@ public class GUICaravanTradeWindow : GUIShelterDaySummaryScreen
             return;
         }
 
-        if (arg1.Ownership == GUICaravanTradeListElementData.OwnershipType.Player)
+        if (arg1.Ownership == ShopItemOwnership.Player)
         {
             // New elements receive the current search text so they respect the active filter, and
             // the list is re-sorted because the add may not keep order.

@@ -180,7 +180,7 @@ namespace Shelter.GUI.CaravanTrade
 			// manual scrolling is not overridden.
 			if (Game.Input.JoystickControl && Game.Input.CameraVertical.GetAxis(false) == 0)
 			{
-				this.scrollViewUpdater.Update(SpawnedElements.Select(element => element.gameObject), centerFirst: false);	
+				this.scrollViewUpdater.Update(SpawnedElements.Select(element => element.gameObject), forceScrollViewUpdate: false);	
 			}
 
 			highlightableFrame.SetUpdateActive(!quantityPopup.IsActive);

@@ -1,5 +1,6 @@
 using TMPro;
 using UnityEngine;
+using LanleTix;
 
 namespace Shelter.GUI.Handbook
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 using LanleTix;
+using System.Linq;
 
 namespace Shelter.GUI.Handbook
 {

@@ -126,7 +126,7 @@ namespace Shelter.GUI.Handbook
 			
 			// Scrolling runs every frame whether or not the view is active, and uses the left
 			// stick, not the right.
-			FakeCanvasPointer.ControlVerticalScroll(descriptionScrollRect.verticalScrollbar, scrollSpeed, useRightScroll: false);
+			FakeCanvasPointer.ControlVerticalScroll(descriptionScrollRect.verticalScrollbar, scrollSpeed, controlledWithStick: false);
 		}
 
 		private List<ProductGroup> GetRecipeProducts(Recipe recipe)

@@ -54,7 +54,7 @@ namespace Shelter.GUI.Handbook
 			TranslatedName = Localization.Get(Recipe).ToLowerInvariant();
         
 			TranslatedNeededProductsNames.Clear();
-			IReadOnlyCollection<int> productIds = Recipe.GetRecipeNeededProducts(ignoreTools:true);
+			IReadOnlyCollection<int> productIds = Recipe.GetRecipeNeededProducts(true);
 			foreach (int productId in productIds)
 			{
 				string productTranslatedName = Localization.Get(LanleTix.TemporalSingleton<ProductsManager>.Me.GetProductGroup(productId));

@@ -1,7 +1,6 @@
 using System;
 using CS.GUI;
 using UnityEngine;
-using WorkplaceObjects.Partitions;
 
 namespace Sushi.GUI.Hovers
 {

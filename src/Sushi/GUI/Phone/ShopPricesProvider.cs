@@ -1,4 +1,3 @@
-using CS.Game;
 using System.Linq;
 using Configuration;
 using UnityEngine;

@@ -1,7 +1,6 @@
 namespace Sushi.GUI.Phone
 {
     using Baking.GUI.PhoneUI;
-    using Baking.GUI.PhoneUI.QuestApp;
     using UnityEngine;
     using UnityEngine.UI;
 

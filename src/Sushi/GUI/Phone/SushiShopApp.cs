@@ -1,5 +1,4 @@
 using Baking.GUI.PhoneUI;
-using StatisticsScripts;
 using System;
 using Configuration;
 using UnityEngine;

@@ -8,7 +8,6 @@ using System.Linq;
 using Configuration;
 using TMPro;
 using Rewired;
-using Sushi.Analytics;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -39,7 +39,7 @@ namespace Baking.GUI.PhoneUI.Bakedex
         public void CreateTagsForCategories(List<string> hashtagCategories) 
         {
             // Tags are sorted by localized name, so their order changes with the language.
-            List<string> tagsToCreate = HashtagsConfiguration.GetMainHashtagsFromAllRecipesFromCategories(hashtagCategories, true).OrderBy(x => Localization.GetBakingHashtag(x)).ToList();
+            List<string> tagsToCreate = Game.Configurations.Baking.HashtagsConfiguration.GetMainHashtagsFromAllRecipesFromCategories(hashtagCategories, true).OrderBy(x => Localization.GetBakingHashtag(x)).ToList();
 
             tagsController.CreateTags(tagsToCreate, false);
 

@@ -77,7 +77,7 @@ namespace Baking.GUI.PhoneUI.Bakedex
             {
                 List<List<string>> tempDatas = new List<List<string>>();
 
-                foreach (var filterData in HashtagsConfiguration.HashtagConnectedCategoriesDatas)
+                foreach (var filterData in Game.Configurations.Baking.HashtagsConfiguration.HashtagConnectedCategoriesDatas)
                 {
                     tempDatas.Add(filterData.ConnectedCategoriesNames);
                 }

@@ -94,7 +94,7 @@ namespace Baking.GUI.PhoneUI.Bakedex
 	        {
 	            foreach (var cakeRecipe in cakeRecipes)
 	            {
-	                var cakeTags = HashtagsConfiguration.GetMainHashtagsFromRecipe(cakeRecipe, true);
+	                var cakeTags = Game.Configurations.Baking.HashtagsConfiguration.GetMainHashtagsFromRecipe(cakeRecipe, true);
 
 	                switch (filters.CurrentFilterMode)
 	                {

@@ -21,7 +21,7 @@ namespace Baking.GUI.PhoneUI.CookBay
         [SerializeField] private OrderElement orderDetailsStaticContent;
         [SerializeField] private Scrollbar scroll;
 
-        private Parcel.ParcelData parcel;
+        private global::Parcel.ParcelData parcel;
 
         private List<OrderDetailsElement> spawnedElements = new List<OrderDetailsElement>();
 
@@ -33,7 +33,7 @@ namespace Baking.GUI.PhoneUI.CookBay
             Game.Services.GetService<BakingService>().ShopCart.OnShopCartChange += OnShopCartChange;
         }
 
-        public void SetData(Parcel.ParcelData parcel)
+        public void SetData(global::Parcel.ParcelData parcel)
         {
             this.parcel = parcel;
             UpdateView(null);

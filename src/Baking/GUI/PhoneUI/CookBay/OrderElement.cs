@@ -17,8 +17,8 @@ namespace Baking.GUI.PhoneUI.CookBay
         [SerializeField] private Button infoButton;
 
         private bool initialized;
-        private Parcel.ParcelData parcel;
-        private Action<Parcel.ParcelData> onShowDetailsAction;
+        private global::Parcel.ParcelData parcel;
+        private Action<global::Parcel.ParcelData> onShowDetailsAction;
 
         /// <summary>
         /// Runs once, lazily from SetData, so the button listener is added a single time even when
@@ -46,7 +46,7 @@ namespace Baking.GUI.PhoneUI.CookBay
         /// Parcel must be non-null; itemsCount, priceValue and orderProgress are required, only
         /// orderNumber may be missing.
         /// </summary>
-        public void SetData(int number, Parcel.ParcelData parcel, Action<Parcel.ParcelData> onShowDetailsAction)
+        public void SetData(int number, global::Parcel.ParcelData parcel, Action<global::Parcel.ParcelData> onShowDetailsAction)
         {
             CheckInit();
             if (orderNumber != null)

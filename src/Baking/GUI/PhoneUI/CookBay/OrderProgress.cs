@@ -16,7 +16,7 @@ namespace Baking.GUI.PhoneUI.CookBay
         [SerializeField] private GUIStylesheet colors;
         
         private float timeLeft;
-        private Parcel.ParcelData parcel;
+        private global::Parcel.ParcelData parcel;
 
         private void Update()
         {
@@ -33,7 +33,7 @@ namespace Baking.GUI.PhoneUI.CookBay
             progressText.color = timeLeft > 0 ? colors.normalColor : colors.highlightColor;
         }
 
-        public void SetData(Parcel.ParcelData parcel)
+        public void SetData(global::Parcel.ParcelData parcel)
         {
             this.parcel = parcel;
         }

@@ -25,7 +25,7 @@ namespace Baking.GUI.PhoneUI.CookBay
         private float scrollSpeed = 10f;
         
         private List<OrderElement> spawnedElements = new List<OrderElement>();
-        private List<Parcel.ParcelData> parcels = new List<Parcel.ParcelData>();
+        private List<global::Parcel.ParcelData> parcels = new List<global::Parcel.ParcelData>();
 
         public bool PushedNotification { get; private set; }
 
@@ -64,7 +64,7 @@ namespace Baking.GUI.PhoneUI.CookBay
             // Cart count is refreshed here too, because cart changes while hidden may have been
             // missed.
             OnShopCartChange();
-            parcels = Game.CurrentBakingGameService.Parcels.Parcels.FindAll(x => x.ParcelState != Parcel.ParcelState.Received);
+            parcels = Game.CurrentBakingGameService.Parcels.Parcels.FindAll(x => x.ParcelState != global::Parcel.ParcelState.Received);
             noOrdersInfo.SetActive(parcels.Count == 0);
             // Row pool only grows; extra rows are hidden rather than destroyed.
             int count = parcels.Count - spawnedElements.Count;
@@ -95,7 +95,7 @@ namespace Baking.GUI.PhoneUI.CookBay
             inCartCount.text = Game.Services.GetService<BakingService>().ShopCart.TotalCount.ToString();
         }
 
-        public void OrderDetailsAction(Parcel.ParcelData parcel)
+        public void OrderDetailsAction(global::Parcel.ParcelData parcel)
         {
             // Show is called before SetData, so the details view's own show logic runs before it
             // has a parcel.

@@ -20,7 +20,7 @@ namespace Baking.GUI.PhoneUI.CookBay {
         [SerializeField] private List<GameObject> purchaseControlsRoots;
         [SerializeField] private UIBakingContentUnlockControl contentUnlockControl;
 
-        private Action<Parcel.ParcelElementData> onAddToCartAction;
+        private Action<global::Parcel.ParcelElementData> onAddToCartAction;
         private Action<PricesConfigurationData.PriceData> onUnlockAction;
 
         /// <summary>
@@ -39,7 +39,7 @@ namespace Baking.GUI.PhoneUI.CookBay {
         {
             // The quantity is truncated to int, then reset so the next add starts from the
             // default.
-            onAddToCartAction?.Invoke(new Parcel.ParcelElementData(priceData, (int)quantityController.Value));
+            onAddToCartAction?.Invoke(new global::Parcel.ParcelElementData(priceData, (int)quantityController.Value));
             quantityController.ResetValue();
         }
 
@@ -64,7 +64,7 @@ namespace Baking.GUI.PhoneUI.CookBay {
         /// <summary>
         /// Base SetData runs first so priceData is set before the unlock check reads it.
         /// </summary>
-        public void SetData(PricesConfigurationData.PriceData priceData, bool isStarred, Action<PricesConfigurationData.PriceData, bool> onStarAction, Action<Parcel.ParcelElementData> onAddToCartAction, Action<PricesConfigurationData.PriceData> onUnlockAction)
+        public void SetData(PricesConfigurationData.PriceData priceData, bool isStarred, Action<PricesConfigurationData.PriceData, bool> onStarAction, Action<global::Parcel.ParcelElementData> onAddToCartAction, Action<PricesConfigurationData.PriceData> onUnlockAction)
         {
             SetData(priceData, isStarred, onStarAction);
             quantityController.ResetValue();

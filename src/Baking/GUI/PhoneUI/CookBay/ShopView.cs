@@ -109,7 +109,7 @@ namespace Baking.GUI.PhoneUI.CookBay
             UpdateView(GetCurrentTabPriceDataCollection());
         }
 
-        private void AddToCart(Parcel.ParcelElementData data)
+        private void AddToCart(global::Parcel.ParcelElementData data)
         {
             Game.Services.GetService<BakingService>().ShopCart.AddProductToCart(data);
         }

@@ -9,7 +9,7 @@ namespace Baking.GUI.PhoneUI.CookBay
 {
     public class SpecialOrderDetailsPendingElement : SpecialOrdersDetailsElementBase
     {
-        [SerializeField] private SpecialOrdersDetailsAcceptableElement targetElement;
+        [SerializeField] private SpecialOrderPendingElement targetElement;
         public void SetData(IBakingSpecialOrderRead order, Action onRejectAction, Action onAcceptAction)
         {
             // No info callback, for the same reason as the ongoing details element.

@@ -40,7 +40,7 @@ namespace Baking.GUI.PhoneUI.CookBay
             }
         }
 
-        private void UpdateView(List<Configuration.PricesConfigurationData.PriceData> productsToDisplay)
+        private void UpdateView(List<global::Configuration.PricesConfigurationData.PriceData> productsToDisplay)
         {
             // Starred products first, then by name, so starring a product moves it to the top on
             // the next rebuild.
@@ -94,7 +94,7 @@ namespace Baking.GUI.PhoneUI.CookBay
             }
         }
 
-        private void Unlock(Configuration.PricesConfigurationData.PriceData data)
+        private void Unlock(global::Configuration.PricesConfigurationData.PriceData data)
         {
             var type = Game.Services.GetService<BakingService>().ContentUnlock.DetermineContentUnlockType(data.AssetBundleType);
             var id = data.Id;
@@ -105,14 +105,14 @@ namespace Baking.GUI.PhoneUI.CookBay
             SpawnedElements.ForEach(element => element.RefreshUnlockView());
         }
 
-        private void MarkProductAsStarred(Configuration.PricesConfigurationData.PriceData product, bool starred)
+        private void MarkProductAsStarred(global::Configuration.PricesConfigurationData.PriceData product, bool starred)
         {
             Game.Services.GetService<BakingService>().Shop.SetProductStar(product, starred);
             // Rebuilds the whole list so the starred order is applied at once.
             UpdateView(GetPriceDataCollection());
         }
 
-        private List<Configuration.PricesConfigurationData.PriceData> GetPriceDataCollection()
+        private List<global::Configuration.PricesConfigurationData.PriceData> GetPriceDataCollection()
         {
             // Depends on a spawner being selected when the shop opens.
             var tab = ProductSpawnerManager.Me.SelectedProductSpawner.ShopTab;

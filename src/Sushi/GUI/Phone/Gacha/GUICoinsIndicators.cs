@@ -1,7 +1,7 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using Sushi.Gacha;
 using DG.Tweening;
 using LanleTix;
 

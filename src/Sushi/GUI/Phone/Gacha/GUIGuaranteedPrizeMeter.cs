@@ -1,7 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;
-using Sushi.Gacha;
 
 namespace Sushi.GUI.Phone.Gacha
 {

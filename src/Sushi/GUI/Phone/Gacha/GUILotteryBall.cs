@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using DSV.Defaults;
-using Sushi.Gacha;
 
 namespace Sushi.GUI.Phone.Gacha
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Pizza.Config;
 using UnityEngine;
 using LanleTix;
 

@@ -1,5 +1,4 @@
 using System;
-using Baking.GUI.PhoneUI.Events;
 using CS.GUI;
 using DG.Tweening;
 using Sushi.Tutorial;

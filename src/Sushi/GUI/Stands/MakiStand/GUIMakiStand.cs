@@ -1,5 +1,4 @@
 using CS.GUI;
-using DLC_Sushi.Scripts.GUI.Stands;
 using UnityEngine;
 
 namespace Sushi.GUI.Stands.MakiStand

@@ -1,0 +1,40 @@
+using System;
+
+namespace UnityEngine.UI.Extensions
+{
+	/// <summary>
+	/// A UI graphic that draws a line through its points, given in the local space of its
+	/// RectTransform. Setting new points marks the mesh to be rebuilt.
+	/// </summary>
+	public class UILineRenderer : MaskableGraphic
+	{
+		[SerializeField]
+		private Vector2[] points = Array.Empty<Vector2>();
+		[SerializeField]
+		private float lineThickness = 2f;
+
+		public Vector2[] Points
+		{
+			get => points;
+			set
+			{
+				if (points == value)
+				{
+					return;
+				}
+				points = value ?? Array.Empty<Vector2>();
+				SetVerticesDirty();
+			}
+		}
+
+		public float LineThickness
+		{
+			get => lineThickness;
+			set
+			{
+				lineThickness = value;
+				SetVerticesDirty();
+			}
+		}
+	}
+}
