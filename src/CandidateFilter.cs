@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using ch.sycoforge.Decal.Projectors;
 using ch.sycoforge.Decal;
+using Projector = ch.sycoforge.Decal.Projectors.Projector;
 
 /// <summary>
 /// With no ExclusiveReceiver set, every candidate collider is removed.

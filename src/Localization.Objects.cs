@@ -33,7 +33,7 @@ public static partial class Localization
 			case ProductGroup productGroup:
 				return productGroup.NameLocId;
 			case Product product:
-				return product.group.NameLocId;
+				return product.group != null ? product.group.NameLocId : product.name;
 			case ProductPartStats stats:
 				return string.IsNullOrEmpty(stats.CustomNameID) ? ProductGroup.LOCALIZATION_PREFIX + stats.productID : stats.CustomNameID;
 			case DishComponentData component:

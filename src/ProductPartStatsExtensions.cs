@@ -313,7 +313,7 @@ public static class ProductPartStatsExtensions
 			}
 		}
 	}
-	public static void CopyThermalData(ProductPartStats source, ProductPartStats destination)
+	public static void CopyThermalData(this ProductPartStats source, ProductPartStats destination)
 	{
 		destination.temperature = source.temperature;
 		float maxVis = 0.0f;

@@ -24,14 +24,14 @@ namespace Baking
 
         /// <summary>
         /// The lid closes only when nothing is in its path. Otherwise the blocking clickables get a
-        /// red outline and interruptedCallback runs instead of finishedCallback.
+        /// red outline and onBreakCallback runs instead of onFinishedCallback.
         /// </summary>
-        public void PlayCoverClose(System.Action finishedCallback, System.Action interruptedCallback)
+        public void PlayCoverClose(System.Action onFinishedCallback, System.Action onBreakCallback)
         {
             if (collisionChecker.CheckCoverMovementCollision(out HashSet<Clickable> collidedClickables))
             {
                 ShowBlockedOutline(collidedClickables);
-                interruptedCallback?.Invoke();
+                onBreakCallback?.Invoke();
                 return;
             }
 
@@ -39,15 +39,15 @@ namespace Baking
             // transform's world rotation, so moving the scene markers changes the pose.
             coverRigidbody.DORotate(coverClosedTransformSetup.rotation.eulerAngles, coverAnimationSeconds).OnComplete(() =>
             {
-                finishedCallback?.Invoke();
+                onFinishedCallback?.Invoke();
             });
         }
         
-        public void PlayCoverOpen(System.Action finishedCallback)
+        public void PlayCoverOpen(System.Action onFinishedCallback)
         {
             coverRigidbody.DORotate(coverOpenedTransformSetup.rotation.eulerAngles, coverAnimationSeconds).OnComplete(() =>
             {
-                finishedCallback?.Invoke();
+                onFinishedCallback?.Invoke();
             });
         }
         
@@ -86,19 +86,19 @@ namespace Baking
         /// The destination is the marker's world position read at call time. If the marker moves
         /// mid-tween, the move does not follow.
         /// </summary>
-        public void PlayMoveDown(System.Action finishedCallback)
+        public void PlayMoveDown(System.Action onFinishedCallback)
         {
             basketTransform.DOMove(basketBottomPosition.position, movementAnimationSeconds).OnComplete(() =>
             {
-                finishedCallback?.Invoke();
+                onFinishedCallback?.Invoke();
             });
         }
         
-        public void PlayMoveUp(System.Action finishedCallback)
+        public void PlayMoveUp(System.Action onFinishedCallback)
         {
             basketTransform.DOMove(basketTopPosition.position, movementAnimationSeconds).OnComplete(() =>
             {
-                finishedCallback?.Invoke();
+                onFinishedCallback?.Invoke();
             });
         }
         

@@ -1,10 +1,11 @@
 using CS;
+using CS.GUI;
 using DarkTonic.MasterAudio;
 using UnityEngine;
 
 namespace Baking
 {
-    public class BakingOvenTemperatureInteractable : Knob, IBakingOvenInteractable, LanleTix.IClickable
+    public class BakingOvenTemperatureInteractable : Knob, IBakingOvenInteractable, IClickable
     {
         [Header("BakingOvenTemperatureInteractable")]
         [SerializeField]

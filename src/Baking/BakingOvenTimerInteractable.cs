@@ -1,4 +1,5 @@
 using CS;
+using CS.GUI;
 using CS.Timer;
 using DarkTonic.MasterAudio;
 using UnityEngine;

@@ -115,7 +115,7 @@ namespace Baking
         /// The dough starts shrunk by startScaleDiff on each axis, clamped to the scale limits,
         /// then grows back to its current scale over blendingTime.
         /// </summary>
-        public static void TransformScale(RawDough rawDough, float startScaleDiff = 4, float blendingTime = 1)
+        public static void TransformScale(this RawDough rawDough, float startScaleDiff = 4, float blendingTime = 1)
         {
             Vector3 startScale = rawDough.VisualScale - new Vector3(startScaleDiff, startScaleDiff, startScaleDiff);
             startScale = startScale.Clamp(rawDough.DoughScaleData.MinimumScale, rawDough.DoughScaleData.MaximumScale);

@@ -112,7 +112,7 @@ namespace Baking
             {
                 // Registration to save happens only after every member is ready, so no save can
                 // capture a half-initialized state.
-                SaveLoadManager.RegisterToSave(this);
+                Game.SaveLoadManager.RegisterToSave(this);
 
                 Initialized = true;
                 // The caller's callback comes last, after Initialized is set.
@@ -123,7 +123,7 @@ namespace Baking
         public void Deinitialize()
         {
             // Unregisters first, so no save can run while the members are being torn down.
-            SaveLoadManager.UnregisterFromSave(this);
+            Game.SaveLoadManager.UnregisterFromSave(this);
             PlayerStats.Deinitialize();
             this.DayHashtags.Deinitialize();
             this.SpecialOrders.Deinitialize();

@@ -288,7 +288,7 @@ namespace Baking
 
         private void SpawnSingleProductInstance(float duration)
         {
-            LooseProduct looseProduct = Game.Configurations.Baking.LooseProducts.FindLooseProductDispenserData(LooseProductID);
+            LooseProductDispenserData looseProduct = Game.Configurations.Baking.LooseProducts.FindLooseProductDispenserData(LooseProductID);
             float quantityPerInstance = looseProduct.GetQuantityPerInstance();
 
             // The last portion takes only what is left: with 3 grams left and 5 per instance, 3

@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace Baking
 {
-    public class SemiProcessedProductsExtensions
+    public static class SemiProcessedProductsExtensions
     {
         /// <summary>
         /// Handles the physicall aspect of spawning the product

@@ -558,6 +558,221 @@ namespace LanleTix
 			}
 		}
 
+		public static Vector3 Abs(this Vector3 vector)
+		{
+			return new Vector3(Mathf.Abs(vector.x), Mathf.Abs(vector.y), Mathf.Abs(vector.z));
+		}
+
+		/// <summary>
+		/// Each component clamped between the same component of min and max.
+		/// </summary>
+		public static Vector3 Clamp(this Vector3 vector, Vector3 min, Vector3 max)
+		{
+			return new Vector3(Mathf.Clamp(vector.x, min.x, max.x), Mathf.Clamp(vector.y, min.y, max.y), Mathf.Clamp(vector.z, min.z, max.z));
+		}
+
+		/// <summary>
+		/// Seen from above (the XZ plane), whether point lies to the right of the edge that runs from
+		/// edgeStart to edgeEnd. A point on the edge counts when includeEdge is set.
+		/// </summary>
+		public static bool IsOnTheRightSideOfEdge(this Vector3 edgeStart, Vector3 edgeEnd, Vector3 point, bool includeEdge = true)
+		{
+			float cross = (edgeEnd.z - edgeStart.z) * (point.x - edgeStart.x) - (edgeEnd.x - edgeStart.x) * (point.z - edgeStart.z);
+			return includeEdge ? cross >= 0f : cross > 0f;
+		}
+
+		/// <summary>
+		/// True when the bounds touch none of the others.
+		/// </summary>
+		public static bool NotIntersectingWithAny(this Bounds bounds, IEnumerable<Bounds> others)
+		{
+			foreach (Bounds other in others)
+			{
+				if (bounds.Intersects(other))
+				{
+					return false;
+				}
+			}
+
+			return true;
+		}
+
+		/// <summary>
+		/// True when the transform lies below the other one along the up direction.
+		/// </summary>
+		public static bool IsBelow(this Transform transform, Transform other, Vector3 up)
+		{
+			return Vector3.Dot(transform.position - other.position, up) < 0f;
+		}
+
+		/// <summary>
+		/// Parents the transform and puts it at the parent's origin with the parent's rotation.
+		/// </summary>
+		public static void SetParentResetLocal(this Transform transform, Transform parent)
+		{
+			transform.SetParent(parent, false);
+			transform.localPosition = Vector3.zero;
+			transform.localRotation = Quaternion.identity;
+		}
+
+		public static bool HasComponent<T>(this Component component) where T : Component
+		{
+			return component.GetComponent<T>() != null;
+		}
+
+		public static void DestroyChildren(this GameObject gameObject)
+		{
+			for (int i = gameObject.transform.childCount - 1; i >= 0; i--)
+			{
+				UnityEngine.Object.Destroy(gameObject.transform.GetChild(i).gameObject);
+			}
+		}
+
+		/// <summary>
+		/// Copies the other component's settings (its writable properties and fields, from its own
+		/// type down to Component) onto this one, and returns this one.
+		/// </summary>
+		public static T GetCopyOf<T>(this T component, T other) where T : Component
+		{
+			if (component == null || other == null)
+			{
+				return component;
+			}
+
+			const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly;
+			for (Type type = typeof(T); type != null && type != typeof(Component) && type != typeof(UnityEngine.Object); type = type.BaseType)
+			{
+				foreach (PropertyInfo property in type.GetProperties(flags))
+				{
+					if (property.CanRead && property.CanWrite && property.GetIndexParameters().Length == 0
+						&& property.GetMethod.IsPublic && property.SetMethod.IsPublic
+						&& property.GetCustomAttribute<ObsoleteAttribute>() == null)
+					{
+						property.SetValue(component, property.GetValue(other));
+					}
+				}
+
+				foreach (FieldInfo field in type.GetFields(flags))
+				{
+					if (!field.IsInitOnly && !field.IsLiteral)
+					{
+						field.SetValue(component, field.GetValue(other));
+					}
+				}
+			}
+
+			return component;
+		}
+
+		public static string FormatUnderline(this string text)
+		{
+			return "<u>" + text + "</u>";
+		}
+
+		/// <summary>
+		/// Moves index to the previous element, to the last before the first.
+		/// </summary>
+		public static void DecrementIndexLooped<T>(this IList<T> list, ref int index)
+		{
+			if (list.Count == 0)
+			{
+				index = 0;
+				return;
+			}
+
+			index = ((index - 1) % list.Count + list.Count) % list.Count;
+		}
+
+		/// <summary>
+		/// True when no element matches.
+		/// </summary>
+		public static bool None<T>(this IEnumerable<T> collection, Func<T, bool> predicate)
+		{
+			foreach (T item in collection)
+			{
+				if (predicate(item))
+				{
+					return false;
+				}
+			}
+
+			return true;
+		}
+
+		/// <summary>
+		/// Adds the item unless it is null (a destroyed engine object counts as null).
+		/// </summary>
+		public static void AddIfNotNull<T>(this List<T> list, T item)
+		{
+			if (!item.IsNull())
+			{
+				list.Add(item);
+			}
+		}
+
+		/// <summary>
+		/// Of the values, the ones whose sum comes closest to the limit without going over it (in
+		/// their order). Empty when no value fits.
+		/// </summary>
+		public static IEnumerable<int> SumClosestLowerThan(this IEnumerable<int> values, int limit)
+		{
+			var items = new List<int>(values);
+			if (limit < 0)
+			{
+				return new List<int>();
+			}
+
+			// reachedBy[s] is the index of the value that first reached sum s, -1 if none did.
+			var reachedBy = new int[limit + 1];
+			var previousSum = new int[limit + 1];
+			for (int s = 0; s <= limit; s++)
+			{
+				reachedBy[s] = -1;
+			}
+
+			var reached = new bool[limit + 1];
+			reached[0] = true;
+			for (int i = 0; i < items.Count; i++)
+			{
+				int value = items[i];
+				if (value <= 0 || value > limit)
+				{
+					continue;
+				}
+
+				for (int s = limit; s >= value; s--)
+				{
+					if (!reached[s] && reached[s - value])
+					{
+						reached[s] = true;
+						reachedBy[s] = i;
+						previousSum[s] = s - value;
+					}
+				}
+			}
+
+			int best = limit;
+			while (best > 0 && !reached[best])
+			{
+				best--;
+			}
+
+			var picked = new List<int>();
+			for (int s = best; s > 0; s = previousSum[s])
+			{
+				picked.Add(reachedBy[s]);
+			}
+
+			picked.Sort();
+			var result = new List<int>();
+			foreach (int index in picked)
+			{
+				result.Add(items[index]);
+			}
+
+			return result;
+		}
+
 		/// <summary>
 		/// Formats the text with the arguments; a text that does not fit them is returned unchanged.
 		/// </summary>

@@ -269,7 +269,7 @@ namespace LanleTix
 		/// <summary>
 		/// Serializes every field of the object, public or not, as a binary formatter does.
 		/// </summary>
-		public static byte[] ObjectToByteArray(object obj)
+		public static byte[] ObjectToByteArray(this object obj)
 		{
 			if (obj == null)
 			{
@@ -279,7 +279,7 @@ namespace LanleTix
 			return Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(obj, obj.GetType(), binarySettings));
 		}
 
-		public static T ByteArrayToObject<T>(byte[] bytes)
+		public static T ByteArrayToObject<T>(this byte[] bytes)
 		{
 			if (bytes == null || bytes.Length == 0)
 			{

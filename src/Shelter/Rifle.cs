@@ -635,7 +635,7 @@ namespace Shelter
 		private void ShotVisual()
         {
             rifleAnimations.Shot();
-            Player.Me.cameraShaking.Shake(CurrentState == State.ShootingWithZoom ? PlayerComponent.CameraShaking.ShakingType.SHAKE_MEDIUM : PlayerComponent.CameraShaking.ShakingType.SHAKE_LOW);
+            Player.Me.cameraShaking.Shake(CurrentState == State.ShootingWithZoom ? CameraShaking.ShakingType.TopDownRecoil : CameraShaking.ShakingType.SmallRecoil);
 			if (vFxController == null)
 			{
 				vFxController = Singleton<QualityManager>.Me.GetVFX(shotSmokeParticles);

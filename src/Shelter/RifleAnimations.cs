@@ -187,7 +187,7 @@ namespace Shelter
             float movingSpeedInput = Game.Input.MoveVertical.GetAxisRaw();
             bool moving = movingSpeedInput != 0;
 
-            if (ownerRifle.CurrentState == Rifle.State.Idle && !moving)
+            if (ownerRifle.CurrentState == Rifle.State.Free && !moving)
             {
                 if (idleAnimationCoroutine == null)
                 {

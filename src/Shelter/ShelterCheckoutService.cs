@@ -155,16 +155,7 @@ namespace Shelter
             var questProducts = Game.Configurations.Shelter.Products.QuestProducts;
 
             var noModifiersChange = new RecipeModifiers(
-                scoreMultiplier: 1.0f,
-                productsQuantityScore: 1.0f,
-                productsQualityScore: 1.0f,
-                bunsQualityScore: 1.0f,
-                stepsScore: 1.0f,
-                equipmentScore: 1.0f,
-                addedScoreThreshold: 0.0f,
-                sauceAllowed: true,
-                equipAllowed: false,
-                isImmediatelyAvailable: false,
+                scoreM: 1.0f,
                 orderType: Recipes.OrderType.Standard);
 
             foreach (var recipe in RecipesManager.Me.knownRecipes)

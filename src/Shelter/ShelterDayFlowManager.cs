@@ -265,7 +265,7 @@ namespace Shelter
                 LanleTix.Singleton<ActionsManager>.Me.Throw(Player.Me.ActiveMovable);
             }
 
-            EndgamePlayerTeleportSetup teleportSetup = FindObjectOfType<EndgamePlayerTeleportSetup>();
+            EndgamePlayerTeleportSetup teleportSetup = UnityEngine.Object.FindObjectOfType<EndgamePlayerTeleportSetup>();
 			if (teleportSetup != null)
 			{
 				Player.Me.transform.position = teleportSetup.TeleportPosition;

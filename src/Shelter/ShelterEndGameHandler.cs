@@ -32,7 +32,7 @@ namespace Shelter
             Game.CurrentShelterGameService.CheckoutService.ClearCheckoutPoints();
             
             SetPlayerPositionToDefault();
-            Game.KitchenServices.KitchenInput.SetCursor(true);
+            Game.KitchenServices.KitchenInput.SetCursor(true, false);
            
             // The fade runs last so the screen is shown only once the player has been put back in
             // place.

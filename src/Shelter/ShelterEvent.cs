@@ -82,7 +82,7 @@ namespace Shelter
         private void ProcessEvents()
         {
             // The lambda is never stored, so this static subscription cannot be removed later.
-            Rifle.Rifle.onShot += (pos, soundDistance) => OnShot(pos, soundDistance);
+            Rifle.onShot += (pos, soundDistance) => OnShot(pos, soundDistance);
             
             // Only pots and teleports that exist at this moment are hooked. Ones created later are
             // not counted.
@@ -93,7 +93,7 @@ namespace Shelter
 
             Mutant.MutantDied += OnMutantDie;
 
-            var allTeleports = FindObjectsOfType<PlayerTeleport>();
+            var allTeleports = UnityEngine.Object.FindObjectsOfType<PlayerTeleport>();
             if (allTeleports != null)
             {
                 foreach (var t in allTeleports)
@@ -102,7 +102,7 @@ namespace Shelter
                 }
             }
 
-            var allLaunchers = FindObjectsOfType<ObjectsLauncherController>();
+            var allLaunchers = UnityEngine.Object.FindObjectsOfType<ObjectsLauncherController>();
 
             if (allLaunchers != null)
             {

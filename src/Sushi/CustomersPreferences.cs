@@ -46,7 +46,7 @@ namespace Sushi
         private void UpdateAvailableIngredients()
         {
             availableProducts.Clear();
-            IReadOnlyList<int> unlockedRecipes = Game.CurrentSushiGameService.Recipes.UnlockedRecipes;
+            IEnumerable<int> unlockedRecipes = Game.CurrentSushiGameService.Recipes.UnlockedRecipes;
             foreach (int unlockedRecipeId in unlockedRecipes)
             {
                 SushiRecipe recipe = Game.Configurations.Sushi.Recipes.GetSushiRecipe(unlockedRecipeId);

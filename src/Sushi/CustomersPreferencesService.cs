@@ -258,7 +258,7 @@ namespace Sushi
 			
 			return CustomersPreferencesHelpers.GetRandomPreferredIngredient(productsProvider.AvailableProducts, 
 				saveData.randomUsedProducts, 
-				disableProducts: productsHelper);
+				ignoredProducts: productsHelper);
 		}
 		
 		private void GetTrendUsedProducts(List<int> targetList)

@@ -103,7 +103,7 @@ namespace Sushi
 
             nextAnimParamName = activePoi.AnimParamName;
             owner.SetAnimParam(activePoi.AnimParamName, value: true,
-                autoReset: true,
+                resetOthers: true,
                 AnimatorControllerParameterType.Float);
             var waitDuration = activePoi.WaitDuration;
 

@@ -1,6 +1,7 @@
 using System;
 using Sushi.NigiriCreation;
 using UnityEngine;
+using WI;
 
 namespace Sushi
 {

@@ -62,11 +62,11 @@ namespace Sushi
                 if (i == index)
                 {
                     riceBlobVisualSetups[i].SpotClickable.gameObject.SetActive(true);
-                    riceBlobVisualSetups[i].SpotClickable.ShowOutline(true, vibrate: false);
+                    riceBlobVisualSetups[i].SpotClickable.ShowOutline(true);
                 }
                 else
                 {
-                    riceBlobVisualSetups[i].SpotClickable.ShowOutline(false, vibrate: false);
+                    riceBlobVisualSetups[i].SpotClickable.ShowOutline(false);
                     riceBlobVisualSetups[i].SpotClickable.gameObject.SetActive(false);
                 }
             }

@@ -57,7 +57,7 @@ namespace Sushi
             Maki makiInstance = null;
 
             rollingMatContent.RollAnimator.VisualizeRoll(
-                onRolled: delegate
+                contentSwap: delegate
                 {
                     // Spawning, filling and clearing happen at the roll point, so the maki
                     // replaces the mat contents in the animation.
@@ -72,7 +72,7 @@ namespace Sushi
 
                     rollingMatContent.Clear();
                 },
-                onAnimationFinished: delegate
+                finished: delegate
                 {
                     // makiInstance is set in onRolled, so this relies on onRolled firing before
                     // onAnimationFinished.
@@ -132,7 +132,7 @@ namespace Sushi
 
         private Maki GetMakiPrefab(int filledSlotCount)
         {
-            Configuration.SushiMakiConfigurationNode.SushiMakiPrefabData prefabData;
+            global::Configuration.SushiMakiConfigurationNode.SushiMakiPrefabData prefabData;
             // The return value of TryGetMakiDataByProductCount is ignored; prefabData is used as
             // is.
             Game.Configurations.Sushi.SushiMaki.TryGetMakiDataByProductCount(filledSlotCount, out prefabData);

@@ -301,13 +301,13 @@ namespace Sushi {
 
             // Errors are combined as flags, so one call reports every reason at once and the
             // cursor can reflect them together.
-            error |= IsRunning ? CuttingMachineError.AlreadyRunning : 0;
-            error |= productPartStatsCollection.Count < 1 ? CuttingMachineError.ProductPartSlotIsEmpty : 0;
-            error |= AttachedContainer == null ? CuttingMachineError.NoContainerPlaced : 0;
+            error |= IsRunning ? CuttingMachineError.Working : 0;
+            error |= productPartStatsCollection.Count < 1 ? CuttingMachineError.Empty : 0;
+            error |= AttachedContainer == null ? CuttingMachineError.NoContainer : 0;
             // The output container has to be empty, so the spawned slices are the only parts it
             // holds.
             error |= (AttachedContainer != null && AttachedContainer.Parts.Count > 0)
-                ? CuttingMachineError.ContainerHasParts
+                ? CuttingMachineError.ContainerNotEmpty
                 : 0;
             return error == CuttingMachineError.None;
         }

@@ -5,6 +5,7 @@ using LanleTix;
 using CS.GUI.ScreenUI;
 using DarkTonic.MasterAudio;
 using Shelter;
+using WI;
 
 namespace Sushi
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using Initialization;
 using Newtonsoft.Json;
 using UnityEngine;
+using WI;
 
 namespace Sushi
 {

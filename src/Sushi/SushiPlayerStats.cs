@@ -283,8 +283,8 @@ namespace Sushi
             bool guaranteedPrize = GuaranteedPrizeAccumulatedCoins >= guaranteedPrizeCost;
             GachaResult result = gachaLottery.Run(ruleset, guaranteedPrize);
 
-            // A Nothing result costs no points and leaves the guaranteed-prize counter untouched.
-            if (result.Type != GachaResultType.Nothing)
+            // A None result costs no points and leaves the guaranteed-prize counter untouched.
+            if (result.Type != GachaResultType.None)
             {
                 GachaPoints -= cost;
 

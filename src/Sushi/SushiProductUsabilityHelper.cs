@@ -31,13 +31,13 @@ namespace Sushi
                                   productId == 6057 ||
                                   Game.Configurations.Sushi.Rice.IsCookedRice(productId)) &&
                                   productId != 6064;
-            // Flags are combined, so one product can suit several dishes; Nothing is the result
+            // Flags are combined, so one product can suit several dishes; None is the result
             // when none apply.
-            return ProductUsability.Nothing |
-                   (isUsableInTempura ? ProductUsability.Tempura : ProductUsability.Nothing) |
-                   (isUsableInMaki ? ProductUsability.Maki : ProductUsability.Nothing) |
-                   (isUsableInNigiri ? ProductUsability.Nigiri : ProductUsability.Nothing) |
-                   (isUsableInSashimi ? ProductUsability.Sashimi : ProductUsability.Nothing);
+            return ProductUsability.None |
+                   (isUsableInTempura ? ProductUsability.Tempura : ProductUsability.None) |
+                   (isUsableInMaki ? ProductUsability.Maki : ProductUsability.None) |
+                   (isUsableInNigiri ? ProductUsability.Nigiri : ProductUsability.None) |
+                   (isUsableInSashimi ? ProductUsability.Sashimi : ProductUsability.None);
         }
 
         private static bool IsProductUsableInSashimi(int productId)

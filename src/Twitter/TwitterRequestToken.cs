@@ -1,15 +1,9 @@
-using MyBox;
 using UnityEngine.Networking;
 using System.Security.Cryptography;
 using Configuration;
-using Core;
-using Cysharp.Threading.Tasks;
 using Initialization;
 using Shelter;
-using Systems.Applications;
-using Systems.Economy;
 using UnityEngine;
-using Zenject;
 
 namespace Twitter {
 	/// <summary>

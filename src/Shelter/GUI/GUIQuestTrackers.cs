@@ -100,7 +100,7 @@ namespace Shelter.GUI
             // the visible panel.
             if (trackedQuest == null)
             {
-                QuestsPanel.Me.StartNewQuestStep();
+                QuestsPanel.Me.StartNewQuestStep(string.Empty);
                 QuestsPanel.Me.Show();
                 StartCoroutine(QuestsPanel.Me.ShowRoutine(null));
             }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Rewired;
 using Shelter.Requirements;
 using TMPro;
 using UnityEngine;
@@ -9,7 +8,7 @@ namespace Shelter.GUI
 {
 	/// <summary>
 	/// Day-summary page that reviews the dishes handed in at checkout, one at a time. The change
-	/// tab input or the arrow buttons step through them, wrapping from the last to the first.
+	/// tab input steps forward, the arrow buttons both ways, wrapping around at the ends.
 	/// </summary>
 	public class GUIShelterDishesSummary : GUIShelterDaySummaryScreen
 	{
@@ -48,13 +47,9 @@ namespace Shelter.GUI
 				return;
 			}
 
-			if (Game.Input.ShelterDishesSummaryChangeTab.GetButtonDown(AxisRange.Positive))
+			if (Game.Input.ShelterDishesSummaryChangeTab.GetButtonDown())
 			{
 				ShowNextDish();
-			}
-			else if (Game.Input.ShelterDishesSummaryChangeTab.GetButtonDown(AxisRange.Negative))
-			{
-				ShowPreviousDish();
 			}
 		}
 

@@ -1,5 +1,4 @@
 using CS.GUI;
-using Shelter.Logic.IoC;
 using UnityEngine;
 using UnityEngine.UI;
 using LanleTix;

@@ -1,5 +1,4 @@
 using CS.Quests;
-using Shelter.Logic.IoC;
 using UnityEngine;
 using UnityEngine.UI;
 using LanleTix;

@@ -95,7 +95,7 @@ namespace Shelter.GUI
 
         void SetSubtitlesVisible(bool value)
         {
-            subtitleVisibilityController.SetVisibleAnimated(value);
+            subtitleVisibilityController.SetVisibleAnimated(value, default);
         }
 
         float GetSubtitleFadeTime(CS.GUI.ISubtitleEntry subtitleEntry)

@@ -38,17 +38,17 @@ namespace Shelter.GUI
 		{
 			if (UITutorialHighlightController.Me == null)
 			{
-				SetHighlightObjectState(state: false);
+				SetHighlightObjectState(highlightActive: false);
 				return;
 			}
 
 			// The highlight is cleared first, so it stays on only when a request matches.
-			SetHighlightObjectState(state: false);
+			SetHighlightObjectState(highlightActive: false);
 			foreach (UIShelterTutorialCaravanTradeListElementHighlightData t in UITutorialHighlightController.Me.GetAllHighlightRequests<UIShelterTutorialCaravanTradeListElementHighlightData>())
 			{
 				if (IsHighlightDataCorrect(t))
 				{
-					SetHighlightObjectState(state: true);
+					SetHighlightObjectState(highlightActive: true);
 					// Only the first matching request is applied. The priority override runs
 					// before the reset, so a request that sets both ends at the default priority.
 					if (t.OverridePriorityInList)

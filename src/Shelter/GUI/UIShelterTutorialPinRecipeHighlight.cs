@@ -28,16 +28,16 @@ namespace Shelter.GUI
 		{
 			if (UITutorialHighlightController.Me == null)
 			{
-				SetHighlightObjectState(state: false);
+				SetHighlightObjectState(highlightActive: false);
 				return;
 			}
 
-			SetHighlightObjectState(state: false);
+			SetHighlightObjectState(highlightActive: false);
 			foreach (UIShelterTutorialPinRecipeHighlightData t in UITutorialHighlightController.Me.GetAllHighlightRequests<UIShelterTutorialPinRecipeHighlightData>())
 			{
 				if (IsHighlightDataCorrect(t))
 				{
-					SetHighlightObjectState(state: true);
+					SetHighlightObjectState(highlightActive: true);
 					break;
 				}
 			}

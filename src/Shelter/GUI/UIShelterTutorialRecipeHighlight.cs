@@ -36,16 +36,16 @@ namespace Shelter.GUI
 		{
 			if (UITutorialHighlightController.Me == null)
 			{
-				SetHighlightObjectState(state: false);
+				SetHighlightObjectState(highlightActive: false);
 				return;
 			}
 
-			SetHighlightObjectState(state: false);
+			SetHighlightObjectState(highlightActive: false);
 			foreach (UIShelterTutorialRecipeHighlightData t in UITutorialHighlightController.Me.GetAllHighlightRequests<UIShelterTutorialRecipeHighlightData>())
 			{
 				if (IsHighlightDataCorrect(t))
 				{
-					SetHighlightObjectState(state: true);
+					SetHighlightObjectState(highlightActive: true);
 					break;
 				}
 			}

@@ -3,7 +3,7 @@ using Parcel;
 using CS.InteractableDoor;
 using System.Collections;
 using System;
-using CustomSpawner;
+using static CustomSpawner;
 using CS;
 using TMPro;
 using System.Collections.Generic;

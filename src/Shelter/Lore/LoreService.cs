@@ -67,7 +67,7 @@ namespace Shelter.Lore
 
         public void PlayCinematicCutscene(Action onEnd = null)
         {
-            TemporalSingleton<GUIShelter>.Me.Movies.Play(Game.Configurations.Shelter.Lore.CutsceneMovie, onEnd, showWhitePeffe:true);
+            TemporalSingleton<GUIShelter>.Me.Movies.Play(Game.Configurations.Shelter.Lore.CutsceneMovie, onEnd, kitchenFadeActive: true);
         }
 
         public bool IsLocationUnlocked(int id)

@@ -176,7 +176,7 @@ namespace Shelter.Mutants
 
         private void OnChangeEnvironment(EnvironmentScene.EnvironmentSceneType enviroType)
         {
-            if (enviroType == EnvironmentScene.EnvironmentSceneType.Shack)
+            if (enviroType == EnvironmentScene.EnvironmentSceneType.Indoor)
             {
                 TemporalSingleton<ShelterMutantSpawnersManager>.Me.ClearDeadMonsters();
             }

@@ -1,5 +1,5 @@
 using CS.Quests;
-using static CSShelterExtensions;
+using static Shelter.Tutorial.CSShelterExtensions;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

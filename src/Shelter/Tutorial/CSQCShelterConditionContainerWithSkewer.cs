@@ -3,7 +3,6 @@ using System.Linq;
 using CS;
 using CS.GUI;
 using CS.Quests;
-using LibUtils;
 using UnityEngine;
 
 namespace Shelter.Tutorial

@@ -1,5 +1,4 @@
 using CS.Quests;
-using LibUtils;
 using Shelter.GUI.Handbook;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using CS;
 using CS.Quests;
-using LibUtils;
 using UnityEngine;
 
 namespace Shelter.Tutorial

@@ -1,7 +1,6 @@
 using System.Linq;
 using CS;
 using CS.Quests;
-using LibUtils;
 using UnityEngine;
 
 namespace Shelter.Tutorial

@@ -31,7 +31,7 @@ namespace Shelter.Tutorial
                 
                 // In OneOfThem mode the first part whose cooking level fits finishes the step,
                 // even if that part is not on a skewer.
-                if (howManyProductsCondition == HowMuchParts.OneOfThem)
+                if (howManyProductsCondition == RangeCondition.Any)
                 {
                     if (!goodCondition) 
                         continue;

@@ -296,6 +296,14 @@ namespace Shelter.Tutorial
         }
         
         /// <summary>
+        /// Empty means no movables (recursively), no virtual products and no fluid.
+        /// </summary>
+        public static bool IsEmpty(this Container container)
+        {
+            return container.MovablesRecursive.Count == 0 && container.virtualProductPartStats.Count == 0 && container.GetFluid() == null;
+        }
+
+        /// <summary>
         /// Flavour amounts stored on the fluid are divided by 100 before they are compared. For
         /// example, a stored 250 counts as 2.5 against ProductQuantity.
         /// </summary>

@@ -2,7 +2,7 @@ using System.Linq;
 using CS.CookingSchool;
 using UnityEngine;
 using LanleTix;
-using static CSShelterExtensions;
+using static Shelter.Tutorial.CSShelterExtensions;
 
 namespace Shelter.Tutorial
 {

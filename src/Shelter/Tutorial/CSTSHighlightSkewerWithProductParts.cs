@@ -1,6 +1,6 @@
 using CS.CookingSchool;
 using UnityEngine;
-using static CSShelterExtensions;
+using static Shelter.Tutorial.CSShelterExtensions;
 
 namespace Shelter.Tutorial
 {

@@ -285,7 +285,7 @@ namespace Shelter.Tutorial
                 yield break;
             }
             
-            yield return QuestsPanel.Me.ShowRoutine();
+            yield return QuestsPanel.Me.ShowRoutine(null);
         }
 
         private void SaveCurrentPhaseInstance()

@@ -1,5 +1,6 @@
 using BC.GamingPlatforms;
 using UnityEngine;
+using WI;
 
 namespace Sushi.Achievements
 {

@@ -176,4 +176,9 @@ namespace Sushi.Configuration
     public class SushiMakiFloatPair : SerializablePair<MakiSize, float>
     {
     }
+
+    [Serializable]
+    public class SushiAddonTypeFloatPair : SerializablePair<SushiAddonType, float>
+    {
+    }
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Initialization;
 using Newtonsoft.Json;
+using WI;
 
 namespace Sushi.DataArchive
 {

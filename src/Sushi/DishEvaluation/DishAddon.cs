@@ -17,10 +17,10 @@ namespace Sushi.DishEvaluation
 
 		public override RecipeMatchResult MatchRecipe(SushiRecipe sushiRecipe)
 		{
-			// An addon of type None never matches; the match difference is always 0.
+			// An addon of type Unknown never matches; the match difference is always 0.
 			return new RecipeMatchResult(
 				sushiRecipe.RecipeType == SushiRecipe.Type.Addon &&
-				addonType != SushiAddonType.None &&
+				addonType != SushiAddonType.Unknown &&
 				sushiRecipe.GetAddonType() == addonType, 0.0f);
 		}
 

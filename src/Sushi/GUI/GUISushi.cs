@@ -11,7 +11,7 @@ namespace Sushi.GUI
 	/// The root of the sushi mode's interface. It only exposes the mode's windows and popups to
 	/// other code.
 	/// </summary>
-	[RequiredComponent(typeof(GUIKitchen))]
+	[RequireComponent(typeof(GUIKitchen))]
 	public class GUISushi : MonoBehaviour
 	{
 		#region Fields

@@ -70,7 +70,7 @@ namespace Sushi.GUI
 		public void SetSelected(bool selected)
 		{
 			IsSelected = selected;
-			selectButton.SetPreset(IsSelected ? Settings.CS.ButtonPreset.Focus : Settings.CS.ButtonPreset.Normal);
+			selectButton.SetPresetAnimated(IsSelected ? Settings.CS.ButtonPreset.Focus : Settings.CS.ButtonPreset.Normal);
 		}
 
 		public void Refresh(GUISushiDishElementControlData data)

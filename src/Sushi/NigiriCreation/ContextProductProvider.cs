@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CS;
 using LanleTix;
+using WI;
 
 namespace Sushi.NigiriCreation {
     /// <summary>

@@ -17,7 +17,7 @@ namespace Baking.GameplayFlow.SpecialOrders
             return Random.Range(0.0f, 1.0f);
         }
 
-        protected int SampleProbabilityCurve(AnimationCurve probabilityCurve, int maxValue)
+        protected int SampleProbabilityCurve(AnimationCurve probabilityCurve, int maxValue = int.MaxValue)
         {
             float randomProbability = GetRandom01();
             // The curve maps a uniform draw to a value, and rounding up means any fractional

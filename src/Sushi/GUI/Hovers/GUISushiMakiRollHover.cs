@@ -31,7 +31,7 @@ namespace Sushi.GUI.Hovers
                 GUISushiContainerHoverListElement element = listElements.First(x => x.IsFree);
 
                 // Quantities are scaled by 0.001, for example 250 becomes 0.25.
-                SushiContainerHoverRowData data = new SushiContainerHoverRowData(productGroup: TemporalSingleton<ProductsManager>.Me.GetProductGroup(entry.productId), totalWeight: entry.summedQuantity * 0.001f, productParts: null, stats: null, productPart: null, forSpawnBin: false, tempuraData: entry.tempuraData);
+                SushiContainerHoverRowData data = new SushiContainerHoverRowData(productGroup: TemporalSingleton<ProductsManager>.Me.GetProductGroup(entry.productId), quantityInKg: entry.summedQuantity * 0.001f, parts: null, mixture: null, productPart: null, showMultiplicity: false, tempuraData: entry.tempuraData);
         
                 element.Fill(data);
             }

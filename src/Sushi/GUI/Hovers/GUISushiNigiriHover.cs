@@ -36,7 +36,7 @@ namespace Sushi.GUI.Hovers
                 GUISushiContainerHoverListElement element = listElements.First(x => x.IsFree);
 
                 // Quantities are scaled by 0.001, as in the maki hover.
-                SushiContainerHoverRowData data = new SushiContainerHoverRowData(productGroup: TemporalSingleton<ProductsManager>.Me.GetProductGroup(sushiProductData.ProductId), totalWeight: sushiProductData.Quantity * 0.001f, productParts: null, stats: null, productPart: null, forSpawnBin: false, tempuraData: sushiProductData.TempuraData);
+                SushiContainerHoverRowData data = new SushiContainerHoverRowData(productGroup: TemporalSingleton<ProductsManager>.Me.GetProductGroup(sushiProductData.ProductId), quantityInKg: sushiProductData.Quantity * 0.001f, parts: null, mixture: null, productPart: null, showMultiplicity: false, tempuraData: sushiProductData.TempuraData);
         
                 element.Fill(data);
             }

@@ -71,9 +71,9 @@ namespace Sushi.GUI.Phone
             if (selected == null || !dynamicScrollView.Contains(selected) || !selected.TryGetComponent(out GUIShopListItem<ProductListItemData> selectedItem))
                 return;
 
-            if (Sushi.Game.Input.UIHorizontal.GetButtonDown(AxisRange.Negative))
+            if (Game.Input.UIHorizontal.GetButtonDown(AxisRange.Negative))
                 selectedItem.ReduceCount();
-            if (Sushi.Game.Input.UIHorizontal.GetButtonDown(AxisRange.Positive))
+            if (Game.Input.UIHorizontal.GetButtonDown(AxisRange.Positive))
                 selectedItem.IncreaseCount();
             if (invokeButton.GetButtonDown())
                 selectedItem.InvokeSpecialAction();

@@ -13,7 +13,7 @@ namespace Sushi.GUI.Phone
 
         public string LocId => priceData.LocID;
 
-        public bool IsNew => Sushi.Game.CurrentSushiGameService.Notifications.HasBadge(BadgeType.Product, priceData.Id);
+        public bool IsNew => Game.CurrentSushiGameService.Notifications.HasBadge(BadgeType.Product, priceData.Id);
 
         public ProductListItemData(PricesConfigurationData.PriceData pd)
         {
@@ -27,7 +27,7 @@ namespace Sushi.GUI.Phone
 
         public void ClearNew()
         {
-            Sushi.Game.CurrentSushiGameService.Notifications.ClearBadge(BadgeType.Product, priceData.Id);
+            Game.CurrentSushiGameService.Notifications.ClearBadge(BadgeType.Product, priceData.Id);
         }
     }
 }

@@ -419,7 +419,7 @@ namespace Sushi.GUI.Phone
             {
                 HandlePinnedStateInput();
             }
-            else if (PhoneController.Me.State == PhoneController.PhoneState.VisibleFullScreen && Game.Input.JoystickControl)
+            else if (PhoneController.Me.State == PhoneController.PhoneState.FullView && Game.Input.JoystickControl)
             {
                 HandleFullViewJoystickInput();
             }

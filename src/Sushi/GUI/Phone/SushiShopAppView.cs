@@ -11,6 +11,7 @@ using Rewired;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using WI;
 
 namespace Sushi.GUI.Phone
 {

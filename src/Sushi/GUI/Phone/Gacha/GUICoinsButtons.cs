@@ -32,7 +32,7 @@ namespace Sushi.GUI.Phone.Gacha
         {
             for(int i=0; i<buttons.Count; i++)
             {
-                buttons[i].SetPreset(value-1 == i ? 1 : 0);
+                buttons[i].SetPresetAnimated(value-1 == i ? 1 : 0);
             }
         }
     }

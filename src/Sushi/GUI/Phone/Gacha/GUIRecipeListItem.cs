@@ -68,7 +68,7 @@ namespace Sushi.GUI.Phone.Gacha
 
             // Preset 0 is for unlocked rows and preset 1 for locked ones; the indexes have to
             // match the button's presets.
-            button.SetPreset(data.IsUnlocked ? 0 : 1);
+            button.SetPresetAnimated(data.IsUnlocked ? 0 : 1);
         }
 
         private void SetupColors(RecipeColorBlock colors, bool isUnlocked)
@@ -137,8 +137,8 @@ namespace Sushi.GUI.Phone.Gacha
                 textBackgroundColors.disabledColor = colors.colorB;
             }
             
-            textColorTransition.SetColors(textColors);
-            textBackgroundColorTransition.SetColors(textBackgroundColors);
+            textColorTransition.SetColors(textColors, false);
+            textBackgroundColorTransition.SetColors(textBackgroundColors, false);
         }
     }
 }

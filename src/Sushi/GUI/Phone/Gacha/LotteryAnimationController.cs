@@ -57,11 +57,11 @@ namespace Sushi.GUI.Phone.Gacha
             ballsFactory.ItemCreated += BallsFactoryOnItemCreated;
             ballsScrollView.Init(ballsDataSource, ballsFactory);
             
-            // Ordinary never shows up as a filler ball; only the winning ball can have that
+            // Unknown never shows up as a filler ball; only the winning ball can have that
             // rarity.
             rarities.AddRange(
                 from Rarity x in Enum.GetValues(typeof(Rarity)) 
-                where x != Rarity.Ordinary 
+                where x != Rarity.Unknown 
                 select x
             );
         }

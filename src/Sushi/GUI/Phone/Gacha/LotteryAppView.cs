@@ -77,7 +77,7 @@ namespace Sushi.GUI.Phone.Gacha
             // error nothing changes on screen.
             var result = Game.CurrentSushiGameService.PlayerStats.PlayGacha(ruleset, cost);
 
-            if (result.Type == GachaResult.ResultType.Error)
+            if (result.Type == GachaResultType.None)
             {
                 Debug.LogWarning("Failed to run gacha lottery.");
                 return;

@@ -73,7 +73,7 @@ namespace Sushi.GUI.Phone.Orders
 
         private void UpdateUI()
         {
-            switchListButton.SetPreset(lists[currentListIndex].SwitchButtonPreset);
+            switchListButton.SetPresetAnimated(lists[currentListIndex].SwitchButtonPreset);
             
             var anyVisible = false;
             var allEmpty = true;

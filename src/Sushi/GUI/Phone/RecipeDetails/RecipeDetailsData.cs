@@ -205,7 +205,7 @@ namespace Sushi.GUI.Phone.RecipeDetails
                 {
                     ingredientsList.Add(IngredientListElementData.FromSimpleProduct(6057, 1));
                 }
-                else if (contentTypeForAmount == RollingMatContent.ContentSizeType.Full)
+                else if (contentTypeForAmount == RollingMatContent.ContentSizeType.Normal)
                 {
                     ingredientsList.Add(IngredientListElementData.FromSimpleProduct(6002, 1));
                 }
