@@ -1,3 +1,4 @@
+using LanleTix;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using LanleTix;
 using CS.GUI.TV;
 using System;
 using System.Collections.Generic;

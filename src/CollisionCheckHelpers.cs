@@ -128,7 +128,7 @@ public static class CollisionCheckHelpers
     /// Bug #WIMPBUG-21457 Constant radial glow animation of the product that is covered by another product.
     /// temp fix, cuz we don't copy every component from mesh collider we need just small part of it
     /// </summary>
-    public static MeshCollider CopyPredictColliderToTarget(Transform from, Transform to, MeshCollider targetCollider, Vector3 colliderLocalPosition, Vector3 colliderLocalRotation)
+    public static MeshCollider CopyPredictColliderToTarget(Transform from, Transform to, MeshCollider targetCollider, Vector3 colliderLocalPosition, Vector3 colliderLocalRotation = default)
     {
         // The object is parented to the source first so that it has a parent. It is then moved
         // under the target, and the order of the transform assignments that follow decides the

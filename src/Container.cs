@@ -662,7 +662,7 @@ public class Container : WorkStand, IInstantiable<Container>, IFluidContainer, I
         }
     }
 
-    public void OnCreate(SpawnPoint where)
+    public void OnCreate(SpawnPoint where = null)
     {
         MovableBackup.AddBackup(gameObject);
         if(where != null)

@@ -70,7 +70,7 @@ public static class ContainerHelpers
 		return removedSomething;
 	}
 
-	public static bool ClearMovableContains(Container container, SpawnPoint moveTo = null)
+	public static bool ClearMovableContains(this Container container, SpawnPoint moveTo = null)
 	{
 		bool removedSomething = false;
 

@@ -8,7 +8,7 @@ public static class ContextExtensions
     /// True only when group is one of the flag bits set in destGroup, so a combined value of
     /// several bits never matches, and a zero destGroup matches nothing.
     /// </summary>
-    public static bool IsGroupCorrect(ContextObjectsGroups destGroup, ContextObjectsGroups group)
+    public static bool IsGroupCorrect(this ContextObjectsGroups destGroup, ContextObjectsGroups group)
     {
         List<ContextObjectsGroups> keys = new List<ContextObjectsGroups>();
         foreach (ContextObjectsGroups key in System.Enum.GetValues(typeof(ContextObjectsGroups)))

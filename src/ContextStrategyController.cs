@@ -182,37 +182,37 @@ public class ContextStrategyController : Singleton<ContextStrategyController>
     /// no relation is found, a null source runs a one-shot PickStrategy and a non-null source a
     /// one-shot DropStrategy. Each is added and destroyed in the same call.
     /// </summary>
-    public void Execute(ContextObjectData srcData, ContextObjectData destData)
+    public void Execute(ContextObjectData fromObject, ContextObjectData toObject)
     {
         if (IsCurrentContextMode || !CanExecuteAvailableContext())
         {
             return;
         }
 
-        ContextObjects contextObjects = GetContext(srcData, destData);
+        ContextObjects contextObjects = GetContext(fromObject, toObject);
 
         if (contextObjects == null)
         {
             // GetContext returns null for any null argument, so a missing source always reaches
             // this branch.
-            if (srcData == null)
+            if (fromObject == null)
             {
                 var pickStrategy = gameObject.AddComponent<PickStrategy>();
-                pickStrategy.ExecuteContext(null, destData);
+                pickStrategy.ExecuteContext(null, toObject);
                 Destroy(pickStrategy);
             }
             else
             {
                 var dropStrategy = gameObject.AddComponent<DropStrategy>();
-                dropStrategy.ExecuteContext(srcData, destData);
+                dropStrategy.ExecuteContext(fromObject, toObject);
                 Destroy(dropStrategy);
             }
         }
         else
         {
-            if (IsAvailableContext(srcData, destData, contextObjects))
+            if (IsAvailableContext(fromObject, toObject, contextObjects))
             {
-                StartCoroutine(ExecuteStrategiesFlow(contextObjects, srcData, destData));
+                StartCoroutine(ExecuteStrategiesFlow(contextObjects, fromObject, toObject));
             }
         }
     }
@@ -1103,17 +1103,17 @@ public class ContextStrategyController : Singleton<ContextStrategyController>
 
     private bool CanExecutePastrySyringeToolContext(Cake cake)
     {
-        return cake.DecorationPhase.GetMaxFlag() <= DecorationPhase.WhippedCream;
+        return cake.DecorationPhase.GetMaxFlag() <= (int)DecorationPhase.WhippedCream;
     }
 
     private bool CanExecuteCakeCoveringToolContext(Cake cake)
     {
-        return cake.DecorationPhase.GetMaxFlag() <= DecorationPhase.Frosting;
+        return cake.DecorationPhase.GetMaxFlag() <= (int)DecorationPhase.Frosting;
     }
 
     private bool CanExecuteCakeToppingToolContext(Cake cake)
     {
-        return cake.StackingComponent.StackTopCake.DecorationPhase.GetMaxFlag() <= DecorationPhase.Topping
+        return cake.StackingComponent.StackTopCake.DecorationPhase.GetMaxFlag() <= (int)DecorationPhase.Topping
                && cake.InteractionEnabled;
     }
 

@@ -1,3 +1,4 @@
+using LanleTix;
 using UnityEngine;
 
 /// <summary>
@@ -28,7 +29,7 @@ public class Destructible : MonoBehaviour
             IMovable movable = gameObject.TryGetComponent<IMovable>(true);
             if (movable != null)
             {
-                var childDestructibles = movable.gameObject.GetComponentsInChildern<Destructible>();
+                var childDestructibles = movable.gameObject.GetComponentsInChildren<Destructible>();
                 foreach (var destructible in childDestructibles)
                 {
                     destructible.Impact();

@@ -1,3 +1,4 @@
+using LanleTix;
 using UnityEngine;
 
 /// <summary>

@@ -45,7 +45,7 @@ public class DishInformer : BaseCsimEventAction
         }
         if (assignedRecipe != null)
         {
-            if (assignedRecipe.started && assignedRecipe.recipe.timeStage == Recipes.RecipeTimeStage.NORMAL && !orderShowed)
+            if (assignedRecipe.started && assignedRecipe.recipe.timeStage == Recipes.RecipeTimeStage.STARTED && !orderShowed)
             {
                 EventsManager.Me.CreateIntercomCustomEvent(S_DishStart, Intercom.Speaker.Waiter, Intercom.Attitude.Neutral);
                 orderShowed = true;

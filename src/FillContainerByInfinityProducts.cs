@@ -80,6 +80,6 @@ public class FillContainerByInfinityProducts : BaseContextStrategy
 		// transferred amount.
 		var targetStats = targetInfinityProduct.stats.CloneToPartStats(targetInfinityProduct, targetQuantity);
 		targetInfinityProduct.stats.quantity = holdedQuantity;
-		holdedContainer.AddFluidToContainer(targetStats, targetQuantity);
+		holdedContainer.AddFluidToContainer(targetStats, targetQuantity, targetStats.temperature);
 	}
 }

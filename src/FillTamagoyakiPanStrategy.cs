@@ -42,7 +42,7 @@ public class FillTamagoyakiPanStrategy : BaseContextStrategy
 
     private ProductPartStats CreateTamagoyakiStats(float quantity)
     {
-        ProductPartStats tamagoStats = Products.GetProductByID(6033).stats.CloneToPartStats(6033, ProductType.Regular, quantity);
+        ProductPartStats tamagoStats = Game.Configurations.Common.Products.GetProductByID(6033).stats.CloneToPartStats(6033, ProductType.Regular, quantity);
         tamagoStats.thermalGoodness.CreateArea(true);
         // The first thermal area is made active so frying heats the new omelette straight away.
         tamagoStats.thermalGoodness.Areas[0].active = true;

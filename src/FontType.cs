@@ -38,5 +38,7 @@ public enum FontType
 	// Token: 0x04000285 RID: 645
 	SerifSuperBoldItalic,
 	// Token: 0x04000286 RID: 646
-	SerifMedium
+	SerifMedium,
+	Auto,
+	UNASSIGNED
 }

@@ -209,8 +209,8 @@ public class GUIHoverProduct : GUIObjectHover
 	/// </summary>
 	private void ShowSpices(ProductPart pp)
 	{
-		List<ab<ProductGroup, float>> list = (from x in pp.virtualProductPartStats
-			select new ab<ProductGroup, float>(LanleTix.TemporalSingleton<ProductsManager>.Me.GetProductGroup(x.productID), x.quantity)).ToList();
+		var list = (from x in pp.virtualProductPartStats
+			select new { group = LanleTix.TemporalSingleton<ProductsManager>.Me.GetProductGroup(x.productID), quantity = x.quantity }).ToList();
 		bool flag = list.Count > 0;
 		spiceBlock.SetActive(flag);
 		Transform parent = spiceList;

@@ -12,7 +12,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using LanleTix;
 using WI;
-using static CJTools.InfoToPlayer;
 
 public class GameManager : Singleton<GameManager>, ISaveable
 {
@@ -781,7 +780,7 @@ public class GameManager : Singleton<GameManager>, ISaveable
             Game.KitchenServices.HandleKitchenSceneLoaded();
             Game.Services.InitializeCurrentService(() =>
             {
-                Game.CurrentShelterGameService?.Tutorial?.SetActive(tutorial, tutorial == true ? Shelter.Tutorial.DayFiveMode.Default : Shelter.Tutorial.DayFiveMode.Disabled);
+                Game.CurrentShelterGameService?.Tutorial?.SetActive(tutorial, tutorial == true ? Shelter.Tutorial.DayFiveMode.Day5 : Shelter.Tutorial.DayFiveMode.Disabled);
 				Game.CurrentShelterGameService?.Trade?.SetFastDeliveryActive(fastDeliveryActive);
 				if (applySave)
 				{

@@ -240,19 +240,19 @@ public class Grid : TemporalSingleton<Grid>
             bool shouldDrawNode = false;
             Color toDraw = Color.gray;
 
-            if ((debugMode & GridGizmosDebugMode.Walkable) > 0 && n.IsWalkable)
+            if ((debugMode & GridGizmosDebugMode.WalkableGrid) > 0 && n.IsWalkable)
             {
                 toDraw = Color.green;
                 shouldDrawNode = true;
             }
 
-            if ((debugMode & GridGizmosDebugMode.Unwalkable) > 0 && n.IsWalkable == false)
+            if ((debugMode & GridGizmosDebugMode.UnwalkableGrid) > 0 && n.IsWalkable == false)
             {
                 toDraw = Color.red;
                 shouldDrawNode = true;
             }
 
-            if ((debugMode & GridGizmosDebugMode.Gradient) > 0)
+            if ((debugMode & GridGizmosDebugMode.Weights) > 0)
             {
                 toDraw *= Color.Lerp(Color.white, Color.black, Mathf.InverseLerp(penaltyMin, penaltyMax, n.Penalty));
                 shouldDrawNode = true;

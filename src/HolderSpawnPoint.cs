@@ -41,7 +41,7 @@ public class HolderSpawnPoint : SpawnPoint {
         return ret;
     }
 
-    public static HolderSpawnPoint CreateHolderSpawnPoint(IMovable movable, bool register, Collider takeThisCollider = null, Renderer makeColliderToThis = null, bool changeKinematic = false, bool changeKiematicValue = false) {
+    public static HolderSpawnPoint CreateHolderSpawnPoint(IMovable movable, bool register = false, Collider takeThisCollider = null, Renderer makeColliderToThis = null, bool changeKinematic = false, bool changeKiematicValue = false) {
         var go = new GameObject();
         go.name = "Holder_" + movable.gameObject.name;
         // Placed at the movable's rigidbody pose and under its former parent, so reparenting with

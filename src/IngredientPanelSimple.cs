@@ -124,7 +124,7 @@ public class IngredientPanelSimple : UIBehaviour
 			Quantity = quantity;
 			QuantityTopRange = 0f;
 			// Liquids are shown in millilitres and everything else in grams or kilograms.
-			QuantityType = ingredientProductGroup.type == ProductType.Liquid ? ProductQuantityType.ML : ProductQuantityType.GKg;
+			QuantityType = ingredientProductGroup.type == ProductType.Liquid ? ProductQuantityType.MlL : ProductQuantityType.GKg;
 			PieceCount = 0;
 			IconColor = Color.white;
 		}
@@ -147,7 +147,7 @@ public class IngredientPanelSimple : UIBehaviour
 
 			Quantity = quantity;
 			QuantityTopRange = quantityTopRange;
-			QuantityType = ingredientProductGroup.type == ProductType.Liquid ? ProductQuantityType.ML : ProductQuantityType.GKg;
+			QuantityType = ingredientProductGroup.type == ProductType.Liquid ? ProductQuantityType.MlL : ProductQuantityType.GKg;
 			PieceCount = 0;
 			IconColor = Color.white;
 		}
@@ -170,7 +170,7 @@ public class IngredientPanelSimple : UIBehaviour
 
 			Quantity = quantity;
 			QuantityTopRange = 0f;
-			QuantityType = ingredientProductGroup.type == ProductType.Liquid ? ProductQuantityType.ML : ProductQuantityType.GKg;
+			QuantityType = ingredientProductGroup.type == ProductType.Liquid ? ProductQuantityType.MlL : ProductQuantityType.GKg;
 			PieceCount = pieceCount;
 			IconColor = Color.white;
 		}
@@ -231,7 +231,7 @@ public class IngredientPanelSimple : UIBehaviour
 			QuantityTopRange = 0f;
 			// Only solid recipes use grams or kilograms, and every other recipe type is shown in
 			// millilitres.
-			QuantityType = recipe.RecipeType == Pizza.RecipeType.Solid ? ProductQuantityType.GKg : ProductQuantityType.ML;
+			QuantityType = recipe.RecipeType == Pizza.PizzaRecipeType.DoughRecipe ? ProductQuantityType.GKg : ProductQuantityType.MlL;
 			PieceCount = 0;
 			IconColor = Color.white;
 		}

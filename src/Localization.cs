@@ -14,8 +14,8 @@ using UnityEngine;
 /// </summary>
 public static partial class Localization
 {
-	public const string RESOURCE_PATH = "Localization";
-	public const string DEFAULT_LANGUAGE = "English";
+	private const string RESOURCE_PATH = "Localization";
+	private const string DEFAULT_LANGUAGE = "English";
 	private const string LANGUAGE_PREFS_KEY = "Language";
 
 	public static readonly string[] asianLanguages = new string[] { "Chinese", "Korean", "Japanese" };
@@ -68,18 +68,6 @@ public static partial class Localization
 	}
 
 	/// <summary>
-	/// Language names in the table's column order.
-	/// </summary>
-	public static IList<string> KnownLanguages
-	{
-		get
-		{
-			EnsureLoaded();
-			return languages.AsReadOnly();
-		}
-	}
-
-	/// <summary>
 	/// The current language's name (e.g. "English", "Polish"). It starts as the one saved in the
 	/// player prefs, else the system language, else English. Setting another one switches the
 	/// texts, saves it and raises OnLanguageChange.
@@ -102,8 +90,8 @@ public static partial class Localization
 				return;
 			}
 			SelectLanguage(value);
-			PlayerPrefs.SetString(LANGUAGE_PREFS_KEY, value);
-			OnLanguageChange?.Invoke(value);
+			PlayerPrefs.SetString(LANGUAGE_PREFS_KEY, currentLanguage);
+			OnLanguageChange?.Invoke(currentLanguage);
 		}
 	}
 
@@ -151,20 +139,6 @@ public static partial class Localization
 	public static bool Exists(string key)
 	{
 		return key != null && Dictionary.ContainsKey(key);
-	}
-
-	/// <summary>
-	/// Drops the loaded table, so that the next use reads it again.
-	/// </summary>
-	public static void Reload()
-	{
-		baseDictionary = null;
-		dictionary = null;
-		languages = null;
-		if (currentLanguage != null)
-		{
-			SelectLanguage(currentLanguage);
-		}
 	}
 
 	private static void EnsureLoaded()

@@ -168,7 +168,7 @@ public class MovableBackup : MonoBehaviour
 	/// This object is skipped when its current layer is listed in notWhenThis or its layer is
 	/// immutable. Its children are still visited when changeChildren is true.
 	/// </summary>
-	public void SetLayer(int layer, int[] notWhenThis, bool changeChildren = true)
+	public void SetLayer(int layer, int[] notWhenThis = null, bool changeChildren = true)
 	{
 		bool flag = true;
 		if (notWhenThis != null)
@@ -301,7 +301,7 @@ public class MovableBackup : MonoBehaviour
 		}
 	}
 
-	public static void SetLayer(IMovable movable, int layer, int[] notWhenThis)
+	public static void SetLayer(IMovable movable, int layer, params int[] notWhenThis)
 	{
 		MovableBackup movableBackup = movable.PhysicsController.MovableBackup;
 		if (movableBackup != null)

@@ -59,5 +59,6 @@ public enum MovableDestination
 	BakingCookieForm,
 	SushiProduct,
 	SushiMainPlate,
-	SushiSidePlate
+	SushiSidePlate,
+	None
 }

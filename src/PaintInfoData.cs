@@ -15,7 +15,7 @@ public class PaintInfoData
     /// </summary>
     public int? SpecificIdFeasibleToPaint;
 
-    public PaintInfoData(RaycastHit raycastHit, BrushData brushData, Vector3 origin, Vector3 direction, Color? color, int? specificIdFeasibleToPaint = null)
+    public PaintInfoData(RaycastHit raycastHit, BrushData brushData, Vector3 origin, Vector3 direction, Color? color = null, int? specificIdFeasibleToPaint = null)
     {
         RaycastHit = raycastHit;
         BrushData = brushData;

@@ -19,7 +19,7 @@ public static class PresentationUtils
     /// Returns -1 for a null item so callers can tell "no price" apart from a free item, since a
     /// real cost is never negative.
     /// </summary>
-    public static float GetPrice(ICost o)
+    public static float GetPrice(this ICost o)
     {
         if(o != null)
         {
@@ -140,7 +140,7 @@ public static class PresentationUtils
         return false;
     }
 
-    public static Sprite GetIcon(object content)
+    public static Sprite GetIcon(this object content)
     {
         ProductGroup grouped = content as ProductGroup;
         if(grouped == null)
@@ -268,7 +268,7 @@ public static class PresentationUtils
                                      || (plate != null && !plate.IsLiquidType));
     }
 
-    public static string GetProductCountString(ProductGroup group, float Count, string separator = "", bool ignoreNotSpiceMultiply = false)
+    public static string GetProductCountString(this ProductGroup group, float Count, string separator = "", bool ignoreNotSpiceMultiply = false)
     {
         if(group)
         {
@@ -421,7 +421,7 @@ public static class PresentationUtils
         return asd * asd;
     }
 
-    public static float SinPow01WithMargins(float t, float pow, float marginLeft, float marginRight)
+    public static float SinPow01WithMargins(float t, float pow = 0.6f, float marginLeft = 0f, float marginRight = 0.2f)
     {
         return Mathf.Pow(Sin01WithMargins(t, marginLeft, marginRight), pow);
     }

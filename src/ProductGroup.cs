@@ -24,7 +24,7 @@ public class ProductGroup : ScriptableObjectExtended<ProductGroup>, ICost
         }
     }
 
-    public float Cost => Prices.GetPrice(id, AssetBundleType.PRODUCTS);
+    public float Cost => Game.Configurations.Common.Prices.GetPrice(id, AssetBundleType.PRODUCTS);
     public string NameLocId => $"{LOCALIZATION_PREFIX}{id}";
 
     public ProductQuantityType QuantityType

@@ -60,7 +60,7 @@ public static class ProductGroupHelpers
     }
 
     public static bool TryGetBaseProduct(int sourceProductId, out int baseProductId) =>
-        Products.ProductGroupHierarchy.TryGetBaseProduct(sourceProductId, out baseProductId);
+        Game.Configurations.Common.Products.ProductGroupHierarchy.TryGetBaseProduct(sourceProductId, out baseProductId);
 
 }
 

@@ -75,7 +75,7 @@ public class ProductPartLooseComponent : MonoBehaviour
         }
     }
 
-    public void SetSurfaceDeformationRendererEnabled(bool enabled, bool scaleRenderer)
+    public void SetSurfaceDeformationRendererEnabled(bool enabled, bool scaleRenderer = false)
     {
         if (scaleRenderer)
         {

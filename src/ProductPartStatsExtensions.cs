@@ -73,7 +73,7 @@ public static class ProductPartStatsExtensions
 		return sourceStats.MeltWQuantity(quantity, blendMode, customMeltedProductID);
 	}
 
-	public static float GetProductDefaultQuantity(int productID)
+	public static float GetProductDefaultQuantity(this int productID)
 	{
 		var product = Game.Configurations.Common.Products.AllProducts.First(x => x.id == productID);
 

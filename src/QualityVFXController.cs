@@ -87,14 +87,14 @@ public class QualityVFXController : MonoBehaviour
         }
     }
 
-    public void SetEmissionEnabledRecursive(bool emissionEnabled)
+    public void SetEmissionEnabledRecursive(bool enabled)
     {
         foreach (var particleSystem in NestedParticleSystems)
         {
             if (particleSystem == null)
                 continue;
             var emission = particleSystem.emission;
-            emission.enabled = emissionEnabled;
+            emission.enabled = enabled;
         }
     }
 

@@ -171,7 +171,7 @@ public class SpawnPoint : Tool
     /// <param name="toRegister">Movable to register.</param>
     /// <param name="copy">Is Movable just a copy.</param>
     /// <param name="pay">Should we pay for Product.</param>
-    public virtual void RegisterMovable(IMovable toRegister, bool copy, bool pay, bool playSound = true, bool fromSave = false)
+    public virtual void RegisterMovable(IMovable toRegister, bool copy = false, bool pay = false, bool playSound = true, bool fromSave = false)
     {
         if (toRegister.IsNull())
         {

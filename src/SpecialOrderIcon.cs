@@ -46,7 +46,7 @@ public class SpecialOrderIcon : LanleTix.TemporalSingleton<SpecialOrderIcon>
 
     #region Handling
 
-    public void SetSpecialIcon(Recipe recipe, Image icon, bool isHighlight)
+    public void SetSpecialIcon(Recipe recipe, Image icon, bool isHighlight = false)
     {
         // Recipes without modifiers get defaults written back into the recipe, so from then on
         // they count as Standard.

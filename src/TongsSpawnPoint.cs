@@ -1,3 +1,4 @@
+using LanleTix;
 /// <summary>
 /// Spawn point on tongs. It accepts only product parts that fit the tool's size limit.
 /// </summary>

@@ -8,7 +8,7 @@ namespace Baking
         /// Keeps order and duplicates from the first list, dropping every entry found in the
         /// second.
         /// </summary>
-        public static List<string> ExcludeStrings(List<string> from, List<string> what)
+        public static List<string> ExcludeStrings(this List<string> from, List<string> what)
         {
             var outList = new List<string>();
             foreach (var f in from)
@@ -25,7 +25,7 @@ namespace Baking
         /// <summary>
         /// Returns the entries of A that also appear in B, in A's order, keeping duplicates from A.
         /// </summary>
-        public static List<string> ANDLists(List<string> A, List<string> B)
+        public static List<string> ANDLists(this List<string> A, List<string> B)
         {
             var outList = new List<string>();
             foreach (var a in A)

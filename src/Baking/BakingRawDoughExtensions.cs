@@ -42,7 +42,7 @@ namespace Baking
         /// Merges entries that share a ProductID into one summed volume. Two flour entries of 50
         /// and 30 become one entry of 80, kept in first-seen order.
         /// </summary>
-        public static List<RawDough.IngredientVolumeData> CalculateDoughIngriedients(List<BakingProductStats> bakingStats)
+        public static List<RawDough.IngredientVolumeData> CalculateDoughIngriedients(this List<BakingProductStats> bakingStats)
         {
             List<RawDough.IngredientVolumeData> doughIngriedients = new List<RawDough.IngredientVolumeData>();
             foreach (BakingProductStats doughIngredient in bakingStats)

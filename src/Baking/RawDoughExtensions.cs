@@ -12,7 +12,7 @@ namespace Baking
         /// Converts milliliter amounts into part stats, skipping the batter ID and any ID not found
         /// among all products.
         /// </summary>
-        public static List<ProductPartStats> GetStatsFromInredientsDictionary(Dictionary<int, float> ingredients)
+        public static List<ProductPartStats> GetStatsFromInredientsDictionary(this Dictionary<int, float> ingredients)
         {
             var toRet = new List<ProductPartStats>();
             foreach (var data in ingredients)

@@ -56,7 +56,7 @@ namespace Configuration
 		/// Returns the first entry for the mode; the tutorial save is used only when requested and
 		/// assigned, else the regular save, which may itself be null.
 		/// </summary>
-		public TextAsset GetDefaultSave(GameState gameType, bool getTutorialSaveIfPossible)
+		public TextAsset GetDefaultSave(GameState gameType, bool getTutorialSaveIfPossible = false)
 		{
 			// Unlike GetGameModeData, this throws when the collection is null.
 			foreach (var gameMode in GameModeDataCollection)

@@ -91,6 +91,14 @@ namespace LanleTix
 		}
 
 		/// <summary>
+		/// Compares the rotation with the one given as Euler angles.
+		/// </summary>
+		public static bool Approximately(this Quaternion a, Vector3 eulerAngles)
+		{
+			return a.Approximately(Quaternion.Euler(eulerAngles));
+		}
+
+		/// <summary>
 		/// Maps value from the range [fromMin, fromMax] to [toMin, toMax], linearly and unclamped.
 		/// </summary>
 		public static float RemapValue(this float value, float fromMin, float fromMax, float toMin, float toMax)
@@ -409,6 +417,27 @@ namespace LanleTix
 			}
 		}
 
+		/// <summary>
+		/// The component on this object, else (with inParents) the nearest one up the hierarchy; null when none.
+		/// </summary>
+		public static T TryGetComponent<T>(this GameObject gameObject, bool inParents = false)
+		{
+			T component = gameObject.GetComponent<T>();
+			if (component == null && inParents)
+			{
+				component = gameObject.GetComponentInParent<T>();
+			}
+			return component;
+		}
+
+		/// <summary>
+		/// Takes the object out of its parent; its world position stays.
+		/// </summary>
+		public static void Detach(this GameObject gameObject)
+		{
+			gameObject.transform.parent = null;
+		}
+
 		public static void ChangePhysicMaterialInAllCollidersOfObject(this GameObject gameObject, PhysicMaterial material)
 		{
 			foreach (Collider collider in gameObject.GetComponentsInChildren<Collider>(true))
@@ -558,6 +587,16 @@ namespace LanleTix
 			}
 		}
 
+		public static Vector3 Add(this Vector3 vector, Vector3 other)
+		{
+			return vector + other;
+		}
+
+		public static Vector3 Add(this Vector2 vector, Vector3 other)
+		{
+			return new Vector3(vector.x + other.x, vector.y + other.y, other.z);
+		}
+
 		public static Vector3 Abs(this Vector3 vector)
 		{
 			return new Vector3(Mathf.Abs(vector.x), Mathf.Abs(vector.y), Mathf.Abs(vector.z));
@@ -681,6 +720,17 @@ namespace LanleTix
 			}
 
 			index = ((index - 1) % list.Count + list.Count) % list.Count;
+		}
+
+		/// <summary>
+		/// True when the collection has no element.
+		/// </summary>
+		public static bool None<T>(this IEnumerable<T> collection)
+		{
+			using (IEnumerator<T> enumerator = collection.GetEnumerator())
+			{
+				return !enumerator.MoveNext();
+			}
 		}
 
 		/// <summary>

@@ -49,7 +49,7 @@ namespace Recipes
             recipeModifiers = r.recipeModifiers;
         }
 
-        public void Process(bool refund)
+        public void Process(bool refund = false)
         {
             // Container cost is applied even when the dish is refunded.
             PlayerStats.Me.ChangeCash(containerCost, PlayerStats.CashType.CONTAINERS);

@@ -28,7 +28,7 @@ namespace Sushi
         /// The given stats replace the blob's own stats outright rather than only setting its
         /// quantity.
         /// </summary>
-        public static bool TryCreateRiceBlob(int riceBlobId, ProductPartStats productPartStats, Vector3 position, Quaternion rotation, Action<BlobProductPart> blobCreated)
+        public static bool TryCreateRiceBlob(int riceBlobId, ProductPartStats productPartStats, Vector3 position, Quaternion rotation, Action<BlobProductPart> blobCreated = null)
         {
             return ProductsTransformation.ProductTransformator.TryCreateObject(ProductsTransformation.ObjectType.Product, riceBlobId, position, rotation,
                 (clickable) =>
@@ -42,7 +42,7 @@ namespace Sushi
                 });
         }
         
-        public static bool TryCreateBlob(int blobId, float quantity, Vector3 position, Quaternion rotation, Action<BlobProductPart> blobCreated)
+        public static bool TryCreateBlob(int blobId, float quantity, Vector3 position, Quaternion rotation, Action<BlobProductPart> blobCreated = null)
         {
             return ProductsTransformation.ProductTransformator.TryCreateObject(ProductsTransformation.ObjectType.Product, blobId, position, rotation,
                 (clickable) =>

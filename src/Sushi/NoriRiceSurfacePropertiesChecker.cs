@@ -88,7 +88,7 @@ namespace Sushi
         /// Answers from the cached ratio when a result was requested in an earlier frame after the
         /// last SetDirty. Otherwise it queues the callback and runs at most one dispatch per frame.
         /// </summary>
-        public void CalculateSurfaceCoveredRatio(System.Action<float> callback)
+        public void CalculateSurfaceCoveredRatio(System.Action<float> callback = null)
         {
             // Strict comparisons matter here. A SetDirty in the same frame as the last request
             // counts as dirty, so the ratio is computed again.

@@ -245,7 +245,7 @@ namespace Sushi {
         
         protected override void sendInfoToHoverWindow() {
             if (!IsAttachedToMovableInHand)
-                GUIKitchen.Me.hoverWindow.Show((IMonoBehaviourContextActionProvider) this);
+                GUIKitchen.Me.hoverWindow.Show(this);
         }
 
         void EnableMakiSlicing(IMovable movable) {
@@ -295,7 +295,7 @@ namespace Sushi {
             
             IsRunningChanged?.Invoke(false);
             
-            Player.Me.Lock(null);
+            Player.Me.Lock(onLockEnd: null);
             Game.KitchenServices.KitchenInput.RestoreClick();
             GUIKitchen.Me.crosshairHider.RemoveShouldHidePredicate(ShouldHideCrosshairPredicate);
         }

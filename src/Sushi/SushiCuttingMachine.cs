@@ -395,7 +395,7 @@ namespace Sushi {
             int instances = Mathf.FloorToInt(productPartStats.quantity / singleInstanceQuantity);
 
             for (int i = 0; i < instances; i++) {
-                ProductTransformator.TryCreateObject(ObjectType.Product, targetProductId,
+                ProductTransformator.TryCreateObject(ProductsTransformation.ObjectType.Product, targetProductId,
                     AttachedContainer.MainSpawnPoint, (cliclabke) => {
                         var spawnedProductPart = cliclabke.GetComponent<ProductPart>();
                         // Slices take over the source part's thermal state.

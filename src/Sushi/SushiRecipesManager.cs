@@ -118,7 +118,7 @@ namespace Sushi
                 recipes.TryAdd(data.RecipeId, data);
             }
 
-            unlockedSets.AddRange(saveData.unlockedSets);
+            unlockedSets.UnionWith(saveData.unlockedSets);
             
             RemoveInvalidRecipes();
 
@@ -188,13 +188,13 @@ namespace Sushi
             CheckProductsDirty();
 
             var data = GetOrCreateData(recipe.RecipeId);
-            if (data.ProductsUnlockedState == RecipeData.ProductsUnlockState.Unknown)
+            if (data.ProductsUnlockedState == RecipeData.STATE_UNKNOWN)
             {
                 var isAvailable = CheckProductsAvailable(subscribedProductsManager, recipe);
                 data.SetProductsAvailable(isAvailable);
             }
 
-            return data.ProductsUnlockedState == RecipeData.ProductsUnlockState.Available;
+            return data.ProductsUnlockedState == RecipeData.STATE_AVAILABLE;
         }
 
         private void CheckProductsDirty()
@@ -206,7 +206,7 @@ namespace Sushi
                     // Unlocked recipes keep their cached state; only locked ones are recomputed.
                     if (!value.IsUnlocked)
                     {
-                        value.ProductsUnlockedState = RecipeData.ProductsUnlockState.Unknown;
+                        value.ProductsUnlockedState = RecipeData.STATE_UNKNOWN;
                     }
                 }
 

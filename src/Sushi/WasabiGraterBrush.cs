@@ -96,7 +96,7 @@ namespace Sushi {
 
             PaintInfoData paintInfoData = GetPaintInfoData(paintData, hitInfo);
 
-            PaintManager.Me.Paint(paintInfoData, ref brushBuffer);
+            PaintManager.Me.Paint(paintInfoData, ref brushBuffer, false);
             float brushRotationAngle =
                 brushMeshObject.transform.rotation.eulerAngles.y;
             PaintManager.Me.Paint(

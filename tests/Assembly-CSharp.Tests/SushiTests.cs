@@ -1,11 +1,39 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
+using Sushi;
 using Sushi.DataArchive;
 using Sushi.DishEvaluation;
+using UnityEngine;
 using Xunit;
 
+[Collection("Engine")]
 public class SushiTests
 {
+	private static IngredientCompositionDefinition Mix(int id, string keyAlternatives, float secondaryShare)
+	{
+		var definition = ScriptableObject.CreateInstance<IngredientCompositionDefinition>();
+		JsonUtility.FromJsonOverwrite(
+			"{\"id\":" + id + ",\"marginOfError\":0.1," +
+			"\"keyIngredients\":[{\"ingredientId\":10,\"alternativeIngredientIds\":[" + keyAlternatives + "],\"ingredientRequirement\":1,\"ingredientErrorValue\":0.1,\"ingriedientErrorWeight\":1}]," +
+			"\"secondaryIngredients\":[{\"ingredientId\":20,\"alternativeIngredientIds\":[],\"ingredientRequirement\":1,\"ingredientErrorValue\":0.1,\"ingriedientErrorWeight\":1}]," +
+			"\"secondaryIngredientsTargetData\":{\"ingredientsTargetMass\":" + secondaryShare.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",\"ingredientsTargetMassMarginError\":0.05}}", definition);
+		return definition;
+	}
+
+	[Fact]
+	public void AMixIsIdentifiedAsTheFirstCompositionWhoseSharesAndMassFit()
+	{
+		EngineLoop.Reset();
+		IngredientCompositionDefinition seasonedRice = Mix(1, "11", 0.2f);
+		IngredientCompositionDefinition halfAndHalf = Mix(2, "", 0.5f);
+		var definitions = new[] { seasonedRice, halfAndHalf };
+
+		Assert.Same(seasonedRice, IngredientCompositionHelpers.IdentifyComposition(definitions, new Dictionary<int, float> { { 11, 80f }, { 20, 20f } }));
+		Assert.Same(halfAndHalf, IngredientCompositionHelpers.IdentifyComposition(definitions, new Dictionary<int, float> { { 10, 50f }, { 20, 50f } }));
+		Assert.Null(IngredientCompositionHelpers.IdentifyComposition(definitions, new Dictionary<int, float> { { 10, 50f }, { 20, 25f }, { 99, 25f } }));
+		Assert.Equal(0.8f, seasonedRice.GetIngredients()[10], 4);
+	}
+
 	[Fact]
 	public void AFailedRequirementStaysFailedAndEveryCheckIsCounted()
 	{

@@ -9,9 +9,9 @@ namespace BehaviorTree.Tasks
 	{
 		public override TaskStatus OnUpdate()
 		{
-			// A null target with surpassReachability set asks the mutant for its end-point route
+			// A null target with directRouteToEnd set asks the mutant for its end-point route
 			// even if that point is not reachable.
-			Component.CalculateMovementRoute(null, surpassReachability: true);
+			Component.CalculateMovementRoute(null, directRouteToEnd: true);
 			return TaskStatus.Success;
         }
     }

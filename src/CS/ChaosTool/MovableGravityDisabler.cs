@@ -4,7 +4,7 @@ namespace CS.ChaosTool
 {
     /// <summary>
     /// Turns gravity off for a movable and its joint bones while it exists. Gravity is restored
-    /// when the component is destroyed, including when the global gravity state switches to Off.
+    /// when the component is destroyed, including when the global gravity state switches to NoGravity.
     /// </summary>
     public class MovableGravityDisabler : MonoBehaviour
     {
@@ -54,7 +54,7 @@ namespace CS.ChaosTool
 
         private void HandleOnGravityChanged(GravityState gravityState)
         {
-            if (gravityState == GravityState.Off)
+            if (gravityState == GravityState.NoGravity)
             {
                 // Destroying only this component triggers OnDestroy, which unsubscribes and
                 // restores gravity.

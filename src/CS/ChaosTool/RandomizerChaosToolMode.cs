@@ -4,6 +4,8 @@ using LanleTix;
 
 namespace CS.ChaosTool
 {
+    using ObjectType = ProductsTransformation.ObjectType;
+
     /// <summary>
     /// Replaces a targeted movable with a random product, container, tool or dummy movable, placed
     /// at the same pose.

@@ -27,7 +27,7 @@ namespace CS.CookingSchool
 			{
 				return amount > requiredAmount;
 			}
-			else if (condition == InequalityCondition.LesserThan)
+			else if (condition == InequalityCondition.LessThan)
 			{
 				return amount < requiredAmount;
 			}

@@ -35,15 +35,15 @@ namespace CS.CookingSchool
 
 			var result = false;
 
-			if ((condition & EqualityCondition.EqualTo) > 0)
+			if ((condition & EqualityCondition.Equal) > 0)
 			{
 				result |= count == requiredCount;
 			}
-			if ((condition & EqualityCondition.LargerThan) > 0)
+			if ((condition & EqualityCondition.GreaterThan) > 0)
 			{
 				result |= count > requiredCount;
 			}
-			if ((condition & EqualityCondition.SmallerThan) > 0)
+			if ((condition & EqualityCondition.LessThan) > 0)
 			{
 				result |= count < requiredCount;
 			}

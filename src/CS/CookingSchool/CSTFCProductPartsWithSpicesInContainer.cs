@@ -49,9 +49,9 @@ namespace CS.CookingSchool
 							}
 						}
 					}
-					// SomeOfThem returns on the first correct part; any other condition returns
+					// Any returns on the first correct part; any other condition returns
 					// false on the first wrong part.
-					if (howManyProductsCondition == RangeCondition.SomeOfThem)
+					if (howManyProductsCondition == RangeCondition.Any)
 					{
 						if (correct)
 						{
@@ -67,7 +67,7 @@ namespace CS.CookingSchool
 					}
 				}
 
-				if (howManyProductsCondition == RangeCondition.SomeOfThem)
+				if (howManyProductsCondition == RangeCondition.Any)
 				{
 					return false;
 				}

@@ -20,7 +20,7 @@ namespace CS.GUI
 		/// </summary>
 		public event Func<ButtonSelectionState, bool> StateTransitionPredicate;
 
-		public ButtonSelectionState SelectionState => base.currentSelectionState;
+		public ButtonSelectionState SelectionState => (ButtonSelectionState)base.currentSelectionState;
 
 
 		public event Action<BaseEventData> OnSelectEvent;
@@ -29,7 +29,7 @@ namespace CS.GUI
 
 		protected override void DoStateTransition(Selectable.SelectionState state, bool instant)
 		{
-			ButtonSelectionState newSelectionState = state;
+			ButtonSelectionState newSelectionState = (ButtonSelectionState)state;
 
 			if (StateTransitionPredicate != null)
 			{
@@ -49,7 +49,7 @@ namespace CS.GUI
 		public void ForceStateTransition(ButtonSelectionState newState, bool instant)
 		{
 			// Goes through the predicate too, so a veto also blocks forced transitions.
-			this.DoStateTransition(newState, instant);
+			this.DoStateTransition((Selectable.SelectionState)newState, instant);
 		}
 
 		public void SetTargetGraphicsSprite(Sprite newSprite, bool isEnabled = true)

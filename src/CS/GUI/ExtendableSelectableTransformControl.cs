@@ -46,7 +46,7 @@ namespace CS.GUI
         protected override void OnStateChanged(bool instant)
         {
             // 'this' acts as preset 0 through its IUIStateSettings implementation.
-            IUIStateSettings<StateSettings> chosenSettings = SelectPreset(this, presets, CurrentPreset);
+            IUIStateSettings<StateSettings> chosenSettings = SelectPreset<IUIStateSettings<StateSettings>>(this, presets, CurrentPreset);
             StateSettings target = UIUtils.GetStateData(chosenSettings, CurrentSelectionState);
 
             // If the state is not one of the four known ones, target is null and the enabled

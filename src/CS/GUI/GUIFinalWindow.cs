@@ -93,7 +93,7 @@ namespace CS.GUI
         private Sprite noIcon;
 
         [SerializeField]
-        private GUIMistakes mistakesUI;
+        private GUIMistakesV2 mistakesUI;
 
         [SerializeField]
         private RectTransform moneySummaryGroup;

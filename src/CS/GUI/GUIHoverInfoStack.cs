@@ -57,7 +57,7 @@ namespace CS.GUI {
 				headerIcon.enabled = false;
 			}
 
-			if(stack.type == StackType.Blueprint) {
+			if(stack.type == Stack.StackType.Product) {
 				productBackground.SetActive(true);
 				var productGroup = LanleTix.TemporalSingleton<ProductsManager>.Me.GetProductGroup(stack.idToCreate);
 				// Both branches currently produce the same string.

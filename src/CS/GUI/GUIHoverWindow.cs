@@ -1337,7 +1337,7 @@ namespace CS.GUI {
 		/// object is still the one on display; a stale Hide from another object leaves the panel
 		/// alone.
 		/// </summary>
-		public void Hide( Clickable sender )
+		public void Hide( Clickable sender = null )
 		{
 			// Comparison with false means a null CurrentHover never hides.
 			if ( CurrentHover?.ShouldForceVisible == false )

@@ -30,9 +30,9 @@ namespace CS.GUI
 
 			foreach (DLCService.DlcNameEnumPair pair in Game.DLC.DlcNameEnumPairs)
 			{
-				if (pair.Dlc == DLCService.Dlcs.None)
+				if (pair.Dlc == DLCService.Dlcs.Default)
 				{
-					// Just some safety against an improper config. There's no purpose for the user to see None's localized as header.
+					// Just some safety against an improper config. There's no purpose for the user to see Default's localized as header.
 					Debug.Log("Skipping base game key mappings, continue");
 					continue;
 				}

@@ -137,7 +137,7 @@ namespace CS.GUI
                 button.gameObject.SetActive(isVisible);
             }
 
-            List<Selectable> selectables = pauseMenuButtons.Select(x => x.Button).ToList();
+            List<Selectable> selectables = pauseMenuButtons.Select(x => (Selectable)x.Button).ToList();
             selectables.Add(muteToggle);
             selectables.Add(exitButton);
             

@@ -74,9 +74,9 @@ namespace CS.GUI
             this.onClick = action;
         }
 
-        public void SetSelected(bool selected)
+        public void SetSelected(bool state)
         {
-            this.spriteSwitcher.SetSelected(selected);
+            this.spriteSwitcher.SetSelected(state);
         }
 
         public void Click()

@@ -16,11 +16,11 @@ namespace CS.GUI
 			// An empty or null name hides the name label instead of showing blank text.
 			if (string.IsNullOrEmpty(componentName))
 			{
-				componentNameLabel.gameObject.SetActiveWithNullCheck(value: false);
+				componentNameLabel.gameObject.SetActiveWithNullCheck(false);
 			}
 			else
 			{
-				componentNameLabel.gameObject.SetActiveWithNullCheck(value: true);
+				componentNameLabel.gameObject.SetActiveWithNullCheck(true);
 				componentNameLabel.text = componentName;
 			}
 			componentDescriptionLabel.text = actionDescription;

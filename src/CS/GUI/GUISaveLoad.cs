@@ -106,7 +106,7 @@ namespace CS.GUI
 		/// In save mode the first row is always the "new save" placeholder. Delete, copy and
 		/// new-name logic all rely on index 0 being that row.
 		/// </summary>
-		public void Show(bool load, Action onLoad, Action onBack, Action onHide)
+		public void Show(bool load, Action onLoad, Action onBack, Action onHide = null)
 		{
 			base.Show(onBack, onHide);
 			LoadWindow = load;
@@ -240,7 +240,7 @@ namespace CS.GUI
 			onLoad?.Invoke();
 			// Hide runs first and clears the rows. selectedElement still holds its Data here
 			// because only the GameObject is destroyed.
-			Singleton<GameManager>.Me.LoadGame(selectedElement.Data.path);
+			Singleton<GameManager>.Me.LoadGame(selectedElement.Data.path, false);
 		}
 
 		#region Save

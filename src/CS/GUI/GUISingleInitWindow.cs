@@ -61,7 +61,7 @@ namespace CS.GUI
         {
         }
 
-        public virtual void Show(Action onBack, Action onHide)
+        public virtual void Show(Action onBack = null, Action onHide = null)
         {
             Init();
             gameObject.SetActive(true);

@@ -38,7 +38,7 @@ namespace CS.GUI
 
             // Cursor is shown only for a joystick; mouse movement is locked when not on a
             // joystick.
-            Game.KitchenServices.KitchenInput.SetCursor(showCursor: Game.Input.JoystickControl, lockMouseMovement: !Game.Input.JoystickControl);
+            Game.KitchenServices.KitchenInput.SetCursor(Game.Input.JoystickControl, !Game.Input.JoystickControl);
             Game.KitchenServices.KitchenInput.IsLocked = true;
             Game.KitchenServices.KitchenInput.PlayerMovementEnabled = false;
             LanleTix.Singleton<PhotoModeEffects>.Me.BlockPhotomode = true;
@@ -48,7 +48,7 @@ namespace CS.GUI
         {
             // Game time restarts at once, while input, pause menu and photo mode are only released
             // after the fade finishes.
-            Game.KitchenServices.KitchenInput.SetCursor(showCursor: true, lockMouseMovement: false);
+            Game.KitchenServices.KitchenInput.SetCursor(true, false);
             Game.CurrentClassicGameService.Time.timeRunning = true;
 
             Game.UIFacade.ToggleFade(false, FADE_DURATION, () => 

@@ -113,7 +113,7 @@ namespace CS.GUI
 			SpawnPerkItems();
 			SetPadNavigation();
 			SelectDefaultPerk();
-			Game.KitchenServices.KitchenInput.SetCursor(state: false, !Game.Input.JoystickControl);
+			Game.KitchenServices.KitchenInput.SetCursor(false, !Game.Input.JoystickControl);
 		}
 
 		private void PrepareHeaderText()

@@ -39,7 +39,7 @@ namespace CS.GUI
         /// generateNewHint and hideHint are forwarded to the loading screen, and nothing happens
         /// when no loading screen exists.
         /// </summary>
-        public void ShowLoadingScreen(bool generateNewHint, bool hideHint = false)
+        public void ShowLoadingScreen(bool generateNewHint = true, bool hideHint = false)
         {
             if (GUILoad.Me != null)
                 GUILoad.Me.Show(generateNewHint, hideHint);
@@ -68,7 +68,7 @@ namespace CS.GUI
         /// The same applies here: when GUIKitchen or its fade controller is missing, neither
         /// callback runs.
         /// </summary>
-        public void FadeOutIn(Action fadeOutCallback, Action fadeInCallback, float fadeTime = 0.25f)
+        public void FadeOutIn(Action fadeOutCallback, Action fadeInCallback = null, float fadeTime = 0.25f)
         {
             GUIKitchen.Me?.FadeController?.FadeOutIn(fadeOutCallback, fadeInCallback, fadeTime);
         }

@@ -14,7 +14,7 @@ namespace CS.GUI
 
         public bool screenSpace;
 
-        public virtual void Init(GraphicRaycaster raycaster, Func<Vector2> resolutionGetter, Func<bool> lockCondition = null, bool isFake = false)
+        public virtual void Init(GraphicRaycaster raycaster, Func<Vector2> resolutionGetter, Func<bool> lockCondition = null, bool fake = false)
         {
             this.resolutionGetter = resolutionGetter;
             this.lockCondition = lockCondition;
@@ -22,7 +22,7 @@ namespace CS.GUI
             pointer = new FakeCanvasPointer(raycaster);
 
             // A fake cursor still moves and raycasts, but its image stays hidden.
-            cursorImageTransform.gameObject.SetActive(!isFake);
+            cursorImageTransform.gameObject.SetActive(!fake);
         }
 
         public override Vector2 GetPositionOnScreen()

@@ -1,4 +1,5 @@
 using Baking;
+using LanleTix;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,3 @@
-using BehaviorDesigner.Runtime.Tasks;
 using CS.GUI;
 using JetBrains.Annotations;
 using Sushi.GUI.Notifications;

@@ -11,7 +11,7 @@ namespace Sushi.GUI {
         /// <summary>
         /// contentLocId is given to the auto-localized label as a key, not as display text.
         /// </summary>
-        public void OpenWindow(string contentLocId, Action onClose) {
+        public void OpenWindow(string contentLocId, Action onClose = null) {
             contentText.text = contentLocId;
             this.onClose = onClose;
 

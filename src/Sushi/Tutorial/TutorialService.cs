@@ -131,7 +131,16 @@ namespace Sushi.Tutorial
         {
             foreach (TriggerableEventBase trigger in registeredTriggers)
             {
-                trigger.Unregister();
+                try
+                {
+                    trigger.Unregister();
+                }
+                catch (Exception exception)
+                {
+                    // A trigger whose event source is already gone cannot unsubscribe; the others
+                    // are still released.
+                    Debug.LogException(exception);
+                }
             }
             registeredTriggers.Clear();
         }

@@ -179,6 +179,16 @@ namespace CS.GUI.GameModes
 			selectables.ToArray().SetAutoNavigation(true, autoSelectFirstElement: true);
 		}
 
+		/// <summary>
+		/// Makes sure a mode's panel is open: the current mode's, or the first mode's when none is
+		/// current.
+		/// </summary>
+		public void CheckIfGameModeIsSelected()
+		{
+			var mode = CurrentGameMode ? CurrentGameMode : gameModes[0];
+			CheckIfGameModeIsSelected(spawnedElements.IndexOf(mode.SelectionButton));
+		}
+
 		public void CheckIfGameModeIsSelected(int index)
 		{
 

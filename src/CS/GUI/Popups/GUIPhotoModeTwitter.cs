@@ -11,7 +11,7 @@ namespace CS.GUI.Popups
         [SerializeField] private GUIPopup defaultPopUp;
         [SerializeField] private GUITextInputPopup textInputPopup;
         [SerializeField] private GUITextInputWithImagePopup textInputWithImagePopup;
-        [SerializeField] private GUIPhotoModeScreenshotDialog PhotoModeScreenshotDialog;
+        [SerializeField] private GUIPhotomodeScreenshotDialogBase PhotoModeScreenshotDialog;
 
         public void TwitterAccountButton()
         {

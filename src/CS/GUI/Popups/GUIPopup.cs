@@ -25,6 +25,7 @@ namespace CS.GUI.Popups
         protected bool initialized = false;
         protected bool canAccept;
         protected bool canCancel;
+        protected bool checkInput = true;
         private const string DEFAULT_KEYBOARD_ACCEPT_ACTION_NAME = "Run";
         private const string DEFAULT_JOYSTICK_ACCEPT_ACTION_NAME = "UISubmit";
         private const string DEFAULT_CANCEL_ACTION_NAME = "UICancel";
@@ -60,6 +61,11 @@ namespace CS.GUI.Popups
         void Update()
         {
             // Gamepads use the general Cancel action, other controllers use UICancel.
+            // A popup shown with checkInput off answers its buttons only.
+            if (!checkInput)
+            {
+                return;
+            }
             bool cancel = Game.Input.JoystickControl ? Game.Input.Cancel.GetButtonDown() : Game.Input.UICancel.GetButtonDown();
             if(canCancel && cancel)
             {
@@ -91,8 +97,16 @@ namespace CS.GUI.Popups
                                  string acceptInputNameJoystick = "",
                                  string declineInputNameKeyboard = "",
                                  string declineInputNameJoystick = "",
-                                 bool canAccept = true, bool canCancel = true, bool showCancel = true, bool showAccept = true)
+                                 bool canAccept = true, bool canCancel = true, bool showCancel = true, bool showAccept = true,
+                                 bool checkInput = true, bool popupStacking = true)
         {
+            // Without stacking, the popups already open are hidden and this one takes their place.
+            if (!popupStacking)
+            {
+                allPopups.Where(x => x != null && x != this && x.IsActive).ToList().ForEach(x => x.Hide());
+            }
+            this.checkInput = checkInput;
+
             // Init runs before activation so listeners and list membership exist before the first
             // Update.
             Init();

@@ -103,7 +103,7 @@ namespace CS.GUI.ScreenUI {
 			}
 		}
 
-		public void SetData( Recipe r, Action<Recipe, bool> action, Action<int> buyAction, Action<int> upgradeAction ) {
+		public void SetData( Recipe r, Action<Recipe, bool> action, Action<int> buyAction, Action<int> upgradeAction = null ) {
 			Recipe = r;
 			(nameText as AutoLocalizedText).text = "recipe_" + r.ID;
 
@@ -436,9 +436,9 @@ namespace CS.GUI.ScreenUI {
 				return;
 			}
 
-			if ( Game.Input.UITabs.GetButtonDown((int) UIAction.DowngradeDishInfo) ) {
+			if ( Game.Input.UITabs.GetButtonDown((AxisRange) UIAction.DowngradeDishInfo) ) {
 				RequestDowngradedVersion();
-			} else if ( Game.Input.UITabs.GetButtonDown((int) UIAction.UpgradeDishInfo) ) {
+			} else if ( Game.Input.UITabs.GetButtonDown((AxisRange) UIAction.UpgradeDishInfo) ) {
 				RequestUpgradedVersion();
 			}
 		}

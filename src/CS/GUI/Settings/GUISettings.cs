@@ -130,7 +130,7 @@ namespace CS.GUI.Settings
             });
         }
 
-        public override void Show(Action onBack, Action onHide)
+        public override void Show(Action onBack = null, Action onHide = null)
         {
             base.Show(onBack, onHide);
             Game.KitchenServices?.KitchenInput?.SetCursor(false, !Game.Input.JoystickControl);

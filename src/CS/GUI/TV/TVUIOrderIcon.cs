@@ -72,7 +72,7 @@ namespace CS.GUI.TV
 
             this.choiceMenu = choiceMenu;
 
-            pinToHUDIcon.Inject(choiceMenu, recipe);
+            pinToHUDIcon.Inject(choiceMenu, recipe, true);
 
             spritesToUse = choiceMenu.TV.Sprites;
 

@@ -1,6 +1,7 @@
 namespace Shelter.Farm;
 
 using System;
+using System.Linq;
 using CS.GUI;
 using DarkTonic.MasterAudio;
 using Shelter.GUI;
@@ -291,12 +292,12 @@ public class PlantPot : Clickable
 	{
 		if (CanPlaceSeedling)
 		{
-			if (Game.Input.LeftClick.GetButtonDown(allowIfLocked: true, "tut_placeSeedling"))
+			if (Game.Input.LeftClick.GetButtonDown(showLabel: true, "tut_placeSeedling"))
 			{
 				PlaceSeedling();
 			}
 		}
-		else if (CanWaterPot && Game.Input.LeftClick.GetButtonDown(allowIfLocked: true, "tut_waterSeedling"))
+		else if (CanWaterPot && Game.Input.LeftClick.GetButtonDown(showLabel: true, "tut_waterSeedling"))
 		{
 			ExecuteContext();
 		}
@@ -311,18 +312,18 @@ public class PlantPot : Clickable
 	{
 		if (CanTakeOutSeedling)
 		{
-			if (Game.Input.SpecialAction.GetButtonDown(allowIfLocked: true, "tut_takeOutSeedling"))
+			if (Game.Input.SpecialAction.GetButtonDown(showLabel: true, "tut_takeOutSeedling"))
 			{
 				TakeOutSeedling();
 			}
 		}
-		else if (CanWaterPot && Game.Input.LeftClick.GetButtonDown(allowIfLocked: true, "tut_waterSeedling"))
+		else if (CanWaterPot && Game.Input.LeftClick.GetButtonDown(showLabel: true, "tut_waterSeedling"))
 		{
 			ExecuteContext();
 		}
 		// Not an else branch, so watering and covering can both trigger in the same frame once the
 		// container fills.
-		if (CanPlantSeedling && Game.Input.LeftClick.GetButtonDown(allowIfLocked: true, "tut_coverSeedling"))
+		if (CanPlantSeedling && Game.Input.LeftClick.GetButtonDown(showLabel: true, "tut_coverSeedling"))
 		{
 			PlantSeedling();
 		}
@@ -345,18 +346,18 @@ public class PlantPot : Clickable
 		void HandleDefaultInput()
 		{
 			Booster booster = Player.Me.ActiveMovable as Booster;
-			if (booster != null && plantPotBoosters.CanApplyBooster(booster.CurrentType) && Game.Input.LeftClick.GetButtonDown(allowIfLocked: true, "tut_addBooster"))
+			if (booster != null && plantPotBoosters.CanApplyBooster(booster.CurrentType) && Game.Input.LeftClick.GetButtonDown(showLabel: true, "tut_addBooster"))
 			{
 				ExecuteContext();
 			}
 			// Sandbox-only shortcuts that skip growth days.
 			if (Singleton<GameManager>.Me.IsSandboxMode)
 			{
-				if (Game.Input.SpecialAction.GetButtonDown(allowIfLocked: true, "tut_instantGrowPlant"))
+				if (Game.Input.SpecialAction.GetButtonDown(showLabel: true, "tut_instantGrowPlant"))
 				{
 					SetSeedlingState(Seedling.SeedlingState.Grown);
 				}
-				if (Game.Input.RightClick.GetButtonDown(allowIfLocked: true, "tut_instantGrowMonster"))
+				if (Game.Input.RightClick.GetButtonDown(showLabel: true, "tut_instantGrowMonster"))
 				{
 					SetSeedlingState(Seedling.SeedlingState.Monster);
 				}
@@ -366,7 +367,7 @@ public class PlantPot : Clickable
 
 	private void HandleMonsterInput()
 	{
-		if (currentSeedling.Monster.IsDead && Player.Me.ActiveMovable == null && Game.Input.LeftClick.GetButtonDown(allowIfLocked: true, "tut_takeOutSeedling"))
+		if (currentSeedling.Monster.IsDead && Player.Me.ActiveMovable == null && Game.Input.LeftClick.GetButtonDown(showLabel: true, "tut_takeOutSeedling"))
 		{
 			TakeOutSeedling();
 		}
@@ -374,7 +375,7 @@ public class PlantPot : Clickable
 
 	public void HandleGrownInput()
 	{
-		if (Game.Input.LeftClick.GetButtonDown(allowIfLocked: true, "tut_harvestSeedling"))
+		if (Game.Input.LeftClick.GetButtonDown(showLabel: true, "tut_harvestSeedling"))
 		{
 			HarvestSeedling();
 		}
@@ -560,7 +561,7 @@ public class PlantPot : Clickable
 				break;
 			}
 		}
-		if (!(Game.KitchenServices.ObjectsFactory.CreateDummy(seedlingId, seedlingSpawnPoint) is Seedling seedling))
+		if (!(Game.KitchenServices.ObjectsFactory.CreateDummy(seedlingId, seedlingSpawnPoint, false, false) is Seedling seedling))
 		{
 			Debug.LogError("Failed to spawn new seedling, cancelling B17 booster effect.");
 			return;
