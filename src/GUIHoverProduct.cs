@@ -210,7 +210,7 @@ public class GUIHoverProduct : GUIObjectHover
 	private void ShowSpices(ProductPart pp)
 	{
 		var list = (from x in pp.virtualProductPartStats
-			select new { group = LanleTix.TemporalSingleton<ProductsManager>.Me.GetProductGroup(x.productID), quantity = x.quantity }).ToList();
+			select new { @group = LanleTix.TemporalSingleton<ProductsManager>.Me.GetProductGroup(x.productID), quantity = x.quantity }).ToList();
 		bool flag = list.Count > 0;
 		spiceBlock.SetActive(flag);
 		Transform parent = spiceList;

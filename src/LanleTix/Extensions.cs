@@ -418,19 +418,6 @@ namespace LanleTix
 		}
 
 		/// <summary>
-		/// The component on this object, else (with inParents) the nearest one up the hierarchy; null when none.
-		/// </summary>
-		public static T TryGetComponent<T>(this GameObject gameObject, bool inParents = false)
-		{
-			T component = gameObject.GetComponent<T>();
-			if (component == null && inParents)
-			{
-				component = gameObject.GetComponentInParent<T>();
-			}
-			return component;
-		}
-
-		/// <summary>
 		/// Takes the object out of its parent; its world position stays.
 		/// </summary>
 		public static void Detach(this GameObject gameObject)

@@ -187,6 +187,11 @@ namespace Baking.GUI.Hovers
             Show();
         }
 
+        public void Show(ProductPart pp)
+        {
+            Show(pp, null);
+        }
+
         public void Show(ProductPart pp, List<ProductPart> others)
         {
             HoveredPart = pp;

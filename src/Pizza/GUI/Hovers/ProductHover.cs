@@ -65,6 +65,11 @@ namespace Pizza.GUI.Hovers
             Show();
         }
         
+        public void Show(ProductPart pp)
+        {
+            Show(pp, null);
+        }
+
         public void Show(ProductPart pp, List<ProductPart> others)
         {   
             HoveredPart = pp;
