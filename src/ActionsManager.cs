@@ -1035,7 +1035,7 @@ public class ActionsManager : Singleton<ActionsManager>
             if (addForce)
             {
                 float fullMass = 0;
-                Rigidbody[] rigidbodies = MovableBackup.GetComponentsInChildern<UnityEngine.Rigidbody>(movable.gameObject);
+                List<Rigidbody> rigidbodies = MovableBackup.GetComponentsInChildern<UnityEngine.Rigidbody>(movable.gameObject);
                 foreach (Rigidbody rigidbody in rigidbodies)
                 {
                     // Mass on the prediction layer is left out, so the impulse scales with the
@@ -1094,7 +1094,7 @@ public class ActionsManager : Singleton<ActionsManager>
             if (addForce)
             {
                 float fullMass = 0;
-                Rigidbody[] rigidbodies = MovableBackup.GetComponentsInChildern<UnityEngine.Rigidbody>(movable.gameObject);
+                List<Rigidbody> rigidbodies = MovableBackup.GetComponentsInChildern<UnityEngine.Rigidbody>(movable.gameObject);
                 foreach (Rigidbody rigidbody in rigidbodies)
                 {
                     if (!rigidbody.gameObject.layer.Equals(LayerMask.NameToLayer("PredictCollision")))

@@ -226,7 +226,7 @@ public class Clickable : MonoBehaviour, IClickable
                 if (GameManager.Me.GameState == GameState.Pizza || GameManager.Me.GameState == GameState.Baking)
                 {
                     // Disable pizza phone click at phone screen off
-                    if(Baking.GUI.PhoneUI.PhoneController.Me.State == Baking.GUI.PhoneUI.PhoneController.PhoneState.ScreenOff)
+                    if(Baking.GUI.PhoneUI.PhoneController.Me.State == Baking.GUI.PhoneUI.PhoneController.PhoneState.Hidden)
                     {
                         return false;
                     }

@@ -87,7 +87,7 @@ public interface IKitchenInputService : IKitchenService, Initialization.IInitial
 	/// <summary>
 	/// Sets the click state straight from a saved value.
 	/// </summary>
-	void RestoreClick(bool value);
+	void RestoreClick(bool value = true);
 
 	void SetCursor(bool locked, bool visible);
 

@@ -299,7 +299,7 @@ public class KitchenInputService : IKitchenInputService
         clickEnabled = true;
     }
 
-    public void RestoreClick(bool value)
+    public void RestoreClick(bool value = true)
     {
         clickEnabled = value;
     }

@@ -37,7 +37,7 @@ public class MovableBackup : MonoBehaviour
 	/// Runs once per component unless reset is true. It captures the current layer, the transform
 	/// parent and the direct transform children.
 	/// </summary>
-	public void Init(bool reset)
+	public void Init(bool reset = false)
 	{
 		if (reset)
 		{

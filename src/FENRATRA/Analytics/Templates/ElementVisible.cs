@@ -13,7 +13,7 @@ namespace FENRATRA.Analytics.Templates
         private string ElementName;
         private bool Visible;
 
-        public ElementVisible(string elementName, bool visible)
+        public ElementVisible(string elementName, bool visible = true)
         {
             this.ElementName = elementName;
             this.Visible = visible;
