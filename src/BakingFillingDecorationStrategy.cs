@@ -26,7 +26,7 @@ public class BakingFillingDecorationStrategy : FillingToolsBaseStrategy
 
         // Only a cake in the clean phase is filled; otherwise the context stays open without being
         // initialized here.
-        if (Cake.DecorationPhase == DecorationPhases.Clean)
+        if (Cake.DecorationPhase == DecorationPhase.None)
         {
             FillingDecorationTool.FillCake(Cake);
             StartCoroutine(FillingCoroutine(() =>

@@ -116,7 +116,7 @@ public class BakingSceneTutorialFlow : TemporalSingleton<BakingSceneTutorialFlow
 			flowGameObject.SetActive(value: true);
 		}
 		Game.KitchenServices.KitchenInput.IsLocked = true;
-		Game.KitchenServices.KitchenInput.SetCursor(isVisible: true, lockCursor: false);
+		Game.KitchenServices.KitchenInput.SetCursor(false, true);
 		Game.KitchenServices.KitchenInput.PlayerMovementEnabled = false;
 		// A fresh queue per Show, so replaying starts from the first step.
 		StepsToExecute = new Queue<BaseBakingSceneTutorialFlowStep>();

@@ -22,6 +22,6 @@ public class BankruptManager : LanleTix.TemporalSingleton<BankruptManager>
     {
         BankruptAnimation.Me.Appear(null);
         GamingPlatformManager.StatsAchievements.UnlockAchievement("BUNKRUPT");
-        KitchenServices.KitchenInput.IsLocked = true;
+        Game.KitchenServices.KitchenInput.IsLocked = true;
     }
 }

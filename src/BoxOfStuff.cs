@@ -60,7 +60,7 @@ public class BoxOfStuff : DummyMovable
         }
 
         // A burning box cannot stay in the player's hands, so it is thrown at once.
-        if (Player.Me.ActiveMovable != null && Player.Me.ActiveMovable == (Movable)this)
+        if (Player.Me.ActiveMovable != null && Player.Me.ActiveMovable == (IMovable)this)
         {
             if (IsBurning)
             {

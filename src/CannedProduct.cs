@@ -295,7 +295,7 @@ public class CannedProduct : Product, IMovable, IOwnerable, IClickable, ISaveabl
 		// movable.
 		if (Game.KitchenServices.KitchenInput.IsInPlayerHand(this) || LanleTix.Singleton<ContextStrategyController>.Me.CurrentMovable == this)
 		{
-			if (!isOpened && Game.Input.SpecialAction.GetButtonDown(checkButtonLocking: true, capOffHintKey))
+			if (!isOpened && Game.Input.SpecialAction.GetButtonDown(true, capOffHintKey))
 			{
 				OpenCan();
 			}
@@ -380,11 +380,11 @@ public class CannedProduct : Product, IMovable, IOwnerable, IClickable, ISaveabl
 		}
 		if (Player.Me.ActiveMovable == null)
 		{
-			LanleTix.Singleton<ActionsManager>.Me.Pick(this, null, null, donInsertMovableIntoRightContainerSpawnPoint: true, setOpened: true);
+			LanleTix.Singleton<ActionsManager>.Me.Pick(this, null, null, true, true);
 		}
 		else if (Player.Me.ActiveContainer != null)
 		{
-			LanleTix.Singleton<ActionsManager>.Me.Pick(this, null, null, donInsertMovableIntoRightContainerSpawnPoint: true, setOpened: false);
+			LanleTix.Singleton<ActionsManager>.Me.Pick(this, null, null, true, false);
 		}
 	}
 

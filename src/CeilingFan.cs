@@ -120,7 +120,7 @@ public class CeilingFan : MonoBehaviour
 
     private void UpdateLightState()
     {
-        var fanDestructibleState = fanDestructibleBase != null ? fanDestructibleBase.ActualState : DestructibleBase.States.Active;
+        var fanDestructibleState = fanDestructibleBase != null ? fanDestructibleBase.ActualState : DestructibleBase.States.unspecificed;
         UpdateLightState(fanDestructibleState);
     }
 

@@ -164,7 +164,7 @@ public class CheckoutStand : WorkStand, IInputLocking
 			StartCoroutine(ClosePhotoMode());
 			return;
 		}
-		if (Tablet.GUI.CurrentMode != CS.GUI.ScreenUI.TabletMode.Tablet)
+		if (Tablet.GUI.CurrentMode != CS.GUI.ScreenUI.TabletGUI.Mode.MainMenu)
 		{
 			Tablet.GUI.Back();
 			return;
@@ -280,7 +280,7 @@ public class CheckoutStand : WorkStand, IInputLocking
 		}
 		else
 		{
-			Game.KitchenServices.KitchenInput.SetCursor(value: true, blockInput: false);
+			Game.KitchenServices.KitchenInput.SetCursor(true, false);
 			Game.KitchenServices.KitchenInput.EnableClick();
 		}
 	}
@@ -292,7 +292,7 @@ public class CheckoutStand : WorkStand, IInputLocking
 			Debug.LogError("Tablet is not at default state");
 			return;
 		}
-		Game.KitchenServices.KitchenInput.SetCursor(value: true, blockInput: false);
+		Game.KitchenServices.KitchenInput.SetCursor(true, false);
 		Game.KitchenServices.KitchenInput.EnableClick();
 		GUIKitchen.Me.finalWindow.CloseWindow();
 	}

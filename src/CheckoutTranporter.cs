@@ -28,7 +28,7 @@ public class CheckoutTranporter : MonoBehaviour
 			container.PhysicsController.CanBreak = false;
 			container.containerInCheckout = true;
 		}
-		Container[] componentsInChildren = container.GetContainersRecursive(true);
+		List<Container> componentsInChildren = container.GetContainersRecursive(true);
 		foreach (Container container2 in componentsInChildren)
 		{
 			ContainsTrigger[] componentsInChildren2 = container2.GetComponentsInChildren<ContainsTrigger>();
@@ -109,10 +109,10 @@ public class CheckoutTranporter : MonoBehaviour
 	/// </summary>
 	public void SetAllPartsAsKinematic(Container c)
 	{
-		Container[] componentsInChildren = c.GetContainersRecursive(true);
+		List<Container> componentsInChildren = c.GetContainersRecursive(true);
 		foreach (Container container in componentsInChildren)
 		{
-			IMovable[] movables = container.movables;
+			List<IMovable> movables = container.movables;
 			foreach (IMovable movable in movables)
 			{
 				if (movable.PhysicsController.MoveRigidbody != null)
@@ -122,7 +122,7 @@ public class CheckoutTranporter : MonoBehaviour
 				JointCorrections jointCorrections = movable.gameObject.GetComponent<JointCorrections>();
 				if ((bool)jointCorrections)
 				{
-					Rigidbody[] bonesRigidbodies = jointCorrections.BonesRigidbodies;
+					List<Rigidbody> bonesRigidbodies = jointCorrections.BonesRigidbodies;
 					foreach (Rigidbody rigidbody in bonesRigidbodies)
 					{
 						PrepareToTransport(rigidbody);
@@ -154,7 +154,7 @@ public class CheckoutTranporter : MonoBehaviour
 				JointCorrections jointCorrections = movable.gameObject.GetComponent<JointCorrections>();
 				if ((bool)jointCorrections)
 				{
-					Rigidbody[] bonesRigidbodies = jointCorrections.BonesRigidbodies;
+					List<Rigidbody> bonesRigidbodies = jointCorrections.BonesRigidbodies;
 					foreach (Rigidbody rigidbody in bonesRigidbodies)
 					{
 						rigidbody.isKinematic = false;

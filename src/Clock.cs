@@ -86,7 +86,7 @@ public class Clock : Stand
         // Outline shows only at night outside sandbox; otherwise hover is passed as off. In
         // sandbox or without standard time nothing is called.
         if(GameManager.Me.IsSandboxMode == false && Game.CurrentClassicGameService.StandardTime != null)
-            if(Game.CurrentClassicGameService.StandardTime.GetCurrentDayTime == DayTime.Night)
+            if(Game.CurrentClassicGameService.StandardTime.GetCurrentDayTime == DayTimeType.EndDay)
                 base.OnHover(over, beforeClick);
             else
                 base.OnHover(false, beforeClick);

@@ -153,6 +153,9 @@ public class Constants : ScriptableObjectExtended<Constants>
     public FluidInfos fluidInfos;
 
     [SerializeField]
+    public ContainersInfo containersInfo;
+
+    [SerializeField]
     public float multiplierOnMissingSkewerInProduct = 0.5f;
 
     [SerializeField]

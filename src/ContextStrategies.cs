@@ -102,6 +102,14 @@ public class ContextStrategies
 [System.Serializable]
 public class ContextTutorial
 {
+    /// <summary>
+    /// Values of TutorialType; an AnimationName tutorial's value is the key of the hint it plays.
+    /// </summary>
+    public static class TutorialTypes
+    {
+        public const int AnimationName = 0;
+    }
+
     public int TutorialType;
     public string TutorialValue;
 

@@ -644,16 +644,16 @@ public class ContextStrategyController : Singleton<ContextStrategyController>
 
     private void EnableKitchenInput()
     {
-        KitchenServices.KitchenInput.EnableClick();
-        KitchenServices.KitchenInput.SetCursor(true, false);
-        KitchenServices.KitchenInput.PlayerMovementEnabled = true;
+        Game.KitchenServices.KitchenInput.EnableClick();
+        Game.KitchenServices.KitchenInput.SetCursor(true, false);
+        Game.KitchenServices.KitchenInput.PlayerMovementEnabled = true;
     }
 
     private void DisableKitchenInput()
     {
-        KitchenServices.KitchenInput.DisableClick();
-        KitchenServices.KitchenInput.SetCursor(true, false);
-        KitchenServices.KitchenInput.PlayerMovementEnabled = false;
+        Game.KitchenServices.KitchenInput.DisableClick();
+        Game.KitchenServices.KitchenInput.SetCursor(true, false);
+        Game.KitchenServices.KitchenInput.PlayerMovementEnabled = false;
     }
 
     #endregion
@@ -669,9 +669,9 @@ public class ContextStrategyController : Singleton<ContextStrategyController>
         {
             srcData = Player.Me.ActiveMovable.gameObject.GetComponent<ContextObjectData>();
         }
-        if (destData == null && KitchenServices.KitchenInput.CurrentHovered != null)
+        if (destData == null && Game.KitchenServices.KitchenInput.CurrentHovered != null)
         {
-            destData = KitchenServices.KitchenInput.CurrentHovered.gameObject.GetComponent<ContextObjectData>();
+            destData = Game.KitchenServices.KitchenInput.CurrentHovered.gameObject.GetComponent<ContextObjectData>();
         }
         if (srcData == null || destData == null)
         {
@@ -680,7 +680,7 @@ public class ContextStrategyController : Singleton<ContextStrategyController>
 
         if (Player.Me.ActiveMovable is SushiMixingSpoon spoon)
         {
-            if (KitchenServices.KitchenInput.CurrentHovered is SushiOke oke)
+            if (Game.KitchenServices.KitchenInput.CurrentHovered is SushiOke oke)
             {
                 return SushiRiceMixStrategy.CanExecute(spoon, oke);
             }
@@ -786,7 +786,7 @@ public class ContextStrategyController : Singleton<ContextStrategyController>
             return false;
         }
         IMovable srcObject = Player.Me.ActiveMovable;
-        Clickable destObject = KitchenServices.KitchenInput.CurrentHovered;
+        Clickable destObject = Game.KitchenServices.KitchenInput.CurrentHovered;
         ContextObjectData srcObjectData = null;
         ContextObjectData destObjectData = null;
         if (srcObject != null)

@@ -124,7 +124,7 @@ public class CrosshireStrategy : BaseContextStrategy
                  
                 // The flip tweens Z to start + 180 and back, 0.4 s each, and _canContinue pauses
                 // Update until both halves finish.
-                if (Game.Input.SpatulaFlipProduct.GetButtonDown(action: FLIP_PRODUCT))
+                if (Game.Input.SpatulaFlipProduct.GetButtonDown(true, FLIP_PRODUCT))
                 {
                     if (_tweeer != null)
                     {
@@ -218,7 +218,7 @@ public class CrosshireStrategy : BaseContextStrategy
 
                     _productPart.ShowOutline(true);
                     
-                    if (Game.Input.LeftClick.GetButtonDown(action: "tut_pickup"))
+                    if (Game.Input.LeftClick.GetButtonDown(true, "tut_pickup"))
                     {
                         this.Move(_productPart, () =>
                         {
@@ -248,7 +248,7 @@ public class CrosshireStrategy : BaseContextStrategy
     /// </summary>
     private void Move(ProductPart product, Action callback = null)
     {
-        PhysicsController physicsController = product.PhysicsController;
+        MovablePhysics physicsController = product.PhysicsController;
         IMovable movableProduct = product;
 
         Rigidbody rb = physicsController.MoveRigidbody;

@@ -1256,7 +1256,7 @@ public class CustomCursorsController : MonoBehaviour
 		{
 			// Any non-outdoor environment counts as inside, so the teleport is shown as a ladder
 			// down.
-			if (playerTeleport.EnvironmentType != EnvironmentScene.EnvironmentSceneType.Outdoor)
+			if (playerTeleport.EnvironmentType != Shelter.EnvironmentScene.EnvironmentSceneType.Outdoor)
 			{
 				return CustomCursor.ShelterLadderDown;
 			}

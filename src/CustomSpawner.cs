@@ -287,7 +287,7 @@ public class CustomSpawner : Clickable
 
 	public MovableTool SpawnTool(bool pay = false)
 	{
-		return Game.KitchenServices.ObjectsFactory.CreateTool(itemID, startPositionSpawnPoint, useGameShelterSpawner: false, pay) as MovableTool;
+		return Game.KitchenServices.ObjectsFactory.CreateTool(itemID, startPositionSpawnPoint, false, pay) as MovableTool;
 	}
 
 	private void SpawnAndPickDummy(bool pay)
@@ -297,7 +297,7 @@ public class CustomSpawner : Clickable
 
 	public DummyMovable SpawnDummy(bool pay = false)
 	{
-		return Game.KitchenServices.ObjectsFactory.CreateDummy(itemID, startPositionSpawnPoint, useGameShelterSpawner: false, pay);
+		return Game.KitchenServices.ObjectsFactory.CreateDummy(itemID, startPositionSpawnPoint, false, pay);
 	}
 
 	public override void OnHover(bool over, bool beforeClick, bool LookForRange = true)

@@ -63,9 +63,9 @@ public class CutMakiStrategy : CutStrategy
             return;
         }
 
-        int productCountByProductId = SushiMaki.GetMakiProductCountByProductId(makiInMat.ID);
+        int productCountByProductId = Game.Configurations.Sushi.SushiMaki.GetMakiProductCountByProductId(makiInMat.ID);
         // The guide width follows how many pieces this maki should be cut into.
-        float recommendedCutSize = MakiCuts.GetRecommendedCutSize(productCountByProductId);
+        float recommendedCutSize = Game.Configurations.Sushi.MakiCuts.GetRecommendedCutSize(productCountByProductId);
 
         Transform projectorTransform = makiProjector.transform;
         projectorTransform.SetParent(originalProjector.transform.parent, false);
@@ -81,7 +81,7 @@ public class CutMakiStrategy : CutStrategy
 
     private bool TryCreateMakiProjector()
     {
-        GameObject makiProjectorAsset = MakiCuts.MakiCutProjectorAssetRef.LoadAsset<GameObject>();
+        GameObject makiProjectorAsset = Game.Configurations.Sushi.MakiCuts.MakiCutProjectorAssetRef.LoadAsset<GameObject>();
         if (makiProjectorAsset == null)
         {
             Debug.LogError("Missing maki projector prefab!");

@@ -52,7 +52,7 @@ public class CutStrategy : BaseContextStrategy
 
     protected override void Update()
     {
-        bool isLeftClickPressed = Game.Input.LeftClick.GetButtonDown(action: "context_13");
+        bool isLeftClickPressed = Game.Input.LeftClick.GetButtonDown(true, "context_13");
 
         if (!CanExecuteContext())
         {

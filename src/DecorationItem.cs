@@ -84,7 +84,7 @@ public class DecorationItem : DummyMovable, IPhysicsObject, IFigurineDecorationI
     {
       if (this.IsAttachedToMovableInHand)
         return;
-      CS.GUI.GUIKitchen.Me.hoverWindow.Show((IHoverable) this);
+      CS.GUI.GUIKitchen.Me.hoverWindow.Show(this);
     }
 
     /// <summary>

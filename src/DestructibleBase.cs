@@ -166,7 +166,7 @@ public class DestructibleBase : DestructibleComponent, ICloneable, IStarEventHan
             WorkStand component = this.gameObject.GetComponent<WorkStand>();
             if ((UnityEngine.Object) component != (UnityEngine.Object) null)
             {
-                LanleTix.Singleton<EventsManager>.Me.CreateIntercomCustomEvent("EVENT_STANDS_REPAIR_ADVISED", Intercom.Speaker.Manager, Intercom.Attitude.Negative, (IList<string>) new string[1]
+                LanleTix.Singleton<EventsManager>.Me.CreateIntercomCustomEvent("EVENT_STANDS_REPAIR_ADVISED", Intercom.Speaker.Manager, Intercom.Attitude.Negative, new string[1]
                 {
           "(" + Localization.Get((object) component, false) + ")"
                 }, false);
@@ -182,7 +182,7 @@ public class DestructibleBase : DestructibleComponent, ICloneable, IStarEventHan
         WorkStand component1 = this.gameObject.GetComponent<WorkStand>();
         if ((UnityEngine.Object) component1 != (UnityEngine.Object) null)
         {
-            LanleTix.Singleton<EventsManager>.Me.CreateIntercomCustomEvent("EVENT_STANDS_REPAIR_NEEDED", Intercom.Speaker.Manager, Intercom.Attitude.Negative, (IList<string>) new string[1]
+            LanleTix.Singleton<EventsManager>.Me.CreateIntercomCustomEvent("EVENT_STANDS_REPAIR_NEEDED", Intercom.Speaker.Manager, Intercom.Attitude.Negative, new string[1]
             {
         "workstand_" + component1.id
             }, false);

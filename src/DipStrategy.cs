@@ -75,7 +75,7 @@ public class DipStrategy: BaseInputSequenceMinigameStrategy
 
     protected override InputSequenceMinigameConfig GetMinigameConfig()
     {
-        return Minigames.DipInTempuraMinigameConfig;
+        return Game.Configurations.Sushi.Minigames.DipInTempuraMinigameConfig;
     }
     protected override void OnMinigamePrepared()
     {

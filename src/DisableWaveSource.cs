@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using QuaraVan.SurfaceWaves;
 
 [RequireComponent(typeof(QuaraVan.SurfaceWaves.WaveSource))]
 public class DisableWaveSource : MonoBehaviour

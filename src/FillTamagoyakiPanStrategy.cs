@@ -14,7 +14,7 @@ public class FillTamagoyakiPanStrategy : BaseContextStrategy
 
         if (HasProperMixture(container))
         {
-            float mixtureQuantity = Tamagoyaki.MixtureQuantityPerPour;
+            float mixtureQuantity = Game.Configurations.Sushi.Tamagoyaki.MixtureQuantityPerPour;
             // Nothing goes into the pan unless the full MixtureQuantityPerPour could be taken from
             // the container.
             if (ContainerHelpers.TryRemoveFluidFromContainer(container, mixtureQuantity))

@@ -182,7 +182,7 @@ public class FirstPlayTutorial : MonoBehaviour, ISaveable
         // Input is blocked while panels swap and the save runs; movement returns only when the
         // whole panel sequence finishes.
         Game.Coroutines.StartCoroutine(QuestsPanel.Me.HideRoutine(
-            GUISavingInfo.Me.ShowRoutine(GUISavingInfo.Me.HideRoutine(QuestsPanel.Me.ShowRoutine(), () =>
+            GUISavingInfo.Me.ShowRoutine(GUISavingInfo.Me.HideRoutine(QuestsPanel.Me.ShowRoutine(null), () =>
             {
                 Game.KitchenServices.KitchenInput.PlayerMovementEnabled = true;
             }), () =>

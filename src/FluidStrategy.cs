@@ -143,8 +143,9 @@ public class FluidStrategy : BaseContextStrategy
 	{
 		base.OnComplete();
 
-		// On completion the control circle input is switched back to the joystick.
-		_strategy.Strategy.Input = ControlStrategik.Joystick;
+		// On completion the control circle input is switched back to the stick/mouse axes, which
+		// need no button (InputType.Always).
+		_strategy.Strategy.Input = (int)InputType.Always;
 	}
 
 	private void ResetTweens()

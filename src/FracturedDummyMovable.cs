@@ -83,12 +83,12 @@ public class FracturedDummyMovable : DummyMovable, IRangeMultiSelectable
 			// hovered through it get lookForRange false, so they do not recurse.
 			if (kitchenInput.hoverRange > 0f && (((over && kitchenInput.CurrentHovered == this) || (!over && kitchenInput.LastHovered == this)) & lookForRange))
 			{
-				kitchenInput.hoveredRangeClickables = (from Clickable clickable in GetMovablesInRange(this, kitchenInput.hoverRange, kitchenInput.HoverAllTypes, dontUseCollider: false)
+				kitchenInput.hoveredRangeClickables = (from Clickable clickable in GetMovablesInRange(this, kitchenInput.hoverRange, kitchenInput.HoverAllTypes, false)
 					select clickable).ToList();
 				{
 					foreach (Clickable hoveredRangeClickable in kitchenInput.hoveredRangeClickables)
 					{
-						hoveredRangeClickable.OnHover(over, beforeClick, lookForRange: false);
+						hoveredRangeClickable.OnHover(over, beforeClick, false);
 					}
 					base.OnHover(over, beforeClick);
 					return;

@@ -34,11 +34,11 @@ public class GUICaravanTradeWindowSounds : MonoBehaviour
     /// </summary>
     private void PlayPurchaseSound(Configuration.PricesConfigurationData.PriceData priceData, int quantity)
     {
-        MasterAudio.PlaySoundAndForget(purchaseSound, soundPlayDelay: purchaseSoundDelay);
+        MasterAudio.PlaySoundAndForget(purchaseSound, delaySoundTime: purchaseSoundDelay);
     }
 
     private void PlaySellSound(Configuration.PricesConfigurationData.PriceData priceData, int quantity)
     {
-        MasterAudio.PlaySoundAndForget(sellSound, soundPlayDelay: sellSoundDelay);
+        MasterAudio.PlaySoundAndForget(sellSound, delaySoundTime: sellSoundDelay);
     }
 }

@@ -6,6 +6,7 @@ public enum GameState
 {
 	// Token: 0x04000637 RID: 1591
 	Menu = 0,
+	None = 0,
 	// Token: 0x04000638 RID: 1592
 	Sandbox = 1,
 	// Token: 0x04000639 RID: 1593

@@ -86,14 +86,14 @@ public class GrillSkewer : Skewer
     public override void AttachProductParts(List<ProductPart> productParts, System.Action onComplete = null)
     {
         // The sound is started before the base attach, whether or not any parts are attached.
-        MasterAudio.PlaySound3DAtVector3AndForget(attachSound, transform.position, customPitch: 1, delaySound:attachSoundDelay);
+        MasterAudio.PlaySound3DAtVector3AndForget(attachSound, transform.position, pitch: 1, delaySoundTime: attachSoundDelay);
         
         base.AttachProductParts(productParts, onComplete);    
     }
     
     public override void DetachProductPart(ProductPart productPart, SpawnPoint detatchPosition)
     {
-        MasterAudio.PlaySound3DAtVector3AndForget(detachSound, transform.position, customPitch: 1, delaySound:detachSoundDelay);
+        MasterAudio.PlaySound3DAtVector3AndForget(detachSound, transform.position, pitch: 1, delaySoundTime: detachSoundDelay);
         base.DetachProductPart(productPart, detatchPosition);
     }
 }

@@ -89,7 +89,7 @@ public interface IKitchenInputService : IKitchenService, Initialization.IInitial
 	/// </summary>
 	void RestoreClick(bool value = true);
 
-	void SetCursor(bool locked, bool visible);
+	void SetCursor(bool locked, bool visible = false);
 
 	void TryOpenPauseMenu();
 

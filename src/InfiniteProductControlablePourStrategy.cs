@@ -68,7 +68,7 @@ public class InfiniteProductControlablePourStrategy : BaseContextStrategy {
 		// The first tween is started without a delay and brings the item to the resting angle
 		// before the context counts as initialized.
 		RequestRotateToOriginalSetup(addDelay: false, delegate {
-			Initialize(invokeCallback: false);
+			Initialize(false);
 		});
 		return this;
 	}

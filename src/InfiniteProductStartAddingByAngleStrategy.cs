@@ -16,7 +16,7 @@ public class InfiniteProductStartAddingByAngleStrategy : BaseContextStrategy {
 		// With no source the strategy still initializes and invokes the callback, so the context
 		// chain carries on.
 		if (SrcData == null) {
-			Initialize(invokeCallback: true);
+			Initialize(true);
 			return this;
 		}
 		_fluidProduct = SrcData.GetComponent<InfiniteProduct>();
@@ -26,7 +26,7 @@ public class InfiniteProductStartAddingByAngleStrategy : BaseContextStrategy {
 		else {
 			_fluidProduct.SetStartAddingByAngleEnabled(enabled: true);
 		}
-		Initialize(invokeCallback: true);
+		Initialize(true);
 		return this;
 	}
 }

@@ -49,7 +49,7 @@ public class InfiniteSpiceProduct : InfiniteProduct
     {
         if (stats == null)
         {
-            OnCreate();
+            OnCreate(null);
         }
 
         return stats.quantity;

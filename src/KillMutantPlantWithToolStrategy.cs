@@ -37,7 +37,7 @@ public class KillMutantPlantWithToolStrategy : BaseContextStrategy {
 		// Collisions are turned off for the move so the knife does not push the plant; they are
 		// turned back on in OnFinishCuttingMonsterPlant.
 		if (srcPhysicsObject != null) {
-			srcPhysicsObject.SetDetectCollisions(enabled: false);
+			srcPhysicsObject.SetDetectCollisions(false);
 		}
 		else if (srcRigidbody != null) {
 			srcRigidbody.detectCollisions = false;
@@ -64,7 +64,7 @@ public class KillMutantPlantWithToolStrategy : BaseContextStrategy {
 	private void OnFinishCuttingMonsterPlant(ShelterKnifeBetter shelterKnifeBetter) {
 		shelterKnifeBetter.OnFinishCuttingMonsterPlant -= OnFinishCuttingMonsterPlant;
 		if (srcPhysicsObject != null) {
-			srcPhysicsObject.SetDetectCollisions(enabled: true);
+			srcPhysicsObject.SetDetectCollisions(true);
 		}
 		else if (srcRigidbody != null) {
 			srcRigidbody.detectCollisions = true;

@@ -316,7 +316,7 @@ public class KitchenInputService : IKitchenInputService
         PlayerMovementEnabled = externalCursorLocked && internalCursorLocked;
     }
 
-    public void SetCursor(bool locked, bool visible)
+    public void SetCursor(bool locked, bool visible = false)
     {
         externalCursorLocked = locked;
         externalCursorVisible = visible;

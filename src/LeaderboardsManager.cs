@@ -151,7 +151,7 @@ public class LeaderboardsManager : MonoBehaviour
     {
         // Perks are cached when the run starts, so the session list holds the skills that were
         // active for it.
-        SessionData.CacheSessionUsedPerks();
+        Game.Leaderboards.SessionData.CacheSessionUsedPerks();
         
         if (CurrentRecipe!=null)
         {
@@ -207,7 +207,7 @@ public class LeaderboardsManager : MonoBehaviour
         // listeners see the running recipe.
         CurrentRecipe = RecipesManager.Me.StartRecipe(CurrentRecipe, -1f, false);
 
-        foreach (var tv in TV.TVUI.GetTVs())
+        foreach (var tv in CS.GUI.TV.TVUI.GetTVs())
         {
             tv.ShowRecipeInfo(CurrentRecipe);
         }

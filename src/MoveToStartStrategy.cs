@@ -37,7 +37,7 @@ public class MoveToStartStrategy : BaseContextStrategy {
 		IPhysicsObject srcPhysicsObject = SrcData.GetComponent<IPhysicsObject>();
 		Rigidbody srcRigidbody = SrcData.GetComponent<Rigidbody>();
 		if (Context_SourceDisableDetectCollisions > 0f && srcPhysicsObject != null) {
-			srcPhysicsObject.SetDetectCollisions(enabled: false);
+			srcPhysicsObject.SetDetectCollisions(false);
 		}
 		else if (Context_SourceDisableDetectCollisions > 0f && srcRigidbody != null) {
 			srcRigidbody.detectCollisions = false;
@@ -87,7 +87,7 @@ public class MoveToStartStrategy : BaseContextStrategy {
 		srcMovable.IsMoving = true;
 		srcMovable.PhysicsController.MoveRigidbody.DOMove(endValue, Context_MoveTime).SetUpdate(LanleTix.Singleton<ContextStrategyController>.Me.UseUnscaledTime).OnComplete(delegate {
 			if (Context_SourceDisableDetectCollisions > 0f && srcPhysicsObject != null) {
-				srcPhysicsObject.SetDetectCollisions(enabled: true);
+				srcPhysicsObject.SetDetectCollisions(true);
 			}
 			else if (Context_SourceDisableDetectCollisions > 0f && srcRigidbody != null) {
 				srcRigidbody.detectCollisions = true;

@@ -61,7 +61,7 @@ public class ObjectsLauncherAnimator : MonoBehaviour
 
         currentInterruptedCallback = interrupted;
 
-        MasterAudio.PlaySound3DAtTransform(openSound, transform, customPitch: 1, delaySound:openSoundDelay);
+        MasterAudio.PlaySound3DAtTransform(openSound, transform, pitch: 1, delaySoundTime: openSoundDelay);
         
         currentLidSequence = DOTween.Sequence();
         currentLidSequence.Join(lidRigidbody.DOMove(lidOpenedTransformSetup.position, lidAnimationSeconds));
@@ -81,7 +81,7 @@ public class ObjectsLauncherAnimator : MonoBehaviour
             return;
         }
 
-        MasterAudio.PlaySound3DAtTransform(closeSound, transform, customPitch: 1, delaySound:closeSoundDelay);
+        MasterAudio.PlaySound3DAtTransform(closeSound, transform, pitch: 1, delaySoundTime: closeSoundDelay);
         
         currentLidSequence = DOTween.Sequence();
         currentLidSequence.Join(lidRigidbody.DOMove(lidClosedTransformSetup.position, lidAnimationSeconds));

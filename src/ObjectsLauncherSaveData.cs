@@ -42,7 +42,7 @@ public class ObjectsLauncherSaveData : ISavePack
 	{
 		// Inactive launchers are searched too, and every launcher with a matching id gets this
 		// save applied.
-		List<ObjectsLauncherController> objects = Game.KitchenServices.ObjectContainer.GetObjects<ObjectsLauncherController>(checkInActive: false);
+		List<ObjectsLauncherController> objects = Game.KitchenServices.ObjectContainer.GetObjects<ObjectsLauncherController>(false);
 		foreach (ObjectsLauncherController item in objects)
 		{
 			if (item.GlobalUniqueId == objectsLauncherId)

@@ -202,11 +202,11 @@ public class PathController : TemporalSingleton<PathController>
         // because the lookup can still return an unwalkable node.
         if (!endNode.IsWalkable)
         {
-            endNode = Grid.Me.GetClosetNodeFromNode(startNode, endNode);
+            endNode = Grid.Me.GetClosetNodeFromNode(startNode, endNode, 1);
         }
         if (!startNode.IsWalkable)
         {
-            startNode = Grid.Me.GetClosetNodeFromNode(endNode, startNode);
+            startNode = Grid.Me.GetClosetNodeFromNode(endNode, startNode, 1);
         }
 
         if (startNode.IsWalkable && endNode.IsWalkable)

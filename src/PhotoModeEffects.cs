@@ -168,7 +168,7 @@ public class PhotoModeEffects : Singleton<PhotoModeEffects>
 			dofTarget = new GameObject().transform;
 			dofTarget.parent = photoCamera.transform;
 			Game.KitchenServices.KitchenInput.TurnOffHover();
-			GUIKitchen.Me.PhotoMode(onoff: true);
+			GUIKitchen.Me.PhotoMode(true);
 			if (PhotoModeEffects.OnTurnOn != null)
 			{
 				PhotoModeEffects.OnTurnOn();
@@ -187,7 +187,7 @@ public class PhotoModeEffects : Singleton<PhotoModeEffects>
 		if (PhotoModeEnabled)
 		{
 			PhotoModeEnabled = false;
-			GUIKitchen.Me.PhotoMode(onoff: false);
+			GUIKitchen.Me.PhotoMode(false);
 			if (PhotoModeEffects.OnTurnOff != null)
 			{
 				PhotoModeEffects.OnTurnOff();
@@ -334,11 +334,11 @@ public class PhotoModeEffects : Singleton<PhotoModeEffects>
 			}
 			if (GUIKitchen.Me.photoMode.RequireCursor)
 			{
-				Game.KitchenServices.KitchenInput.SetCursor(on: false, bForced: true);
+				Game.KitchenServices.KitchenInput.SetCursor(false, true);
 			}
 			else
 			{
-				Game.KitchenServices.KitchenInput.SetCursor(on: true);
+				Game.KitchenServices.KitchenInput.SetCursor(true, false);
 			}
 		}
 		else
@@ -352,11 +352,11 @@ public class PhotoModeEffects : Singleton<PhotoModeEffects>
 			GUIKitchen.Me.photoMode.CancelScreenshotAction();
 			if (GUIKitchen.Me.photoMode.RequireCursor)
 			{
-				Game.KitchenServices.KitchenInput.SetCursor(on: false);
+				Game.KitchenServices.KitchenInput.SetCursor(false, true);
 			}
 			else
 			{
-				Game.KitchenServices.KitchenInput.SetCursor(on: true);
+				Game.KitchenServices.KitchenInput.SetCursor(true, false);
 			}
 		}
 	}
@@ -369,7 +369,7 @@ public class PhotoModeEffects : Singleton<PhotoModeEffects>
 
 	private void Update()
 	{
-		if (PhotoModeEnabled && Game.Input.AdvancedControls.GetButtonDown(false, Game.Input.AdvancedControls.ScreenshotHideUI))
+		if (PhotoModeEnabled && Game.Input.AdvancedControls.GetButtonDown(false))
 		{
 			// Toggles the UI: if it is currently hidden, this call shows it, and the other way
 			// round.

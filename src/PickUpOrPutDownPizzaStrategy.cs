@@ -68,14 +68,14 @@ public class PickUpOrPutDownPizzaStrategy : BaseContextStrategy
 					PizzaTableSpawnPoint.CurrentPizza = null;
 				}
 				PizzaNotOnPeel.ParentPizzaTableSpawnPoint = null;
-				PizzaNotOnPeel.ToggleColliders(active: false);
+				PizzaNotOnPeel.ToggleColliders(false);
 				PizzaPeel.AttachPizzaToPeel(PizzaNotOnPeel);
 				PizzaNotOnPeel.SetPizzaInvisibleForContainer();
 			}, delegate
 			{
 				PizzaNotOnPeel.PhysicsController.Detach();
 				PizzaPeel.AttachPizzaToPeel(PizzaNotOnPeel);
-				Initialize(forceCloseAfter: true);
+				Initialize(true);
 				ContextStrategyController.Me.CloseCurrentContext();
 			});
 		}
@@ -85,7 +85,7 @@ public class PickUpOrPutDownPizzaStrategy : BaseContextStrategy
 			PizzaPeel.PutDownPizza(PizzaNotOnPeel, delegate
 			{
 				PizzaPeel.UnattachPizzaFromPeel();
-				PizzaNotOnPeel.ToggleColliders(active: true);
+				PizzaNotOnPeel.ToggleColliders(true);
 				Collider[] peelColliders2 = PizzaPeel.PeelColliders;
 				for (int j = 0; j < peelColliders2.Length; j++)
 				{
@@ -93,9 +93,9 @@ public class PickUpOrPutDownPizzaStrategy : BaseContextStrategy
 				}
 			}, delegate
 			{
-				((SpawnPoint)PizzaTableSpawnPoint)?.RegisterMovable(PizzaNotOnPeel, dropAfter: false, needEvents: false, affectPlayerState: true);
+				((SpawnPoint)PizzaTableSpawnPoint)?.RegisterMovable(PizzaNotOnPeel);
 				PizzaNotOnPeel.ParentPizzaTableSpawnPoint = PizzaTableSpawnPoint;
-				Initialize(forceCloseAfter: true);
+				Initialize(true);
 				ContextStrategyController.Me.CloseCurrentContext();
 				// The plate event fires only after the context is closed, so listeners see the
 				// finished put-down.
@@ -107,7 +107,7 @@ public class PickUpOrPutDownPizzaStrategy : BaseContextStrategy
 		}
 		else
 		{
-			Initialize(forceCloseAfter: true);
+			Initialize(true);
 			ContextStrategyController.Me.CloseCurrentContext();
 		}
 		return this;

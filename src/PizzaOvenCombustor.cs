@@ -235,7 +235,7 @@ public class PizzaOvenCombustor : SpawnPoint
 	{
 		if (IsHovered && Player.Me.ActiveMovable != null && IsProperDayPhase)
 		{
-			Game.Input.LeftClick.GetButtonDown(showHint: true, tutLocalizationKey);
+			Game.Input.LeftClick.GetButtonDown(true, tutLocalizationKey);
 		}
 	}
 

@@ -215,7 +215,7 @@ public class PizzaToppingDecorationTool : MonoBehaviour
     /// Unknown IDs are ignored entirely; otherwise the product is replaced and grams are added and
     /// capped at capacity.
     /// </summary>
-    public virtual void AddLooseProduct(int looseProductID, float quantity, float duration)
+    public virtual void AddLooseProduct(int looseProductID, float quantity, float duration = 0f)
     {
         Pizza.SlicedProductData slicedProductData;
         if (!SlicedProducts.TryFindSlicedProductData(looseProductID, out slicedProductData))

@@ -181,7 +181,7 @@ public class PizzaTutorialController : TemporalSingleton<PizzaTutorialController
 
         Game.Coroutines.StartCoroutine(QuestsPanel.Me.HideRoutine(
 				// start routine
-				GUISavingInfo.Me.ShowHideRoutine(QuestsPanel.Me.ShowRoutine(), () =>
+				GUISavingInfo.Me.ShowHideRoutine(QuestsPanel.Me.ShowRoutine(null), () =>
 				{
 					// save pizza tutorial phase
 					this.SaveCurrentPhaseInstance();

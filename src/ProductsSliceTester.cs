@@ -34,7 +34,7 @@ public class ProductsSliceTester : MonoBehaviour
 		}
 		// Cleared so that Wait can tell when CreateProduct has filled in the new spawn.
 		sp.spawn = null;
-		TemporalSingleton<ProductsManager>.Me.CreateProduct(pg.id, sp, hot: false);
+		TemporalSingleton<ProductsManager>.Me.CreateProduct(pg.id, sp, false);
 		StartCoroutine(Wait());
 	}
 
@@ -55,7 +55,7 @@ public class ProductsSliceTester : MonoBehaviour
 			Vector3 p_point = worldToLocalMatrix.MultiplyPoint3x4(Vector3.zero);
 			Vector3 normalized = worldToLocalMatrix.MultiplyVector(Random.onUnitSphere).normalized;
 			Vector4 plane = MuffinSliceCommon.planeFromPointAndNormal(p_point, normalized);
-			List<GameObject> slices = component.Sliceable.Slice(plane, enableSecondRigidbody: false);
+			List<GameObject> slices = component.Sliceable.Slice(plane);
 			firstR = slices[0].GetComponent<ProductPart>();
 			Object.Destroy(slices[1]);
 		}

@@ -50,12 +50,12 @@ public class RadioInternetMenager : MonoBehaviour
             }
             
                 
-            GUIKitchen.Me.nowPlaying.Show(Localization.Get("internet_radio"),Game.Settings.Radio.StreamsNames[ActualStream]);
+            GUIKitchen.Me.nowPlaying.Show(Localization.Get("internet_radio"),Game.Settings.Radio.StreamsNames[ActualStream], null);
            
         }
         catch
         {
-            GUIKitchen.Me.nowPlaying.Show(Localization.Get("internet_radio"), Localization.Get("internet_radio_without_streams"));
+            GUIKitchen.Me.nowPlaying.Show(Localization.Get("internet_radio"), Localization.Get("internet_radio_without_streams"), null);
         }
     }
 

@@ -34,7 +34,7 @@ public class RadioOwnMusicMenager : MonoBehaviour
 	{
 		if (MusicPaths.Count == 0)
 		{
-			GUIKitchen.Me.nowPlaying.Show(Localization.Get("mp3_player"), Localization.Get("mp3_radio_without_music"));
+			GUIKitchen.Me.nowPlaying.Show(Localization.Get("mp3_player"), Localization.Get("mp3_radio_without_music"), null);
 			return;
 		}
 

@@ -34,10 +34,16 @@ public static class RaycastHelpers
         out T objectHit, 
         out Vector3 hitPosition,
         bool ignoreTriggers = false,
-        bool searchByMovableBackup = true) where T : Object
+        bool searchByMovableBackup = true,
+        bool keepLooking = false) where T : Object
     {
         objectHit = null;
         hitPosition = Vector3.zero;
+        if (keepLooking)
+        {
+            return TryHitAlongRay(Camera.main.ScreenPointToRay(screenPosition), distance, layermask, hitDiscardMethod,
+                out objectHit, out hitPosition, ignoreTriggers, searchByMovableBackup);
+        }
         if (Physics.Raycast(
                 Camera.main.ScreenPointToRay(screenPosition), 
                 out RaycastHit hit, 
@@ -66,10 +72,16 @@ public static class RaycastHelpers
         out T objectHit, 
         out Vector3 hitPosition,
         bool ignoreTriggers = false,
-        bool searchByMovableBackup = true) where T : Object
+        bool searchByMovableBackup = true,
+        bool keepLooking = false) where T : Object
     {
         objectHit = null;
         hitPosition = Vector3.zero;
+        if (keepLooking)
+        {
+            return TryHitAlongRay(new Ray(position, direction), distance, layermask, hitDiscardMethod,
+                out objectHit, out hitPosition, ignoreTriggers, searchByMovableBackup);
+        }
         
         if (Physics.Raycast(
                 position,
@@ -87,6 +99,30 @@ public static class RaycastHelpers
         }
         
         return objectHit != null;
+    }
+
+    /// <summary>
+    /// Keeps looking past hits that are discarded or hold no T, nearest first, until one matches.
+    /// </summary>
+    private static bool TryHitAlongRay<T>(Ray ray, float distance, int layermask,
+        System.Func<GameObject, bool> hitDiscardMethod, out T objectHit, out Vector3 hitPosition,
+        bool ignoreTriggers, bool searchByMovableBackup) where T : Object
+    {
+        objectHit = null;
+        hitPosition = Vector3.zero;
+        RaycastHit[] hits = Physics.RaycastAll(ray, distance, layermask,
+            ignoreTriggers ? QueryTriggerInteraction.Ignore : QueryTriggerInteraction.Collide);
+        System.Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
+        foreach (RaycastHit hit in hits)
+        {
+            objectHit = LookForObject<T>(hit.collider.gameObject, hitDiscardMethod, ignoreTriggers, searchByMovableBackup);
+            if (objectHit != null)
+            {
+                hitPosition = hit.point;
+                return true;
+            }
+        }
+        return false;
     }
 
     /// <summary>

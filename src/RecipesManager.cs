@@ -1364,12 +1364,12 @@ public class RecipesManager : TemporalSingleton<RecipesManager>, ISaveable
         	dishDelDia = list.RandomElement();
             if (!PlayerStats.Me.CheckMilestone(PlayerStats.Milestones.FirstDishOfTheDay))
             {
-                EventsManager.Me.CreateIntercomCustomEvent("EVENT_RECIPE_OF_THE_DAY_FIRST", Intercom.Speaker.Manager, Intercom.Attitude.Neutral, dailyMessage: true);
+                EventsManager.Me.CreateIntercomCustomEvent("EVENT_RECIPE_OF_THE_DAY_FIRST", Intercom.Speaker.Manager, Intercom.Attitude.Neutral, shouldBeEnqueued: true);
                 PlayerStats.Me.AchieveMilestone(PlayerStats.Milestones.FirstDishOfTheDay);
             }
 
             EventsManager.Me.CreateIntercomCustomEvent("EVENT_RECIPE_OF_THE_DAY", Intercom.Speaker.Manager,
-                Intercom.Attitude.Neutral, new[] { $"recipe_{dishDelDia.ID}" }, dailyMessage: true);
+                Intercom.Attitude.Neutral, new[] { $"recipe_{dishDelDia.ID}" }, shouldBeEnqueued: true);
             
             // The last tier whose recipesMin is below the known count sets how many weighted
             // copies are added. Without a match one copy is added.

@@ -175,7 +175,7 @@ public class Refrigerator : ProductsStorageBase, ISaveable
             // Finds the fridge by fridgeId, inactive ones included; if several share an ID, the
             // first is used.
             var fridge = Game.KitchenServices?.ObjectContainer
-                .GetObjects<Refrigerator>(includeInactive: true)
+                .GetObjects<Refrigerator>()
                 .FirstOrDefault(f => f.fridgeId == fridgeId);
 
             if (fridge != null && fridge._doorInputBlocker != null)

@@ -136,7 +136,7 @@ public class RollingDoughStrategy : BaseContextStrategy
 				{
 					// The size is taken from the dough's volume level, not from the generated
 					// pizza.
-					RollingDoughStrategy.PizzaRolled?.Invoke(raw.PizzaDoughStats.RecipeID, this.PizzaDough.VolumeLevel.GetPizzaSizeFromVolumeLevel());
+					RollingDoughStrategy.PizzaRolled?.Invoke(raw.PizzaDoughStats.RecipeID, PizzaDoughExtensions.GetPizzaSizeFromVolumeLevel(this.PizzaDough.VolumeLevel));
 				}
 			}
 

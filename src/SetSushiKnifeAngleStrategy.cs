@@ -97,7 +97,7 @@ public class SetSushiKnifeAngleStrategy : BaseContextStrategy
     private void CheckAvailableActions()
     {
         if (contextKnifeController.CurrentRotationMode == SushiKnifeRotationMode.Right &&
-            Game.Input.RotateKnifeLeft.GetButtonDown(reportInUI: true, reportInUI_ActionHintId: ROTATE_LEFT_HINT_ID))
+            Game.Input.RotateKnifeLeft.GetButtonDown(true, ROTATE_LEFT_HINT_ID))
         {
             // From Right, this request only reaches None, because RotateToDirection always passes
             // through None between the two side angles.
@@ -105,7 +105,7 @@ public class SetSushiKnifeAngleStrategy : BaseContextStrategy
         }
 
         else if (contextKnifeController.CurrentRotationMode == SushiKnifeRotationMode.None &&
-                 Game.Input.RotateKnifeRight.GetButtonDown(reportInUI: true, reportInUI_ActionHintId: ROTATE_RIGHT_HINT_ID))
+                 Game.Input.RotateKnifeRight.GetButtonDown(true, ROTATE_RIGHT_HINT_ID))
         {
             RotateToDirection(SushiKnifeRotationMode.Right, null);
         }

@@ -70,7 +70,7 @@ public class SlicedProductMeshController : MonoBehaviour, IBemarInside
 
     private bool IsLowQuailtyEffectsSettings()
     {
-        return QualityManager.CurrentQualityPreset.Effects == EffectsQualityPreset.Low;
+        return (QualityVFX)QualityManager.CurrentQualityPreset.Effects == QualityVFX.Low;
     }
 
     private void OnDestroy()

@@ -178,7 +178,7 @@ public class StandardDayFlowManager : DayFlowManager
 			yield return null;
 		}
 
-		Game.KitchenServices.KitchenInput.SetCursor(true);
+		Game.KitchenServices.KitchenInput.SetCursor(true, false);
 
 		GUIKitchen.Me.dayend.ShowDayEnd();
 

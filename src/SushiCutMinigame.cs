@@ -4,6 +4,7 @@ using System.Linq;
 using DarkTonic.MasterAudio;
 using DG.Tweening;
 using UnityEngine;
+using Sushi;
 
 public class SushiCutMinigameParameters
 {

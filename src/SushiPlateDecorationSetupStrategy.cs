@@ -107,7 +107,7 @@ public class SushiPlateDecorationSetupStrategy : BaseContextStrategy
         var hologramObject = new GameObject();
 
         var renderer = (hologramObject.AddComponent(template.GetType())) as Renderer;
-        renderer.material = Common.Materials.RedHologramMaterial;
+        renderer.material = Game.Configurations.Common.Materials.RedHologramMaterial;
 
         var meshFilter = template.GetComponent<MeshFilter>();
         var skinnedMesh = template.GetComponent<SkinnedMeshRenderer>();
@@ -424,7 +424,7 @@ public class SushiPlateDecorationSetupStrategy : BaseContextStrategy
 
     private Material EvaluateHologramMaterial()
     {
-        var materialsConfiguration = Common.Materials;
+        var materialsConfiguration = Game.Configurations.Common.Materials;
 
         if (!IsPossibleToSetDecoration)
             return materialsConfiguration.RedHologramMaterial;

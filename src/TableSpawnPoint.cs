@@ -85,7 +85,7 @@ public class TableSpawnPoint : SpawnPoint
     /// A put-down sound plays only for cupboard tables, and only when the caller asks for one and
     /// SoundIsBlocked is false.
     /// </summary>
-    public override void RegisterMovable(IMovable toRegister, bool copy, bool pay, bool playSound = true, bool fromSave = false)
+    public override void RegisterMovable(IMovable toRegister, bool copy = false, bool pay = false, bool playSound = true, bool fromSave = false)
     {
         base.RegisterMovable(toRegister, copy, pay, playSound, fromSave);
         if (playSound && !SoundIsBlocked)

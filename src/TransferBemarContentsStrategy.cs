@@ -21,7 +21,7 @@ public class TransferBemarContentsStrategy : BaseContextStrategy {
         }
 
         var isSushiBemar = src as SushiBemarBase;
-        var capacity = isSushiBemar != null ? isSushiBemar.CapacityGrams : PizzaBemarsConstants.BemarsVolumeCapacity;
+        var capacity = isSushiBemar != null ? isSushiBemar.CapacityGrams : Game.Configurations.Pizza.Constants.PizzaBemarsConstants.BemarsVolumeCapacity;
         // Limited by the source's free space and by what the destination holds. For example,
         // capacity 1000 with 700 held and 500 available moves 300.
         var gramsToTransferAndRemove =
@@ -32,7 +32,8 @@ public class TransferBemarContentsStrategy : BaseContextStrategy {
             if (src.BemarContains.TryAddIngredient(
                 currentOuterID,
                 gramsToTransferAndRemove,
-                dest.BemarContains.CurrentInsidesType)) {
+                dest.BemarContains.CurrentInsidesType,
+                Pizza.BemarContainsComponent.AddType.ByHand)) {
                 // The destination is emptied only after the source accepted the ingredient, so no
                 // grams are lost when the add fails.
                 dest.BemarContains.TakeOutIngredient(gramsToTransferAndRemove, out var outputIngredients);

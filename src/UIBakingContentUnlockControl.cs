@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using TMPro;
 using Baking;
 using System;
-using Baking.Configurations;
 
 /// <summary>
 /// Shows the bake-point cost of one content unlock and raises UnlockClicked. The unlock itself is
@@ -77,7 +76,7 @@ public class UIBakingContentUnlockControl : MonoBehaviour
 
     private int GetProductUnlockBakePoints()
     {
-        return ContentUnlock.GetContentUnlockBakePoints(UnlockType, UnlockID);
+        return Game.Configurations.Baking.ContentUnlock.GetContentUnlockBakePoints(UnlockType, UnlockID);
     }
 
     private bool HasEnoughBakePointsForUnlock()

@@ -1,10 +1,7 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using CS.Monetization;
 using CS.GUI;
-using CS.GUI.ShopScreen;
-using CS.Monetization.Catalog;
 using System.Collections;
 using LanleTix;
 using static Configuration.StandsConfiguration;

@@ -27,7 +27,7 @@ public class WavingCat : DummyMovable
     {
         base.Update();
         
-        if (IsHovered && Game.Input.SpecialAction.GetButtonDown(allowAxis: true, actionLocalizationID: TOGGLE_ACTION_LABEL_LOC_ID))
+        if (IsHovered && Game.Input.SpecialAction.GetButtonDown(true, TOGGLE_ACTION_LABEL_LOC_ID))
         {
             ToggleWaving();
         }

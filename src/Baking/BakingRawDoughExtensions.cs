@@ -126,7 +126,7 @@ namespace Baking
         
         public static RawDough KneadDough(this List<BakingProductStats> bakingStats, SpawnPoint where)
         {
-            RawDough rawDough = Game.KitchenServices.ObjectsFactory.CreateDummy(Game.Configurations.Baking.Common.DoughTemplateID, where).gameObject.GetComponent<RawDough>();
+            RawDough rawDough = Game.KitchenServices.ObjectsFactory.CreateDummy(Game.Configurations.Baking.Common.DoughTemplateID, where, false, false).gameObject.GetComponent<RawDough>();
             if (rawDough != null)
             {
                 rawDough.SetIngredients(CalculateDoughIngriedients(bakingStats));

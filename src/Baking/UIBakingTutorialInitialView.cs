@@ -34,7 +34,7 @@ namespace Baking
             // Waits for the first click after showing, then fades into the slideshow.
             Game.Coroutines.StartWaitForPredicate(() => Game.Input.LeftClick.GetButtonDown(), () =>
             {
-                GUIKitchen.Me.FadeController.FadeOutIn(ShowSlideShow);
+                GUIKitchen.Me.FadeController.FadeOutIn(ShowSlideShow, null);
             });
         }
 

@@ -51,7 +51,7 @@ namespace Consumption
         /// A busy controller, a null container or one with neither fluid nor parts invokes finished
         /// at once and starts nothing.
         /// </summary>
-        public void ConsumeContainer(Container container, Action finished, Action firstPartConsumed)
+        public void ConsumeContainer(Container container, Action finished, Action firstPartConsumed = null)
         {
             if (IsConsuming || container == null || (!container.IsAnyFluid && container.Parts.Count < 1))
             {

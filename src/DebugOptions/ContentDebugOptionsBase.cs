@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Assets.Scripts.UI.Editor;
 using UnityEngine;
 
 namespace DebugOptions

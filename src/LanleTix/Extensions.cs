@@ -519,9 +519,10 @@ namespace LanleTix
 
 		/// <summary>
 		/// Links the selectables in their order with explicit navigation: left/right when horizontal,
-		/// else up/down; with loop the last one leads back to the first.
+		/// else up/down; with loop the last one leads back to the first. With autoSelectFirstElement
+		/// the first one is selected.
 		/// </summary>
-		public static void SetAutoNavigation<T>(this IEnumerable<T> selectables, bool horizontal = false, bool loop = false) where T : Selectable
+		public static void SetAutoNavigation<T>(this IEnumerable<T> selectables, bool horizontal = false, bool loop = false, bool autoSelectFirstElement = false) where T : Selectable
 		{
 			var list = new List<T>();
 			foreach (T selectable in selectables)
@@ -556,6 +557,11 @@ namespace LanleTix
 				}
 
 				list[i].navigation = navigation;
+			}
+
+			if (autoSelectFirstElement && list.Count > 0 && UnityEngine.EventSystems.EventSystem.current != null)
+			{
+				UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(list[0].gameObject);
 			}
 		}
 

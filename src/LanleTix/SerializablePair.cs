@@ -15,8 +15,32 @@ namespace LanleTix
 		[SerializeField]
 		protected TValue value;
 
+		[SerializeField]
+		[HideInInspector]
+		private string niceName;
+
+		public SerializablePair()
+		{
+		}
+
+		public SerializablePair(TKey key, TValue value)
+		{
+			this.key = key;
+			this.value = value;
+		}
+
 		public TKey Key => key;
 
 		public TValue Value => value;
+
+		/// <summary>
+		/// Inspector label of the pair; subclasses show their own.
+		/// </summary>
+		protected virtual string NiceName => $"{key} | {value}";
+
+		public void UpdateNiceName()
+		{
+			niceName = NiceName;
+		}
 	}
 }

@@ -19,7 +19,7 @@ namespace Pizza
                     return false;
                 // Pushable only when the next drawer position has no movable object or the player
                 // in the way.
-                return !drawerMover.CheckCollisionAtNextPosition(typeof(IMovable), typeof(Player));
+                return !drawerMover.CheckCollisionAtNextPosition(new[] { typeof(IMovable), typeof(Player) });
             }
         }
 

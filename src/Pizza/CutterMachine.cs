@@ -427,7 +427,7 @@ namespace Pizza
 			{
 				return;
 			}
-			ProductPart productPart = MovableBackup.TryGetComponent<ProductPart>(((Component)collider).gameObject, includeInactive: true);
+			ProductPart productPart = MovableBackup.TryGetComponent<ProductPart>(((Component)collider).gameObject, includeDisabled: true);
 			// This skips parts already counted and the part the player is holding, so one piece is
 			// not added twice.
 			if (productPart != null && !productPartsInsideCutter.Contains(productPart) && Player.Me.ActivePart != productPart)
@@ -669,7 +669,7 @@ namespace Pizza
 				}
 				// The machine is matched by cutting mode, so only one active machine per mode can
 				// be restored.
-				CutterMachine cutterMachine = (from d in Game.KitchenServices.ObjectContainer.GetObjects<CutterMachine>(onlyActive: true)
+				CutterMachine cutterMachine = (from d in Game.KitchenServices.ObjectContainer.GetObjects<CutterMachine>(c => c.gameObject.activeInHierarchy)
 					where d.ProductCuttingMode == ProductCuttingMode
 					select d).FirstOrDefault();
 				if (cutterMachine != null)

@@ -189,11 +189,11 @@ namespace Pizza
 				}
 				if (i != productPartsToMove.Count - 1)
 				{
-					ActionsManager.Me.Pick(productPartsToMove[i], null, this, strictCheckSpawnPoint: false, pay: false);
+					ActionsManager.Me.Pick(productPartsToMove[i], null, this, false, false);
 				}
 				else
 				{
-					ActionsManager.Me.Pick(productPartsToMove[i], callback, this, strictCheckSpawnPoint: false, pay: false);
+					ActionsManager.Me.Pick(productPartsToMove[i], callback, this, false, false);
 				}
 				yield return movingMultipleProductPartsDelay;
 			}

@@ -197,7 +197,7 @@ namespace Pizza
             {
                 if (over)
                 {
-                    plate.ShowCustomOutline(true);
+                    plate.ShowCustomOutline(true, 0);
                     return;
                 }
             }

@@ -342,9 +342,12 @@ namespace Pizza
                             pizzaPeel.PutDownPizza(pizzaOnPeel, () =>
                             {
                                 PizzaPeel.UnattachPizzaFromPeel();
-                                // checkIfFree rejects registration if the spot was filled during
-                                // the animation.
-                                ovenSpot.RegisterMovable(pizzaOnPeel, suppressSecondaryRegister: false, allowDecorationOnPizza: false, checkIfFree: true);
+                                // Registration is skipped if the spot was filled during the
+                                // animation.
+                                if (ovenSpot.spawn == null)
+                                {
+                                    ovenSpot.RegisterMovable(pizzaOnPeel);
+                                }
                                 PizzaAddedToFurnance?.Invoke(pizzaOnPeel);
                                 pizzaInOvenUI.Show(pizzaOvenStand, cameraManager.CurrentSpotIndex);
                                 // Set directly as well, since AssignPizza only runs if

@@ -195,7 +195,7 @@ namespace Spawnpoints
                 if (CheckMovableAndAddBoundsToList(movable, boundsList, out var movePos))
                 {
                     HandleMove(movable, movePos, delegate {
-                        RegisterMovable(movable, force: false, ignoreCustomEligibilityCheck: false, ignoreBreakStack: true);
+                        RegisterMovable(movable);
                     });   
                 }
             }

@@ -236,7 +236,7 @@ namespace Spawnpoints
                 {
                     HandleMove(movable, worldPosition, quaternion, delegate
                     {
-                        RegisterMovable(movable, force: false, ignoreCustomEligibilityCheck: false, ignoreBreakStack: true);
+                        RegisterMovable(movable);
                     });
                 }
             }

@@ -5,6 +5,7 @@ using System.Linq;
 using UnityEngine;
 using LanleTix;
 using LanleTix.WILinq;
+using Initialization;
 
 namespace Sushi
 {

@@ -1,7 +1,7 @@
 using Baking.GUI.PhoneUI;
 using CS.InteractableDoor;
 using UnityEngine;
-using Phone = Sushi.GUI.Phone;
+using SushiPhone = Sushi.GUI.Phone;
 
 namespace Sushi {
     /// <summary>
@@ -13,14 +13,14 @@ namespace Sushi {
     )]
     public class TriggerableEventPurchasing : TriggerableEventBase {
         public override void Register() {
-            PhoneController.Me.GetApp<Phone.SushiShopApp>().
+            PhoneController.Me.GetApp<SushiPhone.SushiShopApp>().
                      OnOpen += OnEventRaised;
                 Game.KitchenServices.ObjectContainer.GetObject<
                     InteractableDoorController>().DoorClicked += OnEventRaised;
         }
 
         public override void Unregister() {
-            PhoneController.Me.GetApp<Phone.SushiShopApp>().
+            PhoneController.Me.GetApp<SushiPhone.SushiShopApp>().
                      OnOpen -= OnEventRaised;
                 Game.KitchenServices.ObjectContainer.GetObject<
                     InteractableDoorController>().DoorClicked -= OnEventRaised;

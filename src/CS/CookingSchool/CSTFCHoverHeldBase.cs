@@ -16,7 +16,7 @@ namespace CS.CookingSchool
 		{
 			get
 			{
-				return KitchenInput.CurrentHovered;
+				return Game.KitchenServices.KitchenInput.CurrentHovered;
 			}
 		}
 

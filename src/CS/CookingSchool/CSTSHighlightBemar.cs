@@ -28,7 +28,7 @@ namespace CS.CookingSchool
       [ContextMenu("Apply")]
       public void Apply()
       {
-         var bemars = Game.KitchenServices?.ObjectContainer?.GetObjects<BemarBase>(showWarnings: true) ?? new List<BemarBase>();
+         var bemars = Game.KitchenServices?.ObjectContainer?.GetObjects<BemarBase>() ?? new List<BemarBase>();
          foreach (var bemar in bemars)
             TryhighlightBemar(bemar);
       }

@@ -13,7 +13,7 @@ namespace CS.CookingSchool
       public void Apply()
       {
          // A missing container gives an empty list, so nothing is highlighted.
-         var pizzaPlates = Game.KitchenServices?.ObjectContainer?.GetObjects<PizzaPlate>(showWarnings: true) ?? new List<PizzaPlate>();
+         var pizzaPlates = Game.KitchenServices?.ObjectContainer?.GetObjects<PizzaPlate>() ?? new List<PizzaPlate>();
          foreach (var plate in pizzaPlates)
             TryHighlightPizzaPlate(plate);
       }

@@ -18,8 +18,8 @@ namespace CS.CookingSchool
             {
                 // Asset ID, position, scale and rotation are taken from this object each time a
                 // product is respawned.
-                createdProduct = LanleTix.TemporalSingleton<ProductsManager>.Me.CreateProduct(assetId, transform.position, transform.localScale, transform.rotation, create: false);
-                createdProduct.OnCreate();
+                createdProduct = LanleTix.TemporalSingleton<ProductsManager>.Me.CreateProduct(assetId, transform.position, transform.localScale, transform.rotation);
+                createdProduct.OnCreate(null);
             }
         }
     }

@@ -119,7 +119,7 @@ namespace CS.DebugInternal
             IEnumerator spawnComponentOnPlate(DishComponentQualityRequirements requirement)
             {
                 int desiredAmount;
-                float productQuantity = Products.GetProductByID(requirement.productID).stats.quantity;
+                float productQuantity = Game.Configurations.Common.Products.GetProductByID(requirement.productID).stats.quantity;
                 if (productQuantity < requirement.targetQuantity)
                 {
                     // Example: a product of 20 g and a target of 100 g gives 5 pieces.
@@ -173,7 +173,7 @@ namespace CS.DebugInternal
                     {
                         // One second of heating per cooking requirement marks the product as
                         // cooked to that requirement.
-                        deliveredProduct.stats.ReceiveHeating(seconds: 1, temperatureRequirement: cooking.reqValue, type: cooking.goodnesType, false);
+                        deliveredProduct.stats.ReceiveHeating(1, cooking.reqValue, cooking.goodnesType, false);
                     }
 
                     deliveredProduct.PhysicsController.Temperature = requirement.goodTemperature;

@@ -70,7 +70,7 @@ namespace CS.GUI
 			// handler twice.
 			Game.Input.OnControllerChanged += this.MeOnOnControllerChanged;
 			KitchenServices kitchenServices = Game.KitchenServices;
-			KitchenInput kitchenInput = (kitchenServices != null) ? kitchenServices.KitchenInput : null;
+			IKitchenInputService kitchenInput = (kitchenServices != null) ? kitchenServices.KitchenInput : null;
 			if (kitchenInput == null)
 			{
 				return;
@@ -200,7 +200,7 @@ namespace CS.GUI
 		private void MeOnOnControllerChanged(ControllerType obj)
 		{
 			KitchenServices kitchenServices = Game.KitchenServices;
-			KitchenInput kitchenInput = (kitchenServices != null) ? kitchenServices.KitchenInput : null;
+			IKitchenInputService kitchenInput = (kitchenServices != null) ? kitchenServices.KitchenInput : null;
 			if (kitchenInput == null)
 			{
 				return;

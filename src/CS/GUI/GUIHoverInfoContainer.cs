@@ -252,13 +252,13 @@ namespace CS.GUI {
 		}
 
 		private bool ShouldHideHover() {
-			Clickable hoveringClickable = KitchenInput.hoveredClickable;
+			Clickable hoveringClickable = Game.KitchenServices.KitchenInput.hoveredClickable;
 			// Stand containers never hide through this check.
 			if(this.HoveredContainer is StandContainer) {
 				return false;
 			}
 
-			if(this.HoveredContainer == null && KitchenInput.ClickLocked) {
+			if(this.HoveredContainer == null && Game.KitchenServices.KitchenInput.ClickLocked) {
 				return true;
 			}
 

@@ -84,7 +84,7 @@ namespace CS.GUI
 			// else counts as fluid.
 			bool fluid = !(source is InfiniteSpiceProduct);
 			InfiniteProduct infProd = source as InfiniteProduct;
-			if(infProd != null && infProd.group.type == InfiniteProduct.Group.Type.normal)
+			if(infProd != null && infProd.group.type == ProductType.Regular)
 			{
 				fluid = false;
 			}

@@ -66,7 +66,7 @@ namespace CS.GUI
 		public void TryGo()
 		{
 			CloseWindow();
-			Game.KitchenServices.KitchenInput.SetCursor(true);
+			Game.KitchenServices.KitchenInput.SetCursor(true, false);
 			// Set to 2 on go and back to 0 on open; other code reads this value.
 			goSemaphore = 2;
 		}

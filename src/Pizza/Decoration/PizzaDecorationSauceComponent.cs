@@ -117,7 +117,7 @@ namespace Pizza.Decoration
             previousHitPoisition = ladleNewPosition;
 
             if (sauceStats != null &&
-                Game.Input.LeftClick.GetButton(message: "DLC_Pizza_spread_sauce_on_pizza"))
+                Game.Input.LeftClick.GetButton(true, "DLC_Pizza_spread_sauce_on_pizza"))
             {
                 TryAddSauceToPizza();
                 TryPaintSauceOnPizza();

@@ -163,7 +163,7 @@ namespace Pizza.Decoration
                 RigidbodyToMove.MovePosition(hit);
             }
             else if (RaycastHelpers.TryHitLayerFromScreenPosition(CS.GUI.GUIKitchen.Me.WorldSpaceVirtualCursor.transform.position, float.MaxValue,
-                    LayerMask.GetMask("Paintable"), out GameObject _, out Vector3 hitClamp, checkLevel: false) &&
+                    LayerMask.GetMask("Paintable"), out GameObject _, out Vector3 hitClamp) &&
                 targetDistanceClamp > 0f &&
                 Vector3.Distance(targetPosition, hitClamp) > targetDistanceClamp)
             {
@@ -178,7 +178,7 @@ namespace Pizza.Decoration
 
         private void TryUseSpiceMill()
         {
-            if (TargetSpiceMillProduct != null && Game.Input.LeftClick.GetButtonDown(message: "pizza_decorate_product"))
+            if (TargetSpiceMillProduct != null && Game.Input.LeftClick.GetButtonDown(true, "pizza_decorate_product"))
             {
                 TargetSpiceMillProduct.SpawnNormalAmount();
             }

@@ -94,7 +94,7 @@ namespace Pizza.GUI
                 return;
 
             string playerActionName = Game.Input.PhoneScrollable ? "DLC_Pizza_DisableRecipeScrolling" : "DLC_Pizza_EnableRecipeScrolling";
-            if (PhoneController.Me?.PinnedElement != null && Game.Input.LeftShoulderButton.GetButtonDown(playerActionName: playerActionName))
+            if (PhoneController.Me?.PinnedElement != null && Game.Input.LeftShoulderButton.GetButtonDown(true, playerActionName))
             {
                 Game.Input.PhoneScrollable = !Game.Input.PhoneScrollable;
             }

@@ -208,6 +208,11 @@ namespace DG.Tweening
 			return Target(Axis(DOTween.To(() => target.position, x => target.MovePosition(x), endValue, duration), AxisConstraint.None, snapping), target);
 		}
 
+		public static TweenerCore<Vector3, Vector3, VectorOptions> DOMoveY(this Rigidbody target, float endValue, float duration, bool snapping = false)
+		{
+			return Target(Axis(DOTween.To(() => target.position, x => target.MovePosition(x), new Vector3(0f, endValue, 0f), duration), AxisConstraint.Y, snapping), target);
+		}
+
 		public static TweenerCore<Quaternion, Vector3, QuaternionOptions> DORotate(this Rigidbody target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
 		{
 			return Target(Rotate(DOTween.To(() => target.rotation, x => target.MoveRotation(x), endValue, duration), mode), target);

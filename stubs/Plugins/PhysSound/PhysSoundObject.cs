@@ -1,9 +1,9 @@
-// Stand-in for PhysSound: an object that would play impact and slide sounds; each tick it tracks its rigidbody's speed, plays nothing.
+// Stand-in for PhysSound: an object that would play impact and slide sounds; the game ticks it through its own ITicking (so the game's project compiles this file), and each tick it tracks its rigidbody's speed, plays nothing.
 using UnityEngine;
 
 namespace PhysSound
 {
-	public class PhysSoundObject : MonoBehaviour
+	public class PhysSoundObject : MonoBehaviour, ITicking
 	{
 		public bool playImpactSounds = true;
 		public bool playSlideSounds = true;

@@ -1,6 +1,5 @@
 namespace Assets.Scripts.Bakery
 {
-    using Assets.Scripts.Configuration;
     using Newtonsoft.Json;
     using System;
     using System.Collections.Generic;

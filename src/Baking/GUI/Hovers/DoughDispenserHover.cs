@@ -148,7 +148,7 @@ namespace Baking.GUI.Hovers
 
             if (scrollbar.isActiveAndEnabled)
             {
-                FakeCanvasPointer.ControlVerticalScroll(scrollbar, 10, inverted: false);
+                FakeCanvasPointer.ControlVerticalScroll(scrollbar, 10, false);
             }
 
             // Runs after the input handling, so a frame with no dispenser can still switch tabs
@@ -276,7 +276,7 @@ namespace Baking.GUI.Hovers
 
                 string nameKey = doughDefinitionID == -1 ? Game.Configurations.Baking.Common.HomeMadeLockKey: $"{BakingRecipeComponent.prefix}{Game.Configurations.Baking.Recipes.GetDoughComponent(doughDefinitionID)}";
                 doughNameLabel.text = nameKey;
-                doughGramsLabel.text = $"{PresentationUtils.GetProductCountString(volume, true, false, shouldPutSpaceWhenNoSuffix: false)}";
+                doughGramsLabel.text = $"{PresentationUtils.GetProductCountString(volume, true, false)}";
             }
 
             // Updated even when no definition is found, so the count always reflects the current

@@ -75,7 +75,7 @@ namespace Baking.GUI.Hovers
         {
             HoveredDough = rawdough;
             int knownRecipeIndex = Game.Configurations.Baking.DoughDefinitions.EvaluateDoughWithKnownRecipes(rawdough.DoughIngredients);
-            cakeQuantity.text = $"{PresentationUtils.GetProductCountString(rawdough.MillilitersVolume, true, false, shouldPutSpaceWhenNoSuffix: false)}";
+            cakeQuantity.text = $"{PresentationUtils.GetProductCountString(rawdough.MillilitersVolume, true, false)}";
             // A dough with no known recipe (-1) gets a per-dough id key instead of a recipe
             // component key.
             cakeName.text = knownRecipeIndex == -1 ? $"dummy_{rawdough.id}" : $"{BakingRecipeComponent.prefix}{Game.Configurations.Baking.Recipes.GetDoughComponent(knownRecipeIndex)}";
@@ -175,7 +175,7 @@ namespace Baking.GUI.Hovers
 
             if (scrollbar.isActiveAndEnabled)
             {
-                FakeCanvasPointer.ControlVerticalScroll(scrollbar, 10, inverted: false);
+                FakeCanvasPointer.ControlVerticalScroll(scrollbar, 10, false);
             }
 
             if (HoveredDough == null)

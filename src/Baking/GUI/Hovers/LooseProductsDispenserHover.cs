@@ -174,7 +174,7 @@ namespace Baking.GUI.Hovers
 
             if (scrollbar.isActiveAndEnabled)
             {
-                FakeCanvasPointer.ControlVerticalScroll(scrollbar, 10, inverted: false);
+                FakeCanvasPointer.ControlVerticalScroll(scrollbar, 10, false);
             }
 
             if (HoveredDispenser == null)

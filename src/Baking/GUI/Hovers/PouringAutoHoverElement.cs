@@ -161,7 +161,7 @@ namespace Baking.GUI.Hovers
 				amount = 0;
 				
 			PouredAmount = amount;
-			pouredProductQuantity.text = PouredProducts.GetProductCountString(PouredAmount, type: PouredProducts.type == ProductType.Regular);
+			pouredProductQuantity.text = PouredProducts.GetProductCountString(PouredAmount);
 		}
 
 		public void FadeText(float value, float duration, bool animateName = true, bool animateQuantity = true)

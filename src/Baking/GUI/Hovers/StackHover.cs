@@ -60,7 +60,7 @@ namespace Baking.GUI.Hovers
             }
             else
             {
-                float price = GetPrice(content);
+                float price = PresentationUtils.GetPrice(content);
                 bool canAfford = CanAfford(price);
 
                 priceText.gameObject.SetActive(true);

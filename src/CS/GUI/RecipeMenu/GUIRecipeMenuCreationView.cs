@@ -160,8 +160,7 @@ namespace CS.GUI.RecipeMenu
 
             if (Game.Input.RecipeMenuJumpToFilters.GetButtonDown(true, "custom_menu_jump_to_filters",
                                                    customPrefab: customPrefab,
-                                                   customParent: customParent,
-                                                   enableDefaultKeyboardCheck: true))
+                                                   customParent: customParent))
             {
                 // Assumes at least one mode filter exists; an empty ModeFilters list would throw
                 // here.
@@ -172,8 +171,7 @@ namespace CS.GUI.RecipeMenu
                 if (availableRecipesPanel.AnyFilterActive &&
                     Game.Input.RecipeMenuRemoveFilters.GetButtonDown(true, "custom_menu_clear_filters",
                         customPrefab: customPrefab,
-                        customParent: customParent,
-                        enableDefaultKeyboardCheck: true))
+                        customParent: customParent))
                 {
                     availableRecipesPanel.ResetModeFilters();
                 }

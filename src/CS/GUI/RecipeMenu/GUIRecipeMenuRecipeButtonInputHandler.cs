@@ -183,8 +183,7 @@ namespace CS.GUI.RecipeMenu
             {
                 if (Game.Input.RecipeLevelChanged.GetButtonDown(true, "ui_customMenu_hint_swap",
                                                                 customPrefab: customPrefab,
-                                                                customParent: customParent,
-                                                                enableDefaultKeyboardCheck: true))
+                                                                customParent: customParent))
                 {
                     recipeMenuSelectionButton.ChangeRecipeVersion();
                 }
@@ -193,8 +192,7 @@ namespace CS.GUI.RecipeMenu
             // Details open on button release rather than press.
             if (Game.Input.RecipeMoreDetails.GetButtonUp(true, "ui_customMenu_hint_see",
                                                           customPrefab: customPrefab,
-                                                          customParent: customParent,
-                                                          enableDefaultKeyboardCheck: true))
+                                                          customParent: customParent))
             {
                 ShowRecipeDetails();
             }

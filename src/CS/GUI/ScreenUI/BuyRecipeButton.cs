@@ -292,8 +292,7 @@ namespace CS.GUI.ScreenUI
 				LanleTix.Singleton<EventsManager>.Me.InvokeEvent("FirstRecipeBought");
 			}
 
-			// Purchases during the tutorial are not evaluated.
-			LanleTix.TemporalSingleton<RecipesManager>.Me.UnlockRecipe(recipe, removeCosts: true, canBeEvaluated: !TutorialActive);
+			LanleTix.TemporalSingleton<RecipesManager>.Me.UnlockRecipe(recipe, payCP: true);
 			OnBuy?.Invoke(recipe.ID);
 		}
 
@@ -304,7 +303,7 @@ namespace CS.GUI.ScreenUI
 				return;
 			}
 
-			LanleTix.TemporalSingleton<RecipesManager>.Me.UpgradeRecipe(recipe, removeCost: true, canBeEvaluated: !TutorialActive, showNews: !TutorialActive);
+			LanleTix.TemporalSingleton<RecipesManager>.Me.UpgradeRecipe(recipe, payCP: true, notifyRecipe: !TutorialActive);
 			OnUpgrade?.Invoke(recipe.ID);
 		}
 

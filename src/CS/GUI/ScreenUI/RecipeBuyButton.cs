@@ -75,7 +75,8 @@ namespace CS.GUI.ScreenUI
 				LanleTix.Singleton<EventsManager>.Me.InvokeEvent("FirstRecipeBought");
 			}
 
-			LanleTix.TemporalSingleton<RecipesManager>.Me.UnlockRecipe(Recipe, removeCosts: true, canBeEvaluated: true);
+			// The cost is taken below, so the unlock itself does not charge it a second time.
+			LanleTix.TemporalSingleton<RecipesManager>.Me.UnlockRecipe(Recipe, payCP: false);
 
 			var multiplier = 1f;
 			if (SkillSystem.TryGetSkillStatic<BetterRecipePrices>(out var skill))

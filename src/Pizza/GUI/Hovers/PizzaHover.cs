@@ -82,7 +82,7 @@ namespace Pizza.GUI.Hovers
             base.Update();
             
             if(scrollbar.isActiveAndEnabled)
-                FakeCanvasPointer.ControlVerticalScroll(scrollbar, scrollSpeed, inverted: false, clampIfNotHovered: true);
+                FakeCanvasPointer.ControlVerticalScroll(scrollbar, scrollSpeed, false, true);
             
             // The pizza can be destroyed while hovered; Unity's == null catches that and closes
             // the tooltip.

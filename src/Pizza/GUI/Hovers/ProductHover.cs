@@ -147,7 +147,7 @@ namespace Pizza.GUI.Hovers
                 Game.Input.LeftClick.ShowUIHint(Singleton<GameManager>.Me.IsSandboxMode ? "tut_pickup" : "tut_buyprod");
             
             if(scrollbar.isActiveAndEnabled)
-                FakeCanvasPointer.ControlVerticalScroll(scrollbar, 10f, inverted: false, clampIfNotHovered: true);
+                FakeCanvasPointer.ControlVerticalScroll(scrollbar, 10f, false, true);
             
             // The hover closes once neither target is set.
             if(HoveredProduct == null && HoveredPart == null)

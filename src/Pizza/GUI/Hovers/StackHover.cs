@@ -34,8 +34,8 @@ namespace Pizza.GUI.Hovers
                 headerIcon.enabled = true;
                 Sprite tempIcon = null;
                 Sprite maskIcon = null;
-                Game.KitchenServices.ObjectsFactory.GetContainerTemplate(stack.idToCreate).GetComponent<Container>()
-                    .GetIcon(out tempIcon, out maskIcon);
+                PresentationUtils.GetIcon(Game.KitchenServices.ObjectsFactory.GetContainerTemplate(stack.idToCreate).GetComponent<Container>(),
+                    out tempIcon, out maskIcon);
                 headerIcon.sprite = tempIcon;
             }
             catch
@@ -60,7 +60,7 @@ namespace Pizza.GUI.Hovers
             }
             
             var price = content.GetPrice();
-            var canAfford = price.CanAfford();
+            var canAfford = PresentationUtils.CanAfford(price);
             priceText.gameObject.SetActive(true);
             priceText.text = price.ToString("F0");
             priceText.color = canAfford ? canAffordColor : cannotAffordColor;

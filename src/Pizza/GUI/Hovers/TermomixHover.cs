@@ -133,7 +133,7 @@ namespace Pizza.GUI.Hovers
             base.Update();
 
             if(scrollbar.isActiveAndEnabled)
-                FakeCanvasPointer.ControlVerticalScroll(scrollbar, scrollSpeed, inverted: false, clampIfNotHovered: true);
+                FakeCanvasPointer.ControlVerticalScroll(scrollbar, scrollSpeed, false, true);
 
             if(HoveredMachine == null)
             {

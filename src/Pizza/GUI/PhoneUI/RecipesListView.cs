@@ -145,7 +145,7 @@ namespace Pizza.GUI.PhoneUI
                 return;
             }
 
-            ShowHintsForGamepad(allowSwitch:true, allowSelect:true, allowCancel:false, "")           ;
+            ShowHintsForGamepad(true, true, false, "")           ;
 
             // Shoulder-style tab input moves the selection; ShowRecipes then updates the visible
             // tab to match.

@@ -15,8 +15,8 @@ namespace Pizza.GUI.PhoneUI
 
             if (Game.Input.JoystickControl)
             {
-                CurrentView.ShowHintsForGamepad(allowSwitch: true, allowSelect: false,
-                    allowCancel: false, "button_toggle");
+                CurrentView.ShowHintsForGamepad(true, false,
+                    false, "button_toggle");
             }
         }
     }
