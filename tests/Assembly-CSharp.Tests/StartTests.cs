@@ -1,0 +1,18 @@
+using Initialization;
+using UnityEngine;
+using Xunit;
+
+[Collection("Engine")]
+public class StartTests
+{
+	[Fact]
+	public void TheStartInitializesTheGame()
+	{
+		EngineLoop.Reset();
+
+		Assert.Equal(0, Program.Main());
+		Assert.True(GameInitializer.Initialized);
+		Assert.NotNull(Game.Configurations);
+		Assert.NotNull(Game.KitchenServices);
+	}
+}
