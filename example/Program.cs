@@ -20,6 +20,9 @@ public static class Program
 			Console.Error.WriteLine("Initialization.GameInitializer is not in the game's build.");
 			return 1;
 		}
+		// Unity reloads static state with each play session; here it outlives EngineLoop.Reset, so a
+		// start after an earlier one in the same process must not take that one's flag for its own.
+		initialized.SetValue(null, false);
 		EngineLoop.Start(game);
 		if (!EngineLoop.StepUntil(() => (bool)initialized.GetValue(null), MaxFrames))
 		{

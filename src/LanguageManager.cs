@@ -128,7 +128,7 @@ public class LanguageManager : Singleton<LanguageManager>
         // The data file must start with "KEY:" and the first three letters of the language. For
         // "english" the expected header is "key:eng", compared in lowercase.
         string langHeader = lang.Length >= 3 ? lang.Substring(0, 3) : lang;
-        string expectedHeader = "KEY:" + langHeader;
+        string expectedHeader = "key:" + langHeader;
 
         bool cache = false;
 
@@ -171,7 +171,7 @@ public class LanguageManager : Singleton<LanguageManager>
             null
         );
 
-        var testSubStr = (!string.IsNullOrEmpty(data) && data.Length >= 4) ? data.Substring(0, 4).ToLower() : string.Empty;
+        var testSubStr = (!string.IsNullOrEmpty(data) && data.Length >= expectedHeader.Length) ? data.Substring(0, expectedHeader.Length).ToLower() : string.Empty;
 
         // The body is written only when its header matches, so an error page is never cached.
         if (data != string.Empty && testSubStr == expectedHeader) {
@@ -201,8 +201,8 @@ public class LanguageManager : Singleton<LanguageManager>
     }
 
     /// <summary>
-    /// Checks only the first four bytes against "KEY:" plus the first three letters; names shorter
-    /// than three letters always fail.
+    /// Checks the first bytes against "KEY:" plus the first three letters, in lowercase; names
+    /// shorter than three letters always fail.
     /// </summary>
     public static bool CachedLanguageFileStatus(string language, string path)
     {
@@ -214,12 +214,12 @@ public class LanguageManager : Singleton<LanguageManager>
         if (File.Exists(path))
         {
             FileStream fs = System.IO.File.OpenRead(path);
-            byte[] header = new byte[4];
-            fs.Read(header, 0, 4);
+            byte[] header = new byte[langHeader.Length];
+            int read = fs.Read(header, 0, header.Length);
             fs.Close();
-            var testSubst = Encoding.UTF8.GetString(header, 0, 4);
+            var testSubst = Encoding.UTF8.GetString(header, 0, read);
 
-            return langHeader == testSubst.ToLower();
+            return langHeader.ToLower() == testSubst.ToLower();
         }
 
         return false;

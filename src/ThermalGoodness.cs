@@ -565,7 +565,7 @@ public class ThermalGoodness
                         val = delta * (thresholdMet[thermalGoodnessType] ? tg.overMultiplierBake * slowMultiplier : tg.underMultiplierBake * hotMultiplier);
                         break;
                     case GoodnesType.ThermalMicrowave:
-                        val = delta * (thresholdMet[thermalGoodnessType] ? tg.overMultiplierBoil * slowMultiplier : tg.underMultiplierBoil * hotMultiplier);
+                        val = delta * (thresholdMet[thermalGoodnessType] ? tg.overMultiplierMicrovawe * slowMultiplier : tg.underMultiplierMicrovawe * hotMultiplier);
                         break;
                     case GoodnesType.ThermalDeepFrying:
                         val = delta * (thresholdMet[thermalGoodnessType] ? tg.overMultiplierDeepFry * slowMultiplier : tg.underMultiplierDeepFry * hotMultiplier);

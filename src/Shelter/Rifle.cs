@@ -400,7 +400,7 @@ namespace Shelter
 		        var zoomTime = weaponDataCell.ZoomTime;
 		        // The field of view is chosen according to whether the Scope upgrade is unlocked;
 		        // the current FOV is saved first so zoom-out can restore it.
-		        var fovToChange = HasUpgrade(Upgrade.Scope) ? weaponDataCell.ScopeData.fovWithoutUpgrade : weaponDataCell.ScopeData.fovWithUpgrade;
+		        var fovToChange = HasUpgrade(Upgrade.Scope) ? weaponDataCell.ScopeData.fovWithUpgrade : weaponDataCell.ScopeData.fovWithoutUpgrade;
 		        defaultFov = FpsCamera.Me.GetFOV();
 		        FpsCamera.Me.ChangeCamerasFOV(fovToChange, zoomTime);
 

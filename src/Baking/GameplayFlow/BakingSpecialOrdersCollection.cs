@@ -87,13 +87,13 @@ namespace Baking.GameplayFlow
 
 		/// <summary>
 		/// The comparison is strict, so an order scheduled exactly at the current time does not
-		/// count yet; only pending orders qualify.
+		/// count yet; only orders that have not appeared yet (state None) qualify.
 		/// </summary>
 		public bool HasAnyOrderToAppear(float currentTimeInSeconds)
 		{
 			foreach (var pair in specialOrdersToAppear)
 			{
-				if (pair.Key.OrderState == SpecialOrderState.Pending && pair.Value < currentTimeInSeconds)
+				if (pair.Key.OrderState == SpecialOrderState.None && pair.Value < currentTimeInSeconds)
 				{
 					return true;
 				}
@@ -108,7 +108,7 @@ namespace Baking.GameplayFlow
 			
 			foreach (var pair in this.specialOrdersToAppear)
 			{
-				if (pair.Key.OrderState == SpecialOrderState.Pending && pair.Value < currentTimeInSeconds)
+				if (pair.Key.OrderState == SpecialOrderState.None && pair.Value < currentTimeInSeconds)
 				{
 					specialOrdersToAppear.Add(pair.Key);
 				}
@@ -124,12 +124,12 @@ namespace Baking.GameplayFlow
 			
 			foreach (var pair in specialOrdersToAppear)
 			{
-				if (pair.Key.OrderState != SpecialOrderState.Pending)
+				if (pair.Key.OrderState != SpecialOrderState.None)
 				{
 					continue;
 				}
 
-				// The null check lets the first pending entry win even if its time equals
+				// The null check lets the first waiting entry win even if its time equals
 				// float.MaxValue.
 				if (earliestOrderToAppear == null || pair.Value < earliestOrderTime)
 				{

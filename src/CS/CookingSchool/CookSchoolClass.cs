@@ -92,6 +92,7 @@ namespace CS.CookingSchool
             else
             {
                 Debug.LogError($"Cannot start lesson at task {startTaskIndex}, lesson has only {tasks.Length} tasks.");
+                CurrentTaskIndex = 0;
                 if (tasks.Length != 0)
                 {
                     BeginTask(tasks[0]);
