@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 
 namespace Initialization
@@ -10,7 +11,11 @@ namespace Initialization
 		/// </summary>
 		bool Initialized { get; }
 
-		void Initialize(System.Action initialized);
+		/// <summary>
+		/// Completion is signalled through the initialized callback, so it may finish after the
+		/// call returns.
+		/// </summary>
+		void Initialize(Action initialized);
 		void Deinitialize();
 	}
 }
