@@ -242,6 +242,45 @@ namespace UnityEngine
 			return Cloner.IsSerializableAttributed(t) && !t.IsAbstract;
 		}
 
+		// As Unity's serializer does for a new script or asset: a serialized string, array, List or
+		// [Serializable] class field that is still null gets an empty value (nested up to Unity's depth limit).
+		internal static void FillSerializedDefaults(object target, int depth = 0)
+		{
+			if (depth > 7)
+			{
+				return;
+			}
+			for (Type t = target.GetType(); t != null && t != typeof(Object) && t != typeof(object) && t.Assembly != engineAssembly; t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(Flags))
+				{
+					if (!IsUserSerialized(f) || HasAttribute(f, "SerializeReference") || f.GetValue(target) != null)
+					{
+						continue;
+					}
+					Type ft = f.FieldType;
+					if (ft == typeof(string))
+					{
+						f.SetValue(target, string.Empty);
+					}
+					else if (ft.IsArray)
+					{
+						f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+					}
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+					{
+						f.SetValue(target, Activator.CreateInstance(ft));
+					}
+					else if (!ft.IsValueType && !typeof(Object).IsAssignableFrom(ft) && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+					{
+						object value = Activator.CreateInstance(ft, true);
+						FillSerializedDefaults(value, depth + 1);
+						f.SetValue(target, value);
+					}
+				}
+			}
+		}
+
 		public static void CopyFields(object src, object dst, Dictionary<object, object> map, int depth)
 		{
 			foreach (FieldInfo f in CopiedFields(src.GetType()))

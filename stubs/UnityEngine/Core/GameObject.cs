@@ -223,6 +223,7 @@ namespace UnityEngine
 				}
 			}
 			Component c = (Component)Activator.CreateInstance(componentType, true);
+			Cloner.FillSerializedDefaults(c);
 			AttachComponent(c);
 			EngineLoop.OnComponentAdded(c);
 			return c;

@@ -47,7 +47,9 @@ namespace UnityEngine
 				Debug.LogError("Instance of " + (type == null ? "null" : type.FullName) + " couldn't be created because it is not a concrete ScriptableObject.");
 				return null;
 			}
-			return (ScriptableObject)Activator.CreateInstance(type, true);
+			ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+			Cloner.FillSerializedDefaults(so);
+			return so;
 		}
 
 		// Awake then OnEnable, as after creation or loading.

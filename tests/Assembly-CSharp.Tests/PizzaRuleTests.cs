@@ -1,0 +1,86 @@
+using System.Collections.Generic;
+using Pizza;
+using Xunit;
+
+[Collection("Engine")]
+public class PizzaRuleTests
+{
+	private static OrderSummaryDataScoreCell Cell(OrderSummaryData.ScoreSourceType source, OrderSummaryData.ScoreType score)
+	{
+		return new OrderSummaryDataScoreCell { SourceType = source, Score = score, StagesResult = new List<OrderSummaryDataScoreCell.StringWithScore>() };
+	}
+
+	[Fact]
+	public void AnOrderIsAcceptableOnlyWithKnownRecipesAndToppingsWithinTheRepeatLimit()
+	{
+		PizzaWorld.Start();
+		var categories = Game.Configurations.Common.Products.GetProductsCategoriesByContentID("pizza");
+		PizzaOrderTemplate doubleBasil = PizzaWorld.Template(8, "\"acceptableDoughRecipes\":[7],\"ingredientsByID\":[11,11],\"ingredientsCategoriesMasks\":[\"Herbs\"]");
+		PizzaOrderTemplate anyTopping = PizzaWorld.Template(9, "\"ingredientsCategoriesMasks\":[\"Meat:all\"]");
+
+		Assert.False(PizzaHelpers.OrderIsAcceptable(doubleBasil, new List<int> { 7 }, new List<int> { 4 }, new List<int> { 11 }, categories, 2));
+		Assert.True(PizzaHelpers.OrderIsAcceptable(doubleBasil, new List<int> { 7 }, new List<int> { 4 }, new List<int> { 11, 12 }, categories, 2));
+		Assert.True(PizzaHelpers.OrderIsAcceptable(doubleBasil, new List<int> { 7 }, new List<int> { 4 }, new List<int> { 11 }, categories, 3));
+		Assert.False(PizzaHelpers.OrderIsAcceptable(doubleBasil, new List<int> { 6 }, new List<int> { 4 }, new List<int> { 11, 12 }, categories, 2));
+		Assert.False(PizzaHelpers.OrderIsAcceptable(doubleBasil, new List<int> { 7 }, new List<int>(), new List<int> { 11, 12 }, categories, 2));
+		Assert.True(PizzaHelpers.OrderIsAcceptable(anyTopping, new List<int> { 1 }, new List<int> { 2 }, new List<int> { 99 }, categories, 1));
+		Assert.False(PizzaHelpers.OrderIsAcceptable(anyTopping, new List<int> { 1 }, new List<int> { 2 }, new List<int>(), categories, 1));
+	}
+
+	[Fact]
+	public void AScoreCheckTakesTheWorstPartTheNamedPartOrEnoughPartsIncludingTheRequiredOnes()
+	{
+		var summary = new OrderSummaryData
+		{
+			Score = new List<OrderSummaryDataScoreCell>
+			{
+				Cell(OrderSummaryData.ScoreSourceType.Dough, OrderSummaryData.ScoreType.Gold),
+				Cell(OrderSummaryData.ScoreSourceType.Sauce, OrderSummaryData.ScoreType.Gold),
+				Cell(OrderSummaryData.ScoreSourceType.Cheese, OrderSummaryData.ScoreType.Silver),
+				Cell(OrderSummaryData.ScoreSourceType.Ingredient, OrderSummaryData.ScoreType.Gold),
+				Cell(OrderSummaryData.ScoreSourceType.Time, OrderSummaryData.ScoreType.Bronze)
+			}
+		};
+		var needsCheese = new List<OrderSummaryData.ScoreSourceType> { OrderSummaryData.ScoreSourceType.Cheese };
+		var needsDough = new List<OrderSummaryData.ScoreSourceType> { OrderSummaryData.ScoreSourceType.Dough };
+		OrderSummaryData.ScoreType gold = OrderSummaryData.ScoreType.Gold;
+
+		Assert.Equal(OrderSummaryData.ScoreType.Bronze, summary.GetPizzaScore());
+		Assert.True(OrdersManager.CheckScore(summary, true, false, false, 0, OrderSummaryData.ScoreSourceType.Dough, OrderSummaryData.ScoreType.Bronze, null));
+		Assert.False(OrdersManager.CheckScore(summary, true, false, false, 0, OrderSummaryData.ScoreSourceType.Dough, OrderSummaryData.ScoreType.Silver, null));
+		Assert.True(OrdersManager.CheckScore(summary, false, false, false, 0, OrderSummaryData.ScoreSourceType.Sauce, gold, null));
+		Assert.False(OrdersManager.CheckScore(summary, false, false, false, 0, OrderSummaryData.ScoreSourceType.Cheese, gold, null));
+		Assert.False(OrdersManager.CheckScore(summary, false, true, false, 0, OrderSummaryData.ScoreSourceType.Dough, OrderSummaryData.ScoreType.Silver, null));
+		Assert.True(OrdersManager.CheckScore(summary, false, true, false, 0, OrderSummaryData.ScoreSourceType.Dough, OrderSummaryData.ScoreType.Bronze, null));
+		Assert.True(OrdersManager.CheckScore(summary, false, true, true, 3, OrderSummaryData.ScoreSourceType.Dough, gold, needsDough));
+		Assert.False(OrdersManager.CheckScore(summary, false, true, true, 3, OrderSummaryData.ScoreSourceType.Dough, gold, needsCheese));
+		Assert.False(OrdersManager.CheckScore(summary, false, true, true, 4, OrderSummaryData.ScoreSourceType.Dough, gold, null));
+		Assert.Equal(new List<OrderSummaryData.ScoreSourceType> { OrderSummaryData.ScoreSourceType.Cheese }, needsCheese);
+	}
+
+	[Fact]
+	public void TheDoughScoreFailsTheWrongSizeTypeAndBakeAndASpoiledDoughScoresNothing()
+	{
+		PizzaWorld.Start();
+		var order = new PizzaOrder(3, 0, PizzaSize.Medium, 7, -1, new List<int>(), 40f, 6);
+		var otherRecipe = new PizzaDoughStats(new Dictionary<int, float> { { PizzaWorld.Flour, 60f } }, PizzaDoughState.Perfect, 8);
+		var spoiled = new PizzaDoughStats(new Dictionary<int, float> { { PizzaWorld.Flour, 60f } }, PizzaDoughState.Spoiled, 7);
+
+		OrderSummaryDataScoreCell smallRaw = new PizzaDoughScore(PizzaWorld.Pizza(otherRecipe, 1, 50f)).GetScore(order);
+		PizzaBase overheated = PizzaWorld.Pizza(otherRecipe, 2, 110f);
+		overheated.HandleHeatGain(15f, GoodnesType.ThermalBaking);
+		float snapped = overheated.PizzaHeatTakerComponent.TakenHeat;
+		overheated.HandleHeatGain(25f, GoodnesType.ThermalBaking);
+		OrderSummaryDataScoreCell burnt = new PizzaDoughScore(overheated).GetScore(order);
+		OrderSummaryDataScoreCell spoiledScore = new PizzaDoughScore(PizzaWorld.Pizza(spoiled, 2, 100f)).GetScore(order);
+
+		Assert.Equal(OrderSummaryData.ScoreType.None, smallRaw.Score);
+		Assert.Equal(new[] { "Size", "DoughType", "Thermal_raw" }, smallRaw.StagesResult.ConvertAll(stage => stage.Key));
+		Assert.Equal(100f, snapped);
+		Assert.Equal(OrderSummaryData.ScoreType.Bronze, burnt.Score);
+		Assert.Equal("Thermal_burnt", burnt.StagesResult[2].Key);
+		Assert.False(overheated.PizzaHeatTakerComponent.IsExtremelyBurned);
+		Assert.Equal(OrderSummaryData.ScoreType.None, spoiledScore.Score);
+		Assert.All(spoiledScore.StagesResult, stage => Assert.Equal("doughScoring_SpoiledDough", stage.Key));
+	}
+}

@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using BC.GamingPlatforms;
+using CS.GUI;
+using CS.GUI.GameModes;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[Collection("Engine")]
+public class SpecialDlcTests
+{
+	private static void Set(object target, string name, object value)
+	{
+		for (Type type = target.GetType(); type != null; type = type.BaseType)
+		{
+			FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (field != null)
+			{
+				field.SetValue(target, value);
+				return;
+			}
+		}
+		throw new MissingFieldException(target.GetType().Name, name);
+	}
+
+	private static T Part<T>(Transform parent) where T : Component
+	{
+		var part = new GameObject(typeof(T).Name);
+		part.transform.SetParent(parent);
+		return part.AddComponent<T>();
+	}
+
+	[Fact]
+	public void BundlesOfAnUnownedDlcAreSkippedUntilTheTestsOwnCallOwnsIt()
+	{
+		GamingPlatformManager.Reset();
+		try
+		{
+			EngineLoop.Reset();
+			Assert.Equal(0, Program.Main());
+			Assert.True(Game.Configurations.Common.Initialized);
+			Assert.False(Game.Configurations.Pizza.Initialized);
+
+			bool done = false;
+			Game.AssetBundles.LoadAssetBundle("pizza_kitchen", () => done = true);
+			Assert.True(EngineLoop.StepUntil(() => done, 10));
+			Assert.False(Game.AssetBundles.IsLoadingAssetBundle("pizza_kitchen"));
+			Assert.False(Game.AssetBundles.IsAssetBundleLoaded("pizza_kitchen"));
+
+			GamingPlatformManager.InAppPurchases.SetDlcOwnedForTests(DLCService.PIZZA_DLC_NAME, true);
+			done = false;
+			Game.AssetBundles.LoadAssetBundle("pizza_kitchen", () => done = true);
+			Assert.True(Game.AssetBundles.IsLoadingAssetBundle("pizza_kitchen"));
+			Assert.True(EngineLoop.StepUntil(() => done, 60));
+		}
+		finally
+		{
+			GamingPlatformManager.Reset();
+		}
+	}
+
+	[Fact]
+	public void PizzaPanelOffersOnlyABuyButtonAndLocksItsTutorialUntilThePizzaDlcIsOwned()
+	{
+		GamingPlatformManager.Reset();
+		try
+		{
+			EngineLoop.Reset();
+			Assert.Equal(0, Program.Main());
+			var parts = new GameObject("Parts");
+			parts.SetActive(false);
+			var panel = new GameObject("PizzaPanel").AddComponent<GUIPizzaGameMode>();
+			var data = ScriptableObject.CreateInstance<GameModeData>();
+			data.descriptionLocID = "pizza_mode";
+			data.localizedBannerSprites = new List<GameModeData.LocalizedSpriteRecord>();
+			var playButton = Part<TextButton>(parts.transform);
+			var playLabel = Part<Text>(parts.transform);
+			Set(playButton, "targetText", playLabel);
+			var tutorial = Part<GUISettingsArrows>(parts.transform);
+			Set(tutorial, "textValues", new[] { "off", "on" });
+			Set(tutorial, "valueText", Part<Text>(parts.transform));
+			Set(tutorial, "leftButton", Part<Button>(parts.transform));
+			Set(tutorial, "rightButton", Part<Button>(parts.transform));
+			Set(panel, "gameModeData", data);
+			Set(panel, "content", Part<CanvasGroup>(parts.transform));
+			Set(panel, "banner", Part<Image>(parts.transform));
+			Set(panel, "descriptionText", Part<AutoLocalizedTextMeshProUGUI>(parts.transform));
+			Set(panel, "playButton", playButton);
+			Set(panel, "selectables", new List<Selectable>());
+			Set(panel, "tutorialSelection", tutorial);
+			Set(panel, "onSelectGameMode", (Action)(() => { }));
+			var purchases = new List<string>();
+			GamingPlatformManager.InAppPurchases.DlcPurchaseFinished += (dlc, bought) => purchases.Add(dlc + ":" + bought);
+
+			panel.Show();
+			Assert.Equal("boxofstuff_buy", playLabel.text);
+			Assert.False(tutorial.interactable);
+			playButton.onClick.Invoke();
+			Assert.Equal(new[] { "pizza:False" }, purchases);
+			panel.Show();
+			Assert.Equal("boxofstuff_buy", playLabel.text);
+
+			GamingPlatformManager.InAppPurchases.SetDlcOwnedForTests(DLCService.PIZZA_DLC_NAME, true);
+			panel.Show();
+			Assert.Equal("play", playLabel.text);
+			Assert.True(tutorial.interactable);
+		}
+		finally
+		{
+			GamingPlatformManager.Reset();
+		}
+	}
+}
