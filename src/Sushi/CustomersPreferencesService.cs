@@ -256,9 +256,11 @@ namespace Sushi
 		{
 			GetTrendUsedProducts(productsHelper);
 			
-			return CustomersPreferencesHelpers.GetRandomPreferredIngredient(productsProvider.AvailableProducts, 
+			int productId = CustomersPreferencesHelpers.GetRandomPreferredIngredient(productsProvider.AvailableProducts, 
 				saveData.randomUsedProducts, 
 				ignoredProducts: productsHelper);
+			saveData.randomUsedProducts.Add(productId);
+			return productId;
 		}
 		
 		private void GetTrendUsedProducts(List<int> targetList)
