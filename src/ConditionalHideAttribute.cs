@@ -17,8 +17,6 @@ public class ConditionalHideAttribute : PropertyAttribute
 
 	public bool InverseCondition1 { get; set; }
 
-	public bool InverseCondition2 { get; set; }
-
 	public bool HideInInspector { get; set; }
 
 	public ConditionalHideAttribute(string conditionalSourceField, bool hideInInspector = false)

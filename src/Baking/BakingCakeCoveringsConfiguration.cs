@@ -10,12 +10,6 @@ namespace Baking
     [PropertyInitializeDefaultType(typeof(BakingCakeCoveringDefinitionConfigurationNode))]
     public class BakingCakeCoveringsConfiguration
     {
-        [PropertyInitialize]
-        public float CakeCoveringTopGlobalMultiplier { get; private set; }
-
-        [PropertyInitialize]
-        public float CakeCoveringSideGlobalMultiplier { get; private set; }
-
         [PropertyInitialize(InitializerType = typeof(ListAggregatePropertyInitializer))]
         private List<CakeCoveringDefinition> CakeCoveringDefinitionCollection { get; set; } = new List<CakeCoveringDefinition>();
 

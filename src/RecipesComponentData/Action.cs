@@ -97,16 +97,6 @@ namespace RecipesComponentData
             OnProductAdded();
         }
 
-        public void RemoveProduct(int index)
-        {
-            if (index < 0 || index >= InputProducts.Count)
-            {
-                return;
-            }
-            InputProducts.RemoveAt(index);
-            OnProductRemoved(index);
-        }
-
         protected virtual void OnProductAdded()
         {
         }

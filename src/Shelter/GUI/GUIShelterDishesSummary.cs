@@ -25,8 +25,6 @@ namespace Shelter.GUI
 
 		public IReadOnlyList<CheckoutDishSummary> Dishes => Game.CurrentShelterGameService.CheckoutService.CurrentDishSummaries;
 
-		public int CurrentIndex => currentIndex;
-
 		private void Awake()
 		{
 			if (previousDishButton != null)

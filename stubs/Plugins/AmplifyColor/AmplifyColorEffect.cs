@@ -4,7 +4,5 @@ using UnityEngine;
 public class AmplifyColorEffect : MonoBehaviour
 {
 	public Texture LutTexture;
-	public Texture LutBlendTexture;
 	[Range(0f, 1f)] public float BlendAmount;
-	public float Exposure = 1f;
 }

@@ -65,24 +65,6 @@ namespace BehaviorDesigner.Runtime
 		public TaskStatus ExecutionStatus { get; private set; } = TaskStatus.Inactive;
 		public IList<Task> Tasks => tasks;
 
-		public void AddTask(Task task)
-		{
-			task.gameObject = gameObject;
-			task.Owner = this;
-			task.OnAwake();
-			tasks.Add(task);
-		}
-
-		public void EnableBehavior()
-		{
-			IsPaused = false;
-		}
-
-		public void DisableBehavior()
-		{
-			IsPaused = true;
-		}
-
 		/// <summary>Runs one step of the sequence and returns the tree's status.</summary>
 		public TaskStatus Tick()
 		{
@@ -110,23 +92,6 @@ namespace BehaviorDesigner.Runtime
 			}
 			current = 0;
 			return ExecutionStatus = status;
-		}
-
-		public void RegisterEvent(string name, System.Action handler)
-		{
-			if (!eventHandlers.TryGetValue(name, out var list))
-			{
-				eventHandlers[name] = list = new List<System.Action>();
-			}
-			list.Add(handler);
-		}
-
-		public void UnregisterEvent(string name, System.Action handler)
-		{
-			if (eventHandlers.TryGetValue(name, out var list))
-			{
-				list.Remove(handler);
-			}
 		}
 
 		public void SendEvent(string name)

@@ -12,7 +12,6 @@ namespace DG.Tweening
 		public static float timeScale = 1f;
 		public static Ease defaultEaseType = Ease.OutQuad;
 		public static bool defaultAutoKill = true;
-		public static LoopType defaultLoopType = LoopType.Restart;
 
 		public static TweenerCore<float, float, FloatOptions> To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
 		{
@@ -106,11 +105,6 @@ namespace DG.Tweening
 			return count;
 		}
 
-		public static int KillAll(bool complete = false)
-		{
-			return Kill(null, complete);
-		}
-
 		public static int Complete(object targetOrId, bool withCallbacks = false)
 		{
 			int count = 0;
@@ -122,28 +116,6 @@ namespace DG.Tweening
 			return count;
 		}
 
-		public static int CompleteAll(bool withCallbacks = false)
-		{
-			return Complete(null, withCallbacks);
-		}
-
-		public static bool IsTweening(object targetOrId, bool alsoCheckIfIsPlaying = false)
-		{
-			foreach (Tween tween in TweenManager.Find(targetOrId))
-			{
-				if (!alsoCheckIfIsPlaying || (tween.playing && !tween.complete))
-				{
-					return true;
-				}
-			}
-			return false;
-		}
-
-		/// <summary>Steps the tweens set to UpdateType.Manual.</summary>
-		public static void ManualUpdate(float deltaTime, float unscaledDeltaTime)
-		{
-			TweenManager.Update(UpdateType.Manual, deltaTime, unscaledDeltaTime);
-		}
 	}
 
 	/// <summary>

@@ -249,20 +249,9 @@ namespace DG.Tweening
 			return s;
 		}
 
-		public static Sequence PrependInterval(this Sequence s, float interval)
-		{
-			s.Prepend(interval);
-			return s;
-		}
-
 		public static Sequence AppendCallback(this Sequence s, TweenCallback callback)
 		{
 			return s.AddCallback(s.duration, callback);
-		}
-
-		public static Sequence PrependCallback(this Sequence s, TweenCallback callback)
-		{
-			return s.AddCallback(0f, callback);
 		}
 
 		public static Sequence InsertCallback(this Sequence s, float atPosition, TweenCallback callback)
@@ -317,30 +306,6 @@ namespace DG.Tweening
 			return t;
 		}
 
-		public static void TogglePause(this Tween t)
-		{
-			if (t.playing)
-			{
-				t.Pause();
-			}
-			else
-			{
-				t.Play();
-			}
-		}
-
-		public static void PlayForward(this Tween t)
-		{
-			t.isBackwards = false;
-			t.Play();
-		}
-
-		public static void PlayBackwards(this Tween t)
-		{
-			t.isBackwards = true;
-			t.Play();
-		}
-
 		public static void Restart(this Tween t, bool includeDelay = true, float changeDelayTo = -1f)
 		{
 			if (changeDelayTo >= 0f)
@@ -391,11 +356,6 @@ namespace DG.Tweening
 			return t.complete;
 		}
 
-		public static bool IsBackwards(this Tween t)
-		{
-			return t.isBackwards;
-		}
-
 		public static float Duration(this Tween t, bool includeLoops = true)
 		{
 			return includeLoops ? (t.loops < 0 ? float.PositiveInfinity : t.FullDuration) : t.duration;
@@ -411,26 +371,10 @@ namespace DG.Tweening
 			return includeLoops ? t.fullPosition : t.fullPosition - t.completedLoops * t.duration;
 		}
 
-		public static float ElapsedPercentage(this Tween t, bool includeLoops = true)
-		{
-			float length = includeLoops ? t.FullDuration : t.duration;
-			return length > 0f ? Elapsed(t, includeLoops) / length : 1f;
-		}
-
-		public static int CompletedLoops(this Tween t)
-		{
-			return t.completedLoops;
-		}
-
 		/// <summary>For a coroutine: yields until the tween is complete or killed.</summary>
 		public static CustomYieldInstruction WaitForCompletion(this Tween t)
 		{
 			return new WaitForTween(t, false);
-		}
-
-		public static CustomYieldInstruction WaitForKill(this Tween t)
-		{
-			return new WaitForTween(t, true);
 		}
 
 		private sealed class WaitForTween : CustomYieldInstruction

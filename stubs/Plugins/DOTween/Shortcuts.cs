@@ -36,19 +36,9 @@ namespace DG.Tweening
 			return Target(Axis(DOTween.To(() => target.position, x => target.position = x, endValue, duration), AxisConstraint.None, snapping), target);
 		}
 
-		public static TweenerCore<Vector3, Vector3, VectorOptions> DOMoveX(this Transform target, float endValue, float duration, bool snapping = false)
-		{
-			return Target(Axis(DOTween.To(() => target.position, x => target.position = x, new Vector3(endValue, 0f, 0f), duration), AxisConstraint.X, snapping), target);
-		}
-
 		public static TweenerCore<Vector3, Vector3, VectorOptions> DOMoveY(this Transform target, float endValue, float duration, bool snapping = false)
 		{
 			return Target(Axis(DOTween.To(() => target.position, x => target.position = x, new Vector3(0f, endValue, 0f), duration), AxisConstraint.Y, snapping), target);
-		}
-
-		public static TweenerCore<Vector3, Vector3, VectorOptions> DOMoveZ(this Transform target, float endValue, float duration, bool snapping = false)
-		{
-			return Target(Axis(DOTween.To(() => target.position, x => target.position = x, new Vector3(0f, 0f, endValue), duration), AxisConstraint.Z, snapping), target);
 		}
 
 		public static TweenerCore<Vector3, Vector3, VectorOptions> DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
@@ -133,19 +123,9 @@ namespace DG.Tweening
 			return Target(Axis(DOTween.To(() => target.localScale, x => target.localScale = x, new Vector3(0f, endValue, 0f), duration), AxisConstraint.Y, false), target);
 		}
 
-		public static TweenerCore<Vector3, Vector3, VectorOptions> DOScaleZ(this Transform target, float endValue, float duration)
-		{
-			return Target(Axis(DOTween.To(() => target.localScale, x => target.localScale = x, new Vector3(0f, 0f, endValue), duration), AxisConstraint.Z, false), target);
-		}
-
 		public static Tweener DOPunchPosition(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1f, bool snapping = false)
 		{
 			return Target(DOTween.Punch(() => target.localPosition, x => target.localPosition = x, punch, duration, vibrato, elasticity), target);
-		}
-
-		public static Tweener DOPunchScale(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1f)
-		{
-			return Target(DOTween.Punch(() => target.localScale, x => target.localScale = x, punch, duration, vibrato, elasticity), target);
 		}
 
 		public static Tweener DOShakePosition(this Transform target, float duration, float strength = 1f, int vibrato = 10, float randomness = 90f, bool snapping = false, bool fadeOut = true)
@@ -303,11 +283,6 @@ namespace DG.Tweening
 		public static int DOKill(this Material target, bool complete = false)
 		{
 			return DOTween.Kill(target, complete);
-		}
-
-		public static int DOComplete(this Component target, bool withCallbacks = false)
-		{
-			return DOTween.Complete(target, withCallbacks);
 		}
 
 		internal static TweenerCore<Color, Color, ColorOptions> Fade(DOGetter<Color> getter, DOSetter<Color> setter, float endValue, float duration, object target)

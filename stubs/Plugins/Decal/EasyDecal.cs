@@ -66,13 +66,6 @@ namespace ch.sycoforge.Decal.Projectors
 	{
 		public event CandidateProcessHandler OnCandidatesProcessed;
 
-		/// <summary>Lets listeners filter the colliders the box touches, as before projecting.</summary>
-		public List<Collider> ProcessCandidates(IEnumerable<Collider> candidates)
-		{
-			var list = new List<Collider>(candidates);
-			OnCandidatesProcessed?.Invoke(list);
-			return list;
-		}
 	}
 }
 

@@ -28,16 +28,10 @@ namespace DeltaDNA
 		public static DDNA Instance => instance ?? (instance = new DDNA());
 
 		public bool HasStarted { get; private set; }
-		public IReadOnlyList<GameEvent> RecordedEvents => recorded;
 
 		public void StartSDK()
 		{
 			HasStarted = true;
-		}
-
-		public void StopSDK()
-		{
-			HasStarted = false;
 		}
 
 		/// <summary>Events recorded before the SDK starts are dropped, as with no session.</summary>

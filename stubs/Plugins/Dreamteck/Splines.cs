@@ -43,8 +43,6 @@ namespace Dreamteck.Splines
 
 		[SerializeField] private SplinePoint[] points = new SplinePoint[0];
 
-		public int pointCount => points.Length;
-
 		/// <summary>Points are kept in the computer's local space.</summary>
 		public void SetPoints(SplinePoint[] newPoints, Space space = Space.World)
 		{

@@ -294,12 +294,6 @@ namespace DarkTonic.MasterAudio
 			}
 		}
 
-		public static float GetBusVolume(string busName)
-		{
-			float volume;
-			return busName != null && busVolumes.TryGetValue(busName, out volume) ? volume : 1f;
-		}
-
 		public static void MuteEverything()
 		{
 			MixerMuted = true;

@@ -5,8 +5,6 @@ namespace PhysSound
 {
 	public class PhysSoundObject : MonoBehaviour, ITicking
 	{
-		public bool playImpactSounds = true;
-		public bool playSlideSounds = true;
 
 		public int TickCount { get; private set; }
 		public float LastSpeed { get; private set; }

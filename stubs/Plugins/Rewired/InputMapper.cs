@@ -12,14 +12,12 @@ namespace Rewired
 		public bool success;
 		public int playerId;
 		public int controllerId;
-		public string controllerName;
 		public ControllerType controllerType;
 		public ControllerElementType elementType;
 		public int elementIndex;
 		public int elementIdentifierId;
 		public string elementIdentifierName;
 		public KeyCode keyboardKey;
-		public Pole axisPole;
 	}
 
 	public class ControllerElementIdentifier
@@ -75,9 +73,6 @@ namespace Rewired
 			public float timeout = 5f;
 			public bool ignoreMouseXAxis = true;
 			public bool ignoreMouseYAxis = true;
-			public bool allowAxes = true;
-			public bool allowButtons = true;
-			public bool allowKeyboardKeysWithModifiers = true;
 			public bool allowKeyboardModifierKeyAsPrimary;
 			public float holdDurationToMapKeyboardModifierKeyAsPrimary;
 			public bool checkForConflicts = true;

@@ -163,16 +163,6 @@ namespace Rewired
 
 			public MapHelper maps { get; private set; }
 
-			public bool hasKeyboard
-			{
-				get { return true; }
-			}
-
-			public bool hasMouse
-			{
-				get { return true; }
-			}
-
 			public Keyboard Keyboard
 			{
 				get { return ReInput.keyboard; }
@@ -247,11 +237,6 @@ namespace Rewired
 			{
 				InputMapCategory category = ReInput.mapping.GetMapCategory(categoryName);
 				return category == null ? new List<ControllerMap>() : GetMapsInCategory(controllerType, controllerId, category.id);
-			}
-
-			public ControllerMap GetMap(ControllerType controllerType, int controllerId, int categoryId, int layoutId)
-			{
-				return mapList.FirstOrDefault(m => m.controllerType == controllerType && m.controllerId == controllerId && m.categoryId == categoryId && m.layoutId == layoutId);
 			}
 
 			public void SetMapsEnabled(bool state, int categoryId)

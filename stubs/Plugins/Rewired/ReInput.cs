@@ -197,26 +197,6 @@ namespace Rewired
 			get { return dataStore ?? (dataStore = new UserDataStore()); }
 		}
 
-		/// <summary>Stand-in only: connects a joystick and raises ControllerConnectedEvent.</summary>
-		public static Joystick ConnectJoystick(string name, Guid hardwareTypeGuid)
-		{
-			Joystick joystick = new Joystick { id = nextJoystickId++, name = name, hardwareName = name, type = ControllerType.Joystick, hardwareTypeGuid = hardwareTypeGuid };
-			joysticks.Add(joystick);
-			ControllerConnectedEvent?.Invoke(new ControllerStatusChangedEventArgs(name, joystick.id, ControllerType.Joystick));
-			return joystick;
-		}
-
-		/// <summary>Stand-in only: disconnects a joystick and raises ControllerDisconnectedEvent.</summary>
-		public static void DisconnectJoystick(Joystick joystick)
-		{
-			if (joystick == null || !joysticks.Remove(joystick))
-			{
-				return;
-			}
-			joystick.isConnected = false;
-			ControllerDisconnectedEvent?.Invoke(new ControllerStatusChangedEventArgs(joystick.name, joystick.id, ControllerType.Joystick));
-		}
-
 		/// <summary>Stand-in only: forgets players, actions, layouts, joysticks and the loaded configuration.</summary>
 		public static void Reset()
 		{
@@ -253,16 +233,6 @@ namespace Rewired
 			}
 
 			public Player SystemPlayer { get; private set; }
-
-			public int playerCount
-			{
-				get { return players.Count; }
-			}
-
-			public IList<Player> Players
-			{
-				get { return players.AsReadOnly(); }
-			}
 
 			public IList<Player> AllPlayers
 			{
@@ -312,24 +282,9 @@ namespace Rewired
 				get { return actions; }
 			}
 
-			public IEnumerable<InputMapCategory> MapCategories
-			{
-				get { return categories; }
-			}
-
 			public IEnumerable<InputLayout> KeyboardLayouts
 			{
 				get { return Layouts(ControllerType.Keyboard); }
-			}
-
-			public IEnumerable<InputLayout> MouseLayouts
-			{
-				get { return Layouts(ControllerType.Mouse); }
-			}
-
-			public IEnumerable<InputLayout> JoystickLayouts
-			{
-				get { return Layouts(ControllerType.Joystick); }
 			}
 
 			public InputAction GetAction(string actionName)

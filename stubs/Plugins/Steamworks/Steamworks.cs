@@ -17,13 +17,6 @@ namespace Steamworks
 			return false;
 		}
 
-		public static void RunCallbacks()
-		{
-		}
-
-		public static void Shutdown()
-		{
-		}
 	}
 
 	public struct CSteamID : IEquatable<CSteamID>
@@ -81,10 +74,6 @@ namespace Steamworks
 			return CSteamID.Nil;
 		}
 
-		public static bool BLoggedOn()
-		{
-			return false;
-		}
 	}
 
 	public enum EGamepadTextInputMode
@@ -101,7 +90,6 @@ namespace Steamworks
 
 	public struct GamepadTextInputDismissed_t
 	{
-		public bool m_bSubmitted;
 		public uint m_unSubmittedText;
 	}
 
@@ -148,8 +136,6 @@ namespace Steamworks
 		{
 			return new Callback<T>(func);
 		}
-
-		public bool IsRegistered => handler != null;
 
 		public void Unregister()
 		{

@@ -72,7 +72,6 @@ namespace TMPro
 
 	public class TMP_ColorGradient : ScriptableObject
 	{
-		public ColorMode colorMode = ColorMode.FourCornersGradient;
 		public Color topLeft = Color.white;
 		public Color topRight = Color.white;
 		public Color bottomLeft = Color.white;
@@ -86,7 +85,6 @@ namespace TMPro
 
 	public class TMP_SpriteAsset : ScriptableObject
 	{
-		public Texture spriteSheet;
 		public Material material;
 	}
 
@@ -149,8 +147,6 @@ namespace TMPro
 	{
 		public TMP_Text textComponent;
 		public int hashCode;
-		public int linkIdFirstCharacterIndex;
-		public int linkIdLength;
 		public int linkTextfirstCharacterIndex;
 		public int linkTextLength;
 		internal string linkId;
@@ -172,7 +168,6 @@ namespace TMPro
 	{
 		public TMP_Text textComponent;
 		public int characterCount;
-		public int spriteCount;
 		public int spaceCount;
 		public int wordCount;
 		public int linkCount;
@@ -371,18 +366,6 @@ namespace TMPro
 
 		public int pageToDisplay { get; set; } = 1;
 
-		public bool havePropertiesChanged
-		{
-			get { return layoutDirty; }
-			set
-			{
-				if (value)
-				{
-					MarkDirty();
-				}
-			}
-		}
-
 		public TMP_TextInfo textInfo
 		{
 			get
@@ -421,25 +404,6 @@ namespace TMPro
 			{
 				EnsureLayout();
 				return m_preferredSize.y;
-			}
-		}
-
-		public float renderedWidth
-		{
-			get { return bounds.size.x; }
-		}
-
-		public float renderedHeight
-		{
-			get { return bounds.size.y; }
-		}
-
-		public bool isTextOverflowing
-		{
-			get
-			{
-				EnsureLayout();
-				return m_isOverflowing;
 			}
 		}
 
@@ -502,17 +466,6 @@ namespace TMPro
 			return result.ToString();
 		}
 
-		public string GetParsedText()
-		{
-			EnsureLayout();
-			StringBuilder builder = new StringBuilder();
-			for (int i = 0; i < m_textInfo.characterCount; i++)
-			{
-				builder.Append(m_textInfo.characterInfo[i].character);
-			}
-			return builder.ToString();
-		}
-
 		public Vector2 GetPreferredValues()
 		{
 			EnsureLayout();
@@ -532,11 +485,6 @@ namespace TMPro
 		public Vector2 GetPreferredValues(string sourceText, float width, float height)
 		{
 			return Measure(sourceText, width);
-		}
-
-		public TMP_TextInfo GetTextInfo(string sourceText)
-		{
-			return BuildLayout(sourceText);
 		}
 
 		/// <summary>Lays the text out now and raises TEXT_CHANGED_EVENT.</summary>

@@ -11,7 +11,6 @@ namespace XInputDotNetPure
 
 	public struct GamePadState
 	{
-		public bool IsConnected => false;
 	}
 
 	public static class GamePad

@@ -199,22 +199,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static bool genuine
-		{
-			get
-			{
-				return true;
-			}
-		}
-
-		public static bool genuineCheckAvailable
-		{
-			get
-			{
-				return false;
-			}
-		}
-
 		public static ApplicationInstallMode installMode
 		{
 			get

@@ -284,8 +284,16 @@ namespace UnityEngine.Networking
 		{
 		}
 
-		/// <summary>No image arrives, so there is no texture.</summary>
-		public Texture2D texture { get { return null; } }
+		/// <summary>The downloaded bytes decoded as an image; null when none arrived or they are not one.</summary>
+		public Texture2D texture
+		{
+			get
+			{
+				byte[] bytes = data;
+				Texture2D tex = new Texture2D(2, 2);
+				return bytes != null && bytes.Length > 0 && tex.LoadImage(bytes) ? tex : null;
+			}
+		}
 
 		public static Texture2D GetContent(UnityWebRequest www)
 		{

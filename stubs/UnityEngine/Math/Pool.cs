@@ -130,24 +130,6 @@ namespace UnityEngine.Pool
 		}
 	}
 
-	public static class GenericPool<T> where T : class, new()
-	{
-		internal static readonly ObjectPool<T> pool = new ObjectPool<T>(() => new T());
-
-		public static T Get() { return pool.Get(); }
-		public static PooledObject<T> Get(out T value) { return pool.Get(out value); }
-		public static void Release(T toRelease) { pool.Release(toRelease); }
-	}
-
-	public static class UnsafeGenericPool<T> where T : class, new()
-	{
-		internal static readonly ObjectPool<T> pool = new ObjectPool<T>(() => new T(), null, null, null, false);
-
-		public static T Get() { return pool.Get(); }
-		public static PooledObject<T> Get(out T value) { return pool.Get(out value); }
-		public static void Release(T toRelease) { pool.Release(toRelease); }
-	}
-
 	/// <summary>Collections come back empty: they are cleared when released.</summary>
 	public class CollectionPool<TCollection, TItem> where TCollection : class, ICollection<TItem>, new()
 	{
@@ -162,11 +144,4 @@ namespace UnityEngine.Pool
 	{
 	}
 
-	public class HashSetPool<T> : CollectionPool<HashSet<T>, T>
-	{
-	}
-
-	public class DictionaryPool<TKey, TValue> : CollectionPool<Dictionary<TKey, TValue>, KeyValuePair<TKey, TValue>>
-	{
-	}
 }

@@ -3,50 +3,6 @@ using System;
 
 namespace UnityEditor
 {
-	public static class EditorApplication
-	{
-		public static bool isPlaying { get { return true; } }
-		public static bool isPaused { get; set; }
-		public static bool isCompiling { get { return false; } }
-	}
-
-	public static class EditorUtility
-	{
-		public static void SetDirty(UnityEngine.Object target)
-		{
-		}
-
-		public static bool DisplayDialog(string title, string message, string ok)
-		{
-			return false;
-		}
-
-		public static bool DisplayDialog(string title, string message, string ok, string cancel)
-		{
-			return false;
-		}
-	}
-
-	public static class AssetDatabase
-	{
-		public static void Refresh()
-		{
-		}
-
-		public static void SaveAssets()
-		{
-		}
-
-		public static string GetAssetPath(UnityEngine.Object assetObject)
-		{
-			return "";
-		}
-
-		public static T LoadAssetAtPath<T>(string assetPath) where T : UnityEngine.Object
-		{
-			return null;
-		}
-	}
 
 	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
 	public sealed class MenuItem : Attribute

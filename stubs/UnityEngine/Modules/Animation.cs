@@ -1427,18 +1427,4 @@ namespace UnityEngine
 		BasedOnRenderers
 	}
 
-	public abstract class StateMachineBehaviour : ScriptableObject
-	{
-		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
-		{
-		}
-
-		public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
-		{
-		}
-
-		public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
-		{
-		}
-	}
 }

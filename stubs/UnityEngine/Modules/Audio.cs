@@ -63,23 +63,6 @@ namespace UnityEngine
 		Spread
 	}
 
-	public enum AudioType
-	{
-		UNKNOWN = 0,
-		ACC = 1,
-		AIFF = 2,
-		IT = 10,
-		MOD = 12,
-		MPEG = 13,
-		OGGVORBIS = 14,
-		S3M = 17,
-		WAV = 20,
-		XM = 21,
-		XMA = 22,
-		VAG = 23,
-		AUDIOQUEUE = 24
-	}
-
 	/// Sample data kept in memory: GetData and SetData copy real samples.
 	public sealed class AudioClip : Object
 	{
@@ -487,24 +470,6 @@ namespace UnityEngine
 		{
 			Array.Clear(samples, 0, samples.Length);
 		}
-	}
-
-	public sealed class AudioLowPassFilter : Behaviour
-	{
-		public float cutoffFrequency { get; set; } = 5000f;
-		public float lowpassResonanceQ { get; set; } = 1f;
-	}
-
-	public sealed class AudioHighPassFilter : Behaviour
-	{
-		public float cutoffFrequency { get; set; } = 5000f;
-		public float highpassResonanceQ { get; set; } = 1f;
-	}
-
-	public sealed class AudioReverbZone : Behaviour
-	{
-		public float minDistance { get; set; } = 10f;
-		public float maxDistance { get; set; } = 15f;
 	}
 
 	public struct AudioConfiguration

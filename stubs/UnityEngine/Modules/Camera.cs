@@ -56,12 +56,6 @@ namespace UnityEngine
 			Mono
 		}
 
-		public enum StereoscopicEye
-		{
-			Left,
-			Right
-		}
-
 		public delegate void CameraCallback(Camera cam);
 
 		public static CameraCallback onPreCull;

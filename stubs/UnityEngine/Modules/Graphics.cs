@@ -467,14 +467,6 @@ namespace UnityEngine
 	{
 	}
 
-	public sealed class LensFlare : Behaviour
-	{
-		public Flare flare { get; set; }
-		public float brightness { get; set; } = 1f;
-		public float fadeSpeed { get; set; } = 3f;
-		public Color color { get; set; } = Color.white;
-	}
-
 	public sealed class Projector : Behaviour
 	{
 		public Material material { get; set; }
@@ -490,11 +482,6 @@ namespace UnityEngine
 	public sealed class Skybox : Behaviour
 	{
 		public Material material { get; set; }
-	}
-
-	public sealed class LightProbeGroup : Behaviour
-	{
-		public Vector3[] probePositions { get; set; } = new Vector3[0];
 	}
 
 	public sealed class LightProbes : Object
@@ -607,13 +594,6 @@ namespace UnityEngine
 	{
 		NonDirectional,
 		CombinedDirectional
-	}
-
-	public sealed class LightmapSettings : Object
-	{
-		public static LightmapData[] lightmaps { get; set; } = new LightmapData[0];
-		public static LightmapsMode lightmapsMode { get; set; }
-		public static LightProbes lightProbes { get; set; }
 	}
 
 	/// Keeps its settings; RenderProbe reports a render that is finished at once (nothing to render).

@@ -926,21 +926,6 @@ namespace UnityEngine
 		}
 	}
 
-	public class WheelCollider : Collider
-	{
-		public Vector3 center { get; set; }
-		public float radius { get; set; } = 0.5f;
-		public float motorTorque { get; set; }
-		public float brakeTorque { get; set; }
-		public float steerAngle { get; set; }
-
-		internal override void LocalBox(out Vector3 c, out Vector3 half)
-		{
-			c = center;
-			half = Vector3.one * radius;
-		}
-	}
-
 	/// What OnControllerColliderHit receives (nothing sends it: Move does not collide here).
 	public class ControllerColliderHit
 	{
@@ -1400,24 +1385,6 @@ namespace UnityEngine
 				return body != null ? Vector3.Dot(body.angularVelocity, this.transform.TransformDirection(axis).normalized) * Mathf.Rad2Deg : 0f;
 			}
 		}
-	}
-
-	public class SpringJoint : Joint
-	{
-		public float spring { get; set; } = 10f;
-		public float damper { get; set; } = 0.2f;
-		public float minDistance { get; set; }
-		public float maxDistance { get; set; }
-		public float tolerance { get; set; } = 0.025f;
-	}
-
-	public class CharacterJoint : Joint
-	{
-		public Vector3 swingAxis { get; set; } = Vector3.up;
-		public SoftJointLimit lowTwistLimit { get; set; }
-		public SoftJointLimit highTwistLimit { get; set; }
-		public SoftJointLimit swing1Limit { get; set; }
-		public SoftJointLimit swing2Limit { get; set; }
 	}
 
 	public class ConfigurableJoint : Joint

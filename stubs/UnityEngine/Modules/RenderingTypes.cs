@@ -80,51 +80,6 @@ namespace UnityEngine.Rendering
 		Tier3
 	}
 
-	public enum CompareFunction
-	{
-		Disabled,
-		Never,
-		Less,
-		Equal,
-		LessEqual,
-		Greater,
-		NotEqual,
-		GreaterEqual,
-		Always
-	}
-
-	public enum BlendMode
-	{
-		Zero,
-		One,
-		DstColor,
-		SrcColor,
-		OneMinusDstColor,
-		SrcAlpha,
-		OneMinusSrcColor,
-		DstAlpha,
-		OneMinusDstAlpha,
-		SrcAlphaSaturate,
-		OneMinusSrcAlpha
-	}
-
-	public enum CullMode
-	{
-		Off,
-		Front,
-		Back
-	}
-
-	public enum RenderQueue
-	{
-		Background = 1000,
-		Geometry = 2000,
-		AlphaTest = 2450,
-		GeometryLast = 2500,
-		Transparent = 3000,
-		Overlay = 4000
-	}
-
 	public enum CameraEvent
 	{
 		BeforeDepthTexture,
@@ -443,19 +398,4 @@ namespace UnityEngine.Rendering
 		}
 	}
 
-	public static class GraphicsSettings
-	{
-		public static bool lightsUseLinearIntensity { get; set; }
-		public static bool lightsUseColorTemperature { get; set; }
-		public static bool useScriptableRenderPipelineBatching { get; set; }
-		public static TransparencySortMode transparencySortMode { get; set; }
-		public static Vector3 transparencySortAxis { get; set; } = Vector3.forward;
-	}
-
-	public sealed class SortingGroup : Behaviour
-	{
-		public int sortingOrder { get; set; }
-		public int sortingLayerID { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-	}
 }

@@ -161,21 +161,4 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class TerrainCollider : Collider
-	{
-		public TerrainData terrainData { get; set; }
-
-		internal override void LocalBox(out Vector3 c, out Vector3 half)
-		{
-			if (terrainData == null)
-			{
-				c = Vector3.zero;
-				half = Vector3.zero;
-				return;
-			}
-			Bounds b = terrainData.bounds;
-			c = b.center;
-			half = b.extents;
-		}
-	}
 }

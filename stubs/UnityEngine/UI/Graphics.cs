@@ -438,18 +438,6 @@ namespace UnityEngine.UI
 			Radial360
 		}
 
-		public enum OriginHorizontal
-		{
-			Left,
-			Right
-		}
-
-		public enum OriginVertical
-		{
-			Bottom,
-			Top
-		}
-
 		[SerializeField]
 		private Sprite m_Sprite;
 

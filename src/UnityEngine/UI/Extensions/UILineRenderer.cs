@@ -10,8 +10,6 @@ namespace UnityEngine.UI.Extensions
 	{
 		[SerializeField]
 		private Vector2[] points = Array.Empty<Vector2>();
-		[SerializeField]
-		private float lineThickness = 2f;
 
 		public Vector2[] Points
 		{
@@ -23,16 +21,6 @@ namespace UnityEngine.UI.Extensions
 					return;
 				}
 				points = value ?? Array.Empty<Vector2>();
-				SetVerticesDirty();
-			}
-		}
-
-		public float LineThickness
-		{
-			get => lineThickness;
-			set
-			{
-				lineThickness = value;
 				SetVerticesDirty();
 			}
 		}
