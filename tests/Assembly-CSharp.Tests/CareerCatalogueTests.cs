@@ -1,0 +1,30 @@
+using System.Linq;
+using Configuration;
+using UnityEngine;
+using Xunit;
+
+[Collection("Engine")]
+public class CareerCatalogueTests
+{
+	[Fact]
+	public void TheShippedCatalogueHoldsProductsContainersToolsAndCareerRecipes()
+	{
+		Career2Kitchen.Start();
+		CommonConfiguration common = Game.Configurations.Common;
+
+		Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7 }, common.Products.AllProducts.Select(p => p.id).OrderBy(id => id));
+		Assert.Contains(common.Products.AllProducts, p => p.type == ProductType.Liquid);
+		Assert.Contains(common.Products.AllProducts, p => p.type == ProductType.Spice);
+		Assert.Equal(3, common.Recipes.GetRecipesByContentID("base").Count);
+		Assert.Equal(2f, common.Prices.GetPrice(1, AssetBundleType.PRODUCTS));
+		Assert.NotNull(Game.AssetBundles.LoadAsset<GameObject>(AssetBundleType.PRODUCTS, "1").GetComponent<Product>());
+		Assert.NotNull(Game.AssetBundles.LoadAsset<GameObject>(AssetBundleType.PARTS, "1").GetComponent<ProductPart>());
+		Assert.NotNull(Game.AssetBundles.LoadAsset<GameObject>(AssetBundleType.CONTAINERS, "101").GetComponent<Container>());
+		Assert.NotNull(Game.AssetBundles.LoadAsset<GameObject>(AssetBundleType.TOOLS, "201").GetComponent<KnifeBetter>());
+		Recipe recipe = common.Recipes.FindRecipe(1);
+		Assert.Equal(2, recipe.components.Count);
+		Assert.Equal(40f, recipe.Profit);
+		Assert.IsType<RecipesComponentData.FryAction>(recipe.components[0].data.actions[1]);
+		Assert.Equal(8, Game.AssetBundles.LoadAsset<GameObject>(AssetBundleType.PARTS, "1").GetComponent<MeshFilter>().sharedMesh.vertexCount);
+	}
+}
