@@ -1,4 +1,4 @@
-// Stand-in for Rewired: InputMapper listens for the next pressed element and binds it; with no devices, tests feed the press.
+// Stand-in for Rewired: InputMapper listens for the next element pressed in UnityEngine.Input on the map's controller and binds it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,6 +18,7 @@ namespace Rewired
 		public int elementIdentifierId;
 		public string elementIdentifierName;
 		public KeyCode keyboardKey;
+		public Pole axisPole;
 	}
 
 	public class ControllerElementIdentifier
@@ -109,6 +110,9 @@ namespace Rewired
 		}
 
 		private Context context;
+		private float startTime;
+		private readonly Dictionary<KeyCode, float> modifierHeldSince = new Dictionary<KeyCode, float>();
+		private static readonly KeyCode[] modifierKeys = { KeyCode.LeftShift, KeyCode.RightShift, KeyCode.LeftControl, KeyCode.RightControl, KeyCode.LeftAlt, KeyCode.RightAlt, KeyCode.LeftCommand, KeyCode.RightCommand };
 
 		public Options options { get; set; } = new Options();
 
@@ -129,7 +133,13 @@ namespace Rewired
 			{
 				return false;
 			}
+			if (context == null)
+			{
+				EngineLoop.OnUpdate += Poll;
+			}
 			context = mappingContext;
+			startTime = Time.unscaledTime;
+			modifierHeldSince.Clear();
 			return true;
 		}
 
@@ -140,6 +150,7 @@ namespace Rewired
 				return;
 			}
 			context = null;
+			EngineLoop.OnUpdate -= Poll;
 			StoppedEvent?.Invoke(new StoppedEventData { inputMapper = this });
 		}
 
@@ -150,17 +161,78 @@ namespace Rewired
 			ConflictFoundEvent = null;
 		}
 
-		/// <summary>
-		/// Stand-in only: the element pressed while listening. It is checked by isElementAllowedCallback;
-		/// bindings of the same element in the player's maps of that controller type are conflicts, which go to
-		/// ConflictFoundEvent for a response; otherwise (or on Replace/Add) the binding is made and the mapper stops.
-		/// </summary>
-		public void SimulateInput(ControllerPollingInfo info)
+		/// <summary>Each frame while listening: stops at the timeout (0: none), else maps the first element pressed on the map's controller.</summary>
+		private void Poll()
 		{
-			if (context == null)
+			Controller controller = context == null ? null : context.controllerMap.controller;
+			if (context != null && options.timeout > 0f && Time.unscaledTime - startTime >= options.timeout)
+			{
+				Stop();
+			}
+			if (context == null || controller == null)
 			{
 				return;
 			}
+			foreach (ControllerElement element in ControllerElement.Of(controller.type))
+			{
+				float value = element.Value(controller);
+				if (Pressed(controller, element, value))
+				{
+					Map(new ControllerPollingInfo
+					{
+						success = true,
+						playerId = Owner(context.controllerMap).id,
+						controllerId = controller.id,
+						controllerType = controller.type,
+						elementType = element.type,
+						elementIndex = element.id,
+						elementIdentifierId = element.id,
+						elementIdentifierName = element.name,
+						keyboardKey = controller.type == ControllerType.Keyboard ? element.key : KeyCode.None,
+						axisPole = value < 0f ? Pole.Negative : Pole.Positive
+					});
+					return;
+				}
+			}
+		}
+
+		/// <summary>An axis pushed past half way, a button pressed this frame; a modifier key alone only when allowed and held long enough.</summary>
+		private bool Pressed(Controller controller, ControllerElement element, float value)
+		{
+			if (element.type == ControllerElementType.Axis)
+			{
+				bool ignored = controller.type == ControllerType.Mouse && (element.id == 0 && options.ignoreMouseXAxis || element.id == 1 && options.ignoreMouseYAxis);
+				return !ignored && Mathf.Abs(value) >= 0.5f;
+			}
+			if (controller.type != ControllerType.Keyboard || Array.IndexOf(modifierKeys, element.key) < 0)
+			{
+				return element.PressedThisFrame(controller);
+			}
+			float since;
+			if (!options.allowKeyboardModifierKeyAsPrimary || value == 0f)
+			{
+				modifierHeldSince.Remove(element.key);
+				return false;
+			}
+			if (!modifierHeldSince.TryGetValue(element.key, out since))
+			{
+				modifierHeldSince[element.key] = since = Time.unscaledTime;
+			}
+			return Time.unscaledTime - since >= options.holdDurationToMapKeyboardModifierKeyAsPrimary;
+		}
+
+		private static Player Owner(ControllerMap map)
+		{
+			return ReInput.players.AllPlayers.FirstOrDefault(p => p.controllers.maps.GetAllMaps().Contains(map)) ?? ReInput.players.GetPlayer(0);
+		}
+
+		/// <summary>
+		/// The element is checked by isElementAllowedCallback; bindings of the same element in the player's maps of
+		/// that controller type and map category (any layout) are conflicts, which go to ConflictFoundEvent for a
+		/// response; otherwise (or on Replace/Add) the binding is made and the mapper stops.
+		/// </summary>
+		private void Map(ControllerPollingInfo info)
+		{
 			if (options.isElementAllowedCallback != null && !options.isElementAllowedCallback(info))
 			{
 				return;
@@ -172,7 +244,7 @@ namespace Rewired
 			Context current = context;
 			InputAction action = ReInput.mapping.GetAction(current.actionId);
 			ControllerElementType elementType = info.elementType;
-			AxisRange range = elementType == ControllerElementType.Axis && current.actionRange == AxisRange.Full ? AxisRange.Full : AxisRange.Positive;
+			AxisRange range = elementType != ControllerElementType.Axis ? AxisRange.Positive : current.actionRange == AxisRange.Full ? AxisRange.Full : info.axisPole == Pole.Negative ? AxisRange.Negative : AxisRange.Positive;
 			Pole contribution = current.actionRange == AxisRange.Negative ? Pole.Negative : Pole.Positive;
 			ElementAssignmentConflictCheck assignment = new ElementAssignmentConflictCheck
 			{
@@ -187,8 +259,7 @@ namespace Rewired
 			List<ElementAssignmentConflictInfo> conflicts = new List<ElementAssignmentConflictInfo>();
 			if (options.checkForConflicts)
 			{
-				Player owner = ReInput.players.AllPlayers.FirstOrDefault(p => p.controllers.maps.GetAllMaps().Contains(current.controllerMap)) ?? ReInput.players.GetPlayer(0);
-				foreach (ControllerMap map in owner.controllers.maps.GetAllMaps(current.controllerMap.controllerType))
+				foreach (ControllerMap map in Owner(current.controllerMap).controllers.maps.GetAllMaps(current.controllerMap.controllerType).Where(m => m.categoryId == current.controllerMap.categoryId))
 				{
 					foreach (ActionElementMap element in map.AllMaps)
 					{
@@ -196,7 +267,7 @@ namespace Rewired
 						{
 							continue;
 						}
-						if (elementType == ControllerElementType.Axis && element.axisRange != AxisRange.Full && range != AxisRange.Full && element.axisContribution != contribution)
+						if (elementType == ControllerElementType.Axis && element.axisRange != AxisRange.Full && range != AxisRange.Full && element.axisRange != range)
 						{
 							continue;
 						}

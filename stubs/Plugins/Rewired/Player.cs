@@ -1,4 +1,4 @@
-// Stand-in for Rewired: a player's action values (set by tests), its controllers and its controller maps.
+// Stand-in for Rewired: a player reads its actions through its enabled controller maps from UnityEngine.Input; its controllers and maps.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -9,17 +9,16 @@ using UnityEngine;
 namespace Rewired
 {
 	/// <summary>
-	/// A player. Buttons read false and axes 0 until a test sets them with SetButtonValue/SetAxisValue;
-	/// "down" and "up" hold for the first frame that reads the change.
+	/// A player. An action's value is the sum of the elements bound to it in the player's enabled maps (a button
+	/// counts 1 while held); "down" and "up" hold for the first frame that reads the change.
 	/// </summary>
 	public class Player
 	{
 		private sealed class ActionState
 		{
+			public int frame = -1;
 			public float value;
 			public float previousValue;
-			public int changeFrame = int.MinValue;
-			public bool changePending;
 			public float pressTime;
 			public bool timedPressReported;
 		}
@@ -46,24 +45,45 @@ namespace Rewired
 
 		private ActionState State(string actionName, InputActionType type)
 		{
-			ReInput.mapping.Require(actionName, type);
+			InputAction action = ReInput.mapping.Require(actionName, type);
 			ActionState state;
 			if (!states.TryGetValue(actionName ?? string.Empty, out state))
 			{
 				state = new ActionState();
 				states[actionName ?? string.Empty] = state;
 			}
-			if (state.changePending)
+			if (state.frame != Time.frameCount)
 			{
-				state.changePending = false;
-				state.changeFrame = Time.frameCount;
+				state.previousValue = state.value;
+				state.frame = Time.frameCount;
 			}
+			float value = action == null ? 0f : Value(action.id, false);
+			if (state.value == 0f && value != 0f)
+			{
+				state.pressTime = Time.unscaledTime;
+				state.timedPressReported = false;
+			}
+			state.value = value;
 			return state;
 		}
 
-		private bool ChangedThisFrame(ActionState state)
+		/// <summary>The sum of the bound elements in the enabled maps of connected controllers; with sensitivity, axes are scaled by the input behaviour.</summary>
+		private float Value(int actionId, bool sensitivity)
 		{
-			return state.changeFrame == Time.frameCount;
+			float sum = 0f;
+			foreach (ControllerMap map in controllers.maps.GetAllMaps())
+			{
+				Controller controller = map.controller;
+				if (!map.enabled || controller == null || !controller.enabled)
+				{
+					continue;
+				}
+				foreach (ActionElementMap element in map.ElementMapsWithAction(actionId))
+				{
+					sum += element.Value(controller) * (sensitivity ? controllers.maps.Sensitivity(element) : 1f);
+				}
+			}
+			return sum;
 		}
 
 		public bool GetButton(string actionName)
@@ -74,13 +94,13 @@ namespace Rewired
 		public bool GetButtonDown(string actionName)
 		{
 			ActionState state = State(actionName, InputActionType.Button);
-			return ChangedThisFrame(state) && state.value != 0f && state.previousValue == 0f;
+			return state.value != 0f && state.previousValue == 0f;
 		}
 
 		public bool GetButtonUp(string actionName)
 		{
 			ActionState state = State(actionName, InputActionType.Button);
-			return ChangedThisFrame(state) && state.value == 0f && state.previousValue != 0f;
+			return state.value == 0f && state.previousValue != 0f;
 		}
 
 		/// <summary>True once, on the first read after the button has been held for the given seconds.</summary>
@@ -97,7 +117,9 @@ namespace Rewired
 
 		public float GetAxis(string actionName)
 		{
-			return State(actionName, InputActionType.Axis).value;
+			State(actionName, InputActionType.Axis);
+			InputAction action = ReInput.mapping.GetAction(actionName);
+			return action == null ? 0f : Value(action.id, true);
 		}
 
 		public float GetAxisRaw(string actionName)
@@ -105,49 +127,15 @@ namespace Rewired
 			return State(actionName, InputActionType.Axis).value;
 		}
 
-		/// <summary>The value before the last change while that change is in its frame, otherwise the value.</summary>
+		/// <summary>The value at the last frame before this one that read the action.</summary>
 		public float GetAxisPrev(string actionName)
 		{
-			ActionState state = State(actionName, InputActionType.Axis);
-			return ChangedThisFrame(state) ? state.previousValue : state.value;
+			return State(actionName, InputActionType.Axis).previousValue;
 		}
 
 		public float GetAxisRawPrev(string actionName)
 		{
 			return GetAxisPrev(actionName);
-		}
-
-		/// <summary>Stand-in only: presses or releases a button action (from the given controller).</summary>
-		public void SetButtonValue(string actionName, bool pressed, ControllerType from = ControllerType.Keyboard)
-		{
-			SetValue(actionName, pressed ? 1f : 0f, InputActionType.Button, from);
-		}
-
-		/// <summary>Stand-in only: sets an axis action (from the given controller).</summary>
-		public void SetAxisValue(string actionName, float value, ControllerType from = ControllerType.Keyboard)
-		{
-			SetValue(actionName, Mathf.Clamp(value, -1f, 1f), InputActionType.Axis, from);
-		}
-
-		private void SetValue(string actionName, float value, InputActionType type, ControllerType from)
-		{
-			ActionState state = State(actionName, type);
-			if (state.value == value)
-			{
-				return;
-			}
-			state.previousValue = state.value;
-			state.value = value;
-			state.changePending = true;
-			if (state.previousValue == 0f && value != 0f)
-			{
-				state.pressTime = Time.unscaledTime;
-				state.timedPressReported = false;
-			}
-			if (value != 0f)
-			{
-				controllers.lastActive = from == ControllerType.Joystick ? controllers.Joysticks.FirstOrDefault() : ReInput.FindController(from, 0);
-			}
 		}
 
 		public sealed class ControllerHelper
@@ -188,10 +176,19 @@ namespace Rewired
 				return ReInput.FindController(controllerType, controllerId);
 			}
 
-			/// <summary>The controller that gave the last input; null before any input.</summary>
+			/// <summary>The controller that gave the last input (an element held or an axis off zero); null before any input.</summary>
 			public Controller GetLastActiveController()
 			{
+				if (lastActive == null || !lastActive.isConnected || !IsActive(lastActive))
+				{
+					lastActive = ReInput.joysticks.Cast<Controller>().Concat(new Controller[] { ReInput.mouse, ReInput.keyboard }).FirstOrDefault(IsActive) ?? lastActive;
+				}
 				return lastActive != null && lastActive.isConnected ? lastActive : null;
+			}
+
+			private static bool IsActive(Controller controller)
+			{
+				return ControllerElement.Of(controller.type).Any(e => e.Value(controller) != 0f);
 			}
 
 			public T GetLastActiveController<T>() where T : Controller
@@ -216,6 +213,41 @@ namespace Rewired
 			public IList<InputBehavior> InputBehaviors
 			{
 				get { return behaviors; }
+			}
+
+			internal float Sensitivity(ActionElementMap element)
+			{
+				if (element.elementType != ControllerElementType.Axis)
+				{
+					return 1f;
+				}
+				switch (element.controllerMap.controllerType)
+				{
+					case ControllerType.Mouse:
+						return element.elementIdentifierId < 2 ? behaviors[0].mouseXYAxisSensitivity : behaviors[0].mouseOtherAxisSensitivity;
+					case ControllerType.Joystick:
+						return behaviors[0].joystickAxisSensitivity;
+					default:
+						return behaviors[0].customControllerAxisSensitivity;
+				}
+			}
+
+			/// <summary>Adds the maps of the input configuration's "playerMaps" for this controller's type.</summary>
+			internal void AddStartMaps(Controller controller)
+			{
+				foreach (string xml in ReInput.mapping.startMaps)
+				{
+					ControllerMap map = ControllerMap.FromXml(xml);
+					if (map != null && map.controllerType == controller.type)
+					{
+						AddMapFromXml(controller.type, controller.id, xml);
+					}
+				}
+			}
+
+			internal void RemoveMaps(Controller controller)
+			{
+				mapList.RemoveAll(m => m.controllerType == controller.type && m.controllerId == controller.id);
 			}
 
 			public IEnumerable<ControllerMap> GetAllMaps()
@@ -458,12 +490,15 @@ namespace Rewired
 					InputActionType type = Enum<ControllerElementType>(e, "elementType") == ControllerElementType.Axis ? InputActionType.Axis : InputActionType.Button;
 					actionId = ReInput.mapping.Require(actionName, type).id;
 				}
+				ControllerElement element = e.Attribute("keyboardKey") != null && map.controllerType == ControllerType.Keyboard
+					? ControllerElement.Find(ControllerType.Keyboard, (int)Enum<KeyCode>(e, "keyboardKey"))
+					: e.Attribute("elementIdentifierName") != null ? ControllerElement.Find(map.controllerType, (string)e.Attribute("elementIdentifierName")) : ControllerElement.Find(map.controllerType, Int(e, "elementIdentifierId"));
 				map.AddElementMap(new ActionElementMap
 				{
 					actionId = actionId,
-					elementType = Enum<ControllerElementType>(e, "elementType"),
-					elementIdentifierId = Int(e, "elementIdentifierId"),
-					elementIdentifierName = (string)e.Attribute("elementIdentifierName"),
+					elementType = element != null ? element.type : Enum<ControllerElementType>(e, "elementType"),
+					elementIdentifierId = element != null ? element.id : Int(e, "elementIdentifierId"),
+					elementIdentifierName = element != null ? element.name : (string)e.Attribute("elementIdentifierName"),
 					axisRange = Enum<AxisRange>(e, "axisRange"),
 					axisContribution = Enum<Pole>(e, "axisContribution"),
 					keyCode = Enum<KeyCode>(e, "keyboardKey"),
@@ -508,6 +543,24 @@ namespace Rewired
 		public KeyCode keyCode { get; internal set; }
 
 		public bool invert { get; internal set; }
+
+		/// <summary>The element's input as this binding gives it to the action: a half-axis range keeps that half,
+		/// invert flips it, a negative contribution pushes the action down.</summary>
+		internal float Value(Controller controller)
+		{
+			ControllerElement element = ControllerElement.Find(controllerMap.controllerType, elementIdentifierId);
+			float value = element == null ? 0f : element.Value(controller);
+			bool fullAxis = elementType == ControllerElementType.Axis && axisRange == AxisRange.Full;
+			if (elementType == ControllerElementType.Axis && !fullAxis)
+			{
+				value = Mathf.Max(axisRange == AxisRange.Positive ? value : -value, 0f);
+			}
+			if (invert)
+			{
+				value = -value;
+			}
+			return !fullAxis && axisContribution == Pole.Negative ? -value : value;
+		}
 
 		public string actionDescriptiveName
 		{

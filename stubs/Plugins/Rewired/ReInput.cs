@@ -1,9 +1,10 @@
-// Stand-in for Rewired: players, actions, layouts and controllers; no devices are connected, input comes from test setters.
+// Stand-in for Rewired: players, actions, layouts and controllers; keyboard, mouse and pads are read from UnityEngine.Input, pads are plugged in by a test's call.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 namespace Rewired
@@ -98,6 +99,86 @@ namespace Rewired
 		public ControllerType controllerType { get; private set; }
 	}
 
+	/// <summary>
+	/// An element of a controller and what drives it in UnityEngine.Input. Keyboard: one button per KeyCode
+	/// (id = the KeyCode's value). Mouse: axes 0-2 ("Mouse X", "Mouse Y", "Mouse ScrollWheel"), buttons 3-7
+	/// (Mouse0-Mouse4). Joystick: axes 0-5 read from the axis of the element's name ("Left Stick X"...), buttons
+	/// 6-19 (JoystickButton0-13, or JoystickNButton0-13 for the Nth connected pad).
+	/// </summary>
+	internal sealed class ControllerElement
+	{
+		internal static readonly List<ControllerElement> keyboard = Enum.GetValues(typeof(KeyCode)).Cast<KeyCode>()
+			.Where(k => k > KeyCode.None && k < KeyCode.Mouse0).Distinct().Select(k => Button((int)k, KeyName(k), k)).ToList();
+		internal static readonly List<ControllerElement> mouse = new List<ControllerElement>
+		{
+			Axis(0, "Mouse Horizontal", "Mouse X"), Axis(1, "Mouse Vertical", "Mouse Y"), Axis(2, "Mouse Wheel", "Mouse ScrollWheel"),
+			Button(3, "Left Mouse Button", KeyCode.Mouse0), Button(4, "Right Mouse Button", KeyCode.Mouse1), Button(5, "Mouse Button 3", KeyCode.Mouse2),
+			Button(6, "Mouse Button 4", KeyCode.Mouse3), Button(7, "Mouse Button 5", KeyCode.Mouse4)
+		};
+		internal static readonly List<ControllerElement> joystick = new[] { "Left Stick X", "Left Stick Y", "Right Stick X", "Right Stick Y", "Left Trigger", "Right Trigger" }
+			.Select((name, i) => Axis(i, name, name))
+			.Concat(new[] { "A", "B", "X", "Y", "Left Shoulder", "Right Shoulder", "Back", "Start", "Left Stick Button", "Right Stick Button", "D-Pad Up", "D-Pad Down", "D-Pad Left", "D-Pad Right" }
+			.Select((name, i) => Button(6 + i, name, KeyCode.JoystickButton0 + i))).ToList();
+
+		public int id;
+		public string name;
+		public ControllerElementType type;
+		public KeyCode key;
+		public string axis;
+
+		private static ControllerElement Axis(int id, string name, string axis)
+		{
+			return new ControllerElement { id = id, name = name, type = ControllerElementType.Axis, axis = axis };
+		}
+
+		private static ControllerElement Button(int id, string name, KeyCode key)
+		{
+			return new ControllerElement { id = id, name = name, type = ControllerElementType.Button, key = key };
+		}
+
+		private static string KeyName(KeyCode key)
+		{
+			string name = key.ToString();
+			return name.StartsWith("Alpha") ? name.Substring(5) : Regex.Replace(name, "(?<=[a-z])(?=[A-Z0-9])", " ");
+		}
+
+		internal static List<ControllerElement> Of(ControllerType type)
+		{
+			return type == ControllerType.Keyboard ? keyboard : type == ControllerType.Mouse ? mouse : type == ControllerType.Joystick ? joystick : new List<ControllerElement>();
+		}
+
+		internal static ControllerElement Find(ControllerType type, int id)
+		{
+			return Of(type).FirstOrDefault(e => e.id == id);
+		}
+
+		internal static ControllerElement Find(ControllerType type, string name)
+		{
+			return Of(type).FirstOrDefault(e => e.name == name);
+		}
+
+		private KeyCode KeyOf(Controller controller)
+		{
+			int index = controller is Joystick ? ReInput.joysticks.IndexOf((Joystick)controller) : -1;
+			return index >= 0 && index < 8 ? KeyCode.Joystick1Button0 + index * 20 + (key - KeyCode.JoystickButton0) : key;
+		}
+
+		/// <summary>The axis value, or 1 while the button is held.</summary>
+		internal float Value(Controller controller)
+		{
+			if (type == ControllerElementType.Axis)
+			{
+				return Input.GetAxisRaw(axis);
+			}
+			return Input.GetKey(key) || controller is Joystick && Input.GetKey(KeyOf(controller)) ? 1f : 0f;
+		}
+
+		internal bool PressedThisFrame(Controller controller)
+		{
+			return Input.GetKeyDown(key) || controller is Joystick && Input.GetKeyDown(KeyOf(controller));
+		}
+	}
+
 	/// <summary>A device. Keyboard and mouse always exist; joysticks only when a test connects one.</summary>
 	public class Controller
 	{
@@ -149,11 +230,12 @@ namespace Rewired
 	}
 
 	/// <summary>
-	/// The entry point. The input configuration (actions, map categories, layouts) is read from
-	/// Resources/Rewired/InputManager.json when present:
+	/// The entry point. The input configuration (actions, map categories, layouts, the maps every player starts
+	/// with) is read from Resources/Rewired/InputManager.json when present:
 	/// { "actions": [ { "id", "name", "type": "Axis"|"Button", "descriptiveName", "positiveDescriptiveName",
-	/// "negativeDescriptiveName", "categoryId" } ], "mapCategories": [ { "id", "name" } ],
-	/// "layouts": { "Keyboard": [ { "id", "name" } ], "Mouse": [...], "Joystick": [...] } }.
+	/// "negativeDescriptiveName", "categoryId" } ], "mapCategories": [ { "id", "name", "userAssignable" } ],
+	/// "layouts": { "Keyboard": [ { "id", "name" } ], "Mouse": [...], "Joystick": [...] },
+	/// "playerMaps": [ "Resources path of a map in ControllerMap.ToXmlString's format", ... ] }.
 	/// Layout "Default" (0) and map category "Default" (0) always exist. An action a player reads by a name
 	/// the file does not list is added then, with the type of that read. A reset of the player loop forgets
 	/// players, maps and joysticks.
@@ -197,6 +279,35 @@ namespace Rewired
 			get { return dataStore ?? (dataStore = new UserDataStore()); }
 		}
 
+		/// <summary>Stand-in only: plugs in a pad; each player gets its start maps for it and the maps saved for pads, then ControllerConnectedEvent is raised.</summary>
+		public static Joystick ConnectJoystick(string name, Guid hardwareTypeGuid)
+		{
+			Joystick joystick = new Joystick { id = nextJoystickId++, name = name, hardwareName = name, type = ControllerType.Joystick, hardwareTypeGuid = hardwareTypeGuid };
+			joysticks.Add(joystick);
+			foreach (Player player in players.AllPlayers)
+			{
+				player.controllers.maps.AddStartMaps(joystick);
+			}
+			userDataStore.LoadJoystickMaps(joystick);
+			ControllerConnectedEvent?.Invoke(new ControllerStatusChangedEventArgs(name, joystick.id, ControllerType.Joystick));
+			return joystick;
+		}
+
+		/// <summary>Stand-in only: unplugs a pad; its maps are dropped and ControllerDisconnectedEvent is raised.</summary>
+		public static void DisconnectJoystick(Joystick joystick)
+		{
+			if (!joysticks.Remove(joystick))
+			{
+				return;
+			}
+			joystick.isConnected = false;
+			foreach (Player player in players.AllPlayers)
+			{
+				player.controllers.maps.RemoveMaps(joystick);
+			}
+			ControllerDisconnectedEvent?.Invoke(new ControllerStatusChangedEventArgs(joystick.name, joystick.id, ControllerType.Joystick));
+		}
+
 		/// <summary>Stand-in only: forgets players, actions, layouts, joysticks and the loaded configuration.</summary>
 		public static void Reset()
 		{
@@ -229,7 +340,10 @@ namespace Rewired
 			internal PlayerHelper()
 			{
 				SystemPlayer = new Player(9999999, "SYSTEM");
-				players.Add(new Player(0, "Player0"));
+				Player player = new Player(0, "Player0");
+				players.Add(player);
+				player.controllers.maps.AddStartMaps(keyboard);
+				player.controllers.maps.AddStartMaps(mouse);
 			}
 
 			public Player SystemPlayer { get; private set; }
@@ -259,6 +373,7 @@ namespace Rewired
 			private readonly List<InputAction> actions = new List<InputAction>();
 			private readonly List<InputMapCategory> categories = new List<InputMapCategory>();
 			private readonly Dictionary<ControllerType, List<InputLayout>> layouts = new Dictionary<ControllerType, List<InputLayout>>();
+			internal readonly List<string> startMaps = new List<string>();
 
 			internal MappingHelper()
 			{
@@ -382,7 +497,9 @@ namespace Rewired
 						foreach (JsonElement c in list.EnumerateArray())
 						{
 							string name = Text(c, "name", null);
-							categories.Add(new InputMapCategory { id = Number(c, "id", categories.Count), name = name, descriptiveName = Text(c, "descriptiveName", name) });
+							JsonElement assignable;
+							categories.Add(new InputMapCategory { id = Number(c, "id", categories.Count), name = name, descriptiveName = Text(c, "descriptiveName", name),
+								userAssignable = !c.TryGetProperty("userAssignable", out assignable) || assignable.ValueKind != JsonValueKind.False });
 						}
 					}
 					if (root.TryGetProperty("layouts", out list))
@@ -398,6 +515,17 @@ namespace Rewired
 							{
 								string name = Text(l, "name", null);
 								Layouts(type).Add(new InputLayout { id = Number(l, "id", Layouts(type).Count), name = name, descriptiveName = Text(l, "descriptiveName", name) });
+							}
+						}
+					}
+					if (root.TryGetProperty("playerMaps", out list))
+					{
+						foreach (JsonElement m in list.EnumerateArray())
+						{
+							TextAsset map = Resources.Load<TextAsset>(m.GetString());
+							if (map != null)
+							{
+								startMaps.Add(map.text);
 							}
 						}
 					}
@@ -418,10 +546,11 @@ namespace Rewired
 		}
 	}
 
-	/// <summary>Saves the players' maps to PlayerPrefs and loads them back.</summary>
+	/// <summary>Saves the players' maps to PlayerPrefs and loads them back; saved pad maps wait for a pad to be plugged in.</summary>
 	public class UserDataStore
 	{
 		private const string PrefsKey = "RewiredUserData";
+		private readonly List<string> joystickParts = new List<string>();
 
 		public void Save()
 		{
@@ -432,6 +561,10 @@ namespace Rewired
 				{
 					parts.Add(player.id + "|" + map.controllerId + "|" + map.ToXmlString());
 				}
+			}
+			if (ReInput.joysticks.Count == 0)
+			{
+				parts.AddRange(joystickParts);
 			}
 			PlayerPrefs.SetString(PrefsKey, string.Join("\u001e", parts));
 			PlayerPrefs.Save();
@@ -449,6 +582,7 @@ namespace Rewired
 			{
 				player.controllers.maps.ClearAllMaps(false);
 			}
+			joystickParts.Clear();
 			foreach (string part in saved.Split('\u001e'))
 			{
 				string[] fields = part.Split(new[] { '|' }, 3);
@@ -459,10 +593,21 @@ namespace Rewired
 					continue;
 				}
 				Player player = ReInput.players.GetPlayer(playerId);
-				if (player != null)
+				if (player != null && !player.controllers.maps.AddMapFromXml(controllerId, fields[2]) && ControllerMap.FromXml(fields[2])?.controllerType == ControllerType.Joystick)
 				{
-					player.controllers.maps.AddMapFromXml(controllerId, fields[2]);
+					joystickParts.Add(part);
 				}
+			}
+		}
+
+		internal void LoadJoystickMaps(Joystick joystick)
+		{
+			foreach (string part in joystickParts)
+			{
+				string[] fields = part.Split(new[] { '|' }, 3);
+				int playerId;
+				Player player = int.TryParse(fields[0], out playerId) ? ReInput.players.GetPlayer(playerId) : null;
+				player?.controllers.maps.AddMapFromXml(ControllerType.Joystick, joystick.id, fields[2]);
 			}
 		}
 	}
