@@ -9,12 +9,8 @@ namespace Rewired
 	/// <summary>The element a listening InputMapper received.</summary>
 	public struct ControllerPollingInfo
 	{
-		public bool success;
-		public int playerId;
-		public int controllerId;
 		public ControllerType controllerType;
 		public ControllerElementType elementType;
-		public int elementIndex;
 		public int elementIdentifierId;
 		public string elementIdentifierName;
 		public KeyCode keyboardKey;
@@ -180,12 +176,8 @@ namespace Rewired
 				{
 					Map(new ControllerPollingInfo
 					{
-						success = true,
-						playerId = Owner(context.controllerMap).id,
-						controllerId = controller.id,
 						controllerType = controller.type,
 						elementType = element.type,
-						elementIndex = element.id,
 						elementIdentifierId = element.id,
 						elementIdentifierName = element.name,
 						keyboardKey = controller.type == ControllerType.Keyboard ? element.key : KeyCode.None,
