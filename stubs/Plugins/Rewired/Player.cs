@@ -141,7 +141,8 @@ namespace Rewired
 		public sealed class ControllerHelper
 		{
 			private readonly Player player;
-			internal Controller lastActive;
+			private Controller lastActive;
+			private int polledFrame = -1;
 
 			internal ControllerHelper(Player player)
 			{
@@ -176,13 +177,14 @@ namespace Rewired
 				return ReInput.FindController(controllerType, controllerId);
 			}
 
-			/// <summary>The controller that gave the last input (an element held or an axis off zero); null before any input.</summary>
+			/// <summary>The controller that gave the last input (an element held or an axis off zero, looked at once a frame); null before any input.</summary>
 			public Controller GetLastActiveController()
 			{
-				if (lastActive == null || !lastActive.isConnected || !IsActive(lastActive))
+				if (polledFrame != Time.frameCount && (lastActive == null || !lastActive.isConnected || !IsActive(lastActive)))
 				{
 					lastActive = ReInput.joysticks.Cast<Controller>().Concat(new Controller[] { ReInput.mouse, ReInput.keyboard }).FirstOrDefault(IsActive) ?? lastActive;
 				}
+				polledFrame = Time.frameCount;
 				return lastActive != null && lastActive.isConnected ? lastActive : null;
 			}
 
