@@ -433,7 +433,8 @@ namespace Rewired
 		/// <summary>
 		/// &lt;ControllerMap controllerType categoryId layoutId sourceMapId name&gt; with one
 		/// &lt;ActionElementMap actionId actionName elementType elementIdentifierId elementIdentifierName
-		/// axisRange axisContribution keyboardKey invert/&gt; per binding.
+		/// axisRange axisContribution keyboardKey invert/&gt; per binding. Read back, the action may be given by
+		/// actionName alone and the element by keyboardKey (keyboard) or elementIdentifierName alone.
 		/// </summary>
 		public string ToXmlString()
 		{
