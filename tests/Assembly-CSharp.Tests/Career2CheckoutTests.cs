@@ -8,74 +8,108 @@ using Xunit;
 [Collection("Engine")]
 public class Career2CheckoutTests
 {
-	private const int Soup = 501;
-	private const int Pebble = 77;
+	private const int ChickenWithTomato = 1;
+	private const int SaltedBoiledPotatoes = 2;
+	private const int Tomato = 1;
+	private const int ChickenBreast = 3;
+	private const int Plate = 100;
+	private const int FryingPan = 101;
 
-	// The recipes configuration holds no career recipes here: the kitchen's recipe templates are
-	// given the one order the test serves, once the recipes manager has read the configuration.
-	private static Recipe Order(PlayerStats stats, float minutesTaken)
+	// A part of a shipped product, made as a bought product makes it (Product.CreateCoroutine).
+	private static ProductPart Part(int id)
 	{
-		RecipesManager recipes = RecipesManager.Me;
-		Assert.True(EngineLoop.StepUntil(() => recipes.Recipes != null, 60));
-		var recipe = ScriptableObject.CreateInstance<Recipe>();
-		JsonUtility.FromJsonOverwrite("{\"_id\":" + Soup + ",\"profit\":40,\"baseFameGain\":10,\"cookingPointsGained\":4,\"expAddQualityThreshold\":2,\"estimatedTimeOverride\":120}", recipe);
-		recipe.recipeModifiers = new RecipeModifiers();
-		recipe.currentTime = minutesTaken;
-		recipes.Recipes.Add(recipe);
-		recipes.currentRecipes.Add(recipe);
-		return recipe;
+		ProductGroup group = ProductsManager.Me.GetProductGroup(id);
+		ProductPart part = Object.Instantiate(Game.AssetBundles.LoadAsset<GameObject>(AssetBundleType.PARTS, id.ToString())).GetComponent<ProductPart>();
+		part.stats = group.stats.CloneToPartStats(id, group.type, group.stats.quantity);
+		return part;
+	}
+
+	private static Container Utensil(int id)
+	{
+		return Game.KitchenServices.ObjectsFactory.CreateContainer(id, Vector3.zero, Vector3.one, Quaternion.identity);
+	}
+
+	// Put down in the container: its contents trigger attaches what lands at its spawn point.
+	private static void Put(Container container, ProductPart part)
+	{
+		container.MainSpawnPoint.RegisterMovable(part);
+		Assert.True(container.MovableAttached(part));
+	}
+
+	private static Recipe Order(int id)
+	{
+		return RecipesManager.Me.StartRecipe(RecipesManager.Me.GetRecipeTemplate(id), -1, false);
 	}
 
 	[Fact]
-	public void AServedDishIsScoredPaidAndRecordedAndItsOrderLeavesTheKitchen()
+	public void AFriedAndACutProductServedOnAPlateArePaidAtTheRecipesPriceWithScoreFameAndExperience()
 	{
-		PlayerStats stats = Career2Kitchen.Start();
-		stats.fame = 100;
-		float cash = stats.Cash;
-		int points = stats.cookingPoints;
-		Recipe recipe = Order(stats, 30f);
-		Container plate = new GameObject("plate").AddComponent<Container>();
-		plate.virtualProductPartStats.Add(new ProductPartStats { productID = Pebble, quantity = 50f });
+		CareerScene.Play();
+		PlayerStats stats = PlayerStats.Me;
+		Recipe order = Order(ChickenWithTomato);
+		order.currentTime = 60f;
+		Container plate = Utensil(Plate);
 
-		RecipeScoreData score = RecipesManager.Me.EndRecipe(recipe, false, plate);
+		// The chicken breast is fried in the pan until it is done through.
+		Container pan = Utensil(FryingPan);
+		ProductPart chicken = Part(ChickenBreast);
+		Put(pan, chicken);
+		for (int i = 0; i < 200 && chicken.stats.thermalGoodness.GetAverageValue(GoodnesType.ThermalFrying) < 100f; i++)
+		{
+			chicken.GainHeat(1000f, GoodnesType.ThermalFrying, false);
+		}
+		chicken.stats.temperature = 60f;
+		Put(plate, chicken);
+
+		// The tomato is cut in four slices of about 30 g.
+		ProductPart tomato = Part(Tomato);
+		EngineLoop.Step(2);
+		var slices = new List<ProductPart>();
+		List<ProductPart> halves = tomato.KnifeCut(tomato.Sliceable.GetPlaneInLocalSpace(tomato.transform.position, Vector3.right));
+		EngineLoop.Step(2);
+		foreach (ProductPart half in halves)
+		{
+			slices.AddRange(half.KnifeCut(half.Sliceable.GetPlaneInLocalSpace(half.transform.TransformPoint(half.GetComponent<MeshFilter>().sharedMesh.bounds.center), Vector3.right)));
+		}
+		Assert.Equal(4, slices.Count);
+		slices.ForEach(s => Put(plate, s));
+
+		float cash = stats.Cash;
+		int fame = stats.fame;
+		RecipeScoreData score = RecipesManager.Me.EndRecipe(order, false, plate);
 		score.Process();
 
-		// Nothing the recipe asks for is on the plate: only the time served counts (weight 0.2 of 1).
-		Assert.Equal(new[] { Pebble }, score.mistakes.unwantedProductsIDs);
-		Assert.Equal(Constants.Me.GetPenalty(1f, false), score.QuantityPenalty);
-		Assert.Equal(1f, score.realizationScore);
-		Assert.Equal(0.2f, score.finalScore, 4);
-		Assert.Equal(2, score.stars);
-		Assert.Equal(40f, score.profit);
-		Assert.Equal(cash + 40f + score.containerCost, stats.Cash);
-		Assert.Equal(40f, stats.DailyCash[PlayerStats.CashType.PROFIT]);
-		// Two stars lose fame: fameAdd[2] of fame level 0 is -3, times the recipe's base fame gain.
-		Assert.Equal(70, stats.fame);
-		Assert.Equal(points + 4, stats.cookingPoints);
-		Assert.DoesNotContain(recipe, RecipesManager.Me.currentRecipes);
-		Assert.Equal(RecipeTimeStage.ENDED, recipe.timeStage);
+		Assert.Empty(score.mistakes.unwantedProductsIDs);
+		Assert.True(score.stars >= 7);
+		Assert.Equal(40f, score.dishIncome);
+		Assert.Equal(stats.GetRecipeTip(40f, score.stars, null, Constants.Me.GetFameLevelInfo(0)), score.tip);
+		Assert.Equal(cash + 40f + score.tip + score.containerCost, stats.Cash);
+		Assert.Equal(fame + stats.GetFameDelta(order, score.stars), stats.fame);
+		Assert.True(stats.fame > fame);
 		RecipeHistory history = stats.recipesHistory.Last();
-		Assert.Equal(Soup, history.ID);
-		Assert.Equal(2, history.stars);
-		Assert.False(history.failed);
+		Assert.Equal(ChickenWithTomato, history.ID);
+		// Two stars or more earn the recipe's experience (4), counted into the day's experience.
+		Assert.Equal(4, history.expDelta);
+		Assert.DoesNotContain(order, RecipesManager.Me.currentRecipes);
 	}
 
 	[Fact]
 	public void AFailedOrderEarnsNothingAndLosesTheMostFame()
 	{
-		PlayerStats stats = Career2Kitchen.Start();
+		CareerScene.Play();
+		PlayerStats stats = PlayerStats.Me;
 		stats.fame = 100;
 		float cash = stats.Cash;
-		Recipe recipe = Order(stats, 30f);
+		Recipe order = Order(SaltedBoiledPotatoes);
 
-		RecipeScoreData score = RecipesManager.Me.EndRecipe(recipe, true);
+		RecipeScoreData score = RecipesManager.Me.EndRecipe(order, true);
 		score.Process();
 
 		Assert.Equal(0, score.stars);
 		Assert.Equal(0f, score.profit);
 		Assert.Equal(cash, stats.Cash);
-		// fameAdd[0] of fame level 0 is -5, times the recipe's base fame gain.
-		Assert.Equal(50, stats.fame);
+		// fameAdd[0] of fame level 0 is -5, times the recipe's base fame gain of 8.
+		Assert.Equal(60, stats.fame);
 		Assert.True(stats.recipesHistory.Last().failed);
 	}
 }
