@@ -187,7 +187,7 @@ public class FirstPlayTutorial : MonoBehaviour, ISaveable
                 Game.KitchenServices.KitchenInput.PlayerMovementEnabled = true;
             }), () =>
             {
-                Game.SaveLoadManager.Save("FD_" + CurrentPlayCount + "_" + CurrentClass.ID, "\\FD");
+                Game.SaveLoadManager.Save("FD_" + CurrentPlayCount + "_" + CurrentClass.ID, "/FD");
                 Game.SaveLoadManager.QuickSave();
                 QuestsPanel.Me.ResetPanel(CurrentClass.PhaseDescriptionID);
                 newClass.Begin();

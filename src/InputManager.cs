@@ -735,8 +735,8 @@ public class InputManager : IInitializable
             {
                 var xdoc = XDocument.Parse(controllerMap.ToXmlString());
 
-                // The path is built with backslash separators under the user's Personal folder.
-                var targetDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Maps\\";
+                // The maps go to a Maps folder under the user's Personal folder.
+                var targetDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Maps") + Path.DirectorySeparatorChar;
 
                 if (!Directory.Exists(targetDirectory))
                 {

@@ -494,10 +494,10 @@ public class PhotoModeEffects : Singleton<PhotoModeEffects>
 		// JPEG quality is 90. Only UnauthorizedAccessException is caught; other IO errors reach
 		// the caller.
 		byte[] array = tex.EncodeToJPG(90);
-		string path = Game.Saves.BaseGameDataDirectory + "\\Screenshots";
+		string path = Path.Combine(Game.Saves.BaseGameDataDirectory, "Screenshots");
 		string fileName = prefix + "screen." + DateTime.Now.ToString("yyyy-MM-dd.HH-mm-ss-ff");
 		Game.SaveLoadManager.CreateDirectoryIfNotExist(path);
-		string text = path + "\\" + fileName + Game.SaveLoadManager.ScreenshotExtension;
+		string text = Path.Combine(path, fileName + Game.SaveLoadManager.ScreenshotExtension);
 		Debug.Log("SCREENSHOT SAVED TO " + text);
 		try
 		{

@@ -217,7 +217,7 @@ public class PizzaTutorialController : TemporalSingleton<PizzaTutorialController
 		try
 		{
 			// Example: play count 3 and phase ID 2 give the save name "PT_3_2".
-			Game.SaveLoadManager.Save($"PT_{this.CurrentPlayCount}_{this.CurrentPhase.ID}", "\\PT");
+			Game.SaveLoadManager.Save($"PT_{this.CurrentPlayCount}_{this.CurrentPhase.ID}", "/PT");
 			Game.SaveLoadManager.QuickSave();
 		}
 		catch (Exception e)

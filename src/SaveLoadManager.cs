@@ -161,7 +161,7 @@ public class SaveLoadManager : ISaveLoadManager, IInitializable
 
         if (fileName != realSaveName)
         {
-            RemoveSaveFile(Game.Saves.SavePath + "\\" + fileName);
+            RemoveSaveFile(Game.Saves.SavePath + "/" + fileName);
         }
 
         CookingSave cs = GetSave(false);
@@ -195,14 +195,14 @@ public class SaveLoadManager : ISaveLoadManager, IInitializable
 			Debug.LogException(e);
 		}
 
-		WriteZip(Game.Saves.SavePath + additionalPath + "\\" + realSaveName + saveFileExtension, SaveInternal(cs), cs);
+		WriteZip(Game.Saves.SavePath + additionalPath + "/" + realSaveName + saveFileExtension, SaveInternal(cs), cs);
         SaveSheet();
 
         screenshotForSave = null;
         try
         {
             screenshotForSave = PhotoModeEffects.RenderMainCameraToTexture2DWithResolution((int) ScreenshotSaveSize.x, (int) ScreenshotSaveSize.y, FpsCamera.Me.normalCamera, FpsCamera.Me.uiCamera);
-            PhotoModeEffects.SaveScreenshotToPath(screenshotForSave, Game.Saves.SavePath + additionalPath + "\\" + realSaveName + screenshotExtension);
+            PhotoModeEffects.SaveScreenshotToPath(screenshotForSave, Game.Saves.SavePath + additionalPath + "/" + realSaveName + screenshotExtension);
         }
         catch (NullReferenceException e)
         {
@@ -244,14 +244,14 @@ public class SaveLoadManager : ISaveLoadManager, IInitializable
 
     public string CopySave(string fromPath, string copyName)
     {
-        string destPath = Game.Saves.SavePath + "\\" + copyName;
+        string destPath = Game.Saves.SavePath + "/" + copyName;
         if (fromPath.Contains(Game.SaveLoadManager.SaveFileExtension))
         {
             fromPath = Path.ChangeExtension(fromPath, null);
         }
 
         File.Copy(fromPath + Game.SaveLoadManager.SaveFileExtension, destPath + Game.SaveLoadManager.SaveFileExtension, true);
-        File.Copy(fromPath + Game.SaveLoadManager.ScreenshotExtension, Game.Saves.SavePath + "\\" + copyName + Game.SaveLoadManager.ScreenshotExtension, true);
+        File.Copy(fromPath + Game.SaveLoadManager.ScreenshotExtension, Game.Saves.SavePath + "/" + copyName + Game.SaveLoadManager.ScreenshotExtension, true);
 
         if (Sheet == null)
             LoadSheet();
@@ -277,7 +277,7 @@ public class SaveLoadManager : ISaveLoadManager, IInitializable
     public void SaveObjects(string fileName, string content)
     {
         CreateDirectoryIfNotExist(Game.Saves.SavePath);
-        using (StreamWriter sw = new StreamWriter(Game.Saves.SavePath + "\\" + fileName + saveFileExtension))
+        using (StreamWriter sw = new StreamWriter(Game.Saves.SavePath + "/" + fileName + saveFileExtension))
         {
             sw.WriteLine(content);
         }
@@ -412,7 +412,7 @@ public class SaveLoadManager : ISaveLoadManager, IInitializable
 
     public void SaveSheet()
     {
-        string file = Game.Saves.SavePath + "\\" + sheetFileName;
+        string file = Game.Saves.SavePath + "/" + sheetFileName;
         if (Sheet == null) LoadSheet();
         string json = JsonConvert.SerializeObject(Sheet, Formatting.Indented, settings);
         File.WriteAllText(file, json);
@@ -420,7 +420,7 @@ public class SaveLoadManager : ISaveLoadManager, IInitializable
 
     public SaveSheet LoadSheet()
     {
-        string file = Game.Saves.SavePath + "\\" + sheetFileName;
+        string file = Game.Saves.SavePath + "/" + sheetFileName;
         if (File.Exists(file))
         {
             try
@@ -586,7 +586,7 @@ public class SaveLoadManager : ISaveLoadManager, IInitializable
     {
         if (SaveFileExists(fileName))
         {
-            using (StreamReader sr = new StreamReader(Game.Saves.SavePath + "\\" + fileName + saveFileExtension))
+            using (StreamReader sr = new StreamReader(Game.Saves.SavePath + "/" + fileName + saveFileExtension))
             {
                 T save = JsonConvert.DeserializeObject<T>(sr.ReadToEnd(), settings);
                 return save;

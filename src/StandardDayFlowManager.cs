@@ -239,7 +239,7 @@ public class StandardDayFlowManager : DayFlowManager
 			{
 				menuService.RequeueIntercomMessages();
 
-                Game.SaveLoadManager.RemoveSaveFile(Game.Saves.SavePath + "\\" + TutorialFile);
+                Game.SaveLoadManager.RemoveSaveFile(Game.Saves.SavePath + "/" + TutorialFile);
 			}
         }
 

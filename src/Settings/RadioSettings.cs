@@ -41,7 +41,7 @@ namespace Settings
 		{
 			get
 			{
-				return Game.Saves.BaseGameDataDirectory + "\\Music";
+				return Game.Saves.BaseGameDataDirectory + "/Music";
 			}
 		}
 
@@ -49,7 +49,7 @@ namespace Settings
 		{
 			get
 			{
-				return Game.Saves.BaseGameDataDirectory + "\\RadioStreamsPaths.txt";
+				return Game.Saves.BaseGameDataDirectory + "/RadioStreamsPaths.txt";
 			}
 		}
 

@@ -295,12 +295,12 @@ namespace Shelter.Tutorial
                 string id = string.Concat("ST_", CurrentPlayCount, "_", CurrentPhaseID);
                 // A checkpoint that already exists is never overwritten, so a replayed phase keeps
                 // its first save.
-                if (Game.SaveLoadManager.SaveExists(id, "\\ST"))
+                if (Game.SaveLoadManager.SaveExists(id, "/ST"))
                 {
                     return;
                 }
                 
-                Game.SaveLoadManager.Save(id, "\\ST");
+                Game.SaveLoadManager.Save(id, "/ST");
                 Game.SaveLoadManager.QuickSave();
             }
             catch (Exception e)

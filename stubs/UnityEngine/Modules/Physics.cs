@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: physics components keep their settings, queries (rays, sweeps, overlaps) are computed for real against the enabled colliders' shapes; nothing is simulated.
+// Stand-in for the Unity engine: physics components keep their settings, queries (rays, sweeps, overlaps) are computed for real against the enabled colliders' shapes; nothing is simulated,
+// but overlapping colliders get the trigger and collision messages each fixed step (PhysicsMessages.cs).
 using System;
 using System.Collections.Generic;
 
@@ -226,7 +227,7 @@ namespace UnityEngine
 		}
 	}
 
-	/// Built by tests (nothing simulates collisions): the other collider with its contacts.
+	/// What OnCollisionEnter/Stay/Exit receive (PhysicsMessages): the other collider with its contacts.
 	public class Collision
 	{
 		private readonly ContactPoint[] contactPoints;
@@ -504,6 +505,12 @@ namespace UnityEngine
 		private static readonly List<Collider> registry = new List<Collider>();
 		private bool isEnabled = true;
 		private PhysicMaterial ownMaterial;
+
+		static Collider()
+		{
+			EngineLoop.OnFixedUpdate += PhysicsMessages.Step;
+			EngineLoop.OnReset += PhysicsMessages.Clear;
+		}
 
 		public Collider()
 		{
@@ -1578,7 +1585,7 @@ namespace UnityEngine
 		{
 		}
 
-		private static long PairKey(Collider a, Collider b)
+		internal static long PairKey(Collider a, Collider b)
 		{
 			long x = a.GetInstanceID();
 			long y = b.GetInstanceID();
