@@ -1,0 +1,61 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Heat and fire reach the game's handlers through the engine's trigger messages alone: the test
+/// places the objects and steps the engine loop; it sends no message itself.
+/// </summary>
+[Collection("Engine")]
+public class CareerStoveAndFireTests
+{
+	private static HeatTrigger Flame(Vector3 position, float radius)
+	{
+		var flame = new GameObject("Flame");
+		flame.transform.position = position;
+		var trigger = flame.AddComponent<SphereCollider>();
+		trigger.radius = radius;
+		trigger.isTrigger = true;
+		var heat = flame.AddComponent<HeatTrigger>();
+		heat.constHeat = 100f;
+		return heat;
+	}
+
+	[Fact]
+	public void AnAreaSetOnFireByAFlameGoesOutWhenTheExtinguishersSprayReachesIt()
+	{
+		Career2Kitchen.Start();
+		new GameObject("TickTock").AddComponent<TickTock>();
+		new GameObject("Fire").AddComponent<FireManager>();
+		HeatTrigger flame = Flame(Vector3.zero, 0.3f);
+		flame.fire = true;
+		flame.CanSetFire = true;
+		// A kitchen towel on the burner: a body whose thermal area can catch fire.
+		var towel = new GameObject("Towel");
+		towel.transform.position = new Vector3(0f, 0.2f, 0f);
+		towel.AddComponent<Rigidbody>();
+		towel.AddComponent<BoxCollider>().isTrigger = true;
+		var area = towel.AddComponent<ThermalAreaChecker>();
+		area.Init(new ThermalGoodness().CreateArea(false), null);
+		// The extinguisher's spray, off until it is pressed; it is aimed at the towel.
+		var extinguisher = new GameObject("Extinguisher");
+		extinguisher.transform.position = new Vector3(0f, 0.2f, 0.6f);
+		var spray = new GameObject("StopFire");
+		spray.transform.SetParent(extinguisher.transform, false);
+		var sprayBox = spray.AddComponent<BoxCollider>();
+		sprayBox.isTrigger = true;
+		sprayBox.size = new Vector3(0.5f, 0.5f, 1f);
+		var sprinkler = spray.AddComponent<FireSprinkler>();
+		sprinkler.particles = spray.AddComponent<ParticleSystem>();
+		sprinkler.DeactivateSprinkler();
+		EngineLoop.Step(3);
+
+		Assert.True(area.Active);
+		Assert.Same(flame, area.currentHeatTrigger);
+
+		sprinkler.ActivateSprinkler();
+		EngineLoop.Step(3);
+
+		Assert.False(area.Active);
+		Assert.Null(area.currentHeatTrigger);
+	}
+}
