@@ -21,6 +21,34 @@ public class CareerStoveAndFireTests
 	}
 
 	[Fact]
+	public void AProductInAPanOnALitBurnerFriesThroughTheHeatTriggersAndStopsWhenThePanIsLifted()
+	{
+		CareerScene.Play();
+		// A lit burner of the stove, under the shipped frying pan; the chicken breast lies in the pan.
+		HeatTrigger burner = Flame(Vector3.zero, 0.05f);
+		Container pan = Game.KitchenServices.ObjectsFactory.CreateContainer(101, new Vector3(0f, 0.06f, 0f), Vector3.one, Quaternion.identity);
+		Product chicken = ProductsManager.Me.CreateProduct(3, new Vector3(2f, 0f, 0f), Vector3.one);
+		var part = (ProductPart)chicken.InstantiateTemplate();
+		part.transform.position = new Vector3(0f, 0.1f + part.PhysicsController.myContainsTrigger.bounds.extents.y, 0f);
+		part.transform.SetParent(pan.transform, true);
+		float roomTemperature = part.PhysicsController.Temperature;
+
+		Assert.True(EngineLoop.StepUntil(() => part.stats.thermalGoodness.GetAverageValue(GoodnesType.ThermalFrying) > 0f, 600));
+		Assert.Same(burner, pan.CurrentHeatTrigger);
+		Assert.Same(pan.OwnHeatTrigger, part.PhysicsController.CurrentHeatTrigger);
+		Assert.True(part.PhysicsController.Temperature > roomTemperature);
+
+		pan.transform.position = new Vector3(0f, 1f, 0f);
+		EngineLoop.Step(3);
+		float fried = part.stats.thermalGoodness.GetAverageValue(GoodnesType.ThermalFrying);
+		EngineLoop.Step(180);
+
+		Assert.Null(pan.CurrentHeatTrigger);
+		Assert.Empty(burner.Attached);
+		Assert.Equal(fried, part.stats.thermalGoodness.GetAverageValue(GoodnesType.ThermalFrying));
+	}
+
+	[Fact]
 	public void AnAreaSetOnFireByAFlameGoesOutWhenTheExtinguishersSprayReachesIt()
 	{
 		Career2Kitchen.Start();

@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using CS.GUI;
+using UnityEngine;
+using UnityEngine.UI;
+using WI;
+using Xunit;
+
+[Collection("Engine")]
+public class CareerSaveFolderTests
+{
+	[Fact]
+	public void ACareerSavedByTheGameIsListedAndContinuedWithItsCashAndFameAndAPhotoGoesToTheScreenshotsFolder()
+	{
+		string home = Environment.GetEnvironmentVariable("HOME");
+		string folder = Path.Combine(Path.GetTempPath(), "career-saves-" + Guid.NewGuid().ToString("N"));
+		// The game keeps its saves and photos under the documents folder of the user's home.
+		Directory.CreateDirectory(Path.Combine(folder, "Documents"));
+		Environment.SetEnvironmentVariable("HOME", folder);
+		try
+		{
+			CareerScene.Play();
+			PlayerStats.Me.ForceSetCash(777f);
+			PlayerStats.Me.ChangeFame(55);
+			int fame = PlayerStats.Me.fame;
+
+			Game.SaveLoadManager.Save("second");
+
+			Assert.True(Game.SaveLoadManager.SaveExists("second"));
+			string saved = Assert.Single(Game.SaveLoadManager.GetSaveFiles());
+			Assert.Equal(Path.Combine(Game.Saves.SavePath, "second" + Game.SaveLoadManager.SaveFileExtension), saved);
+
+			// The main menu's continue card points its button at the last save.
+			PlayerStats.Me.ForceSetCash(1f);
+			bool loaded = false;
+			GameManager.Me.SaveLoaded += () => loaded = true;
+			var continueButton = new GameObject("Continue").AddComponent<Button>();
+			CareerScene.Make<LastSaveLoader>("LastSave", ("saveImage", new GameObject("Image").AddComponent<Image>()),
+				("saveName", new GameObject("Name").AddComponent<AutoLocalizedText>()), ("saveDate", new GameObject("Date").AddComponent<AutoLocalizedText>()),
+				("gameMode", new GameObject("Mode").AddComponent<AutoLocalizedText>()), ("continueButton", continueButton));
+			continueButton.onClick.Invoke();
+
+			Assert.True(EngineLoop.StepUntil(() => loaded, 2000));
+			Assert.Equal(777f, PlayerStats.Me.Cash);
+			Assert.Equal(fame, PlayerStats.Me.fame);
+
+			string photo = PhotoModeEffects.SaveScreenshot(new Texture2D(16, 9), "");
+
+			Assert.Equal(Path.Combine(Game.Saves.BaseGameDataDirectory, "Screenshots"), Path.GetDirectoryName(photo));
+			Assert.True(File.Exists(photo));
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("HOME", home);
+			Directory.Delete(folder, true);
+		}
+	}
+}
