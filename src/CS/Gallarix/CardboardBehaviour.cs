@@ -95,7 +95,7 @@ namespace CS.Gallarix
                 // Only items that are actually moving count; items tagged as thrown by a cardboard
                 // are skipped.
                 if (iMovable.PhysicsController.MoveRigidbody.velocity.magnitude > 0.01f &&
-                    iMovable.gameObject.GetComponent<GallarixCardboardThrownMovable>() == null)
+                    iMovable.gameObject.GetComponent<SuperhotCardboardThrownMovable>() == null)
                 {
                     if (!duringDissolve)
                     {
@@ -142,7 +142,7 @@ namespace CS.Gallarix
 
                 product.ProductPartSpawned += (pp) =>
                 {
-                    pp.gameObject.AddComponent<GallarixCardboardThrownMovable>().Initialize(penaltyOnPlayerHit);
+                    pp.gameObject.AddComponent<SuperhotCardboardThrownMovable>().Initialize(penaltyOnPlayerHit);
                     // Aims from the spawn point towards the player's hand spawn point at the
                     // moment the part spawns.
                     var dir = Player.Me.HandSpawnPoint.transform.position - throwFromSpawnpoint.transform.position;

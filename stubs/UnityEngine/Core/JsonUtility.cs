@@ -178,6 +178,10 @@ namespace UnityEngine
 				contract.DefaultCreator = hasCtor ? () => Activator.CreateInstance(t, true) : () => RuntimeHelpers.GetUninitializedObject(t);
 				contract.DefaultCreatorNonPublic = false;
 			}
+			if (typeof(ISerializationCallbackReceiver).IsAssignableFrom(objectType))
+			{
+				contract.OnDeserializedCallbacks.Add((o, context) => ((ISerializationCallbackReceiver)o).OnAfterDeserialize());
+			}
 			return contract;
 		}
 
