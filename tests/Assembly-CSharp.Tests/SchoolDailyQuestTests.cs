@@ -18,13 +18,9 @@ public class SchoolDailyQuestTests
 		Assert.Equal(0, Program.Main());
 	}
 
-	private static DailyQuest Quest(string id, string type)
+	private static DailyQuest Quest(string id)
 	{
-		var quest = ScriptableObject.CreateInstance<DailyQuest>();
-		quest.ID = id;
-		quest.questType = "CS.DailyQuests." + type;
-		quest.Rewards = new DailyQuestReward { Experience = 10, Money = 50 };
-		return quest;
+		return Game.Configurations.Common.DailyQuests.DailyQuestsDictionary.Values.SelectMany(q => q).First(q => q.ID == id);
 	}
 
 	// The game loads the player's stats from a Resources asset named "player" that does not ship
@@ -37,24 +33,20 @@ public class SchoolDailyQuestTests
 		return player;
 	}
 
-	private static DailyQuestsManager NewManager(params DailyQuestsPack[] packs)
+	private static DailyQuestsManager NewManager()
 	{
 		StartGame();
 		var manager = new DailyQuestsManager();
 		manager.Initialize(null);
-		var dictionary = new DailyQuestsPackDictionary();
-		dictionary.DailyQuestsPerFameLevel = packs.ToList();
-		dictionary.OnAfterDeserialize();
-		typeof(DailyQuestsManager).GetField("dailyQuestsDictionary", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, dictionary);
 		return manager;
 	}
 
 	[Fact]
 	public void FameQuestCompletesOnTheDaysFameAndKeepFameQuestFailsForGoodOnALoss()
 	{
-		var gain = Quest("gain", "GetSomeFameQuest");
-		var keep = Quest("keep", "DontLooseFameQuest");
-		var manager = NewManager(new DailyQuestsPack { FameLevel = 1, DailyQuests = new List<DailyQuest> { gain, keep } });
+		var manager = NewManager();
+		var gain = Quest("GetSomeFame");
+		var keep = Quest("DontLoseFame");
 		var player = NewPlayer(1);
 		manager.StartQuest(gain);
 		manager.StartQuest(keep);
@@ -83,50 +75,44 @@ public class SchoolDailyQuestTests
 	[Fact]
 	public void QuestsOfTheDayAreDrawnFromTheFameLevelWithoutRepeatsAndWithoutYesterdaysOnes()
 	{
-		var a = Quest("a", "GetSomeFameQuest");
-		var b = Quest("b", "EarnSomeMoneyQuest");
-		var c = Quest("c", "DontLooseFameQuest");
-		var high = Quest("high", "GetSomeFameQuest");
-		var manager = NewManager(
-			new DailyQuestsPack { FameLevel = 2, DailyQuests = new List<DailyQuest> { a, b, c } },
-			new DailyQuestsPack { FameLevel = 3, DailyQuests = new List<DailyQuest> { high, a } });
-		NewPlayer(2);
+		var manager = NewManager();
+		NewPlayer(1);
+		var levelOne = manager.QuestsForFameLevel(1);
+		var levelTwo = manager.QuestsForFameLevel(2);
 
 		manager.PrepareQuests(2);
 		var first = manager.CurrentQuestsRead.Select(q => q.DailyQuestData).ToList();
 		Assert.Equal(2, first.Distinct().Count());
-		Assert.DoesNotContain(high, first);
+		Assert.All(first, q => Assert.Contains(q, levelOne));
 
 		manager.ClearQuests();
 		Assert.False(manager.HasQuests);
-		manager.PrepareQuests(1);
-		var second = manager.CurrentQuestsRead.Single().DailyQuestData;
-		Assert.Equal(new[] { a, b, c }.Except(first).Single(), second);
+		manager.PrepareQuests(2);
+		var second = manager.CurrentQuestsRead.Select(q => q.DailyQuestData).ToList();
+		Assert.Equal(levelOne.Except(first).OrderBy(q => q.ID), second.OrderBy(q => q.ID));
 
-		Assert.Equal(new[] { a, b, c, high }, manager.QuestsForFameLevelCumulative(3));
-		Assert.Equal(new[] { a, b, c }, manager.QuestsForFameLevelCumulative(2));
+		Assert.Equal(levelOne.Union(levelTwo).OrderBy(q => q.ID), manager.QuestsForFameLevelCumulative(2).OrderBy(q => q.ID));
+		Assert.Equal(levelOne.OrderBy(q => q.ID), manager.QuestsForFameLevelCumulative(1).OrderBy(q => q.ID));
 	}
 
 	[Fact]
 	public void LoadedQuestsComeBackWithTheirDoneState()
 	{
-		var a = Quest("a", "GetSomeFameQuest");
-		var high = Quest("high", "EarnSomeMoneyQuest");
-		var manager = NewManager(
-			new DailyQuestsPack { FameLevel = 1, DailyQuests = new List<DailyQuest> { a } },
-			new DailyQuestsPack { FameLevel = 4, DailyQuests = new List<DailyQuest> { high } });
+		var manager = NewManager();
+		var a = Quest("GetSomeFame");
+		var high = Quest("CookingPoints");
 		NewPlayer(1);
 
 		manager.LoadQuests(new List<DailyQuestsManager.DailyQuestsManagerSave.QuestSave>
 		{
-			new DailyQuestsManager.DailyQuestsManagerSave.QuestSave { ID = "high", done = true },
-			new DailyQuestsManager.DailyQuestsManagerSave.QuestSave { ID = "a", done = false },
+			new DailyQuestsManager.DailyQuestsManagerSave.QuestSave { ID = "CookingPoints", done = true },
+			new DailyQuestsManager.DailyQuestsManagerSave.QuestSave { ID = "GetSomeFame", done = false },
 		});
 
 		Assert.Equal(2, manager.CurrentQuestsRead.Count);
 		var restoredA = manager.CurrentQuestsRead.Single(q => q.DailyQuestData == a);
 		var restoredHigh = manager.CurrentQuestsRead.Single(q => q.DailyQuestData == high);
-		Assert.IsType<EarnSomeMoneyQuest>(restoredHigh);
+		Assert.IsType<GetCookingPointsQuest>(restoredHigh);
 		Assert.True(restoredHigh.Completed);
 		Assert.False(restoredA.Completed);
 	}

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: UnityEngine.Analytics records nothing and answers Ok.
+// Stand-in for the Unity engine: UnityEngine.Analytics keeps the custom events in memory (nothing is sent) and answers Ok.
 using System.Collections.Generic;
 
 namespace UnityEngine.Analytics
@@ -22,6 +22,9 @@ namespace UnityEngine.Analytics
 		public static bool deviceStatsEnabled { get; set; }
 		public static bool initializeOnStartup { get; set; } = true;
 
+		// Stand-in only: the custom events sent so far, in order, with their data.
+		public static List<KeyValuePair<string, IDictionary<string, object>>> SentEvents { get; } = new List<KeyValuePair<string, IDictionary<string, object>>>();
+
 		public static AnalyticsResult CustomEvent(string customEventName)
 		{
 			return CustomEvent(customEventName, (IDictionary<string, object>)null);
@@ -33,6 +36,7 @@ namespace UnityEngine.Analytics
 			{
 				return AnalyticsResult.InvalidData;
 			}
+			SentEvents.Add(new KeyValuePair<string, IDictionary<string, object>>(customEventName, eventData));
 			return AnalyticsResult.Ok;
 		}
 

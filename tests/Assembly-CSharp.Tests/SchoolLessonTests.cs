@@ -1,0 +1,61 @@
+using System.Reflection;
+using CS.CookingSchool;
+using UnityEngine;
+using Xunit;
+
+[Collection("Engine")]
+public class SchoolLessonTests
+{
+	private static GameObject Child(GameObject parent, string name)
+	{
+		var child = new GameObject(name);
+		child.transform.SetParent(parent.transform);
+		return child;
+	}
+
+	// A lesson as the kitchen scene holds it: one task a step, each waiting for its flag.
+	private static CookSchoolClass Lesson(int id, params GameObject[] flags)
+	{
+		var root = new GameObject("lesson " + id);
+		root.SetActive(false);
+		foreach (var flag in flags)
+		{
+			var task = Child(root, "task " + flag.name);
+			var condition = Child(task, "condition").AddComponent<CSTFCGameObjectsActive>();
+			SpecialModeScene.Set(condition, "objectsToBeActive", new[] { flag });
+			SpecialModeScene.Set(condition, "objectsToBeInactive", new GameObject[0]);
+			SpecialModeScene.Set(condition, "textIds", new string[0]);
+			task.AddComponent<CookSchoolTask>();
+		}
+		var lesson = root.AddComponent<CookSchoolClass>();
+		lesson.id = id;
+		return lesson;
+	}
+
+	[Fact]
+	public void ALessonStartedFromTheSchoolMenuLoadsTheKitchenRunsItsTasksAndReachesItsEnd()
+	{
+		var cut = new GameObject("onion cut");
+		var served = new GameObject("dish served");
+		SpecialModeScene.Start(() =>
+		{
+			cut.SetActive(false);
+			served.SetActive(false);
+			var school = SpecialModeScene.Add<CookSchoolManager>("Cook school");
+			SpecialModeScene.Set(school, "classes", new[] { Lesson(1, cut, served), Lesson(2, served) });
+		});
+
+		CookSchoolManager.StartLesson(1);
+		Assert.True(EngineLoop.StepUntil(() => CookSchoolManager.Active, 600));
+		Assert.Equal(GameState.CookingSchool, GameManager.Me.GameState);
+		CookSchoolClass lesson = CookSchoolManager.Me.CurrentClass;
+		Assert.Equal(1, lesson.id);
+		Assert.Equal("task onion cut", lesson.CurrentTask.name);
+
+		cut.SetActive(true);
+		EngineLoop.Step(30);
+		Assert.Equal("task dish served", lesson.CurrentTask.name);
+		served.SetActive(true);
+		Assert.True(EngineLoop.StepUntil(() => lesson.Finished, 60));
+	}
+}
