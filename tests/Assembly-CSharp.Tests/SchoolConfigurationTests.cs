@@ -1,8 +1,5 @@
-using System.Collections.Generic;
 using System.Linq;
 using Configuration;
-using CS.DailyQuests;
-using Pizza;
 using UnityEngine;
 using Xunit;
 
@@ -18,54 +15,38 @@ public class SchoolConfigurationTests
 		Assert.Equal(0, Program.Main());
 	}
 
-	private static PizzaSlicedProductsConfigurationNode SlicedNode(float timeMultiplier, int productId, int slicedId)
-	{
-		var node = ScriptableObject.CreateInstance<PizzaSlicedProductsConfigurationNode>();
-		JsonUtility.FromJsonOverwrite(
-			"{\"cuttingVolumePointsTimeMultipler\":" + timeMultiplier + "," +
-			"\"slicedProductsDefinition\":[{\"productID\":" + productId + ",\"slicedProductData\":[{\"productID\":" + slicedId + "}]}]}", node);
-		return node;
-	}
-
 	[Fact]
-	public void SubsystemMergesListsFromEveryNodeAndCopiesSingleValuesFromTheFirst()
+	public void RecipesOfEveryShippedRecipesNodeAreMergedAndGroupedByTheirContent()
 	{
 		StartGame();
-		var nodes = new List<IConfigurationNode>
-		{
-			SlicedNode(2f, 10, 11),
-			ScriptableObject.CreateInstance<DailyQuestsConfigurationNode>(),
-			SlicedNode(5f, 20, 21),
-		};
-		var pizza = new PizzaConfiguration(new ConfigurationNodesCollection(nodes));
-		nodes.Clear();
-		bool initialized = false;
+		RecipesConfiguration recipes = Game.Configurations.Common.Recipes;
 
-		pizza.Initialize(() => initialized = true);
-		Assert.True(EngineLoop.StepUntil(() => initialized, 10));
-
-		Assert.True(pizza.Initialized);
-		Assert.Equal(new[] { 10, 20 }, pizza.SlicedProducts.ReadOnlySlicedProductsCollection.Select(p => p.ProductID));
-		Assert.Equal(2f, pizza.SlicedProducts.CuttingVolumePointsTimeMultipler);
-		Assert.True(pizza.SlicedProducts.TryFindProductDefinition(21, out SlicedProductDefinition owner));
-		Assert.Equal(20, owner.ProductID);
-		Assert.False(pizza.SlicedProducts.TryFindProductDefinition(10, out _));
+		var career = recipes.GetRecipesByContentID("base").Select(r => r.ID).ToList();
+		Assert.NotEmpty(career);
+		Assert.Equal(new[] { 5001, 5002 }, recipes.GetRecipesByContentID("superhot").Select(r => r.ID).OrderBy(id => id));
+		Assert.Equal(new[] { 5101, 5102 }, recipes.GetRecipesByContentID("pelnelor").Select(r => r.ID).OrderBy(id => id));
+		Assert.Equal(career.Concat(new[] { 5101, 5102 }).OrderBy(id => id), recipes.GetRecipesByContentID(new System.Collections.Generic.List<string> { "base", "pelnelor", "base" }).Select(r => r.ID).OrderBy(id => id));
+		Assert.Equal(career.Concat(new[] { 5001, 5002, 5101, 5102 }).OrderBy(id => id), recipes.AllRecipes.Select(r => r.ID).OrderBy(id => id));
+		Assert.Equal("pelnelor", recipes.GetContentId(5101));
+		Assert.Equal(string.Empty, recipes.GetContentId(4242));
+		Assert.Equal("recipe_package_christmas", recipes.GetRecipePackageLocalizationKey(Recipes.RecipePackage.Christmas));
+		Assert.Equal(string.Empty, recipes.GetRecipePackageLocalizationKey(Recipes.RecipePackage.BBQ));
 	}
 
 	[Fact]
 	public void NodeLookupsMatchSubtypesInLoadOrderAndIgnoreANullType()
 	{
-		var first = ScriptableObject.CreateInstance<PizzaSlicedProductsConfigurationNode>();
-		var quests = ScriptableObject.CreateInstance<DailyQuestsConfigurationNode>();
-		var second = ScriptableObject.CreateInstance<PizzaSlicedProductsConfigurationNode>();
-		var collection = new ConfigurationNodesCollection(new List<IConfigurationNode> { first, quests, second });
+		StartGame();
+		ConfigurationNodesCollection collection = Game.Configurations.ConfigurationNodesCollection;
 
-		Assert.Same(first, collection.GetNode<PizzaSlicedProductsConfigurationNode>());
-		Assert.Same(quests, collection.GetNode(typeof(DailyQuestsConfigurationNode)));
-		Assert.Equal(new object[] { first, quests, second }, collection.GetNodes(typeof(ScriptableObjectConfigurationNode)));
-		Assert.Equal(new[] { first, second }, collection.GetNodes<PizzaSlicedProductsConfigurationNode>());
+		var recipeNodes = collection.GetNodes<RecipesConfigurationNode>();
+		Assert.Equal(new[] { "base", "pelnelor", "superhot" }, recipeNodes.Select(n => n.ContentID).OrderBy(id => id));
+		Assert.Same(recipeNodes[0], collection.GetNode<RecipesConfigurationNode>());
+		Assert.Same(recipeNodes[0], collection.GetFirstNode<RecipesConfigurationNode>());
+		Assert.Same(collection.GetNode<KitchensConfigurationNode>(), collection.GetNode(typeof(KitchensConfigurationNode)));
+		Assert.Equal(recipeNodes.Cast<object>(), collection.GetNodes(typeof(RecipesConfigurationNode)));
+		Assert.Superset(recipeNodes.Cast<IConfigurationNode>().ToHashSet(), collection.GetNodes(typeof(ScriptableObjectConfigurationNode)).ToHashSet());
 		Assert.Null(collection.GetNode(null));
 		Assert.Empty(collection.GetNodes(null));
-		Assert.Null(collection.GetFirstNode<BakingConfigurationNode>());
 	}
 }
