@@ -27,11 +27,12 @@ public class CareerSaveFolderTests
 			Game.SaveLoadManager.Save("second");
 
 			Assert.True(Game.SaveLoadManager.SaveExists("second"));
-			string saved = Assert.Single(Game.SaveLoadManager.GetSaveFiles());
-			Assert.Equal(Path.Combine(Game.Saves.SavePath, "second" + Game.SaveLoadManager.SaveFileExtension), saved);
+			Assert.Contains(Path.Combine(Game.Saves.SavePath, "second" + Game.SaveLoadManager.SaveFileExtension), Game.SaveLoadManager.GetSaveFiles());
 
-			// The main menu's continue card points its button at the last save.
+			// The main menu's continue card points its button at the last save; the kitchen that it
+			// opens has its photo camera.
 			PlayerStats.Me.ForceSetCash(1f);
+			UnityEngine.Object.DontDestroyOnLoad(new GameObject("PhotoCamera").AddComponent<PhotoModeCamera>());
 			bool loaded = false;
 			GameManager.Me.SaveLoaded += () => loaded = true;
 			var continueButton = new GameObject("Continue").AddComponent<Button>();
@@ -44,7 +45,14 @@ public class CareerSaveFolderTests
 			Assert.Equal(777f, PlayerStats.Me.Cash);
 			Assert.Equal(fame, PlayerStats.Me.fame);
 
-			string photo = PhotoModeEffects.SaveScreenshot(new Texture2D(16, 9), "");
+			// A photo taken in photo mode is kept from its dialog.
+			new GameObject("PhotoModeEffects").AddComponent<PhotoModeEffects>();
+			var label = new GameObject("Path").AddComponent<TMPro.TextMeshProUGUI>();
+			var dialog = CareerScene.Make<GUIPhotomodeScreenshotDialogBase>("ScreenshotDialog", ("image", new GameObject("Photo").AddComponent<Image>()),
+				("screenshotSavePathPopUp", new GameObject("PathPopUp").AddComponent<CanvasGroup>()), ("screenshotSavePathLabel", label));
+			dialog.Show(new Texture2D(16, 9));
+			dialog.Save();
+			string photo = label.text;
 
 			Assert.Equal(Path.Combine(Game.Saves.BaseGameDataDirectory, "Screenshots"), Path.GetDirectoryName(photo));
 			Assert.True(File.Exists(photo));

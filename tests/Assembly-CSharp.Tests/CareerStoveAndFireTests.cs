@@ -51,7 +51,7 @@ public class CareerStoveAndFireTests
 	[Fact]
 	public void AnAreaSetOnFireByAFlameGoesOutWhenTheExtinguishersSprayReachesIt()
 	{
-		Career2Kitchen.Start();
+		CareerScene.Play();
 		new GameObject("TickTock").AddComponent<TickTock>();
 		new GameObject("Fire").AddComponent<FireManager>();
 		HeatTrigger flame = Flame(Vector3.zero, 0.3f);
