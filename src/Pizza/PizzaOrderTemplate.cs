@@ -183,8 +183,10 @@ namespace Pizza
 
         public PizzaOrderTemplate CreateCopy()
         {
-            return CreateOrderTemplate(orderID, wantedPizzaSize, acceptableDoughRecipes, acceptableSauceRecipes, availableAtTiers,
+            PizzaOrderTemplate copy = CreateOrderTemplate(orderID, wantedPizzaSize, acceptableDoughRecipes, acceptableSauceRecipes, availableAtTiers,
                 ingredientsByID, ingredientsCategoriesMasks, awardPerPizzaSize, IsRecipeDrawable);
+            copy.noSauceAcceptable = noSauceAcceptable;
+            return copy;
         }
 
         public float GetDrawProbability(int playerTier)

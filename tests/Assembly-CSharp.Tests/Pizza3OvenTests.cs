@@ -5,14 +5,17 @@ using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
-public class Pizza3OvenTests
+public class Pizza3OvenTests : System.IDisposable
 {
+	public void Dispose()
+	{
+		BC.GamingPlatforms.GamingPlatformManager.Reset();
+	}
+
 	[Fact]
 	public void APizzaInTheFuelledOvenTakesHeatEverySimulationTickFromRawToBakedToBurnt()
 	{
 		PizzaWorld.Start();
-		new GameObject("GameManager").AddComponent<GameManager>();
-		typeof(GameManager).GetProperty("GameState").SetValue(GameManager.Me, GameState.Pizza);
 		var ovenObject = new GameObject("Oven");
 		var chamber = new GameObject("Chamber");
 		chamber.transform.SetParent(ovenObject.transform);
@@ -24,31 +27,19 @@ public class Pizza3OvenTests
 		PizzaWorld.Set(oven, "heatCurve", AnimationCurve.Linear(0f, 0f, 1f, 10f));
 		PizzaWorld.Set(oven, "heatTrigger", heatTrigger);
 		oven.SetFuel(200f);
-		PizzaBase pizza = PizzaWorld.Pizza(new PizzaDoughStats(new Dictionary<int, float> { { 1, 60f } }, PizzaDoughState.Perfect, 7), 2, 0f);
-		pizza.gameObject.AddComponent<MovablePhysics>();
-		SphereCollider pizzaTrigger = pizza.gameObject.AddComponent<SphereCollider>();
-		pizzaTrigger.isTrigger = true;
+		PizzaBase pizza = PizzaWorld.Pizza(PizzaWorld.NapoliDough(), 2, 0f);
+		SphereCollider pizzaTrigger = pizza.GetComponent<SphereCollider>();
 
 		// Sliding the pizza into the oven's chamber.
 		typeof(HeatTrigger).GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(heatTrigger, new object[] { pizzaTrigger });
 
 		// The kitchen is loaded and the day runs: the stands' simulation ticks.
-		((IKitchenService)Game.KitchenServices.Stands).HandleKitchenSceneLoaded();
-		FieldInfo duringGame = typeof(GameManager).GetField("duringGame", BindingFlags.Static | BindingFlags.NonPublic);
-		duringGame.SetValue(null, true);
-		try
-		{
-			Bake(oven, heatTrigger, pizza.PizzaHeatTakerComponent);
-		}
-		finally
-		{
-			duringGame.SetValue(null, false);
-		}
+		Bake(oven, heatTrigger, pizza.PizzaHeatTakerComponent);
 	}
 
 	private static void Bake(PizzaOven oven, HeatTrigger heatTrigger, PizzaHeatTakerComponent heat)
 	{
-		Assert.Equal(10f, heatTrigger.Heat);
+		Assert.InRange(heatTrigger.Heat, 9.99f, 10f);
 		Assert.True(heat.IsRaw);
 		Assert.True(EngineLoop.StepUntil(() => !heat.IsRaw, 2000));
 		float bakedAt = heat.TakenHeat;

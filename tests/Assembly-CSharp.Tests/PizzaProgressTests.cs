@@ -6,19 +6,16 @@ using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
-public class PizzaProgressTests
+public class PizzaProgressTests : System.IDisposable
 {
-	private static T Quest<T>(int id, PizzaQuestCategory category, int tier, bool challenge, int prestige, string extra = "") where T : PizzaQuest
+	public void Dispose()
 	{
-		var quest = ScriptableObject.CreateInstance<T>();
-		JsonUtility.FromJsonOverwrite("{\"id\":" + id + ",\"tier\":" + tier + ",\"category\":" + (int)category + ",\"challenge\":" + (challenge ? "true" : "false") +
-			",\"reward\":{\"prestige\":" + prestige + ",\"perkId\":0}" + extra + "}", quest);
-		return quest;
+		BC.GamingPlatforms.GamingPlatformManager.Reset();
 	}
 
 	private static PizzaBase BakedPizza(float heat)
 	{
-		return PizzaWorld.Pizza(new PizzaDoughStats(new Dictionary<int, float> { { PizzaWorld.Flour, 60f } }, PizzaDoughState.Perfect, 7), 2, heat);
+		return PizzaWorld.Pizza(PizzaWorld.NapoliDough(), 2, heat);
 	}
 
 	private static T AddPerk<T>(GameObject holder, int id, int usesPerDay) where T : BasicPerk
@@ -60,63 +57,50 @@ public class PizzaProgressTests
 	public void AnOrderQuestCountsGoodPizzasRestartsOnAPoorOneAndPaysItsPrestigeWhenDone()
 	{
 		PizzaService service = PizzaWorld.Start();
-		service.PlayerStats.Initialize(null);
-		service.OrdersSummaryManager.Initialize();
-		EndOrderPizzaQuest goodDough = Quest<EndOrderPizzaQuest>(0, PizzaQuestCategory.Base, 0, false, 30,
-			",\"ordersToEnd\":2,\"resetWhenNotMatched\":true,\"checkScore\":true,\"scoreSource\":0,\"minimumScoreToMatch\":3,\"mustHaveSources\":[]");
-		EndOrderPizzaQuest following = Quest<EndOrderPizzaQuest>(1, PizzaQuestCategory.Base, 0, false, 0, ",\"ordersToEnd\":5,\"mustHaveSources\":[]");
-		service.QuestsManager.Initialize(new List<PizzaQuest> { goodDough, following });
 		var completed = new List<int>();
 		service.QuestsManager.QuestCompleted += quest => completed.Add(quest.Id);
-		var order = new PizzaOrder(3, 0, PizzaSize.Medium, 7, -1, new List<int>(), 40f, 6);
+		var order = new PizzaOrder(1001, 0, PizzaSize.Medium, PizzaWorld.Napoli, -1, new List<int>(), 30f, 6);
 		PizzaBase good = BakedPizza(100f);
 		PizzaBase raw = BakedPizza(40f);
 
 		service.OrdersSummaryManager.CollectOrderSummary(good, order);
+		Assert.Equal(new[] { 1001 }, completed);
+		Assert.Equal(1010, service.QuestsManager.GetActiveQuest(PizzaQuestCategory.Quality).Id);
+
+		service.OrdersSummaryManager.CollectOrderSummary(good, order);
 		service.OrdersSummaryManager.CollectOrderSummary(raw, order);
 		service.OrdersSummaryManager.CollectOrderSummary(good, order);
-
-		Assert.Empty(completed);
-		Assert.Equal(0, service.QuestsManager.GetActiveQuest(PizzaQuestCategory.Base).Id);
+		Assert.Equal(new[] { 1001 }, completed);
 
 		service.OrdersSummaryManager.CollectOrderSummary(good, order);
 
-		Assert.Equal(new[] { 0 }, completed);
-		Assert.Equal(30, service.PlayerStats.Prestige);
-		Assert.Equal(1, service.QuestsManager.QuestsCompletedDailyCounter);
-		Assert.Equal(1, service.QuestsManager.GetActiveQuest(PizzaQuestCategory.Base).Id);
-		Assert.Equal(4, service.OrdersSummaryManager.GetHistory().Count);
+		Assert.Equal(new[] { 1001, 1010 }, completed);
+		Assert.Equal(70, service.PlayerStats.Prestige);
+		Assert.Equal(2, service.QuestsManager.QuestsCompletedDailyCounter);
+		Assert.Equal(1012, service.QuestsManager.GetActiveQuest(PizzaQuestCategory.Quality).Id);
+		Assert.Equal(5, service.OrdersSummaryManager.GetHistory().Count);
 	}
 
 	[Fact]
 	public void AfterTheBaseQuestsEachCategoryOffersItsTierThenItsChallengeAndTiersRiseWithCompletions()
 	{
 		PizzaService service = PizzaWorld.Start();
-		service.PlayerStats.Initialize(null);
-		PizzaQuest[] quests =
-		{
-			Quest<EndOrderPizzaQuest>(0, PizzaQuestCategory.Base, 0, false, 0, ",\"mustHaveSources\":[]"),
-			Quest<EndOrderPizzaQuest>(10, PizzaQuestCategory.Quality, 0, false, 0, ",\"mustHaveSources\":[]"),
-			Quest<EndOrderPizzaQuest>(11, PizzaQuestCategory.Quality, 1, false, 0, ",\"mustHaveSources\":[]"),
-			Quest<EndOrderPizzaQuest>(12, PizzaQuestCategory.Quality, 0, true, 0, ",\"mustHaveSources\":[]")
-		};
-		service.QuestsManager.Initialize(quests.ToList());
 		var tiers = new List<int>();
 		service.QuestsManager.QuestCategoryTierChanged += (category, tier) => tiers.Add(tier);
 
 		Assert.Null(service.QuestsManager.GetActiveQuest(PizzaQuestCategory.Quality));
 		service.QuestsManager.GetActiveQuest(PizzaQuestCategory.Base).Complete();
-		Assert.Equal(10, service.QuestsManager.GetActiveQuest(PizzaQuestCategory.Quality).Id);
-		Assert.Null(service.QuestsManager.GetActiveQuest(PizzaQuestCategory.Speed));
+		Assert.Equal(1010, service.QuestsManager.GetActiveQuest(PizzaQuestCategory.Quality).Id);
+		Assert.Equal(1011, service.QuestsManager.GetActiveQuest(PizzaQuestCategory.Quantity).Id);
 
 		service.QuestsManager.GetActiveQuest(PizzaQuestCategory.Quality).Complete();
-		Assert.Equal(12, service.QuestsManager.GetActiveQuest(PizzaQuestCategory.Quality).Id);
+		Assert.Equal(1012, service.QuestsManager.GetActiveQuest(PizzaQuestCategory.Quality).Id);
 		Assert.Empty(tiers);
 		Assert.False(service.QuestsManager.IsCategoryCompleted(PizzaQuestCategory.Quality));
 
 		service.QuestsManager.GetActiveQuest(PizzaQuestCategory.Quality).Complete();
 		Assert.Equal(new[] { 1 }, tiers);
-		Assert.Equal(11, service.QuestsManager.GetActiveQuest(PizzaQuestCategory.Quality).Id);
+		Assert.Equal(1013, service.QuestsManager.GetActiveQuest(PizzaQuestCategory.Quality).Id);
 		Assert.Equal(0, service.QuestsManager.GetQuestCategoryProgressInTier(PizzaQuestCategory.Quality));
 		Assert.True(service.QuestsManager.IsCategoryCompleted(PizzaQuestCategory.Quality));
 		Assert.True(service.QuestsManager.IsCategoryCompleted(PizzaQuestCategory.Base));
@@ -127,28 +111,21 @@ public class PizzaProgressTests
 	public void TheRerollQuestPerkSwapsTheQuestWithoutCompletingItOncePerDay()
 	{
 		PizzaService service = PizzaWorld.Start();
-		service.PlayerStats.Initialize(null);
 		SkillSystemWith(AddPerk<RerollQuestPizzaPerk>(InactiveHolder(), 31, 1));
-		service.QuestsManager.Initialize(new List<PizzaQuest>
-		{
-			Quest<EndOrderPizzaQuest>(0, PizzaQuestCategory.Base, 0, false, 0, ",\"mustHaveSources\":[]"),
-			Quest<EndOrderPizzaQuest>(10, PizzaQuestCategory.Quality, 0, false, 50, ",\"mustHaveSources\":[]"),
-			Quest<EndOrderPizzaQuest>(11, PizzaQuestCategory.Quality, 0, false, 50, ",\"mustHaveSources\":[]")
-		});
 		service.QuestsManager.GetActiveQuest(PizzaQuestCategory.Base).Complete();
-		int first = service.QuestsManager.GetActiveQuest(PizzaQuestCategory.Quality).Id;
+		int first = service.QuestsManager.GetActiveQuest(PizzaQuestCategory.Speed).Id;
 		var rerolled = new List<int>();
 		service.QuestsManager.QuestRerolled += quest => rerolled.Add(quest.Id);
 
-		service.QuestsManager.RerollQuest(PizzaQuestCategory.Quality);
-		int second = service.QuestsManager.GetActiveQuest(PizzaQuestCategory.Quality).Id;
-		service.QuestsManager.RerollQuest(PizzaQuestCategory.Quality);
+		service.QuestsManager.RerollQuest(PizzaQuestCategory.Speed);
+		int second = service.QuestsManager.GetActiveQuest(PizzaQuestCategory.Speed).Id;
+		service.QuestsManager.RerollQuest(PizzaQuestCategory.Speed);
 
 		Assert.NotEqual(first, second);
 		Assert.Equal(new[] { second }, rerolled);
-		Assert.Equal(second, service.QuestsManager.GetActiveQuest(PizzaQuestCategory.Quality).Id);
-		Assert.Equal(0, service.QuestsManager.GetQuestCategoryProgress(PizzaQuestCategory.Quality));
-		Assert.Equal(0, service.PlayerStats.Prestige);
+		Assert.Equal(second, service.QuestsManager.GetActiveQuest(PizzaQuestCategory.Speed).Id);
+		Assert.Equal(0, service.QuestsManager.GetQuestCategoryProgress(PizzaQuestCategory.Speed));
+		Assert.Equal(30, service.PlayerStats.Prestige);
 		Assert.Equal(1, service.QuestsManager.QuestsCompletedDailyCounter);
 	}
 
@@ -158,7 +135,7 @@ public class PizzaProgressTests
 		PizzaWorld.Start();
 		MaxIngredientsScorePizzaPerk perk = AddPerk<MaxIngredientsScorePizzaPerk>(InactiveHolder(), 32, 0);
 		SkillSystemWith(perk);
-		var order = new PizzaOrder(3, 0, PizzaSize.Medium, 7, -1, new List<int> { PizzaWorld.Basil, PizzaWorld.Mozzarella }, 40f, 6);
+		var order = new PizzaOrder(1003, 0, PizzaSize.Medium, PizzaWorld.Napoli, -1, new List<int> { PizzaWorld.Basil, PizzaWorld.Mozzarella }, 35f, 6);
 		var scoring = new PizzaIngredientsScoring(BakedPizza(100f));
 
 		var withPerk = (PizzaIngredientsScoring.OrderSummaryDataIngredientScoreCell)scoring.GetScore(order);
@@ -176,8 +153,6 @@ public class PizzaProgressTests
 	public void ADayRunsFromPizzaTimeThroughOvertimeToFreeTimeWhileOrdersAreOpen()
 	{
 		PizzaService service = PizzaWorld.Start();
-		service.PlayerStats.Initialize(null);
-		service.OrdersManager.Initialize(2);
 		service.PlayerStats.AddPrestige(20);
 		PizzaDayFlowManager day = service.PizzaDayFlow;
 		var phases = new List<PizzaDayPhase>();
@@ -187,7 +162,7 @@ public class PizzaProgressTests
 		day.PrepareDay();
 		day.StartDay();
 		bool takesOrders = day.CanTakeOrders;
-		service.OrdersManager.StartOrder(PizzaWorld.Template(3, "\"wantedPizzaSize\":2"), new List<int> { 7 }, new List<int> { 4 }, new List<int>(), false);
+		service.OrdersManager.StartOrder(Game.Configurations.Pizza.Orders.GetOrderByID(1001), new List<int> { PizzaWorld.Napoli }, new List<int> { PizzaWorld.Marinara }, new List<int>(), false);
 		day.NextPhase();
 		bool canEndInOvertime = day.CanEndDay;
 		day.NextPhase();
@@ -214,7 +189,7 @@ public class PizzaProgressTests
 		int tierBefore = service.PlayerStats.GetPlayerTier();
 		service.PlayerStats.AddPrestige(20);
 
-		Assert.Equal(new[] { 0, 1 }, levels);
+		Assert.Equal(new[] { 1 }, levels);
 		Assert.Equal(0, tierBefore);
 		Assert.Equal(1, service.PlayerStats.GetPlayerTier());
 		Assert.Equal(100, service.PlayerStats.DailyPrestige);

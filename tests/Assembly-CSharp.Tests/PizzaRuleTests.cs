@@ -3,8 +3,13 @@ using Pizza;
 using Xunit;
 
 [Collection("Engine")]
-public class PizzaRuleTests
+public class PizzaRuleTests : System.IDisposable
 {
+	public void Dispose()
+	{
+		BC.GamingPlatforms.GamingPlatformManager.Reset();
+	}
+
 	private static OrderSummaryDataScoreCell Cell(OrderSummaryData.ScoreSourceType source, OrderSummaryData.ScoreType score)
 	{
 		return new OrderSummaryDataScoreCell { SourceType = source, Score = score, StagesResult = new List<OrderSummaryDataScoreCell.StringWithScore>() };
@@ -15,16 +20,18 @@ public class PizzaRuleTests
 	{
 		PizzaWorld.Start();
 		var categories = Game.Configurations.Common.Products.GetProductsCategoriesByContentID("pizza");
-		PizzaOrderTemplate doubleBasil = PizzaWorld.Template(8, "\"acceptableDoughRecipes\":[7],\"ingredientsByID\":[11,11],\"ingredientsCategoriesMasks\":[\"Herbs\"]");
-		PizzaOrderTemplate anyTopping = PizzaWorld.Template(9, "\"ingredientsCategoriesMasks\":[\"Meat:all\"]");
+		PizzaOrderTemplate pepperoni = Game.Configurations.Pizza.Orders.GetOrderByID(1002);
+		PizzaOrderTemplate bianca = Game.Configurations.Pizza.Orders.GetOrderByID(1003);
+		var napoli = new List<int> { PizzaWorld.Napoli };
+		var marinara = new List<int> { PizzaWorld.Marinara };
+		var toppings = new List<int> { PizzaWorld.SlicedPepperoni, PizzaWorld.Mozzarella };
 
-		Assert.False(PizzaHelpers.OrderIsAcceptable(doubleBasil, new List<int> { 7 }, new List<int> { 4 }, new List<int> { 11 }, categories, 2));
-		Assert.True(PizzaHelpers.OrderIsAcceptable(doubleBasil, new List<int> { 7 }, new List<int> { 4 }, new List<int> { 11, 12 }, categories, 2));
-		Assert.True(PizzaHelpers.OrderIsAcceptable(doubleBasil, new List<int> { 7 }, new List<int> { 4 }, new List<int> { 11 }, categories, 3));
-		Assert.False(PizzaHelpers.OrderIsAcceptable(doubleBasil, new List<int> { 6 }, new List<int> { 4 }, new List<int> { 11, 12 }, categories, 2));
-		Assert.False(PizzaHelpers.OrderIsAcceptable(doubleBasil, new List<int> { 7 }, new List<int>(), new List<int> { 11, 12 }, categories, 2));
-		Assert.True(PizzaHelpers.OrderIsAcceptable(anyTopping, new List<int> { 1 }, new List<int> { 2 }, new List<int> { 99 }, categories, 1));
-		Assert.False(PizzaHelpers.OrderIsAcceptable(anyTopping, new List<int> { 1 }, new List<int> { 2 }, new List<int>(), categories, 1));
+		Assert.True(PizzaHelpers.OrderIsAcceptable(pepperoni, napoli, marinara, toppings, categories, 2));
+		Assert.False(PizzaHelpers.OrderIsAcceptable(pepperoni, napoli, marinara, new List<int> { PizzaWorld.SlicedPepperoni }, categories, 2));
+		Assert.False(PizzaHelpers.OrderIsAcceptable(pepperoni, napoli, new List<int> { PizzaWorld.GarlicSauce }, toppings, categories, 2));
+		Assert.False(PizzaHelpers.OrderIsAcceptable(pepperoni, new List<int>(), marinara, toppings, categories, 2));
+		Assert.True(PizzaHelpers.OrderIsAcceptable(bianca, napoli, marinara, new List<int> { PizzaWorld.SlicedMushroom, PizzaWorld.Basil }, categories, 2));
+		Assert.False(PizzaHelpers.OrderIsAcceptable(bianca, napoli, marinara, new List<int> { PizzaWorld.SlicedMushroom }, categories, 2));
 	}
 
 	[Fact]
@@ -62,9 +69,9 @@ public class PizzaRuleTests
 	public void TheDoughScoreFailsTheWrongSizeTypeAndBakeAndASpoiledDoughScoresNothing()
 	{
 		PizzaWorld.Start();
-		var order = new PizzaOrder(3, 0, PizzaSize.Medium, 7, -1, new List<int>(), 40f, 6);
-		var otherRecipe = new PizzaDoughStats(new Dictionary<int, float> { { PizzaWorld.Flour, 60f } }, PizzaDoughState.Perfect, 8);
-		var spoiled = new PizzaDoughStats(new Dictionary<int, float> { { PizzaWorld.Flour, 60f } }, PizzaDoughState.Spoiled, 7);
+		var order = new PizzaOrder(1001, 0, PizzaSize.Medium, PizzaWorld.Napoli, -1, new List<int>(), 30f, 6);
+		PizzaDoughStats otherRecipe = PizzaWorld.Dough(68f, 32f, 6f);
+		PizzaDoughStats spoiled = PizzaWorld.Dough(85f, 15f, 10f);
 
 		OrderSummaryDataScoreCell smallRaw = new PizzaDoughScore(PizzaWorld.Pizza(otherRecipe, 1, 50f)).GetScore(order);
 		PizzaBase overheated = PizzaWorld.Pizza(otherRecipe, 2, 110f);
