@@ -1,0 +1,142 @@
+using System.Collections.Generic;
+using System.Linq;
+using BC.GamingPlatforms;
+using Pizza;
+using UnityEngine;
+using Xunit;
+
+[Collection("Engine")]
+public class PizzaModeTests : System.IDisposable
+{
+	public void Dispose()
+	{
+		GamingPlatformManager.Reset();
+	}
+
+	[Fact]
+	public void WithoutTheDlcCallThePizzaConfigurationStaysUninitializedAndItsBundlesUnloaded()
+	{
+		GamingPlatformManager.Reset();
+		EngineLoop.Reset();
+
+		Assert.Equal(0, Program.Main());
+		Assert.True(EngineLoop.StepUntil(() => Game.Configurations.Initialized, Program.MaxFrames));
+
+		Assert.False(Game.Configurations.Pizza.Initialized);
+		Assert.NotNull(Game.Configurations.Common.Kitchens.GetKitchenData("PizzaKitchen"));
+		Assert.DoesNotContain(Game.Configurations.Common.Products.AllProducts, product => product.id == PizzaWorld.Flour);
+		Assert.False(Game.AssetBundles.IsAssetBundleLoaded("pizza_products"));
+	}
+
+	[Fact]
+	public void TheDayOpensAndTheBellStartsAnOrderDrawnFromTheShippedTemplates()
+	{
+		PizzaService service = PizzaWorld.Start(false, kitchen =>
+		{
+			Bell bell = PizzaWorld.Part<Bell>(kitchen, "Bell");
+			PizzaWorld.Set(bell, "movingPart", bell.transform);
+		});
+
+		Assert.Equal(PizzaDayPhase.PizzaTime, service.PizzaDayFlow.Phase);
+		Object.FindObjectOfType<Bell>().OnLeftClick();
+
+		// On the first day only what the recipes and the kitchen know is offered: the plain pizza.
+		PizzaOrder order = Assert.Single(service.OrdersManager.CurrentOrders);
+		Assert.Equal(1001, order.OrderId);
+		Assert.Equal(PizzaWorld.Napoli, order.DoughRecipe);
+		Assert.Equal(PizzaWorld.Marinara, order.SauceRecipe);
+		Assert.Equal(order.Size == PizzaSize.Small ? 20f : 30f, order.Reward);
+	}
+
+	[Fact]
+	public void TheDoughMachineDividesAMixIntoGradedDoughsThatRollIntoBasesOfTheirSize()
+	{
+		PizzaService service = PizzaWorld.Start(false, kitchen =>
+		{
+			PizzaDoughMachine machine = PizzaWorld.Part<PizzaDoughMachine>(kitchen, "DoughMachine");
+			PizzaWorld.Set(machine, "conveyorBelt", PizzaWorld.Part<PizzaDoughMachineConveyorBelt>(machine.transform, "Belt"));
+			PizzaWorld.Set(machine, "doughStartTransform", PizzaWorld.Part<Transform>(machine.transform, "DoughStart"));
+			MeshRenderer lamp = PizzaWorld.Part<MeshRenderer>(machine.transform, "DividingLamp");
+			lamp.sharedMaterial = new Material((Shader)null);
+			PizzaWorld.Set(machine, "dividingControlLampRenderer", lamp);
+		});
+		PizzaDoughMachine doughMachine = Object.FindObjectOfType<PizzaDoughMachine>();
+		var doughs = new List<PizzaDough>();
+		doughMachine.DoughMade += doughs.Add;
+		var mix = new Dictionary<int, float> { { PizzaWorld.Flour, 300f }, { PizzaWorld.Water, 200f }, { PizzaWorld.Salt, 50f } };
+		bool divided = false;
+
+		doughMachine.StartCoroutine(doughMachine.DividingLoop(mix, false, new List<int> { 2, 1 }, () => divided = true));
+		Assert.True(EngineLoop.StepUntil(() => divided, 1000));
+		List<PizzaBase> bases = doughs.Select(dough => service.PizzaGenerator.GenerateRawPizza(dough)).ToList();
+
+		Assert.Equal(new[] { 2, 1 }, doughs.Select(dough => dough.VolumeLevel));
+		Assert.All(doughs, dough => Assert.Equal(PizzaWorld.Napoli, dough.PizzaDoughStats.RecipeID));
+		Assert.All(doughs, dough => Assert.Equal(PizzaDoughState.Perfect, dough.PizzaDoughStats.DoughState));
+		Assert.Equal(new[] { PizzaSize.Medium, PizzaSize.Small }, bases.Select(pizza => PizzaDoughExtensions.GetPizzaSizeFromVolumeLevel(pizza.VolumeLevel, PizzaSize.Big)));
+		Assert.All(bases, pizza => Assert.Equal("doughPizzaRecipe_1001", pizza.PizzaDoughStats.DoughType));
+		Assert.All(bases, pizza => Assert.True(pizza.PizzaHeatTakerComponent.IsRaw));
+	}
+
+	[Fact]
+	public void APizzeriaDayIsSavedAndLoadedBackWithItsPrestigeAndDay()
+	{
+		PizzaService service = PizzaWorld.Start();
+		service.PlayerStats.AddPrestige(60);
+		service.PizzaDayFlow.NextPhase();
+		int day = service.PizzaTime.CurrentDay;
+		Assert.True(service.PizzaDayFlow.CanEndDay);
+
+		Game.SaveLoadManager.QuickSave();
+		PizzaService next = PizzaWorld.Start();
+		Assert.Equal(0, next.PlayerStats.Prestige);
+		Game.SaveLoadManager.Load(Game.Saves.SavePath + "\\[Pizza] quicksave", false).ApplyLoad();
+
+		Assert.Equal(60, next.PlayerStats.Prestige);
+		Assert.Equal(day, next.PizzaTime.CurrentDay);
+		Assert.Equal(PizzaDayPhase.FreeTime, next.PizzaDayFlow.Phase);
+	}
+
+	[Fact]
+	public void ALevelUpOffersTheShippedIngredientsAndTheKitchensPerksThenUnlocksItsRecipe()
+	{
+		PizzaService service = PizzaWorld.Start(false, kitchen =>
+		{
+			GameObject perks = PizzaWorld.Part<Transform>(kitchen, "Perks").gameObject;
+			perks.SetActive(false);
+			RerollQuestPizzaPerk reroll = perks.AddComponent<RerollQuestPizzaPerk>();
+			reroll.ID = 31;
+			MaxIngredientsScorePizzaPerk chefKnowsBest = perks.AddComponent<MaxIngredientsScorePizzaPerk>();
+			chefKnowsBest.ID = 32;
+			PizzaSkillSystem skills = perks.AddComponent<PizzaSkillSystem>();
+			PizzaWorld.Set(skills, "perks", new List<BasicPerk> { reroll, chefKnowsBest });
+			PizzaWorld.Set(skills, "skills", new List<BasicSkill>());
+			var perkData = (System.Collections.IList)System.Activator.CreateInstance(typeof(PizzaSkillSystem).GetField("perkDataCollection", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).FieldType);
+			foreach (BasicPerk perk in new BasicPerk[] { reroll, chefKnowsBest })
+			{
+				object data = System.Activator.CreateInstance(perkData.GetType().GetGenericArguments()[0], true);
+				PizzaWorld.Set(data, "targetPerk", perk);
+				perkData.Add(data);
+			}
+			PizzaWorld.Set(skills, "perkDataCollection", perkData);
+			perks.SetActive(true);
+		});
+		var offers = new List<string>();
+		service.Progress.Unlocking += (level, ingredients, perks) => offers.Add(level.Level + ": " + string.Join(",", ingredients) + " / " + string.Join(",", perks));
+
+		service.PlayerStats.AddPrestige(100);
+		EngineLoop.Step();
+		Assert.Equal(new[] { "1: 1044,1051 / 31,32" }, offers);
+		Assert.False(service.RecipesManager.GetKnownAndUsableSauceRecipes().Contains(PizzaWorld.GarlicSauce));
+
+		service.Progress.PickIngredientsToUnlock(new List<int> { PizzaWorld.Ham });
+		service.Progress.PickPerkToUnlock(32);
+		EngineLoop.Step();
+		EngineLoop.Step();
+
+		Assert.True(PizzaProductsManager.Me.IsProductUnlocked(PizzaWorld.Ham));
+		Assert.True(Object.FindObjectOfType<MaxIngredientsScorePizzaPerk>().IsUnlock);
+		Assert.False(Object.FindObjectOfType<RerollQuestPizzaPerk>().IsUnlock);
+		Assert.Contains(PizzaWorld.GarlicSauce, service.RecipesManager.GetKnownSauceRecipes());
+	}
+}
