@@ -139,4 +139,41 @@ public class PizzaModeTests : System.IDisposable
 		Assert.False(Object.FindObjectOfType<RerollQuestPizzaPerk>().IsUnlock);
 		Assert.Contains(PizzaWorld.GarlicSauce, service.RecipesManager.GetKnownSauceRecipes());
 	}
+
+	private static PizzaBase Topped(PizzaService service, PizzaSauceStats sauce, params int[] toppings)
+	{
+		PizzaBase pizza = PizzaWorld.Pizza(PizzaWorld.NapoliDough(), 2, 100f);
+		pizza.PizzaIngredientsComponent.SetPizzaSauceStats(sauce);
+		for (int i = 0; i < toppings.Length; i++)
+		{
+			Vector3 above = pizza.transform.position + new Vector3(0.05f * i, 0.05f, 0f);
+			pizza.PizzaIngredientsComponent.AddDecorationProduct(service.DecorationProductFactory.CreateProduct(toppings[i], null, above, Quaternion.identity));
+		}
+		return pizza;
+	}
+
+	[Fact]
+	public void SauceAndTwoSetsOfToppingsGoOnTheBasesAndAreScoredAgainstTheOrderedOnes()
+	{
+		PizzaService service = PizzaWorld.Start();
+		PizzaSauceStats marinara = PizzaHelpers.CreateSauce(new Dictionary<int, float> { { PizzaWorld.Tomato, 80f }, { PizzaWorld.Basil, 20f } }, out _);
+		PizzaSauceStats garlic = PizzaHelpers.CreateSauce(new Dictionary<int, float> { { PizzaWorld.Tomato, 90f }, { PizzaWorld.Garlic, 10f } }, out _);
+		var pepperoniOrder = new PizzaOrder(1002, 0, PizzaSize.Medium, PizzaWorld.Napoli, PizzaWorld.Marinara, new List<int> { PizzaWorld.SlicedPepperoni, PizzaWorld.Mozzarella }, 40f, 6);
+
+		PizzaBase pepperoni = Topped(service, marinara, PizzaWorld.SlicedPepperoni, PizzaWorld.Mozzarella);
+		PizzaBase mushroom = Topped(service, garlic, PizzaWorld.SlicedMushroom, PizzaWorld.Basil);
+		// The toppings fall onto the bases and come to rest there.
+		Assert.True(EngineLoop.StepUntil(() => pepperoni.PizzaIngredientsComponent.GroupProductsByID().Count == 2 && mushroom.PizzaIngredientsComponent.GroupProductsByID().Count == 2, 600));
+		var rightToppings = (PizzaIngredientsScoring.OrderSummaryDataIngredientScoreCell)new PizzaIngredientsScoring(pepperoni).GetScore(pepperoniOrder);
+		var wrongToppings = (PizzaIngredientsScoring.OrderSummaryDataIngredientScoreCell)new PizzaIngredientsScoring(mushroom).GetScore(pepperoniOrder);
+
+		Assert.Equal(new[] { PizzaWorld.SlicedPepperoni, PizzaWorld.Mozzarella }, pepperoni.PizzaIngredientsComponent.GroupProductsByID().Keys.OrderBy(id => id));
+		Assert.Equal(new[] { PizzaWorld.Basil, PizzaWorld.SlicedMushroom }, mushroom.PizzaIngredientsComponent.GroupProductsByID().Keys.OrderBy(id => id));
+		Assert.Equal(PizzaWorld.Marinara, pepperoni.PizzaIngredientsComponent.PizzaSauceStats.RecipeID);
+		Assert.Equal(PizzaWorld.GarlicSauce, mushroom.PizzaIngredientsComponent.PizzaSauceStats.RecipeID);
+		Assert.Equal(OrderSummaryData.ScoreType.Gold, rightToppings.Score);
+		Assert.True(rightToppings.ingredientScores[PizzaWorld.SlicedPepperoni][0].Value);
+		Assert.Equal(OrderSummaryData.ScoreType.None, wrongToppings.Score);
+		Assert.Equal(new[] { PizzaWorld.Basil, PizzaWorld.SlicedMushroom }, wrongToppings.ingredientScores.Keys.OrderBy(id => id));
+	}
 }
