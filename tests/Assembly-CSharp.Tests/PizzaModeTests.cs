@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BC.GamingPlatforms;
 using Pizza;
+using Pizza.GUI.PhoneUI;
 using UnityEngine;
 using Xunit;
 
@@ -175,5 +176,28 @@ public class PizzaModeTests : System.IDisposable
 		Assert.True(rightToppings.ingredientScores[PizzaWorld.SlicedPepperoni][0].Value);
 		Assert.Equal(OrderSummaryData.ScoreType.None, wrongToppings.Score);
 		Assert.Equal(new[] { PizzaWorld.Basil, PizzaWorld.SlicedMushroom }, wrongToppings.ingredientScores.Keys.OrderBy(id => id));
+	}
+
+	[Fact]
+	public void AServedOrderCompletesTheFirstQuestAndItsPrestigeMovesTheBattlePassBar()
+	{
+		PizzaService service = PizzaWorld.Start(false, kitchen =>
+		{
+			BattlePassBar bar = PizzaWorld.Part<BattlePassBar>(kitchen, "BattlePass");
+			PizzaWorld.Set(bar, "barFill", PizzaWorld.Part<UnityEngine.UI.Image>(bar.transform, "Fill"));
+		});
+		BattlePassBar battlePass = Object.FindObjectOfType<BattlePassBar>();
+		battlePass.Init();
+		var completed = new List<int>();
+		service.QuestsManager.QuestCompleted += quest => completed.Add(quest.Id);
+		PizzaOrder order = service.OrdersManager.StartOrder(Game.Configurations.Pizza.Orders.GetOrderByID(1001), new List<int> { PizzaWorld.Napoli }, new List<int> { PizzaWorld.Marinara }, new List<int>(), false);
+
+		Assert.Equal(0f, battlePass.Progress);
+		Assert.True(service.OrdersManager.EndOrder(order, PizzaWorld.Pizza(PizzaWorld.NapoliDough(), 2, 100f)));
+
+		Assert.Equal(new[] { 1001 }, completed);
+		Assert.Equal(30, service.PlayerStats.Prestige);
+		Assert.Equal(0.3f, battlePass.Progress, 3);
+		Assert.Equal(0.3f, Object.FindObjectOfType<UnityEngine.UI.Image>().fillAmount, 3);
 	}
 }
