@@ -50,7 +50,7 @@ public class PizzaModeTests : System.IDisposable
 	}
 
 	[Fact]
-	public void TheDoughMachineDividesAMixIntoGradedDoughsThatRollIntoBasesOfTheirSize()
+	public void TheDoughMachineDividesAMixIntoGradedDoughsThatTheRollingPinRollsIntoBasesOfTheirSize()
 	{
 		PizzaService service = PizzaWorld.Start(false, kitchen =>
 		{
@@ -60,6 +60,9 @@ public class PizzaModeTests : System.IDisposable
 			MeshRenderer lamp = PizzaWorld.Part<MeshRenderer>(machine.transform, "DividingLamp");
 			lamp.sharedMaterial = new Material((Shader)null);
 			PizzaWorld.Set(machine, "dividingControlLampRenderer", lamp);
+			RollingPin rollingPin = PizzaWorld.Part<RollingPin>(kitchen, "RollingPin");
+			PizzaWorld.Set(rollingPin, "animator", rollingPin.gameObject.AddComponent<Animator>());
+			PizzaWorld.Set(rollingPin, "rollingAnimation", new AnimationClip());
 		});
 		PizzaDoughMachine doughMachine = Object.FindObjectOfType<PizzaDoughMachine>();
 		var doughs = new List<PizzaDough>();
@@ -69,12 +72,31 @@ public class PizzaModeTests : System.IDisposable
 
 		doughMachine.StartCoroutine(doughMachine.DividingLoop(mix, false, new List<int> { 2, 1 }, () => divided = true));
 		Assert.True(EngineLoop.StepUntil(() => divided, 1000));
-		List<PizzaBase> bases = doughs.Select(dough => service.PizzaGenerator.GenerateRawPizza(dough)).ToList();
+		RollingPin pin = Object.FindObjectOfType<RollingPin>();
+		var rolled = new List<PizzaSize>();
+		System.Action<int, PizzaSize> onRolled = (recipe, size) => rolled.Add(size);
+		RollingPin.PizzaRolled += onRolled;
+		try
+		{
+			foreach (PizzaDough dough in doughs)
+			{
+				bool done = false;
+				pin.StartCoroutine(pin.RollCoroutine(dough, () => done = true));
+				Assert.True(EngineLoop.StepUntil(() => done, 1000));
+			}
+		}
+		finally
+		{
+			RollingPin.PizzaRolled -= onRolled;
+		}
+		List<PizzaBase> bases = Object.FindObjectsOfType<PizzaBase>().ToList();
 
 		Assert.Equal(new[] { 2, 1 }, doughs.Select(dough => dough.VolumeLevel));
 		Assert.All(doughs, dough => Assert.Equal(PizzaWorld.Napoli, dough.PizzaDoughStats.RecipeID));
 		Assert.All(doughs, dough => Assert.Equal(PizzaDoughState.Perfect, dough.PizzaDoughStats.DoughState));
-		Assert.Equal(new[] { PizzaSize.Medium, PizzaSize.Small }, bases.Select(pizza => PizzaDoughExtensions.GetPizzaSizeFromVolumeLevel(pizza.VolumeLevel, PizzaSize.Big)));
+		Assert.Equal(new[] { PizzaSize.Medium, PizzaSize.Small }, rolled);
+		Assert.Equal(2, bases.Count);
+		Assert.All(doughs, dough => Assert.True(dough == null));
 		Assert.All(bases, pizza => Assert.Equal("doughPizzaRecipe_1001", pizza.PizzaDoughStats.DoughType));
 		Assert.All(bases, pizza => Assert.True(pizza.PizzaHeatTakerComponent.IsRaw));
 	}

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: materials, shaders and property blocks keep their values per property, compute shaders keep their inputs and run nothing.
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 
 namespace UnityEngine
 {
@@ -1078,9 +1079,17 @@ namespace UnityEngine
 		public void SetData(Array source, int managedBufferStartIndex, int computeBufferStartIndex, int count)
 		{
 			CheckValid();
-			int elementSize = Buffer.ByteLength(source) / Math.Max(1, source.Length);
+			int elementSize = Marshal.SizeOf(source.GetType().GetElementType());
 			int bytes = Math.Min(count * elementSize, data.Length - computeBufferStartIndex * stride);
-			Buffer.BlockCopy(source, managedBufferStartIndex * elementSize, data, computeBufferStartIndex * stride, Math.Max(0, bytes));
+			GCHandle pinned = GCHandle.Alloc(source, GCHandleType.Pinned);
+			try
+			{
+				Marshal.Copy(pinned.AddrOfPinnedObject() + managedBufferStartIndex * elementSize, data, computeBufferStartIndex * stride, Math.Max(0, bytes));
+			}
+			finally
+			{
+				pinned.Free();
+			}
 		}
 
 		public void GetData(Array destination)
@@ -1091,9 +1100,17 @@ namespace UnityEngine
 		public void GetData(Array destination, int managedBufferStartIndex, int computeBufferStartIndex, int count)
 		{
 			CheckValid();
-			int elementSize = Buffer.ByteLength(destination) / Math.Max(1, destination.Length);
+			int elementSize = Marshal.SizeOf(destination.GetType().GetElementType());
 			int bytes = Math.Min(count * elementSize, data.Length - computeBufferStartIndex * stride);
-			Buffer.BlockCopy(data, computeBufferStartIndex * stride, destination, managedBufferStartIndex * elementSize, Math.Max(0, bytes));
+			GCHandle pinned = GCHandle.Alloc(destination, GCHandleType.Pinned);
+			try
+			{
+				Marshal.Copy(data, computeBufferStartIndex * stride, pinned.AddrOfPinnedObject() + managedBufferStartIndex * elementSize, Math.Max(0, bytes));
+			}
+			finally
+			{
+				pinned.Free();
+			}
 		}
 
 		public void SetCounterValue(uint counterValue)
