@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using BC.GamingPlatforms;
+using Baking;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>
+/// Starts the game with the Baking DLC owned by the stand-in's test-only call, puts in place the
+/// objects that the menu and the BakingKitchen scene would hold (engine scenes are not shipped),
+/// and enters the mode as the menu does, on the shipped data.
+/// </summary>
+internal static class BakingKitchen
+{
+	public static readonly List<string> Errors = new List<string>();
+
+	public static BakingService Enter(bool tutorial = false)
+	{
+		GamingPlatformManager.Reset();
+		GamingPlatformManager.InAppPurchases.SetDlcOwnedForTests(DLCService.BAKING_DLC_NAME, true);
+		EngineLoop.Reset();
+		Errors.Clear();
+		Application.logMessageReceived -= Record;
+		Application.logMessageReceived += Record;
+		typeof(Initialization.GameInitializer).GetProperty("Initialized").GetSetMethod(true).Invoke(null, new object[] { false });
+		Assert.Equal(0, Program.Main());
+		Assert.True(EngineLoop.StepUntil(() => Game.KitchenServices.Initialized, Program.MaxFrames));
+		Assert.True(Game.Configurations.Baking.Initialized);
+
+		new GameObject("GameManager").AddComponent<GameManager>();
+		Inactive("Music", out GameObject music).AddComponent<MusicManager>();
+		foreach (string field in new[] { "menuMusic", "RadiouAudio", "RadioLocal" })
+		{
+			Set(music.GetComponent<MusicManager>(), field, music.AddComponent<AudioSource>());
+		}
+		music.SetActive(true);
+		UnityEngine.Object.DontDestroyOnLoad(music);
+		SceneManager.RegisterSceneBuilder("BakingKitchen", Build);
+
+		GameManager.Me.StartBaking("BakingKitchen", tutorial);
+		Assert.True(EngineLoop.StepUntil(() => GameManager.DuringGame, 600));
+		return Game.CurrentBakingGameService;
+	}
+
+	private static void Record(string message, string stackTrace, LogType type)
+	{
+		if (type == LogType.Error || type == LogType.Exception)
+		{
+			Errors.Add(message + " " + Array.Find(stackTrace.Split('\n'), line => line.Contains("/src/")));
+		}
+	}
+
+	private static void Build(Scene scene)
+	{
+		new GameObject("Context").AddComponent<ContextStrategyController>();
+		var camera = new GameObject("Camera").AddComponent<Camera>();
+		camera.tag = "MainCamera";
+		camera.gameObject.AddComponent<AudioListener>();
+		new GameObject("KitchenSceneSetter").AddComponent<KitchenSceneSetter>().mainCam = camera;
+		Inactive("FpsCamera", out GameObject fps).AddComponent<FpsCamera>().normalCamera = camera;
+		fps.GetComponent<FpsCamera>().PostProcessSettings = fps.AddComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>();
+		fps.GetComponent<FpsCamera>().PostProcessSettings.profile = ScriptableObject.CreateInstance<UnityEngine.PostProcessing.PostProcessingProfile>();
+		fps.SetActive(true);
+		new GameObject("Achievements").AddComponent<AchievementsManager>();
+		new GameObject("Products").AddComponent<BakingProductsManager>();
+
+		Inactive("Skills", out GameObject skills).AddComponent<BakingSkillSystem>();
+		skills.AddComponent<QuickSteps>();
+		skills.AddComponent<UnbreakablePlates>().ID = 2301;
+		skills.AddComponent<UnbreakableBottles>().ID = 2302;
+		Set(skills.GetComponent<BakingSkillSystem>(), "perks", new List<BasicPerk>(skills.GetComponents<BasicPerk>()));
+		skills.SetActive(true);
+
+		Inactive("Player", out GameObject player).AddComponent<CharacterController>();
+		var hand = new GameObject("Hand");
+		var eyes = new GameObject("Eyes");
+		eyes.transform.SetParent(player.transform);
+		hand.transform.SetParent(player.transform);
+		Player stand = player.AddComponent<Player>();
+		stand.spawnPoints = new List<SpawnPoint> { hand.AddComponent<PlayerHandSpawnPoint>() };
+		stand.m_MouseLook = new MouseLook();
+		Set(stand, "cameraPoint", eyes.transform);
+		player.SetActive(true);
+	}
+
+	private static GameObject Inactive(string name, out GameObject gameObject)
+	{
+		gameObject = new GameObject(name);
+		gameObject.SetActive(false);
+		return gameObject;
+	}
+
+	internal static void Set(object target, string name, object value)
+	{
+		for (Type type = target.GetType(); type != null; type = type.BaseType)
+		{
+			FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (field != null)
+			{
+				field.SetValue(target, value);
+				return;
+			}
+		}
+		throw new MissingFieldException(target.GetType().Name, name);
+	}
+}
