@@ -1,54 +1,38 @@
-using System.Reflection;
+using System;
 using BC.GamingPlatforms;
 using Baking;
-using Configuration;
-using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
-public class BakingJob3PerkPointsTests
+public class BakingJob3PerkPointsTests : IDisposable
 {
-	[Fact]
-	public void EachDayEndEarnsTheTiersPerkPointsAndAPerkIsBoughtOnlyOnceTheyReachItsPrice()
+	public void Dispose()
 	{
-		BakingJobKneadingTests.StartWithBaking(
-			BakingJobKneadingTests.Node<BakingConfigurationNode>("{}"),
-			BakingJobKneadingTests.Node<BakingPerksConfigurationNode>("{\"rewardAtEndOfDay\":[{\"rankingTier\":0,\"perkPointsReward\":4}]," +
-				"\"perkPriceDataCollection\":[{\"perkID\":31,\"requiredPerkPoints\":6}]}"));
-		new GameObject("GameManager").AddComponent<GameManager>();
-		typeof(GameManager).GetProperty("GameState").SetValue(GameManager.Me, GameState.Baking);
 		GamingPlatformManager.Reset();
-		Game.Services.SwitchCurrentService<BakingService>();
-		BakingPlayerStats stats = Game.CurrentBakingGameService.PlayerStats;
-		DayFlowManager dayFlow = Game.CurrentBakingGameService.BakingDayFlow;
-		new GameObject("Skills").AddComponent<BakingSkillSystem>();
-		UnbreakablePlates perk = new GameObject("Perk").AddComponent<UnbreakablePlates>();
-		perk.ID = 31;
-		// The skill system listens to the day flow from the next frame on.
-		EngineLoop.Step();
-		MethodInfo endDay = typeof(DayFlowManager).GetMethod("OnStartDayEndingProcess", BindingFlags.Instance | BindingFlags.NonPublic);
+	}
+
+	[Fact]
+	public void EachDayEndEarnsTheTiersPerkPointsAndAPerkIsBoughtOnlyOnceTheyReachItsShippedPrice()
+	{
+		BakingService baking = BakingKitchen.Enter();
+		BakingPlayerStats stats = baking.PlayerStats;
+		Assert.True(SkillSystem.TryGetPerkStatic(2301, out BasicPerk plates));
+		Assert.Equal(3, BakingSkillSystem.Me.GetRequiredPerkPointsForPerk(plates));
 		stats.SubtractPerkPoints(stats.PerkPoints);
-		try
-		{
-			endDay.Invoke(dayFlow, null);
-			Assert.False(BakingSkillSystem.Me.CanBuyPerk(perk));
-			BakingSkillSystem.Me.BuyPerk(perk);
 
-			Assert.Equal(4, stats.PerkPoints);
-			Assert.False(perk.IsUnlock);
+		BakingKitchen.EndDay();
+		Assert.Equal(2, stats.PerkPoints);
+		Assert.False(BakingSkillSystem.Me.CanBuyPerk(plates));
+		BakingSkillSystem.Me.BuyPerk(plates);
+		Assert.False(plates.IsUnlock);
 
-			endDay.Invoke(dayFlow, null);
-			BakingSkillSystem.Me.BuyPerk(perk);
+		BakingKitchen.EndDay();
+		BakingSkillSystem.Me.BuyPerk(plates);
 
-			Assert.Equal(2, stats.PerkPoints);
-			Assert.True(perk.IsUnlock);
-			Assert.True(BakingSkillSystem.Me.IsPerkBought(31));
-			GamingPlatformManager.StatsAchievements.IsAchievementUnlocked("PERK_BUY", out bool achieved);
-			Assert.True(achieved);
-		}
-		finally
-		{
-			GamingPlatformManager.Reset();
-		}
+		Assert.Equal(1, stats.PerkPoints);
+		Assert.True(plates.IsUnlock);
+		Assert.True(BakingSkillSystem.Me.IsPerkBought(2301));
+		GamingPlatformManager.StatsAchievements.IsAchievementUnlocked("PERK_BUY", out bool achieved);
+		Assert.True(achieved);
 	}
 }

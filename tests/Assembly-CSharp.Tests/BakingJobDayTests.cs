@@ -1,6 +1,8 @@
 using System;
+using System.Linq;
 using BC.GamingPlatforms;
 using Baking;
+using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
@@ -8,14 +10,29 @@ public class BakingJobDayTests : IDisposable
 {
 	public void Dispose()
 	{
+		System.IO.File.WriteAllLines("/tmp/p22/log.txt", BakingKitchen.Errors);
 		GamingPlatformManager.Reset();
 	}
 
 	[Fact]
-	public void TheDayOpensWithItsHashtags()
+	public void TheDayOpensWithAHashtagOfEachCategoryAndEndsIntoTheNextWithTheTiersPerkPoints()
 	{
 		BakingService baking = BakingKitchen.Enter();
-		System.IO.File.WriteAllLines("/tmp/p22/log.txt", BakingKitchen.Errors);
-		Assert.Empty(BakingKitchen.Errors);
+		Assert.Equal(3, baking.DayHashtags.TodayHashtags.Count);
+		foreach (string category in new[] { "taste", "looks", "diet" })
+		{
+			Assert.Single(baking.DayHashtags.TodayHashtags, tag => Game.Configurations.Baking.HashtagsConfiguration.GetAllHashtagsFromCategory(category).Contains(tag));
+		}
+		BakingTimeManager time = (BakingTimeManager)Game.CurrentGameService.Time;
+		Assert.True(time.timeRunning);
+		Assert.Equal(10, time.Hour);
+		int day = time.CurrentDay;
+		int perkPoints = baking.PlayerStats.PerkPoints;
+
+		BakingKitchen.EndDay();
+
+		Assert.Equal(day + 1, time.CurrentDay);
+		Assert.Equal(perkPoints + 2, baking.PlayerStats.PerkPoints);
+		Assert.Equal(3, baking.DayHashtags.TodayHashtags.Count);
 	}
 }

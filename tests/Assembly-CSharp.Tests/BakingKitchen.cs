@@ -44,6 +44,12 @@ internal static class BakingKitchen
 		return Game.CurrentBakingGameService;
 	}
 
+	public static void EndDay()
+	{
+		Game.CurrentGameService.DayFlow.EndDay();
+		Assert.True(EngineLoop.StepUntil(() => !Game.CurrentGameService.DayFlow.DuringNextDayCoroutine, 3000));
+	}
+
 	private static void Record(string message, string stackTrace, LogType type)
 	{
 		if (type == LogType.Error || type == LogType.Exception)
@@ -62,9 +68,20 @@ internal static class BakingKitchen
 		Inactive("FpsCamera", out GameObject fps).AddComponent<FpsCamera>().normalCamera = camera;
 		fps.GetComponent<FpsCamera>().PostProcessSettings = fps.AddComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>();
 		fps.GetComponent<FpsCamera>().PostProcessSettings.profile = ScriptableObject.CreateInstance<UnityEngine.PostProcessing.PostProcessingProfile>();
+		fps.GetComponent<FpsCamera>().uiCamera = new GameObject("UICamera").AddComponent<Camera>();
 		fps.SetActive(true);
 		new GameObject("Achievements").AddComponent<AchievementsManager>();
 		new GameObject("Products").AddComponent<BakingProductsManager>();
+		new GameObject("Recipes").AddComponent<RecipesManager>();
+		new GameObject("Events").AddComponent<EventsManager>();
+		new GameObject("Tutorial").AddComponent<BakingSceneTutorialFlow>();
+		new GameObject("Actions").AddComponent<ActionsManager>();
+		new GameObject("PhotoMode").AddComponent<PhotoModeEffects>();
+		var gui = new GameObject("gui kitchen").AddComponent<CS.GUI.GUIKitchen>();
+		gui.enabled = false;
+		Inactive("Pause", out GameObject pause);
+		gui.pauseMenu = pause.AddComponent<CS.GUI.GUIPauseMenu>();
+		gui.FadeController = new GameObject("Fade").AddComponent<FadeController>();
 
 		Inactive("Skills", out GameObject skills).AddComponent<BakingSkillSystem>();
 		skills.AddComponent<QuickSteps>();
@@ -82,6 +99,8 @@ internal static class BakingKitchen
 		stand.spawnPoints = new List<SpawnPoint> { hand.AddComponent<PlayerHandSpawnPoint>() };
 		stand.m_MouseLook = new MouseLook();
 		Set(stand, "cameraPoint", eyes.transform);
+		stand.playerDefaultPosition = new GameObject("Door").transform;
+		stand.rightHand = hand.transform;
 		player.SetActive(true);
 	}
 
