@@ -1,58 +1,47 @@
+using System;
 using System.Collections.Generic;
-using System.Reflection;
+using BC.GamingPlatforms;
 using Baking;
-using Configuration;
 using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
-public class BakingJobBakeTests
+public class BakingJobBakeTests : IDisposable
 {
-	/// <summary>
-	/// A 10 x 10 cm form up to 5 cm high with 600 s preferred time, filled with 250 ml of a dough
-	/// that bakes at 180 degrees: the cake is 2.5 cm high, so it wants 450 s (81000 bake points).
-	/// </summary>
-	private static Cake SpongeCakeInForm()
+	public void Dispose()
 	{
-		BakingJobKneadingTests.StartWithBaking(
-			BakingJobKneadingTests.Node<BakingConfigurationNode>("{\"bakePointsMargin\":0.1,\"batterID\":900,\"checkoutAttributes\":{\"cakeFunctionScoreTreshold\":3}}"),
-			BakingJobKneadingTests.Node<BakingProductsStatsConfigurationNode>(
-				"{\"productGroupsWithCustomColours\":[],\"bakingProductsStatsCollection\":[{\"productID\":1,\"weight\":1,\"weightToVolumeMultiplier\":1,\"moisture\":0.4,\"moistureIntensity\":1," +
-				"\"temperature\":180,\"temperatureIntensity\":1,\"timeRatio\":1,\"timeRatioIntensity\":1,\"penetrationRatio\":50,\"penetrationRatioIntensity\":1}]}"),
-			BakingJobKneadingTests.Node("Configuration.BakingDoughDefinitionsConfigurationNode",
-				"{\"doughDefinitions\":[{\"doughName\":\"sponge\",\"_ID\":5,\"doughType\":1,\"totalOverMarginDivergence\":5," +
-				"\"doughIngredients\":[{\"ingredientID\":1,\"ingredientPercentageRequirement\":100,\"ingredientPercentageMargin\":5}]}]}"));
-
-		var gameObject = new GameObject("cake");
-		Cake cake = gameObject.AddComponent<Cake>();
-		CakeStackingComponent stacking = gameObject.AddComponent<CakeStackingComponent>();
-		typeof(Cake).GetField("stackingComponent", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(cake, stacking);
-		cake.CakeComponents.Add(stacking);
-		cake.Initialize(10f, 10f, 5f, 600f, "#round", 8f);
-		((CakeDoughLayer)cake.Layers.BottomLayer).AddIngredientMilliliters(1, 250f);
-		return cake;
+		System.IO.File.WriteAllLines("/tmp/p22/log.txt", BakingKitchen.Errors);
+		GamingPlatformManager.Reset();
 	}
 
 	[Fact]
-	public void BakingACakeMovesItFromRawThroughBakedToBurntOutside()
+	public void SpongeBatterInTheShippedRoundFormBakesInTheHotOvenOverFramesFromRawToBakedToBurnt()
 	{
-		Cake cake = SpongeCakeInForm();
-		Assert.Equal(250f, cake.MillilitersVolume, 3);
-		Assert.Equal(4f, cake.CurrentPortionCount);
-		Assert.Equal(180f, cake.BakingParameters.PreferredCelsiusTemperature, 3);
-		Assert.Equal(450f, cake.BakingParameters.PreferredSecondsTime, 3);
+		BakingKitchen.Enter();
+		BakingOvenController oven = BakingKitchen.Oven();
+		BakingFormDoughSlot form = BakingKitchen.Form(2100);
 
-		cake.ModifyBakePoints(180f, 100f);
+		form.AddIngredients(new Dictionary<int, float> { { 2002, 400f }, { 2003, 200f }, { 2000, 200f }, { 2005, 200f } });
+		Cake cake = form.CurrentCake;
+		Assert.StartsWith("Round cake", cake.name);
+		Assert.Equal(1000f, cake.MillilitersVolume, 1);
+		Assert.Equal(new List<int> { 1 }, cake.GetCakeDoughLayersIDs());
 		Assert.Equal(new CakeBakeState(InternalBakeState.Underbaked, OuterBakeState.Underbaked), cake.BakeState);
+
+		form.GetComponentInChildren<BakingThermalSensor>().SendMessage("OnTriggerEnter", oven.GetComponent<Collider>());
+		EngineLoop.Step(60);
+		Assert.Equal(0f, oven.Temperature);
 		Assert.False(cake.IsBaked());
 
-		cake.ModifyBakePoints(180f, 350f);
+		oven.TemperatureInteractable.SwitchComponent.ChangeMode(true);
+		oven.TimerInteractable.ResetCounting(3600f);
+		Assert.Equal(180f, oven.Temperature);
+		EngineLoop.FrameTime = 1f;
+		Assert.True(EngineLoop.StepUntil(() => cake.IsBaked(), 3600));
 		Assert.Equal(new CakeBakeState(InternalBakeState.Baked, OuterBakeState.Baked), cake.BakeState);
-		Assert.True(cake.IsBaked());
-		Assert.Equal(100f, cake.Score, 2);
+		Assert.InRange(cake.Score, 90f, 100f);
 
-		cake.ModifyBakePoints(180f, 100f);
-		Assert.Equal(new CakeBakeState(InternalBakeState.Baked, OuterBakeState.Overbaked), cake.BakeState);
+		Assert.True(EngineLoop.StepUntil(() => cake.BakeState.OuterState == OuterBakeState.Overbaked, 3600));
 		Assert.True(cake.Score < 100f);
 	}
 }

@@ -50,6 +50,58 @@ internal static class BakingKitchen
 		Assert.True(EngineLoop.StepUntil(() => !Game.CurrentGameService.DayFlow.DuringNextDayCoroutine, 3000));
 	}
 
+	/// <summary>
+	/// The kitchen's oven: a temperature knob (off, 180 and 220 degrees), a timer and a door, with
+	/// its chamber as a trigger.
+	/// </summary>
+	public static BakingOvenController Oven()
+	{
+		Inactive("Oven", out GameObject oven).AddComponent<BoxCollider>().isTrigger = true;
+		oven.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+		var knob = new GameObject("Temperature");
+		knob.transform.SetParent(oven.transform);
+		var angles = new List<RotationHeatValue>();
+		foreach (float degrees in new[] { 0f, 180f, 220f })
+		{
+			angles.Add(new RotationHeatValue { rotation = Quaternion.identity, value = degrees });
+		}
+		Set(knob.AddComponent<CS.SwitchSpace.SwitchCustomRotable>(), "_angles", angles);
+		var timer = new GameObject("Timer");
+		timer.transform.SetParent(oven.transform);
+		Set(timer.AddComponent<CS.Timer.SimpleRotableByInput>(), "rotationAngleByInput", new AnimationCurve());
+		BakingOvenController controller = oven.AddComponent<BakingOvenController>();
+		Set(controller, "temperatureInteractable", knob.AddComponent<BakingOvenTemperatureInteractable>());
+		BakingOvenTimerInteractable timerKnob = timer.AddComponent<BakingOvenTimerInteractable>();
+		Set(timerKnob, "objectToRotateOnCounting", timer.transform);
+		Set(timerKnob, "maximumValue", 3600f);
+		Set(controller, "timerInteractable", timerKnob);
+		var door = new GameObject("Door");
+		door.transform.SetParent(oven.transform);
+		Set(controller, "door", door.AddComponent<Door>());
+		Set(controller, "ovenRenderer", oven.GetComponent<MeshRenderer>());
+		oven.SetActive(true);
+		return controller;
+	}
+
+	/// <summary>
+	/// A baking form of the shipped definitions (the form's slot with its heat sensor).
+	/// </summary>
+	public static BakingFormDoughSlot Form(int formID)
+	{
+		Inactive("Form " + formID, out GameObject form);
+		var spawn = new GameObject("Cake");
+		spawn.transform.SetParent(form.transform);
+		var sensor = new GameObject("Sensor");
+		sensor.transform.SetParent(form.transform);
+		sensor.AddComponent<BoxCollider>().isTrigger = true;
+		BakingFormDoughSlot slot = form.AddComponent<BakingFormDoughSlot>();
+		Set(slot, "cakeSpawnPosition", spawn.transform);
+		Set(slot, "thermalBakingSensor", sensor.AddComponent<BakingThermalSensor>());
+		form.SetActive(true);
+		slot.Init(FormType.Container, formID);
+		return slot;
+	}
+
 	private static void Record(string message, string stackTrace, LogType type)
 	{
 		if (type == LogType.Error || type == LogType.Exception)
