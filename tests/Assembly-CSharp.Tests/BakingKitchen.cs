@@ -97,9 +97,49 @@ internal static class BakingKitchen
 		BakingFormDoughSlot slot = form.AddComponent<BakingFormDoughSlot>();
 		Set(slot, "cakeSpawnPosition", spawn.transform);
 		Set(slot, "thermalBakingSensor", sensor.AddComponent<BakingThermalSensor>());
+		var input = form.AddComponent<BakingFormDoughSlotInputComponent>();
+		Set(input, "ownerSlot", slot);
+		Set(slot, "inputComponent", input);
 		form.SetActive(true);
 		slot.Init(FormType.Container, formID);
 		return slot;
+	}
+
+	/// <summary>
+	/// The shop counter (its classes are internal to the game): one level with two places for
+	/// cakes, which the clients buy at the day's end.
+	/// </summary>
+	public static Component Checkout(params Cake[] cakes)
+	{
+		Inactive("Checkout", out GameObject checkout).AddComponent(Internal("Checkout.BakingCheckoutCamera"));
+		var level = new GameObject("Level");
+		level.transform.SetParent(checkout.transform);
+		var places = new List<SpawnPoint>();
+		for (int i = 0; i < 2; i++)
+		{
+			var place = new GameObject("Place");
+			place.transform.SetParent(level.transform);
+			places.Add(place.AddComponent<SpawnPoint>());
+		}
+		Component levelPlaces = level.AddComponent(Internal("Checkout.BakingCheckoutLevel"));
+		Set(levelPlaces, "spawnpoints", places);
+		checkout.AddComponent(Internal("Checkout.BakingCheckoutProcess"));
+		var stand = (Stand)checkout.AddComponent(Internal("Checkout.BakingCheckoutStand"));
+		var levels = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(levelPlaces.GetType()));
+		levels.Add(levelPlaces);
+		Set(stand, "standLevels", levels);
+		stand.cameraPoint = level.transform;
+		checkout.SetActive(true);
+		for (int i = 0; i < cakes.Length; i++)
+		{
+			places[i].RegisterMovable(cakes[i]);
+		}
+		return stand;
+	}
+
+	private static Type Internal(string name)
+	{
+		return typeof(BakingService).Assembly.GetType("Baking." + name, true);
 	}
 
 	private static void Record(string message, string stackTrace, LogType type)
@@ -121,6 +161,7 @@ internal static class BakingKitchen
 		fps.GetComponent<FpsCamera>().PostProcessSettings = fps.AddComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>();
 		fps.GetComponent<FpsCamera>().PostProcessSettings.profile = ScriptableObject.CreateInstance<UnityEngine.PostProcessing.PostProcessingProfile>();
 		fps.GetComponent<FpsCamera>().uiCamera = new GameObject("UICamera").AddComponent<Camera>();
+		fps.GetComponent<FpsCamera>().overlayEffectsCamera = new GameObject("OverlayCamera").AddComponent<Camera>();
 		fps.SetActive(true);
 		new GameObject("Achievements").AddComponent<AchievementsManager>();
 		new GameObject("Products").AddComponent<BakingProductsManager>();

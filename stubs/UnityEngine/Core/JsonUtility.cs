@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: JsonUtility on Newtonsoft.Json with Unity's field rules (public and [SerializeField]
-// fields, no properties, no dictionaries); object references are written as {"instanceID":n} and read back from
-// that, from an asset path string (see Resources.cs) or from an inline object.
+// fields, no properties, no dictionaries, ISerializationCallbackReceiver called around each object); object
+// references are written as {"instanceID":n} and read back from that, from an asset path string (see Resources.cs) or
+// from an inline object.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -108,6 +109,7 @@ namespace UnityEngine
 		// The top object is written field by field (a UnityEngine.Object inside it becomes a reference).
 		public static JObject ToToken(object obj)
 		{
+			(obj as ISerializationCallbackReceiver)?.OnBeforeSerialize();
 			JObject result = new JObject();
 			JsonObjectContract contract = Serializer.ContractResolver.ResolveContract(obj.GetType()) as JsonObjectContract;
 			if (contract == null)
@@ -177,6 +179,11 @@ namespace UnityEngine
 				bool hasCtor = t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
 				contract.DefaultCreator = hasCtor ? () => Activator.CreateInstance(t, true) : () => RuntimeHelpers.GetUninitializedObject(t);
 				contract.DefaultCreatorNonPublic = false;
+			}
+			if (typeof(ISerializationCallbackReceiver).IsAssignableFrom(objectType))
+			{
+				contract.OnSerializingCallbacks.Add((o, context) => ((ISerializationCallbackReceiver)o).OnBeforeSerialize());
+				contract.OnDeserializedCallbacks.Add((o, context) => ((ISerializationCallbackReceiver)o).OnAfterDeserialize());
 			}
 			return contract;
 		}
