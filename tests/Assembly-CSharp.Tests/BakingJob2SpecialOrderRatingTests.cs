@@ -1,33 +1,45 @@
 using System;
-using System.Collections.Generic;
+using System.Linq;
+using BC.GamingPlatforms;
 using Baking;
 using Baking.GameplayFlow;
-using Configuration;
+using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
-public class BakingJob2SpecialOrderRatingTests
+public class BakingJob2SpecialOrderRatingTests : IDisposable
 {
-	[Fact]
-	public void AMissedOrderEarnsNothingButStillDrawsReactionsForTwentyPortionsAtScoreZero()
+	public void Dispose()
 	{
-		BakingJobKneadingTests.StartWithBaking(
-			BakingJobKneadingTests.Node<BakingConfigurationNode>("{}"),
-			BakingJobKneadingTests.Node<BakingSpecialOrdersConfigurationNode>("{\"orderBaseCakeScoreFluctuation\":10," +
-				"\"reactionTypeToCakeScoreCollection\":[{\"key\":2,\"value\":{\"x\":0,\"y\":10}},{\"key\":3,\"value\":{\"x\":11,\"y\":100}}]}"),
-			BakingJobKneadingTests.Node<BakingPerksConfigurationNode>("{\"rewardBySpecialOrderCollection\":[{\"rankingTier\":0,\"perkPointsReward\":5}]}"));
-		Assert.Equal(5, Game.Configurations.Baking.Perks.GetPerkPointsRewardForSpecialOrder(BakeryRankingTier.Tier1));
-		DateTime realization = DateTime.MinValue.AddDays(3).AddHours(14);
-		var portions = new BakingSpecialOrderPortionsRequirement(new Dictionary<int, int> { { 1, 10 } }, 40, 4, 6);
-		BakingSpecialOrder order = BakingSpecialOrder.CreateOrder("missed", realization, realization.AddHours(-1), new List<BakingSpecialOrderRequirement> { portions });
+		System.IO.File.WriteAllLines("/tmp/p22/log.txt", BakingKitchen.Errors);
+		GamingPlatformManager.Reset();
+	}
 
-		BakingSpecialOrderCheckoutData checkout = BakingSpecialOrderReceiver.RateSpecialOrder(order, null);
+	[Fact]
+	public void TheDaysSpecialOrderAppearsIsAcceptedAndAFittingCakeDeliveredOnItsDayIsRated()
+	{
+		BakingService baking = BakingKitchen.Enter();
+		EngineLoop.FrameTime = 1f;
+		Assert.True(EngineLoop.StepUntil(() => baking.SpecialOrders.FindSpecialOrders(SpecialOrderState.Pending).Count > 0, 1200));
+		IBakingSpecialOrderRead order = baking.SpecialOrders.FindSpecialOrders(SpecialOrderState.Pending).Single();
+		string taste = Assert.Single(Assert.Single(order.GetOrderRequirements<BakingSpecialOrderHashtagsRequirement>()).Hashtags);
+		BakingSpecialOrderPortionsRequirement portions = Assert.Single(order.GetOrderRequirements<BakingSpecialOrderPortionsRequirement>());
+		Assert.Equal(8, portions.MinimumPortionCount);
+		baking.SpecialOrders.AcceptSpecialOrder(order.OrderUniqueID);
 
-		Assert.Equal(new BakingSpecialOrderRequirement[] { portions }, checkout.FailedRequirements);
-		Assert.Equal(0, checkout.OrderBakeBucks);
-		Assert.Equal(0, checkout.OrderPerkPoints);
-		Assert.False(checkout.CakeDelivered);
-		// 16 reactions spread around 0 (clamped to 0..9) and 10 at 0 itself: all in the 0..10 range.
-		Assert.Equal(new Dictionary<SocialReactionType, int> { { SocialReactionType.Haha, 26 } }, checkout.OrderReactions);
+		BakingKitchen.EndDay();
+		EngineLoop.FrameTime = 1f;
+		Assert.True(EngineLoop.StepUntil(() => baking.SpecialOrders.CurrentCheckoutSpecialOrderRead == order, 2400));
+		Cake cake = BakingKitchen.BakedSponge(taste == "#sweet" ? 2003 : taste == "#chocolate" ? 2006 : 2007);
+
+		// What the door does with the cake in hand (its sending then opens the phone's Pastry Express app).
+		BakingSpecialOrderCheckoutData rating = BakingSpecialOrderReceiver.RateSpecialOrder((IBakingSpecialOrder)order, cake);
+
+		Assert.True(rating.CakeDelivered);
+		Assert.Empty(rating.FailedRequirements);
+		Assert.True(rating.OrderCakeCustomerScore > 0);
+		Assert.Equal(order.BakeBucksReward, rating.OrderBakeBucks);
+		Assert.Equal(2, rating.OrderPerkPoints);
+		Assert.True(rating.OrderReactions.Values.Sum() > 0);
 	}
 }

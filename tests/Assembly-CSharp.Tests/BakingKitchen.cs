@@ -142,9 +142,26 @@ internal static class BakingKitchen
 		return typeof(BakingService).Assembly.GetType("Baking." + name, true);
 	}
 
+	/// <summary>
+	/// A cake of the shipped round form filled with sponge batter (flour, sugar, egg white and milk)
+	/// and the given extra ingredients, baked to the point.
+	/// </summary>
+	public static Cake BakedSponge(params int[] extra)
+	{
+		BakingFormDoughSlot form = Form(2100);
+		var batter = new Dictionary<int, float> { { 2002, 800f }, { 2003, 400f }, { 2000, 400f }, { 2005, 400f } };
+		foreach (int id in extra)
+		{
+			batter[id] = batter.TryGetValue(id, out float milliliters) ? milliliters + 100f : 100f;
+		}
+		form.AddIngredients(batter);
+		form.CurrentCake.ModifyBakePoints(180f, form.CurrentCake.BakingParameters.PreferredSecondsTime);
+		return form.PickCurrentCake();
+	}
+
 	private static void Record(string message, string stackTrace, LogType type)
 	{
-		if (type == LogType.Error || type == LogType.Exception)
+		if (type == LogType.Error || type == LogType.Exception || message.Contains("special order"))
 		{
 			Errors.Add(message + " " + Array.Find(stackTrace.Split('\n'), line => line.Contains("/src/")));
 		}
