@@ -1,80 +1,47 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using BC.GamingPlatforms;
 using Baking;
-using Configuration;
 using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
-public class BakingJobKneadingTests
+public class BakingJobKneadingTests : IDisposable
 {
-	/// <summary>
-	/// Starts the game, then builds the baking configuration from the given nodes as the game does
-	/// for an owned add-on, and puts it in place of the empty one.
-	/// </summary>
-	internal static BakingConfiguration StartWithBaking(params ScriptableObject[] nodes)
+	public void Dispose()
 	{
-		EngineLoop.Reset();
-		Assert.Equal(0, Program.Main());
-		var baking = new BakingConfiguration(new ConfigurationNodesCollection(nodes.Cast<IConfigurationNode>().ToList()));
-		bool initialized = false;
-		baking.Initialize(() => initialized = true);
-		for (int i = 0; i < 5 && !initialized; i++)
-		{
-			EngineLoop.Step();
-		}
-		Assert.True(initialized);
-		typeof(Configurations).GetProperty("Baking").SetValue(Game.Configurations, baking);
-		return baking;
-	}
-
-	internal static T Node<T>(string json) where T : ScriptableObject
-	{
-		var node = ScriptableObject.CreateInstance<T>();
-		JsonUtility.FromJsonOverwrite(json, node);
-		return node;
-	}
-
-	internal static ScriptableObject Node(string typeName, string json)
-	{
-		ScriptableObject node = ScriptableObject.CreateInstance(typeof(BakingConfiguration).Assembly.GetType(typeName, true));
-		JsonUtility.FromJsonOverwrite(json, node);
-		return node;
-	}
-
-	private static BakingProductStats Ingredient(int id, float weight, float moisture, float puffiness = 0f, bool binding = false)
-	{
-		return JsonUtility.FromJson<BakingProductStats>(
-			"{\"productID\":" + id + ",\"isBinding\":" + (binding ? "true" : "false") + ",\"weight\":" + F(weight) +
-			",\"weightToVolumeMultiplier\":1,\"moisture\":" + F(moisture) + ",\"moistureIntensity\":1" +
-			",\"puffiness\":" + F(puffiness) + ",\"puffinessIntensity\":1}");
-	}
-
-	private static string F(float value) => value.ToString(System.Globalization.CultureInfo.InvariantCulture);
-
-	private static BakingConfigurationNode CommonNode()
-	{
-		return Node<BakingConfigurationNode>(
-			"{\"batterID\":900,\"bakePointsMargin\":0.1," +
-			"\"kneadingAttributes\":{\"LooseProductsMoistureThreshold\":0.2,\"DoughMoisureSolidStateThreshold\":0.5,\"BatterMoisturStateThreshold\":0.8}," +
-			"\"checkoutAttributes\":{\"minimumPercentageOfBindingProducts\":0.3}}");
+		System.IO.File.WriteAllLines("/tmp/p22/log.txt", BakingKitchen.Errors);
+		GamingPlatformManager.Reset();
 	}
 
 	[Fact]
-	public void KneadingAMixGivesDoughBatterOrLiquidByItsMoistureAndMergesTheIngredients()
+	public void ShortcrustKneadsIntoADoughAndSpongeIntoABatterAndEachIsRecognisedInItsShippedForm()
 	{
-		StartWithBaking(CommonNode());
-		var flour = Ingredient(1, 100f, 0.1f);
-		var water = Ingredient(2, 100f, 1f);
-		var moreFlour = Ingredient(1, 50f, 0.1f);
+		BakingKitchen.Enter();
+		List<BakingProductStats> shortcrust = BakingProductStats.GetBakingProductStats(new Dictionary<int, float> { { 2002, 250f }, { 2004, 150f }, { 2001, 100f } });
+		List<BakingProductStats> sponge = BakingProductStats.GetBakingProductStats(new Dictionary<int, float> { { 2002, 200f }, { 2003, 100f }, { 2000, 100f }, { 2005, 100f } });
+		List<BakingProductStats> dry = BakingProductStats.GetBakingProductStats(new Dictionary<int, float> { { 2002, 250f }, { 2003, 100f } });
+		Assert.Equal(KneadingResult.Dough, shortcrust.TryKnead());
+		Assert.True(shortcrust.IsMinimumPercentageOfBindingProducts());
+		Assert.Equal(KneadingResult.Batter, sponge.TryKnead());
+		Assert.Equal(KneadingResult.LooseProduct, dry.TryKnead());
 
-		Assert.Equal(KneadingResult.LooseProduct, new List<BakingProductStats> { flour, moreFlour }.TryKnead());
-		Assert.Equal(KneadingResult.Dough, new List<BakingProductStats> { flour, Ingredient(2, 30f, 1f) }.TryKnead());
-		Assert.Equal(KneadingResult.Batter, new List<BakingProductStats> { flour, water }.TryKnead());
-		Assert.Equal(KneadingResult.Liquid, new List<BakingProductStats> { water }.TryKnead());
+		// What the kneading machine does with a dough: the shipped dough template in the bowl.
+		SpawnPoint bowl = new GameObject("Bowl").AddComponent<SpawnPoint>();
+		RawDough dough = shortcrust.KneadDough(bowl);
+		Assert.Same(dough, bowl.spawn);
+		Assert.Equal(new[] { 2001, 2002, 2004 }, dough.DoughIngredients.Keys.OrderBy(id => id));
+		Assert.Equal(500f, dough.DoughIngredients.Values.Sum(), 1);
 
-		List<RawDough.IngredientVolumeData> dough = new List<BakingProductStats> { flour, water, moreFlour }.CalculateDoughIngriedients();
-		Assert.Equal(new[] { 1, 2 }, dough.Select(ingredient => ingredient.IngredientID));
-		Assert.Equal(new[] { 150f, 100f }, dough.Select(ingredient => ingredient.IngredientMilliliters));
+		BakingFormDoughSlot square = BakingKitchen.Form(2101);
+		Assert.True(square.InteractWithDough(dough, true));
+		Assert.Equal(new List<int> { 2 }, square.CurrentCake.GetCakeDoughLayersIDs());
+		Assert.StartsWith("Square cake", square.CurrentCake.name);
+
+		BakingFormDoughSlot round = BakingKitchen.Form(2100);
+		round.AddIngredients(sponge.ToDictionary(stats => stats.ProductID, stats => stats.Volume));
+		Assert.Equal(new List<int> { 1 }, round.CurrentCake.GetCakeDoughLayersIDs());
+		Assert.Equal("sponge", Game.Configurations.Baking.DoughDefinitions.FindDoughDefinition(1).DoughName);
 	}
 }

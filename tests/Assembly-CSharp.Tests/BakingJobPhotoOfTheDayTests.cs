@@ -1,24 +1,56 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BC.GamingPlatforms;
 using Baking;
 using Baking.PhotoOfTheDay;
-using Configuration;
+using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
-public class BakingJobPhotoOfTheDayTests
+public class BakingJobPhotoOfTheDayTests : IDisposable
 {
-	[Fact]
-	public void ThePhotoGetsTheBaseReactionsOfItsTierAndHashtagsPlusTheBonusOfItsBand()
+	public void Dispose()
 	{
-		BakingPhotoOfTheDayConfiguration photo = BakingJobKneadingTests.StartWithBaking(BakingJobKneadingTests.Node<PhotoOfTheDayConfigurationNode>(
-			"{\"reactionsAmountData\":{" +
-			"\"dataCollection\":[{\"tierLevel\":1,\"pairedHashtags\":2,\"reactionsAmount\":20},{\"tierLevel\":1,\"pairedHashtags\":3,\"reactionsAmount\":30}]," +
-			"\"dataCollectionModifiers\":[{\"minRangeValue\":10,\"maxRangeValue\":30,\"minRandomValue\":5,\"maxRandomValue\":6}]}," +
-			"\"reactionsQualityData\":{\"dataCollection\":[{\"tierLevel\":1,\"complexityType\":\"#simple\",\"reaction\":0,\"complexityValue\":35}]}}")).PhotoOfTheDay;
+		System.IO.File.WriteAllLines("/tmp/p22/log.txt", BakingKitchen.Errors);
+		GamingPlatformManager.Reset();
+	}
 
-		Assert.Equal(25, photo.ReactionsAmountData[BakeryRankingTier.Tier2, 2]);
-		Assert.Equal(30, photo.ReactionsAmountData[BakeryRankingTier.Tier2, 3]);
-		Assert.Equal(0, photo.ReactionsAmountData[BakeryRankingTier.Tier1, 2]);
-		Assert.Equal(35, photo.ReactionsQualityData[BakeryRankingTier.Tier2, SocialReactionType.Like, "#simple"].ComplexityValue);
-		Assert.Null(photo.ReactionsQualityData[BakeryRankingTier.Tier2, SocialReactionType.Like, "#Simple"]);
+	[Fact]
+	public void ThePublishedPhotoOfTheDayGetsItsShippedShareOfReactionsAndItsPerkPointAtTheDaysEnd()
+	{
+		BakingService baking = BakingKitchen.Enter();
+		var photos = new GameObject("PhotoOfTheDay");
+		photos.SetActive(false);
+		photos.AddComponent<PhotoOfTheDayHelperProcessComponent>();
+		photos.AddComponent<PhotoOfTheDayDataComponent>().DataCollection = new List<PhotoOfTheDayDataComponent.PhotoOfTheDayPictureData>();
+		PhotoOfTheDayManager manager = photos.AddComponent<PhotoOfTheDayManager>();
+		photos.SetActive(true);
+		EngineLoop.Step();
+		Cake cake = BakingKitchen.BakedSponge(2006);
+		Assert.Equal("#simple", cake.GetCakeComplexity());
+		int paired = baking.DayHashtags.TodayHashtags.Intersect(cake.GetTopHashtags().Keys).Count();
+
+		// What the phone camera keeps of the picture of the selected cake, then its publishing.
+		manager.PhotoOfTheDayDataComponent.Add(new PhotoOfTheDayDataComponent.PhotoOfTheDayPictureData
+		{
+			ReferenceToPicture = "cakescookies.sponge",
+			Hashtags = new List<string>(cake.GetTopHashtags().Keys),
+			PhotoOfTheDayCakeId = cake.GlobalId,
+			DayNumber = baking.BakingTime.CurrentDay
+		});
+		manager.PhotoOfTheDayDataComponent.SetPhotoOfTheDay("cakescookies.sponge");
+		int perkPoints = baking.PlayerStats.PerkPoints;
+
+		BakingKitchen.EndDay();
+
+		// 10 reactions per paired hashtag plus 10, and up to 5 more, shared 50/10/10/30 for a simple cake.
+		Dictionary<SocialReactionType, int> reactions = manager.CurrentPhotoOfTheDayCakeData.Item1;
+		int amount = reactions.Values.Sum();
+		Assert.InRange(amount, 10 * (paired + 1) - 2, 10 * (paired + 1) + 7);
+		Assert.InRange(reactions[SocialReactionType.Like], amount / 2 - 2, amount / 2 + 2);
+		Assert.Equal(reactions[SocialReactionType.Like], baking.PlayerStats.GatheredSocialReactions[SocialReactionType.Like][SocialReactionSource.Photos]);
+		Assert.Equal(1, manager.CurrentPhotoOfTheDayCakeData.Item3);
+		Assert.Equal(perkPoints + 1 + 2, baking.PlayerStats.PerkPoints);
 	}
 }
