@@ -181,6 +181,7 @@ internal static class BakingKitchen
 		fps.GetComponent<FpsCamera>().overlayEffectsCamera = new GameObject("OverlayCamera").AddComponent<Camera>();
 		fps.SetActive(true);
 		new GameObject("Achievements").AddComponent<AchievementsManager>();
+		new GameObject("Hintorial").AddComponent<Hintorial>();
 		new GameObject("Products").AddComponent<BakingProductsManager>();
 		new GameObject("Recipes").AddComponent<RecipesManager>();
 		new GameObject("Events").AddComponent<EventsManager>();
