@@ -1,0 +1,238 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using BC.GamingPlatforms;
+using Baking;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>
+/// Starts the game with the Baking DLC owned by the stand-in's test-only call, puts in place the
+/// objects that the menu and the BakingKitchen scene would hold (engine scenes are not shipped),
+/// and enters the mode as the menu does, on the shipped data.
+/// </summary>
+internal static class BakingKitchen
+{
+	public static readonly List<string> Errors = new List<string>();
+
+	public static BakingService Enter(bool tutorial = false)
+	{
+		GamingPlatformManager.Reset();
+		GamingPlatformManager.InAppPurchases.SetDlcOwnedForTests(DLCService.BAKING_DLC_NAME, true);
+		EngineLoop.Reset();
+		Errors.Clear();
+		Application.logMessageReceived -= Record;
+		Application.logMessageReceived += Record;
+		typeof(Initialization.GameInitializer).GetProperty("Initialized").GetSetMethod(true).Invoke(null, new object[] { false });
+		Assert.Equal(0, Program.Main());
+		Assert.True(EngineLoop.StepUntil(() => Game.KitchenServices.Initialized, Program.MaxFrames));
+		Assert.True(Game.Configurations.Baking.Initialized);
+
+		new GameObject("GameManager").AddComponent<GameManager>();
+		Inactive("Music", out GameObject music).AddComponent<MusicManager>();
+		foreach (string field in new[] { "menuMusic", "RadiouAudio", "RadioLocal" })
+		{
+			Set(music.GetComponent<MusicManager>(), field, music.AddComponent<AudioSource>());
+		}
+		music.SetActive(true);
+		UnityEngine.Object.DontDestroyOnLoad(music);
+		SceneManager.RegisterSceneBuilder("BakingKitchen", Build);
+
+		GameManager.Me.StartBaking("BakingKitchen", tutorial);
+		Assert.True(EngineLoop.StepUntil(() => GameManager.DuringGame, 600));
+		return Game.CurrentBakingGameService;
+	}
+
+	public static void EndDay()
+	{
+		Game.CurrentGameService.DayFlow.EndDay();
+		Assert.True(EngineLoop.StepUntil(() => !Game.CurrentGameService.DayFlow.DuringNextDayCoroutine, 3000));
+	}
+
+	/// <summary>
+	/// The kitchen's oven: a temperature knob (off, 180 and 220 degrees), a timer and a door, with
+	/// its chamber as a trigger.
+	/// </summary>
+	public static BakingOvenController Oven()
+	{
+		Inactive("Oven", out GameObject oven).AddComponent<BoxCollider>().isTrigger = true;
+		oven.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+		var knob = new GameObject("Temperature");
+		knob.transform.SetParent(oven.transform);
+		var angles = new List<RotationHeatValue>();
+		foreach (float degrees in new[] { 0f, 180f, 220f })
+		{
+			angles.Add(new RotationHeatValue { rotation = Quaternion.identity, value = degrees });
+		}
+		Set(knob.AddComponent<CS.SwitchSpace.SwitchCustomRotable>(), "_angles", angles);
+		var timer = new GameObject("Timer");
+		timer.transform.SetParent(oven.transform);
+		Set(timer.AddComponent<CS.Timer.SimpleRotableByInput>(), "rotationAngleByInput", new AnimationCurve());
+		BakingOvenController controller = oven.AddComponent<BakingOvenController>();
+		Set(controller, "temperatureInteractable", knob.AddComponent<BakingOvenTemperatureInteractable>());
+		BakingOvenTimerInteractable timerKnob = timer.AddComponent<BakingOvenTimerInteractable>();
+		Set(timerKnob, "objectToRotateOnCounting", timer.transform);
+		Set(timerKnob, "maximumValue", 3600f);
+		Set(controller, "timerInteractable", timerKnob);
+		var door = new GameObject("Door");
+		door.transform.SetParent(oven.transform);
+		Set(controller, "door", door.AddComponent<Door>());
+		Set(controller, "ovenRenderer", oven.GetComponent<MeshRenderer>());
+		oven.SetActive(true);
+		return controller;
+	}
+
+	/// <summary>
+	/// A baking form of the shipped definitions (the form's slot with its heat sensor).
+	/// </summary>
+	public static BakingFormDoughSlot Form(int formID)
+	{
+		Inactive("Form " + formID, out GameObject form);
+		var spawn = new GameObject("Cake");
+		spawn.transform.SetParent(form.transform);
+		var sensor = new GameObject("Sensor");
+		sensor.transform.SetParent(form.transform);
+		sensor.AddComponent<BoxCollider>().isTrigger = true;
+		BakingFormDoughSlot slot = form.AddComponent<BakingFormDoughSlot>();
+		Set(slot, "cakeSpawnPosition", spawn.transform);
+		Set(slot, "thermalBakingSensor", sensor.AddComponent<BakingThermalSensor>());
+		var input = form.AddComponent<BakingFormDoughSlotInputComponent>();
+		Set(input, "ownerSlot", slot);
+		Set(slot, "inputComponent", input);
+		form.SetActive(true);
+		slot.Init(FormType.Container, formID);
+		return slot;
+	}
+
+	/// <summary>
+	/// The shop counter (its classes are internal to the game): one level with two places for
+	/// cakes, which the clients buy at the day's end.
+	/// </summary>
+	public static Component Checkout(params Cake[] cakes)
+	{
+		Inactive("Checkout", out GameObject checkout).AddComponent(Internal("Checkout.BakingCheckoutCamera"));
+		var level = new GameObject("Level");
+		level.transform.SetParent(checkout.transform);
+		var places = new List<SpawnPoint>();
+		for (int i = 0; i < 2; i++)
+		{
+			var place = new GameObject("Place");
+			place.transform.SetParent(level.transform);
+			places.Add(place.AddComponent<SpawnPoint>());
+		}
+		Component levelPlaces = level.AddComponent(Internal("Checkout.BakingCheckoutLevel"));
+		Set(levelPlaces, "spawnpoints", places);
+		checkout.AddComponent(Internal("Checkout.BakingCheckoutProcess"));
+		var stand = (Stand)checkout.AddComponent(Internal("Checkout.BakingCheckoutStand"));
+		var levels = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(levelPlaces.GetType()));
+		levels.Add(levelPlaces);
+		Set(stand, "standLevels", levels);
+		stand.cameraPoint = level.transform;
+		checkout.SetActive(true);
+		for (int i = 0; i < cakes.Length; i++)
+		{
+			places[i].RegisterMovable(cakes[i]);
+		}
+		return stand;
+	}
+
+	private static Type Internal(string name)
+	{
+		return typeof(BakingService).Assembly.GetType("Baking." + name, true);
+	}
+
+	/// <summary>
+	/// A cake of the shipped round form filled with sponge batter (flour, sugar, egg white and milk)
+	/// and the given extra ingredients, baked to the point.
+	/// </summary>
+	public static Cake BakedSponge(params int[] extra)
+	{
+		BakingFormDoughSlot form = Form(2100);
+		var batter = new Dictionary<int, float> { { 2002, 800f }, { 2003, 400f }, { 2000, 400f }, { 2005, 400f } };
+		foreach (int id in extra)
+		{
+			batter[id] = batter.TryGetValue(id, out float milliliters) ? milliliters + 100f : 100f;
+		}
+		form.AddIngredients(batter);
+		form.CurrentCake.ModifyBakePoints(180f, form.CurrentCake.BakingParameters.PreferredSecondsTime);
+		return form.PickCurrentCake();
+	}
+
+	private static void Record(string message, string stackTrace, LogType type)
+	{
+		if (type == LogType.Error || type == LogType.Exception || message.Contains("special order"))
+		{
+			Errors.Add(message + " " + Array.Find(stackTrace.Split('\n'), line => line.Contains("/src/")));
+		}
+	}
+
+	private static void Build(Scene scene)
+	{
+		new GameObject("Context").AddComponent<ContextStrategyController>();
+		var camera = new GameObject("Camera").AddComponent<Camera>();
+		camera.tag = "MainCamera";
+		camera.gameObject.AddComponent<AudioListener>();
+		new GameObject("KitchenSceneSetter").AddComponent<KitchenSceneSetter>().mainCam = camera;
+		Inactive("FpsCamera", out GameObject fps).AddComponent<FpsCamera>().normalCamera = camera;
+		fps.GetComponent<FpsCamera>().PostProcessSettings = fps.AddComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>();
+		fps.GetComponent<FpsCamera>().PostProcessSettings.profile = ScriptableObject.CreateInstance<UnityEngine.PostProcessing.PostProcessingProfile>();
+		fps.GetComponent<FpsCamera>().uiCamera = new GameObject("UICamera").AddComponent<Camera>();
+		fps.GetComponent<FpsCamera>().overlayEffectsCamera = new GameObject("OverlayCamera").AddComponent<Camera>();
+		fps.SetActive(true);
+		new GameObject("Achievements").AddComponent<AchievementsManager>();
+		new GameObject("Hintorial").AddComponent<Hintorial>();
+		new GameObject("Products").AddComponent<BakingProductsManager>();
+		new GameObject("Recipes").AddComponent<RecipesManager>();
+		new GameObject("Events").AddComponent<EventsManager>();
+		new GameObject("Tutorial").AddComponent<BakingSceneTutorialFlow>();
+		new GameObject("Actions").AddComponent<ActionsManager>();
+		new GameObject("PhotoMode").AddComponent<PhotoModeEffects>();
+		var gui = new GameObject("gui kitchen").AddComponent<CS.GUI.GUIKitchen>();
+		gui.enabled = false;
+		Inactive("Pause", out GameObject pause);
+		gui.pauseMenu = pause.AddComponent<CS.GUI.GUIPauseMenu>();
+		gui.FadeController = new GameObject("Fade").AddComponent<FadeController>();
+
+		Inactive("Skills", out GameObject skills).AddComponent<BakingSkillSystem>();
+		skills.AddComponent<QuickSteps>();
+		skills.AddComponent<UnbreakablePlates>().ID = 2301;
+		skills.AddComponent<UnbreakableBottles>().ID = 2302;
+		Set(skills.GetComponent<BakingSkillSystem>(), "perks", new List<BasicPerk>(skills.GetComponents<BasicPerk>()));
+		skills.SetActive(true);
+
+		Inactive("Player", out GameObject player).AddComponent<CharacterController>();
+		var hand = new GameObject("Hand");
+		var eyes = new GameObject("Eyes");
+		eyes.transform.SetParent(player.transform);
+		hand.transform.SetParent(player.transform);
+		Player stand = player.AddComponent<Player>();
+		stand.spawnPoints = new List<SpawnPoint> { hand.AddComponent<PlayerHandSpawnPoint>() };
+		stand.m_MouseLook = new MouseLook();
+		Set(stand, "cameraPoint", eyes.transform);
+		stand.playerDefaultPosition = new GameObject("Door").transform;
+		stand.rightHand = hand.transform;
+		player.SetActive(true);
+	}
+
+	private static GameObject Inactive(string name, out GameObject gameObject)
+	{
+		gameObject = new GameObject(name);
+		gameObject.SetActive(false);
+		return gameObject;
+	}
+
+	internal static void Set(object target, string name, object value)
+	{
+		for (Type type = target.GetType(); type != null; type = type.BaseType)
+		{
+			FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (field != null)
+			{
+				field.SetValue(target, value);
+				return;
+			}
+		}
+		throw new MissingFieldException(target.GetType().Name, name);
+	}
+}
