@@ -5,28 +5,17 @@ using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
-public class SushiJobDishEvaluationTests
+public class SushiJobDishEvaluationTests : System.IDisposable
 {
-	private const int NigiriId = 6000;
-	private const int CookedRiceId = 70;
-	private const int SeasonedCookedRinsedRiceId = 73;
-	private const int SalmonId = 100;
-
-	private static void Configure()
+	public void Dispose()
 	{
-		SushiJobWorld.Start(new SushiRecipe[0]);
-		SushiRiceConfiguration rice = Game.Configurations.Sushi.Rice;
-		SushiJobWorld.Set(rice, "CookedRiceId", CookedRiceId);
-		SushiJobWorld.Set(rice, "CookedRinsedRiceId", 71);
-		SushiJobWorld.Set(rice, "SeasonedCookedRiceId", 72);
-		SushiJobWorld.Set(rice, "SeasonedCookedRinsedRiceId", SeasonedCookedRinsedRiceId);
-		SushiJobWorld.Set(Game.Configurations.Sushi.DishEvaluation, "ConfigData", JsonUtility.FromJson<SushiDishEvaluationConfigurationData>(
-			"{\"scoreWithRecipeCategoryBaseValue\":100,\"scoreWithoutRecipeCategoryBaseValue\":80,\"dishEvaluationRejectionThermalThreshold\":150," +
-			"\"scoreScoreWeights\":{\"thermalScoreWeight\":1,\"mistakesScoreWeight\":1,\"massScoreWeight\":1}," +
-			"\"scoreTolerances\":{\"thermalTolerance\":1,\"massPercentageTolerance\":5,\"massValueTolerance\":2,\"massPercentageDifferenceToCriticalError\":50,\"mistakesCountTolerance\":1,\"mistakesCountToCriticalError\":2}," +
-			"\"scorePenalties\":{\"thermalPenalty\":5,\"mistakePenalty\":10,\"massPenalty\":1,\"criticalErrorPenalty\":15}," +
-			"\"recipeTypeWeights\":[{\"recipeType\":1,\"weight\":1}],\"customerRatingRecords\":[]}"));
+		BC.GamingPlatforms.GamingPlatformManager.Reset();
 	}
+
+	private const int NigiriId = SushiConsts.NIGIRI_PRODUCT_ID;
+	private const int CookedRiceId = 3002;
+	private const int SeasonedCookedRinsedRiceId = 3005;
+	private const int SalmonSliceId = 3011;
 
 	private static SushiProductData Product(int id, float quantity, float boiling = 0f)
 	{
@@ -43,13 +32,13 @@ public class SushiJobDishEvaluationTests
 	[Fact]
 	public void ANigiriIsScoredFromItsThermalsAndItsMistakesAgainstTheRecipeItMatches()
 	{
-		Configure();
-		SushiRecipe salmonNigiri = SushiJobWorld.Recipe(1, SushiRecipe.Type.Nigiri, Rarity.Common, SalmonId);
-		JsonUtility.FromJsonOverwrite("{\"requiresWasabi\":true}", salmonNigiri);
-		SushiRecipe salmonMaki = SushiJobWorld.Recipe(2, SushiRecipe.Type.Maki, Rarity.Common, SalmonId);
+		SushiKitchen.StartGame();
+		SushiRecipe salmonNigiri = Game.Configurations.Sushi.Recipes.GetSushiRecipe(3101);
+		SushiRecipe salmonMaki = Game.Configurations.Sushi.Recipes.GetSushiRecipe(3103);
 
-		var boiledOnPlainRice = new DishNigiri(Product(NigiriId, 1f), new List<SushiProductData> { Product(SalmonId, 20f, 3f) }, Product(CookedRiceId, 15f), true, true, false);
-		var cleanNigiri = new DishNigiri(Product(NigiriId, 1f), new List<SushiProductData> { Product(SalmonId, 20f) }, Product(SeasonedCookedRinsedRiceId, 15f), true, true, true);
+		// The shipped salmon nigiri needs one salmon slice and wasabi; the maki needs a salmon strip.
+		var boiledOnPlainRice = new DishNigiri(Product(NigiriId, 1f), new List<SushiProductData> { Product(SalmonSliceId, 20f, 3f) }, Product(CookedRiceId, 15f), true, true, false);
+		var cleanNigiri = new DishNigiri(Product(NigiriId, 1f), new List<SushiProductData> { Product(SalmonSliceId, 20f) }, Product(SeasonedCookedRinsedRiceId, 15f), true, true, true);
 
 		Assert.True(boiledOnPlainRice.MatchRecipe(salmonNigiri).elementsMatch);
 		Assert.False(boiledOnPlainRice.MatchRecipe(salmonMaki).elementsMatch);
@@ -68,7 +57,7 @@ public class SushiJobDishEvaluationTests
 	[Fact]
 	public void AMassOffByLessThanEitherToleranceCostsNothingAndFarOffIsCritical()
 	{
-		Configure();
+		SushiKitchen.StartGame();
 
 		Assert.Equal(0f, DishEvaluationCalculations.CalculateMassPenalty(101.5f, 100f, out bool smallCritical));
 		Assert.Equal(0f, DishEvaluationCalculations.CalculateMassPenalty(96f, 100f, out _));

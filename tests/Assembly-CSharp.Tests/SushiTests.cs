@@ -7,31 +7,28 @@ using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
-public class SushiTests
+public class SushiTests : System.IDisposable
 {
-	private static IngredientCompositionDefinition Mix(int id, string keyAlternatives, float secondaryShare)
+	public void Dispose()
 	{
-		var definition = ScriptableObject.CreateInstance<IngredientCompositionDefinition>();
-		JsonUtility.FromJsonOverwrite(
-			"{\"id\":" + id + ",\"marginOfError\":0.1," +
-			"\"keyIngredients\":[{\"ingredientId\":10,\"alternativeIngredientIds\":[" + keyAlternatives + "],\"ingredientRequirement\":1,\"ingredientErrorValue\":0.1,\"ingriedientErrorWeight\":1}]," +
-			"\"secondaryIngredients\":[{\"ingredientId\":20,\"alternativeIngredientIds\":[],\"ingredientRequirement\":1,\"ingredientErrorValue\":0.1,\"ingriedientErrorWeight\":1}]," +
-			"\"secondaryIngredientsTargetData\":{\"ingredientsTargetMass\":" + secondaryShare.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",\"ingredientsTargetMassMarginError\":0.05}}", definition);
-		return definition;
+		BC.GamingPlatforms.GamingPlatformManager.Reset();
 	}
 
 	[Fact]
-	public void AMixIsIdentifiedAsTheFirstCompositionWhoseSharesAndMassFit()
+	public void AMixIsIdentifiedAsTheFirstShippedCompositionWhoseSharesAndMassFit()
 	{
-		EngineLoop.Reset();
-		IngredientCompositionDefinition seasonedRice = Mix(1, "11", 0.2f);
-		IngredientCompositionDefinition halfAndHalf = Mix(2, "", 0.5f);
-		var definitions = new[] { seasonedRice, halfAndHalf };
+		SushiKitchen.StartGame();
+		SushiRiceConfiguration rice = Game.Configurations.Sushi.Rice;
+		List<IngredientCompositionDefinition> cooking = rice.RiceCookingCompositions;
 
-		Assert.Same(seasonedRice, IngredientCompositionHelpers.IdentifyComposition(definitions, new Dictionary<int, float> { { 11, 80f }, { 20, 20f } }));
-		Assert.Same(halfAndHalf, IngredientCompositionHelpers.IdentifyComposition(definitions, new Dictionary<int, float> { { 10, 50f }, { 20, 50f } }));
-		Assert.Null(IngredientCompositionHelpers.IdentifyComposition(definitions, new Dictionary<int, float> { { 10, 50f }, { 20, 25f }, { 99, 25f } }));
-		Assert.Equal(0.8f, seasonedRice.GetIngredients()[10], 4);
+		// Rice and water half and half cook into cooked rice; rinsed rice into cooked rinsed rice.
+		Assert.Equal(rice.CookedRiceId, IngredientCompositionHelpers.IdentifyComposition(cooking, new Dictionary<int, float> { { 3000, 500f }, { 3007, 500f } }).ID);
+		Assert.Equal(rice.CookedRinsedRiceId, IngredientCompositionHelpers.IdentifyComposition(cooking, new Dictionary<int, float> { { 3001, 480f }, { 3007, 520f } }).ID);
+		Assert.Null(IngredientCompositionHelpers.IdentifyComposition(cooking, new Dictionary<int, float> { { 3000, 500f }, { 3007, 250f }, { 3008, 250f } }));
+		Assert.Null(IngredientCompositionHelpers.IdentifyComposition(cooking, new Dictionary<int, float> { { 3000, 900f }, { 3007, 100f } }));
+		// A tenth of vinegar seasons cooked rinsed rice.
+		Assert.Equal(rice.SeasonedCookedRinsedRiceId, IngredientCompositionHelpers.IdentifyComposition(rice.RiceMixingCompositions, new Dictionary<int, float> { { 3003, 450f }, { 3008, 50f } }).ID);
+		Assert.Equal(0.5f, cooking[0].GetIngredients()[3000], 4);
 	}
 
 	[Fact]

@@ -1,0 +1,341 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using LanleTix;
+using System.Reflection;
+using BC.GamingPlatforms;
+using CS.GUI;
+using Sushi;
+using Sushi.GUI;
+using Sushi.GUI.Notifications;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>
+/// Starts the game as example/ does, owns the Sushi DLC by the stand-in's test-only call, makes the
+/// objects that the sushi kitchen scene holds and enters the mode as the menu does, on the shipped data.
+/// </summary>
+internal static class SushiKitchen
+{
+	public const string KitchenId = "SushiKitchen";
+
+	/// <summary>
+	/// Starts the game with the Sushi DLC owned, up to the main menu: the sushi configuration is read from the shipped bundles.
+	/// </summary>
+	public static void StartGame()
+	{
+		GamingPlatformManager.Reset();
+		GamingPlatformManager.InAppPurchases.SetDlcOwnedForTests(DLCService.SUSHI_DLC_NAME, true);
+		EngineLoop.Reset();
+		Assert.Equal(0, Program.Main());
+		Assert.True(EngineLoop.StepUntil(() => Game.Configurations.Initialized, Program.MaxFrames));
+		Assert.True(Game.Configurations.Sushi.Initialized);
+	}
+
+	public static SushiGameService Start(bool tutorial = false)
+	{
+		StartGame();
+
+		new GameObject("GameManager").AddComponent<GameManager>();
+		GameObject music = Inactive("MusicManager");
+		MusicManager musicManager = music.AddComponent<MusicManager>();
+		musicManager.RadiouAudio = music.AddComponent<AudioSource>();
+		musicManager.RadioLocal = music.AddComponent<AudioSource>();
+		Set(musicManager, "menuMusic", music.AddComponent<AudioSource>());
+		music.SetActive(true);
+		UnityEngine.Object.DontDestroyOnLoad(music);
+		SceneManager.RegisterSceneBuilder(KitchenId, scene => BuildKitchen());
+
+		GameManager.Me.StartSushi(KitchenId, tutorial, false);
+		Assert.True(EngineLoop.StepUntil(() => GameManager.DuringGame && GUIKitchen.Me != null && GUIKitchen.Me.sushi.NotificationPopup.IsActive, 600));
+		GUIKitchen.Me.sushi.NotificationPopup.CloseWindow();
+		// The notifications service hooks the game's events a frame after the game is on.
+		EngineLoop.Step();
+		EngineLoop.Step();
+		return Game.CurrentSushiGameService;
+	}
+
+	/// <summary>
+	/// Runs the day's clock until the phase changes (the time stand-in advances real frames).
+	/// </summary>
+	public static void SkipPhase()
+	{
+		SushiTimeManager time = Game.CurrentSushiGameService.SushiTime;
+		SushiDayPhase phase = time.CurrentPhase;
+		Assert.True(EngineLoop.StepUntil(() =>
+		{
+			time.UpdateDayTime(1f);
+			return time.CurrentPhase != phase;
+		}, 2000));
+	}
+
+	private static void BuildKitchen()
+	{
+		var setter = new GameObject("KitchenSceneSetter").AddComponent<KitchenSceneSetter>();
+		setter.activeAfterLoad = new List<Behaviour>();
+		setter.inactiveAfterLoad = new List<Behaviour>();
+		setter.activeDuringLoad = new List<Behaviour>();
+		setter.activeAfterLoadGameObjects = new List<GameObject>();
+		setter.inactiveAfterLoadGameObjects = new List<GameObject>();
+		setter.activeDuringLoadGameObjects = new List<GameObject>();
+		setter.mainCam = new GameObject("Main Camera").AddComponent<Camera>();
+		setter.mainCam.gameObject.AddComponent<AudioListener>();
+		new GameObject("ProductsManager").AddComponent<StandardProductsManager>();
+		new GameObject("RecipesManager").AddComponent<RecipesManager>();
+		foreach (int id in new[] { 3000, 3010, 6002 })
+		{
+			// The shelves hold the rice, the fish and the nori that the kitchen sells.
+			new GameObject("product_" + id).AddComponent<Product>().group = Game.Configurations.Common.Products.GetProductByID(id);
+		}
+
+		GameObject gui = Inactive("GUIKitchen");
+		var kitchenGui = gui.AddComponent<GUIKitchen>();
+		kitchenGui.enabled = false;
+		GUISushi sushiGui = gui.AddComponent<GUISushi>();
+		kitchenGui.sushi = sushiGui;
+		var popup = Part<GUISushiNotificationPopup>(gui.transform);
+		Set(popup, "contentText", Part<AutoLocalizedTextMeshProUGUI>(popup.transform));
+		Set(sushiGui, "notificationPopup", popup);
+		var notifications = Part<GUINotificationsController>(gui.transform);
+		Set(notifications, "genericNotificationPrefab", Notification());
+		Set(notifications, "notificationsParent", notifications.transform);
+		Set(notifications, "myCanvas", notifications.gameObject.AddComponent<Canvas>());
+		Set(sushiGui, "notificationsController", notifications);
+		gui.SetActive(true);
+
+		GameObject checkout = Inactive("SushiCheckoutStand");
+		checkout.transform.position = new Vector3(0f, 0f, 100f);
+		var stand = checkout.AddComponent<SushiCheckoutStand>();
+		Set(stand, "regularCheckoutSlots", new List<SushiCheckoutSlot> { Slot(checkout.transform, 1), Slot(checkout.transform, 2) });
+		Set(stand, "specialCheckoutSlots", new List<SushiCheckoutSlot> { Slot(checkout.transform, 3), Slot(checkout.transform, 4) });
+		checkout.SetActive(true);
+
+		GameObject npcs = Inactive("SushiNPCManager");
+		var provider = Part<SushiCustomersProvider>(npcs.transform);
+		Set(provider, "pointsOfInterestsChains", new List<SushiCustomersProvider.PointsOfInterestsChain>());
+		Set(provider, "spawnSourcePositions", new List<Transform> { new GameObject("Street West").transform });
+		Set(provider, "spawnDestinationPositions", new List<Transform> { new GameObject("Street East").transform });
+		var regular = Part<SushiRegularCustomersController>(npcs.transform);
+		Set(regular, "checkoutActiveArea", regular.gameObject.AddComponent<BoxCollider>());
+		var special = Part<SushiSpecialCustomersController>(npcs.transform);
+		var manager = npcs.AddComponent<SushiNPCManager>();
+		Set(manager, "customersProvider", provider);
+		Set(manager, "customersControllers", new List<SushiCustomersController> { regular, special });
+		npcs.SetActive(true);
+	}
+
+	private static SushiCheckoutSlot Slot(Transform stand, int id)
+	{
+		var slot = Part<SushiCheckoutSlot>(stand);
+		Set(slot, "uniqueId", id);
+		Set(slot, "navMeshAgentTarget", slot.transform);
+		Set(slot, "slotSpawnPoints", new List<SushiCheckoutSpawnPoint>());
+		return slot;
+	}
+
+	private static GUINotification Notification()
+	{
+		var template = new GameObject("Notification");
+		var notification = template.AddComponent<GUINotification>();
+		Set(notification, "titleTextUGUI", Part<AutoLocalizedTextMeshProUGUI>(template.transform));
+		Set(notification, "subtitleTextUGUI", Part<AutoLocalizedTextMeshProUGUI>(template.transform));
+		Set(notification, "contentTextUGUI", Part<AutoLocalizedTextMeshProUGUI>(template.transform));
+		Set(notification, "image", Part<UnityEngine.UI.Image>(template.transform));
+		Set(notification, "canvasGroup", template.AddComponent<CanvasGroup>());
+		Set(notification, "transformToAnimate", template.AddComponent<RectTransform>());
+		return notification;
+	}
+
+	private static GameObject Inactive(string name)
+	{
+		var gameObject = new GameObject(name);
+		gameObject.SetActive(false);
+		return gameObject;
+	}
+
+	private static T Part<T>(Transform parent) where T : Component
+	{
+		var part = new GameObject(typeof(T).Name);
+		part.transform.SetParent(parent);
+		return part.AddComponent<T>();
+	}
+
+	internal static void Set(object target, string name, object value)
+	{
+		for (Type type = target.GetType(); type != null; type = type.BaseType)
+		{
+			FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (field != null)
+			{
+				field.SetValue(target, value);
+				return;
+			}
+		}
+		throw new MissingFieldException(target.GetType().Name, name);
+	}
+}
+
+[Collection("Engine")]
+public class SushiJobKitchenTests : IDisposable
+{
+	public void Dispose()
+	{
+		GamingPlatformManager.Reset();
+	}
+
+	private static IEnumerable<T> Spawned<T>(SushiCustomersController controller)
+	{
+		var customers = (System.Collections.IDictionary)controller.GetType().BaseType
+			.GetField("spawnedCustomersData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(controller);
+		foreach (object record in customers.Values)
+		{
+			yield return (T)record.GetType().GetField("data").GetValue(record);
+		}
+	}
+
+	private static bool Unlocked(string achievement)
+	{
+		GamingPlatformManager.StatsAchievements.IsAchievementUnlocked(achievement, out bool unlocked);
+		return unlocked;
+	}
+
+	[Fact]
+	public void WithoutTheDlcTheSushiConfigurationStaysUninitializedAndItsBundlesAreSkipped()
+	{
+		GamingPlatformManager.Reset();
+		EngineLoop.Reset();
+		Assert.Equal(0, Program.Main());
+		Assert.True(EngineLoop.StepUntil(() => Game.Configurations.Initialized, Program.MaxFrames));
+
+		Assert.False(Game.Configurations.Sushi.Initialized);
+		Assert.Null(Game.Configurations.Sushi.Recipes.SushiRecipes);
+		Assert.Empty(Game.Configurations.Common.Products.GetProductGroupsByContentID("sushi"));
+		Assert.False(Game.AssetBundles.IsAssetBundleLoaded("sushi_prefabs"));
+	}
+
+	[Fact]
+	public void TheDayOpensWithCustomersOrderingTheShippedSetsAndARegularWithAPreferredIngredient()
+	{
+		SushiGameService sushi = SushiKitchen.Start();
+		var orders = new List<int>();
+		sushi.Orders.OrderCreated += orders.Add;
+		var controllers = TemporalSingleton<SushiNPCManager>.Me.CustomersControllers;
+
+		Assert.Equal(SushiDayPhase.Preparation, sushi.SushiTime.CurrentPhase);
+		Assert.Empty(orders);
+		SushiKitchen.SkipPhase();
+		Assert.Equal(SushiDayPhase.Regular, sushi.SushiTime.CurrentPhase);
+		Assert.True(EngineLoop.StepUntil(() => orders.Count == 2 && Spawned<RegularCustomerBehaviourData>(controllers[0]).Any(), 2000));
+
+		// Both special slots get a customer, each with an order for the one set whose recipes are unlocked at start.
+		Assert.All(orders, id => Assert.True(sushi.Orders.TryGetOrderData(id, out SushiOrderData order) && order.Set.RecipeId == 3150));
+		Assert.Equal(2, Spawned<SpecialCustomerBehaviourData>(controllers[1]).Count());
+		// The regular customer prefers a fish cut of an unlocked recipe: salmon for nigiri or for maki.
+		Assert.Contains(Spawned<RegularCustomerBehaviourData>(controllers[0]).First().preferredIngredientId, new[] { 3011, 3012 });
+	}
+
+	[Fact]
+	public void GachaDrawsSpendTheStartingPointsOnUnlockingOrUpgradingShippedRecipesUntilThePointsRunOut()
+	{
+		SushiGameService sushi = SushiKitchen.Start();
+		Assert.Equal(10, sushi.PlayerStats.GachaPoints);
+		Assert.True(sushi.PlayerStats.CanPlayGacha());
+
+		var results = new List<GachaResult> { sushi.PlayerStats.PlayGacha(0, 4), sushi.PlayerStats.PlayGacha(0, 4) };
+
+		Assert.Equal(2, sushi.PlayerStats.GachaPoints);
+		Assert.Equal(GachaResultType.None, sushi.PlayerStats.PlayGacha(0, 4).Type);
+		foreach (GachaResult result in results)
+		{
+			// The common and rare pool: salmon nigiri and maki are unlocked at start and can be upgraded;
+			// salmon sashimi needs only salmon, which is unlocked, so it can be unlocked; tuna is not sold yet.
+			Assert.True(result.Type == GachaResultType.Unlock || result.Type == GachaResultType.Upgrade);
+			Assert.Contains(result.Recipe.RecipeId, new[] { 3101, 3103, 3105 });
+			Assert.True(sushi.Recipes.IsUnlocked(result.Recipe));
+		}
+		int upgrades = new[] { 3101, 3103, 3105 }.Sum(id => Math.Max(0, sushi.Recipes.GetRecipeUpgradeLevel(id) - 1));
+		int unlocks = results.Count(x => x.Type == GachaResultType.Unlock);
+		Assert.Equal(2, upgrades + unlocks);
+		Assert.Equal(unlocks > 0, sushi.Notifications.HasBadge(BadgeType.SushiRecipe, 3105));
+	}
+
+	[Fact]
+	public void AGuaranteedPrizeUnlocksWhatIsLeftToUnlockAndThenUpgradesByTheConfiguredAmount()
+	{
+		SushiGameService sushi = SushiKitchen.Start();
+		var lottery = new GachaLottery();
+		int before = new[] { 3101, 3103 }.Sum(sushi.Recipes.GetRecipeUpgradeLevel);
+
+		GachaResult unlock = lottery.Run(0, true);
+		GachaResult upgrade = lottery.Run(0, true);
+
+		// Only salmon sashimi is left to unlock among the common and rare recipes whose products are sold.
+		Assert.Equal(GachaResultType.Unlock, unlock.Type);
+		Assert.Equal(3105, unlock.Recipe.RecipeId);
+		Assert.True(unlock.UsedGuaranteedPrize);
+		Assert.Equal(GachaResultType.Upgrade, upgrade.Type);
+		Assert.Equal(before + 1 + 2, new[] { 3101, 3103, 3105 }.Sum(sushi.Recipes.GetRecipeUpgradeLevel));
+		Assert.Null(lottery.Run(5, false).Recipe);
+	}
+
+	[Fact]
+	public void ALevelUpUnlocksTheTunaNigiriAndThePhonesRecipeBadgeAndNotificationsFollow()
+	{
+		SushiGameService sushi = SushiKitchen.Start();
+		var counterObject = new GameObject("RecipesAppBadge");
+		var count = new GameObject("Count").AddComponent<TMPro.TextMeshProUGUI>();
+		var counter = counterObject.AddComponent<Sushi.GUI.Phone.GUIBadgeNotificationsCounter>();
+		SushiKitchen.Set(counter, "counterObject", count.gameObject);
+		SushiKitchen.Set(counter, "countText", count);
+		SushiKitchen.Set(counter, "badgeTypes", new List<BadgeType> { BadgeType.SushiRecipe, BadgeType.SetRecipe });
+		EngineLoop.Step();
+		Assert.False(count.gameObject.activeSelf);
+
+		sushi.PlayerStats.AddExp(120);
+
+		Assert.Equal(1, sushi.PlayerStats.CurrentLevel);
+		Assert.Equal(20, sushi.PlayerStats.AccumulatedExp);
+		Assert.Equal(15, sushi.PlayerStats.GachaPoints);
+		Assert.True(sushi.Recipes.IsUnlocked(Game.Configurations.Sushi.Recipes.GetSushiRecipe(3102)));
+		Assert.True(ProductsManager.Me.IsProductUnlocked(3021));
+		Assert.False(ProductsManager.Me.IsProductUnlocked(3020));
+		Assert.True(sushi.Notifications.HasBadge(BadgeType.SushiRecipe, 3102));
+		Assert.True(sushi.Notifications.HasBadge(BadgeType.SetRecipe, 3152));
+		Assert.True(count.gameObject.activeSelf);
+		Assert.Equal("2", count.text);
+
+		sushi.Notifications.ClearBadge(BadgeType.SushiRecipe, 3102);
+		Assert.Equal("1", count.text);
+		var titles = new List<string>();
+		Transform shown = GUIKitchen.Me.sushi.NotificationsController.transform;
+		Assert.True(EngineLoop.StepUntil(() =>
+		{
+			titles.Clear();
+			foreach (GUINotification notification in shown.GetComponentsInChildren<GUINotification>())
+			{
+				titles.Add(notification.GetComponentInChildren<AutoLocalizedTextMeshProUGUI>().text);
+			}
+			return titles.Count == 2;
+		}, 600));
+		Assert.Contains("sushi_notification_levelUp_title", titles);
+		Assert.Contains("sushi_notification_recipe_title", titles);
+	}
+
+	[Fact]
+	public void UnlockingTheLegendaryRecipeUnlocksTheGachaGuruAndEveryRecipeTheSushiMaster()
+	{
+		SushiGameService sushi = SushiKitchen.Start();
+		Assert.False(Unlocked("DLC_SUSHI_GACHA_GURU"));
+
+		sushi.Recipes.UnlockRecipe(3106);
+		Assert.True(Unlocked("DLC_SUSHI_GACHA_GURU"));
+		Assert.False(Unlocked("DLC_SUSHI_SUSHI_MASTER"));
+
+		foreach (SushiRecipe recipe in Game.Configurations.Sushi.Recipes.SushiRecipes)
+		{
+			sushi.Recipes.UnlockRecipe(recipe.RecipeId);
+		}
+		Assert.True(Unlocked("DLC_SUSHI_SUSHI_MASTER"));
+	}
+}
