@@ -322,6 +322,45 @@ public class SushiJobKitchenTests : IDisposable
 		Assert.Contains("sushi_notification_recipe_title", titles);
 	}
 
+	private static ProductPart Piece(int productId, float quantity, Transform plate)
+	{
+		ProductGroup group = ProductsManager.Me.GetProductGroup(productId);
+		var piece = new GameObject(group.name).AddComponent<SushiProductPart>();
+		piece.stats = group.stats.CloneToPartStats(productId, group.type, quantity);
+		piece.transform.SetParent(plate);
+		return piece;
+	}
+
+	[Fact]
+	public void AServedDishIsEvaluatedAndPaidAndADishThatIsNotTheOrderedSetOrIsBurntIsRefused()
+	{
+		SushiGameService sushi = SushiKitchen.Start();
+		SushiKitchen.SkipPhase();
+		var plate = new GameObject("Plate").AddComponent<Container>();
+		plate.parts.Add(Piece(3011, 20f, plate.transform));
+		plate.parts.Add(Piece(3011, 20f, plate.transform));
+		int order = sushi.Orders.CreateRandomOrderWithUnlockedSet();
+		sushi.Orders.SetOrderPending(order);
+		sushi.Orders.SetOrderActive(order);
+		float cash = WI.PlayerStats.Me.Cash;
+
+		// The order is for the salmon set (two nigiri and a maki): two slices of salmon sashimi are not it.
+		Assert.False(sushi.DishServe.TryServeOrderDish(order, plate, out _));
+		Assert.True(sushi.Orders.TryGetOrderState(order, out SushiOrderState state));
+		Assert.Equal(SushiOrderState.Active, state);
+
+		// A regular customer who prefers salmon takes it, scored without a recipe, and pays double.
+		Assert.True(sushi.DishServe.TryServeRegularDish(3010, plate, out RegularDishServeResult served));
+		Assert.Equal(80f, served.DishEvaluationData.Score, 3);
+		Assert.True(served.MoneyReward > 0);
+		Assert.Equal(cash + served.MoneyReward, WI.PlayerStats.Me.Cash, 3);
+		Assert.Equal(served.ExpReward, sushi.PlayerStats.TotalExp);
+
+		plate.parts[0].stats.thermalGoodness.CreateArea(true);
+		plate.parts[0].stats.thermalGoodness.SetAverageValue(GoodnesType.ThermalBoiling, 200f);
+		Assert.False(sushi.DishServe.TryServeRegularDish(3010, plate, out _));
+	}
+
 	[Fact]
 	public void UnlockingTheLegendaryRecipeUnlocksTheGachaGuruAndEveryRecipeTheSushiMaster()
 	{
