@@ -105,10 +105,11 @@ internal static class SushiKitchen
 		gui.SetActive(true);
 
 		GameObject checkout = Inactive("SushiCheckoutStand");
-		checkout.transform.position = new Vector3(0f, 0f, 100f);
 		var stand = checkout.AddComponent<SushiCheckoutStand>();
 		Set(stand, "regularCheckoutSlots", new List<SushiCheckoutSlot> { Slot(checkout.transform, 1), Slot(checkout.transform, 2) });
 		Set(stand, "specialCheckoutSlots", new List<SushiCheckoutSlot> { Slot(checkout.transform, 3), Slot(checkout.transform, 4) });
+		// The counter stands across the street from where the customers come from.
+		checkout.transform.position = new Vector3(0f, 0f, 100f);
 		checkout.SetActive(true);
 
 		GameObject npcs = Inactive("SushiNPCManager");
@@ -238,6 +239,7 @@ public class SushiJobKitchenTests : IDisposable
 	[Fact]
 	public void GachaDrawsSpendTheStartingPointsOnUnlockingOrUpgradingShippedRecipesUntilThePointsRunOut()
 	{
+		Assert.Equal(5, SushiKitchen.Start(tutorial: true).PlayerStats.GachaPoints);
 		SushiGameService sushi = SushiKitchen.Start();
 		Assert.Equal(10, sushi.PlayerStats.GachaPoints);
 		Assert.True(sushi.PlayerStats.CanPlayGacha());
