@@ -83,6 +83,12 @@ internal static class SushiKitchen
 		setter.mainCam.gameObject.AddComponent<AudioListener>();
 		new GameObject("ProductsManager").AddComponent<StandardProductsManager>();
 		new GameObject("RecipesManager").AddComponent<RecipesManager>();
+		GameObject player = Inactive("Player");
+		var hand = Part<PlayerHandSpawnPoint>(player.transform);
+		var playerStand = player.AddComponent<Player>();
+		playerStand.enabled = false;
+		Set(playerStand, "spawnPoints", new List<SpawnPoint> { hand });
+		player.SetActive(true);
 		foreach (int id in new[] { 3000, 3010, 6002 })
 		{
 			// The shelves hold the rice, the fish and the nori that the kitchen sells.
@@ -329,6 +335,7 @@ public class SushiJobKitchenTests : IDisposable
 		ProductGroup group = ProductsManager.Me.GetProductGroup(productId);
 		var piece = new GameObject(group.name).AddComponent<SushiProductPart>();
 		piece.stats = group.stats.CloneToPartStats(productId, group.type, quantity);
+		piece.stats.thermalGoodness.CreateArea(true);
 		piece.transform.SetParent(plate);
 		return piece;
 	}
@@ -361,6 +368,39 @@ public class SushiJobKitchenTests : IDisposable
 		plate.parts[0].stats.thermalGoodness.CreateArea(true);
 		plate.parts[0].stats.thermalGoodness.SetAverageValue(GoodnesType.ThermalBoiling, 200f);
 		Assert.False(sushi.DishServe.TryServeRegularDish(3010, plate, out _));
+	}
+
+	[Fact]
+	public void ANigiriShapedFromSeasonedRiceWithWasabiAndASalmonSliceIsTheShippedSalmonNigiriAndIsPaid()
+	{
+		SushiGameService sushi = SushiKitchen.Start();
+		SushiKitchen.SkipPhase();
+		ProductGroup rice = ProductsManager.Me.GetProductGroup(Game.Configurations.Sushi.Rice.SeasonedCookedRinsedRiceId);
+		ProductGroup wasabi = ProductsManager.Me.GetProductGroup(SushiConsts.GRATED_WASABI_PRODUCT_ID);
+		// Rice as the cooker hands it out: one area, boiled through.
+		ProductPartStats cookedRice = rice.stats.CloneToPartStats(rice.id, rice.type, 20f);
+		cookedRice.thermalGoodness.CreateArea(true);
+		cookedRice.thermalGoodness.SetAverageValue(GoodnesType.ThermalBoiling, SushiConsts.COOKED_RICE_THERMAL_BOILING_VALUE);
+		Nigiri nigiri = SushiHelpers.SpawnNigiri(Vector3.zero, cookedRice);
+		Assert.False(nigiri.HasProperShape);
+		Assert.True(EngineLoop.StepUntil(() =>
+		{
+			nigiri.PerformShape();
+			return nigiri.HasProperShape;
+		}, 600));
+		Assert.True(nigiri.CanAddWasabi());
+		nigiri.AddWasabi(wasabi.stats.CloneToPartStats(wasabi.id, wasabi.type, 2f), false);
+		Assert.False(nigiri.CanShape());
+		nigiri.AttachProductPart(Piece(3011, 20f, nigiri.transform), false);
+		var plate = new GameObject("Plate").AddComponent<Container>();
+		plate.parts.Add(nigiri);
+
+		Assert.Same(Game.Configurations.Sushi.Recipes.GetSushiRecipe(3101),
+			Sushi.DishEvaluation.DishEvaluationMethods.GetMatchingSushiRecipe(Sushi.DishEvaluation.DishEvaluationMethods.GetDishData(plate).DishElements[0],
+				Game.Configurations.Sushi.Recipes.SushiRecipes));
+		Assert.True(sushi.DishServe.TryServeRegularDish(3010, plate, out RegularDishServeResult served));
+		Assert.Equal(100f, served.DishEvaluationData.Score, 3);
+		Assert.True(served.MoneyReward > 0);
 	}
 
 	[Fact]
