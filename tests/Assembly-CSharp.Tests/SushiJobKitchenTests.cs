@@ -404,6 +404,34 @@ public class SushiJobKitchenTests : IDisposable
 	}
 
 	[Fact]
+	public void APieceOfAMakiRolledFromSeasonedRiceAndASalmonStripIsTheShippedSalmonMakiAndIsPaid()
+	{
+		SushiGameService sushi = SushiKitchen.Start();
+		SushiKitchen.SkipPhase();
+		var plate = new GameObject("Plate").AddComponent<Container>();
+		Assert.True(Game.Configurations.Sushi.SushiMaki.TryGetMakiDataByProductCount(1, out var roll));
+
+		// A piece of what the rolling mat hands over once rolled and cut: the roll of the configured size,
+		// with a sixth of the mat's rice and salmon strip (the knife makes six pieces of a one-filling roll).
+		Maki maki = UnityEngine.Object.Instantiate(roll.MakiPrefab.LoadAsset<GameObject>().GetComponent<Maki>());
+		maki.SetRiceData(new List<SushiProductData> { SushiProductDataUtils.GetProductData(Piece(3005, 40f / 6f, plate.transform)) }, 0.9f);
+		maki.AddAttachedProduct(SushiProductDataUtils.GetProductData(Piece(3012, 20f / 6f, plate.transform)));
+		ProductGroup makiGroup = ProductsManager.Me.GetProductGroup(maki.UniqueId);
+		maki.stats = makiGroup.stats.CloneToPartStats(maki.UniqueId, makiGroup.type, 60f / 6f);
+		maki.SetFillingMaterials();
+		plate.parts.Add(maki);
+
+		Assert.Equal(MakiSize.OneIngredient, Game.Configurations.Sushi.SushiMaki.GetMakiSizeByProductId(maki.ID));
+		Assert.Equal(6, Game.Configurations.Sushi.MakiCuts.GetNumberOfCutProductsForNumberIngredients(1));
+		Assert.Same(Game.Configurations.Sushi.Recipes.GetSushiRecipe(3103),
+			Sushi.DishEvaluation.DishEvaluationMethods.GetMatchingSushiRecipe(Sushi.DishEvaluation.DishEvaluationMethods.GetDishData(plate).DishElements[0],
+				Game.Configurations.Sushi.Recipes.SushiRecipes));
+		Assert.True(sushi.DishServe.TryServeRegularDish(3010, plate, out RegularDishServeResult served));
+		Assert.Equal(100f, served.DishEvaluationData.Score, 3);
+		Assert.True(served.MoneyReward > 0);
+	}
+
+	[Fact]
 	public void UnlockingTheLegendaryRecipeUnlocksTheGachaGuruAndEveryRecipeTheSushiMaster()
 	{
 		SushiGameService sushi = SushiKitchen.Start();
