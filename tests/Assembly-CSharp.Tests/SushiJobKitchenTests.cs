@@ -80,14 +80,32 @@ internal static class SushiKitchen
 		setter.inactiveAfterLoadGameObjects = new List<GameObject>();
 		setter.activeDuringLoadGameObjects = new List<GameObject>();
 		setter.mainCam = new GameObject("Main Camera").AddComponent<Camera>();
+		setter.mainCam.tag = "MainCamera";
 		setter.mainCam.gameObject.AddComponent<AudioListener>();
 		new GameObject("ProductsManager").AddComponent<StandardProductsManager>();
 		new GameObject("RecipesManager").AddComponent<RecipesManager>();
+		new GameObject("ActionsManager").AddComponent<ActionsManager>();
+		new GameObject("ContextStrategyController").AddComponent<ContextStrategyController>();
+		new GameObject("PhotoModeEffects").AddComponent<PhotoModeEffects>();
+		new GameObject("AchievementsManager").AddComponent<AchievementsManager>();
+		new GameObject("EventsManager").AddComponent<EventsManager>();
+		GameObject mat = Inactive("RollingMat");
+		var rollingMat = mat.AddComponent<RollingMat>();
+		rollingMat.enabled = false;
+		Set(rollingMat, "spawnPoint", Part<MakiStandSpawnPoint>(mat.transform));
+		Set(rollingMat, "runningLogic", Part<RollingMatRunningLogic>(mat.transform));
+		mat.SetActive(true);
+		GameObject nigiriStand = Inactive("NigiriCreationStand");
+		nigiriStand.AddComponent<NigiriCreationStand>().enabled = false;
+		nigiriStand.SetActive(true);
 		GameObject player = Inactive("Player");
 		var hand = Part<PlayerHandSpawnPoint>(player.transform);
 		var playerStand = player.AddComponent<Player>();
 		playerStand.enabled = false;
 		Set(playerStand, "spawnPoints", new List<SpawnPoint> { hand });
+		playerStand.m_MouseLook = new MouseLook();
+		playerStand.playerDefaultPosition = new GameObject("Player Start").transform;
+		Set(playerStand, "cameraPoint", new GameObject("Eyes").transform);
 		player.SetActive(true);
 		foreach (int id in new[] { 3000, 3010, 6002 })
 		{
@@ -100,6 +118,9 @@ internal static class SushiKitchen
 		kitchenGui.enabled = false;
 		GUISushi sushiGui = gui.AddComponent<GUISushi>();
 		kitchenGui.sushi = sushiGui;
+		kitchenGui.pauseMenu = Part<CS.GUI.GUIPauseMenu>(Inactive("PauseMenu").transform);
+		kitchenGui.money = Part<GUIMoneyMonitor>(gui.transform, ("canvasGroup", gui.AddComponent<CanvasGroup>()), ("bankText", Part<UnityEngine.UI.Text>(gui.transform)), ("cookbuck", Part<UnityEngine.UI.Image>(gui.transform)));
+		kitchenGui.FadeController = Part<FadeController>(gui.transform);
 		var popup = Part<GUISushiNotificationPopup>(gui.transform);
 		Set(popup, "contentText", Part<AutoLocalizedTextMeshProUGUI>(popup.transform));
 		Set(sushiGui, "notificationPopup", popup);
@@ -108,6 +129,7 @@ internal static class SushiKitchen
 		Set(notifications, "notificationsParent", notifications.transform);
 		Set(notifications, "myCanvas", notifications.gameObject.AddComponent<Canvas>());
 		Set(sushiGui, "notificationsController", notifications);
+		Set(sushiGui, "daySummary", DaySummary(gui.transform));
 		gui.SetActive(true);
 
 		GameObject checkout = Inactive("SushiCheckoutStand");
@@ -130,6 +152,54 @@ internal static class SushiKitchen
 		Set(manager, "customersProvider", provider);
 		Set(manager, "customersControllers", new List<SushiCustomersController> { regular, special });
 		npcs.SetActive(true);
+	}
+
+	private static T Part<T>(Transform parent, params (string name, object value)[] fields) where T : Component
+	{
+		T part = Part<T>(parent);
+		foreach ((string name, object value) in fields)
+		{
+			Set(part, name, value);
+		}
+		return part;
+	}
+
+	private static TMPro.TextMeshProUGUI Label(Transform parent)
+	{
+		return Part<TMPro.TextMeshProUGUI>(parent);
+	}
+
+	private static Sushi.GUI.GUISushiDishRatingControl Rating(Transform parent)
+	{
+		return Part<Sushi.GUI.GUISushiDishRatingControl>(parent, ("image", Part<UnityEngine.UI.Image>(parent)), ("label", Part<AutoLocalizedTextMeshProUGUI>(parent)));
+	}
+
+	private static Sushi.GUI.DaySummary.GUISushiDaySummary DaySummary(Transform gui)
+	{
+		var window = Part<Sushi.GUI.DaySummary.GUISushiDaySummary>(gui);
+		Transform w = window.transform;
+		var money = Part<Sushi.GUI.DaySummary.GUISushiDaySummaryMoneyInfo>(w, ("incomeLabel", Label(w)), ("expensesLabel", Label(w)), ("balanceLabel", Label(w)), ("totalMoneyLabel", Label(w)));
+		var dishes = Part<Sushi.GUI.DaySummary.GUISushiDaySummaryDishesInfo>(w, ("specialCustomersLabel", Label(w)), ("regularCustomersLabel", Label(w)));
+		var common = Part<Sushi.GUI.DaySummary.GUISushiDaySummaryCommonInfo>(w, ("moneyInfo", money), ("dishesInfo", dishes), ("gainedExpLabel", Label(w)),
+			("dayCounterLabel", Label(w)), ("averageRatingControl", Rating(w)), ("commentLabel", Part<AutoLocalizedTextMeshProUGUI>(w)));
+		GameObject dishTemplate = Inactive("DishControl");
+		Transform d = dishTemplate.transform;
+		var basicInfo = Part<Sushi.GUI.GUISushiDishBasicInfo>(d, ("headerLabel", Part<AutoLocalizedTextMeshProUGUI>(d)), ("customerTypeLabel", Part<AutoLocalizedTextMeshProUGUI>(d)),
+			("expRewardLabel", Label(d)), ("durationLabel", Label(d)), ("moneyRewardLabel", Label(d)), ("iconImage", Part<UnityEngine.UI.Image>(d)), ("ratingControl", Rating(d)));
+		var dishControl = dishTemplate.AddComponent<Sushi.GUI.DaySummary.GUISushiDaySummaryDishControl>();
+		Set(dishControl, "basicInfo", basicInfo);
+		Set(dishControl, "selectButton", Part<ExtendableButton>(d));
+		dishTemplate.SetActive(true);
+		var mainView = Part<Sushi.GUI.DaySummary.GUISushiDaySummaryMainView>(w, ("commonInfo", common), ("dishControlPrefab", dishControl));
+		Set(mainView, "dishControlsParent", mainView.transform);
+		var finish = Part<Sushi.GUI.DaySummary.GUISushiDaySummaryFinishPopup>(w, ("confirmButton", Part<UnityEngine.UI.Button>(w)), ("cancelButton", Part<UnityEngine.UI.Button>(w)));
+		Set(window, "mainView", mainView);
+		Set(window, "finishPopup", finish);
+		Set(window, "blur", new GameObject("Blur"));
+		Set(window, "blurDefaultParent", w);
+		Set(window, "blurPopUpActiveParent", finish.transform);
+		Set(window, "finishDayButton", Part<UnityEngine.UI.Button>(w));
+		return window;
 	}
 
 	private static SushiCheckoutSlot Slot(Transform stand, int id)
@@ -429,6 +499,30 @@ public class SushiJobKitchenTests : IDisposable
 		Assert.True(sushi.DishServe.TryServeRegularDish(3010, plate, out RegularDishServeResult served));
 		Assert.Equal(100f, served.DishEvaluationData.Score, 3);
 		Assert.True(served.MoneyReward > 0);
+	}
+
+	[Fact]
+	public void AtTheDaysEndTheSummaryShowsTheDayAndTheNextDayStartsAfterASave()
+	{
+		SushiGameService sushi = SushiKitchen.Start();
+		var plate = new GameObject("Plate").AddComponent<Container>();
+		plate.parts.Add(Piece(3011, 20f, plate.transform));
+		Assert.True(sushi.DishServe.TryServeRegularDish(3010, plate, out _));
+		UnityEngine.Object.DestroyImmediate(plate.gameObject);
+		bool saved = false;
+		Game.SaveLoadManager.Saved += () => saved = true;
+
+		sushi.DayFlow.EndDay();
+		var summary = GUIKitchen.Me.sushi.DaySummary;
+		Assert.True(EngineLoop.StepUntil(() => summary.IsActive, 600));
+		// The summary lists the day's one served dish.
+		Assert.Single(summary.GetComponentsInChildren<Sushi.GUI.DaySummary.GUISushiDaySummaryDishControl>());
+		Assert.Single(sushi.DataArchive.GetDayData(1).Dishes.RegularDishIds);
+		summary.CloseWindow();
+		Assert.True(EngineLoop.StepUntil(() => !sushi.SushiDayFlow.DuringNextDayCoroutine, 600));
+
+		Assert.Equal(2, sushi.SushiTime.CurrentDay);
+		Assert.True(saved);
 	}
 
 	[Fact]
