@@ -131,7 +131,7 @@ namespace UnityEngine.Video
 		public string targetMaterialProperty { get; set; } = "_MainTex";
 		public VideoAspectRatio aspectRatio { get; set; } = VideoAspectRatio.FitHorizontally;
 		public VideoAudioOutputMode audioOutputMode { get; set; } = VideoAudioOutputMode.Direct;
-		public VideoTimeSource timeSource { get; set; } = VideoTimeSource.GameTimeSource;
+		public VideoTimeSource timeSource { get; set; } = VideoTimeSource.AudioDSPTimeSource;
 		public VideoTimeReference timeReference { get; set; }
 		public double externalReferenceTime { get; set; }
 		public ushort controlledAudioTrackCount { get; set; } = 1;

@@ -1,0 +1,172 @@
+using System.Collections.Generic;
+using System.Reflection;
+using BC.GamingPlatforms;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Starts the game with the Shelter DLC owned by the stand-in's test-only call, puts in place the
+/// objects that the kitchen scene would hold, and enters the mode as the menu does.
+/// </summary>
+internal static class ShelterKitchen
+{
+	public static Shelter.ShelterService Start(bool tutorial = false)
+	{
+		GamingPlatformManager.Reset();
+		GamingPlatformManager.InAppPurchases.SetDlcOwnedForTests(DLCService.SHELTER_DLC_NAME, true);
+		EngineLoop.Reset();
+		Assert.Equal(0, Program.Main());
+		Assert.True(EngineLoop.StepUntil(() => Game.Services.Initialized && Game.Configurations.Initialized, Program.MaxFrames));
+		Assert.True(Game.Configurations.Shelter.Initialized);
+
+		// The menu's lasting objects: the game manager and the music.
+		var managers = new GameObject("GameManager");
+		managers.SetActive(false);
+		managers.AddComponent<GameManager>();
+		MusicManager musicManager = managers.AddComponent<MusicManager>();
+		musicManager.RadiouAudio = managers.AddComponent<AudioSource>();
+		musicManager.RadioLocal = managers.AddComponent<AudioSource>();
+		Set(musicManager, "menuMusic", managers.AddComponent<AudioSource>());
+		managers.SetActive(true);
+		UnityEngine.SceneManagement.SceneManager.RegisterSceneBuilder("ShelterKitchen", scene => BuildKitchen());
+		EngineLoop.RethrowExceptions = true;
+		GameManager.Me.StartShelter("ShelterKitchen", tutorial, true);
+		bool dayStarted = false;
+		Game.CurrentShelterGameService.DayFlow.DayStarted += () => dayStarted = true;
+		EngineLoop.StepUntil(() => dayStarted, Program.MaxFrames);
+		System.Console.WriteLine("DuringGame " + GameManager.DuringGame + " movies " + Shelter.GUI.GUIShelter.Me.Movies.IsActive + " playing " + Shelter.GUI.GUIShelter.Me.Movies.IsPlaying + " t " + Time.timeScale);
+		Assert.True(dayStarted);
+		return Game.CurrentShelterGameService;
+	}
+
+	private static void BuildKitchen()
+	{
+		new GameObject("Hintorial").AddComponent<Hintorial>();
+		new GameObject("ProductsManager").AddComponent<ShelterProductsManager>();
+		new GameObject("RecipesManager").AddComponent<RecipesManager>();
+		new GameObject("MutantSpawners").AddComponent<Shelter.Mutants.ShelterMutantSpawnersManager>();
+		new GameObject("Mutants").AddComponent<Shelter.Mutants.ShelterMutantsManager>();
+		Tutorial();
+		new GameObject("Context").AddComponent<ContextStrategyController>();
+		var camera = new GameObject("Camera").AddComponent<Camera>();
+		camera.tag = "MainCamera";
+		camera.gameObject.AddComponent<AudioListener>();
+		new GameObject("KitchenSceneSetter").AddComponent<KitchenSceneSetter>().mainCam = camera;
+		var fps = new GameObject("FpsCamera");
+		fps.SetActive(false);
+		var fpsCamera = fps.AddComponent<FpsCamera>();
+		fpsCamera.normalCamera = camera;
+		fpsCamera.PostProcessSettings = fps.AddComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>();
+		fpsCamera.PostProcessSettings.profile = ScriptableObject.CreateInstance<UnityEngine.PostProcessing.PostProcessingProfile>();
+		fpsCamera.uiCamera = new GameObject("UICamera").AddComponent<Camera>();
+		fps.SetActive(true);
+		new GameObject("Achievements").AddComponent<AchievementsManager>();
+		new GameObject("PhotoModeEffects").AddComponent<PhotoModeEffects>();
+		new GameObject("ActionsManager").AddComponent<ActionsManager>();
+		var guiKitchen = new GameObject("GUIKitchen").AddComponent<CS.GUI.GUIKitchen>();
+		guiKitchen.enabled = false;
+		var pause = new GameObject("Pause");
+		pause.SetActive(false);
+		guiKitchen.pauseMenu = pause.AddComponent<CS.GUI.GUIPauseMenu>();
+		guiKitchen.FadeController = new GameObject("Fade").AddComponent<FadeController>();
+		var skills = new GameObject("Skills");
+		skills.SetActive(false);
+		var skillSystem = skills.AddComponent<ShelterSkillSystem>();
+		skills.AddComponent<QuickSteps>().ID = 4401;
+		Set(skillSystem, "perks", new List<BasicPerk>(skills.GetComponents<BasicPerk>()));
+		skills.SetActive(true);
+		PlayerObject();
+		Gui();
+	}
+
+	private static T Part<T>(GameObject parent, string name = null) where T : Component
+	{
+		var part = new GameObject(name ?? typeof(T).Name);
+		part.transform.SetParent(parent.transform);
+		return part.AddComponent<T>();
+	}
+
+	private static GUIFader Fader(GameObject parent)
+	{
+		var fader = new GameObject("Fader");
+		fader.transform.SetParent(parent.transform);
+		fader.AddComponent<CanvasGroup>();
+		return fader.AddComponent<GUIFader>();
+	}
+
+	private static void Gui()
+	{
+		var root = new GameObject("GUIShelter");
+		root.SetActive(false);
+		var gui = root.AddComponent<Shelter.GUI.GUIShelter>();
+		var movies = Part<Shelter.GUI.GUIMovies>(root);
+		var subtitles = Part<Shelter.GUI.GUISubtitles>(root);
+		var subtitleVisibility = Part<CS.GUI.CanvasGroupVisibilityControllerMono>(root);
+		Set(subtitleVisibility, "canvasGroup", subtitleVisibility.gameObject.AddComponent<CanvasGroup>());
+		Set(subtitles, "subtitles", Part<AutoLocalizedTextMeshProUGUI>(root));
+		Set(subtitles, "subtitleVisibilityController", subtitleVisibility);
+		Set(movies, "videoPlayer", Part<UnityEngine.Video.VideoPlayer>(root));
+		Set(movies, "subtitles", subtitles);
+		Set(movies, "skipHintCanvasGroup", Part<CanvasGroup>(root));
+		Set(movies, "totalFader", Fader(root));
+		Set(movies, "movieFader", Fader(root));
+		Set(gui, "movies", movies);
+		root.SetActive(true);
+	}
+
+	private static void PlayerObject()
+	{
+		var root = new GameObject("Player");
+		root.SetActive(false);
+		root.AddComponent<CharacterController>();
+		var hand = new GameObject("Hand");
+		var eyes = new GameObject("Eyes");
+		eyes.transform.SetParent(root.transform);
+		hand.transform.SetParent(root.transform);
+		Player player = root.AddComponent<Player>();
+		player.spawnPoints = new List<SpawnPoint> { hand.AddComponent<PlayerHandSpawnPoint>() };
+		player.m_MouseLook = new MouseLook();
+		Set(player, "cameraPoint", eyes.transform);
+		player.playerDefaultPosition = new GameObject("Door").transform;
+		player.rightHand = hand.transform;
+		root.SetActive(true);
+	}
+
+	private static void Tutorial()
+	{
+		var root = new GameObject("Tutorial");
+		root.SetActive(false);
+		var tutorial = root.AddComponent<Shelter.Tutorial.ShelterTutorialController>();
+		Set(tutorial, "RecipesToUnlockOnTutorialEnd", new int[0]);
+		Set(tutorial, "tutorialPhasesParentObject", Part<Transform>(root, "Phases").gameObject);
+		Set(tutorial, "dayFiveMainPhase", Part<CS.Quests.QuestPhase>(root, "DayFive"));
+		Set(tutorial, "dayFiveTrackersParent", Part<Transform>(root, "Trackers"));
+		root.SetActive(true);
+	}
+
+	/// <summary>Sets a serialized field as the scene's inspector would.</summary>
+	public static void Set(object target, string name, object value)
+	{
+		for (System.Type type = target.GetType(); type != null; type = type.BaseType)
+		{
+			FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (field != null)
+			{
+				field.SetValue(target, value);
+				return;
+			}
+		}
+		throw new System.MissingFieldException(target.GetType().Name, name);
+	}
+}
+
+[Collection("Engine")]
+public class ShelterKitchenProbe
+{
+	[Fact]
+	public void Probe()
+	{
+		Application.logMessageReceived += (m, st, t) => { if (t == LogType.Exception) System.Console.WriteLine(st); };
+		ShelterKitchen.Start();
+	}
+}
