@@ -61,6 +61,7 @@ internal static class ShelterKitchen
 		fpsCamera.uiCamera = new GameObject("UICamera").AddComponent<Camera>();
 		fps.SetActive(true);
 		new GameObject("Achievements").AddComponent<AchievementsManager>();
+		new GameObject("Events").AddComponent<EventsManager>();
 		new GameObject("PhotoModeEffects").AddComponent<PhotoModeEffects>();
 		new GameObject("ActionsManager").AddComponent<ActionsManager>();
 		var guiKitchen = new GameObject("GUIKitchen").AddComponent<CS.GUI.GUIKitchen>();
@@ -111,6 +112,15 @@ internal static class ShelterKitchen
 		Set(movies, "totalFader", Fader(root));
 		Set(movies, "movieFader", Fader(root));
 		Set(gui, "movies", movies);
+		var welcome = Part<Shelter.GUI.GUIShelterPopup>(root, "WelcomePopup");
+		Set(welcome, "popupMsg", Part<AutoLocalizedTextMeshProUGUI>(root));
+		Set(welcome, "popupTitleMsg", Part<AutoLocalizedTextMeshProUGUI>(root));
+		Set(welcome, "popupImage", Part<UnityEngine.UI.Image>(root));
+		Set(gui, "welcomePopup", welcome);
+		var quests = Part<Shelter.GUI.GUIShelterQuestsPanel>(root, "QuestsPanel");
+		Set(quests, "headerFader", Part<CanvasGroup>(root));
+		Set(quests, "questsFader", Part<CanvasGroup>(root));
+		Set(quests, "resetSpeed", 4f);
 		root.SetActive(true);
 	}
 
