@@ -15,28 +15,26 @@ public class ShelterJob3BoosterTests
 	}
 
 	[Fact]
-	public void TheC60BoosterGrowsAPlantedSeedlingInItsCookingTimeAndTurnsItIntoAMonsterIfNotTakenOut()
+	public void TheC60BoosterGrowsAPlantedSeedlingInItsShippedCookingTimeAndTurnsItIntoAMonsterIfNotTakenOut()
 	{
-		ShelterJobGame.Start();
-		PizzaWorld.Set(Game.Configurations.Shelter.Farm, "CookingTimeC60", 3f);
-		PizzaWorld.Set(Game.Configurations.Shelter.Farm, "TimeToTakeOutC60", 2f);
+		ShelterKitchen.Start();
 		var seedlingObject = new GameObject("Seedling");
 		seedlingObject.SetActive(false);
 		Seedling seedling = seedlingObject.AddComponent<Seedling>();
-		PizzaWorld.Set(seedling, "seedlingGrowing", Child<SeedlingGrowing>(seedlingObject, "Growing"));
-		PizzaWorld.Set(seedling, "seedlingGrown", Child<SeedlingGrown>(seedlingObject, "Grown"));
-		PizzaWorld.Set(seedling, "monster", Child<SeedlingMonster>(seedlingObject, "Monster"));
+		ShelterKitchen.Set(seedling, "seedlingGrowing", Child<SeedlingGrowing>(seedlingObject, "Growing"));
+		ShelterKitchen.Set(seedling, "seedlingGrown", Child<SeedlingGrown>(seedlingObject, "Grown"));
+		ShelterKitchen.Set(seedling, "monster", Child<SeedlingMonster>(seedlingObject, "Monster"));
 		seedlingObject.SetActive(true);
 		var potObject = new GameObject("Pot");
 		potObject.SetActive(false);
 		PlantPot pot = potObject.AddComponent<PlantPot>();
 		PlantPotBoosters boosters = potObject.AddComponent<PlantPotBoosters>();
-		PizzaWorld.Set(pot, "plantPotContainer", Child<PlantPotContainer>(potObject, "Soil"));
-		PizzaWorld.Set(pot, "plantPotBoosters", boosters);
+		ShelterKitchen.Set(pot, "plantPotContainer", Child<PlantPotContainer>(potObject, "Soil"));
+		ShelterKitchen.Set(pot, "plantPotBoosters", boosters);
 		potObject.SetActive(true);
 		// A seedling set in the pot and covered with dirt.
-		PizzaWorld.Set(pot, "currentSeedling", seedling);
-		PizzaWorld.Set(pot, "currentState", PlantPot.PlantPotStates.Planted);
+		ShelterKitchen.Set(pot, "currentSeedling", seedling);
+		ShelterKitchen.Set(pot, "currentState", PlantPot.PlantPotStates.Planted);
 		seedling.SetOwner(pot);
 
 		float appliedAt = Time.time;
@@ -44,12 +42,12 @@ public class ShelterJob3BoosterTests
 
 		Assert.True(boosters.CookingViaBooster);
 		Assert.False(boosters.CanApplyBooster(Booster.Types.Y3));
-		Assert.True(EngineLoop.StepUntil(() => seedling.CurrentState == Seedling.SeedlingState.Grown, 600));
+		Assert.True(EngineLoop.StepUntil(() => seedling.CurrentState == Seedling.SeedlingState.Grown, 9000));
 		float grownAt = Time.time;
-		Assert.True(EngineLoop.StepUntil(() => seedling.CurrentState == Seedling.SeedlingState.Monster, 600));
+		Assert.True(EngineLoop.StepUntil(() => seedling.CurrentState == Seedling.SeedlingState.Monster, 9000));
 
-		Assert.InRange(grownAt - appliedAt, 2.9f, 3.2f);
-		Assert.InRange(Time.time - grownAt, 1.9f, 2.2f);
+		Assert.InRange(grownAt - appliedAt, 119.9f, 120.2f);
+		Assert.InRange(Time.time - grownAt, 29.9f, 30.2f);
 		Assert.False(boosters.CookingViaBooster);
 		Assert.Equal(new[] { Booster.Types.C60 }, boosters.ActiveBoosters);
 	}

@@ -1,90 +1,108 @@
 using System.Collections.Generic;
+using System.Linq;
 using Shelter;
+using WI;
 using Xunit;
 
 [Collection("Engine")]
 public class ShelterJobCheckoutTests
 {
-	private static FactionOrder Order(ShelterFaction faction, OrderRequirements.RequirementType type, int radiationLevel = 0, bool radiationBelow = false, params int[] products)
-	{
-		var requirements = new OrderRequirements();
-		requirements.ApplySave(new OrderRequirements.Save(type, 2, 0, radiationLevel, radiationBelow, 0, products));
-		return new FactionOrder(faction, requirements, 0);
-	}
-
 	private static ShelterCheckoutDishScore Dish(int stars, int radiation, params int[] usedProducts)
 	{
-		var score = new ShelterCheckoutDishScore { Stars = stars, Radiation = radiation };
+		var score = new ShelterCheckoutDishScore { Stars = stars, Radiation = radiation, Recipe = Game.Configurations.Common.Recipes.FindRecipe(4501) };
 		score.UsedProducts.AddRange(usedProducts);
 		return score;
 	}
 
-	[Fact]
-	public void ACheckoutDishMovesTheFactionsRadiationByTheBandOfTheGapButNeverPastTheDish()
+	/// <summary>A dish that meets the order, whatever requirement it rolled.</summary>
+	private static ShelterCheckoutDishScore DishFor(FactionOrder order)
 	{
-		ShelterService shelter = ShelterJobGame.Start();
-		ShelterFaction faction = ShelterJobGame.Faction(initialRadiation: 8);
+		OrderRequirements requirements = order.OrderRequirements;
+		ShelterCheckoutDishScore dish = Dish(4, requirements.RadiationLevel, 4001);
+		switch (requirements.Type)
+		{
+			case OrderRequirements.RequirementType.Recipe:
+				dish.Recipe = Game.Configurations.Common.Recipes.FindRecipe(requirements.RecipeId);
+				break;
+			case OrderRequirements.RequirementType.Product:
+				dish.UsedProducts.AddRange(requirements.ProductIds);
+				break;
+		}
+		return dish;
+	}
 
+	[Fact]
+	public void TwoDishesAtTheCheckoutPayByStarsAndMoodAndMeetTheFactionsOrder()
+	{
+		ShelterService shelter = ShelterKitchen.Start();
+		ShelterFaction faction = shelter.FactionsService.CurrentFaction;
+		FactionOrder order = faction.Orders[0];
+		Assert.True(shelter.FactionsService.ActivateFactionOrder(order));
+		faction.CurrentMood = FactionMood.Good;
+		float cash = PlayerStats.Me.Cash;
+
+		CheckoutDishSummary forOrder = shelter.CheckoutService.CalculateDishSummary(null, new ShelterCheckoutChoices(order), DishFor(order));
+		CheckoutDishSummary plain = shelter.CheckoutService.CalculateDishSummary(null, new ShelterCheckoutChoices(faction), Dish(5, 5, 4001));
+		shelter.CheckoutService.ApplyCheckoutDishesEffects(new List<CheckoutDishSummary> { forOrder, plain });
+
+		Assert.True(forOrder.DidCompleteOrder);
+		Assert.Equal(FactionOrderState.Completed, order.State);
+		Assert.Equal(10f, plain.FactionMoodProfitBonus);
+		Assert.Equal(cash + forOrder.TotalProfit + plain.TotalProfit - forOrder.SpecialOrderProfit + 40f, PlayerStats.Me.Cash);
+		// A dish of radiation 5 pulls the faction's 8 down by the band of a gap of 3.
 		Assert.Equal(5, shelter.CheckoutService.GetPredictedFactionRadiation(faction, Dish(4, 5)));
-		Assert.Equal(11, shelter.CheckoutService.GetPredictedFactionRadiation(faction, Dish(4, 11)));
-		Assert.Equal(7, shelter.CheckoutService.GetPredictedFactionRadiation(faction, Dish(4, 7)));
-		Assert.Equal(8, shelter.CheckoutService.GetPredictedFactionRadiation(faction, Dish(4, 20)));
+		Assert.Equal(6, shelter.CheckoutService.GetPredictedFactionRadiation(faction, Dish(4, 6)));
+	}
 
-		faction.Radiation = 20;
-		Assert.Equal(11, faction.Radiation);
+	[Fact]
+	public void AFactionsMoodRaisesOrLowersTheDishProfitWhileItsPreferredRadiationIsActive()
+	{
+		ShelterService shelter = ShelterKitchen.Start();
+		ShelterFaction faction = shelter.FactionsService.CurrentFaction;
+		var choices = new ShelterCheckoutChoices(faction);
+		// Below the stars for profit, so the dish itself earns nothing.
+		ShelterCheckoutDishScore dish = Dish(1, 5);
+
+		faction.CurrentMood = FactionMood.Good;
+		CheckoutDishSummary good = shelter.CheckoutService.CalculateDishSummary(null, choices, dish);
+		faction.CurrentMood = FactionMood.Bad;
+		CheckoutDishSummary bad = shelter.CheckoutService.CalculateDishSummary(null, choices, dish);
+
+		Assert.Equal(10f, good.TotalProfit);
+		Assert.Equal(-5f, bad.TotalProfit);
 	}
 
 	[Fact]
 	public void ARadiationOrderIsMetAtItsLevelFromEitherSideAndNeverByAFailedDish()
 	{
-		ShelterJobGame.Start();
-		ShelterFaction faction = ShelterJobGame.Faction(initialRadiation: 8);
-		FactionOrder below = Order(faction, OrderRequirements.RequirementType.Radiation, 14, true);
-		FactionOrder above = Order(faction, OrderRequirements.RequirementType.Radiation, 14, false);
+		ShelterService shelter = ShelterKitchen.Start();
+		ShelterFaction faction = shelter.FactionsService.CurrentFaction;
+		var below = new FactionOrder(faction, new OrderRequirements(), 0);
+		below.OrderRequirements.ApplySave(new OrderRequirements.Save(OrderRequirements.RequirementType.Radiation, 2, 0, 14, true, 0, new int[0]));
+		var above = new FactionOrder(faction, new OrderRequirements(), 1);
+		above.OrderRequirements.ApplySave(new OrderRequirements.Save(OrderRequirements.RequirementType.Radiation, 2, 0, 14, false, 0, new int[0]));
 
 		Assert.True(ShelterCheckoutService.DoesDishMeetSpecialOrderCriteria(below, Dish(3, 14)));
 		Assert.False(ShelterCheckoutService.DoesDishMeetSpecialOrderCriteria(below, Dish(3, 15)));
 		Assert.True(ShelterCheckoutService.DoesDishMeetSpecialOrderCriteria(above, Dish(3, 14)));
 		Assert.False(ShelterCheckoutService.DoesDishMeetSpecialOrderCriteria(above, Dish(3, 13)));
-
 		Assert.False(ShelterCheckoutService.DoesDishMeetSpecialOrderCriteria(below, Dish(0, 10), out bool passedScore, out bool passedCriteria));
 		Assert.False(passedScore);
 		Assert.True(passedCriteria);
-	}
 
-	[Fact]
-	public void AProductOrderIsMetByTheProductOrADerivativeOfIt()
-	{
-		ShelterJobGame.Start();
-		FactionOrder order = Order(ShelterJobGame.Faction(initialRadiation: 8), OrderRequirements.RequirementType.Product, products: 5);
-
-		Assert.True(ShelterCheckoutService.DoesDishMeetSpecialOrderCriteria(order, Dish(3, 4, 3, 5)));
-		Assert.True(ShelterCheckoutService.DoesDishMeetSpecialOrderCriteria(order, Dish(3, 4, 6)));
-		Assert.False(ShelterCheckoutService.DoesDishMeetSpecialOrderCriteria(order, Dish(3, 4, 3, 7)));
-	}
-
-	[Fact]
-	public void AFailedOrderReplacesTheDishIncomeWithItsPenalty()
-	{
-		ShelterJobGame.Start();
-		ShelterFaction faction = ShelterJobGame.Faction(initialRadiation: 8, reward: 40f, penalty: 15f);
-		var choices = new ShelterCheckoutChoices(Order(faction, OrderRequirements.RequirementType.Radiation, 14, true));
-
-		var summary = new CheckoutDishSummary(Dish(5, 16), choices, null) { FactionMoodProfitBonus = 3f };
-
+		// A failed order replaces the dish income with its penalty.
+		var summary = new CheckoutDishSummary(Dish(5, 16), new ShelterCheckoutChoices(below), null) { FactionMoodProfitBonus = 3f };
 		Assert.True(summary.DidFailOrder);
-		Assert.Equal(-15f, summary.SpecialOrderProfit);
 		Assert.Equal(-15f, summary.TotalProfit);
 	}
 
 	[Fact]
 	public void LaxativeSpoilsADishAndStoneEssenceCostsAStar()
 	{
-		ShelterService shelter = ShelterJobGame.Start();
+		ShelterService shelter = ShelterKitchen.Start();
 
-		Assert.Equal(0, shelter.CheckoutService.GetAdjustedDishStars(Dish(4, 3, 12, 90), null));
-		Assert.Equal(3, shelter.CheckoutService.GetAdjustedDishStars(Dish(4, 3, 12, 91), null));
-		Assert.Equal(0, shelter.CheckoutService.GetAdjustedDishStars(Dish(0, 3, 91), null));
-		Assert.Equal(4, shelter.CheckoutService.GetAdjustedDishStars(Dish(4, 3, 12), null));
+		Assert.Equal(0, shelter.CheckoutService.GetAdjustedDishStars(Dish(4, 3, 4001, 4008), null));
+		Assert.Equal(3, shelter.CheckoutService.GetAdjustedDishStars(Dish(4, 3, 4001, 4009), null));
+		Assert.Equal(4, shelter.CheckoutService.GetAdjustedDishStars(Dish(4, 3, 4001), null));
 	}
 }

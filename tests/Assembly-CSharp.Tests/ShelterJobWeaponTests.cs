@@ -7,7 +7,7 @@ public class ShelterJobWeaponTests
 	[Fact]
 	public void LoadingAmmoIntoTheRifleTakesItFromStockAndBothCountsSurviveASave()
 	{
-		ShelterService shelter = ShelterJobGame.Start();
+		ShelterService shelter = ShelterKitchen.Start();
 		WeaponManager weapons = shelter.WeaponManager;
 
 		weapons.AddAvailableAmmo(WeaponManager.WeaponType.Rifle, 10);

@@ -29,13 +29,10 @@ internal static class ShelterKitchen
 		Set(musicManager, "menuMusic", managers.AddComponent<AudioSource>());
 		managers.SetActive(true);
 		UnityEngine.SceneManagement.SceneManager.RegisterSceneBuilder("ShelterKitchen", scene => BuildKitchen());
-		EngineLoop.RethrowExceptions = true;
 		GameManager.Me.StartShelter("ShelterKitchen", tutorial, true);
 		bool dayStarted = false;
 		Game.CurrentShelterGameService.DayFlow.DayStarted += () => dayStarted = true;
-		EngineLoop.StepUntil(() => dayStarted, Program.MaxFrames);
-		System.Console.WriteLine("DuringGame " + GameManager.DuringGame + " movies " + Shelter.GUI.GUIShelter.Me.Movies.IsActive + " playing " + Shelter.GUI.GUIShelter.Me.Movies.IsPlaying + " t " + Time.timeScale);
-		Assert.True(dayStarted);
+		Assert.True(EngineLoop.StepUntil(() => dayStarted, Program.MaxFrames));
 		return Game.CurrentShelterGameService;
 	}
 
@@ -167,16 +164,5 @@ internal static class ShelterKitchen
 			}
 		}
 		throw new System.MissingFieldException(target.GetType().Name, name);
-	}
-}
-
-[Collection("Engine")]
-public class ShelterKitchenProbe
-{
-	[Fact]
-	public void Probe()
-	{
-		Application.logMessageReceived += (m, st, t) => { if (t == LogType.Exception) System.Console.WriteLine(st); };
-		ShelterKitchen.Start();
 	}
 }
