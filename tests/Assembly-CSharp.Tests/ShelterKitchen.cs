@@ -74,6 +74,7 @@ internal static class ShelterKitchen
 		Set(skillSystem, "perks", new List<BasicPerk>(skills.GetComponents<BasicPerk>()));
 		skills.SetActive(true);
 		PlayerObject();
+		Indoors();
 		Gui();
 	}
 
@@ -109,6 +110,17 @@ internal static class ShelterKitchen
 		Set(movies, "totalFader", Fader(root));
 		Set(movies, "movieFader", Fader(root));
 		Set(gui, "movies", movies);
+		var hoverObject = new GameObject("PlantPotHover", typeof(RectTransform));
+		hoverObject.transform.SetParent(root.transform);
+		var hover = hoverObject.AddComponent<Shelter.GUI.GUIPlantPotHover>();
+		Set(hover, "fader", Fader(hover.gameObject));
+		Set(hover, "greenFill", Part<RectTransform>(hover.gameObject));
+		Set(hover, "orangeFill", Part<RectTransform>(hover.gameObject));
+		Set(hover, "timerIcon", Part<Transform>(hover.gameObject).gameObject);
+		Set(hover, "thermometerIcon", Part<Transform>(hover.gameObject).gameObject);
+		hover.gameObject.SetActive(false);
+		Set(gui, "plantPotHoverPrefab", hover);
+		Set(gui, "plantPotMarkersParent", Part<RectTransform>(root, "PlantPotMarkers"));
 		var welcome = Part<Shelter.GUI.GUIShelterPopup>(root, "WelcomePopup");
 		Set(welcome, "popupMsg", Part<AutoLocalizedTextMeshProUGUI>(root));
 		Set(welcome, "popupTitleMsg", Part<AutoLocalizedTextMeshProUGUI>(root));
@@ -118,6 +130,20 @@ internal static class ShelterKitchen
 		Set(quests, "headerFader", Part<CanvasGroup>(root));
 		Set(quests, "questsFader", Part<CanvasGroup>(root));
 		Set(quests, "resetSpeed", 4f);
+		root.SetActive(true);
+	}
+
+	private static void Indoors()
+	{
+		var root = new GameObject("Indoors");
+		root.SetActive(false);
+		var area = root.AddComponent<Shelter.EnvironmentScene.EnvironmentSceneData>();
+		var bounds = root.AddComponent<Shelter.EnvironmentScene.EnvironmentSceneBounds>();
+		Set(bounds, "bounds", new Bounds(Vector3.zero, new Vector3(10f, 5f, 10f)));
+		Set(area, "environmentSceneBounds", bounds);
+		Set(area, "environmentSceneDisabler", root.AddComponent<Shelter.EnvironmentScene.EnvironmentSceneDisabler>());
+		Set(area, "environmentSceneDeactivator", root.AddComponent<Shelter.EnvironmentScene.EnvironmentSceneDeactivator>());
+		Set(area, "environmentSceneMipMapsController", root.AddComponent<Shelter.EnvironmentScene.EnvironmentSceneMipMapsController>());
 		root.SetActive(true);
 	}
 
@@ -146,7 +172,9 @@ internal static class ShelterKitchen
 		var tutorial = root.AddComponent<Shelter.Tutorial.ShelterTutorialController>();
 		Set(tutorial, "RecipesToUnlockOnTutorialEnd", new int[0]);
 		Set(tutorial, "tutorialPhasesParentObject", Part<Transform>(root, "Phases").gameObject);
-		Set(tutorial, "dayFiveMainPhase", Part<CS.Quests.QuestPhase>(root, "DayFive"));
+		var dayFive = Part<CS.Quests.QuestPhase>(root, "DayFive");
+		Part<CS.Quests.QuestStep>(dayFive.gameObject, "Step");
+		Set(tutorial, "dayFiveMainPhase", dayFive);
 		Set(tutorial, "dayFiveTrackersParent", Part<Transform>(root, "Trackers"));
 		root.SetActive(true);
 	}
@@ -164,5 +192,16 @@ internal static class ShelterKitchen
 			}
 		}
 		throw new System.MissingFieldException(target.GetType().Name, name);
+	}
+}
+
+[Collection("Engine")]
+public class ShelterKitchenProbe
+{
+	[Fact]
+	public void Probe()
+	{
+		Application.logMessageReceived += (m, st, t) => { if (t == LogType.Exception) System.Console.WriteLine(st); };
+		new ShelterJob3BoosterTests().TheC60BoosterGrowsAPlantedSeedlingInItsShippedCookingTimeAndTurnsItIntoAMonsterIfNotTakenOut();
 	}
 }
