@@ -1,9 +1,32 @@
+using System.Linq;
+using Configuration;
 using Shelter;
+using Shelter.Mutants;
+using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
 public class ShelterJobWeaponTests
 {
+	[Fact]
+	public void ARifleShotOfTheShippedDamageKillsASpawnedRatAndItsMeatIsCollected()
+	{
+		ShelterService shelter = ShelterKitchen.Start();
+		ShelterMutantSpawnersManager spawners = ShelterMutantSpawnersManager.Me;
+		MutantSpawnPoint point = Object.FindObjectsOfType<MutantSpawnPoint>().First(p => !p.forFlyingMutants);
+		ShelterWeaponsConfigurationNode.WeaponDataCell rifle = Game.Configurations.Shelter.Weapons.WeaponsDataCells.Single(w => w.Type == WeaponManager.WeaponType.Rifle);
+		shelter.LimitedProductManager.TryGetProductCount(4004, out int meat);
+
+		Mutant rat = spawners.SpawnMutant(point, MutantType.MutatedRat);
+		EngineLoop.Step();
+		Assert.True(rat.IsAlive);
+		rat.GetComponent<MutantShootableComponent>().GetShot(new RaycastHit(), rifle.DamageData.withoutUpgrade);
+
+		Assert.False(rat.IsAlive);
+		Assert.True(shelter.LimitedProductManager.TryGetProductCount(4004, out int collected));
+		Assert.Equal(meat + 1, collected);
+	}
+
 	[Fact]
 	public void LoadingAmmoIntoTheRifleTakesItFromStockAndBothCountsSurviveASave()
 	{

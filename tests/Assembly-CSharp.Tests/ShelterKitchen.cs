@@ -75,6 +75,14 @@ internal static class ShelterKitchen
 		skills.SetActive(true);
 		PlayerObject();
 		Indoors();
+		// Where mutants come out: two ground points in separate groups and one for fliers.
+		for (int i = 0; i < 3; i++)
+		{
+			var point = new GameObject("MutantSpawnPoint" + i).AddComponent<Shelter.Mutants.MutantSpawnPoint>();
+			point.transform.position = new Vector3(30f + 5f * i, 0f, 0f);
+			Set(point, "spawnPointsGroup", i);
+			point.forFlyingMutants = i == 2;
+		}
 		Gui();
 	}
 
@@ -119,6 +127,19 @@ internal static class ShelterKitchen
 		Set(hover, "timerIcon", Part<Transform>(hover.gameObject).gameObject);
 		Set(hover, "thermometerIcon", Part<Transform>(hover.gameObject).gameObject);
 		hover.gameObject.SetActive(false);
+		var notice = Part<ShelterNotification>(root, "Notification");
+		Set(notice, "canvasGroup", notice.gameObject.AddComponent<CanvasGroup>());
+		foreach (string image in new[] { "backgroundImage", "backgroundIconImage", "amountShadowImage", "iconImage" })
+		{
+			Set(notice, image, Part<UnityEngine.UI.Image>(notice.gameObject));
+		}
+		Set(notice, "amountText", Part<TMPro.TextMeshProUGUI>(notice.gameObject));
+		Set(notice, "messageText", Part<AutoLocalizedTextMeshProUGUI>(notice.gameObject));
+		notice.gameObject.SetActive(false);
+		var notifications = Part<GUIShelterProductNotifications>(root, "ProductNotifications");
+		Set(notifications, "maxQueueCapacity", 4);
+		Set(notifications, "notificationTemplate", notice);
+		Set(gui, "productNotifications", notifications);
 		Set(gui, "plantPotHoverPrefab", hover);
 		Set(gui, "plantPotMarkersParent", Part<RectTransform>(root, "PlantPotMarkers"));
 		var welcome = Part<Shelter.GUI.GUIShelterPopup>(root, "WelcomePopup");
@@ -192,16 +213,5 @@ internal static class ShelterKitchen
 			}
 		}
 		throw new System.MissingFieldException(target.GetType().Name, name);
-	}
-}
-
-[Collection("Engine")]
-public class ShelterKitchenProbe
-{
-	[Fact]
-	public void Probe()
-	{
-		Application.logMessageReceived += (m, st, t) => { if (t == LogType.Exception) System.Console.WriteLine(st); };
-		new ShelterJob3BoosterTests().TheC60BoosterGrowsAPlantedSeedlingInItsShippedCookingTimeAndTurnsItIntoAMonsterIfNotTakenOut();
 	}
 }
