@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Reflection;
 using BC.GamingPlatforms;
+using Shelter.Farm;
 using UnityEngine;
 using Xunit;
 
@@ -60,6 +61,9 @@ internal static class ShelterKitchen
 		new GameObject("Achievements").AddComponent<AchievementsManager>();
 		new GameObject("Events").AddComponent<EventsManager>();
 		new GameObject("PhotoModeEffects").AddComponent<PhotoModeEffects>();
+		new GameObject("Outlines").AddComponent<CustomOutlineManager>();
+		new GameObject("RepairCompanies").AddComponent<RepairCompanyList>();
+		new GameObject("RepairMode").AddComponent<RepairMode>();
 		new GameObject("ActionsManager").AddComponent<ActionsManager>();
 		var guiKitchen = new GameObject("GUIKitchen").AddComponent<CS.GUI.GUIKitchen>();
 		guiKitchen.enabled = false;
@@ -75,6 +79,10 @@ internal static class ShelterKitchen
 		skills.SetActive(true);
 		PlayerObject();
 		Indoors();
+		for (int i = 0; i < 2; i++)
+		{
+			PlantPotObject(i);
+		}
 		// Where mutants come out: two ground points in separate groups and one for fliers.
 		for (int i = 0; i < 3; i++)
 		{
@@ -118,16 +126,18 @@ internal static class ShelterKitchen
 		Set(movies, "totalFader", Fader(root));
 		Set(movies, "movieFader", Fader(root));
 		Set(gui, "movies", movies);
+		// Templates that the GUI clones stay out of play, as prefabs do.
+		var templates = Part<Transform>(root, "Templates").gameObject;
+		templates.SetActive(false);
 		var hoverObject = new GameObject("PlantPotHover", typeof(RectTransform));
-		hoverObject.transform.SetParent(root.transform);
+		hoverObject.transform.SetParent(templates.transform);
 		var hover = hoverObject.AddComponent<Shelter.GUI.GUIPlantPotHover>();
 		Set(hover, "fader", Fader(hover.gameObject));
 		Set(hover, "greenFill", Part<RectTransform>(hover.gameObject));
 		Set(hover, "orangeFill", Part<RectTransform>(hover.gameObject));
 		Set(hover, "timerIcon", Part<Transform>(hover.gameObject).gameObject);
 		Set(hover, "thermometerIcon", Part<Transform>(hover.gameObject).gameObject);
-		hover.gameObject.SetActive(false);
-		var notice = Part<ShelterNotification>(root, "Notification");
+		var notice = Part<ShelterNotification>(templates, "Notification");
 		Set(notice, "canvasGroup", notice.gameObject.AddComponent<CanvasGroup>());
 		foreach (string image in new[] { "backgroundImage", "backgroundIconImage", "amountShadowImage", "iconImage" })
 		{
@@ -135,7 +145,6 @@ internal static class ShelterKitchen
 		}
 		Set(notice, "amountText", Part<TMPro.TextMeshProUGUI>(notice.gameObject));
 		Set(notice, "messageText", Part<AutoLocalizedTextMeshProUGUI>(notice.gameObject));
-		notice.gameObject.SetActive(false);
 		var notifications = Part<GUIShelterProductNotifications>(root, "ProductNotifications");
 		Set(notifications, "maxQueueCapacity", 4);
 		Set(notifications, "notificationTemplate", notice);
@@ -151,6 +160,19 @@ internal static class ShelterKitchen
 		Set(quests, "headerFader", Part<CanvasGroup>(root));
 		Set(quests, "questsFader", Part<CanvasGroup>(root));
 		Set(quests, "resetSpeed", 4f);
+		root.SetActive(true);
+	}
+
+	private static void PlantPotObject(int id)
+	{
+		var root = new GameObject("PlantPot" + id);
+		root.SetActive(false);
+		root.transform.position = new Vector3(2f * id, 0f, 2f);
+		var pot = root.AddComponent<Shelter.Farm.PlantPot>();
+		Set(pot, "id", id);
+		Set(pot, "seedlingSpawnPoint", Part<SpawnPoint>(root, "SeedlingSpot"));
+		Set(pot, "plantPotContainer", Part<Shelter.Farm.PlantPotContainer>(root, "Soil"));
+		Set(pot, "plantPotBoosters", root.AddComponent<Shelter.Farm.PlantPotBoosters>());
 		root.SetActive(true);
 	}
 
