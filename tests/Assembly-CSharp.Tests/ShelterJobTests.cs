@@ -54,3 +54,35 @@ public class ShelterJobTests
 		Assert.Same(parcel, Assert.Single(shelter.Parcels.PendingParcels));
 	}
 }
+
+[Collection("Engine")]
+public class ShelterSaveTests
+{
+	[Fact]
+	public void TheShelterIsSavedAndLoadedBackIntoTheKitchen()
+	{
+		ShelterService shelter = ShelterKitchen.Start();
+		PlayerStats.Me.ChangeCash(-45f, PlayerStats.CashType.TRADE);
+		shelter.FactionsService.CurrentFaction.Radiation = 6;
+		shelter.LimitedProductManager.Add(4004, 3);
+
+		Game.SaveLoadManager.Save("[Shelter] test");
+		PlayerStats.Me.ChangeCash(-100f, PlayerStats.CashType.TRADE);
+		string path = System.IO.Path.Combine(Game.Saves.SavePath, "[Shelter] test");
+		if (!System.IO.File.Exists(path + Game.SaveLoadManager.SaveFileExtension))
+		{
+			// Until the save paths are joined with the system's separator (issue 18).
+			path = Game.Saves.SavePath + "\\[Shelter] test";
+		}
+		GameManager.Me.LoadGame(path, false);
+		Assert.False(GameManager.DuringGame);
+		Assert.True(UnityEngine.EngineLoop.StepUntil(() => GameManager.DuringGame, Program.MaxFrames));
+
+		shelter = Game.CurrentShelterGameService;
+		Assert.Equal(GameState.Shelter, GameManager.Me.GameState);
+		Assert.Equal(255f, PlayerStats.Me.Cash);
+		Assert.Equal(6, shelter.FactionsService.CurrentFaction.Radiation);
+		Assert.True(shelter.LimitedProductManager.TryGetProductCount(4004, out int meat));
+		Assert.Equal(3, meat);
+	}
+}

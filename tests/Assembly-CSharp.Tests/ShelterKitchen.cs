@@ -57,6 +57,7 @@ internal static class ShelterKitchen
 		fpsCamera.PostProcessSettings = fps.AddComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>();
 		fpsCamera.PostProcessSettings.profile = ScriptableObject.CreateInstance<UnityEngine.PostProcessing.PostProcessingProfile>();
 		fpsCamera.uiCamera = new GameObject("UICamera").AddComponent<Camera>();
+		Set(fpsCamera, "overlayEffectsCamera", new GameObject("OverlayCamera").AddComponent<Camera>());
 		fps.SetActive(true);
 		new GameObject("Achievements").AddComponent<AchievementsManager>();
 		new GameObject("Events").AddComponent<EventsManager>();
@@ -83,6 +84,7 @@ internal static class ShelterKitchen
 		{
 			PlantPotObject(i);
 		}
+		new GameObject("Boosters").AddComponent<Shelter.BoosterSpawner>();
 		// Where mutants come out: two ground points in separate groups and one for fliers.
 		for (int i = 0; i < 3; i++)
 		{
