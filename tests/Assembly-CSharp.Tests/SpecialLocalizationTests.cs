@@ -1,6 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using CS.GUI.Settings;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 [Collection("Engine")]
@@ -76,5 +81,52 @@ public class SpecialLocalizationTests
 		{
 			LeaveDataFolder(folder);
 		}
+	}
+
+	[Fact]
+	public void TheSettingsLanguageDropdownSwitchesTheShippedTextsBetweenEnglishAndPolish()
+	{
+		EngineLoop.Reset();
+		string folder = UseFreshDataFolder();
+		try
+		{
+			Assert.Equal(0, Program.Main());
+			Localization.language = "English";
+			// The languages the settings scene's LanguageManager offers, as the scene holds them.
+			CareerScene.Make<LanguageManager>("Languages", ("supportedLanguages", new List<Language>
+			{
+				new Language { ID = 0, CommonName = "English", NativeName = "English", SystemName = SystemLanguage.English },
+				new Language { ID = 1, CommonName = "Polish", NativeName = "Polski", SystemName = SystemLanguage.Polish }
+			}));
+			var loading = new GameObject("Loading");
+			loading.SetActive(false);
+			var dropdown = new GameObject("LanguageDropdown").AddComponent<Dropdown>();
+			CareerScene.Make<GUISettingsLanguageControl>("Language", ("dropdown", dropdown), ("loadingScreen", loading));
+			EngineLoop.Step();
+			Assert.Equal(new[] { "English", "Polski" }, dropdown.options.Select(option => option.text));
+			Assert.Equal("Play", Localization.Get("play"));
+
+			Choose(dropdown, 1, loading);
+			Assert.Equal("Polish", Localization.language);
+			Assert.Equal("Graj", Localization.Get("play"));
+
+			Choose(dropdown, 0, loading);
+			Assert.Equal("English", Localization.language);
+			Assert.Equal("Play", Localization.Get("play"));
+		}
+		finally
+		{
+			LeaveDataFolder(folder);
+		}
+	}
+
+	/// <summary>Opens the dropdown, picks the option and waits out the loading screen.</summary>
+	private static void Choose(Dropdown dropdown, int option, GameObject loading)
+	{
+		dropdown.OnPointerClick(new PointerEventData(EventSystem.current));
+		Assert.True(dropdown.IsExpanded);
+		dropdown.value = option;
+		dropdown.Hide();
+		Assert.True(EngineLoop.StepUntil(() => !loading.activeSelf, 120));
 	}
 }
