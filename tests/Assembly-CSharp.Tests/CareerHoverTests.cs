@@ -1,0 +1,79 @@
+using System.Linq;
+using CS.GUI;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[Collection("Engine")]
+public class CareerHoverTests
+{
+	private static T Part<T>(string name, Transform parent) where T : Component
+	{
+		var go = new GameObject(name, typeof(RectTransform));
+		go.transform.SetParent(parent);
+		return go.GetComponent<T>() ?? go.AddComponent<T>();
+	}
+
+	// The kitchen GUI's hover window with its product panel, as the kitchen scene holds it.
+	private static GUIHoverProduct HoverWindow()
+	{
+		var window = new GameObject("HoverWindow", typeof(RectTransform));
+		window.SetActive(false);
+		window.transform.SetParent(GUIKitchen.Me.transform);
+		var panel = new GameObject("ProductHover", typeof(RectTransform));
+		panel.SetActive(false);
+		panel.transform.SetParent(window.transform);
+		GUIHoverProduct product = panel.AddComponent<GUIHoverProduct>();
+		CareerScene.Set(product, "layoutRoot", panel.GetComponent<RectTransform>());
+		var header = Part<GUIHoverProductHeader>("Header", panel.transform);
+		header.nameLabel = Part<AutoLocalizedTextMeshProUGUI>("Name", header.transform);
+		header.productIcon = Part<Image>("Icon", header.transform);
+		header.separator = Part<Image>("Separator", header.transform);
+		header.nameBackground = Part<Image>("NameBackground", header.transform);
+		header.backgroundRim = Part<Image>("Rim", header.transform);
+		header.burntBackground = Part<Image>("Burnt", header.transform);
+		CareerScene.Set(header, "greenBar", Part<Image>("Green", header.transform));
+		CareerScene.Set(header, "redBar", Part<Image>("Red", header.transform));
+		product.header = header;
+		product.thermal = Part<GUIHoverProductThermalState>("Thermal", panel.transform);
+		product.thermal.productTemperatureImage = Part<Image>("Temperature", product.thermal.transform);
+		product.contentLayout = Part<LayoutElement>("Content", panel.transform);
+		product.spicesContentTransform = Part<RectTransform>("SpicesContent", panel.transform);
+		CareerScene.Set(product, "spiceScrollbar", Part<Scrollbar>("SpiceScroll", panel.transform));
+		product.price = Part<GUIPriceLabel>("Price", panel.transform);
+		CareerScene.Set(product.price, "costLabel", Part<Text>("Cost", product.price.transform));
+		CareerScene.Set(product.price, "moneyIcon", Part<Image>("Money", product.price.transform));
+		product.stateBlock = new GameObject("State");
+		product.spiceBlock = new GameObject("Spices");
+		CareerScene.Set(product, "quantityText", Part<Text>("Quantity", panel.transform));
+		CareerScene.Set(product, "quantityInShopBlock", new GameObject("InShop"));
+		CareerScene.Set(product, "quantityInShopText", Part<Text>("InShopQuantity", panel.transform));
+		GUIHoverWindow hover = window.AddComponent<GUIHoverWindow>();
+		CareerScene.Set(hover, "productWindow", product);
+		CareerScene.Set(hover, "canvasGroup", window.AddComponent<CanvasGroup>());
+		GUIKitchen.Me.hoverWindow = hover;
+		GUIKitchen.Me.photoMode = Part<GUIPhotoModeBase>("PhotoMode", GUIKitchen.Me.transform);
+		window.SetActive(true);
+		EngineLoop.Step(1);
+		return product;
+	}
+
+	[Fact]
+	public void AHoveredProductShowsItsNameAndItsShippedPrice()
+	{
+		CareerScene.Play();
+		GUIHoverProduct panel = HoverWindow();
+		Product chicken = ProductsManager.Me.ProductsInScene.First(p => p.ID == 3);
+
+		chicken.OnHover(true, false);
+		EngineLoop.Step(2);
+
+		Assert.True(panel.gameObject.activeSelf);
+		Assert.Same(chicken, panel.HoveredProduct);
+		Assert.Equal("product_3", panel.header.nameLabel.TextLocID);
+		Assert.Equal(Localization.Get("product_3"), panel.header.nameLabel.text);
+		Assert.Equal(6f, panel.price.DisplayedPrice);
+		Assert.Equal("6", panel.GetComponentsInChildren<Text>(true).First(t => t.name == "Cost").text);
+	}
+}
