@@ -19,16 +19,16 @@ public class CareerOrderTests
 	[Fact]
 	public void AnOrderPaysTheRecipeProfitTimesTheFameAndOrderMultipliersPlusATipByStars()
 	{
-		EngineLoop.Reset();
+		Career2Kitchen.Start();
 		var stats = ScriptableObject.CreateInstance<PlayerStats>();
 		stats.recipeProfitMultiplier = 1.5f;
-		var recipe = ScriptableObject.CreateInstance<Recipe>();
-		JsonUtility.FromJsonOverwrite("{\"profit\":20}", recipe);
+		// The shipped chicken with tomato pays 40.
+		Recipe recipe = Game.Configurations.Common.Recipes.FindRecipe(1).GetInstance();
 
-		Assert.Equal(30f, stats.GetRecipeProfit(recipe), 3);
-		recipe.recipeModifiers = new RecipeModifiers { profitModifier = 2f };
 		Assert.Equal(60f, stats.GetRecipeProfit(recipe), 3);
-		Assert.Equal(15f, stats.GetRecipeProfit(recipe, new RecipeModifiers { profitModifier = 0.5f }), 3);
+		recipe.recipeModifiers = new RecipeModifiers { profitModifier = 2f };
+		Assert.Equal(120f, stats.GetRecipeProfit(recipe), 3);
+		Assert.Equal(30f, stats.GetRecipeProfit(recipe, new RecipeModifiers { profitModifier = 0.5f }), 3);
 
 		FameInfo fame = FameLevel(0, 0);
 		Assert.Equal(20f, stats.GetRecipeTip(40f, 9, null, fame));
