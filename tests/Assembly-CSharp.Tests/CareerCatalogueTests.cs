@@ -25,6 +25,35 @@ public class CareerCatalogueTests
 		Assert.Equal(2, recipe.components.Count);
 		Assert.Equal(40f, recipe.Profit);
 		Assert.IsType<RecipesComponentData.FryAction>(recipe.components[0].data.actions[1]);
+
+		// The Resources the kitchen loads by name.
+		new GameObject("Products").AddComponent<StandardProductsManager>();
+		Assert.Equal(FluidType.Dressing, ProductsManager.Me.GetFluidData(6).FluidType);
+		Assert.Equal("Frying", ProductsManager.Me.GetFluidFryingVisualsData(6).fryingSound);
+		Assert.Equal(4, Resources.LoadAll<QualityPreset>("QualityData/Presets").Length);
+		Assert.NotNull(PaintingSystemData.Instance);
+		Assert.Equal(1.5f, PerksConstants.Me.QuickStepsMultipler);
+		Assert.Contains(Resources.Load<ContextRelationsData>("ContextData/ContextRelationsData").ContextRulesNew, r => r.Tool == ContextObjectsTypes.Knife);
 		Assert.Equal(8, Game.AssetBundles.LoadAsset<GameObject>(AssetBundleType.PARTS, "1").GetComponent<MeshFilter>().sharedMesh.vertexCount);
+	}
+
+	[Fact]
+	public void AnApplianceConditionFallsIntoTheShippedBands()
+	{
+		Career2Kitchen.Start();
+		var stove = new GameObject("stove").AddComponent<DestructibleBase>();
+
+		stove.CurrentHP = 0f;
+		stove.UpdateState();
+		Assert.Equal(DestructibleBase.States.destroyed, stove.ActualState);
+		stove.CurrentHP = stove.MaxHP * 0.3f;
+		stove.UpdateState();
+		Assert.Equal(DestructibleBase.States.acceptable, stove.ActualState);
+		stove.CurrentHP = stove.MaxHP * 0.1f;
+		stove.UpdateState();
+		Assert.Equal(DestructibleBase.States.unacceptable, stove.ActualState);
+		stove.CurrentHP = stove.MaxHP;
+		stove.UpdateState();
+		Assert.Equal(DestructibleBase.States.perfect, stove.ActualState);
 	}
 }
