@@ -25,6 +25,8 @@ public class CareerCatalogueTests
 		Assert.Equal(2, recipe.components.Count);
 		Assert.Equal(40f, recipe.Profit);
 		Assert.IsType<RecipesComponentData.FryAction>(recipe.components[0].data.actions[1]);
+		// Each recipe's steps read as its instructions.
+		Assert.All(common.Recipes.AllRecipes.SelectMany(r => r.components), c => Assert.NotEmpty(c.data.GetDescription()[0]));
 
 		// The Resources the kitchen loads by name.
 		new GameObject("Products").AddComponent<StandardProductsManager>();
