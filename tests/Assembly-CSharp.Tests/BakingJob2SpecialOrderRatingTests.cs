@@ -11,7 +11,6 @@ public class BakingJob2SpecialOrderRatingTests : IDisposable
 {
 	public void Dispose()
 	{
-		System.IO.File.WriteAllLines("/tmp/p22/log.txt", BakingKitchen.Errors);
 		GamingPlatformManager.Reset();
 	}
 

@@ -10,7 +10,6 @@ public class BakingJobBakeTests : IDisposable
 {
 	public void Dispose()
 	{
-		System.IO.File.WriteAllLines("/tmp/p22/log.txt", BakingKitchen.Errors);
 		GamingPlatformManager.Reset();
 	}
 

@@ -10,7 +10,6 @@ public class BakingJobCheckoutTests : IDisposable
 {
 	public void Dispose()
 	{
-		System.IO.File.WriteAllLines("/tmp/p22/log.txt", BakingKitchen.Errors);
 		GamingPlatformManager.Reset();
 	}
 
@@ -40,5 +39,51 @@ public class BakingJobCheckoutTests : IDisposable
 		Assert.Equal(price, pastryCash, 2);
 		Assert.Equal(1, baking.PlayerStats.GetGatheredReactions(SocialReactionType.Heart));
 		Assert.Equal(1, baking.PlayerStats.GetGatheredReactions(SocialReactionType.Sad));
+	}
+
+	[Fact]
+	public void AClientCountsTheWishedHashtagsACakeHas()
+	{
+		var client = new BakingClient(4, new List<string> { "#sweet", "#tall", "#pink" });
+
+		Assert.Equal(2, client.CheckHashtagsMet(new List<string> { "#pink", "#sweet", "#salty" }));
+		Assert.Equal(0, client.CheckHashtagsMet(new List<string>()));
+		Assert.Equal(BakingClient.IdentifyCakeTypesByClient.Any, client.GetRequirementType());
+	}
+
+	[Fact]
+	public void AClientWithoutACakeTypeComesWithGuestsAndMayBuyAFewPortionsMoreThanThereAreGuests()
+	{
+		BakingKitchen.Enter();
+		var noCakes = new List<Cake>();
+
+		for (int seed = 0; seed < 20; seed++)
+		{
+			UnityEngine.Random.InitState(seed);
+			var client = new BakingClient(seed, new List<string> { "#sweet" });
+			Assert.Equal(client.MinimalPortionCount, client.MaximalPortionCount);
+			client.GenerateRequirements(noCakes);
+			client.GenerateGuests(new List<string> { "#sweet" }, noCakes);
+
+			int guests = client.Guests.Count;
+			Assert.Equal(guests, client.MinimalPortionCount);
+			if (client.GetRequirementType() == BakingClient.IdentifyCakeTypesByClient.Any)
+			{
+				Assert.InRange(guests, 2, 5);
+				Assert.Equal(guests + (guests < 5 ? 2 : 3), client.MaximalPortionCount);
+			}
+			else
+			{
+				Assert.Equal(BakingClient.IdentifyCakeTypesByClient.Cookies, client.GetRequirementType());
+				Assert.Equal(1, guests);
+				Assert.Equal(2, client.MaximalPortionCount);
+			}
+
+			client.AttachCakes(noCakes);
+			client.GenerateSelectedCakesList();
+			Assert.False(client.ShouldBought);
+			Assert.Empty(client.SelectedCakesCollection.cakes);
+			Assert.Same(client, client.SelectedCakesCollection.bakingClient);
+		}
 	}
 }

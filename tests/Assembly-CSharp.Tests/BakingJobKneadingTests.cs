@@ -11,7 +11,6 @@ public class BakingJobKneadingTests : IDisposable
 {
 	public void Dispose()
 	{
-		System.IO.File.WriteAllLines("/tmp/p22/log.txt", BakingKitchen.Errors);
 		GamingPlatformManager.Reset();
 	}
 
@@ -21,7 +20,7 @@ public class BakingJobKneadingTests : IDisposable
 		BakingKitchen.Enter();
 		List<BakingProductStats> shortcrust = BakingProductStats.GetBakingProductStats(new Dictionary<int, float> { { 2002, 250f }, { 2004, 150f }, { 2001, 100f } });
 		List<BakingProductStats> sponge = BakingProductStats.GetBakingProductStats(new Dictionary<int, float> { { 2002, 200f }, { 2003, 100f }, { 2000, 100f }, { 2005, 100f } });
-		List<BakingProductStats> dry = BakingProductStats.GetBakingProductStats(new Dictionary<int, float> { { 2002, 250f }, { 2003, 100f } });
+		List<BakingProductStats> dry = BakingProductStats.GetBakingProductStats(new Dictionary<int, float> { { 2002, 250f }, { 2006, 100f } });
 		Assert.Equal(KneadingResult.Dough, shortcrust.TryKnead());
 		Assert.True(shortcrust.IsMinimumPercentageOfBindingProducts());
 		Assert.Equal(KneadingResult.Batter, sponge.TryKnead());

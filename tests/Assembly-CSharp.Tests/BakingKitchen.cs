@@ -14,16 +14,11 @@ using Xunit;
 /// </summary>
 internal static class BakingKitchen
 {
-	public static readonly List<string> Errors = new List<string>();
-
 	public static BakingService Enter(bool tutorial = false)
 	{
 		GamingPlatformManager.Reset();
 		GamingPlatformManager.InAppPurchases.SetDlcOwnedForTests(DLCService.BAKING_DLC_NAME, true);
 		EngineLoop.Reset();
-		Errors.Clear();
-		Application.logMessageReceived -= Record;
-		Application.logMessageReceived += Record;
 		typeof(Initialization.GameInitializer).GetProperty("Initialized").GetSetMethod(true).Invoke(null, new object[] { false });
 		Assert.Equal(0, Program.Main());
 		Assert.True(EngineLoop.StepUntil(() => Game.KitchenServices.Initialized, Program.MaxFrames));
@@ -157,14 +152,6 @@ internal static class BakingKitchen
 		form.AddIngredients(batter);
 		form.CurrentCake.ModifyBakePoints(180f, form.CurrentCake.BakingParameters.PreferredSecondsTime);
 		return form.PickCurrentCake();
-	}
-
-	private static void Record(string message, string stackTrace, LogType type)
-	{
-		if (type == LogType.Error || type == LogType.Exception || message.Contains("special order"))
-		{
-			Errors.Add(message + " " + Array.Find(stackTrace.Split('\n'), line => line.Contains("/src/")));
-		}
 	}
 
 	private static void Build(Scene scene)
