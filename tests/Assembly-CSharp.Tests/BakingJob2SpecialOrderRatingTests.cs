@@ -11,6 +11,7 @@ public class BakingJob2SpecialOrderRatingTests : IDisposable
 {
 	public void Dispose()
 	{
+		EngineLoop.FrameTime = 1f / 60f;
 		GamingPlatformManager.Reset();
 	}
 

@@ -10,6 +10,7 @@ public class BakingJobBakeTests : IDisposable
 {
 	public void Dispose()
 	{
+		EngineLoop.FrameTime = 1f / 60f;
 		GamingPlatformManager.Reset();
 	}
 
