@@ -11,7 +11,7 @@ public class BakingJob2SpecialOrderRatingTests : IDisposable
 {
 	public void Dispose()
 	{
-		System.IO.File.WriteAllLines("/tmp/p22/log.txt", BakingKitchen.Errors);
+		EngineLoop.FrameTime = 1f / 60f;
 		GamingPlatformManager.Reset();
 	}
 
