@@ -1,6 +1,6 @@
-using System.Reflection;
 using Shelter;
 using Shelter.Mutants;
+using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
@@ -20,17 +20,21 @@ public class ShelterJob3MutantsTests
 		spawners.SetMutantPopulation(MutantType.MutatedArmadillo, 2);
 		int increased = 0;
 		spawners.MutantsPopulationIncreased += () => increased++;
-		MethodInfo endDay = typeof(DayFlowManager).GetMethod("OnDayEnded", BindingFlags.Instance | BindingFlags.NonPublic);
+		void EndDay()
+		{
+			shelter.DayFlow.EndDay();
+			Assert.True(EngineLoop.StepUntil(() => !shelter.DayFlow.DuringNextDayCoroutine, 6000));
+		}
 
 		Assert.Equal(7, spawners.GetMutantPopulation(MutantType.MutatedRat));
-		endDay.Invoke(shelter.ShelterDayFlowManager, null);
+		EndDay();
 
 		Assert.Equal(8, spawners.GetMutantPopulation(MutantType.MutatedRat));
 		Assert.Equal(4, spawners.GetMutantPopulation(MutantType.MutatedArmadillo));
 		Assert.Equal(7, spawners.GetMutantPopulation(MutantType.MutatedVulture));
 		Assert.Equal(1, increased);
 
-		endDay.Invoke(shelter.ShelterDayFlowManager, null);
+		EndDay();
 
 		// Within two of the Green bottom the population jumps to it.
 		Assert.Equal(10, spawners.GetMutantPopulation(MutantType.MutatedRat));

@@ -59,20 +59,24 @@ public class ShelterJobTests
 public class ShelterSaveTests
 {
 	[Fact]
-	public void TheShelterIsSavedAndLoadedBackIntoTheKitchen()
+	public void TheDayEndsIntoTheNextWithAQuickSaveThatLoadsBack()
 	{
 		ShelterService shelter = ShelterKitchen.Start();
+		int day = shelter.ShelterTimeManager.CurrentDay;
 		PlayerStats.Me.ChangeCash(-45f, PlayerStats.CashType.TRADE);
 		shelter.FactionsService.CurrentFaction.Radiation = 6;
 		shelter.LimitedProductManager.Add(4004, 3);
 
-		Game.SaveLoadManager.Save("[Shelter] test");
+		shelter.DayFlow.EndDay();
+		Assert.True(UnityEngine.EngineLoop.StepUntil(() => !shelter.DayFlow.DuringNextDayCoroutine, 6000));
+		Assert.Equal(day + 1, shelter.ShelterTimeManager.CurrentDay);
 		PlayerStats.Me.ChangeCash(-100f, PlayerStats.CashType.TRADE);
-		string path = System.IO.Path.Combine(Game.Saves.SavePath, "[Shelter] test");
+
+		string path = System.IO.Path.Combine(Game.Saves.SavePath, "[Shelter] quicksave");
 		if (!System.IO.File.Exists(path + Game.SaveLoadManager.SaveFileExtension))
 		{
 			// Until the save paths are joined with the system's separator (issue 18).
-			path = Game.Saves.SavePath + "\\[Shelter] test";
+			path = Game.Saves.SavePath + "\\[Shelter] quicksave";
 		}
 		GameManager.Me.LoadGame(path, false);
 		Assert.False(GameManager.DuringGame);
@@ -80,6 +84,7 @@ public class ShelterSaveTests
 
 		shelter = Game.CurrentShelterGameService;
 		Assert.Equal(GameState.Shelter, GameManager.Me.GameState);
+		Assert.Equal(day + 1, shelter.ShelterTimeManager.CurrentDay);
 		Assert.Equal(255f, PlayerStats.Me.Cash);
 		Assert.Equal(6, shelter.FactionsService.CurrentFaction.Radiation);
 		Assert.True(shelter.LimitedProductManager.TryGetProductCount(4004, out int meat));

@@ -72,6 +72,15 @@ internal static class ShelterKitchen
 		pause.SetActive(false);
 		guiKitchen.pauseMenu = pause.AddComponent<CS.GUI.GUIPauseMenu>();
 		guiKitchen.FadeController = new GameObject("Fade").AddComponent<FadeController>();
+		var money = new GameObject("Money");
+		money.SetActive(false);
+		guiKitchen.money = money.AddComponent<GUIMoneyMonitor>();
+		Set(guiKitchen.money, "bankText", Part<UnityEngine.UI.Text>(money));
+		Set(guiKitchen.money, "cookbuck", Part<UnityEngine.UI.Image>(money));
+		Set(guiKitchen.money, "canvasGroup", money.AddComponent<CanvasGroup>());
+		money.SetActive(true);
+		new GameObject("ItemsCleanup").AddComponent<Shelter.ItemsCleanup>();
+		new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
 		var skills = new GameObject("Skills");
 		skills.SetActive(false);
 		var skillSystem = skills.AddComponent<ShelterSkillSystem>();
@@ -131,6 +140,47 @@ internal static class ShelterKitchen
 		// Templates that the GUI clones stay out of play, as prefabs do.
 		var templates = Part<Transform>(root, "Templates").gameObject;
 		templates.SetActive(false);
+		var checkout = Part<Shelter.GUI.GUIShelterCheckout>(root, "Checkout");
+		var selection = Part<Shelter.GUI.GUICheckoutSelection>(templates, "Selection");
+		Set(selection, "selectSimpleTradeButton", Part<UnityEngine.UI.Button>(selection.gameObject));
+		Set(selection, "simpleTradeInfoButton", Part<UnityEngine.UI.Button>(selection.gameObject));
+		var orders = Part<Shelter.GUI.GUICheckoutOrderSelection>(selection.gameObject);
+		Set(orders, "elements", new List<Shelter.GUI.GUICheckoutSelectionElement>());
+		var questChoices = Part<Shelter.GUI.GUICheckoutQuestSelection>(selection.gameObject);
+		Set(questChoices, "elements", new List<Shelter.GUI.GUICheckoutSelectionElement>());
+		var radiationQuest = Part<Shelter.GUI.GUICheckoutRadiationQuest>(selection.gameObject);
+		Set(radiationQuest, "assignButton", Part<UnityEngine.UI.Button>(radiationQuest.gameObject));
+		Set(radiationQuest, "infoButton", Part<UnityEngine.UI.Button>(radiationQuest.gameObject));
+		Set(questChoices, "guiRadiationQuest", radiationQuest);
+		Set(selection, "orderSelection", orders);
+		Set(selection, "questSelection", questChoices);
+		selection.transform.SetParent(checkout.transform);
+		var info = Part<Shelter.GUI.GUIShelterCheckoutInfo>(templates, "Info");
+		Set(info, "backButton", Part<UnityEngine.UI.Button>(info.gameObject));
+		var details = Part<Shelter.GUI.GUIDishScoreDetails>(info.gameObject);
+		var mistakes = Part<Shelter.GUI.GUIMistakes>(details.gameObject);
+		mistakes.TasteInfoTransform = Part<RectTransform>(mistakes.gameObject);
+		Set(details, "guiMistakes", mistakes);
+		Set(info, "guiDishDetails", details);
+		info.transform.SetParent(checkout.transform);
+		Set(checkout, "selectionPanels", selection);
+		Set(checkout, "checkoutInfo", info);
+		Set(checkout, "backdropFader", Fader(checkout.gameObject));
+		Set(gui, "checkout", checkout);
+		var dayStart = Part<Shelter.GUI.GUIDayStart>(root, "DayStart");
+		foreach (string text in new[] { "dayLabelText", "dayNumberText", "compositeLabelText" })
+		{
+			Set(dayStart, text, Part<TMPro.TextMeshProUGUI>(dayStart.gameObject));
+		}
+		foreach (string label in new[] { "dayLabelGO", "dayNumberGO", "compositeLabelGO" })
+		{
+			Set(dayStart, label, Part<Transform>(dayStart.gameObject).gameObject);
+		}
+		Set(dayStart, "animator", Part<Shelter.SimpleAnimator>(dayStart.gameObject));
+		Set(dayStart, "showClip", new AnimationClip());
+		Set(gui, "dayStart", dayStart);
+		var saving = Part<GUISavingInfo>(root, "SavingInfo");
+		Set(saving, "fader", saving.gameObject.AddComponent<CanvasGroup>());
 		var hoverObject = new GameObject("PlantPotHover", typeof(RectTransform));
 		hoverObject.transform.SetParent(templates.transform);
 		var hover = hoverObject.AddComponent<Shelter.GUI.GUIPlantPotHover>();
