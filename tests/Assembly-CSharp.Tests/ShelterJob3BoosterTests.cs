@@ -5,8 +5,11 @@ using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
-public class ShelterJob3BoosterTests
+public class ShelterJob3BoosterTests : System.IDisposable
 {
+	// The DLC that the test owned is given back, so later tests start from a fresh platform.
+	public void Dispose() => BC.GamingPlatforms.GamingPlatformManager.Reset();
+
 	private static T Child<T>(GameObject parent, string name) where T : Component
 	{
 		var child = new GameObject(name);

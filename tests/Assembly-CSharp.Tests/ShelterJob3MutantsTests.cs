@@ -4,8 +4,11 @@ using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
-public class ShelterJob3MutantsTests
+public class ShelterJob3MutantsTests : System.IDisposable
 {
+	// The DLC that the test owned is given back, so later tests start from a fresh platform.
+	public void Dispose() => BC.GamingPlatforms.GamingPlatformManager.Reset();
+
 	[Fact]
 	public void AtDayEndUnlockedPopulationsGrowThroughYellowToGreenAndLockedOnesStay()
 	{

@@ -5,8 +5,11 @@ using WI;
 using Xunit;
 
 [Collection("Engine")]
-public class ShelterJobCheckoutTests
+public class ShelterJobCheckoutTests : System.IDisposable
 {
+	// The DLC that the test owned is given back, so later tests start from a fresh platform.
+	public void Dispose() => BC.GamingPlatforms.GamingPlatformManager.Reset();
+
 	private static ShelterCheckoutDishScore Dish(int stars, int radiation, params int[] usedProducts)
 	{
 		var score = new ShelterCheckoutDishScore { Stars = stars, Radiation = radiation, Recipe = Game.Configurations.Common.Recipes.FindRecipe(4501) };

@@ -6,8 +6,11 @@ using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
-public class ShelterJobFarmTests
+public class ShelterJobFarmTests : System.IDisposable
 {
+	// The DLC that the test owned is given back, so later tests start from a fresh platform.
+	public void Dispose() => BC.GamingPlatforms.GamingPlatformManager.Reset();
+
 	private static void Click(PlantPot pot, string action)
 	{
 		typeof(PlantPot).GetMethod(action, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(pot, null);

@@ -8,8 +8,11 @@ using WI;
 using Xunit;
 
 [Collection("Engine")]
-public class ShelterJobTests
+public class ShelterJobTests : System.IDisposable
 {
+	// The DLC that the test owned is given back, so later tests start from a fresh platform.
+	public void Dispose() => BC.GamingPlatforms.GamingPlatformManager.Reset();
+
 	[Fact]
 	public void TheDayOpensOnTheDefaultSaveWithTheFirstFactionAndItsOrders()
 	{
@@ -56,8 +59,11 @@ public class ShelterJobTests
 }
 
 [Collection("Engine")]
-public class ShelterSaveTests
+public class ShelterSaveTests : System.IDisposable
 {
+	// The DLC that the test owned is given back, so later tests start from a fresh platform.
+	public void Dispose() => BC.GamingPlatforms.GamingPlatformManager.Reset();
+
 	[Fact]
 	public void TheDayEndsIntoTheNextWithAQuickSaveThatLoadsBack()
 	{

@@ -6,8 +6,11 @@ using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
-public class ShelterJobWeaponTests
+public class ShelterJobWeaponTests : System.IDisposable
 {
+	// The DLC that the test owned is given back, so later tests start from a fresh platform.
+	public void Dispose() => BC.GamingPlatforms.GamingPlatformManager.Reset();
+
 	[Fact]
 	public void ARifleShotOfTheShippedDamageKillsASpawnedRatAndItsMeatIsCollected()
 	{
