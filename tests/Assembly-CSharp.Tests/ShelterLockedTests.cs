@@ -5,7 +5,7 @@ using Xunit;
 public class ShelterLockedTests
 {
 	[Fact]
-	public void WithoutTheDlcTheShelterConfigurationStaysUninitializedAndItsBundlesUnloaded()
+	public void WithoutTheDlcTheShelterConfigurationStaysUninitializedAndItsProductsUnloaded()
 	{
 		GamingPlatformManager.Reset();
 		UnityEngine.EngineLoop.Reset();
