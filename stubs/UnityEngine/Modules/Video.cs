@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: VideoPlayer plays nothing on screen but keeps its clip, time and frame running with the game clock, and raises prepareCompleted, started and loopPointReached on the player loop.
+// Stand-in for the Unity engine: VideoPlayer plays nothing on screen but keeps its clip, time and frame running with its own clock (unscaled time) unless set to the game clock, and raises prepareCompleted, started and loopPointReached on the player loop.
 using System;
 using System.Collections.Generic;
 
