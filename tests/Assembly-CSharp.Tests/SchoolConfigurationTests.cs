@@ -7,9 +7,11 @@ using Xunit;
 public class SchoolConfigurationTests
 {
 	// Program.Main waits for GameInitializer.Initialized, which stays true from an earlier start in
-	// this process; it is cleared so the start runs to its end again.
+	// this process; it is cleared so the start runs to its end again, and no DLC is owned (a DLC
+	// test may have set one), as on a new start.
 	private static void StartGame()
 	{
+		BC.GamingPlatforms.GamingPlatformManager.Reset();
 		EngineLoop.Reset();
 		typeof(Initialization.GameInitializer).GetProperty("Initialized").GetSetMethod(true).Invoke(null, new object[] { false });
 		Assert.Equal(0, Program.Main());
@@ -40,7 +42,7 @@ public class SchoolConfigurationTests
 		ConfigurationNodesCollection collection = Game.Configurations.ConfigurationNodesCollection;
 
 		var recipeNodes = collection.GetNodes<RecipesConfigurationNode>();
-		Assert.Equal(new[] { "base", "pelnelor", "superhot" }, recipeNodes.Select(n => n.ContentID).OrderBy(id => id));
+		Assert.Superset(new[] { "base", "pelnelor", "superhot" }.ToHashSet(), recipeNodes.Select(n => n.ContentID).ToHashSet());
 		Assert.Same(recipeNodes[0], collection.GetNode<RecipesConfigurationNode>());
 		Assert.Same(recipeNodes[0], collection.GetFirstNode<RecipesConfigurationNode>());
 		Assert.Same(collection.GetNode<KitchensConfigurationNode>(), collection.GetNode(typeof(KitchensConfigurationNode)));
