@@ -43,11 +43,53 @@ public class SpecialSuperhotTests
 		return element;
 	}
 
+	// The Superhot kitchen's cardboard spawner: a square area before the player, its tuning and the
+	// cardboard prefab (a dissolving figure with the point it throws from), as the scene holds them.
+	private static void CardboardRoom()
+	{
+		SpecialModeScene.LeaderboardsRoom();
+		var data = ScriptableObject.CreateInstance<CS.Gallarix.CardboardsData>();
+		data.enemyStartAttackAfterTime = 0.5f;
+		data.enemyAttackInterval = 100f;
+		data.enemyPlayerHitTimePenalty = 5f;
+		// The prefab waits outside the live scene (under an inactive holder), its clones come alive.
+		var assets = new GameObject("Prefabs");
+		assets.SetActive(false);
+		var prefab = new GameObject("Cardboard");
+		prefab.transform.SetParent(assets.transform);
+		prefab.AddComponent<BoxCollider>();
+		var throwFrom = new GameObject("Throw from").AddComponent<SpawnPoint>();
+		throwFrom.transform.SetParent(prefab.transform);
+		throwFrom.transform.localPosition = new Vector3(0f, 1f, 0f);
+		var cardboard = prefab.AddComponent<CS.Gallarix.CardboardBehaviour>();
+		var renderer = prefab.AddComponent<MeshRenderer>();
+		renderer.sharedMaterial = new Material(Shader.Find("Dissolve"));
+		SpecialModeScene.Set(cardboard, "renderer", renderer);
+		SpecialModeScene.Set(cardboard, "throwFromSpawnpoint", throwFrom);
+		// The player's body, which tells a thrown item that it hit the player.
+		Player.Me.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+		var spawnerObject = new GameObject("Cardboards");
+		spawnerObject.SetActive(false);
+		spawnerObject.transform.position = new Vector3(0f, 0f, 5f);
+		var edges = new System.Collections.Generic.List<Transform>();
+		foreach (var corner in new[] { new Vector3(-2f, 0f, 4f), new Vector3(2f, 0f, 4f), new Vector3(2f, 0f, 8f), new Vector3(-2f, 0f, 8f) })
+		{
+			var edge = new GameObject("Edge").transform;
+			edge.position = corner;
+			edges.Add(edge);
+		}
+		var spawner = spawnerObject.AddComponent<CS.Gallarix.CardboardsSpawner>();
+		SpecialModeScene.Set(spawner, "cardboardData", data);
+		SpecialModeScene.Set(spawner, "prefabToSpawn", prefab);
+		SpecialModeScene.Set(spawner, "spawnAreaEdges", edges);
+		spawnerObject.SetActive(true);
+	}
+
 	[Fact]
 	public void ARunStartedFromItsPlayButtonTakesThePenaltyWhenAThrownItemHitsThePlayer()
 	{
 		PlayerPrefs.SetInt("SuperhotTutorialSelectionPrefID", 0);
-		SpecialModeScene.Start(SpecialModeScene.LeaderboardsRoom);
+		SpecialModeScene.Start(CardboardRoom);
 		Recipe recipe = Game.Configurations.Common.Recipes.GetRecipesByContentID("superhot").First();
 		GUISuperhotElement tile = MenuTile(recipe);
 
@@ -57,21 +99,20 @@ public class SpecialSuperhotTests
 		Assert.Equal("SuperhotKitchen", GameManager.Me.KitchenID);
 		Assert.Same(recipe, LeaderboardsManager.Me.CurrentRecipe);
 
-		// An item thrown by a cardboard, marked as the thrower marks it, hits the player.
-		Player.Me.gameObject.AddComponent<Rigidbody>();
-		var playerCollider = Player.Me.gameObject.AddComponent<CapsuleCollider>();
-		var item = new GameObject("Thrown cup");
-		item.AddComponent<Rigidbody>();
-		item.AddComponent<DummyMovable>();
-		var thrown = item.AddComponent<SuperhotCardboardThrownMovable>();
-		thrown.Initialize(5f);
+		// A cardboard appears in the area and throws an ingredient of the recipe at the player.
+		SuperhotCardboardThrownMovable thrown = null;
+		Assert.True(EngineLoop.StepUntil(() => (thrown = Object.FindObjectOfType<SuperhotCardboardThrownMovable>()) != null, 600));
+		GameObject item = thrown.gameObject;
+		Assert.Contains(item.GetComponent<ProductPart>().ID, recipe.GetRecipeNeededProducts(true));
 		Assert.False(item.GetComponent<Rigidbody>().useGravity);
+		Assert.True(item.GetComponent<Rigidbody>().velocity.magnitude > 0f);
 		float time = LeaderboardsManager.GameTime;
 
-		thrown.SendMessage("OnTriggerEnter", playerCollider);
+		// Its flight (not simulated) ends at the player, whose body the physics messages report.
+		item.transform.position = Player.Me.transform.position;
+		EngineLoop.Step(3);
 
-		Assert.Equal(time + 5f, LeaderboardsManager.GameTime, 3);
-		EngineLoop.Step();
+		Assert.InRange(LeaderboardsManager.GameTime - time, 5f, 5.5f);
 		Assert.Null(item.GetComponent<SuperhotCardboardThrownMovable>());
 		Assert.True(item.GetComponent<Rigidbody>().useGravity);
 	}
