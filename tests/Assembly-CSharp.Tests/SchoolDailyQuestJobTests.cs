@@ -16,7 +16,7 @@ public class SchoolDailyQuestJobTests
 		skills.SetActive(false);
 		var better = skills.AddComponent<BetterDailyQuestRewards>();
 		better.MainValues.AddRange(new[] { 0f, 0.25f });
-		SpecialModeScene.Set(skills.AddComponent<StandardSkillSystem>(), "skills", new System.Collections.Generic.List<BasicSkill> { better });
+		CareerScene.Set(skills.AddComponent<StandardSkillSystem>(), "skills", new System.Collections.Generic.List<BasicSkill> { better });
 		skills.SetActive(true);
 		bool ready = false;
 		Game.Services.SwitchCurrentService<ClassicGameService>();

@@ -22,9 +22,9 @@ public class SchoolLessonTests
 		{
 			var task = Child(root, "task " + flag.name);
 			var condition = Child(task, "condition").AddComponent<CSTFCGameObjectsActive>();
-			SpecialModeScene.Set(condition, "objectsToBeActive", new[] { flag });
-			SpecialModeScene.Set(condition, "objectsToBeInactive", new GameObject[0]);
-			SpecialModeScene.Set(condition, "textIds", new string[0]);
+			CareerScene.Set(condition, "objectsToBeActive", new[] { flag });
+			CareerScene.Set(condition, "objectsToBeInactive", new GameObject[0]);
+			CareerScene.Set(condition, "textIds", new string[0]);
 			task.AddComponent<CookSchoolTask>();
 		}
 		var lesson = root.AddComponent<CookSchoolClass>();
@@ -42,7 +42,7 @@ public class SchoolLessonTests
 			cut.SetActive(false);
 			served.SetActive(false);
 			var school = SpecialModeScene.Add<CookSchoolManager>("Cook school");
-			SpecialModeScene.Set(school, "classes", new[] { Lesson(1, cut, served), Lesson(2, served) });
+			CareerScene.Set(school, "classes", new[] { Lesson(1, cut, served), Lesson(2, served) });
 		});
 
 		CookSchoolManager.StartLesson(1);

@@ -9,62 +9,65 @@ using Xunit;
 [Collection("Engine")]
 public class SpecialChristmasDinnerStartTests
 {
-	private static T Add<T>(string name) where T : Component
-	{
-		return SpecialModeScene.Add<T>(name);
-	}
-
-	// A scene object whose serialized fields are set before it wakes.
-	private static T Make<T>(string name, params (string field, object value)[] fields) where T : Component
+	// A window of the kitchen's GUI, closed.
+	private static T Closed<T>(string name) where T : Component
 	{
 		var go = new GameObject(name);
 		go.SetActive(false);
-		T component = go.AddComponent<T>();
-		foreach (var (field, value) in fields)
-		{
-			SpecialModeScene.Set(component, field, value);
-		}
-		go.SetActive(true);
-		return component;
+		return go.AddComponent<T>();
 	}
 
 	// The dinner's objects in the Christmas kitchen: its manager and modules, two seats, the
 	// ordering window and the summary.
 	private static void DinnerRoom()
 	{
-		Add<ChristmasDinnerManager>("Dinner");
-		Add<ChristmasDinnerRecipesManager>("Dinner recipes");
-		Add<ChristmasDinnerCheckoutManager>("Dinner checkout");
-		Add<ChristmasDinnerTimeModule>("Dinner clock");
+		SpecialModeScene.Add<ChristmasDinnerManager>("Dinner");
+		SpecialModeScene.Add<ChristmasDinnerRecipesManager>("Dinner recipes");
+		SpecialModeScene.Add<ChristmasDinnerCheckoutManager>("Dinner checkout");
+		SpecialModeScene.Add<ChristmasDinnerTimeModule>("Dinner clock");
 		var toggle = new GameObject("Filter");
 		toggle.AddComponent<Toggle>();
-		var window = Make<ChristmasDinnerOrderingWindowUI>("Ordering window",
-			("exitButton", Add<Button>("Exit")), ("orderButton", Add<Button>("Order")),
-			("preferenceProductIcon", Add<Image>("Preference")), ("guestIcon", Add<Image>("Guest")),
-			("preferenceNameText", Add<AutoLocalizedText>("Preference name")),
+		var window = CareerScene.Make<ChristmasDinnerOrderingWindowUI>("Ordering window",
+			("exitButton", SpecialModeScene.Add<Button>("Exit")), ("orderButton", SpecialModeScene.Add<Button>("Order")),
+			("preferenceProductIcon", SpecialModeScene.Add<Image>("Preference")), ("guestIcon", SpecialModeScene.Add<Image>("Guest")),
+			("preferenceNameText", SpecialModeScene.Add<AutoLocalizedText>("Preference name")),
 			("christmasDinnerOrderToggleEventHandler", toggle.AddComponent<ChristmasDinnerOrderToggleEventHandler>()),
-			("scrollbar", Add<Scrollbar>("Scrollbar")));
+			("scrollbar", SpecialModeScene.Add<Scrollbar>("Scrollbar")));
 		window.gameObject.SetActive(false);
-		Make<ChristmasDinnerOrderingWindowManager>("Ordering", ("christmasDinnerOrderingWindowUI", window), ("christmasDinnerOrderingWindowPanel", Add<RectTransform>("Orders")));
-		var summary = Make<ChristmasDinnerSummaryUI>("Summary",
-			("dinnerScoreValueText", Add<TextMeshProUGUI>("Dinner score")), ("totalScoreValueText", Add<TextMeshProUGUI>("Total score")),
-			("restartButton", Add<Button>("Restart")), ("exitButton", Add<Button>("Exit summary")), ("leaderboardsButton", Add<Button>("Boards")));
+		CareerScene.Make<ChristmasDinnerOrderingWindowManager>("Ordering", ("christmasDinnerOrderingWindowUI", window), ("christmasDinnerOrderingWindowPanel", SpecialModeScene.Add<RectTransform>("Orders")));
+		var summary = CareerScene.Make<ChristmasDinnerSummaryUI>("Summary",
+			("dinnerScoreValueText", SpecialModeScene.Add<TextMeshProUGUI>("Dinner score")), ("totalScoreValueText", SpecialModeScene.Add<TextMeshProUGUI>("Total score")),
+			("restartButton", SpecialModeScene.Add<Button>("Restart")), ("exitButton", SpecialModeScene.Add<Button>("Exit summary")), ("leaderboardsButton", SpecialModeScene.Add<Button>("Boards")),
+			("guestWindows", new List<ChristmasDinnerGuestSummaryUI>()));
 		summary.gameObject.SetActive(false);
-		Make<ChristmasDinnerUI>("Dinner UI", ("summary", summary));
+		CareerScene.Make<ChristmasDinnerUI>("Dinner UI", ("summary", summary), ("defeat", Closed<ChristmasDinnerDefeatUI>("Defeat")));
+		CareerScene.Make<ChristmasDinnerFrozenUI>("Frost", ("frozenTexture", SpecialModeScene.Add<Image>("Frost image")));
+		SpecialModeScene.Add<SpecialOrderIcon>("Special order icon");
+		SpecialModeScene.Add<UnityEngine.EventSystems.EventSystem>("Event system");
+		GUIKitchen.Me.boxOfStuff = Closed<GUIBoxOfStuff>("Box of stuff");
+		GUIKitchen.Me.pauseMenu = Closed<GUIPauseMenu>("Pause menu");
+		// The kitchen's order notifications.
+		var order = CareerScene.Make<GUIOrderInNotification>("Order", ("image", SpecialModeScene.Add<Image>("Dish")), ("background", SpecialModeScene.Add<Image>("Back")), ("specialIcon", SpecialModeScene.Add<Image>("Special")), ("label", SpecialModeScene.Add<Text>("Label")));
+		var notification = CareerScene.Make<GUINotificationWithOrders>("Notification", ("orderTemplate", order), ("background", SpecialModeScene.Add<Image>("Notification back")),
+			("timeRibbon", SpecialModeScene.Add<Image>("Ribbon")), ("textOnTheTimeRibbon", SpecialModeScene.Add<Text>("Ribbon text")), ("oneDishRibbonPosition", SpecialModeScene.Add<RectTransform>("One")),
+			("multipleDishRibbonPosition", SpecialModeScene.Add<RectTransform>("Many")), ("canvasGroup", SpecialModeScene.Add<CanvasGroup>("Group")));
+		var socket = CareerScene.Make<GUINotificationSocket>("Socket", ("bottom", SpecialModeScene.Add<RectTransform>("Bottom")));
+		GUIKitchen.Me.notifications = CareerScene.Make<GUINotificationsPanel>("Notifications", ("ordersNotificationTemplate", notification), ("socketTemplate", socket));
+
 		// The guests' manager and the seats wake after the other modules (their execution order).
-		Add<ChristmasDinnerGuestsManager>("Guests");
+		SpecialModeScene.Add<ChristmasDinnerGuestsManager>("Guests");
 		for (int i = 0; i < 2; i++)
 		{
 			var seat = new GameObject("Seat " + i);
 			seat.SetActive(false);
-			Add<TableSpawnPoint>("Plate place " + i).transform.SetParent(seat.transform);
-			SpecialModeScene.Set(seat.AddComponent<ChristmasDinnerGuestSeat>(), "id", i);
+			SpecialModeScene.Add<TableSpawnPoint>("Plate place " + i).transform.SetParent(seat.transform);
+			CareerScene.Set(seat.AddComponent<ChristmasDinnerGuestSeat>(), "id", i);
 			seat.SetActive(true);
 		}
 	}
 
 	[Fact]
-	public void TheDinnerOpensInItsKitchenWithTwoGuestsWhoChooseAmongTheShippedWinterDishes()
+	public void TwoGuestsOrderTheShippedWinterDishesAreServedAndTheDinnerIsSummedUp()
 	{
 		SpecialModeScene.Start(DinnerRoom);
 
@@ -80,7 +83,41 @@ public class SpecialChristmasDinnerStartTests
 		// Each guest prefers a main product of a winter dish, and no two guests the same one.
 		Assert.Equal(2, guests.Select(g => g.PreferredProductID).Distinct().Count());
 		Assert.All(guests, g => Assert.Contains(ordering.ChristmasDinnerOrderUIs, o => o.Recipe.GetRecipeNeededProducts(false).Contains(g.PreferredProductID)));
-		guests[0].ChristmasDinnerGuestClickable.OnLeftClick();
-		Assert.True(ordering.ChristmasDinnerOrderingWindowUI.IsActive);
+
+		// Each guest is clicked, and a winter dish with the guest's preferred product is ordered.
+		foreach (ChristmasDinnerGuest guest in guests)
+		{
+			guest.ChristmasDinnerGuestClickable.OnLeftClick();
+			Assert.True(ordering.ChristmasDinnerOrderingWindowUI.IsActive);
+			EngineLoop.Step();
+			ChristmasDinnerOrderUI dish = ordering.ChristmasDinnerOrderUIs.First(o => o.Recipe.GetRecipeNeededProducts(false).Contains(guest.PreferredProductID));
+			dish.SetChristmasDinnerOrderActive();
+			SpecialModeScene.Get<Button>(ordering.ChristmasDinnerOrderingWindowUI, "orderButton").onClick.Invoke();
+			Assert.Equal(dish.Recipe.ID, guest.Recipe.ID);
+			Assert.False(ordering.ChristmasDinnerOrderingWindowUI.IsActive);
+		}
+		Assert.Equal(2, RecipesManager.Me.currentRecipes.Count);
+		EngineLoop.Step(10);
+
+		// Each guest is served a plate with the guest's preferred product.
+		var summary = SpecialModeScene.Get<ChristmasDinnerSummaryUI>(ChristmasDinnerManager.Me.ChristmasDinnerModules.Get<ChristmasDinnerUI>(), "summary");
+		foreach (ChristmasDinnerGuest guest in guests)
+		{
+			var plate = new GameObject("Plate for " + guest.UniqueID).AddComponent<Container>();
+			ProductPartStats food = ProductsManager.Me.GetProductStatsTemplate(guest.PreferredProductID).CloneToPartStats(guest.PreferredProductID, ProductType.Regular, 1f);
+			food.quantity = 150f;
+			plate.virtualProductPartStats.Add(food);
+			guest.Seat.DinnerSpawnPoint.RegisterMovable(plate);
+		}
+		Assert.True(EngineLoop.StepUntil(() => summary.IsActive, 600));
+		Assert.All(guests, g => Assert.True(g.FinishedConsuming));
+		// The dinner's sum is shown and added to the Christmas leaderboard's total.
+		string total = SpecialModeScene.Get<TextMeshProUGUI>(summary, "totalScoreValueText").text;
+		Assert.Equal(SpecialModeScene.Get<TextMeshProUGUI>(summary, "dinnerScoreValueText").text, total);
+		BC.GamingPlatforms.GPLeaderboard board = null;
+		BC.GamingPlatforms.GamingPlatformManager.Leaderboards.LeaderboardRequested += b => board = b;
+		BC.GamingPlatforms.GamingPlatformManager.Leaderboards.RequestLeaderboard(new BC.GamingPlatforms.GPLeaderboardRequest { LeaderboardId = LeaderboardsManager.christmasLeaderboardName });
+		Assert.True(EngineLoop.StepUntil(() => board != null, 5));
+		Assert.Equal(total, board.Scores.Single().Score.ToString());
 	}
 }

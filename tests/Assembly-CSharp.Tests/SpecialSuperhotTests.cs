@@ -10,33 +10,28 @@ using Xunit;
 [Collection("Engine")]
 public class SpecialSuperhotTests
 {
-	private static T Part<T>(string name) where T : Component
-	{
-		return SpecialModeScene.Add<T>(name);
-	}
-
 	// The menu's Superhot window with one recipe tile, as the menu scene holds it.
 	private static GUISuperhotElement MenuTile(Recipe recipe)
 	{
-		var menu = Part<GUIMenu>("Menu");
+		var menu = SpecialModeScene.Add<GUIMenu>("Menu");
 		menu.enabled = false;
-		var modes = Part<GUIGameModesWindow>("Game modes");
+		var modes = SpecialModeScene.Add<GUIGameModesWindow>("Game modes");
 		modes.enabled = false;
-		var superhot = Part<GUISuperhot>("Superhot");
+		var superhot = SpecialModeScene.Add<GUISuperhot>("Superhot");
 		superhot.enabled = false;
-		SpecialModeScene.Set(menu, "gameModes", modes);
-		SpecialModeScene.Set(modes, "superhotUI", superhot);
+		CareerScene.Set(menu, "gameModes", modes);
+		CareerScene.Set(modes, "superhotUI", superhot);
 		var tile = new GameObject("Tile");
 		tile.SetActive(false);
 		var element = tile.AddComponent<GUISuperhotElement>();
-		element.btnPlay = Part<Button>("Play");
-		element.btnNativeLeaderboards = Part<Button>("Native");
-		SpecialModeScene.Set(element, "loadingDataIcon", new GameObject("Loading"));
-		SpecialModeScene.Set(element, "highlightFrame", new GameObject("Frame"));
-		SpecialModeScene.Set(element, "imgRecipe", Part<Image>("Image"));
+		element.btnPlay = SpecialModeScene.Add<Button>("Play");
+		element.btnNativeLeaderboards = SpecialModeScene.Add<Button>("Native");
+		CareerScene.Set(element, "loadingDataIcon", new GameObject("Loading"));
+		CareerScene.Set(element, "highlightFrame", new GameObject("Frame"));
+		CareerScene.Set(element, "imgRecipe", SpecialModeScene.Add<Image>("Image"));
 		foreach (string text in new[] { "txtRecipeName", "txtGlobalScore", "txtLocalScore", "txtPersonalScore" })
 		{
-			SpecialModeScene.Set(element, text, Part<AutoLocalizedText>(text));
+			CareerScene.Set(element, text, SpecialModeScene.Add<AutoLocalizedText>(text));
 		}
 		tile.SetActive(true);
 		element.Init(recipe, 0, 0, 0);
