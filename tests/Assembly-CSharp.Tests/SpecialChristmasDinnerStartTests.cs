@@ -119,5 +119,6 @@ public class SpecialChristmasDinnerStartTests
 		BC.GamingPlatforms.GamingPlatformManager.Leaderboards.RequestLeaderboard(new BC.GamingPlatforms.GPLeaderboardRequest { LeaderboardId = LeaderboardsManager.christmasLeaderboardName });
 		Assert.True(EngineLoop.StepUntil(() => board != null, 5));
 		Assert.Equal(total, board.Scores.Single().Score.ToString());
+		summary.CloseWindow();
 	}
 }

@@ -37,5 +37,8 @@ public class SpecialLeaderboardsRunTests
 		GamingPlatformManager.Leaderboards.RequestLeaderboard(new GPLeaderboardRequest { LeaderboardId = LeaderboardsManager.recipeLeaderboardPrefix + recipe.ID });
 		Assert.True(EngineLoop.StepUntil(() => board != null, 5));
 		Assert.Equal(expected, board.Scores.Single().Score);
+		var summary = SpecialModeScene.Get<GUILeaderboardsSummary>(LeaderboardsUI.Me, "summary");
+		Assert.True(summary.IsActive);
+		summary.CloseWindow();
 	}
 }
