@@ -10,44 +10,81 @@ using Xunit;
 [Collection("Engine")]
 public class SpecialSuperhotTests
 {
-	private static T Part<T>(string name) where T : Component
-	{
-		return SpecialModeScene.Add<T>(name);
-	}
-
 	// The menu's Superhot window with one recipe tile, as the menu scene holds it.
 	private static GUISuperhotElement MenuTile(Recipe recipe)
 	{
-		var menu = Part<GUIMenu>("Menu");
+		var menu = SpecialModeScene.Add<GUIMenu>("Menu");
 		menu.enabled = false;
-		var modes = Part<GUIGameModesWindow>("Game modes");
+		var modes = SpecialModeScene.Add<GUIGameModesWindow>("Game modes");
 		modes.enabled = false;
-		var superhot = Part<GUISuperhot>("Superhot");
+		var superhot = SpecialModeScene.Add<GUISuperhot>("Superhot");
 		superhot.enabled = false;
-		SpecialModeScene.Set(menu, "gameModes", modes);
-		SpecialModeScene.Set(modes, "superhotUI", superhot);
+		CareerScene.Set(menu, "gameModes", modes);
+		CareerScene.Set(modes, "superhotUI", superhot);
 		var tile = new GameObject("Tile");
 		tile.SetActive(false);
 		var element = tile.AddComponent<GUISuperhotElement>();
-		element.btnPlay = Part<Button>("Play");
-		element.btnNativeLeaderboards = Part<Button>("Native");
-		SpecialModeScene.Set(element, "loadingDataIcon", new GameObject("Loading"));
-		SpecialModeScene.Set(element, "highlightFrame", new GameObject("Frame"));
-		SpecialModeScene.Set(element, "imgRecipe", Part<Image>("Image"));
+		element.btnPlay = SpecialModeScene.Add<Button>("Play");
+		element.btnNativeLeaderboards = SpecialModeScene.Add<Button>("Native");
+		CareerScene.Set(element, "loadingDataIcon", new GameObject("Loading"));
+		CareerScene.Set(element, "highlightFrame", new GameObject("Frame"));
+		CareerScene.Set(element, "imgRecipe", SpecialModeScene.Add<Image>("Image"));
 		foreach (string text in new[] { "txtRecipeName", "txtGlobalScore", "txtLocalScore", "txtPersonalScore" })
 		{
-			SpecialModeScene.Set(element, text, Part<AutoLocalizedText>(text));
+			CareerScene.Set(element, text, SpecialModeScene.Add<AutoLocalizedText>(text));
 		}
 		tile.SetActive(true);
 		element.Init(recipe, 0, 0, 0);
 		return element;
 	}
 
+	// The Superhot kitchen's cardboard spawner: a square area before the player, its tuning and the
+	// cardboard prefab (a dissolving figure with the point it throws from), as the scene holds them.
+	private static void CardboardRoom()
+	{
+		SpecialModeScene.LeaderboardsRoom();
+		var data = ScriptableObject.CreateInstance<CS.Gallarix.CardboardsData>();
+		data.enemyStartAttackAfterTime = 0.5f;
+		data.enemyAttackInterval = 100f;
+		data.enemyPlayerHitTimePenalty = 5f;
+		// The prefab waits outside the live scene (under an inactive holder), its clones come alive.
+		var assets = new GameObject("Prefabs");
+		assets.SetActive(false);
+		var prefab = new GameObject("Cardboard");
+		prefab.transform.SetParent(assets.transform);
+		prefab.AddComponent<BoxCollider>();
+		var throwFrom = new GameObject("Throw from").AddComponent<SpawnPoint>();
+		throwFrom.transform.SetParent(prefab.transform);
+		throwFrom.transform.localPosition = new Vector3(0f, 1f, 0f);
+		var cardboard = prefab.AddComponent<CS.Gallarix.CardboardBehaviour>();
+		var renderer = prefab.AddComponent<MeshRenderer>();
+		renderer.sharedMaterial = new Material(Shader.Find("Dissolve"));
+		SpecialModeScene.Set(cardboard, "renderer", renderer);
+		SpecialModeScene.Set(cardboard, "throwFromSpawnpoint", throwFrom);
+		// The player's body, which tells a thrown item that it hit the player.
+		Player.Me.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+		var spawnerObject = new GameObject("Cardboards");
+		spawnerObject.SetActive(false);
+		spawnerObject.transform.position = new Vector3(0f, 0f, 5f);
+		var edges = new System.Collections.Generic.List<Transform>();
+		foreach (var corner in new[] { new Vector3(-2f, 0f, 4f), new Vector3(2f, 0f, 4f), new Vector3(2f, 0f, 8f), new Vector3(-2f, 0f, 8f) })
+		{
+			var edge = new GameObject("Edge").transform;
+			edge.position = corner;
+			edges.Add(edge);
+		}
+		var spawner = spawnerObject.AddComponent<CS.Gallarix.CardboardsSpawner>();
+		SpecialModeScene.Set(spawner, "cardboardData", data);
+		SpecialModeScene.Set(spawner, "prefabToSpawn", prefab);
+		SpecialModeScene.Set(spawner, "spawnAreaEdges", edges);
+		spawnerObject.SetActive(true);
+	}
+
 	[Fact]
 	public void ARunStartedFromItsPlayButtonTakesThePenaltyWhenAThrownItemHitsThePlayer()
 	{
 		PlayerPrefs.SetInt("SuperhotTutorialSelectionPrefID", 0);
-		SpecialModeScene.Start(SpecialModeScene.LeaderboardsRoom);
+		SpecialModeScene.Start(CardboardRoom);
 		Recipe recipe = Game.Configurations.Common.Recipes.GetRecipesByContentID("superhot").First();
 		GUISuperhotElement tile = MenuTile(recipe);
 
@@ -57,21 +94,20 @@ public class SpecialSuperhotTests
 		Assert.Equal("SuperhotKitchen", GameManager.Me.KitchenID);
 		Assert.Same(recipe, LeaderboardsManager.Me.CurrentRecipe);
 
-		// An item thrown by a cardboard, marked as the thrower marks it, hits the player.
-		Player.Me.gameObject.AddComponent<Rigidbody>();
-		var playerCollider = Player.Me.gameObject.AddComponent<CapsuleCollider>();
-		var item = new GameObject("Thrown cup");
-		item.AddComponent<Rigidbody>();
-		item.AddComponent<DummyMovable>();
-		var thrown = item.AddComponent<SuperhotCardboardThrownMovable>();
-		thrown.Initialize(5f);
+		// A cardboard appears in the area and throws an ingredient of the recipe at the player.
+		SuperhotCardboardThrownMovable thrown = null;
+		Assert.True(EngineLoop.StepUntil(() => (thrown = Object.FindObjectOfType<SuperhotCardboardThrownMovable>()) != null, 600));
+		GameObject item = thrown.gameObject;
+		Assert.Contains(item.GetComponent<ProductPart>().ID, recipe.GetRecipeNeededProducts(true));
 		Assert.False(item.GetComponent<Rigidbody>().useGravity);
+		Assert.True(item.GetComponent<Rigidbody>().velocity.magnitude > 0f);
 		float time = LeaderboardsManager.GameTime;
 
-		thrown.SendMessage("OnTriggerEnter", playerCollider);
+		// Its flight (not simulated) ends at the player, whose body the physics messages report.
+		item.transform.position = Player.Me.transform.position;
+		EngineLoop.Step(3);
 
-		Assert.Equal(time + 5f, LeaderboardsManager.GameTime, 3);
-		EngineLoop.Step();
+		Assert.InRange(LeaderboardsManager.GameTime - time, 5f, 5.5f);
 		Assert.Null(item.GetComponent<SuperhotCardboardThrownMovable>());
 		Assert.True(item.GetComponent<Rigidbody>().useGravity);
 	}
