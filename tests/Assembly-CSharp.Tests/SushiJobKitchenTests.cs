@@ -82,6 +82,14 @@ internal static class SushiKitchen
 		setter.mainCam = new GameObject("Main Camera").AddComponent<Camera>();
 		setter.mainCam.tag = "MainCamera";
 		setter.mainCam.gameObject.AddComponent<AudioListener>();
+		GameObject fps = Inactive("FpsCamera");
+		var fpsCamera = fps.AddComponent<FpsCamera>();
+		fpsCamera.normalCamera = setter.mainCam;
+		fpsCamera.uiCamera = new GameObject("UICamera").AddComponent<Camera>();
+		fpsCamera.overlayEffectsCamera = fpsCamera.uiCamera;
+		fpsCamera.PostProcessSettings = fps.AddComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>();
+		fpsCamera.PostProcessSettings.profile = ScriptableObject.CreateInstance<UnityEngine.PostProcessing.PostProcessingProfile>();
+		fps.SetActive(true);
 		new GameObject("ProductsManager").AddComponent<StandardProductsManager>();
 		new GameObject("RecipesManager").AddComponent<RecipesManager>();
 		new GameObject("ActionsManager").AddComponent<ActionsManager>();
@@ -147,7 +155,9 @@ internal static class SushiKitchen
 		Set(provider, "spawnDestinationPositions", new List<Transform> { new GameObject("Street East").transform });
 		var regular = Part<SushiRegularCustomersController>(npcs.transform);
 		Set(regular, "checkoutActiveArea", regular.gameObject.AddComponent<BoxCollider>());
+		Set(regular, "uniqueId", 1);
 		var special = Part<SushiSpecialCustomersController>(npcs.transform);
+		Set(special, "uniqueId", 2);
 		var manager = npcs.AddComponent<SushiNPCManager>();
 		Set(manager, "customersProvider", provider);
 		Set(manager, "customersControllers", new List<SushiCustomersController> { regular, special });

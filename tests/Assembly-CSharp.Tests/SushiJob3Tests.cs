@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using BC.GamingPlatforms;
+using CS.GUI;
+using Sushi;
+using UnityEngine;
+using Xunit;
+
+[Collection("Engine")]
+public class SushiJob3Tests : IDisposable
+{
+	private readonly List<string> errors = new List<string>();
+
+	public void Dispose()
+	{
+		Application.logMessageReceived -= Record;
+		GamingPlatformManager.Reset();
+	}
+
+	private void Record(string message, string stackTrace, LogType type)
+	{
+		if (type == LogType.Error || type == LogType.Exception)
+		{
+			errors.Add(message + " " + stackTrace);
+		}
+	}
+
+	[Fact]
+	public void TheEndedDayIsSavedAndLoadedBackWithItsDayCashAndPoints()
+	{
+		string home = Environment.GetEnvironmentVariable("HOME");
+		string folder = Path.Combine(Path.GetTempPath(), "sushi-saves-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Path.Combine(folder, "Documents"));
+		Environment.SetEnvironmentVariable("HOME", folder);
+		try
+		{
+			SushiGameService sushi = SushiKitchen.Start();
+			Application.logMessageReceived += Record;
+			sushi.PlayerStats.AddExp(120);
+			WI.PlayerStats.Me.ForceSetCash(345f);
+			sushi.DayFlow.EndDay();
+			Assert.True(EngineLoop.StepUntil(() => GUIKitchen.Me.sushi.DaySummary.IsActive, 600));
+			GUIKitchen.Me.sushi.DaySummary.CloseWindow();
+			Assert.True(EngineLoop.StepUntil(() => !sushi.SushiDayFlow.DuringNextDayCoroutine, 600));
+			Assert.Empty(errors);
+			Assert.Equal(2, sushi.SushiTime.CurrentDay);
+			// The day's quick save is the last save, which the menu's continue loads.
+			var save = Game.SaveLoadManager.GetLastSave();
+			Assert.Equal("quicksave", save.name);
+
+			WI.PlayerStats.Me.ForceSetCash(1f);
+			bool loaded = false;
+			GameManager.Me.SaveLoaded += () => loaded = true;
+			GameManager.Me.LoadGame(save.path, false);
+			Assert.True(EngineLoop.StepUntil(() => loaded && GameManager.DuringGame, 2000));
+			Assert.Empty(errors);
+			sushi = Game.CurrentSushiGameService;
+			Assert.Equal(GameState.Sushi, GameManager.Me.GameState);
+			Assert.Equal(2, sushi.SushiTime.CurrentDay);
+			Assert.Equal(345f, WI.PlayerStats.Me.Cash);
+			Assert.Equal(15, sushi.PlayerStats.GachaPoints);
+			Assert.Equal(1, sushi.PlayerStats.CurrentLevel);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("HOME", home);
+			Directory.Delete(folder, true);
+		}
+	}
+}
