@@ -31,6 +31,8 @@ internal static class SushiKitchen
 		Assert.Equal(0, Program.Main());
 		Assert.True(EngineLoop.StepUntil(() => Game.Configurations.Initialized, Program.MaxFrames));
 		Assert.True(Game.Configurations.Sushi.Initialized);
+		// A fresh process has no player stats yet: they are made and registered with this game's saves.
+		WI.PlayerStats.Reset();
 	}
 
 	public static SushiGameService Start(bool tutorial = false)
