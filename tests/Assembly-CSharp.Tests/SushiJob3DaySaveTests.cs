@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
-public class SushiJob3Tests : IDisposable
+public class SushiJob3DaySaveTests : IDisposable
 {
 	private readonly List<string> errors = new List<string>();
 
@@ -29,6 +29,7 @@ public class SushiJob3Tests : IDisposable
 	[Fact]
 	public void TheEndedDayIsSavedAndLoadedBackWithItsDayCashAndPoints()
 	{
+		// The game keeps its saves under the documents folder of the user's home: a folder of this test's own.
 		string home = Environment.GetEnvironmentVariable("HOME");
 		string folder = Path.Combine(Path.GetTempPath(), "sushi-saves-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(Path.Combine(folder, "Documents"));
@@ -43,6 +44,7 @@ public class SushiJob3Tests : IDisposable
 			Assert.True(EngineLoop.StepUntil(() => GUIKitchen.Me.sushi.DaySummary.IsActive, 600));
 			GUIKitchen.Me.sushi.DaySummary.CloseWindow();
 			Assert.True(EngineLoop.StepUntil(() => !sushi.SushiDayFlow.DuringNextDayCoroutine, 600));
+			// The day ends, with its events and its save, without an error logged.
 			Assert.Empty(errors);
 			Assert.Equal(2, sushi.SushiTime.CurrentDay);
 			// The day's quick save is the last save, which the menu's continue loads.
