@@ -15,25 +15,27 @@ public class Career2CheckoutTests
 	private const int Plate = 100;
 	private const int FryingPan = 101;
 
-	// A part of a shipped product, made as a bought product makes it (Product.CreateCoroutine).
-	private static ProductPart Part(int id)
+	// A shipped product bought into the kitchen gives its part (Product.InstantiateTemplate).
+	internal static ProductPart Part(int id, Vector3 position)
 	{
-		ProductGroup group = ProductsManager.Me.GetProductGroup(id);
-		ProductPart part = Object.Instantiate(Game.AssetBundles.LoadAsset<GameObject>(AssetBundleType.PARTS, id.ToString())).GetComponent<ProductPart>();
-		part.stats = group.stats.CloneToPartStats(id, group.type, group.stats.quantity);
+		Product product = ProductsManager.Me.CreateProduct(id, new Vector3(5f, 0f, 0f), Vector3.one);
+		var part = (ProductPart)product.InstantiateTemplate();
+		part.transform.position = position;
 		return part;
 	}
 
-	private static Container Utensil(int id)
+	internal static Container Utensil(int id, Vector3 position)
 	{
-		return Game.KitchenServices.ObjectsFactory.CreateContainer(id, Vector3.zero, Vector3.one, Quaternion.identity);
+		return Game.KitchenServices.ObjectsFactory.CreateContainer(id, position, Vector3.one, Quaternion.identity);
 	}
 
-	// Put down in the container: its contents trigger attaches what lands at its spawn point.
-	private static void Put(Container container, ProductPart part)
+	// Put down over the container: its contents trigger attaches what lands in it.
+	internal static void Put(Container container, ProductPart part)
 	{
-		container.MainSpawnPoint.RegisterMovable(part);
-		Assert.True(container.MovableAttached(part));
+		part.transform.position = new Vector3(-3f, 0f, 0f);
+		EngineLoop.Step(2);
+		part.transform.position = container.transform.position + new Vector3(0f, 0.04f + part.PhysicsController.myContainsTrigger.bounds.extents.y, 0f);
+		Assert.True(EngineLoop.StepUntil(() => container.Parts.Contains(part), 10));
 	}
 
 	private static Recipe Order(int id)
@@ -48,21 +50,20 @@ public class Career2CheckoutTests
 		PlayerStats stats = PlayerStats.Me;
 		Recipe order = Order(ChickenWithTomato);
 		order.currentTime = 60f;
-		Container plate = Utensil(Plate);
+		Container plate = Utensil(Plate, new Vector3(1f, 0f, 0f));
 
-		// The chicken breast is fried in the pan until it is done through.
-		Container pan = Utensil(FryingPan);
-		ProductPart chicken = Part(ChickenBreast);
+		// The chicken breast fries in the pan on a lit burner until it is done through.
+		CareerStoveAndFireTests.Flame(Vector3.zero, 0.05f).constHeat = 2000f;
+		Container pan = Utensil(FryingPan, new Vector3(0f, 0.06f, 0f));
+		ProductPart chicken = Part(ChickenBreast, new Vector3(2f, 0f, 0f));
 		Put(pan, chicken);
-		for (int i = 0; i < 200 && chicken.stats.thermalGoodness.GetAverageValue(GoodnesType.ThermalFrying) < 100f; i++)
-		{
-			chicken.GainHeat(1000f, GoodnesType.ThermalFrying, false);
-		}
+		Assert.True(EngineLoop.StepUntil(() => chicken.stats.thermalGoodness.GetAverageValue(GoodnesType.ThermalFrying) >= 100f, 2000));
 		chicken.stats.temperature = 60f;
 		Put(plate, chicken);
+		Assert.DoesNotContain(chicken, pan.Parts);
 
 		// The tomato is cut in four slices of about 30 g.
-		ProductPart tomato = Part(Tomato);
+		ProductPart tomato = Part(Tomato, new Vector3(-1f, 0f, 0f));
 		EngineLoop.Step(2);
 		var slices = new List<ProductPart>();
 		List<ProductPart> halves = tomato.KnifeCut(tomato.Sliceable.GetPlaneInLocalSpace(tomato.transform.position, Vector3.right));

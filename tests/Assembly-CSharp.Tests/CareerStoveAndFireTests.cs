@@ -8,7 +8,7 @@ using Xunit;
 [Collection("Engine")]
 public class CareerStoveAndFireTests
 {
-	private static HeatTrigger Flame(Vector3 position, float radius)
+	internal static HeatTrigger Flame(Vector3 position, float radius)
 	{
 		var flame = new GameObject("Flame");
 		flame.transform.position = position;
@@ -46,6 +46,30 @@ public class CareerStoveAndFireTests
 		Assert.Null(pan.CurrentHeatTrigger);
 		Assert.Empty(burner.Attached);
 		Assert.Equal(fried, part.stats.thermalGoodness.GetAverageValue(GoodnesType.ThermalFrying));
+	}
+
+	[Fact]
+	public void APotatoInThePotBoilsAndACarrotOnTheBakingTrayBakesOnALitBurnerAndBurnsWhenLeftOn()
+	{
+		CareerScene.Play();
+		HeatTrigger burner = Flame(Vector3.zero, 0.05f);
+		burner.constHeat = 2000f;
+		foreach (var (utensil, product, cooking) in new[] { (102, 2, GoodnesType.ThermalBoiling), (103, 4, GoodnesType.ThermalBaking) })
+		{
+			Container container = Career2CheckoutTests.Utensil(utensil, new Vector3(0f, 0.06f, 0f));
+			ProductPart part = Career2CheckoutTests.Part(product, new Vector3(2f, 0f, 0f));
+			Career2CheckoutTests.Put(container, part);
+
+			Assert.True(EngineLoop.StepUntil(() => part.stats.thermalGoodness.GetAverageValue(cooking) >= 100f, 2000));
+			Assert.Same(container.OwnHeatTrigger, part.PhysicsController.CurrentHeatTrigger);
+			Assert.Equal(0f, part.stats.thermalGoodness.GetAverageValue(GoodnesType.ThermalFrying));
+			// Left on the burner, it overcooks towards burnt.
+			Assert.True(EngineLoop.StepUntil(() => part.stats.thermalGoodness.GetAverageValue(cooking) >= 150f, 2000));
+
+			Object.Destroy(container.gameObject);
+			Object.Destroy(part.gameObject);
+			EngineLoop.Step(2);
+		}
 	}
 
 	[Fact]
