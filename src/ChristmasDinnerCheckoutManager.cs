@@ -84,6 +84,9 @@ public class ChristmasDinnerCheckoutManager : MonoBehaviour, IChristmasDinnerMod
     /// </summary>
     private void CalculateDishesScores(List<ChristmasDinnerDishData> dishesData)
     {
+        // Ending an order clears its guest's recipe, which replaces that guest's entry in the
+        // guests' meal list: the dishes are scored from a copy.
+        dishesData = new List<ChristmasDinnerDishData>(dishesData);
         dishesScores = new List<ChristmasDinnerDishScoreData>();
 
         for (int i = 0; i < dishesData.Count; i++)

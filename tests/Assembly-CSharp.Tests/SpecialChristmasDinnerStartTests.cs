@@ -99,18 +99,30 @@ public class SpecialChristmasDinnerStartTests
 		Assert.Equal(2, RecipesManager.Me.currentRecipes.Count);
 		EngineLoop.Step(10);
 
-		// Each guest is served a plate with the guest's preferred product.
+		// Each guest is served the ordered winter dish as its recipe cooks it: every product in its
+		// quantity, cooked through the recipe's way and served warm, with the seasoning.
 		var summary = SpecialModeScene.Get<ChristmasDinnerSummaryUI>(ChristmasDinnerManager.Me.ChristmasDinnerModules.Get<ChristmasDinnerUI>(), "summary");
 		foreach (ChristmasDinnerGuest guest in guests)
 		{
 			var plate = new GameObject("Plate for " + guest.UniqueID).AddComponent<Container>();
-			ProductPartStats food = ProductsManager.Me.GetProductStatsTemplate(guest.PreferredProductID).CloneToPartStats(guest.PreferredProductID, ProductType.Regular, 1f);
-			food.quantity = 150f;
-			plate.virtualProductPartStats.Add(food);
+			foreach (DishComponentQualityRequirements requirement in guest.Recipe.components.SelectMany(c => c.qualityRequirements))
+			{
+				ProductPartStats food = ProductsManager.Me.GetProductStatsTemplate(requirement.productID).CloneToPartStats(requirement.productID, ProductType.Regular, requirement.targetQuantity);
+				food.thermalGoodness = new ThermalGoodness();
+				var cooked = new ThermalGoodness.ThermalGoodnessArea();
+				requirement.cookingType.ForEach(c => cooked.SetPointValue(c.goodnesType, c.reqValue));
+				food.thermalGoodness.Areas.Add(cooked);
+				food.temperature = requirement.goodTemperature;
+				plate.virtualProductPartStats.Add(food);
+			}
 			guest.Seat.DinnerSpawnPoint.RegisterMovable(plate);
 		}
 		Assert.True(EngineLoop.StepUntil(() => summary.IsActive, 600));
 		Assert.All(guests, g => Assert.True(g.FinishedConsuming));
+		var dishes = SpecialModeScene.Get<System.Collections.Generic.List<ChristmasDinnerDishScoreData>>(ChristmasDinnerManager.Me.ChristmasDinnerModules.Get<ChristmasDinnerCheckoutManager>(), "dishesScores");
+		Assert.All(dishes, d => Assert.True(d.DishScore > 0));
+		// Both orders ended with the dinner.
+		Assert.Empty(RecipesManager.Me.currentRecipes);
 		// The dinner's sum is shown and added to the Christmas leaderboard's total.
 		string total = SpecialModeScene.Get<TextMeshProUGUI>(summary, "totalScoreValueText").text;
 		Assert.Equal(SpecialModeScene.Get<TextMeshProUGUI>(summary, "dinnerScoreValueText").text, total);
