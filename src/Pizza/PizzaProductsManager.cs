@@ -34,9 +34,7 @@ namespace Pizza
         protected override void Init()
         {
             base.Init();
-            // DayFlow is reached only once the scene has loaded, so the DayStarted subscription
-            // waits for that event.
-            GameManager.Me.OnLoadSceneComplete += Me_OnLoadSceneComplete;
+            Game.CurrentPizzaGameService.DayFlow.DayStarted += Me_DayStarted;
             Game.SaveLoadManager.RegisterToSave(this);
         }
 
@@ -45,12 +43,6 @@ namespace Pizza
             base.OnSingletonDestroy();
             Game.CurrentPizzaGameService.DayFlow.DayStarted -= Me_DayStarted;
             Game.SaveLoadManager.UnregisterFromSave(this);
-        }
-
-        private void Me_OnLoadSceneComplete()
-        {
-            GameManager.Me.OnLoadSceneComplete -= Me_OnLoadSceneComplete;
-            Game.CurrentPizzaGameService.DayFlow.DayStarted += Me_DayStarted;
         }
 
         private void Me_DayStarted()

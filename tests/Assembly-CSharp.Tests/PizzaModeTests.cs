@@ -41,12 +41,30 @@ public class PizzaModeTests : System.IDisposable
 		Assert.Equal(PizzaDayPhase.PizzaTime, service.PizzaDayFlow.Phase);
 		Object.FindObjectOfType<Bell>().OnLeftClick();
 
-		// On the first day only what the recipes and the kitchen know is offered: the plain pizza.
 		PizzaOrder order = Assert.Single(service.OrdersManager.CurrentOrders);
-		Assert.Equal(1001, order.OrderId);
+		PizzaOrderTemplate template = Game.Configurations.Pizza.Orders.GetOrderByID(order.OrderId);
+		Assert.Contains(order.OrderId, new[] { 1001, 1002, 1003 });
 		Assert.Equal(PizzaWorld.Napoli, order.DoughRecipe);
-		Assert.Equal(PizzaWorld.Marinara, order.SauceRecipe);
-		Assert.Equal(order.Size == PizzaSize.Small ? 20f : 30f, order.Reward);
+		Assert.Equal(template.GetReward(order.Size), order.Reward);
+		Assert.All(order.Ingredients, id => Assert.True(PizzaProductsManager.Me.IsProductUnlockedAndUsable(id)));
+	}
+
+	[Fact]
+	public void TheProductsUnlockedAtTheStartAreUsableOnTheFirstDayAndALaterUnlockFromTheNextDay()
+	{
+		PizzaService service = PizzaWorld.Start();
+		PizzaProductsManager products = PizzaProductsManager.Me;
+
+		Assert.True(products.IsProductUnlockedAndUsable(PizzaWorld.SlicedPepperoni));
+		Assert.True(products.IsProductUnlockedAndUsable(PizzaWorld.Mozzarella));
+		products.UnlockProductsButSetNotUsable(new List<int> { PizzaWorld.Ham });
+		Assert.True(products.IsProductUnlocked(PizzaWorld.Ham));
+		Assert.False(products.IsProductUnlockedAndUsable(PizzaWorld.Ham));
+
+		service.PizzaDayFlow.PrepareDay();
+		service.PizzaDayFlow.StartDay();
+
+		Assert.True(products.IsProductUnlockedAndUsable(PizzaWorld.Ham));
 	}
 
 	[Fact]
