@@ -1,0 +1,146 @@
+using System.Collections.Generic;
+using BC.GamingPlatforms;
+using CS.GUI;
+using Pizza;
+using Pizza.GUI.DaySummary;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[Collection("Engine")]
+public class PizzaDayEndTests : System.IDisposable
+{
+	public void Dispose()
+	{
+		GamingPlatformManager.Reset();
+	}
+
+	private static T Part<T>(Transform parent, params (string name, object value)[] fields) where T : Component
+	{
+		T part = PizzaWorld.Part<T>(parent, typeof(T).Name);
+		foreach ((string name, object value) in fields)
+		{
+			PizzaWorld.Set(part, name, value);
+		}
+		return part;
+	}
+
+	private static T Get<T>(object target, string field)
+	{
+		return (T)target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
+	}
+
+	private static TMPro.TextMeshProUGUI Label(Transform parent)
+	{
+		return Part<TMPro.TextMeshProUGUI>(parent);
+	}
+
+	/// <summary>
+	/// What the kitchen scene holds for the day's end: the managers it reaches, the wall clock, and
+	/// the kitchen GUI with its pause menu, fade, skip-day window and day summary.
+	/// </summary>
+	public static void DayEndKitchen(Transform kitchen)
+	{
+		Part<RecipesManager>(kitchen);
+		Part<ActionsManager>(kitchen);
+		Part<ContextStrategyController>(kitchen);
+		Part<PhotoModeEffects>(kitchen);
+		Part<AchievementsManager>(kitchen);
+		Camera camera = kitchen.GetComponentInChildren<Camera>();
+		camera.tag = "MainCamera";
+		var fpsObject = new GameObject("FpsCamera");
+		fpsObject.SetActive(false);
+		fpsObject.transform.SetParent(kitchen);
+		var fps = fpsObject.AddComponent<FpsCamera>();
+		fps.normalCamera = camera;
+		fps.PostProcessSettings = fpsObject.AddComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>();
+		fps.PostProcessSettings.profile = ScriptableObject.CreateInstance<UnityEngine.PostProcessing.PostProcessingProfile>();
+		fps.uiCamera = Part<Camera>(kitchen);
+		fps.overlayEffectsCamera = Part<Camera>(kitchen);
+		fpsObject.SetActive(true);
+		Part<EventsManager>(kitchen);
+		Part<PizzaUI>(kitchen);
+		Part<PizzaClock>(kitchen);
+		var player = new GameObject("Player");
+		player.SetActive(false);
+		player.transform.SetParent(kitchen);
+		var playerStand = player.AddComponent<Player>();
+		playerStand.enabled = false;
+		PizzaWorld.Set(playerStand, "spawnPoints", new List<SpawnPoint> { Part<PlayerHandSpawnPoint>(player.transform) });
+		playerStand.m_MouseLook = new MouseLook();
+		playerStand.playerDefaultPosition = Part<Transform>(kitchen);
+		PizzaWorld.Set(playerStand, "cameraPoint", Part<Transform>(player.transform));
+		player.SetActive(true);
+
+		var gui = new GameObject("GUIKitchen");
+		gui.SetActive(false);
+		gui.transform.SetParent(kitchen);
+		var kitchenGui = gui.AddComponent<GUIKitchen>();
+		kitchenGui.enabled = false;
+		kitchenGui.pauseMenu = Part<GUIPauseMenu>(gui.transform);
+		kitchenGui.FadeController = Part<FadeController>(gui.transform);
+		var skipDay = Part<GUIPizzaSkipDay>(gui.transform, ("acceptButton", Part<Button>(gui.transform)), ("declineButton", Part<Button>(gui.transform)));
+		PizzaWorld.Set(skipDay, "rectTransform", skipDay.gameObject.AddComponent<RectTransform>());
+		PizzaWorld.Set(kitchenGui, "customMenu", Part<GUIPizzaCustomMenu>(gui.transform, ("finalizeMenuButton", Part<Button>(gui.transform))));
+		var summaryObject = new GameObject("DaySummary");
+		summaryObject.SetActive(false);
+		summaryObject.transform.SetParent(gui.transform);
+		Transform s = summaryObject.transform;
+		var scroll = Part<ScrollRect>(s);
+		scroll.content = Part<RectTransform>(s);
+		var summary = summaryObject.AddComponent<PizzaDaySummaryView>();
+		summaryObject.AddComponent<Animator>();
+		foreach (string label in new[] { "DayCountTxt", "TotalExpTxt", "EarnedExpTxt", "QuestDoneTxt", "TotalCashTxt", "EarnedCashTxt", "SpentCashTxt", "PizzaSoldTxt" })
+		{
+			PizzaWorld.Set(summary, label, Label(s));
+		}
+		PizzaWorld.Set(summary, "closeButton", Part<Button>(s));
+		PizzaWorld.Set(summary, "contentParent", s);
+		PizzaWorld.Set(summary, "daySummaryCanvasGroup", summaryObject.AddComponent<CanvasGroup>());
+		PizzaWorld.Set(summary, "CashIncomeSummary", Part<PizzaDaySummaryCashSummary>(s, ("summaryText", Label(s))));
+		var element = new GameObject("PizzaElement");
+		element.SetActive(false);
+		element.AddComponent<PizzaDaySummaryPizzaElement>();
+		PizzaWorld.Set(summary, "detailsPrefab", element);
+		summaryObject.SetActive(true);
+		gui.SetActive(true);
+	}
+
+	[Fact]
+	public void TheClockEndsTheDayThroughTheSummaryThenTheNextDayStartsSavedAndLoadsBack()
+	{
+		PizzaService service = PizzaWorld.Start(false, DayEndKitchen);
+		service.PlayerStats.AddPrestige(40);
+		int day = service.PizzaTime.CurrentDay;
+		service.PizzaDayFlow.NextPhase();
+
+		Object.FindObjectOfType<PizzaClock>().OnLeftClick();
+		Get<Button>(Object.FindObjectOfType<GUIPizzaSkipDay>(), "acceptButton").onClick.Invoke();
+		Assert.True(service.PizzaDayFlow.DuringNextDayCoroutine);
+		PizzaDaySummaryView summary = Game.KitchenServices.ObjectContainer.GetObject<PizzaDaySummaryView>();
+		Assert.True(EngineLoop.StepUntil(() => summary.IsActive, 600));
+		Assert.Equal("40", Get<TMPro.TextMeshProUGUI>(summary, "EarnedExpTxt").text);
+		// The player reads the summary while it fades in, then closes it.
+		float shown = Time.time;
+		Assert.True(EngineLoop.StepUntil(() => Time.time > shown + 2f, 600));
+		summary.GetComponentInChildren<Button>().onClick.Invoke();
+		// Enough pizzas are on offer for the custom menu: it opens after the summary and is finalized.
+		Assert.True(GUIKitchen.Me.PizzaCustomMenu.IsActive);
+		Get<Button>(GUIKitchen.Me.PizzaCustomMenu, "finalizeMenuButton").onClick.Invoke();
+		Assert.True(EngineLoop.StepUntil(() => !service.PizzaDayFlow.DuringNextDayCoroutine, 1200));
+
+		Assert.Equal(day + 1, service.PizzaTime.CurrentDay);
+		Assert.Equal(PizzaDayPhase.PizzaTime, service.PizzaDayFlow.Phase);
+		Assert.Equal(0, service.PlayerStats.DailyPrestige);
+
+		// The save is read at once: the save folder is this machine's, shared with other runs.
+		CookingSave save = Game.SaveLoadManager.Load(Game.Saves.SavePath + "/[Pizza] quicksave", false);
+		PizzaService next = PizzaWorld.Start(false, DayEndKitchen);
+		Assert.Equal(day, next.PizzaTime.CurrentDay);
+		save.ApplyLoad();
+
+		Assert.Equal(day + 1, next.PizzaTime.CurrentDay);
+		Assert.Equal(40, next.PlayerStats.Prestige);
+		Assert.Equal(PizzaDayPhase.PizzaTime, next.PizzaDayFlow.Phase);
+	}
+}
