@@ -1,9 +1,10 @@
+using System.Collections.Generic;
 using System.Linq;
-using Configuration;
 using Shelter;
 using Shelter.Mutants;
 using UnityEngine;
 using Xunit;
+using Input = UnityEngine.Input;
 
 [Collection("Engine")]
 public class ShelterJobWeaponTests : System.IDisposable
@@ -12,22 +13,72 @@ public class ShelterJobWeaponTests : System.IDisposable
 	public void Dispose() => BC.GamingPlatforms.GamingPlatformManager.Reset();
 
 	[Fact]
-	public void ARifleShotOfTheShippedDamageKillsASpawnedRatAndItsMeatIsCollected()
+	public void TheRifleTakenFromItsHolderReloadsAndItsShotKillsTheRatItIsAimedAtAndItsMeatIsCollected()
 	{
 		ShelterService shelter = ShelterKitchen.Start();
-		ShelterMutantSpawnersManager spawners = ShelterMutantSpawnersManager.Me;
 		MutantSpawnPoint point = Object.FindObjectsOfType<MutantSpawnPoint>().First(p => !p.forFlyingMutants);
-		ShelterWeaponsConfigurationNode.WeaponDataCell rifle = Game.Configurations.Shelter.Weapons.WeaponsDataCells.Single(w => w.Type == WeaponManager.WeaponType.Rifle);
 		shelter.LimitedProductManager.TryGetProductCount(4004, out int meat);
-
-		Mutant rat = spawners.SpawnMutant(point, MutantType.MutatedRat);
+		Rifle rifle = RifleOnItsHolder();
+		shelter.WeaponManager.AddHeldAmmo(WeaponManager.WeaponType.Rifle, 3);
+		Mutant rat = ShelterMutantSpawnersManager.Me.SpawnMutant(point, MutantType.MutatedRat);
 		EngineLoop.Step();
-		Assert.True(rat.IsAlive);
-		rat.GetComponent<MutantShootableComponent>().GetShot(new RaycastHit(), rifle.DamageData.withoutUpgrade);
 
+		Assert.True(ActionsManager.Me.Pick(rifle));
+		Assert.True(EngineLoop.StepUntil(() => rifle.LoadedAmmo == 3, Program.MaxFrames));
+		// Aimed as the mouse look turns the camera, then one click of the fire button.
+		FpsCamera.Me.transform.LookAt(rat.transform.position);
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step();
+		Input.SetMouseButton(0, false);
+		EngineLoop.Step();
+
+		Assert.Equal(2, rifle.LoadedAmmo);
 		Assert.False(rat.IsAlive);
 		Assert.True(shelter.LimitedProductManager.TryGetProductCount(4004, out int collected));
 		Assert.Equal(meat + 1, collected);
+	}
+
+	/// <summary>The rifle as the kitchen scene holds it: its parts, upgrades and animator, on its holder.</summary>
+	private static Rifle RifleOnItsHolder()
+	{
+		var root = new GameObject("Rifle");
+		root.SetActive(false);
+		root.AddComponent<Rigidbody>();
+		var body = root.AddComponent<BoxCollider>();
+		root.AddComponent<MovableRiflePhysics>();
+		var rifle = root.AddComponent<Rifle>();
+		var animations = root.AddComponent<RifleAnimations>();
+		var animator = ShelterKitchen.Part<Animator>(root, "Model");
+		animator.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { new AnimationClip { name = "Reload", length = 1.5f } } };
+		ShelterKitchen.Set(animations, "animator", animator);
+		ShelterKitchen.Set(animations, "model", animator.transform);
+		foreach (string part in new[] { "zoomingAnimationHelper", "indicatorParent", "barrelNormalPosition", "barrelZoomedPosition" })
+		{
+			ShelterKitchen.Set(animations, part, ShelterKitchen.Part<Transform>(root, part));
+		}
+		ShelterKitchen.Set(animations, "slideModel", ShelterKitchen.Part<Transform>(root, "Slide").gameObject);
+		ShelterKitchen.Set(animations, "buckshotGameObject", ShelterKitchen.Part<Transform>(root, "Buckshot").gameObject);
+		var upgrades = new List<WeaponUpgrade>();
+		foreach (Rifle.Upgrade upgrade in System.Enum.GetValues(typeof(Rifle.Upgrade)))
+		{
+			var part = ShelterKitchen.Part<WeaponUpgrade>(root, upgrade.ToString());
+			ShelterKitchen.Set(part, "upgradeType", upgrade);
+			part.gameObject.SetActive(false);
+			upgrades.Add(part);
+		}
+		ShelterKitchen.Set(rifle, "weaponUpgrades", upgrades);
+		ShelterKitchen.Set(rifle, "rifleAnimations", animations);
+		ShelterKitchen.Set(rifle, "colliders", new Collider[] { body });
+		ShelterKitchen.Set(rifle, "weaponType", WeaponManager.WeaponType.Rifle);
+		ShelterKitchen.Set(rifle, "flashParticle", ShelterKitchen.Part<ParticleSystem>(root, "Flash"));
+		ShelterKitchen.Set(rifle, "steamParticle", ShelterKitchen.Part<ParticleSystem>(root, "Steam"));
+		ShelterKitchen.Set(rifle, "SpawnpointAtBarrelEnd", ShelterKitchen.Part<Transform>(root, "BarrelEnd"));
+		var holder = new GameObject("RifleHolder").AddComponent<WeaponHolder>();
+		holder.transform.position = new Vector3(0f, 0f, -3f);
+		root.transform.position = holder.transform.position;
+		root.SetActive(true);
+		holder.RegisterMovable(rifle, false, false);
+		return rifle;
 	}
 
 	[Fact]

@@ -20,10 +20,11 @@ internal static class ShelterKitchen
 		Assert.True(EngineLoop.StepUntil(() => Game.Services.Initialized && Game.Configurations.Initialized, Program.MaxFrames));
 		Assert.True(Game.Configurations.Shelter.Initialized);
 
-		// The menu's lasting objects: the game manager and the music.
+		// The menu's lasting objects: the game manager, the quality settings and the music.
 		var managers = new GameObject("GameManager");
 		managers.SetActive(false);
 		managers.AddComponent<GameManager>();
+		managers.AddComponent<QualityManager>();
 		MusicManager musicManager = managers.AddComponent<MusicManager>();
 		musicManager.RadiouAudio = managers.AddComponent<AudioSource>();
 		musicManager.RadioLocal = managers.AddComponent<AudioSource>();
@@ -78,7 +79,21 @@ internal static class ShelterKitchen
 		Set(guiKitchen.money, "bankText", Part<UnityEngine.UI.Text>(money));
 		Set(guiKitchen.money, "cookbuck", Part<UnityEngine.UI.Image>(money));
 		Set(guiKitchen.money, "canvasGroup", money.AddComponent<CanvasGroup>());
+		guiKitchen.photoMode = Part<CS.GUI.GUIPhotoModeBase>(guiKitchen.gameObject, "PhotoMode");
 		money.SetActive(true);
+		// The side panel of control hints, with the hint template that it clones.
+		var hints = new GameObject("Tutorial", typeof(RectTransform));
+		hints.SetActive(false);
+		guiKitchen.tutorial = hints.AddComponent<CS.GUI.GUITutorial>();
+		var hint = new GameObject("Hint", typeof(RectTransform));
+		hint.SetActive(false);
+		var hintTemplate = hint.AddComponent<CS.GUI.GUIInputTutorial>();
+		Set(hintTemplate, "otherIcons", new List<UnityEngine.UI.Image>());
+		Set(hintTemplate, "otherCustomIcons", new List<UnityEngine.UI.Image>());
+		Set(hintTemplate, "otherLabels", new List<UnityEngine.UI.Text>());
+		Set(guiKitchen.tutorial, "inputTutorialPrefab", hintTemplate);
+		Set(guiKitchen.tutorial, "gridObject", Part<RectTransform>(hints, "Grid").gameObject);
+		hints.SetActive(true);
 		new GameObject("ItemsCleanup").AddComponent<Shelter.ItemsCleanup>();
 		new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
 		var skills = new GameObject("Skills");
@@ -105,7 +120,7 @@ internal static class ShelterKitchen
 		Gui();
 	}
 
-	private static T Part<T>(GameObject parent, string name = null) where T : Component
+	internal static T Part<T>(GameObject parent, string name = null) where T : Component
 	{
 		var part = new GameObject(name ?? typeof(T).Name);
 		part.transform.SetParent(parent.transform);
@@ -189,7 +204,9 @@ internal static class ShelterKitchen
 		Set(hover, "orangeFill", Part<RectTransform>(hover.gameObject));
 		Set(hover, "timerIcon", Part<Transform>(hover.gameObject).gameObject);
 		Set(hover, "thermometerIcon", Part<Transform>(hover.gameObject).gameObject);
-		var notice = Part<ShelterNotification>(templates, "Notification");
+		var noticeObject = new GameObject("Notification", typeof(RectTransform));
+		noticeObject.transform.SetParent(templates.transform);
+		var notice = noticeObject.AddComponent<ShelterNotification>();
 		Set(notice, "canvasGroup", notice.gameObject.AddComponent<CanvasGroup>());
 		foreach (string image in new[] { "backgroundImage", "backgroundIconImage", "amountShadowImage", "iconImage" })
 		{
@@ -255,6 +272,13 @@ internal static class ShelterKitchen
 		player.spawnPoints = new List<SpawnPoint> { hand.AddComponent<PlayerHandSpawnPoint>() };
 		player.m_MouseLook = new MouseLook();
 		Set(player, "cameraPoint", eyes.transform);
+		player.cameraShaking = eyes.AddComponent<CameraShaking>();
+		var recoils = new List<CameraShaking.ShakingData>();
+		foreach (CameraShaking.ShakingType recoil in System.Enum.GetValues(typeof(CameraShaking.ShakingType)))
+		{
+			recoils.Add(new CameraShaking.ShakingData { shakingType = recoil, shakeAngle = new Vector3(-2f, 0f, 0f) });
+		}
+		Set(player.cameraShaking, "data", recoils);
 		player.playerDefaultPosition = new GameObject("Door").transform;
 		player.rightHand = hand.transform;
 		root.SetActive(true);
