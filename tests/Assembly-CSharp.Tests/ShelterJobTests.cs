@@ -73,17 +73,15 @@ public class ShelterSaveTests : System.IDisposable
 		shelter.FactionsService.CurrentFaction.Radiation = 6;
 		shelter.LimitedProductManager.Add(4004, 3);
 
+		string path = System.IO.Path.Combine(Game.Saves.SavePath, "[Shelter] quicksave");
+		System.IO.File.Delete(path + Game.SaveLoadManager.SaveFileExtension);
+
 		shelter.DayFlow.EndDay();
 		Assert.True(UnityEngine.EngineLoop.StepUntil(() => !shelter.DayFlow.DuringNextDayCoroutine, 6000));
 		Assert.Equal(day + 1, shelter.ShelterTimeManager.CurrentDay);
 		PlayerStats.Me.ChangeCash(-100f, PlayerStats.CashType.TRADE);
 
-		string path = System.IO.Path.Combine(Game.Saves.SavePath, "[Shelter] quicksave");
-		if (!System.IO.File.Exists(path + Game.SaveLoadManager.SaveFileExtension))
-		{
-			// Until the save paths are joined with the system's separator (issue 18).
-			path = Game.Saves.SavePath + "\\[Shelter] quicksave";
-		}
+		Assert.True(System.IO.File.Exists(path + Game.SaveLoadManager.SaveFileExtension));
 		GameManager.Me.LoadGame(path, false);
 		Assert.False(GameManager.DuringGame);
 		Assert.True(UnityEngine.EngineLoop.StepUntil(() => GameManager.DuringGame, Program.MaxFrames));
