@@ -396,8 +396,8 @@ public class SushiJobKitchenTests : IDisposable
 			}
 			return titles.Count == 2;
 		}, 600));
-		Assert.Contains("sushi_notification_levelUp_title", titles);
-		Assert.Contains("sushi_notification_recipe_title", titles);
+		Assert.Contains(Localization.Get("sushi_notification_levelUp_title"), titles);
+		Assert.Contains(Localization.Get("sushi_notification_recipe_title"), titles);
 	}
 
 	private static ProductPart Piece(int productId, float quantity, Transform plate)
