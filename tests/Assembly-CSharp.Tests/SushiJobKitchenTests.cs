@@ -31,6 +31,8 @@ internal static class SushiKitchen
 		Assert.Equal(0, Program.Main());
 		Assert.True(EngineLoop.StepUntil(() => Game.Configurations.Initialized, Program.MaxFrames));
 		Assert.True(Game.Configurations.Sushi.Initialized);
+		// A fresh process has no player stats yet: they are made and registered with this game's saves.
+		WI.PlayerStats.Reset();
 	}
 
 	public static SushiGameService Start(bool tutorial = false)
@@ -82,6 +84,14 @@ internal static class SushiKitchen
 		setter.mainCam = new GameObject("Main Camera").AddComponent<Camera>();
 		setter.mainCam.tag = "MainCamera";
 		setter.mainCam.gameObject.AddComponent<AudioListener>();
+		GameObject fps = Inactive("FpsCamera");
+		var fpsCamera = fps.AddComponent<FpsCamera>();
+		fpsCamera.normalCamera = setter.mainCam;
+		fpsCamera.uiCamera = new GameObject("UICamera").AddComponent<Camera>();
+		fpsCamera.overlayEffectsCamera = fpsCamera.uiCamera;
+		fpsCamera.PostProcessSettings = fps.AddComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>();
+		fpsCamera.PostProcessSettings.profile = ScriptableObject.CreateInstance<UnityEngine.PostProcessing.PostProcessingProfile>();
+		fps.SetActive(true);
 		new GameObject("ProductsManager").AddComponent<StandardProductsManager>();
 		new GameObject("RecipesManager").AddComponent<RecipesManager>();
 		new GameObject("ActionsManager").AddComponent<ActionsManager>();
@@ -147,7 +157,9 @@ internal static class SushiKitchen
 		Set(provider, "spawnDestinationPositions", new List<Transform> { new GameObject("Street East").transform });
 		var regular = Part<SushiRegularCustomersController>(npcs.transform);
 		Set(regular, "checkoutActiveArea", regular.gameObject.AddComponent<BoxCollider>());
+		Set(regular, "uniqueId", 1);
 		var special = Part<SushiSpecialCustomersController>(npcs.transform);
+		Set(special, "uniqueId", 2);
 		var manager = npcs.AddComponent<SushiNPCManager>();
 		Set(manager, "customersProvider", provider);
 		Set(manager, "customersControllers", new List<SushiCustomersController> { regular, special });
