@@ -39,7 +39,7 @@ public class SchoolDailyQuestJobTests
 
 		quests.GetQuestsRewards();
 
-		Assert.True(quest.Completed);
+		Assert.True(quest.CheckIfCompleted());
 		Assert.Equal(cash + 50f + (int)(quest.DailyQuestData.Rewards.Money * 1f), stats.Cash);
 		Assert.Equal(quest.DailyQuestData.Rewards.Experience, stats.SummedDailyExp);
 	}

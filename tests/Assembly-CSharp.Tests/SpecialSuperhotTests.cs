@@ -59,8 +59,8 @@ public class SpecialSuperhotTests
 		var cardboard = prefab.AddComponent<CS.Gallarix.CardboardBehaviour>();
 		var renderer = prefab.AddComponent<MeshRenderer>();
 		renderer.sharedMaterial = new Material(Shader.Find("Dissolve"));
-		SpecialModeScene.Set(cardboard, "renderer", renderer);
-		SpecialModeScene.Set(cardboard, "throwFromSpawnpoint", throwFrom);
+		CareerScene.Set(cardboard, "renderer", renderer);
+		CareerScene.Set(cardboard, "throwFromSpawnpoint", throwFrom);
 		// The player's body, which tells a thrown item that it hit the player.
 		Player.Me.gameObject.AddComponent<Rigidbody>().isKinematic = true;
 		var spawnerObject = new GameObject("Cardboards");
@@ -74,9 +74,9 @@ public class SpecialSuperhotTests
 			edges.Add(edge);
 		}
 		var spawner = spawnerObject.AddComponent<CS.Gallarix.CardboardsSpawner>();
-		SpecialModeScene.Set(spawner, "cardboardData", data);
-		SpecialModeScene.Set(spawner, "prefabToSpawn", prefab);
-		SpecialModeScene.Set(spawner, "spawnAreaEdges", edges);
+		CareerScene.Set(spawner, "cardboardData", data);
+		CareerScene.Set(spawner, "prefabToSpawn", prefab);
+		CareerScene.Set(spawner, "spawnAreaEdges", edges);
 		spawnerObject.SetActive(true);
 	}
 
