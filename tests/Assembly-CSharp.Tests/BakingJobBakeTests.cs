@@ -20,6 +20,7 @@ public class BakingJobBakeTests : IDisposable
 		BakingKitchen.Enter();
 		BakingOvenController oven = BakingKitchen.Oven();
 		BakingFormDoughSlot form = BakingKitchen.Form(2100);
+		oven.transform.position = new Vector3(5f, 1f, 0f);
 
 		form.AddIngredients(new Dictionary<int, float> { { 2002, 400f }, { 2003, 200f }, { 2000, 200f }, { 2005, 200f } });
 		Cake cake = form.CurrentCake;
@@ -28,7 +29,8 @@ public class BakingJobBakeTests : IDisposable
 		Assert.Equal(new List<int> { 1 }, cake.GetCakeDoughLayersIDs());
 		Assert.Equal(new CakeBakeState(InternalBakeState.Underbaked, OuterBakeState.Underbaked), cake.BakeState);
 
-		form.GetComponentInChildren<BakingThermalSensor>().SendMessage("OnTriggerEnter", oven.GetComponent<Collider>());
+		// The form goes into the oven's chamber; the engine's physics tells its heat sensor.
+		form.transform.position = oven.transform.position;
 		EngineLoop.Step(60);
 		Assert.Equal(0f, oven.Temperature);
 		Assert.False(cake.IsBaked());

@@ -79,11 +79,12 @@ internal static class BakingKitchen
 	}
 
 	/// <summary>
-	/// A baking form of the shipped definitions (the form's slot with its heat sensor).
+	/// A baking form of the shipped definitions (the form's slot with its heat sensor), a body
+	/// that physics moves as the game's movables are.
 	/// </summary>
 	public static BakingFormDoughSlot Form(int formID)
 	{
-		Inactive("Form " + formID, out GameObject form);
+		Inactive("Form " + formID, out GameObject form).AddComponent<Rigidbody>();
 		var spawn = new GameObject("Cake");
 		spawn.transform.SetParent(form.transform);
 		var sensor = new GameObject("Sensor");
