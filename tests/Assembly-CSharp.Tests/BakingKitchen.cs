@@ -102,6 +102,52 @@ internal static class BakingKitchen
 	}
 
 	/// <summary>
+	/// The kneading machine stand: the place for its bowl, the place for its attachment and its
+	/// on/off switch, mixing for a second.
+	/// </summary>
+	public static KneadingMachineStand KneadingMachine()
+	{
+		Inactive("Kneading machine", out GameObject machine);
+		var bowlPlace = new GameObject("Bowl").AddComponent<SpawnPoint>();
+		var toolPlace = new GameObject("Attachment").AddComponent<SpawnPoint>();
+		var toolParent = new GameObject("Head");
+		Switch sw = new GameObject("Switch").AddComponent<Switch>();
+		foreach (Component part in new Component[] { bowlPlace, toolPlace, toolParent.transform, sw })
+		{
+			part.transform.SetParent(machine.transform);
+		}
+		sw.type = SwitchType.VALUE;
+		sw.modeCount = 1;
+		sw.maxValue = 1f;
+		KneadingMachineStand stand = machine.AddComponent<KneadingMachineStand>();
+		stand.spawnPoints = new List<SpawnPoint> { bowlPlace };
+		stand.builtInTools = new List<Tool>();
+		Set(stand, "sw", sw);
+		Set(stand, "toolSpawnPoint", toolPlace);
+		Set(stand, "toolParent", toolParent);
+		Set(stand, "blendingTime", 1f);
+		machine.SetActive(true);
+		return stand;
+	}
+
+	/// <summary>
+	/// The machine's bowl, with the place where a kneaded dough lies.
+	/// </summary>
+	public static KneadingMachineContainer Bowl()
+	{
+		Inactive("Mixing bowl", out GameObject bowl);
+		var place = new GameObject("Dough").AddComponent<SpawnPoint>();
+		place.transform.SetParent(bowl.transform);
+		KneadingMachineContainer container = bowl.AddComponent<KneadingMachineContainer>();
+		container.spawnPoints = new List<SpawnPoint> { place };
+		container.builtInTools = new List<Tool>();
+		Set(container, "particle", bowl.AddComponent<ParticleSystem>());
+		Set(container, "dustParticles", new List<ParticleSystem>());
+		bowl.SetActive(true);
+		return container;
+	}
+
+	/// <summary>
 	/// The shop counter (its classes are internal to the game): one level with two places for
 	/// cakes, which the clients buy at the day's end.
 	/// </summary>
