@@ -44,4 +44,21 @@ public class BakingJobKneadingMachineTests : IDisposable
 		Assert.True(square.InteractWithDough(dough, true));
 		Assert.Equal(new List<int> { 2 }, square.CurrentCake.GetCakeDoughLayersIDs());
 	}
+
+	[Fact]
+	public void TheDoughDispenserFilledWithSpongeBatterMakesARoundSpongeCakeInItsMould()
+	{
+		BakingKitchen.Enter();
+		BakingDoughDispenser dispenser = BakingKitchen.DoughDispenser(2100);
+		dispenser.AddIngredients(new Dictionary<int, float> { { 2002, 1200f }, { 2003, 600f }, { 2000, 600f }, { 2005, 600f } });
+		Assert.True(dispenser.IsFull);
+		Assert.Equal(1, dispenser.CalculatePiecesCanProduce());
+
+		Cake cake = null;
+		dispenser.ProduceCake(made => cake = made);
+		Assert.True(EngineLoop.StepUntil(() => cake != null, 60));
+		Assert.StartsWith("Round cake", cake.name);
+		Assert.Equal(new List<int> { 1 }, cake.GetCakeDoughLayersIDs());
+		Assert.Equal(1000f, dispenser.DoughMilliliters, 1);
+	}
 }

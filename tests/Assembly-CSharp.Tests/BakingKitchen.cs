@@ -148,6 +148,41 @@ internal static class BakingKitchen
 	}
 
 	/// <summary>
+	/// The dough dispenser (three litres) with the mould of the given form set on it.
+	/// </summary>
+	public static BakingDoughDispenser DoughDispenser(int formID)
+	{
+		Inactive("Dough dispenser", out GameObject dispenser);
+		var parts = new List<Transform>();
+		foreach (string name in new[] { "Attachment", "Dough", "Cake", "Pour" })
+		{
+			var part = new GameObject(name);
+			part.transform.SetParent(dispenser.transform);
+			parts.Add(part.transform);
+		}
+		BakingDoughDispenserVisuals visuals = dispenser.AddComponent<BakingDoughDispenserVisuals>();
+		Set(visuals, "targetAnimator", dispenser.AddComponent<Animator>());
+		Set(visuals, "cakeProduceAnimationName", "Produce");
+		Set(visuals, "cakeProduceFinishedAnimationName", "Produce");
+		BakingDoughDispenser doughDispenser = dispenser.AddComponent<BakingDoughDispenser>();
+		Set(doughDispenser, "maximumVolume", 3000f);
+		Set(doughDispenser, "attachementSpawnPoint", parts[0].gameObject.AddComponent<SpawnPoint>());
+		Set(doughDispenser, "doughSpawnPoint", parts[1].gameObject.AddComponent<SpawnPoint>());
+		Set(doughDispenser, "cakeSpawnPosition", parts[2]);
+		Set(doughDispenser, "batterPourPosition", parts[3]);
+		Set(doughDispenser, "visualsController", visuals);
+		Set(doughDispenser, "virtualSphereHitValidColliders", new List<Collider>());
+		dispenser.SetActive(true);
+		Inactive("Mould " + formID, out GameObject mould);
+		BakingDoughDispenserAttachment attachment = mould.AddComponent<BakingDoughDispenserAttachment>();
+		Set(attachment, "doughFormID", formID);
+		Set(attachment, "doughFormType", FormType.Container);
+		mould.SetActive(true);
+		doughDispenser.SetAttachmentImmediate(attachment);
+		return doughDispenser;
+	}
+
+	/// <summary>
 	/// The shop counter (its classes are internal to the game): one level with two places for
 	/// cakes, which the clients buy at the day's end.
 	/// </summary>
