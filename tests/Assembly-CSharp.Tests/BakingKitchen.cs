@@ -79,11 +79,12 @@ internal static class BakingKitchen
 	}
 
 	/// <summary>
-	/// A baking form of the shipped definitions (the form's slot with its heat sensor).
+	/// A baking form of the shipped definitions (the form's slot with its heat sensor), a body
+	/// that physics moves as the game's movables are.
 	/// </summary>
 	public static BakingFormDoughSlot Form(int formID)
 	{
-		Inactive("Form " + formID, out GameObject form);
+		Inactive("Form " + formID, out GameObject form).AddComponent<Rigidbody>();
 		var spawn = new GameObject("Cake");
 		spawn.transform.SetParent(form.transform);
 		var sensor = new GameObject("Sensor");
@@ -98,6 +99,87 @@ internal static class BakingKitchen
 		form.SetActive(true);
 		slot.Init(FormType.Container, formID);
 		return slot;
+	}
+
+	/// <summary>
+	/// The kneading machine stand: the place for its bowl, the place for its attachment and its
+	/// on/off switch, mixing for a second.
+	/// </summary>
+	public static KneadingMachineStand KneadingMachine()
+	{
+		Inactive("Kneading machine", out GameObject machine);
+		var bowlPlace = new GameObject("Bowl").AddComponent<SpawnPoint>();
+		var toolPlace = new GameObject("Attachment").AddComponent<SpawnPoint>();
+		var toolParent = new GameObject("Head");
+		Switch sw = new GameObject("Switch").AddComponent<Switch>();
+		foreach (Component part in new Component[] { bowlPlace, toolPlace, toolParent.transform, sw })
+		{
+			part.transform.SetParent(machine.transform);
+		}
+		sw.type = SwitchType.VALUE;
+		sw.modeCount = 1;
+		sw.maxValue = 1f;
+		KneadingMachineStand stand = machine.AddComponent<KneadingMachineStand>();
+		stand.spawnPoints = new List<SpawnPoint> { bowlPlace };
+		stand.builtInTools = new List<Tool>();
+		Set(stand, "sw", sw);
+		Set(stand, "toolSpawnPoint", toolPlace);
+		Set(stand, "toolParent", toolParent);
+		Set(stand, "blendingTime", 1f);
+		machine.SetActive(true);
+		return stand;
+	}
+
+	/// <summary>
+	/// The machine's bowl, with the place where a kneaded dough lies.
+	/// </summary>
+	public static KneadingMachineContainer Bowl()
+	{
+		Inactive("Mixing bowl", out GameObject bowl);
+		var place = new GameObject("Dough").AddComponent<SpawnPoint>();
+		place.transform.SetParent(bowl.transform);
+		KneadingMachineContainer container = bowl.AddComponent<KneadingMachineContainer>();
+		container.spawnPoints = new List<SpawnPoint> { place };
+		container.builtInTools = new List<Tool>();
+		Set(container, "particle", bowl.AddComponent<ParticleSystem>());
+		Set(container, "dustParticles", new List<ParticleSystem>());
+		bowl.SetActive(true);
+		return container;
+	}
+
+	/// <summary>
+	/// The dough dispenser (three litres) with the mould of the given form set on it.
+	/// </summary>
+	public static BakingDoughDispenser DoughDispenser(int formID)
+	{
+		Inactive("Dough dispenser", out GameObject dispenser);
+		var parts = new List<Transform>();
+		foreach (string name in new[] { "Attachment", "Dough", "Cake", "Pour" })
+		{
+			var part = new GameObject(name);
+			part.transform.SetParent(dispenser.transform);
+			parts.Add(part.transform);
+		}
+		BakingDoughDispenserVisuals visuals = dispenser.AddComponent<BakingDoughDispenserVisuals>();
+		Set(visuals, "targetAnimator", dispenser.AddComponent<Animator>());
+		Set(visuals, "cakeProduceAnimationName", "Produce");
+		Set(visuals, "cakeProduceFinishedAnimationName", "Produce");
+		BakingDoughDispenser doughDispenser = dispenser.AddComponent<BakingDoughDispenser>();
+		Set(doughDispenser, "maximumVolume", 3000f);
+		Set(doughDispenser, "attachementSpawnPoint", parts[0].gameObject.AddComponent<SpawnPoint>());
+		Set(doughDispenser, "doughSpawnPoint", parts[1].gameObject.AddComponent<SpawnPoint>());
+		Set(doughDispenser, "cakeSpawnPosition", parts[2]);
+		Set(doughDispenser, "batterPourPosition", parts[3]);
+		Set(doughDispenser, "visualsController", visuals);
+		Set(doughDispenser, "virtualSphereHitValidColliders", new List<Collider>());
+		dispenser.SetActive(true);
+		Inactive("Mould " + formID, out GameObject mould);
+		BakingDoughDispenserAttachment attachment = mould.AddComponent<BakingDoughDispenserAttachment>();
+		Set(attachment, "doughFormID", formID);
+		Set(attachment, "doughFormType", FormType.Container);
+		mould.SetActive(true);
+		doughDispenser.SetAttachmentImmediate(attachment);
+		return doughDispenser;
 	}
 
 	/// <summary>
