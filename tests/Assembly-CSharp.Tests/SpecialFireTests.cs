@@ -41,7 +41,7 @@ public class SpecialFireTests
 
 		manager.PlayFire(1, 0f);
 		Assert.True(fire.IsBurning);
-		EngineLoop.Step(Mathf.CeilToInt(data.IncreaseHeatTriggersTime * 60f) + 2);
+		Assert.True(EngineLoop.StepUntil(() => sphere.radius > 0f, Mathf.CeilToInt(data.IncreaseHeatTriggersTime * 60f) + 2));
 		Assert.Equal(data.IncreaseHeatTriggersSpeed, sphere.radius, 3);
 		Assert.Equal(data.IncreaseHeatPower * sphere.radius, fireHeat.constHeat, 2);
 
