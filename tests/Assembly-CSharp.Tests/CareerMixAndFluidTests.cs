@@ -1,0 +1,30 @@
+using UnityEngine;
+using WI;
+using Xunit;
+
+[Collection("Engine")]
+public class CareerMixAndFluidTests
+{
+	[Fact]
+	public void TheShippedMixingBowlIsBoughtAndRunsAMixWithTwoProductsInside()
+	{
+		CareerScene.Play();
+		PlayerStats stats = PlayerStats.Me;
+		float cash = stats.Cash;
+		var bowl = (MixContainer)Game.KitchenServices.ObjectsFactory.CreateContainer(104, new Vector3(0f, 0.06f, 0f), Vector3.one, Quaternion.identity, true);
+		Assert.True(stats.Cash < cash);
+
+		ProductPart tomato = Career2CheckoutTests.Part(1, new Vector3(2f, 0f, 0f));
+		ProductPart potato = Career2CheckoutTests.Part(2, new Vector3(-2f, 0f, 0f));
+		Career2CheckoutTests.Put(bowl, tomato);
+		Career2CheckoutTests.Put(bowl, potato);
+
+		bowl.StartMix();
+		EngineLoop.Step(10);
+		Assert.True(bowl.MixActive);
+		Assert.True(bowl.mixerCap.activeSelf);
+		bowl.EndMix();
+		EngineLoop.Step(2);
+		Assert.False(bowl.MixActive);
+	}
+}
