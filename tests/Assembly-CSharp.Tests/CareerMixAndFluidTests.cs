@@ -27,4 +27,22 @@ public class CareerMixAndFluidTests
 		EngineLoop.Step(2);
 		Assert.False(bowl.MixActive);
 	}
+
+	[Fact]
+	public void OliveOilAddedToThePanBecomesTheMixture()
+	{
+		CareerScene.Play();
+		Container pan = Career2CheckoutTests.Utensil(101, new Vector3(0f, 0f, 0f));
+		ProductGroup olive = ProductsManager.Me.GetProductGroup(6);
+		ProductPartStats oil = olive.stats.CloneToPartStats(olive.id, olive.type, 50f);
+
+		// What a poured sphere of oil hands the pan it lands in.
+		pan.AddFluidToContainer(oil, 50f, 20f);
+		pan.AddFluidToContainer(oil.Clone(), 30f, 20f);
+
+		ProductPartStats fluid = pan.GetFluid();
+		Assert.Equal(Constants.Me.fluidInfos.MixtureID, fluid.productID);
+		Assert.Equal(80f, pan.FluidsQuantity, 3);
+		Assert.Single(pan.virtualProductPartStats);
+	}
 }
