@@ -35,18 +35,32 @@ public class ShelterJobTests : System.IDisposable
 	public void TheCaravanSellsWhatTheCashCoversRefusesTheRestAndItsParcelArrives()
 	{
 		ShelterService shelter = ShelterKitchen.Start();
-		PricesConfigurationData.PriceData armadillo = Game.Configurations.Common.Prices.PricesConfigurationData
-			.GetPriceDataCollection(PricesConfigurationData.ShopTab.Products, GameManager.Me.KitchenID).Single(p => p.Id == 4005);
-		var offer = new GUICaravanTradeListElementProductData(armadillo, ShopItemOwnership.Caravan, element => { });
+		GUICaravanTradeWindow window = ShelterKitchen.CaravanTradeWindow();
+		window.OnSummaryBegin();
+		window.OpenWindow();
+		Assert.True(UnityEngine.EngineLoop.StepUntil(() => window.Tabs.ActiveTab != null, Program.MaxFrames));
+		// Water, 1 a bottle: the first press selects its row, the second opens the quantity popup.
+		GUICaravanTradeListElement water = window.GetComponentsInChildren<GUICaravanTradeListElement>()
+			.Single(row => row.Data is GUICaravanTradeListElementProductData product && product.ProductId == 4007);
+		water.Button.onClick.Invoke();
+		water.Button.onClick.Invoke();
+		Assert.True(window.QuantityPopup.IsActive);
+		UnityEngine.UI.Button more = window.QuantityPopup.transform.Find("increaseValueButton").GetComponent<UnityEngine.UI.Button>();
+		for (int i = 0; i < 4; i++)
+		{
+			more.onClick.Invoke();
+		}
+		window.QuantityPopup.transform.Find("acceptButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 
-		Assert.True(offer.CanPerformAction());
-		PlayerStats.Me.ChangeCash(-offer.DiscountedPrice * 5, PlayerStats.CashType.TRADE);
-		shelter.Trade.AddBoughtItem(armadillo, 5);
+		Assert.False(window.QuantityPopup.IsActive);
+		Assert.Equal(295f, PlayerStats.Me.Cash);
 		ParcelData parcel = shelter.Trade.ConvertBoughtItemsIntoParcel();
-
-		Assert.Equal(260f, PlayerStats.Me.Cash);
-		PlayerStats.Me.ChangeCash(-255f, PlayerStats.CashType.TRADE);
-		Assert.False(offer.CanPerformAction());
+		PlayerStats.Me.ChangeCash(-294.5f, PlayerStats.CashType.TRADE);
+		Assert.False(water.CanPerformAction());
+		water.Button.onClick.Invoke();
+		Assert.False(window.QuantityPopup.IsActive);
+		Assert.Equal(0.5f, PlayerStats.Me.Cash);
+		Assert.Empty(shelter.Trade.BoughtItems);
 		Assert.Same(parcel, Assert.Single(shelter.Parcels.IncomingParcels));
 		// 60 s and 10 s for the one full batch of five items.
 		Assert.Equal(70f, parcel.DeliveryDuration);

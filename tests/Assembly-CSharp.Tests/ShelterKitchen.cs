@@ -232,6 +232,89 @@ internal static class ShelterKitchen
 		root.SetActive(true);
 	}
 
+	/// <summary>
+	/// The day summary's trade window: the player's and the caravan's lists, one liquids tab (the
+	/// only tab class there is, so it is also the tab the window opens on), the quantity popup,
+	/// the search field and the money display.
+	/// </summary>
+	internal static Shelter.GUI.CaravanTrade.GUICaravanTradeWindow CaravanTradeWindow()
+	{
+		var root = new GameObject("CaravanTradeWindow", typeof(RectTransform));
+		root.SetActive(false);
+		var window = root.AddComponent<Shelter.GUI.CaravanTrade.GUICaravanTradeWindow>();
+		var popup = Part<Shelter.GUI.CaravanTrade.GUICaravanTradeQuantityPopup>(root, "QuantityPopup");
+		Set(popup, "slider", Part<UnityEngine.UI.Slider>(popup.gameObject));
+		foreach (string button in new[] { "cancelButton", "acceptButton", "increaseValueButton", "decreaseValueButton" })
+		{
+			Set(popup, button, Part<UnityEngine.UI.Button>(popup.gameObject, button));
+		}
+		foreach (string text in new[] { "totalValue", "countText", "maxText" })
+		{
+			Set(popup, text, Part<TMPro.TextMeshProUGUI>(popup.gameObject));
+		}
+		Set(popup, "buySellTitle", Part<AutoLocalizedTextMeshProUGUI>(popup.gameObject));
+		Set(popup, "itemName", Part<AutoLocalizedTextMeshProUGUI>(popup.gameObject));
+		Set(popup, "objectsToDisableInSandbox", new List<GameObject>());
+		Set(window, "quantityPopup", popup);
+		Set(window, "caravanInventoryList", TradeList(root, "CaravanList"));
+		Set(window, "playerInventoryList", TradeList(root, "PlayerList"));
+		Set(window, "searchInput", Part<TMPro.TMP_InputField>(root, "Search"));
+		var tabs = Part<Shelter.GUI.CaravanTrade.GUICaravanTradeWindowTabs>(root, "Tabs");
+		var liquids = Part<Shelter.GUI.CaravanTrade.GUICaravanTradeWindowTabLiquids>(tabs.gameObject, "Liquids");
+		Set(liquids, "toggle", liquids.gameObject.AddComponent<UnityEngine.UI.Toggle>());
+		Set(liquids, "tabName", Part<TMPro.TextMeshProUGUI>(liquids.gameObject));
+		foreach (string image in new[] { "discountIndicator", "newItemIndicator", "hoverIndicator" })
+		{
+			Set(liquids, image, Part<UnityEngine.UI.Image>(liquids.gameObject, image));
+		}
+		Set(tabs, "tabs", new List<Shelter.GUI.CaravanTrade.GUICaravanTradeWindowTab> { liquids });
+		Set(tabs, "productsTab", liquids);
+		Set(window, "tabs", tabs);
+		var money = Part<GUIMoneyMonitor>(root, "Money");
+		Set(money, "bankText", Part<UnityEngine.UI.Text>(money.gameObject));
+		Set(money, "cookbuck", Part<UnityEngine.UI.Image>(money.gameObject));
+		Set(money, "canvasGroup", money.gameObject.AddComponent<CanvasGroup>());
+		Set(window, "playerMoneyMonitor", money);
+		root.SetActive(true);
+		return window;
+	}
+
+	private static Shelter.GUI.CaravanTrade.GUICaravanTradeWindowList TradeList(GameObject parent, string name)
+	{
+		var list = Part<Shelter.GUI.CaravanTrade.GUICaravanTradeWindowList>(parent, name);
+		var content = new GameObject("Content", typeof(RectTransform));
+		content.transform.SetParent(list.transform);
+		// The row template, kept out of play as a prefab is.
+		var row = new GameObject("Row", typeof(RectTransform));
+		row.SetActive(false);
+		row.transform.SetParent(content.transform);
+		var element = row.AddComponent<Shelter.GUI.CaravanTrade.GUICaravanTradeListElement>();
+		Set(element, "button", row.AddComponent<UnityEngine.UI.Button>());
+		foreach (string image in new[] { "itemIcon", "selectionIndicator", "newItemIndicator", "priceBg" })
+		{
+			Set(element, image, Part<UnityEngine.UI.Image>(row, image));
+		}
+		foreach (string text in new[] { "itemQuantity", "radiationLevel", "extrasShortText", "extrasLongText", "itemPrice" })
+		{
+			Set(element, text, Part<TMPro.TextMeshProUGUI>(row, text));
+		}
+		Set(element, "itemName", Part<AutoLocalizedTextMeshProUGUI>(row));
+		Set(element, "radiationGroup", Part<Transform>(row, "Radiation").gameObject);
+		Set(element, "toDisableOnSandbox", new List<GameObject>());
+		Set(list, "listElementTemplate", element);
+		Set(list, "contentParent", content.GetComponent<RectTransform>());
+		Set(list, "contentScrollRect", Part<UnityEngine.UI.ScrollRect>(list.gameObject));
+		Set(list, "hintCanvasGroup", Part<CanvasGroup>(list.gameObject));
+		Set(list, "actionButton", Part<UnityEngine.UI.Button>(list.gameObject, "Action"));
+		var frame = Part<Shelter.GUI.GUIHighlightableFrame>(list.gameObject);
+		var background = new GameObject("Background", typeof(RectTransform));
+		background.transform.SetParent(frame.transform);
+		Set(frame, "background", background.AddComponent<UnityEngine.UI.Image>());
+		Set(frame, "selectables", new List<UnityEngine.UI.Selectable>());
+		Set(list, "highlightableFrame", frame);
+		return list;
+	}
+
 	private static void PlantPotObject(int id)
 	{
 		var root = new GameObject("PlantPot" + id);
