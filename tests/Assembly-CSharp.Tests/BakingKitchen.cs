@@ -293,15 +293,6 @@ internal static class BakingKitchen
 
 	internal static void Set(object target, string name, object value)
 	{
-		for (Type type = target.GetType(); type != null; type = type.BaseType)
-		{
-			FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (field != null)
-			{
-				field.SetValue(target, value);
-				return;
-			}
-		}
-		throw new MissingFieldException(target.GetType().Name, name);
+		CareerScene.Set(target, name, value);
 	}
 }

@@ -384,15 +384,6 @@ internal static class ShelterKitchen
 	/// <summary>Sets a serialized field as the scene's inspector would.</summary>
 	public static void Set(object target, string name, object value)
 	{
-		for (System.Type type = target.GetType(); type != null; type = type.BaseType)
-		{
-			FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (field != null)
-			{
-				field.SetValue(target, value);
-				return;
-			}
-		}
-		throw new System.MissingFieldException(target.GetType().Name, name);
+		CareerScene.Set(target, name, value);
 	}
 }
