@@ -1,0 +1,299 @@
+using System.Collections.Generic;
+using BC.GamingPlatforms;
+using Baking.GUI.PhoneUI;
+using CS.GUI;
+using Pizza;
+using Pizza.GUI;
+using Pizza.GUI.PhoneUI;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[Collection("Engine")]
+public class PizzaCheckoutTests : System.IDisposable
+{
+	public void Dispose()
+	{
+		GamingPlatformManager.Reset();
+	}
+
+	private static T Part<T>(Transform parent, params (string name, object value)[] fields) where T : Component
+	{
+		T part = PizzaWorld.Part<T>(parent, typeof(T).Name);
+		foreach ((string name, object value) in fields)
+		{
+			PizzaWorld.Set(part, name, value);
+		}
+		return part;
+	}
+
+	private static T View<T>(Transform app, params (string name, object value)[] fields) where T : MobileAppView
+	{
+		var viewObject = new GameObject(typeof(T).Name);
+		viewObject.transform.SetParent(app);
+		viewObject.AddComponent<RectTransform>();
+		viewObject.AddComponent<CanvasGroup>();
+		T view = viewObject.AddComponent<T>();
+		PizzaWorld.Set(view, "staticContent", Part<RectTransform>(viewObject.transform));
+		PizzaWorld.Set(view, "movableContent", Part<RectTransform>(viewObject.transform));
+		foreach ((string name, object value) in fields)
+		{
+			PizzaWorld.Set(view, name, value);
+		}
+		return view;
+	}
+
+	/// <summary>
+	/// What the kitchen scene holds for the checkout: the day's-end kitchen, the phone with its
+	/// orders app and views, and the checkout hatch with its spawn point, door and plate path.
+	/// </summary>
+	public static void CheckoutKitchen(Transform kitchen)
+	{
+		PizzaDayEndTests.DayEndKitchen(kitchen);
+		Part<UnityEngine.EventSystems.EventSystem>(kitchen);
+
+		var phoneObject = new GameObject("Phone");
+		phoneObject.SetActive(false);
+		phoneObject.transform.SetParent(kitchen);
+		phoneObject.AddComponent<Canvas>();
+		phoneObject.AddComponent<CanvasGroup>();
+		phoneObject.AddComponent<GraphicRaycaster>();
+		Transform p = phoneObject.transform;
+		OrdersApp app = App<OrdersApp>(p);
+		Transform a = app.transform;
+		PizzaQuestsApp questsApp = App<PizzaQuestsApp>(p);
+		BattlePassBar bar = Part<BattlePassBar>(questsApp.transform);
+		QuestsView quests = View<QuestsView>(questsApp.transform, ("battlePassBar", bar));
+		foreach (string label in new[] { "barFill", "currentLevelText", "nextLevelText", "progressText" })
+		{
+			PizzaWorld.Set(bar, label, label == "barFill" ? Part<Image>(questsApp.transform) : Part<TMPro.TextMeshProUGUI>(questsApp.transform));
+		}
+		PizzaWorld.Set(quests, "expValue", Part<TMPro.TextMeshProUGUI>(questsApp.transform));
+		PizzaWorld.Set(quests, "rerollRemainingValue", Part<TMPro.TextMeshProUGUI>(questsApp.transform));
+		foreach (string hint in new[] { "mainHintGameObject", "hintsGameObjects", "rerollHintGameObject" })
+		{
+			PizzaWorld.Set(quests, hint, new GameObject(hint));
+		}
+		PizzaWorld.Set(questsApp, "defaultAppView", quests);
+		PizzaWorld.Set(questsApp, "allAppViews", new List<MobileAppView> { quests });
+		DeliveryOrderElement rowTemplate = Row<DeliveryOrderElement>(("deliverButton", null));
+		OrdersView orders = View<OrdersView>(a);
+		var tabs = Part<GUIButtonGroup>(orders.transform);
+		var tabButtons = new List<GUISelectionAnimatorLocker>();
+		for (int i = 0; i < 2; i++)
+		{
+			Button tab = Part<Button>(orders.transform);
+			tabButtons.Add(tab.gameObject.AddComponent<GUISelectionAnimatorLocker>());
+		}
+		PizzaWorld.Set(tabs, "buttons", tabButtons);
+		tabs.DefaultElement = tabButtons[0].GetComponent<Button>();
+		PizzaWorld.Set(orders, "tabs", tabs);
+		ActiveOrdersPanel active = Panel<ActiveOrdersPanel>(orders.transform, "activeOrders", Row<ActiveOrderElement>(("rerollButton", null), ("bottomPanel", new GameObject())));
+		PizzaWorld.Set(orders, "activeOrders", active);
+		ArchivedOrdersPanel archived = Panel<ArchivedOrdersPanel>(orders.transform, "archivedOrders", Row<ArchivedOrderElement>());
+		PizzaWorld.Set(orders, "archivedOrders", archived);
+		PizzaWorld.Set(orders, "rerollPanel", new GameObject("Reroll"));
+		PizzaWorld.Set(orders, "rerollLabel", Part<TMPro.TextMeshProUGUI>(orders.transform));
+		OrderDeliveryView delivery = View<OrderDeliveryView>(a);
+		object list = PizzaWorldField(delivery, "availableOrders");
+		PizzaWorld.Set(list, "parentBehaviour", delivery);
+		PizzaWorld.Set(list, "objectPrefab", rowTemplate);
+		PizzaWorld.Set(list, "contentParent", Part<RectTransform>(delivery.transform));
+		OrderDeliveryDetailsView details = View<OrderDeliveryDetailsView>(a);
+		ArchivedOrderSummaryView summary = View<ArchivedOrderSummaryView>(a, ("archivedOrderElement", Row<ArchivedOrderElement>()));
+		foreach (string panel in new[] { "doughInfo", "sauceInfo", "cheeseInfoSmall", "cuttingInfo" })
+		{
+			PizzaWorld.Set(summary, panel, Results<OrderResultPanelSimple>(summary.transform));
+		}
+		foreach (string panel in new[] { "cheeseInfoBig", "otherIngredientsInfo" })
+		{
+			OrderResultPanelMulti multi = Results<OrderResultPanelMulti>(summary.transform);
+			object rows = PizzaWorldField(multi, "resultsList");
+			PizzaWorld.Set(rows, "parentBehaviour", multi);
+			OrderResultPanelInner inner = Results<OrderResultPanelInner>(null);
+			PizzaWorld.Set(inner, "productNameLabel", Part<AutoLocalizedTextMeshProUGUI>(inner.transform));
+			PizzaWorld.Set(inner, "Separator", new GameObject("Separator"));
+			PizzaWorld.Set(rows, "objectPrefab", inner);
+			PizzaWorld.Set(rows, "contentParent", Part<RectTransform>(multi.transform));
+			PizzaWorld.Set(multi, "expandButton", Part<Button>(multi.transform));
+			PizzaWorld.Set(multi, "expandArrow", Part<RectTransform>(multi.transform));
+			PizzaWorld.Set(multi, "content", Part<RectTransform>(multi.transform));
+			PizzaWorld.Set(summary, panel, multi);
+			multi.gameObject.SetActive(true);
+		}
+		PizzaWorld.Set(app, "defaultAppView", orders);
+		PizzaWorld.Set(app, "allAppViews", new List<MobileAppView> { orders, delivery, details, summary });
+		PizzaWorld.Set(app, "pinnedViewAnimator", app.gameObject.AddComponent<Animator>());
+		var buttonObject = new GameObject("AppButton");
+		buttonObject.SetActive(false);
+		MobileAppButton button = buttonObject.AddComponent<MobileAppButton>();
+		button.button = buttonObject.AddComponent<Button>();
+		PizzaWorld.Set(button, "image", buttonObject.AddComponent<Image>());
+		PhoneController phone = phoneObject.AddComponent<PhoneController>();
+		PizzaWorld.Set(phone, "appButtonPrefab", button);
+		PizzaWorld.Set(phone, "contentParent", Part<RectTransform>(p));
+		PizzaWorld.Set(phone, "allAppButtons", new List<MobileAppButton>());
+		PizzaWorld.Set(phone, "apps", new List<MobileApp> { app, questsApp });
+		PizzaWorld.Set(phone, "phoneAnimator", phoneObject.AddComponent<Animator>());
+		PizzaWorld.Set(phone, "phoneUIPivot", Part<RectTransform>(p));
+		PizzaWorld.Set(phone, "arrowFillMask", Part<Image>(p));
+		RectTransform cursor = Part<RectTransform>(p);
+		PizzaWorld.Set(phone, "virtualCursor", cursor.gameObject.AddComponent<WorldSpaceVirtualCursor>());
+		PizzaWorld.Set(phone.VirtualCursor, "cursorImageTransform", Part<Image>(cursor).transform);
+		phoneObject.SetActive(true);
+
+		var windowObject = new GameObject("CheckoutWindow");
+		windowObject.SetActive(false);
+		windowObject.transform.SetParent(kitchen);
+		PizzaCheckoutWindow window = windowObject.AddComponent<PizzaCheckoutWindow>();
+		PizzaCheckoutSpawnpoint spawnpoint = Part<PizzaCheckoutSpawnpoint>(windowObject.transform, ("owner", window));
+		PizzaWorld.Set(window, "checkoutSpawnpoint", spawnpoint);
+		PizzaWorld.Set(window, "pizzaCheckoutDoor", new PizzaCheckoutDoor { Door = Part<Transform>(windowObject.transform) });
+		PizzaWorld.Set(window, "movePlatePathPoints", new List<Transform> { Part<Transform>(windowObject.transform) });
+		windowObject.SetActive(true);
+	}
+
+	/// <summary>
+	/// A result panel of the order summary: its three result icons and its overall stars.
+	/// </summary>
+	private static T Results<T>(Transform view) where T : OrderResultPanelSimple
+	{
+		var panelObject = new GameObject(typeof(T).Name);
+		panelObject.SetActive(false);
+		panelObject.transform.SetParent(view);
+		T panel = panelObject.AddComponent<T>();
+		var results = new PizzaOrderResultElement[3];
+		for (int i = 0; i < results.Length; i++)
+		{
+			results[i] = Part<PizzaOrderResultElement>(panelObject.transform, ("resultGood", Part<Image>(panelObject.transform)), ("resultWarning", Part<Image>(panelObject.transform)), ("resultBad", Part<Image>(panelObject.transform)));
+		}
+		PizzaWorld.Set(panel, "resultInfo", Part<PizzaOrderResultSet>(panelObject.transform, ("resultsSet", results), ("overallScore", Score(panelObject.transform))));
+		if (!(panel is OrderResultPanelMulti))
+		{
+			panelObject.SetActive(view != null);
+		}
+		return panel;
+	}
+
+	private static PizzaScoreUI Score(Transform parent, int count = 1)
+	{
+		var stars = new Image[count];
+		for (int i = 0; i < count; i++)
+		{
+			stars[i] = Part<Image>(parent);
+		}
+		return Part<PizzaScoreUI>(parent, ("stars", stars));
+	}
+
+	private static T App<T>(Transform phone) where T : MobileApp
+	{
+		var appObject = new GameObject(typeof(T).Name);
+		appObject.transform.SetParent(phone);
+		appObject.AddComponent<RectTransform>();
+		appObject.AddComponent<CanvasGroup>();
+		T app = appObject.AddComponent<T>();
+		PizzaWorld.Set(app, "appData", ScriptableObject.CreateInstance<MobileAppData>());
+		return app;
+	}
+
+	/// <summary>
+	/// A row template of an order list: its name, reward and time labels and its buttons.
+	/// </summary>
+	private static T Row<T>(params (string name, object value)[] fields) where T : Component
+	{
+		var row = new GameObject(typeof(T).Name);
+		row.SetActive(false);
+		T element = row.AddComponent<T>();
+		foreach ((string name, object value) in fields)
+		{
+			PizzaWorld.Set(element, name, value ?? Part<Button>(row.transform));
+		}
+		Try(element, "infoButton", () => Part<Button>(row.transform));
+		Try(element, "infoBtn", () => Part<Button>(row.transform));
+		Try(element, "orderNameLabel", () => Part<AutoLocalizedTextMeshProUGUI>(row.transform));
+		Try(element, "rewardObject", () => new GameObject("Reward"));
+		Try(element, "rewardValueLabel", () => Part<TMPro.TextMeshProUGUI>(row.transform));
+		Try(element, "rewardStyleSheet", () => ScriptableObject.CreateInstance<GUIStylesheet>());
+		Try(element, "scorePanel", () => Score(row.transform, 5));
+		Try(element, "timeCounter", () => Part<Pizza.GUI.TimeCounterAscendentUI>(row.transform, ("timeValueLabel", Part<TMPro.TextMeshProUGUI>(row.transform))));
+		return element;
+	}
+
+	private static void Try(object target, string member, System.Func<object> value)
+	{
+		for (System.Type type = target.GetType(); type != null; type = type.BaseType)
+		{
+			if (type.GetField(member, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly) != null)
+			{
+				PizzaWorld.Set(target, member, value());
+				return;
+			}
+		}
+	}
+
+	/// <summary>
+	/// An orders tab: its list with the row template, scroll view and no-orders panel.
+	/// </summary>
+	private static T Panel<T>(Transform view, string list, Component rowTemplate) where T : Component
+	{
+		var panelObject = new GameObject(typeof(T).Name);
+		panelObject.SetActive(false);
+		panelObject.transform.SetParent(view);
+		T panel = panelObject.AddComponent<T>();
+		object content = PizzaWorldField(panel, list);
+		PizzaWorld.Set(content, "parentBehaviour", panel);
+		PizzaWorld.Set(content, "objectPrefab", rowTemplate);
+		PizzaWorld.Set(content, "contentParent", Part<RectTransform>(panelObject.transform));
+		PizzaWorld.Set(panel, "scrollView", new GameObject("Scroll"));
+		PizzaWorld.Set(panel, "noOrdersPanel", new GameObject("NoOrders"));
+		return panel;
+	}
+
+	private static object PizzaWorldField(object target, string field)
+	{
+		return target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
+	}
+
+	/// <summary>
+	/// A plate as the kitchen holds it: a container with its spawn point for the pizza.
+	/// </summary>
+	private static PizzaPlate Plate()
+	{
+		var plateObject = new GameObject("PizzaPlate");
+		plateObject.AddComponent<Rigidbody>();
+		PizzaPlate plate = plateObject.AddComponent<PizzaPlate>();
+		Part<SpawnPoint>(plateObject.transform);
+		return plate;
+	}
+
+	// Waits on the shipped pizza prefab (pizza_prefabs/1902.json): its
+	// PizzaIngredientsCoveringController has no sauce controller or cheese cameras, so the checkout
+	// stops at UpdateRenderTextures (PizzaCheckoutWindow.cs:77). Past that line the flow runs to the end.
+	[Fact(Skip = "The shipped pizza prefab lacks the sauce controller and cheese cameras of its coverage controller")]
+	public void APizzaPlatedAtTheCheckoutIsDeliveredForAnOrderThenScoredAndPaid()
+	{
+		PizzaService service = PizzaWorld.Start(false, CheckoutKitchen);
+		PizzaOrderTemplate bianca = Game.Configurations.Pizza.Orders.GetOrderByID(1003);
+		PizzaOrder order = service.OrdersManager.StartOrder(bianca, new List<int> { PizzaWorld.Napoli }, new List<int> { PizzaWorld.Marinara }, new List<int>(), false);
+		PizzaBase pizza = PizzaWorld.Pizza(PizzaWorld.NapoliDough(), 2, 100f);
+		PizzaPlate plate = Plate();
+		// The plate's containment trigger takes the pizza laid on it.
+		Assert.True(plate.MovableAttached(pizza));
+		float cash = WI.PlayerStats.Me.Cash;
+		PizzaCheckoutWindow window = Object.FindObjectOfType<PizzaCheckoutWindow>();
+
+		window.CheckoutSpawnpoint.RegisterMovable(plate, false, false);
+		Assert.True(window.IsInCheckoutProcess);
+		PizzaOrder checkedOut = null;
+		window.PizzaCheckedOut += (o, p) => checkedOut = o;
+		PhoneController.Me.GetView<OrdersApp, OrderDeliveryView>().DeliverOrder(order);
+		Assert.True(EngineLoop.StepUntil(() => checkedOut != null, 2000));
+
+		Assert.Same(order, checkedOut);
+		Assert.False(window.IsInCheckoutProcess);
+		Assert.Equal(cash + order.Reward, WI.PlayerStats.Me.Cash);
+		Assert.True(order.Reward > 0f);
+		Assert.Same(order, Assert.Single(service.OrdersManager.OrdersHistory));
+		Assert.Equal(OrderSummaryData.ScoreType.Gold, service.OrdersSummaryManager.GetHistory(1)[0].GetScoreForSource(OrderSummaryData.ScoreSourceType.Dough));
+	}
+}
