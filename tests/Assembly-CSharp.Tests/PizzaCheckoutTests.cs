@@ -8,6 +8,7 @@ using Pizza.GUI.PhoneUI;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static PizzaWorld;
 
 [Collection("Engine")]
 public class PizzaCheckoutTests : System.IDisposable
@@ -15,16 +16,6 @@ public class PizzaCheckoutTests : System.IDisposable
 	public void Dispose()
 	{
 		GamingPlatformManager.Reset();
-	}
-
-	private static T Part<T>(Transform parent, params (string name, object value)[] fields) where T : Component
-	{
-		T part = PizzaWorld.Part<T>(parent, typeof(T).Name);
-		foreach ((string name, object value) in fields)
-		{
-			PizzaWorld.Set(part, name, value);
-		}
-		return part;
 	}
 
 	private static T View<T>(Transform app, params (string name, object value)[] fields) where T : MobileAppView
@@ -51,6 +42,8 @@ public class PizzaCheckoutTests : System.IDisposable
 	{
 		PizzaDayEndTests.DayEndKitchen(kitchen);
 		Part<UnityEngine.EventSystems.EventSystem>(kitchen);
+		new GameObject("RepairCompanies").AddComponent<RepairCompanyList>();
+		new GameObject("RepairMode").AddComponent<RepairMode>();
 
 		var phoneObject = new GameObject("Phone");
 		phoneObject.SetActive(false);
@@ -95,7 +88,7 @@ public class PizzaCheckoutTests : System.IDisposable
 		PizzaWorld.Set(orders, "rerollPanel", new GameObject("Reroll"));
 		PizzaWorld.Set(orders, "rerollLabel", Part<TMPro.TextMeshProUGUI>(orders.transform));
 		OrderDeliveryView delivery = View<OrderDeliveryView>(a);
-		object list = PizzaWorldField(delivery, "availableOrders");
+		object list = Get<object>(delivery, "availableOrders");
 		PizzaWorld.Set(list, "parentBehaviour", delivery);
 		PizzaWorld.Set(list, "objectPrefab", rowTemplate);
 		PizzaWorld.Set(list, "contentParent", Part<RectTransform>(delivery.transform));
@@ -108,7 +101,7 @@ public class PizzaCheckoutTests : System.IDisposable
 		foreach (string panel in new[] { "cheeseInfoBig", "otherIngredientsInfo" })
 		{
 			OrderResultPanelMulti multi = Results<OrderResultPanelMulti>(summary.transform);
-			object rows = PizzaWorldField(multi, "resultsList");
+			object rows = Get<object>(multi, "resultsList");
 			PizzaWorld.Set(rows, "parentBehaviour", multi);
 			OrderResultPanelInner inner = Results<OrderResultPanelInner>(null);
 			PizzaWorld.Set(inner, "productNameLabel", Part<AutoLocalizedTextMeshProUGUI>(inner.transform));
@@ -240,7 +233,7 @@ public class PizzaCheckoutTests : System.IDisposable
 		panelObject.SetActive(false);
 		panelObject.transform.SetParent(view);
 		T panel = panelObject.AddComponent<T>();
-		object content = PizzaWorldField(panel, list);
+		object content = Get<object>(panel, list);
 		PizzaWorld.Set(content, "parentBehaviour", panel);
 		PizzaWorld.Set(content, "objectPrefab", rowTemplate);
 		PizzaWorld.Set(content, "contentParent", Part<RectTransform>(panelObject.transform));
@@ -249,50 +242,50 @@ public class PizzaCheckoutTests : System.IDisposable
 		return panel;
 	}
 
-	private static object PizzaWorldField(object target, string field)
-	{
-		return target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
-	}
-
 	/// <summary>
-	/// A plate as the kitchen holds it: a container with its spawn point for the pizza.
+	/// A plate as the kitchen holds it: a container with its body's colliders and its spawn point
+	/// for the pizza.
 	/// </summary>
 	private static PizzaPlate Plate()
 	{
 		var plateObject = new GameObject("PizzaPlate");
+		plateObject.SetActive(false);
 		plateObject.AddComponent<Rigidbody>();
+		plateObject.AddComponent<MovableBackup>();
 		PizzaPlate plate = plateObject.AddComponent<PizzaPlate>();
+		plate.normalBody = Part<BoxCollider>(plateObject.transform).gameObject;
+		plate.normalBody.AddComponent<MovableBackup>();
 		Part<SpawnPoint>(plateObject.transform);
+		plateObject.SetActive(true);
 		return plate;
 	}
 
-	// Waits on the shipped pizza prefab (pizza_prefabs/1902.json): its
-	// PizzaIngredientsCoveringController has no sauce controller or cheese cameras, so the checkout
-	// stops at UpdateRenderTextures (PizzaCheckoutWindow.cs:77). Past that line the flow runs to the end.
-	[Fact(Skip = "The shipped pizza prefab lacks the sauce controller and cheese cameras of its coverage controller")]
-	public void APizzaPlatedAtTheCheckoutIsDeliveredForAnOrderThenScoredAndPaid()
+	[Fact]
+	public void APizzaOnAPlatePutOnTheCheckoutIsDeliveredForAnOrderChosenOnThePhoneThenScoredAndPaid()
 	{
 		PizzaService service = PizzaWorld.Start(false, CheckoutKitchen);
 		PizzaOrderTemplate bianca = Game.Configurations.Pizza.Orders.GetOrderByID(1003);
 		PizzaOrder order = service.OrdersManager.StartOrder(bianca, new List<int> { PizzaWorld.Napoli }, new List<int> { PizzaWorld.Marinara }, new List<int>(), false);
-		PizzaBase pizza = PizzaWorld.Pizza(PizzaWorld.NapoliDough(), 2, 100f);
 		PizzaPlate plate = Plate();
 		// The plate's containment trigger takes the pizza laid on it.
-		Assert.True(plate.MovableAttached(pizza));
+		Assert.True(plate.MovableAttached(PizzaWorld.Pizza(PizzaWorld.NapoliDough(), 2, 100f)));
 		float cash = WI.PlayerStats.Me.Cash;
 		PizzaCheckoutWindow window = Object.FindObjectOfType<PizzaCheckoutWindow>();
-
-		window.CheckoutSpawnpoint.RegisterMovable(plate, false, false);
-		Assert.True(window.IsInCheckoutProcess);
 		PizzaOrder checkedOut = null;
 		window.PizzaCheckedOut += (o, p) => checkedOut = o;
-		PhoneController.Me.GetView<OrdersApp, OrderDeliveryView>().DeliverOrder(order);
+
+		// The plate is put down on the hatch: the phone opens on the orders to deliver, and the
+		// player delivers this one.
+		ActionsManager.Me.Drop(window.CheckoutSpawnpoint, null, false, plate);
+		Assert.True(EngineLoop.StepUntil(() => window.IsInCheckoutProcess, 600));
+		OrderDeliveryView delivery = PhoneController.Me.GetView<OrdersApp, OrderDeliveryView>();
+		System.Linq.Enumerable.Single(delivery.GetComponentsInChildren<DeliveryOrderElement>(), row => row.Order == order).DeliveryButton.onClick.Invoke();
 		Assert.True(EngineLoop.StepUntil(() => checkedOut != null, 2000));
 
 		Assert.Same(order, checkedOut);
 		Assert.False(window.IsInCheckoutProcess);
-		Assert.Equal(cash + order.Reward, WI.PlayerStats.Me.Cash);
 		Assert.True(order.Reward > 0f);
+		Assert.Equal(cash + order.Reward, WI.PlayerStats.Me.Cash);
 		Assert.Same(order, Assert.Single(service.OrdersManager.OrdersHistory));
 		Assert.Equal(OrderSummaryData.ScoreType.Gold, service.OrdersSummaryManager.GetHistory(1)[0].GetScoreForSource(OrderSummaryData.ScoreSourceType.Dough));
 	}

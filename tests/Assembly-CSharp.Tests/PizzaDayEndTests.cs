@@ -6,6 +6,7 @@ using Pizza.GUI.DaySummary;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static PizzaWorld;
 
 [Collection("Engine")]
 public class PizzaDayEndTests : System.IDisposable
@@ -13,21 +14,6 @@ public class PizzaDayEndTests : System.IDisposable
 	public void Dispose()
 	{
 		GamingPlatformManager.Reset();
-	}
-
-	private static T Part<T>(Transform parent, params (string name, object value)[] fields) where T : Component
-	{
-		T part = PizzaWorld.Part<T>(parent, typeof(T).Name);
-		foreach ((string name, object value) in fields)
-		{
-			PizzaWorld.Set(part, name, value);
-		}
-		return part;
-	}
-
-	private static T Get<T>(object target, string field)
-	{
-		return (T)target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
 	}
 
 	private static TMPro.TextMeshProUGUI Label(Transform parent)
