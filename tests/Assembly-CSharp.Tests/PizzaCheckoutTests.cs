@@ -25,11 +25,11 @@ public class PizzaCheckoutTests : System.IDisposable
 		viewObject.AddComponent<RectTransform>();
 		viewObject.AddComponent<CanvasGroup>();
 		T view = viewObject.AddComponent<T>();
-		PizzaWorld.Set(view, "staticContent", Part<RectTransform>(viewObject.transform));
-		PizzaWorld.Set(view, "movableContent", Part<RectTransform>(viewObject.transform));
+		Set(view, "staticContent", Part<RectTransform>(viewObject.transform));
+		Set(view, "movableContent", Part<RectTransform>(viewObject.transform));
 		foreach ((string name, object value) in fields)
 		{
-			PizzaWorld.Set(view, name, value);
+			Set(view, name, value);
 		}
 		return view;
 	}
@@ -59,16 +59,16 @@ public class PizzaCheckoutTests : System.IDisposable
 		QuestsView quests = View<QuestsView>(questsApp.transform, ("battlePassBar", bar));
 		foreach (string label in new[] { "barFill", "currentLevelText", "nextLevelText", "progressText" })
 		{
-			PizzaWorld.Set(bar, label, label == "barFill" ? Part<Image>(questsApp.transform) : Part<TMPro.TextMeshProUGUI>(questsApp.transform));
+			Set(bar, label, label == "barFill" ? Part<Image>(questsApp.transform) : Part<TMPro.TextMeshProUGUI>(questsApp.transform));
 		}
-		PizzaWorld.Set(quests, "expValue", Part<TMPro.TextMeshProUGUI>(questsApp.transform));
-		PizzaWorld.Set(quests, "rerollRemainingValue", Part<TMPro.TextMeshProUGUI>(questsApp.transform));
+		Set(quests, "expValue", Part<TMPro.TextMeshProUGUI>(questsApp.transform));
+		Set(quests, "rerollRemainingValue", Part<TMPro.TextMeshProUGUI>(questsApp.transform));
 		foreach (string hint in new[] { "mainHintGameObject", "hintsGameObjects", "rerollHintGameObject" })
 		{
-			PizzaWorld.Set(quests, hint, new GameObject(hint));
+			Set(quests, hint, new GameObject(hint));
 		}
-		PizzaWorld.Set(questsApp, "defaultAppView", quests);
-		PizzaWorld.Set(questsApp, "allAppViews", new List<MobileAppView> { quests });
+		Set(questsApp, "defaultAppView", quests);
+		Set(questsApp, "allAppViews", new List<MobileAppView> { quests });
 		DeliveryOrderElement rowTemplate = Row<DeliveryOrderElement>(("deliverButton", null));
 		OrdersView orders = View<OrdersView>(a);
 		var tabs = Part<GUIButtonGroup>(orders.transform);
@@ -78,61 +78,61 @@ public class PizzaCheckoutTests : System.IDisposable
 			Button tab = Part<Button>(orders.transform);
 			tabButtons.Add(tab.gameObject.AddComponent<GUISelectionAnimatorLocker>());
 		}
-		PizzaWorld.Set(tabs, "buttons", tabButtons);
+		Set(tabs, "buttons", tabButtons);
 		tabs.DefaultElement = tabButtons[0].GetComponent<Button>();
-		PizzaWorld.Set(orders, "tabs", tabs);
+		Set(orders, "tabs", tabs);
 		ActiveOrdersPanel active = Panel<ActiveOrdersPanel>(orders.transform, "activeOrders", Row<ActiveOrderElement>(("rerollButton", null), ("bottomPanel", new GameObject())));
-		PizzaWorld.Set(orders, "activeOrders", active);
+		Set(orders, "activeOrders", active);
 		ArchivedOrdersPanel archived = Panel<ArchivedOrdersPanel>(orders.transform, "archivedOrders", Row<ArchivedOrderElement>());
-		PizzaWorld.Set(orders, "archivedOrders", archived);
-		PizzaWorld.Set(orders, "rerollPanel", new GameObject("Reroll"));
-		PizzaWorld.Set(orders, "rerollLabel", Part<TMPro.TextMeshProUGUI>(orders.transform));
+		Set(orders, "archivedOrders", archived);
+		Set(orders, "rerollPanel", new GameObject("Reroll"));
+		Set(orders, "rerollLabel", Part<TMPro.TextMeshProUGUI>(orders.transform));
 		OrderDeliveryView delivery = View<OrderDeliveryView>(a);
 		object list = Get<object>(delivery, "availableOrders");
-		PizzaWorld.Set(list, "parentBehaviour", delivery);
-		PizzaWorld.Set(list, "objectPrefab", rowTemplate);
-		PizzaWorld.Set(list, "contentParent", Part<RectTransform>(delivery.transform));
+		Set(list, "parentBehaviour", delivery);
+		Set(list, "objectPrefab", rowTemplate);
+		Set(list, "contentParent", Part<RectTransform>(delivery.transform));
 		OrderDeliveryDetailsView details = View<OrderDeliveryDetailsView>(a);
 		ArchivedOrderSummaryView summary = View<ArchivedOrderSummaryView>(a, ("archivedOrderElement", Row<ArchivedOrderElement>()));
 		foreach (string panel in new[] { "doughInfo", "sauceInfo", "cheeseInfoSmall", "cuttingInfo" })
 		{
-			PizzaWorld.Set(summary, panel, Results<OrderResultPanelSimple>(summary.transform));
+			Set(summary, panel, Results<OrderResultPanelSimple>(summary.transform));
 		}
 		foreach (string panel in new[] { "cheeseInfoBig", "otherIngredientsInfo" })
 		{
 			OrderResultPanelMulti multi = Results<OrderResultPanelMulti>(summary.transform);
 			object rows = Get<object>(multi, "resultsList");
-			PizzaWorld.Set(rows, "parentBehaviour", multi);
+			Set(rows, "parentBehaviour", multi);
 			OrderResultPanelInner inner = Results<OrderResultPanelInner>(null);
-			PizzaWorld.Set(inner, "productNameLabel", Part<AutoLocalizedTextMeshProUGUI>(inner.transform));
-			PizzaWorld.Set(inner, "Separator", new GameObject("Separator"));
-			PizzaWorld.Set(rows, "objectPrefab", inner);
-			PizzaWorld.Set(rows, "contentParent", Part<RectTransform>(multi.transform));
-			PizzaWorld.Set(multi, "expandButton", Part<Button>(multi.transform));
-			PizzaWorld.Set(multi, "expandArrow", Part<RectTransform>(multi.transform));
-			PizzaWorld.Set(multi, "content", Part<RectTransform>(multi.transform));
-			PizzaWorld.Set(summary, panel, multi);
+			Set(inner, "productNameLabel", Part<AutoLocalizedTextMeshProUGUI>(inner.transform));
+			Set(inner, "Separator", new GameObject("Separator"));
+			Set(rows, "objectPrefab", inner);
+			Set(rows, "contentParent", Part<RectTransform>(multi.transform));
+			Set(multi, "expandButton", Part<Button>(multi.transform));
+			Set(multi, "expandArrow", Part<RectTransform>(multi.transform));
+			Set(multi, "content", Part<RectTransform>(multi.transform));
+			Set(summary, panel, multi);
 			multi.gameObject.SetActive(true);
 		}
-		PizzaWorld.Set(app, "defaultAppView", orders);
-		PizzaWorld.Set(app, "allAppViews", new List<MobileAppView> { orders, delivery, details, summary });
-		PizzaWorld.Set(app, "pinnedViewAnimator", app.gameObject.AddComponent<Animator>());
+		Set(app, "defaultAppView", orders);
+		Set(app, "allAppViews", new List<MobileAppView> { orders, delivery, details, summary });
+		Set(app, "pinnedViewAnimator", app.gameObject.AddComponent<Animator>());
 		var buttonObject = new GameObject("AppButton");
 		buttonObject.SetActive(false);
 		MobileAppButton button = buttonObject.AddComponent<MobileAppButton>();
 		button.button = buttonObject.AddComponent<Button>();
-		PizzaWorld.Set(button, "image", buttonObject.AddComponent<Image>());
+		Set(button, "image", buttonObject.AddComponent<Image>());
 		PhoneController phone = phoneObject.AddComponent<PhoneController>();
-		PizzaWorld.Set(phone, "appButtonPrefab", button);
-		PizzaWorld.Set(phone, "contentParent", Part<RectTransform>(p));
-		PizzaWorld.Set(phone, "allAppButtons", new List<MobileAppButton>());
-		PizzaWorld.Set(phone, "apps", new List<MobileApp> { app, questsApp });
-		PizzaWorld.Set(phone, "phoneAnimator", phoneObject.AddComponent<Animator>());
-		PizzaWorld.Set(phone, "phoneUIPivot", Part<RectTransform>(p));
-		PizzaWorld.Set(phone, "arrowFillMask", Part<Image>(p));
+		Set(phone, "appButtonPrefab", button);
+		Set(phone, "contentParent", Part<RectTransform>(p));
+		Set(phone, "allAppButtons", new List<MobileAppButton>());
+		Set(phone, "apps", new List<MobileApp> { app, questsApp });
+		Set(phone, "phoneAnimator", phoneObject.AddComponent<Animator>());
+		Set(phone, "phoneUIPivot", Part<RectTransform>(p));
+		Set(phone, "arrowFillMask", Part<Image>(p));
 		RectTransform cursor = Part<RectTransform>(p);
-		PizzaWorld.Set(phone, "virtualCursor", cursor.gameObject.AddComponent<WorldSpaceVirtualCursor>());
-		PizzaWorld.Set(phone.VirtualCursor, "cursorImageTransform", Part<Image>(cursor).transform);
+		Set(phone, "virtualCursor", cursor.gameObject.AddComponent<WorldSpaceVirtualCursor>());
+		Set(phone.VirtualCursor, "cursorImageTransform", Part<Image>(cursor).transform);
 		phoneObject.SetActive(true);
 
 		var windowObject = new GameObject("CheckoutWindow");
@@ -140,9 +140,9 @@ public class PizzaCheckoutTests : System.IDisposable
 		windowObject.transform.SetParent(kitchen);
 		PizzaCheckoutWindow window = windowObject.AddComponent<PizzaCheckoutWindow>();
 		PizzaCheckoutSpawnpoint spawnpoint = Part<PizzaCheckoutSpawnpoint>(windowObject.transform, ("owner", window));
-		PizzaWorld.Set(window, "checkoutSpawnpoint", spawnpoint);
-		PizzaWorld.Set(window, "pizzaCheckoutDoor", new PizzaCheckoutDoor { Door = Part<Transform>(windowObject.transform) });
-		PizzaWorld.Set(window, "movePlatePathPoints", new List<Transform> { Part<Transform>(windowObject.transform) });
+		Set(window, "checkoutSpawnpoint", spawnpoint);
+		Set(window, "pizzaCheckoutDoor", new PizzaCheckoutDoor { Door = Part<Transform>(windowObject.transform) });
+		Set(window, "movePlatePathPoints", new List<Transform> { Part<Transform>(windowObject.transform) });
 		windowObject.SetActive(true);
 	}
 
@@ -160,7 +160,7 @@ public class PizzaCheckoutTests : System.IDisposable
 		{
 			results[i] = Part<PizzaOrderResultElement>(panelObject.transform, ("resultGood", Part<Image>(panelObject.transform)), ("resultWarning", Part<Image>(panelObject.transform)), ("resultBad", Part<Image>(panelObject.transform)));
 		}
-		PizzaWorld.Set(panel, "resultInfo", Part<PizzaOrderResultSet>(panelObject.transform, ("resultsSet", results), ("overallScore", Score(panelObject.transform))));
+		Set(panel, "resultInfo", Part<PizzaOrderResultSet>(panelObject.transform, ("resultsSet", results), ("overallScore", Score(panelObject.transform))));
 		if (!(panel is OrderResultPanelMulti))
 		{
 			panelObject.SetActive(view != null);
@@ -185,7 +185,7 @@ public class PizzaCheckoutTests : System.IDisposable
 		appObject.AddComponent<RectTransform>();
 		appObject.AddComponent<CanvasGroup>();
 		T app = appObject.AddComponent<T>();
-		PizzaWorld.Set(app, "appData", ScriptableObject.CreateInstance<MobileAppData>());
+		Set(app, "appData", ScriptableObject.CreateInstance<MobileAppData>());
 		return app;
 	}
 
@@ -199,7 +199,7 @@ public class PizzaCheckoutTests : System.IDisposable
 		T element = row.AddComponent<T>();
 		foreach ((string name, object value) in fields)
 		{
-			PizzaWorld.Set(element, name, value ?? Part<Button>(row.transform));
+			Set(element, name, value ?? Part<Button>(row.transform));
 		}
 		Try(element, "infoButton", () => Part<Button>(row.transform));
 		Try(element, "infoBtn", () => Part<Button>(row.transform));
@@ -218,7 +218,7 @@ public class PizzaCheckoutTests : System.IDisposable
 		{
 			if (type.GetField(member, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly) != null)
 			{
-				PizzaWorld.Set(target, member, value());
+				Set(target, member, value());
 				return;
 			}
 		}
@@ -234,11 +234,11 @@ public class PizzaCheckoutTests : System.IDisposable
 		panelObject.transform.SetParent(view);
 		T panel = panelObject.AddComponent<T>();
 		object content = Get<object>(panel, list);
-		PizzaWorld.Set(content, "parentBehaviour", panel);
-		PizzaWorld.Set(content, "objectPrefab", rowTemplate);
-		PizzaWorld.Set(content, "contentParent", Part<RectTransform>(panelObject.transform));
-		PizzaWorld.Set(panel, "scrollView", new GameObject("Scroll"));
-		PizzaWorld.Set(panel, "noOrdersPanel", new GameObject("NoOrders"));
+		Set(content, "parentBehaviour", panel);
+		Set(content, "objectPrefab", rowTemplate);
+		Set(content, "contentParent", Part<RectTransform>(panelObject.transform));
+		Set(panel, "scrollView", new GameObject("Scroll"));
+		Set(panel, "noOrdersPanel", new GameObject("NoOrders"));
 		return panel;
 	}
 
@@ -279,13 +279,16 @@ public class PizzaCheckoutTests : System.IDisposable
 		ActionsManager.Me.Drop(window.CheckoutSpawnpoint, null, false, plate);
 		Assert.True(EngineLoop.StepUntil(() => window.IsInCheckoutProcess, 600));
 		OrderDeliveryView delivery = PhoneController.Me.GetView<OrdersApp, OrderDeliveryView>();
+		Assert.True(delivery.Active);
 		System.Linq.Enumerable.Single(delivery.GetComponentsInChildren<DeliveryOrderElement>(), row => row.Order == order).DeliveryButton.onClick.Invoke();
 		Assert.True(EngineLoop.StepUntil(() => checkedOut != null, 2000));
 
 		Assert.Same(order, checkedOut);
 		Assert.False(window.IsInCheckoutProcess);
-		Assert.True(order.Reward > 0f);
-		Assert.Equal(cash + order.Reward, WI.PlayerStats.Me.Cash);
+		// A well-baked pizza earns the order's whole reward, and its score shows on the phone.
+		Assert.Equal(35f, order.Reward);
+		Assert.Equal(cash + 35f, WI.PlayerStats.Me.Cash);
+		Assert.True(PhoneController.Me.GetView<OrdersApp, ArchivedOrderSummaryView>().Active);
 		Assert.Same(order, Assert.Single(service.OrdersManager.OrdersHistory));
 		Assert.Equal(OrderSummaryData.ScoreType.Gold, service.OrdersSummaryManager.GetHistory(1)[0].GetScoreForSource(OrderSummaryData.ScoreSourceType.Dough));
 	}
