@@ -42,8 +42,6 @@ public class PizzaCheckoutTests : System.IDisposable
 	{
 		PizzaDayEndTests.DayEndKitchen(kitchen);
 		Part<UnityEngine.EventSystems.EventSystem>(kitchen);
-		new GameObject("RepairCompanies").AddComponent<RepairCompanyList>();
-		new GameObject("RepairMode").AddComponent<RepairMode>();
 
 		var phoneObject = new GameObject("Phone");
 		phoneObject.SetActive(false);
@@ -251,7 +249,6 @@ public class PizzaCheckoutTests : System.IDisposable
 		var plateObject = new GameObject("PizzaPlate");
 		plateObject.SetActive(false);
 		plateObject.AddComponent<Rigidbody>();
-		plateObject.AddComponent<MovableBackup>();
 		PizzaPlate plate = plateObject.AddComponent<PizzaPlate>();
 		plate.normalBody = Part<BoxCollider>(plateObject.transform).gameObject;
 		plate.normalBody.AddComponent<MovableBackup>();
