@@ -46,13 +46,7 @@ public class SpecialChristmasDinnerStartTests
 		SpecialModeScene.Add<UnityEngine.EventSystems.EventSystem>("Event system");
 		GUIKitchen.Me.boxOfStuff = Closed<GUIBoxOfStuff>("Box of stuff");
 		GUIKitchen.Me.pauseMenu = Closed<GUIPauseMenu>("Pause menu");
-		// The kitchen's order notifications.
-		var order = CareerScene.Make<GUIOrderInNotification>("Order", ("image", SpecialModeScene.Add<Image>("Dish")), ("background", SpecialModeScene.Add<Image>("Back")), ("specialIcon", SpecialModeScene.Add<Image>("Special")), ("label", SpecialModeScene.Add<Text>("Label")));
-		var notification = CareerScene.Make<GUINotificationWithOrders>("Notification", ("orderTemplate", order), ("background", SpecialModeScene.Add<Image>("Notification back")),
-			("timeRibbon", SpecialModeScene.Add<Image>("Ribbon")), ("textOnTheTimeRibbon", SpecialModeScene.Add<Text>("Ribbon text")), ("oneDishRibbonPosition", SpecialModeScene.Add<RectTransform>("One")),
-			("multipleDishRibbonPosition", SpecialModeScene.Add<RectTransform>("Many")), ("canvasGroup", SpecialModeScene.Add<CanvasGroup>("Group")));
-		var socket = CareerScene.Make<GUINotificationSocket>("Socket", ("bottom", SpecialModeScene.Add<RectTransform>("Bottom")));
-		GUIKitchen.Me.notifications = CareerScene.Make<GUINotificationsPanel>("Notifications", ("ordersNotificationTemplate", notification), ("socketTemplate", socket));
+		SpecialModeScene.Notifications();
 
 		// The guests' manager and the seats wake after the other modules (their execution order).
 		SpecialModeScene.Add<ChristmasDinnerGuestsManager>("Guests");

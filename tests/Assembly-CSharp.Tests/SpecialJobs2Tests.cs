@@ -1,0 +1,102 @@
+using System.Collections.Generic;
+using System.Linq;
+using BC.GamingPlatforms;
+using CS.GUI;
+using UnityEngine;
+using UnityEngine.UI;
+using WI;
+using Xunit;
+
+[Collection("Engine")]
+public class SpecialJobs2Tests
+{
+	[Fact]
+	public void AYelperVisitingAOneStarKitchenTakesAnOrderAndGivesItTheShippedModifiers()
+	{
+		CareerScene.Play();
+		PlayerStats.Me.fameLevel = 1;
+
+		EventsManager.Me.InvokeEvent("Yelper");
+
+		Assert.True(EventsManager.Me.AnyEventsWithoutRecipes);
+		Recipe recipe = Game.Configurations.Common.Recipes.GetRecipesByContentID("base").First();
+		var order = new RecipesManager.RecipeStart(recipe.ID, 0f);
+		Assert.True(EventsManager.Me.SetRecipeToRandomEvent(order));
+		EngineLoop.Step(2);
+		Assert.Equal(1.2f, order.modifiers.profitModifier);
+		Assert.Equal(1.66f, order.modifiers.fameModifierSuccess);
+		Assert.False(EventsManager.Me.AnyEventsWithoutRecipes);
+	}
+
+	// The PelneLor kitchen's objects: the challenge's manager, its clock and star overlay with the
+	// summary, the stars' controller and the checkout stand.
+	private static void PelneLorRoom()
+	{
+		SpecialModeScene.Add<PelneLorManager>("PelneLor");
+		var summary = CareerScene.Make<GUIPelneLorSummary>("Summary",
+			("victoryInfo", new GameObject("Victory")), ("defeatInfo", new GameObject("Defeat")),
+			("collectedStarsValue", SpecialModeScene.Add<Text>("Stars")), ("timeLeftText", SpecialModeScene.Add<Text>("Time left")),
+			("exitButton", SpecialModeScene.Add<Button>("Exit")), ("continueButton", SpecialModeScene.Add<Button>("Continue")),
+			("winAnimator", SpecialModeScene.Add<Animator>("Win")), ("defeatAnimator", SpecialModeScene.Add<Animator>("Lose")), ("contentAnimator", SpecialModeScene.Add<Animator>("Content")));
+		summary.gameObject.SetActive(false);
+		var tutorial = SpecialModeScene.Add<GUISlideShow>("Tutorial");
+		tutorial.gameObject.SetActive(false);
+		CareerScene.Make<PelneLorUI>("PelneLor UI", ("timerAnim", SpecialModeScene.Add<Animator>("Timer")), ("starAnim", SpecialModeScene.Add<Animator>("Star")),
+			("timerText", SpecialModeScene.Add<Text>("Timer text")), ("timerBG", SpecialModeScene.Add<Image>("Timer back")), ("timeAndStarsFader", SpecialModeScene.Add<CanvasGroup>("Fader")),
+			("summaryWindow", summary), ("tutorial", tutorial));
+		// Four places for a star in the kitchen, and one that a star creator (say, a broken camera) reveals.
+		var special = new SpecialStarGroup();
+		CareerScene.Set(special, "SpawnPositions", new List<SpecialStar> { new SpecialStar { Transform = new GameObject("Under the camera").transform, ID = 1 } });
+		var places = new List<Vector3> { new Vector3(1f, 1f, 0f), new Vector3(2f, 1f, 0f), new Vector3(3f, 1f, 0f), new Vector3(4f, 1f, 0f) };
+		CareerScene.Make<StarsController>("Stars", ("StandardStarsPosition", places), ("SpecialStarGroups", new List<SpecialStarGroup> { special }),
+			("starCounter", CareerScene.Make<GUIStarCounter>("Star counter", ("textCounter", SpecialModeScene.Add<Text>("Counter")))));
+		FpsCamera.Me.overlayEffectsCamera.gameObject.AddComponent<UnityStandardAssets.CinematicEffects.DepthOfField>();
+		SpecialModeScene.Notifications();
+		CareerScene.Make<CheckoutStand>("Checkout", ("cameraPoint", new GameObject("Checkout camera").transform));
+	}
+
+	[Fact]
+	public void APelneLorChallengeOrdersItsDishesCountsStarsForADishAndAPickedUpStarAndEndsWhenTheClockRunsOut()
+	{
+		SpecialModeScene.Start(PelneLorRoom);
+		GamingPlatformManager.InAppPurchases.SetDlcOwnedForTests(DLCService.PELNELOR_DLC_NAME, true);
+
+		GameManager.Me.StartPelneLor("PelneLorKitchen", 10, 10, false, false);
+		Assert.True(EngineLoop.StepUntil(() => RecipesManager.Me != null && RecipesManager.Me.currentRecipes.Count > 0, 2000));
+		Assert.Equal(GameState.PelneLor, GameManager.Me.GameState);
+		Recipe order = RecipesManager.Me.currentRecipes.Single();
+		Assert.Equal("pelnelor", Game.Configurations.Common.Recipes.GetContentId(order.ID));
+		Assert.Equal(600f, PelneLorManager.StartingTime);
+		Assert.True(PelneLorManager.GameTime < 600f);
+
+		// The dish served as its recipe asks: every product in its quantity, cooked and warm.
+		var plate = new GameObject("Plate").AddComponent<Container>();
+		foreach (DishComponentQualityRequirements requirement in order.components.SelectMany(c => c.qualityRequirements))
+		{
+			ProductPartStats food = ProductsManager.Me.GetProductStatsTemplate(requirement.productID).CloneToPartStats(requirement.productID, ProductType.Regular, requirement.targetQuantity);
+			food.thermalGoodness = new ThermalGoodness();
+			var cooked = new ThermalGoodness.ThermalGoodnessArea();
+			requirement.cookingType.ForEach(c => cooked.SetPointValue(c.goodnesType, c.reqValue));
+			food.thermalGoodness.Areas.Add(cooked);
+			food.temperature = requirement.goodTemperature;
+			plate.virtualProductPartStats.Add(food);
+		}
+		double dishStars = RecipesManager.Me.EndRecipe(order, false, plate).stars;
+		Assert.True(dishStars > 1.0);
+		Assert.Equal(Mathf.RoundToInt((float)dishStars / 2f), StarsController.Me.MyEarnedStar);
+		Assert.True(EngineLoop.StepUntil(() => RecipesManager.Me.currentRecipes.Count > 0, 10));
+
+		// The stars laid out in the kitchen at the start: a click picks one up.
+		StarPickup[] stars = Object.FindObjectsOfType<StarPickup>();
+		Assert.Equal(4, stars.Length);
+		int earned = StarsController.Me.MyEarnedStar;
+		stars[0].OnLeftClick();
+		Assert.Equal(earned + 1, StarsController.Me.MyEarnedStar);
+		Assert.Equal(1, StarsController.Me.StarPickUpCount);
+
+		PelneLorManager.GameTime = 0.5f;
+		var summary = SpecialModeScene.Get<GUIPelneLorSummary>(PelneLorUI.Me, "summaryWindow");
+		Assert.True(EngineLoop.StepUntil(() => summary.IsActive, 200));
+		Assert.Equal(StarsController.Me.MyEarnedStar + "/10", SpecialModeScene.Get<Text>(summary, "collectedStarsValue").text);
+	}
+}
