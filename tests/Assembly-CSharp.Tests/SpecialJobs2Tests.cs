@@ -99,4 +99,35 @@ public class SpecialJobs2Tests
 		Assert.True(EngineLoop.StepUntil(() => summary.IsActive, 200));
 		Assert.Equal(StarsController.Me.MyEarnedStar + "/10", SpecialModeScene.Get<Text>(summary, "collectedStarsValue").text);
 	}
+
+	[Fact]
+	public void TheChaosToolsFirecrackerModeShootsALitFirecrackerThatBlowsUpAndPushesWhatIsNear()
+	{
+		CareerScene.Sandbox();
+		GamingPlatformManager.InAppPurchases.SetDlcOwnedForTests(DLCService.CHAOS_TOOL_DLC_NAME, true);
+		SpecialModeScene.Add<FireManager>("Fire");
+		GUIKitchen.Me.customCursors = SpecialModeScene.Add<CustomCursorsController>("Cursors");
+		GUIKitchen.Me.customCursors.enabled = false;
+		var tip = SpecialModeScene.Add<SpawnPoint>("Chaos tool tip");
+		tip.transform.position = new Vector3(0f, 1f, 0f);
+		var modeObject = new GameObject("Firecracker mode");
+		modeObject.SetActive(false);
+		var mode = (CS.ChaosTool.ObjectShootChaosToolMode)modeObject.AddComponent(typeof(CS.ChaosTool.ChaosTool).Assembly.GetType("CS.ChaosTool.FireCrackerChaosToolMode"));
+		CareerScene.Set(mode, "chaosToolTipSpawnpoint", tip);
+		modeObject.SetActive(true);
+		// A cup on the table beside the tool's tip.
+		var cup = new GameObject("Cup");
+		cup.transform.position = new Vector3(0.5f, 1f, 0f);
+		cup.AddComponent<BoxCollider>();
+		var body = cup.AddComponent<Rigidbody>();
+		EngineLoop.Step();
+
+		mode.HandleLeftClick();
+
+		Firecracker firecracker = Object.FindObjectOfType<Firecracker>();
+		Assert.NotNull(firecracker);
+		// Lit as it leaves the tip, it blows up (on the fuse or on hitting the cup) and is gone.
+		Assert.True(EngineLoop.StepUntil(() => firecracker == null, 400));
+		Assert.True(body.velocity.magnitude > 0f);
+	}
 }
