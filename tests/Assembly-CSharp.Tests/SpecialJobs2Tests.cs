@@ -130,4 +130,29 @@ public class SpecialJobs2Tests
 		Assert.True(EngineLoop.StepUntil(() => firecracker == null, 400));
 		Assert.True(body.velocity.magnitude > 0f);
 	}
+
+	[Fact]
+	public void TheSandboxsCookingNinjaMachineStartsTheMinigameOnAClickAndASlicedItemScores()
+	{
+		PlayerPrefs.SetInt("Hintorial_" + HintorialType.CookingNinja, 1);
+		CareerScene.Sandbox();
+		GUIKitchen.Me.cookingNinjaUI = CareerScene.Make<CookingNinjaUI>("Cooking ninja UI",
+			("currentScoreText", SpecialModeScene.Add<TMPro.TextMeshProUGUI>("Score")), ("bestScoreText", SpecialModeScene.Add<TMPro.TextMeshProUGUI>("Best")));
+		var machine = new GameObject("Arcade machine");
+		machine.SetActive(false);
+		machine.AddComponent<BoxCollider>();
+		machine.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.CookingNinjaMinigameTrigger;
+		machine.AddComponent<CookingNinjaMinigameManager>();
+		var trigger = machine.AddComponent<CookingNinjaMinigameTrigger>();
+		machine.SetActive(true);
+		EngineLoop.Step();
+
+		trigger.OnLeftClick();
+
+		NinjaSliceable item = null;
+		Assert.True(EngineLoop.StepUntil(() => (item = Object.FindObjectOfType<NinjaSliceable>()) != null, 120));
+		item.Slice(Vector3.right, 1f, false);
+		Assert.Equal(1, machine.GetComponent<CookingNinjaMinigameManager>().CurrentScore);
+		Assert.Equal("1", SpecialModeScene.Get<TMPro.TextMeshProUGUI>(GUIKitchen.Me.cookingNinjaUI, "currentScoreText").text);
+	}
 }
