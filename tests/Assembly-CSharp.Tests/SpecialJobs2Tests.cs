@@ -155,4 +155,50 @@ public class SpecialJobs2Tests
 		Assert.Equal(1, machine.GetComponent<CookingNinjaMinigameManager>().CurrentScore);
 		Assert.Equal("1", SpecialModeScene.Get<TMPro.TextMeshProUGUI>(GUIKitchen.Me.cookingNinjaUI, "currentScoreText").text);
 	}
+
+	[Fact]
+	public void TheSuperhotMenuShowsATileForEachShippedRecipeWithThePlayersBestScoreFromItsBoard()
+	{
+		SpecialModeScene.Start();
+		SpecialModeScene.Add<UnityEngine.EventSystems.EventSystem>("Event system");
+		var recipes = Game.Configurations.Common.Recipes.GetRecipesByContentID("superhot");
+		GamingPlatformManager.Leaderboards.SubmitScore(new GPSimpleLeaderboardSubmit(LeaderboardsManager.recipeLeaderboardPrefix + recipes[0].ID, 4200));
+		// The menu's Superhot window: a tile prefab (kept outside the live scene), the grid and its scroll view.
+		var prefabs = new GameObject("Prefabs");
+		prefabs.SetActive(false);
+		var tile = new GameObject("Tile");
+		tile.transform.SetParent(prefabs.transform);
+		var element = tile.AddComponent<GUISuperhotElement>();
+		T Part<T>(string name) where T : Component
+		{
+			var part = SpecialModeScene.Add<T>(name);
+			part.transform.SetParent(tile.transform);
+			CareerScene.Set(element, name, typeof(T) == typeof(Transform) ? part.gameObject : part);
+			return part;
+		}
+		Part<Transform>("loadingDataIcon");
+		Part<Transform>("highlightFrame");
+		foreach (string name in new[] { "txtRecipeName", "txtGlobalScore", "txtLocalScore", "txtPersonalScore" })
+		{
+			Part<AutoLocalizedText>(name);
+		}
+		Part<Image>("imgRecipe");
+		Part<Image>("backgroundImage");
+		element.btnPlay = Part<Button>("btnPlay");
+		element.btnNativeLeaderboards = Part<Button>("btnNativeLeaderboards");
+		var scroll = SpecialModeScene.Add<ScrollRect>("Scroll");
+		var grid = SpecialModeScene.Add<GridLayoutGroup>("Grid");
+		grid.transform.SetParent(scroll.transform);
+		grid.constraintCount = 4;
+		var superhot = CareerScene.Make<GUISuperhot>("Superhot", ("elementPrefab", element), ("contentParent", grid.GetComponent<RectTransform>() ?? grid.gameObject.AddComponent<RectTransform>()),
+			("scrollTracker", new GUIJoystickScrollViewUpdater()), ("scrollView", scroll), ("availableBackgroundForElements", new List<Sprite> { Sprite.Create(null, new Rect(), Vector2.zero) }));
+
+		superhot.Show(() => { }, null);
+		EngineLoop.Step(5);
+
+		GUISuperhotElement[] tiles = grid.GetComponentsInChildren<GUISuperhotElement>();
+		Assert.Equal(recipes.Select(r => r.ID), tiles.Select(t => t.Recipe.ID));
+		Assert.Equal("4200", SpecialModeScene.Get<AutoLocalizedText>(tiles[0], "txtPersonalScore").text);
+		Assert.Equal("-", SpecialModeScene.Get<AutoLocalizedText>(tiles[1], "txtPersonalScore").text);
+	}
 }
