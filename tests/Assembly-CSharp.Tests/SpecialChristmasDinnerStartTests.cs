@@ -98,18 +98,7 @@ public class SpecialChristmasDinnerStartTests
 		var summary = SpecialModeScene.Get<ChristmasDinnerSummaryUI>(ChristmasDinnerManager.Me.ChristmasDinnerModules.Get<ChristmasDinnerUI>(), "summary");
 		foreach (ChristmasDinnerGuest guest in guests)
 		{
-			var plate = new GameObject("Plate for " + guest.UniqueID).AddComponent<Container>();
-			foreach (DishComponentQualityRequirements requirement in guest.Recipe.components.SelectMany(c => c.qualityRequirements))
-			{
-				ProductPartStats food = ProductsManager.Me.GetProductStatsTemplate(requirement.productID).CloneToPartStats(requirement.productID, ProductType.Regular, requirement.targetQuantity);
-				food.thermalGoodness = new ThermalGoodness();
-				var cooked = new ThermalGoodness.ThermalGoodnessArea();
-				requirement.cookingType.ForEach(c => cooked.SetPointValue(c.goodnesType, c.reqValue));
-				food.thermalGoodness.Areas.Add(cooked);
-				food.temperature = requirement.goodTemperature;
-				plate.virtualProductPartStats.Add(food);
-			}
-			guest.Seat.DinnerSpawnPoint.RegisterMovable(plate);
+			guest.Seat.DinnerSpawnPoint.RegisterMovable(SpecialModeScene.Plate(guest.Recipe));
 		}
 		Assert.True(EngineLoop.StepUntil(() => summary.IsActive, 600));
 		Assert.All(guests, g => Assert.True(g.FinishedConsuming));

@@ -69,19 +69,8 @@ public class SpecialJobs2Tests
 		Assert.Equal(600f, PelneLorManager.StartingTime);
 		Assert.True(PelneLorManager.GameTime < 600f);
 
-		// The dish served as its recipe asks: every product in its quantity, cooked and warm.
-		var plate = new GameObject("Plate").AddComponent<Container>();
-		foreach (DishComponentQualityRequirements requirement in order.components.SelectMany(c => c.qualityRequirements))
-		{
-			ProductPartStats food = ProductsManager.Me.GetProductStatsTemplate(requirement.productID).CloneToPartStats(requirement.productID, ProductType.Regular, requirement.targetQuantity);
-			food.thermalGoodness = new ThermalGoodness();
-			var cooked = new ThermalGoodness.ThermalGoodnessArea();
-			requirement.cookingType.ForEach(c => cooked.SetPointValue(c.goodnesType, c.reqValue));
-			food.thermalGoodness.Areas.Add(cooked);
-			food.temperature = requirement.goodTemperature;
-			plate.virtualProductPartStats.Add(food);
-		}
-		double dishStars = RecipesManager.Me.EndRecipe(order, false, plate).stars;
+		// The dish served as its recipe asks.
+		double dishStars = RecipesManager.Me.EndRecipe(order, false, SpecialModeScene.Plate(order)).stars;
 		Assert.True(dishStars > 1.0);
 		Assert.Equal(Mathf.RoundToInt((float)dishStars / 2f), StarsController.Me.MyEarnedStar);
 		Assert.True(EngineLoop.StepUntil(() => RecipesManager.Me.currentRecipes.Count > 0, 10));
