@@ -46,13 +46,7 @@ public class SpecialChristmasDinnerStartTests
 		SpecialModeScene.Add<UnityEngine.EventSystems.EventSystem>("Event system");
 		GUIKitchen.Me.boxOfStuff = Closed<GUIBoxOfStuff>("Box of stuff");
 		GUIKitchen.Me.pauseMenu = Closed<GUIPauseMenu>("Pause menu");
-		// The kitchen's order notifications.
-		var order = CareerScene.Make<GUIOrderInNotification>("Order", ("image", SpecialModeScene.Add<Image>("Dish")), ("background", SpecialModeScene.Add<Image>("Back")), ("specialIcon", SpecialModeScene.Add<Image>("Special")), ("label", SpecialModeScene.Add<Text>("Label")));
-		var notification = CareerScene.Make<GUINotificationWithOrders>("Notification", ("orderTemplate", order), ("background", SpecialModeScene.Add<Image>("Notification back")),
-			("timeRibbon", SpecialModeScene.Add<Image>("Ribbon")), ("textOnTheTimeRibbon", SpecialModeScene.Add<Text>("Ribbon text")), ("oneDishRibbonPosition", SpecialModeScene.Add<RectTransform>("One")),
-			("multipleDishRibbonPosition", SpecialModeScene.Add<RectTransform>("Many")), ("canvasGroup", SpecialModeScene.Add<CanvasGroup>("Group")));
-		var socket = CareerScene.Make<GUINotificationSocket>("Socket", ("bottom", SpecialModeScene.Add<RectTransform>("Bottom")));
-		GUIKitchen.Me.notifications = CareerScene.Make<GUINotificationsPanel>("Notifications", ("ordersNotificationTemplate", notification), ("socketTemplate", socket));
+		SpecialModeScene.Notifications();
 
 		// The guests' manager and the seats wake after the other modules (their execution order).
 		SpecialModeScene.Add<ChristmasDinnerGuestsManager>("Guests");
@@ -104,18 +98,7 @@ public class SpecialChristmasDinnerStartTests
 		var summary = SpecialModeScene.Get<ChristmasDinnerSummaryUI>(ChristmasDinnerManager.Me.ChristmasDinnerModules.Get<ChristmasDinnerUI>(), "summary");
 		foreach (ChristmasDinnerGuest guest in guests)
 		{
-			var plate = new GameObject("Plate for " + guest.UniqueID).AddComponent<Container>();
-			foreach (DishComponentQualityRequirements requirement in guest.Recipe.components.SelectMany(c => c.qualityRequirements))
-			{
-				ProductPartStats food = ProductsManager.Me.GetProductStatsTemplate(requirement.productID).CloneToPartStats(requirement.productID, ProductType.Regular, requirement.targetQuantity);
-				food.thermalGoodness = new ThermalGoodness();
-				var cooked = new ThermalGoodness.ThermalGoodnessArea();
-				requirement.cookingType.ForEach(c => cooked.SetPointValue(c.goodnesType, c.reqValue));
-				food.thermalGoodness.Areas.Add(cooked);
-				food.temperature = requirement.goodTemperature;
-				plate.virtualProductPartStats.Add(food);
-			}
-			guest.Seat.DinnerSpawnPoint.RegisterMovable(plate);
+			guest.Seat.DinnerSpawnPoint.RegisterMovable(SpecialModeScene.Plate(guest.Recipe));
 		}
 		Assert.True(EngineLoop.StepUntil(() => summary.IsActive, 600));
 		Assert.All(guests, g => Assert.True(g.FinishedConsuming));

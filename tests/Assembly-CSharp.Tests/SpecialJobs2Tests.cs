@@ -1,0 +1,193 @@
+using System.Collections.Generic;
+using System.Linq;
+using BC.GamingPlatforms;
+using CS.GUI;
+using UnityEngine;
+using UnityEngine.UI;
+using WI;
+using Xunit;
+
+[Collection("Engine")]
+public class SpecialJobs2Tests
+{
+	[Fact]
+	public void AYelperVisitingAOneStarKitchenTakesAnOrderAndGivesItTheShippedModifiers()
+	{
+		CareerScene.Play();
+		PlayerStats.Me.fameLevel = 1;
+
+		EventsManager.Me.InvokeEvent("Yelper");
+
+		Assert.True(EventsManager.Me.AnyEventsWithoutRecipes);
+		Recipe recipe = Game.Configurations.Common.Recipes.GetRecipesByContentID("base").First();
+		var order = new RecipesManager.RecipeStart(recipe.ID, 0f);
+		Assert.True(EventsManager.Me.SetRecipeToRandomEvent(order));
+		EngineLoop.Step(2);
+		Assert.Equal(1.2f, order.modifiers.profitModifier);
+		Assert.Equal(1.66f, order.modifiers.fameModifierSuccess);
+		Assert.False(EventsManager.Me.AnyEventsWithoutRecipes);
+	}
+
+	// The PelneLor kitchen's objects: the challenge's manager, its clock and star overlay with the
+	// summary, the stars' controller and the checkout stand.
+	private static void PelneLorRoom()
+	{
+		SpecialModeScene.Add<PelneLorManager>("PelneLor");
+		var summary = CareerScene.Make<GUIPelneLorSummary>("Summary",
+			("victoryInfo", new GameObject("Victory")), ("defeatInfo", new GameObject("Defeat")),
+			("collectedStarsValue", SpecialModeScene.Add<Text>("Stars")), ("timeLeftText", SpecialModeScene.Add<Text>("Time left")),
+			("exitButton", SpecialModeScene.Add<Button>("Exit")), ("continueButton", SpecialModeScene.Add<Button>("Continue")),
+			("winAnimator", SpecialModeScene.Add<Animator>("Win")), ("defeatAnimator", SpecialModeScene.Add<Animator>("Lose")), ("contentAnimator", SpecialModeScene.Add<Animator>("Content")));
+		summary.gameObject.SetActive(false);
+		var tutorial = SpecialModeScene.Add<GUISlideShow>("Tutorial");
+		tutorial.gameObject.SetActive(false);
+		CareerScene.Make<PelneLorUI>("PelneLor UI", ("timerAnim", SpecialModeScene.Add<Animator>("Timer")), ("starAnim", SpecialModeScene.Add<Animator>("Star")),
+			("timerText", SpecialModeScene.Add<Text>("Timer text")), ("timerBG", SpecialModeScene.Add<Image>("Timer back")), ("timeAndStarsFader", SpecialModeScene.Add<CanvasGroup>("Fader")),
+			("summaryWindow", summary), ("tutorial", tutorial));
+		// Four places for a star in the kitchen, and one that a star creator (say, a broken camera) reveals.
+		var special = new SpecialStarGroup();
+		CareerScene.Set(special, "SpawnPositions", new List<SpecialStar> { new SpecialStar { Transform = new GameObject("Under the camera").transform, ID = 1 } });
+		var places = new List<Vector3> { new Vector3(1f, 1f, 0f), new Vector3(2f, 1f, 0f), new Vector3(3f, 1f, 0f), new Vector3(4f, 1f, 0f) };
+		CareerScene.Make<StarsController>("Stars", ("StandardStarsPosition", places), ("SpecialStarGroups", new List<SpecialStarGroup> { special }),
+			("starCounter", CareerScene.Make<GUIStarCounter>("Star counter", ("textCounter", SpecialModeScene.Add<Text>("Counter")))));
+		FpsCamera.Me.overlayEffectsCamera.gameObject.AddComponent<UnityStandardAssets.CinematicEffects.DepthOfField>();
+		SpecialModeScene.Notifications();
+		CareerScene.Make<CheckoutStand>("Checkout", ("cameraPoint", new GameObject("Checkout camera").transform));
+	}
+
+	[Fact]
+	public void APelneLorChallengeOrdersItsDishesCountsStarsForADishAndAPickedUpStarAndEndsWhenTheClockRunsOut()
+	{
+		SpecialModeScene.Start(PelneLorRoom);
+		GamingPlatformManager.InAppPurchases.SetDlcOwnedForTests(DLCService.PELNELOR_DLC_NAME, true);
+
+		GameManager.Me.StartPelneLor("PelneLorKitchen", 10, 10, false, false);
+		Assert.True(EngineLoop.StepUntil(() => RecipesManager.Me != null && RecipesManager.Me.currentRecipes.Count > 0, 2000));
+		Assert.Equal(GameState.PelneLor, GameManager.Me.GameState);
+		Recipe order = RecipesManager.Me.currentRecipes.Single();
+		Assert.Equal("pelnelor", Game.Configurations.Common.Recipes.GetContentId(order.ID));
+		Assert.Equal(600f, PelneLorManager.StartingTime);
+		Assert.True(PelneLorManager.GameTime < 600f);
+
+		// The dish served as its recipe asks.
+		double dishStars = RecipesManager.Me.EndRecipe(order, false, SpecialModeScene.Plate(order)).stars;
+		Assert.True(dishStars > 1.0);
+		Assert.Equal(Mathf.RoundToInt((float)dishStars / 2f), StarsController.Me.MyEarnedStar);
+		Assert.True(EngineLoop.StepUntil(() => RecipesManager.Me.currentRecipes.Count > 0, 10));
+
+		// The stars laid out in the kitchen at the start: a click picks one up.
+		StarPickup[] stars = Object.FindObjectsOfType<StarPickup>();
+		Assert.Equal(4, stars.Length);
+		int earned = StarsController.Me.MyEarnedStar;
+		stars[0].OnLeftClick();
+		Assert.Equal(earned + 1, StarsController.Me.MyEarnedStar);
+		Assert.Equal(1, StarsController.Me.StarPickUpCount);
+
+		PelneLorManager.GameTime = 0.5f;
+		var summary = SpecialModeScene.Get<GUIPelneLorSummary>(PelneLorUI.Me, "summaryWindow");
+		Assert.True(EngineLoop.StepUntil(() => summary.IsActive, 200));
+		Assert.Equal(StarsController.Me.MyEarnedStar + "/10", SpecialModeScene.Get<Text>(summary, "collectedStarsValue").text);
+	}
+
+	[Fact]
+	public void TheChaosToolsFirecrackerModeShootsALitFirecrackerThatBlowsUpAndPushesWhatIsNear()
+	{
+		CareerScene.Sandbox();
+		GamingPlatformManager.InAppPurchases.SetDlcOwnedForTests(DLCService.CHAOS_TOOL_DLC_NAME, true);
+		SpecialModeScene.Add<FireManager>("Fire");
+		GUIKitchen.Me.customCursors = SpecialModeScene.Add<CustomCursorsController>("Cursors");
+		GUIKitchen.Me.customCursors.enabled = false;
+		var tip = SpecialModeScene.Add<SpawnPoint>("Chaos tool tip");
+		tip.transform.position = new Vector3(0f, 1f, 0f);
+		var modeObject = new GameObject("Firecracker mode");
+		modeObject.SetActive(false);
+		var mode = (CS.ChaosTool.ObjectShootChaosToolMode)modeObject.AddComponent(typeof(CS.ChaosTool.ChaosTool).Assembly.GetType("CS.ChaosTool.FireCrackerChaosToolMode"));
+		CareerScene.Set(mode, "chaosToolTipSpawnpoint", tip);
+		modeObject.SetActive(true);
+		// A cup on the table beside the tool's tip.
+		var cup = new GameObject("Cup");
+		cup.transform.position = new Vector3(0.5f, 1f, 0f);
+		cup.AddComponent<BoxCollider>();
+		var body = cup.AddComponent<Rigidbody>();
+		EngineLoop.Step();
+
+		mode.HandleLeftClick();
+
+		Firecracker firecracker = Object.FindObjectOfType<Firecracker>();
+		Assert.NotNull(firecracker);
+		// Lit as it leaves the tip, it blows up (on the fuse or on hitting the cup) and is gone.
+		Assert.True(EngineLoop.StepUntil(() => firecracker == null, 400));
+		Assert.True(body.velocity.magnitude > 0f);
+	}
+
+	[Fact]
+	public void TheSandboxsCookingNinjaMachineStartsTheMinigameOnAClickAndASlicedItemScores()
+	{
+		PlayerPrefs.SetInt("Hintorial_" + HintorialType.CookingNinja, 1);
+		CareerScene.Sandbox();
+		GUIKitchen.Me.cookingNinjaUI = CareerScene.Make<CookingNinjaUI>("Cooking ninja UI",
+			("currentScoreText", SpecialModeScene.Add<TMPro.TextMeshProUGUI>("Score")), ("bestScoreText", SpecialModeScene.Add<TMPro.TextMeshProUGUI>("Best")));
+		var machine = new GameObject("Arcade machine");
+		machine.SetActive(false);
+		machine.AddComponent<BoxCollider>();
+		machine.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.CookingNinjaMinigameTrigger;
+		machine.AddComponent<CookingNinjaMinigameManager>();
+		var trigger = machine.AddComponent<CookingNinjaMinigameTrigger>();
+		machine.SetActive(true);
+		EngineLoop.Step();
+
+		trigger.OnLeftClick();
+
+		NinjaSliceable item = null;
+		Assert.True(EngineLoop.StepUntil(() => (item = Object.FindObjectOfType<NinjaSliceable>()) != null, 120));
+		item.Slice(Vector3.right, 1f, false);
+		Assert.Equal(1, machine.GetComponent<CookingNinjaMinigameManager>().CurrentScore);
+		Assert.Equal("1", SpecialModeScene.Get<TMPro.TextMeshProUGUI>(GUIKitchen.Me.cookingNinjaUI, "currentScoreText").text);
+	}
+
+	[Fact]
+	public void TheSuperhotMenuShowsATileForEachShippedRecipeWithThePlayersBestScoreFromItsBoard()
+	{
+		SpecialModeScene.Start();
+		SpecialModeScene.Add<UnityEngine.EventSystems.EventSystem>("Event system");
+		var recipes = Game.Configurations.Common.Recipes.GetRecipesByContentID("superhot");
+		GamingPlatformManager.Leaderboards.SubmitScore(new GPSimpleLeaderboardSubmit(LeaderboardsManager.recipeLeaderboardPrefix + recipes[0].ID, 4200));
+		// The menu's Superhot window: a tile prefab (kept outside the live scene), the grid and its scroll view.
+		var prefabs = new GameObject("Prefabs");
+		prefabs.SetActive(false);
+		var tile = new GameObject("Tile");
+		tile.transform.SetParent(prefabs.transform);
+		var element = tile.AddComponent<GUISuperhotElement>();
+		T Part<T>(string name) where T : Component
+		{
+			var part = SpecialModeScene.Add<T>(name);
+			part.transform.SetParent(tile.transform);
+			CareerScene.Set(element, name, typeof(T) == typeof(Transform) ? part.gameObject : part);
+			return part;
+		}
+		Part<Transform>("loadingDataIcon");
+		Part<Transform>("highlightFrame");
+		foreach (string name in new[] { "txtRecipeName", "txtGlobalScore", "txtLocalScore", "txtPersonalScore" })
+		{
+			Part<AutoLocalizedText>(name);
+		}
+		Part<Image>("imgRecipe");
+		Part<Image>("backgroundImage");
+		element.btnPlay = Part<Button>("btnPlay");
+		element.btnNativeLeaderboards = Part<Button>("btnNativeLeaderboards");
+		var scroll = SpecialModeScene.Add<ScrollRect>("Scroll");
+		var grid = SpecialModeScene.Add<GridLayoutGroup>("Grid");
+		grid.transform.SetParent(scroll.transform);
+		grid.constraintCount = 4;
+		var superhot = CareerScene.Make<GUISuperhot>("Superhot", ("elementPrefab", element), ("contentParent", grid.GetComponent<RectTransform>() ?? grid.gameObject.AddComponent<RectTransform>()),
+			("scrollTracker", new GUIJoystickScrollViewUpdater()), ("scrollView", scroll), ("availableBackgroundForElements", new List<Sprite> { Sprite.Create(null, new Rect(), Vector2.zero) }));
+
+		superhot.Show(() => { }, null);
+		EngineLoop.Step(5);
+
+		GUISuperhotElement[] tiles = grid.GetComponentsInChildren<GUISuperhotElement>();
+		Assert.Equal(recipes.Select(r => r.ID), tiles.Select(t => t.Recipe.ID));
+		Assert.Equal("4200", SpecialModeScene.Get<AutoLocalizedText>(tiles[0], "txtPersonalScore").text);
+		Assert.Equal("-", SpecialModeScene.Get<AutoLocalizedText>(tiles[1], "txtPersonalScore").text);
+	}
+}
