@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Animator and Animation keep their parameters and states and let state time run with the game clock (a state lasts its clip's length, 1 s without one); no pose is applied.
+// Stand-in for the Unity engine: Animator and Animation keep their parameters and states and let state time run with the game clock (a state lasts its clip's length, 1 s without one, and one that does not loop goes back to the controller's default state at its end); no pose is applied.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -312,6 +312,9 @@ namespace UnityEngine
 
 		/// Layers the controller has (1 unless its data says more).
 		public int layerCount { get; set; } = 1;
+
+		/// The layers' entry state: a state whose clip does not loop goes back to it at the clip's end (without one, states stay).
+		public string defaultState { get; set; }
 
 		internal List<AnimatorControllerParameter> Parameters
 		{
@@ -857,6 +860,16 @@ namespace UnityEngine
 			{
 				result.current = result.next;
 				result.next = null;
+			}
+			if (result.next == null && controller != null && !string.IsNullOrEmpty(controller.defaultState) && result.current.shortHash != StringToHash(controller.defaultState))
+			{
+				AnimatorStateInfo state = Info(result.current);
+				if (!state.looping && state.normalizedTime >= 1f)
+				{
+					StateRun entry = NewRun(controller.defaultState, 0, index);
+					entry.start = result.current.start + result.current.length;
+					result.current = entry;
+				}
 			}
 			return result;
 		}
