@@ -53,17 +53,34 @@ public class SushiCutTests : IDisposable
 	}
 
 	/// <summary>
-	/// The kitchen's sushi knife, as the scene holds it, in the player's hand.
+	/// The kitchen's sushi knife, as the scene holds it, in the player's hand: its blade cuts across its own x axis.
 	/// </summary>
 	private static KnifeBetter KnifeInHand()
 	{
 		var knifeObject = new GameObject("SushiKnife");
 		knifeObject.SetActive(false);
-		knifeObject.AddComponent<BoxCollider>().size = new Vector3(0.25f, 0.02f, 0.03f);
+		knifeObject.AddComponent<BoxCollider>().size = new Vector3(0.03f, 0.02f, 0.25f);
+		knifeObject.AddComponent<MeshRenderer>();
 		knifeObject.AddComponent<Rigidbody>();
+		knifeObject.AddComponent<MovableBackup>();
 		knifeObject.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.SushiKnife;
 		var knife = knifeObject.AddComponent<KnifeBetter>();
+		var slicer = Part<BoxCollider>(knifeObject.transform);
+		slicer.isTrigger = true;
+		slicer.size = new Vector3(0.002f, 0.04f, 0.1f);
+		SushiKitchen.Set(knife, "slicer", slicer);
 		SushiKitchen.Set(knife, "sphereEnd", knifeObject.AddComponent<SphereCollider>());
+		SushiKitchen.Set(knife, "colliders", new List<Collider>());
+		SushiKitchen.Set(knife, "normalKnife", knifeObject);
+		foreach ((string name, Vector3 position) in new[] { ("planeDefiner1", Vector3.zero), ("planeDefiner2", Vector3.up), ("planeDefiner3", Vector3.forward) })
+		{
+			Transform definer = new GameObject(name).transform;
+			definer.SetParent(knifeObject.transform, false);
+			definer.localPosition = position * 0.01f;
+			SushiKitchen.Set(knife, name, definer);
+		}
+		Part<Projector>(knifeObject.transform);
+		Activate();
 		knifeObject.SetActive(true);
 		EngineLoop.Step();
 		Assert.True(ActionsManager.Me.Pick(knife));
@@ -72,11 +89,11 @@ public class SushiCutTests : IDisposable
 	}
 
 	/// <summary>
-	/// The fish board of the sushi kitchen with its knife holder, and the cutting window of the kitchen's GUI.
+	/// Starts the sushi kitchen with what its scene holds for the player's hands: outlines, hints and the control hints panel.
 	/// </summary>
-	private static FishCuttingBoard FishBoard()
+	private static void StartKitchen()
 	{
-		// What the kitchen scene holds for the player's hands: outlines, hints and the control hints panel.
+		SushiKitchen.Start();
 		new GameObject("Outlines").AddComponent<CustomOutlineManager>();
 		new GameObject("RepairCompanies").AddComponent<RepairCompanyList>();
 		new GameObject("RepairMode").AddComponent<RepairMode>();
@@ -88,6 +105,17 @@ public class SushiCutTests : IDisposable
 			("otherCustomIcons", new List<UnityEngine.UI.Image>()), ("otherLabels", new List<UnityEngine.UI.Text>()));
 		SushiKitchen.Set(hints, "inputTutorialPrefab", hint);
 		CS.GUI.GUIKitchen.Me.tutorial = hints;
+		CS.GUI.GUIKitchen.Me.hoverWindow = Part<CS.GUI.GUIHoverWindow>(CS.GUI.GUIKitchen.Me.transform);
+		SushiKitchen.Set(CS.GUI.GUIKitchen.Me.hoverWindow, "canvasGroup", CS.GUI.GUIKitchen.Me.hoverWindow.gameObject.AddComponent<CanvasGroup>());
+		CS.GUI.GUIKitchen.Me.hoverWindow.enabled = false;
+		Activate();
+	}
+
+	/// <summary>
+	/// The fish board of the sushi kitchen with its knife holder, and the cutting window of the kitchen's GUI.
+	/// </summary>
+	private static FishCuttingBoard FishBoard()
+	{
 		Transform gui = CS.GUI.GUIKitchen.Me.transform;
 		var window = Part<GUISushiCutting>(gui, ("fishCuttingObjects", new List<GameObject>()), ("cutTypeIcon", Part<UnityEngine.UI.Image>(gui)));
 		var summary = new CuttingSummary();
@@ -175,7 +203,7 @@ public class SushiCutTests : IDisposable
 	[InlineData(true, 3011)]
 	public void TheKnifeCutsASalmonFilletOnTheFishBoardIntoTheStripsOrTheSlicesThatTheRecipesTake(bool turnedForSlices, int cut)
 	{
-		SushiKitchen.Start();
+		StartKitchen();
 		FishCuttingBoard board = FishBoard();
 		ProductPart fillet = FilletOnBoard(board);
 		KnifeBetter knife = KnifeInHand();
@@ -215,5 +243,80 @@ public class SushiCutTests : IDisposable
 		Assert.All(board.parts, p => Assert.True(p.GetComponent<SushiSlicedProductState>().IsValid));
 		Assert.False(ContextStrategyController.Me.IsCurrentContextMode);
 		Assert.Null(knife.transform.parent);
+	}
+
+	/// <summary>
+	/// The kitchen's rolling mat, with what it holds once a one-filling roll of shipped rice and a salmon strip is rolled on it,
+	/// as the mat's roll step leaves it.
+	/// </summary>
+	private static (RollingMat mat, Maki roll) RolledMat()
+	{
+		RollingMat mat = UnityEngine.Object.FindObjectOfType<RollingMat>();
+		mat.transform.position = new Vector3(1f, 1f, 0f);
+		mat.gameObject.AddComponent<MeshRenderer>();
+		Transform camera = new GameObject("MatCamera").transform;
+		camera.position = mat.transform.position + new Vector3(0f, 0.4f, -0.3f);
+		SushiKitchen.Set(mat, "rollingMatContents", new List<RollingMatContent>());
+		SushiKitchen.Set(mat, "cameraMovePoint", camera);
+		mat.cameraPoint = new GameObject("MatCameraPoint").transform;
+		var context = mat.gameObject.AddComponent<ContextObjectData>();
+		context.Type = ContextObjectsTypes.RollingMat;
+		context.DefaultCameraSettings = camera;
+		MakiStandSpawnPoint spawnPoint = mat.MakiSpawnPoint;
+		SushiKitchen.Set(spawnPoint, "mat", mat);
+		SushiKitchen.Set(spawnPoint, "width", 0.3f);
+		spawnPoint.Owner = mat;
+		EngineLoop.Step();
+
+		Assert.True(Game.Configurations.Sushi.SushiMaki.TryGetMakiDataByProductCount(1, out var makiData));
+		Maki roll = UnityEngine.Object.Instantiate(makiData.MakiPrefab.LoadAsset<GameObject>().GetComponent<Maki>(), spawnPoint.transform, true);
+		roll.transform.localPosition = new Vector3(0f, 0.02f, 0f);
+		ProductGroup rice = ProductsManager.Me.GetProductGroup(Game.Configurations.Sushi.Rice.SeasonedCookedRinsedRiceId);
+		ProductGroup strip = ProductsManager.Me.GetProductGroup(3012);
+		var riceData = new SushiProductData(rice.stats.CloneToPartStats(rice.id, rice.type, 40f), true);
+		roll.SetRiceData(new List<SushiProductData> { riceData }, 0.9f);
+		roll.AddAttachedProduct(new SushiProductData(strip.stats.CloneToPartStats(strip.id, strip.type, 20f), true));
+		ProductGroup makiGroup = ProductsManager.Me.GetProductGroup(roll.UniqueId);
+		roll.stats = makiGroup.stats.CloneToPartStats(roll.UniqueId, makiGroup.type, 60f);
+		roll.SetFillingMaterials();
+		spawnPoint.RegisterMovable(roll);
+		EngineLoop.Step();
+		return (mat, roll);
+	}
+
+	[Fact]
+	public void TheKnifeCutsARolledMakiOnTheRollingMatIntoPiecesThatShareItsRiceAndFilling()
+	{
+		StartKitchen();
+		(RollingMat mat, Maki roll) = RolledMat();
+		KnifeBetter knife = KnifeInHand();
+
+		roll.OnLeftClick();
+		Assert.True(EngineLoop.StepUntil(() => Stand.LockedStand == mat && !mat.locking, 600));
+		EngineLoop.Step(120);
+		// The player holds the blade over the roll, a third of the way along it, and cuts.
+		knife.transform.SetPositionAndRotation(roll.transform.position + new Vector3(-0.1f / 3f, 0.1f, 0f), roll.transform.rotation);
+		Press(KeyCode.F);
+		Assert.True(EngineLoop.StepUntil(() => mat.MakiSpawnPoint.Movables.Count == 2 && !knife.DuringCut, 600));
+
+		List<Maki> pieces = mat.MakiSpawnPoint.Movables.Cast<Maki>().ToList();
+		Assert.True(roll == null);
+		Assert.Equal(60f, pieces.Sum(x => x.stats.quantity), 3);
+		// The mat keeps the pieces in order along the roll: the one left of the blade is the smaller.
+		Assert.True(pieces[0].LocalSpaceBounds.center.x < pieces[1].LocalSpaceBounds.center.x);
+		Assert.True(pieces[0].stats.quantity < pieces[1].stats.quantity);
+		foreach (Maki piece in pieces)
+		{
+			float share = piece.stats.quantity / 60f;
+			Assert.Equal(3012, piece.AttachedProducts.Single().ProductPartStats.productID);
+			Assert.Equal(20f * share, piece.AttachedProducts.Single().Quantity, 3);
+			Assert.Equal(40f * share, piece.RiceProducts.Single().Quantity, 3);
+			Assert.True(piece.sliceEnabled);
+		}
+
+		Input.SetMouseButton(1, true);
+		EngineLoop.Step();
+		Input.SetMouseButton(1, false);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode && Stand.LockedStand == Player.Me, 600));
 	}
 }
