@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using WI;
 using Xunit;
@@ -5,26 +7,54 @@ using Xunit;
 [Collection("Engine")]
 public class CareerMixAndFluidTests
 {
+	private const int Tomato = 1;
+	private const int Potato = 2;
+	private const int MixingBowl = 104;
+
+	// The kitchen's food processor: its base takes the mixing bowl, its switch runs what sits on it.
+	private static MixerSpawnPoint MixerStand(Vector3 position)
+	{
+		var stand = new GameObject("Food processor");
+		stand.SetActive(false);
+		stand.transform.position = position;
+		var mixerBase = new GameObject("Base");
+		mixerBase.transform.SetParent(stand.transform, false);
+		var point = mixerBase.AddComponent<MixerSpawnPoint>();
+		CareerScene.Set(point, "allowedMixContainerIds", new List<int> { MixingBowl });
+		var mixer = stand.AddComponent<MixerStand>();
+		mixer.cameraPoint = new GameObject("Camera point").transform;
+		mixer.spawnPoints = new List<SpawnPoint> { point };
+		stand.SetActive(true);
+		return point;
+	}
+
 	[Fact]
-	public void TheShippedMixingBowlIsBoughtAndRunsAMixWithTwoProductsInside()
+	public void TheShippedMixingBowlIsBoughtAndOnTheFoodProcessorBlendsWhatIsPutInItIntoOneMixture()
 	{
 		CareerScene.Play();
-		PlayerStats stats = PlayerStats.Me;
-		float cash = stats.Cash;
-		var bowl = (MixContainer)Game.KitchenServices.ObjectsFactory.CreateContainer(104, new Vector3(0f, 0.06f, 0f), Vector3.one, Quaternion.identity, true);
-		Assert.True(stats.Cash < cash);
-
-		ProductPart tomato = Career2CheckoutTests.Part(1, new Vector3(2f, 0f, 0f));
-		ProductPart potato = Career2CheckoutTests.Part(2, new Vector3(-2f, 0f, 0f));
+		MixerSpawnPoint mixerBase = MixerStand(new Vector3(3f, 0f, -3f));
+		float cash = PlayerStats.Me.Cash;
+		var bowl = (MixContainer)Game.KitchenServices.ObjectsFactory.CreateContainer(MixingBowl, Player.Me.MainSpawnPoint, false, true);
+		Assert.True(PlayerStats.Me.Cash < cash);
+		EngineLoop.Step(5);
+		ActionsManager.Me.Drop(mixerBase);
+		Assert.True(EngineLoop.StepUntil(() => mixerBase.spawn == (IMovable)bowl && !bowl.IsMoving, 300));
+		ProductPart tomato = Career2CheckoutTests.Part(Tomato, new Vector3(2f, 0f, 0f));
+		ProductPart potato = Career2CheckoutTests.Part(Potato, new Vector3(-2f, 0f, 0f));
+		float quantity = tomato.stats.quantity + potato.stats.quantity;
 		Career2CheckoutTests.Put(bowl, tomato);
 		Career2CheckoutTests.Put(bowl, potato);
 
-		bowl.StartMix();
-		EngineLoop.Step(10);
+		// The switch: the blades cut what is in the bowl into the mixture.
+		((MixerStand)mixerBase.Owner).StartBlend();
 		Assert.True(bowl.MixActive);
-		Assert.True(bowl.mixerCap.activeSelf);
-		bowl.EndMix();
-		EngineLoop.Step(2);
+		Assert.True(EngineLoop.StepUntil(() => bowl.Parts.Count == 0, 1000));
+
+		ProductPartStats mixture = bowl.GetFluid();
+		Assert.Equal(Constants.Me.fluidInfos.MixtureID, mixture.productID);
+		Assert.Equal(new[] { Tomato, Potato }, mixture.takenFlavours.Keys.OrderBy(id => id));
+		Assert.Equal(quantity, bowl.FluidsQuantity, 1);
+		((MixerStand)mixerBase.Owner).StopBlend();
 		Assert.False(bowl.MixActive);
 	}
 
