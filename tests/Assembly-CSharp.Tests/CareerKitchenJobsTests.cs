@@ -1,0 +1,30 @@
+using UnityEngine;
+using Xunit;
+
+[Collection("Engine")]
+public class CareerKitchenJobsTests
+{
+	private static TrashSpawnPoint Bin()
+	{
+		var bin = CareerScene.Make<TrashSpawnPoint>("Bin");
+		bin.gameObject.AddComponent<BoxCollider>();
+		bin.transform.position = new Vector3(0f, 0f, 3f);
+		return bin;
+	}
+
+	[Fact]
+	public void AProductInHandClickedOnTheBinIsThrownAway()
+	{
+		CareerScene.Play();
+		TrashSpawnPoint bin = Bin();
+		ProductPart tomato = Career2CheckoutTests.Part(1, new Vector3(-1f, 0f, 0f));
+		EngineLoop.Step(2);
+		Assert.True(ActionsManager.Me.Pick(tomato));
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)tomato && !tomato.IsMoving, 200));
+
+		bin.OnLeftClick();
+
+		Assert.True(EngineLoop.StepUntil(() => tomato == null, 200));
+		Assert.Null(Player.Me.ActiveMovable);
+	}
+}
