@@ -1,4 +1,6 @@
+using CS.GUI.ScreenUI;
 using UnityEngine;
+using WI;
 using Xunit;
 
 [Collection("Engine")]
@@ -26,5 +28,24 @@ public class CareerKitchenJobsTests
 
 		Assert.True(EngineLoop.StepUntil(() => tomato == null, 200));
 		Assert.Null(Player.Me.ActiveMovable);
+	}
+
+	[Fact]
+	public void ALockedRecipeIsBoughtInTheCookbookOnceTheCookingPointsPayItsShippedCost()
+	{
+		CareerScene.Play();
+		Recipe friedPotatoes = RecipesManager.Me.GetRecipeTemplate(950);
+		Assert.Contains(friedPotatoes, RecipesManager.Me.lockedRecipes);
+		BuyRecipeButton buy = CareerScene.Make<BuyRecipeButton>("Buy", ("recipe", friedPotatoes));
+		PlayerStats.Me.AddCookingPoints(15);
+
+		buy.Buy();
+		Assert.Contains(friedPotatoes, RecipesManager.Me.lockedRecipes);
+
+		PlayerStats.Me.AddCookingPoints(10);
+		buy.Buy();
+		Assert.Contains(friedPotatoes, RecipesManager.Me.knownRecipes);
+		Assert.DoesNotContain(friedPotatoes, RecipesManager.Me.lockedRecipes);
+		Assert.Equal(5, PlayerStats.Me.cookingPoints);
 	}
 }
