@@ -31,6 +31,24 @@ public class CareerKitchenJobsTests
 	}
 
 	[Fact]
+	public void APanInHandClickedOnTheBinIsEmptiedIntoItAndStaysInHand()
+	{
+		CareerScene.Play();
+		TrashSpawnPoint bin = Bin();
+		Container pan = Career2CheckoutTests.Utensil(101, new Vector3(0f, 0.06f, 0f));
+		ProductPart chicken = Career2CheckoutTests.Part(3, new Vector3(2f, 0f, 0f));
+		Career2CheckoutTests.Put(pan, chicken);
+		Assert.True(ActionsManager.Me.Pick(pan));
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)pan && !pan.IsMoving, 200));
+
+		bin.OnLeftClick();
+
+		Assert.True(EngineLoop.StepUntil(() => chicken == null, 300));
+		Assert.Empty(pan.Parts);
+		Assert.Same(pan, Player.Me.ActiveMovable);
+	}
+
+	[Fact]
 	public void ALockedRecipeIsBoughtInTheCookbookOnceTheCookingPointsPayItsShippedCost()
 	{
 		CareerScene.Play();
