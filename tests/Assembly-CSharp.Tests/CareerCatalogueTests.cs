@@ -15,7 +15,7 @@ public class CareerCatalogueTests
 		Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7, 9000 }, common.Products.AllProducts.Select(p => p.id).OrderBy(id => id));
 		Assert.Contains(common.Products.AllProducts, p => p.type == ProductType.Liquid);
 		Assert.Contains(common.Products.AllProducts, p => p.type == ProductType.Spice);
-		Assert.Equal(4, common.Recipes.GetRecipesByContentID("base").Count);
+		Assert.Equal(5, common.Recipes.GetRecipesByContentID("base").Count);
 		Assert.Equal(2f, common.Prices.GetPrice(1, AssetBundleType.PRODUCTS));
 		Assert.NotNull(Game.AssetBundles.LoadAsset<GameObject>(AssetBundleType.PRODUCTS, "1").GetComponent<Product>());
 		Assert.NotNull(Game.AssetBundles.LoadAsset<GameObject>(AssetBundleType.PARTS, "1").GetComponent<ProductPart>());

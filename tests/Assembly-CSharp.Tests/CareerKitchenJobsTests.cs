@@ -1,3 +1,4 @@
+using System.Linq;
 using CS.GUI.ScreenUI;
 using UnityEngine;
 using WI;
@@ -65,5 +66,24 @@ public class CareerKitchenJobsTests
 		Assert.Contains(friedPotatoes, RecipesManager.Me.knownRecipes);
 		Assert.DoesNotContain(friedPotatoes, RecipesManager.Me.lockedRecipes);
 		Assert.Equal(5, PlayerStats.Me.cookingPoints);
+	}
+
+	[Fact]
+	public void AKnownRecipeIsUpgradedInTheCookbookAndItsRunningOrderBecomesTheUpgrade()
+	{
+		CareerScene.Play();
+		Recipe chickenWithTomato = RecipesManager.Me.GetRecipeTemplate(1);
+		RecipesManager.Me.StartRecipe(chickenWithTomato, -1, false);
+		BuyRecipeButton upgrade = CareerScene.Make<BuyRecipeButton>("Upgrade", ("recipe", chickenWithTomato));
+		PlayerStats.Me.AddCookingPoints(30);
+
+		upgrade.Upgrade();
+
+		Assert.Contains(chickenWithTomato, RecipesManager.Me.upgradedRecipes);
+		Assert.Contains(952, RecipesManager.Me.knownRecipes.Select(r => r.ID));
+		Assert.DoesNotContain(chickenWithTomato, RecipesManager.Me.knownRecipes);
+		Assert.Equal(0, PlayerStats.Me.cookingPoints);
+		Assert.Equal(new[] { 952 }, RecipesManager.Me.currentRecipes.Select(r => r.ID));
+		Assert.Equal(55f, RecipesManager.Me.currentRecipes[0].Profit);
 	}
 }
