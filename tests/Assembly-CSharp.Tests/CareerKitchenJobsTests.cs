@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using CS.GUI.ScreenUI;
 using UnityEngine;
@@ -85,5 +86,20 @@ public class CareerKitchenJobsTests
 		Assert.Equal(0, PlayerStats.Me.cookingPoints);
 		Assert.Equal(new[] { 952 }, RecipesManager.Me.currentRecipes.Select(r => r.ID));
 		Assert.Equal(55f, RecipesManager.Me.currentRecipes[0].Profit);
+	}
+
+	[Fact]
+	public void TheDaysMenuPromotesThreeShippedProductsAndOtherOnesTheNextDay()
+	{
+		CareerScene.Play();
+		RecipeMenu.MenuItemsManager menu = Game.CurrentClassicGameService.MenuService.MenuItemsManager;
+		int minimum = Game.Configurations.MenuSelectionSettings.MinAvailablePromotedProducts;
+
+		List<int> today = menu.DrawRandomPromotedProducts(minimum);
+		List<int> tomorrow = menu.DrawRandomPromotedProducts(minimum);
+
+		Assert.Equal(3, today.Distinct().Count());
+		Assert.All(today.Concat(tomorrow), id => Assert.NotNull(ProductsManager.Me.GetProductGroup(id)));
+		Assert.Empty(today.Intersect(tomorrow));
 	}
 }
