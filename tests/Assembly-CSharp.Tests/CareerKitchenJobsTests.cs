@@ -102,4 +102,25 @@ public class CareerKitchenJobsTests
 		Assert.All(today.Concat(tomorrow), id => Assert.NotNull(ProductsManager.Me.GetProductGroup(id)));
 		Assert.Empty(today.Intersect(tomorrow));
 	}
+
+	[Fact]
+	public void AFameLevelGainedEarnsItsStarMilestoneAndItsTrophyOnceItsResultWindowCloses()
+	{
+		CareerScene.Play();
+		PlayerStats stats = PlayerStats.Me;
+		var finalWindow = new GameObject("Final window");
+		finalWindow.SetActive(false);
+		CS.GUI.GUIKitchen.Me.finalWindow = finalWindow.AddComponent<CS.GUI.GUIFinalWindow>();
+		new GameObject("Fame level").AddComponent<CS.GUI.FameLevelAnimation>();
+
+		// The juror's passed exam raises the fame level; the star shows when its result window closes.
+		stats.ChangeFameLevel(Constants.Me.GetFameLevelInfo(1));
+		Assert.False(stats.CheckMilestone(PlayerStats.Milestones.FirstStarEarned));
+		CS.GUI.GUIKitchen.Me.finalWindow.OnFinalWindowClosing();
+
+		Assert.True(stats.CheckMilestone(PlayerStats.Milestones.FirstStarEarned));
+		Reward trophy = Object.FindObjectOfType<Reward>();
+		Assert.Equal(1, trophy.id);
+		Assert.Equal(Player.Me.HandSpawnPoint.transform.position, trophy.transform.position);
+	}
 }

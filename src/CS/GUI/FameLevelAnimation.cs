@@ -7,7 +7,8 @@ namespace CS.GUI
 {
 	/// <summary>
 	/// Announces a change of fame level: shows the level gained or lost for a while, in real time,
-	/// then hides. A new change restarts it.
+	/// then hides. A new change restarts it. A level gained earns that level's star milestone, its
+	/// experience and its trophy, once.
 	/// </summary>
 	public class FameLevelAnimation : MonoBehaviour
 	{
@@ -48,6 +49,10 @@ namespace CS.GUI
 				StopCoroutine(showing);
 			}
 			showing = StartCoroutine(Show(previousLevel, increased));
+			if (increased)
+			{
+				PlayerStats.Me.CheckFameLevelMilestones();
+			}
 		}
 
 		private IEnumerator Show(int previousLevel, bool increased)
