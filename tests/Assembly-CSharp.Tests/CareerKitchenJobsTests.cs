@@ -123,4 +123,19 @@ public class CareerKitchenJobsTests
 		Assert.Equal(1, trophy.id);
 		Assert.Equal(Player.Me.HandSpawnPoint.transform.position, trophy.transform.position);
 	}
+
+	[Fact]
+	public void ADayWhoseExperienceReachesTheNextLevelEarnsAPerkToChooseAndSkillPoints()
+	{
+		CareerScene.Play();
+		PlayerStats stats = PlayerStats.Me;
+		int skillPoints = SkillSystem.Me.SkillPoints;
+		stats.AddExperience(1000, PlayerStats.ExperienceType.Dish_Stars);
+
+		stats.NextDay();
+
+		Assert.Equal(1, stats.expLevel);
+		Assert.Equal(1, SkillSystem.Me.PerkPoints);
+		Assert.Equal(skillPoints + SkillSystem.Me.SkillPointsRewardOnSkip, SkillSystem.Me.SkillPoints);
+	}
 }
