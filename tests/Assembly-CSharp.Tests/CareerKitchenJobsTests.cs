@@ -125,11 +125,12 @@ public class CareerKitchenJobsTests
 	}
 
 	[Fact]
-	public void ADayWhoseExperienceReachesTheNextLevelEarnsAPerkToChooseAndSkillPoints()
+	public void ADayWhoseExperienceReachesTheNextLevelEarnsAPerkToChooseSkillPointsAndItsDecoration()
 	{
 		CareerScene.Play();
 		PlayerStats stats = PlayerStats.Me;
 		int skillPoints = SkillSystem.Me.SkillPoints;
+		Assert.False(DecorationManager.Me.IsDecorationUnlocked(302));
 		stats.AddExperience(1000, PlayerStats.ExperienceType.Dish_Stars);
 
 		stats.NextDay();
@@ -137,5 +138,7 @@ public class CareerKitchenJobsTests
 		Assert.Equal(1, stats.expLevel);
 		Assert.Equal(1, SkillSystem.Me.PerkPoints);
 		Assert.Equal(skillPoints + SkillSystem.Me.SkillPointsRewardOnSkip, SkillSystem.Me.SkillPoints);
+		Assert.True(DecorationManager.Me.IsDecorationUnlocked(302));
+		Assert.False(DecorationManager.Me.IsDecorationUnlocked(303));
 	}
 }
