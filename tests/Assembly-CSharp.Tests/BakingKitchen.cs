@@ -3,7 +3,15 @@ using System.Collections.Generic;
 using System.Reflection;
 using BC.GamingPlatforms;
 using Baking;
+using Baking.GUI.PhoneUI;
+using Baking.GUI.PhoneUI.CookBay;
+using Baking.GUI.PhoneUI.PastryExpress;
+using Baking.Interactions;
+using CS.GUI;
+using CS.InteractableDoor;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -214,6 +222,83 @@ internal static class BakingKitchen
 		return stand;
 	}
 
+	/// <summary>
+	/// The kitchen's phone (its event system, canvas and animator) with the Pastry Express app and
+	/// its orders view, whose tabs (pending, ongoing, archived) stand on the ongoing orders.
+	/// </summary>
+	public static PhoneController Phone()
+	{
+		new GameObject("EventSystem").AddComponent<EventSystem>();
+		Inactive("Phone", out GameObject phone).AddComponent<Canvas>();
+		phone.AddComponent<CanvasGroup>();
+		phone.AddComponent<GraphicRaycaster>();
+		PhoneController controller = phone.AddComponent<PhoneController>();
+		Inactive("Templates", out GameObject templates).transform.SetParent(phone.transform);
+		MobileAppButton button = UI<MobileAppButton>("App button", templates);
+		button.button = button.gameObject.AddComponent<Button>();
+		Set(button, "image", button.gameObject.AddComponent<Image>());
+		Set(button, "notification", UI<RectTransform>("Badge", button.gameObject).gameObject);
+		Set(button, "notificationsValue", UI<Text>("Count", button.gameObject));
+		Set(controller, "appButtonPrefab", button);
+		Set(controller, "contentParent", UI<RectTransform>("Apps", phone));
+		Set(controller, "allAppButtons", new List<MobileAppButton>());
+		Set(controller, "phoneAnimator", phone.AddComponent<Animator>());
+		Set(controller, "arrowFillMask", UI<Image>("Arrow", phone));
+		WorldSpaceVirtualCursor cursor = UI<WorldSpaceVirtualCursor>("Cursor", phone);
+		Set(cursor, "cursorImageTransform", UI<Image>("Image", cursor.gameObject).transform);
+		Set(controller, "virtualCursor", cursor);
+
+		PastryExpressApp app = UI<PastryExpressApp>("Pastry Express", phone);
+		app.gameObject.AddComponent<CanvasGroup>();
+		var appData = ScriptableObject.CreateInstance<MobileAppData>();
+		appData.nameLocID = "DLC_CC_app_pastry_express";
+		Set(app, "appData", appData);
+		SpecialOrdersView view = UI<SpecialOrdersView>("Orders", app.gameObject);
+		Set(view, "staticContent", UI<RectTransform>("Static", view.gameObject));
+		Set(view, "movableContent", UI<RectTransform>("Content", view.gameObject));
+		var tabs = new List<GUISelectionAnimatorLocker>();
+		foreach (string tab in new[] { "Pending", "Ongoing", "Archived" })
+		{
+			GUISelectionAnimatorLocker locker = UI<Button>(tab, view.gameObject).gameObject.AddComponent<GUISelectionAnimatorLocker>();
+			locker.gameObject.AddComponent<Animator>();
+			tabs.Add(locker);
+		}
+		Inactive("Tabs", out GameObject tabGroup).transform.SetParent(view.transform);
+		Set(tabGroup.AddComponent<GUIButtonGroup>(), "buttons", tabs);
+		tabGroup.GetComponent<GUIButtonGroup>().DefaultElement = tabs[1].GetComponent<Button>();
+		tabGroup.SetActive(true);
+		Set(view, "tabs", tabGroup.GetComponent<GUIButtonGroup>());
+		Set(view, "spawningParent", UI<RectTransform>("List", view.gameObject));
+		Set(view, "ordersPanel", UI<RectTransform>("Orders", view.gameObject).gameObject);
+		Set(view, "noOrdersPanel", UI<RectTransform>("No orders", view.gameObject).gameObject);
+		Set(app, "defaultAppView", view);
+		Set(app, "allAppViews", new List<MobileAppView> { view });
+		Set(controller, "apps", new List<MobileApp> { app });
+		phone.SetActive(true);
+		return controller;
+	}
+
+	/// <summary>
+	/// The kitchen door with its special order interaction.
+	/// </summary>
+	public static InteractableDoorController Door()
+	{
+		Inactive("Door", out GameObject door).AddComponent<BoxCollider>();
+		InteractableDoorController controller = door.AddComponent<InteractableDoorController>();
+		Set(controller, "doorInteractions", new List<DoorInteraction> { door.AddComponent<BakingDoorSpecialOrderInteraction>() });
+		Set(controller, "clickableColliders", new List<Collider>());
+		door.SetActive(true);
+		return controller;
+	}
+
+	private static T UI<T>(string name, GameObject parent) where T : Component
+	{
+		var child = new GameObject(name);
+		child.AddComponent<RectTransform>();
+		child.transform.SetParent(parent.transform);
+		return child.GetComponent<T>() ?? child.AddComponent<T>();
+	}
+
 	private static Type Internal(string name)
 	{
 		return typeof(BakingService).Assembly.GetType("Baking." + name, true);
@@ -256,6 +341,7 @@ internal static class BakingKitchen
 		new GameObject("Events").AddComponent<EventsManager>();
 		new GameObject("Tutorial").AddComponent<BakingSceneTutorialFlow>();
 		new GameObject("Actions").AddComponent<ActionsManager>();
+		new GameObject("Outlines").AddComponent<CustomOutlineManager>();
 		new GameObject("PhotoMode").AddComponent<PhotoModeEffects>();
 		var gui = new GameObject("gui kitchen").AddComponent<CS.GUI.GUIKitchen>();
 		gui.enabled = false;

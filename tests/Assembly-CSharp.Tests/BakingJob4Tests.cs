@@ -1,0 +1,61 @@
+using System;
+using System.Linq;
+using BC.GamingPlatforms;
+using Baking;
+using Baking.GameplayFlow;
+using Baking.GUI.PhoneUI;
+using Baking.GUI.PhoneUI.CookBay;
+using Baking.GUI.PhoneUI.PastryExpress;
+using CS.InteractableDoor;
+using UnityEngine;
+using WI;
+using Xunit;
+
+[Collection("Engine")]
+public class BakingJob4Tests : IDisposable
+{
+	public void Dispose()
+	{
+		EngineLoop.FrameTime = 1f / 60f;
+		GamingPlatformManager.Reset();
+	}
+
+	[Fact]
+	public void TheCakeHandedOverAtTheDoorOnItsDayPaysTheSpecialOrderAndThePhoneOpensItsPastryExpressOrders()
+	{
+		BakingService baking = BakingKitchen.Enter();
+		PhoneController phone = BakingKitchen.Phone();
+		InteractableDoorController door = BakingKitchen.Door();
+		EngineLoop.FrameTime = 1f;
+		Assert.True(EngineLoop.StepUntil(() => baking.SpecialOrders.FindSpecialOrders(SpecialOrderState.Pending).Count > 0, 1200));
+		IBakingSpecialOrderRead order = baking.SpecialOrders.FindSpecialOrders(SpecialOrderState.Pending).Single();
+		string taste = order.GetOrderRequirements<BakingSpecialOrderHashtagsRequirement>().Single().Hashtags.Single();
+		baking.SpecialOrders.AcceptSpecialOrder(order.OrderUniqueID);
+		BakingKitchen.EndDay();
+		EngineLoop.FrameTime = 1f;
+		Assert.True(EngineLoop.StepUntil(() => baking.SpecialOrders.CurrentCheckoutSpecialOrderRead == order, 2400));
+		EngineLoop.FrameTime = 1f / 60f;
+		Cake cake = BakingKitchen.BakedSponge(taste == "#sweet" ? 2003 : taste == "#chocolate" ? 2006 : 2007);
+		EngineLoop.Step();
+		Assert.Null(door.CurrentAvailableInteraction);
+		Assert.True(ActionsManager.Me.Pick(cake));
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)cake && door.IsAnyInteraction, 600));
+		float bucks = 0f;
+		PlayerStats.Me.OnCashChanged += (delta, type) => bucks += type == PlayerStats.CashType.SPECIALORDERS ? delta : 0f;
+		int perkPoints = baking.PlayerStats.PerkPoints;
+
+		door.OnLeftClick();
+		EngineLoop.Step();
+
+		Assert.True(cake == null);
+		Assert.Null(Player.Me.ActiveMovable);
+		Assert.Null(baking.SpecialOrders.CurrentCheckoutSpecialOrderRead);
+		Assert.Equal(SpecialOrderArchiveState.Completed, order.ArchiveState);
+		Assert.Equal(order.BakeBucksReward, bucks);
+		Assert.Equal(perkPoints + 2, baking.PlayerStats.PerkPoints);
+		Assert.True(baking.SpecialOrders.FindSpecialOrderCheckoutData(order.OrderUniqueID).CakeDelivered);
+		Assert.IsType<PastryExpressApp>(phone.CurrentApp);
+		Assert.IsType<SpecialOrdersView>(phone.CurrentApp.CurrentView);
+		Assert.True(phone.CurrentApp.CurrentView.Active);
+	}
+}
