@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using BC.GamingPlatforms;
 using Baking;
@@ -6,10 +7,13 @@ using Baking.GameplayFlow;
 using Baking.GUI.PhoneUI;
 using Baking.GUI.PhoneUI.CookBay;
 using Baking.GUI.PhoneUI.PastryExpress;
+using Baking.Interactions;
 using CS.InteractableDoor;
+using Parcel;
 using UnityEngine;
 using WI;
 using Xunit;
+using ShopTab = Configuration.PricesConfigurationData.ShopTab;
 
 [Collection("Engine")]
 public class BakingJob4Tests : IDisposable
@@ -57,5 +61,40 @@ public class BakingJob4Tests : IDisposable
 		Assert.IsType<PastryExpressApp>(phone.CurrentApp);
 		Assert.IsType<SpecialOrdersView>(phone.CurrentApp.CurrentView);
 		Assert.True(phone.CurrentApp.CurrentView.Active);
+	}
+
+	[Fact]
+	public void ACookBayParcelTakenInAtTheDoorIsOpenedIntoTheBoughtRoundAndSquareForms()
+	{
+		BakingService baking = BakingKitchen.Enter();
+		InteractableDoorController door = BakingKitchen.Door();
+		foreach (var form in baking.Shop.GetAvailableProducts(ShopTab.Forms))
+		{
+			baking.ShopCart.AddProductToCart(new ParcelElementData(form, 1));
+		}
+		PlayerStats.Me.ChangeCash(50f, PlayerStats.CashType.PROFIT);
+		Assert.True(baking.ShopCart.PayForProductsInCart());
+		EngineLoop.FrameTime = 1f;
+		Assert.True(EngineLoop.StepUntil(() => door.CurrentAvailableInteraction is BakingDoorParcelInteraction, 60));
+		EngineLoop.FrameTime = 1f / 60f;
+
+		door.OnLeftClick();
+		var box = Assert.IsType<ParcelBox>(Player.Me.ActiveMovable);
+		Assert.Empty(baking.Parcels.PendingParcels);
+		var unpacked = new List<IMovable>();
+		ActionsManager.Me.Throw(box);
+		while (box != null)
+		{
+			box.OnLeftClick();
+			unpacked.Add(Player.Me.ActiveMovable);
+			EngineLoop.Step(2);
+			ActionsManager.Me.Throw(Player.Me.ActiveMovable);
+			EngineLoop.Step();
+		}
+
+		Assert.Equal(new[] { 2100, 2101 }, unpacked.Cast<ContainerBakingForm>().Select(form => form.FormID).OrderBy(id => id));
+		ContainerBakingForm round = unpacked.Cast<ContainerBakingForm>().Single(form => form.FormID == 2100);
+		Assert.Equal(8f, round.DoughSlot.FormPortionMaxCount);
+		Assert.Same(round, round.DoughSlot.OwnerContainerBakingForm);
 	}
 }

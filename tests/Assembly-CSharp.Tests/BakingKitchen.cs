@@ -279,13 +279,20 @@ internal static class BakingKitchen
 	}
 
 	/// <summary>
-	/// The kitchen door with its special order interaction.
+	/// The kitchen door with its special order and parcel interactions; the parcel is taken in
+	/// while the player stands in the door's trigger, around the player's place.
 	/// </summary>
 	public static InteractableDoorController Door()
 	{
 		Inactive("Door", out GameObject door).AddComponent<BoxCollider>();
+		var area = new GameObject("Doorstep");
+		area.transform.SetParent(door.transform);
+		area.transform.position = Player.Me.transform.position;
+		area.AddComponent<BoxCollider>().isTrigger = true;
+		BakingDoorParcelInteraction parcels = door.AddComponent<BakingDoorParcelInteraction>();
+		Set(parcels, "playerTrigger", area.AddComponent<PlayerTrigger>());
 		InteractableDoorController controller = door.AddComponent<InteractableDoorController>();
-		Set(controller, "doorInteractions", new List<DoorInteraction> { door.AddComponent<BakingDoorSpecialOrderInteraction>() });
+		Set(controller, "doorInteractions", new List<DoorInteraction> { door.AddComponent<BakingDoorSpecialOrderInteraction>(), parcels });
 		Set(controller, "clickableColliders", new List<Collider>());
 		door.SetActive(true);
 		return controller;
@@ -357,6 +364,7 @@ internal static class BakingKitchen
 		skills.SetActive(true);
 
 		Inactive("Player", out GameObject player).AddComponent<CharacterController>();
+		player.tag = "Player";
 		var hand = new GameObject("Hand");
 		var eyes = new GameObject("Eyes");
 		eyes.transform.SetParent(player.transform);
