@@ -30,7 +30,7 @@ public class BakingJobBakeTests : IDisposable
 		Assert.Equal(new CakeBakeState(InternalBakeState.Underbaked, OuterBakeState.Underbaked), cake.BakeState);
 
 		// The form goes into the oven's chamber; the engine's physics tells its heat sensor.
-		form.transform.position = oven.transform.position;
+		((Component)form.OwnerContainerBakingForm).transform.position = oven.transform.position;
 		EngineLoop.Step(60);
 		Assert.Equal(0f, oven.Temperature);
 		Assert.False(cake.IsBaked());

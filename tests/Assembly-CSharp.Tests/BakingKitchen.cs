@@ -87,26 +87,12 @@ internal static class BakingKitchen
 	}
 
 	/// <summary>
-	/// A baking form of the shipped definitions (the form's slot with its heat sensor), a body
-	/// that physics moves as the game's movables are.
+	/// A shipped baking form (as the shop's parcel gives it) and its dough slot.
 	/// </summary>
 	public static BakingFormDoughSlot Form(int formID)
 	{
-		Inactive("Form " + formID, out GameObject form).AddComponent<Rigidbody>();
-		var spawn = new GameObject("Cake");
-		spawn.transform.SetParent(form.transform);
-		var sensor = new GameObject("Sensor");
-		sensor.transform.SetParent(form.transform);
-		sensor.AddComponent<BoxCollider>().isTrigger = true;
-		BakingFormDoughSlot slot = form.AddComponent<BakingFormDoughSlot>();
-		Set(slot, "cakeSpawnPosition", spawn.transform);
-		Set(slot, "thermalBakingSensor", sensor.AddComponent<BakingThermalSensor>());
-		var input = form.AddComponent<BakingFormDoughSlotInputComponent>();
-		Set(input, "ownerSlot", slot);
-		Set(slot, "inputComponent", input);
-		form.SetActive(true);
-		slot.Init(FormType.Container, formID);
-		return slot;
+		var form = (ContainerBakingForm)Game.KitchenServices.ObjectsFactory.CreateContainer(formID, Vector3.zero, Vector3.one, Quaternion.identity);
+		return form.DoughSlot;
 	}
 
 	/// <summary>
