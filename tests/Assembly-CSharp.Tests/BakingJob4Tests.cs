@@ -97,4 +97,41 @@ public class BakingJob4Tests : IDisposable
 		Assert.Equal(8f, round.DoughSlot.FormPortionMaxCount);
 		Assert.Same(round, round.DoughSlot.OwnerContainerBakingForm);
 	}
+
+	[Fact]
+	public void ThePlayerSetsTheOvensTemperatureAndTimerWithItsKnobsAndItHeatsOnceHeStepsBack()
+	{
+		BakingKitchen.Enter();
+		BakingOvenController oven = BakingKitchen.Oven();
+		EngineLoop.Step();
+
+		oven.TemperatureInteractable.OnLeftClick();
+		Assert.True(EngineLoop.StepUntil(() => oven.ActivaionIsLocked, 10));
+		Press(KeyCode.PageUp);
+		Assert.Equal(180f, oven.TemperatureInteractable.CurrentValue);
+		Assert.Equal(0f, oven.Temperature);
+		Press(KeyCode.Mouse1);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 60));
+		Assert.Equal(0f, oven.Temperature);
+
+		oven.TimerInteractable.OnLeftClick();
+		Assert.True(EngineLoop.StepUntil(() => oven.ActivaionIsLocked, 10));
+		Press(KeyCode.PageUp);
+		Press(KeyCode.PageUp);
+		Assert.Equal(1200f, oven.TimerInteractable.CurrentValue);
+		Press(KeyCode.Mouse1);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 60));
+
+		Assert.Equal(180f, oven.Temperature);
+		EngineLoop.Step(60);
+		Assert.True(oven.TimerInteractable.CurrentValue < 1200f);
+	}
+
+	private static void Press(KeyCode key)
+	{
+		Input.SetKey(key, true);
+		EngineLoop.Step();
+		Input.SetKey(key, false);
+		EngineLoop.Step();
+	}
 }

@@ -54,12 +54,13 @@ internal static class BakingKitchen
 	}
 
 	/// <summary>
-	/// The kitchen's oven: a temperature knob (off, 180 and 220 degrees), a timer and a door, with
-	/// its chamber as a trigger.
+	/// The kitchen's oven: a temperature knob (off, 180 and 220 degrees), a timer (ten minutes a
+	/// step) and a door, with its chamber as a trigger; its knobs set it up in the oven's context.
 	/// </summary>
 	public static BakingOvenController Oven()
 	{
 		Inactive("Oven", out GameObject oven).AddComponent<BoxCollider>().isTrigger = true;
+		oven.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.BakingOven;
 		oven.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
 		var knob = new GameObject("Temperature");
 		knob.transform.SetParent(oven.transform);
@@ -74,14 +75,18 @@ internal static class BakingKitchen
 		Set(timer.AddComponent<CS.Timer.SimpleRotableByInput>(), "rotationAngleByInput", new AnimationCurve());
 		BakingOvenController controller = oven.AddComponent<BakingOvenController>();
 		Set(controller, "temperatureInteractable", knob.AddComponent<BakingOvenTemperatureInteractable>());
+		Set(knob.GetComponent<BakingOvenTemperatureInteractable>(), "contextObjectData", oven.GetComponent<ContextObjectData>());
 		BakingOvenTimerInteractable timerKnob = timer.AddComponent<BakingOvenTimerInteractable>();
 		Set(timerKnob, "objectToRotateOnCounting", timer.transform);
 		Set(timerKnob, "maximumValue", 3600f);
+		Set(timerKnob, "setStep", 600f);
+		Set(timerKnob, "contextObjectData", oven.GetComponent<ContextObjectData>());
 		Set(controller, "timerInteractable", timerKnob);
 		var door = new GameObject("Door");
 		door.transform.SetParent(oven.transform);
 		Set(controller, "door", door.AddComponent<Door>());
 		Set(controller, "ovenRenderer", oven.GetComponent<MeshRenderer>());
+		Set(controller, "hoverSnapPosition", door.transform);
 		oven.SetActive(true);
 		return controller;
 	}
@@ -341,6 +346,27 @@ internal static class BakingKitchen
 		Inactive("Pause", out GameObject pause);
 		gui.pauseMenu = pause.AddComponent<CS.GUI.GUIPauseMenu>();
 		gui.FadeController = new GameObject("Fade").AddComponent<FadeController>();
+		gui.gameObject.AddComponent<RectTransform>();
+		gui.photoMode = UI<GUIPhotoModeBase>("PhotoMode", gui.gameObject);
+		Inactive("Tutorial", out GameObject hints).AddComponent<RectTransform>().SetParent(gui.transform);
+		gui.tutorial = hints.AddComponent<GUITutorial>();
+		Inactive("Hint", out GameObject hint).AddComponent<RectTransform>().SetParent(hints.transform);
+		var hintTemplate = hint.AddComponent<GUIInputTutorial>();
+		Set(hintTemplate, "otherIcons", new List<Image>());
+		Set(hintTemplate, "otherCustomIcons", new List<Image>());
+		Set(hintTemplate, "otherLabels", new List<Text>());
+		Set(gui.tutorial, "inputTutorialPrefab", hintTemplate);
+		Set(gui.tutorial, "gridObject", UI<RectTransform>("Grid", hints).gameObject);
+		hints.SetActive(true);
+		Inactive("HoverWindow", out GameObject hover).AddComponent<RectTransform>().SetParent(gui.transform);
+		gui.hoverWindow = hover.AddComponent<GUIHoverWindow>();
+		Set(gui.hoverWindow, "canvasGroup", hover.AddComponent<CanvasGroup>());
+		var ovenHover = UI<Baking.GUI.Hovers.BakingOvenHover>("Oven", hover);
+		Set(ovenHover, "layoutRoot", ovenHover.GetComponent<RectTransform>());
+		Set(ovenHover, "temperatureLabel", UI<TMPro.TextMeshProUGUI>("Temperature", ovenHover.gameObject));
+		Set(ovenHover, "timeLabel", UI<TMPro.TextMeshProUGUI>("Time", ovenHover.gameObject));
+		Set(gui.hoverWindow, "bakingOvenHover", ovenHover);
+		hover.SetActive(true);
 
 		Inactive("Skills", out GameObject skills).AddComponent<BakingSkillSystem>();
 		skills.AddComponent<QuickSteps>();
