@@ -127,6 +127,27 @@ public class BakingJob4Tests : IDisposable
 		Assert.True(oven.TimerInteractable.CurrentValue < 1200f);
 	}
 
+	[Fact]
+	public void TheDoughDispenserInHandTakesTheSquareMouldClickedOnAndLeavesItsRoundOneThere()
+	{
+		BakingKitchen.Enter();
+		BakingDoughDispenser dispenser = BakingKitchen.DoughDispenser(2100);
+		BakingDoughDispenserAttachment round = dispenser.GetComponentInChildren<BakingDoughDispenserAttachment>();
+		BakingDoughDispenserAttachment square = BakingKitchen.Mould(2101);
+		square.transform.position = new Vector3(0.5f, 0f, 0.5f);
+		Assert.True(ActionsManager.Me.Pick(dispenser));
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)dispenser, 600));
+
+		square.OnLeftClick();
+		Assert.True(EngineLoop.StepUntil(() => ContextStrategyController.Me.IsCurrentContextMode, 10));
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 600));
+
+		Assert.Equal(2101, dispenser.CurrentFormID);
+		Assert.True(square.transform.IsChildOf(dispenser.transform));
+		Assert.False(round.transform.IsChildOf(dispenser.transform));
+		Assert.Same(dispenser, Player.Me.ActiveMovable);
+	}
+
 	private static void Press(KeyCode key)
 	{
 		Input.SetKey(key, true);

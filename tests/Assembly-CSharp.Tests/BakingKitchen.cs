@@ -147,11 +147,14 @@ internal static class BakingKitchen
 	}
 
 	/// <summary>
-	/// The dough dispenser (three litres) with the mould of the given form set on it.
+	/// The dough dispenser (three litres, a tool the player carries) with the mould of the given
+	/// form set on it. Its animator stands in each state that its animations end in.
 	/// </summary>
 	public static BakingDoughDispenser DoughDispenser(int formID)
 	{
-		Inactive("Dough dispenser", out GameObject dispenser);
+		Inactive("Dough dispenser", out GameObject dispenser).AddComponent<BoxCollider>();
+		dispenser.AddComponent<Rigidbody>();
+		dispenser.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.DoughDispenserTool;
 		var parts = new List<Transform>();
 		foreach (string name in new[] { "Attachment", "Dough", "Cake", "Pour" })
 		{
@@ -163,6 +166,8 @@ internal static class BakingKitchen
 		Set(visuals, "targetAnimator", dispenser.AddComponent<Animator>());
 		Set(visuals, "cakeProduceAnimationName", "Produce");
 		Set(visuals, "cakeProduceFinishedAnimationName", "Produce");
+		Set(visuals, "detachAttachmentAnimationName", "Detached");
+		Set(visuals, "attachAttachmentAnimationName", "Attached");
 		BakingDoughDispenser doughDispenser = dispenser.AddComponent<BakingDoughDispenser>();
 		Set(doughDispenser, "maximumVolume", 3000f);
 		Set(doughDispenser, "attachementSpawnPoint", parts[0].gameObject.AddComponent<SpawnPoint>());
@@ -172,13 +177,23 @@ internal static class BakingKitchen
 		Set(doughDispenser, "visualsController", visuals);
 		Set(doughDispenser, "virtualSphereHitValidColliders", new List<Collider>());
 		dispenser.SetActive(true);
-		Inactive("Mould " + formID, out GameObject mould);
+		doughDispenser.SetAttachmentImmediate(Mould(formID));
+		return doughDispenser;
+	}
+
+	/// <summary>
+	/// A mould of the dough dispenser, which gives its cakes the given form.
+	/// </summary>
+	public static BakingDoughDispenserAttachment Mould(int formID)
+	{
+		Inactive("Mould " + formID, out GameObject mould).AddComponent<BoxCollider>();
+		mould.AddComponent<Rigidbody>();
+		mould.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.DoughDispenserAttachment;
 		BakingDoughDispenserAttachment attachment = mould.AddComponent<BakingDoughDispenserAttachment>();
 		Set(attachment, "doughFormID", formID);
 		Set(attachment, "doughFormType", FormType.Container);
 		mould.SetActive(true);
-		doughDispenser.SetAttachmentImmediate(attachment);
-		return doughDispenser;
+		return attachment;
 	}
 
 	/// <summary>
