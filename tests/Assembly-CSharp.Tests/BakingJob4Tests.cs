@@ -64,7 +64,7 @@ public class BakingJob4Tests : IDisposable
 	}
 
 	[Fact]
-	public void ACookBayParcelTakenInAtTheDoorIsOpenedIntoTheBoughtRoundAndSquareForms()
+	public void ACookBayParcelTakenInAtTheDoorIsOpenedIntoTheBoughtFormsAndCookieTray()
 	{
 		BakingService baking = BakingKitchen.Enter();
 		InteractableDoorController door = BakingKitchen.Door();
@@ -92,8 +92,9 @@ public class BakingJob4Tests : IDisposable
 			EngineLoop.Step();
 		}
 
-		Assert.Equal(new[] { 2100, 2101 }, unpacked.Cast<ContainerBakingForm>().Select(form => form.FormID).OrderBy(id => id));
-		ContainerBakingForm round = unpacked.Cast<ContainerBakingForm>().Single(form => form.FormID == 2100);
+		Assert.Equal(new[] { 2100, 2101, 2102 }, unpacked.Cast<IBakingForm>().Select(form => form.FormID).OrderBy(id => id));
+		Assert.IsType<DummyBakingForm>(unpacked.Cast<IBakingForm>().Single(form => form.FormID == 2102));
+		ContainerBakingForm round = unpacked.OfType<ContainerBakingForm>().Single(form => form.FormID == 2100);
 		Assert.Equal(8f, round.DoughSlot.FormPortionMaxCount);
 		Assert.Same(round, round.DoughSlot.OwnerContainerBakingForm);
 	}
@@ -146,6 +147,30 @@ public class BakingJob4Tests : IDisposable
 		Assert.True(square.transform.IsChildOf(dispenser.transform));
 		Assert.False(round.transform.IsChildOf(dispenser.transform));
 		Assert.Same(dispenser, Player.Me.ActiveMovable);
+	}
+
+	[Fact]
+	public void ShortcrustDoughInHandFillsTheShippedCookieTraysSlotsWithCookiesOfAPortionEach()
+	{
+		BakingKitchen.Enter();
+		var tray = (DummyBakingForm)Game.KitchenServices.ObjectsFactory.CreateDummy(2102, new Vector3(0.5f, 0f, 0.5f), Quaternion.identity);
+		EngineLoop.Step();
+		RawDough dough = BakingProductStats.GetBakingProductStats(new Dictionary<int, float> { { 2002, 250f }, { 2004, 150f }, { 2001, 100f } }).KneadDough(Player.Me.MainSpawnPoint);
+		Assert.Same(dough, Player.Me.ActiveMovable);
+
+		for (int i = 0; i < 4; i++)
+		{
+			tray.OnLeftClick();
+		}
+
+		List<Cake> cookies = tray.DoughSlots.Select(slot => slot.CurrentCake).ToList();
+		Assert.Equal(3, cookies.Count(cookie => cookie != null));
+		Assert.All(cookies, cookie => Assert.StartsWith("Cookie", cookie.name));
+		Assert.Equal(new List<int> { 2 }, cookies[0].GetCakeDoughLayersIDs());
+		Assert.Equal(500f - 3 * 36f, dough.MillilitersVolume, 1);
+		Assert.True(Baking.Checkout.BakingCheckoutAnalyzer.IsCookiesOnly(cookies));
+		cookies[0].ModifyBakePoints(180f, cookies[0].BakingParameters.PreferredSecondsTime);
+		Assert.True(cookies[0].IsBaked());
 	}
 
 	private static void Press(KeyCode key)
