@@ -11,6 +11,7 @@ using Baking.Interactions;
 using CS.InteractableDoor;
 using Parcel;
 using UnityEngine;
+using UnityEngine.UI;
 using WI;
 using Xunit;
 using ShopTab = Configuration.PricesConfigurationData.ShopTab;
@@ -25,7 +26,7 @@ public class BakingJob4Tests : IDisposable
 	}
 
 	[Fact]
-	public void TheCakeHandedOverAtTheDoorOnItsDayPaysTheSpecialOrderAndThePhoneOpensItsPastryExpressOrders()
+	public void ASpecialOrderAcceptedInPastryExpressIsPaidForItsCakeHandedOverAtTheDoorOnItsDay()
 	{
 		BakingService baking = BakingKitchen.Enter();
 		PhoneController phone = BakingKitchen.Phone();
@@ -34,7 +35,15 @@ public class BakingJob4Tests : IDisposable
 		Assert.True(EngineLoop.StepUntil(() => baking.SpecialOrders.FindSpecialOrders(SpecialOrderState.Pending).Count > 0, 1200));
 		IBakingSpecialOrderRead order = baking.SpecialOrders.FindSpecialOrders(SpecialOrderState.Pending).Single();
 		string taste = order.GetOrderRequirements<BakingSpecialOrderHashtagsRequirement>().Single().Hashtags.Single();
-		baking.SpecialOrders.AcceptSpecialOrder(order.OrderUniqueID);
+		// The player opens Pastry Express on the phone, turns to its pending orders and accepts it.
+		phone.GetComponentInChildren<MobileAppButton>().button.onClick.Invoke();
+		EngineLoop.Step();
+		phone.CurrentApp.CurrentView.GetComponentsInChildren<Button>()[0].onClick.Invoke();
+		var row = phone.CurrentApp.CurrentView.GetComponentInChildren<SpecialOrderPendingElement>();
+		Assert.Contains(order.BakeBucksReward.ToString(), row.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
+		row.GetComponentsInChildren<Button>()[2].onClick.Invoke();
+		Assert.Equal(SpecialOrderState.Ongoing, order.OrderState);
+		Assert.False(row.gameObject.activeSelf);
 		BakingKitchen.EndDay();
 		EngineLoop.FrameTime = 1f;
 		Assert.True(EngineLoop.StepUntil(() => baking.SpecialOrders.CurrentCheckoutSpecialOrderRead == order, 2400));

@@ -230,7 +230,8 @@ internal static class BakingKitchen
 
 	/// <summary>
 	/// The kitchen's phone (its event system, canvas and animator) with the Pastry Express app and
-	/// its orders view, whose tabs (pending, ongoing, archived) stand on the ongoing orders.
+	/// its orders view, whose tabs (pending, ongoing, archived) stand on the ongoing orders; pending
+	/// orders are listed in rows with accept and reject buttons.
 	/// </summary>
 	public static PhoneController Phone()
 	{
@@ -275,6 +276,19 @@ internal static class BakingKitchen
 		tabGroup.SetActive(true);
 		Set(view, "tabs", tabGroup.GetComponent<GUIButtonGroup>());
 		Set(view, "spawningParent", UI<RectTransform>("List", view.gameObject));
+		SpecialOrderPendingElement row = UI<SpecialOrderPendingElement>("Pending order", templates);
+		foreach (string text in new[] { "rewardValue", "timeText", "timeToAcceptText" })
+		{
+			Set(row, text, UI<TMPro.TextMeshProUGUI>(text, row.gameObject));
+		}
+		Set(row, "deliveryInfoText", UI<AutoLocalizedTextMeshProUGUI>("Delivery", row.gameObject));
+		Set(row, "deliveryInfoWholeText", UI<AutoLocalizedTextMeshProUGUI>("Delivery time", row.gameObject));
+		foreach (string click in new[] { "infoButton", "rejectButton", "acceptButton" })
+		{
+			Set(row, click, UI<Button>(click, row.gameObject));
+		}
+		Set(row, "newInfo", UI<RectTransform>("New", row.gameObject).gameObject);
+		Set(view, "pendingElementPrefab", row);
 		Set(view, "ordersPanel", UI<RectTransform>("Orders", view.gameObject).gameObject);
 		Set(view, "noOrdersPanel", UI<RectTransform>("No orders", view.gameObject).gameObject);
 		Set(app, "defaultAppView", view);
