@@ -35,6 +35,7 @@ public class BakingJob4Tests : IDisposable
 		Assert.True(EngineLoop.StepUntil(() => baking.SpecialOrders.FindSpecialOrders(SpecialOrderState.Pending).Count > 0, 1200));
 		IBakingSpecialOrderRead order = baking.SpecialOrders.FindSpecialOrders(SpecialOrderState.Pending).Single();
 		string taste = order.GetOrderRequirements<BakingSpecialOrderHashtagsRequirement>().Single().Hashtags.Single();
+		Assert.Equal(8, order.GetOrderRequirements<BakingSpecialOrderPortionsRequirement>().Single().MinimumPortionCount);
 		// The player opens Pastry Express on the phone, turns to its pending orders and accepts it.
 		phone.GetComponentInChildren<MobileAppButton>().button.onClick.Invoke();
 		EngineLoop.Step();
@@ -66,7 +67,12 @@ public class BakingJob4Tests : IDisposable
 		Assert.Equal(SpecialOrderArchiveState.Completed, order.ArchiveState);
 		Assert.Equal(order.BakeBucksReward, bucks);
 		Assert.Equal(perkPoints + 2, baking.PlayerStats.PerkPoints);
-		Assert.True(baking.SpecialOrders.FindSpecialOrderCheckoutData(order.OrderUniqueID).CakeDelivered);
+		BakingSpecialOrderCheckoutData rating = baking.SpecialOrders.FindSpecialOrderCheckoutData(order.OrderUniqueID);
+		Assert.True(rating.CakeDelivered);
+		Assert.Empty(rating.FailedRequirements);
+		Assert.True(rating.OrderCakeCustomerScore > 0);
+		Assert.True(rating.OrderReactions.Values.Sum() > 0);
+		Assert.All(rating.OrderReactions, reaction => Assert.Equal(reaction.Value, baking.PlayerStats.GetGatheredReactionsBySourceType(reaction.Key, SocialReactionSource.SpecialOrders)));
 		Assert.IsType<PastryExpressApp>(phone.CurrentApp);
 		Assert.IsType<SpecialOrdersView>(phone.CurrentApp.CurrentView);
 		Assert.True(phone.CurrentApp.CurrentView.Active);
