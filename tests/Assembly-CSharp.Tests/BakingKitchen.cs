@@ -3,7 +3,15 @@ using System.Collections.Generic;
 using System.Reflection;
 using BC.GamingPlatforms;
 using Baking;
+using Baking.GUI.PhoneUI;
+using Baking.GUI.PhoneUI.CookBay;
+using Baking.GUI.PhoneUI.PastryExpress;
+using Baking.Interactions;
+using CS.GUI;
+using CS.InteractableDoor;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -46,12 +54,13 @@ internal static class BakingKitchen
 	}
 
 	/// <summary>
-	/// The kitchen's oven: a temperature knob (off, 180 and 220 degrees), a timer and a door, with
-	/// its chamber as a trigger.
+	/// The kitchen's oven: a temperature knob (off, 180 and 220 degrees), a timer (ten minutes a
+	/// step) and a door, with its chamber as a trigger; its knobs set it up in the oven's context.
 	/// </summary>
 	public static BakingOvenController Oven()
 	{
 		Inactive("Oven", out GameObject oven).AddComponent<BoxCollider>().isTrigger = true;
+		oven.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.BakingOven;
 		oven.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
 		var knob = new GameObject("Temperature");
 		knob.transform.SetParent(oven.transform);
@@ -66,39 +75,29 @@ internal static class BakingKitchen
 		Set(timer.AddComponent<CS.Timer.SimpleRotableByInput>(), "rotationAngleByInput", new AnimationCurve());
 		BakingOvenController controller = oven.AddComponent<BakingOvenController>();
 		Set(controller, "temperatureInteractable", knob.AddComponent<BakingOvenTemperatureInteractable>());
+		Set(knob.GetComponent<BakingOvenTemperatureInteractable>(), "contextObjectData", oven.GetComponent<ContextObjectData>());
 		BakingOvenTimerInteractable timerKnob = timer.AddComponent<BakingOvenTimerInteractable>();
 		Set(timerKnob, "objectToRotateOnCounting", timer.transform);
 		Set(timerKnob, "maximumValue", 3600f);
+		Set(timerKnob, "setStep", 600f);
+		Set(timerKnob, "contextObjectData", oven.GetComponent<ContextObjectData>());
 		Set(controller, "timerInteractable", timerKnob);
 		var door = new GameObject("Door");
 		door.transform.SetParent(oven.transform);
 		Set(controller, "door", door.AddComponent<Door>());
 		Set(controller, "ovenRenderer", oven.GetComponent<MeshRenderer>());
+		Set(controller, "hoverSnapPosition", door.transform);
 		oven.SetActive(true);
 		return controller;
 	}
 
 	/// <summary>
-	/// A baking form of the shipped definitions (the form's slot with its heat sensor), a body
-	/// that physics moves as the game's movables are.
+	/// A shipped baking form (as the shop's parcel gives it) and its dough slot.
 	/// </summary>
 	public static BakingFormDoughSlot Form(int formID)
 	{
-		Inactive("Form " + formID, out GameObject form).AddComponent<Rigidbody>();
-		var spawn = new GameObject("Cake");
-		spawn.transform.SetParent(form.transform);
-		var sensor = new GameObject("Sensor");
-		sensor.transform.SetParent(form.transform);
-		sensor.AddComponent<BoxCollider>().isTrigger = true;
-		BakingFormDoughSlot slot = form.AddComponent<BakingFormDoughSlot>();
-		Set(slot, "cakeSpawnPosition", spawn.transform);
-		Set(slot, "thermalBakingSensor", sensor.AddComponent<BakingThermalSensor>());
-		var input = form.AddComponent<BakingFormDoughSlotInputComponent>();
-		Set(input, "ownerSlot", slot);
-		Set(slot, "inputComponent", input);
-		form.SetActive(true);
-		slot.Init(FormType.Container, formID);
-		return slot;
+		var form = (ContainerBakingForm)Game.KitchenServices.ObjectsFactory.CreateContainer(formID, Vector3.zero, Vector3.one, Quaternion.identity);
+		return form.DoughSlot;
 	}
 
 	/// <summary>
@@ -148,11 +147,14 @@ internal static class BakingKitchen
 	}
 
 	/// <summary>
-	/// The dough dispenser (three litres) with the mould of the given form set on it.
+	/// The dough dispenser (three litres, a tool the player carries) with the mould of the given
+	/// form set on it. Its animator stands in each state that its animations end in.
 	/// </summary>
 	public static BakingDoughDispenser DoughDispenser(int formID)
 	{
-		Inactive("Dough dispenser", out GameObject dispenser);
+		Inactive("Dough dispenser", out GameObject dispenser).AddComponent<BoxCollider>();
+		dispenser.AddComponent<Rigidbody>();
+		dispenser.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.DoughDispenserTool;
 		var parts = new List<Transform>();
 		foreach (string name in new[] { "Attachment", "Dough", "Cake", "Pour" })
 		{
@@ -164,6 +166,8 @@ internal static class BakingKitchen
 		Set(visuals, "targetAnimator", dispenser.AddComponent<Animator>());
 		Set(visuals, "cakeProduceAnimationName", "Produce");
 		Set(visuals, "cakeProduceFinishedAnimationName", "Produce");
+		Set(visuals, "detachAttachmentAnimationName", "Detached");
+		Set(visuals, "attachAttachmentAnimationName", "Attached");
 		BakingDoughDispenser doughDispenser = dispenser.AddComponent<BakingDoughDispenser>();
 		Set(doughDispenser, "maximumVolume", 3000f);
 		Set(doughDispenser, "attachementSpawnPoint", parts[0].gameObject.AddComponent<SpawnPoint>());
@@ -173,13 +177,23 @@ internal static class BakingKitchen
 		Set(doughDispenser, "visualsController", visuals);
 		Set(doughDispenser, "virtualSphereHitValidColliders", new List<Collider>());
 		dispenser.SetActive(true);
-		Inactive("Mould " + formID, out GameObject mould);
+		doughDispenser.SetAttachmentImmediate(Mould(formID));
+		return doughDispenser;
+	}
+
+	/// <summary>
+	/// A mould of the dough dispenser, which gives its cakes the given form.
+	/// </summary>
+	public static BakingDoughDispenserAttachment Mould(int formID)
+	{
+		Inactive("Mould " + formID, out GameObject mould).AddComponent<BoxCollider>();
+		mould.AddComponent<Rigidbody>();
+		mould.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.DoughDispenserAttachment;
 		BakingDoughDispenserAttachment attachment = mould.AddComponent<BakingDoughDispenserAttachment>();
 		Set(attachment, "doughFormID", formID);
 		Set(attachment, "doughFormType", FormType.Container);
 		mould.SetActive(true);
-		doughDispenser.SetAttachmentImmediate(attachment);
-		return doughDispenser;
+		return attachment;
 	}
 
 	/// <summary>
@@ -212,6 +226,104 @@ internal static class BakingKitchen
 			places[i].RegisterMovable(cakes[i]);
 		}
 		return stand;
+	}
+
+	/// <summary>
+	/// The kitchen's phone (its event system, canvas and animator) with the Pastry Express app and
+	/// its orders view, whose tabs (pending, ongoing, archived) stand on the ongoing orders; pending
+	/// orders are listed in rows with accept and reject buttons.
+	/// </summary>
+	public static PhoneController Phone()
+	{
+		new GameObject("EventSystem").AddComponent<EventSystem>();
+		Inactive("Phone", out GameObject phone).AddComponent<Canvas>();
+		phone.AddComponent<CanvasGroup>();
+		phone.AddComponent<GraphicRaycaster>();
+		PhoneController controller = phone.AddComponent<PhoneController>();
+		Inactive("Templates", out GameObject templates).transform.SetParent(phone.transform);
+		MobileAppButton button = UI<MobileAppButton>("App button", templates);
+		button.button = button.gameObject.AddComponent<Button>();
+		Set(button, "image", button.gameObject.AddComponent<Image>());
+		Set(button, "notification", UI<RectTransform>("Badge", button.gameObject).gameObject);
+		Set(button, "notificationsValue", UI<Text>("Count", button.gameObject));
+		Set(controller, "appButtonPrefab", button);
+		Set(controller, "contentParent", UI<RectTransform>("Apps", phone));
+		Set(controller, "allAppButtons", new List<MobileAppButton>());
+		Set(controller, "phoneAnimator", phone.AddComponent<Animator>());
+		Set(controller, "arrowFillMask", UI<Image>("Arrow", phone));
+		WorldSpaceVirtualCursor cursor = UI<WorldSpaceVirtualCursor>("Cursor", phone);
+		Set(cursor, "cursorImageTransform", UI<Image>("Image", cursor.gameObject).transform);
+		Set(controller, "virtualCursor", cursor);
+
+		PastryExpressApp app = UI<PastryExpressApp>("Pastry Express", phone);
+		app.gameObject.AddComponent<CanvasGroup>();
+		var appData = ScriptableObject.CreateInstance<MobileAppData>();
+		appData.nameLocID = "DLC_CC_app_pastry_express";
+		Set(app, "appData", appData);
+		SpecialOrdersView view = UI<SpecialOrdersView>("Orders", app.gameObject);
+		Set(view, "staticContent", UI<RectTransform>("Static", view.gameObject));
+		Set(view, "movableContent", UI<RectTransform>("Content", view.gameObject));
+		var tabs = new List<GUISelectionAnimatorLocker>();
+		foreach (string tab in new[] { "Pending", "Ongoing", "Archived" })
+		{
+			GUISelectionAnimatorLocker locker = UI<Button>(tab, view.gameObject).gameObject.AddComponent<GUISelectionAnimatorLocker>();
+			locker.gameObject.AddComponent<Animator>();
+			tabs.Add(locker);
+		}
+		Inactive("Tabs", out GameObject tabGroup).transform.SetParent(view.transform);
+		Set(tabGroup.AddComponent<GUIButtonGroup>(), "buttons", tabs);
+		tabGroup.GetComponent<GUIButtonGroup>().DefaultElement = tabs[1].GetComponent<Button>();
+		tabGroup.SetActive(true);
+		Set(view, "tabs", tabGroup.GetComponent<GUIButtonGroup>());
+		Set(view, "spawningParent", UI<RectTransform>("List", view.gameObject));
+		SpecialOrderPendingElement row = UI<SpecialOrderPendingElement>("Pending order", templates);
+		foreach (string text in new[] { "rewardValue", "timeText", "timeToAcceptText" })
+		{
+			Set(row, text, UI<TMPro.TextMeshProUGUI>(text, row.gameObject));
+		}
+		Set(row, "deliveryInfoText", UI<AutoLocalizedTextMeshProUGUI>("Delivery", row.gameObject));
+		Set(row, "deliveryInfoWholeText", UI<AutoLocalizedTextMeshProUGUI>("Delivery time", row.gameObject));
+		foreach (string click in new[] { "infoButton", "rejectButton", "acceptButton" })
+		{
+			Set(row, click, UI<Button>(click, row.gameObject));
+		}
+		Set(row, "newInfo", UI<RectTransform>("New", row.gameObject).gameObject);
+		Set(view, "pendingElementPrefab", row);
+		Set(view, "ordersPanel", UI<RectTransform>("Orders", view.gameObject).gameObject);
+		Set(view, "noOrdersPanel", UI<RectTransform>("No orders", view.gameObject).gameObject);
+		Set(app, "defaultAppView", view);
+		Set(app, "allAppViews", new List<MobileAppView> { view });
+		Set(controller, "apps", new List<MobileApp> { app });
+		phone.SetActive(true);
+		return controller;
+	}
+
+	/// <summary>
+	/// The kitchen door with its special order and parcel interactions; the parcel is taken in
+	/// while the player stands in the door's trigger, around the player's place.
+	/// </summary>
+	public static InteractableDoorController Door()
+	{
+		Inactive("Door", out GameObject door).AddComponent<BoxCollider>();
+		var area = new GameObject("Doorstep");
+		area.transform.SetParent(door.transform);
+		area.transform.position = Player.Me.transform.position;
+		area.AddComponent<BoxCollider>().isTrigger = true;
+		BakingDoorParcelInteraction parcels = door.AddComponent<BakingDoorParcelInteraction>();
+		Set(parcels, "playerTrigger", area.AddComponent<PlayerTrigger>());
+		InteractableDoorController controller = door.AddComponent<InteractableDoorController>();
+		Set(controller, "doorInteractions", new List<DoorInteraction> { door.AddComponent<BakingDoorSpecialOrderInteraction>(), parcels });
+		Set(controller, "clickableColliders", new List<Collider>());
+		door.SetActive(true);
+		return controller;
+	}
+
+	private static T UI<T>(string name, GameObject parent) where T : Component
+	{
+		var child = new GameObject(name);
+		child.AddComponent<RectTransform>();
+		child.transform.SetParent(parent.transform);
+		return child.GetComponent<T>() ?? child.AddComponent<T>();
 	}
 
 	private static Type Internal(string name)
@@ -256,12 +368,34 @@ internal static class BakingKitchen
 		new GameObject("Events").AddComponent<EventsManager>();
 		new GameObject("Tutorial").AddComponent<BakingSceneTutorialFlow>();
 		new GameObject("Actions").AddComponent<ActionsManager>();
+		new GameObject("Outlines").AddComponent<CustomOutlineManager>();
 		new GameObject("PhotoMode").AddComponent<PhotoModeEffects>();
 		var gui = new GameObject("gui kitchen").AddComponent<CS.GUI.GUIKitchen>();
 		gui.enabled = false;
 		Inactive("Pause", out GameObject pause);
 		gui.pauseMenu = pause.AddComponent<CS.GUI.GUIPauseMenu>();
 		gui.FadeController = new GameObject("Fade").AddComponent<FadeController>();
+		gui.gameObject.AddComponent<RectTransform>();
+		gui.photoMode = UI<GUIPhotoModeBase>("PhotoMode", gui.gameObject);
+		Inactive("Tutorial", out GameObject hints).AddComponent<RectTransform>().SetParent(gui.transform);
+		gui.tutorial = hints.AddComponent<GUITutorial>();
+		Inactive("Hint", out GameObject hint).AddComponent<RectTransform>().SetParent(hints.transform);
+		var hintTemplate = hint.AddComponent<GUIInputTutorial>();
+		Set(hintTemplate, "otherIcons", new List<Image>());
+		Set(hintTemplate, "otherCustomIcons", new List<Image>());
+		Set(hintTemplate, "otherLabels", new List<Text>());
+		Set(gui.tutorial, "inputTutorialPrefab", hintTemplate);
+		Set(gui.tutorial, "gridObject", UI<RectTransform>("Grid", hints).gameObject);
+		hints.SetActive(true);
+		Inactive("HoverWindow", out GameObject hover).AddComponent<RectTransform>().SetParent(gui.transform);
+		gui.hoverWindow = hover.AddComponent<GUIHoverWindow>();
+		Set(gui.hoverWindow, "canvasGroup", hover.AddComponent<CanvasGroup>());
+		var ovenHover = UI<Baking.GUI.Hovers.BakingOvenHover>("Oven", hover);
+		Set(ovenHover, "layoutRoot", ovenHover.GetComponent<RectTransform>());
+		Set(ovenHover, "temperatureLabel", UI<TMPro.TextMeshProUGUI>("Temperature", ovenHover.gameObject));
+		Set(ovenHover, "timeLabel", UI<TMPro.TextMeshProUGUI>("Time", ovenHover.gameObject));
+		Set(gui.hoverWindow, "bakingOvenHover", ovenHover);
+		hover.SetActive(true);
 
 		Inactive("Skills", out GameObject skills).AddComponent<BakingSkillSystem>();
 		skills.AddComponent<QuickSteps>();
@@ -271,6 +405,7 @@ internal static class BakingKitchen
 		skills.SetActive(true);
 
 		Inactive("Player", out GameObject player).AddComponent<CharacterController>();
+		player.tag = "Player";
 		var hand = new GameObject("Hand");
 		var eyes = new GameObject("Eyes");
 		eyes.transform.SetParent(player.transform);
