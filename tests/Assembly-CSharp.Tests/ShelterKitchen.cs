@@ -11,7 +11,7 @@ using Xunit;
 /// </summary>
 internal static class ShelterKitchen
 {
-	public static Shelter.ShelterService Start(bool tutorial = false)
+	public static Shelter.ShelterService Start(bool tutorial = false, bool sandbox = false)
 	{
 		GamingPlatformManager.Reset();
 		GamingPlatformManager.InAppPurchases.SetDlcOwnedForTests(DLCService.SHELTER_DLC_NAME, true);
@@ -31,7 +31,14 @@ internal static class ShelterKitchen
 		Set(musicManager, "menuMusic", managers.AddComponent<AudioSource>());
 		managers.SetActive(true);
 		UnityEngine.SceneManagement.SceneManager.RegisterSceneBuilder("ShelterKitchen", scene => BuildKitchen());
-		GameManager.Me.StartShelter("ShelterKitchen", tutorial, true);
+		if (sandbox)
+		{
+			GameManager.Me.StartShelterSandbox("ShelterKitchen");
+		}
+		else
+		{
+			GameManager.Me.StartShelter("ShelterKitchen", tutorial, true);
+		}
 		bool dayStarted = false;
 		Game.CurrentShelterGameService.DayFlow.DayStarted += () => dayStarted = true;
 		Assert.True(EngineLoop.StepUntil(() => dayStarted, Program.MaxFrames));
@@ -43,6 +50,7 @@ internal static class ShelterKitchen
 		new GameObject("Hintorial").AddComponent<Hintorial>();
 		new GameObject("ProductsManager").AddComponent<ShelterProductsManager>();
 		new GameObject("RecipesManager").AddComponent<RecipesManager>();
+		new GameObject("Sandbox").AddComponent<SandboxManager>();
 		new GameObject("MutantSpawners").AddComponent<Shelter.Mutants.ShelterMutantSpawnersManager>();
 		new GameObject("Mutants").AddComponent<Shelter.Mutants.ShelterMutantsManager>();
 		Tutorial();
@@ -99,8 +107,16 @@ internal static class ShelterKitchen
 		var skills = new GameObject("Skills");
 		skills.SetActive(false);
 		var skillSystem = skills.AddComponent<ShelterSkillSystem>();
-		skills.AddComponent<QuickSteps>().ID = 4401;
+		var quickSteps = skills.AddComponent<QuickSteps>();
+		quickSteps.ID = 4401;
 		Set(skillSystem, "perks", new List<BasicPerk>(skills.GetComponents<BasicPerk>()));
+		// The handbook's perk entries (perk and icons), a serialized list of the skill system's own type.
+		System.Type perkData = typeof(ShelterSkillSystem).GetNestedType("PerkShelterData", BindingFlags.NonPublic);
+		var perkEntries = (System.Collections.IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(perkData));
+		object perkEntry = System.Activator.CreateInstance(perkData);
+		Set(perkEntry, "targetPerk", quickSteps);
+		perkEntries.Add(perkEntry);
+		Set(skillSystem, "shelterPerkDataCollection", perkEntries);
 		skills.SetActive(true);
 		PlayerObject();
 		Indoors();
@@ -229,6 +245,23 @@ internal static class ShelterKitchen
 		Set(quests, "headerFader", Part<CanvasGroup>(root));
 		Set(quests, "questsFader", Part<CanvasGroup>(root));
 		Set(quests, "resetSpeed", 4f);
+		// The toasts at the top of the screen, with the toast template that they clone.
+		var toasts = Part<Shelter.GUI.GUIMainMessageToastsController>(root, "Toasts");
+		toasts.gameObject.AddComponent<RectTransform>();
+		var toastObject = new GameObject("Toast", typeof(RectTransform));
+		toastObject.transform.SetParent(templates.transform);
+		toastObject.AddComponent<UnityEngine.UI.LayoutElement>();
+		var toast = toastObject.AddComponent<GUIMainMessageToast>();
+		Set(toast, "headerText", Part<AutoLocalizedTextMeshProUGUI>(toastObject, "Header"));
+		var toastLabel = Part<AutoLocalizedTextMeshProUGUI>(toastObject, "Label");
+		Set(toast, "labelText", toastLabel);
+		Set(toast, "labelTextGameObject", toastLabel.gameObject);
+		Set(toast, "icons", new List<UnityEngine.UI.Image> { Part<UnityEngine.UI.Image>(toastObject, "Icon") });
+		Set(toast, "panelBackground", toastObject.AddComponent<UnityEngine.UI.Image>());
+		Set(toast, "canvasGroup", toastObject.AddComponent<CanvasGroup>());
+		Set(toast, "placeholder", Part<UnityEngine.UI.LayoutElement>(toastObject, "Placeholder"));
+		Set(toasts, "toast", toast);
+		Set(toasts, "toastsMovementDuration", 0.3f);
 		root.SetActive(true);
 	}
 
