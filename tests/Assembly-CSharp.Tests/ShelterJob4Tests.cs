@@ -1,4 +1,5 @@
 using System.Linq;
+using Parcel;
 using Shelter;
 using LanleTix;
 using WI;
@@ -48,5 +49,40 @@ public class ShelterJob4Tests : System.IDisposable
 		Assert.True(UnityEngine.EngineLoop.StepUntil(() => !shelter.DayFlow.DuringNextDayCoroutine, 6000));
 		Assert.Equal(day + 1, shelter.ShelterTimeManager.CurrentDay);
 		Assert.Equal(ShelterDayPhase.Regular, shelter.ShelterDayFlowManager.CurrentPhase);
+	}
+
+	[Fact]
+	public void AParcelAtTheDoorPutsLimitedProductsInStockAndTheRestInABoxInTheHand()
+	{
+		ShelterService shelter = ShelterKitchen.Start();
+		var chute = ShelterKitchen.ParcelChute();
+		var door = chute.GetComponent<CS.InteractableDoor.InteractableDoorController>();
+		// Potatoes are kept on a stock shelf (two there from a harvest); beans are not.
+		shelter.LimitedProductManager.Add(4001, 2);
+		var prices = Game.Configurations.Common.Prices;
+		shelter.Trade.AddBoughtItem(prices.GetPriceData(4001, AssetBundleType.PRODUCTS), 3);
+		shelter.Trade.AddBoughtItem(prices.GetPriceData(4003, AssetBundleType.PRODUCTS), 2);
+		ParcelData parcel = shelter.Trade.ConvertBoughtItemsIntoParcel();
+		UnityEngine.EngineLoop.Step(2);
+		Assert.False(door.IsAnyInteraction);
+
+		shelter.ShelterTimeManager.UpdateDayTime(parcel.DeliveryDuration);
+		Assert.Equal(ParcelState.Pending, parcel.ParcelState);
+		Assert.Equal("shelter_toast_parcelReady", TemporalSingleton<Shelter.GUI.GUIMainMessageToastsController>.Me
+			.GetComponentInChildren<AutoLocalizedTextMeshProUGUI>().text);
+		UnityEngine.EngineLoop.Step(2);
+		Assert.Same(chute, door.CurrentAvailableInteraction);
+		door.OnLeftClick();
+		Assert.True(UnityEngine.EngineLoop.StepUntil(() => Player.Me.ActiveMovable != null, 600));
+
+		Assert.Equal(ParcelState.Received, parcel.ParcelState);
+		Assert.True(shelter.LimitedProductManager.TryGetProductCount(4001, out int potatoes));
+		Assert.Equal(5, potatoes);
+		var box = Assert.IsType<ParcelBox>(Player.Me.ActiveMovable);
+		ParcelElementData beans = Assert.Single(box.ItemsInParcel);
+		Assert.Equal(4003, beans.PriceData.Id);
+		Assert.Equal(2, beans.Quantity);
+		UnityEngine.EngineLoop.Step(1);
+		Assert.False(door.IsAnyInteraction);
 	}
 }

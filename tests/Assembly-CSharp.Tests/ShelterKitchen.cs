@@ -348,6 +348,34 @@ internal static class ShelterKitchen
 		return list;
 	}
 
+	/// <summary>
+	/// The door's parcel chute, with the trigger around the player's place by the door.
+	/// </summary>
+	internal static Shelter.InteractableDoor.ShelterDoorParcelInteraction ParcelChute()
+	{
+		var root = new GameObject("Door");
+		root.SetActive(false);
+		var chute = root.AddComponent<Shelter.InteractableDoor.ShelterDoorParcelInteraction>();
+		var diode = Part<MeshRenderer>(root, "Diode");
+		diode.sharedMaterial = new Material(Shader.Find("Standard"));
+		Set(chute, "diode", diode);
+		Set(chute, "timeTillParcelText", Part<TMPro.TextMeshPro>(root, "Timer"));
+		Set(chute, "chuteRotatedTransform", Part<Transform>(root, "Chute"));
+		Set(chute, "targetRotation", new Vector3(-60f, 0f, 0f));
+		Set(chute, "rotationDuration", 0.3f);
+		Set(chute, "blinkingOscillationTime", 1f);
+		var trigger = Part<BoxCollider>(root, "PlayerTrigger");
+		trigger.isTrigger = true;
+		trigger.size = new Vector3(4f, 4f, 4f);
+		trigger.transform.position = Player.Me.transform.position;
+		Set(chute, "playerTrigger", trigger.gameObject.AddComponent<PlayerTrigger>());
+		var door = root.AddComponent<CS.InteractableDoor.InteractableDoorController>();
+		Set(door, "doorInteractions", new List<CS.InteractableDoor.DoorInteraction> { chute });
+		Set(door, "clickableColliders", new List<Collider>());
+		root.SetActive(true);
+		return chute;
+	}
+
 	private static void PlantPotObject(int id)
 	{
 		var root = new GameObject("PlantPot" + id);
@@ -377,7 +405,7 @@ internal static class ShelterKitchen
 
 	private static void PlayerObject()
 	{
-		var root = new GameObject("Player");
+		var root = new GameObject("Player") { tag = "Player" };
 		root.SetActive(false);
 		root.AddComponent<CharacterController>();
 		var hand = new GameObject("Hand");
