@@ -1,6 +1,7 @@
 using System.Linq;
 using Parcel;
 using Shelter;
+using Shelter.GUI.CaravanTrade;
 using LanleTix;
 using WI;
 using Xunit;
@@ -52,7 +53,7 @@ public class ShelterJob4Tests : System.IDisposable
 	}
 
 	[Fact]
-	public void AParcelAtTheDoorPutsLimitedProductsInStockAndTheRestInABoxInTheHand()
+	public void AParcelAtTheDoorPutsAmmoBoostersAndLimitedProductsInStockAndTheRestInABoxInTheHand()
 	{
 		ShelterService shelter = ShelterKitchen.Start();
 		var chute = ShelterKitchen.ParcelChute();
@@ -62,11 +63,16 @@ public class ShelterJob4Tests : System.IDisposable
 		var prices = Game.Configurations.Common.Prices;
 		shelter.Trade.AddBoughtItem(prices.GetPriceData(4001, AssetBundleType.PRODUCTS), 3);
 		shelter.Trade.AddBoughtItem(prices.GetPriceData(4003, AssetBundleType.PRODUCTS), 2);
+		// Rifle ammo and the C60 booster are kept as counts, not as things.
+		shelter.Trade.AddBoughtItem(prices.GetPriceData(4520, AssetBundleType.VIRTUAL), 10);
+		shelter.Trade.AddBoughtItem(prices.GetPriceData(4521, AssetBundleType.VIRTUAL), 2);
+		int boosters = shelter.Farm.GetBoosterCount(Booster.Types.C60);
 		ParcelData parcel = shelter.Trade.ConvertBoughtItemsIntoParcel();
 		UnityEngine.EngineLoop.Step(2);
 		Assert.False(door.IsAnyInteraction);
 
 		shelter.ShelterTimeManager.UpdateDayTime(parcel.DeliveryDuration);
+		shelter.ShelterTimeManager.UpdateDayTime(1f);
 		Assert.Equal(ParcelState.Pending, parcel.ParcelState);
 		Assert.Equal("shelter_toast_parcelReady", TemporalSingleton<Shelter.GUI.GUIMainMessageToastsController>.Me
 			.GetComponentInChildren<AutoLocalizedTextMeshProUGUI>().text);
@@ -78,11 +84,63 @@ public class ShelterJob4Tests : System.IDisposable
 		Assert.Equal(ParcelState.Received, parcel.ParcelState);
 		Assert.True(shelter.LimitedProductManager.TryGetProductCount(4001, out int potatoes));
 		Assert.Equal(5, potatoes);
+		Assert.Equal(10, shelter.WeaponManager.CurrentAvailableAmmo(WeaponManager.WeaponType.Rifle));
+		Assert.Equal(boosters + 2, shelter.Farm.GetBoosterCount(Booster.Types.C60));
 		var box = Assert.IsType<ParcelBox>(Player.Me.ActiveMovable);
 		ParcelElementData beans = Assert.Single(box.ItemsInParcel);
 		Assert.Equal(4003, beans.PriceData.Id);
 		Assert.Equal(2, beans.Quantity);
 		UnityEngine.EngineLoop.Step(1);
 		Assert.False(door.IsAnyInteraction);
+	}
+
+	[Fact]
+	public void TheRadioOrdersAnExpressParcelPaidAtOnceAndNoSecondOneUntilItIsTaken()
+	{
+		ShelterService shelter = ShelterKitchen.Start();
+		Shelter.GUI.GUIFastDelivery window = ShelterKitchen.FastDeliveryWindow();
+		var radio = new UnityEngine.GameObject("Radio").AddComponent<FastDeliveryRadio>();
+
+		radio.OnLeftClick();
+		Assert.True(window.IsActive);
+		// Carrots, 2 a piece: the first press selects the row, the second asks how many.
+		GUICaravanTradeListElement carrots = window.GetComponentsInChildren<GUICaravanTradeListElement>()
+			.Single(row => row.Data is GUICaravanTradeListElementWithPriceData offer && offer.PriceData.Id == 4002);
+		carrots.Button.onClick.Invoke();
+		carrots.Button.onClick.Invoke();
+		UnityEngine.Transform popup = window.transform.Find("QuantityPopup");
+		popup.Find("increaseValueButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		popup.Find("increaseValueButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		popup.Find("acceptButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		// Ten rifle rounds, 2 a round, from the tab of the rest.
+		window.transform.Find("MiscTab").GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+		GUICaravanTradeListElement ammo = window.GetComponentsInChildren<GUICaravanTradeListElement>()
+			.Single(row => row.Data is GUICaravanTradeListElementWithPriceData offer && offer.PriceData.Id == 4520);
+		ammo.Button.onClick.Invoke();
+		ammo.Button.onClick.Invoke();
+		for (int i = 0; i < 9; i++)
+		{
+			popup.Find("increaseValueButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		}
+		popup.Find("acceptButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		Assert.Equal(26f, window.Cart.TotalValue);
+		window.transform.Find("Order").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		window.transform.Find("ConfirmPopup/Confirm").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+
+		Assert.Equal(274f, PlayerStats.Me.Cash);
+		Assert.Empty(window.Cart.Items);
+		ParcelData parcel = window.ActiveParcel;
+		Assert.Equal(ParcelsManager.SHELTER_FAST_DELIVERY_ID, parcel.SenderId);
+		Assert.Equal(new[] { 3, 10 }, parcel.ItemsInParcel.Select(item => item.Quantity));
+		// 60 s and 10 s for each of the two full batches of five.
+		Assert.Equal(80f, parcel.DeliveryDuration);
+		// While it is on its way the cart takes no order.
+		carrots.Button.onClick.Invoke();
+		carrots.Button.onClick.Invoke();
+		Assert.Empty(window.Cart.Items);
+		shelter.ShelterTimeManager.UpdateDayTime(80f);
+		shelter.ShelterTimeManager.UpdateDayTime(1f);
+		Assert.Equal(ParcelState.Pending, parcel.ParcelState);
+		Assert.Same(parcel, window.ActiveParcel);
 	}
 }

@@ -275,20 +275,7 @@ internal static class ShelterKitchen
 		var root = new GameObject("CaravanTradeWindow", typeof(RectTransform));
 		root.SetActive(false);
 		var window = root.AddComponent<Shelter.GUI.CaravanTrade.GUICaravanTradeWindow>();
-		var popup = Part<Shelter.GUI.CaravanTrade.GUICaravanTradeQuantityPopup>(root, "QuantityPopup");
-		Set(popup, "slider", Part<UnityEngine.UI.Slider>(popup.gameObject));
-		foreach (string button in new[] { "cancelButton", "acceptButton", "increaseValueButton", "decreaseValueButton" })
-		{
-			Set(popup, button, Part<UnityEngine.UI.Button>(popup.gameObject, button));
-		}
-		foreach (string text in new[] { "totalValue", "countText", "maxText" })
-		{
-			Set(popup, text, Part<TMPro.TextMeshProUGUI>(popup.gameObject));
-		}
-		Set(popup, "buySellTitle", Part<AutoLocalizedTextMeshProUGUI>(popup.gameObject));
-		Set(popup, "itemName", Part<AutoLocalizedTextMeshProUGUI>(popup.gameObject));
-		Set(popup, "objectsToDisableInSandbox", new List<GameObject>());
-		Set(window, "quantityPopup", popup);
+		Set(window, "quantityPopup", QuantityPopup(root));
 		Set(window, "caravanInventoryList", TradeList(root, "CaravanList"));
 		Set(window, "playerInventoryList", TradeList(root, "PlayerList"));
 		Set(window, "searchInput", Part<TMPro.TMP_InputField>(root, "Search"));
@@ -309,6 +296,71 @@ internal static class ShelterKitchen
 		Set(money, "canvasGroup", money.gameObject.AddComponent<CanvasGroup>());
 		Set(window, "playerMoneyMonitor", money);
 		root.SetActive(true);
+		return window;
+	}
+
+	private static Shelter.GUI.CaravanTrade.GUICaravanTradeQuantityPopup QuantityPopup(GameObject root)
+	{
+		var popup = Part<Shelter.GUI.CaravanTrade.GUICaravanTradeQuantityPopup>(root, "QuantityPopup");
+		Set(popup, "slider", Part<UnityEngine.UI.Slider>(popup.gameObject));
+		foreach (string button in new[] { "cancelButton", "acceptButton", "increaseValueButton", "decreaseValueButton" })
+		{
+			Set(popup, button, Part<UnityEngine.UI.Button>(popup.gameObject, button));
+		}
+		foreach (string text in new[] { "totalValue", "countText", "maxText" })
+		{
+			Set(popup, text, Part<TMPro.TextMeshProUGUI>(popup.gameObject));
+		}
+		Set(popup, "buySellTitle", Part<AutoLocalizedTextMeshProUGUI>(popup.gameObject));
+		Set(popup, "itemName", Part<AutoLocalizedTextMeshProUGUI>(popup.gameObject));
+		Set(popup, "objectsToDisableInSandbox", new List<GameObject>());
+		return popup;
+	}
+
+	/// <summary>
+	/// The radio's express delivery window: tabs of products and of the rest, the offer and cart lists, the
+	/// cart's bar, the quantity and confirmation popups; GUIShelter opens it.
+	/// </summary>
+	internal static Shelter.GUI.GUIFastDelivery FastDeliveryWindow()
+	{
+		var root = new GameObject("FastDelivery", typeof(RectTransform));
+		root.SetActive(false);
+		var window = root.AddComponent<Shelter.GUI.GUIFastDelivery>();
+		Set(window, "quantityPopup", QuantityPopup(root));
+		Set(window, "offerList", TradeList(root, "OfferList"));
+		Set(window, "cartList", TradeList(root, "CartList"));
+		var tabs = new List<Shelter.GUI.GUIFastDeliveryTab>();
+		foreach (var shopTab in new[] { Configuration.PricesConfigurationData.ShopTab.Products, Configuration.PricesConfigurationData.ShopTab.Misc })
+		{
+			var tab = Part<Shelter.GUI.GUIFastDeliveryTab>(root, shopTab + "Tab");
+			Set(tab, "toggle", tab.gameObject.AddComponent<UnityEngine.UI.Toggle>());
+			Set(tab, "tabName", Part<TMPro.TextMeshProUGUI>(tab.gameObject));
+			Set(tab, "hoverIndicator", Part<UnityEngine.UI.Image>(tab.gameObject));
+			Set(tab, "newItemNotification", Part<Transform>(tab.gameObject, "New").gameObject);
+			Set(tab, "shopTab", shopTab);
+			tabs.Add(tab);
+		}
+		Set(window, "tabs", tabs);
+		var cart = Part<Shelter.GUI.GUIFastDeliveryCart>(root, "CartBar");
+		Set(cart, "bottomBarImage", Part<UnityEngine.UI.Image>(cart.gameObject));
+		Set(cart, "timeTillDeliveryText", Part<TMPro.TextMeshProUGUI>(cart.gameObject, "Time"));
+		foreach (string part in new[] { "bottomBarOrderingContent", "bottomBarWaitingContent", "bottomBarReadyContent", "emptyContentPlaceholder", "content" })
+		{
+			Set(cart, part, Part<Transform>(cart.gameObject, part).gameObject);
+		}
+		Set(window, "guiCart", cart);
+		var confirm = Part<Shelter.GUI.GUIFastDeliveryConfirmPopup>(root, "ConfirmPopup");
+		confirm.gameObject.SetActive(false);
+		Set(confirm, "confirmButton", Part<UnityEngine.UI.Button>(confirm.gameObject, "Confirm"));
+		Set(confirm, "cancelButton", Part<UnityEngine.UI.Button>(confirm.gameObject, "Cancel"));
+		Set(confirm, "deliveryTimeText", Part<TMPro.TextMeshProUGUI>(confirm.gameObject, "DeliveryTime"));
+		Set(confirm, "costText", Part<TMPro.TextMeshProUGUI>(confirm.gameObject, "Cost"));
+		Set(window, "confirmPopup", confirm);
+		Set(window, "orderButton", Part<UnityEngine.UI.Button>(root, "Order"));
+		Set(window, "closeButton", Part<UnityEngine.UI.Button>(root, "Close"));
+		root.SetActive(true);
+		root.SetActive(false);
+		Set(Shelter.GUI.GUIShelter.Me, "fastDelivery", window);
 		return window;
 	}
 
