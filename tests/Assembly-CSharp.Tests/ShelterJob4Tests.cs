@@ -143,4 +143,27 @@ public class ShelterJob4Tests : System.IDisposable
 		Assert.Equal(ParcelState.Pending, parcel.ParcelState);
 		Assert.Same(parcel, window.ActiveParcel);
 	}
+
+	[Fact]
+	public void TheTutorialRunsItsPhasesFromCheckpointsToItsEnd()
+	{
+		UnityEngine.PlayerPrefs.DeleteKey(Shelter.Tutorial.ShelterTutorialService.TUTORIAL_COMPLETED_PREF);
+		ShelterService shelter = ShelterKitchen.Start(tutorial: true);
+		Shelter.GUI.GUIShelterPopup welcome = Shelter.GUI.GUIShelter.Me.WelcomePopup;
+		Assert.True(UnityEngine.EngineLoop.StepUntil(() => welcome.IsActive, 600));
+
+		Assert.True(shelter.Tutorial.IsActive);
+		Assert.Equal(1, shelter.Tutorial.CurrentPhaseID);
+		Assert.True(Game.SaveLoadManager.SaveExists("ST_" + shelter.Tutorial.CurrentPlayCount + "_1", "/ST"));
+		welcome.transform.Find("Close").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		Assert.True(UnityEngine.EngineLoop.StepUntil(() => shelter.Tutorial.CurrentPhaseID == 2, 600));
+		UnityEngine.EngineLoop.Step(30);
+		Assert.False(shelter.Tutorial.Completed);
+		Shelter.Farm.PlantPot pot = shelter.Farm.PlantPots.First();
+		pot.PlantPotContainer.AddIngredientsQuantity(new System.Collections.Generic.Dictionary<int, float> { { 4007, 100f } });
+
+		Assert.True(UnityEngine.EngineLoop.StepUntil(() => !shelter.Tutorial.IsActive, 600));
+		Assert.True(shelter.Tutorial.Completed);
+		Assert.Equal(1, UnityEngine.PlayerPrefs.GetInt(Shelter.Tutorial.ShelterTutorialService.TUTORIAL_COMPLETED_PREF));
+	}
 }

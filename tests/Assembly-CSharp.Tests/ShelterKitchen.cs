@@ -240,11 +240,23 @@ internal static class ShelterKitchen
 		Set(welcome, "popupMsg", Part<AutoLocalizedTextMeshProUGUI>(root));
 		Set(welcome, "popupTitleMsg", Part<AutoLocalizedTextMeshProUGUI>(root));
 		Set(welcome, "popupImage", Part<UnityEngine.UI.Image>(root));
+		Set(welcome, "closeButton", Part<UnityEngine.UI.Button>(welcome.gameObject, "Close"));
 		Set(gui, "welcomePopup", welcome);
 		var quests = Part<Shelter.GUI.GUIShelterQuestsPanel>(root, "QuestsPanel");
 		Set(quests, "headerFader", Part<CanvasGroup>(root));
 		Set(quests, "questsFader", Part<CanvasGroup>(root));
 		Set(quests, "resetSpeed", 4f);
+		Set(quests, "fadeSpeed", 4f);
+		Set(quests, "panelFader", quests.gameObject.AddComponent<CanvasGroup>());
+		Set(quests, "panel", Part<RectTransform>(quests.gameObject, "Panel"));
+		Set(quests, "content", Part<RectTransform>(quests.gameObject, "Content"));
+		Set(quests, "scrollRect", Part<UnityEngine.UI.ScrollRect>(quests.gameObject));
+		Set(quests, "scroll", Part<UnityEngine.UI.Scrollbar>(quests.gameObject));
+		Set(quests, "holdButtonImage", Part<UnityEngine.UI.Image>(quests.gameObject));
+		foreach (string place in new[] { "minimizedPresentationRectTransform", "minimizedPresentationVisiblePosition", "minimizedPresentationInvisiblePosition" })
+		{
+			Set(quests, place, Part<RectTransform>(quests.gameObject, place));
+		}
 		// The toasts at the top of the screen, with the toast template that they clone.
 		var toasts = Part<Shelter.GUI.GUIMainMessageToastsController>(root, "Toasts");
 		toasts.gameObject.AddComponent<RectTransform>();
@@ -486,12 +498,31 @@ internal static class ShelterKitchen
 		root.SetActive(false);
 		var tutorial = root.AddComponent<Shelter.Tutorial.ShelterTutorialController>();
 		Set(tutorial, "RecipesToUnlockOnTutorialEnd", new int[0]);
-		Set(tutorial, "tutorialPhasesParentObject", Part<Transform>(root, "Phases").gameObject);
+		var phases = Part<Transform>(root, "Phases").gameObject;
+		Set(tutorial, "tutorialPhasesParentObject", phases);
+		// Two phases: the welcome popup read and closed, then a plant pot watered.
+		var welcome = TutorialStep(phases, 1);
+		Set(welcome.gameObject.AddComponent<Shelter.Tutorial.CSTSShelterShowTutorialWelcomePopup>(), "popupTitle", "shelterTut_1_1_0_popup_title");
+		welcome.gameObject.AddComponent<Shelter.Tutorial.CSQCShelterConditionWelcomePopupClose>();
+		var water = TutorialStep(phases, 2);
+		Set(water.gameObject.AddComponent<Shelter.Tutorial.CSQCShelterConditionPlantsWatered>(), "numberOfPlants", 1);
 		var dayFive = Part<CS.Quests.QuestPhase>(root, "DayFive");
 		Part<CS.Quests.QuestStep>(dayFive.gameObject, "Step");
 		Set(tutorial, "dayFiveMainPhase", dayFive);
 		Set(tutorial, "dayFiveTrackersParent", Part<Transform>(root, "Trackers"));
 		root.SetActive(true);
+	}
+
+	private static CS.Quests.QuestStep TutorialStep(GameObject phases, int id)
+	{
+		var phase = new GameObject("Phase" + id);
+		phase.SetActive(false);
+		phase.transform.SetParent(phases.transform);
+		phase.AddComponent<CS.Quests.QuestPhase>().ID = id;
+		var step = Part<CS.Quests.QuestStep>(phase, "Step");
+		Set(step, "descriptionID", "");
+		Set(step, "nextSteps", new List<CS.Quests.QuestStep>());
+		return step;
 	}
 
 	/// <summary>Sets a serialized field as the scene's inspector would.</summary>
