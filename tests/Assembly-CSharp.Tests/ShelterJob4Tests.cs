@@ -166,4 +166,38 @@ public class ShelterJob4Tests : System.IDisposable
 		Assert.True(shelter.Tutorial.Completed);
 		Assert.Equal(1, UnityEngine.PlayerPrefs.GetInt(Shelter.Tutorial.ShelterTutorialService.TUTORIAL_COMPLETED_PREF));
 	}
+
+	[Fact]
+	public void TheFirstFactionsHuntQuestIsGivenAtTheDaysReviewAndItsTwoRatsEarnItsPerkAndTheNextQuest()
+	{
+		ShelterService shelter = ShelterKitchen.Start();
+		ShelterFaction faction = shelter.FactionsService.CurrentFaction;
+		Shelter.Mutants.MutantSpawnPoint point = UnityEngine.Object.FindObjectsOfType<Shelter.Mutants.MutantSpawnPoint>().First(p => !p.forFlyingMutants);
+		void KillRat()
+		{
+			Shelter.Mutants.Mutant rat = Shelter.Mutants.ShelterMutantSpawnersManager.Me.SpawnMutant(point, Shelter.Mutants.MutantType.MutatedRat);
+			UnityEngine.EngineLoop.Step();
+			rat.GetDamaged(1000f);
+			Assert.False(rat.IsAlive);
+		}
+		Assert.Null(faction.ActiveQuest);
+
+		// The world map of the day's review moves the quests on.
+		FactionQuest hunt = Assert.Single(shelter.FactionsService.ProgressQuests());
+		Assert.Same(hunt, faction.ActiveQuest);
+		Assert.Equal(new[] { "shelter_quest_dialogueBefore_1_1_1" }, hunt.GetStartDialogueLocIds());
+		KillRat();
+		Assert.Empty(shelter.FactionsService.ProgressQuests());
+		KillRat();
+		Assert.True(hunt.AreAllRequirementsComplete());
+		BasicPerk perk = ShelterSkillSystem.Me.GetShelterAvailablePerks().Single();
+		Assert.False(perk.IsUnlock);
+
+		Assert.Equal(2, shelter.FactionsService.ProgressQuests().Count);
+		Assert.Equal(FactionQuestState.Completed, hunt.State);
+		Assert.True(perk.IsUnlock);
+		FactionQuest dishes = faction.ActiveQuest;
+		Assert.Equal(2, dishes.Id);
+		Assert.True(Assert.Single(dishes.Requirements).IsDishRequirement);
+	}
 }
