@@ -53,7 +53,7 @@ public class ShelterJob4Tests : System.IDisposable
 	}
 
 	[Fact]
-	public void AParcelAtTheDoorPutsAmmoBoostersAndLimitedProductsInStockAndTheRestInABoxInTheHand()
+	public void AParcelAtTheDoorPutsAmmoBoostersSeedlingsAndLimitedProductsInStockAndTheRestInABoxInTheHand()
 	{
 		ShelterService shelter = ShelterKitchen.Start();
 		var chute = ShelterKitchen.ParcelChute();
@@ -66,6 +66,14 @@ public class ShelterJob4Tests : System.IDisposable
 		// Rifle ammo and the C60 booster are kept as counts, not as things.
 		shelter.Trade.AddBoughtItem(prices.GetPriceData(4520, AssetBundleType.VIRTUAL), 10);
 		shelter.Trade.AddBoughtItem(prices.GetPriceData(4521, AssetBundleType.VIRTUAL), 2);
+		// Potato seedlings go to their box on the farm.
+		shelter.Trade.AddBoughtItem(prices.GetPriceData(4101, AssetBundleType.DUMMY), 2);
+		var seedlingsObject = new UnityEngine.GameObject("PotatoSeedlings");
+		seedlingsObject.SetActive(false);
+		var seedlings = seedlingsObject.AddComponent<CustomSpawner>();
+		ShelterKitchen.Set(seedlings, "itemID", 4101);
+		ShelterKitchen.Set(seedlings, "useCount", true);
+		seedlingsObject.SetActive(true);
 		int boosters = shelter.Farm.GetBoosterCount(Booster.Types.C60);
 		ParcelData parcel = shelter.Trade.ConvertBoughtItemsIntoParcel();
 		UnityEngine.EngineLoop.Step(2);
@@ -86,6 +94,7 @@ public class ShelterJob4Tests : System.IDisposable
 		Assert.Equal(5, potatoes);
 		Assert.Equal(10, shelter.WeaponManager.CurrentAvailableAmmo(WeaponManager.WeaponType.Rifle));
 		Assert.Equal(boosters + 2, shelter.Farm.GetBoosterCount(Booster.Types.C60));
+		Assert.Equal(2, seedlings.ItemCount);
 		var box = Assert.IsType<ParcelBox>(Player.Me.ActiveMovable);
 		ParcelElementData beans = Assert.Single(box.ItemsInParcel);
 		Assert.Equal(4003, beans.PriceData.Id);
