@@ -209,4 +209,33 @@ public class ShelterJob4Tests : System.IDisposable
 		Assert.Equal(2, dishes.Id);
 		Assert.True(Assert.Single(dishes.Requirements).IsDishRequirement);
 	}
+
+	[Fact]
+	public void TheClockEndsTheDayOnlyWhenThePlayerConfirms()
+	{
+		ShelterService shelter = ShelterKitchen.Start();
+		int day = shelter.ShelterTimeManager.CurrentDay;
+		var clockObject = new UnityEngine.GameObject("Clock");
+		clockObject.SetActive(false);
+		var clock = clockObject.AddComponent<ShelterClock>();
+		ShelterKitchen.Set(clock, "timeDisplay", ShelterKitchen.Part<TMPro.TextMeshPro>(clockObject, "Display"));
+		clockObject.SetActive(true);
+		UnityEngine.EngineLoop.Step(2);
+		UnityEngine.Transform popup = Shelter.GUI.GUIShelter.Me.SmallPopup.transform;
+
+		clock.OnLeftClick();
+		Assert.True(popup.gameObject.activeSelf);
+		popup.Find("Decline").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		UnityEngine.EngineLoop.Step(2);
+		Assert.False(shelter.DayFlow.DuringNextDayCoroutine);
+		clock.OnLeftClick();
+		popup.Find("Accept").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+
+		Assert.True(shelter.DayFlow.DuringNextDayCoroutine);
+		Assert.False(clock.CanEndDay);
+		Assert.True(UnityEngine.EngineLoop.StepUntil(() => !shelter.DayFlow.DuringNextDayCoroutine, 6000));
+		Assert.Equal(day + 1, shelter.ShelterTimeManager.CurrentDay);
+		shelter.ShelterTimeManager.UpdateDayTime(3.5f);
+		Assert.Equal("08:01", clock.GetComponentInChildren<TMPro.TextMeshPro>().text);
+	}
 }

@@ -242,6 +242,11 @@ internal static class ShelterKitchen
 		Set(welcome, "popupImage", Part<UnityEngine.UI.Image>(root));
 		Set(welcome, "closeButton", Part<UnityEngine.UI.Button>(welcome.gameObject, "Close"));
 		Set(gui, "welcomePopup", welcome);
+		var smallPopup = Part<Shelter.GUI.GUIShelterSmallPopup>(root, "SmallPopup");
+		Set(smallPopup, "acceptButton", Part<UnityEngine.UI.Button>(smallPopup.gameObject, "Accept"));
+		Set(smallPopup, "declineButton", Part<UnityEngine.UI.Button>(smallPopup.gameObject, "Decline"));
+		Set(smallPopup, "text", Part<AutoLocalizedTextMeshProUGUI>(smallPopup.gameObject, "Text"));
+		Set(gui, "smallPopup", smallPopup);
 		var quests = Part<Shelter.GUI.GUIShelterQuestsPanel>(root, "QuestsPanel");
 		Set(quests, "headerFader", Part<CanvasGroup>(root));
 		Set(quests, "questsFader", Part<CanvasGroup>(root));
