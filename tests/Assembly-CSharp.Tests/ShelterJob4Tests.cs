@@ -238,4 +238,43 @@ public class ShelterJob4Tests : System.IDisposable
 		shelter.ShelterTimeManager.UpdateDayTime(3.5f);
 		Assert.Equal("08:01", clock.GetComponentInChildren<TMPro.TextMeshPro>().text);
 	}
+
+	[Fact]
+	public void OnlyTheLureOfAnUnlockedMutantIsSoldAndItArrivesInItsBoxToBeTaken()
+	{
+		ShelterService shelter = ShelterKitchen.Start();
+		Shelter.Mutants.ShelterMutantsManager.Me.LoadSavedData(new System.Collections.Generic.Dictionary<Shelter.Mutants.MutantType, bool>
+		{
+			{ Shelter.Mutants.MutantType.MutatedRat, true },
+			{ Shelter.Mutants.MutantType.MutatedArmadillo, false }
+		});
+		var prices = Game.Configurations.Common.Prices;
+		var ratLure = prices.GetPriceData(4301, AssetBundleType.DUMMY);
+		Assert.True(shelter.Trade.IsItemAvailable(ratLure));
+		Assert.False(shelter.Trade.IsItemAvailable(prices.GetPriceData(4302, AssetBundleType.DUMMY)));
+		var luresObject = new UnityEngine.GameObject("RatLures");
+		luresObject.SetActive(false);
+		var lures = luresObject.AddComponent<MutantLureSpawner>();
+		ShelterKitchen.Set(lures, "itemID", 4301);
+		ShelterKitchen.Set(lures, "useCount", true);
+		ShelterKitchen.Set(lures, "startPositionSpawnPoint", ShelterKitchen.Part<SpawnPoint>(luresObject, "Spot"));
+		luresObject.SetActive(true);
+		var door = ShelterKitchen.ParcelChute().GetComponent<CS.InteractableDoor.InteractableDoorController>();
+		shelter.Trade.AddBoughtItem(ratLure, 1);
+		ParcelData parcel = shelter.Trade.ConvertBoughtItemsIntoParcel();
+		shelter.ShelterTimeManager.UpdateDayTime(parcel.DeliveryDuration);
+		shelter.ShelterTimeManager.UpdateDayTime(1f);
+		UnityEngine.EngineLoop.Step(2);
+
+		door.OnLeftClick();
+		Assert.True(UnityEngine.EngineLoop.StepUntil(() => parcel.ParcelState == ParcelState.Received, 600));
+		Assert.Null(Player.Me.ActiveMovable);
+		Assert.Equal(1, lures.ItemCount);
+		lures.OnLeftClick();
+
+		Assert.Equal(0, lures.ItemCount);
+		Assert.True(UnityEngine.EngineLoop.StepUntil(() => Player.Me.ActiveMovable != null, 600));
+		var lure = Assert.IsType<Shelter.Mutants.MutantsLure>(Player.Me.ActiveMovable);
+		Assert.Equal(Shelter.Mutants.MutantType.MutatedRat, lure.MutantToLure);
+	}
 }
