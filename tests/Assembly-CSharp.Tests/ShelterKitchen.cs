@@ -11,7 +11,7 @@ using Xunit;
 /// </summary>
 internal static class ShelterKitchen
 {
-	public static Shelter.ShelterService Start(bool tutorial = false)
+	public static Shelter.ShelterService Start(bool tutorial = false, bool sandbox = false)
 	{
 		GamingPlatformManager.Reset();
 		GamingPlatformManager.InAppPurchases.SetDlcOwnedForTests(DLCService.SHELTER_DLC_NAME, true);
@@ -31,7 +31,14 @@ internal static class ShelterKitchen
 		Set(musicManager, "menuMusic", managers.AddComponent<AudioSource>());
 		managers.SetActive(true);
 		UnityEngine.SceneManagement.SceneManager.RegisterSceneBuilder("ShelterKitchen", scene => BuildKitchen());
-		GameManager.Me.StartShelter("ShelterKitchen", tutorial, true);
+		if (sandbox)
+		{
+			GameManager.Me.StartShelterSandbox("ShelterKitchen");
+		}
+		else
+		{
+			GameManager.Me.StartShelter("ShelterKitchen", tutorial, true);
+		}
 		bool dayStarted = false;
 		Game.CurrentShelterGameService.DayFlow.DayStarted += () => dayStarted = true;
 		Assert.True(EngineLoop.StepUntil(() => dayStarted, Program.MaxFrames));
@@ -43,6 +50,7 @@ internal static class ShelterKitchen
 		new GameObject("Hintorial").AddComponent<Hintorial>();
 		new GameObject("ProductsManager").AddComponent<ShelterProductsManager>();
 		new GameObject("RecipesManager").AddComponent<RecipesManager>();
+		new GameObject("Sandbox").AddComponent<SandboxManager>();
 		new GameObject("MutantSpawners").AddComponent<Shelter.Mutants.ShelterMutantSpawnersManager>();
 		new GameObject("Mutants").AddComponent<Shelter.Mutants.ShelterMutantsManager>();
 		Tutorial();
@@ -99,8 +107,16 @@ internal static class ShelterKitchen
 		var skills = new GameObject("Skills");
 		skills.SetActive(false);
 		var skillSystem = skills.AddComponent<ShelterSkillSystem>();
-		skills.AddComponent<QuickSteps>().ID = 4401;
+		var quickSteps = skills.AddComponent<QuickSteps>();
+		quickSteps.ID = 4401;
 		Set(skillSystem, "perks", new List<BasicPerk>(skills.GetComponents<BasicPerk>()));
+		// The handbook's perk entries (perk and icons), a serialized list of the skill system's own type.
+		System.Type perkData = typeof(ShelterSkillSystem).GetNestedType("PerkShelterData", BindingFlags.NonPublic);
+		var perkEntries = (System.Collections.IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(perkData));
+		object perkEntry = System.Activator.CreateInstance(perkData);
+		Set(perkEntry, "targetPerk", quickSteps);
+		perkEntries.Add(perkEntry);
+		Set(skillSystem, "shelterPerkDataCollection", perkEntries);
 		skills.SetActive(true);
 		PlayerObject();
 		Indoors();
@@ -224,11 +240,45 @@ internal static class ShelterKitchen
 		Set(welcome, "popupMsg", Part<AutoLocalizedTextMeshProUGUI>(root));
 		Set(welcome, "popupTitleMsg", Part<AutoLocalizedTextMeshProUGUI>(root));
 		Set(welcome, "popupImage", Part<UnityEngine.UI.Image>(root));
+		Set(welcome, "closeButton", Part<UnityEngine.UI.Button>(welcome.gameObject, "Close"));
 		Set(gui, "welcomePopup", welcome);
+		var smallPopup = Part<Shelter.GUI.GUIShelterSmallPopup>(root, "SmallPopup");
+		Set(smallPopup, "acceptButton", Part<UnityEngine.UI.Button>(smallPopup.gameObject, "Accept"));
+		Set(smallPopup, "declineButton", Part<UnityEngine.UI.Button>(smallPopup.gameObject, "Decline"));
+		Set(smallPopup, "text", Part<AutoLocalizedTextMeshProUGUI>(smallPopup.gameObject, "Text"));
+		Set(gui, "smallPopup", smallPopup);
 		var quests = Part<Shelter.GUI.GUIShelterQuestsPanel>(root, "QuestsPanel");
 		Set(quests, "headerFader", Part<CanvasGroup>(root));
 		Set(quests, "questsFader", Part<CanvasGroup>(root));
 		Set(quests, "resetSpeed", 4f);
+		Set(quests, "fadeSpeed", 4f);
+		Set(quests, "panelFader", quests.gameObject.AddComponent<CanvasGroup>());
+		Set(quests, "panel", Part<RectTransform>(quests.gameObject, "Panel"));
+		Set(quests, "content", Part<RectTransform>(quests.gameObject, "Content"));
+		Set(quests, "scrollRect", Part<UnityEngine.UI.ScrollRect>(quests.gameObject));
+		Set(quests, "scroll", Part<UnityEngine.UI.Scrollbar>(quests.gameObject));
+		Set(quests, "holdButtonImage", Part<UnityEngine.UI.Image>(quests.gameObject));
+		foreach (string place in new[] { "minimizedPresentationRectTransform", "minimizedPresentationVisiblePosition", "minimizedPresentationInvisiblePosition" })
+		{
+			Set(quests, place, Part<RectTransform>(quests.gameObject, place));
+		}
+		// The toasts at the top of the screen, with the toast template that they clone.
+		var toasts = Part<Shelter.GUI.GUIMainMessageToastsController>(root, "Toasts");
+		toasts.gameObject.AddComponent<RectTransform>();
+		var toastObject = new GameObject("Toast", typeof(RectTransform));
+		toastObject.transform.SetParent(templates.transform);
+		toastObject.AddComponent<UnityEngine.UI.LayoutElement>();
+		var toast = toastObject.AddComponent<GUIMainMessageToast>();
+		Set(toast, "headerText", Part<AutoLocalizedTextMeshProUGUI>(toastObject, "Header"));
+		var toastLabel = Part<AutoLocalizedTextMeshProUGUI>(toastObject, "Label");
+		Set(toast, "labelText", toastLabel);
+		Set(toast, "labelTextGameObject", toastLabel.gameObject);
+		Set(toast, "icons", new List<UnityEngine.UI.Image> { Part<UnityEngine.UI.Image>(toastObject, "Icon") });
+		Set(toast, "panelBackground", toastObject.AddComponent<UnityEngine.UI.Image>());
+		Set(toast, "canvasGroup", toastObject.AddComponent<CanvasGroup>());
+		Set(toast, "placeholder", Part<UnityEngine.UI.LayoutElement>(toastObject, "Placeholder"));
+		Set(toasts, "toast", toast);
+		Set(toasts, "toastsMovementDuration", 0.3f);
 		root.SetActive(true);
 	}
 
@@ -242,20 +292,7 @@ internal static class ShelterKitchen
 		var root = new GameObject("CaravanTradeWindow", typeof(RectTransform));
 		root.SetActive(false);
 		var window = root.AddComponent<Shelter.GUI.CaravanTrade.GUICaravanTradeWindow>();
-		var popup = Part<Shelter.GUI.CaravanTrade.GUICaravanTradeQuantityPopup>(root, "QuantityPopup");
-		Set(popup, "slider", Part<UnityEngine.UI.Slider>(popup.gameObject));
-		foreach (string button in new[] { "cancelButton", "acceptButton", "increaseValueButton", "decreaseValueButton" })
-		{
-			Set(popup, button, Part<UnityEngine.UI.Button>(popup.gameObject, button));
-		}
-		foreach (string text in new[] { "totalValue", "countText", "maxText" })
-		{
-			Set(popup, text, Part<TMPro.TextMeshProUGUI>(popup.gameObject));
-		}
-		Set(popup, "buySellTitle", Part<AutoLocalizedTextMeshProUGUI>(popup.gameObject));
-		Set(popup, "itemName", Part<AutoLocalizedTextMeshProUGUI>(popup.gameObject));
-		Set(popup, "objectsToDisableInSandbox", new List<GameObject>());
-		Set(window, "quantityPopup", popup);
+		Set(window, "quantityPopup", QuantityPopup(root));
 		Set(window, "caravanInventoryList", TradeList(root, "CaravanList"));
 		Set(window, "playerInventoryList", TradeList(root, "PlayerList"));
 		Set(window, "searchInput", Part<TMPro.TMP_InputField>(root, "Search"));
@@ -276,6 +313,71 @@ internal static class ShelterKitchen
 		Set(money, "canvasGroup", money.gameObject.AddComponent<CanvasGroup>());
 		Set(window, "playerMoneyMonitor", money);
 		root.SetActive(true);
+		return window;
+	}
+
+	private static Shelter.GUI.CaravanTrade.GUICaravanTradeQuantityPopup QuantityPopup(GameObject root)
+	{
+		var popup = Part<Shelter.GUI.CaravanTrade.GUICaravanTradeQuantityPopup>(root, "QuantityPopup");
+		Set(popup, "slider", Part<UnityEngine.UI.Slider>(popup.gameObject));
+		foreach (string button in new[] { "cancelButton", "acceptButton", "increaseValueButton", "decreaseValueButton" })
+		{
+			Set(popup, button, Part<UnityEngine.UI.Button>(popup.gameObject, button));
+		}
+		foreach (string text in new[] { "totalValue", "countText", "maxText" })
+		{
+			Set(popup, text, Part<TMPro.TextMeshProUGUI>(popup.gameObject));
+		}
+		Set(popup, "buySellTitle", Part<AutoLocalizedTextMeshProUGUI>(popup.gameObject));
+		Set(popup, "itemName", Part<AutoLocalizedTextMeshProUGUI>(popup.gameObject));
+		Set(popup, "objectsToDisableInSandbox", new List<GameObject>());
+		return popup;
+	}
+
+	/// <summary>
+	/// The radio's express delivery window: tabs of products and of the rest, the offer and cart lists, the
+	/// cart's bar, the quantity and confirmation popups; GUIShelter opens it.
+	/// </summary>
+	internal static Shelter.GUI.GUIFastDelivery FastDeliveryWindow()
+	{
+		var root = new GameObject("FastDelivery", typeof(RectTransform));
+		root.SetActive(false);
+		var window = root.AddComponent<Shelter.GUI.GUIFastDelivery>();
+		Set(window, "quantityPopup", QuantityPopup(root));
+		Set(window, "offerList", TradeList(root, "OfferList"));
+		Set(window, "cartList", TradeList(root, "CartList"));
+		var tabs = new List<Shelter.GUI.GUIFastDeliveryTab>();
+		foreach (var shopTab in new[] { Configuration.PricesConfigurationData.ShopTab.Products, Configuration.PricesConfigurationData.ShopTab.Misc })
+		{
+			var tab = Part<Shelter.GUI.GUIFastDeliveryTab>(root, shopTab + "Tab");
+			Set(tab, "toggle", tab.gameObject.AddComponent<UnityEngine.UI.Toggle>());
+			Set(tab, "tabName", Part<TMPro.TextMeshProUGUI>(tab.gameObject));
+			Set(tab, "hoverIndicator", Part<UnityEngine.UI.Image>(tab.gameObject));
+			Set(tab, "newItemNotification", Part<Transform>(tab.gameObject, "New").gameObject);
+			Set(tab, "shopTab", shopTab);
+			tabs.Add(tab);
+		}
+		Set(window, "tabs", tabs);
+		var cart = Part<Shelter.GUI.GUIFastDeliveryCart>(root, "CartBar");
+		Set(cart, "bottomBarImage", Part<UnityEngine.UI.Image>(cart.gameObject));
+		Set(cart, "timeTillDeliveryText", Part<TMPro.TextMeshProUGUI>(cart.gameObject, "Time"));
+		foreach (string part in new[] { "bottomBarOrderingContent", "bottomBarWaitingContent", "bottomBarReadyContent", "emptyContentPlaceholder", "content" })
+		{
+			Set(cart, part, Part<Transform>(cart.gameObject, part).gameObject);
+		}
+		Set(window, "guiCart", cart);
+		var confirm = Part<Shelter.GUI.GUIFastDeliveryConfirmPopup>(root, "ConfirmPopup");
+		confirm.gameObject.SetActive(false);
+		Set(confirm, "confirmButton", Part<UnityEngine.UI.Button>(confirm.gameObject, "Confirm"));
+		Set(confirm, "cancelButton", Part<UnityEngine.UI.Button>(confirm.gameObject, "Cancel"));
+		Set(confirm, "deliveryTimeText", Part<TMPro.TextMeshProUGUI>(confirm.gameObject, "DeliveryTime"));
+		Set(confirm, "costText", Part<TMPro.TextMeshProUGUI>(confirm.gameObject, "Cost"));
+		Set(window, "confirmPopup", confirm);
+		Set(window, "orderButton", Part<UnityEngine.UI.Button>(root, "Order"));
+		Set(window, "closeButton", Part<UnityEngine.UI.Button>(root, "Close"));
+		root.SetActive(true);
+		root.SetActive(false);
+		Set(Shelter.GUI.GUIShelter.Me, "fastDelivery", window);
 		return window;
 	}
 
@@ -315,6 +417,34 @@ internal static class ShelterKitchen
 		return list;
 	}
 
+	/// <summary>
+	/// The door's parcel chute, with the trigger around the player's place by the door.
+	/// </summary>
+	internal static Shelter.InteractableDoor.ShelterDoorParcelInteraction ParcelChute()
+	{
+		var root = new GameObject("Door");
+		root.SetActive(false);
+		var chute = root.AddComponent<Shelter.InteractableDoor.ShelterDoorParcelInteraction>();
+		var diode = Part<MeshRenderer>(root, "Diode");
+		diode.sharedMaterial = new Material(Shader.Find("Standard"));
+		Set(chute, "diode", diode);
+		Set(chute, "timeTillParcelText", Part<TMPro.TextMeshPro>(root, "Timer"));
+		Set(chute, "chuteRotatedTransform", Part<Transform>(root, "Chute"));
+		Set(chute, "targetRotation", new Vector3(-60f, 0f, 0f));
+		Set(chute, "rotationDuration", 0.3f);
+		Set(chute, "blinkingOscillationTime", 1f);
+		var trigger = Part<BoxCollider>(root, "PlayerTrigger");
+		trigger.isTrigger = true;
+		trigger.size = new Vector3(4f, 4f, 4f);
+		trigger.transform.position = Player.Me.transform.position;
+		Set(chute, "playerTrigger", trigger.gameObject.AddComponent<PlayerTrigger>());
+		var door = root.AddComponent<CS.InteractableDoor.InteractableDoorController>();
+		Set(door, "doorInteractions", new List<CS.InteractableDoor.DoorInteraction> { chute });
+		Set(door, "clickableColliders", new List<Collider>());
+		root.SetActive(true);
+		return chute;
+	}
+
 	private static void PlantPotObject(int id)
 	{
 		var root = new GameObject("PlantPot" + id);
@@ -344,7 +474,7 @@ internal static class ShelterKitchen
 
 	private static void PlayerObject()
 	{
-		var root = new GameObject("Player");
+		var root = new GameObject("Player") { tag = "Player" };
 		root.SetActive(false);
 		root.AddComponent<CharacterController>();
 		var hand = new GameObject("Hand");
@@ -373,12 +503,31 @@ internal static class ShelterKitchen
 		root.SetActive(false);
 		var tutorial = root.AddComponent<Shelter.Tutorial.ShelterTutorialController>();
 		Set(tutorial, "RecipesToUnlockOnTutorialEnd", new int[0]);
-		Set(tutorial, "tutorialPhasesParentObject", Part<Transform>(root, "Phases").gameObject);
+		var phases = Part<Transform>(root, "Phases").gameObject;
+		Set(tutorial, "tutorialPhasesParentObject", phases);
+		// Two phases: the welcome popup read and closed, then a plant pot watered.
+		var welcome = TutorialStep(phases, 1);
+		Set(welcome.gameObject.AddComponent<Shelter.Tutorial.CSTSShelterShowTutorialWelcomePopup>(), "popupTitle", "shelterTut_1_1_0_popup_title");
+		welcome.gameObject.AddComponent<Shelter.Tutorial.CSQCShelterConditionWelcomePopupClose>();
+		var water = TutorialStep(phases, 2);
+		Set(water.gameObject.AddComponent<Shelter.Tutorial.CSQCShelterConditionPlantsWatered>(), "numberOfPlants", 1);
 		var dayFive = Part<CS.Quests.QuestPhase>(root, "DayFive");
 		Part<CS.Quests.QuestStep>(dayFive.gameObject, "Step");
 		Set(tutorial, "dayFiveMainPhase", dayFive);
 		Set(tutorial, "dayFiveTrackersParent", Part<Transform>(root, "Trackers"));
 		root.SetActive(true);
+	}
+
+	private static CS.Quests.QuestStep TutorialStep(GameObject phases, int id)
+	{
+		var phase = new GameObject("Phase" + id);
+		phase.SetActive(false);
+		phase.transform.SetParent(phases.transform);
+		phase.AddComponent<CS.Quests.QuestPhase>().ID = id;
+		var step = Part<CS.Quests.QuestStep>(phase, "Step");
+		Set(step, "descriptionID", "");
+		Set(step, "nextSteps", new List<CS.Quests.QuestStep>());
+		return step;
 	}
 
 	/// <summary>Sets a serialized field as the scene's inspector would.</summary>
