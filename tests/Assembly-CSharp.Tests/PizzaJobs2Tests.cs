@@ -7,6 +7,8 @@ using Xunit;
 [Collection("Engine")]
 public class PizzaJobs2Tests : System.IDisposable
 {
+	private const int MozzarellaBlock = 1500;
+
 	public void Dispose()
 	{
 		GamingPlatformManager.Reset();
@@ -27,32 +29,53 @@ public class PizzaJobs2Tests : System.IDisposable
 		return bemar;
 	}
 
-	[Fact]
-	public void TheCutterSlicesWholePepperonisFromTheShelfIntoItsBemarOverFrames()
+	/// <summary>
+	/// A cutter of the kitchen, set to slice or to grate, with an empty bemar in its spot.
+	/// </summary>
+	private static CutterMachine Cutter(BemarInsidesType mode, out BemarBase bemar)
 	{
-		PizzaWorld.Start(false, PizzaDayEndTests.DayEndKitchen);
-		CutterMachine cutter = new GameObject("Cutter").AddComponent<CutterMachine>();
+		var cutterObject = new GameObject("Cutter");
+		cutterObject.SetActive(false);
+		CutterMachine cutter = cutterObject.AddComponent<CutterMachine>();
 		SpawnPoint spot = PizzaWorld.Part<SpawnPoint>(cutter.transform, "BemarSpot");
-		PizzaWorld.Set(cutter, "bemarSpawnPoint", spot);
-		PizzaWorld.Set(cutter, "timeText", PizzaWorld.Part<UnityEngine.UI.Text>(cutter.transform, "Time"));
 		MeshRenderer button = PizzaWorld.Part<MeshRenderer>(cutter.transform, "Button");
 		button.sharedMaterial = new Material((Shader)null);
+		PizzaWorld.Set(cutter, "productCuttingMode", mode);
+		PizzaWorld.Set(cutter, "bemarSpawnPoint", spot);
+		PizzaWorld.Set(cutter, "timeText", PizzaWorld.Part<UnityEngine.UI.Text>(cutter.transform, "Time"));
 		PizzaWorld.Set(cutter, "buttonRenderer", button);
 		PizzaWorld.Set(cutter, "emptyContentButton", PizzaWorld.Part<PushButton>(cutter.transform, "Empty"));
 		PizzaWorld.Set(cutter, "startActionButton", PizzaWorld.Part<PushButton>(cutter.transform, "Start"));
-		BemarBase bemar = Bemar(spot);
+		cutterObject.SetActive(true);
+		bemar = Bemar(spot);
+		return cutter;
+	}
 
+	[Fact]
+	public void TheCutterSlicesPepperonisAndTheGraterGratesMozzarellaFromTheShelfIntoTheirBemarsOverFrames()
+	{
+		PizzaWorld.Start(false, PizzaDayEndTests.DayEndKitchen);
+		CutterMachine cutter = Cutter(BemarInsidesType.Sliced, out BemarBase slices);
+		CutterMachine grater = Cutter(BemarInsidesType.Grated, out BemarBase cheese);
+		ProductPart mozzarella = Career2CheckoutTests.Part(MozzarellaBlock, Vector3.zero);
+
+		Assert.False(cutter.CanAddProduct(mozzarella));
 		cutter.AddProduct(Career2CheckoutTests.Part(PizzaWorld.Pepperoni, Vector3.zero));
 		cutter.AddProduct(Career2CheckoutTests.Part(PizzaWorld.Pepperoni, Vector3.zero));
+		grater.AddProduct(mozzarella);
 		cutter.Cut();
-		Assert.True(cutter.IsRunning);
-		Assert.True(EngineLoop.StepUntil(() => !cutter.IsRunning, 1000));
+		grater.Cut();
+		Assert.True(cutter.IsRunning && grater.IsRunning);
+		Assert.True(EngineLoop.StepUntil(() => !cutter.IsRunning && !grater.IsRunning, 1000));
 
-		Assert.Equal(PizzaWorld.Pepperoni, bemar.BemarContains.CurrentContainsID);
-		Assert.Equal(PizzaWorld.SlicedPepperoni, bemar.DecorationProductId);
-		Assert.Equal(BemarInsidesType.Sliced, bemar.BemarContains.CurrentInsidesType);
-		Assert.Equal(500f, bemar.BemarContains.CurrentGramsWeight);
+		Assert.Equal(PizzaWorld.Pepperoni, slices.BemarContains.CurrentContainsID);
+		Assert.Equal(BemarInsidesType.Sliced, slices.BemarContains.CurrentInsidesType);
+		Assert.Equal(PizzaWorld.SlicedPepperoni, slices.DecorationProductId);
+		Assert.Equal(500f, slices.BemarContains.CurrentGramsWeight);
 		Assert.Equal(500f, cutter.CurrentProductGramsWeight);
+		Assert.Equal(PizzaWorld.Mozzarella, cheese.DecorationProductId);
+		Assert.Equal(BemarInsidesType.Grated, cheese.BemarContains.CurrentInsidesType);
+		Assert.Equal(MozzarellaBlock, cheese.BemarContains.CurrentContainsID);
 	}
 
 	[Fact]
