@@ -106,4 +106,24 @@ public class PizzaJobs2Tests : System.IDisposable
 		Assert.Equal(100f, bemar.BemarContains.CurrentGramsWeight);
 		Assert.Equal(1000f, machine.Container.CurrentQuantityUnits, 1);
 	}
+
+	[Fact]
+	public void ThePizzaSandboxStartsWithEveryProductAndRecipeUnlockedFullCashAndNoQuests()
+	{
+		PizzaService career = PizzaWorld.Start(false, kitchen => PizzaWorld.Part<SandboxManager>(kitchen, "Sandbox"));
+		Assert.NotEmpty(career.QuestsManager.GetActiveQuests());
+		bool started = false;
+
+		// Back in the menu, the player picks the pizza kitchen of the sandbox.
+		GameManager.Me.StartPizzaSandbox("PizzaKitchen", () => started = true);
+		Assert.True(EngineLoop.StepUntil(() => started, Program.MaxFrames));
+		PizzaService sandbox = Game.CurrentPizzaGameService;
+
+		Assert.Equal(GameState.PizzaSandbox, GameManager.Me.GameState);
+		Assert.Equal(999999f, WI.PlayerStats.Me.Cash);
+		Assert.True(PizzaProductsManager.Me.IsProductUnlocked(PizzaWorld.Ham));
+		Assert.Contains(PizzaWorld.GarlicSauce, sandbox.RecipesManager.GetKnownAndUsableSauceRecipes());
+		Assert.Empty(sandbox.QuestsManager.GetActiveQuests());
+		Assert.Equal(PizzaDayPhase.PizzaTime, sandbox.PizzaDayFlow.Phase);
+	}
 }
