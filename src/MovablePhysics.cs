@@ -316,6 +316,10 @@ public class MovablePhysics : MonoBehaviour
 		{
 			baseMass = moveRigidbody.mass;
 		}
+		if (cpController == null)
+		{
+			cpController = GetComponentInChildren<CollisionPredictionController>(true);
+		}
 		lastSafePosition = transform.position;
 	}
 
