@@ -10,7 +10,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 [Collection("Engine")]
-public class SushiRiceAndMatTests : System.IDisposable
+public class SushiRiceAndMatTests : IDisposable
 {
 	public void Dispose()
 	{
@@ -30,7 +30,7 @@ public class SushiRiceAndMatTests : System.IDisposable
 		var child = new GameObject(name);
 		child.transform.SetParent(parent.transform, false);
 		child.transform.localPosition = localPosition;
-		return child.GetComponent<T>() ?? child.AddComponent<T>();
+		return typeof(T) == typeof(Transform) ? (T)(Component)child.transform : child.AddComponent<T>();
 	}
 
 	// A bowl as the kitchen scene holds it, built as the shipped plate: a spawn point and a contents trigger.
@@ -80,6 +80,7 @@ public class SushiRiceAndMatTests : System.IDisposable
 		hover.transform.SetParent(CS.GUI.GUIKitchen.Me.transform);
 		CS.GUI.GUIKitchen.Me.hoverWindow = hover.AddComponent<CS.GUI.GUIHoverWindow>();
 		SushiKitchen.Set(CS.GUI.GUIKitchen.Me.hoverWindow, "canvasGroup", hover.AddComponent<CanvasGroup>());
+		SushiKitchen.Set(CS.GUI.GUIKitchen.Me.hoverWindow, "canvasRect", hover.GetComponent<RectTransform>());
 		hover.SetActive(true);
 		CS.GUI.GUIKitchen.Me.crosshairHider = CS.GUI.GUIKitchen.Me.gameObject.AddComponent<CS.GUI.GUICrosshairHider>();
 		// The cursor that the player moves over a stand, on the kitchen GUI's canvas.
@@ -111,10 +112,8 @@ public class SushiRiceAndMatTests : System.IDisposable
 
 	private static void Hold(IMovable movable)
 	{
-		ActionsManager.Me.CheckMove(movable, Player.Me.GetComponentInChildren<PlayerHandSpawnPoint>(), out MoveCode code);
-		Assert.True(ActionsManager.Me.Pick(movable), code + " " + ActionsManager.Me.PickIsLocked + " " + ActionsManager.Me.StandardActionsAreLocked);
-		EngineLoop.StepUntil(() => Player.Me.ActiveMovable == movable && !ActionsManager.Me.SomethingIsMoving, 300);
-		Assert.True(Player.Me.ActiveMovable == movable, "active " + Player.Me.ActiveMovable + " moving " + ActionsManager.Me.SomethingIsMoving + " " + movable.gameObject.transform.position + " hand " + Player.Me.GetComponentInChildren<PlayerHandSpawnPoint>().spawn);
+		Assert.True(ActionsManager.Me.Pick(movable));
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == movable && !ActionsManager.Me.SomethingIsMoving, 300));
 	}
 
 	private static void Click(Clickable clickable)
@@ -137,7 +136,7 @@ public class SushiRiceAndMatTests : System.IDisposable
 	}
 
 	[Fact]
-	public void TheRiceCookerCooksRinsedRiceWithWaterAndTheSpoonSeasonsItInTheOkeIntoTheRecipesRice()
+	public void ShelfRiceIsRinsedAtTheSinkCookedInTheRiceCookerAndSeasonedInTheOkeIntoTheRiceTheRecipesUse()
 	{
 		SushiKitchen.Start();
 		SushiRiceConfiguration riceConfig = Game.Configurations.Sushi.Rice;
@@ -183,16 +182,39 @@ public class SushiRiceAndMatTests : System.IDisposable
 		SushiMixingSpoon spoon = spoonObject.AddComponent<SushiMixingSpoon>();
 		spoonObject.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.SushiMixingSpoon;
 		spoonObject.SetActive(true);
+		// The sink, whose tap's switch runs the water, and the colander beside it.
+		GameObject sinkObject = Inactive("Sink", new Vector3(-1f, 0f, -2f));
+		sinkObject.AddComponent<BoxCollider>();
+		WorkStand sink = sinkObject.AddComponent<WorkStand>();
+		sink.spawnPoints = new List<SpawnPoint>();
+		sinkObject.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.Sink;
+		SinkTap tap = Child<SinkTap>(sinkObject, "Tap", Vector3.up);
+		tap.sw1 = Child<Switch>(tap.gameObject, "Switch", Vector3.zero);
+		tap.fluid = Child<VirtualProductTransporter>(tap.gameObject, "Water", new Vector3(0f, -0.5f, 0f));
+		SushiKitchen.Set(tap, "fluidProductID", 3007);
+		sinkObject.SetActive(true);
+		Container colander = Bowl<Container>(Inactive("Colander", new Vector3(-2f, 0f, -2f)), ContextObjectsTypes.SushiRiceColander);
+		colander.gameObject.SetActive(true);
 		KitchenAids();
+		SpawnPoint shelf = new GameObject("Shelf").AddComponent<SpawnPoint>();
+		shelf.transform.position = new Vector3(-0.1f, 0f, 0f);
 		SpawnPoint counter = new GameObject("Counter").AddComponent<SpawnPoint>();
 		counter.transform.position = new Vector3(0.1f, 0f, 0f);
 		// The buttons make their first press cycle as the kitchen starts.
 		Wait(cookButton.Time);
 
-		// Rinsed rice and as much water go into the pot, and the cook button starts the cooker.
+		// Rice from the shelf is rinsed in the colander under the sink's tap.
 		ProductPart rice = Career2CheckoutTests.Part(riceConfig.BaseRiceId, new Vector3(3f, 0f, -2f));
-		ProductGroup rinsed = ProductsManager.Me.GetProductGroup(riceConfig.RinsedRiceId);
-		rice.GetComponent<ProductPartLooseComponent>().ChangeProductPartStats(rinsed.stats.CloneToPartStats(rinsed.id, rinsed.type, 200f));
+		rice.stats.quantity = 200f;
+		Career2CheckoutTests.Put(colander, rice);
+		Hold(colander);
+		Click(sink);
+		Assert.True(EngineLoop.StepUntil(() => rice.ID == riceConfig.RinsedRiceId && !ContextStrategyController.Me.IsCurrentContextMode, 1200));
+		Assert.Equal(200f, rice.stats.quantity, 3);
+		ActionsManager.Me.Drop(shelf);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 300));
+
+		// The rinsed rice and as much water go into the pot, and the cook button starts the cooker.
 		Career2CheckoutTests.Put(pot, rice);
 		Pour(pot, 3007, 200f);
 		Assert.True(cooker.CanCookRice());
