@@ -7,7 +7,8 @@ namespace CS.GUI
 {
 	/// <summary>
 	/// Announces a change of fame level: shows the level gained or lost for a while, in real time,
-	/// then hides. A new change restarts it.
+	/// then hides. A new change restarts it. Once a gain has been announced, the star it earned is
+	/// rewarded (PlayerStats.CheckFameLevelMilestones).
 	/// </summary>
 	public class FameLevelAnimation : MonoBehaviour
 	{
@@ -76,6 +77,10 @@ namespace CS.GUI
 				levelDownRoot.SetActive(false);
 			}
 			showing = null;
+			if (increased)
+			{
+				PlayerStats.Me.CheckFameLevelMilestones();
+			}
 		}
 	}
 }
