@@ -152,29 +152,8 @@ public class SpecialJobs2Tests
 		SpecialModeScene.Add<UnityEngine.EventSystems.EventSystem>("Event system");
 		var recipes = Game.Configurations.Common.Recipes.GetRecipesByContentID("superhot");
 		GamingPlatformManager.Leaderboards.SubmitScore(new GPSimpleLeaderboardSubmit(LeaderboardsManager.recipeLeaderboardPrefix + recipes[0].ID, 4200));
-		// The menu's Superhot window: a tile prefab (kept outside the live scene), the grid and its scroll view.
-		var prefabs = new GameObject("Prefabs");
-		prefabs.SetActive(false);
-		var tile = new GameObject("Tile");
-		tile.transform.SetParent(prefabs.transform);
-		var element = tile.AddComponent<GUISuperhotElement>();
-		T Part<T>(string name) where T : Component
-		{
-			var part = SpecialModeScene.Add<T>(name);
-			part.transform.SetParent(tile.transform);
-			CareerScene.Set(element, name, typeof(T) == typeof(Transform) ? part.gameObject : part);
-			return part;
-		}
-		Part<Transform>("loadingDataIcon");
-		Part<Transform>("highlightFrame");
-		foreach (string name in new[] { "txtRecipeName", "txtGlobalScore", "txtLocalScore", "txtPersonalScore" })
-		{
-			Part<AutoLocalizedText>(name);
-		}
-		Part<Image>("imgRecipe");
-		Part<Image>("backgroundImage");
-		element.btnPlay = Part<Button>("btnPlay");
-		element.btnNativeLeaderboards = Part<Button>("btnNativeLeaderboards");
+		// The menu's Superhot window: a tile prefab, the grid and its scroll view.
+		GUISuperhotElement element = SpecialModeScene.RecipeTilePrefab();
 		var scroll = SpecialModeScene.Add<ScrollRect>("Scroll");
 		var grid = SpecialModeScene.Add<GridLayoutGroup>("Grid");
 		grid.transform.SetParent(scroll.transform);

@@ -1,5 +1,8 @@
+using System.Collections.Generic;
 using System.Linq;
+using BC.GamingPlatforms;
 using CS.GUI;
+using CS.GUI.GameModes;
 using UnityEngine;
 using WI;
 using Xunit;
@@ -64,5 +67,40 @@ public class SpecialJobs3Tests
 		Assert.Equal(Constants.Me.contestInfos.ratRewardID, trophy.id);
 		Assert.Equal(Player.Me.HandSpawnPoint.transform.position, trophy.transform.position);
 		Assert.Equal(PrizeType.Gold, EventsManager.Me.GetContest(0).acquiredPrize);
+	}
+
+	[Fact]
+	public void TheGameModesLeaderboardsOpensAScreenOfTheRecipesWithABoardAndAPickedOneStartsItsRun()
+	{
+		PlayerPrefs.SetInt("tutorialLeaderboards", 0);
+		SpecialModeScene.Start(SpecialModeScene.LeaderboardsRoom);
+		SpecialModeScene.Add<UnityEngine.EventSystems.EventSystem>("Event system");
+		var recipes = Game.Configurations.Common.Recipes.GetRecipesByContentID(new List<string> { "base", "pelnelor" });
+		GamingPlatformManager.Leaderboards.SubmitScore(new GPSimpleLeaderboardSubmit(LeaderboardsManager.recipeLeaderboardPrefix + recipes[0].ID, 4200));
+		// The menu's game modes window and its leaderboards screen, with the tile prefab and the grid.
+		var modes = SpecialModeScene.Add<GUIGameModesWindow>("Game modes");
+		modes.enabled = false;
+		var grid = new GameObject("Grid").AddComponent<RectTransform>();
+		var leaderboards = CareerScene.Make<GUILeaderboards>("Leaderboards", ("elementPrefab", SpecialModeScene.RecipeTilePrefab()), ("contentParent", grid));
+		grid.SetParent(leaderboards.transform);
+		leaderboards.gameObject.SetActive(false);
+		CareerScene.Set(modes, "leaderboards", leaderboards);
+
+		modes.Leaderboards();
+		EngineLoop.Step(5);
+
+		GUISuperhotElement[] tiles = grid.GetComponentsInChildren<GUISuperhotElement>();
+		Assert.True(recipes.Count >= 2);
+		Assert.Equal(recipes.Select(r => r.ID), tiles.Select(t => t.Recipe.ID));
+		Assert.Equal("4200", SpecialModeScene.Get<AutoLocalizedText>(tiles[0], "txtPersonalScore").text);
+
+		tiles[1].btnPlay.onClick.Invoke();
+		Assert.False(leaderboards.gameObject.activeSelf);
+		Assert.True(EngineLoop.StepUntil(() => LeaderboardsManager.Me != null && LeaderboardsManager.Me.CurrentRecipe != null, 2000));
+		Assert.Equal(GameState.Leaderboards, GameManager.Me.GameState);
+		Assert.Equal("LeaderboardsKitchen", GameManager.Me.KitchenID);
+		Assert.Equal(recipes[1].ID, LeaderboardsManager.Me.CurrentRecipe.ID);
+		// The order comes in after the countdown.
+		Assert.True(EngineLoop.StepUntil(() => RecipesManager.Me.currentRecipes.Contains(LeaderboardsManager.Me.CurrentRecipe), 2000));
 	}
 }
