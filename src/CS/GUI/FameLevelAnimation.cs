@@ -7,8 +7,8 @@ namespace CS.GUI
 {
 	/// <summary>
 	/// Announces a change of fame level: shows the level gained or lost for a while, in real time,
-	/// then hides. A new change restarts it. A level gained earns that level's star milestone, its
-	/// experience and its trophy, once.
+	/// then hides. A new change restarts it. Once a gain has been announced, the star it earned is
+	/// rewarded (PlayerStats.CheckFameLevelMilestones).
 	/// </summary>
 	public class FameLevelAnimation : MonoBehaviour
 	{
@@ -49,10 +49,6 @@ namespace CS.GUI
 				StopCoroutine(showing);
 			}
 			showing = StartCoroutine(Show(previousLevel, increased));
-			if (increased)
-			{
-				PlayerStats.Me.CheckFameLevelMilestones();
-			}
 		}
 
 		private IEnumerator Show(int previousLevel, bool increased)
@@ -81,6 +77,10 @@ namespace CS.GUI
 				levelDownRoot.SetActive(false);
 			}
 			showing = null;
+			if (increased)
+			{
+				PlayerStats.Me.CheckFameLevelMilestones();
+			}
 		}
 	}
 }
