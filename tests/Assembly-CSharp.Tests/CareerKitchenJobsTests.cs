@@ -51,6 +51,32 @@ public class CareerKitchenJobsTests
 	}
 
 	[Fact]
+	public void AShippedPanWithAProductIsCarriedOnACloneOfItsBodyAndPutDownOnACounterKeepsIt()
+	{
+		CareerScene.Play();
+		SpawnPoint counter = CareerScene.Make<SpawnPoint>("Counter");
+		counter.transform.position = new Vector3(0f, 0f, 3f);
+		Container pan = Career2CheckoutTests.Utensil(101, new Vector3(0f, 0.06f, 0f));
+		ProductPart chicken = Career2CheckoutTests.Part(3, new Vector3(2f, 0f, 0f));
+		Career2CheckoutTests.Put(pan, chicken);
+		Assert.True(ActionsManager.Me.Pick(pan));
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)pan && !pan.IsMoving, 200));
+
+		// Held, the pan's body colliders are cloned, and what is in the pan rides on the clone.
+		Assert.True(EngineLoop.StepUntil(() => chicken.transform.parent != null && chicken.transform.parent.name == "Body(Clone)", 10));
+		GameObject body = chicken.transform.parent.gameObject;
+		Assert.NotNull(body.GetComponent<BoxCollider>());
+		EngineLoop.Step(10);
+		Assert.Equal(pan.transform.position, body.transform.position);
+
+		counter.OnLeftClick();
+		Assert.True(EngineLoop.StepUntil(() => counter.spawn == (IMovable)pan && !pan.IsMoving, 300));
+		Assert.True(EngineLoop.StepUntil(() => body == null, 10));
+		Assert.Null(Player.Me.ActiveMovable);
+		Assert.Contains(chicken, pan.Parts);
+	}
+
+	[Fact]
 	public void ALockedRecipeIsBoughtInTheCookbookOnceTheCookingPointsPayItsShippedCost()
 	{
 		CareerScene.Play();
