@@ -66,8 +66,12 @@ public class CareerKitchenJobsTests
 		Assert.True(EngineLoop.StepUntil(() => chicken.transform.parent != null && chicken.transform.parent.name == "Body(Clone)", 10));
 		GameObject body = chicken.transform.parent.gameObject;
 		Assert.NotNull(body.GetComponent<BoxCollider>());
-		EngineLoop.Step(10);
+		Vector3 held = pan.transform.position;
+		Player.Me.transform.position += new Vector3(1f, 0f, 1f);
+		EngineLoop.Step(2);
+		Assert.NotEqual(held, pan.transform.position);
 		Assert.Equal(pan.transform.position, body.transform.position);
+		Assert.Same(body.transform, chicken.transform.parent);
 
 		counter.OnLeftClick();
 		Assert.True(EngineLoop.StepUntil(() => counter.spawn == (IMovable)pan && !pan.IsMoving, 300));
