@@ -445,6 +445,29 @@ internal static class ShelterKitchen
 		return chute;
 	}
 
+	/// <summary>
+	/// A hot plate of the kitchen: the place a pot is put on, its knob, and the heat that the knob sets.
+	/// </summary>
+	internal static HeaterSpawnPoint HotPlate(Vector3 position)
+	{
+		var root = new GameObject("HotPlate");
+		root.SetActive(false);
+		var hotPlate = root.AddComponent<ShelterHeaterSpawnPoint>();
+		hotPlate.power = 2000f;
+		hotPlate.sw = Part<Switch>(root, "Knob");
+		hotPlate.sw.type = SwitchType.VALUE;
+		hotPlate.sw.modeCount = 1;
+		hotPlate.sw.maxValue = 1f;
+		Set(hotPlate, "switchParticles", Part<ParticleSystem>(root));
+		var heat = Part<SphereCollider>(root, "Heat");
+		heat.radius = 0.05f;
+		heat.isTrigger = true;
+		heat.gameObject.AddComponent<HeatTrigger>().customHeater = root;
+		root.transform.position = position;
+		root.SetActive(true);
+		return hotPlate;
+	}
+
 	private static void PlantPotObject(int id)
 	{
 		var root = new GameObject("PlantPot" + id);

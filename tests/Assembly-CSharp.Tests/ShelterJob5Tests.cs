@@ -1,0 +1,55 @@
+using System.Collections.Generic;
+using Shelter;
+using UnityEngine;
+using LanleTix;
+using WI;
+using Xunit;
+
+[Collection("Engine")]
+public class ShelterJob5Tests : System.IDisposable
+{
+	// The DLC that the test owned is given back, so later tests start from a fresh platform.
+	public void Dispose() => BC.GamingPlatforms.GamingPlatformManager.Reset();
+
+	[Fact]
+	public void PotatoesBoiledInAPotOnTheHotPlateAreServedAsBoiledPotatoesWithTheirRadiationAndTheFactionsMood()
+	{
+		ShelterService shelter = ShelterKitchen.Start();
+		HeaterSpawnPoint hotPlate = ShelterKitchen.HotPlate(new Vector3(0f, 0f, -2f));
+		Container pot = Game.KitchenServices.ObjectsFactory.CreateContainer(4600, new Vector3(1f, 0f, -2f), Vector3.one, Quaternion.identity);
+		Product potatoes = TemporalSingleton<ProductsManager>.Me.CreateProduct(4001, new Vector3(-1f, 0f, -2f), Vector3.one);
+		var potato = (ProductPart)potatoes.InstantiateTemplate();
+		EngineLoop.Step(2);
+
+		// The player takes the potato and puts it in the pot, takes the pot to the hot plate and turns it on.
+		potato.OnLeftClick();
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)potato, 300));
+		pot.OnLeftClick();
+		Assert.True(EngineLoop.StepUntil(() => pot.Parts.Contains(potato) && Player.Me.ActiveMovable == null, 300));
+		pot.OnLeftClick();
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)pot, 300));
+		hotPlate.OnLeftClick();
+		Assert.True(EngineLoop.StepUntil(() => hotPlate.spawn == (IMovable)pot, 300));
+		hotPlate.sw.OnLeftClick();
+		Assert.True(EngineLoop.StepUntil(() => potato.stats.thermalGoodness.GetAverageValue(GoodnesType.ThermalBoiling) >= 100f, 3000));
+		hotPlate.sw.OnLeftClick();
+
+		ShelterCheckoutDishScore score = shelter.CheckoutService.CalculateDishScore(pot);
+		Assert.Equal(4501, score.Recipe.ID);
+		// Three stars for the quality and one for the recipe's own radiation.
+		Assert.True(score.IsRecipeRadiationCorrect);
+		Assert.Equal(4, score.Stars);
+		Assert.Equal(new[] { 4001 }, score.UsedProducts);
+
+		ShelterFaction faction = shelter.FactionsService.CurrentFaction;
+		faction.CurrentMood = FactionMood.Good;
+		float cash = PlayerStats.Me.Cash;
+		CheckoutDishSummary summary = shelter.CheckoutService.CalculateDishSummary(pot, new ShelterCheckoutChoices(faction), score);
+		shelter.CheckoutService.ApplyCheckoutDishesEffects(new List<CheckoutDishSummary> { summary });
+		Assert.Equal(10f, summary.FactionMoodProfitBonus);
+		Assert.True(summary.TotalProfit > summary.FactionMoodProfitBonus);
+		Assert.Equal(cash + summary.TotalProfit, PlayerStats.Me.Cash);
+		// The faction's radiation of 8 is pulled towards the dish's.
+		Assert.InRange(shelter.CheckoutService.GetPredictedFactionRadiation(faction, score), score.Radiation, 7);
+	}
+}
