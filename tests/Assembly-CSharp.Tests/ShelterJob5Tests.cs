@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Shelter;
+using Shelter.Farm;
 using UnityEngine;
 using LanleTix;
 using WI;
@@ -51,5 +52,33 @@ public class ShelterJob5Tests : System.IDisposable
 		Assert.Equal(cash + summary.TotalProfit, PlayerStats.Me.Cash);
 		// The faction's radiation of 8 is pulled towards the dish's.
 		Assert.InRange(shelter.CheckoutService.GetPredictedFactionRadiation(faction, score), score.Radiation, 7);
+	}
+
+	[Fact]
+	public void TheBoosterTakenFromItsShelfIsPouredOnAPlantedSeedlingByTheClickOnItsPot()
+	{
+		ShelterService shelter = ShelterKitchen.Start();
+		shelter.Farm.AddBooster(Booster.Types.C60, 1);
+		PlantPot pot = Object.FindObjectOfType<PlantPot>();
+		// The seedling in the player's hand, placed in the pot and covered.
+		Game.KitchenServices.ObjectsFactory.CreateDummy(4101, Player.Me.MainSpawnPoint, false, false);
+		foreach (string step in new[] { "PlaceSeedling", "PlantSeedling" })
+		{
+			typeof(PlantPot).GetMethod(step, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(pot, null);
+		}
+		Assert.Equal(PlantPot.PlantPotStates.Planted, pot.CurrentState);
+
+		Object.FindObjectOfType<BoosterSpawnSpot>().OnLeftClick();
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable is Booster, 300));
+		Assert.Equal(0, shelter.Farm.GetBoosterCount(Booster.Types.C60));
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step();
+		pot.OnLeftClick();
+		Input.SetMouseButton(0, false);
+
+		Assert.True(EngineLoop.StepUntil(() => pot.PlantPotBoosters.CookingViaBooster, 600));
+		Assert.Equal(new[] { Booster.Types.C60 }, pot.PlantPotBoosters.ActiveBoosters);
+		Assert.Equal(2, ((Booster)Player.Me.ActiveMovable).FakeQuantity);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 600));
 	}
 }

@@ -124,7 +124,15 @@ internal static class ShelterKitchen
 		{
 			PlantPotObject(i);
 		}
-		new GameObject("Boosters").AddComponent<Shelter.BoosterSpawner>();
+		// The boosters' shelf, with the C60 bottles' spot.
+		var boosters = new GameObject("Boosters");
+		boosters.SetActive(false);
+		var c60 = Part<Shelter.BoosterSpawnSpot>(boosters, "C60");
+		Set(c60, "spotType", Shelter.Booster.Types.C60);
+		Set(c60, "boosterPrefabID", 4610);
+		Set(c60, "model", Part<Transform>(c60.gameObject, "Bottle").gameObject);
+		Set(boosters.AddComponent<Shelter.BoosterSpawner>(), "spawnSpots", new List<Shelter.BoosterSpawnSpot> { c60 });
+		boosters.SetActive(true);
 		// Where mutants come out: two ground points in separate groups and one for fliers.
 		for (int i = 0; i < 3; i++)
 		{
@@ -473,6 +481,7 @@ internal static class ShelterKitchen
 		var root = new GameObject("PlantPot" + id);
 		root.SetActive(false);
 		root.transform.position = new Vector3(2f * id, 0f, 2f);
+		root.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.PlantPot;
 		var pot = root.AddComponent<Shelter.Farm.PlantPot>();
 		Set(pot, "id", id);
 		Set(pot, "seedlingSpawnPoint", Part<SpawnPoint>(root, "SeedlingSpot"));
