@@ -43,7 +43,7 @@ public class ShelterJob4Tests : System.IDisposable
 
 		Assert.Equal(ShelterDayPhase.RegularCleanup, shelter.ShelterDayFlowManager.CurrentPhase);
 		GUIMainMessageToast toast = Assert.Single(toasts.GetComponentsInChildren<GUIMainMessageToast>());
-		Assert.Equal("shelter_toast_endOfDay", toast.GetComponentInChildren<AutoLocalizedTextMeshProUGUI>().text);
+		Assert.Equal("The day is over", toast.GetComponentInChildren<AutoLocalizedTextMeshProUGUI>().text);
 		// The toast fades in, stays and goes.
 		Assert.True(UnityEngine.EngineLoop.StepUntil(() => toast == null, 2000));
 		shelter.ShelterTimeManager.UpdateDayTime(300f);
@@ -82,7 +82,7 @@ public class ShelterJob4Tests : System.IDisposable
 		shelter.ShelterTimeManager.UpdateDayTime(parcel.DeliveryDuration);
 		shelter.ShelterTimeManager.UpdateDayTime(1f);
 		Assert.Equal(ParcelState.Pending, parcel.ParcelState);
-		Assert.Equal("shelter_toast_parcelReady", TemporalSingleton<Shelter.GUI.GUIMainMessageToastsController>.Me
+		Assert.Equal("Your parcel is at the door", TemporalSingleton<Shelter.GUI.GUIMainMessageToastsController>.Me
 			.GetComponentInChildren<AutoLocalizedTextMeshProUGUI>().text);
 		UnityEngine.EngineLoop.Step(2);
 		Assert.Same(chute, door.CurrentAvailableInteraction);
