@@ -399,12 +399,9 @@ public class SushiRiceAndMatTests : IDisposable
 		}
 	}
 
-	// What the mat does each frame with what the cursor points at: frames of pointing, then the click.
+	// What the mat does in the frame of the click with what the cursor points at.
 	private static void PointAndClick(StandInteractionsSystem interactions, Clickable pointedAt)
 	{
-		interactions.TryExecute(pointedAt);
-		EngineLoop.Step();
-		interactions.TryExecute(pointedAt);
 		Press(KeyCode.Mouse0, () => interactions.TryExecute(pointedAt));
 	}
 

@@ -10,7 +10,7 @@ namespace Rewired
 {
 	/// <summary>
 	/// A player. An action's value is the sum of the elements bound to it in the player's enabled maps (a button
-	/// counts 1 while held); "down" and "up" hold for the first frame that reads the change.
+	/// counts 1 while held); "down" and "up" hold for the frame of the change, as each action's value is taken once a frame.
 	/// </summary>
 	public class Player
 	{
@@ -86,6 +86,15 @@ namespace Rewired
 			return sum;
 		}
 
+		/// <summary>At the end of each frame every action takes its value, which the next frame's "down" and "up" compare with.</summary>
+		internal void EndFrame()
+		{
+			foreach (InputAction action in ReInput.mapping.Actions)
+			{
+				State(action.name, action.type);
+			}
+		}
+
 		public bool GetButton(string actionName)
 		{
 			return State(actionName, InputActionType.Button).value != 0f;
@@ -127,7 +136,7 @@ namespace Rewired
 			return State(actionName, InputActionType.Axis).value;
 		}
 
-		/// <summary>The value at the last frame before this one that read the action.</summary>
+		/// <summary>The value at the frame before this one.</summary>
 		public float GetAxisPrev(string actionName)
 		{
 			return State(actionName, InputActionType.Axis).previousValue;

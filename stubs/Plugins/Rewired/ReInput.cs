@@ -253,6 +253,7 @@ namespace Rewired
 		static ReInput()
 		{
 			EngineLoop.OnReset += Reset;
+			EngineLoop.OnEndOfFrame += () => playerHelper?.AllPlayers.ToList().ForEach(player => player.EndFrame());
 		}
 
 		public static event Action<ControllerStatusChangedEventArgs> ControllerConnectedEvent;
