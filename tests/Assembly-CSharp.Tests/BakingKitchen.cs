@@ -32,7 +32,7 @@ internal static class BakingKitchen
 		Assert.True(EngineLoop.StepUntil(() => Game.KitchenServices.Initialized, Program.MaxFrames));
 		Assert.True(Game.Configurations.Baking.Initialized);
 
-		new GameObject("GameManager").AddComponent<GameManager>();
+		new GameObject("GameManager").AddComponent<GameManager>().gameObject.AddComponent<QualityManager>();
 		Inactive("Music", out GameObject music).AddComponent<MusicManager>();
 		foreach (string field in new[] { "menuMusic", "RadiouAudio", "RadioLocal" })
 		{
@@ -130,16 +130,30 @@ internal static class BakingKitchen
 	}
 
 	/// <summary>
-	/// The machine's bowl, with the place where a kneaded dough lies.
+	/// The machine's bowl, with the place where a kneaded dough lies, the trigger of its contents
+	/// that poured ingredients land in, and its surface.
 	/// </summary>
 	public static KneadingMachineContainer Bowl()
 	{
 		Inactive("Mixing bowl", out GameObject bowl);
 		var place = new GameObject("Dough").AddComponent<SpawnPoint>();
 		place.transform.SetParent(bowl.transform);
+		var contents = new GameObject("Contents");
+		contents.transform.SetParent(bowl.transform);
+		contents.AddComponent<BoxCollider>().isTrigger = true;
+		contents.GetComponent<BoxCollider>().size = new Vector3(0.3f, 0.1f, 0.3f);
+		contents.AddComponent<ContainsTrigger>();
+		var surface = new GameObject("Surface");
+		surface.transform.SetParent(bowl.transform);
+		surface.AddComponent<BoxCollider>().isTrigger = true;
+		WaterSurface water = surface.AddComponent<WaterSurface>();
+		water.surfaceRenderer = surface.AddComponent<MeshRenderer>();
+		water.wallsRenderer = water.surfaceRenderer;
+		water.leakPoints = new List<WaterSurfaceLeakPoint>();
 		KneadingMachineContainer container = bowl.AddComponent<KneadingMachineContainer>();
 		container.spawnPoints = new List<SpawnPoint> { place };
 		container.builtInTools = new List<Tool>();
+		container.water = water;
 		Set(container, "particle", bowl.AddComponent<ParticleSystem>());
 		Set(container, "dustParticles", new List<ParticleSystem>());
 		bowl.SetActive(true);
@@ -363,6 +377,8 @@ internal static class BakingKitchen
 		fps.SetActive(true);
 		new GameObject("Achievements").AddComponent<AchievementsManager>();
 		new GameObject("Hintorial").AddComponent<Hintorial>();
+		new GameObject("RepairCompanies").AddComponent<RepairCompanyList>();
+		new GameObject("Repair").AddComponent<RepairMode>();
 		new GameObject("Products").AddComponent<BakingProductsManager>();
 		new GameObject("Recipes").AddComponent<RecipesManager>();
 		new GameObject("Events").AddComponent<EventsManager>();
@@ -396,6 +412,8 @@ internal static class BakingKitchen
 		Set(ovenHover, "timeLabel", UI<TMPro.TextMeshProUGUI>("Time", ovenHover.gameObject));
 		Set(gui.hoverWindow, "bakingOvenHover", ovenHover);
 		hover.SetActive(true);
+		new GameObject("Physics").AddComponent<PhysicManager>();
+		gui.pouring = (GUIPouringMonitor)CareerScene.Widget(typeof(GUIPouringMonitor), "Pouring", gui.transform);
 
 		Inactive("Skills", out GameObject skills).AddComponent<BakingSkillSystem>();
 		skills.AddComponent<QuickSteps>();
@@ -406,6 +424,7 @@ internal static class BakingKitchen
 
 		Inactive("Player", out GameObject player).AddComponent<CharacterController>();
 		player.tag = "Player";
+		player.layer = LayerMask.NameToLayer("Player");
 		var hand = new GameObject("Hand");
 		var eyes = new GameObject("Eyes");
 		eyes.transform.SetParent(player.transform);
