@@ -8,6 +8,8 @@ using Xunit;
 public class PizzaJobs2Tests : System.IDisposable
 {
 	private const int MozzarellaBlock = 1500;
+	private const int Parmesan = 1051;
+	private const int ParmesanBlock = 1501;
 
 	public void Dispose()
 	{
@@ -76,6 +78,27 @@ public class PizzaJobs2Tests : System.IDisposable
 		Assert.Equal(PizzaWorld.Mozzarella, cheese.DecorationProductId);
 		Assert.Equal(BemarInsidesType.Grated, cheese.BemarContains.CurrentInsidesType);
 		Assert.Equal(MozzarellaBlock, cheese.BemarContains.CurrentContainsID);
+	}
+
+	[Fact]
+	public void ParmesanPickedAtTheLevelUpBringsItsBlockWhichIsGratedIntoABemarOfParmesanThatGoesOnAPizza()
+	{
+		PizzaService service = PizzaWorld.Start(false, PizzaDayEndTests.DayEndKitchen);
+		Assert.False(PizzaProductsManager.Me.IsProductUnlocked(ParmesanBlock));
+		service.Progress.PickIngredientsToUnlock(new List<int> { Parmesan });
+		Assert.True(PizzaProductsManager.Me.IsProductUnlocked(ParmesanBlock));
+
+		CutterMachine grater = Cutter(BemarInsidesType.Grated, out BemarBase cheese);
+		grater.AddProduct(Career2CheckoutTests.Part(ParmesanBlock, Vector3.zero));
+		grater.Cut();
+		Assert.True(EngineLoop.StepUntil(() => !grater.IsRunning, 1000));
+		Assert.Equal(Parmesan, cheese.DecorationProductId);
+		Assert.Equal(BemarInsidesType.Grated, cheese.BemarContains.CurrentInsidesType);
+
+		PizzaBase pizza = PizzaWorld.Pizza(PizzaWorld.NapoliDough(), 2, 100f);
+		pizza.PizzaIngredientsComponent.AddDecorationProduct(service.DecorationProductFactory.CreateProduct(cheese.DecorationProductId, null, pizza.transform.position + Vector3.up * 0.05f, Quaternion.identity));
+		// The topping falls onto the base and comes to rest there.
+		Assert.True(EngineLoop.StepUntil(() => pizza.PizzaIngredientsComponent.GroupProductsByID().ContainsKey(Parmesan), 600));
 	}
 
 	[Fact]
