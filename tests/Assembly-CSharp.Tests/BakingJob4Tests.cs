@@ -88,13 +88,7 @@ public class BakingJob4Tests : IDisposable
 			baking.ShopCart.AddProductToCart(new ParcelElementData(form, 1));
 		}
 		PlayerStats.Me.ChangeCash(50f, PlayerStats.CashType.PROFIT);
-		Assert.True(baking.ShopCart.PayForProductsInCart());
-		EngineLoop.FrameTime = 1f;
-		Assert.True(EngineLoop.StepUntil(() => door.CurrentAvailableInteraction is BakingDoorParcelInteraction, 60));
-		EngineLoop.FrameTime = 1f / 60f;
-
-		door.OnLeftClick();
-		var box = Assert.IsType<ParcelBox>(Player.Me.ActiveMovable);
+		ParcelBox box = BakingKitchen.TakeParcel(baking, door);
 		Assert.Empty(baking.Parcels.PendingParcels);
 		var unpacked = new List<IMovable>();
 		ActionsManager.Me.Throw(box);

@@ -32,12 +32,7 @@ public class BakingJob5Tests : IDisposable
 			baking.ShopCart.AddProductToCart(new ParcelElementData(baking.Shop.GetAvailableProducts(ShopTab.BakingProducts).Single(price => price.Id == id), 1));
 		}
 		PlayerStats.Me.ChangeCash(20f, PlayerStats.CashType.PROFIT);
-		Assert.True(baking.ShopCart.PayForProductsInCart());
-		EngineLoop.FrameTime = 1f;
-		Assert.True(EngineLoop.StepUntil(() => door.CurrentAvailableInteraction is BakingDoorParcelInteraction, 60));
-		EngineLoop.FrameTime = 1f / 60f;
-		door.OnLeftClick();
-		var box = Assert.IsType<ParcelBox>(Player.Me.ActiveMovable);
+		ParcelBox box = BakingKitchen.TakeParcel(baking, door);
 		ActionsManager.Me.Throw(box);
 		EngineLoop.Step();
 

@@ -332,6 +332,19 @@ internal static class BakingKitchen
 		return controller;
 	}
 
+	/// <summary>
+	/// Pays for the cart, waits for its parcel at the door and takes the parcel's box in hand.
+	/// </summary>
+	public static Parcel.ParcelBox TakeParcel(BakingService baking, InteractableDoorController door)
+	{
+		Assert.True(baking.ShopCart.PayForProductsInCart());
+		EngineLoop.FrameTime = 1f;
+		Assert.True(EngineLoop.StepUntil(() => door.CurrentAvailableInteraction is BakingDoorParcelInteraction, 60));
+		EngineLoop.FrameTime = 1f / 60f;
+		door.OnLeftClick();
+		return Assert.IsType<Parcel.ParcelBox>(Player.Me.ActiveMovable);
+	}
+
 	private static T UI<T>(string name, GameObject parent) where T : Component
 	{
 		var child = new GameObject(name);

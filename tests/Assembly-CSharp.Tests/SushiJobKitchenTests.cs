@@ -403,6 +403,19 @@ public class SushiJobKitchenTests : IDisposable
 		Assert.Contains(Localization.Get("sushi_notification_recipe_title"), titles);
 	}
 
+	/// <summary>
+	/// The plate's first dish matches the shipped recipe, and served to the regular order it scores full and is paid.
+	/// </summary>
+	private static void ServedAsRecipe(SushiGameService sushi, Container plate, int recipeId)
+	{
+		Assert.Same(Game.Configurations.Sushi.Recipes.GetSushiRecipe(recipeId),
+			Sushi.DishEvaluation.DishEvaluationMethods.GetMatchingSushiRecipe(Sushi.DishEvaluation.DishEvaluationMethods.GetDishData(plate).DishElements[0],
+				Game.Configurations.Sushi.Recipes.SushiRecipes));
+		Assert.True(sushi.DishServe.TryServeRegularDish(3010, plate, out RegularDishServeResult served));
+		Assert.Equal(100f, served.DishEvaluationData.Score, 3);
+		Assert.True(served.MoneyReward > 0);
+	}
+
 	private static ProductPart Piece(int productId, float quantity, Transform plate)
 	{
 		ProductGroup group = ProductsManager.Me.GetProductGroup(productId);
@@ -468,12 +481,7 @@ public class SushiJobKitchenTests : IDisposable
 		var plate = new GameObject("Plate").AddComponent<Container>();
 		plate.parts.Add(nigiri);
 
-		Assert.Same(Game.Configurations.Sushi.Recipes.GetSushiRecipe(3101),
-			Sushi.DishEvaluation.DishEvaluationMethods.GetMatchingSushiRecipe(Sushi.DishEvaluation.DishEvaluationMethods.GetDishData(plate).DishElements[0],
-				Game.Configurations.Sushi.Recipes.SushiRecipes));
-		Assert.True(sushi.DishServe.TryServeRegularDish(3010, plate, out RegularDishServeResult served));
-		Assert.Equal(100f, served.DishEvaluationData.Score, 3);
-		Assert.True(served.MoneyReward > 0);
+		ServedAsRecipe(sushi, plate, 3101);
 	}
 
 	[Fact]
@@ -496,12 +504,7 @@ public class SushiJobKitchenTests : IDisposable
 
 		Assert.Equal(MakiSize.OneIngredient, Game.Configurations.Sushi.SushiMaki.GetMakiSizeByProductId(maki.ID));
 		Assert.Equal(6, Game.Configurations.Sushi.MakiCuts.GetNumberOfCutProductsForNumberIngredients(1));
-		Assert.Same(Game.Configurations.Sushi.Recipes.GetSushiRecipe(3103),
-			Sushi.DishEvaluation.DishEvaluationMethods.GetMatchingSushiRecipe(Sushi.DishEvaluation.DishEvaluationMethods.GetDishData(plate).DishElements[0],
-				Game.Configurations.Sushi.Recipes.SushiRecipes));
-		Assert.True(sushi.DishServe.TryServeRegularDish(3010, plate, out RegularDishServeResult served));
-		Assert.Equal(100f, served.DishEvaluationData.Score, 3);
-		Assert.True(served.MoneyReward > 0);
+		ServedAsRecipe(sushi, plate, 3103);
 	}
 
 	[Fact]
