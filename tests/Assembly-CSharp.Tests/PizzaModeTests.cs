@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using BC.GamingPlatforms;
 using Pizza;
@@ -131,7 +132,7 @@ public class PizzaModeTests : System.IDisposable
 		Game.SaveLoadManager.QuickSave();
 		PizzaService next = PizzaWorld.Start();
 		Assert.Equal(0, next.PlayerStats.Prestige);
-		Game.SaveLoadManager.Load(Game.Saves.SavePath + "\\[Pizza] quicksave", false).ApplyLoad();
+		Game.SaveLoadManager.Load(Path.Combine(Game.Saves.SavePath, "[Pizza] quicksave"), false).ApplyLoad();
 
 		Assert.Equal(60, next.PlayerStats.Prestige);
 		Assert.Equal(day, next.PizzaTime.CurrentDay);
