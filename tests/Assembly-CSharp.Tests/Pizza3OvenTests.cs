@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.Reflection;
 using Pizza;
 using UnityEngine;
 using Xunit;
@@ -17,21 +15,16 @@ public class Pizza3OvenTests : System.IDisposable
 	{
 		PizzaWorld.Start();
 		var ovenObject = new GameObject("Oven");
-		var chamber = new GameObject("Chamber");
-		chamber.transform.SetParent(ovenObject.transform);
-		chamber.AddComponent<BoxCollider>().isTrigger = true;
-		HeatTrigger heatTrigger = chamber.AddComponent<HeatTrigger>();
-		PizzaWorld.Set(heatTrigger, "thermalGoodnesType", GoodnesType.ThermalBaking);
-		PizzaWorld.Set(heatTrigger, "attached", new List<MovablePhysics>());
+		ovenObject.transform.position = new Vector3(0f, 0f, 3f);
+		HeatTrigger heatTrigger = PizzaWorld.Chamber(ovenObject.transform, 0f);
 		PizzaOven oven = ovenObject.AddComponent<PizzaOven>();
 		PizzaWorld.Set(oven, "heatCurve", AnimationCurve.Linear(0f, 0f, 1f, 10f));
 		PizzaWorld.Set(oven, "heatTrigger", heatTrigger);
 		oven.SetFuel(200f);
 		PizzaBase pizza = PizzaWorld.Pizza(PizzaWorld.NapoliDough(), 2, 0f);
-		SphereCollider pizzaTrigger = pizza.GetComponent<SphereCollider>();
 
 		// Sliding the pizza into the oven's chamber.
-		typeof(HeatTrigger).GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(heatTrigger, new object[] { pizzaTrigger });
+		pizza.transform.position = heatTrigger.transform.position;
 
 		// The kitchen is loaded and the day runs: the stands' simulation ticks.
 		Bake(oven, heatTrigger, pizza.PizzaHeatTakerComponent);

@@ -11,9 +11,20 @@ public class PizzaJobs2Tests : System.IDisposable
 	private const int Parmesan = 1051;
 	private const int ParmesanBlock = 1501;
 
+	private readonly List<string> errors = new List<string>();
+
 	public void Dispose()
 	{
+		Application.logMessageReceived -= Record;
 		GamingPlatformManager.Reset();
+	}
+
+	private void Record(string message, string stackTrace, LogType type)
+	{
+		if (type == LogType.Error || type == LogType.Exception)
+		{
+			errors.Add(message + " " + stackTrace);
+		}
 	}
 
 	/// <summary>
@@ -102,9 +113,14 @@ public class PizzaJobs2Tests : System.IDisposable
 	}
 
 	[Fact]
-	public void TheSauceMachineCooksTomatoAndGarlicFromTheShelfIntoGarlicSauceInItsBemar()
+	public void TheSauceMachineCooksTomatoAndBasilFromTheShelfIntoMarinaraInItsBemar()
 	{
-		PizzaWorld.Start(false, PizzaDayEndTests.DayEndKitchen);
+		Application.logMessageReceived += Record;
+		PizzaWorld.Start(false, kitchen =>
+		{
+			PizzaDayEndTests.DayEndKitchen(kitchen);
+			PizzaWorld.Part<Hintorial>(kitchen, "Hintorial");
+		});
 		var machineObject = new GameObject("SauceMachine");
 		machineObject.SetActive(false);
 		PizzaSauceMachine machine = machineObject.AddComponent<PizzaSauceMachine>();
@@ -119,15 +135,17 @@ public class PizzaJobs2Tests : System.IDisposable
 		machine.MakeSauceEnd += (sauce, quantity) => made = sauce;
 
 		machine.TransferProductPart(Career2CheckoutTests.Part(PizzaWorld.Tomato, Vector3.zero));
-		machine.TransferProductPart(Career2CheckoutTests.Part(PizzaWorld.Garlic, Vector3.zero));
+		machine.TransferProductPart(Career2CheckoutTests.Part(PizzaWorld.Basil, Vector3.zero));
+		machine.TransferProductPart(Career2CheckoutTests.Part(PizzaWorld.Basil, Vector3.zero));
 		machine.MakeSauce();
 		Assert.True(EngineLoop.StepUntil(() => made != null, 2000));
 
-		Assert.Equal(PizzaWorld.GarlicSauce, made.RecipeID);
-		Assert.Equal(PizzaWorld.GarlicSauce, bemar.BemarContains.CurrentContainsID);
+		Assert.Empty(errors);
+		Assert.Equal(PizzaWorld.Marinara, made.RecipeID);
+		Assert.Equal(PizzaWorld.Marinara, bemar.BemarContains.CurrentContainsID);
 		Assert.Equal(BemarInsidesType.Sauce, bemar.BemarContains.CurrentInsidesType);
 		Assert.Equal(100f, bemar.BemarContains.CurrentGramsWeight);
-		Assert.Equal(1000f, machine.Container.CurrentQuantityUnits, 1);
+		Assert.Equal(1100f, machine.Container.CurrentQuantityUnits, 1);
 	}
 
 	[Fact]

@@ -10,9 +10,20 @@ using Xunit;
 [Collection("Engine")]
 public class PizzaModeTests : System.IDisposable
 {
+	private readonly List<string> errors = new List<string>();
+
 	public void Dispose()
 	{
+		Application.logMessageReceived -= Record;
 		GamingPlatformManager.Reset();
+	}
+
+	private void Record(string message, string stackTrace, LogType type)
+	{
+		if (type == LogType.Error || type == LogType.Exception)
+		{
+			errors.Add(message + " " + stackTrace);
+		}
 	}
 
 	[Fact]
@@ -71,6 +82,7 @@ public class PizzaModeTests : System.IDisposable
 	[Fact]
 	public void TheDoughMachineDividesAMixIntoGradedDoughsThatTheRollingPinRollsIntoBasesOfTheirSize()
 	{
+		Application.logMessageReceived += Record;
 		PizzaService service = PizzaWorld.Start(false, kitchen =>
 		{
 			PizzaDoughMachine machine = PizzaWorld.Part<PizzaDoughMachine>(kitchen, "DoughMachine");
@@ -110,11 +122,13 @@ public class PizzaModeTests : System.IDisposable
 		}
 		List<PizzaBase> bases = Object.FindObjectsOfType<PizzaBase>().ToList();
 
+		Assert.Empty(errors);
 		Assert.Equal(new[] { 2, 1 }, doughs.Select(dough => dough.VolumeLevel));
 		Assert.All(doughs, dough => Assert.Equal(PizzaWorld.Napoli, dough.PizzaDoughStats.RecipeID));
 		Assert.All(doughs, dough => Assert.Equal(PizzaDoughState.Perfect, dough.PizzaDoughStats.DoughState));
 		Assert.Equal(new[] { PizzaSize.Medium, PizzaSize.Small }, rolled);
 		Assert.Equal(2, bases.Count);
+		Assert.Equal(new[] { PizzaSize.Small, PizzaSize.Medium }, bases.Select(pizza => pizza.PizzaSize).OrderBy(size => size));
 		Assert.All(doughs, dough => Assert.True(dough == null));
 		Assert.All(bases, pizza => Assert.Equal("doughPizzaRecipe_1001", pizza.PizzaDoughStats.DoughType));
 		Assert.All(bases, pizza => Assert.True(pizza.PizzaHeatTakerComponent.IsRaw));

@@ -75,9 +75,9 @@ public class PizzaRuleTests : System.IDisposable
 
 		OrderSummaryDataScoreCell smallRaw = new PizzaDoughScore(PizzaWorld.Pizza(otherRecipe, 1, 50f)).GetScore(order);
 		PizzaBase overheated = PizzaWorld.Pizza(otherRecipe, 2, 110f);
-		overheated.HandleHeatGain(15f, GoodnesType.ThermalBaking);
+		PizzaWorld.Bake(overheated, 15f);
 		float snapped = overheated.PizzaHeatTakerComponent.TakenHeat;
-		overheated.HandleHeatGain(25f, GoodnesType.ThermalBaking);
+		PizzaWorld.Bake(overheated, 25f);
 		OrderSummaryDataScoreCell burnt = new PizzaDoughScore(overheated).GetScore(order);
 		OrderSummaryDataScoreCell spoiledScore = new PizzaDoughScore(PizzaWorld.Pizza(spoiled, 2, 100f)).GetScore(order);
 
