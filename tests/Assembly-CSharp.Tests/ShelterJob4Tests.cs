@@ -158,6 +158,7 @@ public class ShelterJob4Tests : System.IDisposable
 	{
 		UnityEngine.PlayerPrefs.DeleteKey(Shelter.Tutorial.ShelterTutorialService.TUTORIAL_COMPLETED_PREF);
 		ShelterService shelter = ShelterKitchen.Start(tutorial: true);
+		using var errors = new LoggedErrors();
 		Shelter.GUI.GUIShelterPopup welcome = Shelter.GUI.GUIShelter.Me.WelcomePopup;
 		Assert.True(UnityEngine.EngineLoop.StepUntil(() => welcome.IsActive, 600));
 
@@ -168,12 +169,19 @@ public class ShelterJob4Tests : System.IDisposable
 		Assert.True(UnityEngine.EngineLoop.StepUntil(() => shelter.Tutorial.CurrentPhaseID == 2, 600));
 		UnityEngine.EngineLoop.Step(30);
 		Assert.False(shelter.Tutorial.Completed);
+		// The player waters a pot with a bottle of water, pouring while the click is held.
 		Shelter.Farm.PlantPot pot = shelter.Farm.PlantPots.First();
-		pot.PlantPotContainer.AddIngredientsQuantity(new System.Collections.Generic.Dictionary<int, float> { { 4007, 100f } });
+		TemporalSingleton<ProductsManager>.Me.CreateProduct(4007, Player.Me.MainSpawnPoint, false);
+		UnityEngine.EngineLoop.Step(2);
+		ShelterKitchen.Click(pot);
+		UnityEngine.Input.SetMouseButton(0, true);
 
-		Assert.True(UnityEngine.EngineLoop.StepUntil(() => !shelter.Tutorial.IsActive, 600));
+		Assert.True(UnityEngine.EngineLoop.StepUntil(() => !shelter.Tutorial.IsActive, 1200));
+		UnityEngine.Input.SetMouseButton(0, false);
+		Assert.True(pot.IsWatered);
 		Assert.True(shelter.Tutorial.Completed);
 		Assert.Equal(1, UnityEngine.PlayerPrefs.GetInt(Shelter.Tutorial.ShelterTutorialService.TUTORIAL_COMPLETED_PREF));
+		Assert.Empty(errors.Messages);
 	}
 
 	[Fact]

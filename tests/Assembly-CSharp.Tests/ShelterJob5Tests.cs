@@ -60,12 +60,7 @@ public class ShelterJob5Tests : System.IDisposable
 		ShelterService shelter = ShelterKitchen.Start();
 		shelter.Farm.AddBooster(Booster.Types.C60, 1);
 		PlantPot pot = Object.FindObjectOfType<PlantPot>();
-		// The seedling in the player's hand, placed in the pot and covered.
-		Game.KitchenServices.ObjectsFactory.CreateDummy(4101, Player.Me.MainSpawnPoint, false, false);
-		foreach (string step in new[] { "PlaceSeedling", "PlantSeedling" })
-		{
-			typeof(PlantPot).GetMethod(step, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(pot, null);
-		}
+		ShelterKitchen.PlantSeedling(pot);
 		Assert.Equal(PlantPot.PlantPotStates.Planted, pot.CurrentState);
 
 		Object.FindObjectOfType<BoosterSpawnSpot>().OnLeftClick();

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
-using System.Reflection;
+using System.Linq;
+using Parcel;
 using Shelter;
 using Shelter.Farm;
 using UnityEngine;
@@ -11,26 +12,37 @@ public class ShelterJobFarmTests : System.IDisposable
 	// The DLC that the test owned is given back, so later tests start from a fresh platform.
 	public void Dispose() => BC.GamingPlatforms.GamingPlatformManager.Reset();
 
-	private static void Click(PlantPot pot, string action)
-	{
-		typeof(PlantPot).GetMethod(action, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(pot, null);
-	}
-
 	[Fact]
-	public void ASeedlingPlacedInAPotWateredAndCoveredGrowsOverTwoDaysAndIsHarvested()
+	public void WaterBoughtFromTheCaravanWatersAPotByClickAndTheSeedlingCoveredThereGrowsOverTwoDaysAndIsHarvested()
 	{
 		ShelterService shelter = ShelterKitchen.Start();
-		PlantPot pot = Object.FindObjectOfType<PlantPot>();
-		// The seedling in the player's hand.
+		using var errors = new LoggedErrors();
+		PlantPot pot = shelter.Farm.PlantPots.First();
+		var door = ShelterKitchen.ParcelChute().GetComponent<CS.InteractableDoor.InteractableDoorController>();
+		// Two bottles of water from the caravan come in a box at the door; the player puts it down.
+		shelter.Trade.AddBoughtItem(Game.Configurations.Common.Prices.GetPriceData(4007, AssetBundleType.PRODUCTS), 2);
+		ParcelData parcel = shelter.Trade.ConvertBoughtItemsIntoParcel();
+		shelter.ShelterTimeManager.UpdateDayTime(parcel.DeliveryDuration + 1f);
+		EngineLoop.Step(2);
+		door.OnLeftClick();
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable is ParcelBox, 600));
+		var box = (ParcelBox)Player.Me.ActiveMovable;
+		ActionsManager.Me.Throw(box);
+		EngineLoop.Step();
+		// The seedling in the player's hand is set in the pot.
 		var seedling = (Seedling)Game.KitchenServices.ObjectsFactory.CreateDummy(4101, Player.Me.MainSpawnPoint, false, false);
-
-		Click(pot, "PlaceSeedling");
+		ShelterKitchen.Click(pot);
 		Assert.Equal(PlantPot.PlantPotStates.Placed, pot.CurrentState);
 		Assert.False(pot.CanPlantSeedling);
-		pot.PlantPotContainer.AddIngredientsQuantity(new Dictionary<int, float> { { 4007, 100f } });
-		Assert.True(pot.IsWatered);
-		Click(pot, "PlantSeedling");
-		Assert.True(pot.IsBuried);
+
+		// A bottle taken out of the box waters the pot: clicked, the bottle is held over it and pours while the click is held.
+		box.OnLeftClick();
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable is InfiniteFluidProduct held && !held.IsMoving, 300));
+		var water = (InfiniteFluidProduct)Player.Me.ActiveMovable;
+		Assert.Equal(4007, water.ID);
+		ShelterKitchen.WaterAndCover(pot);
+		Assert.Equal(100f, pot.PlantPotContainer.CurrentIngredients[4007]);
+		Assert.True(water.stats.quantity <= water.group.stats.quantity - 100f);
 
 		shelter.Farm.OnNewDay();
 		Assert.Equal(Seedling.SeedlingState.FirstDayGrown, seedling.CurrentState);
@@ -38,11 +50,12 @@ public class ShelterJobFarmTests : System.IDisposable
 		shelter.Farm.OnNewDay();
 		Assert.Equal(Seedling.SeedlingState.Grown, seedling.CurrentState);
 		shelter.LimitedProductManager.TryGetProductCount(4001, out int potatoes);
-		pot.HarvestSeedling();
+		ShelterKitchen.Click(pot);
 
 		Assert.True(shelter.LimitedProductManager.TryGetProductCount(4001, out int harvested));
 		Assert.Equal(potatoes + 5, harvested);
 		Assert.Equal(PlantPot.PlantPotStates.Empty, pot.CurrentState);
+		Assert.Empty(errors.Messages);
 	}
 
 	[Fact]

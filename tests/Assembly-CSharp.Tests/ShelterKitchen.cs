@@ -75,6 +75,7 @@ internal static class ShelterKitchen
 		new GameObject("RepairCompanies").AddComponent<RepairCompanyList>();
 		new GameObject("RepairMode").AddComponent<RepairMode>();
 		new GameObject("ActionsManager").AddComponent<ActionsManager>();
+		new GameObject("Physics").AddComponent<PhysicManager>();
 		var guiKitchen = new GameObject("GUIKitchen").AddComponent<CS.GUI.GUIKitchen>();
 		guiKitchen.enabled = false;
 		var pause = new GameObject("Pause");
@@ -480,13 +481,24 @@ internal static class ShelterKitchen
 	{
 		var root = new GameObject("PlantPot" + id);
 		root.SetActive(false);
-		root.transform.position = new Vector3(2f * id, 0f, 2f);
-		root.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.PlantPot;
+		var context = root.AddComponent<ContextObjectData>();
+		context.Type = ContextObjectsTypes.PlantPot;
+		// Where a bottle is held to water the pot.
+		context.StartObjectPosition = Part<Transform>(root, "WateringSpot");
+		context.StartObjectPosition.localPosition = new Vector3(0f, 0.4f, 0f);
 		var pot = root.AddComponent<Shelter.Farm.PlantPot>();
 		Set(pot, "id", id);
 		Set(pot, "seedlingSpawnPoint", Part<SpawnPoint>(root, "SeedlingSpot"));
-		Set(pot, "plantPotContainer", Part<Shelter.Farm.PlantPotContainer>(root, "Soil"));
+		// The soil, whose trigger takes the water poured on it.
+		var soil = Part<Shelter.Farm.PlantPotContainer>(root, "Soil");
+		var soilTrigger = soil.gameObject.AddComponent<BoxCollider>();
+		soilTrigger.isTrigger = true;
+		soilTrigger.size = new Vector3(0.4f, 0.2f, 0.4f);
+		Set(soil, "virtualSphereHitValidColliders", new List<Collider> { soilTrigger });
+		Set(pot, "plantPotContainer", soil);
 		Set(pot, "plantPotBoosters", root.AddComponent<Shelter.Farm.PlantPotBoosters>());
+		// Placed once built, so its parts go with it.
+		root.transform.position = new Vector3(2f * id, 0f, 2f);
 		root.SetActive(true);
 	}
 
@@ -562,9 +574,79 @@ internal static class ShelterKitchen
 		return step;
 	}
 
+	/// <summary>The player's left click on a thing: the button goes down, the thing gets the click, the button goes up.</summary>
+	internal static void Click(Clickable target)
+	{
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step();
+		target.OnLeftClick();
+		Input.SetMouseButton(0, false);
+		EngineLoop.Step();
+	}
+
+	/// <summary>
+	/// The player clicks the pot with the water bottle in hand and holds the click while the bottle pours over it
+	/// until it is watered, puts the bottle away with the right click and clicks again to cover the seedling set in it.
+	/// </summary>
+	internal static void WaterAndCover(PlantPot pot)
+	{
+		Click(pot);
+		Assert.True(ContextStrategyController.Me.IsCurrentContextMode);
+		Input.SetMouseButton(0, true);
+		Assert.True(EngineLoop.StepUntil(() => pot.IsWatered, 1200));
+		Input.SetMouseButton(0, false);
+		Input.SetMouseButton(1, true);
+		EngineLoop.Step();
+		Input.SetMouseButton(1, false);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 600));
+		Click(pot);
+		Assert.True(pot.IsBuried);
+	}
+
+	/// <summary>
+	/// A potato seedling in the player's hand is set in the pot by a click, then watered with a bottle of water
+	/// taken in the hand and covered; the bottle is put down.
+	/// </summary>
+	internal static Seedling PlantSeedling(PlantPot pot)
+	{
+		var seedling = (Seedling)Game.KitchenServices.ObjectsFactory.CreateDummy(4101, Player.Me.MainSpawnPoint, false, false);
+		Click(pot);
+		Assert.Same(seedling, pot.Seedling);
+		var water = (InfiniteFluidProduct)ProductsManager.Me.CreateProduct(4007, Player.Me.MainSpawnPoint, false);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)water && !water.IsMoving, 300));
+		WaterAndCover(pot);
+		ActionsManager.Me.Throw(water);
+		EngineLoop.Step();
+		return seedling;
+	}
+
 	/// <summary>Sets a serialized field as the scene's inspector would.</summary>
 	public static void Set(object target, string name, object value)
 	{
 		CareerScene.Set(target, name, value);
+	}
+}
+
+/// <summary>Keeps the errors and exceptions logged while it listens, from its making to its disposal.</summary>
+internal sealed class LoggedErrors : System.IDisposable
+{
+	public readonly List<string> Messages = new List<string>();
+
+	public LoggedErrors()
+	{
+		Application.logMessageReceived += Record;
+	}
+
+	public void Dispose()
+	{
+		Application.logMessageReceived -= Record;
+	}
+
+	private void Record(string message, string stackTrace, LogType type)
+	{
+		if (type == LogType.Error || type == LogType.Exception)
+		{
+			Messages.Add(message + " " + stackTrace);
+		}
 	}
 }
