@@ -16,6 +16,7 @@ public class ShelterJob5Tests : System.IDisposable
 	public void PotatoesBoiledInAPotOnTheHotPlateAreServedAsBoiledPotatoesWithTheirRadiationAndTheFactionsMood()
 	{
 		ShelterService shelter = ShelterKitchen.Start();
+		using var errors = new LoggedErrors();
 		HeaterSpawnPoint hotPlate = ShelterKitchen.HotPlate(new Vector3(0f, 0f, -2f));
 		Container pot = Game.KitchenServices.ObjectsFactory.CreateContainer(4600, new Vector3(1f, 0f, -2f), Vector3.one, Quaternion.identity);
 		Product potatoes = TemporalSingleton<ProductsManager>.Me.CreateProduct(4001, new Vector3(-1f, 0f, -2f), Vector3.one);
@@ -31,6 +32,7 @@ public class ShelterJob5Tests : System.IDisposable
 		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)pot, 300));
 		hotPlate.OnLeftClick();
 		Assert.True(EngineLoop.StepUntil(() => hotPlate.spawn == (IMovable)pot, 300));
+		Assert.Same(potato, Assert.Single(pot.Parts));
 		hotPlate.sw.OnLeftClick();
 		Assert.True(EngineLoop.StepUntil(() => potato.stats.thermalGoodness.GetAverageValue(GoodnesType.ThermalBoiling) >= 100f, 3000));
 		hotPlate.sw.OnLeftClick();
@@ -52,6 +54,7 @@ public class ShelterJob5Tests : System.IDisposable
 		Assert.Equal(cash + summary.TotalProfit, PlayerStats.Me.Cash);
 		// The faction's radiation of 8 is pulled towards the dish's.
 		Assert.InRange(shelter.CheckoutService.GetPredictedFactionRadiation(faction, score), score.Radiation, 7);
+		Assert.Empty(errors.Messages);
 	}
 
 	[Fact]
