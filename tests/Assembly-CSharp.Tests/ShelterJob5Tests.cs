@@ -20,19 +20,21 @@ public class ShelterJob5Tests : System.IDisposable
 		HeaterSpawnPoint hotPlate = ShelterKitchen.HotPlate(new Vector3(0f, 0f, -2f));
 		Container pot = Game.KitchenServices.ObjectsFactory.CreateContainer(4600, new Vector3(1f, 0f, -2f), Vector3.one, Quaternion.identity);
 		Product potatoes = TemporalSingleton<ProductsManager>.Me.CreateProduct(4001, new Vector3(-1f, 0f, -2f), Vector3.one);
-		var potato = (ProductPart)potatoes.InstantiateTemplate();
 		EngineLoop.Step(2);
 
-		// The player takes the potato and puts it in the pot, takes the pot to the hot plate and turns it on.
-		potato.OnLeftClick();
-		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)potato, 300));
+		// The player takes a potato and puts it in the pot, takes the pot to the hot plate and turns it on.
+		potatoes.OnLeftClick();
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable is ProductPart held && !held.IsMoving, 300));
+		var potato = (ProductPart)Player.Me.ActiveMovable;
 		pot.OnLeftClick();
 		Assert.True(EngineLoop.StepUntil(() => pot.Parts.Contains(potato) && Player.Me.ActiveMovable == null, 300));
 		pot.OnLeftClick();
 		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)pot, 300));
 		hotPlate.OnLeftClick();
 		Assert.True(EngineLoop.StepUntil(() => hotPlate.spawn == (IMovable)pot, 300));
+		// The potato went with the pot.
 		Assert.Same(potato, Assert.Single(pot.Parts));
+		Assert.InRange(Vector3.Distance(potato.transform.position, pot.transform.position), 0f, 0.1f);
 		hotPlate.sw.OnLeftClick();
 		Assert.True(EngineLoop.StepUntil(() => potato.stats.thermalGoodness.GetAverageValue(GoodnesType.ThermalBoiling) >= 100f, 3000));
 		hotPlate.sw.OnLeftClick();

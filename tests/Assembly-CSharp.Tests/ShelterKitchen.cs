@@ -74,7 +74,8 @@ internal static class ShelterKitchen
 		new GameObject("Outlines").AddComponent<CustomOutlineManager>();
 		new GameObject("RepairCompanies").AddComponent<RepairCompanyList>();
 		new GameObject("RepairMode").AddComponent<RepairMode>();
-		new GameObject("ActionsManager").AddComponent<ActionsManager>();
+		// The player's moves take the scene's time, so what a carried container holds goes with it.
+		Set(new GameObject("ActionsManager").AddComponent<ActionsManager>(), "defaultSpeedMod", 0.5f);
 		new GameObject("Physics").AddComponent<PhysicManager>();
 		var guiKitchen = new GameObject("GUIKitchen").AddComponent<CS.GUI.GUIKitchen>();
 		guiKitchen.enabled = false;
