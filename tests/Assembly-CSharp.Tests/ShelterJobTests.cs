@@ -88,7 +88,10 @@ public class ShelterSaveTests : System.IDisposable
 		shelter.LimitedProductManager.Add(4004, 3);
 
 		string path = System.IO.Path.Combine(Game.Saves.SavePath, "[Shelter] quicksave");
-		System.IO.File.Delete(path + Game.SaveLoadManager.SaveFileExtension);
+		if (System.IO.File.Exists(path + Game.SaveLoadManager.SaveFileExtension))
+		{
+			System.IO.File.Delete(path + Game.SaveLoadManager.SaveFileExtension);
+		}
 
 		shelter.DayFlow.EndDay();
 		Assert.True(UnityEngine.EngineLoop.StepUntil(() => !shelter.DayFlow.DuringNextDayCoroutine, 6000));
