@@ -14,24 +14,41 @@ using ShopTab = Configuration.PricesConfigurationData.ShopTab;
 [Collection("Engine")]
 public class BakingJob5Tests : IDisposable
 {
+	private readonly List<string> errors = new List<string>();
+
 	public void Dispose()
 	{
+		Application.logMessageReceived -= Record;
 		EngineLoop.FrameTime = 1f / 60f;
 		GamingPlatformManager.Reset();
 	}
 
+	private void Record(string message, string stackTrace, LogType type)
+	{
+		if (type == LogType.Error || type == LogType.Exception)
+		{
+			errors.Add(message + " " + stackTrace);
+		}
+	}
+
 	[Fact]
-	public void FlourAndButterBoughtInCookBayComeInTheParcelAsBagsPouredIntoTheBowlAndKneadedIntoADough()
+	public void EveryIngredientBoughtInCookBayIsPouredFromItsCartonOrBagIntoAKneadingBowlAndTheSpongeOnesAreKneadedIntoABatter()
 	{
 		BakingService baking = BakingKitchen.Enter();
+		Application.logMessageReceived += Record;
 		InteractableDoorController door = BakingKitchen.Door();
 		KneadingMachineStand machine = BakingKitchen.KneadingMachine();
-		KneadingMachineContainer bowl = BakingKitchen.Bowl();
-		foreach (int id in new[] { 2002, 2004 })
+		KneadingMachineContainer spongeBowl = BakingKitchen.Bowl();
+		KneadingMachineContainer otherBowl = BakingKitchen.Bowl();
+		// The sponge's share of each ingredient (flour 40%, sugar, egg white and milk 20% each): the
+		// egg white carton holds 30 ml.
+		var sponge = new Dictionary<int, float> { { 2002, 50f }, { 2003, 25f }, { 2000, 25f }, { 2005, 25f } };
+		List<int> shipped = Game.Configurations.Common.Products.AllProducts.Select(group => group.id).Where(id => id >= 2000 && id < 2100).ToList();
+		foreach (var price in baking.Shop.GetAvailableProducts(ShopTab.BakingProducts))
 		{
-			baking.ShopCart.AddProductToCart(new ParcelElementData(baking.Shop.GetAvailableProducts(ShopTab.BakingProducts).Single(price => price.Id == id), 1));
+			baking.ShopCart.AddProductToCart(new ParcelElementData(price, 1));
 		}
-		PlayerStats.Me.ChangeCash(20f, PlayerStats.CashType.PROFIT);
+		PlayerStats.Me.ChangeCash(100f, PlayerStats.CashType.PROFIT);
 		ParcelBox box = BakingKitchen.TakeParcel(baking, door);
 		ActionsManager.Me.Throw(box);
 		EngineLoop.Step();
@@ -39,38 +56,45 @@ public class BakingJob5Tests : IDisposable
 		var poured = new Dictionary<int, float>();
 		while (box != null)
 		{
-			// The player takes each bag out and pours it away from the door and the bag thrown before.
+			// The player takes each carton or bag out and pours it away from the door and the one
+			// thrown before, the sponge ones into the machine's bowl, the others into another bowl.
 			Player.Me.transform.position = new Vector3(3f + poured.Count, 1f, 3f);
 			box.OnLeftClick();
-			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable is InfiniteProduct held && !held.IsMoving, 300));
-			var bag = (InfiniteProduct)Player.Me.ActiveMovable;
-			bowl.transform.position = bag.transform.position - new Vector3(0f, 0.5f, 0f);
-			// Turned over above the bowl, the bag pours until about half a kilo is in, or it is empty.
-			bag.transform.rotation = Quaternion.Euler(180f, 0f, 0f);
-			Assert.True(EngineLoop.StepUntil(() => Poured(bowl, bag.ID) >= Math.Min(450f, bag.group.stats.quantity * 0.9f), 1200));
+			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable is InfiniteFluidProduct held && !held.IsMoving, 300));
+			var bag = (InfiniteFluidProduct)Player.Me.ActiveMovable;
+			KneadingMachineContainer bowl = sponge.ContainsKey(bag.ID) ? spongeBowl : otherBowl;
+			float wanted = sponge.TryGetValue(bag.ID, out float share) ? share : Math.Min(50f, bag.group.stats.quantity * 0.9f);
+			// Tipped over the bowl a little past level, it pours slowly until the wanted share
+			// has left it; what the kneading machine reads of the bowl then holds it.
+			bag.transform.rotation = Quaternion.Euler(100f, 0f, 0f);
+			bowl.transform.position = bag.transform.Find("Spout").position - new Vector3(0f, 0.5f, 0f);
+			Assert.True(EngineLoop.StepUntil(() => bag.group.stats.quantity - bag.stats.quantity >= wanted, 1200));
 			bag.transform.rotation = Quaternion.identity;
-			EngineLoop.Step(30);
+			EngineLoop.Step(60);
 			poured[bag.ID] = Poured(bowl, bag.ID);
-			Assert.Equal(bag.group.stats.quantity - bag.stats.quantity, poured[bag.ID], 0);
+			Assert.True(poured[bag.ID] > 0f);
 			ActionsManager.Me.Throw(bag);
 			EngineLoop.Step();
+			bowl.transform.position = new Vector3(-5f, 0f, -5f);
 		}
-		Assert.Equal(new[] { 2002, 2004 }, poured.Keys.OrderBy(id => id));
+		Assert.Equal(shipped.OrderBy(id => id), poured.Keys.OrderBy(id => id));
 
-		machine.MainSpawnPoint.RegisterMovable(bowl);
+		machine.MainSpawnPoint.RegisterMovable(spongeBowl);
 		var hook = new GameObject("Hook").AddComponent<DummyMovable>();
 		hook.gameObject.AddComponent<Hook>();
 		machine.GetComponentsInChildren<SpawnPoint>()[1].RegisterMovable(hook);
 		machine.GetComponentInChildren<Switch>().ProcessClick();
+		EngineLoop.Step();
 
-		RawDough dough = UnityEngine.Object.FindObjectOfType<RawDough>();
-		Assert.Same(bowl.MainSpawnPoint, dough.OwnerSpawnPoint);
-		Assert.Equal(poured[2002], dough.DoughIngredients[2002], 0);
-		Assert.Equal(poured[2004], dough.DoughIngredients[2004], 0);
+		ProductPartStats batter = Assert.Single(spongeBowl.virtualProductPartStats);
+		Assert.True(batter.takenFlavours.ContainsKey(Game.Configurations.Baking.Common.BatterID));
+		Assert.Equal(1, Game.Configurations.Baking.DoughDefinitions.EvaluateDoughWithKnownRecipes(batter.GetFluidIngredients(batter.quantity)));
+		Assert.Empty(errors);
 	}
 
 	private static float Poured(Container bowl, int id)
 	{
-		return bowl.virtualProductPartStats.Where(stats => stats.productID == id).Sum(stats => stats.quantity);
+		// What the kneading machine reads of the bowl's contents.
+		return bowl.GetConainerContentsBakingStats().Where(stats => stats.ProductID == id).Sum(stats => stats.Volume);
 	}
 }

@@ -131,7 +131,7 @@ internal static class BakingKitchen
 
 	/// <summary>
 	/// The machine's bowl, with the place where a kneaded dough lies, the trigger of its contents
-	/// that poured ingredients land in, and its surface.
+	/// that poured ingredients land in, and its surface with its material.
 	/// </summary>
 	public static KneadingMachineContainer Bowl()
 	{
@@ -148,6 +148,7 @@ internal static class BakingKitchen
 		surface.AddComponent<BoxCollider>().isTrigger = true;
 		WaterSurface water = surface.AddComponent<WaterSurface>();
 		water.surfaceRenderer = surface.AddComponent<MeshRenderer>();
+		water.surfaceRenderer.sharedMaterial = new Material(Shader.Find("Standard"));
 		water.wallsRenderer = water.surfaceRenderer;
 		water.leakPoints = new List<WaterSurfaceLeakPoint>();
 		KneadingMachineContainer container = bowl.AddComponent<KneadingMachineContainer>();
