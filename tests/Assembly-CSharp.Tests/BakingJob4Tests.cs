@@ -19,16 +19,28 @@ using ShopTab = Configuration.PricesConfigurationData.ShopTab;
 [Collection("Engine")]
 public class BakingJob4Tests : IDisposable
 {
+	private readonly List<string> errors = new List<string>();
+
 	public void Dispose()
 	{
+		Application.logMessageReceived -= Record;
 		EngineLoop.FrameTime = 1f / 60f;
 		GamingPlatformManager.Reset();
 	}
 
+	private void Record(string message, string stackTrace, LogType type)
+	{
+		if (type == LogType.Error || type == LogType.Exception)
+		{
+			errors.Add(message + " " + stackTrace);
+		}
+	}
+
 	[Fact]
-	public void ASpecialOrderAcceptedInPastryExpressIsPaidForItsCakeHandedOverAtTheDoorOnItsDay()
+	public void ASpecialOrderAcceptedInPastryExpressIsPaidForItsCakeHandedOverAtTheDoorOnItsDayWithAnotherCakeInTheKitchen()
 	{
 		BakingService baking = BakingKitchen.Enter();
+		Application.logMessageReceived += Record;
 		PhoneController phone = BakingKitchen.Phone();
 		InteractableDoorController door = BakingKitchen.Door();
 		EngineLoop.FrameTime = 1f;
@@ -50,7 +62,14 @@ public class BakingJob4Tests : IDisposable
 		Assert.True(EngineLoop.StepUntil(() => baking.SpecialOrders.CurrentCheckoutSpecialOrderRead == order, 2400));
 		EngineLoop.FrameTime = 1f / 60f;
 		Cake cake = BakingKitchen.BakedSponge(taste == "#sweet" ? 2003 : taste == "#chocolate" ? 2006 : 2007);
+		// Another cake stands in its form in the kitchen while the player picks up and throws a bag.
+		BakingKitchen.Form(2101).AddIngredients(new Dictionary<int, float> { { 2002, 400f }, { 2003, 200f }, { 2000, 200f }, { 2005, 200f } });
+		var bag = (InfiniteProduct)ProductsManager.Me.CreateProduct(2002, new Vector3(1f, 0f, 1f), Vector3.one);
+		Assert.True(ActionsManager.Me.Pick(bag));
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)bag, 600));
+		ActionsManager.Me.Throw(bag);
 		EngineLoop.Step();
+		Assert.Null(Player.Me.ActiveMovable);
 		Assert.Null(door.CurrentAvailableInteraction);
 		Assert.True(ActionsManager.Me.Pick(cake));
 		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)cake && door.IsAnyInteraction, 600));
@@ -76,6 +95,7 @@ public class BakingJob4Tests : IDisposable
 		Assert.IsType<PastryExpressApp>(phone.CurrentApp);
 		Assert.IsType<SpecialOrdersView>(phone.CurrentApp.CurrentView);
 		Assert.True(phone.CurrentApp.CurrentView.Active);
+		Assert.Empty(errors);
 	}
 
 	[Fact]
