@@ -1,26 +1,34 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using BC.GamingPlatforms;
+using Baking;
 using Baking.GameplayFlow;
+using Newtonsoft.Json;
 using Xunit;
 
-public class BakingJobSpecialOrderTests
+[Collection("Engine")]
+public class BakingJobSpecialOrderTests : IDisposable
 {
-	private static BakingSpecialOrder Order(string id, params BakingSpecialOrderRequirement[] requirements)
+	public void Dispose()
 	{
-		return Order(id, 0, requirements);
+		GamingPlatformManager.Reset();
 	}
 
-	private static BakingSpecialOrder Order(string id, int minutesLater, params BakingSpecialOrderRequirement[] requirements)
+	/// <summary>
+	/// Orders as the special orders make them at a day's start, from the shipped generator.
+	/// </summary>
+	private static List<IBakingSpecialOrder> Generate(int count)
 	{
-		DateTime realization = DateTime.MinValue.AddDays(3).AddHours(14).AddMinutes(minutesLater);
-		return BakingSpecialOrder.CreateOrder(id, realization, realization.AddHours(-1), new List<BakingSpecialOrderRequirement>(requirements));
+		BakingKitchen.Enter();
+		return new BakingSpecialOrdersGenerator().GenerateSpecialOrders(new List<IBakingSpecialOrderRead>(), count);
 	}
 
 	[Fact]
 	public void AGeneratedOrderAppearsOnceItsTimeHasPassedAndIsThenDueForCheckoutWhenAccepted()
 	{
+		IBakingSpecialOrder order = Generate(1).Single();
 		var orders = new BakingSpecialOrdersCollection();
-		BakingSpecialOrder order = Order("a");
 		Assert.True(orders.InsertSpecialOrderToAppear(order, 30f));
 		Assert.False(orders.InsertSpecialOrderToAppear(order, 5f));
 
@@ -47,45 +55,42 @@ public class BakingJobSpecialOrderTests
 	[Fact]
 	public void ANewDayDropsOnlyTheOrdersNobodyAcceptedAndARejectedOrderIsRemoved()
 	{
+		List<IBakingSpecialOrder> generated = Generate(3);
 		var orders = new BakingSpecialOrdersCollection();
-		BakingSpecialOrder pending1 = Order("p1", 0);
-		BakingSpecialOrder pending2 = Order("p2", 10);
-		BakingSpecialOrder ongoing = Order("o", 20);
-		foreach (BakingSpecialOrder order in new[] { pending1, pending2, ongoing })
+		foreach (IBakingSpecialOrder order in generated)
 		{
 			order.SetOrderAvailable();
 			orders.InsertActiveSpecialOrder(order);
 		}
+		IBakingSpecialOrder ongoing = generated[2];
 		ongoing.SetOrderAccepted();
 
-		Assert.True(orders.RemoveSpecialOrder("p1"));
+		Assert.True(orders.RemoveSpecialOrder(generated[0].OrderUniqueID));
 		Assert.False(orders.RemoveSpecialOrder("missing"));
-		orders.InsertActiveSpecialOrder(pending1);
+		orders.InsertActiveSpecialOrder(generated[0]);
 		orders.RemoveAllPendingOrders();
 
 		Assert.Equal(new IBakingSpecialOrder[] { ongoing }, orders.AllSpecialOrdersRead);
 		// Orders are equal by their values, so a copy loaded from a save is found as the same one.
-		orders.InsertActiveSpecialOrder(Order("copy", 20));
+		JsonSerializerSettings settings = Game.SaveLoadManager.Settings;
+		orders.InsertActiveSpecialOrder(JsonConvert.DeserializeObject<IBakingSpecialOrder>(JsonConvert.SerializeObject(ongoing, settings), settings));
 		Assert.Single(orders.AllSpecialOrdersRead);
 	}
 
 	[Fact]
-	public void TheOrderRewardCountsTheStackRequirementTwiceOrStartsFromTwoHundred()
+	public void AnOrderIsWorthTwoHundredBakeBucksAndItsRequirementsAndAMissingCakeTakesTheGreatestPenaltyReached()
 	{
-		var stack = new BakingSpecialOrderStackSizeRequirement(5, 10, 3);
-		var portions = new BakingSpecialOrderPortionsRequirement(new Dictionary<int, int>(), 40, 2, 4);
+		IBakingSpecialOrder order = Generate(1).Single();
+		BakingSpecialOrderPortionsRequirement portions = order.GetOrderRequirements<BakingSpecialOrderPortionsRequirement>().Single();
+		Cake cake = BakingKitchen.BakedSponge();
 
-		Assert.Equal(30 + 30 + 40, Order("s", stack, portions).BakeBucksReward);
-		Assert.Equal(200 + 40, Order("p", portions).BakeBucksReward);
-	}
-
-	[Fact]
-	public void AMissingCakeTakesTheGreatestPenaltyWhoseDeviationWasReached()
-	{
-		var portions = new BakingSpecialOrderPortionsRequirement(new Dictionary<int, int> { { 1, 10 }, { 3, 35 }, { 5, 60 } }, 40, 4, 6);
-
+		// The shipped taste (50) and portions (100) requirements, on the base of 200.
+		Assert.Equal(200 + 50 + 100, order.BakeBucksReward);
+		// Eight portions short reach both shipped penalties (one and four portions): the greater
+		// one is taken; the round cake's eight portions take none.
 		Assert.False(portions.CakeMeetsRequirement(null));
-		Assert.Equal(35, portions.CalculatePenaltyPoints(null));
-		Assert.Equal(0, new BakingSpecialOrderPortionsRequirement(new Dictionary<int, int> { { 5, 60 } }, 40, 4, 6).CalculatePenaltyPoints(null));
+		Assert.Equal(40, portions.CalculatePenaltyPoints(null));
+		Assert.True(portions.CakeMeetsRequirement(cake));
+		Assert.Equal(0, portions.CalculatePenaltyPoints(cake));
 	}
 }

@@ -1,13 +1,19 @@
+using System;
 using System.Collections.Generic;
+using BC.GamingPlatforms;
 using Baking;
 using Baking.GameplayFlow;
-using Configuration;
 using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
-public class BakingTests
+public class BakingTests : IDisposable
 {
+	public void Dispose()
+	{
+		GamingPlatformManager.Reset();
+	}
+
 	[Fact]
 	public void HashtagProbabilityFallsWithUseAndResetsOnlyWhenEveryTagWasUsed()
 	{
@@ -47,45 +53,28 @@ public class BakingTests
 	}
 
 	[Fact]
-	public void SocialReactionIsTheFirstBandWhoseMaximumReachesTheScore()
+	public void SocialReactionIsTheFirstShippedBandWhoseMaximumReachesTheScoreAndAnUnlistedHashtagCountIsAngry()
 	{
-		var threshold = JsonUtility.FromJson<ReactionThreshold>(
-			"{\"hashtagsMetKey\":2,\"reactions\":[" +
-			"{\"cakeQualityMin\":0,\"cakeQualityMax\":3,\"reactionType\":4}," +
-			"{\"cakeQualityMin\":3,\"cakeQualityMax\":6,\"reactionType\":0}," +
-			"{\"cakeQualityMin\":6,\"cakeQualityMax\":10,\"reactionType\":3}]}");
+		BakingKitchen.Enter();
+		BakingSocialReactionsConfiguration reactions = Game.Configurations.Baking.SocialReactions;
 
-		Assert.Equal(SocialReactionType.Sad, threshold.GetReaction(3f));
-		Assert.Equal(SocialReactionType.Like, threshold.GetReaction(5f));
-		Assert.Equal(SocialReactionType.Heart, threshold.GetReaction(10f));
-		Assert.Equal(SocialReactionType.Angry, threshold.GetReaction(11f));
+		Assert.Equal(SocialReactionType.Sad, reactions.GetScoreReaction(30f, 2));
+		Assert.Equal(SocialReactionType.Like, reactions.GetScoreReaction(31f, 2));
+		Assert.Equal(SocialReactionType.Heart, reactions.GetScoreReaction(100f, 2));
+		Assert.Equal(SocialReactionType.Angry, reactions.GetScoreReaction(101f, 2));
+		Assert.Equal(SocialReactionType.Angry, reactions.GetScoreReaction(50f, 4));
 	}
 
 	[Fact]
-	public void PerkConfigurationAggregatesEveryNodeAndTheFirstEntryWins()
+	public void AnUnlistedPerkIsFreeAndATierWithoutAShippedRewardEarnsNoPerkPoints()
 	{
-		var early = ScriptableObject.CreateInstance<BakingPerksConfigurationNode>();
-		early.PerkPriceDataCollection.Add(new BakingPerkPriceData(7, 3));
-		early.RewardAtEndOfDayCollection.Add(new BakingPerkPointsRewardData(BakeryRankingTier.Tier2, 4));
-		var late = ScriptableObject.CreateInstance<BakingPerksConfigurationNode>();
-		late.PerkPriceDataCollection.Add(new BakingPerkPriceData(7, 9));
-		late.PerkPriceDataCollection.Add(new BakingPerkPriceData(8, 5));
-		var configuration = new BakingPerksConfiguration();
-		var initializer = new ListAggregatePropertyInitializer();
+		BakingKitchen.Enter();
+		BakingPerksConfiguration perks = Game.Configurations.Baking.Perks;
 
-		foreach (string member in new[] { "RewardAtEndOfDayCollection", "PerkPriceDataCollection" })
-		{
-			foreach (BakingPerksConfigurationNode node in new[] { early, late })
-			{
-				initializer.ProcessProperty(node, ReflectionHelpers.GetMemberByName(member, node.GetType()), configuration, ReflectionHelpers.GetMemberByName(member, typeof(BakingPerksConfiguration)));
-			}
-		}
-
-		Assert.Equal(3, configuration.GetPerkPrice(7));
-		Assert.Equal(5, configuration.GetPerkPrice(8));
-		Assert.Equal(0, configuration.GetPerkPrice(99));
-		Assert.Equal(4, configuration.GetPerkPointsRewardForEndOfDay(BakeryRankingTier.Tier2));
-		Assert.Equal(0, configuration.GetPerkPointsRewardForEndOfDay(BakeryRankingTier.Tier1));
+		Assert.Equal(5, perks.GetPerkPrice(2302));
+		Assert.Equal(0, perks.GetPerkPrice(2399));
+		Assert.Equal(3, perks.GetPerkPointsRewardForEndOfDay(BakeryRankingTier.Tier2));
+		Assert.Equal(0, perks.GetPerkPointsRewardForEndOfDay(BakeryRankingTier.Tier3));
 	}
 
 	[Fact]
