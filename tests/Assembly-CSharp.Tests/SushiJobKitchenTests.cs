@@ -259,9 +259,20 @@ internal static class SushiKitchen
 [Collection("Engine")]
 public class SushiJobKitchenTests : IDisposable
 {
+	private readonly List<string> errors = new List<string>();
+
 	public void Dispose()
 	{
+		Application.logMessageReceived -= Record;
 		GamingPlatformManager.Reset();
+	}
+
+	private void Record(string message, string stackTrace, LogType type)
+	{
+		if (type == LogType.Error || type == LogType.Exception)
+		{
+			errors.Add(message + " " + stackTrace);
+		}
 	}
 
 	private static IEnumerable<T> Spawned<T>(SushiCustomersController controller)
@@ -454,6 +465,24 @@ public class SushiJobKitchenTests : IDisposable
 		plate.parts[0].stats.thermalGoodness.CreateArea(true);
 		plate.parts[0].stats.thermalGoodness.SetAverageValue(GoodnesType.ThermalBoiling, 200f);
 		Assert.False(sushi.DishServe.TryServeRegularDish(3010, plate, out _));
+	}
+
+	[Fact]
+	public void ASalmonStripServedAloneIsAnAddonScoredByTheShippedWeightsAndPaid()
+	{
+		SushiGameService sushi = SushiKitchen.Start();
+		SushiKitchen.SkipPhase();
+		Application.logMessageReceived += Record;
+		var plate = new GameObject("Plate").AddComponent<Container>();
+		plate.parts.Add(Piece(3012, 20f, plate.transform));
+		float cash = WI.PlayerStats.Me.Cash;
+
+		// A strip is no sashimi cut and no roll: an addon, which no recipe matches, scored from the base without a recipe.
+		Assert.True(sushi.DishServe.TryServeRegularDish(3010, plate, out RegularDishServeResult served));
+		Assert.IsType<Sushi.DishEvaluation.DishAddon>(Sushi.DishEvaluation.DishEvaluationMethods.GetDishData(plate).DishElements.Single());
+		Assert.Equal(80f, served.DishEvaluationData.Score, 3);
+		Assert.Equal(cash + served.MoneyReward, WI.PlayerStats.Me.Cash, 3);
+		Assert.Empty(errors);
 	}
 
 	[Fact]
