@@ -284,22 +284,29 @@ public class SushiCutTests : IDisposable
 		return (mat, roll);
 	}
 
+	/// <summary>
+	/// The player takes the knife to the rolled mat and cuts the roll once, a third of the way along it.
+	/// </summary>
+	private static List<Maki> CutRoll(RollingMat mat, Maki roll)
+	{
+		KnifeBetter knife = KnifeInHand();
+		roll.OnLeftClick();
+		Assert.True(EngineLoop.StepUntil(() => Stand.LockedStand == mat && !mat.locking, 600));
+		EngineLoop.Step(120);
+		knife.transform.SetPositionAndRotation(roll.transform.position + new Vector3(-0.1f / 3f, 0.1f, 0f), roll.transform.rotation);
+		Press(KeyCode.F);
+		Assert.True(EngineLoop.StepUntil(() => mat.MakiSpawnPoint.Movables.Count == 2 && !knife.DuringCut, 600));
+		return mat.MakiSpawnPoint.Movables.Cast<Maki>().ToList();
+	}
+
 	[Fact]
 	public void TheKnifeCutsARolledMakiOnTheRollingMatIntoPiecesThatShareItsRiceAndFilling()
 	{
 		StartKitchen();
 		(RollingMat mat, Maki roll) = RolledMat();
-		KnifeBetter knife = KnifeInHand();
 
-		roll.OnLeftClick();
-		Assert.True(EngineLoop.StepUntil(() => Stand.LockedStand == mat && !mat.locking, 600));
-		EngineLoop.Step(120);
-		// The player holds the blade over the roll, a third of the way along it, and cuts.
-		knife.transform.SetPositionAndRotation(roll.transform.position + new Vector3(-0.1f / 3f, 0.1f, 0f), roll.transform.rotation);
-		Press(KeyCode.F);
-		Assert.True(EngineLoop.StepUntil(() => mat.MakiSpawnPoint.Movables.Count == 2 && !knife.DuringCut, 600));
+		List<Maki> pieces = CutRoll(mat, roll);
 
-		List<Maki> pieces = mat.MakiSpawnPoint.Movables.Cast<Maki>().ToList();
 		Assert.True(roll == null);
 		Assert.Equal(60f, pieces.Sum(x => x.stats.quantity), 3);
 		// The mat keeps the pieces in order along the roll: the one left of the blade is the smaller.
@@ -318,5 +325,62 @@ public class SushiCutTests : IDisposable
 		EngineLoop.Step();
 		Input.SetMouseButton(1, false);
 		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode && Stand.LockedStand == Player.Me, 600));
+	}
+
+	[Fact]
+	public void ADayEndedWithMakiPiecesOnTheMatIsSavedAndLoadedBackWithThem()
+	{
+		StartKitchen();
+		(RollingMat mat, Maki roll) = RolledMat();
+		List<Maki> pieces = CutRoll(mat, roll);
+		float[] quantities = pieces.Select(x => x.stats.quantity).OrderBy(x => x).ToArray();
+		Input.SetMouseButton(1, true);
+		EngineLoop.Step();
+		Input.SetMouseButton(1, false);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode && Stand.LockedStand == Player.Me, 600));
+		// The knife made here stands for the scene's own, which no bundle of the game holds: it is put away, not saved.
+		IMovable knife = Player.Me.ActiveMovable;
+		ActionsManager.Me.Throw(knife);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null, 600));
+		UnityEngine.Object.DestroyImmediate(knife.gameObject);
+		var errors = new List<string>();
+		Application.LogCallback record = (message, stackTrace, type) =>
+		{
+			if (type == LogType.Error || type == LogType.Exception)
+			{
+				errors.Add(message + " " + stackTrace);
+			}
+		};
+		Application.logMessageReceived += record;
+		try
+		{
+			SushiGameService sushi = Game.CurrentSushiGameService;
+			sushi.DayFlow.EndDay();
+			Assert.True(EngineLoop.StepUntil(() => CS.GUI.GUIKitchen.Me.sushi.DaySummary.IsActive, 600));
+			CS.GUI.GUIKitchen.Me.sushi.DaySummary.CloseWindow();
+			Assert.True(EngineLoop.StepUntil(() => !sushi.SushiDayFlow.DuringNextDayCoroutine, 600));
+			Assert.Empty(errors);
+
+			bool loaded = false;
+			GameManager.Me.SaveLoaded += () => loaded = true;
+			GameManager.Me.LoadGame(Game.SaveLoadManager.GetLastSave().path, false);
+			Assert.True(EngineLoop.StepUntil(() => loaded && GameManager.DuringGame, 2000));
+
+			// The pieces come back as they were cut: their share of the roll, of its rice and of its salmon strip.
+			List<Maki> loadedPieces = UnityEngine.Object.FindObjectsOfType<Maki>().OrderBy(x => x.stats.quantity).ToList();
+			Assert.Equal(quantities, loadedPieces.Select(x => x.stats.quantity));
+			foreach (Maki piece in loadedPieces)
+			{
+				float share = piece.stats.quantity / 60f;
+				Assert.Equal(3030, piece.ID);
+				Assert.Equal(20f * share, piece.AttachedProducts.Single(x => x.ProductPartStats.productID == 3012).Quantity, 3);
+				Assert.Equal(40f * share, piece.RiceProducts.Single().Quantity, 3);
+			}
+			Assert.Empty(errors);
+		}
+		finally
+		{
+			Application.logMessageReceived -= record;
+		}
 	}
 }
