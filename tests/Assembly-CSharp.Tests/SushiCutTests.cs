@@ -191,22 +191,24 @@ public class SushiCutTests : IDisposable
 		var fillet = UnityEngine.Object.Instantiate(Game.AssetBundles.LoadAsset<GameObject>(AssetBundleType.PARTS, "3010")).GetComponent<ProductPart>();
 		fillet.stats = salmon.stats.CloneToPartStats(salmon.id, salmon.type, salmon.stats.quantity);
 		EngineLoop.Step();
+		PutOnBoard(board, fillet);
+		return fillet;
+	}
+
+	private static void PutOnBoard(FishCuttingBoard board, ProductPart fillet)
+	{
 		Assert.True(ActionsManager.Me.Pick(fillet));
 		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)fillet && !fillet.IsMoving, 600));
 		board.OnLeftClick();
 		Assert.True(EngineLoop.StepUntil(() => board.parts.Contains(fillet) && !fillet.IsMoving, 600));
-		return fillet;
 	}
 
-	[Theory]
-	[InlineData(false, 3012)]
-	[InlineData(true, 3011)]
-	public void TheKnifeCutsASalmonFilletOnTheFishBoardIntoTheStripsOrTheSlicesThatTheRecipesTake(bool turnedForSlices, int cut)
+	/// <summary>
+	/// With the knife in hand the player clicks the board and cuts the fillet on it (turned for slices, or not for strips);
+	/// returns the cut that the board reports.
+	/// </summary>
+	private static (int source, int result, int count) CutOnBoard(FishCuttingBoard board, bool turnedForSlices)
 	{
-		StartKitchen();
-		FishCuttingBoard board = FishBoard();
-		ProductPart fillet = FilletOnBoard(board);
-		KnifeBetter knife = KnifeInHand();
 		var cuts = new List<(int source, int result, int count)>();
 		SushiCutStrategy.ProductCutDelegate onCut = (source, result, count) => cuts.Add((source, result, count));
 		SushiCutStrategy.ProductCut += onCut;
@@ -237,8 +239,20 @@ public class SushiCutTests : IDisposable
 		{
 			SushiCutStrategy.ProductCut -= onCut;
 		}
+		return cuts.Single();
+	}
 
-		Assert.Equal((3010, cut, 4), cuts.Single());
+	[Theory]
+	[InlineData(false, 3012)]
+	[InlineData(true, 3011)]
+	public void TheKnifeCutsASalmonFilletOnTheFishBoardIntoTheStripsOrTheSlicesThatTheRecipesTake(bool turnedForSlices, int cut)
+	{
+		StartKitchen();
+		FishCuttingBoard board = FishBoard();
+		ProductPart fillet = FilletOnBoard(board);
+		KnifeBetter knife = KnifeInHand();
+
+		Assert.Equal((3010, cut, 4), CutOnBoard(board, turnedForSlices));
 		Assert.True(EngineLoop.StepUntil(() => fillet == null && board.parts.Count(p => p.ID == cut) == 4, 600));
 		Assert.All(board.parts, p => Assert.True(p.GetComponent<SushiSlicedProductState>().IsValid));
 		Assert.False(ContextStrategyController.Me.IsCurrentContextMode);
@@ -380,6 +394,87 @@ public class SushiCutTests : IDisposable
 		}
 		finally
 		{
+			Application.logMessageReceived -= record;
+		}
+	}
+
+	[Fact]
+	public void EachShopItemIsBoughtOnThePhoneArrivesInTheParcelAtTheDoorAndTheSalmonFilletIsCutOnTheBoard()
+	{
+		StartKitchen();
+		SushiGameService sushi = Game.CurrentSushiGameService;
+		// The tuna supplier comes with the second level, which the player sees in its popup.
+		sushi.PlayerStats.AddExp(350);
+		Assert.True(EngineLoop.StepUntil(() => CS.GUI.GUIKitchen.Me.sushi.LevelUpPopup.IsActive, 60));
+		CS.GUI.GUIKitchen.Me.sushi.LevelUpPopup.CloseWindow();
+		Assert.True(EngineLoop.StepUntil(() => !GameManager.Paused, 60));
+		Baking.GUI.PhoneUI.PhoneController phone = SushiKitchen.Phone();
+		CS.InteractableDoor.InteractableDoorController door = SushiKitchen.Door();
+		FishCuttingBoard board = FishBoard();
+		var errors = new List<string>();
+		Application.LogCallback record = (message, stackTrace, type) =>
+		{
+			if (type == LogType.Error || type == LogType.Exception)
+			{
+				errors.Add(message + " " + stackTrace);
+			}
+		};
+		Application.logMessageReceived += record;
+		try
+		{
+			// The player opens the shop app and, tab by tab, puts one of each listed item in the cart, then buys the cart.
+			Assert.True(EngineLoop.StepUntil(() => phone.Apps[0].AllViews.All(x => x.Initialized), 60));
+			phone.GetComponentInChildren<Baking.GUI.PhoneUI.MobileAppButton>().button.onClick.Invoke();
+			EngineLoop.Step();
+			var shop = phone.GetView<Sushi.GUI.Phone.SushiShopApp, Sushi.GUI.Phone.SushiShopAppView>();
+			foreach (Sushi.GUI.Phone.GUIShopTabButton tab in shop.GetComponentsInChildren<Sushi.GUI.Phone.GUIShopTabButton>())
+			{
+				tab.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+				var list = shop.GetComponentsInChildren<Sushi.GUI.Phone.GUIShopProductsList>().Single(x => x.GetComponent<Canvas>().enabled);
+				foreach (var row in list.GetComponentsInChildren<Sushi.GUI.Phone.GUIShopListItem<Sushi.GUI.Phone.ProductListItemData>>())
+				{
+					row.InvokeSpecialAction();
+				}
+			}
+			shop.GetComponentsInChildren<UnityEngine.UI.Button>().Single(x => x.name == "Cart").onClick.Invoke();
+			var cart = phone.GetView<Sushi.GUI.Phone.SushiShopApp, Sushi.GUI.Phone.SushiCartAppView>();
+			float cash = WI.PlayerStats.Me.Cash;
+			cart.GetComponentsInChildren<UnityEngine.UI.Button>().Single(x => x.name == "Buy").onClick.Invoke();
+			int[] priced = Game.Configurations.Common.Prices.PricesConfigurationData.PriceDataCollection
+				.Where(x => x.KitchenIds.Contains(SushiKitchen.KitchenId)).Select(x => x.Id).OrderBy(x => x).ToArray();
+			Parcel.ParcelData parcel = Assert.Single(sushi.Parcels.Parcels);
+			Assert.Equal(priced, parcel.ItemsInParcel.Select(x => x.PriceData.Id).OrderBy(x => x));
+			// The cart pays each item's whole price.
+			Assert.Equal(cash - parcel.ItemsInParcel.Sum(x => Mathf.FloorToInt(x.PriceData.Price)), WI.PlayerStats.Me.Cash, 3);
+
+			// The parcel comes to the door; the player takes its box in and unpacks it, one item in hand at a time.
+			EngineLoop.FrameTime = 1f;
+			Assert.True(EngineLoop.StepUntil(() => door.CurrentAvailableInteraction is SushiDoorParcelInteraction, 60));
+			EngineLoop.FrameTime = 1f / 60f;
+			door.OnLeftClick();
+			var box = Assert.IsType<Parcel.ParcelBox>(Player.Me.ActiveMovable);
+			ActionsManager.Me.Throw(box);
+			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null, 600));
+			var unpacked = new List<IMovable>();
+			while (box != null)
+			{
+				box.OnLeftClick();
+				Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable != null && !ActionsManager.Me.SomethingIsMoving, 600));
+				unpacked.Add(Player.Me.ActiveMovable);
+				ActionsManager.Me.Throw(Player.Me.ActiveMovable);
+				Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 600));
+			}
+			Assert.Equal(priced, unpacked.Select(x => x is ProductPart part ? part.ID : ((InfiniteProduct)x).ID).OrderBy(x => x));
+
+			// The salmon fillet is laid on the board and cut into strips.
+			PutOnBoard(board, unpacked.OfType<ProductPart>().Single(x => x.ID == 3010));
+			KnifeInHand();
+			Assert.Equal((3010, 3012, 4), CutOnBoard(board, false));
+			Assert.Empty(errors);
+		}
+		finally
+		{
+			EngineLoop.FrameTime = 1f / 60f;
 			Application.logMessageReceived -= record;
 		}
 	}

@@ -8,6 +8,7 @@ using CS.GUI;
 using Sushi;
 using Sushi.GUI;
 using Sushi.GUI.Notifications;
+using Sushi.GUI.Phone;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -99,6 +100,7 @@ internal static class SushiKitchen
 		new GameObject("PhotoModeEffects").AddComponent<PhotoModeEffects>();
 		new GameObject("AchievementsManager").AddComponent<AchievementsManager>();
 		new GameObject("EventsManager").AddComponent<EventsManager>();
+		new GameObject("SkillSystem").AddComponent<SushiSkillSystem>();
 		GameObject mat = Inactive("RollingMat");
 		var rollingMat = mat.AddComponent<RollingMat>();
 		rollingMat.enabled = false;
@@ -109,6 +111,8 @@ internal static class SushiKitchen
 		nigiriStand.AddComponent<NigiriCreationStand>().enabled = false;
 		nigiriStand.SetActive(true);
 		GameObject player = Inactive("Player");
+		player.AddComponent<CharacterController>();
+		player.tag = "Player";
 		var hand = Part<PlayerHandSpawnPoint>(player.transform);
 		var playerStand = player.AddComponent<Player>();
 		playerStand.enabled = false;
@@ -134,6 +138,17 @@ internal static class SushiKitchen
 		var popup = Part<GUISushiNotificationPopup>(gui.transform);
 		Set(popup, "contentText", Part<AutoLocalizedTextMeshProUGUI>(popup.transform));
 		Set(sushiGui, "notificationPopup", popup);
+		var levelUp = Part<GUISushiLevelUpPopup>(gui.transform, ("closeButton", Part<UnityEngine.UI.Button>(gui.transform)),
+			("supplierIcon", Part<UnityEngine.UI.Image>(gui.transform)), ("supplierMessage", Part<AutoLocalizedTextMeshProUGUI>(gui.transform)));
+		foreach (string panel in new[] { "unlockedElements", "unlockedIngredients" })
+		{
+			var element = Part<Sushi.GUI.LevelUpPopup.GUIUnlockedElement>(levelUp.transform);
+			Set(element, "image", element.gameObject.AddComponent<UnityEngine.UI.Image>());
+			Set(SpecialModeScene.Get<object>(levelUp, panel), "parentBehaviour", levelUp);
+			Set(SpecialModeScene.Get<object>(levelUp, panel), "objectPrefab", element);
+			Set(SpecialModeScene.Get<object>(levelUp, panel), "contentParent", Part<RectTransform>(levelUp.transform));
+		}
+		Set(sushiGui, "levelUpPopup", levelUp);
 		var notifications = Part<GUINotificationsController>(gui.transform);
 		Set(notifications, "genericNotificationPrefab", Notification());
 		Set(notifications, "notificationsParent", notifications.transform);
@@ -164,6 +179,136 @@ internal static class SushiKitchen
 		Set(manager, "customersProvider", provider);
 		Set(manager, "customersControllers", new List<SushiCustomersController> { regular, special });
 		npcs.SetActive(true);
+	}
+
+	/// <summary>
+	/// The kitchen's phone with the shop app: the shop view (a tab for each shop tab, the product and fish lists and the
+	/// cart's counter) and the cart view (its list, total and buttons), whose rows are cloned from the scene's row templates.
+	/// </summary>
+	public static Baking.GUI.PhoneUI.PhoneController Phone()
+	{
+		new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+		GameObject phone = Inactive("Phone");
+		phone.AddComponent<Canvas>();
+		phone.AddComponent<CanvasGroup>();
+		phone.AddComponent<UnityEngine.UI.GraphicRaycaster>();
+		var controller = phone.AddComponent<Baking.GUI.PhoneUI.PhoneController>();
+		Transform templates = Inactive("Templates").transform;
+		templates.SetParent(phone.transform);
+		var appButton = Part<Baking.GUI.PhoneUI.MobileAppButton>(templates, ("image", Part<UnityEngine.UI.Image>(templates)),
+			("notification", new GameObject("Badge")), ("notificationsValue", Part<UnityEngine.UI.Text>(templates)));
+		appButton.button = appButton.gameObject.AddComponent<UnityEngine.UI.Button>();
+		Set(controller, "appButtonPrefab", appButton);
+		Set(controller, "contentParent", Part<RectTransform>(phone.transform));
+		Set(controller, "phoneAnimator", phone.AddComponent<Animator>());
+		Set(controller, "arrowFillMask", Part<UnityEngine.UI.Image>(phone.transform));
+		var cursor = Part<WorldSpaceVirtualCursor>(phone.transform);
+		Set(cursor, "cursorImageTransform", Part<RectTransform>(cursor.transform));
+		Set(controller, "virtualCursor", cursor);
+
+		var app = Part<SushiShopApp>(phone.transform);
+		app.gameObject.AddComponent<CanvasGroup>();
+		Set(app, "appData", ScriptableObject.CreateInstance<Baking.GUI.PhoneUI.MobileAppData>());
+		var shop = View<SushiShopAppView>(app.transform);
+		var tabs = Part<GUIShopTabs>(shop.transform, ("selectedTabDecorationTransform", Part<RectTransform>(shop.transform)));
+		var tabButtons = new List<GUIShopTabButton>();
+		foreach (ShopTab tab in Enum.GetValues(typeof(ShopTab)))
+		{
+			var tabButton = Part<GUIShopTabButton>(tabs.transform, ("tab", tab), ("iconImage", Part<UnityEngine.UI.Image>(tabs.transform)), ("newBadge", Part<UnityEngine.UI.Image>(tabs.transform)));
+			tabButton.gameObject.AddComponent<UnityEngine.UI.Button>();
+			tabButtons.Add(tabButton);
+		}
+		Set(tabs, "tabButtons", tabButtons);
+		Set(shop, "tabs", tabs);
+		Set(shop, "productsList", ProductsList(shop.transform, Row<GUIProductListItem>(templates)));
+		GUIFishListItem fishRow = Row<GUIFishListItem>(templates);
+		Set(fishRow, "fishermanImage", Part<UnityEngine.UI.Image>(fishRow.transform));
+		Set(fishRow, "beltImage", Part<UnityEngine.UI.Image>(fishRow.transform));
+		Set(shop, "fishList", ProductsList(shop.transform, fishRow));
+		Set(shop, "moneyText", Label(shop.transform));
+		Set(shop, "cartCounter", Part<GUICartCounter>(shop.transform, ("countText", Label(shop.transform))));
+		Set(shop, "showCartButton", Button(shop.transform, "Cart"));
+		var cart = View<SushiCartAppView>(app.transform);
+		Set(cart, "productsList", ProductsList(cart.transform, Row<GUIProductListItem>(templates)));
+		Set(cart, "moneyText", Label(cart.transform));
+		Set(cart, "priceText", Label(cart.transform));
+		Set(cart, "buyButton", Button(cart.transform, "Buy"));
+		Set(cart, "backButton", Button(cart.transform, "Back"));
+		Set(cart, "clearButton", Button(cart.transform, "Clear"));
+		Set(app, "defaultAppView", shop);
+		Set(app, "allAppViews", new List<Baking.GUI.PhoneUI.MobileAppView> { shop, cart });
+		Set(controller, "apps", new List<Baking.GUI.PhoneUI.MobileApp> { app });
+		phone.SetActive(true);
+		return controller;
+	}
+
+	private static T View<T>(Transform app) where T : Baking.GUI.PhoneUI.MobileAppView
+	{
+		return Part<T>(app, ("staticContent", Part<RectTransform>(app)), ("movableContent", Part<RectTransform>(app)));
+	}
+
+	private static GUIShopProductsList ProductsList(Transform view, DSV.Defaults.DSVItem row)
+	{
+		var list = Part<GUIShopProductsList>(view);
+		list.gameObject.AddComponent<RectTransform>();
+		Set(list, "canvas", list.gameObject.AddComponent<Canvas>());
+		Set(list, "raycaster", list.gameObject.AddComponent<UnityEngine.UI.GraphicRaycaster>());
+		Set(list, "dynamicScrollView", list.gameObject.AddComponent<DSV.DynamicScrollView>());
+		var factory = list.gameObject.AddComponent<DSV.Defaults.DSVDefaultItemFactory>();
+		Set(factory, "itemPrefab", row);
+		Set(list, "factory", factory);
+		return list;
+	}
+
+	/// <summary>
+	/// A row of a shop list: the product's name and icon, its price, the count with its less and more buttons, and the
+	/// button that puts it in the cart.
+	/// </summary>
+	private static T Row<T>(Transform templates) where T : GUIShopListItem<ProductListItemData>
+	{
+		var row = new GameObject(typeof(T).Name, typeof(RectTransform));
+		row.transform.SetParent(templates);
+		Transform r = row.transform;
+		T item = row.AddComponent<T>();
+		foreach (string image in new[] { "mainBackground", "iconBackground", "productIcon", "currencyImage", "newIndicator" })
+		{
+			Set(item, image, Part<UnityEngine.UI.Image>(r));
+		}
+		Set(item, "productName", Part<AutoLocalizedTextMeshProUGUI>(r));
+		Set(item, "priceText", Label(r));
+		Set(item, "countText", Label(r));
+		Set(item, "addCartButton", Button(r, "Add"));
+		Set(item, "lessButton", Button(r, "Less"));
+		Set(item, "moreButton", Button(r, "More"));
+		return item;
+	}
+
+	private static UnityEngine.UI.Button Button(Transform parent, string name)
+	{
+		var button = Part<UnityEngine.UI.Button>(parent);
+		button.gameObject.name = name;
+		button.image = button.gameObject.AddComponent<UnityEngine.UI.Image>();
+		return button;
+	}
+
+	/// <summary>
+	/// The kitchen's door, where the parcels are taken in while the player stands in its trigger, around the player's place.
+	/// </summary>
+	public static CS.InteractableDoor.InteractableDoorController Door()
+	{
+		GameObject door = Inactive("Door");
+		door.AddComponent<BoxCollider>();
+		var doorstep = new GameObject("Doorstep");
+		doorstep.transform.SetParent(door.transform);
+		doorstep.transform.position = Player.Me.transform.position;
+		doorstep.AddComponent<BoxCollider>().isTrigger = true;
+		var parcels = door.AddComponent<SushiDoorParcelInteraction>();
+		Set(parcels, "playerTrigger", doorstep.AddComponent<PlayerTrigger>());
+		var controller = door.AddComponent<CS.InteractableDoor.InteractableDoorController>();
+		Set(controller, "doorInteractions", new List<CS.InteractableDoor.DoorInteraction> { parcels });
+		Set(controller, "clickableColliders", new List<Collider>());
+		door.SetActive(true);
+		return controller;
 	}
 
 	private static T Part<T>(Transform parent, params (string name, object value)[] fields) where T : Component
