@@ -189,6 +189,7 @@ public class SushiCutTests : IDisposable
 	{
 		ProductGroup salmon = ProductsManager.Me.GetProductGroup(3010);
 		var fillet = UnityEngine.Object.Instantiate(Game.AssetBundles.LoadAsset<GameObject>(AssetBundleType.PARTS, "3010")).GetComponent<ProductPart>();
+		MovableBackup.AddBackup(fillet.gameObject);
 		fillet.stats = salmon.stats.CloneToPartStats(salmon.id, salmon.type, salmon.stats.quantity);
 		EngineLoop.Step();
 		PutOnBoard(board, fillet);

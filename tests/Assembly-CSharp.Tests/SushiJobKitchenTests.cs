@@ -95,7 +95,8 @@ internal static class SushiKitchen
 		fps.SetActive(true);
 		new GameObject("ProductsManager").AddComponent<StandardProductsManager>();
 		new GameObject("RecipesManager").AddComponent<RecipesManager>();
-		new GameObject("ActionsManager").AddComponent<ActionsManager>();
+		// The player's moves take the scene's time, as in the career kitchen: a carried container's contents follow it.
+		new GameObject("ActionsManager").AddComponent<ActionsManager>().defaultSpeedMod = 0.5f;
 		new GameObject("ContextStrategyController").AddComponent<ContextStrategyController>();
 		new GameObject("PhotoModeEffects").AddComponent<PhotoModeEffects>();
 		new GameObject("AchievementsManager").AddComponent<AchievementsManager>();

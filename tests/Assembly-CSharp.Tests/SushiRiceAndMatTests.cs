@@ -199,7 +199,7 @@ public class SushiRiceAndMatTests : IDisposable
 		SpawnPoint shelf = new GameObject("Shelf").AddComponent<SpawnPoint>();
 		shelf.transform.position = new Vector3(-0.1f, 0f, 0f);
 		SpawnPoint counter = new GameObject("Counter").AddComponent<SpawnPoint>();
-		counter.transform.position = new Vector3(0.1f, 0f, 0f);
+		counter.transform.position = new Vector3(1f, 0f, 1f);
 		// The buttons make their first press cycle as the kitchen starts.
 		Wait(cookButton.Time);
 
@@ -235,6 +235,9 @@ public class SushiRiceAndMatTests : IDisposable
 		Assert.Equal(300f, cooker.CurrentCookedRiceQuantity, 3);
 		ActionsManager.Me.Drop(counter);
 		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 300));
+		// A moment after it is put down away from the player, the oke still holds its rice.
+		EngineLoop.Step(10);
+		Assert.Single(oke.parts);
 
 		// Rice vinegar poured on it, the spoon mixes it into the seasoned rice that the recipes are made of.
 		Pour(oke, 3008, 10f);
