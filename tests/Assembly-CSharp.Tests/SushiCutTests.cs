@@ -189,24 +189,27 @@ public class SushiCutTests : IDisposable
 	{
 		ProductGroup salmon = ProductsManager.Me.GetProductGroup(3010);
 		var fillet = UnityEngine.Object.Instantiate(Game.AssetBundles.LoadAsset<GameObject>(AssetBundleType.PARTS, "3010")).GetComponent<ProductPart>();
+		MovableBackup.AddBackup(fillet.gameObject);
 		fillet.stats = salmon.stats.CloneToPartStats(salmon.id, salmon.type, salmon.stats.quantity);
 		EngineLoop.Step();
+		PutOnBoard(board, fillet);
+		return fillet;
+	}
+
+	private static void PutOnBoard(FishCuttingBoard board, ProductPart fillet)
+	{
 		Assert.True(ActionsManager.Me.Pick(fillet));
 		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)fillet && !fillet.IsMoving, 600));
 		board.OnLeftClick();
 		Assert.True(EngineLoop.StepUntil(() => board.parts.Contains(fillet) && !fillet.IsMoving, 600));
-		return fillet;
 	}
 
-	[Theory]
-	[InlineData(false, 3012)]
-	[InlineData(true, 3011)]
-	public void TheKnifeCutsASalmonFilletOnTheFishBoardIntoTheStripsOrTheSlicesThatTheRecipesTake(bool turnedForSlices, int cut)
+	/// <summary>
+	/// With the knife in hand the player clicks the board and cuts the fillet on it (turned for slices, or not for strips);
+	/// returns the cut that the board reports.
+	/// </summary>
+	private static (int source, int result, int count) CutOnBoard(FishCuttingBoard board, bool turnedForSlices)
 	{
-		StartKitchen();
-		FishCuttingBoard board = FishBoard();
-		ProductPart fillet = FilletOnBoard(board);
-		KnifeBetter knife = KnifeInHand();
 		var cuts = new List<(int source, int result, int count)>();
 		SushiCutStrategy.ProductCutDelegate onCut = (source, result, count) => cuts.Add((source, result, count));
 		SushiCutStrategy.ProductCut += onCut;
@@ -237,8 +240,20 @@ public class SushiCutTests : IDisposable
 		{
 			SushiCutStrategy.ProductCut -= onCut;
 		}
+		return cuts.Single();
+	}
 
-		Assert.Equal((3010, cut, 4), cuts.Single());
+	[Theory]
+	[InlineData(false, 3012)]
+	[InlineData(true, 3011)]
+	public void TheKnifeCutsASalmonFilletOnTheFishBoardIntoTheStripsOrTheSlicesThatTheRecipesTake(bool turnedForSlices, int cut)
+	{
+		StartKitchen();
+		FishCuttingBoard board = FishBoard();
+		ProductPart fillet = FilletOnBoard(board);
+		KnifeBetter knife = KnifeInHand();
+
+		Assert.Equal((3010, cut, 4), CutOnBoard(board, turnedForSlices));
 		Assert.True(EngineLoop.StepUntil(() => fillet == null && board.parts.Count(p => p.ID == cut) == 4, 600));
 		Assert.All(board.parts, p => Assert.True(p.GetComponent<SushiSlicedProductState>().IsValid));
 		Assert.False(ContextStrategyController.Me.IsCurrentContextMode);
@@ -284,22 +299,29 @@ public class SushiCutTests : IDisposable
 		return (mat, roll);
 	}
 
+	/// <summary>
+	/// The player takes the knife to the rolled mat and cuts the roll once, a third of the way along it.
+	/// </summary>
+	private static List<Maki> CutRoll(RollingMat mat, Maki roll)
+	{
+		KnifeBetter knife = KnifeInHand();
+		roll.OnLeftClick();
+		Assert.True(EngineLoop.StepUntil(() => Stand.LockedStand == mat && !mat.locking, 600));
+		EngineLoop.Step(120);
+		knife.transform.SetPositionAndRotation(roll.transform.position + new Vector3(-0.1f / 3f, 0.1f, 0f), roll.transform.rotation);
+		Press(KeyCode.F);
+		Assert.True(EngineLoop.StepUntil(() => mat.MakiSpawnPoint.Movables.Count == 2 && !knife.DuringCut, 600));
+		return mat.MakiSpawnPoint.Movables.Cast<Maki>().ToList();
+	}
+
 	[Fact]
 	public void TheKnifeCutsARolledMakiOnTheRollingMatIntoPiecesThatShareItsRiceAndFilling()
 	{
 		StartKitchen();
 		(RollingMat mat, Maki roll) = RolledMat();
-		KnifeBetter knife = KnifeInHand();
 
-		roll.OnLeftClick();
-		Assert.True(EngineLoop.StepUntil(() => Stand.LockedStand == mat && !mat.locking, 600));
-		EngineLoop.Step(120);
-		// The player holds the blade over the roll, a third of the way along it, and cuts.
-		knife.transform.SetPositionAndRotation(roll.transform.position + new Vector3(-0.1f / 3f, 0.1f, 0f), roll.transform.rotation);
-		Press(KeyCode.F);
-		Assert.True(EngineLoop.StepUntil(() => mat.MakiSpawnPoint.Movables.Count == 2 && !knife.DuringCut, 600));
+		List<Maki> pieces = CutRoll(mat, roll);
 
-		List<Maki> pieces = mat.MakiSpawnPoint.Movables.Cast<Maki>().ToList();
 		Assert.True(roll == null);
 		Assert.Equal(60f, pieces.Sum(x => x.stats.quantity), 3);
 		// The mat keeps the pieces in order along the roll: the one left of the blade is the smaller.
@@ -318,5 +340,143 @@ public class SushiCutTests : IDisposable
 		EngineLoop.Step();
 		Input.SetMouseButton(1, false);
 		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode && Stand.LockedStand == Player.Me, 600));
+	}
+
+	[Fact]
+	public void ADayEndedWithMakiPiecesOnTheMatIsSavedAndLoadedBackWithThem()
+	{
+		StartKitchen();
+		(RollingMat mat, Maki roll) = RolledMat();
+		List<Maki> pieces = CutRoll(mat, roll);
+		float[] quantities = pieces.Select(x => x.stats.quantity).OrderBy(x => x).ToArray();
+		Input.SetMouseButton(1, true);
+		EngineLoop.Step();
+		Input.SetMouseButton(1, false);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode && Stand.LockedStand == Player.Me, 600));
+		// The knife made here stands for the scene's own, which no bundle of the game holds: it is put away, not saved.
+		IMovable knife = Player.Me.ActiveMovable;
+		ActionsManager.Me.Throw(knife);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null, 600));
+		UnityEngine.Object.DestroyImmediate(knife.gameObject);
+		var errors = new List<string>();
+		Application.LogCallback record = (message, stackTrace, type) =>
+		{
+			if (type == LogType.Error || type == LogType.Exception)
+			{
+				errors.Add(message + " " + stackTrace);
+			}
+		};
+		Application.logMessageReceived += record;
+		try
+		{
+			SushiGameService sushi = Game.CurrentSushiGameService;
+			sushi.DayFlow.EndDay();
+			Assert.True(EngineLoop.StepUntil(() => CS.GUI.GUIKitchen.Me.sushi.DaySummary.IsActive, 600));
+			CS.GUI.GUIKitchen.Me.sushi.DaySummary.CloseWindow();
+			Assert.True(EngineLoop.StepUntil(() => !sushi.SushiDayFlow.DuringNextDayCoroutine, 600));
+			Assert.Empty(errors);
+
+			bool loaded = false;
+			GameManager.Me.SaveLoaded += () => loaded = true;
+			GameManager.Me.LoadGame(Game.SaveLoadManager.GetLastSave().path, false);
+			Assert.True(EngineLoop.StepUntil(() => loaded && GameManager.DuringGame, 2000));
+
+			// The pieces come back as they were cut: their share of the roll, of its rice and of its salmon strip.
+			List<Maki> loadedPieces = UnityEngine.Object.FindObjectsOfType<Maki>().OrderBy(x => x.stats.quantity).ToList();
+			Assert.Equal(quantities, loadedPieces.Select(x => x.stats.quantity));
+			foreach (Maki piece in loadedPieces)
+			{
+				float share = piece.stats.quantity / 60f;
+				Assert.Equal(3030, piece.ID);
+				Assert.Equal(20f * share, piece.AttachedProducts.Single(x => x.ProductPartStats.productID == 3012).Quantity, 3);
+				Assert.Equal(40f * share, piece.RiceProducts.Single().Quantity, 3);
+			}
+			Assert.Empty(errors);
+		}
+		finally
+		{
+			Application.logMessageReceived -= record;
+		}
+	}
+
+	[Fact]
+	public void EachShopItemIsBoughtOnThePhoneArrivesInTheParcelAtTheDoorAndTheSalmonFilletIsCutOnTheBoard()
+	{
+		StartKitchen();
+		SushiGameService sushi = Game.CurrentSushiGameService;
+		// The tuna supplier comes with the second level, which the player sees in its popup.
+		sushi.PlayerStats.AddExp(350);
+		Assert.True(EngineLoop.StepUntil(() => CS.GUI.GUIKitchen.Me.sushi.LevelUpPopup.IsActive, 60));
+		CS.GUI.GUIKitchen.Me.sushi.LevelUpPopup.CloseWindow();
+		Assert.True(EngineLoop.StepUntil(() => !GameManager.Paused, 60));
+		Baking.GUI.PhoneUI.PhoneController phone = SushiKitchen.Phone();
+		CS.InteractableDoor.InteractableDoorController door = SushiKitchen.Door();
+		FishCuttingBoard board = FishBoard();
+		var errors = new List<string>();
+		Application.LogCallback record = (message, stackTrace, type) =>
+		{
+			if (type == LogType.Error || type == LogType.Exception)
+			{
+				errors.Add(message + " " + stackTrace);
+			}
+		};
+		Application.logMessageReceived += record;
+		try
+		{
+			// The player opens the shop app and, tab by tab, puts one of each listed item in the cart, then buys the cart.
+			Assert.True(EngineLoop.StepUntil(() => phone.Apps[0].AllViews.All(x => x.Initialized), 60));
+			phone.GetComponentInChildren<Baking.GUI.PhoneUI.MobileAppButton>().button.onClick.Invoke();
+			EngineLoop.Step();
+			var shop = phone.GetView<Sushi.GUI.Phone.SushiShopApp, Sushi.GUI.Phone.SushiShopAppView>();
+			foreach (Sushi.GUI.Phone.GUIShopTabButton tab in shop.GetComponentsInChildren<Sushi.GUI.Phone.GUIShopTabButton>())
+			{
+				tab.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+				var list = shop.GetComponentsInChildren<Sushi.GUI.Phone.GUIShopProductsList>().Single(x => x.GetComponent<Canvas>().enabled);
+				foreach (var row in list.GetComponentsInChildren<Sushi.GUI.Phone.GUIShopListItem<Sushi.GUI.Phone.ProductListItemData>>())
+				{
+					row.InvokeSpecialAction();
+				}
+			}
+			shop.GetComponentsInChildren<UnityEngine.UI.Button>().Single(x => x.name == "Cart").onClick.Invoke();
+			var cart = phone.GetView<Sushi.GUI.Phone.SushiShopApp, Sushi.GUI.Phone.SushiCartAppView>();
+			float cash = WI.PlayerStats.Me.Cash;
+			cart.GetComponentsInChildren<UnityEngine.UI.Button>().Single(x => x.name == "Buy").onClick.Invoke();
+			int[] priced = Game.Configurations.Common.Prices.PricesConfigurationData.PriceDataCollection
+				.Where(x => x.KitchenIds.Contains(SushiKitchen.KitchenId)).Select(x => x.Id).OrderBy(x => x).ToArray();
+			Parcel.ParcelData parcel = Assert.Single(sushi.Parcels.Parcels);
+			Assert.Equal(priced, parcel.ItemsInParcel.Select(x => x.PriceData.Id).OrderBy(x => x));
+			// The cart pays each item's whole price.
+			Assert.Equal(cash - parcel.ItemsInParcel.Sum(x => Mathf.FloorToInt(x.PriceData.Price)), WI.PlayerStats.Me.Cash, 3);
+
+			// The parcel comes to the door; the player takes its box in and unpacks it, one item in hand at a time.
+			EngineLoop.FrameTime = 1f;
+			Assert.True(EngineLoop.StepUntil(() => door.CurrentAvailableInteraction is SushiDoorParcelInteraction, 60));
+			EngineLoop.FrameTime = 1f / 60f;
+			door.OnLeftClick();
+			var box = Assert.IsType<Parcel.ParcelBox>(Player.Me.ActiveMovable);
+			ActionsManager.Me.Throw(box);
+			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null, 600));
+			var unpacked = new List<IMovable>();
+			while (box != null)
+			{
+				box.OnLeftClick();
+				Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable != null && !ActionsManager.Me.SomethingIsMoving, 600));
+				unpacked.Add(Player.Me.ActiveMovable);
+				ActionsManager.Me.Throw(Player.Me.ActiveMovable);
+				Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 600));
+			}
+			Assert.Equal(priced, unpacked.Select(x => x is ProductPart part ? part.ID : ((InfiniteProduct)x).ID).OrderBy(x => x));
+
+			// The salmon fillet is laid on the board and cut into strips.
+			PutOnBoard(board, unpacked.OfType<ProductPart>().Single(x => x.ID == 3010));
+			KnifeInHand();
+			Assert.Equal((3010, 3012, 4), CutOnBoard(board, false));
+			Assert.Empty(errors);
+		}
+		finally
+		{
+			EngineLoop.FrameTime = 1f / 60f;
+			Application.logMessageReceived -= record;
+		}
 	}
 }
