@@ -225,6 +225,12 @@ namespace UnityEngine
 			Component c = (Component)Activator.CreateInstance(componentType, true);
 			Cloner.FillSerializedDefaults(c);
 			AttachComponent(c);
+			// A collider added to an object that shows a mesh fits the mesh's bounds.
+			MeshFilter filter = GetComponent<MeshFilter>();
+			if (c is Collider && filter != null && filter.sharedMesh != null && filter.sharedMesh.bounds.size != Vector3.zero)
+			{
+				((Collider)c).FitTo(filter.sharedMesh.bounds);
+			}
 			EngineLoop.OnComponentAdded(c);
 			return c;
 		}

@@ -623,6 +623,11 @@ namespace UnityEngine
 			half = Vector3.zero;
 		}
 
+		/// Sizes a shape just added to an object with a mesh to the mesh's bounds, as Unity does.
+		internal virtual void FitTo(Bounds mesh)
+		{
+		}
+
 		internal OrientedBox BoxAt(ColliderPose pose)
 		{
 			Vector3 c;
@@ -693,6 +698,12 @@ namespace UnityEngine
 			c = center;
 			half = size * 0.5f;
 		}
+
+		internal override void FitTo(Bounds mesh)
+		{
+			center = mesh.center;
+			size = mesh.size;
+		}
 	}
 
 	public class SphereCollider : Collider
@@ -704,6 +715,12 @@ namespace UnityEngine
 		{
 			c = center;
 			half = Vector3.one * radius;
+		}
+
+		internal override void FitTo(Bounds mesh)
+		{
+			center = mesh.center;
+			radius = Mathf.Max(mesh.extents.x, Mathf.Max(mesh.extents.y, mesh.extents.z));
 		}
 
 		internal void WorldSphere(ColliderPose pose, out Vector3 c, out float r)
