@@ -1,5 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
+using CS.GUI;
+using CS.GUI.Popups;
+using CS.GUI.ScreenUI;
 using Recipes;
 using UnityEngine;
 using WI;
@@ -43,11 +46,107 @@ public class Career2CheckoutTests
 		return RecipesManager.Me.StartRecipe(RecipesManager.Me.GetRecipeTemplate(id), -1, false);
 	}
 
+	private static T Widget<T>(string name, Transform parent) where T : Component
+	{
+		return (T)CareerScene.Widget(typeof(T), name, parent);
+	}
+
+	// A result window's mistakes panel: three columns in each segment, drawn in the GUI's stylesheet.
+	internal static void Mistakes(GUIMistakesV2 mistakes)
+	{
+		foreach (string name in new[] { "tasteSegment", "technicalSegment", "temperatureSegment" })
+		{
+			var segment = SpecialModeScene.Get<GUIMistakesSegment>(mistakes, name);
+			CareerScene.Set(segment, "stylesheet", ScriptableObject.CreateInstance<GUIStylesheet>());
+			CareerScene.Set(segment, "mistakeElements", new[] { 1, 2, 3 }.Select(i => Widget<GUIMistakeElement>("Mistake " + i, segment.transform)).ToArray());
+		}
+	}
+
+	// The kitchen's counter checkout: its plate slot, the tablet with the orders, the dumbwaiter's door
+	// and lift, and the GUI's result window.
+	internal static CheckoutSpawnPoint Counter(Vector3 position)
+	{
+		new GameObject("Dishes").AddComponent<DishesSetMenager>();
+		var root = new GameObject("Checkout");
+		root.SetActive(false);
+		root.transform.position = position;
+		var counter = new GameObject("Counter").AddComponent<CheckoutSpawnPoint>();
+		counter.transform.SetParent(root.transform, false);
+		var slot = new GameObject("Slot").AddComponent<SpawnPoint>();
+		slot.transform.SetParent(counter.transform, false);
+		counter.spawnPoints = new List<SpawnPoint> { slot };
+		var lift = new GameObject("Lift").transform;
+		lift.SetParent(root.transform, false);
+		lift.localPosition = new Vector3(0f, 1f, 0f);
+		var stand = root.AddComponent<CheckoutStand>();
+		stand.cameraPoint = Widget<Transform>("Camera point", root.transform);
+		stand.spawnPoints = new List<SpawnPoint> { counter };
+		stand.SpawnPoint = counter;
+		stand.Door = Widget<CheckoutDumpwaiterDoor>("Door", root.transform);
+		stand.Transporter = Widget<CheckoutTranporter>("Transporter", root.transform);
+		stand.Transporter.paths = new List<TransportPath> { new TransportPath { steps = new List<TransportStep> { new TransportStep { point = lift, time = 0.5f } } } };
+		stand.Tablet = Widget<CheckoutStandTablet>("Tablet", root.transform);
+		// An order's button (a prefab, out of the scene) and the result window name the dish with a
+		// localized text; the button's ribbon takes one of four pictures.
+		var prefabs = new GameObject("Prefabs");
+		prefabs.SetActive(false);
+		var button = Widget<TabletGUIRecipeChoiceButton>("Order button", prefabs.transform);
+		CareerScene.Set(button, "nameText", Widget<AutoLocalizedText>("Name", button.transform));
+		button.spritesToUse = new Sprite[4];
+		Object.DestroyImmediate(stand.Tablet.GUI.recipeChoice.transform.Find("buttonTemplate").gameObject);
+		CareerScene.Set(stand.Tablet.GUI.recipeChoice, "buttonTemplate", button);
+		stand.PhotoMode = Widget<CheckoutPhotoMode>("Photo mode", root.transform);
+		// Photo mode's sharing window, closed.
+		var twitter = Widget<GUIPhotoModeTwitter>("Twitter", root.transform);
+		twitter.gameObject.SetActive(false);
+		CareerScene.Set(stand, "PhotoModeTwitter", twitter);
+		GUIKitchen.Me.finalWindow = Widget<GUIFinalWindow>("Final window", GUIKitchen.Me.transform);
+		CareerScene.Set(GUIKitchen.Me.finalWindow, "dishName", Widget<AutoLocalizedText>("Dish name", GUIKitchen.Me.finalWindow.transform));
+		Mistakes(SpecialModeScene.Get<GUIMistakesV2>(GUIKitchen.Me.finalWindow, "mistakesUI"));
+		GUIKitchen.Me.finalWindow.gameObject.SetActive(false);
+		GUIKitchen.Me.dishAnalyzerWindow = Widget<GUIDishAnalyzer>("Dish analyzer", GUIKitchen.Me.transform);
+		GUIKitchen.Me.dishAnalyzerWindow.gameObject.SetActive(false);
+		root.SetActive(true);
+		return counter;
+	}
+
+	// The player takes the plate, puts it on the counter with a click and picks the order on the tablet that
+	// comes up; the plate goes out and the dish's result window opens.
+	internal static RecipeScoreData Serve(CheckoutSpawnPoint counter, Container plate, GUIGenericWindow result)
+	{
+		plate.OnLeftClick();
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveContainer == plate && !plate.IsMoving, 300));
+		RecipeScoreData score = null;
+		System.Action<RecipeScoreData> brought = s => score = s;
+		CheckoutStand.OnBringOutOrder += brought;
+		counter.OnLeftClick();
+		Assert.True(EngineLoop.StepUntil(() => CheckoutStand.Me.Tablet.ActualPosition == CheckoutStandTablet.TabletPosition.Player && !CheckoutStand.Me.LockedAction, 300));
+		CheckoutStand.Me.Tablet.GUI.ShowRecipeChoice();
+		EngineLoop.Step(1);
+		CheckoutStand.Me.Tablet.GUI.recipeChoice.GetComponentsInChildren<TabletGUIRecipeChoiceButton>().Single().Click();
+		Assert.True(EngineLoop.StepUntil(() => result.IsActive, 600));
+		CheckoutStand.OnBringOutOrder -= brought;
+		Assert.True(plate == null);
+		return score;
+	}
+
+	// Served at the counter, and the result window's OK taken without a refund.
+	private static RecipeScoreData ServeAndPay(CheckoutSpawnPoint counter, Container plate)
+	{
+		RecipeScoreData score = Serve(counter, plate, GUIKitchen.Me.finalWindow);
+		GUIKitchen.Me.finalWindow.DontRefund();
+		GUIKitchen.Me.finalWindow.OK();
+		Assert.False(CheckoutStand.Me.DuringCheckout);
+		return score;
+	}
+
 	[Fact]
-	public void AFriedAndACutProductServedOnAPlateArePaidAtTheRecipesPriceWithScoreFameAndExperience()
+	public void AFriedAndACutProductServedAtTheCounterArePaidWithScoreFameAndExperienceAndAnEmptyPlateIsNot()
 	{
 		CareerScene.Play();
+		using var errors = new LoggedErrors();
 		PlayerStats stats = PlayerStats.Me;
+		CheckoutSpawnPoint counter = Counter(new Vector3(-3f, 0f, -3f));
 		Recipe order = Order(ChickenWithTomato);
 		order.currentTime = 60f;
 		Container plate = Utensil(Plate, new Vector3(1f, 0f, 0f));
@@ -77,8 +176,7 @@ public class Career2CheckoutTests
 
 		float cash = stats.Cash;
 		int fame = stats.fame;
-		RecipeScoreData score = RecipesManager.Me.EndRecipe(order, false, plate);
-		score.Process();
+		RecipeScoreData score = ServeAndPay(counter, plate);
 
 		Assert.Empty(score.mistakes.unwantedProductsIDs);
 		Assert.True(score.stars >= 7);
@@ -92,6 +190,17 @@ public class Career2CheckoutTests
 		// Two stars or more earn the recipe's experience (4), counted into the day's experience.
 		Assert.Equal(4, history.expDelta);
 		Assert.DoesNotContain(order, RecipesManager.Me.currentRecipes);
+
+		// The next order served on an empty plate.
+		Order(ChickenWithTomato).currentTime = 60f;
+		cash = stats.Cash;
+		fame = stats.fame;
+		RecipeScoreData empty = ServeAndPay(counter, Utensil(Plate, new Vector3(1f, 0f, 0f)));
+
+		Assert.True(empty.stars < score.stars);
+		Assert.True(stats.Cash - cash < 40f + score.tip + score.containerCost);
+		Assert.True(stats.fame - fame < stats.GetFameDelta(order, score.stars));
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]

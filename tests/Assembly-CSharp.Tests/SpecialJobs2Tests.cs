@@ -29,7 +29,7 @@ public class SpecialJobs2Tests
 	}
 
 	// The PelneLor kitchen's objects: the challenge's manager, its clock and star overlay with the
-	// summary, the stars' controller and the checkout stand.
+	// summary and the dish's result window, the stars' controller and the counter checkout.
 	private static void PelneLorRoom()
 	{
 		SpecialModeScene.Add<PelneLorManager>("PelneLor");
@@ -41,9 +41,12 @@ public class SpecialJobs2Tests
 		summary.gameObject.SetActive(false);
 		var tutorial = SpecialModeScene.Add<GUISlideShow>("Tutorial");
 		tutorial.gameObject.SetActive(false);
+		var dish = (GUIDishSummaryWithMistakes)CareerScene.Widget(typeof(GUIDishSummaryWithMistakes), "Dish", GUIKitchen.Me.transform);
+		Career2CheckoutTests.Mistakes(SpecialModeScene.Get<GUIMistakesV2>(dish, "mistakes"));
+		dish.gameObject.SetActive(false);
 		CareerScene.Make<PelneLorUI>("PelneLor UI", ("timerAnim", SpecialModeScene.Add<Animator>("Timer")), ("starAnim", SpecialModeScene.Add<Animator>("Star")),
 			("timerText", SpecialModeScene.Add<Text>("Timer text")), ("timerBG", SpecialModeScene.Add<Image>("Timer back")), ("timeAndStarsFader", SpecialModeScene.Add<CanvasGroup>("Fader")),
-			("summaryWindow", summary), ("tutorial", tutorial));
+			("summaryWindow", summary), ("tutorial", tutorial), ("checkoutWindow", dish));
 		// Four places for a star in the kitchen, and one that a star creator (say, a broken camera) reveals.
 		var special = new SpecialStarGroup();
 		CareerScene.Set(special, "SpawnPositions", new List<SpecialStar> { new SpecialStar { Transform = new GameObject("Under the camera").transform, ID = 1 } });
@@ -52,7 +55,7 @@ public class SpecialJobs2Tests
 			("starCounter", CareerScene.Make<GUIStarCounter>("Star counter", ("textCounter", SpecialModeScene.Add<Text>("Counter")))));
 		FpsCamera.Me.overlayEffectsCamera.gameObject.AddComponent<UnityStandardAssets.CinematicEffects.DepthOfField>();
 		SpecialModeScene.Notifications();
-		CareerScene.Make<CheckoutStand>("Checkout", ("cameraPoint", new GameObject("Checkout camera").transform));
+		Career2CheckoutTests.Counter(new Vector3(-3f, 0f, -3f));
 	}
 
 	[Fact]
@@ -69,11 +72,23 @@ public class SpecialJobs2Tests
 		Assert.Equal(600f, PelneLorManager.StartingTime);
 		Assert.True(PelneLorManager.GameTime < 600f);
 
-		// The dish served as its recipe asks.
-		double dishStars = RecipesManager.Me.EndRecipe(order, false, SpecialModeScene.Plate(order)).stars;
-		Assert.True(dishStars > 1.0);
-		Assert.Equal(Mathf.RoundToInt((float)dishStars / 2f), StarsController.Me.MyEarnedStar);
+		// A plate with a chicken breast served at the counter: scored from what is on it, its stars counted,
+		// and the next order comes; the counter takes the next plate.
+		using var errors = new LoggedErrors();
+		Container plate = Career2CheckoutTests.Utensil(100, new Vector3(1f, 0f, 0f));
+		Career2CheckoutTests.Put(plate, Career2CheckoutTests.Part(3, new Vector3(2f, 0f, 0f)));
+		Recipes.RecipeScoreData score = Career2CheckoutTests.Serve(CheckoutStand.Me.SpawnPoint, plate, PelneLorUI.Me.CheckoutWindow);
+		Assert.Equal(order.ID, score.ID);
+		Assert.True(score.stars > 0);
+		Assert.Equal(Mathf.RoundToInt(score.stars / 2f), StarsController.Me.MyEarnedStar);
+		PelneLorUI.Me.CheckoutWindow.CloseWindow();
 		Assert.True(EngineLoop.StepUntil(() => RecipesManager.Me.currentRecipes.Count > 0, 10));
+		Container next = Career2CheckoutTests.Utensil(100, new Vector3(1f, 0f, 0f));
+		next.OnLeftClick();
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveContainer == next && !next.IsMoving, 300));
+		CheckoutStand.Me.SpawnPoint.OnLeftClick();
+		Assert.True(EngineLoop.StepUntil(() => CheckoutStand.Me.Tablet.ActualPosition == CheckoutStandTablet.TabletPosition.Player, 300));
+		Assert.Empty(errors.All);
 
 		// The stars laid out in the kitchen at the start: a click picks one up.
 		StarPickup[] stars = Object.FindObjectsOfType<StarPickup>();
