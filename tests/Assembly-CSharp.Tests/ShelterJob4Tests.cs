@@ -181,7 +181,7 @@ public class ShelterJob4Tests : System.IDisposable
 		Assert.True(pot.IsWatered);
 		Assert.True(shelter.Tutorial.Completed);
 		Assert.Equal(1, UnityEngine.PlayerPrefs.GetInt(Shelter.Tutorial.ShelterTutorialService.TUTORIAL_COMPLETED_PREF));
-		Assert.Empty(errors.Messages);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]

@@ -56,7 +56,7 @@ public class ShelterJob5Tests : System.IDisposable
 		Assert.Equal(cash + summary.TotalProfit, PlayerStats.Me.Cash);
 		// The faction's radiation of 8 is pulled towards the dish's.
 		Assert.InRange(shelter.CheckoutService.GetPredictedFactionRadiation(faction, score), score.Radiation, 7);
-		Assert.Empty(errors.Messages);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]

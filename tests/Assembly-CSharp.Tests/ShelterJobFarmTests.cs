@@ -55,7 +55,7 @@ public class ShelterJobFarmTests : System.IDisposable
 		Assert.True(shelter.LimitedProductManager.TryGetProductCount(4001, out int harvested));
 		Assert.Equal(potatoes + 5, harvested);
 		Assert.Equal(PlantPot.PlantPotStates.Empty, pot.CurrentState);
-		Assert.Empty(errors.Messages);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]

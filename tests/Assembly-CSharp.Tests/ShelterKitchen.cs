@@ -627,27 +627,3 @@ internal static class ShelterKitchen
 		CareerScene.Set(target, name, value);
 	}
 }
-
-/// <summary>Keeps the errors and exceptions logged while it listens, from its making to its disposal.</summary>
-internal sealed class LoggedErrors : System.IDisposable
-{
-	public readonly List<string> Messages = new List<string>();
-
-	public LoggedErrors()
-	{
-		Application.logMessageReceived += Record;
-	}
-
-	public void Dispose()
-	{
-		Application.logMessageReceived -= Record;
-	}
-
-	private void Record(string message, string stackTrace, LogType type)
-	{
-		if (type == LogType.Error || type == LogType.Exception)
-		{
-			Messages.Add(message + " " + stackTrace);
-		}
-	}
-}
