@@ -1,4 +1,8 @@
+using System.Collections.Generic;
+using CS.GUI;
 using UnityEngine;
+using UnityEngine.UI;
+using WI;
 using Xunit;
 
 [Collection("Engine")]
@@ -46,5 +50,39 @@ public class Career2DayFlowTests
 		Run(time, 61f);
 		Assert.False(time.timeRunning);
 		Assert.True(career.DayFlow.DuringNextDayCoroutine);
+	}
+
+	[Fact]
+	public void ADayWithCutPartsLeftInTheKitchenEndsIntoItsSummaryAndTheNextDay()
+	{
+		List<ProductPart> halves = null;
+		StandardTimeManager time = null;
+		int day = 0;
+		Assert.Empty(CareerScene.ErrorsDuring(() =>
+		{
+			CareerScene.Play();
+			ProductPart tomato = Career2CheckoutTests.Part(1, new Vector3(1f, 0f, 1f));
+			EngineLoop.Step(2);
+			halves = tomato.KnifeCut(tomato.Sliceable.GetPlaneInLocalSpace(tomato.transform.position, Vector3.right));
+			time = Game.CurrentClassicGameService.StandardTime;
+			day = PlayerStats.Me.DayNum;
+
+			// The clock runs out at eight in the evening; the day's summary comes up and is accepted.
+			Run(time, 10f * 60f + 2f);
+			Assert.True(EngineLoop.StepUntil(() => GUIKitchen.Me.daySummary.IsActive, 1200));
+			Input.SetKey(KeyCode.E, true);
+			EngineLoop.Step();
+			Input.SetKey(KeyCode.E, false);
+			// With the shipped recipes the menu of the day is offered; the player declines it.
+			Assert.True(EngineLoop.StepUntil(() => GUIKitchen.Me.BasicCustomMenu.IsActive, 1200));
+			PizzaWorld.Get<Button>(GUIKitchen.Me.BasicCustomMenu, "rejectBuildingMenuButton").onClick.Invoke();
+			Assert.True(EngineLoop.StepUntil(() => !Game.CurrentClassicGameService.DayFlow.DuringNextDayCoroutine, 1200));
+		}));
+
+		Assert.False(GUIKitchen.Me.daySummary.IsActive);
+		Assert.Equal(day + 1, PlayerStats.Me.DayNum);
+		Assert.True(time.timeRunning);
+		Assert.Equal(8, time.Hour);
+		Assert.All(halves, part => Assert.True(part != null));
 	}
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -26,5 +27,44 @@ public class Career3CutTests
 		Assert.Equal(120f, cut[0].stats.quantity + cut[1].stats.quantity, 3);
 		Assert.Equal(30f, Mathf.Min(cut[0].stats.quantity, cut[1].stats.quantity), 0);
 		Assert.Equal(1, cut[0].Sliceable.CutCount);
+	}
+
+	[Fact]
+	public void TheKnifeBoughtIntoTheHandCutsTheTomatoItIsClickedOnInTwo()
+	{
+		KnifeBetter knife = null;
+		ProductPart tomato = null;
+		var cut = new List<ProductPart>();
+		Assert.Empty(CareerScene.ErrorsDuring(() =>
+		{
+			CareerScene.Play();
+			knife = (KnifeBetter)Game.KitchenServices.ObjectsFactory.CreateTool(201, Player.Me.MainSpawnPoint, false, true);
+			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)knife && !knife.IsMoving, 300));
+			// A tomato lies under the knife in hand; the player clicks it.
+			tomato = Career2CheckoutTests.Part(1, knife.transform.position - new Vector3(0f, 0.3f, 0f));
+			EngineLoop.Step(2);
+			KnifeBetter.OnCut += cut.Add;
+			try
+			{
+				tomato.OnLeftClick();
+				Assert.True(EngineLoop.StepUntil(() => tomato == null, 300));
+			}
+			finally
+			{
+				KnifeBetter.OnCut -= cut.Add;
+			}
+			// The player steps back out of the cut.
+			Input.SetMouseButton(1, true);
+			EngineLoop.Step();
+			Input.SetMouseButton(1, false);
+			Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 300));
+		}));
+
+		Assert.Single(cut);
+		List<ProductPart> halves = knife.cuttedParts.Where(p => p != null).ToList();
+		Assert.Equal(2, halves.Count);
+		Assert.Equal(120f, halves[0].stats.quantity + halves[1].stats.quantity, 3);
+		Assert.All(halves, p => Assert.Equal(1, p.Sliceable.CutCount));
+		Assert.Same(knife, Player.Me.ActiveMovable);
 	}
 }

@@ -16,6 +16,77 @@ public class CareerKitchenJobsTests
 		return bin;
 	}
 
+	// A kitchen stand worn down to the given condition, on the clickable layer, before the player.
+	private static Repairable WornStand(Vector3 position, float hp)
+	{
+		var stand = new GameObject("Stove") { layer = LayerMask.NameToLayer("Clickable"), tag = "Repairable" };
+		stand.SetActive(false);
+		stand.transform.position = position;
+		stand.AddComponent<BoxCollider>();
+		var condition = stand.AddComponent<DestructibleBase>();
+		var repairable = stand.AddComponent<Repairable>();
+		repairable.destructibleBase = condition;
+		repairable.destructibleComponents = new List<DestructibleComponent>();
+		stand.SetActive(true);
+		condition.CurrentHP = hp;
+		return repairable;
+	}
+
+	private static void Click()
+	{
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step();
+		Input.SetMouseButton(0, false);
+		EngineLoop.Step();
+	}
+
+	[Fact]
+	public void ARepairIsPaidToTheChosenShippedCompanyAndRefusedWhenTheCashIsShort()
+	{
+		Repairable stove = null, oven = null, grill = null;
+		float cash = 0f;
+		var paid = new List<float>();
+		Assert.Empty(CareerScene.ErrorsDuring(() =>
+		{
+			CareerScene.Play();
+			Transform eye = Camera.main.transform;
+			stove = WornStand(eye.position + new Vector3(0f, 0f, 1f), 5000f);
+			oven = WornStand(eye.position + new Vector3(3f, 0f, 1f), 5000f);
+			grill = WornStand(eye.position + new Vector3(-3f, 0f, 1f), 5000f);
+			cash = PlayerStats.Me.Cash;
+			RepairMode.Me.TurnOn();
+			EngineLoop.Step(2);
+
+			// The stove, at half its condition, is repaired by the first company.
+			Click();
+			paid.Add(cash - PlayerStats.Me.Cash);
+
+			// Before the oven, the next company is chosen with the wheel.
+			eye.position += new Vector3(3f, 0f, 0f);
+			EngineLoop.Step(2);
+			Input.SetAxis("Mouse ScrollWheel", -1f);
+			EngineLoop.Step();
+			Input.SetAxis("Mouse ScrollWheel", 0f);
+			EngineLoop.Step(20);
+			Click();
+			paid.Add(cash - paid[0] - PlayerStats.Me.Cash);
+
+			// The cash left cannot pay for the grill.
+			eye.position -= new Vector3(6f, 0f, 0f);
+			EngineLoop.Step(2);
+			Click();
+		}));
+
+		// 50 % missing at 5 per percent, times each company's price.
+		Assert.Equal(new[] { 250f, 375f }, paid);
+		Assert.True(stove.DuringRepair);
+		Assert.True(oven.DuringRepair);
+		Assert.Equal(2, RepairCompanyList.Me.SelectedToHire.ID);
+		Assert.Equal(RepairMode.IconMode.CantAfford, RepairMode.Me.iconMode);
+		Assert.False(grill.DuringRepair);
+		Assert.Equal(cash - 625f, PlayerStats.Me.Cash);
+	}
+
 	[Fact]
 	public void AProductInHandClickedOnTheBinIsThrownAway()
 	{
