@@ -69,6 +69,7 @@ public class CareerHoverTests
 		chicken.OnHover(true, false);
 		EngineLoop.Step(2);
 
+		System.Console.Error.WriteLine("DBG hov=" + Game.KitchenServices.KitchenInput.CurrentHovered + " cam=" + Camera.main.transform.position + " rot=" + Camera.main.transform.rotation.eulerAngles + " chick=" + chicken.transform.position + " smooth=" + DbgX.Get(GUIKitchen.Me.hoverWindow, "smoothHide") + " act=" + GUIKitchen.Me.hoverWindow.gameObject.activeSelf + " cur=" + DbgX.Get(GUIKitchen.Me.hoverWindow, "CurrentHover"));
 		Assert.True(panel.gameObject.activeSelf);
 		Assert.Same(chicken, panel.HoveredProduct);
 		Assert.Equal("product_3", panel.header.nameLabel.TextLocID);
@@ -77,3 +78,4 @@ public class CareerHoverTests
 		Assert.Equal("6", panel.GetComponentsInChildren<Text>(true).First(t => t.name == "Cost").text);
 	}
 }
+static class DbgX { public static object Get(object o, string n) { for (var t = o.GetType(); t != null; t = t.BaseType) { var f = t.GetField(n, System.Reflection.BindingFlags.Instance|System.Reflection.BindingFlags.Public|System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.DeclaredOnly); if (f != null) return f.GetValue(o); var p = t.GetProperty(n, System.Reflection.BindingFlags.Instance|System.Reflection.BindingFlags.Public|System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.DeclaredOnly); if (p != null) return p.GetValue(o);} return "?"; } }
