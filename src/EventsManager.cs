@@ -907,8 +907,7 @@ public class EventsManager : LanleTix.Singleton<EventsManager>
             _reward.SetPrizeType(prizeLevel);
             if (rewardID != Constants.Me.contestInfos.ratRewardID && tickConestPrize == true)
             {
-                // Here id is an index into the loaded contest list, not a contest ID.
-                this.loadedContests[id].acquiredPrize = (PrizeType)prizeLevel;
+                GetContest(id).acquiredPrize = (PrizeType)prizeLevel;
             }
             else if (rewardID == Constants.Me.contestInfos.ratRewardID)
             {

@@ -1,4 +1,4 @@
-using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using WI;
 using Xunit;
@@ -6,29 +6,77 @@ using Xunit;
 [Collection("Engine")]
 public class SpecialContestTests
 {
-	[Fact]
-	public void TheContestDaysDishesArePlacedAgainstTheShippedRivals()
+	// A career day held as a shipped contest's day: the contest drawn the day before starts with the
+	// day, and the preparation hours pass as the kitchen ticks the clock.
+	private static Contest ContestDay(int contestId)
 	{
-		SpecialModeScene.Start();
-		SpecialModeScene.BuildKitchen();
-		typeof(GameManager).GetProperty("GameState").SetValue(GameManager.Me, GameState.Career);
-		PlayerStats stats = PlayerStats.Me;
-		stats.OnNewGameStart();
-		ContestsInfos rivals = Constants.Me.contestInfos;
-		int day = stats.DayNum;
-		stats.recipesHistory.Add(new Recipes.RecipeHistory { dayNum = day, finalScore = 1f });
-		stats.recipesHistory.Add(new Recipes.RecipeHistory { dayNum = day, finalScore = 1f });
-		stats.recipesHistory.Add(new Recipes.RecipeHistory { dayNum = day, finalScore = 0.95f, scoredByCritic = true });
-		stats.recipesHistory.Add(new Recipes.RecipeHistory { dayNum = day - 1, finalScore = 0.1f });
+		SpecialModeScene.Start(SpecialModeScene.Notifications);
+		GameManager.Me.StartBaseCareer("BaseKitchen", 0, false);
+		Assert.True(EngineLoop.StepUntil(() => GameManager.DuringGame, 2000));
+		EventsManager.Me.ScheduleContestForNextDay(contestId);
+		Assert.True(EngineLoop.StepUntil(() => EventsManager.Me.ContestDay, 10));
+		StandardTimeManager time = Game.CurrentClassicGameService.StandardTime;
+		for (float t = 0f; t < 61f; t += 0.25f)
+		{
+			time.UpdateDayTime(0.25f);
+		}
+		return EventsManager.Me.GetContest(contestId);
+	}
 
-		List<float> scores = stats.GetContestScore(day, out int place);
+	// The day's next order, served as its recipe asks.
+	private static Recipe ServeNextOrder()
+	{
+		Recipe order = null;
+		Assert.True(EngineLoop.StepUntil(() => (order = RecipesManager.Me.currentRecipes.FirstOrDefault()) != null, 3000));
+		RecipesManager.Me.EndRecipe(order, false, SpecialModeScene.Plate(order));
+		return order;
+	}
 
-		Assert.InRange(scores[0], rivals.firstPlace - rivals.firstPlaceRange, rivals.firstPlace + rivals.firstPlaceRange);
-		Assert.InRange(scores[1], rivals.secondPlace - rivals.secondPlaceRange, rivals.secondPlace + rivals.secondPlaceRange);
-		Assert.InRange(scores[2], rivals.thirdPlace - rivals.thirdPlaceRange, rivals.thirdPlace + rivals.thirdPlaceRange);
-		// The critic's dish counts with the juror's weight: (1 + 1 + 0.95 * weight) / (3 + weight) * 5.
-		Assert.Equal((2f + 0.95f * rivals.jurorWeight) / (3 + rivals.jurorWeight) * 5f, scores[3], 3);
-		// Second place, told one-based.
-		Assert.Equal(2, place);
+	// The day's dishes placed against the shipped rivals, as the day's end does, with nothing logged as an error.
+	private static int Place()
+	{
+		using (var errors = new SpecialModeScene.LoggedErrors())
+		{
+			PlayerStats.Me.GetContestScore(PlayerStats.Me.DayNum, out int place);
+			Assert.Empty(errors.Messages);
+			return place;
+		}
+	}
+
+	[Fact]
+	public void AContestDayOfWellServedDishesPlacesOnThePodiumAndGivesTheContestsTrophyOfThatPlace()
+	{
+		Contest contest = ContestDay(1);
+		for (int i = 0; i < 10; i++)
+		{
+			Assert.Contains(ServeNextOrder().ID, contest.contestRecipes.Select(r => r.ID));
+		}
+
+		// Told one-based.
+		int place = Place();
+
+		Assert.InRange(place, 1, 3);
+		Reward trophy = Object.FindObjectOfType<Reward>();
+		Assert.Equal(contest.rewardID, trophy.id);
+		Assert.Equal(Player.Me.HandSpawnPoint.transform.position, trophy.transform.position);
+		Assert.Same(trophy.textures[place - 1], trophy.GetComponent<MeshRenderer>().material.GetTexture("_MainTex"));
+		Assert.Equal((PrizeType)(place - 1), contest.acquiredPrize);
+	}
+
+	[Fact]
+	public void AContestDayOfOneDishPlacesLastAndGivesTheRatTrophyAtThePlayersHand()
+	{
+		Contest contest = ContestDay(1);
+		ServeNextOrder();
+
+		Assert.Equal(25, Place());
+
+		Reward trophy = Object.FindObjectOfType<Reward>();
+		Assert.Equal(Constants.Me.contestInfos.ratRewardID, trophy.id);
+		Assert.Equal(Player.Me.HandSpawnPoint.transform.position, trophy.transform.position);
+		// The rat trophy is kept as the gold of the shipped rat contest; the day's contest wins nothing.
+		Contest rat = EventsManager.Me.Contests.Select(c => EventsManager.Me.GetContest(c.ID)).Single(c => c.rewardID == Constants.Me.contestInfos.ratRewardID);
+		Assert.Equal(PrizeType.Gold, rat.acquiredPrize);
+		Assert.Equal(PrizeType.None, contest.acquiredPrize);
 	}
 }

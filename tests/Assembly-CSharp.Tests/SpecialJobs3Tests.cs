@@ -44,32 +44,6 @@ public class SpecialJobs3Tests
 	}
 
 	[Fact]
-	public void AContestDaysLastPlaceGetsTheRatTrophyAtThePlayersHand()
-	{
-		SpecialModeScene.Start();
-		GameManager.Me.StartBaseCareer("BaseKitchen", 0, false);
-		Assert.True(EngineLoop.StepUntil(() => GameManager.DuringGame, 2000));
-		// The kitchen's contest whose prize is the rat trophy, as the scene's events manager lists it.
-		var ratContest = ScriptableObject.CreateInstance<Contest>();
-		ratContest.rewardID = Constants.Me.contestInfos.ratRewardID;
-		EventsManager.Me.Contests.Add(ratContest);
-		EventsManager.Me.ScheduleContestForNextDay(0);
-		EventsManager.Me.NextDay();
-		Assert.True(EventsManager.Me.ContestDay);
-		PlayerStats stats = PlayerStats.Me;
-		stats.recipesHistory.Add(new Recipes.RecipeHistory { dayNum = stats.DayNum, finalScore = 0.1f });
-
-		stats.GetContestScore(stats.DayNum, out int place);
-
-		// Last place, told one-based.
-		Assert.Equal(25, place);
-		Reward trophy = Object.FindObjectOfType<Reward>();
-		Assert.Equal(Constants.Me.contestInfos.ratRewardID, trophy.id);
-		Assert.Equal(Player.Me.HandSpawnPoint.transform.position, trophy.transform.position);
-		Assert.Equal(PrizeType.Gold, EventsManager.Me.GetContest(0).acquiredPrize);
-	}
-
-	[Fact]
 	public void TheGameModesLeaderboardsOpensAScreenOfTheRecipesWithABoardAndAPickedOneStartsItsRun()
 	{
 		PlayerPrefs.SetInt("tutorialLeaderboards", 0);
