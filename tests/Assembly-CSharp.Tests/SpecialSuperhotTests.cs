@@ -38,15 +38,11 @@ public class SpecialSuperhotTests
 		return element;
 	}
 
-	// The Superhot kitchen's cardboard spawner: a square area before the player, its tuning and the
-	// cardboard prefab (a dissolving figure with the point it throws from), as the scene holds them.
+	// The Superhot kitchen's cardboard spawner: a square area before the player, the shipped tuning
+	// and the cardboard prefab (a dissolving figure with the point it throws from), as the scene holds them.
 	private static void CardboardRoom()
 	{
 		SpecialModeScene.LeaderboardsRoom();
-		var data = ScriptableObject.CreateInstance<CS.Gallarix.CardboardsData>();
-		data.enemyStartAttackAfterTime = 0.5f;
-		data.enemyAttackInterval = 100f;
-		data.enemyPlayerHitTimePenalty = 5f;
 		// The prefab waits outside the live scene (under an inactive holder), its clones come alive.
 		var assets = new GameObject("Prefabs");
 		assets.SetActive(false);
@@ -74,7 +70,7 @@ public class SpecialSuperhotTests
 			edges.Add(edge);
 		}
 		var spawner = spawnerObject.AddComponent<CS.Gallarix.CardboardsSpawner>();
-		CareerScene.Set(spawner, "cardboardData", data);
+		CareerScene.Set(spawner, "cardboardData", Resources.Load<CS.Gallarix.CardboardsData>("Superhot/CardboardsData"));
 		CareerScene.Set(spawner, "prefabToSpawn", prefab);
 		CareerScene.Set(spawner, "spawnAreaEdges", edges);
 		spawnerObject.SetActive(true);
@@ -88,6 +84,7 @@ public class SpecialSuperhotTests
 		Recipe recipe = Game.Configurations.Common.Recipes.GetRecipesByContentID("superhot").First();
 		GUISuperhotElement tile = MenuTile(recipe);
 
+		using var errors = new SpecialModeScene.LoggedErrors();
 		tile.btnPlay.onClick.Invoke();
 		Assert.True(EngineLoop.StepUntil(() => LeaderboardsManager.Me != null && LeaderboardsManager.Me.CurrentRecipe != null, 2000));
 		Assert.Equal(GameState.SuperhotMode, GameManager.Me.GameState);
@@ -96,7 +93,7 @@ public class SpecialSuperhotTests
 
 		// A cardboard appears in the area and throws an ingredient of the recipe at the player.
 		SuperhotCardboardThrownMovable thrown = null;
-		Assert.True(EngineLoop.StepUntil(() => (thrown = Object.FindObjectOfType<SuperhotCardboardThrownMovable>()) != null, 600));
+		Assert.True(EngineLoop.StepUntil(() => (thrown = Object.FindObjectOfType<SuperhotCardboardThrownMovable>()) != null, 1200));
 		GameObject item = thrown.gameObject;
 		Assert.Contains(item.GetComponent<ProductPart>().ID, recipe.GetRecipeNeededProducts(true));
 		Assert.False(item.GetComponent<Rigidbody>().useGravity);
@@ -107,8 +104,10 @@ public class SpecialSuperhotTests
 		item.transform.position = Player.Me.transform.position;
 		EngineLoop.Step(3);
 
-		Assert.InRange(LeaderboardsManager.GameTime - time, 5f, 5.5f);
+		float penalty = Resources.Load<CS.Gallarix.CardboardsData>("Superhot/CardboardsData").enemyPlayerHitTimePenalty;
+		Assert.InRange(LeaderboardsManager.GameTime - time, penalty, penalty + 0.5f);
 		Assert.Null(item.GetComponent<SuperhotCardboardThrownMovable>());
 		Assert.True(item.GetComponent<Rigidbody>().useGravity);
+		Assert.Empty(errors.Messages);
 	}
 }
