@@ -42,7 +42,7 @@ public class BakingLockedTests : IDisposable
 		data.descriptionLocID = "gmode_DLC_02_title";
 		data.localizedBannerSprites = new List<GameModeData.LocalizedSpriteRecord>();
 		var playButton = Part<TextButton>(parts.transform);
-		var playLabel = Part<Text>(parts.transform);
+		var playLabel = Part<AutoLocalizedText>(parts.transform);
 		BakingKitchen.Set(playButton, "targetText", playLabel);
 		var tutorial = Part<GUISettingsArrows>(parts.transform);
 		BakingKitchen.Set(tutorial, "textValues", new[] { "off", "on" });
@@ -60,8 +60,9 @@ public class BakingLockedTests : IDisposable
 		var purchases = new List<string>();
 		GamingPlatformManager.InAppPurchases.DlcPurchaseFinished += (dlc, bought) => purchases.Add(dlc + ":" + bought);
 
+		parts.SetActive(true);
 		panel.Show();
-		Assert.Equal("boxofstuff_buy", playLabel.text);
+		Assert.Equal("Buy", playLabel.text);
 		Assert.False(tutorial.interactable);
 		playButton.onClick.Invoke();
 		Assert.Equal(new[] { "cakescookies:False" }, purchases);

@@ -67,7 +67,7 @@ public class SpecialDlcTests
 			data.descriptionLocID = "pizza_mode";
 			data.localizedBannerSprites = new List<GameModeData.LocalizedSpriteRecord>();
 			var playButton = Part<TextButton>(parts.transform);
-			var playLabel = Part<Text>(parts.transform);
+			var playLabel = Part<AutoLocalizedText>(parts.transform);
 			Set(playButton, "targetText", playLabel);
 			var tutorial = Part<GUISettingsArrows>(parts.transform);
 			Set(tutorial, "textValues", new[] { "off", "on" });
@@ -85,21 +85,27 @@ public class SpecialDlcTests
 			var purchases = new List<string>();
 			GamingPlatformManager.InAppPurchases.DlcPurchaseFinished += (dlc, bought) => purchases.Add(dlc + ":" + bought);
 
+			// The panel's parts, set up as the menu scene holds them, are shown.
+			parts.SetActive(true);
+			Localization.language = "English";
 			panel.Show();
-			Assert.Equal("boxofstuff_buy", playLabel.text);
+			Assert.Equal("Buy", playLabel.text);
 			Assert.False(tutorial.interactable);
 			playButton.onClick.Invoke();
 			Assert.Equal(new[] { "pizza:False" }, purchases);
+			Localization.language = "Polish";
 			panel.Show();
-			Assert.Equal("boxofstuff_buy", playLabel.text);
+			Assert.Equal("Kup", playLabel.text);
+			Localization.language = "English";
 
 			GamingPlatformManager.InAppPurchases.SetDlcOwnedForTests(DLCService.PIZZA_DLC_NAME, true);
 			panel.Show();
-			Assert.Equal("play", playLabel.text);
+			Assert.Equal("Play", playLabel.text);
 			Assert.True(tutorial.interactable);
 		}
 		finally
 		{
+			Localization.language = "English";
 			GamingPlatformManager.Reset();
 		}
 	}

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using CS.GUI;
 using CS.GUI.Settings;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -117,6 +118,86 @@ public class SpecialLocalizationTests
 		finally
 		{
 			LeaveDataFolder(folder);
+		}
+	}
+
+	// The clock ticked as the kitchen ticks it, a quarter of a real second at a time.
+	private static void Run(StandardTimeManager time, float realSeconds)
+	{
+		for (float t = 0f; t < realSeconds; t += 0.25f)
+		{
+			time.UpdateDayTime(0.25f);
+		}
+	}
+
+	// The text of the intercom's message on top.
+	private static string IntercomText()
+	{
+		IntercomTextPanel panel = UnityEngine.Object.FindObjectsOfType<IntercomTextPanel>().LastOrDefault(p => p.gameObject.activeInHierarchy);
+		return panel == null ? null : panel.label.text;
+	}
+
+	[Fact]
+	public void TheCareersStartHintAndTheServingsIntercomMessagesShowTheirTextsInEnglishAndAfterTheSwitchInPolish()
+	{
+		PlayerPrefs.SetInt("Hintorial_" + HintorialType.Start, 0);
+		Localization.language = "English";
+		GUIHintorialWindow hints = null;
+		SpecialModeScene.Start(() =>
+		{
+			// The kitchen GUI's hint window, registered as the GUI's start registers it.
+			hints = (GUIHintorialWindow)CareerScene.Widget(typeof(GUIHintorialWindow), "Hints", GUIKitchen.Me.transform);
+			GUIKitchen.Me.hintorial = hints;
+			hints.Init();
+		});
+		try
+		{
+			GameManager.Me.StartBaseCareer("BaseKitchen", 0, false);
+			Assert.True(EngineLoop.StepUntil(() => hints != null && hints.IsActive, 2000));
+			Assert.Equal("Welcome to your kitchen", hints.Title);
+			Assert.StartsWith("Orders come in", hints.Description);
+			Localization.language = "Polish";
+			Assert.Equal("Witaj w swojej kuchni", hints.Title);
+			hints.CloseWindow();
+			Localization.language = "English";
+
+			// The serving's start is announced on the intercom once the preparation hours are over,
+			// and in Polish its end once the serving hours are over.
+			StandardTimeManager time = Game.CurrentClassicGameService.StandardTime;
+			Run(time, 61f);
+			Assert.True(EngineLoop.StepUntil(() => IntercomText() != null, 600));
+			Assert.Equal("The restaurant is open. Orders are coming in!", IntercomText());
+			Localization.language = "Polish";
+			Run(time, 8f * 60f);
+			Assert.True(EngineLoop.StepUntil(() => IntercomText() == "Restauracja zamknięta. Dokończ ostatnie zamówienia i posprzątaj.", 600));
+		}
+		finally
+		{
+			Localization.language = "English";
+		}
+	}
+
+	[Fact]
+	public void EveryIntercomMessageThatTheShippedEventsNameHasItsEnglishAndPolishText()
+	{
+		EngineLoop.Reset();
+		try
+		{
+			var events = Resources.Load<CsimEventsAsset>("EventsData/CsimEventsAsset");
+			string[] messages = events.events.SelectMany(e => e.actions).SelectMany(a => a.StringPropertiesValues).ToArray();
+			Assert.NotEmpty(messages);
+			foreach (string message in messages)
+			{
+				Localization.language = "English";
+				string english = IntercomUtils.GetIntercomText(new IntercomAdvancedString(message, "1"));
+				Localization.language = "Polish";
+				Assert.DoesNotContain("intercom_", english);
+				Assert.NotEqual(english, IntercomUtils.GetIntercomText(new IntercomAdvancedString(message, "1")));
+			}
+		}
+		finally
+		{
+			Localization.language = "English";
 		}
 	}
 
