@@ -120,29 +120,74 @@ public class SpecialJobs2Tests
 		Assert.True(body.velocity.magnitude > 0f);
 	}
 
-	[Fact]
-	public void TheSandboxsCookingNinjaMachineStartsTheMinigameOnAClickAndASlicedItemScores()
+	// The sandbox's arcade machine, clicked to start the Cooking Ninja minigame (its tutorial hint
+	// already seen), with the GUI's score display and popup and the scene's event system.
+	private static CookingNinjaMinigameManager StartCookingNinja()
 	{
 		PlayerPrefs.SetInt("Hintorial_" + HintorialType.CookingNinja, 1);
 		CareerScene.Sandbox();
+		SpecialModeScene.Add<UnityEngine.EventSystems.EventSystem>("Event system");
+		var popup = (CS.GUI.Popups.GUIPopup)CareerScene.Widget(typeof(CS.GUI.Popups.GUIPopup), "Popup", GUIKitchen.Me.transform);
+		popup.gameObject.SetActive(false);
 		GUIKitchen.Me.cookingNinjaUI = CareerScene.Make<CookingNinjaUI>("Cooking ninja UI",
-			("currentScoreText", SpecialModeScene.Add<TMPro.TextMeshProUGUI>("Score")), ("bestScoreText", SpecialModeScene.Add<TMPro.TextMeshProUGUI>("Best")));
+			("currentScoreText", SpecialModeScene.Add<TMPro.TextMeshProUGUI>("Score")), ("bestScoreText", SpecialModeScene.Add<TMPro.TextMeshProUGUI>("Best")), ("popup", popup));
 		var machine = new GameObject("Arcade machine");
 		machine.SetActive(false);
 		machine.AddComponent<BoxCollider>();
 		machine.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.CookingNinjaMinigameTrigger;
-		machine.AddComponent<CookingNinjaMinigameManager>();
+		var manager = machine.AddComponent<CookingNinjaMinigameManager>();
 		var trigger = machine.AddComponent<CookingNinjaMinigameTrigger>();
 		machine.SetActive(true);
 		EngineLoop.Step();
 
 		trigger.OnLeftClick();
+		return manager;
+	}
 
+	// The next thrown object of the type.
+	private static NinjaSliceable Thrown(NinjaSliceable.SliceableType type)
+	{
 		NinjaSliceable item = null;
-		Assert.True(EngineLoop.StepUntil(() => (item = Object.FindObjectOfType<NinjaSliceable>()) != null, 120));
-		item.Slice(Vector3.right, 1f, false);
-		Assert.Equal(1, machine.GetComponent<CookingNinjaMinigameManager>().CurrentScore);
-		Assert.Equal("1", SpecialModeScene.Get<TMPro.TextMeshProUGUI>(GUIKitchen.Me.cookingNinjaUI, "currentScoreText").text);
+		Assert.True(EngineLoop.StepUntil(() => (item = Object.FindObjectsOfType<NinjaSliceable>().FirstOrDefault(s => SpecialModeScene.Get<NinjaSliceable.SliceableType>(s, "type") == type)) != null, 1200));
+		return item;
+	}
+
+	[Fact]
+	public void TheSandboxsCookingNinjaMachineStartsTheMinigameOnAClickAndASlicedItemScores()
+	{
+		CookingNinjaMinigameManager manager = StartCookingNinja();
+		try
+		{
+			Thrown(NinjaSliceable.SliceableType.Regular).Slice(Vector3.right, 1f, false);
+
+			Assert.Equal(1, manager.CurrentScore);
+			Assert.Equal("1", SpecialModeScene.Get<TMPro.TextMeshProUGUI>(GUIKitchen.Me.cookingNinjaUI, "currentScoreText").text);
+		}
+		finally
+		{
+			// The player steps away from the machine.
+			ContextStrategyController.Me.CloseCurrentContext();
+		}
+	}
+
+	[Fact]
+	public void ACookingNinjaGameIsOverWhenItsBombIsSlicedAndItsExitLeavesTheMachine()
+	{
+		CookingNinjaMinigameManager manager = StartCookingNinja();
+		using var errors = new SpecialModeScene.LoggedErrors();
+		Thrown(NinjaSliceable.SliceableType.Regular).Slice(Vector3.right, 1f, false);
+
+		Thrown(NinjaSliceable.SliceableType.Bomb).Slice(Vector3.right, 1f, false);
+
+		// The game-over popup is up, the thrown objects are cleared and the score is kept as the best.
+		var popup = SpecialModeScene.Get<CS.GUI.Popups.GUIPopup>(GUIKitchen.Me.cookingNinjaUI, "popup");
+		Assert.True(popup.IsActive);
+		EngineLoop.Step();
+		Assert.Empty(Object.FindObjectsOfType<NinjaSliceable>());
+		Assert.Equal(manager.CurrentScore, PlayerPrefs.GetInt("COOKING_NINJA_HIGHSCORE"));
+		SpecialModeScene.Get<TextButton>(popup, "btnCancel").onClick.Invoke();
+		Assert.False(ContextStrategyController.Me.IsCurrentContextMode);
+		Assert.Empty(errors.Messages);
 	}
 
 	[Fact]
