@@ -18,9 +18,9 @@ public class SchoolDailyQuestTests
 		Assert.Equal(0, Program.Main());
 	}
 
-	private static DailyQuest Quest(string id)
+	private static DailyQuest Quest(string name)
 	{
-		return Game.Configurations.Common.DailyQuests.DailyQuestsDictionary.Values.SelectMany(q => q).First(q => q.ID == id);
+		return Game.Configurations.Common.DailyQuests.DailyQuestsDictionary.Values.SelectMany(q => q).First(q => q.name == "DailyQuest_" + name);
 	}
 
 	// The game loads the player's stats from a Resources asset named "player" that does not ship
@@ -105,8 +105,8 @@ public class SchoolDailyQuestTests
 
 		manager.LoadQuests(new List<DailyQuestsManager.DailyQuestsManagerSave.QuestSave>
 		{
-			new DailyQuestsManager.DailyQuestsManagerSave.QuestSave { ID = "CookingPoints", done = true },
-			new DailyQuestsManager.DailyQuestsManagerSave.QuestSave { ID = "GetSomeFame", done = false },
+			new DailyQuestsManager.DailyQuestsManagerSave.QuestSave { ID = high.ID, done = true },
+			new DailyQuestsManager.DailyQuestsManagerSave.QuestSave { ID = a.ID, done = false },
 		});
 
 		Assert.Equal(2, manager.CurrentQuestsRead.Count);

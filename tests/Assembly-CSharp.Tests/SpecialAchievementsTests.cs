@@ -1,3 +1,4 @@
+using System.Linq;
 using BC.GamingPlatforms;
 using UnityEngine;
 using Xunit;
@@ -32,30 +33,27 @@ public class SpecialAchievementsTests
 	}
 
 	[Fact]
-	public void EveryQuestDoneUnlocksTheQuestAchievementOnlyAfterTheLast()
+	public void EveryShippedDailyQuestDoneUnlocksTheQuestAchievementOnlyAfterTheLast()
 	{
-		EngineLoop.Reset();
 		GamingPlatformManager.Reset();
-		PlayerPrefs.DeleteKey("QuestDone_9101");
-		PlayerPrefs.DeleteKey("QuestDone_9102");
-		var achievements = new GameObject("Achievements").AddComponent<AchievementsManager>();
-		JsonUtility.FromJsonOverwrite("{\"questIds\":[9101,9102]}", achievements);
-		EngineLoop.Step();
-		try
+		CareerScene.Play();
+		string[] quests = Game.Configurations.Common.DailyQuests.DailyQuestsDictionary.Values.SelectMany(q => q).Select(q => q.ID).Distinct().ToArray();
+		Assert.True(quests.Length >= 2);
+		// A player who has done none of them yet.
+		foreach (string quest in quests)
 		{
-			Assert.Equal(0, PlayerPrefs.GetInt("QuestDone_9102", -1));
-
-			achievements.ExecuteEvent(AchievementsManager.Action.Quest, "9102");
-			Assert.False(Unlocked("DONE_ALL_QUEST"));
-
-			achievements.ExecuteEvent(AchievementsManager.Action.Quest, "9101");
-			Assert.True(Unlocked("DONE_ALL_QUEST"));
+			PlayerPrefs.SetInt("QuestDone_" + quest, 0);
 		}
-		finally
+
+		// Each quest is reported done as the day's rewards report it.
+		foreach (string quest in quests.Skip(1))
 		{
-			PlayerPrefs.DeleteKey("QuestDone_9101");
-			PlayerPrefs.DeleteKey("QuestDone_9102");
-			GamingPlatformManager.Reset();
+			AchievementsManager.Me.ExecuteEvent(AchievementsManager.Action.Quest, quest);
 		}
+		Assert.False(Unlocked("DONE_ALL_QUEST"));
+
+		AchievementsManager.Me.ExecuteEvent(AchievementsManager.Action.Quest, quests[0]);
+		Assert.True(Unlocked("DONE_ALL_QUEST"));
+		GamingPlatformManager.Reset();
 	}
 }
