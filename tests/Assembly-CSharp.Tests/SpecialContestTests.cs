@@ -15,21 +15,8 @@ public class SpecialContestTests
 		Assert.True(EngineLoop.StepUntil(() => GameManager.DuringGame, 2000));
 		EventsManager.Me.ScheduleContestForNextDay(contestId);
 		Assert.True(EngineLoop.StepUntil(() => EventsManager.Me.ContestDay, 10));
-		StandardTimeManager time = Game.CurrentClassicGameService.StandardTime;
-		for (float t = 0f; t < 61f; t += 0.25f)
-		{
-			time.UpdateDayTime(0.25f);
-		}
+		SpecialModeScene.PassPreparation();
 		return EventsManager.Me.GetContest(contestId);
-	}
-
-	// The day's next order, served as its recipe asks.
-	private static Recipe ServeNextOrder()
-	{
-		Recipe order = null;
-		Assert.True(EngineLoop.StepUntil(() => (order = RecipesManager.Me.currentRecipes.FirstOrDefault()) != null, 3000));
-		RecipesManager.Me.EndRecipe(order, false, SpecialModeScene.Plate(order));
-		return order;
 	}
 
 	// The day's dishes placed against the shipped rivals, as the day's end does, with nothing logged as an error.
@@ -49,7 +36,7 @@ public class SpecialContestTests
 		Contest contest = ContestDay(1);
 		for (int i = 0; i < 10; i++)
 		{
-			Assert.Contains(ServeNextOrder().ID, contest.contestRecipes.Select(r => r.ID));
+			Assert.Contains(SpecialModeScene.ServeNextOrder().ID, contest.contestRecipes.Select(r => r.ID));
 		}
 
 		// Told one-based.
@@ -67,7 +54,7 @@ public class SpecialContestTests
 	public void AContestDayOfOneDishPlacesLastAndGivesTheRatTrophyAtThePlayersHand()
 	{
 		Contest contest = ContestDay(1);
-		ServeNextOrder();
+		SpecialModeScene.ServeNextOrder();
 
 		Assert.Equal(25, Place());
 

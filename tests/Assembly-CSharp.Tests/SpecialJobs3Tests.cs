@@ -10,9 +10,11 @@ using Xunit;
 [Collection("Engine")]
 public class SpecialJobs3Tests
 {
-	// The career kitchen's fame announcement and checkout stand, which the result window's closing reaches.
+	// The career kitchen's order notifications, fame announcement and checkout stand, which the result
+	// window's closing reaches.
 	private static void FameRoom()
 	{
+		SpecialModeScene.Notifications();
 		SpecialModeScene.Add<FameLevelAnimation>("Fame level");
 		CareerScene.Make<CheckoutStand>("Checkout", ("cameraPoint", new GameObject("Checkout camera").transform));
 	}
@@ -24,11 +26,13 @@ public class SpecialJobs3Tests
 		GameManager.Me.StartBaseCareer("BaseKitchen", 0, false);
 		Assert.True(EngineLoop.StepUntil(() => GameManager.DuringGame, 2000));
 		PlayerStats stats = PlayerStats.Me;
+		// The juror announced at the end of the day before comes with the day's start.
 		stats.jurorToAppear = true;
-		EventsManager.Me.InvokeEvent("JurorEvent");
+		Assert.True(EngineLoop.StepUntil(() => EventsManager.Me.IsJurorDay, 10));
 
-		// The juror's dish is served with enough stars.
-		stats.recipesHistory.Add(new Recipes.RecipeHistory { dayNum = stats.DayNum, stars = 7 });
+		// The juror's dish is served as its recipe asks, and judged when it ends.
+		SpecialModeScene.PassPreparation();
+		SpecialModeScene.ServeNextOrder();
 		EventsManager.Me.GetJurorAction().EndAction();
 		Assert.Equal(1, stats.fameLevel);
 		Assert.False(stats.CheckMilestone(PlayerStats.Milestones.FirstStarEarned));
