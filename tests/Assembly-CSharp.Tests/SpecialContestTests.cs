@@ -25,7 +25,7 @@ public class SpecialContestTests
 		using (var errors = new SpecialModeScene.LoggedErrors())
 		{
 			PlayerStats.Me.GetContestScore(PlayerStats.Me.DayNum, out int place);
-			Assert.Empty(errors.Messages);
+			errors.AssertNone();
 			return place;
 		}
 	}

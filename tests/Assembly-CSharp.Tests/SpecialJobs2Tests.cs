@@ -187,7 +187,7 @@ public class SpecialJobs2Tests
 		Assert.Equal(manager.CurrentScore, PlayerPrefs.GetInt("COOKING_NINJA_HIGHSCORE"));
 		SpecialModeScene.Get<TextButton>(popup, "btnCancel").onClick.Invoke();
 		Assert.False(ContextStrategyController.Me.IsCurrentContextMode);
-		Assert.Empty(errors.Messages);
+		errors.AssertNone();
 	}
 
 	[Fact]

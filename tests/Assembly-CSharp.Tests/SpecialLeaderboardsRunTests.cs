@@ -7,13 +7,24 @@ using Xunit;
 [Collection("Engine")]
 public class SpecialLeaderboardsRunTests
 {
+	// The leaderboards run's room and the kitchen's checkout stand with its plate slot and dumbwaiter door.
+	private static void RunRoom()
+	{
+		SpecialModeScene.LeaderboardsRoom();
+		var counter = new GameObject("Counter").AddComponent<CheckoutSpawnPoint>();
+		counter.spawnPoints = new System.Collections.Generic.List<SpawnPoint>();
+		var door = CareerScene.Make<CheckoutDumpwaiterDoor>("Dumbwaiter door", ("Right", new GameObject("Right")), ("Left", new GameObject("Left")));
+		CareerScene.Make<CheckoutStand>("Checkout", ("cameraPoint", new GameObject("Checkout camera").transform), ("SpawnPoint", counter), ("Door", door));
+	}
+
 	[Fact]
 	public void ARunOnAShippedRecipeIsTimedScoredAndSubmittedToItsLeaderboard()
 	{
 		PlayerPrefs.SetInt("tutorialLeaderboards", 0);
 		PlayerPrefs.SetInt("perksLeaderboards", 0);
-		SpecialModeScene.Start(SpecialModeScene.LeaderboardsRoom);
-		Recipe recipe = Game.Configurations.Common.Recipes.GetRecipesByContentID("superhot").Last();
+		SpecialModeScene.Start(RunRoom);
+		// A recipe of the content that the leaderboards screen offers.
+		Recipe recipe = Game.Configurations.Common.Recipes.GetRecipesByContentID(new System.Collections.Generic.List<string> { "base", "pelnelor" }).Last();
 		bool started = false;
 
 		GameManager.Me.StartLeaderboards("LeaderboardsKitchen", recipe);
@@ -26,19 +37,20 @@ public class SpecialLeaderboardsRunTests
 		EngineLoop.Step(120);
 		Assert.InRange(LeaderboardsManager.GameTime, 1.5f, 2.5f);
 
-		// The checkout hands the served dish's score to the run.
-		var dish = new Recipes.RecipeScoreData { ID = recipe.ID, QualityScore = 0.9f };
-		int expected = LeaderboardsManager.Me.CalculateRecipeScore(0.9f);
-		LeaderboardsManager.Me.ShowScore(dish, LeaderboardsManager.Me.CurrentRecipe);
+		// The dish served as its recipe asks comes out of the checkout, which scores it for the run.
+		using var errors = new SpecialModeScene.LoggedErrors();
+		CheckoutStand.Me.BringOutOrder(LeaderboardsManager.Me.CurrentRecipe, SpecialModeScene.Plate(LeaderboardsManager.Me.CurrentRecipe));
+		var summary = SpecialModeScene.Get<GUILeaderboardsSummary>(LeaderboardsUI.Me, "summary");
+		Assert.True(EngineLoop.StepUntil(() => summary.IsActive, 300));
 
-		Assert.True(expected > 0);
 		GPLeaderboard board = null;
 		GamingPlatformManager.Leaderboards.LeaderboardRequested += b => board = b;
 		GamingPlatformManager.Leaderboards.RequestLeaderboard(new GPLeaderboardRequest { LeaderboardId = LeaderboardsManager.recipeLeaderboardPrefix + recipe.ID });
 		Assert.True(EngineLoop.StepUntil(() => board != null, 5));
-		Assert.Equal(expected, board.Scores.Single().Score);
-		var summary = SpecialModeScene.Get<GUILeaderboardsSummary>(LeaderboardsUI.Me, "summary");
-		Assert.True(summary.IsActive);
+		long score = board.Scores.Single().Score;
+		Assert.True(score > 0);
+		Assert.Equal(score.ToString(), SpecialModeScene.Get<TMPro.TextMeshProUGUI>(summary, "pointsText").text);
 		summary.CloseWindow();
+		errors.AssertNone();
 	}
 }

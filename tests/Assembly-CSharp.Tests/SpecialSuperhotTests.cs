@@ -108,6 +108,6 @@ public class SpecialSuperhotTests
 		Assert.InRange(LeaderboardsManager.GameTime - time, penalty, penalty + 0.5f);
 		Assert.Null(item.GetComponent<SuperhotCardboardThrownMovable>());
 		Assert.True(item.GetComponent<Rigidbody>().useGravity);
-		Assert.Empty(errors.Messages);
+		errors.AssertNone();
 	}
 }
