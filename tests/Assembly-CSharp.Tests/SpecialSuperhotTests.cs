@@ -81,10 +81,10 @@ public class SpecialSuperhotTests
 	{
 		PlayerPrefs.SetInt("SuperhotTutorialSelectionPrefID", 0);
 		SpecialModeScene.Start(CardboardRoom);
+		using var errors = new SpecialModeScene.LoggedErrors();
 		Recipe recipe = Game.Configurations.Common.Recipes.GetRecipesByContentID("superhot").First();
 		GUISuperhotElement tile = MenuTile(recipe);
 
-		using var errors = new SpecialModeScene.LoggedErrors();
 		tile.btnPlay.onClick.Invoke();
 		Assert.True(EngineLoop.StepUntil(() => LeaderboardsManager.Me != null && LeaderboardsManager.Me.CurrentRecipe != null, 2000));
 		Assert.Equal(GameState.SuperhotMode, GameManager.Me.GameState);
