@@ -9,7 +9,7 @@ public class SchoolJurorExamTests
 	[Fact]
 	public void TheJurorEventStartsTheExamFromTheShippedEventsAndAServedDishOfEnoughStarsEarnsTheNextStar()
 	{
-		SpecialModeScene.Start(SpecialModeScene.Notifications);
+		SpecialModeScene.Start();
 		GameManager.Me.StartBaseCareer("BaseKitchen", 0, false);
 		Assert.True(EngineLoop.StepUntil(() => GameManager.DuringGame, 2000));
 		PlayerStats stats = PlayerStats.Me;

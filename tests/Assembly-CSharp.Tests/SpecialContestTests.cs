@@ -10,7 +10,7 @@ public class SpecialContestTests
 	// day, and the preparation hours pass as the kitchen ticks the clock.
 	private static Contest ContestDay(int contestId)
 	{
-		SpecialModeScene.Start(SpecialModeScene.Notifications);
+		SpecialModeScene.Start();
 		GameManager.Me.StartBaseCareer("BaseKitchen", 0, false);
 		Assert.True(EngineLoop.StepUntil(() => GameManager.DuringGame, 2000));
 		EventsManager.Me.ScheduleContestForNextDay(contestId);
@@ -22,10 +22,10 @@ public class SpecialContestTests
 	// The day's dishes placed against the shipped rivals, as the day's end does, with nothing logged as an error.
 	private static int Place()
 	{
-		using (var errors = new SpecialModeScene.LoggedErrors())
+		using (var errors = new LoggedErrors())
 		{
 			PlayerStats.Me.GetContestScore(PlayerStats.Me.DayNum, out int place);
-			errors.AssertNone();
+			Assert.Empty(errors.All);
 			return place;
 		}
 	}

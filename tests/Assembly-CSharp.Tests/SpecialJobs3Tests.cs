@@ -10,11 +10,9 @@ using Xunit;
 [Collection("Engine")]
 public class SpecialJobs3Tests
 {
-	// The career kitchen's order notifications, fame announcement and checkout stand, which the result
-	// window's closing reaches.
+	// The career kitchen's fame announcement and checkout stand, which the result window's closing reaches.
 	private static void FameRoom()
 	{
-		SpecialModeScene.Notifications();
 		SpecialModeScene.Add<FameLevelAnimation>("Fame level");
 		CareerScene.Make<CheckoutStand>("Checkout", ("cameraPoint", new GameObject("Checkout camera").transform));
 	}

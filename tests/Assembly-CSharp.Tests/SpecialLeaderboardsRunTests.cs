@@ -38,7 +38,7 @@ public class SpecialLeaderboardsRunTests
 		Assert.InRange(LeaderboardsManager.GameTime, 1.5f, 2.5f);
 
 		// The dish served as its recipe asks comes out of the checkout, which scores it for the run.
-		using var errors = new SpecialModeScene.LoggedErrors();
+		using var errors = new LoggedErrors();
 		CheckoutStand.Me.BringOutOrder(LeaderboardsManager.Me.CurrentRecipe, SpecialModeScene.Plate(LeaderboardsManager.Me.CurrentRecipe));
 		var summary = SpecialModeScene.Get<GUILeaderboardsSummary>(LeaderboardsUI.Me, "summary");
 		Assert.True(EngineLoop.StepUntil(() => summary.IsActive, 300));
@@ -51,6 +51,6 @@ public class SpecialLeaderboardsRunTests
 		Assert.True(score > 0);
 		Assert.Equal(score.ToString(), SpecialModeScene.Get<TMPro.TextMeshProUGUI>(summary, "pointsText").text);
 		summary.CloseWindow();
-		errors.AssertNone();
+		Assert.Empty(errors.All);
 	}
 }

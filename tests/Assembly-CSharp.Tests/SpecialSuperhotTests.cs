@@ -81,7 +81,7 @@ public class SpecialSuperhotTests
 	{
 		PlayerPrefs.SetInt("SuperhotTutorialSelectionPrefID", 0);
 		SpecialModeScene.Start(CardboardRoom);
-		using var errors = new SpecialModeScene.LoggedErrors();
+		using var errors = new LoggedErrors();
 		Recipe recipe = Game.Configurations.Common.Recipes.GetRecipesByContentID("superhot").First();
 		GUISuperhotElement tile = MenuTile(recipe);
 
@@ -108,6 +108,6 @@ public class SpecialSuperhotTests
 		Assert.InRange(LeaderboardsManager.GameTime - time, penalty, penalty + 0.5f);
 		Assert.Null(item.GetComponent<SuperhotCardboardThrownMovable>());
 		Assert.True(item.GetComponent<Rigidbody>().useGravity);
-		errors.AssertNone();
+		Assert.Empty(errors.All);
 	}
 }
