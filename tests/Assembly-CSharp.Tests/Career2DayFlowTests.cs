@@ -73,8 +73,13 @@ public class Career2DayFlowTests
 			Input.SetKey(KeyCode.E, true);
 			EngineLoop.Step();
 			Input.SetKey(KeyCode.E, false);
-			// With the shipped recipes the menu of the day is offered; the player declines it.
+			// With the shipped recipes the menu of the day is offered, after the contest that the day's end may have
+			// drawn; the player declines both.
 			Assert.True(EngineLoop.StepUntil(() => GUIKitchen.Me.BasicCustomMenu.IsActive, 1200));
+			if (GUIKitchen.Me.BasicCustomMenu.IsContestScheduled)
+			{
+				PizzaWorld.Get<Button>(GUIKitchen.Me.BasicCustomMenu, "rejectContestButton").onClick.Invoke();
+			}
 			PizzaWorld.Get<Button>(GUIKitchen.Me.BasicCustomMenu, "rejectBuildingMenuButton").onClick.Invoke();
 			Assert.True(EngineLoop.StepUntil(() => !Game.CurrentClassicGameService.DayFlow.DuringNextDayCoroutine, 1200));
 		}));

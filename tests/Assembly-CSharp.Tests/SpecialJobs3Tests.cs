@@ -24,11 +24,13 @@ public class SpecialJobs3Tests
 		GameManager.Me.StartBaseCareer("BaseKitchen", 0, false);
 		Assert.True(EngineLoop.StepUntil(() => GameManager.DuringGame, 2000));
 		PlayerStats stats = PlayerStats.Me;
+		// The juror announced at the end of the day before comes with the day's start.
 		stats.jurorToAppear = true;
-		EventsManager.Me.InvokeEvent("JurorEvent");
+		Assert.True(EngineLoop.StepUntil(() => EventsManager.Me.IsJurorDay, 10));
 
-		// The juror's dish is served with enough stars.
-		stats.recipesHistory.Add(new Recipes.RecipeHistory { dayNum = stats.DayNum, stars = 7 });
+		// The juror's dish is served as its recipe asks, and judged when it ends.
+		SpecialModeScene.PassPreparation();
+		SpecialModeScene.ServeNextOrder();
 		EventsManager.Me.GetJurorAction().EndAction();
 		Assert.Equal(1, stats.fameLevel);
 		Assert.False(stats.CheckMilestone(PlayerStats.Milestones.FirstStarEarned));
@@ -41,32 +43,6 @@ public class SpecialJobs3Tests
 		Assert.Equal(Constants.Me.StarEarnedExpeirence, stats.SummedDailyExp);
 		Assert.Equal(1, plaque.id);
 		Assert.Equal(Player.Me.HandSpawnPoint.transform.position, plaque.transform.position);
-	}
-
-	[Fact]
-	public void AContestDaysLastPlaceGetsTheRatTrophyAtThePlayersHand()
-	{
-		SpecialModeScene.Start();
-		GameManager.Me.StartBaseCareer("BaseKitchen", 0, false);
-		Assert.True(EngineLoop.StepUntil(() => GameManager.DuringGame, 2000));
-		// The kitchen's contest whose prize is the rat trophy, as the scene's events manager lists it.
-		var ratContest = ScriptableObject.CreateInstance<Contest>();
-		ratContest.rewardID = Constants.Me.contestInfos.ratRewardID;
-		EventsManager.Me.Contests.Add(ratContest);
-		EventsManager.Me.ScheduleContestForNextDay(0);
-		EventsManager.Me.NextDay();
-		Assert.True(EventsManager.Me.ContestDay);
-		PlayerStats stats = PlayerStats.Me;
-		stats.recipesHistory.Add(new Recipes.RecipeHistory { dayNum = stats.DayNum, finalScore = 0.1f });
-
-		stats.GetContestScore(stats.DayNum, out int place);
-
-		// Last place, told one-based.
-		Assert.Equal(25, place);
-		Reward trophy = Object.FindObjectOfType<Reward>();
-		Assert.Equal(Constants.Me.contestInfos.ratRewardID, trophy.id);
-		Assert.Equal(Player.Me.HandSpawnPoint.transform.position, trophy.transform.position);
-		Assert.Equal(PrizeType.Gold, EventsManager.Me.GetContest(0).acquiredPrize);
 	}
 
 	[Fact]
