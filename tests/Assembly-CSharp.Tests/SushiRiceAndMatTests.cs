@@ -59,6 +59,7 @@ public class SushiRiceAndMatTests : IDisposable
 	{
 		new GameObject("CustomOutlineManager").AddComponent<CustomOutlineManager>();
 		new GameObject("Hintorial").AddComponent<Hintorial>();
+		new GameObject("RepairCompanies").AddComponent<RepairCompanyList>();
 		new GameObject("RepairMode").AddComponent<RepairMode>();
 		var hints = new GameObject("Tutorial", typeof(RectTransform));
 		hints.SetActive(false);
@@ -100,6 +101,7 @@ public class SushiRiceAndMatTests : IDisposable
 		Baking.GUI.PhoneUI.PhoneController phoneController = phone.AddComponent<Baking.GUI.PhoneUI.PhoneController>();
 		SushiKitchen.Set(phoneController, "apps", new List<Baking.GUI.PhoneUI.MobileApp>());
 		SushiKitchen.Set(phoneController, "allAppButtons", new List<Baking.GUI.PhoneUI.MobileAppButton>());
+		SushiKitchen.Set(phoneController, "arrowFillMask", Child<UnityEngine.UI.Image>(phone, "ArrowFill", Vector3.zero));
 		phone.SetActive(true);
 	}
 
