@@ -21,58 +21,67 @@ public class CareerPourMixCheckoutTests
 		return bottle;
 	}
 
-	private static Vector3 Below(InfiniteProduct bottle)
+	// On the counter before the player, lower than the hand.
+	private static Vector3 Before(InfiniteProduct bottle)
 	{
-		return bottle.transform.position - new Vector3(0f, 0.5f, 0f);
+		return bottle.transform.position + new Vector3(0.3f, -0.5f, 0.4f);
 	}
 
 	[Fact]
-	public void TheOliveOilBottleTurnedOverAPanPoursDropsIntoItAtItsShippedRateAndThePouringMonitorShowsThem()
+	public void TheOliveOilBottleInHandClickedOnAPanIsTippedOverItByTheMouseAndPoursAtItsShippedRateShownByThePouringMonitor()
 	{
 		CareerScene.Play();
 		using var errors = new LoggedErrors();
 		InfiniteProduct oil = Bottle(OliveOil);
-		Container pan = Career2CheckoutTests.Utensil(FryingPan, Below(oil));
+		Container pan = Career2CheckoutTests.Utensil(FryingPan, Before(oil));
 		float stock = oil.stats.quantity;
 
-		// Turned over in the hand, its spout below it: the bottle starts pouring by itself.
-		oil.transform.rotation = Quaternion.Euler(180f, 0f, 0f);
+		// Clicked with the bottle in hand, the pan takes the bottle over it, tipped past level: it starts pouring.
+		ShelterKitchen.Click(pan);
 		Assert.True(EngineLoop.StepUntil(() => pan.FluidsQuantity > 0f, 300));
-
-		Assert.True(oil.AddingStart);
 		Assert.Equal(Constants.Me.fluidInfos.MixtureID, pan.GetFluid().productID);
 		IPouringWindow window = GUIKitchen.Me.pouring.ActiveWindow;
 		Assert.Same(pan, window.TargetContainer);
 		Assert.True(window.Visible);
-		// A drop leaves the spout every 0.1 s, the oil's shipped transmission rate, and a bottle turned
-		// fully over puts the most in a drop (15 g): ten drops in a second.
+
+		// Holding the click, the player draws the mouse back: the bottle tips to its steepest, where a drop holds the
+		// most (15 g), and a drop leaves the spout every 0.1 s, the oil's shipped transmission rate: ten in a second.
+		Input.SetMouseButton(0, true);
+		Input.SetAxis("Mouse Y", -10f);
+		EngineLoop.Step(10);
+		Input.SetAxis("Mouse Y", 0f);
 		float left = oil.stats.quantity;
 		EngineLoop.Step(60);
 		Assert.InRange(left - oil.stats.quantity, 9 * 15f, 11 * 15f);
 
-		// Set upright again, it stops, and what left the bottle lands in the pan.
-		oil.transform.rotation = Quaternion.identity;
-		EngineLoop.Step(2);
-		Assert.False(oil.AddingStart);
+		// The right click sets the bottle upright again: it stops, and what left it lands in the pan.
+		Input.SetMouseButton(0, false);
+		Input.SetMouseButton(1, true);
+		EngineLoop.Step();
+		Input.SetMouseButton(1, false);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode && !oil.AddingStart, 120));
 		Assert.True(EngineLoop.StepUntil(() => Mathf.Abs(stock - oil.stats.quantity - pan.FluidsQuantity) < 0.001f, 120));
 		Assert.Empty(errors.All);
 	}
 
 	[Fact]
-	public void TheSaltShakenOverAProductSeasonsItAndThePouringMonitorShowsTheProduct()
+	public void TheSaltInHandClickedOnAProductIsShakenOverItWhileTheClickIsHeldAndThePouringMonitorShowsTheProduct()
 	{
 		CareerScene.Play();
+		using var errors = new LoggedErrors();
 		InfiniteSpiceProduct salt = (InfiniteSpiceProduct)Bottle(Salt);
-		ProductPart tomato = Career2CheckoutTests.Part(Tomato, Below(salt));
-		salt.transform.rotation = Quaternion.Euler(180f, 0f, 0f);
+		ProductPart tomato = Career2CheckoutTests.Part(Tomato, Before(salt));
 
-		// A shake, as the tilt strategy's click makes it.
-		salt.StartAddAmount(salt.quantityPerSphere);
+		// Clicked with the salt in hand, the tomato takes the shaker over it, turned over; the held click shakes it.
+		ShelterKitchen.Click(tomato);
+		Input.SetMouseButton(0, true);
 		Assert.True(EngineLoop.StepUntil(() => tomato.virtualProductPartStats.Any(s => s.productID == Salt), 300));
+		Input.SetMouseButton(0, false);
 
 		Assert.True(tomato.virtualProductPartStats.First(s => s.productID == Salt).quantity > 0f);
 		IPouringWindow window = GUIKitchen.Me.pouring.ActiveWindow;
 		Assert.Same(tomato, window.Target);
 		Assert.Null(window.TargetContainer);
+		Assert.Empty(errors.All);
 	}
 }
