@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Configuration;
 using Parcel;
@@ -69,6 +70,61 @@ public class ShelterJobTests : System.IDisposable
 		shelter.ShelterTimeManager.UpdateDayTime(2f);
 		Assert.Equal(ParcelState.Pending, parcel.ParcelState);
 		Assert.Same(parcel, Assert.Single(shelter.Parcels.PendingParcels));
+	}
+
+	[Fact]
+	public void InTheSandboxTheCaravanSellsEachPricedLiquidWhichComesInTheBoxAtTheDoorAndPoursIntoAPot()
+	{
+		ShelterService shelter = ShelterKitchen.Start(sandbox: true);
+		using var errors = new LoggedErrors();
+		var door = ShelterKitchen.ParcelChute().GetComponent<CS.InteractableDoor.InteractableDoorController>();
+		GUICaravanTradeWindow window = ShelterKitchen.CaravanTradeWindow();
+		window.OnSummaryBegin();
+		window.OpenWindow();
+		Assert.True(UnityEngine.EngineLoop.StepUntil(() => window.Tabs.ActiveTab != null, Program.MaxFrames));
+		int[] liquids = Game.Configurations.Common.Prices.PricesConfigurationData.PriceDataCollection
+			.Where(x => x.KitchenIds.Contains("ShelterKitchen") && x.ShopTab == PricesConfigurationData.ShopTab.Liquids)
+			.Select(x => x.Id).OrderBy(x => x).ToArray();
+
+		// One bottle of each liquid the tab lists: the first press selects its row, the second asks how many.
+		foreach (GUICaravanTradeListElement row in window.GetComponentsInChildren<GUICaravanTradeListElement>()
+			.Where(row => row.Data is GUICaravanTradeListElementProductData && row.Data.Ownership == ShopItemOwnership.Caravan))
+		{
+			row.Button.onClick.Invoke();
+			row.Button.onClick.Invoke();
+			window.QuantityPopup.transform.Find("acceptButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		}
+		Assert.Equal(liquids, shelter.Trade.BoughtItems.Select(item => item.PriceData.Id).OrderBy(id => id));
+		window.OnSummaryEnd();
+		UnityEngine.EngineLoop.Step(2);
+		door.OnLeftClick();
+		Assert.True(UnityEngine.EngineLoop.StepUntil(() => Player.Me.ActiveMovable is ParcelBox, 600));
+		var box = (ParcelBox)Player.Me.ActiveMovable;
+		ActionsManager.Me.Throw(box);
+		UnityEngine.EngineLoop.Step();
+
+		// Each bottle taken out of the box and turned over a pot pours into it.
+		var poured = new List<int>();
+		while (box != null)
+		{
+			// Away from the box and from the bottles and pots put down before.
+			Player.Me.transform.position = new UnityEngine.Vector3(3f + poured.Count, 1f, 3f);
+			box.OnLeftClick();
+			Assert.True(UnityEngine.EngineLoop.StepUntil(() => Player.Me.ActiveMovable is InfiniteFluidProduct held && !held.IsMoving, 300));
+			var bottle = (InfiniteFluidProduct)Player.Me.ActiveMovable;
+			Container pot = Game.KitchenServices.ObjectsFactory.CreateContainer(4600, bottle.transform.Find("Spout").position - new UnityEngine.Vector3(0f, 0.5f, 0f),
+				UnityEngine.Vector3.one, UnityEngine.Quaternion.identity);
+			bottle.transform.rotation = UnityEngine.Quaternion.Euler(180f, 0f, 0f);
+			Assert.True(UnityEngine.EngineLoop.StepUntil(() => pot.FluidsQuantity >= 10f, 600));
+			bottle.transform.rotation = UnityEngine.Quaternion.identity;
+			UnityEngine.EngineLoop.Step(60);
+			Assert.Equal(bottle.ID, pot.GetContainerFluidState());
+			poured.Add(bottle.ID);
+			ActionsManager.Me.Throw(bottle);
+			UnityEngine.EngineLoop.Step();
+		}
+		Assert.Equal(liquids, poured.OrderBy(id => id));
+		Assert.Empty(errors.All);
 	}
 }
 

@@ -90,6 +90,8 @@ internal static class ShelterKitchen
 		Set(guiKitchen.money, "cookbuck", Part<UnityEngine.UI.Image>(money));
 		Set(guiKitchen.money, "canvasGroup", money.AddComponent<CanvasGroup>());
 		guiKitchen.photoMode = Part<CS.GUI.GUIPhotoModeBase>(guiKitchen.gameObject, "PhotoMode");
+		// The pouring monitor that a drop landing in a pot reports to.
+		guiKitchen.pouring = (CS.GUI.GUIPouringMonitor)CareerScene.Widget(typeof(CS.GUI.GUIPouringMonitor), "Pouring", guiKitchen.transform);
 		money.SetActive(true);
 		// The side panel of control hints, with the hint template that it clones.
 		var hints = new GameObject("Tutorial", typeof(RectTransform));
@@ -521,6 +523,7 @@ internal static class ShelterKitchen
 	{
 		var root = new GameObject("Player") { tag = "Player" };
 		root.SetActive(false);
+		root.layer = LayerMask.NameToLayer("Player");
 		root.AddComponent<CharacterController>();
 		var hand = new GameObject("Hand");
 		var eyes = new GameObject("Eyes");
