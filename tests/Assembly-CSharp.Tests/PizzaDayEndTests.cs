@@ -67,7 +67,8 @@ public class PizzaDayEndTests : System.IDisposable
 		kitchenGui.FadeController = Part<FadeController>(gui.transform);
 		var skipDay = Part<GUIPizzaSkipDay>(gui.transform, ("acceptButton", Part<Button>(gui.transform)), ("declineButton", Part<Button>(gui.transform)));
 		PizzaWorld.Set(skipDay, "rectTransform", skipDay.gameObject.AddComponent<RectTransform>());
-		PizzaWorld.Set(kitchenGui, "customMenu", Part<GUIPizzaCustomMenu>(gui.transform, ("finalizeMenuButton", Part<Button>(gui.transform))));
+		var keyElements = new GUIPizzaCustomMenu.KeyUIElements { SelectedRecipesHolder = Part<RectTransform>(gui.transform, "Selected"), AvailableRecipesHolder = Part<RectTransform>(gui.transform, "Available") };
+		PizzaWorld.Set(kitchenGui, "customMenu", Part<GUIPizzaCustomMenu>(gui.transform, ("finalizeMenuButton", Part<Button>(gui.transform)), ("recipeButtonPrefab", RecipeButton(kitchen)), ("keyUIElements", keyElements)));
 		var summaryObject = new GameObject("DaySummary");
 		summaryObject.SetActive(false);
 		summaryObject.transform.SetParent(gui.transform);
@@ -90,6 +91,40 @@ public class PizzaDayEndTests : System.IDisposable
 		PizzaWorld.Set(summary, "detailsPrefab", element);
 		summaryObject.SetActive(true);
 		gui.SetActive(true);
+	}
+
+	/// <summary>
+	/// The custom menu's recipe button template, kept under an inactive holder as a prefab: its name,
+	/// add and remove buttons, highlight, dough, sauce and two ingredient icons with their tooltips,
+	/// and its info tooltip.
+	/// </summary>
+	private static GUIPizzaCustomMenuRecipeButton RecipeButton(Transform kitchen)
+	{
+		var templates = new GameObject("Templates");
+		templates.SetActive(false);
+		templates.transform.SetParent(kitchen);
+		var buttonObject = new GameObject("RecipeButton", typeof(RectTransform));
+		buttonObject.transform.SetParent(templates.transform);
+		Transform b = buttonObject.transform;
+		GUIPizzaCustomMenuRecipeButton button = buttonObject.AddComponent<GUIPizzaCustomMenuRecipeButton>();
+		var tooltips = new List<GUITooltipHandlerTextDisplayer>();
+		for (int i = 0; i < 4; i++)
+		{
+			tooltips.Add(Part<GUITooltipHandlerTextDisplayer>(b, ("content", Part<RectTransform>(b, "Tooltip").gameObject), ("text", Part<AutoLocalizedTextMeshProUGUI>(b))));
+		}
+		PizzaWorld.Set(button, "recipeName", Part<AutoLocalizedTextMeshProUGUI>(b));
+		PizzaWorld.Set(button, "addRecipeButton", Part<Button>(b));
+		PizzaWorld.Set(button, "removeRecipeButton", Part<Button>(b));
+		PizzaWorld.Set(button, "highlightImage", Part<Image>(b));
+		PizzaWorld.Set(button, "infoTooltipHandler", Part<GUIPizzaCustomMenuButtonTooltipHandler>(b));
+		PizzaWorld.Set(button, "doughIcon", Part<Image>(b));
+		PizzaWorld.Set(button, "sauceIcon", Part<Image>(b));
+		PizzaWorld.Set(button, "ingredientIcons", new List<Image> { Part<Image>(b), Part<Image>(b) });
+		PizzaWorld.Set(button, "doughTooltip", tooltips[0]);
+		PizzaWorld.Set(button, "sauceTooltip", tooltips[1]);
+		PizzaWorld.Set(button, "tooltipHandlers", tooltips.GetRange(2, 2));
+		PizzaWorld.Set(button, "tooltipHolderGO", Part<RectTransform>(b, "InfoTooltip").gameObject);
+		return button;
 	}
 
 	[Fact]
