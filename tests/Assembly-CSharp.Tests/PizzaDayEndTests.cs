@@ -128,12 +128,19 @@ public class PizzaDayEndTests : System.IDisposable
 	}
 
 	[Fact]
-	public void TheClockEndsTheDayThroughTheSummaryThenTheNextDayStartsSavedAndLoadsBack()
+	public void TheClockEndsTheDayThroughTheSummaryThenTheNextDayStartsSavedAndLoadsBackWithThePizzaLeftInTheKitchen()
 	{
 		PizzaService service = PizzaWorld.Start(false, DayEndKitchen);
+		using var errors = new LoggedErrors();
 		service.PlayerStats.AddPrestige(40);
 		int day = service.PizzaTime.CurrentDay;
 		service.PizzaDayFlow.NextPhase();
+		// A rolled pizza with marinara, pepperoni and mozzarella is still in the kitchen at the day's end.
+		PizzaBase pizza = PizzaWorld.Pizza(PizzaWorld.NapoliDough(), 2, 0f);
+		pizza.PizzaIngredientsComponent.SetPizzaSauceStats(PizzaHelpers.CreateSauce(new Dictionary<int, float> { { PizzaWorld.Tomato, 80f }, { PizzaWorld.Basil, 20f } }, out _));
+		pizza.PizzaIngredientsComponent.AddDecorationProduct(service.DecorationProductFactory.CreateProduct(PizzaWorld.SlicedPepperoni, null, pizza.transform.position + new Vector3(0.05f, 0.05f, 0f), Quaternion.identity));
+		pizza.PizzaIngredientsComponent.AddDecorationProduct(service.DecorationProductFactory.CreateProduct(PizzaWorld.Mozzarella, null, pizza.transform.position + new Vector3(0f, 0.05f, 0f), Quaternion.identity));
+		Assert.True(EngineLoop.StepUntil(() => pizza.PizzaIngredientsComponent.GroupProductsByID().Count == 2, 600));
 
 		Object.FindObjectOfType<PizzaClock>().OnLeftClick();
 		Get<Button>(Object.FindObjectOfType<GUIPizzaSkipDay>(), "acceptButton").onClick.Invoke();
@@ -145,8 +152,12 @@ public class PizzaDayEndTests : System.IDisposable
 		float shown = Time.time;
 		Assert.True(EngineLoop.StepUntil(() => Time.time > shown + 2f, 600));
 		summary.GetComponentInChildren<Button>().onClick.Invoke();
-		// Enough pizzas are on offer for the custom menu: it opens after the summary and is finalized.
+		// Enough pizzas are on offer for the custom menu: it opens after the summary, showing each
+		// order's dough and sauce, and is finalized.
 		Assert.True(GUIKitchen.Me.PizzaCustomMenu.IsActive);
+		GUIPizzaCustomMenuRecipeButton napoli = System.Linq.Enumerable.Single(Object.FindObjectsOfType<GUIPizzaCustomMenuRecipeButton>(), button => button.OrderTemplate.OrderID == 1001);
+		Assert.NotNull(Get<Image>(napoli, "doughIcon").sprite);
+		Assert.NotNull(Get<Image>(napoli, "sauceIcon").sprite);
 		Get<Button>(GUIKitchen.Me.PizzaCustomMenu, "finalizeMenuButton").onClick.Invoke();
 		Assert.True(EngineLoop.StepUntil(() => !service.PizzaDayFlow.DuringNextDayCoroutine, 1200));
 
@@ -163,5 +174,11 @@ public class PizzaDayEndTests : System.IDisposable
 		Assert.Equal(day + 1, next.PizzaTime.CurrentDay);
 		Assert.Equal(40, next.PlayerStats.Prestige);
 		Assert.Equal(PizzaDayPhase.PizzaTime, next.PizzaDayFlow.Phase);
+		PizzaBase loaded = Object.FindObjectOfType<PizzaBase>();
+		Assert.Equal(PizzaSize.Medium, loaded.PizzaSize);
+		Assert.Equal(PizzaWorld.Napoli, loaded.PizzaDoughStats.RecipeID);
+		Assert.Equal(PizzaWorld.Marinara, loaded.PizzaIngredientsComponent.PizzaSauceStats.RecipeID);
+		Assert.Equal(new[] { PizzaWorld.SlicedPepperoni, PizzaWorld.Mozzarella }, System.Linq.Enumerable.OrderBy(loaded.PizzaIngredientsComponent.GroupProductsByID().Keys, id => id));
+		Assert.Empty(errors.All);
 	}
 }
