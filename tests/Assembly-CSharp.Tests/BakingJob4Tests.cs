@@ -19,28 +19,17 @@ using ShopTab = Configuration.PricesConfigurationData.ShopTab;
 [Collection("Engine")]
 public class BakingJob4Tests : IDisposable
 {
-	private readonly List<string> errors = new List<string>();
-
 	public void Dispose()
 	{
-		Application.logMessageReceived -= Record;
 		EngineLoop.FrameTime = 1f / 60f;
 		GamingPlatformManager.Reset();
-	}
-
-	private void Record(string message, string stackTrace, LogType type)
-	{
-		if (type == LogType.Error || type == LogType.Exception)
-		{
-			errors.Add(message + " " + stackTrace);
-		}
 	}
 
 	[Fact]
 	public void ASpecialOrderAcceptedInPastryExpressIsPaidForItsCakeHandedOverAtTheDoorOnItsDayWithAnotherCakeInTheKitchen()
 	{
 		BakingService baking = BakingKitchen.Enter();
-		Application.logMessageReceived += Record;
+		using var errors = new LoggedErrors();
 		PhoneController phone = BakingKitchen.Phone();
 		InteractableDoorController door = BakingKitchen.Door();
 		EngineLoop.FrameTime = 1f;
@@ -95,7 +84,7 @@ public class BakingJob4Tests : IDisposable
 		Assert.IsType<PastryExpressApp>(phone.CurrentApp);
 		Assert.IsType<SpecialOrdersView>(phone.CurrentApp.CurrentView);
 		Assert.True(phone.CurrentApp.CurrentView.Active);
-		Assert.Empty(errors);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]

@@ -14,28 +14,17 @@ using ShopTab = Configuration.PricesConfigurationData.ShopTab;
 [Collection("Engine")]
 public class BakingJob5Tests : IDisposable
 {
-	private readonly List<string> errors = new List<string>();
-
 	public void Dispose()
 	{
-		Application.logMessageReceived -= Record;
 		EngineLoop.FrameTime = 1f / 60f;
 		GamingPlatformManager.Reset();
-	}
-
-	private void Record(string message, string stackTrace, LogType type)
-	{
-		if (type == LogType.Error || type == LogType.Exception)
-		{
-			errors.Add(message + " " + stackTrace);
-		}
 	}
 
 	[Fact]
 	public void EveryIngredientBoughtInCookBayIsPouredFromItsCartonOrBagIntoAKneadingBowlAndTheSpongeOnesAreKneadedIntoABatter()
 	{
 		BakingService baking = BakingKitchen.Enter();
-		Application.logMessageReceived += Record;
+		using var errors = new LoggedErrors();
 		InteractableDoorController door = BakingKitchen.Door();
 		KneadingMachineStand machine = BakingKitchen.KneadingMachine();
 		KneadingMachineContainer spongeBowl = BakingKitchen.Bowl();
@@ -89,7 +78,7 @@ public class BakingJob5Tests : IDisposable
 		ProductPartStats batter = Assert.Single(spongeBowl.virtualProductPartStats);
 		Assert.True(batter.takenFlavours.ContainsKey(Game.Configurations.Baking.Common.BatterID));
 		Assert.Equal(1, Game.Configurations.Baking.DoughDefinitions.EvaluateDoughWithKnownRecipes(batter.GetFluidIngredients(batter.quantity)));
-		Assert.Empty(errors);
+		Assert.Empty(errors.All);
 	}
 
 	private static float Poured(Container bowl, int id)

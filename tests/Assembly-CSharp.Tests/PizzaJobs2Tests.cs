@@ -11,20 +11,9 @@ public class PizzaJobs2Tests : System.IDisposable
 	private const int Parmesan = 1051;
 	private const int ParmesanBlock = 1501;
 
-	private readonly List<string> errors = new List<string>();
-
 	public void Dispose()
 	{
-		Application.logMessageReceived -= Record;
 		GamingPlatformManager.Reset();
-	}
-
-	private void Record(string message, string stackTrace, LogType type)
-	{
-		if (type == LogType.Error || type == LogType.Exception)
-		{
-			errors.Add(message + " " + stackTrace);
-		}
 	}
 
 	/// <summary>
@@ -115,7 +104,7 @@ public class PizzaJobs2Tests : System.IDisposable
 	[Fact]
 	public void TheSauceMachineCooksTomatoAndBasilFromTheShelfIntoMarinaraInItsBemar()
 	{
-		Application.logMessageReceived += Record;
+		using var errors = new LoggedErrors();
 		PizzaWorld.Start(false, kitchen =>
 		{
 			PizzaDayEndTests.DayEndKitchen(kitchen);
@@ -140,7 +129,7 @@ public class PizzaJobs2Tests : System.IDisposable
 		machine.MakeSauce();
 		Assert.True(EngineLoop.StepUntil(() => made != null, 2000));
 
-		Assert.Empty(errors);
+		Assert.Empty(errors.All);
 		Assert.Equal(PizzaWorld.Marinara, made.RecipeID);
 		Assert.Equal(PizzaWorld.Marinara, bemar.BemarContains.CurrentContainsID);
 		Assert.Equal(BemarInsidesType.Sauce, bemar.BemarContains.CurrentInsidesType);

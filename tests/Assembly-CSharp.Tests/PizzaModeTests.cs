@@ -10,20 +10,9 @@ using Xunit;
 [Collection("Engine")]
 public class PizzaModeTests : System.IDisposable
 {
-	private readonly List<string> errors = new List<string>();
-
 	public void Dispose()
 	{
-		Application.logMessageReceived -= Record;
 		GamingPlatformManager.Reset();
-	}
-
-	private void Record(string message, string stackTrace, LogType type)
-	{
-		if (type == LogType.Error || type == LogType.Exception)
-		{
-			errors.Add(message + " " + stackTrace);
-		}
 	}
 
 	[Fact]
@@ -82,7 +71,7 @@ public class PizzaModeTests : System.IDisposable
 	[Fact]
 	public void TheDoughMachineDividesAMixIntoGradedDoughsThatTheRollingPinRollsIntoBasesOfTheirSize()
 	{
-		Application.logMessageReceived += Record;
+		using var errors = new LoggedErrors();
 		PizzaService service = PizzaWorld.Start(false, kitchen =>
 		{
 			PizzaDoughMachine machine = PizzaWorld.Part<PizzaDoughMachine>(kitchen, "DoughMachine");
@@ -122,7 +111,7 @@ public class PizzaModeTests : System.IDisposable
 		}
 		List<PizzaBase> bases = Object.FindObjectsOfType<PizzaBase>().ToList();
 
-		Assert.Empty(errors);
+		Assert.Empty(errors.All);
 		Assert.Equal(new[] { 2, 1 }, doughs.Select(dough => dough.VolumeLevel));
 		Assert.All(doughs, dough => Assert.Equal(PizzaWorld.Napoli, dough.PizzaDoughStats.RecipeID));
 		Assert.All(doughs, dough => Assert.Equal(PizzaDoughState.Perfect, dough.PizzaDoughStats.DoughState));
