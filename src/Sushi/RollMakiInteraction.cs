@@ -79,11 +79,9 @@ namespace Sushi
                     IMovable movable = makiInstance.GetComponent<IMovable>();
                     makiInstance.transform.parent = rollingMat.MakiSpawnPoint.transform;
                     rollingMat.MakiSpawnPoint.RegisterMovable(movable);
+                    // Leaving decoration completes this interaction, once the maki is registered.
                     rollingMat.ExitDecoration();
                     rollingMat.NotifyContentRolled();
-                    // Complete comes last so the maki is registered and the mat has left
-                    // decoration before the interaction counts as finished.
-                    Complete();
                 });
         }
 

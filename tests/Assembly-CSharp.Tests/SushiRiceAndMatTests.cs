@@ -102,6 +102,7 @@ public class SushiRiceAndMatTests : IDisposable
 		SushiKitchen.Set(phoneController, "apps", new List<Baking.GUI.PhoneUI.MobileApp>());
 		SushiKitchen.Set(phoneController, "allAppButtons", new List<Baking.GUI.PhoneUI.MobileAppButton>());
 		SushiKitchen.Set(phoneController, "arrowFillMask", Child<UnityEngine.UI.Image>(phone, "ArrowFill", Vector3.zero));
+		SushiKitchen.Set(phoneController, "phoneAnimator", phone.AddComponent<Animator>());
 		phone.SetActive(true);
 	}
 
@@ -141,6 +142,7 @@ public class SushiRiceAndMatTests : IDisposable
 	public void ShelfRiceIsRinsedAtTheSinkCookedInTheRiceCookerAndSeasonedInTheOkeIntoTheRiceTheRecipesUse()
 	{
 		SushiKitchen.Start();
+		using var errors = new LoggedErrors();
 		SushiRiceConfiguration riceConfig = Game.Configurations.Sushi.Rice;
 
 		// The rice cooker of the kitchen: its pot, the cook button and the lid's cooked rice filling.
@@ -251,6 +253,7 @@ public class SushiRiceAndMatTests : IDisposable
 		Assert.Single(Object.FindObjectsOfType<BlobProductPart>());
 		Assert.Equal(0f, oke.FluidsQuantity, 3);
 		Assert.Equal(riceConfig.SeasonedCookedRinsedRiceId, riceConfig.ProperRiceRecipe.BaseProductId);
+		Assert.Empty(errors.All);
 	}
 
 	// An entry of a private serialized list, as the scene holds it.
@@ -414,6 +417,7 @@ public class SushiRiceAndMatTests : IDisposable
 	public void OnTheRollingMatSeasonedRiceIsSpreadOnNoriASalmonStripPlacedAndRolledIntoTheConfiguredMaki()
 	{
 		SushiKitchen.Start();
+		using var errors = new LoggedErrors();
 		KitchenAids();
 		RollingMat mat = Mat(new Vector3(0.1f, 0f, 0f));
 		RollingMatContent content = mat.GetComponentInChildren<RollingMatContent>();
@@ -485,5 +489,6 @@ public class SushiRiceAndMatTests : IDisposable
 		Assert.Equal(3012, Assert.Single(maki.AttachedProducts).ProductId);
 		Assert.All(maki.RiceProducts, portion => Assert.Equal(riceConfig.SeasonedCookedRinsedRiceId, portion.ProductId));
 		Assert.False(content.HasNoriSet);
+		Assert.Empty(errors.All);
 	}
 }
