@@ -40,7 +40,7 @@ internal static class SushiKitchen
 	{
 		StartGame();
 
-		new GameObject("GameManager").AddComponent<GameManager>();
+		new GameObject("GameManager").AddComponent<GameManager>().gameObject.AddComponent<QualityManager>();
 		GameObject music = Inactive("MusicManager");
 		MusicManager musicManager = music.AddComponent<MusicManager>();
 		musicManager.RadiouAudio = music.AddComponent<AudioSource>();

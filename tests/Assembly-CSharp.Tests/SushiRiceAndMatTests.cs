@@ -53,14 +53,31 @@ public class SushiRiceAndMatTests : IDisposable
 		return container;
 	}
 
-	// What the sushi kitchen scene holds beside the stands: outlines, hints, the panel of control hints and the
-	// kitchen GUI's windows.
+	// The fluid's surface of a pot or bowl that water or vinegar is poured in, built as the shipped frying pan's oil.
+	private static void Surface(Container container)
+	{
+		BoxCollider surface = Child<BoxCollider>(container.gameObject, "Water", new Vector3(0f, 0.01f, 0f));
+		surface.isTrigger = true;
+		surface.size = new Vector3(0.26f, 0.01f, 0.26f);
+		container.water = surface.gameObject.AddComponent<WaterSurface>();
+		container.water.surfaceRenderer = surface.gameObject.AddComponent<MeshRenderer>();
+		container.water.surfaceRenderer.sharedMaterial = new Material((Shader)null);
+		container.water.wallsRenderer = container.water.surfaceRenderer;
+		container.water.leakPoints = new List<WaterSurfaceLeakPoint>();
+	}
+
+	// What the sushi kitchen scene holds beside the stands: outlines, hints, physics, the panel of control hints and the
+	// kitchen GUI's windows and pouring monitor.
 	private static void KitchenAids()
 	{
 		new GameObject("CustomOutlineManager").AddComponent<CustomOutlineManager>();
 		new GameObject("Hintorial").AddComponent<Hintorial>();
 		new GameObject("RepairCompanies").AddComponent<RepairCompanyList>();
 		new GameObject("RepairMode").AddComponent<RepairMode>();
+		new GameObject("Physics").AddComponent<PhysicManager>();
+		// The kitchen GUI's canvas, with the pouring monitor that a landing drop reports to.
+		CS.GUI.GUIKitchen.Me.gameObject.AddComponent<RectTransform>();
+		CS.GUI.GUIKitchen.Me.pouring = (CS.GUI.GUIPouringMonitor)CareerScene.Widget(typeof(CS.GUI.GUIPouringMonitor), "Pouring", CS.GUI.GUIKitchen.Me.transform);
 		var hints = new GameObject("Tutorial", typeof(RectTransform));
 		hints.SetActive(false);
 		CS.GUI.GUITutorial tutorial = hints.AddComponent<CS.GUI.GUITutorial>();
@@ -128,14 +145,24 @@ public class SushiRiceAndMatTests : IDisposable
 		clickable.OnLeftClick();
 	}
 
-	private static void Pour(Container container, int fluidId, float quantity)
+	// The player takes a bottle of the shop's in the hand, clicks the pot or bowl with it and holds the click while the
+	// bottle pours over it 25 ml at a time, until the container holds the quantity; then puts the bottle away.
+	private static void Pour(Clickable target, Container into, int bottleId, float quantity, SpawnPoint shelf)
 	{
-		// What the poured drops of a bottle hand the container they land in: the fluids mix in it.
-		ProductGroup fluid = ProductsManager.Me.GetProductGroup(fluidId);
-		for (int drop = 0; drop < 10; drop++)
-		{
-			container.AddFluidToContainer(fluid.stats.CloneToPartStats(fluid.id, fluid.type, quantity / 10f), quantity / 10f, 20f);
-		}
+		var bottle = (InfiniteFluidProduct)ProductsManager.Me.CreateProduct(bottleId, Player.Me.MainSpawnPoint, false);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)bottle && !bottle.IsMoving, 300));
+		Wait(0.25f);
+		Click(target);
+		Assert.True(ContextStrategyController.Me.IsCurrentContextMode);
+		Hold(KeyCode.Mouse0, true);
+		Assert.True(EngineLoop.StepUntil(() => into.FluidsQuantity >= quantity - 0.001f, 3000));
+		Hold(KeyCode.Mouse0, false);
+		// The bottle turns upright again before the right click puts it away.
+		Wait(1f);
+		Press(KeyCode.Mouse1);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 600));
+		ActionsManager.Me.Drop(shelf);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 300));
 	}
 
 	[Fact]
@@ -148,6 +175,7 @@ public class SushiRiceAndMatTests : IDisposable
 		// The rice cooker of the kitchen: its pot, the cook button and the lid's cooked rice filling.
 		GameObject cookerObject = Inactive("RiceCooker", new Vector3(0f, 0f, -2f));
 		RiceCookerContainer pot = Bowl<RiceCookerContainer>(Inactive("Pot", new Vector3(0f, 0f, -2f)), ContextObjectsTypes.SushiRiceCooker);
+		Surface(pot);
 		pot.transform.SetParent(cookerObject.transform, true);
 		RiceCookerVisuals visuals = cookerObject.AddComponent<RiceCookerVisuals>();
 		SushiKitchen.Set(visuals, "cookedRiceVisualizationParent", cookerObject.transform);
@@ -178,6 +206,7 @@ public class SushiRiceAndMatTests : IDisposable
 		SushiKitchen.Set(mixing, "moveSpeed", 1f);
 		SushiKitchen.Set(mixing, "rotateSpeed", 360f);
 		SushiOke oke = Bowl<SushiOke>(okeObject, ContextObjectsTypes.SushiOke);
+		Surface(oke);
 		SushiKitchen.Set(oke, "riceMixingAnimator", mixing);
 		okeObject.SetActive(true);
 		GameObject spoonObject = Inactive("MixingSpoon", new Vector3(2f, 0f, -2f));
@@ -204,6 +233,8 @@ public class SushiRiceAndMatTests : IDisposable
 		shelf.transform.position = new Vector3(-0.1f, 0f, 0f);
 		SpawnPoint counter = new GameObject("Counter").AddComponent<SpawnPoint>();
 		counter.transform.position = new Vector3(1f, 0f, 1f);
+		SpawnPoint bottles = new GameObject("BottleShelf").AddComponent<SpawnPoint>();
+		bottles.transform.position = new Vector3(-1f, 0f, 1f);
 		// The buttons make their first press cycle as the kitchen starts.
 		Wait(cookButton.Time);
 
@@ -220,7 +251,7 @@ public class SushiRiceAndMatTests : IDisposable
 
 		// The rinsed rice and as much water go into the pot, and the cook button starts the cooker.
 		Career2CheckoutTests.Put(pot, rice);
-		Pour(pot, 3007, 200f);
+		Pour(cooker, pot, 3007, 200f, bottles);
 		Assert.True(cooker.CanCookRice());
 		Click(cookButton);
 		Assert.True(cooker.IsRunning);
@@ -243,13 +274,14 @@ public class SushiRiceAndMatTests : IDisposable
 		EngineLoop.Step(10);
 		Assert.Single(oke.parts);
 
-		// Rice vinegar poured on it, the spoon mixes it into the seasoned rice that the recipes are made of.
-		Pour(oke, 3008, 10f);
+		// A pour of rice vinegar on it, and the spoon mixes it into the seasoned rice that the recipes are made of, in
+		// whole portions.
+		Pour(oke, oke, 3008, 25f, bottles);
 		Hold(spoon);
 		Wait(0.25f);
 		Click(oke);
 		Assert.True(EngineLoop.StepUntil(() => oke.parts.Count == 1 && oke.parts[0].ID == riceConfig.SeasonedCookedRinsedRiceId && !ContextStrategyController.Me.IsCurrentContextMode, 1000));
-		Assert.Equal(100f, oke.parts[0].Quantity, 3);
+		Assert.Equal(120f, oke.parts[0].Quantity, 3);
 		Assert.Single(Object.FindObjectsOfType<BlobProductPart>());
 		Assert.Equal(0f, oke.FluidsQuantity, 3);
 		Assert.Equal(riceConfig.SeasonedCookedRinsedRiceId, riceConfig.ProperRiceRecipe.BaseProductId);
