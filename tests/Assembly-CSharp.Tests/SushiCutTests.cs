@@ -358,45 +358,30 @@ public class SushiCutTests : IDisposable
 		ActionsManager.Me.Throw(knife);
 		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null, 600));
 		UnityEngine.Object.DestroyImmediate(knife.gameObject);
-		var errors = new List<string>();
-		Application.LogCallback record = (message, stackTrace, type) =>
-		{
-			if (type == LogType.Error || type == LogType.Exception)
-			{
-				errors.Add(message + " " + stackTrace);
-			}
-		};
-		Application.logMessageReceived += record;
-		try
-		{
-			SushiGameService sushi = Game.CurrentSushiGameService;
-			sushi.DayFlow.EndDay();
-			Assert.True(EngineLoop.StepUntil(() => CS.GUI.GUIKitchen.Me.sushi.DaySummary.IsActive, 600));
-			CS.GUI.GUIKitchen.Me.sushi.DaySummary.CloseWindow();
-			Assert.True(EngineLoop.StepUntil(() => !sushi.SushiDayFlow.DuringNextDayCoroutine, 600));
-			Assert.Empty(errors);
+		using var errors = new LoggedErrors();
+		SushiGameService sushi = Game.CurrentSushiGameService;
+		sushi.DayFlow.EndDay();
+		Assert.True(EngineLoop.StepUntil(() => CS.GUI.GUIKitchen.Me.sushi.DaySummary.IsActive, 600));
+		CS.GUI.GUIKitchen.Me.sushi.DaySummary.CloseWindow();
+		Assert.True(EngineLoop.StepUntil(() => !sushi.SushiDayFlow.DuringNextDayCoroutine, 600));
+		Assert.Empty(errors.All);
 
-			bool loaded = false;
-			GameManager.Me.SaveLoaded += () => loaded = true;
-			GameManager.Me.LoadGame(Game.SaveLoadManager.GetLastSave().path, false);
-			Assert.True(EngineLoop.StepUntil(() => loaded && GameManager.DuringGame, 2000));
+		bool loaded = false;
+		GameManager.Me.SaveLoaded += () => loaded = true;
+		GameManager.Me.LoadGame(Game.SaveLoadManager.GetLastSave().path, false);
+		Assert.True(EngineLoop.StepUntil(() => loaded && GameManager.DuringGame, 2000));
 
-			// The pieces come back as they were cut: their share of the roll, of its rice and of its salmon strip.
-			List<Maki> loadedPieces = UnityEngine.Object.FindObjectsOfType<Maki>().OrderBy(x => x.stats.quantity).ToList();
-			Assert.Equal(quantities, loadedPieces.Select(x => x.stats.quantity));
-			foreach (Maki piece in loadedPieces)
-			{
-				float share = piece.stats.quantity / 60f;
-				Assert.Equal(3030, piece.ID);
-				Assert.Equal(20f * share, piece.AttachedProducts.Single(x => x.ProductPartStats.productID == 3012).Quantity, 3);
-				Assert.Equal(40f * share, piece.RiceProducts.Single().Quantity, 3);
-			}
-			Assert.Empty(errors);
-		}
-		finally
+		// The pieces come back as they were cut: their share of the roll, of its rice and of its salmon strip.
+		List<Maki> loadedPieces = UnityEngine.Object.FindObjectsOfType<Maki>().OrderBy(x => x.stats.quantity).ToList();
+		Assert.Equal(quantities, loadedPieces.Select(x => x.stats.quantity));
+		foreach (Maki piece in loadedPieces)
 		{
-			Application.logMessageReceived -= record;
+			float share = piece.stats.quantity / 60f;
+			Assert.Equal(3030, piece.ID);
+			Assert.Equal(20f * share, piece.AttachedProducts.Single(x => x.ProductPartStats.productID == 3012).Quantity, 3);
+			Assert.Equal(40f * share, piece.RiceProducts.Single().Quantity, 3);
 		}
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
@@ -412,15 +397,7 @@ public class SushiCutTests : IDisposable
 		Baking.GUI.PhoneUI.PhoneController phone = SushiKitchen.Phone();
 		CS.InteractableDoor.InteractableDoorController door = SushiKitchen.Door();
 		FishCuttingBoard board = FishBoard();
-		var errors = new List<string>();
-		Application.LogCallback record = (message, stackTrace, type) =>
-		{
-			if (type == LogType.Error || type == LogType.Exception)
-			{
-				errors.Add(message + " " + stackTrace);
-			}
-		};
-		Application.logMessageReceived += record;
+		using var errors = new LoggedErrors();
 		try
 		{
 			// The player opens the shop app and, tab by tab, puts one of each listed item in the cart, then buys the cart.
@@ -471,12 +448,11 @@ public class SushiCutTests : IDisposable
 			PutOnBoard(board, unpacked.OfType<ProductPart>().Single(x => x.ID == 3010));
 			KnifeInHand();
 			Assert.Equal((3010, 3012, 4), CutOnBoard(board, false));
-			Assert.Empty(errors);
+			Assert.Empty(errors.All);
 		}
 		finally
 		{
 			EngineLoop.FrameTime = 1f / 60f;
-			Application.logMessageReceived -= record;
 		}
 	}
 }

@@ -10,20 +10,9 @@ using Xunit;
 [Collection("Engine")]
 public class SushiJob3DaySaveTests : IDisposable
 {
-	private readonly List<string> errors = new List<string>();
-
 	public void Dispose()
 	{
-		Application.logMessageReceived -= Record;
 		GamingPlatformManager.Reset();
-	}
-
-	private void Record(string message, string stackTrace, LogType type)
-	{
-		if (type == LogType.Error || type == LogType.Exception)
-		{
-			errors.Add(message + " " + stackTrace);
-		}
 	}
 
 	[Fact]
@@ -37,7 +26,7 @@ public class SushiJob3DaySaveTests : IDisposable
 		try
 		{
 			SushiGameService sushi = SushiKitchen.Start();
-			Application.logMessageReceived += Record;
+			using var errors = new LoggedErrors();
 			sushi.PlayerStats.AddExp(120);
 			WI.PlayerStats.Me.ForceSetCash(345f);
 			sushi.DayFlow.EndDay();
@@ -45,7 +34,7 @@ public class SushiJob3DaySaveTests : IDisposable
 			GUIKitchen.Me.sushi.DaySummary.CloseWindow();
 			Assert.True(EngineLoop.StepUntil(() => !sushi.SushiDayFlow.DuringNextDayCoroutine, 600));
 			// The day ends, with its events and its save, without an error logged.
-			Assert.Empty(errors);
+			Assert.Empty(errors.All);
 			Assert.Equal(2, sushi.SushiTime.CurrentDay);
 			// The day's quick save is the last save, which the menu's continue loads.
 			var save = Game.SaveLoadManager.GetLastSave();
@@ -56,7 +45,7 @@ public class SushiJob3DaySaveTests : IDisposable
 			GameManager.Me.SaveLoaded += () => loaded = true;
 			GameManager.Me.LoadGame(save.path, false);
 			Assert.True(EngineLoop.StepUntil(() => loaded && GameManager.DuringGame, 2000));
-			Assert.Empty(errors);
+			Assert.Empty(errors.All);
 			sushi = Game.CurrentSushiGameService;
 			Assert.Equal(GameState.Sushi, GameManager.Me.GameState);
 			Assert.Equal(2, sushi.SushiTime.CurrentDay);

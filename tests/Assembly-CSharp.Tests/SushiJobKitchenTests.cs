@@ -405,20 +405,9 @@ internal static class SushiKitchen
 [Collection("Engine")]
 public class SushiJobKitchenTests : IDisposable
 {
-	private readonly List<string> errors = new List<string>();
-
 	public void Dispose()
 	{
-		Application.logMessageReceived -= Record;
 		GamingPlatformManager.Reset();
-	}
-
-	private void Record(string message, string stackTrace, LogType type)
-	{
-		if (type == LogType.Error || type == LogType.Exception)
-		{
-			errors.Add(message + " " + stackTrace);
-		}
 	}
 
 	private static IEnumerable<T> Spawned<T>(SushiCustomersController controller)
@@ -618,7 +607,7 @@ public class SushiJobKitchenTests : IDisposable
 	{
 		SushiGameService sushi = SushiKitchen.Start();
 		SushiKitchen.SkipPhase();
-		Application.logMessageReceived += Record;
+		using var errors = new LoggedErrors();
 		var plate = new GameObject("Plate").AddComponent<Container>();
 		plate.parts.Add(Piece(3012, 20f, plate.transform));
 		float cash = WI.PlayerStats.Me.Cash;
@@ -628,7 +617,7 @@ public class SushiJobKitchenTests : IDisposable
 		Assert.IsType<Sushi.DishEvaluation.DishAddon>(Sushi.DishEvaluation.DishEvaluationMethods.GetDishData(plate).DishElements.Single());
 		Assert.Equal(80f, served.DishEvaluationData.Score, 3);
 		Assert.Equal(cash + served.MoneyReward, WI.PlayerStats.Me.Cash, 3);
-		Assert.Empty(errors);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
