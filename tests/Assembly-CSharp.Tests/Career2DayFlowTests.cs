@@ -55,34 +55,30 @@ public class Career2DayFlowTests
 	[Fact]
 	public void ADayWithCutPartsLeftInTheKitchenEndsIntoItsSummaryAndTheNextDay()
 	{
-		List<ProductPart> halves = null;
-		StandardTimeManager time = null;
-		int day = 0;
-		Assert.Empty(CareerScene.ErrorsDuring(() =>
-		{
-			CareerScene.Play();
-			ProductPart tomato = Career2CheckoutTests.Part(1, new Vector3(1f, 0f, 1f));
-			EngineLoop.Step(2);
-			halves = tomato.KnifeCut(tomato.Sliceable.GetPlaneInLocalSpace(tomato.transform.position, Vector3.right));
-			time = Game.CurrentClassicGameService.StandardTime;
-			day = PlayerStats.Me.DayNum;
+		using var errors = new LoggedErrors();
+		CareerScene.Play();
+		ProductPart tomato = Career2CheckoutTests.Part(1, new Vector3(1f, 0f, 1f));
+		EngineLoop.Step(2);
+		List<ProductPart> halves = tomato.KnifeCut(tomato.Sliceable.GetPlaneInLocalSpace(tomato.transform.position, Vector3.right));
+		StandardTimeManager time = Game.CurrentClassicGameService.StandardTime;
+		int day = PlayerStats.Me.DayNum;
 
-			// The clock runs out at eight in the evening; the day's summary comes up and is accepted.
-			Run(time, 10f * 60f + 2f);
-			Assert.True(EngineLoop.StepUntil(() => GUIKitchen.Me.daySummary.IsActive, 1200));
-			Input.SetKey(KeyCode.E, true);
-			EngineLoop.Step();
-			Input.SetKey(KeyCode.E, false);
-			// With the shipped recipes the menu of the day is offered, after the contest that the day's end may have
-			// drawn; the player declines both.
-			Assert.True(EngineLoop.StepUntil(() => GUIKitchen.Me.BasicCustomMenu.IsActive, 1200));
-			if (GUIKitchen.Me.BasicCustomMenu.IsContestScheduled)
-			{
-				PizzaWorld.Get<Button>(GUIKitchen.Me.BasicCustomMenu, "rejectContestButton").onClick.Invoke();
-			}
-			PizzaWorld.Get<Button>(GUIKitchen.Me.BasicCustomMenu, "rejectBuildingMenuButton").onClick.Invoke();
-			Assert.True(EngineLoop.StepUntil(() => !Game.CurrentClassicGameService.DayFlow.DuringNextDayCoroutine, 1200));
-		}));
+		// The clock runs out at eight in the evening; the day's summary comes up and is accepted.
+		Run(time, 10f * 60f + 2f);
+		Assert.True(EngineLoop.StepUntil(() => GUIKitchen.Me.daySummary.IsActive, 1200));
+		Input.SetKey(KeyCode.E, true);
+		EngineLoop.Step();
+		Input.SetKey(KeyCode.E, false);
+		// With the shipped recipes the menu of the day is offered, after the contest that the day's end may have
+		// drawn; the player declines both.
+		Assert.True(EngineLoop.StepUntil(() => GUIKitchen.Me.BasicCustomMenu.IsActive, 1200));
+		if (GUIKitchen.Me.BasicCustomMenu.IsContestScheduled)
+		{
+			PizzaWorld.Get<Button>(GUIKitchen.Me.BasicCustomMenu, "rejectContestButton").onClick.Invoke();
+		}
+		PizzaWorld.Get<Button>(GUIKitchen.Me.BasicCustomMenu, "rejectBuildingMenuButton").onClick.Invoke();
+		Assert.True(EngineLoop.StepUntil(() => !Game.CurrentClassicGameService.DayFlow.DuringNextDayCoroutine, 1200));
+		Assert.Empty(errors.All);
 
 		Assert.False(GUIKitchen.Me.daySummary.IsActive);
 		Assert.Equal(day + 1, PlayerStats.Me.DayNum);

@@ -32,33 +32,30 @@ public class Career3CutTests
 	[Fact]
 	public void TheKnifeBoughtIntoTheHandCutsTheTomatoItIsClickedOnInTwo()
 	{
-		KnifeBetter knife = null;
-		ProductPart tomato = null;
+		using var errors = new LoggedErrors();
+		CareerScene.Play();
+		KnifeBetter knife = (KnifeBetter)Game.KitchenServices.ObjectsFactory.CreateTool(201, Player.Me.MainSpawnPoint, false, true);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)knife && !knife.IsMoving, 300));
+		// A tomato lies under the knife in hand; the player clicks it.
+		ProductPart tomato = Career2CheckoutTests.Part(1, knife.transform.position - new Vector3(0f, 0.3f, 0f));
+		EngineLoop.Step(2);
 		var cut = new List<ProductPart>();
-		Assert.Empty(CareerScene.ErrorsDuring(() =>
+		KnifeBetter.OnCut += cut.Add;
+		try
 		{
-			CareerScene.Play();
-			knife = (KnifeBetter)Game.KitchenServices.ObjectsFactory.CreateTool(201, Player.Me.MainSpawnPoint, false, true);
-			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)knife && !knife.IsMoving, 300));
-			// A tomato lies under the knife in hand; the player clicks it.
-			tomato = Career2CheckoutTests.Part(1, knife.transform.position - new Vector3(0f, 0.3f, 0f));
-			EngineLoop.Step(2);
-			KnifeBetter.OnCut += cut.Add;
-			try
-			{
-				tomato.OnLeftClick();
-				Assert.True(EngineLoop.StepUntil(() => tomato == null, 300));
-			}
-			finally
-			{
-				KnifeBetter.OnCut -= cut.Add;
-			}
-			// The player steps back out of the cut.
-			Input.SetMouseButton(1, true);
-			EngineLoop.Step();
-			Input.SetMouseButton(1, false);
-			Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 300));
-		}));
+			tomato.OnLeftClick();
+			Assert.True(EngineLoop.StepUntil(() => tomato == null, 300));
+		}
+		finally
+		{
+			KnifeBetter.OnCut -= cut.Add;
+		}
+		// The player steps back out of the cut.
+		Input.SetMouseButton(1, true);
+		EngineLoop.Step();
+		Input.SetMouseButton(1, false);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 300));
+		Assert.Empty(errors.All);
 
 		Assert.Single(cut);
 		List<ProductPart> halves = knife.cuttedParts.Where(p => p != null).ToList();

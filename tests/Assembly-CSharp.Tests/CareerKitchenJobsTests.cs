@@ -43,39 +43,36 @@ public class CareerKitchenJobsTests
 	[Fact]
 	public void ARepairIsPaidToTheChosenShippedCompanyAndRefusedWhenTheCashIsShort()
 	{
-		Repairable stove = null, oven = null, grill = null;
-		float cash = 0f;
+		using var errors = new LoggedErrors();
+		CareerScene.Play();
+		Transform eye = Camera.main.transform;
+		Repairable stove = WornStand(eye.position + new Vector3(0f, 0f, 1f), 5000f);
+		Repairable oven = WornStand(eye.position + new Vector3(3f, 0f, 1f), 5000f);
+		Repairable grill = WornStand(eye.position + new Vector3(-3f, 0f, 1f), 5000f);
+		float cash = PlayerStats.Me.Cash;
+		RepairMode.Me.TurnOn();
+		EngineLoop.Step(2);
+
+		// The stove, at half its condition, is repaired by the first company.
 		var paid = new List<float>();
-		Assert.Empty(CareerScene.ErrorsDuring(() =>
-		{
-			CareerScene.Play();
-			Transform eye = Camera.main.transform;
-			stove = WornStand(eye.position + new Vector3(0f, 0f, 1f), 5000f);
-			oven = WornStand(eye.position + new Vector3(3f, 0f, 1f), 5000f);
-			grill = WornStand(eye.position + new Vector3(-3f, 0f, 1f), 5000f);
-			cash = PlayerStats.Me.Cash;
-			RepairMode.Me.TurnOn();
-			EngineLoop.Step(2);
+		Click();
+		paid.Add(cash - PlayerStats.Me.Cash);
 
-			// The stove, at half its condition, is repaired by the first company.
-			Click();
-			paid.Add(cash - PlayerStats.Me.Cash);
+		// Before the oven, the next company is chosen with the wheel.
+		eye.position += new Vector3(3f, 0f, 0f);
+		EngineLoop.Step(2);
+		Input.SetAxis("Mouse ScrollWheel", -1f);
+		EngineLoop.Step();
+		Input.SetAxis("Mouse ScrollWheel", 0f);
+		EngineLoop.Step(20);
+		Click();
+		paid.Add(cash - paid[0] - PlayerStats.Me.Cash);
 
-			// Before the oven, the next company is chosen with the wheel.
-			eye.position += new Vector3(3f, 0f, 0f);
-			EngineLoop.Step(2);
-			Input.SetAxis("Mouse ScrollWheel", -1f);
-			EngineLoop.Step();
-			Input.SetAxis("Mouse ScrollWheel", 0f);
-			EngineLoop.Step(20);
-			Click();
-			paid.Add(cash - paid[0] - PlayerStats.Me.Cash);
-
-			// The cash left cannot pay for the grill.
-			eye.position -= new Vector3(6f, 0f, 0f);
-			EngineLoop.Step(2);
-			Click();
-		}));
+		// The cash left cannot pay for the grill.
+		eye.position -= new Vector3(6f, 0f, 0f);
+		EngineLoop.Step(2);
+		Click();
+		Assert.Empty(errors.All);
 
 		// 50 % missing at 5 per percent, times each company's price.
 		Assert.Equal(new[] { 250f, 375f }, paid);
