@@ -83,7 +83,7 @@ namespace DranoRia.MuffinSlicer
 		}
 
 		/// <summary>
-		/// Returns false when every triangle lies on one side of the plane.
+		/// Returns false when no vertex lies on one side of the plane.
 		/// </summary>
 		private static bool SplitMesh(Mesh source, Vector4 plane, out Mesh front, out Mesh back)
 		{
@@ -99,6 +99,11 @@ namespace DranoRia.MuffinSlicer
 			for (int i = 0; i < vertices.Length; i++)
 			{
 				distances[i] = MuffinSliceCommon.distanceToPlane(plane, vertices[i]);
+			}
+			// A plane that only touches the mesh (along a face) leaves nothing on one side.
+			if (!System.Array.Exists(distances, d => d > 0f) || !System.Array.Exists(distances, d => d < 0f))
+			{
+				return false;
 			}
 			MeshBuilder frontBuilder = new MeshBuilder(hasNormals, hasUVs);
 			MeshBuilder backBuilder = new MeshBuilder(hasNormals, hasUVs);
