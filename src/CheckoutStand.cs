@@ -114,6 +114,7 @@ public class CheckoutStand : WorkStand, IInputLocking
 				TemporalSingleton<RecipesManager>.Me.EndRecipe(selected, false, c, -1, true, true);
 				Door.Close();
 				UnityEngine.Object.Destroy(c.gameObject);
+				SpawnPoint.UnregisterPlateFromSpawnPoint(c);
 				DuringCheckout = false;
 				return;
 			}

@@ -119,7 +119,7 @@ namespace CS.GUI
             Register(HintorialType.Start);
             Register(HintorialType.FirstCash);
             Register(HintorialType.FirstFame);
-            Register(HintorialType.FirstPickProduct);
+            Register(HintorialType.FirstPick);
             Register(HintorialType.FirstPickTool);
             Register(HintorialType.RecipeStart);
             Register(HintorialType.Notification);
