@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Linq;
 using LanleTix;
+using WI;
 
 /// <summary>
 /// Keeps the breakable plates (containers) present in the kitchen: each reports itself on start
@@ -37,10 +39,11 @@ public class PlateCounter : TemporalSingleton<PlateCounter>
 	}
 
 	/// <summary>
-	/// A plate can be taken while at least one is left in the kitchen.
+	/// A plate can be taken while at least one is left in the kitchen, or from a plate stack that
+	/// holds a returned plate or sells one at a price the cash covers (as Stack.OnLeftClick charges).
 	/// </summary>
 	public bool IsPossibleToTakePlate()
 	{
-		return PlatesCount > 0;
+		return PlatesCount > 0 || FindObjectsOfType<Stack>().Any(s => s.type == Stack.StackType.Container && (s.countOfPutoff > 0 || PlayerStats.Me.Cash >= s.Cost));
 	}
 }
