@@ -11,6 +11,11 @@ namespace DranoRia.MuffinSlicer
 	/// </summary>
 	public class Sliceable : MonoBehaviour, ISliceable
 	{
+		/// <summary>
+		/// How far (in the mesh's units) the plane has to reach into the mesh on each side to cut it.
+		/// </summary>
+		private const float MinCutDepth = 0.0001f;
+
 		[SerializeField]
 		private int cutCount;
 
@@ -83,7 +88,7 @@ namespace DranoRia.MuffinSlicer
 		}
 
 		/// <summary>
-		/// Returns false when no vertex lies on one side of the plane.
+		/// Returns false when no vertex lies beyond MinCutDepth on one side of the plane.
 		/// </summary>
 		private static bool SplitMesh(Mesh source, Vector4 plane, out Mesh front, out Mesh back)
 		{
@@ -100,8 +105,8 @@ namespace DranoRia.MuffinSlicer
 			{
 				distances[i] = MuffinSliceCommon.distanceToPlane(plane, vertices[i]);
 			}
-			// A plane that only touches the mesh (along a face) leaves nothing on one side.
-			if (!System.Array.Exists(distances, d => d > 0f) || !System.Array.Exists(distances, d => d < 0f))
+			// A plane that only touches the mesh (along a face, within rounding) leaves nothing on one side.
+			if (!System.Array.Exists(distances, d => d > MinCutDepth) || !System.Array.Exists(distances, d => d < -MinCutDepth))
 			{
 				return false;
 			}
