@@ -14,7 +14,7 @@ public class CareerShopTests
 		PlayerStats stats = PlayerStats.Me;
 		PricesConfigurationData prices = Game.Configurations.Common.Prices.PricesConfigurationData;
 		Assert.Equal(new[] { 1, 2, 3, 4, 5 }, prices.GetPriceDataCollection(PricesConfigurationData.ShopTab.Products, "BaseKitchen").Select(p => p.Id));
-		Assert.Equal(new[] { 100, 101, 102, 103, 104 }, prices.GetPriceDataCollection(PricesConfigurationData.ShopTab.Utensils, "BaseKitchen").Select(p => p.Id).OrderBy(id => id));
+		Assert.Equal(new[] { 21, 100, 101, 102, 103, 104 }, prices.GetPriceDataCollection(PricesConfigurationData.ShopTab.Utensils, "BaseKitchen").Select(p => p.Id).OrderBy(id => id));
 		float cash = stats.Cash;
 
 		Product tomato = ProductsManager.Me.CreateProduct(1, Player.Me.MainSpawnPoint, true);

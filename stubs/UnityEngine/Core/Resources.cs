@@ -14,7 +14,8 @@
 //   of the prefab.
 // - A field that references an asset holds a string: an asset path ("A/B" for Resources; inside a bundle, first an
 //   asset name of the same bundle), "./" or "./Child/Grandchild" for an object inside the same prefab (the field's
-//   type picks GameObject, Transform or the component), {"instanceID": n} for a live object, or an inline JSON object.
+//   type picks GameObject, Transform or the component; "./Child#1" the second component of that type on it),
+//   {"instanceID": n} for a live object, or an inline JSON object.
 // - Art (Texture, Sprite, Mesh, AudioClip, Material, ParticleSystem... any engine or plugin type) needs no file: it
 //   comes back as a blank placeholder of the asked type named after the path; a ".json" file may set its properties.
 using System;
@@ -832,13 +833,17 @@ namespace UnityEngine
 					return null;
 				}
 				string inner = reference.Length <= 2 ? "" : reference.Substring(2);
+				// "#n" at the end names the n-th component of the field's type on that object (counted from 0).
+				int hash = inner.LastIndexOf('#');
+				int index = hash < 0 ? 0 : int.Parse(inner.Substring(hash + 1));
+				inner = hash < 0 ? inner : inner.Substring(0, hash);
 				Transform t = inner.Length == 0 ? ctx.prefabRoot.transform : ctx.prefabRoot.transform.Find(inner);
 				if (t == null)
 				{
 					Debug.LogWarning("Reference '" + reference + "' not found in prefab " + ctx.prefabRoot.name);
 					return null;
 				}
-				return Fit(t.gameObject, type);
+				return index == 0 ? Fit(t.gameObject, type) : t.GetComponents(type).ElementAtOrDefault(index);
 			}
 			if (ctx != null && ctx.bundle != null && ctx.bundle.Contains(reference))
 			{
