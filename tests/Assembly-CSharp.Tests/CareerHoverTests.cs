@@ -69,7 +69,6 @@ public class CareerHoverTests
 		chicken.OnHover(true, false);
 		EngineLoop.Step(2);
 
-		System.Console.Error.WriteLine("DBG hov=" + Game.KitchenServices.KitchenInput.CurrentHovered + " cam=" + Camera.main.transform.position + " rot=" + Camera.main.transform.rotation.eulerAngles + " chick=" + chicken.transform.position + " smooth=" + DbgX.Get(GUIKitchen.Me.hoverWindow, "smoothHide") + " act=" + GUIKitchen.Me.hoverWindow.gameObject.activeSelf + " cur=" + DbgX.Get(GUIKitchen.Me.hoverWindow, "CurrentHover"));
 		Assert.True(panel.gameObject.activeSelf);
 		Assert.Same(chicken, panel.HoveredProduct);
 		Assert.Equal("product_3", panel.header.nameLabel.TextLocID);
@@ -77,5 +76,36 @@ public class CareerHoverTests
 		Assert.Equal(6f, panel.price.DisplayedPrice);
 		Assert.Equal("6", panel.GetComponentsInChildren<Text>(true).First(t => t.name == "Cost").text);
 	}
+
+	[Fact]
+	public void AShippedProductAimedAtAndClickedIsTakenInHand()
+	{
+		using var errors = new LoggedErrors();
+		CareerScene.Play();
+		Product tomato = ProductsManager.Me.ProductsInScene.First(p => p.ID == 1);
+
+		PlayerInput.AimAt(tomato);
+		Assert.Same(tomato, Game.KitchenServices.KitchenInput.CurrentHovered);
+		PlayerInput.Click();
+
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable is ProductPart part && part.ID == 1 && !part.IsMoving, 300));
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void AProductInHandIsPutIntoAShippedPanAimedAtAndClicked()
+	{
+		using var errors = new LoggedErrors();
+		CareerScene.Play();
+		Container pan = Game.KitchenServices.ObjectsFactory.CreateContainer(101, new Vector3(0f, 0f, 3f), Vector3.one, Quaternion.identity);
+		PlayerInput.ClickOn(ProductsManager.Me.ProductsInScene.First(p => p.ID == 3));
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable is ProductPart part && !part.IsMoving, 300));
+		var chicken = (ProductPart)Player.Me.ActiveMovable;
+
+		PlayerInput.ClickOn(pan);
+
+		Assert.True(EngineLoop.StepUntil(() => pan.Parts.Contains(chicken) && !chicken.IsMoving, 300));
+		Assert.Null(Player.Me.ActiveMovable);
+		Assert.Empty(errors.All);
+	}
 }
-static class DbgX { public static object Get(object o, string n) { for (var t = o.GetType(); t != null; t = t.BaseType) { var f = t.GetField(n, System.Reflection.BindingFlags.Instance|System.Reflection.BindingFlags.Public|System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.DeclaredOnly); if (f != null) return f.GetValue(o); var p = t.GetProperty(n, System.Reflection.BindingFlags.Instance|System.Reflection.BindingFlags.Public|System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.DeclaredOnly); if (p != null) return p.GetValue(o);} return "?"; } }
