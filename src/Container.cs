@@ -1950,6 +1950,11 @@ public class Container : WorkStand, IInstantiable<Container>, IFluidContainer, I
                 {
                     ProductPartStatsExtensions.AddTakenTaste(product, takenFlavour.Key, takenFlavour.Value);
                 }
+                // A plain liquid tastes of itself, as MixFluids counts every later pour of it.
+                if (newPPS.productID != Constants.Me.fluidInfos.MixtureID)
+                {
+                    ProductPartStatsExtensions.AddTakenTaste(product, newPPS.productID, pQuantity * 100);
+                }
 
                 // Non-liquid virtual products already present dissolve into the new mixture as
                 // taste, weighted by quantity times flavour value, and are then removed. The loop
