@@ -72,6 +72,9 @@ public class Career2CheckoutTests
 		root.transform.position = position;
 		var counter = new GameObject("Counter").AddComponent<CheckoutSpawnPoint>();
 		counter.transform.SetParent(root.transform, false);
+		// The counter's top, where the player puts a plate.
+		counter.gameObject.layer = LayerMask.NameToLayer("Clickable");
+		counter.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.1f, 0.5f);
 		var slot = new GameObject("Slot").AddComponent<SpawnPoint>();
 		slot.transform.SetParent(counter.transform, false);
 		counter.spawnPoints = new List<SpawnPoint> { slot };

@@ -10,7 +10,11 @@ using Xunit;
 public class CareerNewKitchenTests
 {
 	private const int Tomato = 1;
+	private const int Carrot = 4;
+	private const int OliveOil = 6;
 	private const int CuttingBoard = 21;
+	private const int BakingTray = 103;
+	private const int MixingBowl = 104;
 
 	[Fact]
 	public void ANewCareerTakesItsFirstOrderWithNoPlateAndGoesBankruptAtAnOrderOnlyOnceItCannotBuyOne()
@@ -48,8 +52,7 @@ public class CareerNewKitchenTests
 		Assert.IsType<SliceContainer>(board);
 
 		// A tomato from the pantry onto the board, then the knife in hand and a click on the board.
-		PlayerInput.ClickOn(ProductsManager.Me.ProductsInScene.First(p => p.ID == Tomato));
-		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable is ProductPart part && !part.IsMoving, 300));
+		TakeFromThePantry(Tomato);
 		var tomato = (ProductPart)Player.Me.ActiveMovable;
 		PlayerInput.ClickOn(board);
 		Assert.True(EngineLoop.StepUntil(() => board.Parts.Contains(tomato) && !tomato.IsMoving, 300));
@@ -91,6 +94,98 @@ public class CareerNewKitchenTests
 		DishComponentQualityRequirements slices = Game.Configurations.Common.Recipes.FindRecipe(1).components.Single(c => c.name == "TomatoSlices").qualityRequirements.Single(r => r.productID == Tomato);
 		Assert.All(pieces, p => Assert.Equal(ProductScoreOutcomeType.Perfect, p.stats.GetTechnicalScore(slices, out _, out _).ScoreOutcomeType));
 		Assert.Same(knife, Player.Me.ActiveMovable);
+		Assert.Empty(errors.All);
+	}
+
+	// A product taken from the pantry: the player clicks it on its shelf and has it in hand.
+	private static void TakeFromThePantry(int id)
+	{
+		PlayerInput.ClickOn(Object.FindObjectsOfType<Product>().First(p => p.ID == id));
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable != null && !Player.Me.ActiveMovable.IsMoving, 300));
+	}
+
+	// A free place on the counter, where the player puts what is in hand.
+	private static SpawnPoint Place(Vector3 position)
+	{
+		var place = new GameObject("Counter place").AddComponent<SpawnPoint>();
+		place.gameObject.layer = LayerMask.NameToLayer("Clickable");
+		place.transform.position = position;
+		place.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.05f, 0.3f);
+		return place;
+	}
+
+	[Fact]
+	public void TheMixingBowlIsFilledAndTakenByClicksAndRecipe3IsBakedWithItsOilPouredOnTheTrayAndServedWithTheOilCounted()
+	{
+		using var errors = new LoggedErrors();
+		CareerScene.Play();
+		// The checkout, the hot oven with the baking tray in it, the mixing bowl and two free places on the counter.
+		CheckoutSpawnPoint checkout = Career2CheckoutTests.Counter(new Vector3(-1.5f, 0f, 3f));
+		Container tray = Game.KitchenServices.ObjectsFactory.CreateContainer(BakingTray, new Vector3(0f, 0f, 3f), Vector3.one, Quaternion.identity);
+		var oven = new GameObject("Oven");
+		oven.SetActive(false);
+		oven.transform.position = tray.transform.position;
+		var chamber = oven.AddComponent<BoxCollider>();
+		chamber.isTrigger = true;
+		chamber.size = new Vector3(0.5f, 0.4f, 0.5f);
+		HeatTrigger heat = oven.AddComponent<HeatTrigger>();
+		CareerScene.Set(heat, "thermalGoodnesType", GoodnesType.ThermalBaking);
+		heat.constHeat = 2000f;
+		oven.SetActive(true);
+		Container bowl = Game.KitchenServices.ObjectsFactory.CreateContainer(MixingBowl, new Vector3(3f, 0f, 3f), Vector3.one, Quaternion.identity);
+		SpawnPoint bowlPlace = Place(new Vector3(1.5f, 0f, 3f));
+		SpawnPoint bottlePlace = Place(new Vector3(1.5f, 0f, 4f));
+
+		// A tomato clicked into the mixing bowl; the bowl with it taken in hand and put down.
+		TakeFromThePantry(Tomato);
+		PlayerInput.ClickOn(bowl);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && bowl.Parts.Any(p => p.ID == Tomato && !p.IsMoving), 300));
+		PlayerInput.ClickOn(bowl);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)bowl && !bowl.IsMoving, 300));
+		PlayerInput.ClickOn(bowlPlace);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !bowl.IsMoving, 300));
+		Assert.Contains(bowl.Parts, p => p.ID == Tomato);
+
+		// Recipe 3: two carrots onto the tray, then the olive oil poured over it until 20 g are in, and the bottle put down.
+		Recipe order = RecipesManager.Me.StartRecipe(RecipesManager.Me.GetRecipeTemplate(3), -1, false);
+		order.currentTime = 60f;
+		for (int i = 0; i < 2; i++)
+		{
+			TakeFromThePantry(Carrot);
+			PlayerInput.ClickOn(tray);
+			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && tray.Parts.Count(p => p.ID == Carrot && !p.IsMoving) == i + 1, 300));
+		}
+		TakeFromThePantry(OliveOil);
+		PlayerInput.ClickOn(tray);
+		Input.SetAxis("Mouse Y", -10f);
+		EngineLoop.Step(10);
+		Input.SetAxis("Mouse Y", 0f);
+		Assert.True(PlayerInput.Hold(0, () => tray.FluidsQuantity >= 20f, 600));
+		PlayerInput.Click(1);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 300));
+		PlayerInput.ClickOn(bottlePlace);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null, 300));
+
+		// Baked through in the oven, the tray goes to the checkout for the order.
+		Assert.True(EngineLoop.StepUntil(() => tray.Parts.All(p => p.stats.thermalGoodness.GetAverageValue(GoodnesType.ThermalBaking) >= 100f), 3000));
+		PlayerInput.ClickOn(tray);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveContainer == tray && !tray.IsMoving, 300));
+		Recipes.RecipeScoreData score = null;
+		System.Action<Recipes.RecipeScoreData> brought = s => score = s;
+		CheckoutStand.OnBringOutOrder += brought;
+		PlayerInput.ClickOn(checkout);
+		Assert.True(EngineLoop.StepUntil(() => CheckoutStand.Me.Tablet.ActualPosition == CheckoutStandTablet.TabletPosition.Player && !CheckoutStand.Me.LockedAction, 300));
+		CheckoutStand.Me.Tablet.GUI.ShowRecipeChoice();
+		EngineLoop.Step();
+		CheckoutStand.Me.Tablet.GUI.recipeChoice.GetComponentsInChildren<CS.GUI.ScreenUI.TabletGUIRecipeChoiceButton>().Single().Click();
+		Assert.True(EngineLoop.StepUntil(() => score != null, 600));
+		CheckoutStand.OnBringOutOrder -= brought;
+
+		// The oil is scored as the recipe's oil: the poured mixture, its olive oil taste as asked.
+		ProductDetailedScore oil = score.dishComponentsScores.Single().productsDetails.Single(d => d.ProductID == Constants.Me.fluidInfos.MixtureID);
+		Assert.InRange(oil.ProductQuantity, 20f, 25f);
+		Assert.Equal(1f, oil.TasteDetails.Score);
+		Assert.Empty(score.mistakes.unwantedProductsIDs);
 		Assert.Empty(errors.All);
 	}
 }
