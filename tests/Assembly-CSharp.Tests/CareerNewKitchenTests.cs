@@ -11,6 +11,7 @@ public class CareerNewKitchenTests
 {
 	private const int Tomato = 1;
 	private const int Carrot = 4;
+	private const int FryingPan = 101;
 	private const int OliveOil = 6;
 	private const int CuttingBoard = 21;
 	private const int BakingTray = 103;
@@ -186,6 +187,35 @@ public class CareerNewKitchenTests
 		Assert.InRange(oil.ProductQuantity, 20f, 25f);
 		Assert.Equal(1f, oil.TasteDetails.Score);
 		Assert.Empty(score.mistakes.unwantedProductsIDs);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void TheFirstPickUpInANewCareerShowsTakingThings()
+	{
+		// A player who has seen no hint yet; the kitchen's GUI holds the hint window, which it starts (the scene's GUI
+		// itself stays off).
+		PlayerPrefs.DeleteKey("Hintorial_" + HintorialType.Start);
+		PlayerPrefs.DeleteKey("Hintorial_" + HintorialType.FirstPick);
+		using var errors = new LoggedErrors();
+		GUIHintorialWindow hint = null;
+		CareerScene.Play(kitchenExtras: () =>
+		{
+			hint = GUIKitchen.Me.hintorial = (GUIHintorialWindow)CareerScene.Widget(typeof(GUIHintorialWindow), "Hintorial", GUIKitchen.Me.transform);
+			hint.Init();
+		});
+
+		// The welcome hint comes first; the right click closes it.
+		Assert.Equal("Welcome to your kitchen", hint.Title);
+		Assert.True(hint.IsActive);
+		PlayerInput.Click(1);
+		Assert.True(EngineLoop.StepUntil(() => !hint.IsActive, 100));
+
+		// A frying pan on the counter, taken in hand.
+		Container pan = Game.KitchenServices.ObjectsFactory.CreateContainer(FryingPan, new Vector3(0f, 0f, 3f), Vector3.one, Quaternion.identity);
+		PlayerInput.ClickOn(pan);
+		Assert.True(EngineLoop.StepUntil(() => hint.IsActive, 100));
+		Assert.Equal("Taking things", hint.Title);
 		Assert.Empty(errors.All);
 	}
 }
