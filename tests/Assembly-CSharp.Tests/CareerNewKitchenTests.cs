@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using BC.GamingPlatforms;
 using CS.GUI;
 using Recipes.Scoring;
 using UnityEngine;
@@ -10,10 +11,12 @@ using Xunit;
 public class CareerNewKitchenTests
 {
 	private const int Tomato = 1;
+	private const int ChickenBreast = 3;
 	private const int Carrot = 4;
 	private const int FryingPan = 101;
 	private const int OliveOil = 6;
 	private const int CuttingBoard = 21;
+	private const int Plate = 100;
 	private const int BakingTray = 103;
 	private const int MixingBowl = 104;
 
@@ -216,6 +219,54 @@ public class CareerNewKitchenTests
 		PlayerInput.ClickOn(pan);
 		Assert.True(EngineLoop.StepUntil(() => hint.IsActive, 100));
 		Assert.Equal("Taking things", hint.Title);
+		Assert.Empty(errors.All);
+	}
+
+	// The player takes the plate, puts it on the counter and picks the order on the tablet that comes up.
+	private static Recipes.RecipeScoreData Serve(Container plate)
+	{
+		PlayerInput.ClickOn(plate);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveContainer == plate && !plate.IsMoving, 300));
+		Recipes.RecipeScoreData score = null;
+		System.Action<Recipes.RecipeScoreData> brought = s => score = s;
+		CheckoutStand.OnBringOutOrder += brought;
+		PlayerInput.ClickOn(CheckoutStand.Me.SpawnPoint);
+		Assert.True(EngineLoop.StepUntil(() => CheckoutStand.Me.Tablet.ActualPosition == CheckoutStandTablet.TabletPosition.Player && !CheckoutStand.Me.LockedAction, 300));
+		CheckoutStand.Me.Tablet.GUI.ShowRecipeChoice();
+		EngineLoop.Step();
+		CheckoutStand.Me.Tablet.GUI.recipeChoice.GetComponentsInChildren<CS.GUI.ScreenUI.TabletGUIRecipeChoiceButton>().Single().Click();
+		Assert.True(EngineLoop.StepUntil(() => plate == null || score != null, 600));
+		CheckoutStand.OnBringOutOrder -= brought;
+		return score;
+	}
+
+	[Fact]
+	public void InPelneLorAnEmptyPlateAndThenADishBothGoThroughTheCounter()
+	{
+		using var errors = new LoggedErrors();
+		SpecialModeScene.Start(SpecialJobs2Tests.PelneLorRoom);
+		GamingPlatformManager.InAppPurchases.SetDlcOwnedForTests(DLCService.PELNELOR_DLC_NAME, true);
+		GameManager.Me.StartPelneLor("PelneLorKitchen", 10, 10, false, false);
+		Assert.True(EngineLoop.StepUntil(() => RecipesManager.Me != null && RecipesManager.Me.currentRecipes.Count > 0, 2000));
+
+		// An empty plate put on the counter ends the order.
+		Recipe first = RecipesManager.Me.currentRecipes.Single();
+		Assert.Null(Serve(Career2CheckoutTests.Utensil(Plate, new Vector3(0f, 0f, 2f))));
+		Assert.DoesNotContain(first, RecipesManager.Me.currentRecipes);
+		Assert.True(EngineLoop.StepUntil(() => !CheckoutStand.Me.DuringCheckout && Stand.LockedStand == Player.Me && !Player.Me.locking, 300));
+
+		// The next order's dish, a chicken breast on a plate, goes through the counter and is scored.
+		Assert.True(EngineLoop.StepUntil(() => RecipesManager.Me.currentRecipes.Count > 0, 600));
+		Container plate = Career2CheckoutTests.Utensil(Plate, new Vector3(0f, 0f, 2f));
+		TakeFromThePantry(ChickenBreast);
+		PlayerInput.ClickOn(plate);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && plate.Parts.Any(p => !p.IsMoving), 300));
+		// The plate's context stays open after the drop until the right click steps back out of it.
+		PlayerInput.Click(1);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 300));
+		Recipes.RecipeScoreData score = Serve(plate);
+		Assert.True(score.stars > 0);
+		Assert.True(EngineLoop.StepUntil(() => PelneLorUI.Me.CheckoutWindow.IsActive, 600));
 		Assert.Empty(errors.All);
 	}
 }

@@ -30,7 +30,7 @@ public class SpecialJobs2Tests
 
 	// The PelneLor kitchen's objects: the challenge's manager, its clock and star overlay with the
 	// summary and the dish's result window, the stars' controller and the counter checkout.
-	private static void PelneLorRoom()
+	internal static void PelneLorRoom()
 	{
 		SpecialModeScene.Add<PelneLorManager>("PelneLor");
 		var summary = CareerScene.Make<GUIPelneLorSummary>("Summary",
@@ -55,7 +55,7 @@ public class SpecialJobs2Tests
 			("starCounter", CareerScene.Make<GUIStarCounter>("Star counter", ("textCounter", SpecialModeScene.Add<Text>("Counter")))));
 		FpsCamera.Me.overlayEffectsCamera.gameObject.AddComponent<UnityStandardAssets.CinematicEffects.DepthOfField>();
 		SpecialModeScene.Notifications();
-		Career2CheckoutTests.Counter(new Vector3(-3f, 0f, -3f));
+		Career2CheckoutTests.Counter(new Vector3(-3f, 0f, 3f));
 	}
 
 	[Fact]
