@@ -219,6 +219,8 @@ public class CareerNewKitchenTests
 		PlayerInput.ClickOn(pan);
 		Assert.True(EngineLoop.StepUntil(() => hint.IsActive, 100));
 		Assert.Equal("Taking things", hint.Title);
+		PlayerInput.Click(1);
+		Assert.False(hint.IsActive);
 		Assert.Empty(errors.All);
 	}
 
