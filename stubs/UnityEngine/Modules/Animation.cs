@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Animator and Animation keep their parameters and states and let state time run with the game clock (a state lasts its clip's length, 1 s without one, and one that does not loop goes back to the controller's default state at its end); no pose is applied.
+// Stand-in for the Unity engine: Animator and Animation keep their parameters and states and let state time run with the game clock (a state lasts its clip's length, 1 s without one, and one that does not loop goes back to the controller's default state at its end); a trigger that a controller's transition names starts its state, and the events of a playing state's clip are sent to the animator's object as its time passes them; no pose is applied.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -303,6 +303,7 @@ namespace UnityEngine
 	{
 		private AnimationClip[] clips = new AnimationClip[0];
 		private List<AnimatorControllerParameter> declared = new List<AnimatorControllerParameter>();
+		private Dictionary<int, string> triggerStates = new Dictionary<int, string>();
 
 		public virtual AnimationClip[] animationClips
 		{
@@ -328,6 +329,18 @@ namespace UnityEngine
 			p.name = name;
 			p.type = type;
 			declared.Add(p);
+		}
+
+		/// A transition from any state on a trigger: setting the trigger starts the state and uses the trigger up.
+		public void AddTransition(string trigger, string stateName)
+		{
+			triggerStates[Animator.StringToHash(trigger)] = stateName;
+		}
+
+		internal string StateForTrigger(int hash)
+		{
+			string state;
+			return triggerStates.TryGetValue(hash, out state) ? state : null;
 		}
 
 		internal AnimationClip FindClip(int hash)
@@ -477,6 +490,8 @@ namespace UnityEngine
 			public int shortHash;
 			public float length = 1f;
 			public float start;
+			// State time up to which the clip's events have been sent.
+			public float eventsSent = -1f;
 		}
 
 		private sealed class Layer
@@ -499,6 +514,8 @@ namespace UnityEngine
 		private float timeBase;
 		private float clockBase;
 		private bool clockStarted;
+		private static readonly List<WeakReference<Animator>> withEvents = new List<WeakReference<Animator>>();
+		private static bool hooked;
 
 		public bool applyRootMotion { get; set; }
 		public AnimatorUpdateMode updateMode { get; set; }
@@ -806,17 +823,23 @@ namespace UnityEngine
 			return bools.TryGetValue(id, out value) && value;
 		}
 
-		/// A trigger stays set until ResetTrigger (no state machine here consumes it).
+		/// A trigger stays set until ResetTrigger or a transition of the controller on it starts its state.
 		public void SetTrigger(string name)
 		{
 			Declare(name, AnimatorControllerParameterType.Trigger);
-			bools[StringToHash(name)] = true;
+			SetTrigger(StringToHash(name));
 		}
 
 		public void SetTrigger(int id)
 		{
 			DeclareId(id, AnimatorControllerParameterType.Trigger);
 			bools[id] = true;
+			string state = controller != null ? controller.StateForTrigger(id) : null;
+			if (state != null)
+			{
+				bools[id] = false;
+				Play(state, 0);
+			}
 		}
 
 		public void ResetTrigger(string name)
@@ -866,6 +889,7 @@ namespace UnityEngine
 				AnimatorStateInfo state = Info(result.current);
 				if (!state.looping && state.normalizedTime >= 1f)
 				{
+					SendEvents(result.current, result.current.length);
 					StateRun entry = NewRun(controller.defaultState, 0, index);
 					entry.start = result.current.start + result.current.length;
 					result.current = entry;
@@ -928,6 +952,109 @@ namespace UnityEngine
 			run.start = float.IsNegativeInfinity(normalizedTime) || float.IsNaN(normalizedTime) ? now : now - normalizedTime * run.length;
 			l.current = run;
 			l.next = null;
+			WatchEvents(run);
+		}
+
+		// An animator whose state has a clip with events is looked at each frame to send them.
+		private void WatchEvents(StateRun run)
+		{
+			AnimationClip clip = controller != null ? controller.FindClip(run.shortHash) : null;
+			if (clip == null || clip.events.Length == 0)
+			{
+				return;
+			}
+			lock (withEvents)
+			{
+				withEvents.Add(new WeakReference<Animator>(this));
+				if (!hooked)
+				{
+					hooked = true;
+					EngineLoop.OnUpdate += SendAllEvents;
+				}
+			}
+		}
+
+		private static void SendAllEvents()
+		{
+			List<Animator> live = new List<Animator>();
+			lock (withEvents)
+			{
+				withEvents.RemoveAll(w =>
+				{
+					Animator a;
+					if (!w.TryGetTarget(out a) || a == null || live.Contains(a))
+					{
+						return true;
+					}
+					live.Add(a);
+					return false;
+				});
+			}
+			foreach (Animator a in live)
+			{
+				foreach (Layer l in a.layers.ToArray())
+				{
+					if (l.current != null)
+					{
+						a.SendEvents(l.current, a.StateTime() - l.current.start);
+					}
+				}
+			}
+		}
+
+		// Sends the events of the state's clip whose time lies after what was sent and up to the state time;
+		// a looping clip sends them again on each pass.
+		private void SendEvents(StateRun run, float upTo)
+		{
+			AnimationClip clip = controller != null ? controller.FindClip(run.shortHash) : null;
+			if (clip == null || !fireEvents || !isActiveAndEnabled)
+			{
+				run.eventsSent = upTo;
+				return;
+			}
+			bool looping = clip.isLooping || clip.wrapMode == WrapMode.Loop;
+			if (!looping)
+			{
+				upTo = Math.Min(upTo, run.length);
+			}
+			float from = run.eventsSent;
+			run.eventsSent = upTo;
+			for (float pass = looping ? (float)Math.Floor(Math.Max(from, 0f) / run.length) * run.length : 0f; pass <= upTo; pass += run.length)
+			{
+				foreach (AnimationEvent e in clip.events)
+				{
+					if (pass + e.time > from && pass + e.time <= upTo)
+					{
+						Send(e);
+					}
+				}
+				if (!looping)
+				{
+					break;
+				}
+			}
+		}
+
+		// The event's function is called on the object's scripts with the parameter its signature takes.
+		private void Send(AnimationEvent e)
+		{
+			object[] values = { e, e.floatParameter, e.intParameter, e.stringParameter, e.objectReferenceParameter };
+			bool received = false;
+			foreach (MonoBehaviour script in GetComponents<MonoBehaviour>())
+			{
+				foreach (object value in values)
+				{
+					if (Messages.SendTo(script, e.functionName, value))
+					{
+						received = true;
+						break;
+					}
+				}
+			}
+			if (!received)
+			{
+				Debug.LogError("AnimationEvent '" + e.functionName + "' has no receiver! Are you missing a component?");
+			}
 		}
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
@@ -961,6 +1088,7 @@ namespace UnityEngine
 			Layer l = LayerAt(layer);
 			float now = StateTime();
 			run.start = float.IsNegativeInfinity(normalizedTimeOffset) ? now : now - normalizedTimeOffset * run.length;
+			WatchEvents(run);
 			if (l.current == null || seconds <= 0f)
 			{
 				l.current = run;
