@@ -13,7 +13,7 @@
 //   their public settable properties (e.g. "enabled", "color"). Asking for a component type gives that component
 //   of the prefab.
 // - A field that references an asset holds a string: an asset path ("A/B" for Resources; inside a bundle, first an
-//   asset name of the same bundle), "./" or "./Child/Grandchild" for an object inside the same prefab (the field's
+//   asset name of the same bundle, then of another loaded bundle), "./" or "./Child/Grandchild" for an object inside the same prefab (the field's
 //   type picks GameObject, Transform or the component), {"instanceID": n} for a live object, or an inline JSON object.
 // - Art (Texture, Sprite, Mesh, AudioClip, Material, ParticleSystem... any engine or plugin type) needs no file: it
 //   comes back as a blank placeholder of the asked type named after the path; a ".json" file may set its properties.
@@ -846,6 +846,18 @@ namespace UnityEngine
 				if (fromBundle != null)
 				{
 					return fromBundle;
+				}
+			}
+			if (ctx != null && ctx.bundle != null)
+			{
+				// An asset of another bundle resolves while that bundle is loaded (the manifest loads a bundle's dependencies with it).
+				foreach (AssetBundle other in AssetBundle.GetAllLoadedAssetBundles())
+				{
+					Object fromOther = other != ctx.bundle && other.Contains(reference) ? other.LoadAsset(reference, type) : null;
+					if (fromOther != null)
+					{
+						return fromOther;
+					}
 				}
 			}
 			Object o = Resources.Load(reference, type);
