@@ -39,7 +39,7 @@ public class ShelterJobWeaponTests : System.IDisposable
 	}
 
 	/// <summary>The rifle as the kitchen scene holds it: its parts, upgrades and animator, on its holder.</summary>
-	private static Rifle RifleOnItsHolder()
+	internal static Rifle RifleOnItsHolder()
 	{
 		var root = new GameObject("Rifle");
 		root.SetActive(false);

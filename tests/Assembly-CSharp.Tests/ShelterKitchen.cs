@@ -128,14 +128,20 @@ internal static class ShelterKitchen
 		{
 			PlantPotObject(i);
 		}
-		// The boosters' shelf, with the C60 bottles' spot.
+		// The boosters' shelf, with the C60 and Y3 bottles' spots.
 		var boosters = new GameObject("Boosters");
 		boosters.SetActive(false);
-		var c60 = Part<Shelter.BoosterSpawnSpot>(boosters, "C60");
-		Set(c60, "spotType", Shelter.Booster.Types.C60);
-		Set(c60, "boosterPrefabID", 4610);
-		Set(c60, "model", Part<Transform>(c60.gameObject, "Bottle").gameObject);
-		Set(boosters.AddComponent<Shelter.BoosterSpawner>(), "spawnSpots", new List<Shelter.BoosterSpawnSpot> { c60 });
+		var spots = new List<Shelter.BoosterSpawnSpot>();
+		foreach (var (type, id) in new[] { (Shelter.Booster.Types.C60, 4610), (Shelter.Booster.Types.Y3, 4611) })
+		{
+			var spot = Part<Shelter.BoosterSpawnSpot>(boosters, type.ToString());
+			Set(spot, "spotType", type);
+			Set(spot, "boosterPrefabID", id);
+			Set(spot, "model", Part<Transform>(spot.gameObject, "Bottle").gameObject);
+			spot.transform.localPosition = new Vector3(0.5f * spots.Count, 0f, 0f);
+			spots.Add(spot);
+		}
+		Set(boosters.AddComponent<Shelter.BoosterSpawner>(), "spawnSpots", spots);
 		boosters.SetActive(true);
 		// Where mutants come out: two ground points in separate groups and one for fliers.
 		for (int i = 0; i < 3; i++)
@@ -458,6 +464,40 @@ internal static class ShelterKitchen
 	}
 
 	/// <summary>
+	/// The kitchen's knife on the counter: its blade, and the swing that its animator plays on a monster plant, whose
+	/// events kill the plant and end the cut.
+	/// </summary>
+	internal static ShelterKnifeBetter Knife(Vector3 position)
+	{
+		var root = new GameObject("Knife");
+		root.SetActive(false);
+		root.AddComponent<Rigidbody>();
+		var body = root.AddComponent<BoxCollider>();
+		body.size = new Vector3(0.3f, 0.02f, 0.03f);
+		root.AddComponent<MovablePhysics>();
+		root.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.Knife;
+		var swing = new AnimationClip { name = "CutSwing", length = 0.6f };
+		swing.AddEvent(new AnimationEvent { functionName = "KillMonsterPlant", time = 0.3f });
+		swing.AddEvent(new AnimationEvent { functionName = "FinishCuttingMonsterPlant", time = 0.6f });
+		var controller = new RuntimeAnimatorController { animationClips = new[] { swing }, defaultState = "Idle" };
+		controller.AddTransition("CutSwing", "CutSwing");
+		root.AddComponent<Animator>().runtimeAnimatorController = controller;
+		var knife = root.AddComponent<ShelterKnifeBetter>();
+		Set(knife, "colliders", new List<Collider> { body });
+		Set(knife, "normalKnife", Part<MeshRenderer>(root, "Model").gameObject);
+		knife.slicer = Part<BoxCollider>(root, "Blade");
+		knife.slicer.isTrigger = true;
+		foreach (string definer in new[] { "planeDefiner1", "planeDefiner2", "planeDefiner3" })
+		{
+			Set(knife, definer, Part<Transform>(knife.slicer.gameObject, definer));
+		}
+		Set(knife, "sphereEnd", Part<SphereCollider>(root, "Tip"));
+		root.transform.position = position;
+		root.SetActive(true);
+		return knife;
+	}
+
+	/// <summary>
 	/// A hot plate of the kitchen: the place a pot is put on, its knob, and the heat that the knob sets.
 	/// </summary>
 	internal static HeaterSpawnPoint HotPlate(Vector3 position)
@@ -559,6 +599,15 @@ internal static class ShelterKitchen
 		welcome.gameObject.AddComponent<Shelter.Tutorial.CSQCShelterConditionWelcomePopupClose>();
 		var water = TutorialStep(phases, 2);
 		Set(water.gameObject.AddComponent<Shelter.Tutorial.CSQCShelterConditionPlantsWatered>(), "numberOfPlants", 1);
+		// The watering phase opens with the watering tutorial's popup.
+		Set(water.gameObject.AddComponent<Shelter.Tutorial.CSTSShelterShowPopup>(), "tutorialID", "shelter_tutorial_watering");
+		var popup = Part<Shelter.GUI.GUIShelterPopup>(root, "Popup");
+		Set(popup, "popupMsg", Part<AutoLocalizedTextMeshProUGUI>(popup.gameObject, "Message"));
+		Set(popup, "popupTitleMsg", Part<AutoLocalizedTextMeshProUGUI>(popup.gameObject, "Title"));
+		Set(popup, "popupImage", Part<UnityEngine.UI.Image>(popup.gameObject, "Image"));
+		Set(popup, "closeButton", Part<UnityEngine.UI.Button>(popup.gameObject, "Close"));
+		popup.gameObject.SetActive(false);
+		Set(tutorial, "shelterPopup", popup);
 		var dayFive = Part<CS.Quests.QuestPhase>(root, "DayFive");
 		Part<CS.Quests.QuestStep>(dayFive.gameObject, "Step");
 		Set(tutorial, "dayFiveMainPhase", dayFive);
