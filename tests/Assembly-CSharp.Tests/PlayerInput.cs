@@ -31,11 +31,22 @@ internal static class PlayerInput
 		{
 			Vector3 local = Quaternion.Inverse(Player.Me.transform.rotation) * (point - eye.position);
 			float pitch = -Mathf.Atan2(local.y, new Vector2(local.x, local.z).magnitude) * Mathf.Rad2Deg;
-			Input.SetAxis("Mouse X", Mathf.Atan2(local.x, local.z) * Mathf.Rad2Deg / look.XSensitivity);
-			Input.SetAxis("Mouse Y", Mathf.DeltaAngle(pitch, eye.localEulerAngles.x) / look.YSensitivity);
+			// Half the turn at a time: a look that turns in the physics steps reads the mouse of a frame twice or not at all.
+			Input.SetAxis("Mouse X", 0.5f * Mathf.Atan2(local.x, local.z) * Mathf.Rad2Deg / look.XSensitivity);
+			Input.SetAxis("Mouse Y", 0.5f * Mathf.DeltaAngle(pitch, eye.localEulerAngles.x) / look.YSensitivity);
 			EngineLoop.Step();
 			Input.SetAxis("Mouse X", 0f);
 			Input.SetAxis("Mouse Y", 0f);
+			// With the look's smoothing on, the view eases to where the mouse turned it: the player waits for it to settle.
+			for (int j = 0; j < 300 && look.smooth; j++)
+			{
+				Quaternion last = eye.rotation;
+				EngineLoop.Step();
+				if (Quaternion.Angle(last, eye.rotation) < 0.01f)
+				{
+					break;
+				}
+			}
 		}
 		EngineLoop.Step();
 	}
