@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using BC.GamingPlatforms;
 using Shelter.Farm;
@@ -90,6 +91,30 @@ internal static class ShelterKitchen
 		Set(guiKitchen.money, "cookbuck", Part<UnityEngine.UI.Image>(money));
 		Set(guiKitchen.money, "canvasGroup", money.AddComponent<CanvasGroup>());
 		guiKitchen.photoMode = Part<CS.GUI.GUIPhotoModeBase>(guiKitchen.gameObject, "PhotoMode");
+		// The hover window with the shelter's panels, which show what the player looks at.
+		guiKitchen.gameObject.AddComponent<RectTransform>();
+		var hover = new GameObject("HoverWindow", typeof(RectTransform));
+		hover.SetActive(false);
+		hover.transform.SetParent(guiKitchen.transform);
+		guiKitchen.hoverWindow = hover.AddComponent<CS.GUI.GUIHoverWindow>();
+		Set(guiKitchen.hoverWindow, "canvasGroup", hover.AddComponent<CanvasGroup>());
+		Set(guiKitchen.hoverWindow, "toolWindow", CareerScene.Widget(typeof(CS.GUI.GUIHoverTool), "ToolHover", hover.transform));
+		foreach (string panel in new[] { "shelterProductHover", "shelterContainerHover", "shelterPlantPotHover", "shelterBoosterHover", "shelterRifleHover", "shelterMonster" })
+		{
+			System.Type type = typeof(CS.GUI.GUIHoverWindow).GetField(panel, BindingFlags.Instance | BindingFlags.NonPublic).FieldType;
+			Set(guiKitchen.hoverWindow, panel, CareerScene.Widget(type, panel, hover.transform));
+		}
+		// The panels' and their rows' texts of the abstract text type are text mesh labels.
+		foreach (MonoBehaviour widget in hover.GetComponentsInChildren<MonoBehaviour>(true))
+		{
+			foreach (FieldInfo text in widget.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.FieldType == typeof(TMPro.TMP_Text) && f.GetValue(widget) == null))
+			{
+				text.SetValue(widget, Part<TMPro.TextMeshProUGUI>(widget.gameObject, text.Name));
+			}
+		}
+		hover.SetActive(true);
+		// The bar of the throw's force, shown while the throw key is held.
+		guiKitchen.throwProgressBar = (GUIRangeProgressBar)CareerScene.Widget(typeof(GUIRangeProgressBar), "ThrowProgress", guiKitchen.transform);
 		// The pouring monitor that a drop landing in a pot reports to.
 		guiKitchen.pouring = (CS.GUI.GUIPouringMonitor)CareerScene.Widget(typeof(CS.GUI.GUIPouringMonitor), "Pouring", guiKitchen.transform);
 		money.SetActive(true);
@@ -135,6 +160,8 @@ internal static class ShelterKitchen
 		foreach (var (type, id) in new[] { (Shelter.Booster.Types.C60, 4610), (Shelter.Booster.Types.Y3, 4611) })
 		{
 			var spot = Part<Shelter.BoosterSpawnSpot>(boosters, type.ToString());
+			spot.gameObject.layer = LayerMask.NameToLayer("Clickable");
+			spot.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
 			Set(spot, "spotType", type);
 			Set(spot, "boosterPrefabID", id);
 			Set(spot, "model", Part<Transform>(spot.gameObject, "Bottle").gameObject);
@@ -458,7 +485,12 @@ internal static class ShelterKitchen
 		Set(chute, "playerTrigger", trigger.gameObject.AddComponent<PlayerTrigger>());
 		var door = root.AddComponent<CS.InteractableDoor.InteractableDoorController>();
 		Set(door, "doorInteractions", new List<CS.InteractableDoor.DoorInteraction> { chute });
-		Set(door, "clickableColliders", new List<Collider>());
+		// The door's body that the player clicks, a step from the player's place.
+		var body = Part<BoxCollider>(root, "Body");
+		body.gameObject.layer = LayerMask.NameToLayer("Clickable");
+		body.size = new Vector3(1f, 2f, 0.1f);
+		body.transform.position = Player.Me.transform.position + new Vector3(0f, 0f, 1.5f);
+		Set(door, "clickableColliders", new List<Collider> { body });
 		root.SetActive(true);
 		return chute;
 	}
@@ -469,7 +501,7 @@ internal static class ShelterKitchen
 	/// </summary>
 	internal static ShelterKnifeBetter Knife(Vector3 position)
 	{
-		var root = new GameObject("Knife");
+		var root = new GameObject("Knife") { layer = LayerMask.NameToLayer("Clickable") };
 		root.SetActive(false);
 		root.AddComponent<Rigidbody>();
 		var body = root.AddComponent<BoxCollider>();
@@ -531,6 +563,9 @@ internal static class ShelterKitchen
 		context.StartObjectPosition.localPosition = new Vector3(0f, 0.4f, 0f);
 		var pot = root.AddComponent<Shelter.Farm.PlantPot>();
 		Set(pot, "id", id);
+		// The pot's body, which the player clicks.
+		root.layer = LayerMask.NameToLayer("Clickable");
+		root.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.3f, 0.4f);
 		Set(pot, "seedlingSpawnPoint", Part<SpawnPoint>(root, "SeedlingSpot"));
 		// The soil, whose trigger takes the water poured on it.
 		var soil = Part<Shelter.Farm.PlantPotContainer>(root, "Soil");
@@ -573,6 +608,14 @@ internal static class ShelterKitchen
 		player.spawnPoints = new List<SpawnPoint> { hand.AddComponent<PlayerHandSpawnPoint>() };
 		player.m_MouseLook = new MouseLook();
 		Set(player, "cameraPoint", eyes.transform);
+		// The eyes at a standing player's height; the camera looks from them, so that the player's look turns it and the
+		// rifle's aim, and the hand holds things before them.
+		player.normalStandHeight = 1.6f;
+		Transform view = Camera.main.transform;
+		view.SetParent(eyes.transform, false);
+		FpsCamera.Me.transform.SetParent(view, false);
+		hand.transform.SetParent(eyes.transform, false);
+		hand.transform.localPosition = new Vector3(0.2f, -0.3f, 0.6f);
 		player.cameraShaking = eyes.AddComponent<CameraShaking>();
 		var recoils = new List<CameraShaking.ShakingData>();
 		foreach (CameraShaking.ShakingType recoil in System.Enum.GetValues(typeof(CameraShaking.ShakingType)))

@@ -1,0 +1,132 @@
+using System.Linq;
+using Shelter;
+using Shelter.Farm;
+using Shelter.Mutants;
+using UnityEngine;
+using Xunit;
+using Input = UnityEngine.Input;
+
+[Collection("Engine")]
+public class ShelterJob6Tests : System.IDisposable
+{
+	// The DLC that the test owned is given back, so later tests start from a fresh platform.
+	public void Dispose() => BC.GamingPlatforms.GamingPlatformManager.Reset();
+
+	// What is in the hand is let go of, as the throw key does.
+	private static void Drop()
+	{
+		ActionsManager.Me.Throw(Player.Me.ActiveMovable);
+		EngineLoop.Step();
+		Assert.Null(Player.Me.ActiveMovable);
+	}
+
+	[Fact]
+	public void EachShelterLiquidTakenFromItsParcelAndClickedOnThePotIsTippedByTheMouseAndThePotGainsWhatTheBottleLost()
+	{
+		using var errors = new LoggedErrors();
+		ShelterService shelter = ShelterKitchen.Start();
+		var door = ShelterKitchen.ParcelChute().GetComponent<CS.InteractableDoor.InteractableDoorController>();
+		int[] liquids = { 4007, 4008, 4009, 4010 };
+		// A bottle of each liquid bought from the caravan comes in a box to the door; the player takes it and puts it down.
+		foreach (int liquid in liquids)
+		{
+			shelter.Trade.AddBoughtItem(Game.Configurations.Common.Prices.GetPriceData(liquid, AssetBundleType.PRODUCTS), 1);
+		}
+		shelter.ShelterTimeManager.UpdateDayTime(shelter.Trade.ConvertBoughtItemsIntoParcel().DeliveryDuration + 1f);
+		PlayerInput.ClickOn(door);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable is Parcel.ParcelBox box && !box.IsMoving, 600));
+		var parcel = (Parcel.ParcelBox)Player.Me.ActiveMovable;
+		Drop();
+		var poured = new System.Collections.Generic.List<int>();
+		while (poured.Count < liquids.Length)
+		{
+			// Each bottle taken out of the box is poured into a pot of its own on the floor.
+			Container pot = Game.KitchenServices.ObjectsFactory.CreateContainer(4600, new Vector3(-8f + 2.5f * poured.Count, 0f, -4f), Vector3.one, Quaternion.identity);
+			// The player turns to the pot, then steps back to the box and takes a bottle out.
+			PlayerInput.AimAt(pot);
+			PlayerInput.ClickOn(parcel);
+			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable is InfiniteFluidProduct held && !held.IsMoving, 300));
+			var bottle = (InfiniteFluidProduct)Player.Me.ActiveMovable;
+			float stock = bottle.stats.quantity;
+
+			// Clicked on the pot, the bottle is held over it; the held click and the mouse drawn back tip it to pour.
+			PlayerInput.ClickOn(pot);
+			Assert.True(ContextStrategyController.Me.IsCurrentContextMode);
+			Input.SetMouseButton(0, true);
+			Input.SetAxis("Mouse Y", -10f);
+			EngineLoop.Step(10);
+			Input.SetAxis("Mouse Y", 0f);
+			Assert.True(EngineLoop.StepUntil(() => pot.FluidsQuantity > 0f, 300));
+			Input.SetMouseButton(0, false);
+			// The right click sets the bottle upright and ends the pouring.
+			PlayerInput.Click(1);
+			Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode && !bottle.AddingStart, 120));
+			Assert.True(EngineLoop.StepUntil(() => Mathf.Abs(stock - bottle.stats.quantity - pot.FluidsQuantity) < 0.001f, 600));
+			Assert.Equal(bottle.ID, pot.GetContainerFluidState());
+			poured.Add(bottle.ID);
+			Drop();
+		}
+		Assert.Equal(liquids, poured.OrderBy(id => id));
+		Assert.Empty(errors.All);
+	}
+
+	// A seedling planted in the pot and still cooking under C60 when the next day starts turns into a monster.
+	private static Seedling MonsterPlant(ShelterService shelter, PlantPot pot)
+	{
+		Seedling seedling = ShelterKitchen.PlantSeedling(pot);
+		pot.PlantPotBoosters.ApplyBooster(Booster.Types.C60);
+		shelter.Farm.OnNewDay();
+		Assert.Equal(Seedling.SeedlingState.Monster, seedling.CurrentState);
+		return seedling;
+	}
+
+	// The player turns to the other pot, away from what was let go of, and comes back to click the dead plant with
+	// empty hands: it is taken out and the pot is free again.
+	private static void TakeOut(PlantPot pot, Seedling seedling)
+	{
+		PlayerInput.AimAt(Object.FindObjectsOfType<PlantPot>().First(other => other != pot));
+		PlayerInput.ClickOn(seedling.Monster);
+		Assert.Equal(PlantPot.PlantPotStates.Empty, pot.CurrentState);
+		Assert.Null(pot.Seedling);
+	}
+
+	[Fact]
+	public void AMonsterPlantClickedWithTheKnifeIsKilledByItsSwingAndTakenOutSoThePotIsFreeAgain()
+	{
+		using var errors = new LoggedErrors();
+		ShelterService shelter = ShelterKitchen.Start();
+		PlantPot pot = shelter.Farm.PlantPots.First();
+		Seedling seedling = MonsterPlant(shelter, pot);
+		ShelterKnifeBetter knife = ShelterKitchen.Knife(new Vector3(0f, 0.2f, -3f));
+
+		PlayerInput.ClickOn(knife);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)knife && !knife.IsMoving, 300));
+		PlayerInput.ClickOn(seedling.Monster);
+		Assert.True(EngineLoop.StepUntil(() => seedling.Monster.IsDead && !ContextStrategyController.Me.IsCurrentContextMode, 300));
+		Drop();
+		TakeOut(pot, seedling);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void AMonsterPlantShotWithTheRifleDiesAndIsTakenOutSoThePotIsFreeAgain()
+	{
+		using var errors = new LoggedErrors();
+		ShelterService shelter = ShelterKitchen.Start();
+		PlantPot pot = shelter.Farm.PlantPots.First();
+		Seedling seedling = MonsterPlant(shelter, pot);
+		Rifle rifle = ShelterJobWeaponTests.RifleOnItsHolder();
+		shelter.WeaponManager.AddHeldAmmo(WeaponManager.WeaponType.Rifle, 3);
+
+		// The rifle taken from its holder loads.
+		Assert.True(ActionsManager.Me.Pick(rifle));
+		Assert.True(EngineLoop.StepUntil(() => rifle.LoadedAmmo == 3, Program.MaxFrames));
+		PlayerInput.AimAt(seedling.Monster);
+		PlayerInput.Click();
+		Assert.Equal(2, rifle.LoadedAmmo);
+		Assert.True(seedling.Monster.IsDead);
+		Drop();
+		TakeOut(pot, seedling);
+		Assert.Empty(errors.All);
+	}
+}
