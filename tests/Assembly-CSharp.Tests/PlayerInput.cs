@@ -12,16 +12,17 @@ internal static class PlayerInput
 	private const float Reach = 1.2f;
 
 	/// <summary>
-	/// The player stands within reach of the target and looks at the middle of what the ray can hit of it.
+	/// The player stands within reach of the target (or, to aim from afar, stays where they are) and looks at the middle
+	/// of what the ray can hit of it.
 	/// </summary>
-	public static void AimAt(Component target)
+	public static void AimAt(Component target, bool stepUp = true)
 	{
 		Transform eye = Camera.main.transform;
 		Collider[] colliders = target.GetComponentsInChildren<Collider>().Where(c => !c.isTrigger && c.enabled).ToArray();
 		Vector3 point = colliders.Length > 0 ? colliders[0].bounds.center : target.transform.position;
 		Vector3 away = eye.position - point;
 		away.y = 0f;
-		if ((eye.position - point).magnitude > Reach)
+		if (stepUp && (eye.position - point).magnitude > Reach)
 		{
 			Player.Me.transform.position += point + away.normalized * Reach - new Vector3(eye.position.x, point.y, eye.position.z);
 			EngineLoop.Step();
