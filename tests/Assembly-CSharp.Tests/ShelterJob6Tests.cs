@@ -129,4 +129,99 @@ public class ShelterJob6Tests : System.IDisposable
 		TakeOut(pot, seedling);
 		Assert.Empty(errors.All);
 	}
+
+	[Fact]
+	public void TheY3BoosterBoughtFromTheCaravanIsTakenFromItsShelfAndPouredOnAPlantedPotWhoseMonsterChanceItClears()
+	{
+		using var errors = new LoggedErrors();
+		ShelterService shelter = ShelterKitchen.Start();
+		var door = ShelterKitchen.ParcelChute().GetComponent<CS.InteractableDoor.InteractableDoorController>();
+		PlantPot pot = shelter.Farm.PlantPots.First();
+		ShelterKitchen.PlantSeedling(pot);
+		Assert.True(pot.CurrentChanceToSpawnMonster > 0f);
+		// A Y3 bought from the caravan comes with the parcel; taken at the door, it goes onto the boosters' shelf.
+		shelter.Trade.AddBoughtItem(Game.Configurations.Common.Prices.GetPriceData(4522, AssetBundleType.VIRTUAL), 1);
+		shelter.ShelterTimeManager.UpdateDayTime(shelter.Trade.ConvertBoughtItemsIntoParcel().DeliveryDuration + 1f);
+		PlayerInput.ClickOn(door);
+		Assert.True(EngineLoop.StepUntil(() => shelter.Farm.GetBoosterCount(Booster.Types.Y3) == 1, 600));
+
+		PlayerInput.ClickOn(Object.FindObjectsOfType<BoosterSpawnSpot>().First(spot => spot.SpotType == Booster.Types.Y3));
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable is Booster booster && booster.CurrentType == Booster.Types.Y3 && !booster.IsMoving, 300));
+		Assert.Equal(0, shelter.Farm.GetBoosterCount(Booster.Types.Y3));
+		// Clicked on the pot, the bottle is tipped over it.
+		PlayerInput.ClickOn(pot);
+		Assert.True(EngineLoop.StepUntil(() => pot.PlantPotBoosters.ActiveBoosters.Count > 0 && !ContextStrategyController.Me.IsCurrentContextMode, 600));
+
+		Assert.Equal(new[] { Booster.Types.Y3 }, pot.PlantPotBoosters.ActiveBoosters);
+		Assert.Equal(0f, pot.CurrentChanceToSpawnMonster);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void FactionTwosFirstHuntRewardsTheArmadilloStewWhichUnlocksTheArmadilloAndItsLureAndTheRiflesBiggerMagazine()
+	{
+		using var errors = new LoggedErrors();
+		ShelterService shelter = ShelterKitchen.Start();
+		ShelterFactionsService factions = shelter.FactionsService;
+		// The first faction's two quests, done and handed in at the day's review, unlock the second faction and its hunt.
+		ShelterFaction first = factions.CurrentFaction;
+		factions.ProgressQuests();
+		factions.CompleteQuest(first.ActiveQuest, out _);
+		factions.CompleteQuest(first.ActiveQuest, out FactionQuest hunt);
+		Assert.Equal(2, hunt.Faction.Id);
+		Assert.Equal(new[] { "shelter_quest_dialogueBefore_2_1_1" }, hunt.GetStartDialogueLocIds());
+		Rifle rifle = ShelterJobWeaponTests.RifleOnItsHolder();
+		shelter.WeaponManager.AddHeldAmmo(WeaponManager.WeaponType.Rifle, 5);
+		Assert.True(ActionsManager.Me.Pick(rifle));
+		Assert.True(EngineLoop.StepUntil(() => rifle.LoadedAmmo == 5, Program.MaxFrames));
+		var armadilloLure = Game.Configurations.Common.Prices.GetPriceData(4302, AssetBundleType.DUMMY);
+		Assert.False(shelter.Trade.IsItemAvailable(armadilloLure));
+
+		// Three rats come out, and the player shoots each from afar.
+		MutantSpawnPoint point = Object.FindObjectsOfType<MutantSpawnPoint>().First(p => !p.forFlyingMutants);
+		for (int i = 0; i < 3; i++)
+		{
+			Mutant rat = ShelterMutantSpawnersManager.Me.SpawnMutant(point, MutantType.MutatedRat);
+			EngineLoop.Step();
+			PlayerInput.AimAt(rat, false);
+			PlayerInput.Click();
+			Assert.False(rat.IsAlive);
+			Assert.True(EngineLoop.StepUntil(() => rifle.CurrentState == Rifle.State.Free, 120));
+		}
+		Assert.False(ShelterMutantsManager.Me.IsMutantUnlocked(MutantType.MutatedArmadillo));
+		factions.ProgressQuests();
+
+		Assert.Equal(FactionQuestState.Completed, hunt.State);
+		Assert.Contains(RecipesManager.Me.knownRecipes, recipe => recipe.ID == 4503);
+		Assert.True(ShelterMutantsManager.Me.IsMutantUnlocked(MutantType.MutatedArmadillo));
+		Assert.False(ShelterMutantsManager.Me.IsMutantUnlocked(MutantType.MutatedVulture));
+		Assert.True(shelter.Trade.IsItemAvailable(armadilloLure));
+		Assert.True(rifle.HasUpgrade(Rifle.Upgrade.Magazine));
+		Assert.Equal(10, rifle.MagazineSize);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void TheTutorialsWateringPhaseOpensWithItsShippedPopupWhichTheHandbookThenLists()
+	{
+		UnityEngine.PlayerPrefs.DeleteKey(Shelter.Tutorial.ShelterTutorialService.TUTORIAL_COMPLETED_PREF);
+		using var errors = new LoggedErrors();
+		ShelterService shelter = ShelterKitchen.Start(tutorial: true);
+		Shelter.GUI.GUIShelterPopup welcome = Shelter.GUI.GUIShelter.Me.WelcomePopup;
+		Assert.True(EngineLoop.StepUntil(() => welcome.IsActive, 600));
+		var tutorial = Shelter.Tutorial.ShelterTutorialController.Me;
+		Assert.False(tutorial.PopupActive);
+
+		welcome.transform.Find("Close").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		Assert.True(EngineLoop.StepUntil(() => tutorial.PopupActive, 600));
+		Transform popup = tutorial.transform.Find("Popup");
+		Assert.Equal("Watering", popup.Find("Title").GetComponent<AutoLocalizedTextMeshProUGUI>().text);
+		Assert.Equal("Hold a bottle of water over a pot and pour until the soil is wet.", popup.Find("Message").GetComponent<AutoLocalizedTextMeshProUGUI>().text);
+		// The handbook lists the tutorials shown so far.
+		shelter.Tutorial.GlobalData.GetTutorialsForTutorialWindow(out var listed, shelter.Tutorial.IsActive, shelter.Tutorial.IsActive);
+		Assert.Equal(new[] { "shelter_tutorial_watering" }, listed.Select(data => data.TutorialID));
+		popup.Find("Close").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		Assert.True(EngineLoop.StepUntil(() => !tutorial.PopupActive, 60));
+		Assert.Empty(errors.All);
+	}
 }

@@ -489,7 +489,7 @@ internal static class ShelterKitchen
 		var body = Part<BoxCollider>(root, "Body");
 		body.gameObject.layer = LayerMask.NameToLayer("Clickable");
 		body.size = new Vector3(1f, 2f, 0.1f);
-		body.transform.position = Player.Me.transform.position + new Vector3(0f, 0f, 1.5f);
+		body.transform.position = Player.Me.transform.position + new Vector3(-1.5f, 0f, 0f);
 		Set(door, "clickableColliders", new List<Collider> { body });
 		root.SetActive(true);
 		return chute;
