@@ -168,6 +168,7 @@ internal static class BakingKitchen
 	public static BakingDoughDispenser DoughDispenser(int formID)
 	{
 		Inactive("Dough dispenser", out GameObject dispenser).AddComponent<BoxCollider>();
+		dispenser.layer = LayerMask.NameToLayer("Clickable");
 		dispenser.AddComponent<Rigidbody>();
 		dispenser.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.DoughDispenserTool;
 		var parts = new List<Transform>();
@@ -202,6 +203,7 @@ internal static class BakingKitchen
 	public static BakingDoughDispenserAttachment Mould(int formID)
 	{
 		Inactive("Mould " + formID, out GameObject mould).AddComponent<BoxCollider>();
+		mould.layer = LayerMask.NameToLayer("Clickable");
 		mould.AddComponent<Rigidbody>();
 		mould.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.DoughDispenserAttachment;
 		BakingDoughDispenserAttachment attachment = mould.AddComponent<BakingDoughDispenserAttachment>();
@@ -320,6 +322,7 @@ internal static class BakingKitchen
 	public static InteractableDoorController Door()
 	{
 		Inactive("Door", out GameObject door).AddComponent<BoxCollider>();
+		door.layer = LayerMask.NameToLayer("Clickable");
 		var area = new GameObject("Doorstep");
 		area.transform.SetParent(door.transform);
 		area.transform.position = Player.Me.transform.position;

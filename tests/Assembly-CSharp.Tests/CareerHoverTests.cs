@@ -108,4 +108,36 @@ public class CareerHoverTests
 		Assert.Null(Player.Me.ActiveMovable);
 		Assert.Empty(errors.All);
 	}
+
+	// Aimed at, the object is hovered; clicked, it is taken in hand; then the player throws it (G) to free the hand.
+	internal static void HoverTakeAndThrow(Component thing)
+	{
+		var movable = (IMovable)thing;
+		PlayerInput.AimAt(thing);
+		Assert.Same(thing, Game.KitchenServices.KitchenInput.CurrentHovered);
+		PlayerInput.Click();
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == movable && !movable.IsMoving, 300));
+		// The kitchen takes keys again the frame after the move.
+		EngineLoop.Step(2);
+		Input.SetKey(KeyCode.G, true);
+		EngineLoop.Step(5);
+		Input.SetKey(KeyCode.G, false);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null, 300), thing.name);
+	}
+
+	[Fact]
+	public void AShippedPartPanAndKnifeLyingInReachAreHoveredAndTakenInHandThroughTheRay()
+	{
+		using var errors = new LoggedErrors();
+		CareerScene.Play();
+		ProductPart tomato = Career2CheckoutTests.Part(1, new Vector3(1f, 0f, 2f));
+		Container pan = Career2CheckoutTests.Utensil(101, new Vector3(-1f, 0f, 2f));
+		Tool knife = Game.KitchenServices.ObjectsFactory.CreateTool(201, new Vector3(0f, 0f, -1.5f), Quaternion.identity, Vector3.one);
+
+		foreach (Component thing in new Component[] { tomato, pan, knife })
+		{
+			HoverTakeAndThrow(thing);
+		}
+		Assert.Empty(errors.All);
+	}
 }

@@ -11,6 +11,7 @@ public class CareerKitchenJobsTests
 	private static TrashSpawnPoint Bin()
 	{
 		var bin = CareerScene.Make<TrashSpawnPoint>("Bin");
+		bin.gameObject.layer = LayerMask.NameToLayer("Clickable");
 		bin.gameObject.AddComponent<BoxCollider>();
 		bin.transform.position = new Vector3(0f, 0f, 3f);
 		return bin;

@@ -298,6 +298,7 @@ internal static class SushiKitchen
 	public static CS.InteractableDoor.InteractableDoorController Door()
 	{
 		GameObject door = Inactive("Door");
+		door.layer = LayerMask.NameToLayer("Clickable");
 		door.AddComponent<BoxCollider>();
 		var doorstep = new GameObject("Doorstep");
 		doorstep.transform.SetParent(door.transform);
