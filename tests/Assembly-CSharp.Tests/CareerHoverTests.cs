@@ -109,20 +109,25 @@ public class CareerHoverTests
 		Assert.Empty(errors.All);
 	}
 
-	// Aimed at, the object is hovered; clicked, it is taken in hand; then the player throws it (G) to free the hand.
+	// The player throws what is in hand (G); the kitchen takes keys again the frame after a move.
+	internal static void Throw()
+	{
+		EngineLoop.Step(2);
+		Input.SetKey(KeyCode.G, true);
+		EngineLoop.Step(5);
+		Input.SetKey(KeyCode.G, false);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null, 300));
+	}
+
+	// Aimed at, the object is hovered; clicked, it is taken in hand; then the player throws it to free the hand.
 	internal static void HoverTakeAndThrow(Component thing)
 	{
 		var movable = (IMovable)thing;
 		PlayerInput.AimAt(thing);
 		Assert.Same(thing, Game.KitchenServices.KitchenInput.CurrentHovered);
 		PlayerInput.Click();
-		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == movable && !movable.IsMoving, 300));
-		// The kitchen takes keys again the frame after the move.
-		EngineLoop.Step(2);
-		Input.SetKey(KeyCode.G, true);
-		EngineLoop.Step(5);
-		Input.SetKey(KeyCode.G, false);
-		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null, 300), thing.name);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == movable && !movable.IsMoving, 300), thing.name);
+		Throw();
 	}
 
 	[Fact]

@@ -101,7 +101,17 @@ internal static class SushiKitchen
 		new GameObject("PhotoModeEffects").AddComponent<PhotoModeEffects>();
 		new GameObject("AchievementsManager").AddComponent<AchievementsManager>();
 		new GameObject("EventsManager").AddComponent<EventsManager>();
-		new GameObject("SkillSystem").AddComponent<SushiSkillSystem>();
+		// The kitchen's hints, outlines and repair mode (with the shipped companies), which the player's actions ask about.
+		new GameObject("Hintorial").AddComponent<Hintorial>();
+		new GameObject("Outlines").AddComponent<CustomOutlineManager>();
+		GameObject repair = Inactive("Repair");
+		repair.AddComponent<RepairCompanyList>().AvibleCompany.AddRange(Resources.LoadAll<RepairCompany>("RepairCompanies").OrderBy(c => c.ID));
+		repair.AddComponent<RepairMode>().repairableMask = LayerMask.GetMask("Clickable");
+		repair.SetActive(true);
+		// The skill system with the player's running perk, which the player asks about each frame.
+		GameObject skills = Inactive("SkillSystem");
+		Set(skills.AddComponent<SushiSkillSystem>(), "perks", new List<BasicPerk> { skills.AddComponent<QuickSteps>() });
+		skills.SetActive(true);
 		GameObject mat = Inactive("RollingMat");
 		var rollingMat = mat.AddComponent<RollingMat>();
 		rollingMat.enabled = false;
@@ -117,15 +127,24 @@ internal static class SushiKitchen
 		var hand = Part<PlayerHandSpawnPoint>(player.transform);
 		var playerStand = player.AddComponent<Player>();
 		playerStand.enabled = false;
+		// The player comes to life once the kitchen is loaded.
+		setter.activeAfterLoad.Add(playerStand);
 		Set(playerStand, "spawnPoints", new List<SpawnPoint> { hand });
 		playerStand.m_MouseLook = new MouseLook();
 		playerStand.playerDefaultPosition = new GameObject("Player Start").transform;
-		Set(playerStand, "cameraPoint", new GameObject("Eyes").transform);
+		// The camera looks from the player's eyes, so that the player's look turns it.
+		var eyes = new GameObject("Eyes").transform;
+		eyes.SetParent(player.transform);
+		setter.mainCam.transform.SetParent(eyes);
+		Set(playerStand, "cameraPoint", eyes);
 		player.SetActive(true);
+		float shelf = -2.4f;
 		foreach (int id in new[] { 3000, 3010, 6002 })
 		{
-			// The shelves hold the rice, the fish and the nori that the kitchen sells.
-			new GameObject("product_" + id).AddComponent<Product>().group = Game.Configurations.Common.Products.GetProductByID(id);
+			// The shelf behind the player holds the rice, the fish and the nori that the kitchen sells.
+			GameObject product = UnityEngine.Object.Instantiate(Game.AssetBundles.LoadAsset<GameObject>(AssetBundleType.PRODUCTS, id.ToString()));
+			product.transform.position = new Vector3(shelf += 1.2f, 0.5f, -3f);
+			product.GetComponent<Product>().group = Game.Configurations.Common.Products.GetProductByID(id);
 		}
 
 		GameObject gui = Inactive("GUIKitchen");
@@ -156,7 +175,16 @@ internal static class SushiKitchen
 		Set(notifications, "myCanvas", notifications.gameObject.AddComponent<Canvas>());
 		Set(sushiGui, "notificationsController", notifications);
 		Set(sushiGui, "daySummary", DaySummary(gui.transform));
+		kitchenGui.throwProgressBar = (GUIRangeProgressBar)CareerScene.Widget(typeof(GUIRangeProgressBar), "ThrowProgress", gui.transform);
+		kitchenGui.photoMode = (GUIPhotoModeBase)CareerScene.Widget(typeof(GUIPhotoModeBase), "PhotoMode", gui.transform);
+		kitchenGui.tutorial = (GUITutorial)CareerScene.Widget(typeof(GUITutorial), "Tutorial", gui.transform);
+		kitchenGui.repairMode = (GUIRepairMode)CareerScene.Widget(typeof(GUIRepairMode), "RepairMode", gui.transform);
+		gui.AddComponent<RectTransform>();
 		gui.SetActive(true);
+		kitchenGui.hoverWindow = CareerScene.HoverWindow(("sushiProductHover", typeof(Sushi.GUI.Hovers.GUISushiProductHover)), ("sushiLimitedProductHover", typeof(Sushi.GUI.Hovers.GUISushiHoverLimitedProduct)),
+			("sushiContainerHover", typeof(Sushi.GUI.Hovers.GUISushiContainerHover)), ("toolWindow", typeof(GUIHoverTool)));
+		// The container panel's row is the template that its rows are cloned from.
+		SpecialModeScene.Get<Component>(SpecialModeScene.Get<object>(kitchenGui.hoverWindow, "sushiContainerHover"), "productPrefab").gameObject.SetActive(false);
 
 		GameObject checkout = Inactive("SushiCheckoutStand");
 		var stand = checkout.AddComponent<SushiCheckoutStand>();
@@ -439,6 +467,28 @@ public class SushiJobKitchenTests : IDisposable
 		Assert.Null(Game.Configurations.Sushi.Recipes.SushiRecipes);
 		Assert.Empty(Game.Configurations.Common.Products.GetProductGroupsByContentID("sushi"));
 		Assert.False(Game.AssetBundles.IsAssetBundleLoaded("sushi_prefabs"));
+	}
+
+	[Fact]
+	public void TheShippedFishOnTheShelfAFilletAPlateAndTheKnifeAreHoveredAndTakenInHandThroughTheRay()
+	{
+		using var errors = new LoggedErrors();
+		SushiKitchen.Start();
+		Product fish = ProductsManager.Me.ProductsInScene.First(p => p.ID == 3010);
+		ProductPart fillet = Career2CheckoutTests.Part(3010, new Vector3(1f, 0f, 2f));
+		Container plate = Game.KitchenServices.ObjectsFactory.CreateContainer(100, new Vector3(-1f, 0f, 2f), Vector3.one, Quaternion.identity);
+		Tool knife = Game.KitchenServices.ObjectsFactory.CreateTool(201, new Vector3(0f, 0f, 2f), Quaternion.identity, Vector3.one);
+
+		PlayerInput.AimAt(fish);
+		Assert.Same(fish, Game.KitchenServices.KitchenInput.CurrentHovered);
+		PlayerInput.Click();
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable is ProductPart part && part.ID == 3010 && !part.IsMoving, 300));
+		CareerHoverTests.Throw();
+		foreach (Component thing in new Component[] { fillet, plate, knife })
+		{
+			CareerHoverTests.HoverTakeAndThrow(thing);
+		}
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
