@@ -26,13 +26,14 @@ internal static class PlayerInput
 			Player.Me.transform.position += point + away.normalized * Reach - new Vector3(eye.position.x, point.y, eye.position.z);
 			EngineLoop.Step();
 		}
+		// Half the turn left each frame: the look turns on each physics step, and a frame may hold two.
 		MouseLook look = Player.Me.m_MouseLook;
 		for (int i = 0; i < 100 && Vector3.Angle(eye.forward, point - eye.position) > 0.05f; i++)
 		{
 			Vector3 local = Quaternion.Inverse(Player.Me.transform.rotation) * (point - eye.position);
 			float pitch = -Mathf.Atan2(local.y, new Vector2(local.x, local.z).magnitude) * Mathf.Rad2Deg;
-			Input.SetAxis("Mouse X", Mathf.Atan2(local.x, local.z) * Mathf.Rad2Deg / look.XSensitivity);
-			Input.SetAxis("Mouse Y", Mathf.DeltaAngle(pitch, eye.localEulerAngles.x) / look.YSensitivity);
+			Input.SetAxis("Mouse X", 0.5f * Mathf.Atan2(local.x, local.z) * Mathf.Rad2Deg / look.XSensitivity);
+			Input.SetAxis("Mouse Y", 0.5f * Mathf.DeltaAngle(pitch, eye.localEulerAngles.x) / look.YSensitivity);
 			EngineLoop.Step();
 			Input.SetAxis("Mouse X", 0f);
 			Input.SetAxis("Mouse Y", 0f);
