@@ -26,9 +26,10 @@ internal static class PlayerInput
 			Player.Me.transform.position += point + away.normalized * Reach - new Vector3(eye.position.x, point.y, eye.position.z);
 			EngineLoop.Step();
 		}
-		// Half the turn left each frame: the look turns on each physics step, and a frame may hold two.
+		// The mouse moves half the turn left in a frame: the look turns on each physics step, and a frame may hold
+		// two; with smoothing on, the look then eases to where the mouse turned it, so the player waits for it.
 		MouseLook look = Player.Me.m_MouseLook;
-		for (int i = 0; i < 100 && Vector3.Angle(eye.forward, point - eye.position) > 0.05f; i++)
+		for (int i = 0; i < 40 && Vector3.Angle(eye.forward, point - eye.position) > 0.05f; i++)
 		{
 			Vector3 local = Quaternion.Inverse(Player.Me.transform.rotation) * (point - eye.position);
 			float pitch = -Mathf.Atan2(local.y, new Vector2(local.x, local.z).magnitude) * Mathf.Rad2Deg;
@@ -37,6 +38,14 @@ internal static class PlayerInput
 			EngineLoop.Step();
 			Input.SetAxis("Mouse X", 0f);
 			Input.SetAxis("Mouse Y", 0f);
+			Quaternion seen;
+			int frames = 0;
+			do
+			{
+				seen = eye.rotation;
+				EngineLoop.Step();
+			}
+			while (Quaternion.Angle(seen, eye.rotation) > 0.001f && ++frames < 600);
 		}
 		EngineLoop.Step();
 	}

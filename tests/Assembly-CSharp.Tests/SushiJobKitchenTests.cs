@@ -175,6 +175,7 @@ internal static class SushiKitchen
 		Set(notifications, "myCanvas", notifications.gameObject.AddComponent<Canvas>());
 		Set(sushiGui, "notificationsController", notifications);
 		Set(sushiGui, "daySummary", DaySummary(gui.transform));
+		// The throw's bar, photo mode, control hints, the repair panel and the hover window with the Sushi panels.
 		kitchenGui.throwProgressBar = (GUIRangeProgressBar)CareerScene.Widget(typeof(GUIRangeProgressBar), "ThrowProgress", gui.transform);
 		kitchenGui.photoMode = (GUIPhotoModeBase)CareerScene.Widget(typeof(GUIPhotoModeBase), "PhotoMode", gui.transform);
 		kitchenGui.tutorial = (GUITutorial)CareerScene.Widget(typeof(GUITutorial), "Tutorial", gui.transform);
