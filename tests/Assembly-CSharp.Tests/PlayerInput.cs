@@ -27,27 +27,26 @@ internal static class PlayerInput
 			Player.Me.transform.position += point + away.normalized * Reach - new Vector3(eye.position.x, point.y, eye.position.z);
 			EngineLoop.Step();
 		}
+		// The mouse moves half the turn left in a frame: the look turns on each physics step, and a frame may hold
+		// two; with smoothing on, the look then eases to where the mouse turned it, so the player waits for it.
 		MouseLook look = Player.Me.m_MouseLook;
-		for (int i = 0; i < 100 && Vector3.Angle(eye.forward, point - eye.position) > 0.05f; i++)
+		for (int i = 0; i < 40 && Vector3.Angle(eye.forward, point - eye.position) > 0.05f; i++)
 		{
 			Vector3 local = Quaternion.Inverse(Player.Me.transform.rotation) * (point - eye.position);
 			float pitch = -Mathf.Atan2(local.y, new Vector2(local.x, local.z).magnitude) * Mathf.Rad2Deg;
-			// Half the turn at a time: a look that turns in the physics steps reads the mouse of a frame twice or not at all.
 			Input.SetAxis("Mouse X", 0.5f * Mathf.Atan2(local.x, local.z) * Mathf.Rad2Deg / look.XSensitivity);
 			Input.SetAxis("Mouse Y", 0.5f * Mathf.DeltaAngle(pitch, eye.localEulerAngles.x) / look.YSensitivity);
 			EngineLoop.Step();
 			Input.SetAxis("Mouse X", 0f);
 			Input.SetAxis("Mouse Y", 0f);
-			// With the look's smoothing on, the view eases to where the mouse turned it: the player waits for it to settle.
-			for (int j = 0; j < 300 && look.smooth; j++)
+			Quaternion seen;
+			int frames = 0;
+			do
 			{
-				Quaternion last = eye.rotation;
+				seen = eye.rotation;
 				EngineLoop.Step();
-				if (Quaternion.Angle(last, eye.rotation) < 0.01f)
-				{
-					break;
-				}
 			}
+			while (Quaternion.Angle(seen, eye.rotation) > 0.001f && ++frames < 600);
 		}
 		EngineLoop.Step();
 	}
