@@ -609,13 +609,12 @@ internal static class ShelterKitchen
 		player.m_MouseLook = new MouseLook();
 		Set(player, "cameraPoint", eyes.transform);
 		// The eyes at a standing player's height; the camera looks from them, so that the player's look turns it and the
-		// rifle's aim, and the hand holds things before them.
+		// rifle's aim, and the hand holds things at them.
 		player.normalStandHeight = 1.6f;
 		Transform view = Camera.main.transform;
 		view.SetParent(eyes.transform, false);
 		FpsCamera.Me.transform.SetParent(view, false);
 		hand.transform.SetParent(eyes.transform, false);
-		hand.transform.localPosition = new Vector3(0.2f, -0.3f, 0.6f);
 		player.cameraShaking = eyes.AddComponent<CameraShaking>();
 		var recoils = new List<CameraShaking.ShakingData>();
 		foreach (CameraShaking.ShakingType recoil in System.Enum.GetValues(typeof(CameraShaking.ShakingType)))
