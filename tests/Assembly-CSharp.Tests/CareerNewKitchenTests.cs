@@ -35,7 +35,7 @@ public class CareerNewKitchenTests
 		Assert.False(BankruptAnimation.Me.gameObject.activeSelf);
 
 		// With the cash below a plate's price, the next order bankrupts the kitchen.
-		PlayerStats.Me.ForceSetCash(Game.Configurations.Common.Prices.GetPrice(100, AssetBundleType.CONTAINERS) - 1f);
+		PlayerStats.Me.ForceSetCash(Game.Configurations.Common.Prices.GetPrice(Plate, AssetBundleType.CONTAINERS) - 1f);
 		int orders = RecipesManager.Me.currentRecipes.Count;
 		Assert.True(EngineLoop.StepUntil(() => RecipesManager.Me.currentRecipes.Count > orders, 20000));
 		Assert.True(Game.KitchenServices.KitchenInput.IsLocked);
