@@ -4,7 +4,8 @@ namespace Baking
 {
     /// <summary>
     /// Routes clicks and hovers on a cake: a held cake is stacked onto it, an empty hand takes the
-    /// top cake off a stack or picks the cake up, and a held container takes the cake in.
+    /// top cake off a stack or picks the cake up, a held container takes the cake in, and any other
+    /// held object with context data runs its context on the cake.
     /// </summary>
     public class CakeInputComponent : CakeComponent
     {
@@ -30,6 +31,14 @@ namespace Baking
                 }
 
                 return false;
+            }
+
+            ContextObjectData heldData = Player.Me.ActiveMovable?.gameObject.GetComponent<ContextObjectData>();
+
+            if (heldData != null && Player.Me.ActiveContainer == null)
+            {
+                ContextStrategyController.Me.Execute(heldData, OwnerCake.GetComponent<ContextObjectData>());
+                return true;
             }
 
             if (Player.Me.ActiveMovable == null && stacking != null && stacking.StackBottomCake.StackingComponent.CanPopCake())

@@ -346,6 +346,23 @@ internal static class BakingKitchen
 		return Assert.IsType<Parcel.ParcelBox>(Player.Me.ActiveMovable);
 	}
 
+	/// <summary>
+	/// A covering dispenser of the decoration side, filled with the given shipped covering.
+	/// </summary>
+	public static CakeCoveringDispenser CoveringDispenser(string covering, Vector3 position)
+	{
+		Inactive("Covering dispenser", out GameObject dispenser).AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.3f, 0.2f);
+		dispenser.layer = LayerMask.NameToLayer("Clickable");
+		dispenser.transform.position = position;
+		dispenser.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.CakeCoveringDispenser;
+		CakeCoveringDispenser component = dispenser.AddComponent<CakeCoveringDispenser>();
+		Set(component, "setDefaultCakeCovering", true);
+		Set(component, "defaultCakeCoveringName", covering);
+		Set(component, "particleSystem", dispenser.AddComponent<ParticleSystem>());
+		dispenser.SetActive(true);
+		return component;
+	}
+
 	private static T UI<T>(string name, GameObject parent) where T : Component
 	{
 		var child = new GameObject(name);
@@ -394,6 +411,7 @@ internal static class BakingKitchen
 		new GameObject("RepairCompanies").AddComponent<RepairCompanyList>();
 		new GameObject("Repair").AddComponent<RepairMode>();
 		new GameObject("Products").AddComponent<BakingProductsManager>();
+		new GameObject("Statistics").AddComponent<BakingStatisticCounter>();
 		new GameObject("Recipes").AddComponent<RecipesManager>();
 		new GameObject("Events").AddComponent<EventsManager>();
 		new GameObject("Tutorial").AddComponent<BakingSceneTutorialFlow>();
@@ -425,6 +443,10 @@ internal static class BakingKitchen
 		Set(ovenHover, "temperatureLabel", UI<TMPro.TextMeshProUGUI>("Temperature", ovenHover.gameObject));
 		Set(ovenHover, "timeLabel", UI<TMPro.TextMeshProUGUI>("Time", ovenHover.gameObject));
 		Set(gui.hoverWindow, "bakingOvenHover", ovenHover);
+		foreach (string panel in new[] { "bakingCakeHover", "cakeCoveringDispenserWindow", "cakeCoveringToolWindow" })
+		{
+			Set(gui.hoverWindow, panel, Panel(typeof(GUIHoverWindow).GetField(panel, BindingFlags.Instance | BindingFlags.NonPublic).FieldType, panel, hover.transform));
+		}
 		hover.SetActive(true);
 		new GameObject("Physics").AddComponent<PhysicManager>();
 		gui.pouring = (GUIPouringMonitor)CareerScene.Widget(typeof(GUIPouringMonitor), "Pouring", gui.transform);
@@ -450,6 +472,49 @@ internal static class BakingKitchen
 		stand.playerDefaultPosition = new GameObject("Door").transform;
 		stand.rightHand = hand.transform;
 		player.SetActive(true);
+	}
+
+	/// <summary>
+	/// A GUI panel as its prefab gives it (see CareerScene.Widget), with the parts of its plain
+	/// serialized fields too: their templates and parts are children, their assets blank.
+	/// </summary>
+	private static Component Panel(Type type, string name, Transform parent, int depth = 3)
+	{
+		Component panel = CareerScene.Widget(type, name, parent);
+		foreach (MonoBehaviour part in panel.GetComponentsInChildren<MonoBehaviour>(true))
+		{
+			Parts(part, part.transform, depth - 1);
+		}
+		return panel;
+	}
+
+	private static object Parts(object owner, Transform parent, int depth)
+	{
+		for (Type t = owner.GetType(); t != null && t.Assembly == typeof(BakingService).Assembly; t = t.BaseType)
+		{
+			foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				Type type = field.FieldType;
+				object value = field.GetValue(owner);
+				if (!field.IsPublic && !field.IsDefined(typeof(SerializeField)))
+				{
+					continue;
+				}
+				if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract && value == null)
+				{
+					field.SetValue(owner, ScriptableObject.CreateInstance(type));
+				}
+				else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && value == null && !(owner is Component) && depth > 0)
+				{
+					field.SetValue(owner, Panel(type, field.Name, parent, depth));
+				}
+				else if (type.IsDefined(typeof(SerializableAttribute)) && type.Assembly == typeof(BakingService).Assembly && !type.IsEnum && depth > 0)
+				{
+					field.SetValue(owner, Parts(value ?? Activator.CreateInstance(type), parent, depth));
+				}
+			}
+		}
+		return owner;
 	}
 
 	private static GameObject Inactive(string name, out GameObject gameObject)
