@@ -326,6 +326,7 @@ public class BakingFormDoughSlot : Clickable, IRangeMultiSelectable
         }
 
         AddIngredientsToCurrentCake(ingredientsFiltered);
+        CurrentCake.FillingValue = CurrentCake.CalculateFillingValue(this);
     }
 
     /// <summary>

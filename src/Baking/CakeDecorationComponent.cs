@@ -10,7 +10,8 @@ namespace Baking
     /// <summary>
     /// Everything put on a cake after baking: the top and side coverings, the topping, whipped
     /// creams and the attached decoration items. It prices them, counts their interaction points,
-    /// gathers their hashtags and saves the coverings and toppings.
+    /// gathers their hashtags, reports their changes to the cake events and saves the coverings and
+    /// toppings.
     /// </summary>
     public class CakeDecorationComponent : CakeComponent
     {
@@ -61,7 +62,35 @@ namespace Baking
             foreach (CakeCovering covering in Coverings)
             {
                 covering.SetOwnerCake(cake);
+                covering.CoveringChanged -= NotifyCoveringChanged;
+                covering.CoveringChanged += NotifyCoveringChanged;
             }
+
+            if (topping != null)
+            {
+                topping.ToppingChanged -= NotifyToppingChanged;
+                topping.ToppingChanged += NotifyToppingChanged;
+            }
+
+            Decorations.OnDecorationsCollectionChanged -= NotifyItemDecorationChanged;
+            Decorations.OnDecorationsCollectionChanged += NotifyItemDecorationChanged;
+        }
+
+        public override void Deinitialize()
+        {
+            base.Deinitialize();
+
+            foreach (CakeCovering covering in Coverings)
+            {
+                covering.CoveringChanged -= NotifyCoveringChanged;
+            }
+
+            if (topping != null)
+            {
+                topping.ToppingChanged -= NotifyToppingChanged;
+            }
+
+            Decorations.OnDecorationsCollectionChanged -= NotifyItemDecorationChanged;
         }
 
         /// <summary>
@@ -176,6 +205,21 @@ namespace Baking
                     topping.AddVirtualTopping(toppingElement.ID, toppingElement.WeightVolume);
                 }
             }
+        }
+
+        private void NotifyCoveringChanged()
+        {
+            Game.Services.GetService<BakingService>()?.CakeEvents.NotifyCakeCoveringChanged(OwnerCake);
+        }
+
+        private void NotifyToppingChanged()
+        {
+            Game.Services.GetService<BakingService>()?.CakeEvents.NotifyCakeToppingChanged(OwnerCake);
+        }
+
+        private void NotifyItemDecorationChanged()
+        {
+            Game.Services.GetService<BakingService>()?.CakeEvents.NotifyCakeItemDecorationChanged(OwnerCake);
         }
 
         private static void AddHashtags(Dictionary<string, float> target, Dictionary<string, float> source)

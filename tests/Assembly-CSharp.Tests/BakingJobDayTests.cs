@@ -18,7 +18,7 @@ public class BakingJobDayTests : IDisposable
 	{
 		BakingService baking = BakingKitchen.Enter();
 		Assert.Equal(3, baking.DayHashtags.TodayHashtags.Count);
-		foreach (string category in new[] { "taste", "looks", "diet" })
+		foreach (string category in new[] { "Ingredients", "Special", "diet" })
 		{
 			Assert.Single(baking.DayHashtags.TodayHashtags, tag => Game.Configurations.Baking.HashtagsConfiguration.GetAllHashtagsFromCategory(category).Contains(tag));
 		}

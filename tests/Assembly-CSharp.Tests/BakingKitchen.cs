@@ -443,7 +443,7 @@ internal static class BakingKitchen
 		Set(ovenHover, "temperatureLabel", UI<TMPro.TextMeshProUGUI>("Temperature", ovenHover.gameObject));
 		Set(ovenHover, "timeLabel", UI<TMPro.TextMeshProUGUI>("Time", ovenHover.gameObject));
 		Set(gui.hoverWindow, "bakingOvenHover", ovenHover);
-		foreach (string panel in new[] { "bakingCakeHover", "cakeCoveringDispenserWindow", "cakeCoveringToolWindow" })
+		foreach (string panel in new[] { "bakingCakeHover", "bakingProductHover", "cakeCoveringDispenserWindow", "cakeCoveringToolWindow" })
 		{
 			Set(gui.hoverWindow, panel, Panel(typeof(GUIHoverWindow).GetField(panel, BindingFlags.Instance | BindingFlags.NonPublic).FieldType, panel, hover.transform));
 		}
@@ -507,6 +507,15 @@ internal static class BakingKitchen
 				else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && value == null && !(owner is Component) && depth > 0)
 				{
 					field.SetValue(owner, Panel(type, field.Name, parent, depth));
+				}
+				else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && typeof(Component).IsAssignableFrom(type.GetGenericArguments()[0]) && (value == null || ((System.Collections.IList)value).Count == 0) && depth > 0)
+				{
+					var parts = (System.Collections.IList)Activator.CreateInstance(type);
+					for (int i = 0; i < 3; i++)
+					{
+						parts.Add(Panel(type.GetGenericArguments()[0], field.Name, parent, depth));
+					}
+					field.SetValue(owner, parts);
 				}
 				else if (type.IsDefined(typeof(SerializableAttribute)) && type.Assembly == typeof(BakingService).Assembly && !type.IsEnum && depth > 0)
 				{

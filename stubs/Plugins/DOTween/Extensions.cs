@@ -351,9 +351,10 @@ namespace DG.Tweening
 			return t.active && t.playing && !t.complete;
 		}
 
+		/// <summary>A killed tween (an auto-killed one once it completes) is no longer complete: it is invalid.</summary>
 		public static bool IsComplete(this Tween t)
 		{
-			return t.complete;
+			return t.active && t.complete;
 		}
 
 		public static float Duration(this Tween t, bool includeLoops = true)
