@@ -447,6 +447,7 @@ internal static class BakingKitchen
 		{
 			Set(gui.hoverWindow, panel, Panel(typeof(GUIHoverWindow).GetField(panel, BindingFlags.Instance | BindingFlags.NonPublic).FieldType, panel, hover.transform));
 		}
+		Set(gui.hoverWindow, "toolWindow", Panel(typeof(Baking.GUI.Hovers.ToolHover), "Tool", hover.transform));
 		hover.SetActive(true);
 		new GameObject("Physics").AddComponent<PhysicManager>();
 		gui.pouring = (GUIPouringMonitor)CareerScene.Widget(typeof(GUIPouringMonitor), "Pouring", gui.transform);
