@@ -14,7 +14,7 @@ public class BakingJobDecorationTests : IDisposable
 	}
 
 	[Fact]
-	public void ChocolateIcingAWhippedCreamRosetteAndAStrawberryMakeTheSpongeAFancyChocolateFruityCake()
+	public void ChocolateIcingAWhippedCreamRosetteAndACandleMakeTheSpongeAFancyTallChocolateCake()
 	{
 		BakingKitchen.Enter();
 		Cake cake = BakingKitchen.BakedSponge();
@@ -30,16 +30,16 @@ public class BakingJobDecorationTests : IDisposable
 		syringe.Execute<ShapeCreamComponent>(cake.transform.position, cake.DecorationComponent.DecorationItemsHolder);
 		syringe.Bake(cake);
 
-		var strawberry = new GameObject("Strawberry").AddComponent<DecorationItem>();
-		strawberry.id = 2007;
-		cake.DecorationComponent.Decorations.AddItem(strawberry);
+		var candle = new GameObject("Candle").AddComponent<DecorationItem>();
+		candle.id = 2800;
+		cake.DecorationComponent.Decorations.AddItem(candle);
 
 		Assert.True(cake.DecorationComponent.HasAnyFrosting);
 		Assert.True(cake.DecorationComponent.HasWhippedCream);
 		Assert.True(cake.DecorationComponent.HasAdditionalObjects);
 		Assert.Equal(new[] { "chocolate_icing", "chocolate_icing" }, cake.DecorationComponent.GetCoveringsNames());
 		Assert.Contains("#chocolate", cake.GetAllHashtags().Keys);
-		Assert.Contains("#fruity", cake.GetAllHashtags().Keys);
+		Assert.Contains("#tall", cake.GetAllHashtags().Keys);
 		// Two iced sides (10 each), one cream rosette (1) and a decoration (5).
 		Assert.Equal(26f, cake.DecorationComponent.CalculateInteractionPoints());
 		Assert.Equal("#fancy", cake.GetCakeComplexity());

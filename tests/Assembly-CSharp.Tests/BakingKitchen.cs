@@ -363,6 +363,36 @@ internal static class BakingKitchen
 		return component;
 	}
 
+	/// <summary>
+	/// The figurines drawer of the decoration side, with two slots, filled with the given shipped
+	/// bundle as the kitchen's save leaves it.
+	/// </summary>
+	public static FigurinesDrawer FigurinesDrawer(int bundleID, Vector3 position)
+	{
+		Inactive("Figurines drawer", out GameObject drawer).AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.05f, 0.3f);
+		drawer.layer = LayerMask.NameToLayer("Clickable");
+		drawer.transform.position = position;
+		drawer.AddComponent<Rigidbody>().isKinematic = true;
+		drawer.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.DecorationSpawner;
+		var slots = new List<Transform>();
+		foreach (float x in new[] { -0.1f, 0.1f })
+		{
+			var slot = new GameObject("Slot");
+			slot.transform.SetParent(drawer.transform);
+			slot.transform.localPosition = new Vector3(x, 0.08f, 0f);
+			slots.Add(slot.transform);
+		}
+		var block = new GameObject("Block");
+		block.transform.SetParent(drawer.transform);
+		FigurinesDrawer component = drawer.AddComponent<FigurinesDrawer>();
+		Set(component, "figurinesDrawerSpawnData", new FigurinesDrawerSpawnData { FigurinesDrawerColumns = new List<FigurinesDrawerRow> { new FigurinesDrawerRow { FigurinesSlots = slots } } });
+		Set(component, "_playerBlockCollider", block);
+		Set(component, "_doors", new List<Door>());
+		drawer.SetActive(true);
+		component.SetBundletID(bundleID);
+		return component;
+	}
+
 	private static T UI<T>(string name, GameObject parent) where T : Component
 	{
 		var child = new GameObject(name);
