@@ -364,6 +364,29 @@ internal static class BakingKitchen
 	}
 
 	/// <summary>
+	/// A loose products dispenser of the decoration side, filled with the given shipped product.
+	/// </summary>
+	public static LooseProductsDispenser ToppingDispenser(int productID, Vector3 position)
+	{
+		Inactive("Topping dispenser", out GameObject dispenser).AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.3f, 0.2f);
+		dispenser.layer = LayerMask.NameToLayer("Clickable");
+		dispenser.transform.position = position;
+		dispenser.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.ToppingDispenser;
+		LooseProductsDispenser component = dispenser.AddComponent<LooseProductsDispenser>();
+		LooseProductsDispenserVisuals visuals = dispenser.AddComponent<LooseProductsDispenserVisuals>();
+		Set(visuals, "ownerDispenser", component);
+		Set(visuals, "virtualParticleSpawnPosition", dispenser.transform);
+		Set(component, "dispenserType", LooseProductsDispenserType.DecorationSide);
+		Set(component, "setDefaultProductID", true);
+		Set(component, "defaultLooseProductID", productID);
+		Set(component, "allowDecorationProducts", true);
+		Set(component, "dispenserVisuals", visuals);
+		Set(component, "productSpawnPosition", dispenser.transform);
+		dispenser.SetActive(true);
+		return component;
+	}
+
+	/// <summary>
 	/// The figurines drawer of the decoration side, with two slots, filled with the given shipped
 	/// bundle as the kitchen's save leaves it.
 	/// </summary>
@@ -473,7 +496,7 @@ internal static class BakingKitchen
 		Set(ovenHover, "temperatureLabel", UI<TMPro.TextMeshProUGUI>("Temperature", ovenHover.gameObject));
 		Set(ovenHover, "timeLabel", UI<TMPro.TextMeshProUGUI>("Time", ovenHover.gameObject));
 		Set(gui.hoverWindow, "bakingOvenHover", ovenHover);
-		foreach (string panel in new[] { "bakingCakeHover", "bakingProductHover", "cakeCoveringDispenserWindow", "cakeCoveringToolWindow" })
+		foreach (string panel in new[] { "bakingCakeHover", "bakingProductHover", "cakeCoveringDispenserWindow", "cakeCoveringToolWindow", "looseProductsDispenserHover" })
 		{
 			Set(gui.hoverWindow, panel, Panel(typeof(GUIHoverWindow).GetField(panel, BindingFlags.Instance | BindingFlags.NonPublic).FieldType, panel, hover.transform));
 		}

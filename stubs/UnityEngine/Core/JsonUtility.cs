@@ -244,8 +244,80 @@ namespace UnityEngine
 					p.ShouldSerialize = o => false;
 					result.Add(p);
 				}
+				// ...and through the modules that their getter-only properties hand out (a particle system's main,
+				// collision...): each module is read through its own settable properties.
+				foreach (PropertyInfo pi in type.GetProperties(BindingFlags.Instance | BindingFlags.Public))
+				{
+					if (pi.DeclaringType.Assembly != engineAssembly || pi.CanWrite || !pi.PropertyType.IsValueType || pi.PropertyType.DeclaringType != pi.DeclaringType || !names.Add(pi.Name))
+					{
+						continue;
+					}
+					JsonProperty p = CreateProperty(pi, memberSerialization);
+					p.Readable = true;
+					p.Writable = true;
+					p.Ignored = false;
+					p.PropertyName = pi.Name;
+					p.ShouldSerialize = o => false;
+					p.ValueProvider = new ModuleValueProvider(pi);
+					p.Converter = ModuleConverter.Instance;
+					result.Add(p);
+				}
 			}
 			return result;
+		}
+	}
+
+	// A module hands its values on to the object that gave it out, so it is read in place and never set back.
+	internal sealed class ModuleValueProvider : IValueProvider
+	{
+		private readonly PropertyInfo property;
+
+		public ModuleValueProvider(PropertyInfo property)
+		{
+			this.property = property;
+		}
+
+		public object GetValue(object target)
+		{
+			return property.GetValue(target);
+		}
+
+		public void SetValue(object target, object value)
+		{
+		}
+	}
+
+	internal sealed class ModuleConverter : JsonConverter
+	{
+		public static readonly ModuleConverter Instance = new ModuleConverter();
+
+		public override bool CanWrite
+		{
+			get { return false; }
+		}
+
+		public override bool CanConvert(Type objectType)
+		{
+			return objectType.IsValueType;
+		}
+
+		public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+		{
+			throw new NotSupportedException();
+		}
+
+		public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+		{
+			JObject jo = JObject.Load(reader);
+			foreach (JProperty value in jo.Properties())
+			{
+				PropertyInfo pi = objectType.GetProperty(value.Name, BindingFlags.Instance | BindingFlags.Public);
+				if (pi != null && pi.CanWrite)
+				{
+					pi.SetValue(existingValue, value.Value.ToObject(pi.PropertyType, serializer));
+				}
+			}
+			return existingValue;
 		}
 	}
 

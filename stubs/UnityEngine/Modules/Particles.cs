@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: ParticleSystem keeps its modules' values and the particles emitted (they age and die with the clock but do not move); playing state follows Play/Stop and the duration of non-looping systems.
+// Stand-in for the Unity engine: ParticleSystem keeps its modules' values and the particles emitted (they age and die with the clock); playing state follows Play/Stop and the duration of non-looping systems. Particles move only in systems whose collision module is on: each fixed step they fall by the gravity modifier and die on the first collider of the module's layers they meet, which the system's scripts hear of through OnParticleCollision when the module sends collision messages.
 using System;
 using System.Collections.Generic;
 
@@ -134,21 +134,35 @@ namespace UnityEngine
 
 	public static class ParticlePhysicsExtensions
 	{
-		/// Nothing simulates particles against colliders, so there are no collision events.
+		/// The collisions of the system's particles with the colliders of the given object in the last fixed step.
 		public static int GetCollisionEvents(this ParticleSystem ps, GameObject go, List<ParticleCollisionEvent> collisionEvents)
 		{
 			collisionEvents.Clear();
-			return 0;
+			List<ParticleCollisionEvent> events;
+			if (go != null && ps.collisionEvents.TryGetValue(go, out events))
+			{
+				collisionEvents.AddRange(events);
+			}
+			return collisionEvents.Count;
 		}
 
 		public static int GetCollisionEvents(this ParticleSystem ps, GameObject go, ParticleCollisionEvent[] collisionEvents)
 		{
-			return 0;
+			List<ParticleCollisionEvent> events = new List<ParticleCollisionEvent>();
+			GetCollisionEvents(ps, go, events);
+			int count = Math.Min(events.Count, collisionEvents.Length);
+			events.CopyTo(0, collisionEvents, 0, count);
+			return count;
 		}
 
 		public static int GetSafeCollisionEventSize(this ParticleSystem ps)
 		{
-			return 0;
+			int count = 0;
+			foreach (List<ParticleCollisionEvent> events in ps.collisionEvents.Values)
+			{
+				count += events.Count;
+			}
+			return count;
 		}
 	}
 
@@ -1064,6 +1078,20 @@ namespace UnityEngine
 				set { Set("color", value); }
 			}
 
+			/// Collision module: whether the system's scripts hear of collisions through OnParticleCollision.
+			public bool sendCollisionMessages
+			{
+				get { return Get("sendCollisionMessages", false); }
+				set { Set("sendCollisionMessages", value); }
+			}
+
+			/// Collision module: the layers particles collide with.
+			public LayerMask collidesWith
+			{
+				get { return Get<LayerMask>("collidesWith", -1); }
+				set { Set("collidesWith", value); }
+			}
+
 			public MinMaxCurve size
 			{
 				get { return Get("size", new MinMaxCurve(1f)); }
@@ -1118,8 +1146,70 @@ namespace UnityEngine
 			}
 		}
 
+		private static readonly List<ParticleSystem> colliding = new List<ParticleSystem>();
+
 		private Settings settings = new Settings();
 		private readonly List<Particle> particles = new List<Particle>();
+		internal readonly Dictionary<GameObject, List<ParticleCollisionEvent>> collisionEvents = new Dictionary<GameObject, List<ParticleCollisionEvent>>();
+
+		static ParticleSystem()
+		{
+			EngineLoop.OnFixedUpdate += StepCollisions;
+			EngineLoop.OnReset += colliding.Clear;
+		}
+
+		/// Moves the particles of the systems whose collision module is on by one fixed step.
+		private static void StepCollisions()
+		{
+			foreach (ParticleSystem ps in colliding.ToArray())
+			{
+				if (ps == null || !ps.collision.enabled)
+				{
+					colliding.Remove(ps);
+					continue;
+				}
+				ps.StepParticles(Time.fixedDeltaTime * ps.settings.simulationSpeed);
+			}
+		}
+
+		private void StepParticles(float dt)
+		{
+			Prune();
+			collisionEvents.Clear();
+			bool world = settings.simulationSpace == ParticleSystemSimulationSpace.World;
+			int layers = collision.collidesWith;
+			float gravity = settings.gravityModifier.Evaluate(0f);
+			for (int i = particles.Count - 1; i >= 0; i--)
+			{
+				Particle p = particles[i];
+				Vector3 position = world ? p.position : transform.TransformPoint(p.position);
+				Vector3 velocity = (world ? p.velocity : transform.TransformDirection(p.velocity)) + Physics.gravity * gravity * dt;
+				Vector3 step = velocity * dt;
+				RaycastHit hit;
+				if (step != Vector3.zero && Physics.Raycast(position, step.normalized, out hit, step.magnitude, layers, QueryTriggerInteraction.Ignore))
+				{
+					List<ParticleCollisionEvent> events;
+					if (!collisionEvents.TryGetValue(hit.collider.gameObject, out events))
+					{
+						events = new List<ParticleCollisionEvent>();
+						collisionEvents[hit.collider.gameObject] = events;
+					}
+					events.Add(new ParticleCollisionEvent { hitPoint = hit.point, hitNormal = hit.normal, hitVelocity = velocity, hitComponent = hit.collider });
+					particles.RemoveAt(i);
+					continue;
+				}
+				p.position = world ? position + step : transform.InverseTransformPoint(position + step);
+				p.velocity = world ? velocity : transform.InverseTransformDirection(velocity);
+				particles[i] = p;
+			}
+			if (collision.sendCollisionMessages)
+			{
+				foreach (GameObject other in new List<GameObject>(collisionEvents.Keys))
+				{
+					gameObject.SendMessage("OnParticleCollision", other, SendMessageOptions.DontRequireReceiver);
+				}
+			}
+		}
 		private float playClock;
 		private float pausedAt;
 		private bool playing;
@@ -1511,6 +1601,10 @@ namespace UnityEngine
 			p.rotation = e.hasRotation ? e.rotationValue : settings.startRotation.Evaluate(t, lerp) * Mathf.Rad2Deg;
 			p.randomSeed = (uint)Random.Range(0, int.MaxValue);
 			particles.Add(p);
+			if (collision.enabled && !colliding.Contains(this))
+			{
+				colliding.Add(this);
+			}
 		}
 
 		public int GetParticles(Particle[] particles)
