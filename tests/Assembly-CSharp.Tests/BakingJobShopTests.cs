@@ -21,7 +21,7 @@ public class BakingJobShopTests : IDisposable
 	{
 		BakingService baking = BakingKitchen.Enter();
 		var offer = baking.Shop.GetAvailableProducts(ShopTab.BakingProducts);
-		Assert.Equal(10, offer.Count);
+		Assert.Equal(12, offer.Count);
 		baking.ShopCart.AddProductToCart(new ParcelElementData(offer.Single(price => price.Id == 2002), 2));
 		baking.ShopCart.AddProductToCart(new ParcelElementData(offer.Single(price => price.Id == 2006), 1));
 		Assert.Equal(2 * 3f + 5f, baking.ShopCart.TotalPrice);
