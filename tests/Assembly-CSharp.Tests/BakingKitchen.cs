@@ -519,9 +519,14 @@ internal static class BakingKitchen
 		var eyes = new GameObject("Eyes");
 		eyes.transform.SetParent(player.transform);
 		hand.transform.SetParent(player.transform);
+		// The player stands on the floor and looks from his eyes, with his hand before him.
+		eyes.transform.localPosition = new Vector3(0f, 1.6f, 0f);
+		hand.transform.localPosition = new Vector3(0f, 1.3f, 0.4f);
+		camera.transform.SetParent(eyes.transform, false);
 		Player stand = player.AddComponent<Player>();
 		stand.spawnPoints = new List<SpawnPoint> { hand.AddComponent<PlayerHandSpawnPoint>() };
 		stand.m_MouseLook = new MouseLook();
+		stand.normalStandHeight = eyes.transform.localPosition.y;
 		Set(stand, "cameraPoint", eyes.transform);
 		stand.playerDefaultPosition = new GameObject("Door").transform;
 		stand.rightHand = hand.transform;

@@ -16,9 +16,16 @@ internal static class PlayerInput
 	/// </summary>
 	public static void AimAt(Component target)
 	{
-		Transform eye = Camera.main.transform;
 		Collider[] colliders = target.GetComponentsInChildren<Collider>().Where(c => !c.isTrigger && c.enabled).ToArray();
-		Vector3 point = colliders.Length > 0 ? colliders[0].bounds.center : target.transform.position;
+		AimAt(colliders.Length > 0 ? colliders[0].bounds.center : target.transform.position);
+	}
+
+	/// <summary>
+	/// The player stands within reach of the point and looks at it.
+	/// </summary>
+	public static void AimAt(Vector3 point)
+	{
+		Transform eye = Camera.main.transform;
 		Vector3 away = eye.position - point;
 		away.y = 0f;
 		if ((eye.position - point).magnitude > Reach)
