@@ -347,6 +347,20 @@ internal static class BakingKitchen
 	}
 
 	/// <summary>
+	/// A place on the kitchen's counter, which takes anything put down on it.
+	/// </summary>
+	public static SpawnPoint Counter(Vector3 position)
+	{
+		Inactive("Counter", out GameObject counter).AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.02f, 0.3f);
+		counter.layer = LayerMask.NameToLayer("Clickable");
+		counter.transform.position = position;
+		SpawnPoint place = counter.AddComponent<SpawnPoint>();
+		place.movableDestinations = new List<MovableDestination> { MovableDestination.Any };
+		counter.SetActive(true);
+		return place;
+	}
+
+	/// <summary>
 	/// A covering dispenser of the decoration side, filled with the given shipped covering.
 	/// </summary>
 	public static CakeCoveringDispenser CoveringDispenser(string covering, Vector3 position)
@@ -496,7 +510,7 @@ internal static class BakingKitchen
 		Set(ovenHover, "temperatureLabel", UI<TMPro.TextMeshProUGUI>("Temperature", ovenHover.gameObject));
 		Set(ovenHover, "timeLabel", UI<TMPro.TextMeshProUGUI>("Time", ovenHover.gameObject));
 		Set(gui.hoverWindow, "bakingOvenHover", ovenHover);
-		foreach (string panel in new[] { "bakingCakeHover", "bakingProductHover", "cakeCoveringDispenserWindow", "cakeCoveringToolWindow", "looseProductsDispenserHover" })
+		foreach (string panel in new[] { "bakingCakeHover", "bakingProductHover", "cakeCoveringDispenserWindow", "cakeCoveringToolWindow", "looseProductsDispenserHover", "figurineHover" })
 		{
 			Set(gui.hoverWindow, panel, Panel(typeof(GUIHoverWindow).GetField(panel, BindingFlags.Instance | BindingFlags.NonPublic).FieldType, panel, hover.transform));
 		}
