@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BC.GamingPlatforms;
 using Baking;
+using Baking.GameplayFlow;
 using UnityEngine;
 using Xunit;
 
@@ -101,6 +102,30 @@ public class BakingJobDecoratingTests : IDisposable
 		Assert.Equal(points + 1f + 5f, bottom.GetInteractionPoints());
 		Assert.Null(Player.Me.ActiveMovable);
 		Assert.Equal("#fancy", bottom.GetCakeComplexity());
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void TheDaysTwoMiniChallengesAppearInTheMorningAndStackingTwoSpongesMeetsTheStackOne()
+	{
+		using var errors = new LoggedErrors();
+		BakingService baking = BakingKitchen.Enter();
+		Assert.Equal(new[] { 37800f, 39600f }, baking.MiniChallenges.ActiveMiniChallenges.Select(challenge => challenge.ActiveTime).OrderBy(time => time));
+		Cake bottom = Put(BakingKitchen.BakedSponge(), 0f);
+		Cake top = Put(BakingKitchen.BakedSponge(), 0.6f);
+		var met = new List<BakingMiniChallenge>();
+		baking.MiniChallenges.MiniChallengeCompleted += met.Add;
+		EngineLoop.FrameTime = 1f;
+		Assert.True(EngineLoop.StepUntil(() => Game.CurrentBakingGameService.BakingTime.CurrentDaySpan.TotalHours >= 11.01, 600));
+		EngineLoop.FrameTime = 1f / 60f;
+
+		Take(top);
+		Use(bottom);
+
+		BakingMiniChallenge stack = Assert.Single(met);
+		Assert.IsType<BakingMiniChallengeCakeStackRequirement>(Assert.Single(stack.ChallengeRequirements));
+		Assert.True(stack.Completed);
+		Assert.IsType<BakingMiniChallengeCakeToppingRequirement>(Assert.Single(Assert.Single(baking.MiniChallenges.ActiveMiniChallenges).ChallengeRequirements));
 		Assert.Empty(errors.All);
 	}
 

@@ -57,12 +57,18 @@ namespace Baking.GameplayFlow
 
         public void Initialize(Action initialized)
         {
+            Game.CurrentGameService.DayFlow.DayStarted += HandleOnNextDay;
             Initialized = true;
             initialized?.Invoke(); 
         }
 
         public void Deinitialize()
         {
+            Game.CurrentGameService.DayFlow.DayStarted -= HandleOnNextDay;
+            if (ActivateMiniChallengesCoroutineHandler != null)
+            {
+                Game.Coroutines.StopCoroutine(ActivateMiniChallengesCoroutineHandler);
+            }
             Initialized = false;
         }
 
