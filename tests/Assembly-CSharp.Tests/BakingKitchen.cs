@@ -115,6 +115,18 @@ internal static class BakingKitchen
 		{
 			part.transform.SetParent(machine.transform);
 		}
+		// The player puts the bowl and the attachment on their places and turns the switch.
+		float height = 0f;
+		foreach (Component part in new Component[] { bowlPlace, toolPlace, sw })
+		{
+			part.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.15f, 0.05f, 0.15f);
+			part.gameObject.layer = LayerMask.NameToLayer("Clickable");
+			part.transform.localPosition = new Vector3(0f, height += 0.2f, 0f);
+		}
+		toolPlace.transform.localPosition += new Vector3(0.3f, 0f, 0f);
+		sw.transform.localPosition += new Vector3(-0.3f, 0f, 0f);
+		bowlPlace.movableDestinations = new List<MovableDestination> { MovableDestination.Any };
+		toolPlace.movableDestinations = new List<MovableDestination> { MovableDestination.Any };
 		sw.type = SwitchType.VALUE;
 		sw.modeCount = 1;
 		sw.maxValue = 1f;
@@ -135,7 +147,8 @@ internal static class BakingKitchen
 	/// </summary>
 	public static KneadingMachineContainer Bowl()
 	{
-		Inactive("Mixing bowl", out GameObject bowl);
+		Inactive("Mixing bowl", out GameObject bowl).AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.1f, 0.3f);
+		bowl.layer = LayerMask.NameToLayer("Clickable");
 		var place = new GameObject("Dough").AddComponent<SpawnPoint>();
 		place.transform.SetParent(bowl.transform);
 		var contents = new GameObject("Contents");
@@ -151,7 +164,13 @@ internal static class BakingKitchen
 		water.surfaceRenderer.sharedMaterial = new Material(Shader.Find("Standard"));
 		water.wallsRenderer = water.surfaceRenderer;
 		water.leakPoints = new List<WaterSurfaceLeakPoint>();
+		var body = new GameObject("Body");
+		body.transform.SetParent(bowl.transform);
+		body.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.1f, 0.3f);
+		body.AddComponent<MovableBackup>();
+		bowl.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.KneadingMachineContainer;
 		KneadingMachineContainer container = bowl.AddComponent<KneadingMachineContainer>();
+		container.normalBody = body;
 		container.spawnPoints = new List<SpawnPoint> { place };
 		container.builtInTools = new List<Tool>();
 		container.water = water;
@@ -510,7 +529,7 @@ internal static class BakingKitchen
 		Set(ovenHover, "temperatureLabel", UI<TMPro.TextMeshProUGUI>("Temperature", ovenHover.gameObject));
 		Set(ovenHover, "timeLabel", UI<TMPro.TextMeshProUGUI>("Time", ovenHover.gameObject));
 		Set(gui.hoverWindow, "bakingOvenHover", ovenHover);
-		foreach (string panel in new[] { "bakingCakeHover", "bakingProductHover", "cakeCoveringDispenserWindow", "cakeCoveringToolWindow", "looseProductsDispenserHover", "figurineHover" })
+		foreach (string panel in new[] { "bakingCakeHover", "bakingProductHover", "cakeCoveringDispenserWindow", "cakeCoveringToolWindow", "looseProductsDispenserHover", "figurineHover", "bakingContainerHover", "tasteWindow" })
 		{
 			Set(gui.hoverWindow, panel, Panel(typeof(GUIHoverWindow).GetField(panel, BindingFlags.Instance | BindingFlags.NonPublic).FieldType, panel, hover.transform));
 		}
@@ -576,6 +595,10 @@ internal static class BakingKitchen
 				if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract && value == null)
 				{
 					field.SetValue(owner, ScriptableObject.CreateInstance(type));
+				}
+				else if (type == typeof(TMPro.TMP_Text) && value == null)
+				{
+					field.SetValue(owner, Panel(typeof(TMPro.TextMeshProUGUI), field.Name, parent, depth));
 				}
 				else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && value == null && !(owner is Component) && depth > 0)
 				{
