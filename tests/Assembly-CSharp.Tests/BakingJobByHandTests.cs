@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
-public class BakingJobDecoratingTests : IDisposable
+public class BakingJobByHandTests : IDisposable
 {
 	public void Dispose()
 	{
@@ -129,6 +129,37 @@ public class BakingJobDecoratingTests : IDisposable
 		Assert.Empty(errors.All);
 	}
 
+	[Fact]
+	public void EggWhitePouredIntoTheBowlIsWhiskedByTheKneadingMachineIntoWhippedEggWhite()
+	{
+		using var errors = new LoggedErrors();
+		BakingKitchen.Enter();
+		KneadingMachineStand machine = BakingKitchen.KneadingMachine();
+		machine.transform.position = At(1.2f);
+		KneadingMachineContainer bowl = Put(BakingKitchen.Bowl(), 0f);
+		var whisk = Put(Game.KitchenServices.ObjectsFactory.CreateDummy(2400, Vector3.zero, Quaternion.identity), -0.6f);
+		Product eggWhite = LanleTix.TemporalSingleton<ProductsManager>.Me.CreateProduct(2000, BakingKitchen.Counter(At(-1.2f)), false);
+		EngineLoop.Step(30);
+
+		// The egg white carton is tipped over the bowl until it is empty.
+		Take(eggWhite);
+		PlayerInput.ClickOn(bowl);
+		Assert.True(EngineLoop.StepUntil(() => ((InfiniteProduct)eggWhite).Quantity == 0, 600));
+		Leave();
+		PutDown();
+
+		// The whisk goes on the machine, then the bowl, and the switch is turned.
+		Take(whisk);
+		PutDown(machine.GetComponentsInChildren<SpawnPoint>()[1]);
+		Take(bowl);
+		PutDown(machine.MainSpawnPoint);
+		PlayerInput.ClickOn(machine.GetComponentInChildren<Switch>());
+		Assert.True(EngineLoop.StepUntil(() => bowl.GetConainerContentsBakingStats().Any(stats => stats.ProductID == 2166), 300));
+
+		Assert.True(Assert.Single(bowl.GetConainerContentsBakingStats()).Volume > 0f);
+		Assert.Empty(errors.All);
+	}
+
 	private float free = -2.4f;
 
 	private static Vector3 At(float x)
@@ -179,8 +210,13 @@ public class BakingJobDecoratingTests : IDisposable
 	/// </summary>
 	private void PutDown()
 	{
+		PutDown(BakingKitchen.Counter(At(free -= 0.6f)));
+	}
+
+	private static void PutDown(SpawnPoint place)
+	{
 		IMovable held = Player.Me.ActiveMovable;
-		PlayerInput.ClickOn(BakingKitchen.Counter(At(free -= 0.6f)));
+		PlayerInput.ClickOn(place);
 		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !held.IsMoving, 300));
 	}
 }
