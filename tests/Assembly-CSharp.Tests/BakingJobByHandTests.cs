@@ -160,6 +160,85 @@ public class BakingJobByHandTests : IDisposable
 		Assert.Empty(errors.All);
 	}
 
+	[Fact]
+	public void SpongeBatterPouredFromTheBowlIntoTheDoughDispenserIsDispensedIntoTheDeepFryersBasketAndFried()
+	{
+		using var errors = new LoggedErrors();
+		BakingKitchen.Enter();
+		BakingDeepFryerBasket basket = BakingKitchen.DeepFryer(At(1.2f));
+		BakingDoughDispenser dispenser = Put(BakingKitchen.DoughDispenser(2100), 0f);
+		dispenser.EmptyContent();
+		var mould = Put(Game.KitchenServices.ObjectsFactory.CreateDummy(2112, Vector3.zero, Quaternion.identity), -0.6f);
+		// A bowl of sponge batter as the kneading machine leaves it.
+		KneadingMachineContainer bowl = Put(BakingKitchen.Bowl(), -1.2f);
+		var sponge = new Dictionary<int, float> { { 2002, 1200f }, { 2003, 600f }, { 2000, 600f }, { 2005, 600f } };
+		ProductPartStats batter = sponge.Select(ingredient =>
+		{
+			ProductGroup product = Game.Configurations.Common.Products.AllProducts.First(group => group.id == ingredient.Key);
+			return product.stats.CloneToPartStats(product.id, product.type, ingredient.Value);
+		}).ToList().CreateFluid(true);
+		bowl.AddFluidToContainer(batter, batter.quantity, batter.temperature);
+		EngineLoop.Step(30);
+
+		// The bowl is held over the dispenser and tipped until it is empty.
+		Take(bowl);
+		PlayerInput.ClickOn(dispenser);
+		Input.SetKey(KeyCode.Keypad8, true);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 300));
+		Input.SetKey(KeyCode.Keypad8, false);
+		EngineLoop.Step(60);
+		Assert.Equal(0f, bowl.FluidsQuantity);
+		Assert.Equal(1, Game.Configurations.Baking.DoughDefinitions.EvaluateDoughWithKnownRecipes(dispenser.CurrentRawDoughIngredients));
+		Assert.Equal(3000f, dispenser.CurrentRawDoughIngredients.Values.Sum(), 1);
+		PutDown();
+
+		// The dispenser takes the small round mould, and dispenses into both slots of the basket.
+		Take(dispenser);
+		Use(mould);
+		Assert.Same(mould, dispenser.CurrentAttachment);
+		PlayerInput.ClickOn(basket);
+		EngineLoop.Step(60);
+		PlayerInput.Click();
+		EngineLoop.Step(90);
+		PlayerInput.Click();
+		EngineLoop.Step(90);
+		Leave();
+		List<Cake> cakes = basket.GetAllDoughSlots().Select(slot => slot.CurrentCake).ToList();
+		Assert.Equal(2, cakes.Count(cake => cake != null));
+		Assert.All(cakes, cake => Assert.Equal(new List<int> { 1 }, cake.GetCakeDoughLayersIDs()));
+
+		// The fryer is filled with oil and switched on: the basket goes down into it and fries both
+		// (they are done in some five minutes).
+		PlayerInput.ClickOn(basket.transform.parent.GetComponentInChildren<FrierButton>());
+		EngineLoop.Step(60);
+		PlayerInput.ClickOn(basket.transform.parent.GetComponentInChildren<Switch>());
+		Assert.True(EngineLoop.StepUntil(() => basket.CurrentBasketState == BakingDeepFryerBasket.BasketState.Down, 120));
+		Assert.True(EngineLoop.StepUntil(() => cakes.All(cake => cake.BakePoints > 0f), 60));
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void AKneadedDoughTakenInHandIsPutIntoTheDoughDispenser()
+	{
+		using var errors = new LoggedErrors();
+		BakingKitchen.Enter();
+		BakingDoughDispenser dispenser = Put(BakingKitchen.DoughDispenser(2100), 0f);
+		dispenser.EmptyContent();
+		var shortcrust = new Dictionary<int, float> { { 2002, 250f }, { 2004, 150f }, { 2001, 100f } };
+		RawDough dough = BakingProductStats.GetBakingProductStats(shortcrust).KneadDough(BakingKitchen.Counter(At(-0.6f)));
+		dough.transform.position = At(-0.6f);
+		EngineLoop.Step(30);
+
+		Take(dough);
+		PlayerInput.ClickOn(dispenser);
+		Assert.True(EngineLoop.StepUntil(() => dough == null, 120));
+
+		Assert.Equal(2, Game.Configurations.Baking.DoughDefinitions.EvaluateDoughWithKnownRecipes(dispenser.CurrentRawDoughIngredients));
+		Assert.Equal(500f, dispenser.CurrentRawDoughIngredients.Values.Sum(), 1);
+		Assert.Null(Player.Me.ActiveMovable);
+		Assert.Empty(errors.All);
+	}
+
 	private float free = -2.4f;
 
 	private static Vector3 At(float x)

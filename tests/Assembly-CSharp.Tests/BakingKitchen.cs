@@ -142,8 +142,9 @@ internal static class BakingKitchen
 	}
 
 	/// <summary>
-	/// The machine's bowl, with the place where a kneaded dough lies, the trigger of its contents
-	/// that poured ingredients land in, and its surface with its material.
+	/// The machine's bowl (four litres), with the place where a kneaded dough lies, the trigger of
+	/// its contents that poured ingredients land in, and its surface with its material; the four
+	/// points of its rim that its fluid leaks over when it is tipped, and the spout that pours it.
 	/// </summary>
 	public static KneadingMachineContainer Bowl()
 	{
@@ -158,22 +159,47 @@ internal static class BakingKitchen
 		contents.AddComponent<ContainsTrigger>();
 		var surface = new GameObject("Surface");
 		surface.transform.SetParent(bowl.transform);
+		surface.transform.localPosition = new Vector3(0f, -0.04f, 0f);
 		surface.AddComponent<BoxCollider>().isTrigger = true;
+		surface.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.001f, 0.4f);
 		WaterSurface water = surface.AddComponent<WaterSurface>();
 		water.surfaceRenderer = surface.AddComponent<MeshRenderer>();
 		water.surfaceRenderer.sharedMaterial = new Material(Shader.Find("Standard"));
 		water.wallsRenderer = water.surfaceRenderer;
 		water.leakPoints = new List<WaterSurfaceLeakPoint>();
+		foreach (Vector3 rim in new[] { Vector3.right, Vector3.forward, Vector3.left, Vector3.back })
+		{
+			var point = new GameObject("Rim").AddComponent<WaterSurfaceLeakPoint>();
+			point.transform.SetParent(bowl.transform);
+			point.transform.localPosition = rim * 0.16f + new Vector3(0f, 0.06f, 0f);
+			water.leakPoints.Add(point);
+		}
+		for (int i = 0; i < 4; i++)
+		{
+			water.leakPoints[i].NeighnourLeakPoints = new[] { water.leakPoints[(i + 1) % 4], water.leakPoints[(i + 3) % 4] };
+		}
+		// The rim's height over the empty surface is the height of a full bowl.
+		var middle = new GameObject("Rim middle");
+		middle.transform.SetParent(bowl.transform);
+		middle.transform.localPosition = new Vector3(0f, 0.06f, 0f);
+		Set(water, "middleLeakPoint", middle);
+		var spout = new GameObject("Spout");
+		spout.transform.SetParent(bowl.transform);
+		Set(spout.AddComponent<WaterSurfaceLeakController>(), "customParticleType", VFXType.None);
 		var body = new GameObject("Body");
 		body.transform.SetParent(bowl.transform);
 		body.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.1f, 0.3f);
 		body.AddComponent<MovableBackup>();
+		// On the bowl's layer: what it pours does not land on its own body.
+		body.layer = LayerMask.NameToLayer("Clickable");
 		bowl.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.KneadingMachineContainer;
 		KneadingMachineContainer container = bowl.AddComponent<KneadingMachineContainer>();
 		container.normalBody = body;
 		container.spawnPoints = new List<SpawnPoint> { place };
 		container.builtInTools = new List<Tool>();
 		container.water = water;
+		container.BottomCollider = body.GetComponent<BoxCollider>();
+		Set(container, "fluidsMaxVolume", 4000f);
 		Set(container, "particle", bowl.AddComponent<ParticleSystem>());
 		Set(container, "dustParticles", new List<ParticleSystem>());
 		bowl.SetActive(true);
@@ -182,20 +208,27 @@ internal static class BakingKitchen
 
 	/// <summary>
 	/// The dough dispenser (three litres, a tool the player carries) with the mould of the given
-	/// form set on it. Its animator stands in each state that its animations end in.
+	/// form set on it, and its funnel that batter is poured into from above. Its animator stands in
+	/// each state that its animations end in.
 	/// </summary>
 	public static BakingDoughDispenser DoughDispenser(int formID)
 	{
-		Inactive("Dough dispenser", out GameObject dispenser).AddComponent<BoxCollider>();
+		Inactive("Dough dispenser", out GameObject dispenser).AddComponent<BoxCollider>().size = new Vector3(0.15f, 0.3f, 0.15f);
 		dispenser.AddComponent<Rigidbody>();
 		dispenser.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.DoughDispenserTool;
 		var parts = new List<Transform>();
-		foreach (string name in new[] { "Attachment", "Dough", "Cake", "Pour" })
+		foreach (string name in new[] { "Attachment", "Dough", "Cake", "Pour", "Funnel" })
 		{
 			var part = new GameObject(name);
 			part.transform.SetParent(dispenser.transform);
 			parts.Add(part.transform);
 		}
+		// Batter is poured in from above, into its funnel.
+		parts[3].localPosition = new Vector3(0f, 0.3f, 0f);
+		parts[4].localPosition = new Vector3(0f, 0.17f, 0f);
+		BoxCollider funnel = parts[4].gameObject.AddComponent<BoxCollider>();
+		funnel.size = new Vector3(0.15f, 0.04f, 0.15f);
+		funnel.isTrigger = true;
 		BakingDoughDispenserVisuals visuals = dispenser.AddComponent<BakingDoughDispenserVisuals>();
 		Set(visuals, "targetAnimator", dispenser.AddComponent<Animator>());
 		Set(visuals, "cakeProduceAnimationName", "Produce");
@@ -209,7 +242,7 @@ internal static class BakingKitchen
 		Set(doughDispenser, "cakeSpawnPosition", parts[2]);
 		Set(doughDispenser, "batterPourPosition", parts[3]);
 		Set(doughDispenser, "visualsController", visuals);
-		Set(doughDispenser, "virtualSphereHitValidColliders", new List<Collider>());
+		Set(doughDispenser, "virtualSphereHitValidColliders", new List<Collider> { funnel });
 		dispenser.SetActive(true);
 		doughDispenser.SetAttachmentImmediate(Mould(formID));
 		return doughDispenser;
@@ -416,6 +449,103 @@ internal static class BakingKitchen
 		Set(component, "dispenserVisuals", visuals);
 		Set(component, "productSpawnPosition", dispenser.transform);
 		dispenser.SetActive(true);
+		return component;
+	}
+
+	/// <summary>
+	/// The deep fryer: its oil fill button and switch, which lowers its basket into the oil (a
+	/// thermal area) and heats it; the basket, up and open, has two slots with their sensors.
+	/// </summary>
+	public static BakingDeepFryerBasket DeepFryer(Vector3 position)
+	{
+		Inactive("Deep fryer", out GameObject fryer).transform.position = position;
+		fryer.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+		GameObject Part(string name, Transform parent, Vector3 local, Vector3 size, bool trigger = false)
+		{
+			var part = new GameObject(name);
+			part.transform.SetParent(parent);
+			part.transform.localPosition = local;
+			if (size != Vector3.zero)
+			{
+				BoxCollider box = part.AddComponent<BoxCollider>();
+				box.size = size;
+				box.isTrigger = trigger;
+				part.layer = LayerMask.NameToLayer(trigger ? "Default" : "Clickable");
+			}
+			return part;
+		}
+		Switch sw = Part("Switch", fryer.transform, new Vector3(0.35f, 0.1f, 0f), new Vector3(0.08f, 0.08f, 0.08f)).AddComponent<Switch>();
+		sw.type = SwitchType.VALUE;
+		sw.modeCount = 1;
+		sw.maxValue = 1f;
+		FrierHeater heater = fryer.AddComponent<FrierHeater>();
+		heater.spawnPoints = new List<SpawnPoint>();
+		heater.builtInTools = new List<Tool>();
+		heater.sw = sw;
+		heater.frierRenderer = fryer.GetComponent<MeshRenderer>();
+		heater.lightIndicator = Part("Light", fryer.transform, Vector3.zero, Vector3.zero).AddComponent<MeshRenderer>();
+		heater.lightIndicator.sharedMaterial = new Material(Shader.Find("Standard"));
+		heater.Oil = Part("Oil", fryer.transform, Vector3.zero, Vector3.zero);
+		heater.OilHeat = Part("Oil heat", fryer.transform, Vector3.zero, Vector3.zero);
+		heater.BakingHeat = Part("Baking heat", fryer.transform, Vector3.zero, Vector3.zero);
+		Set(heater, "oilEmptyPositionTransform", Part("Oil empty", fryer.transform, new Vector3(0f, -0.2f, 0f), Vector3.zero).transform);
+		Set(heater, "oilFillPositionTransform", Part("Oil full", fryer.transform, Vector3.zero, Vector3.zero).transform);
+		Set(heater, "oilFillTime", 0.5f);
+		Set(heater, "fillPositionAnimationCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f));
+		heater.ProductsInOil = new List<GameObject>();
+		Set(Part("Fill", fryer.transform, new Vector3(0.35f, 0.25f, 0f), new Vector3(0.08f, 0.08f, 0.08f)).AddComponent<FrierButton>(), "thisFrier", heater);
+		Set(Part("Oil area", fryer.transform, new Vector3(0f, -0.3f, 0f), new Vector3(0.4f, 0.2f, 0.3f), true).AddComponent<BakingDeepFryerThermalArea>(), "ownerFrierHeater", heater);
+
+		GameObject basket = Part("Basket", fryer.transform, Vector3.zero, new Vector3(0.4f, 0.05f, 0.3f));
+		basket.AddComponent<Rigidbody>().isKinematic = true;
+		basket.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.DeepFryerBasket;
+		Transform view = Part("View", fryer.transform, new Vector3(0f, 0.6f, -0.5f), Vector3.zero).transform;
+		view.rotation = Quaternion.Euler(45f, 0f, 0f);
+		basket.GetComponent<ContextObjectData>().DefaultCameraSettings = view;
+		Type record = typeof(BakingDeepFryerBasket).GetNestedType("DoughSlotRecord", BindingFlags.NonPublic);
+		var records = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(record));
+		foreach (float x in new[] { -0.1f, 0.1f })
+		{
+			GameObject slot = Part("Slot", basket.transform, new Vector3(x, 0.03f, 0f), Vector3.zero);
+			BakingFormDoughSlot doughSlot = slot.AddComponent<BakingFormDoughSlot>();
+			Set(doughSlot, "cakeSpawnPosition", Part("Cake", slot.transform, Vector3.zero, Vector3.zero).transform);
+			Set(doughSlot, "thermalBakingSensor", Part("Sensor", slot.transform, Vector3.zero, new Vector3(0.1f, 0.1f, 0.1f), true).AddComponent<BakingThermalSensor>());
+			Set(doughSlot, "inputComponent", slot.AddComponent<BakingFormDoughSlotInputComponent>());
+			Set(doughSlot.GetComponent<BakingFormDoughSlotInputComponent>(), "ownerSlot", doughSlot);
+			GameObject check = Part("Check", slot.transform, new Vector3(0f, 0.05f, 0f), new Vector3(0.08f, 0.04f, 0.08f), true);
+			BakingDeepFryerBasketSlotTrigger trigger = check.AddComponent<BakingDeepFryerBasketSlotTrigger>();
+			Set(trigger, "triggerBoxCollider", check.GetComponent<BoxCollider>());
+			Set(trigger, "commonParentToIgnoreCollisions", basket.transform);
+			Set(trigger, "layersToCheckCollision", (LayerMask)LayerMask.GetMask("Ingredient", "Clickable"));
+			Set(trigger, "triggerCheckSecondsIntervals", 0.1f);
+			object entry = Activator.CreateInstance(record, true);
+			Set(entry, "doughSlot", doughSlot);
+			Set(entry, "doughSlotTrigger", trigger);
+			records.Add(entry);
+		}
+		GameObject cover = Part("Cover", basket.transform, new Vector3(0f, 0.1f, 0f), Vector3.zero);
+		cover.AddComponent<Rigidbody>().isKinematic = true;
+		BakingDeepFryerBasketCollisionChecker checker = basket.AddComponent<BakingDeepFryerBasketCollisionChecker>();
+		Set(checker, "coverMovementCollisionCheckBoxCollider", Part("Cover check", basket.transform, new Vector3(0f, 0.1f, 0f), new Vector3(0.01f, 0.01f, 0.01f), true).GetComponent<BoxCollider>());
+		Set(checker, "commonParentToIgnoreCollisions", fryer.transform);
+		Set(checker, "coverCloseCollidersToIgnore", new List<Collider>());
+		BakingDeepFryerBasketVisuals visuals = basket.AddComponent<BakingDeepFryerBasketVisuals>();
+		Set(visuals, "coverRigidbody", cover.GetComponent<Rigidbody>());
+		Set(visuals, "basketTransform", basket.transform);
+		Set(visuals, "collisionChecker", checker);
+		Set(visuals, "coverOpenedTransformSetup", Part("Cover opened", fryer.transform, Vector3.zero, Vector3.zero).transform);
+		Set(visuals, "coverClosedTransformSetup", Part("Cover closed", fryer.transform, Vector3.zero, Vector3.zero).transform);
+		Set(visuals, "basketTopPosition", Part("Top", fryer.transform, Vector3.zero, Vector3.zero).transform);
+		Set(visuals, "basketBottomPosition", Part("Bottom", fryer.transform, new Vector3(0f, -0.3f, 0f), Vector3.zero).transform);
+		Set(visuals, "movementAnimationSeconds", 0.5f);
+		Set(checker, "coverOpenedTransformSetup", visuals.GetType().GetField("coverOpenedTransformSetup", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(visuals));
+		Set(checker, "coverClosedTransformSetup", visuals.GetType().GetField("coverClosedTransformSetup", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(visuals));
+		BakingDeepFryerBasket component = basket.AddComponent<BakingDeepFryerBasket>();
+		Set(component, "visualsController", visuals);
+		Set(component, "ownerFrierHeater", heater);
+		Set(component, "activationSwitch", sw);
+		Set(component, "doughSlotCollection", records);
+		fryer.SetActive(true);
 		return component;
 	}
 
