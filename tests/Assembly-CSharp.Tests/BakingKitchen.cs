@@ -213,7 +213,10 @@ internal static class BakingKitchen
 	/// </summary>
 	public static BakingDoughDispenser DoughDispenser(int formID)
 	{
+		// It stands on its nozzle.
 		Inactive("Dough dispenser", out GameObject dispenser).AddComponent<BoxCollider>().size = new Vector3(0.15f, 0.3f, 0.15f);
+		dispenser.GetComponent<BoxCollider>().center = new Vector3(0f, 0.15f, 0f);
+		dispenser.layer = LayerMask.NameToLayer("Clickable");
 		dispenser.AddComponent<Rigidbody>();
 		dispenser.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.DoughDispenserTool;
 		var parts = new List<Transform>();
@@ -224,8 +227,8 @@ internal static class BakingKitchen
 			parts.Add(part.transform);
 		}
 		// Batter is poured in from above, into its funnel.
-		parts[3].localPosition = new Vector3(0f, 0.3f, 0f);
-		parts[4].localPosition = new Vector3(0f, 0.17f, 0f);
+		parts[3].localPosition = new Vector3(0f, 0.45f, 0f);
+		parts[4].localPosition = new Vector3(0f, 0.32f, 0f);
 		BoxCollider funnel = parts[4].gameObject.AddComponent<BoxCollider>();
 		funnel.size = new Vector3(0.15f, 0.04f, 0.15f);
 		funnel.isTrigger = true;
@@ -254,6 +257,7 @@ internal static class BakingKitchen
 	public static BakingDoughDispenserAttachment Mould(int formID)
 	{
 		Inactive("Mould " + formID, out GameObject mould).AddComponent<BoxCollider>();
+		mould.layer = LayerMask.NameToLayer("Clickable");
 		mould.AddComponent<Rigidbody>();
 		mould.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.DoughDispenserAttachment;
 		BakingDoughDispenserAttachment attachment = mould.AddComponent<BakingDoughDispenserAttachment>();
@@ -372,6 +376,7 @@ internal static class BakingKitchen
 	public static InteractableDoorController Door()
 	{
 		Inactive("Door", out GameObject door).AddComponent<BoxCollider>();
+		door.layer = LayerMask.NameToLayer("Clickable");
 		var area = new GameObject("Doorstep");
 		area.transform.SetParent(door.transform);
 		area.transform.position = Player.Me.transform.position;
@@ -659,7 +664,7 @@ internal static class BakingKitchen
 		Set(ovenHover, "temperatureLabel", UI<TMPro.TextMeshProUGUI>("Temperature", ovenHover.gameObject));
 		Set(ovenHover, "timeLabel", UI<TMPro.TextMeshProUGUI>("Time", ovenHover.gameObject));
 		Set(gui.hoverWindow, "bakingOvenHover", ovenHover);
-		foreach (string panel in new[] { "bakingCakeHover", "bakingProductHover", "cakeCoveringDispenserWindow", "cakeCoveringToolWindow", "looseProductsDispenserHover", "figurineHover", "bakingContainerHover", "tasteWindow" })
+		foreach (string panel in new[] { "bakingCakeHover", "bakingProductHover", "cakeCoveringDispenserWindow", "cakeCoveringToolWindow", "looseProductsDispenserHover", "figurineHover", "bakingContainerHover", "tasteWindow", "doughDispenserWindow", "bakingDoughHover" })
 		{
 			Set(gui.hoverWindow, panel, Panel(typeof(GUIHoverWindow).GetField(panel, BindingFlags.Instance | BindingFlags.NonPublic).FieldType, panel, hover.transform));
 		}

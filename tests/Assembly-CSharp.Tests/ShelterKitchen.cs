@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using BC.GamingPlatforms;
 using Shelter.Farm;
@@ -90,6 +91,30 @@ internal static class ShelterKitchen
 		Set(guiKitchen.money, "cookbuck", Part<UnityEngine.UI.Image>(money));
 		Set(guiKitchen.money, "canvasGroup", money.AddComponent<CanvasGroup>());
 		guiKitchen.photoMode = Part<CS.GUI.GUIPhotoModeBase>(guiKitchen.gameObject, "PhotoMode");
+		// The hover window with the shelter's panels, which show what the player looks at.
+		guiKitchen.gameObject.AddComponent<RectTransform>();
+		var hover = new GameObject("HoverWindow", typeof(RectTransform));
+		hover.SetActive(false);
+		hover.transform.SetParent(guiKitchen.transform);
+		guiKitchen.hoverWindow = hover.AddComponent<CS.GUI.GUIHoverWindow>();
+		Set(guiKitchen.hoverWindow, "canvasGroup", hover.AddComponent<CanvasGroup>());
+		Set(guiKitchen.hoverWindow, "toolWindow", CareerScene.Widget(typeof(CS.GUI.GUIHoverTool), "ToolHover", hover.transform));
+		foreach (string panel in new[] { "shelterProductHover", "shelterContainerHover", "shelterPlantPotHover", "shelterBoosterHover", "shelterRifleHover", "shelterMonster" })
+		{
+			System.Type type = typeof(CS.GUI.GUIHoverWindow).GetField(panel, BindingFlags.Instance | BindingFlags.NonPublic).FieldType;
+			Set(guiKitchen.hoverWindow, panel, CareerScene.Widget(type, panel, hover.transform));
+		}
+		// The panels' and their rows' texts of the abstract text type are text mesh labels.
+		foreach (MonoBehaviour widget in hover.GetComponentsInChildren<MonoBehaviour>(true))
+		{
+			foreach (FieldInfo text in widget.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.FieldType == typeof(TMPro.TMP_Text) && f.GetValue(widget) == null))
+			{
+				text.SetValue(widget, Part<TMPro.TextMeshProUGUI>(widget.gameObject, text.Name));
+			}
+		}
+		hover.SetActive(true);
+		// The bar of the throw's force, shown while the throw key is held.
+		guiKitchen.throwProgressBar = (GUIRangeProgressBar)CareerScene.Widget(typeof(GUIRangeProgressBar), "ThrowProgress", guiKitchen.transform);
 		// The pouring monitor that a drop landing in a pot reports to.
 		guiKitchen.pouring = (CS.GUI.GUIPouringMonitor)CareerScene.Widget(typeof(CS.GUI.GUIPouringMonitor), "Pouring", guiKitchen.transform);
 		money.SetActive(true);
@@ -128,14 +153,22 @@ internal static class ShelterKitchen
 		{
 			PlantPotObject(i);
 		}
-		// The boosters' shelf, with the C60 bottles' spot.
+		// The boosters' shelf, with the C60 and Y3 bottles' spots.
 		var boosters = new GameObject("Boosters");
 		boosters.SetActive(false);
-		var c60 = Part<Shelter.BoosterSpawnSpot>(boosters, "C60");
-		Set(c60, "spotType", Shelter.Booster.Types.C60);
-		Set(c60, "boosterPrefabID", 4610);
-		Set(c60, "model", Part<Transform>(c60.gameObject, "Bottle").gameObject);
-		Set(boosters.AddComponent<Shelter.BoosterSpawner>(), "spawnSpots", new List<Shelter.BoosterSpawnSpot> { c60 });
+		var spots = new List<Shelter.BoosterSpawnSpot>();
+		foreach (var (type, id) in new[] { (Shelter.Booster.Types.C60, 4610), (Shelter.Booster.Types.Y3, 4611) })
+		{
+			var spot = Part<Shelter.BoosterSpawnSpot>(boosters, type.ToString());
+			spot.gameObject.layer = LayerMask.NameToLayer("Clickable");
+			spot.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
+			Set(spot, "spotType", type);
+			Set(spot, "boosterPrefabID", id);
+			Set(spot, "model", Part<Transform>(spot.gameObject, "Bottle").gameObject);
+			spot.transform.localPosition = new Vector3(0.5f * spots.Count, 0f, 0f);
+			spots.Add(spot);
+		}
+		Set(boosters.AddComponent<Shelter.BoosterSpawner>(), "spawnSpots", spots);
 		boosters.SetActive(true);
 		// Where mutants come out: two ground points in separate groups and one for fliers.
 		for (int i = 0; i < 3; i++)
@@ -452,9 +485,48 @@ internal static class ShelterKitchen
 		Set(chute, "playerTrigger", trigger.gameObject.AddComponent<PlayerTrigger>());
 		var door = root.AddComponent<CS.InteractableDoor.InteractableDoorController>();
 		Set(door, "doorInteractions", new List<CS.InteractableDoor.DoorInteraction> { chute });
-		Set(door, "clickableColliders", new List<Collider>());
+		// The door's body that the player clicks, a step from the player's place.
+		var body = Part<BoxCollider>(root, "Body");
+		body.gameObject.layer = LayerMask.NameToLayer("Clickable");
+		body.size = new Vector3(1f, 2f, 0.1f);
+		body.transform.position = Player.Me.transform.position + new Vector3(-1.5f, 0f, 0f);
+		Set(door, "clickableColliders", new List<Collider> { body });
 		root.SetActive(true);
 		return chute;
+	}
+
+	/// <summary>
+	/// The kitchen's knife on the counter: its blade, and the swing that its animator plays on a monster plant, whose
+	/// events kill the plant and end the cut.
+	/// </summary>
+	internal static ShelterKnifeBetter Knife(Vector3 position)
+	{
+		var root = new GameObject("Knife") { layer = LayerMask.NameToLayer("Clickable") };
+		root.SetActive(false);
+		root.AddComponent<Rigidbody>();
+		var body = root.AddComponent<BoxCollider>();
+		body.size = new Vector3(0.3f, 0.02f, 0.03f);
+		root.AddComponent<MovablePhysics>();
+		root.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.Knife;
+		var swing = new AnimationClip { name = "CutSwing", length = 0.6f };
+		swing.AddEvent(new AnimationEvent { functionName = "KillMonsterPlant", time = 0.3f });
+		swing.AddEvent(new AnimationEvent { functionName = "FinishCuttingMonsterPlant", time = 0.6f });
+		var controller = new RuntimeAnimatorController { animationClips = new[] { swing }, defaultState = "Idle" };
+		controller.AddTransition("CutSwing", "CutSwing");
+		root.AddComponent<Animator>().runtimeAnimatorController = controller;
+		var knife = root.AddComponent<ShelterKnifeBetter>();
+		Set(knife, "colliders", new List<Collider> { body });
+		Set(knife, "normalKnife", Part<MeshRenderer>(root, "Model").gameObject);
+		knife.slicer = Part<BoxCollider>(root, "Blade");
+		knife.slicer.isTrigger = true;
+		foreach (string definer in new[] { "planeDefiner1", "planeDefiner2", "planeDefiner3" })
+		{
+			Set(knife, definer, Part<Transform>(knife.slicer.gameObject, definer));
+		}
+		Set(knife, "sphereEnd", Part<SphereCollider>(root, "Tip"));
+		root.transform.position = position;
+		root.SetActive(true);
+		return knife;
 	}
 
 	/// <summary>
@@ -491,6 +563,9 @@ internal static class ShelterKitchen
 		context.StartObjectPosition.localPosition = new Vector3(0f, 0.4f, 0f);
 		var pot = root.AddComponent<Shelter.Farm.PlantPot>();
 		Set(pot, "id", id);
+		// The pot's body, which the player clicks.
+		root.layer = LayerMask.NameToLayer("Clickable");
+		root.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.3f, 0.4f);
 		Set(pot, "seedlingSpawnPoint", Part<SpawnPoint>(root, "SeedlingSpot"));
 		// The soil, whose trigger takes the water poured on it.
 		var soil = Part<Shelter.Farm.PlantPotContainer>(root, "Soil");
@@ -533,6 +608,13 @@ internal static class ShelterKitchen
 		player.spawnPoints = new List<SpawnPoint> { hand.AddComponent<PlayerHandSpawnPoint>() };
 		player.m_MouseLook = new MouseLook();
 		Set(player, "cameraPoint", eyes.transform);
+		// The eyes at a standing player's height; the camera looks from them, so that the player's look turns it and the
+		// rifle's aim, and the hand holds things at them.
+		player.normalStandHeight = 1.6f;
+		Transform view = Camera.main.transform;
+		view.SetParent(eyes.transform, false);
+		FpsCamera.Me.transform.SetParent(view, false);
+		hand.transform.SetParent(eyes.transform, false);
 		player.cameraShaking = eyes.AddComponent<CameraShaking>();
 		var recoils = new List<CameraShaking.ShakingData>();
 		foreach (CameraShaking.ShakingType recoil in System.Enum.GetValues(typeof(CameraShaking.ShakingType)))
@@ -559,6 +641,15 @@ internal static class ShelterKitchen
 		welcome.gameObject.AddComponent<Shelter.Tutorial.CSQCShelterConditionWelcomePopupClose>();
 		var water = TutorialStep(phases, 2);
 		Set(water.gameObject.AddComponent<Shelter.Tutorial.CSQCShelterConditionPlantsWatered>(), "numberOfPlants", 1);
+		// The watering phase opens with the watering tutorial's popup.
+		Set(water.gameObject.AddComponent<Shelter.Tutorial.CSTSShelterShowPopup>(), "tutorialID", "shelter_tutorial_watering");
+		var popup = Part<Shelter.GUI.GUIShelterPopup>(root, "Popup");
+		Set(popup, "popupMsg", Part<AutoLocalizedTextMeshProUGUI>(popup.gameObject, "Message"));
+		Set(popup, "popupTitleMsg", Part<AutoLocalizedTextMeshProUGUI>(popup.gameObject, "Title"));
+		Set(popup, "popupImage", Part<UnityEngine.UI.Image>(popup.gameObject, "Image"));
+		Set(popup, "closeButton", Part<UnityEngine.UI.Button>(popup.gameObject, "Close"));
+		popup.gameObject.SetActive(false);
+		Set(tutorial, "shelterPopup", popup);
 		var dayFive = Part<CS.Quests.QuestPhase>(root, "DayFive");
 		Part<CS.Quests.QuestStep>(dayFive.gameObject, "Step");
 		Set(tutorial, "dayFiveMainPhase", dayFive);
