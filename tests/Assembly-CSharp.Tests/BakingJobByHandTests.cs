@@ -4,6 +4,7 @@ using System.Linq;
 using BC.GamingPlatforms;
 using Baking;
 using Baking.GameplayFlow;
+using CS.GUI;
 using UnityEngine;
 using Xunit;
 
@@ -236,6 +237,49 @@ public class BakingJobByHandTests : IDisposable
 		Assert.Equal(2, Game.Configurations.Baking.DoughDefinitions.EvaluateDoughWithKnownRecipes(dispenser.CurrentRawDoughIngredients));
 		Assert.Equal(500f, dispenser.CurrentRawDoughIngredients.Values.Sum(), 1);
 		Assert.Null(Player.Me.ActiveMovable);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void AfterTheTutorialsIntroTheFirstUseOfTheDeepFryerOffersItsHintWhichTheTutorialKeyShows()
+	{
+		using var errors = new LoggedErrors();
+		BakingService baking = BakingKitchen.Enter(tutorial: true);
+		Assert.All(Game.Configurations.Baking.Tutorial.TutorialDataCollectionRead, tutorial =>
+		{
+			Assert.True(tutorial.IsIncluded);
+			Assert.NotEqual(tutorial.DescriptionLocalizationKey, Localization.Get(tutorial.DescriptionLocalizationKey));
+		});
+		UIBakingTutorials tutorials = BakingUI.Me.BakingTutorials;
+		BakingDeepFryerBasket basket = BakingKitchen.DeepFryer(At(1.2f));
+		EngineLoop.Step(10);
+
+		// The intro: a click, the slide show's two slides, a click.
+		PlayerInput.Click();
+		var slides = tutorials.GetComponentInChildren<GUISlideShow>(true);
+		Assert.True(EngineLoop.StepUntil(() => slides.gameObject.activeSelf, 300));
+		var next = PizzaWorld.Get<TextButton>(slides, "nextButton");
+		next.onClick.Invoke();
+		EngineLoop.Step(5);
+		next.onClick.Invoke();
+		Assert.True(EngineLoop.StepUntil(() => !slides.gameObject.activeSelf, 300));
+		EngineLoop.Step(60);
+		PlayerInput.Click();
+		Assert.True(EngineLoop.StepUntil(() => baking.Data.BakingTutorialData.InitialTutorialShown, 60));
+		Assert.False(GameManager.Paused);
+
+		// The fryer's fill button offers the fryer's hint; the tutorial key (B) shows it and pauses.
+		PlayerInput.ClickOn(basket.transform.parent.GetComponentInChildren<FrierButton>());
+		Assert.True(EngineLoop.StepUntil(() => tutorials.TutorialView.CurrentViewState == UIBakingTutorialNormalView.ViewState.ShowingAvailable, 60));
+		var message = PizzaWorld.Get<TMPro.TMP_Text>(tutorials.TutorialView, "messageLabel");
+		Assert.Equal("Tip available\nThe deep fryer", message.text);
+		Input.SetKey(KeyCode.B, true);
+		EngineLoop.Step();
+		Input.SetKey(KeyCode.B, false);
+		Assert.True(EngineLoop.StepUntil(() => tutorials.TutorialView.CurrentViewState == UIBakingTutorialNormalView.ViewState.ShowingTutorial, 60));
+		Assert.StartsWith("Fill the fryer with oil", message.text);
+		Assert.True(GameManager.Paused);
+		Assert.True(baking.Data.BakingTutorialData.IsTutorialCompleted("deep_fryer"));
 		Assert.Empty(errors.All);
 	}
 

@@ -27,6 +27,8 @@ internal static class BakingKitchen
 		GamingPlatformManager.Reset();
 		GamingPlatformManager.InAppPurchases.SetDlcOwnedForTests(DLCService.BAKING_DLC_NAME, true);
 		EngineLoop.Reset();
+		// A new process starts unpaused, whatever window the last test's kitchen left open.
+		typeof(GameManager).GetField("paused", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 		typeof(Initialization.GameInitializer).GetProperty("Initialized").GetSetMethod(true).Invoke(null, new object[] { false });
 		Assert.Equal(0, Program.Main());
 		Assert.True(EngineLoop.StepUntil(() => Game.KitchenServices.Initialized, Program.MaxFrames));
@@ -459,7 +461,8 @@ internal static class BakingKitchen
 
 	/// <summary>
 	/// The deep fryer: its oil fill button and switch, which lowers its basket into the oil (a
-	/// thermal area) and heats it; the basket, up and open, has two slots with their sensors.
+	/// thermal area) and heats it; the basket, up and open, has two slots with their sensors. Its
+	/// clicks are reported as the fryer's use.
 	/// </summary>
 	public static BakingDeepFryerBasket DeepFryer(Vector3 position)
 	{
@@ -550,6 +553,10 @@ internal static class BakingKitchen
 		Set(component, "ownerFrierHeater", heater);
 		Set(component, "activationSwitch", sw);
 		Set(component, "doughSlotCollection", records);
+		BakingDeepFryerEventsController events = fryer.AddComponent<BakingDeepFryerEventsController>();
+		Set(events, "allSwitches", new List<Switch> { sw });
+		Set(events, "allBaskets", new List<BakingDeepFryerBasket> { component });
+		Set(events, "allFrierButtons", new List<FrierButton> { fryer.GetComponentInChildren<FrierButton>(true) });
 		fryer.SetActive(true);
 		return component;
 	}
@@ -626,6 +633,7 @@ internal static class BakingKitchen
 		fps.GetComponent<FpsCamera>().PostProcessSettings.profile = ScriptableObject.CreateInstance<UnityEngine.PostProcessing.PostProcessingProfile>();
 		fps.GetComponent<FpsCamera>().uiCamera = new GameObject("UICamera").AddComponent<Camera>();
 		fps.GetComponent<FpsCamera>().overlayEffectsCamera = new GameObject("OverlayCamera").AddComponent<Camera>();
+		fps.GetComponent<FpsCamera>().overlayEffectsCamera.gameObject.AddComponent<UnityStandardAssets.CinematicEffects.DepthOfField>();
 		fps.SetActive(true);
 		new GameObject("Achievements").AddComponent<AchievementsManager>();
 		new GameObject("Hintorial").AddComponent<Hintorial>();
@@ -635,7 +643,11 @@ internal static class BakingKitchen
 		new GameObject("Statistics").AddComponent<BakingStatisticCounter>();
 		new GameObject("Recipes").AddComponent<RecipesManager>();
 		new GameObject("Events").AddComponent<EventsManager>();
-		new GameObject("Tutorial").AddComponent<BakingSceneTutorialFlow>();
+		// The tutorial's scene flow walks through no steps here.
+		Inactive("Tutorial", out GameObject flow).AddComponent<BakingSceneTutorialFlow>();
+		Set(flow.GetComponent<BakingSceneTutorialFlow>(), "flowSteps", new List<BaseBakingSceneTutorialFlowStep>());
+		Set(flow.GetComponent<BakingSceneTutorialFlow>(), "flowGameObject", new GameObject("Flow"));
+		flow.SetActive(true);
 		new GameObject("Actions").AddComponent<ActionsManager>();
 		new GameObject("Outlines").AddComponent<CustomOutlineManager>();
 		new GameObject("PhotoMode").AddComponent<PhotoModeEffects>();
@@ -671,6 +683,7 @@ internal static class BakingKitchen
 		Set(gui.hoverWindow, "toolWindow", Panel(typeof(Baking.GUI.Hovers.ToolHover), "Tool", hover.transform));
 		hover.SetActive(true);
 		new GameObject("Physics").AddComponent<PhysicManager>();
+		TutorialViews(gui);
 		gui.pouring = (GUIPouringMonitor)CareerScene.Widget(typeof(GUIPouringMonitor), "Pouring", gui.transform);
 
 		Inactive("Skills", out GameObject skills).AddComponent<BakingSkillSystem>();
@@ -699,6 +712,61 @@ internal static class BakingKitchen
 		stand.playerDefaultPosition = new GameObject("Door").transform;
 		stand.rightHand = hand.transform;
 		player.SetActive(true);
+	}
+
+	/// <summary>
+	/// The baking tutorial's views: the hint (offered, then shown with its description; its
+	/// animations end in the states they play), the intro (a screen, a slide show of two slides,
+	/// a screen) and the tutorials window; and the trackers that offer the shipped hints.
+	/// </summary>
+	private static void TutorialViews(CS.GUI.GUIKitchen gui)
+	{
+		var tutorials = (UIBakingTutorials)Panel(typeof(UIBakingTutorials), "Tutorials", gui.transform);
+		Set(new GameObject("BakingUI").AddComponent<BakingUI>(), "bakingTutorials", tutorials);
+		UIBakingTutorialNormalView hint = tutorials.TutorialView;
+		Set(hint, "viewAnimator", hint.gameObject.AddComponent<Animator>());
+		foreach (string animation in new[] { "showTutorialAvailableAnimation", "showTutorialFromAvailableAnimation", "hideTutorialAvailableAnimation", "showTutorialImmediateAnimation", "hideTutorialAnimation" })
+		{
+			object pair = Activator.CreateInstance(typeof(UIBakingTutorialNormalView).GetField(animation, BindingFlags.Instance | BindingFlags.NonPublic).FieldType, true);
+			Set(pair, "key", animation);
+			Set(pair, "value", animation);
+			Set(hint, animation, pair);
+		}
+		Set(hint, "tutorialAvailableMessageUpKey", "DLC_CC_tutorial_available");
+		Set(hint, "tutorialAvailableMessageUpFormat", "{0}");
+		Set(hint, "tutorialAvailableMessageBottomFormat", "{0}");
+		hint.gameObject.SetActive(false);
+		var intro = PizzaWorld.Get<UIBakingTutorialInitialView>(tutorials, "tutorialInitialView");
+		Set(intro, "hintLabelsToUpdateWithSprites", new List<AutoLocalizedTextMeshProUGUI>());
+		var slides = PizzaWorld.Get<GUISlideShow>(intro, "introductionSlideShow");
+		Set(slides, "slides", new List<GameObject> { UI<RectTransform>("Slide", slides.gameObject).gameObject, UI<RectTransform>("Slide", slides.gameObject).gameObject });
+		Set(slides, "pageCounter", null);
+		foreach (GameObject part in new[] { slides.gameObject, PizzaWorld.Get<GameObject>(intro, "beforeSlideShowScreen"), PizzaWorld.Get<GameObject>(intro, "afterSlideShowScreen") })
+		{
+			part.SetActive(false);
+		}
+		gui.bakingTutorialsWindow = (GUIBakingTutorialsWindow)Panel(typeof(GUIBakingTutorialsWindow), "Tutorials window", gui.transform);
+		gui.bakingTutorialsWindow.gameObject.SetActive(false);
+
+		Inactive("Tutorial trackers", out GameObject trackers);
+		void Hint(Type tracker, string tutorial, params string[] triggers)
+		{
+			Component component = trackers.GetComponent(tracker) ?? trackers.AddComponent(tracker);
+			foreach (string trigger in triggers)
+			{
+				var data = new BakingTutorialTriggerData();
+				Set(data, "tutorialConfigurationData", Game.Configurations.Baking.Tutorial.FindTutorialData(tutorial));
+				Set(component, trigger, data);
+			}
+		}
+		Hint(typeof(KneadingMachineBakingTutorialTracker), "kneading", "firstTimeTurnOnKneadingMachineWithoutAttachmentTrigger", "kneadingMachineToolBrokenTrigger");
+		Hint(typeof(BakingFormsTutorialTracker), "forms", "formingDoughOrBatterTrigger", "bakingFormsAndTimesTrigger");
+		Hint(typeof(BakingOthersTutorialTracker), "oven", "ovenUsageTrigger");
+		Hint(typeof(BakingFryingToolsTutorialTracker), "deep_fryer", "deepFryerUsageTrigger");
+		Hint(typeof(DispensersBakingTutorialTracker), "dispensers", "setupLooseProductsDispenserTrigger", "setupToppingDustingDispenserTrigger", "setupCoveringDispenserTrigger", "cakeCoveringDispenserCustomizableTrigger", "setupFigurineDispenserTrigger", "setupProductSpawnerTrigger");
+		Hint(typeof(BakingDecorationTutorialTracker), "decorating", "cakeStackedTrigger", "firstTimeHoldSpatulaWithCoveringTrigger", "enteredToppingContextTrigger", "enteredTracingContextTrigger", "enteredDecorationItemContextTrigger", "lastDecorationStepPerformedWithItemPlacedTrigger", "cakeComplexityIncreasedTutorialTrigger");
+		Hint(typeof(BakingSpecialOrdersTutorialTracker), "special_orders", "firstSpecialOrderAppearedTrigger", "firstTimeOpenedSpecialOrdersTrigger", "firstTimeOpeneSpecialOrdersDetailsTrigger", "checkoutFirstSpecialOrderTrigger");
+		trackers.SetActive(true);
 	}
 
 	/// <summary>
