@@ -12,14 +12,6 @@ public class ShelterJob6Tests : System.IDisposable
 	// The DLC that the test owned is given back, so later tests start from a fresh platform.
 	public void Dispose() => BC.GamingPlatforms.GamingPlatformManager.Reset();
 
-	// What is in the hand is let go of, as the throw key does.
-	private static void Drop()
-	{
-		ActionsManager.Me.Throw(Player.Me.ActiveMovable);
-		EngineLoop.Step();
-		Assert.Null(Player.Me.ActiveMovable);
-	}
-
 	[Fact]
 	public void EachShelterLiquidTakenFromItsParcelAndClickedOnThePotIsTippedByTheMouseAndThePotGainsWhatTheBottleLost()
 	{
@@ -36,7 +28,7 @@ public class ShelterJob6Tests : System.IDisposable
 		PlayerInput.ClickOn(door);
 		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable is Parcel.ParcelBox box && !box.IsMoving, 600));
 		var parcel = (Parcel.ParcelBox)Player.Me.ActiveMovable;
-		Drop();
+		CareerHoverTests.Throw();
 		var poured = new System.Collections.Generic.List<int>();
 		while (poured.Count < liquids.Length)
 		{
@@ -64,7 +56,7 @@ public class ShelterJob6Tests : System.IDisposable
 			Assert.True(EngineLoop.StepUntil(() => Mathf.Abs(stock - bottle.stats.quantity - pot.FluidsQuantity) < 0.001f, 600));
 			Assert.Equal(bottle.ID, pot.GetContainerFluidState());
 			poured.Add(bottle.ID);
-			Drop();
+			CareerHoverTests.Throw();
 		}
 		Assert.Equal(liquids, poured.OrderBy(id => id));
 		Assert.Empty(errors.All);
@@ -102,8 +94,9 @@ public class ShelterJob6Tests : System.IDisposable
 		PlayerInput.ClickOn(knife);
 		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)knife && !knife.IsMoving, 300));
 		PlayerInput.ClickOn(seedling.Monster);
-		Assert.True(EngineLoop.StepUntil(() => seedling.Monster.IsDead && !ContextStrategyController.Me.IsCurrentContextMode, 300));
-		Drop();
+		// The swing's context ends and gives the kitchen its input back.
+		Assert.True(EngineLoop.StepUntil(() => seedling.Monster.IsDead && ContextStrategyController.Me.CurrentContextRelation == null, 300));
+		CareerHoverTests.Throw();
 		TakeOut(pot, seedling);
 		Assert.Empty(errors.All);
 	}
@@ -125,7 +118,7 @@ public class ShelterJob6Tests : System.IDisposable
 		PlayerInput.Click();
 		Assert.Equal(2, rifle.LoadedAmmo);
 		Assert.True(seedling.Monster.IsDead);
-		Drop();
+		CareerHoverTests.Throw();
 		TakeOut(pot, seedling);
 		Assert.Empty(errors.All);
 	}
