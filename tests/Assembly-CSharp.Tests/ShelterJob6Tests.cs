@@ -111,8 +111,8 @@ public class ShelterJob6Tests : System.IDisposable
 		Rifle rifle = ShelterJobWeaponTests.RifleOnItsHolder();
 		shelter.WeaponManager.AddHeldAmmo(WeaponManager.WeaponType.Rifle, 3);
 
-		// The rifle taken from its holder loads.
-		Assert.True(ActionsManager.Me.Pick(rifle));
+		// The rifle taken from its holder by a click loads.
+		PlayerInput.ClickOn(rifle);
 		Assert.True(EngineLoop.StepUntil(() => rifle.LoadedAmmo == 3, Program.MaxFrames));
 		PlayerInput.AimAt(seedling.Monster);
 		PlayerInput.Click();
@@ -165,7 +165,7 @@ public class ShelterJob6Tests : System.IDisposable
 		Assert.Equal(new[] { "shelter_quest_dialogueBefore_2_1_1" }, hunt.GetStartDialogueLocIds());
 		Rifle rifle = ShelterJobWeaponTests.RifleOnItsHolder();
 		shelter.WeaponManager.AddHeldAmmo(WeaponManager.WeaponType.Rifle, 5);
-		Assert.True(ActionsManager.Me.Pick(rifle));
+		PlayerInput.ClickOn(rifle);
 		Assert.True(EngineLoop.StepUntil(() => rifle.LoadedAmmo == 5, Program.MaxFrames));
 		var armadilloLure = Game.Configurations.Common.Prices.GetPriceData(4302, AssetBundleType.DUMMY);
 		Assert.False(shelter.Trade.IsItemAvailable(armadilloLure));

@@ -41,7 +41,7 @@ public class ShelterJobWeaponTests : System.IDisposable
 	/// <summary>The rifle as the kitchen scene holds it: its parts, upgrades and animator, on its holder.</summary>
 	internal static Rifle RifleOnItsHolder()
 	{
-		var root = new GameObject("Rifle");
+		var root = new GameObject("Rifle") { layer = LayerMask.NameToLayer("Clickable") };
 		root.SetActive(false);
 		root.AddComponent<Rigidbody>();
 		var body = root.AddComponent<BoxCollider>();
@@ -77,6 +77,8 @@ public class ShelterJobWeaponTests : System.IDisposable
 		holder.transform.position = new Vector3(0f, 0f, -3f);
 		root.transform.position = holder.transform.position;
 		root.SetActive(true);
+		// The trigger copy of its body that checks the way to the hand is clear.
+		root.GetComponent<MovablePhysics>().SetupPredictingCollisions();
 		holder.RegisterMovable(rifle, false, false);
 		return rifle;
 	}
