@@ -17,9 +17,16 @@ internal static class PlayerInput
 	/// </summary>
 	public static void AimAt(Component target, bool stepUp = true)
 	{
-		Transform eye = Camera.main.transform;
 		Collider[] colliders = target.GetComponentsInChildren<Collider>().Where(c => !c.isTrigger && c.enabled).ToArray();
-		Vector3 point = colliders.Length > 0 ? colliders[0].bounds.center : target.transform.position;
+		AimAt(colliders.Length > 0 ? colliders[0].bounds.center : target.transform.position, stepUp);
+	}
+
+	/// <summary>
+	/// The player stands within reach of the point (or stays where they are) and looks at it.
+	/// </summary>
+	public static void AimAt(Vector3 point, bool stepUp = true)
+	{
+		Transform eye = Camera.main.transform;
 		Vector3 away = eye.position - point;
 		away.y = 0f;
 		if (stepUp && (eye.position - point).magnitude > Reach)
