@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Animator and Animation keep their parameters and states and let state time run with the game clock (a state lasts its clip's length, 1 s without one, and one that does not loop goes back to the controller's default state at its end); no pose is applied.
+// Stand-in for the Unity engine: Animator and Animation keep their parameters and states and let state time run with the game clock (a state lasts its clip's length, 1 s without one, a layer starts in the controller's default state, and one that does not loop goes back to it at its end); no pose is applied.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -851,7 +851,7 @@ namespace UnityEngine
 			{
 				Layer layer = new Layer();
 				layer.weight = layers.Count == 0 ? 1f : 0f;
-				layer.current = new StateRun();
+				layer.current = controller != null && !string.IsNullOrEmpty(controller.defaultState) ? NewRun(controller.defaultState, 0, layers.Count) : new StateRun();
 				layer.current.start = StateTime();
 				layers.Add(layer);
 			}
