@@ -115,6 +115,8 @@ internal static class SushiKitchen
 		player.AddComponent<CharacterController>();
 		player.tag = "Player";
 		var hand = Part<PlayerHandSpawnPoint>(player.transform);
+		// The hand holds things in front of the player, clear of the player's body.
+		hand.transform.localPosition = new Vector3(0.2f, 1.2f, 0.6f);
 		var playerStand = player.AddComponent<Player>();
 		playerStand.enabled = false;
 		Set(playerStand, "spawnPoints", new List<SpawnPoint> { hand });
@@ -363,9 +365,17 @@ internal static class SushiKitchen
 	private static SushiCheckoutSlot Slot(Transform stand, int id)
 	{
 		var slot = Part<SushiCheckoutSlot>(stand);
+		// The counter's places stand a metre apart.
+		slot.transform.localPosition = new Vector3(id, 0f, 0f);
 		Set(slot, "uniqueId", id);
 		Set(slot, "navMeshAgentTarget", slot.transform);
-		Set(slot, "slotSpawnPoints", new List<SushiCheckoutSpawnPoint>());
+		// The counter's place for the customer's plate, numbered as the game's checkouts are.
+		var place = Part<SushiCheckoutSpawnPoint>(slot.transform);
+		place.id = id < 3 ? SushiConsts.REGULAR_CHECKOUTS_IDS[id - 1] : SushiConsts.SPECIAL_CHECKOUTS_IDS[id - 3];
+		var plate = Part<SpawnPoint>(place.transform);
+		plate.movableDestinations.Add(MovableDestination.SushiMainPlate);
+		place.spawnPoints = new List<SpawnPoint> { plate };
+		Set(slot, "slotSpawnPoints", new List<SushiCheckoutSpawnPoint> { place });
 		return slot;
 	}
 

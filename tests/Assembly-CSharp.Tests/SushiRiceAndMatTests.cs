@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Sushi;
 using UnityEngine;
@@ -17,7 +18,7 @@ public class SushiRiceAndMatTests : IDisposable
 		BC.GamingPlatforms.GamingPlatformManager.Reset();
 	}
 
-	private static GameObject Inactive(string name, Vector3 position)
+	internal static GameObject Inactive(string name, Vector3 position)
 	{
 		var gameObject = new GameObject(name);
 		gameObject.SetActive(false);
@@ -25,7 +26,7 @@ public class SushiRiceAndMatTests : IDisposable
 		return gameObject;
 	}
 
-	private static T Child<T>(GameObject parent, string name, Vector3 localPosition) where T : Component
+	internal static T Child<T>(GameObject parent, string name, Vector3 localPosition) where T : Component
 	{
 		var child = new GameObject(name);
 		child.transform.SetParent(parent.transform, false);
@@ -34,7 +35,7 @@ public class SushiRiceAndMatTests : IDisposable
 	}
 
 	// A bowl as the kitchen scene holds it, built as the shipped plate: a spawn point and a contents trigger.
-	private static T Bowl<T>(GameObject bowl, ContextObjectsTypes type) where T : Container
+	internal static T Bowl<T>(GameObject bowl, ContextObjectsTypes type) where T : Container
 	{
 		BoxCollider body = Child<BoxCollider>(bowl, "Body", Vector3.zero);
 		body.size = new Vector3(0.3f, 0.05f, 0.3f);
@@ -54,7 +55,7 @@ public class SushiRiceAndMatTests : IDisposable
 	}
 
 	// The fluid's surface of a pot or bowl that water or vinegar is poured in, built as the shipped frying pan's oil.
-	private static void Surface(Container container)
+	internal static void Surface(Container container)
 	{
 		BoxCollider surface = Child<BoxCollider>(container.gameObject, "Water", new Vector3(0f, 0.01f, 0f));
 		surface.isTrigger = true;
@@ -68,7 +69,7 @@ public class SushiRiceAndMatTests : IDisposable
 
 	// What the sushi kitchen scene holds beside the stands: outlines, hints, physics, the panel of control hints and the
 	// kitchen GUI's windows and pouring monitor.
-	private static void KitchenAids()
+	internal static void KitchenAids()
 	{
 		new GameObject("CustomOutlineManager").AddComponent<CustomOutlineManager>();
 		new GameObject("Hintorial").AddComponent<Hintorial>();
@@ -92,11 +93,26 @@ public class SushiRiceAndMatTests : IDisposable
 		hints.SetActive(true);
 		CS.GUI.GUIKitchen.Me.tutorial = tutorial;
 		CS.GUI.GUIKitchen.Me.photoMode = Child<CS.GUI.GUIPhotoModeBase>(CS.GUI.GUIKitchen.Me.gameObject, "PhotoMode", Vector3.zero);
-		// The hover window (its panels are not needed here) and the crosshair.
+		// The hover window with its sushi panels, and the crosshair.
 		var hover = new GameObject("HoverWindow", typeof(RectTransform));
 		hover.SetActive(false);
 		hover.transform.SetParent(CS.GUI.GUIKitchen.Me.transform);
 		CS.GUI.GUIKitchen.Me.hoverWindow = hover.AddComponent<CS.GUI.GUIHoverWindow>();
+		foreach (FieldInfo panel in typeof(CS.GUI.GUIHoverWindow).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(x => x.FieldType.Namespace == "Sushi.GUI.Hovers"))
+		{
+			Component widget = CareerScene.Widget(panel.FieldType, panel.Name, hover.transform);
+			widget.gameObject.SetActive(false);
+			// The rows that a panel fills are set up as it shows them.
+			foreach (Sushi.GUI.Hovers.GUISushiHoverListElementBase row in widget.GetComponentsInChildren<Sushi.GUI.Hovers.GUISushiHoverListElementBase>(true))
+			{
+				row.gameObject.SetActive(false);
+			}
+			panel.SetValue(CS.GUI.GUIKitchen.Me.hoverWindow, widget);
+		}
+		foreach (Sushi.GUI.Hovers.GUISushiMakiStationHoverRiceAndNoriSection section in hover.GetComponentsInChildren<Sushi.GUI.Hovers.GUISushiMakiStationHoverRiceAndNoriSection>(true))
+		{
+			SushiKitchen.Set(section, "defaultRiceIdForIcon", Game.Configurations.Sushi.Rice.SeasonedCookedRinsedRiceId);
+		}
 		SushiKitchen.Set(CS.GUI.GUIKitchen.Me.hoverWindow, "canvasGroup", hover.AddComponent<CanvasGroup>());
 		SushiKitchen.Set(CS.GUI.GUIKitchen.Me.hoverWindow, "canvasRect", hover.GetComponent<RectTransform>());
 		hover.SetActive(true);
@@ -124,19 +140,19 @@ public class SushiRiceAndMatTests : IDisposable
 	}
 
 	// What is moved takes no click for a moment.
-	private static void Wait(float seconds)
+	internal static void Wait(float seconds)
 	{
 		float start = Time.time;
 		Assert.True(EngineLoop.StepUntil(() => Time.time > start + seconds, 600));
 	}
 
-	private static void Hold(IMovable movable)
+	internal static void Hold(IMovable movable)
 	{
 		Assert.True(ActionsManager.Me.Pick(movable));
 		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == movable && !ActionsManager.Me.SomethingIsMoving, 300));
 	}
 
-	private static void Click(Clickable clickable)
+	internal static void Click(Clickable clickable)
 	{
 		// What the raycast from the player's eyes hits.
 		var kitchenInput = (KitchenInputService)Game.KitchenServices.KitchenInput;
@@ -289,7 +305,7 @@ public class SushiRiceAndMatTests : IDisposable
 	}
 
 	// An entry of a private serialized list, as the scene holds it.
-	private static object Entry(Type owner, string typeName, params (string name, object value)[] fields)
+	internal static object Entry(Type owner, string typeName, params (string name, object value)[] fields)
 	{
 		object entry = Activator.CreateInstance(owner.GetNestedType(typeName, BindingFlags.NonPublic | BindingFlags.Public), true);
 		foreach ((string name, object value) in fields)
@@ -300,7 +316,7 @@ public class SushiRiceAndMatTests : IDisposable
 		return entry;
 	}
 
-	private static IList Entries(Type owner, string typeName, params object[] entries)
+	internal static IList Entries(Type owner, string typeName, params object[] entries)
 	{
 		var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(owner.GetNestedType(typeName, BindingFlags.NonPublic | BindingFlags.Public)));
 		foreach (object entry in entries)
@@ -319,7 +335,7 @@ public class SushiRiceAndMatTests : IDisposable
 
 	// The rolling mat of the kitchen: the nori's place with its rice surface and one row for fillings, the
 	// rice spreading tool, the roll's animator and the spot where the rolled maki lies.
-	private static RollingMat Mat(Vector3 position)
+	internal static RollingMat Mat(Vector3 position)
 	{
 		GameObject mat = Inactive("RollingMat", position);
 		mat.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.02f, 0.4f);
@@ -400,7 +416,8 @@ public class SushiRiceAndMatTests : IDisposable
 			Entry(system, "InteractionData", ("interaction", Interaction<PlaceRiceBlobOnNoriInteraction>(mat, rollingMat)), ("inputHint", "DLC_Sushi_makiPlaceRiceBlob"), ("inputAction", 1)),
 			Entry(system, "InteractionData", ("interaction", spread), ("inputHint", "DLC_Sushi_spreadRice"), ("inputAction", 1)),
 			Entry(system, "InteractionData", ("interaction", placeProduct), ("inputHint", "sushi_add_ingredient"), ("inputAction", 1)),
-			Entry(system, "InteractionData", ("interaction", Interaction<RollMakiInteraction>(mat, rollingMat)), ("inputHint", "DLC_Sushi_rollMaki"), ("inputAction", 3))));
+			Entry(system, "InteractionData", ("interaction", Interaction<RollMakiInteraction>(mat, rollingMat)), ("inputHint", "DLC_Sushi_rollMaki"), ("inputAction", 3)),
+			Entry(system, "InteractionData", ("interaction", Interaction<ExitRollingMatDecorationInteraction>(mat, rollingMat)), ("inputHint", "pizza_exit_decorate"), ("inputAction", 2))));
 		RollingMatRunningLogic runningLogic = mat.AddComponent<RollingMatRunningLogic>();
 		SushiKitchen.Set(runningLogic, "interactionsSystem", interactions);
 
@@ -418,7 +435,7 @@ public class SushiRiceAndMatTests : IDisposable
 	}
 
 	// What the player's input gives in one frame.
-	private static void Press(KeyCode key, Action duringPress = null)
+	internal static void Press(KeyCode key, Action duringPress = null)
 	{
 		Hold(key, true);
 		EngineLoop.Step();
@@ -427,7 +444,7 @@ public class SushiRiceAndMatTests : IDisposable
 		EngineLoop.Step();
 	}
 
-	private static void Hold(KeyCode key, bool down)
+	internal static void Hold(KeyCode key, bool down)
 	{
 		if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse6)
 		{
@@ -440,7 +457,7 @@ public class SushiRiceAndMatTests : IDisposable
 	}
 
 	// What the mat does in the frame of the click with what the cursor points at.
-	private static void PointAndClick(StandInteractionsSystem interactions, Clickable pointedAt)
+	internal static void PointAndClick(StandInteractionsSystem interactions, Clickable pointedAt)
 	{
 		Press(KeyCode.Mouse0, () => interactions.TryExecute(pointedAt));
 	}
