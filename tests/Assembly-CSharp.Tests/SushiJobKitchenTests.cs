@@ -101,7 +101,12 @@ internal static class SushiKitchen
 		new GameObject("PhotoModeEffects").AddComponent<PhotoModeEffects>();
 		new GameObject("AchievementsManager").AddComponent<AchievementsManager>();
 		new GameObject("EventsManager").AddComponent<EventsManager>();
-		new GameObject("SkillSystem").AddComponent<SushiSkillSystem>();
+		// The skills, with the player's perk of quick steps.
+		GameObject skills = Inactive("SkillSystem");
+		var skillSystem = skills.AddComponent<SushiSkillSystem>();
+		skills.AddComponent<QuickSteps>();
+		Set(skillSystem, "perks", new List<BasicPerk>(skills.GetComponents<BasicPerk>()));
+		skills.SetActive(true);
 		GameObject mat = Inactive("RollingMat");
 		var rollingMat = mat.AddComponent<RollingMat>();
 		rollingMat.enabled = false;
@@ -122,8 +127,15 @@ internal static class SushiKitchen
 		Set(playerStand, "spawnPoints", new List<SpawnPoint> { hand });
 		playerStand.m_MouseLook = new MouseLook();
 		playerStand.playerDefaultPosition = new GameObject("Player Start").transform;
-		Set(playerStand, "cameraPoint", new GameObject("Eyes").transform);
+		// The camera looks from the player's eyes, so that the player's look turns it.
+		Transform eyes = new GameObject("Eyes").transform;
+		eyes.SetParent(player.transform);
+		eyes.localPosition = new Vector3(0f, 1.6f, 0f);
+		setter.mainCam.transform.SetParent(eyes, false);
+		Set(playerStand, "cameraPoint", eyes);
 		player.SetActive(true);
+		// The player walks and looks once the kitchen is loaded.
+		setter.activeAfterLoad.Add(playerStand);
 		foreach (int id in new[] { 3000, 3010, 6002 })
 		{
 			// The shelves hold the rice, the fish and the nori that the kitchen sells.

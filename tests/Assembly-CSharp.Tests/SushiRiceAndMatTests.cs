@@ -98,9 +98,9 @@ public class SushiRiceAndMatTests : IDisposable
 		hover.SetActive(false);
 		hover.transform.SetParent(CS.GUI.GUIKitchen.Me.transform);
 		CS.GUI.GUIKitchen.Me.hoverWindow = hover.AddComponent<CS.GUI.GUIHoverWindow>();
-		foreach (FieldInfo panel in typeof(CS.GUI.GUIHoverWindow).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(x => x.FieldType.Namespace == "Sushi.GUI.Hovers"))
+		foreach (FieldInfo panel in typeof(CS.GUI.GUIHoverWindow).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(x => x.FieldType.Namespace == "Sushi.GUI.Hovers" || x.Name == "toolWindow"))
 		{
-			Component widget = CareerScene.Widget(panel.FieldType, panel.Name, hover.transform);
+			Component widget = CareerScene.Widget(panel.FieldType.IsAbstract ? typeof(CS.GUI.GUIHoverTool) : panel.FieldType, panel.Name, hover.transform);
 			widget.gameObject.SetActive(false);
 			// The rows that a panel fills are set up as it shows them.
 			foreach (Sushi.GUI.Hovers.GUISushiHoverListElementBase row in widget.GetComponentsInChildren<Sushi.GUI.Hovers.GUISushiHoverListElementBase>(true))
@@ -389,7 +389,7 @@ public class SushiRiceAndMatTests : IDisposable
 		SushiKitchen.Set(content, "productSlots", new List<RollingMatProductSlot> { slot });
 
 		NoriRiceSpreadingTool tool = Child<NoriRiceSpreadingTool>(mat, "SpreadingTool", new Vector3(0.25f, 0.05f, 0f));
-		tool.gameObject.AddComponent<BoxCollider>();
+		tool.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.05f, 0.05f, 0.2f);
 		NoriRiceSurfaceStampTool stamp = Child<NoriRiceSurfaceStampTool>(tool.gameObject, "Stamp", Vector3.zero);
 		foreach (string material in new[] { "copyStampMaterial", "cutStampMaterial", "pasteStampMaterial" })
 		{

@@ -1,0 +1,421 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using BC.GamingPlatforms;
+using LanleTix;
+using Sushi;
+using UnityEngine;
+using UnityEngine.Events;
+using Xunit;
+using M = SushiRiceAndMatTests;
+
+/// <summary>
+/// The sushi kitchen's stations played through the player's input on the shipped data: the cutting machine, the
+/// nigiri, the customers at the counter, soy sauce, clearing the mat, tempura, tamagoyaki, the wasabi grater and the
+/// paper towel of the oil drain tray.
+/// </summary>
+[Collection("Engine")]
+public class SushiJob4Tests : IDisposable
+{
+	public void Dispose()
+	{
+		UnityEngine.Input.ResetAll();
+		GamingPlatformManager.Reset();
+	}
+
+	private static void Clickable(GameObject root)
+	{
+		foreach (Transform part in root.GetComponentsInChildren<Transform>(true))
+		{
+			part.gameObject.layer = 9;
+		}
+	}
+
+	// A place on the kitchen's counter to put things down on.
+	private static SpawnPoint Spot(Vector3 position)
+	{
+		var spot = new GameObject("Spot").AddComponent<SpawnPoint>();
+		spot.transform.position = position;
+		spot.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.02f, 0.3f);
+		spot.gameObject.layer = 9;
+		return spot;
+	}
+
+	// A product of the shop's on the kitchen's shelf, as the pantry holds it.
+	private static Clickable Shelf(int id, Vector3 position)
+	{
+		GameObject product = UnityEngine.Object.Instantiate(Game.AssetBundles.LoadAsset<GameObject>(AssetBundleType.PRODUCTS, id.ToString()));
+		product.transform.position = position;
+		product.SetActive(false);
+		product.AddComponent<ProductGroupSetter>().groupToSet = ProductsManager.Me.GetProductGroup(id);
+		product.SetActive(true);
+		return product.GetComponent<Clickable>();
+	}
+
+	// A bowl of the kitchen's (M.Bowl), on the clickable layer, its parts known to it as the scene bakes them.
+	private static T Bowl<T>(string name, Vector3 position, ContextObjectsTypes type, bool fluids = false) where T : Container
+	{
+		GameObject bowlObject = M.Inactive(name, position);
+		T bowl = M.Bowl<T>(bowlObject, type);
+		if (fluids)
+		{
+			M.Surface(bowl);
+		}
+		Clickable(bowlObject);
+		return bowl;
+	}
+
+	private static T Ready<T>(T bowl) where T : Container
+	{
+		bowl.gameObject.SetActive(true);
+		MovableBackup.AddBackup(bowl.gameObject);
+		return bowl;
+	}
+
+	// What a movable of the kitchen foresees its way into the hand with.
+	private static void Predicting(GameObject movable, Vector3 size)
+	{
+		GameObject prediction = M.Child<Transform>(movable, "CollisionPrediction", Vector3.zero).gameObject;
+		prediction.layer = 10;
+		Rigidbody body = prediction.AddComponent<Rigidbody>();
+		body.isKinematic = true;
+		body.useGravity = false;
+		BoxCollider box = prediction.AddComponent<BoxCollider>();
+		box.size = size;
+		box.isTrigger = true;
+		prediction.AddComponent<CollisionPredictionController>();
+	}
+
+	private static ContextObjects CustomContext(string name)
+	{
+		var data = (ContextRelationsData)typeof(ContextStrategyController).GetField("_relationsData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ContextStrategyController.Me);
+		return data.CustomContextObjects.Single(x => x.name == name);
+	}
+
+	private static void Take(Component movable)
+	{
+		PlayerInput.ClickOn(movable);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == movable.GetComponent<IMovable>() && !ActionsManager.Me.SomethingIsMoving, 600));
+		M.Wait(0.3f);
+	}
+
+	// The player clicks a product on the shelf and a piece of it comes to the hand.
+	private static ProductPart TakeFrom(Clickable shelf, int id)
+	{
+		PlayerInput.ClickOn(shelf);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable is ProductPart part && part.ID == id && !part.IsMoving, 600));
+		M.Wait(0.3f);
+		return (ProductPart)Player.Me.ActiveMovable;
+	}
+
+	private static void PutDown(SpawnPoint spot)
+	{
+		PlayerInput.ClickOn(spot);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 600));
+		M.Wait(0.3f);
+	}
+
+	// The player takes the shelf's bottle, clicks the container with it and holds the click while it pours, until the
+	// container holds the quantity; then the bottle is put back.
+	private static void Pour(int bottleId, Container into, float quantity, SpawnPoint shelf)
+	{
+		// The shelf's bottle stands in its holder once the bundles are loaded.
+		var bottle = UnityEngine.Object.FindObjectsOfType<InfiniteFluidProduct>().Single(b => b.ID == bottleId);
+		Take(bottle);
+		PlayerInput.ClickOn(into);
+		Assert.True(ContextStrategyController.Me.IsCurrentContextMode);
+		Assert.True(PlayerInput.Hold(0, () => into.FluidsQuantity >= quantity, 3000));
+		M.Wait(1f);
+		PlayerInput.Click(1);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 600));
+		PutDown(shelf);
+	}
+
+	// The kitchen's cutting machine: the product slot under its lid, the container slot, the start and empty buttons.
+	private static SushiCuttingMachine CuttingMachine(Vector3 position)
+	{
+		GameObject machineObject = M.Inactive("CuttingMachine", position);
+		machineObject.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.3f, 0.3f);
+		SushiCuttingMachine machine = machineObject.AddComponent<SushiCuttingMachine>();
+		SushiCuttingMachineProductSpawnPoint productSlot = M.Child<SushiCuttingMachineProductSpawnPoint>(machineObject, "ProductSlot", new Vector3(0f, 0.2f, 0f));
+		CutterMachineAnimationController lid = M.Child<CutterMachineAnimationController>(machineObject, "Lid", new Vector3(0f, 0.3f, 0f));
+		SushiKitchen.Set(lid, "cutterMachineCapAnimator", lid.gameObject.AddComponent<Animator>());
+		SushiKitchen.Set(productSlot, "cutterMachine", machine);
+		SushiKitchen.Set(productSlot, "cutterMachineAnimationController", lid);
+		SpawnPoint containerSlot = M.Child<SpawnPoint>(machineObject, "ContainerSlot", new Vector3(0.4f, -0.1f, 0f));
+		containerSlot.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.02f, 0.3f);
+		PushButton start = M.Child<PushButton>(machineObject, "StartButton", new Vector3(-0.25f, 0.1f, -0.1f));
+		start.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.06f, 0.06f, 0.06f);
+		start.OnClick = new UnityEvent();
+		start.OnClick.AddListener(machine.Cut);
+		PushButton empty = M.Child<PushButton>(machineObject, "EmptyButton", new Vector3(-0.25f, -0.05f, -0.1f));
+		empty.OnClick = new UnityEvent();
+		empty.OnClick.AddListener(machine.EmptyContent);
+		SushiCuttingMachineVisuals visuals = machineObject.AddComponent<SushiCuttingMachineVisuals>();
+		SushiKitchen.Set(visuals, "owner", machine);
+		SushiKitchen.Set(visuals, "timeText", M.Child<UnityEngine.UI.Text>(machineObject, "Time", Vector3.zero));
+		MeshRenderer light = start.gameObject.AddComponent<MeshRenderer>();
+		light.sharedMaterial = new Material((Shader)null);
+		SushiKitchen.Set(visuals, "buttonRenderer", light);
+		SushiKitchen.Set(machine, "cutterMachineProductSpawnPoint", productSlot);
+		SushiKitchen.Set(machine, "containerSpawnPoint", containerSlot);
+		SushiKitchen.Set(machine, "startActionButton", start);
+		SushiKitchen.Set(machine, "emptyContentButton", empty);
+		SushiKitchen.Set(machine, "visuals", visuals);
+		Clickable(machineObject);
+		machineObject.SetActive(true);
+		return machine;
+	}
+
+	[Fact]
+	public void TheCuttingMachineCutsAShelfSalmonFilletIntoTheMakiStripsOfTheShippedCellsInAPlateOnItsSlot()
+	{
+		using var errors = new LoggedErrors();
+		SushiKitchen.Start();
+		M.KitchenAids();
+		SushiCuttingMachine machine = CuttingMachine(new Vector3(0f, 0.8f, 1f));
+		CutterMachineAnimationController lid = machine.GetComponentInChildren<CutterMachineAnimationController>();
+		Container plate = Ready(Bowl<Container>("Plate", new Vector3(1.2f, 0.8f, 1f), ContextObjectsTypes.Plate));
+		Clickable fillets = Shelf(3010, new Vector3(-1.2f, 0.5f, -1f));
+
+		// A fillet goes in under the lid: the lid opens and, at its open clip's end (the animator's event), takes it.
+		TakeFrom(fillets, 3010);
+		PlayerInput.ClickOn(machine);
+		Assert.True(lid.IsOpened);
+		lid.OnLiftComplete();
+		Assert.True(EngineLoop.StepUntil(() => machine.CurrentProductID == 3010 && Player.Me.ActiveMovable == null, 600));
+		lid.OnLowerComplete();
+		M.Wait(0.3f);
+		// The plate goes on the container slot, and the start button runs the machine.
+		Take(plate);
+		PlayerInput.ClickOn(machine);
+		Assert.True(EngineLoop.StepUntil(() => machine.AttachedContainer == plate && Player.Me.ActiveMovable == null, 600));
+		M.Wait(0.3f);
+		PlayerInput.ClickOn(machine.GetComponentsInChildren<PushButton>()[0]);
+		Assert.True(machine.IsRunning);
+		Assert.True(EngineLoop.StepUntil(() => !machine.IsRunning, 2000));
+		EngineLoop.Step(10);
+
+		// A 400 g fillet makes twenty strips of the strip's 20 g.
+		Assert.Equal(20, plate.Parts.Count(p => p.ID == 3012));
+		Assert.True(machine.IsEmpty);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void AFinishedNigiriIsTakenByAClickAndPutOnAPlateWhoseContentsTakeIt()
+	{
+		using var errors = new LoggedErrors();
+		SushiKitchen.Start();
+		M.KitchenAids();
+		Container plate = Ready(Bowl<Container>("Plate", new Vector3(1f, 0.8f, 1f), ContextObjectsTypes.Plate));
+		// The nigiri as the stand makes it from a blob of seasoned rice (NigiriCreateState).
+		ProductGroup rice = ProductsManager.Me.GetProductGroup(Game.Configurations.Sushi.Rice.SeasonedCookedRinsedRiceId);
+		ProductPartStats cookedRice = rice.stats.CloneToPartStats(rice.id, rice.type, 20f);
+		cookedRice.thermalGoodness.CreateArea(true);
+		Nigiri nigiri = SushiHelpers.SpawnNigiri(new Vector3(0f, 0.8f, 1f), cookedRice);
+		EngineLoop.Step(5);
+
+		Take(nigiri);
+		PlayerInput.ClickOn(plate);
+
+		Assert.True(EngineLoop.StepUntil(() => plate.Parts.Contains(nigiri) && !nigiri.IsMoving, 600));
+		Assert.Equal(8, nigiri.gameObject.layer);
+		Assert.IsType<Sushi.DishEvaluation.DishNigiri>(Sushi.DishEvaluation.DishEvaluationMethods.GetDishData(plate).DishElements.Single());
+		Assert.Empty(errors.All);
+	}
+
+	private static List<SpecialCustomerBehaviourData> SpecialCustomers()
+	{
+		SushiCustomersController controller = TemporalSingleton<SushiNPCManager>.Me.CustomersControllers[1];
+		var customers = (System.Collections.IDictionary)controller.GetType().BaseType
+			.GetField("spawnedCustomersData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(controller);
+		return customers.Values.Cast<object>().Select(record => (SpecialCustomerBehaviourData)record.GetType().GetField("data").GetValue(record)).ToList();
+	}
+
+	[Fact]
+	public void AtTheCounterAClickOnASeatedCustomerAcceptsTheOrderAndTheDeclineKeySendsTheOtherAway()
+	{
+		using var errors = new LoggedErrors();
+		SushiGameService sushi = SushiKitchen.Start();
+		M.KitchenAids();
+		SushiKitchen.SkipPhase();
+		Assert.True(EngineLoop.StepUntil(() => SpecialCustomers().Count == 2 && SpecialCustomers().All(x => x.currentState == SpecialCustomerBehaviourData.State.WaitingForOrderAcceptance), 8000));
+		List<SpecialCustomerBehaviourData> orders = SpecialCustomers();
+		SushiCustomer[] customers = UnityEngine.Object.FindObjectsOfType<SushiCustomer>();
+		SushiCustomer Seated(SpecialCustomerBehaviourData order) => customers.Single(c => Vector3.Distance(c.transform.position.With(y: 0f), order.targetCheckoutSlot.NavMeshAgentTarget.position.With(y: 0f)) < 0.5f);
+
+		PlayerInput.ClickOn(Seated(orders[0]).SushiCustomerClickable);
+		PlayerInput.AimAt(Seated(orders[1]).SushiCustomerClickable);
+		M.Press(KeyCode.LeftBracket);
+		EngineLoop.Step(300);
+
+		Assert.True(sushi.Orders.TryGetOrderState(orders[0].assignedOrderUniqueId, out SushiOrderState accepted));
+		Assert.Equal(SushiOrderState.Active, accepted);
+		Assert.Equal(SpecialCustomerBehaviourData.State.WaitingForOrder, orders[0].currentState);
+		Assert.True(sushi.Orders.TryGetOrderState(orders[1].assignedOrderUniqueId, out SushiOrderState declined));
+		Assert.Equal(SushiOrderState.Declined, declined);
+		// The declined customer stands up and walks off.
+		Assert.Equal(SpecialCustomerBehaviourData.State.HeadingToFinalDestination, orders[1].currentState);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void SoySauceFromTheShelfPoursIntoTheAdditionsBowlToTheBowlsMeasure()
+	{
+		using var errors = new LoggedErrors();
+		SushiKitchen.Start();
+		M.KitchenAids();
+		Container bowl = Bowl<Container>("SoyBowl", new Vector3(1f, 0.8f, 1f), ContextObjectsTypes.SushiAdditionsBowl, true);
+		SushiKitchen.Set(bowl.gameObject.AddComponent<SushiPourStrategyContainerData>(), "quantityToKeepInContainer", 20f);
+		Ready(bowl);
+		Shelf(3032, new Vector3(-1.2f, 0.5f, -1f));
+		EngineLoop.Step(3);
+		var bottle = UnityEngine.Object.FindObjectsOfType<InfiniteFluidProduct>().Single(b => b.ID == 3032);
+
+		Take(bottle);
+		PlayerInput.ClickOn(bowl);
+		Assert.True(ContextStrategyController.Me.IsCurrentContextMode);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 3000));
+		EngineLoop.Step(60);
+
+		Assert.Equal(3032, bowl.GetContainerFluidState());
+		Assert.InRange(bowl.FluidsQuantity, 20f, 25f);
+		Assert.Same(bottle, Player.Me.ActiveMovable);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void ClearingAMatWithRiceOnTheNoriHandsThePlayerTheShippedSquashedMaki()
+	{
+		using var errors = new LoggedErrors();
+		SushiKitchen.Start();
+		M.KitchenAids();
+		RollingMat mat = M.Mat(new Vector3(0f, 0.8f, 1f));
+		Clickable(mat.gameObject);
+		RollingMatContent content = mat.GetComponentInChildren<RollingMatContent>();
+		Clickable nori = Shelf(6002, new Vector3(-1.2f, 0.5f, -1f));
+		BlobProductPart rice = null;
+		BlobProductHelpers.TryCreateBlob(Game.Configurations.Sushi.Rice.SeasonedCookedRinsedRiceId, 100f, new Vector3(0.4f, 0.8f, 1f), Quaternion.identity, blob => rice = blob);
+		Assert.True(EngineLoop.StepUntil(() => rice != null, 300));
+
+		// Nori on the mat and a portion of rice on it (the mat's cursor points at the rice), then off the mat.
+		TakeFrom(nori, 6002);
+		PlayerInput.ClickOn(mat);
+		Assert.True(EngineLoop.StepUntil(() => content.HasNoriSet && Player.Me.ActiveMovable == null, 300));
+		M.Wait(0.3f);
+		PlayerInput.ClickOn(mat);
+		Assert.True(EngineLoop.StepUntil(() => mat.IsRunning, 300));
+		M.PointAndClick(mat.RunningLogic.InteractionsSystem, rice);
+		M.Press(KeyCode.F);
+		Assert.True(content.RiceHolder.HasAnyRice);
+		PlayerInput.Click(1);
+		PlayerInput.Click(1);
+		Assert.True(EngineLoop.StepUntil(() => !mat.IsRunning, 300));
+		M.Wait(1f);
+
+		PlayerInput.AimAt(mat);
+		M.Press(KeyCode.F);
+
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable is SquashedMaki squashed && !squashed.IsMoving, 300));
+		Assert.Equal(6803, ((DummyMovable)Player.Me.ActiveMovable).id);
+		Assert.False(content.HasNoriSet);
+		Assert.Empty(errors.All);
+	}
+
+	// A bowl of the kitchen's for flour or tempura batter, in which a product is rolled or dipped.
+	private static TempuraContainer TempuraBowl(Vector3 position)
+	{
+		TempuraContainer bowl = Bowl<TempuraContainer>("TempuraBowl", position, ContextObjectsTypes.TempuraContainer, true);
+		LooseObjectsHolder loose = bowl.gameObject.AddComponent<LooseObjectsHolder>();
+		SushiKitchen.Set(bowl, "rollInFlourContext", CustomContext("TempuraRollInFlour"));
+		SushiKitchen.Set(bowl, "dipInTempuraContext", CustomContext("TempuraDipInTempura"));
+		SushiRollInFlourContextAnimator roll = M.Child<SushiRollInFlourContextAnimator>(bowl.gameObject, "Roll", new Vector3(0f, 0.05f, 0f));
+		SushiKitchen.Set(roll, "looseObjectsHolder", loose);
+		SushiKitchen.Set(roll, "movableHolderTransform", roll.transform);
+		SushiKitchen.Set(roll, "movableParentTransform", M.Child<Transform>(roll.gameObject, "Holder", Vector3.zero));
+		SushiKitchen.Set(roll, "animator", roll.gameObject.AddComponent<Animator>());
+		SushiKitchen.Set(roll, "defaultStateName", "Idle");
+		SushiKitchen.Set(roll, "rollTriggerName", "roll");
+		SushiDipInTempuraContextAnimator dip = M.Child<SushiDipInTempuraContextAnimator>(bowl.gameObject, "Dip", new Vector3(0f, 0.05f, 0f));
+		SushiKitchen.Set(dip, "container", bowl);
+		SushiKitchen.Set(dip, "movableParentTransform", M.Child<Transform>(dip.gameObject, "Holder", Vector3.zero));
+		return Ready(bowl);
+	}
+
+	// The kitchen GUI's window of the input sequence minigames.
+	private static void MinigameWindow()
+	{
+		Component window = CareerScene.Widget(typeof(Sushi.GUI.GUIInputSequenceMinigame), "Minigame", CS.GUI.GUIKitchen.Me.transform);
+		foreach (Sushi.GUI.GUITimedInputTutorial timed in window.GetComponentsInChildren<Sushi.GUI.GUITimedInputTutorial>(true))
+		{
+			var ring = new Sushi.GUI.RingAnimation();
+			SushiKitchen.Set(ring, "ringImage", timed.gameObject.AddComponent<UnityEngine.UI.Image>());
+			SushiKitchen.Set(ring, "ringTransform", timed.GetComponent<RectTransform>());
+			SushiKitchen.Set(timed, "ringAnimation", ring);
+		}
+		foreach (Sushi.GUI.GUIInputSequenceMinigameElement element in window.GetComponentsInChildren<Sushi.GUI.GUIInputSequenceMinigameElement>(true))
+		{
+			element.gameObject.SetActive(false);
+		}
+		window.gameObject.SetActive(false);
+		SushiKitchen.Set(CS.GUI.GUIKitchen.Me.sushi, "inputSequenceMinigame", window);
+	}
+
+	// The shipped sequences ask for the minigame's two axes a second apart, the first a second after the product is
+	// in place: the player presses each key on its time.
+	private static void PlaySequence(KeyCode first, KeyCode second)
+	{
+		Assert.True(EngineLoop.StepUntil(() => ContextStrategyController.Me.IsCurrentContextMode, 60));
+		float start = Time.time;
+		M.Wait(1.3f - (Time.time - start));
+		M.Press(first);
+		M.Wait(2.3f - (Time.time - start));
+		M.Press(second);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 600));
+		M.Wait(0.3f);
+	}
+
+	[Fact]
+	public void AShrimpRolledInFlourAndDippedInColdBatterIsAPerfectTempuraThatScoresOnAPlate()
+	{
+		using var errors = new LoggedErrors();
+		SushiGameService sushi = SushiKitchen.Start();
+		M.KitchenAids();
+		MinigameWindow();
+		Clickable flour = Shelf(6201, new Vector3(-1.2f, 0.5f, -1f));
+		Clickable shrimps = Shelf(3040, new Vector3(-2.4f, 0.5f, -1f));
+		Shelf(6111, new Vector3(-3.6f, 0.5f, -1f));
+		TempuraContainer flourBowl = TempuraBowl(new Vector3(0f, 0.8f, 1f));
+		TempuraContainer batterBowl = TempuraBowl(new Vector3(1.2f, 0.8f, 1f));
+		Container plate = Ready(Bowl<Container>("Plate", new Vector3(2.4f, 0.8f, 1f), ContextObjectsTypes.Plate));
+		SpawnPoint shelf = Spot(new Vector3(-3.6f, 0.8f, 1f));
+		EngineLoop.Step(3);
+
+		// Flour in one bowl, cold batter poured in the other.
+		TakeFrom(flour, 6201);
+		PlayerInput.ClickOn(flourBowl);
+		Assert.True(EngineLoop.StepUntil(() => flourBowl.Parts.Any(p => p.ID == 6201), 600));
+		M.Wait(0.3f);
+		Pour(6111, batterBowl, 25f, shelf);
+		Assert.Equal(6111, batterBowl.GetContainerFluidState());
+		// The shrimp, rolled in the flour and dipped in the batter.
+		ProductPart shrimp = TakeFrom(shrimps, 3040);
+		var tempura = shrimp.GetComponent<SushiProductTempura>();
+		PlayerInput.ClickOn(flourBowl);
+		PlaySequence(KeyCode.D, KeyCode.W);
+		Assert.True(tempura.HasFlour);
+		PlayerInput.ClickOn(batterBowl);
+		PlaySequence(KeyCode.W, KeyCode.D);
+		Assert.True(tempura.HasTempura && tempura.IsPerfect);
+		PlayerInput.ClickOn(plate);
+		Assert.True(EngineLoop.StepUntil(() => plate.Parts.Contains(shrimp), 600));
+
+		// A regular customer who likes shrimp takes it from the counter: a tempura scored as its recipe asks.
+		Assert.True(sushi.DishServe.TryServeRegularDish(3040, plate, out RegularDishServeResult served));
+		Assert.Equal(80f, served.DishEvaluationData.Score, 3);
+		Assert.True(served.MoneyReward > 0);
+		Assert.Empty(errors.All);
+	}
+}
