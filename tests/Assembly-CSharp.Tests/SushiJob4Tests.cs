@@ -418,4 +418,256 @@ public class SushiJob4Tests : IDisposable
 		Assert.True(served.MoneyReward > 0);
 		Assert.Empty(errors.All);
 	}
+
+	// The kitchen's tamagoyaki pan on a lit burner: its own heat trigger, the oil's (which heats while the pan holds
+	// oil), the omelette's frying with its visuals, and where the rolled omelette lands.
+	private static TamagoyakiPan Pan(Vector3 position)
+	{
+		// The burner turned up high.
+		CareerStoveAndFireTests.Flame(position, 0.05f).constHeat = 300f;
+		TamagoyakiPan pan = Bowl<TamagoyakiPan>("TamagoyakiPan", position + new Vector3(0f, 0.06f, 0f), ContextObjectsTypes.TamagoyakiPan, true);
+		GameObject panObject = pan.gameObject;
+		panObject.AddComponent<MovablePhysics>();
+		WaterHeatTrigger oilHeat = M.Child<WaterHeatTrigger>(panObject, "OilHeatTrigger", new Vector3(0f, 0.025f, 0f));
+		oilHeat.waterSurface = pan.water;
+		foreach (ContainerHeatTrigger heat in new[] { M.Child<ContainerHeatTrigger>(panObject, "HeatTrigger", new Vector3(0f, 0.025f, 0f)), oilHeat })
+		{
+			BoxCollider box = heat.gameObject.AddComponent<BoxCollider>();
+			box.isTrigger = true;
+			box.size = new Vector3(0.28f, 0.1f, 0.28f);
+			SushiKitchen.Set(heat, "thermalGoodnesType", GoodnesType.ThermalFrying);
+			SushiKitchen.Set(heat, "containerAttached", pan);
+		}
+		TamagoyakiFryingLogic logic = M.Child<TamagoyakiFryingLogic>(panObject, "Frying", Vector3.zero);
+		TamagoyakiFryingVisuals visuals = M.Child<TamagoyakiFryingVisuals>(logic.gameObject, "Visuals", Vector3.zero);
+		SushiKitchen.Set(visuals, "rollAnimator", visuals.gameObject.AddComponent<Animator>());
+		SushiKitchen.Set(visuals, "rollAnimationStates", new List<string> { "Roll1", "Roll2", "Roll3" });
+		SushiKitchen.Set(visuals, "liquidAnimator", M.Child<Animator>(visuals.gameObject, "Liquid", Vector3.zero));
+		SushiKitchen.Set(visuals, "liquidAnimationStates", new List<string> { "Liquid1", "Liquid2", "Liquid3" });
+		SushiKitchen.Set(visuals, "defaultLiquidAnimationState", "Liquid");
+		foreach (string mesh in new[] { "liquidSkinnedMeshRenderer", "rollSkinnedMeshRenderer" })
+		{
+			SkinnedMeshRenderer renderer = M.Child<SkinnedMeshRenderer>(visuals.gameObject, mesh, Vector3.zero);
+			renderer.sharedMesh = new Mesh();
+			SushiKitchen.Set(visuals, mesh, renderer);
+		}
+		SushiKitchen.Set(logic, "visuals", visuals);
+		SushiKitchen.Set(pan, "fryingLogic", logic);
+		SushiKitchen.Set(pan, "omeletteSpawnPoint", M.Child<SpawnPoint>(panObject, "Omelette", new Vector3(0f, 0.03f, 0f)));
+		SushiKitchen.Set(pan, "addOilCustomContext", CustomContext("TamagoyakiAddOil"));
+		Clickable(panObject);
+		return Ready(pan);
+	}
+
+	// The kitchen's spatula, whose roll of the omelette plays at once.
+	private static SpatulaController Spatula(Vector3 position)
+	{
+		GameObject spatulaObject = M.Inactive("Spatula", position);
+		spatulaObject.AddComponent<BoxCollider>().size = new Vector3(0.08f, 0.02f, 0.25f);
+		spatulaObject.AddComponent<Rigidbody>();
+		spatulaObject.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.Spatula;
+		SpatulaController spatula = spatulaObject.AddComponent<SpatulaController>();
+		spatula.TTrigger = M.Child<ToolTrigger>(spatulaObject, "Blade", Vector3.zero);
+		BoxCollider blade = spatula.TTrigger.gameObject.AddComponent<BoxCollider>();
+		blade.isTrigger = true;
+		blade.size = new Vector3(0.08f, 0.02f, 0.08f);
+		GameObject colliders = M.Child<BoxCollider>(spatulaObject, "Colliders", Vector3.zero).gameObject;
+		colliders.AddComponent<MovableBackup>();
+		SushiKitchen.Set(spatula, "_collidersToClone", colliders);
+		SushiSpatulaAnimator animator = spatulaObject.AddComponent<SushiSpatulaAnimator>();
+		SushiKitchen.Set(animator, "animator", spatulaObject.AddComponent<Animator>());
+		SushiKitchen.Set(animator, "rollOmeletteTriggerNames", new List<string> { "roll" });
+		SushiKitchen.Set(animator, "rollOmeletteFinishedStateName", "");
+		Clickable(spatulaObject);
+		Predicting(spatulaObject, new Vector3(0.08f, 0.02f, 0.25f));
+		spatulaObject.SetActive(true);
+		return spatula;
+	}
+
+	[Fact]
+	public void TamagoyakiMixFromALadleFriesInTheOiledPanAndThreeRollsOfTheSpatulaMakeATamagoyakiThatScores()
+	{
+		using var errors = new LoggedErrors();
+		SushiGameService sushi = SushiKitchen.Start();
+		M.KitchenAids();
+		Shelf(3033, new Vector3(-1.2f, 0.5f, -1f));
+		Shelf(6116, new Vector3(-2.4f, 0.5f, -1f));
+		TamagoyakiPan pan = Pan(new Vector3(0f, 0.8f, 1f));
+		Container ladle = Bowl<Container>("Ladle", new Vector3(1.2f, 0.8f, 1f), ContextObjectsTypes.LadleContainer, true);
+		Predicting(ladle.gameObject, new Vector3(0.3f, 0.05f, 0.3f));
+		Ready(ladle);
+		SpatulaController spatula = Spatula(new Vector3(2.4f, 0.8f, 1f));
+		Container plate = Ready(Bowl<Container>("Plate", new Vector3(3.6f, 0.8f, 1f), ContextObjectsTypes.Plate));
+		SpawnPoint shelf = Spot(new Vector3(-3.6f, 0.8f, 1f));
+		SpawnPoint ladleRest = Spot(new Vector3(1.2f, 0.8f, 2.2f));
+		SpawnPoint spatulaRest = Spot(new Vector3(2.4f, 0.8f, 2.2f));
+		EngineLoop.Step(3);
+
+		// Oil in the pan (the allowed liquid, 25 ml, within the proper range), the mix in the ladle.
+		Pour(3033, pan, 25f, shelf);
+		Pour(6116, ladle, 100f, Spot(new Vector3(-3.6f, 0.8f, 2.2f)));
+		for (int roll = 1; roll <= 3; roll++)
+		{
+			// A pour of mix from the ladle, which fries until it can be rolled, and a roll of the spatula.
+			Take(ladle);
+			PlayerInput.ClickOn(pan);
+			Assert.True(EngineLoop.StepUntil(() => pan.FryingLogic.HasLiquid, 60));
+			PutDown(ladleRest);
+			Assert.True(EngineLoop.StepUntil(() => pan.CanRoll(), 20000));
+			Take(spatula);
+			PlayerInput.ClickOn(pan);
+			Assert.True(EngineLoop.StepUntil(() => pan.FryingLogic.CurrentRollIndex == roll % 3 && !ContextStrategyController.Me.IsCurrentContextMode, 600));
+			PutDown(spatulaRest);
+		}
+		Assert.Equal(10f, ladle.FluidsQuantity, 3);
+		Assert.True(EngineLoop.StepUntil(() => UnityEngine.Object.FindObjectsOfType<ProductPart>().Any(p => p.ID == 6033), 120));
+		ProductPart tamagoyaki = UnityEngine.Object.FindObjectsOfType<ProductPart>().Single(p => p.ID == 6033);
+		Assert.Equal(90f, tamagoyaki.Quantity, 3);
+		Assert.False(pan.FryingLogic.IsActive);
+
+		// Too hot for the hand: the player takes it from the pan with the plate.
+		Take(plate);
+		PlayerInput.ClickOn(tamagoyaki);
+		Assert.True(EngineLoop.StepUntil(() => plate.Parts.Contains(tamagoyaki), 600));
+		// A regular customer takes it from the counter: a dish without a recipe, scored on its base.
+		Assert.True(sushi.DishServe.TryServeRegularDish(3010, plate, out RegularDishServeResult served));
+		Assert.Equal(80f, served.DishEvaluationData.Score, 3);
+		Assert.Empty(errors.All);
+	}
+
+	// The kitchen's wasabi grater: the grating area, its handle and brush, and where the root lies while grated; and
+	// the grating window of the kitchen's GUI.
+	private static WasabiGrater Grater(Vector3 position)
+	{
+		GameObject graterObject = M.Inactive("WasabiGrater", position);
+		graterObject.AddComponent<BoxCollider>().size = new Vector3(0.12f, 0.03f, 0.2f);
+		graterObject.AddComponent<Rigidbody>().isKinematic = true;
+		graterObject.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.WasabiGrater;
+		WasabiGrater grater = graterObject.AddComponent<WasabiGrater>();
+		WasabiGraterVisuals visuals = M.Child<WasabiGraterVisuals>(graterObject, "Visuals", Vector3.zero);
+		SushiKitchen.Set(visuals, "maskRenderTextureSize", 16);
+		SushiKitchen.Set(visuals, "paintedMeshObject", M.Child<MeshRenderer>(visuals.gameObject, "Painted", Vector3.zero).gameObject);
+		SushiKitchen.Set(visuals, "resultMeshObject", M.Child<MeshRenderer>(visuals.gameObject, "Result", Vector3.zero).gameObject);
+		PaintData paint = M.Child<PaintData>(visuals.gameObject, "Surface", Vector3.zero);
+		paint.gameObject.AddComponent<MeshCollider>();
+		paint.gameObject.AddComponent<MeshRenderer>();
+		SushiKitchen.Set(visuals, "paintData", paint);
+		WasabiGraterContextController controller = M.Child<WasabiGraterContextController>(graterObject, "Context", Vector3.zero);
+		WasabiGraterBrush brush = M.Child<WasabiGraterBrush>(controller.gameObject, "Brush", Vector3.zero);
+		SushiKitchen.Set(brush, "brushMeshObject", M.Child<Transform>(brush.gameObject, "BrushMesh", Vector3.zero).gameObject);
+		SushiKitchen.Set(brush, "brushData", ScriptableObject.CreateInstance<BrushData>());
+		SushiKitchen.Set(brush, "distanceBetweenPaints", 0.01f);
+		SushiKitchen.Set(brush, "visuals", visuals);
+		WasabiGraterHandle handle = M.Child<WasabiGraterHandle>(controller.gameObject, "Handle", Vector3.zero);
+		WasabiGraterProductVisuals root = M.Child<WasabiGraterProductVisuals>(handle.gameObject, "Root", Vector3.zero);
+		MeshRenderer rootMesh = M.Child<MeshRenderer>(root.gameObject, "Mesh", Vector3.zero);
+		SushiKitchen.Set(root, "visualsRoot", rootMesh.gameObject);
+		SushiKitchen.Set(root, "offsetToApplyRenderer", rootMesh);
+		SushiKitchen.Set(root, "offsetToApplyTextureName", "_MainTex");
+		SushiKitchen.Set(root, "animator", root.gameObject.AddComponent<Animator>());
+		SushiKitchen.Set(root, "gratingProgressPropertyName", "progress");
+		SushiKitchen.Set(handle, "productVisuals", root);
+		SushiKitchen.Set(handle, "localEndPosition", new Vector3(0f, -0.03f, 0f));
+		SushiKitchen.Set(controller, "brush", brush);
+		SushiKitchen.Set(controller, "visuals", visuals);
+		SushiKitchen.Set(controller, "graterHandle", handle);
+		SushiKitchen.Set(controller, "productMoveSpawnPoint", M.Child<SpawnPoint>(controller.gameObject, "RootPlace", new Vector3(0f, 0.05f, 0f)));
+		SushiKitchen.Set(controller, "gratingAreaRect", new Rect(-0.04f, -0.08f, 0.08f, 0.16f));
+		SushiKitchen.Set(controller, "progressMultiplier", 2f);
+		SushiKitchen.Set(grater, "contextController", controller);
+		SushiKitchen.Set(grater, "visuals", visuals);
+		foreach (MeshRenderer mesh in graterObject.GetComponentsInChildren<MeshRenderer>(true))
+		{
+			mesh.sharedMaterial = new Material((Shader)null);
+		}
+		graterObject.layer = 9;
+		graterObject.SetActive(true);
+		Component window = CareerScene.Widget(typeof(Sushi.GUI.GUISushiGrating), "Grating", CS.GUI.GUIKitchen.Me.transform);
+		window.gameObject.SetActive(false);
+		SushiKitchen.Set(CS.GUI.GUIKitchen.Me.sushi, "sushiGrating", window);
+		return grater;
+	}
+
+	[Fact]
+	public void AWasabiRootGratedOnTheGraterByMovingItsHandleIsCollectedOntoAPlateAsTheWasabiAddon()
+	{
+		using var errors = new LoggedErrors();
+		SushiKitchen.Start();
+		M.KitchenAids();
+		Clickable roots = Shelf(6026, new Vector3(-1.2f, 0.5f, -1f));
+		WasabiGrater grater = Grater(new Vector3(0f, 0.8f, 1f));
+		Container plate = Ready(Bowl<Container>("Plate", new Vector3(1.2f, 0.8f, 1f), ContextObjectsTypes.Plate));
+
+		// The root is put on the grater, and the player moves the handle up and down (W and S) until it is grated.
+		ProductPart root = TakeFrom(roots, 6026);
+		PlayerInput.ClickOn(grater);
+		Assert.True(EngineLoop.StepUntil(() => ContextStrategyController.Me.IsCurrentContextMode, 60));
+		EngineLoop.Step(60);
+		for (int stroke = 0; stroke < 20 && !grater.ContainsGratedWasabi; stroke++)
+		{
+			KeyCode key = stroke % 2 == 0 ? KeyCode.W : KeyCode.S;
+			UnityEngine.Input.SetKey(key, true);
+			EngineLoop.Step(10);
+			UnityEngine.Input.SetKey(key, false);
+		}
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 600));
+		Assert.True(grater.ContainsGratedWasabi);
+		Assert.True(root == null);
+		M.Wait(0.5f);
+		// Holding the plate, the player collects the grated wasabi onto it.
+		Take(plate);
+		PlayerInput.ClickOn(grater);
+		Assert.True(EngineLoop.StepUntil(() => plate.Parts.Any(p => p.ID == 6039), 600));
+
+		Assert.Equal(10f, plate.Parts.Single(p => p.ID == 6039).Quantity, 3);
+		Assert.False(grater.ContainsGratedWasabi);
+		Assert.Equal(SushiAddonType.Wasabi, Game.Configurations.Sushi.Recipes.GetAddonType(6039));
+		Assert.IsType<Sushi.DishEvaluation.DishAddon>(Sushi.DishEvaluation.DishEvaluationMethods.GetDishData(plate).DishElements.Single());
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void APaperTowelLaidOnTheOilDrainTrayIsTakenOffByTheSpecialActionAsTheUsedTowel6801()
+	{
+		using var errors = new LoggedErrors();
+		SushiKitchen.Start();
+		M.KitchenAids();
+		// The kitchen's roll of paper towel, and the oil drain tray.
+		GameObject towelObject = M.Inactive("PaperTowel", new Vector3(-1.2f, 0.8f, 1f));
+		towelObject.AddComponent<BoxCollider>().size = new Vector3(0.1f, 0.2f, 0.1f);
+		towelObject.AddComponent<Rigidbody>();
+		towelObject.AddComponent<MovableBackup>().LayerBackup = 9;
+		MeshFilter towelMesh = towelObject.AddComponent<MeshFilter>();
+		towelObject.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.SushiPaperTowel;
+		SushiPaperTowel towel = towelObject.AddComponent<SushiPaperTowel>();
+		SushiKitchen.Set(towel, "initialSheetCount", 6);
+		SushiKitchen.Set(towel, "meshFilter", towelMesh);
+		SushiKitchen.Set(towel, "meshCollidersToUpdate", new List<MeshCollider>());
+		SushiKitchen.Set(towel, "setupRecords", M.Entries(typeof(SushiPaperTowel), "SetupRecord", M.Entry(typeof(SushiPaperTowel), "SetupRecord", ("minimumSheetCount", 0), ("mesh", new Mesh()))));
+		Clickable(towelObject);
+		Predicting(towelObject, new Vector3(0.1f, 0.2f, 0.1f));
+		towelObject.SetActive(true);
+		SushiOilDrainContainer tray = Bowl<SushiOilDrainContainer>("OilDrainTray", new Vector3(0f, 0.8f, 1f), ContextObjectsTypes.SushiOilDrainTray);
+		SushiKitchen.Set(tray, "maximumNumberOfSheets", 2);
+		SushiKitchen.Set(tray, "singleSheetUseCount", 2);
+		MeshRenderer sheet = M.Child<MeshRenderer>(tray.gameObject, "Sheet", new Vector3(0f, 0.01f, 0f));
+		sheet.gameObject.SetActive(false);
+		SushiKitchen.Set(tray, "paperTowelVisualization", sheet);
+		SushiKitchen.Set(tray, "paperTowelMaterials", new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) });
+		Ready(tray);
+		SpawnPoint towelRest = Spot(new Vector3(-1.2f, 0.8f, 2.2f));
+
+		Take(towel);
+		PlayerInput.ClickOn(tray);
+		Assert.True(EngineLoop.StepUntil(() => tray.HasPaperTowel && !ContextStrategyController.Me.IsCurrentContextMode, 600));
+		Assert.Equal(4, towel.CurrentSheetCount);
+		PutDown(towelRest);
+		PlayerInput.AimAt(tray);
+		M.Press(KeyCode.F);
+
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable is DummyMovable used && !used.IsMoving, 600));
+		Assert.Equal(6801, ((DummyMovable)Player.Me.ActiveMovable).id);
+		Assert.False(tray.HasPaperTowel);
+		Assert.Empty(errors.All);
+	}
 }

@@ -133,6 +133,7 @@ internal static class SushiKitchen
 		eyes.localPosition = new Vector3(0f, 1.6f, 0f);
 		setter.mainCam.transform.SetParent(eyes, false);
 		Set(playerStand, "cameraPoint", eyes);
+		playerStand.normalStandHeight = eyes.localPosition.y;
 		player.SetActive(true);
 		// The player walks and looks once the kitchen is loaded.
 		setter.activeAfterLoad.Add(playerStand);
