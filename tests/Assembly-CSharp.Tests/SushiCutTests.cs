@@ -105,9 +105,7 @@ public class SushiCutTests : IDisposable
 			("otherCustomIcons", new List<UnityEngine.UI.Image>()), ("otherLabels", new List<UnityEngine.UI.Text>()));
 		SushiKitchen.Set(hints, "inputTutorialPrefab", hint);
 		CS.GUI.GUIKitchen.Me.tutorial = hints;
-		CS.GUI.GUIKitchen.Me.hoverWindow = Part<CS.GUI.GUIHoverWindow>(CS.GUI.GUIKitchen.Me.transform);
-		SushiKitchen.Set(CS.GUI.GUIKitchen.Me.hoverWindow, "canvasGroup", CS.GUI.GUIKitchen.Me.hoverWindow.gameObject.AddComponent<CanvasGroup>());
-		CS.GUI.GUIKitchen.Me.hoverWindow.enabled = false;
+		SushiRiceAndMatTests.HoverWindow();
 		Activate();
 	}
 

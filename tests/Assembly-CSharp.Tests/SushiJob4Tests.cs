@@ -133,7 +133,7 @@ public class SushiJob4Tests : IDisposable
 	}
 
 	// The kitchen's cutting machine: the product slot under its lid, the container slot, the start and empty buttons.
-	private static SushiCuttingMachine CuttingMachine(Vector3 position)
+	internal static SushiCuttingMachine CuttingMachine(Vector3 position)
 	{
 		GameObject machineObject = M.Inactive("CuttingMachine", position);
 		machineObject.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.3f, 0.3f);
@@ -668,6 +668,117 @@ public class SushiJob4Tests : IDisposable
 		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable is DummyMovable used && !used.IsMoving, 600));
 		Assert.Equal(6801, ((DummyMovable)Player.Me.ActiveMovable).id);
 		Assert.False(tray.HasPaperTowel);
+		Assert.Empty(errors.All);
+	}
+
+	// The kitchen's rice cooker: its pot and visuals.
+	private static RiceCooker RiceCooker(Vector3 position)
+	{
+		GameObject cookerObject = M.Inactive("RiceCooker", position);
+		cookerObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
+		RiceCookerContainer pot = M.Bowl<RiceCookerContainer>(M.Inactive("Pot", position), ContextObjectsTypes.SushiRiceCooker);
+		pot.transform.SetParent(cookerObject.transform, true);
+		RiceCookerVisuals visuals = cookerObject.AddComponent<RiceCookerVisuals>();
+		SushiKitchen.Set(visuals, "cookedRiceVisualizationParent", cookerObject.transform);
+		RiceCooker cooker = cookerObject.AddComponent<RiceCooker>();
+		SushiKitchen.Set(cooker, "container", pot);
+		SushiKitchen.Set(cooker, "machineVisuals", visuals);
+		SushiKitchen.Set(cooker, "cookerRenderer", cookerObject.AddComponent<MeshRenderer>());
+		cooker.spawnPoints = new List<SpawnPoint>();
+		cookerObject.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.SushiRiceCooker;
+		Clickable(cookerObject);
+		cookerObject.SetActive(true);
+		pot.gameObject.SetActive(true);
+		return cooker;
+	}
+
+	// What the sushi tutorial's triggers watch beside the kitchen's mat, nigiri stand and counter: the rice cooker,
+	// the cutting machine, the door and the phone.
+	internal static void TutorialStations()
+	{
+		RiceCooker(new Vector3(-2f, 0.8f, 2f));
+		CuttingMachine(new Vector3(2f, 0.8f, 2f));
+		GameObject door = M.Inactive("Door", new Vector3(0f, 1f, -4f));
+		door.AddComponent<BoxCollider>().size = new Vector3(1f, 2f, 0.1f);
+		var doorController = door.AddComponent<CS.InteractableDoor.InteractableDoorController>();
+		SushiKitchen.Set(doorController, "doorInteractions", new List<CS.InteractableDoor.DoorInteraction>());
+		SushiKitchen.Set(doorController, "clickableColliders", new List<Collider>());
+		Clickable(door);
+		door.SetActive(true);
+		SushiKitchen.Phone();
+		// The kitchen's mat, nigiri stand and checkout places take clicks.
+		RollingMat mat = UnityEngine.Object.FindObjectOfType<RollingMat>();
+		SushiKitchen.Set(mat, "rollingMatContents", new List<RollingMatContent>());
+		mat.transform.position = new Vector3(0f, 0.8f, 2f);
+		mat.enabled = true;
+		NigiriCreationStand stand = UnityEngine.Object.FindObjectOfType<NigiriCreationStand>();
+		stand.transform.position = new Vector3(-1f, 0.8f, 3f);
+		var slots = stand.gameObject.AddComponent<Spawnpoints.SlotSpawnPointManager>();
+		BoxCollider slot = M.Child<BoxCollider>(stand.gameObject, "Slot", new Vector3(0f, 0.05f, 0f));
+		slot.size = new Vector3(0.08f, 0.02f, 0.08f);
+		SushiKitchen.Set(slots, "spawnPoints", new List<Spawnpoints.SlotSpawnPoint> { slot.gameObject.AddComponent<Spawnpoints.SlotSpawnPoint>() });
+		SushiKitchen.Set(stand, "slotSpawnPointManager", slots);
+		stand.enabled = true;
+		SushiCheckoutSpawnPoint[] checkouts = UnityEngine.Object.FindObjectsOfType<SushiCheckoutSpawnPoint>();
+		for (int i = 0; i < checkouts.Length; i++)
+		{
+			checkouts[i].transform.position = new Vector3(i - 1.5f, 0.8f, 100f);
+		}
+		foreach (Component station in new Component[] { mat, stand }.Concat(checkouts))
+		{
+			station.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.05f, 0.4f);
+			station.gameObject.layer = 9;
+		}
+	}
+
+	[Fact]
+	public void TheTutorialPlaysEachStepsVideoWithItsSubtitleOnThePhoneAsThePlayerFirstUsesEachPartOfTheKitchen()
+	{
+		using var errors = new LoggedErrors();
+		SushiGameService sushi = SushiKitchen.Start(tutorial: true);
+		M.KitchenAids();
+		Container plate = Ready(Bowl<Container>("Plate", new Vector3(1.2f, 0.8f, -1f), ContextObjectsTypes.Plate));
+		SpawnPoint counter = Spot(new Vector3(2.4f, 0.8f, -1f));
+		var checkouts = UnityEngine.Object.FindObjectsOfType<SushiCheckoutSpawnPoint>();
+		var subtitles = Baking.GUI.PhoneUI.PhoneController.Me.GetComponentInChildren<Shelter.GUI.GUISubtitles>(true);
+		// Each part of the kitchen that a step watches, with the step's tutorial; the mat and the nigiri stand are
+		// clicked with a plate in hand, so that the player does not sit down to work at them.
+		var steps = new List<(Component station, bool withPlate, int tutorial)>
+		{
+			(UnityEngine.Object.FindObjectOfType<CS.InteractableDoor.InteractableDoorController>(), false, 6),
+			(UnityEngine.Object.FindObjectOfType<RiceCooker>(), false, 1),
+			(UnityEngine.Object.FindObjectOfType<RollingMat>(), true, 2),
+			(UnityEngine.Object.FindObjectOfType<SushiCuttingMachine>(), false, 4),
+			(UnityEngine.Object.FindObjectOfType<NigiriCreationStand>(), true, 5),
+			(checkouts.First(c => c.id == SushiConsts.REGULAR_CHECKOUTS_IDS[0]), false, 3),
+			(checkouts.First(c => c.id == SushiConsts.SPECIAL_CHECKOUTS_IDS[0]), false, 7),
+		};
+		Assert.Empty(sushi.Tutorial.UnlockedTutorials);
+
+		foreach ((Component station, bool withPlate, int tutorial) in steps)
+		{
+			if (withPlate)
+			{
+				Take(plate);
+			}
+			PlayerInput.ClickOn(station);
+			// The step's video plays on the phone, with its subtitle.
+			Assert.True(sushi.Tutorial.IsUnlocked(tutorial));
+			Assert.True(EngineLoop.StepUntil(() => subtitles.GetComponentInChildren<AutoLocalizedTextMeshProUGUI>(true).text == Localization.Get("sushi_tutorial_" + tutorial + "_subtitle"), 120));
+			// The player goes back from the video and puts the phone away.
+			Assert.True(EngineLoop.StepUntil(() =>
+			{
+				PlayerInput.Click(1);
+				return !GameManager.Paused && Baking.GUI.PhoneUI.PhoneController.Me.State != Baking.GUI.PhoneUI.PhoneController.PhoneState.FullView;
+			}, 20));
+			M.Wait(0.5f);
+			if (withPlate)
+			{
+				PutDown(counter);
+			}
+		}
+
+		Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7 }, sushi.Tutorial.UnlockedTutorials.OrderBy(x => x));
 		Assert.Empty(errors.All);
 	}
 }

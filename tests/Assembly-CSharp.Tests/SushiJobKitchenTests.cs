@@ -48,7 +48,15 @@ internal static class SushiKitchen
 		Set(musicManager, "menuMusic", music.AddComponent<AudioSource>());
 		music.SetActive(true);
 		UnityEngine.Object.DontDestroyOnLoad(music);
-		SceneManager.RegisterSceneBuilder(KitchenId, scene => BuildKitchen());
+		SceneManager.RegisterSceneBuilder(KitchenId, scene =>
+		{
+			BuildKitchen();
+			if (tutorial)
+			{
+				// What the tutorial's triggers watch: the stations, the door and the phone with its tutorial app.
+				SushiJob4Tests.TutorialStations();
+			}
+		});
 
 		GameManager.Me.StartSushi(KitchenId, tutorial, false);
 		Assert.True(EngineLoop.StepUntil(() => GameManager.DuringGame && GUIKitchen.Me != null && GUIKitchen.Me.sushi.NotificationPopup.IsActive, 600));
@@ -218,7 +226,9 @@ internal static class SushiKitchen
 		Set(controller, "contentParent", Part<RectTransform>(phone.transform));
 		Set(controller, "phoneAnimator", phone.AddComponent<Animator>());
 		Set(controller, "arrowFillMask", Part<UnityEngine.UI.Image>(phone.transform));
-		var cursor = Part<WorldSpaceVirtualCursor>(phone.transform);
+		var cursorObject = new GameObject("VirtualCursor", typeof(RectTransform));
+		cursorObject.transform.SetParent(phone.transform);
+		var cursor = cursorObject.AddComponent<WorldSpaceVirtualCursor>();
 		Set(cursor, "cursorImageTransform", Part<RectTransform>(cursor.transform));
 		Set(controller, "virtualCursor", cursor);
 
@@ -253,7 +263,39 @@ internal static class SushiKitchen
 		Set(cart, "clearButton", Button(cart.transform, "Clear"));
 		Set(app, "defaultAppView", shop);
 		Set(app, "allAppViews", new List<Baking.GUI.PhoneUI.MobileAppView> { shop, cart });
-		Set(controller, "apps", new List<Baking.GUI.PhoneUI.MobileApp> { app });
+		// The tutorial app, which plays a tutorial's video with its subtitles.
+		var tutorials = Part<Sushi.GUI.Phone.Tutorial.TutorialApp>(phone.transform);
+		tutorials.gameObject.AddComponent<CanvasGroup>();
+		Set(tutorials, "appData", ScriptableObject.CreateInstance<Baking.GUI.PhoneUI.MobileAppData>());
+		var tutorialViewObject = new GameObject("TutorialView", typeof(RectTransform));
+		tutorialViewObject.transform.SetParent(tutorials.transform);
+		var tutorialView = tutorialViewObject.AddComponent<Sushi.GUI.Phone.Tutorial.TutorialAppView>();
+		Set(tutorialView, "staticContent", Part<RectTransform>(tutorialViewObject.transform));
+		Set(tutorialView, "movableContent", Part<RectTransform>(tutorialViewObject.transform));
+		Set(tutorialView, "videoPlayer", tutorialView.gameObject.AddComponent<UnityEngine.Video.VideoPlayer>());
+		var tutorialList = (Sushi.GUI.Phone.Tutorial.GUIListView)CareerScene.Widget(typeof(Sushi.GUI.Phone.Tutorial.GUIListView), "List", tutorialView.transform);
+		var categories = new Sushi.GUI.Phone.Tutorial.CategoriesListPanel();
+		Set(categories, "parentBehaviour", tutorialList);
+		Set(categories, "objectPrefab", CareerScene.Widget(typeof(Sushi.GUI.Phone.Tutorial.GUICategoryButton), "Category", templates));
+		Set(categories, "contentParent", Part<RectTransform>(tutorialList.transform));
+		Set(tutorialList, "categoriesListPanel", categories);
+		var grids = new Sushi.GUI.Phone.Tutorial.TutorialGridsController();
+		Set(grids, "contentParent", Part<RectTransform>(tutorialList.transform));
+		Set(grids, "gridTemplate", CareerScene.Widget(typeof(Sushi.GUI.Phone.Tutorial.GUITutorialsGrid), "Grid", templates));
+		Set(grids, "blockTemplate", CareerScene.Widget(typeof(Sushi.GUI.Phone.Tutorial.GUITutorialBlock), "Block", templates));
+		Set(tutorialList, "gridsController", grids);
+		Set(tutorialView, "listView", tutorialList);
+		var fullView = (Sushi.GUI.Phone.Tutorial.GUIFullView)CareerScene.Widget(typeof(Sushi.GUI.Phone.Tutorial.GUIFullView), "Video", tutorialView.transform);
+		var subtitles = fullView.GetComponentInChildren<Shelter.GUI.GUISubtitles>(true);
+		subtitles.gameObject.SetActive(false);
+		var subtitlesVisibility = subtitles.gameObject.AddComponent<CS.GUI.CanvasGroupVisibilityControllerMono>();
+		Set(subtitlesVisibility, "canvasGroup", subtitles.gameObject.AddComponent<CanvasGroup>());
+		Set(subtitles, "subtitleVisibilityController", subtitlesVisibility);
+		subtitles.gameObject.SetActive(true);
+		Set(tutorialView, "fullView", fullView);
+		Set(tutorials, "defaultAppView", tutorialView);
+		Set(tutorials, "allAppViews", new List<Baking.GUI.PhoneUI.MobileAppView> { tutorialView });
+		Set(controller, "apps", new List<Baking.GUI.PhoneUI.MobileApp> { app, tutorials });
 		phone.SetActive(true);
 		return controller;
 	}
