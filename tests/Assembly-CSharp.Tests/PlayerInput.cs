@@ -12,30 +12,41 @@ internal static class PlayerInput
 	private const float Reach = 1.2f;
 
 	/// <summary>
-	/// The player stands within reach of the target and looks at the middle of what the ray can hit of it.
+	/// The player stands within reach of the target (or, to aim from afar, stays where they are) and looks at the middle
+	/// of what the ray can hit of it.
 	/// </summary>
-	public static void AimAt(Component target)
+	public static void AimAt(Component target, bool stepUp = true)
 	{
 		Transform eye = Camera.main.transform;
 		Collider[] colliders = target.GetComponentsInChildren<Collider>().Where(c => !c.isTrigger && c.enabled).ToArray();
 		Vector3 point = colliders.Length > 0 ? colliders[0].bounds.center : target.transform.position;
 		Vector3 away = eye.position - point;
 		away.y = 0f;
-		if ((eye.position - point).magnitude > Reach)
+		if (stepUp && (eye.position - point).magnitude > Reach)
 		{
 			Player.Me.transform.position += point + away.normalized * Reach - new Vector3(eye.position.x, point.y, eye.position.z);
 			EngineLoop.Step();
 		}
+		// The mouse moves half the turn left in a frame: the look turns on each physics step, and a frame may hold
+		// two; with smoothing on, the look then eases to where the mouse turned it, so the player waits for it.
 		MouseLook look = Player.Me.m_MouseLook;
-		for (int i = 0; i < 100 && Vector3.Angle(eye.forward, point - eye.position) > 0.05f; i++)
+		for (int i = 0; i < 40 && Vector3.Angle(eye.forward, point - eye.position) > 0.05f; i++)
 		{
 			Vector3 local = Quaternion.Inverse(Player.Me.transform.rotation) * (point - eye.position);
 			float pitch = -Mathf.Atan2(local.y, new Vector2(local.x, local.z).magnitude) * Mathf.Rad2Deg;
-			Input.SetAxis("Mouse X", Mathf.Atan2(local.x, local.z) * Mathf.Rad2Deg / look.XSensitivity);
-			Input.SetAxis("Mouse Y", Mathf.DeltaAngle(pitch, eye.localEulerAngles.x) / look.YSensitivity);
+			Input.SetAxis("Mouse X", 0.5f * Mathf.Atan2(local.x, local.z) * Mathf.Rad2Deg / look.XSensitivity);
+			Input.SetAxis("Mouse Y", 0.5f * Mathf.DeltaAngle(pitch, eye.localEulerAngles.x) / look.YSensitivity);
 			EngineLoop.Step();
 			Input.SetAxis("Mouse X", 0f);
 			Input.SetAxis("Mouse Y", 0f);
+			Quaternion seen;
+			int frames = 0;
+			do
+			{
+				seen = eye.rotation;
+				EngineLoop.Step();
+			}
+			while (Quaternion.Angle(seen, eye.rotation) > 0.001f && ++frames < 600);
 		}
 		EngineLoop.Step();
 	}
