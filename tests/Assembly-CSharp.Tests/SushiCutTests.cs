@@ -105,7 +105,6 @@ public class SushiCutTests : IDisposable
 			("otherCustomIcons", new List<UnityEngine.UI.Image>()), ("otherLabels", new List<UnityEngine.UI.Text>()));
 		SushiKitchen.Set(hints, "inputTutorialPrefab", hint);
 		CS.GUI.GUIKitchen.Me.tutorial = hints;
-		SushiRiceAndMatTests.HoverWindow();
 		Activate();
 	}
 

@@ -67,36 +67,6 @@ public class SushiRiceAndMatTests : IDisposable
 		container.water.leakPoints = new List<WaterSurfaceLeakPoint>();
 	}
 
-	// The kitchen GUI's hover window with its sushi panels, which show what the player looks at.
-	internal static void HoverWindow()
-	{
-		var hover = new GameObject("HoverWindow", typeof(RectTransform));
-		hover.SetActive(false);
-		hover.transform.SetParent(CS.GUI.GUIKitchen.Me.transform);
-		CS.GUI.GUIKitchen.Me.hoverWindow = hover.AddComponent<CS.GUI.GUIHoverWindow>();
-		foreach (FieldInfo panel in typeof(CS.GUI.GUIHoverWindow).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(x => x.FieldType.Namespace == "Sushi.GUI.Hovers" || x.Name == "toolWindow"))
-		{
-			Component widget = CareerScene.Widget(panel.FieldType.IsAbstract ? typeof(CS.GUI.GUIHoverTool) : panel.FieldType, panel.Name, hover.transform);
-			widget.gameObject.SetActive(false);
-			// The rows that a panel fills are set up as it shows them.
-			foreach (Sushi.GUI.Hovers.GUISushiHoverListElementBase row in widget.GetComponentsInChildren<Sushi.GUI.Hovers.GUISushiHoverListElementBase>(true))
-			{
-				row.gameObject.SetActive(false);
-			}
-			panel.SetValue(CS.GUI.GUIKitchen.Me.hoverWindow, widget);
-		}
-		// The nigiri stand's panel has a row for the stand's one slot.
-		Component nigiriRow = CareerScene.Widget(typeof(Sushi.GUI.Hovers.GUISushiNigiriStationHoverElement), "Row", hover.transform);
-		SushiKitchen.Set(SpecialModeScene.Get<object>(CS.GUI.GUIKitchen.Me.hoverWindow, "nigiriStationHover"), "listElements", new List<Sushi.GUI.Hovers.GUISushiNigiriStationHoverElement> { (Sushi.GUI.Hovers.GUISushiNigiriStationHoverElement)nigiriRow });
-		foreach (Sushi.GUI.Hovers.GUISushiMakiStationHoverRiceAndNoriSection section in hover.GetComponentsInChildren<Sushi.GUI.Hovers.GUISushiMakiStationHoverRiceAndNoriSection>(true))
-		{
-			SushiKitchen.Set(section, "defaultRiceIdForIcon", Game.Configurations.Sushi.Rice.SeasonedCookedRinsedRiceId);
-		}
-		SushiKitchen.Set(CS.GUI.GUIKitchen.Me.hoverWindow, "canvasGroup", hover.AddComponent<CanvasGroup>());
-		SushiKitchen.Set(CS.GUI.GUIKitchen.Me.hoverWindow, "canvasRect", hover.GetComponent<RectTransform>());
-		hover.SetActive(true);
-	}
-
 	// What the sushi kitchen scene holds beside the stands: outlines, hints, physics, the panel of control hints and the
 	// kitchen GUI's windows and pouring monitor.
 	internal static void KitchenAids()
@@ -123,8 +93,32 @@ public class SushiRiceAndMatTests : IDisposable
 		hints.SetActive(true);
 		CS.GUI.GUIKitchen.Me.tutorial = tutorial;
 		CS.GUI.GUIKitchen.Me.photoMode = Child<CS.GUI.GUIPhotoModeBase>(CS.GUI.GUIKitchen.Me.gameObject, "PhotoMode", Vector3.zero);
-		HoverWindow();
-		// The crosshair.
+		// The hover window with its sushi panels, and the crosshair.
+		var hover = new GameObject("HoverWindow", typeof(RectTransform));
+		hover.SetActive(false);
+		hover.transform.SetParent(CS.GUI.GUIKitchen.Me.transform);
+		CS.GUI.GUIKitchen.Me.hoverWindow = hover.AddComponent<CS.GUI.GUIHoverWindow>();
+		foreach (FieldInfo panel in typeof(CS.GUI.GUIHoverWindow).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(x => x.FieldType.Namespace == "Sushi.GUI.Hovers" || x.Name == "toolWindow"))
+		{
+			Component widget = CareerScene.Widget(panel.FieldType.IsAbstract ? typeof(CS.GUI.GUIHoverTool) : panel.FieldType, panel.Name, hover.transform);
+			widget.gameObject.SetActive(false);
+			// The rows that a panel fills are set up as it shows them.
+			foreach (Sushi.GUI.Hovers.GUISushiHoverListElementBase row in widget.GetComponentsInChildren<Sushi.GUI.Hovers.GUISushiHoverListElementBase>(true))
+			{
+				row.gameObject.SetActive(false);
+			}
+			panel.SetValue(CS.GUI.GUIKitchen.Me.hoverWindow, widget);
+		}
+		// The nigiri stand's panel has a row for the stand's one slot.
+		Component nigiriRow = CareerScene.Widget(typeof(Sushi.GUI.Hovers.GUISushiNigiriStationHoverElement), "Row", hover.transform);
+		SushiKitchen.Set(SpecialModeScene.Get<object>(CS.GUI.GUIKitchen.Me.hoverWindow, "nigiriStationHover"), "listElements", new List<Sushi.GUI.Hovers.GUISushiNigiriStationHoverElement> { (Sushi.GUI.Hovers.GUISushiNigiriStationHoverElement)nigiriRow });
+		foreach (Sushi.GUI.Hovers.GUISushiMakiStationHoverRiceAndNoriSection section in hover.GetComponentsInChildren<Sushi.GUI.Hovers.GUISushiMakiStationHoverRiceAndNoriSection>(true))
+		{
+			SushiKitchen.Set(section, "defaultRiceIdForIcon", Game.Configurations.Sushi.Rice.SeasonedCookedRinsedRiceId);
+		}
+		SushiKitchen.Set(CS.GUI.GUIKitchen.Me.hoverWindow, "canvasGroup", hover.AddComponent<CanvasGroup>());
+		SushiKitchen.Set(CS.GUI.GUIKitchen.Me.hoverWindow, "canvasRect", hover.GetComponent<RectTransform>());
+		hover.SetActive(true);
 		CS.GUI.GUIKitchen.Me.crosshairHider = CS.GUI.GUIKitchen.Me.gameObject.AddComponent<CS.GUI.GUICrosshairHider>();
 		// The cursor that the player moves over a stand, on the kitchen GUI's canvas.
 		var scaler = CS.GUI.GUIKitchen.Me.gameObject.AddComponent<UnityEngine.UI.CanvasScaler>();
