@@ -140,7 +140,19 @@ public class SushiJob4Tests : IDisposable
 		SushiCuttingMachine machine = machineObject.AddComponent<SushiCuttingMachine>();
 		SushiCuttingMachineProductSpawnPoint productSlot = M.Child<SushiCuttingMachineProductSpawnPoint>(machineObject, "ProductSlot", new Vector3(0f, 0.2f, 0f));
 		CutterMachineAnimationController lid = M.Child<CutterMachineAnimationController>(machineObject, "Lid", new Vector3(0f, 0.3f, 0f));
-		SushiKitchen.Set(lid, "cutterMachineCapAnimator", lid.gameObject.AddComponent<Animator>());
+		// The lid's animator: its open and close clips end with the events that tell the machine the lid moved.
+		AnimationClip Clip(string name, string endEvent)
+		{
+			var clip = new AnimationClip { name = name, length = 0.3f };
+			clip.AddEvent(new AnimationEvent { functionName = endEvent, time = 0.3f });
+			return clip;
+		}
+		var lidAnimation = new RuntimeAnimatorController { defaultState = "Closed", animationClips = new[] { new AnimationClip { name = "Closed", isLooping = true }, Clip("Open", "OnLiftComplete"), Clip("Close", "OnLowerComplete") } };
+		lidAnimation.AddTransition("OpenAnimationTrigger", "Open");
+		lidAnimation.AddTransition("CloseAnimationTrigger", "Close");
+		Animator lidAnimator = lid.gameObject.AddComponent<Animator>();
+		lidAnimator.runtimeAnimatorController = lidAnimation;
+		SushiKitchen.Set(lid, "cutterMachineCapAnimator", lidAnimator);
 		SushiKitchen.Set(productSlot, "cutterMachine", machine);
 		SushiKitchen.Set(productSlot, "cutterMachineAnimationController", lid);
 		SpawnPoint containerSlot = M.Child<SpawnPoint>(machineObject, "ContainerSlot", new Vector3(0.4f, -0.1f, 0f));
@@ -179,13 +191,10 @@ public class SushiJob4Tests : IDisposable
 		Container plate = Ready(Bowl<Container>("Plate", new Vector3(1.2f, 0.8f, 1f), ContextObjectsTypes.Plate));
 		Clickable fillets = Shelf(3010, new Vector3(-1.2f, 0.5f, -1f));
 
-		// A fillet goes in under the lid: the lid opens and, at its open clip's end (the animator's event), takes it.
+		// A fillet goes in under the lid, which opens, takes it and closes.
 		TakeFrom(fillets, 3010);
 		PlayerInput.ClickOn(machine);
-		Assert.True(lid.IsOpened);
-		lid.OnLiftComplete();
-		Assert.True(EngineLoop.StepUntil(() => machine.CurrentProductID == 3010 && Player.Me.ActiveMovable == null, 600));
-		lid.OnLowerComplete();
+		Assert.True(EngineLoop.StepUntil(() => machine.CurrentProductID == 3010 && Player.Me.ActiveMovable == null && !lid.IsOpened, 600));
 		M.Wait(0.3f);
 		// The plate goes on the container slot, and the start button runs the machine.
 		Take(plate);
