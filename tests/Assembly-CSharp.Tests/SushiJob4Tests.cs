@@ -1,0 +1,793 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using BC.GamingPlatforms;
+using LanleTix;
+using Sushi;
+using UnityEngine;
+using UnityEngine.Events;
+using Xunit;
+using M = SushiRiceAndMatTests;
+
+/// <summary>
+/// The sushi kitchen's stations played through the player's input on the shipped data: the cutting machine, the
+/// nigiri, the customers at the counter, soy sauce, clearing the mat, tempura, tamagoyaki, the wasabi grater and the
+/// paper towel of the oil drain tray.
+/// </summary>
+[Collection("Engine")]
+public class SushiJob4Tests : IDisposable
+{
+	public void Dispose()
+	{
+		UnityEngine.Input.ResetAll();
+		GamingPlatformManager.Reset();
+	}
+
+	private static void Clickable(GameObject root)
+	{
+		foreach (Transform part in root.GetComponentsInChildren<Transform>(true))
+		{
+			part.gameObject.layer = 9;
+		}
+	}
+
+	// A place on the kitchen's counter to put things down on.
+	private static SpawnPoint Spot(Vector3 position)
+	{
+		var spot = new GameObject("Spot").AddComponent<SpawnPoint>();
+		spot.transform.position = position;
+		spot.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.02f, 0.3f);
+		spot.gameObject.layer = 9;
+		return spot;
+	}
+
+	// A product of the shop's on the kitchen's shelf, as the pantry holds it.
+	private static Clickable Shelf(int id, Vector3 position)
+	{
+		GameObject product = UnityEngine.Object.Instantiate(Game.AssetBundles.LoadAsset<GameObject>(AssetBundleType.PRODUCTS, id.ToString()));
+		product.transform.position = position;
+		product.SetActive(false);
+		product.AddComponent<ProductGroupSetter>().groupToSet = ProductsManager.Me.GetProductGroup(id);
+		product.SetActive(true);
+		return product.GetComponent<Clickable>();
+	}
+
+	// A bowl of the kitchen's (M.Bowl), on the clickable layer, its parts known to it as the scene bakes them.
+	private static T Bowl<T>(string name, Vector3 position, ContextObjectsTypes type, bool fluids = false) where T : Container
+	{
+		GameObject bowlObject = M.Inactive(name, position);
+		T bowl = M.Bowl<T>(bowlObject, type);
+		if (fluids)
+		{
+			M.Surface(bowl);
+		}
+		Clickable(bowlObject);
+		return bowl;
+	}
+
+	private static T Ready<T>(T bowl) where T : Container
+	{
+		bowl.gameObject.SetActive(true);
+		MovableBackup.AddBackup(bowl.gameObject);
+		return bowl;
+	}
+
+	// What a movable of the kitchen foresees its way into the hand with.
+	private static void Predicting(GameObject movable, Vector3 size)
+	{
+		GameObject prediction = M.Child<Transform>(movable, "CollisionPrediction", Vector3.zero).gameObject;
+		prediction.layer = 10;
+		Rigidbody body = prediction.AddComponent<Rigidbody>();
+		body.isKinematic = true;
+		body.useGravity = false;
+		BoxCollider box = prediction.AddComponent<BoxCollider>();
+		box.size = size;
+		box.isTrigger = true;
+		prediction.AddComponent<CollisionPredictionController>();
+	}
+
+	private static ContextObjects CustomContext(string name)
+	{
+		var data = (ContextRelationsData)typeof(ContextStrategyController).GetField("_relationsData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ContextStrategyController.Me);
+		return data.CustomContextObjects.Single(x => x.name == name);
+	}
+
+	private static void Take(Component movable)
+	{
+		PlayerInput.ClickOn(movable);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == movable.GetComponent<IMovable>() && !ActionsManager.Me.SomethingIsMoving, 600));
+		M.Wait(0.3f);
+	}
+
+	// The player clicks a product on the shelf and a piece of it comes to the hand.
+	private static ProductPart TakeFrom(Clickable shelf, int id)
+	{
+		PlayerInput.ClickOn(shelf);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable is ProductPart part && part.ID == id && !part.IsMoving, 600));
+		M.Wait(0.3f);
+		return (ProductPart)Player.Me.ActiveMovable;
+	}
+
+	private static void PutDown(SpawnPoint spot)
+	{
+		PlayerInput.ClickOn(spot);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 600));
+		M.Wait(0.3f);
+	}
+
+	// The player takes the shelf's bottle, clicks the container with it and holds the click while it pours, until the
+	// container holds the quantity; then the bottle is put back.
+	private static void Pour(int bottleId, Container into, float quantity, SpawnPoint shelf)
+	{
+		// The shelf's bottle stands in its holder once the bundles are loaded.
+		var bottle = UnityEngine.Object.FindObjectsOfType<InfiniteFluidProduct>().Single(b => b.ID == bottleId);
+		Take(bottle);
+		PlayerInput.ClickOn(into);
+		Assert.True(ContextStrategyController.Me.IsCurrentContextMode);
+		Assert.True(PlayerInput.Hold(0, () => into.FluidsQuantity >= quantity, 3000));
+		M.Wait(1f);
+		PlayerInput.Click(1);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 600));
+		PutDown(shelf);
+	}
+
+	// The kitchen's cutting machine: the product slot under its lid, the container slot, the start and empty buttons.
+	internal static SushiCuttingMachine CuttingMachine(Vector3 position)
+	{
+		GameObject machineObject = M.Inactive("CuttingMachine", position);
+		machineObject.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.3f, 0.3f);
+		SushiCuttingMachine machine = machineObject.AddComponent<SushiCuttingMachine>();
+		SushiCuttingMachineProductSpawnPoint productSlot = M.Child<SushiCuttingMachineProductSpawnPoint>(machineObject, "ProductSlot", new Vector3(0f, 0.2f, 0f));
+		CutterMachineAnimationController lid = M.Child<CutterMachineAnimationController>(machineObject, "Lid", new Vector3(0f, 0.3f, 0f));
+		// The lid's animator: its open and close clips end with the events that tell the machine the lid moved.
+		AnimationClip Clip(string name, string endEvent)
+		{
+			var clip = new AnimationClip { name = name, length = 0.3f };
+			clip.AddEvent(new AnimationEvent { functionName = endEvent, time = 0.3f });
+			return clip;
+		}
+		var lidAnimation = new RuntimeAnimatorController { defaultState = "Closed", animationClips = new[] { new AnimationClip { name = "Closed", isLooping = true }, Clip("Open", "OnLiftComplete"), Clip("Close", "OnLowerComplete") } };
+		lidAnimation.AddTransition("OpenAnimationTrigger", "Open");
+		lidAnimation.AddTransition("CloseAnimationTrigger", "Close");
+		Animator lidAnimator = lid.gameObject.AddComponent<Animator>();
+		lidAnimator.runtimeAnimatorController = lidAnimation;
+		SushiKitchen.Set(lid, "cutterMachineCapAnimator", lidAnimator);
+		SushiKitchen.Set(productSlot, "cutterMachine", machine);
+		SushiKitchen.Set(productSlot, "cutterMachineAnimationController", lid);
+		SpawnPoint containerSlot = M.Child<SpawnPoint>(machineObject, "ContainerSlot", new Vector3(0.4f, -0.1f, 0f));
+		containerSlot.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.02f, 0.3f);
+		PushButton start = M.Child<PushButton>(machineObject, "StartButton", new Vector3(-0.25f, 0.1f, -0.1f));
+		start.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.06f, 0.06f, 0.06f);
+		start.OnClick = new UnityEvent();
+		start.OnClick.AddListener(machine.Cut);
+		PushButton empty = M.Child<PushButton>(machineObject, "EmptyButton", new Vector3(-0.25f, -0.05f, -0.1f));
+		empty.OnClick = new UnityEvent();
+		empty.OnClick.AddListener(machine.EmptyContent);
+		SushiCuttingMachineVisuals visuals = machineObject.AddComponent<SushiCuttingMachineVisuals>();
+		SushiKitchen.Set(visuals, "owner", machine);
+		SushiKitchen.Set(visuals, "timeText", M.Child<UnityEngine.UI.Text>(machineObject, "Time", Vector3.zero));
+		MeshRenderer light = start.gameObject.AddComponent<MeshRenderer>();
+		light.sharedMaterial = new Material((Shader)null);
+		SushiKitchen.Set(visuals, "buttonRenderer", light);
+		SushiKitchen.Set(machine, "cutterMachineProductSpawnPoint", productSlot);
+		SushiKitchen.Set(machine, "containerSpawnPoint", containerSlot);
+		SushiKitchen.Set(machine, "startActionButton", start);
+		SushiKitchen.Set(machine, "emptyContentButton", empty);
+		SushiKitchen.Set(machine, "visuals", visuals);
+		Clickable(machineObject);
+		machineObject.SetActive(true);
+		return machine;
+	}
+
+	[Fact]
+	public void TheCuttingMachineCutsAShelfSalmonFilletIntoTheMakiStripsOfTheShippedCellsInAPlateOnItsSlot()
+	{
+		using var errors = new LoggedErrors();
+		SushiKitchen.Start();
+		M.KitchenAids();
+		SushiCuttingMachine machine = CuttingMachine(new Vector3(0f, 0.8f, 1f));
+		CutterMachineAnimationController lid = machine.GetComponentInChildren<CutterMachineAnimationController>();
+		Container plate = Ready(Bowl<Container>("Plate", new Vector3(1.2f, 0.8f, 1f), ContextObjectsTypes.Plate));
+		Clickable fillets = Shelf(3010, new Vector3(-1.2f, 0.5f, -1f));
+
+		// A fillet goes in under the lid, which opens, takes it and closes.
+		TakeFrom(fillets, 3010);
+		PlayerInput.ClickOn(machine);
+		Assert.True(EngineLoop.StepUntil(() => machine.CurrentProductID == 3010 && Player.Me.ActiveMovable == null && !lid.IsOpened, 600));
+		M.Wait(0.3f);
+		// The plate goes on the container slot, and the start button runs the machine.
+		Take(plate);
+		PlayerInput.ClickOn(machine);
+		Assert.True(EngineLoop.StepUntil(() => machine.AttachedContainer == plate && Player.Me.ActiveMovable == null, 600));
+		M.Wait(0.3f);
+		PlayerInput.ClickOn(machine.GetComponentsInChildren<PushButton>()[0]);
+		Assert.True(machine.IsRunning);
+		Assert.True(EngineLoop.StepUntil(() => !machine.IsRunning, 2000));
+		EngineLoop.Step(10);
+
+		// A 400 g fillet makes twenty strips of the strip's 20 g.
+		Assert.Equal(20, plate.Parts.Count(p => p.ID == 3012));
+		Assert.True(machine.IsEmpty);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void AFinishedNigiriIsTakenByAClickAndPutOnAPlateWhoseContentsTakeIt()
+	{
+		using var errors = new LoggedErrors();
+		SushiKitchen.Start();
+		M.KitchenAids();
+		Container plate = Ready(Bowl<Container>("Plate", new Vector3(1f, 0.8f, 1f), ContextObjectsTypes.Plate));
+		// The nigiri as the stand makes it from a blob of seasoned rice (NigiriCreateState).
+		ProductGroup rice = ProductsManager.Me.GetProductGroup(Game.Configurations.Sushi.Rice.SeasonedCookedRinsedRiceId);
+		ProductPartStats cookedRice = rice.stats.CloneToPartStats(rice.id, rice.type, 20f);
+		cookedRice.thermalGoodness.CreateArea(true);
+		Nigiri nigiri = SushiHelpers.SpawnNigiri(new Vector3(0f, 0.8f, 1f), cookedRice);
+		EngineLoop.Step(5);
+
+		Take(nigiri);
+		PlayerInput.ClickOn(plate);
+
+		Assert.True(EngineLoop.StepUntil(() => plate.Parts.Contains(nigiri) && !nigiri.IsMoving, 600));
+		Assert.Equal(8, nigiri.gameObject.layer);
+		Assert.IsType<Sushi.DishEvaluation.DishNigiri>(Sushi.DishEvaluation.DishEvaluationMethods.GetDishData(plate).DishElements.Single());
+		Assert.Empty(errors.All);
+	}
+
+	private static List<SpecialCustomerBehaviourData> SpecialCustomers()
+	{
+		SushiCustomersController controller = TemporalSingleton<SushiNPCManager>.Me.CustomersControllers[1];
+		var customers = (System.Collections.IDictionary)controller.GetType().BaseType
+			.GetField("spawnedCustomersData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(controller);
+		return customers.Values.Cast<object>().Select(record => (SpecialCustomerBehaviourData)record.GetType().GetField("data").GetValue(record)).ToList();
+	}
+
+	[Fact]
+	public void AtTheCounterAClickOnASeatedCustomerAcceptsTheOrderAndTheDeclineKeySendsTheOtherAway()
+	{
+		using var errors = new LoggedErrors();
+		SushiGameService sushi = SushiKitchen.Start();
+		M.KitchenAids();
+		SushiKitchen.SkipPhase();
+		Assert.True(EngineLoop.StepUntil(() => SpecialCustomers().Count == 2 && SpecialCustomers().All(x => x.currentState == SpecialCustomerBehaviourData.State.WaitingForOrderAcceptance), 8000));
+		List<SpecialCustomerBehaviourData> orders = SpecialCustomers();
+		SushiCustomer[] customers = UnityEngine.Object.FindObjectsOfType<SushiCustomer>();
+		SushiCustomer Seated(SpecialCustomerBehaviourData order) => customers.Single(c => Vector3.Distance(c.transform.position.With(y: 0f), order.targetCheckoutSlot.NavMeshAgentTarget.position.With(y: 0f)) < 0.5f);
+
+		PlayerInput.ClickOn(Seated(orders[0]).SushiCustomerClickable);
+		PlayerInput.AimAt(Seated(orders[1]).SushiCustomerClickable);
+		M.Press(KeyCode.LeftBracket);
+		EngineLoop.Step(300);
+
+		Assert.True(sushi.Orders.TryGetOrderState(orders[0].assignedOrderUniqueId, out SushiOrderState accepted));
+		Assert.Equal(SushiOrderState.Active, accepted);
+		Assert.Equal(SpecialCustomerBehaviourData.State.WaitingForOrder, orders[0].currentState);
+		Assert.True(sushi.Orders.TryGetOrderState(orders[1].assignedOrderUniqueId, out SushiOrderState declined));
+		Assert.Equal(SushiOrderState.Declined, declined);
+		// The declined customer stands up and walks off.
+		Assert.Equal(SpecialCustomerBehaviourData.State.HeadingToFinalDestination, orders[1].currentState);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void SoySauceFromTheShelfPoursIntoTheAdditionsBowlToTheBowlsMeasure()
+	{
+		using var errors = new LoggedErrors();
+		SushiKitchen.Start();
+		M.KitchenAids();
+		Container bowl = Bowl<Container>("SoyBowl", new Vector3(1f, 0.8f, 1f), ContextObjectsTypes.SushiAdditionsBowl, true);
+		SushiKitchen.Set(bowl.gameObject.AddComponent<SushiPourStrategyContainerData>(), "quantityToKeepInContainer", 20f);
+		Ready(bowl);
+		Shelf(3032, new Vector3(-1.2f, 0.5f, -1f));
+		EngineLoop.Step(3);
+		var bottle = UnityEngine.Object.FindObjectsOfType<InfiniteFluidProduct>().Single(b => b.ID == 3032);
+
+		Take(bottle);
+		PlayerInput.ClickOn(bowl);
+		Assert.True(ContextStrategyController.Me.IsCurrentContextMode);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 3000));
+		EngineLoop.Step(60);
+
+		Assert.Equal(3032, bowl.GetContainerFluidState());
+		Assert.InRange(bowl.FluidsQuantity, 20f, 25f);
+		Assert.Same(bottle, Player.Me.ActiveMovable);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void ClearingAMatWithRiceOnTheNoriHandsThePlayerTheShippedSquashedMaki()
+	{
+		using var errors = new LoggedErrors();
+		SushiKitchen.Start();
+		M.KitchenAids();
+		RollingMat mat = M.Mat(new Vector3(0f, 0.8f, 1f));
+		Clickable(mat.gameObject);
+		RollingMatContent content = mat.GetComponentInChildren<RollingMatContent>();
+		Clickable nori = Shelf(6002, new Vector3(-1.2f, 0.5f, -1f));
+		BlobProductPart rice = null;
+		BlobProductHelpers.TryCreateBlob(Game.Configurations.Sushi.Rice.SeasonedCookedRinsedRiceId, 100f, new Vector3(0.4f, 0.8f, 1f), Quaternion.identity, blob => rice = blob);
+		Assert.True(EngineLoop.StepUntil(() => rice != null, 300));
+
+		// Nori on the mat and a portion of rice on it (the mat's cursor points at the rice), then off the mat.
+		TakeFrom(nori, 6002);
+		PlayerInput.ClickOn(mat);
+		Assert.True(EngineLoop.StepUntil(() => content.HasNoriSet && Player.Me.ActiveMovable == null, 300));
+		M.Wait(0.3f);
+		PlayerInput.ClickOn(mat);
+		Assert.True(EngineLoop.StepUntil(() => mat.IsRunning, 300));
+		M.PointAndClick(mat.RunningLogic.InteractionsSystem, rice);
+		M.Press(KeyCode.F);
+		Assert.True(content.RiceHolder.HasAnyRice);
+		PlayerInput.Click(1);
+		PlayerInput.Click(1);
+		Assert.True(EngineLoop.StepUntil(() => !mat.IsRunning, 300));
+		M.Wait(1f);
+
+		PlayerInput.AimAt(mat);
+		M.Press(KeyCode.F);
+
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable is SquashedMaki squashed && !squashed.IsMoving, 300));
+		Assert.Equal(6803, ((DummyMovable)Player.Me.ActiveMovable).id);
+		Assert.False(content.HasNoriSet);
+		Assert.Empty(errors.All);
+	}
+
+	// A bowl of the kitchen's for flour or tempura batter, in which a product is rolled or dipped.
+	private static TempuraContainer TempuraBowl(Vector3 position)
+	{
+		TempuraContainer bowl = Bowl<TempuraContainer>("TempuraBowl", position, ContextObjectsTypes.TempuraContainer, true);
+		LooseObjectsHolder loose = bowl.gameObject.AddComponent<LooseObjectsHolder>();
+		SushiKitchen.Set(bowl, "rollInFlourContext", CustomContext("TempuraRollInFlour"));
+		SushiKitchen.Set(bowl, "dipInTempuraContext", CustomContext("TempuraDipInTempura"));
+		SushiRollInFlourContextAnimator roll = M.Child<SushiRollInFlourContextAnimator>(bowl.gameObject, "Roll", new Vector3(0f, 0.05f, 0f));
+		SushiKitchen.Set(roll, "looseObjectsHolder", loose);
+		SushiKitchen.Set(roll, "movableHolderTransform", roll.transform);
+		SushiKitchen.Set(roll, "movableParentTransform", M.Child<Transform>(roll.gameObject, "Holder", Vector3.zero));
+		SushiKitchen.Set(roll, "animator", roll.gameObject.AddComponent<Animator>());
+		SushiKitchen.Set(roll, "defaultStateName", "Idle");
+		SushiKitchen.Set(roll, "rollTriggerName", "roll");
+		SushiDipInTempuraContextAnimator dip = M.Child<SushiDipInTempuraContextAnimator>(bowl.gameObject, "Dip", new Vector3(0f, 0.05f, 0f));
+		SushiKitchen.Set(dip, "container", bowl);
+		SushiKitchen.Set(dip, "movableParentTransform", M.Child<Transform>(dip.gameObject, "Holder", Vector3.zero));
+		return Ready(bowl);
+	}
+
+	// The kitchen GUI's window of the input sequence minigames.
+	private static void MinigameWindow()
+	{
+		Component window = CareerScene.Widget(typeof(Sushi.GUI.GUIInputSequenceMinigame), "Minigame", CS.GUI.GUIKitchen.Me.transform);
+		foreach (Sushi.GUI.GUITimedInputTutorial timed in window.GetComponentsInChildren<Sushi.GUI.GUITimedInputTutorial>(true))
+		{
+			var ring = new Sushi.GUI.RingAnimation();
+			SushiKitchen.Set(ring, "ringImage", timed.gameObject.AddComponent<UnityEngine.UI.Image>());
+			SushiKitchen.Set(ring, "ringTransform", timed.GetComponent<RectTransform>());
+			SushiKitchen.Set(timed, "ringAnimation", ring);
+		}
+		foreach (Sushi.GUI.GUIInputSequenceMinigameElement element in window.GetComponentsInChildren<Sushi.GUI.GUIInputSequenceMinigameElement>(true))
+		{
+			element.gameObject.SetActive(false);
+		}
+		window.gameObject.SetActive(false);
+		SushiKitchen.Set(CS.GUI.GUIKitchen.Me.sushi, "inputSequenceMinigame", window);
+	}
+
+	// The shipped sequences ask for the minigame's two axes a second apart, the first a second after the product is
+	// in place: the player presses each key on its time.
+	private static void PlaySequence(KeyCode first, KeyCode second)
+	{
+		Assert.True(EngineLoop.StepUntil(() => ContextStrategyController.Me.IsCurrentContextMode, 60));
+		float start = Time.time;
+		M.Wait(1.3f - (Time.time - start));
+		M.Press(first);
+		M.Wait(2.3f - (Time.time - start));
+		M.Press(second);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 600));
+		M.Wait(0.3f);
+	}
+
+	[Fact]
+	public void AShrimpRolledInFlourAndDippedInColdBatterIsAPerfectTempuraThatScoresOnAPlate()
+	{
+		using var errors = new LoggedErrors();
+		SushiGameService sushi = SushiKitchen.Start();
+		M.KitchenAids();
+		MinigameWindow();
+		Clickable flour = Shelf(6201, new Vector3(-1.2f, 0.5f, -1f));
+		Clickable shrimps = Shelf(3040, new Vector3(-2.4f, 0.5f, -1f));
+		Shelf(6111, new Vector3(-3.6f, 0.5f, -1f));
+		TempuraContainer flourBowl = TempuraBowl(new Vector3(0f, 0.8f, 1f));
+		TempuraContainer batterBowl = TempuraBowl(new Vector3(1.2f, 0.8f, 1f));
+		Container plate = Ready(Bowl<Container>("Plate", new Vector3(2.4f, 0.8f, 1f), ContextObjectsTypes.Plate));
+		SpawnPoint shelf = Spot(new Vector3(-3.6f, 0.8f, 1f));
+		EngineLoop.Step(3);
+
+		// Flour in one bowl, cold batter poured in the other.
+		TakeFrom(flour, 6201);
+		PlayerInput.ClickOn(flourBowl);
+		Assert.True(EngineLoop.StepUntil(() => flourBowl.Parts.Any(p => p.ID == 6201), 600));
+		M.Wait(0.3f);
+		Pour(6111, batterBowl, 25f, shelf);
+		Assert.Equal(6111, batterBowl.GetContainerFluidState());
+		// The shrimp, rolled in the flour and dipped in the batter.
+		ProductPart shrimp = TakeFrom(shrimps, 3040);
+		var tempura = shrimp.GetComponent<SushiProductTempura>();
+		PlayerInput.ClickOn(flourBowl);
+		PlaySequence(KeyCode.D, KeyCode.W);
+		Assert.True(tempura.HasFlour);
+		PlayerInput.ClickOn(batterBowl);
+		PlaySequence(KeyCode.W, KeyCode.D);
+		Assert.True(tempura.HasTempura && tempura.IsPerfect);
+		PlayerInput.ClickOn(plate);
+		Assert.True(EngineLoop.StepUntil(() => plate.Parts.Contains(shrimp), 600));
+
+		// A regular customer who likes shrimp takes it from the counter: a tempura scored as its recipe asks.
+		Assert.True(sushi.DishServe.TryServeRegularDish(3040, plate, out RegularDishServeResult served));
+		Assert.Equal(80f, served.DishEvaluationData.Score, 3);
+		Assert.True(served.MoneyReward > 0);
+		Assert.Empty(errors.All);
+	}
+
+	// The kitchen's tamagoyaki pan on a lit burner: its own heat trigger, the oil's (which heats while the pan holds
+	// oil), the omelette's frying with its visuals, and where the rolled omelette lands.
+	private static TamagoyakiPan Pan(Vector3 position)
+	{
+		// The burner turned up high.
+		CareerStoveAndFireTests.Flame(position, 0.05f).constHeat = 300f;
+		TamagoyakiPan pan = Bowl<TamagoyakiPan>("TamagoyakiPan", position + new Vector3(0f, 0.06f, 0f), ContextObjectsTypes.TamagoyakiPan, true);
+		GameObject panObject = pan.gameObject;
+		panObject.AddComponent<MovablePhysics>();
+		WaterHeatTrigger oilHeat = M.Child<WaterHeatTrigger>(panObject, "OilHeatTrigger", new Vector3(0f, 0.025f, 0f));
+		oilHeat.waterSurface = pan.water;
+		foreach (ContainerHeatTrigger heat in new[] { M.Child<ContainerHeatTrigger>(panObject, "HeatTrigger", new Vector3(0f, 0.025f, 0f)), oilHeat })
+		{
+			BoxCollider box = heat.gameObject.AddComponent<BoxCollider>();
+			box.isTrigger = true;
+			box.size = new Vector3(0.28f, 0.1f, 0.28f);
+			SushiKitchen.Set(heat, "thermalGoodnesType", GoodnesType.ThermalFrying);
+			SushiKitchen.Set(heat, "containerAttached", pan);
+		}
+		TamagoyakiFryingLogic logic = M.Child<TamagoyakiFryingLogic>(panObject, "Frying", Vector3.zero);
+		TamagoyakiFryingVisuals visuals = M.Child<TamagoyakiFryingVisuals>(logic.gameObject, "Visuals", Vector3.zero);
+		SushiKitchen.Set(visuals, "rollAnimator", visuals.gameObject.AddComponent<Animator>());
+		SushiKitchen.Set(visuals, "rollAnimationStates", new List<string> { "Roll1", "Roll2", "Roll3" });
+		SushiKitchen.Set(visuals, "liquidAnimator", M.Child<Animator>(visuals.gameObject, "Liquid", Vector3.zero));
+		SushiKitchen.Set(visuals, "liquidAnimationStates", new List<string> { "Liquid1", "Liquid2", "Liquid3" });
+		SushiKitchen.Set(visuals, "defaultLiquidAnimationState", "Liquid");
+		foreach (string mesh in new[] { "liquidSkinnedMeshRenderer", "rollSkinnedMeshRenderer" })
+		{
+			SkinnedMeshRenderer renderer = M.Child<SkinnedMeshRenderer>(visuals.gameObject, mesh, Vector3.zero);
+			renderer.sharedMesh = new Mesh();
+			SushiKitchen.Set(visuals, mesh, renderer);
+		}
+		SushiKitchen.Set(logic, "visuals", visuals);
+		SushiKitchen.Set(pan, "fryingLogic", logic);
+		SushiKitchen.Set(pan, "omeletteSpawnPoint", M.Child<SpawnPoint>(panObject, "Omelette", new Vector3(0f, 0.03f, 0f)));
+		SushiKitchen.Set(pan, "addOilCustomContext", CustomContext("TamagoyakiAddOil"));
+		Clickable(panObject);
+		return Ready(pan);
+	}
+
+	// The kitchen's spatula, whose roll of the omelette plays at once.
+	private static SpatulaController Spatula(Vector3 position)
+	{
+		GameObject spatulaObject = M.Inactive("Spatula", position);
+		spatulaObject.AddComponent<BoxCollider>().size = new Vector3(0.08f, 0.02f, 0.25f);
+		spatulaObject.AddComponent<Rigidbody>();
+		spatulaObject.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.Spatula;
+		SpatulaController spatula = spatulaObject.AddComponent<SpatulaController>();
+		spatula.TTrigger = M.Child<ToolTrigger>(spatulaObject, "Blade", Vector3.zero);
+		BoxCollider blade = spatula.TTrigger.gameObject.AddComponent<BoxCollider>();
+		blade.isTrigger = true;
+		blade.size = new Vector3(0.08f, 0.02f, 0.08f);
+		GameObject colliders = M.Child<BoxCollider>(spatulaObject, "Colliders", Vector3.zero).gameObject;
+		colliders.AddComponent<MovableBackup>();
+		SushiKitchen.Set(spatula, "_collidersToClone", colliders);
+		SushiSpatulaAnimator animator = spatulaObject.AddComponent<SushiSpatulaAnimator>();
+		SushiKitchen.Set(animator, "animator", spatulaObject.AddComponent<Animator>());
+		SushiKitchen.Set(animator, "rollOmeletteTriggerNames", new List<string> { "roll" });
+		SushiKitchen.Set(animator, "rollOmeletteFinishedStateName", "");
+		Clickable(spatulaObject);
+		Predicting(spatulaObject, new Vector3(0.08f, 0.02f, 0.25f));
+		spatulaObject.SetActive(true);
+		return spatula;
+	}
+
+	[Fact]
+	public void TamagoyakiMixFromALadleFriesInTheOiledPanAndThreeRollsOfTheSpatulaMakeATamagoyakiThatScores()
+	{
+		using var errors = new LoggedErrors();
+		SushiGameService sushi = SushiKitchen.Start();
+		M.KitchenAids();
+		Shelf(3033, new Vector3(-1.2f, 0.5f, -1f));
+		Shelf(6116, new Vector3(-2.4f, 0.5f, -1f));
+		TamagoyakiPan pan = Pan(new Vector3(0f, 0.8f, 1f));
+		Container ladle = Bowl<Container>("Ladle", new Vector3(1.2f, 0.8f, 1f), ContextObjectsTypes.LadleContainer, true);
+		Predicting(ladle.gameObject, new Vector3(0.3f, 0.05f, 0.3f));
+		Ready(ladle);
+		SpatulaController spatula = Spatula(new Vector3(2.4f, 0.8f, 1f));
+		Container plate = Ready(Bowl<Container>("Plate", new Vector3(3.6f, 0.8f, 1f), ContextObjectsTypes.Plate));
+		SpawnPoint shelf = Spot(new Vector3(-3.6f, 0.8f, 1f));
+		SpawnPoint ladleRest = Spot(new Vector3(1.2f, 0.8f, 2.2f));
+		SpawnPoint spatulaRest = Spot(new Vector3(2.4f, 0.8f, 2.2f));
+		EngineLoop.Step(3);
+
+		// Oil in the pan (the allowed liquid, 25 ml, within the proper range), the mix in the ladle.
+		Pour(3033, pan, 25f, shelf);
+		Pour(6116, ladle, 100f, Spot(new Vector3(-3.6f, 0.8f, 2.2f)));
+		for (int roll = 1; roll <= 3; roll++)
+		{
+			// A pour of mix from the ladle, which fries until it can be rolled, and a roll of the spatula.
+			Take(ladle);
+			PlayerInput.ClickOn(pan);
+			Assert.True(EngineLoop.StepUntil(() => pan.FryingLogic.HasLiquid, 60));
+			PutDown(ladleRest);
+			Assert.True(EngineLoop.StepUntil(() => pan.CanRoll(), 20000));
+			Take(spatula);
+			PlayerInput.ClickOn(pan);
+			Assert.True(EngineLoop.StepUntil(() => pan.FryingLogic.CurrentRollIndex == roll % 3 && !ContextStrategyController.Me.IsCurrentContextMode, 600));
+			PutDown(spatulaRest);
+		}
+		Assert.Equal(10f, ladle.FluidsQuantity, 3);
+		Assert.True(EngineLoop.StepUntil(() => UnityEngine.Object.FindObjectsOfType<ProductPart>().Any(p => p.ID == 6033), 120));
+		ProductPart tamagoyaki = UnityEngine.Object.FindObjectsOfType<ProductPart>().Single(p => p.ID == 6033);
+		Assert.Equal(90f, tamagoyaki.Quantity, 3);
+		Assert.False(pan.FryingLogic.IsActive);
+
+		// Too hot for the hand: the player takes it from the pan with the plate.
+		Take(plate);
+		PlayerInput.ClickOn(tamagoyaki);
+		Assert.True(EngineLoop.StepUntil(() => plate.Parts.Contains(tamagoyaki), 600));
+		// A regular customer takes it from the counter: a dish without a recipe, scored on its base.
+		Assert.True(sushi.DishServe.TryServeRegularDish(3010, plate, out RegularDishServeResult served));
+		Assert.Equal(80f, served.DishEvaluationData.Score, 3);
+		Assert.Empty(errors.All);
+	}
+
+	// The kitchen's wasabi grater: the grating area, its handle and brush, and where the root lies while grated; and
+	// the grating window of the kitchen's GUI.
+	private static WasabiGrater Grater(Vector3 position)
+	{
+		GameObject graterObject = M.Inactive("WasabiGrater", position);
+		graterObject.AddComponent<BoxCollider>().size = new Vector3(0.12f, 0.03f, 0.2f);
+		graterObject.AddComponent<Rigidbody>().isKinematic = true;
+		graterObject.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.WasabiGrater;
+		WasabiGrater grater = graterObject.AddComponent<WasabiGrater>();
+		WasabiGraterVisuals visuals = M.Child<WasabiGraterVisuals>(graterObject, "Visuals", Vector3.zero);
+		SushiKitchen.Set(visuals, "maskRenderTextureSize", 16);
+		SushiKitchen.Set(visuals, "paintedMeshObject", M.Child<MeshRenderer>(visuals.gameObject, "Painted", Vector3.zero).gameObject);
+		SushiKitchen.Set(visuals, "resultMeshObject", M.Child<MeshRenderer>(visuals.gameObject, "Result", Vector3.zero).gameObject);
+		PaintData paint = M.Child<PaintData>(visuals.gameObject, "Surface", Vector3.zero);
+		paint.gameObject.AddComponent<MeshCollider>();
+		paint.gameObject.AddComponent<MeshRenderer>();
+		SushiKitchen.Set(visuals, "paintData", paint);
+		WasabiGraterContextController controller = M.Child<WasabiGraterContextController>(graterObject, "Context", Vector3.zero);
+		WasabiGraterBrush brush = M.Child<WasabiGraterBrush>(controller.gameObject, "Brush", Vector3.zero);
+		SushiKitchen.Set(brush, "brushMeshObject", M.Child<Transform>(brush.gameObject, "BrushMesh", Vector3.zero).gameObject);
+		SushiKitchen.Set(brush, "brushData", ScriptableObject.CreateInstance<BrushData>());
+		SushiKitchen.Set(brush, "distanceBetweenPaints", 0.01f);
+		SushiKitchen.Set(brush, "visuals", visuals);
+		WasabiGraterHandle handle = M.Child<WasabiGraterHandle>(controller.gameObject, "Handle", Vector3.zero);
+		WasabiGraterProductVisuals root = M.Child<WasabiGraterProductVisuals>(handle.gameObject, "Root", Vector3.zero);
+		MeshRenderer rootMesh = M.Child<MeshRenderer>(root.gameObject, "Mesh", Vector3.zero);
+		SushiKitchen.Set(root, "visualsRoot", rootMesh.gameObject);
+		SushiKitchen.Set(root, "offsetToApplyRenderer", rootMesh);
+		SushiKitchen.Set(root, "offsetToApplyTextureName", "_MainTex");
+		SushiKitchen.Set(root, "animator", root.gameObject.AddComponent<Animator>());
+		SushiKitchen.Set(root, "gratingProgressPropertyName", "progress");
+		SushiKitchen.Set(handle, "productVisuals", root);
+		SushiKitchen.Set(handle, "localEndPosition", new Vector3(0f, -0.03f, 0f));
+		SushiKitchen.Set(controller, "brush", brush);
+		SushiKitchen.Set(controller, "visuals", visuals);
+		SushiKitchen.Set(controller, "graterHandle", handle);
+		SushiKitchen.Set(controller, "productMoveSpawnPoint", M.Child<SpawnPoint>(controller.gameObject, "RootPlace", new Vector3(0f, 0.05f, 0f)));
+		SushiKitchen.Set(controller, "gratingAreaRect", new Rect(-0.04f, -0.08f, 0.08f, 0.16f));
+		SushiKitchen.Set(controller, "progressMultiplier", 2f);
+		SushiKitchen.Set(grater, "contextController", controller);
+		SushiKitchen.Set(grater, "visuals", visuals);
+		foreach (MeshRenderer mesh in graterObject.GetComponentsInChildren<MeshRenderer>(true))
+		{
+			mesh.sharedMaterial = new Material((Shader)null);
+		}
+		graterObject.layer = 9;
+		graterObject.SetActive(true);
+		Component window = CareerScene.Widget(typeof(Sushi.GUI.GUISushiGrating), "Grating", CS.GUI.GUIKitchen.Me.transform);
+		window.gameObject.SetActive(false);
+		SushiKitchen.Set(CS.GUI.GUIKitchen.Me.sushi, "sushiGrating", window);
+		return grater;
+	}
+
+	[Fact]
+	public void AWasabiRootGratedOnTheGraterByMovingItsHandleIsCollectedOntoAPlateAsTheWasabiAddon()
+	{
+		using var errors = new LoggedErrors();
+		SushiKitchen.Start();
+		M.KitchenAids();
+		Clickable roots = Shelf(6026, new Vector3(-1.2f, 0.5f, -1f));
+		WasabiGrater grater = Grater(new Vector3(0f, 0.8f, 1f));
+		Container plate = Ready(Bowl<Container>("Plate", new Vector3(1.2f, 0.8f, 1f), ContextObjectsTypes.Plate));
+
+		// The root is put on the grater, and the player moves the handle up and down (W and S) until it is grated.
+		ProductPart root = TakeFrom(roots, 6026);
+		PlayerInput.ClickOn(grater);
+		Assert.True(EngineLoop.StepUntil(() => ContextStrategyController.Me.IsCurrentContextMode, 60));
+		EngineLoop.Step(60);
+		for (int stroke = 0; stroke < 20 && !grater.ContainsGratedWasabi; stroke++)
+		{
+			KeyCode key = stroke % 2 == 0 ? KeyCode.W : KeyCode.S;
+			UnityEngine.Input.SetKey(key, true);
+			EngineLoop.Step(10);
+			UnityEngine.Input.SetKey(key, false);
+		}
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 600));
+		Assert.True(grater.ContainsGratedWasabi);
+		Assert.True(root == null);
+		M.Wait(0.5f);
+		// Holding the plate, the player collects the grated wasabi onto it.
+		Take(plate);
+		PlayerInput.ClickOn(grater);
+		Assert.True(EngineLoop.StepUntil(() => plate.Parts.Any(p => p.ID == 6039), 600));
+
+		Assert.Equal(10f, plate.Parts.Single(p => p.ID == 6039).Quantity, 3);
+		Assert.False(grater.ContainsGratedWasabi);
+		Assert.Equal(SushiAddonType.Wasabi, Game.Configurations.Sushi.Recipes.GetAddonType(6039));
+		Assert.IsType<Sushi.DishEvaluation.DishAddon>(Sushi.DishEvaluation.DishEvaluationMethods.GetDishData(plate).DishElements.Single());
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void APaperTowelLaidOnTheOilDrainTrayIsTakenOffByTheSpecialActionAsTheUsedTowel6801()
+	{
+		using var errors = new LoggedErrors();
+		SushiKitchen.Start();
+		M.KitchenAids();
+		// The kitchen's roll of paper towel, and the oil drain tray.
+		GameObject towelObject = M.Inactive("PaperTowel", new Vector3(-1.2f, 0.8f, 1f));
+		towelObject.AddComponent<BoxCollider>().size = new Vector3(0.1f, 0.2f, 0.1f);
+		towelObject.AddComponent<Rigidbody>();
+		towelObject.AddComponent<MovableBackup>().LayerBackup = 9;
+		MeshFilter towelMesh = towelObject.AddComponent<MeshFilter>();
+		towelObject.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.SushiPaperTowel;
+		SushiPaperTowel towel = towelObject.AddComponent<SushiPaperTowel>();
+		SushiKitchen.Set(towel, "initialSheetCount", 6);
+		SushiKitchen.Set(towel, "meshFilter", towelMesh);
+		SushiKitchen.Set(towel, "meshCollidersToUpdate", new List<MeshCollider>());
+		SushiKitchen.Set(towel, "setupRecords", M.Entries(typeof(SushiPaperTowel), "SetupRecord", M.Entry(typeof(SushiPaperTowel), "SetupRecord", ("minimumSheetCount", 0), ("mesh", new Mesh()))));
+		Clickable(towelObject);
+		Predicting(towelObject, new Vector3(0.1f, 0.2f, 0.1f));
+		towelObject.SetActive(true);
+		SushiOilDrainContainer tray = Bowl<SushiOilDrainContainer>("OilDrainTray", new Vector3(0f, 0.8f, 1f), ContextObjectsTypes.SushiOilDrainTray);
+		SushiKitchen.Set(tray, "maximumNumberOfSheets", 2);
+		SushiKitchen.Set(tray, "singleSheetUseCount", 2);
+		MeshRenderer sheet = M.Child<MeshRenderer>(tray.gameObject, "Sheet", new Vector3(0f, 0.01f, 0f));
+		sheet.gameObject.SetActive(false);
+		SushiKitchen.Set(tray, "paperTowelVisualization", sheet);
+		SushiKitchen.Set(tray, "paperTowelMaterials", new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) });
+		Ready(tray);
+		SpawnPoint towelRest = Spot(new Vector3(-1.2f, 0.8f, 2.2f));
+
+		Take(towel);
+		PlayerInput.ClickOn(tray);
+		Assert.True(EngineLoop.StepUntil(() => tray.HasPaperTowel && !ContextStrategyController.Me.IsCurrentContextMode, 600));
+		Assert.Equal(4, towel.CurrentSheetCount);
+		PutDown(towelRest);
+		PlayerInput.AimAt(tray);
+		M.Press(KeyCode.F);
+
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable is DummyMovable used && !used.IsMoving, 600));
+		Assert.Equal(6801, ((DummyMovable)Player.Me.ActiveMovable).id);
+		Assert.False(tray.HasPaperTowel);
+		Assert.Empty(errors.All);
+	}
+
+	// The kitchen's rice cooker: its pot and visuals.
+	private static RiceCooker RiceCooker(Vector3 position)
+	{
+		GameObject cookerObject = M.Inactive("RiceCooker", position);
+		cookerObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
+		RiceCookerContainer pot = M.Bowl<RiceCookerContainer>(M.Inactive("Pot", position), ContextObjectsTypes.SushiRiceCooker);
+		pot.transform.SetParent(cookerObject.transform, true);
+		RiceCookerVisuals visuals = cookerObject.AddComponent<RiceCookerVisuals>();
+		SushiKitchen.Set(visuals, "cookedRiceVisualizationParent", cookerObject.transform);
+		RiceCooker cooker = cookerObject.AddComponent<RiceCooker>();
+		SushiKitchen.Set(cooker, "container", pot);
+		SushiKitchen.Set(cooker, "machineVisuals", visuals);
+		SushiKitchen.Set(cooker, "cookerRenderer", cookerObject.AddComponent<MeshRenderer>());
+		cooker.spawnPoints = new List<SpawnPoint>();
+		cookerObject.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.SushiRiceCooker;
+		Clickable(cookerObject);
+		cookerObject.SetActive(true);
+		pot.gameObject.SetActive(true);
+		return cooker;
+	}
+
+	// What the sushi tutorial's triggers watch beside the kitchen's mat, nigiri stand and counter: the rice cooker,
+	// the cutting machine, the door and the phone.
+	internal static void TutorialStations()
+	{
+		RiceCooker(new Vector3(-2f, 0.8f, 2f));
+		CuttingMachine(new Vector3(2f, 0.8f, 2f));
+		GameObject door = M.Inactive("Door", new Vector3(0f, 1f, -4f));
+		door.AddComponent<BoxCollider>().size = new Vector3(1f, 2f, 0.1f);
+		var doorController = door.AddComponent<CS.InteractableDoor.InteractableDoorController>();
+		SushiKitchen.Set(doorController, "doorInteractions", new List<CS.InteractableDoor.DoorInteraction>());
+		SushiKitchen.Set(doorController, "clickableColliders", new List<Collider>());
+		Clickable(door);
+		door.SetActive(true);
+		SushiKitchen.Phone();
+		// The kitchen's mat, nigiri stand and checkout places take clicks.
+		RollingMat mat = UnityEngine.Object.FindObjectOfType<RollingMat>();
+		SushiKitchen.Set(mat, "rollingMatContents", new List<RollingMatContent>());
+		mat.transform.position = new Vector3(0f, 0.8f, 2f);
+		mat.enabled = true;
+		NigiriCreationStand stand = UnityEngine.Object.FindObjectOfType<NigiriCreationStand>();
+		stand.transform.position = new Vector3(-1f, 0.8f, 3f);
+		var slots = stand.gameObject.AddComponent<Spawnpoints.SlotSpawnPointManager>();
+		BoxCollider slot = M.Child<BoxCollider>(stand.gameObject, "Slot", new Vector3(0f, 0.05f, 0f));
+		slot.size = new Vector3(0.08f, 0.02f, 0.08f);
+		SushiKitchen.Set(slots, "spawnPoints", new List<Spawnpoints.SlotSpawnPoint> { slot.gameObject.AddComponent<Spawnpoints.SlotSpawnPoint>() });
+		SushiKitchen.Set(stand, "slotSpawnPointManager", slots);
+		stand.enabled = true;
+		SushiCheckoutSpawnPoint[] checkouts = UnityEngine.Object.FindObjectsOfType<SushiCheckoutSpawnPoint>();
+		for (int i = 0; i < checkouts.Length; i++)
+		{
+			checkouts[i].transform.position = new Vector3(i - 1.5f, 0.8f, 100f);
+		}
+		foreach (Component station in new Component[] { mat, stand }.Concat(checkouts))
+		{
+			station.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.05f, 0.4f);
+			station.gameObject.layer = 9;
+		}
+	}
+
+	[Fact]
+	public void TheTutorialPlaysEachStepsVideoWithItsSubtitleOnThePhoneAsThePlayerFirstUsesEachPartOfTheKitchen()
+	{
+		using var errors = new LoggedErrors();
+		SushiGameService sushi = SushiKitchen.Start(tutorial: true);
+		M.KitchenAids();
+		Container plate = Ready(Bowl<Container>("Plate", new Vector3(1.2f, 0.8f, -1f), ContextObjectsTypes.Plate));
+		SpawnPoint counter = Spot(new Vector3(2.4f, 0.8f, -1f));
+		var checkouts = UnityEngine.Object.FindObjectsOfType<SushiCheckoutSpawnPoint>();
+		var subtitles = Baking.GUI.PhoneUI.PhoneController.Me.GetComponentInChildren<Shelter.GUI.GUISubtitles>(true);
+		// Each part of the kitchen that a step watches, with the step's tutorial; the mat and the nigiri stand are
+		// clicked with a plate in hand, so that the player does not sit down to work at them.
+		var steps = new List<(Component station, bool withPlate, int tutorial)>
+		{
+			(UnityEngine.Object.FindObjectOfType<CS.InteractableDoor.InteractableDoorController>(), false, 6),
+			(UnityEngine.Object.FindObjectOfType<RiceCooker>(), false, 1),
+			(UnityEngine.Object.FindObjectOfType<RollingMat>(), true, 2),
+			(UnityEngine.Object.FindObjectOfType<SushiCuttingMachine>(), false, 4),
+			(UnityEngine.Object.FindObjectOfType<NigiriCreationStand>(), true, 5),
+			(checkouts.First(c => c.id == SushiConsts.REGULAR_CHECKOUTS_IDS[0]), false, 3),
+			(checkouts.First(c => c.id == SushiConsts.SPECIAL_CHECKOUTS_IDS[0]), false, 7),
+		};
+		Assert.Empty(sushi.Tutorial.UnlockedTutorials);
+
+		foreach ((Component station, bool withPlate, int tutorial) in steps)
+		{
+			if (withPlate)
+			{
+				Take(plate);
+			}
+			PlayerInput.ClickOn(station);
+			// The step's video plays on the phone, with its subtitle.
+			Assert.True(sushi.Tutorial.IsUnlocked(tutorial));
+			Assert.True(EngineLoop.StepUntil(() => subtitles.GetComponentInChildren<AutoLocalizedTextMeshProUGUI>(true).text == Localization.Get("sushi_tutorial_" + tutorial + "_subtitle"), 120));
+			// The player goes back from the video and puts the phone away.
+			Assert.True(EngineLoop.StepUntil(() =>
+			{
+				PlayerInput.Click(1);
+				return !GameManager.Paused && Baking.GUI.PhoneUI.PhoneController.Me.State != Baking.GUI.PhoneUI.PhoneController.PhoneState.FullView;
+			}, 20));
+			M.Wait(0.5f);
+			if (withPlate)
+			{
+				PutDown(counter);
+			}
+		}
+
+		Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7 }, sushi.Tutorial.UnlockedTutorials.OrderBy(x => x));
+		Assert.Empty(errors.All);
+	}
+}
