@@ -55,6 +55,7 @@ namespace Baking
 
         public override void OnLeftClick()
         {
+            LeftClicked?.Invoke();
             ContextObjectData toObjectData = gameObject.GetComponent<ContextObjectData>();
 
             if (Player.Me.ActiveMovable == null )

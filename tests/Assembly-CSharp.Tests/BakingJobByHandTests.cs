@@ -268,8 +268,8 @@ public class BakingJobByHandTests : IDisposable
 		Assert.True(EngineLoop.StepUntil(() => baking.Data.BakingTutorialData.InitialTutorialShown, 60));
 		Assert.False(GameManager.Paused);
 
-		// The fryer's fill button offers the fryer's hint; the tutorial key (B) shows it and pauses.
-		PlayerInput.ClickOn(basket.transform.parent.GetComponentInChildren<FrierButton>());
+		// A click on the fryer's basket offers the fryer's hint; the tutorial key (B) shows it and pauses.
+		PlayerInput.ClickOn(basket);
 		Assert.True(EngineLoop.StepUntil(() => tutorials.TutorialView.CurrentViewState == UIBakingTutorialNormalView.ViewState.ShowingAvailable, 60));
 		var message = PizzaWorld.Get<TMPro.TMP_Text>(tutorials.TutorialView, "messageLabel");
 		Assert.Equal("Tip available\nThe deep fryer", message.text);
