@@ -50,9 +50,8 @@ namespace Baking
 
         private Cake TryFindCake()
         {
-            // Casts 3 units along the camera view. The last argument is a layer index, not a
-            // shifted mask.
-            RaycastHit[] results = Physics.RaycastAll(Camera.main.transform.position, Camera.main.transform.forward, 3, LayerMask.NameToLayer("Paintable"));
+            // Casts 3 units along the camera view.
+            RaycastHit[] results = Physics.RaycastAll(Camera.main.transform.position, Camera.main.transform.forward, 3, LayerMask.GetMask("Paintable"));
             foreach (var result in results)
             {
                 // The first hit carrying a cake wins; hit order from RaycastAll is not sorted by

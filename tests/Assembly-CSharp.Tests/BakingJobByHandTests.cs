@@ -283,6 +283,41 @@ public class BakingJobByHandTests : IDisposable
 		Assert.Empty(errors.All);
 	}
 
+	[Fact]
+	public void TheThermometerTakenInHandAndPutIntoABakedCookieInItsTrayShowsItBakedToThePoint()
+	{
+		using var errors = new LoggedErrors();
+		BakingKitchen.Enter();
+		// The tray stands on the counter.
+		var tray = (DummyBakingForm)Put(Game.KitchenServices.ObjectsFactory.CreateDummy(2102, Vector3.zero, Quaternion.identity), 0f);
+		tray.transform.position += new Vector3(0f, 0.02f, 0f);
+		MovableTool thermometer = Put(BakingKitchen.CakeThermometer(Vector3.zero), 0.6f);
+		var shortcrust = new Dictionary<int, float> { { 2002, 250f }, { 2004, 150f }, { 2001, 100f } };
+		RawDough dough = BakingProductStats.GetBakingProductStats(shortcrust).KneadDough(BakingKitchen.Counter(At(-0.6f)));
+		dough.transform.position = At(-0.6f);
+		EngineLoop.Step(30);
+
+		// The dough makes a cookie in the tray, which is baked to the point.
+		Take(dough);
+		PlayerInput.ClickOn(tray);
+		Cake cookie = tray.DoughSlots.Select(slot => slot.CurrentCake).Single(cake => cake != null);
+		cookie.ModifyBakePoints(180f, cookie.BakingParameters.PreferredSecondsTime);
+		PutDown();
+
+		// With the thermometer the player clicks the tray where the cookie sits in it, at the foot of the cookie's side
+		// that faces them: it goes into the cookie and its pointer turns to half its dial, as for a cookie baked to the point.
+		Take(thermometer);
+		Vector3 toPlayer = Camera.main.transform.position - cookie.transform.position;
+		Vector3 side = Mathf.Abs(toPlayer.x) > Mathf.Abs(toPlayer.z) ? new Vector3(Mathf.Sign(toPlayer.x), 0f, 0f) : new Vector3(0f, 0f, Mathf.Sign(toPlayer.z));
+		PlayerInput.AimAt(cookie.transform.position + side * 0.03f - new Vector3(0f, 0.0025f, 0f));
+		PlayerInput.Click();
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !thermometer.IsMoving, 300));
+		EngineLoop.Step(240);
+		Assert.True(cookie.StackingComponent.StackBlockedByItem);
+		Assert.Equal(180f, thermometer.transform.Find("Pointer").localEulerAngles.z, 1);
+		Assert.Empty(errors.All);
+	}
+
 	private float free = -2.4f;
 
 	private static Vector3 At(float x)

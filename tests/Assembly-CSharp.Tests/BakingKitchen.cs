@@ -591,6 +591,28 @@ internal static class BakingKitchen
 		return component;
 	}
 
+	/// <summary>
+	/// The kitchen's cake thermometer, its pointer at rest; the pointer turns up to three quarters.
+	/// </summary>
+	public static MovableTool CakeThermometer(Vector3 position)
+	{
+		Inactive("Cake thermometer", out GameObject thermometer).AddComponent<BoxCollider>().size = new Vector3(0.02f, 0.15f, 0.02f);
+		thermometer.layer = LayerMask.NameToLayer("Clickable");
+		thermometer.transform.position = position;
+		thermometer.AddComponent<Rigidbody>();
+		thermometer.AddComponent<MovablePhysics>();
+		thermometer.AddComponent<MovableBackup>();
+		thermometer.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.CakeThermometer;
+		var pointer = new GameObject("Pointer");
+		pointer.transform.SetParent(thermometer.transform);
+		var component = (MovableTool)thermometer.AddComponent(Internal("CakeThermometer"));
+		Set(component, "pointerTransform", pointer.transform);
+		Set(component, "maxRotation", Quaternion.Euler(0f, 0f, 270f));
+		Set(component, "collidersToDeactivateWhenInCake", new Collider[0]);
+		thermometer.SetActive(true);
+		return component;
+	}
+
 	private static T UI<T>(string name, GameObject parent) where T : Component
 	{
 		var child = new GameObject(name);
@@ -676,7 +698,7 @@ internal static class BakingKitchen
 		Set(ovenHover, "temperatureLabel", UI<TMPro.TextMeshProUGUI>("Temperature", ovenHover.gameObject));
 		Set(ovenHover, "timeLabel", UI<TMPro.TextMeshProUGUI>("Time", ovenHover.gameObject));
 		Set(gui.hoverWindow, "bakingOvenHover", ovenHover);
-		foreach (string panel in new[] { "bakingCakeHover", "bakingProductHover", "cakeCoveringDispenserWindow", "cakeCoveringToolWindow", "looseProductsDispenserHover", "figurineHover", "bakingContainerHover", "tasteWindow", "doughDispenserWindow", "bakingDoughHover" })
+		foreach (string panel in new[] { "bakingCakeHover", "bakingProductHover", "cakeCoveringDispenserWindow", "cakeCoveringToolWindow", "looseProductsDispenserHover", "figurineHover", "bakingContainerHover", "tasteWindow", "doughDispenserWindow", "bakingDoughHover", "cookiesFormHover" })
 		{
 			Set(gui.hoverWindow, panel, Panel(typeof(GUIHoverWindow).GetField(panel, BindingFlags.Instance | BindingFlags.NonPublic).FieldType, panel, hover.transform));
 		}
