@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Animator and Animation keep their parameters and states and let state time run with the game clock (a state lasts its clip's length, 1 s without one, and one that does not loop goes back to the controller's default state at its end); a trigger that a controller's transition names starts its state, and the events of a playing state's clip are sent to the animator's object as its time passes them; no pose is applied.
+// Stand-in for the Unity engine: Animator and Animation keep their parameters and states and let state time run with the game clock (a state lasts its clip's length, 1 s without one, a layer starts in the controller's default state, and one that does not loop goes back to it at its end); a trigger that a controller's transition names starts its state, and the events of a playing state's clip are sent to the animator's object as its time passes them; no pose is applied.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -874,7 +874,7 @@ namespace UnityEngine
 			{
 				Layer layer = new Layer();
 				layer.weight = layers.Count == 0 ? 1f : 0f;
-				layer.current = new StateRun();
+				layer.current = controller != null && !string.IsNullOrEmpty(controller.defaultState) ? NewRun(controller.defaultState, 0, layers.Count) : new StateRun();
 				layer.current.start = StateTime();
 				layers.Add(layer);
 			}
