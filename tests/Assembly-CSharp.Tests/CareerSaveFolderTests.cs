@@ -13,9 +13,9 @@ public class CareerSaveFolderTests
 	public void ACareerSavedByTheGameIsListedAndContinuedWithItsCashAndFameAndAPhotoGoesToTheScreenshotsFolder()
 	{
 		string home = Environment.GetEnvironmentVariable("HOME");
-		string folder = Path.Combine(Path.GetTempPath(), "career-saves-" + Guid.NewGuid().ToString("N"));
+		string folder = Path.Combine(TestDataFolder.Home, "career-saves-" + Guid.NewGuid().ToString("N"));
 		// The game keeps its saves and photos under the documents folder of the user's home.
-		Directory.CreateDirectory(Path.Combine(folder, "Documents"));
+		TestDataFolder.MakeHome(folder);
 		Environment.SetEnvironmentVariable("HOME", folder);
 		try
 		{

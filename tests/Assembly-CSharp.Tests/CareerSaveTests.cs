@@ -20,7 +20,7 @@ public class CareerSaveTests
 	public void PlayerProgressSurvivesASaveFileAndAMissingFileLoadsNothing()
 	{
 		EngineLoop.Reset();
-		string folder = Path.Combine(Path.GetTempPath(), "career-save-" + Guid.NewGuid().ToString("N"));
+		string folder = Path.Combine(TestDataFolder.Home, "career-save-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(folder);
 		try
 		{
@@ -61,7 +61,7 @@ public class CareerSaveTests
 	public void SettingsAreWrittenToTheSettingsFileAndReadBackClampedOrFromTheDefaults()
 	{
 		EngineLoop.Reset();
-		string folder = Path.Combine(Path.GetTempPath(), "career-settings-" + Guid.NewGuid().ToString("N"));
+		string folder = Path.Combine(TestDataFolder.Home, "career-settings-" + Guid.NewGuid().ToString("N"));
 		Application.SetPersistentDataPath(folder);
 		INI.DeInitGlobal();
 		try

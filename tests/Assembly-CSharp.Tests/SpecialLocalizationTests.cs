@@ -14,7 +14,7 @@ public class SpecialLocalizationTests
 {
 	private static string UseFreshDataFolder()
 	{
-		string folder = Path.Combine(Path.GetTempPath(), "tx-special-" + Guid.NewGuid().ToString("N"));
+		string folder = Path.Combine(TestDataFolder.Home, "tx-special-" + Guid.NewGuid().ToString("N"));
 		Application.SetPersistentDataPath(folder);
 		return folder;
 	}

@@ -13,7 +13,7 @@ public class SpecialMinigamesTests
 	public void DartsBoardShowsTheFifteenBestSavedPlayersHighestFirst()
 	{
 		EngineLoop.Reset();
-		string folder = Path.Combine(Path.GetTempPath(), "tx-special-" + Guid.NewGuid().ToString("N"));
+		string folder = Path.Combine(TestDataFolder.Home, "tx-special-" + Guid.NewGuid().ToString("N"));
 		Application.SetPersistentDataPath(folder);
 		try
 		{

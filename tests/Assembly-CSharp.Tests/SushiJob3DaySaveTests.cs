@@ -20,8 +20,8 @@ public class SushiJob3DaySaveTests : IDisposable
 	{
 		// The game keeps its saves under the documents folder of the user's home: a folder of this test's own.
 		string home = Environment.GetEnvironmentVariable("HOME");
-		string folder = Path.Combine(Path.GetTempPath(), "sushi-saves-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(Path.Combine(folder, "Documents"));
+		string folder = Path.Combine(TestDataFolder.Home, "sushi-saves-" + Guid.NewGuid().ToString("N"));
+		TestDataFolder.MakeHome(folder);
 		Environment.SetEnvironmentVariable("HOME", folder);
 		try
 		{
