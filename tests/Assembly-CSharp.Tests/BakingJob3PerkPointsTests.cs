@@ -14,6 +14,7 @@ public class BakingJob3PerkPointsTests : IDisposable
 	[Fact]
 	public void EachDayEndEarnsTheTiersPerkPointsAndAPerkIsBoughtOnlyOnceTheyReachItsShippedPrice()
 	{
+		using var errors = new LoggedErrors();
 		BakingService baking = BakingKitchen.Enter();
 		BakingPlayerStats stats = baking.PlayerStats;
 		Assert.True(SkillSystem.TryGetPerkStatic(2301, out BasicPerk plates));
@@ -34,5 +35,6 @@ public class BakingJob3PerkPointsTests : IDisposable
 		Assert.True(BakingSkillSystem.Me.IsPerkBought(2301));
 		GamingPlatformManager.StatsAchievements.IsAchievementUnlocked("PERK_BUY", out bool achieved);
 		Assert.True(achieved);
+		Assert.Empty(errors.All);
 	}
 }

@@ -28,8 +28,8 @@ public class BakingJob4Tests : IDisposable
 	[Fact]
 	public void ASpecialOrderAcceptedInPastryExpressIsPaidForItsCakeHandedOverAtTheDoorOnItsDayWithAnotherCakeInTheKitchen()
 	{
-		BakingService baking = BakingKitchen.Enter();
 		using var errors = new LoggedErrors();
+		BakingService baking = BakingKitchen.Enter();
 		PhoneController phone = BakingKitchen.Phone();
 		InteractableDoorController door = BakingKitchen.Door();
 		EngineLoop.FrameTime = 1f;
@@ -90,6 +90,7 @@ public class BakingJob4Tests : IDisposable
 	[Fact]
 	public void ACookBayParcelTakenInAtTheDoorIsOpenedIntoTheBoughtFormsAndCookieTray()
 	{
+		using var errors = new LoggedErrors();
 		BakingService baking = BakingKitchen.Enter();
 		InteractableDoorController door = BakingKitchen.Door();
 		foreach (var form in baking.Shop.GetAvailableProducts(ShopTab.Forms))
@@ -115,11 +116,13 @@ public class BakingJob4Tests : IDisposable
 		ContainerBakingForm round = unpacked.OfType<ContainerBakingForm>().Single(form => form.FormID == 2100);
 		Assert.Equal(8f, round.DoughSlot.FormPortionMaxCount);
 		Assert.Same(round, round.DoughSlot.OwnerContainerBakingForm);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void ThePlayerSetsTheOvensTemperatureAndTimerWithItsKnobsAndItHeatsOnceHeStepsBack()
 	{
+		using var errors = new LoggedErrors();
 		BakingKitchen.Enter();
 		BakingOvenController oven = BakingKitchen.Oven();
 		EngineLoop.Step();
@@ -144,11 +147,13 @@ public class BakingJob4Tests : IDisposable
 		Assert.Equal(180f, oven.Temperature);
 		EngineLoop.Step(60);
 		Assert.True(oven.TimerInteractable.CurrentValue < 1200f);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void TheDoughDispenserInHandTakesTheSquareMouldClickedOnAndLeavesItsRoundOneThere()
 	{
+		using var errors = new LoggedErrors();
 		BakingKitchen.Enter();
 		BakingDoughDispenser dispenser = BakingKitchen.DoughDispenser(2100);
 		BakingDoughDispenserAttachment round = dispenser.GetComponentInChildren<BakingDoughDispenserAttachment>();
@@ -165,11 +170,13 @@ public class BakingJob4Tests : IDisposable
 		Assert.True(square.transform.IsChildOf(dispenser.transform));
 		Assert.False(round.transform.IsChildOf(dispenser.transform));
 		Assert.Same(dispenser, Player.Me.ActiveMovable);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void ShortcrustDoughInHandFillsTheShippedCookieTraysSlotsWithCookiesOfAPortionEach()
 	{
+		using var errors = new LoggedErrors();
 		BakingKitchen.Enter();
 		var tray = (DummyBakingForm)Game.KitchenServices.ObjectsFactory.CreateDummy(2102, new Vector3(0.5f, 0f, 0.5f), Quaternion.identity);
 		EngineLoop.Step();
@@ -189,6 +196,7 @@ public class BakingJob4Tests : IDisposable
 		Assert.True(Baking.Checkout.BakingCheckoutAnalyzer.IsCookiesOnly(cookies));
 		cookies[0].ModifyBakePoints(180f, cookies[0].BakingParameters.PreferredSecondsTime);
 		Assert.True(cookies[0].IsBaked());
+		Assert.Empty(errors.All);
 	}
 
 	private static void Press(KeyCode key)

@@ -23,8 +23,8 @@ public class BakingJob5Tests : IDisposable
 	[Fact]
 	public void EveryIngredientBoughtInCookBayIsPouredFromItsCartonOrBagIntoAKneadingBowlAndTheSpongeOnesAreKneadedIntoABatter()
 	{
-		BakingService baking = BakingKitchen.Enter();
 		using var errors = new LoggedErrors();
+		BakingService baking = BakingKitchen.Enter();
 		InteractableDoorController door = BakingKitchen.Door();
 		KneadingMachineStand machine = BakingKitchen.KneadingMachine();
 		KneadingMachineContainer spongeBowl = BakingKitchen.Bowl();

@@ -17,6 +17,7 @@ public class BakingJobBakeTests : IDisposable
 	[Fact]
 	public void SpongeBatterInTheShippedRoundFormBakesInTheHotOvenOverFramesFromRawToBakedToBurnt()
 	{
+		using var errors = new LoggedErrors();
 		BakingKitchen.Enter();
 		BakingOvenController oven = BakingKitchen.Oven();
 		BakingFormDoughSlot form = BakingKitchen.Form(2100);
@@ -45,5 +46,6 @@ public class BakingJobBakeTests : IDisposable
 
 		Assert.True(EngineLoop.StepUntil(() => cake.BakeState.OuterState == OuterBakeState.Overbaked, 3600));
 		Assert.True(cake.Score < 100f);
+		Assert.Empty(errors.All);
 	}
 }

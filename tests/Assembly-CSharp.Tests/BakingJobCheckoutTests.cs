@@ -16,6 +16,7 @@ public class BakingJobCheckoutTests : IDisposable
 	[Fact]
 	public void AtTheDaysEndClientsBuyTheCakesOnTheCounterForTheirIngredientsShippedPricesAndRateThem()
 	{
+		using var errors = new LoggedErrors();
 		BakingService baking = BakingKitchen.Enter();
 		UnityEngine.Random.InitState(7);
 		BakingFormDoughSlot round = BakingKitchen.Form(2100);
@@ -39,6 +40,7 @@ public class BakingJobCheckoutTests : IDisposable
 		Assert.Equal(price, pastryCash, 2);
 		Assert.Equal(1, baking.PlayerStats.GetGatheredReactions(SocialReactionType.Heart));
 		Assert.Equal(1, baking.PlayerStats.GetGatheredReactions(SocialReactionType.Sad));
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
@@ -54,6 +56,7 @@ public class BakingJobCheckoutTests : IDisposable
 	[Fact]
 	public void AClientWithoutACakeTypeComesWithGuestsAndMayBuyAFewPortionsMoreThanThereAreGuests()
 	{
+		using var errors = new LoggedErrors();
 		BakingKitchen.Enter();
 		var noCakes = new List<Cake>();
 
@@ -85,5 +88,6 @@ public class BakingJobCheckoutTests : IDisposable
 			Assert.Empty(client.SelectedCakesCollection.cakes);
 			Assert.Same(client, client.SelectedCakesCollection.bakingClient);
 		}
+		Assert.Empty(errors.All);
 	}
 }

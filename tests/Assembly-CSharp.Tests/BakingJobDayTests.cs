@@ -16,6 +16,7 @@ public class BakingJobDayTests : IDisposable
 	[Fact]
 	public void TheDayOpensWithAHashtagOfEachCategoryAndEndsIntoTheNextWithTheTiersPerkPoints()
 	{
+		using var errors = new LoggedErrors();
 		BakingService baking = BakingKitchen.Enter();
 		Assert.Equal(3, baking.DayHashtags.TodayHashtags.Count);
 		foreach (string category in new[] { "taste", "looks", "diet" })
@@ -33,5 +34,6 @@ public class BakingJobDayTests : IDisposable
 		Assert.Equal(day + 1, time.CurrentDay);
 		Assert.Equal(perkPoints + 2, baking.PlayerStats.PerkPoints);
 		Assert.Equal(3, baking.DayHashtags.TodayHashtags.Count);
+		Assert.Empty(errors.All);
 	}
 }

@@ -16,6 +16,7 @@ public class BakingJobDecorationTests : IDisposable
 	[Fact]
 	public void ChocolateIcingAWhippedCreamRosetteAndAStrawberryMakeTheSpongeAFancyChocolateFruityCake()
 	{
+		using var errors = new LoggedErrors();
 		BakingKitchen.Enter();
 		Cake cake = BakingKitchen.BakedSponge();
 		Assert.Equal("#simple", cake.GetCakeComplexity());
@@ -44,5 +45,6 @@ public class BakingJobDecorationTests : IDisposable
 		Assert.Equal(26f, cake.DecorationComponent.CalculateInteractionPoints());
 		Assert.Equal("#fancy", cake.GetCakeComplexity());
 		Assert.Equal(price + 2 * 4f, cake.GetCost(), 2);
+		Assert.Empty(errors.All);
 	}
 }

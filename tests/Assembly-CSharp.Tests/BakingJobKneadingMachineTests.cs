@@ -17,6 +17,7 @@ public class BakingJobKneadingMachineTests : IDisposable
 	[Fact]
 	public void TheKneadingMachineWithItsHookKneadsFlourAndButterInItsBowlIntoAShortcrustDough()
 	{
+		using var errors = new LoggedErrors();
 		BakingKitchen.Enter();
 		KneadingMachineStand machine = BakingKitchen.KneadingMachine();
 		KneadingMachineContainer bowl = BakingKitchen.Bowl();
@@ -43,11 +44,13 @@ public class BakingJobKneadingMachineTests : IDisposable
 		BakingFormDoughSlot square = BakingKitchen.Form(2101);
 		Assert.True(square.InteractWithDough(dough, true));
 		Assert.Equal(new List<int> { 2 }, square.CurrentCake.GetCakeDoughLayersIDs());
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void TheDoughDispenserFilledWithSpongeBatterMakesARoundSpongeCakeInItsMould()
 	{
+		using var errors = new LoggedErrors();
 		BakingKitchen.Enter();
 		BakingDoughDispenser dispenser = BakingKitchen.DoughDispenser(2100);
 		dispenser.AddIngredients(new Dictionary<int, float> { { 2002, 1200f }, { 2003, 600f }, { 2000, 600f }, { 2005, 600f } });
@@ -60,5 +63,6 @@ public class BakingJobKneadingMachineTests : IDisposable
 		Assert.StartsWith("Round cake", cake.name);
 		Assert.Equal(new List<int> { 1 }, cake.GetCakeDoughLayersIDs());
 		Assert.Equal(1000f, dispenser.DoughMilliliters, 1);
+		Assert.Empty(errors.All);
 	}
 }

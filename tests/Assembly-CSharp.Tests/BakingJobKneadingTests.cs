@@ -17,6 +17,7 @@ public class BakingJobKneadingTests : IDisposable
 	[Fact]
 	public void ShortcrustKneadsIntoADoughAndSpongeIntoABatterAndEachIsRecognisedInItsShippedForm()
 	{
+		using var errors = new LoggedErrors();
 		BakingKitchen.Enter();
 		List<BakingProductStats> shortcrust = BakingProductStats.GetBakingProductStats(new Dictionary<int, float> { { 2002, 250f }, { 2004, 150f }, { 2001, 100f } });
 		List<BakingProductStats> sponge = BakingProductStats.GetBakingProductStats(new Dictionary<int, float> { { 2002, 200f }, { 2003, 100f }, { 2000, 100f }, { 2005, 100f } });
@@ -42,5 +43,6 @@ public class BakingJobKneadingTests : IDisposable
 		round.AddIngredients(sponge.ToDictionary(stats => stats.ProductID, stats => stats.Volume));
 		Assert.Equal(new List<int> { 1 }, round.CurrentCake.GetCakeDoughLayersIDs());
 		Assert.Equal("sponge", Game.Configurations.Baking.DoughDefinitions.FindDoughDefinition(1).DoughName);
+		Assert.Empty(errors.All);
 	}
 }

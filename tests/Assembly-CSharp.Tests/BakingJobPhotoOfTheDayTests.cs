@@ -18,6 +18,7 @@ public class BakingJobPhotoOfTheDayTests : IDisposable
 	[Fact]
 	public void ThePublishedPhotoOfTheDayGetsItsShippedShareOfReactionsAndItsPerkPointAtTheDaysEnd()
 	{
+		using var errors = new LoggedErrors();
 		BakingService baking = BakingKitchen.Enter();
 		var photos = new GameObject("PhotoOfTheDay");
 		photos.SetActive(false);
@@ -51,5 +52,6 @@ public class BakingJobPhotoOfTheDayTests : IDisposable
 		Assert.Equal(reactions[SocialReactionType.Like], baking.PlayerStats.GatheredSocialReactions[SocialReactionType.Like][SocialReactionSource.Photos]);
 		Assert.Equal(1, manager.CurrentPhotoOfTheDayCakeData.Item3);
 		Assert.Equal(perkPoints + 1 + 2, baking.PlayerStats.PerkPoints);
+		Assert.Empty(errors.All);
 	}
 }

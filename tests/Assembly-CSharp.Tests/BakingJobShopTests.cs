@@ -19,6 +19,7 @@ public class BakingJobShopTests : IDisposable
 	[Fact]
 	public void CookBayOffersTheShippedProductsAndSendsThePaidCartAsAParcel()
 	{
+		using var errors = new LoggedErrors();
 		BakingService baking = BakingKitchen.Enter();
 		var offer = baking.Shop.GetAvailableProducts(ShopTab.BakingProducts);
 		Assert.Equal(10, offer.Count);
@@ -34,11 +35,13 @@ public class BakingJobShopTests : IDisposable
 		Assert.Empty(baking.ShopCart.ProductsInCart);
 		ParcelData parcel = Assert.Single(baking.Parcels.IncomingParcels);
 		Assert.Equal(new[] { 2002, 2006 }, parcel.ItemsInParcel.Select(item => item.PriceData.Id));
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void TheBakedexListsTheShippedRecipesWithTheirDoughsAndUnlocksOneForItsBakePoints()
 	{
+		using var errors = new LoggedErrors();
 		BakingService baking = BakingKitchen.Enter();
 		List<CakeRecipe> recipes = Game.Configurations.Baking.Recipes.AllRecipes;
 		Assert.Equal(new[] { 2600, 2601 }, recipes.Select(recipe => recipe.ID).OrderBy(id => id));
@@ -53,5 +56,6 @@ public class BakingJobShopTests : IDisposable
 
 		Assert.True(baking.ContentUnlock.IsUnlocked(ContentUnlockType.Recipe, 2601));
 		Assert.Equal(points - 50, PlayerStats.Me.cookingPoints);
+		Assert.Empty(errors.All);
 	}
 }

@@ -27,6 +27,7 @@ public class BakingJobSpecialOrderTests : IDisposable
 	[Fact]
 	public void AGeneratedOrderAppearsOnceItsTimeHasPassedAndIsThenDueForCheckoutWhenAccepted()
 	{
+		using var errors = new LoggedErrors();
 		IBakingSpecialOrder order = Generate(1).Single();
 		var orders = new BakingSpecialOrdersCollection();
 		Assert.True(orders.InsertSpecialOrderToAppear(order, 30f));
@@ -50,11 +51,13 @@ public class BakingJobSpecialOrderTests : IDisposable
 		Assert.Same(order, orders.FindSpecialOrderToCheckout(order.RealizationCheckoutBeginDate.AddMinutes(1)));
 		Assert.Empty(orders.FindNotCheckoutedSpecialOrders(order.RealizationDate));
 		Assert.Equal(new IBakingSpecialOrder[] { order }, orders.FindNotCheckoutedSpecialOrders(order.RealizationDate.AddMinutes(1)));
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void ANewDayDropsOnlyTheOrdersNobodyAcceptedAndARejectedOrderIsRemoved()
 	{
+		using var errors = new LoggedErrors();
 		List<IBakingSpecialOrder> generated = Generate(3);
 		var orders = new BakingSpecialOrdersCollection();
 		foreach (IBakingSpecialOrder order in generated)
@@ -75,11 +78,13 @@ public class BakingJobSpecialOrderTests : IDisposable
 		JsonSerializerSettings settings = Game.SaveLoadManager.Settings;
 		orders.InsertActiveSpecialOrder(JsonConvert.DeserializeObject<IBakingSpecialOrder>(JsonConvert.SerializeObject(ongoing, settings), settings));
 		Assert.Single(orders.AllSpecialOrdersRead);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void AnOrderIsWorthTwoHundredBakeBucksAndItsRequirementsAndAMissingCakeTakesTheGreatestPenaltyReached()
 	{
+		using var errors = new LoggedErrors();
 		IBakingSpecialOrder order = Generate(1).Single();
 		BakingSpecialOrderPortionsRequirement portions = order.GetOrderRequirements<BakingSpecialOrderPortionsRequirement>().Single();
 		Cake cake = BakingKitchen.BakedSponge();
@@ -92,5 +97,6 @@ public class BakingJobSpecialOrderTests : IDisposable
 		Assert.Equal(40, portions.CalculatePenaltyPoints(null));
 		Assert.True(portions.CakeMeetsRequirement(cake));
 		Assert.Equal(0, portions.CalculatePenaltyPoints(cake));
+		Assert.Empty(errors.All);
 	}
 }

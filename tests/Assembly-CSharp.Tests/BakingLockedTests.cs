@@ -28,6 +28,7 @@ public class BakingLockedTests : IDisposable
 		GamingPlatformManager.Reset();
 		EngineLoop.Reset();
 		typeof(Initialization.GameInitializer).GetProperty("Initialized").GetSetMethod(true).Invoke(null, new object[] { false });
+		using var errors = new LoggedErrors();
 		Assert.Equal(0, Program.Main());
 		Assert.True(Game.Configurations.Common.Initialized);
 		Assert.False(Game.Configurations.Baking.Initialized);
@@ -49,6 +50,11 @@ public class BakingLockedTests : IDisposable
 		BakingKitchen.Set(tutorial, "valueText", Part<Text>(parts.transform));
 		BakingKitchen.Set(tutorial, "leftButton", Part<Button>(parts.transform));
 		BakingKitchen.Set(tutorial, "rightButton", Part<Button>(parts.transform));
+		// Its bars, one cloned from the stylesheet's bar for each value.
+		var style = ScriptableObject.CreateInstance<GUIStylesheet>();
+		style.image = new GameObject("Bar").AddComponent<Image>();
+		BakingKitchen.Set(tutorial, "stylesheet", style);
+		BakingKitchen.Set(tutorial, "barsParent", Part<RectTransform>(parts.transform));
 		BakingKitchen.Set(panel, "gameModeData", data);
 		BakingKitchen.Set(panel, "content", Part<CanvasGroup>(parts.transform));
 		BakingKitchen.Set(panel, "banner", Part<Image>(parts.transform));
@@ -67,5 +73,6 @@ public class BakingLockedTests : IDisposable
 		playButton.onClick.Invoke();
 		Assert.Equal(new[] { "cakescookies:False" }, purchases);
 		Assert.False(Game.Configurations.Baking.Initialized);
+		Assert.Empty(errors.All);
 	}
 }

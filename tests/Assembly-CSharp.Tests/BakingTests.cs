@@ -55,6 +55,7 @@ public class BakingTests : IDisposable
 	[Fact]
 	public void SocialReactionIsTheFirstShippedBandWhoseMaximumReachesTheScoreAndAnUnlistedHashtagCountIsAngry()
 	{
+		using var errors = new LoggedErrors();
 		BakingKitchen.Enter();
 		BakingSocialReactionsConfiguration reactions = Game.Configurations.Baking.SocialReactions;
 
@@ -63,11 +64,13 @@ public class BakingTests : IDisposable
 		Assert.Equal(SocialReactionType.Heart, reactions.GetScoreReaction(100f, 2));
 		Assert.Equal(SocialReactionType.Angry, reactions.GetScoreReaction(101f, 2));
 		Assert.Equal(SocialReactionType.Angry, reactions.GetScoreReaction(50f, 4));
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void AnUnlistedPerkIsFreeAndATierWithoutAShippedRewardEarnsNoPerkPoints()
 	{
+		using var errors = new LoggedErrors();
 		BakingKitchen.Enter();
 		BakingPerksConfiguration perks = Game.Configurations.Baking.Perks;
 
@@ -75,6 +78,7 @@ public class BakingTests : IDisposable
 		Assert.Equal(0, perks.GetPerkPrice(2399));
 		Assert.Equal(3, perks.GetPerkPointsRewardForEndOfDay(BakeryRankingTier.Tier2));
 		Assert.Equal(0, perks.GetPerkPointsRewardForEndOfDay(BakeryRankingTier.Tier3));
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]

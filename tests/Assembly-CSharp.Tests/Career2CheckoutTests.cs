@@ -143,8 +143,8 @@ public class Career2CheckoutTests
 	[Fact]
 	public void AFriedAndACutProductServedAtTheCounterArePaidWithScoreFameAndExperienceAndAnEmptyPlateIsNot()
 	{
-		CareerScene.Play();
 		using var errors = new LoggedErrors();
+		CareerScene.Play();
 		PlayerStats stats = PlayerStats.Me;
 		CheckoutSpawnPoint counter = Counter(new Vector3(-3f, 0f, -3f));
 		Recipe order = Order(ChickenWithTomato);
@@ -206,6 +206,7 @@ public class Career2CheckoutTests
 	[Fact]
 	public void AFailedOrderEarnsNothingAndLosesTheMostFame()
 	{
+		using var errors = new LoggedErrors();
 		CareerScene.Play();
 		PlayerStats stats = PlayerStats.Me;
 		stats.fame = 100;
@@ -221,5 +222,6 @@ public class Career2CheckoutTests
 		// fameAdd[0] of fame level 0 is -5, times the recipe's base fame gain of 8.
 		Assert.Equal(60, stats.fame);
 		Assert.True(stats.recipesHistory.Last().failed);
+		Assert.Empty(errors.All);
 	}
 }

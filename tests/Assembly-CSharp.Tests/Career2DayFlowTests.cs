@@ -20,6 +20,7 @@ public class Career2DayFlowTests
 	[Fact]
 	public void ADayRunsFromPreparationThroughServingAndCleaningToItsEnd()
 	{
+		using var errors = new LoggedErrors();
 		Career2Kitchen.Start();
 		Game.Services.SwitchCurrentService<ClassicGameService>();
 		ClassicGameService career = Game.CurrentClassicGameService;
@@ -50,6 +51,7 @@ public class Career2DayFlowTests
 		Run(time, 61f);
 		Assert.False(time.timeRunning);
 		Assert.True(career.DayFlow.DuringNextDayCoroutine);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]

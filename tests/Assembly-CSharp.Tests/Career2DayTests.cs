@@ -27,6 +27,8 @@ internal static class Career2Kitchen
 		new GameObject("Recipes").AddComponent<RecipesManager>();
 		var kitchen = new GameObject("gui kitchen");
 		kitchen.AddComponent<GUIKitchen>().enabled = false;
+		// The pause menu, which the day's end blocks.
+		GUIKitchen.Me.pauseMenu = (GUIPauseMenu)CareerScene.Widget(typeof(GUIPauseMenu), "PauseMenu", kitchen.transform);
 		// A fresh player, as a new career begins (GameManager.StartBaseCareer); the player stays
 		// from earlier starts in this process otherwise.
 		PlayerStats.Reset();
@@ -42,6 +44,7 @@ public class Career2DayTests
 	[Fact]
 	public void TheDaysIncomeExpensesFameAndOrdersCloseIntoTheHistoryAndTheNextDayStartsClean()
 	{
+		using var errors = new LoggedErrors();
 		PlayerStats stats = Career2Kitchen.Start();
 		float startCash = stats.Cash;
 		var changes = new List<PlayerStats.CashType>();
@@ -79,11 +82,13 @@ public class Career2DayTests
 		Assert.Equal(0, stats.SummedDailyExp);
 		Assert.Equal(0f, stats.DailyFame);
 		Assert.Empty(stats.DailyCash);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void InTheSandboxCashAndExperienceStayAsTheyAre()
 	{
+		using var errors = new LoggedErrors();
 		PlayerStats stats = Career2Kitchen.Start(GameState.Sandbox);
 		float startCash = stats.Cash;
 
@@ -93,5 +98,6 @@ public class Career2DayTests
 		Assert.Equal(startCash, stats.Cash);
 		Assert.Empty(stats.DailyCash);
 		Assert.Equal(0, stats.SummedDailyExp);
+		Assert.Empty(errors.All);
 	}
 }

@@ -9,6 +9,7 @@ public class Career3CutTests
 	[Fact]
 	public void AKnifeCutSplitsThePartInTwoWhoseMassAndQuantityAddUpToTheWhole()
 	{
+		using var errors = new LoggedErrors();
 		Career2Kitchen.Start();
 		new GameObject("Products").AddComponent<StandardProductsManager>();
 		// A shipped tomato (120 g), as a bought product makes its part.
@@ -27,6 +28,7 @@ public class Career3CutTests
 		Assert.Equal(120f, cut[0].stats.quantity + cut[1].stats.quantity, 3);
 		Assert.Equal(30f, Mathf.Min(cut[0].stats.quantity, cut[1].stats.quantity), 0);
 		Assert.Equal(1, cut[0].Sliceable.CutCount);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]

@@ -9,6 +9,7 @@ public class CareerCatalogueTests
 	[Fact]
 	public void TheShippedCatalogueHoldsProductsContainersToolsAndCareerRecipes()
 	{
+		using var errors = new LoggedErrors();
 		Career2Kitchen.Start();
 		CommonConfiguration common = Game.Configurations.Common;
 
@@ -37,11 +38,13 @@ public class CareerCatalogueTests
 		Assert.Equal(1.5f, PerksConstants.Me.QuickStepsMultipler);
 		Assert.Contains(Resources.Load<ContextRelationsData>("ContextData/ContextRelationsData").ContextRulesNew, r => r.Tool == ContextObjectsTypes.Knife);
 		Assert.Equal(8, Game.AssetBundles.LoadAsset<GameObject>(AssetBundleType.PARTS, "1").GetComponent<MeshFilter>().sharedMesh.vertexCount);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void AnApplianceConditionFallsIntoTheShippedBands()
 	{
+		using var errors = new LoggedErrors();
 		Career2Kitchen.Start();
 		var stove = new GameObject("stove").AddComponent<DestructibleBase>();
 
@@ -57,5 +60,6 @@ public class CareerCatalogueTests
 		stove.CurrentHP = stove.MaxHP;
 		stove.UpdateState();
 		Assert.Equal(DestructibleBase.States.perfect, stove.ActualState);
+		Assert.Empty(errors.All);
 	}
 }

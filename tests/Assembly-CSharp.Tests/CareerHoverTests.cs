@@ -62,6 +62,7 @@ public class CareerHoverTests
 	[Fact]
 	public void AHoveredProductShowsItsNameAndItsShippedPrice()
 	{
+		using var errors = new LoggedErrors();
 		CareerScene.Play();
 		GUIHoverProduct panel = HoverWindow();
 		Product chicken = ProductsManager.Me.ProductsInScene.First(p => p.ID == 3);
@@ -76,6 +77,7 @@ public class CareerHoverTests
 		Assert.Equal(Localization.Get("product_3"), panel.header.nameLabel.text);
 		Assert.Equal(6f, panel.price.DisplayedPrice);
 		Assert.Equal("6", panel.GetComponentsInChildren<Text>(true).First(t => t.name == "Cost").text);
+		Assert.Empty(errors.All);
 	}
 }
 static class DbgX { public static object Get(object o, string n) { for (var t = o.GetType(); t != null; t = t.BaseType) { var f = t.GetField(n, System.Reflection.BindingFlags.Instance|System.Reflection.BindingFlags.Public|System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.DeclaredOnly); if (f != null) return f.GetValue(o); var p = t.GetProperty(n, System.Reflection.BindingFlags.Instance|System.Reflection.BindingFlags.Public|System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.DeclaredOnly); if (p != null) return p.GetValue(o);} return "?"; } }

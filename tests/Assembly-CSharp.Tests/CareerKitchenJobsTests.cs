@@ -87,6 +87,7 @@ public class CareerKitchenJobsTests
 	[Fact]
 	public void AProductInHandClickedOnTheBinIsThrownAway()
 	{
+		using var errors = new LoggedErrors();
 		CareerScene.Play();
 		TrashSpawnPoint bin = Bin();
 		ProductPart tomato = Career2CheckoutTests.Part(1, new Vector3(-1f, 0f, 0f));
@@ -98,11 +99,13 @@ public class CareerKitchenJobsTests
 
 		Assert.True(EngineLoop.StepUntil(() => tomato == null, 200));
 		Assert.Null(Player.Me.ActiveMovable);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void APanInHandClickedOnTheBinIsEmptiedIntoItAndStaysInHand()
 	{
+		using var errors = new LoggedErrors();
 		CareerScene.Play();
 		TrashSpawnPoint bin = Bin();
 		Container pan = Career2CheckoutTests.Utensil(101, new Vector3(0f, 0.06f, 0f));
@@ -116,11 +119,13 @@ public class CareerKitchenJobsTests
 		Assert.True(EngineLoop.StepUntil(() => chicken == null, 300));
 		Assert.Empty(pan.Parts);
 		Assert.Same(pan, Player.Me.ActiveMovable);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void AShippedPanWithAProductIsCarriedOnACloneOfItsBodyAndPutDownOnACounterKeepsIt()
 	{
+		using var errors = new LoggedErrors();
 		CareerScene.Play();
 		SpawnPoint counter = CareerScene.Make<SpawnPoint>("Counter");
 		counter.transform.position = new Vector3(0f, 0f, 3f);
@@ -146,11 +151,13 @@ public class CareerKitchenJobsTests
 		Assert.True(EngineLoop.StepUntil(() => body == null, 10));
 		Assert.Null(Player.Me.ActiveMovable);
 		Assert.Contains(chicken, pan.Parts);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void ALockedRecipeIsBoughtInTheCookbookOnceTheCookingPointsPayItsShippedCost()
 	{
+		using var errors = new LoggedErrors();
 		CareerScene.Play();
 		Recipe friedPotatoes = RecipesManager.Me.GetRecipeTemplate(950);
 		Assert.Contains(friedPotatoes, RecipesManager.Me.lockedRecipes);
@@ -165,11 +172,13 @@ public class CareerKitchenJobsTests
 		Assert.Contains(friedPotatoes, RecipesManager.Me.knownRecipes);
 		Assert.DoesNotContain(friedPotatoes, RecipesManager.Me.lockedRecipes);
 		Assert.Equal(5, PlayerStats.Me.cookingPoints);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void AKnownRecipeIsUpgradedInTheCookbookAndItsRunningOrderBecomesTheUpgrade()
 	{
+		using var errors = new LoggedErrors();
 		CareerScene.Play();
 		Recipe chickenWithTomato = RecipesManager.Me.GetRecipeTemplate(1);
 		RecipesManager.Me.StartRecipe(chickenWithTomato, -1, false);
@@ -184,11 +193,13 @@ public class CareerKitchenJobsTests
 		Assert.Equal(0, PlayerStats.Me.cookingPoints);
 		Assert.Equal(new[] { 952 }, RecipesManager.Me.currentRecipes.Select(r => r.ID));
 		Assert.Equal(55f, RecipesManager.Me.currentRecipes[0].Profit);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void TheDaysMenuPromotesThreeShippedProductsAndOtherOnesTheNextDay()
 	{
+		using var errors = new LoggedErrors();
 		CareerScene.Play();
 		RecipeMenu.MenuItemsManager menu = Game.CurrentClassicGameService.MenuService.MenuItemsManager;
 		int minimum = Game.Configurations.MenuSelectionSettings.MinAvailablePromotedProducts;
@@ -199,11 +210,13 @@ public class CareerKitchenJobsTests
 		Assert.Equal(3, today.Distinct().Count());
 		Assert.All(today.Concat(tomorrow), id => Assert.NotNull(ProductsManager.Me.GetProductGroup(id)));
 		Assert.Empty(today.Intersect(tomorrow));
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void ADayWhoseExperienceReachesTheNextLevelEarnsAPerkToChooseSkillPointsAndItsDecoration()
 	{
+		using var errors = new LoggedErrors();
 		CareerScene.Play();
 		PlayerStats stats = PlayerStats.Me;
 		int skillPoints = SkillSystem.Me.SkillPoints;
@@ -217,5 +230,6 @@ public class CareerKitchenJobsTests
 		Assert.Equal(skillPoints + SkillSystem.Me.SkillPointsRewardOnSkip, SkillSystem.Me.SkillPoints);
 		Assert.True(DecorationManager.Me.IsDecorationUnlocked(302));
 		Assert.False(DecorationManager.Me.IsDecorationUnlocked(303));
+		Assert.Empty(errors.All);
 	}
 }

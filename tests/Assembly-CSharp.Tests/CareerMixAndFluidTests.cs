@@ -31,6 +31,7 @@ public class CareerMixAndFluidTests
 	[Fact]
 	public void TheShippedMixingBowlIsBoughtAndOnTheFoodProcessorBlendsWhatIsPutInItIntoOneMixture()
 	{
+		using var errors = new LoggedErrors();
 		CareerScene.Play();
 		MixerSpawnPoint mixerBase = MixerStand(new Vector3(3f, 0f, -3f));
 		float cash = PlayerStats.Me.Cash;
@@ -56,11 +57,13 @@ public class CareerMixAndFluidTests
 		Assert.Equal(quantity, bowl.FluidsQuantity, 1);
 		((MixerStand)mixerBase.Owner).StopBlend();
 		Assert.False(bowl.MixActive);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void OliveOilAddedToThePanBecomesTheMixture()
 	{
+		using var errors = new LoggedErrors();
 		CareerScene.Play();
 		Container pan = Career2CheckoutTests.Utensil(101, new Vector3(0f, 0f, 0f));
 		ProductGroup olive = ProductsManager.Me.GetProductGroup(6);
@@ -74,5 +77,6 @@ public class CareerMixAndFluidTests
 		Assert.Equal(Constants.Me.fluidInfos.MixtureID, fluid.productID);
 		Assert.Equal(80f, pan.FluidsQuantity, 3);
 		Assert.Single(pan.virtualProductPartStats);
+		Assert.Empty(errors.All);
 	}
 }

@@ -19,6 +19,7 @@ public class CareerOrderTests
 	[Fact]
 	public void AnOrderPaysTheRecipeProfitTimesTheFameAndOrderMultipliersPlusATipByStars()
 	{
+		using var errors = new LoggedErrors();
 		Career2Kitchen.Start();
 		var stats = ScriptableObject.CreateInstance<PlayerStats>();
 		stats.recipeProfitMultiplier = 1.5f;
@@ -35,6 +36,7 @@ public class CareerOrderTests
 		Assert.Equal(30f, stats.GetRecipeTip(40f, 9, new RecipeModifiers { profitModifier = 1.5f }, fame));
 		Assert.Equal(3f, stats.GetRecipeTip(33f, 5, null, fame));
 		Assert.Equal(0f, stats.GetRecipeTip(33f, 2, null, fame));
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]

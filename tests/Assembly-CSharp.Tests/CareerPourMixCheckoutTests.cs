@@ -30,8 +30,8 @@ public class CareerPourMixCheckoutTests
 	[Fact]
 	public void TheOliveOilBottleInHandClickedOnAPanIsTippedOverItByTheMouseAndPoursAtItsShippedRateShownByThePouringMonitor()
 	{
-		CareerScene.Play();
 		using var errors = new LoggedErrors();
+		CareerScene.Play();
 		InfiniteProduct oil = Bottle(OliveOil);
 		Container pan = Career2CheckoutTests.Utensil(FryingPan, Before(oil));
 		float stock = oil.stats.quantity;
@@ -67,8 +67,8 @@ public class CareerPourMixCheckoutTests
 	[Fact]
 	public void TheSaltInHandClickedOnAProductIsShakenOverItWhileTheClickIsHeldAndThePouringMonitorShowsTheProduct()
 	{
-		CareerScene.Play();
 		using var errors = new LoggedErrors();
+		CareerScene.Play();
 		InfiniteSpiceProduct salt = (InfiniteSpiceProduct)Bottle(Salt);
 		ProductPart tomato = Career2CheckoutTests.Part(Tomato, Before(salt));
 

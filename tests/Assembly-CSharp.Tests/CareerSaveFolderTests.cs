@@ -19,6 +19,7 @@ public class CareerSaveFolderTests
 		Environment.SetEnvironmentVariable("HOME", folder);
 		try
 		{
+			using var errors = new LoggedErrors();
 			CareerScene.Play();
 			PlayerStats.Me.ForceSetCash(777f);
 			PlayerStats.Me.ChangeFame(55);
@@ -56,6 +57,9 @@ public class CareerSaveFolderTests
 
 			Assert.Equal(Path.Combine(Game.Saves.BaseGameDataDirectory, "Screenshots"), Path.GetDirectoryName(photo));
 			Assert.True(File.Exists(photo));
+			// Nothing is logged but the analytics manager's report, as the kitchen is left for the save, that the
+			// kitchen's GUI went before the recipe menu's service that it lets go of.
+			Assert.All(errors.All, error => Assert.StartsWith("GUIMenuSelection singleton is null", error));
 		}
 		finally
 		{

@@ -10,6 +10,7 @@ public class CareerShopTests
 	[Fact]
 	public void TheShopSellsAProductAContainerAndADecorationAtTheirShippedPricesAndRefusesWhatTheCashCannotPay()
 	{
+		using var errors = new LoggedErrors();
 		CareerScene.Play();
 		PlayerStats stats = PlayerStats.Me;
 		PricesConfigurationData prices = Game.Configurations.Common.Prices.PricesConfigurationData;
@@ -30,6 +31,8 @@ public class CareerShopTests
 		Assert.True(DecorationManager.Me.IsDecorationBought(302));
 		Assert.Equal(cash - 427f, stats.Cash);
 
+		// What the cash cannot pay is refused (the factory logs each refused item as an error).
+		Assert.Empty(errors.All);
 		stats.ForceSetCash(10f);
 		Assert.False(PresentationUtils.CanAfford(Game.Configurations.Common.Prices.GetPriceData(101, AssetBundleType.CONTAINERS)));
 		Assert.Null(Game.KitchenServices.ObjectsFactory.CreateContainer(101, Player.Me.MainSpawnPoint, false, true));

@@ -23,6 +23,7 @@ public class CareerStoveAndFireTests
 	[Fact]
 	public void AProductInAPanOnALitBurnerFriesThroughTheHeatTriggersAndStopsWhenThePanIsLifted()
 	{
+		using var errors = new LoggedErrors();
 		CareerScene.Play();
 		// A lit burner of the stove, under the shipped frying pan; the chicken breast lies in the pan.
 		HeatTrigger burner = Flame(Vector3.zero, 0.05f);
@@ -46,11 +47,13 @@ public class CareerStoveAndFireTests
 		Assert.Null(pan.CurrentHeatTrigger);
 		Assert.Empty(burner.Attached);
 		Assert.Equal(fried, part.stats.thermalGoodness.GetAverageValue(GoodnesType.ThermalFrying));
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void APotatoInThePotBoilsAndACarrotOnTheBakingTrayBakesOnALitBurnerAndBurnsWhenLeftOn()
 	{
+		using var errors = new LoggedErrors();
 		CareerScene.Play();
 		HeatTrigger burner = Flame(Vector3.zero, 0.05f);
 		burner.constHeat = 2000f;
@@ -70,14 +73,16 @@ public class CareerStoveAndFireTests
 			Object.Destroy(part.gameObject);
 			EngineLoop.Step(2);
 		}
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void AnAreaSetOnFireByAFlameGoesOutWhenTheExtinguishersSprayReachesIt()
 	{
+		using var errors = new LoggedErrors();
 		CareerScene.Play();
 		new GameObject("TickTock").AddComponent<TickTock>();
-		new GameObject("Fire").AddComponent<FireManager>();
+		CareerScene.Make<FireManager>("Fire", ("_data", Resources.Load<FireData>("FireData/FireData")));
 		HeatTrigger flame = Flame(Vector3.zero, 0.3f);
 		flame.fire = true;
 		flame.CanSetFire = true;
@@ -109,5 +114,6 @@ public class CareerStoveAndFireTests
 
 		Assert.False(area.Active);
 		Assert.Null(area.currentHeatTrigger);
+		Assert.Empty(errors.All);
 	}
 }

@@ -112,6 +112,7 @@ public class InputControlsTests
 	{
 		try
 		{
+			using var errors = new LoggedErrors();
 			Launch(true);
 			Assert.True(Press(KeyCode.P, () => Game.Input.Photomode.GetButtonDown()));
 			Assert.True(Press(KeyCode.W, () => Game.Input.MoveVertical.GetAxis() > 0f));
@@ -128,6 +129,7 @@ public class InputControlsTests
 			Assert.True(Press(KeyCode.O, () => Game.Input.Photomode.GetButtonDown()));
 			Assert.False(Press(KeyCode.P, () => Game.Input.Photomode.GetButton()));
 			Assert.Equal("O", Row(ControlsPage("Photomode"), 0).Button.Text.text);
+			Assert.Empty(errors.All);
 		}
 		finally
 		{
@@ -140,6 +142,7 @@ public class InputControlsTests
 	{
 		try
 		{
+			using var errors = new LoggedErrors();
 			Launch(true);
 			GUIInputSettings page = ControlsPage("Photomode", "Special Action");
 			Remap(Row(page, 0), KeyCode.F);
@@ -156,6 +159,7 @@ public class InputControlsTests
 			Remap(Row(page, 1), KeyCode.Z);
 			Assert.Equal("Z", Row(page, 1).Button.Text.text);
 			Assert.True(Press(KeyCode.Z, () => Game.Input.SpecialAction.GetButton()));
+			Assert.Empty(errors.All);
 		}
 		finally
 		{
@@ -168,6 +172,7 @@ public class InputControlsTests
 	{
 		try
 		{
+			using var errors = new LoggedErrors();
 			Launch(true);
 			GUIInputSettings page = ControlsPage("Vertical Movement");
 			Get<Dropdown>(page, "layoutDropdown").value = 1;
@@ -175,6 +180,7 @@ public class InputControlsTests
 			Assert.True(Press(KeyCode.Z, () => Game.Input.MoveVertical.GetAxisRaw() == 1f));
 			Assert.True(Press(KeyCode.W, () => Game.Input.MoveVertical.GetAxisRaw() == 0f));
 			Assert.True(Press(KeyCode.Q, () => Game.Input.UITabs.GetAxisRaw() == 0f && Game.Input.MoveHorizontal.GetAxisRaw() == -1f));
+			Assert.Empty(errors.All);
 		}
 		finally
 		{
@@ -187,6 +193,7 @@ public class InputControlsTests
 	{
 		try
 		{
+			using var errors = new LoggedErrors();
 			Launch(true);
 			GUIInputSettings page = ControlsPage("Left Click");
 			page.OnControllerSelected((int)ControllerType.Joystick);
@@ -206,6 +213,7 @@ public class InputControlsTests
 			Assert.True(Get<GameObject>(page, "noJoystickInfo").activeSelf);
 			Assert.Equal("", Row(page, 0).Button.Text.text);
 			Assert.False(Press(KeyCode.JoystickButton0, () => Game.Input.LeftClick.GetButton()));
+			Assert.Empty(errors.All);
 		}
 		finally
 		{

@@ -15,6 +15,7 @@ public class Pizza2CutterTests : System.IDisposable
 	[Fact]
 	public void TheCutterTakesOneSlicableProductUpToThreeBemarsOfItAndForgetsItWhenEmptied()
 	{
+		using var errors = new LoggedErrors();
 		PizzaWorld.Start();
 		CutterMachine cutter = new GameObject("Cutter").AddComponent<CutterMachine>();
 		PizzaWorld.Set(cutter, "bemarSpawnPoint", new GameObject("BemarSpot").AddComponent<SpawnPoint>());
@@ -44,5 +45,6 @@ public class Pizza2CutterTests : System.IDisposable
 		Assert.True(cutter.IsEmpty);
 		Assert.Equal(0f, cutter.CurrentProductGramsWeight);
 		Assert.True(cutter.CanAddProduct(PizzaWorld.Pepperoni, 2000f));
+		Assert.Empty(errors.All);
 	}
 }

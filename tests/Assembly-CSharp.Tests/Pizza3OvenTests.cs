@@ -13,6 +13,7 @@ public class Pizza3OvenTests : System.IDisposable
 	[Fact]
 	public void APizzaInTheFuelledOvenTakesHeatEverySimulationTickFromRawToBakedToBurnt()
 	{
+		using var errors = new LoggedErrors();
 		PizzaWorld.Start();
 		var ovenObject = new GameObject("Oven");
 		ovenObject.transform.position = new Vector3(0f, 0f, 3f);
@@ -28,6 +29,7 @@ public class Pizza3OvenTests : System.IDisposable
 
 		// The kitchen is loaded and the day runs: the stands' simulation ticks.
 		Bake(oven, heatTrigger, pizza.PizzaHeatTakerComponent);
+		Assert.Empty(errors.All);
 	}
 
 	private static void Bake(PizzaOven oven, HeatTrigger heatTrigger, PizzaHeatTakerComponent heat)

@@ -260,6 +260,7 @@ public class PizzaCheckoutTests : System.IDisposable
 	[Fact]
 	public void APizzaOnAPlatePutOnTheCheckoutIsDeliveredForAnOrderChosenOnThePhoneThenScoredAndPaid()
 	{
+		using var errors = new LoggedErrors();
 		PizzaService service = PizzaWorld.Start(false, CheckoutKitchen);
 		PizzaOrderTemplate bianca = Game.Configurations.Pizza.Orders.GetOrderByID(1003);
 		PizzaOrder order = service.OrdersManager.StartOrder(bianca, new List<int> { PizzaWorld.Napoli }, new List<int> { PizzaWorld.Marinara }, new List<int>(), false);
@@ -288,5 +289,6 @@ public class PizzaCheckoutTests : System.IDisposable
 		Assert.True(PhoneController.Me.GetView<OrdersApp, ArchivedOrderSummaryView>().Active);
 		Assert.Same(order, Assert.Single(service.OrdersManager.OrdersHistory));
 		Assert.Equal(OrderSummaryData.ScoreType.Gold, service.OrdersSummaryManager.GetHistory(1)[0].GetScoreForSource(OrderSummaryData.ScoreSourceType.Dough));
+		Assert.Empty(errors.All);
 	}
 }

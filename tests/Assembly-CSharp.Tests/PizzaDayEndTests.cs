@@ -130,8 +130,8 @@ public class PizzaDayEndTests : System.IDisposable
 	[Fact]
 	public void TheClockEndsTheDayThroughTheSummaryThenTheNextDayStartsSavedAndLoadsBackWithThePizzaLeftInTheKitchen()
 	{
-		PizzaService service = PizzaWorld.Start(false, DayEndKitchen);
 		using var errors = new LoggedErrors();
+		PizzaService service = PizzaWorld.Start(false, DayEndKitchen);
 		service.PlayerStats.AddPrestige(40);
 		int day = service.PizzaTime.CurrentDay;
 		service.PizzaDayFlow.NextPhase();

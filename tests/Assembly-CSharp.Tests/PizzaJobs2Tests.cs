@@ -56,6 +56,7 @@ public class PizzaJobs2Tests : System.IDisposable
 	[Fact]
 	public void TheCutterSlicesPepperonisAndTheGraterGratesMozzarellaFromTheShelfIntoTheirBemarsOverFrames()
 	{
+		using var errors = new LoggedErrors();
 		PizzaWorld.Start(false, PizzaDayEndTests.DayEndKitchen);
 		CutterMachine cutter = Cutter(BemarInsidesType.Sliced, out BemarBase slices);
 		CutterMachine grater = Cutter(BemarInsidesType.Grated, out BemarBase cheese);
@@ -78,11 +79,13 @@ public class PizzaJobs2Tests : System.IDisposable
 		Assert.Equal(PizzaWorld.Mozzarella, cheese.DecorationProductId);
 		Assert.Equal(BemarInsidesType.Grated, cheese.BemarContains.CurrentInsidesType);
 		Assert.Equal(MozzarellaBlock, cheese.BemarContains.CurrentContainsID);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void ParmesanPickedAtTheLevelUpBringsItsBlockWhichIsGratedIntoABemarOfParmesanThatGoesOnAPizza()
 	{
+		using var errors = new LoggedErrors();
 		PizzaService service = PizzaWorld.Start(false, PizzaDayEndTests.DayEndKitchen);
 		Assert.False(PizzaProductsManager.Me.IsProductUnlocked(ParmesanBlock));
 		service.Progress.PickIngredientsToUnlock(new List<int> { Parmesan });
@@ -99,6 +102,7 @@ public class PizzaJobs2Tests : System.IDisposable
 		pizza.PizzaIngredientsComponent.AddDecorationProduct(service.DecorationProductFactory.CreateProduct(cheese.DecorationProductId, null, pizza.transform.position + Vector3.up * 0.05f, Quaternion.identity));
 		// The topping falls onto the base and comes to rest there.
 		Assert.True(EngineLoop.StepUntil(() => pizza.PizzaIngredientsComponent.GroupProductsByID().ContainsKey(Parmesan), 600));
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
@@ -140,6 +144,7 @@ public class PizzaJobs2Tests : System.IDisposable
 	[Fact]
 	public void ThePizzaSandboxStartsWithEveryProductAndRecipeUnlockedFullCashAndNoQuests()
 	{
+		using var errors = new LoggedErrors();
 		PizzaService career = PizzaWorld.Start(false, kitchen => PizzaWorld.Part<SandboxManager>(kitchen, "Sandbox"));
 		Assert.NotEmpty(career.QuestsManager.GetActiveQuests());
 		bool started = false;
@@ -155,5 +160,6 @@ public class PizzaJobs2Tests : System.IDisposable
 		Assert.Contains(PizzaWorld.GarlicSauce, sandbox.RecipesManager.GetKnownAndUsableSauceRecipes());
 		Assert.Empty(sandbox.QuestsManager.GetActiveQuests());
 		Assert.Equal(PizzaDayPhase.PizzaTime, sandbox.PizzaDayFlow.Phase);
+		Assert.Empty(errors.All);
 	}
 }

@@ -53,6 +53,7 @@ public class PizzaJobs3Tests : System.IDisposable
 		hints.SetActive(true);
 		CS.GUI.GUIKitchen.Me.tutorial = tutorial;
 		CS.GUI.GUIKitchen.Me.gameObject.AddComponent<RectTransform>();
+		CS.GUI.GUIKitchen.Me.photoMode = (CS.GUI.GUIPhotoModeBase)CareerScene.Widget(typeof(CS.GUI.GUIPhotoModeBase), "PhotoMode", CS.GUI.GUIKitchen.Me.transform);
 		CS.GUI.GUIKitchen.Me.pouring = (CS.GUI.GUIPouringMonitor)CareerScene.Widget(typeof(CS.GUI.GUIPouringMonitor), "Pouring", CS.GUI.GUIKitchen.Me.transform);
 	}
 
@@ -82,6 +83,7 @@ public class PizzaJobs3Tests : System.IDisposable
 		surface.isTrigger = true;
 		surface.size = new Vector3(0.36f, 0.01f, 0.36f);
 		MeshRenderer water = surface.gameObject.AddComponent<MeshRenderer>();
+		water.sharedMaterial = new Material((Shader)null);
 		WaterSurface waterSurface = surface.gameObject.AddComponent<WaterSurface>();
 		PizzaWorld.Set(waterSurface, "surfaceRenderer", water);
 		PizzaWorld.Set(waterSurface, "wallsRenderer", water);
@@ -142,6 +144,7 @@ public class PizzaJobs3Tests : System.IDisposable
 	[Fact]
 	public void SaltWaterAndFlourPutInTheMixerByHandAreMixedIntoAGradedNapoliDoughOnTheBelt()
 	{
+		using var errors = new LoggedErrors();
 		PizzaWorld.Start(false, PouringKitchen);
 		PizzaDoughMachine machine = DoughMachine(out PizzaDoughMachineMixerContainer bowl, out Switch block, out Switch mix);
 		var made = new List<PizzaDough>();
@@ -183,5 +186,6 @@ public class PizzaJobs3Tests : System.IDisposable
 		Assert.All(made, dough => Assert.Equal(PizzaDoughState.Perfect, dough.PizzaDoughStats.DoughState));
 		Assert.Empty(bowl.Parts);
 		Assert.False(bowl.IsAnyFluid);
+		Assert.Empty(errors.All);
 	}
 }

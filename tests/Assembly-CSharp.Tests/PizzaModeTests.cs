@@ -21,6 +21,7 @@ public class PizzaModeTests : System.IDisposable
 		GamingPlatformManager.Reset();
 		EngineLoop.Reset();
 
+		using var errors = new LoggedErrors();
 		Assert.Equal(0, Program.Main());
 		Assert.True(EngineLoop.StepUntil(() => Game.Configurations.Initialized, Program.MaxFrames));
 
@@ -28,11 +29,13 @@ public class PizzaModeTests : System.IDisposable
 		Assert.NotNull(Game.Configurations.Common.Kitchens.GetKitchenData("PizzaKitchen"));
 		Assert.DoesNotContain(Game.Configurations.Common.Products.AllProducts, product => product.id == PizzaWorld.Flour);
 		Assert.False(Game.AssetBundles.IsAssetBundleLoaded("pizza_products"));
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void TheDayOpensAndTheBellStartsAnOrderDrawnFromTheShippedTemplates()
 	{
+		using var errors = new LoggedErrors();
 		PizzaService service = PizzaWorld.Start(false, kitchen =>
 		{
 			Bell bell = PizzaWorld.Part<Bell>(kitchen, "Bell");
@@ -48,11 +51,13 @@ public class PizzaModeTests : System.IDisposable
 		Assert.Equal(PizzaWorld.Napoli, order.DoughRecipe);
 		Assert.Equal(template.GetReward(order.Size), order.Reward);
 		Assert.All(order.Ingredients, id => Assert.True(PizzaProductsManager.Me.IsProductUnlockedAndUsable(id)));
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void TheProductsUnlockedAtTheStartAreUsableOnTheFirstDayAndALaterUnlockFromTheNextDay()
 	{
+		using var errors = new LoggedErrors();
 		PizzaService service = PizzaWorld.Start();
 		PizzaProductsManager products = PizzaProductsManager.Me;
 
@@ -66,6 +71,7 @@ public class PizzaModeTests : System.IDisposable
 		service.PizzaDayFlow.StartDay();
 
 		Assert.True(products.IsProductUnlockedAndUsable(PizzaWorld.Ham));
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
@@ -126,14 +132,17 @@ public class PizzaModeTests : System.IDisposable
 	[Fact]
 	public void APizzeriaDayIsSavedAndLoadedBackWithItsPrestigeAndDay()
 	{
-		PizzaService service = PizzaWorld.Start();
+		using var errors = new LoggedErrors();
+		// The kitchen's recipes manager, whose serving time the save's thumbnail records.
+		System.Action<Transform> kitchen = k => PizzaWorld.Part<RecipesManager>(k, "Recipes");
+		PizzaService service = PizzaWorld.Start(false, kitchen);
 		service.PlayerStats.AddPrestige(60);
 		service.PizzaDayFlow.NextPhase();
 		int day = service.PizzaTime.CurrentDay;
 		Assert.True(service.PizzaDayFlow.CanEndDay);
 
 		Game.SaveLoadManager.QuickSave();
-		PizzaService next = PizzaWorld.Start();
+		PizzaService next = PizzaWorld.Start(false, kitchen);
 		Assert.Equal(0, next.PlayerStats.Prestige);
 		Game.SaveLoadManager.Load(Path.Combine(Game.Saves.SavePath, "[Pizza] quicksave"), false).ApplyLoad();
 
@@ -145,6 +154,7 @@ public class PizzaModeTests : System.IDisposable
 	[Fact]
 	public void ALevelUpOffersTheShippedIngredientsAndTheKitchensPerksThenUnlocksItsRecipe()
 	{
+		using var errors = new LoggedErrors();
 		PizzaService service = PizzaWorld.Start(false, kitchen =>
 		{
 			GameObject perks = PizzaWorld.Part<Transform>(kitchen, "Perks").gameObject;
@@ -183,6 +193,7 @@ public class PizzaModeTests : System.IDisposable
 		Assert.True(Object.FindObjectOfType<MaxIngredientsScorePizzaPerk>().IsUnlock);
 		Assert.False(Object.FindObjectOfType<RerollQuestPizzaPerk>().IsUnlock);
 		Assert.Contains(PizzaWorld.GarlicSauce, service.RecipesManager.GetKnownSauceRecipes());
+		Assert.Empty(errors.All);
 	}
 
 	private static PizzaBase Topped(PizzaService service, PizzaSauceStats sauce, params int[] toppings)
@@ -200,6 +211,7 @@ public class PizzaModeTests : System.IDisposable
 	[Fact]
 	public void SauceAndTwoSetsOfToppingsGoOnTheBasesAndAreScoredAgainstTheOrderedOnes()
 	{
+		using var errors = new LoggedErrors();
 		PizzaService service = PizzaWorld.Start();
 		PizzaSauceStats marinara = PizzaHelpers.CreateSauce(new Dictionary<int, float> { { PizzaWorld.Tomato, 80f }, { PizzaWorld.Basil, 20f } }, out _);
 		PizzaSauceStats garlic = PizzaHelpers.CreateSauce(new Dictionary<int, float> { { PizzaWorld.Tomato, 90f }, { PizzaWorld.Garlic, 10f } }, out _);
@@ -220,11 +232,13 @@ public class PizzaModeTests : System.IDisposable
 		Assert.True(rightToppings.ingredientScores[PizzaWorld.SlicedPepperoni][0].Value);
 		Assert.Equal(OrderSummaryData.ScoreType.None, wrongToppings.Score);
 		Assert.Equal(new[] { PizzaWorld.Basil, PizzaWorld.SlicedMushroom }, wrongToppings.ingredientScores.Keys.OrderBy(id => id));
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void AServedOrderCompletesTheFirstQuestAndItsPrestigeMovesTheBattlePassBar()
 	{
+		using var errors = new LoggedErrors();
 		PizzaService service = PizzaWorld.Start(false, kitchen =>
 		{
 			BattlePassBar bar = PizzaWorld.Part<BattlePassBar>(kitchen, "BattlePass");
@@ -243,5 +257,6 @@ public class PizzaModeTests : System.IDisposable
 		Assert.Equal(30, service.PlayerStats.Prestige);
 		Assert.Equal(0.3f, battlePass.Progress, 3);
 		Assert.Equal(0.3f, Object.FindObjectOfType<UnityEngine.UI.Image>().fillAmount, 3);
+		Assert.Empty(errors.All);
 	}
 }

@@ -56,6 +56,7 @@ public class PizzaProgressTests : System.IDisposable
 	[Fact]
 	public void AnOrderQuestCountsGoodPizzasRestartsOnAPoorOneAndPaysItsPrestigeWhenDone()
 	{
+		using var errors = new LoggedErrors();
 		PizzaService service = PizzaWorld.Start();
 		var completed = new List<int>();
 		service.QuestsManager.QuestCompleted += quest => completed.Add(quest.Id);
@@ -79,12 +80,15 @@ public class PizzaProgressTests : System.IDisposable
 		Assert.Equal(2, service.QuestsManager.QuestsCompletedDailyCounter);
 		Assert.Equal(1012, service.QuestsManager.GetActiveQuest(PizzaQuestCategory.Quality).Id);
 		Assert.Equal(5, service.OrdersSummaryManager.GetHistory().Count);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void AfterTheBaseQuestsEachCategoryOffersItsTierThenItsChallengeAndTiersRiseWithCompletions()
 	{
-		PizzaService service = PizzaWorld.Start();
+		using var errors = new LoggedErrors();
+		// The kitchen's skill system, which the level-up that the quests' prestige brings offers its perks from.
+		PizzaService service = PizzaWorld.Start(false, kitchen => SkillSystemWith(InactiveHolder().AddComponent<RerollQuestPizzaPerk>()));
 		var tiers = new List<int>();
 		service.QuestsManager.QuestCategoryTierChanged += (category, tier) => tiers.Add(tier);
 
@@ -110,6 +114,7 @@ public class PizzaProgressTests : System.IDisposable
 	[Fact]
 	public void TheRerollQuestPerkSwapsTheQuestWithoutCompletingItOncePerDay()
 	{
+		using var errors = new LoggedErrors();
 		PizzaService service = PizzaWorld.Start();
 		SkillSystemWith(AddPerk<RerollQuestPizzaPerk>(InactiveHolder(), 31, 1));
 		service.QuestsManager.GetActiveQuest(PizzaQuestCategory.Base).Complete();
@@ -127,11 +132,13 @@ public class PizzaProgressTests : System.IDisposable
 		Assert.Equal(0, service.QuestsManager.GetQuestCategoryProgress(PizzaQuestCategory.Speed));
 		Assert.Equal(30, service.PlayerStats.Prestige);
 		Assert.Equal(1, service.QuestsManager.QuestsCompletedDailyCounter);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void TheChefKnowsBestPerkGivesEveryOrderedToppingGoldOnlyWhileUnlocked()
 	{
+		using var errors = new LoggedErrors();
 		PizzaWorld.Start();
 		MaxIngredientsScorePizzaPerk perk = AddPerk<MaxIngredientsScorePizzaPerk>(InactiveHolder(), 32, 0);
 		SkillSystemWith(perk);
@@ -147,11 +154,13 @@ public class PizzaProgressTests : System.IDisposable
 		Assert.All(withPerk.ingredientScores[PizzaWorld.Basil], entry => Assert.True(entry.Value));
 		Assert.Equal(OrderSummaryData.ScoreType.None, without.Score);
 		Assert.All(without.StagesResult, stage => Assert.False(stage.Value));
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void ADayRunsFromPizzaTimeThroughOvertimeToFreeTimeWhileOrdersAreOpen()
 	{
+		using var errors = new LoggedErrors();
 		PizzaService service = PizzaWorld.Start();
 		service.PlayerStats.AddPrestige(20);
 		PizzaDayFlowManager day = service.PizzaDayFlow;
@@ -175,12 +184,14 @@ public class PizzaProgressTests : System.IDisposable
 		Assert.False(canEndInOvertime);
 		Assert.True(day.CanEndDay);
 		Assert.False(day.CanTakeOrders);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void PrestigeRaisesTheLevelAndTierOnlyWhenAThresholdIsCrossed()
 	{
-		PizzaService service = PizzaWorld.Start();
+		using var errors = new LoggedErrors();
+		PizzaService service = PizzaWorld.Start(false, kitchen => SkillSystemWith(InactiveHolder().AddComponent<RerollQuestPizzaPerk>()));
 		var levels = new List<int>();
 		service.PlayerStats.PrestigeLevelChanged += level => levels.Add(level.Level);
 

@@ -18,6 +18,7 @@ public class PizzaRuleTests : System.IDisposable
 	[Fact]
 	public void AnOrderIsAcceptableOnlyWithKnownRecipesAndToppingsWithinTheRepeatLimit()
 	{
+		using var errors = new LoggedErrors();
 		PizzaWorld.Start();
 		var categories = Game.Configurations.Common.Products.GetProductsCategoriesByContentID("pizza");
 		PizzaOrderTemplate pepperoni = Game.Configurations.Pizza.Orders.GetOrderByID(1002);
@@ -32,6 +33,7 @@ public class PizzaRuleTests : System.IDisposable
 		Assert.False(PizzaHelpers.OrderIsAcceptable(pepperoni, new List<int>(), marinara, toppings, categories, 2));
 		Assert.True(PizzaHelpers.OrderIsAcceptable(bianca, napoli, marinara, new List<int> { PizzaWorld.SlicedMushroom, PizzaWorld.Basil }, categories, 2));
 		Assert.False(PizzaHelpers.OrderIsAcceptable(bianca, napoli, marinara, new List<int> { PizzaWorld.SlicedMushroom }, categories, 2));
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
@@ -68,6 +70,7 @@ public class PizzaRuleTests : System.IDisposable
 	[Fact]
 	public void TheDoughScoreFailsTheWrongSizeTypeAndBakeAndASpoiledDoughScoresNothing()
 	{
+		using var errors = new LoggedErrors();
 		PizzaWorld.Start();
 		var order = new PizzaOrder(1001, 0, PizzaSize.Medium, PizzaWorld.Napoli, -1, new List<int>(), 30f, 6);
 		PizzaDoughStats otherRecipe = PizzaWorld.Dough(68f, 32f, 6f);
@@ -89,5 +92,6 @@ public class PizzaRuleTests : System.IDisposable
 		Assert.False(overheated.PizzaHeatTakerComponent.IsExtremelyBurned);
 		Assert.Equal(OrderSummaryData.ScoreType.None, spoiledScore.Score);
 		Assert.All(spoiledScore.StagesResult, stage => Assert.Equal("doughScoring_SpoiledDough", stage.Key));
+		Assert.Empty(errors.All);
 	}
 }

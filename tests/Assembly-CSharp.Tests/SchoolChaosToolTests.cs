@@ -17,6 +17,7 @@ public class SchoolChaosToolTests
 	[Fact]
 	public void GravityShotLiftsAMovableWithoutGravityAndASecondShotGivesItBack()
 	{
+		using var errors = new LoggedErrors();
 		StartGame();
 		var cup = new GameObject("cup");
 		var body = cup.AddComponent<Rigidbody>();
@@ -36,5 +37,6 @@ public class SchoolChaosToolTests
 		Assert.Null(cup.GetComponent<MovableGravityDisabler>());
 		Assert.True(body.useGravity);
 		Assert.Equal(1f, body.velocity.y, 3);
+		Assert.Empty(errors.All);
 	}
 }

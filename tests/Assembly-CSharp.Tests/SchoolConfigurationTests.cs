@@ -20,6 +20,7 @@ public class SchoolConfigurationTests
 	[Fact]
 	public void RecipesOfEveryShippedRecipesNodeAreMergedAndGroupedByTheirContent()
 	{
+		using var errors = new LoggedErrors();
 		StartGame();
 		RecipesConfiguration recipes = Game.Configurations.Common.Recipes;
 
@@ -33,11 +34,13 @@ public class SchoolConfigurationTests
 		Assert.Equal(string.Empty, recipes.GetContentId(4242));
 		Assert.Equal("recipe_package_christmas", recipes.GetRecipePackageLocalizationKey(Recipes.RecipePackage.Christmas));
 		Assert.Equal(string.Empty, recipes.GetRecipePackageLocalizationKey(Recipes.RecipePackage.BBQ));
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void NodeLookupsMatchSubtypesInLoadOrderAndIgnoreANullType()
 	{
+		using var errors = new LoggedErrors();
 		StartGame();
 		ConfigurationNodesCollection collection = Game.Configurations.ConfigurationNodesCollection;
 
@@ -50,5 +53,6 @@ public class SchoolConfigurationTests
 		Assert.Superset(recipeNodes.Cast<IConfigurationNode>().ToHashSet(), collection.GetNodes(typeof(ScriptableObjectConfigurationNode)).ToHashSet());
 		Assert.Null(collection.GetNode(null));
 		Assert.Empty(collection.GetNodes(null));
+		Assert.Empty(errors.All);
 	}
 }

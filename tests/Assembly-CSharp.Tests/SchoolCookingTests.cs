@@ -108,6 +108,7 @@ public class SchoolCookingTests
 	[Fact]
 	public void LessonMovesFromTaskToTaskAsEachIsDoneAndReportsItsEnd()
 	{
+		using var errors = new LoggedErrors();
 		StartGame();
 		MakeIntercom();
 		var first = new GameObject("first");
@@ -135,6 +136,7 @@ public class SchoolCookingTests
 		Assert.True(lesson.Finished);
 		Assert.Same(lesson, finished);
 		Assert.True(lesson.CurrentTask == null);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]

@@ -10,6 +10,7 @@ public class SchoolDailyQuestJobTests
 	[Fact]
 	public void TheDaysQuestIsDrawnFromTheShippedPackOfTheFameLevelAndPaysItsRewardWhenDone()
 	{
+		using var errors = new LoggedErrors();
 		SpecialModeScene.Start();
 		SpecialModeScene.BuildKitchen();
 		var skills = new GameObject("Skills");
@@ -42,5 +43,6 @@ public class SchoolDailyQuestJobTests
 		Assert.True(quest.CheckIfCompleted());
 		Assert.Equal(cash + 50f + (int)(quest.DailyQuestData.Rewards.Money * 1f), stats.Cash);
 		Assert.Equal(quest.DailyQuestData.Rewards.Experience, stats.SummedDailyExp);
+		Assert.Empty(errors.All);
 	}
 }

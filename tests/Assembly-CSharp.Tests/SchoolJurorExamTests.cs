@@ -9,6 +9,7 @@ public class SchoolJurorExamTests
 	[Fact]
 	public void TheJurorEventStartsTheExamFromTheShippedEventsAndAServedDishOfEnoughStarsEarnsTheNextStar()
 	{
+		using var errors = new LoggedErrors();
 		SpecialModeScene.Start();
 		GameManager.Me.StartBaseCareer("BaseKitchen", 0, false);
 		Assert.True(EngineLoop.StepUntil(() => GameManager.DuringGame, 2000));
@@ -37,5 +38,6 @@ public class SchoolJurorExamTests
 		Assert.True(dish.scoredByJuror);
 		Assert.Equal(stats.fame - fame, dish.fameDelta);
 		Assert.True(EventsManager.Me.GetJurorEvent().actions.All(a => a.initialized));
+		Assert.Empty(errors.All);
 	}
 }

@@ -37,6 +37,7 @@ public class SchoolLessonTests
 	{
 		var cut = new GameObject("onion cut");
 		var served = new GameObject("dish served");
+		using var errors = new LoggedErrors();
 		SpecialModeScene.Start(() =>
 		{
 			cut.SetActive(false);
@@ -57,5 +58,6 @@ public class SchoolLessonTests
 		Assert.Equal("task dish served", lesson.CurrentTask.name);
 		served.SetActive(true);
 		Assert.True(EngineLoop.StepUntil(() => lesson.Finished, 60));
+		Assert.Empty(errors.All);
 	}
 }

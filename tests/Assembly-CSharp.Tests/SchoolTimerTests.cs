@@ -41,6 +41,7 @@ public class SchoolTimerTests
 	[Fact]
 	public void RunningTimerCountsDownTurnsItsKnobAndEndsOnceAtZero()
 	{
+		using var errors = new LoggedErrors();
 		StartGame();
 		var timer = MakeTimer(1, out Transform knob);
 		int ends = 0;
@@ -61,11 +62,13 @@ public class SchoolTimerTests
 		Assert.False(timer.IsCountingDown);
 		Assert.Equal(1, ends);
 		Assert.Equal(0f, knob.localEulerAngles.y, 2);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void LoadingRestartsOnlyTheRunningTimerWithTheSavedId()
 	{
+		using var errors = new LoggedErrors();
 		StartGame();
 		var running = MakeTimer(7, out _);
 		var stopped = MakeTimer(8, out _);
@@ -82,5 +85,6 @@ public class SchoolTimerTests
 		Assert.Equal(30f, running.RemainingTime);
 		Assert.True(stopped.IsCountingDown);
 		Assert.Equal(12f, stopped.RemainingTime);
+		Assert.Empty(errors.All);
 	}
 }

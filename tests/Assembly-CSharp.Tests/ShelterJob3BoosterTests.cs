@@ -13,6 +13,7 @@ public class ShelterJob3BoosterTests : System.IDisposable
 	[Fact]
 	public void TheC60BoosterGrowsAPlantedSeedlingInItsShippedCookingTimeAndTurnsItIntoAMonsterIfNotTakenOut()
 	{
+		using var errors = new LoggedErrors();
 		ShelterService shelter = ShelterKitchen.Start();
 		PlantPot pot = shelter.Farm.PlantPots.First();
 		PlantPotBoosters boosters = pot.PlantPotBoosters;
@@ -31,5 +32,6 @@ public class ShelterJob3BoosterTests : System.IDisposable
 		Assert.InRange(Time.time - grownAt, 29.9f, 30.2f);
 		Assert.False(boosters.CookingViaBooster);
 		Assert.Equal(new[] { Booster.Types.C60 }, boosters.ActiveBoosters);
+		Assert.Empty(errors.All);
 	}
 }

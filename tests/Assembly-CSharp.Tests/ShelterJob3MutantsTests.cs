@@ -12,6 +12,7 @@ public class ShelterJob3MutantsTests : System.IDisposable
 	[Fact]
 	public void AtDayEndUnlockedPopulationsGrowThroughYellowToGreenAndLockedOnesStay()
 	{
+		using var errors = new LoggedErrors();
 		ShelterService shelter = ShelterKitchen.Start();
 		ShelterMutantSpawnersManager spawners = ShelterMutantSpawnersManager.Me;
 		ShelterMutantsManager.Me.LoadSavedData(new System.Collections.Generic.Dictionary<MutantType, bool>
@@ -42,5 +43,6 @@ public class ShelterJob3MutantsTests : System.IDisposable
 		// Within two of the Green bottom the population jumps to it.
 		Assert.Equal(10, spawners.GetMutantPopulation(MutantType.MutatedRat));
 		Assert.Equal(5, spawners.GetMutantPopulation(MutantType.MutatedArmadillo));
+		Assert.Empty(errors.All);
 	}
 }

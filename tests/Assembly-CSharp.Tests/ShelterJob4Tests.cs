@@ -15,6 +15,7 @@ public class ShelterJob4Tests : System.IDisposable
 	[Fact]
 	public void TheSandboxOpensWithEveryShelterRecipeProductBoosterAndPerkAndTheClockStandsStill()
 	{
+		using var errors = new LoggedErrors();
 		ShelterService shelter = ShelterKitchen.Start(sandbox: true);
 
 		Assert.Equal(GameState.ShelterSandbox, GameManager.Me.GameState);
@@ -28,11 +29,13 @@ public class ShelterJob4Tests : System.IDisposable
 		var before = time.CurrentDateTime;
 		time.UpdateDayTime(100f);
 		Assert.Equal(before, time.CurrentDateTime);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void TheDayRunsOutIntoCleanupWithTheEndOfDayToastAndThenEndsIntoTheNext()
 	{
+		using var errors = new LoggedErrors();
 		ShelterService shelter = ShelterKitchen.Start();
 		int day = shelter.ShelterTimeManager.CurrentDay;
 		var toasts = TemporalSingleton<Shelter.GUI.GUIMainMessageToastsController>.Me;
@@ -50,11 +53,13 @@ public class ShelterJob4Tests : System.IDisposable
 		Assert.True(UnityEngine.EngineLoop.StepUntil(() => !shelter.DayFlow.DuringNextDayCoroutine, 6000));
 		Assert.Equal(day + 1, shelter.ShelterTimeManager.CurrentDay);
 		Assert.Equal(ShelterDayPhase.Regular, shelter.ShelterDayFlowManager.CurrentPhase);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void AParcelAtTheDoorPutsAmmoBoostersSeedlingsAndLimitedProductsInStockAndTheRestInABoxInTheHand()
 	{
+		using var errors = new LoggedErrors();
 		ShelterService shelter = ShelterKitchen.Start();
 		var chute = ShelterKitchen.ParcelChute();
 		var door = chute.GetComponent<CS.InteractableDoor.InteractableDoorController>();
@@ -101,11 +106,13 @@ public class ShelterJob4Tests : System.IDisposable
 		Assert.Equal(2, beans.Quantity);
 		UnityEngine.EngineLoop.Step(1);
 		Assert.False(door.IsAnyInteraction);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void TheRadioOrdersAnExpressParcelPaidAtOnceAndNoSecondOneUntilItIsTaken()
 	{
+		using var errors = new LoggedErrors();
 		ShelterService shelter = ShelterKitchen.Start();
 		Shelter.GUI.GUIFastDelivery window = ShelterKitchen.FastDeliveryWindow();
 		var radio = new UnityEngine.GameObject("Radio").AddComponent<FastDeliveryRadio>();
@@ -151,14 +158,15 @@ public class ShelterJob4Tests : System.IDisposable
 		shelter.ShelterTimeManager.UpdateDayTime(1f);
 		Assert.Equal(ParcelState.Pending, parcel.ParcelState);
 		Assert.Same(parcel, window.ActiveParcel);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void TheTutorialRunsItsPhasesFromCheckpointsToItsEnd()
 	{
 		UnityEngine.PlayerPrefs.DeleteKey(Shelter.Tutorial.ShelterTutorialService.TUTORIAL_COMPLETED_PREF);
-		ShelterService shelter = ShelterKitchen.Start(tutorial: true);
 		using var errors = new LoggedErrors();
+		ShelterService shelter = ShelterKitchen.Start(tutorial: true);
 		Shelter.GUI.GUIShelterPopup welcome = Shelter.GUI.GUIShelter.Me.WelcomePopup;
 		Assert.True(UnityEngine.EngineLoop.StepUntil(() => welcome.IsActive, 600));
 
@@ -187,6 +195,7 @@ public class ShelterJob4Tests : System.IDisposable
 	[Fact]
 	public void TheFirstFactionsHuntQuestIsGivenAtTheDaysReviewAndItsTwoRatsEarnItsPerkAndTheNextQuest()
 	{
+		using var errors = new LoggedErrors();
 		ShelterService shelter = ShelterKitchen.Start();
 		ShelterFaction faction = shelter.FactionsService.CurrentFaction;
 		Shelter.Mutants.MutantSpawnPoint point = UnityEngine.Object.FindObjectsOfType<Shelter.Mutants.MutantSpawnPoint>().First(p => !p.forFlyingMutants);
@@ -216,11 +225,13 @@ public class ShelterJob4Tests : System.IDisposable
 		FactionQuest dishes = faction.ActiveQuest;
 		Assert.Equal(2, dishes.Id);
 		Assert.True(Assert.Single(dishes.Requirements).IsDishRequirement);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void TheClockEndsTheDayOnlyWhenThePlayerConfirms()
 	{
+		using var errors = new LoggedErrors();
 		ShelterService shelter = ShelterKitchen.Start();
 		int day = shelter.ShelterTimeManager.CurrentDay;
 		var clockObject = new UnityEngine.GameObject("Clock");
@@ -245,11 +256,13 @@ public class ShelterJob4Tests : System.IDisposable
 		Assert.Equal(day + 1, shelter.ShelterTimeManager.CurrentDay);
 		shelter.ShelterTimeManager.UpdateDayTime(3.5f);
 		Assert.Equal("08:01", clock.GetComponentInChildren<TMPro.TextMeshPro>().text);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void OnlyTheLureOfAnUnlockedMutantIsSoldAndItArrivesInItsBoxToBeTaken()
 	{
+		using var errors = new LoggedErrors();
 		ShelterService shelter = ShelterKitchen.Start();
 		Shelter.Mutants.ShelterMutantsManager.Me.LoadSavedData(new System.Collections.Generic.Dictionary<Shelter.Mutants.MutantType, bool>
 		{
@@ -284,5 +297,6 @@ public class ShelterJob4Tests : System.IDisposable
 		Assert.True(UnityEngine.EngineLoop.StepUntil(() => Player.Me.ActiveMovable != null, 600));
 		var lure = Assert.IsType<Shelter.Mutants.MutantsLure>(Player.Me.ActiveMovable);
 		Assert.Equal(Shelter.Mutants.MutantType.MutatedRat, lure.MutantToLure);
+		Assert.Empty(errors.All);
 	}
 }

@@ -15,8 +15,8 @@ public class ShelterJob5Tests : System.IDisposable
 	[Fact]
 	public void PotatoesBoiledInAPotOnTheHotPlateAreServedAsBoiledPotatoesWithTheirRadiationAndTheFactionsMood()
 	{
-		ShelterService shelter = ShelterKitchen.Start();
 		using var errors = new LoggedErrors();
+		ShelterService shelter = ShelterKitchen.Start();
 		HeaterSpawnPoint hotPlate = ShelterKitchen.HotPlate(new Vector3(0f, 0f, -2f));
 		Container pot = Game.KitchenServices.ObjectsFactory.CreateContainer(4600, new Vector3(1f, 0f, -2f), Vector3.one, Quaternion.identity);
 		Product potatoes = TemporalSingleton<ProductsManager>.Me.CreateProduct(4001, new Vector3(-1f, 0f, -2f), Vector3.one);
@@ -62,6 +62,7 @@ public class ShelterJob5Tests : System.IDisposable
 	[Fact]
 	public void TheBoosterTakenFromItsShelfIsPouredOnAPlantedSeedlingByTheClickOnItsPot()
 	{
+		using var errors = new LoggedErrors();
 		ShelterService shelter = ShelterKitchen.Start();
 		shelter.Farm.AddBooster(Booster.Types.C60, 1);
 		PlantPot pot = Object.FindObjectOfType<PlantPot>();
@@ -80,5 +81,6 @@ public class ShelterJob5Tests : System.IDisposable
 		Assert.Equal(new[] { Booster.Types.C60 }, pot.PlantPotBoosters.ActiveBoosters);
 		Assert.Equal(2, ((Booster)Player.Me.ActiveMovable).FakeQuantity);
 		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 600));
+		Assert.Empty(errors.All);
 	}
 }

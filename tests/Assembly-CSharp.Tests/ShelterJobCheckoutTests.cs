@@ -37,6 +37,7 @@ public class ShelterJobCheckoutTests : System.IDisposable
 	[Fact]
 	public void TwoDishesAtTheCheckoutPayByStarsAndMoodAndMeetTheFactionsOrder()
 	{
+		using var errors = new LoggedErrors();
 		ShelterService shelter = ShelterKitchen.Start();
 		ShelterFaction faction = shelter.FactionsService.CurrentFaction;
 		FactionOrder order = faction.Orders[0];
@@ -55,11 +56,13 @@ public class ShelterJobCheckoutTests : System.IDisposable
 		// A dish of radiation 5 pulls the faction's 8 down by the band of a gap of 3.
 		Assert.Equal(5, shelter.CheckoutService.GetPredictedFactionRadiation(faction, Dish(4, 5)));
 		Assert.Equal(6, shelter.CheckoutService.GetPredictedFactionRadiation(faction, Dish(4, 6)));
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void AFactionsMoodRaisesOrLowersTheDishProfitWhileItsPreferredRadiationIsActive()
 	{
+		using var errors = new LoggedErrors();
 		ShelterService shelter = ShelterKitchen.Start();
 		ShelterFaction faction = shelter.FactionsService.CurrentFaction;
 		var choices = new ShelterCheckoutChoices(faction);
@@ -73,11 +76,13 @@ public class ShelterJobCheckoutTests : System.IDisposable
 
 		Assert.Equal(10f, good.TotalProfit);
 		Assert.Equal(-5f, bad.TotalProfit);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void ARadiationOrderIsMetAtItsLevelFromEitherSideAndNeverByAFailedDish()
 	{
+		using var errors = new LoggedErrors();
 		ShelterService shelter = ShelterKitchen.Start();
 		ShelterFaction faction = shelter.FactionsService.CurrentFaction;
 		var below = new FactionOrder(faction, new OrderRequirements(), 0);
@@ -97,15 +102,18 @@ public class ShelterJobCheckoutTests : System.IDisposable
 		var summary = new CheckoutDishSummary(Dish(5, 16), new ShelterCheckoutChoices(below), null) { FactionMoodProfitBonus = 3f };
 		Assert.True(summary.DidFailOrder);
 		Assert.Equal(-15f, summary.TotalProfit);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void LaxativeSpoilsADishAndStoneEssenceCostsAStar()
 	{
+		using var errors = new LoggedErrors();
 		ShelterService shelter = ShelterKitchen.Start();
 
 		Assert.Equal(0, shelter.CheckoutService.GetAdjustedDishStars(Dish(4, 3, 4001, 4008), null));
 		Assert.Equal(3, shelter.CheckoutService.GetAdjustedDishStars(Dish(4, 3, 4001, 4009), null));
 		Assert.Equal(4, shelter.CheckoutService.GetAdjustedDishStars(Dish(4, 3, 4001), null));
+		Assert.Empty(errors.All);
 	}
 }

@@ -15,8 +15,8 @@ public class ShelterJobFarmTests : System.IDisposable
 	[Fact]
 	public void WaterBoughtFromTheCaravanWatersAPotByClickAndTheSeedlingCoveredThereGrowsOverTwoDaysAndIsHarvested()
 	{
-		ShelterService shelter = ShelterKitchen.Start();
 		using var errors = new LoggedErrors();
+		ShelterService shelter = ShelterKitchen.Start();
 		PlantPot pot = shelter.Farm.PlantPots.First();
 		var door = ShelterKitchen.ParcelChute().GetComponent<CS.InteractableDoor.InteractableDoorController>();
 		// Two bottles of water from the caravan come in a box at the door; the player puts it down.

@@ -17,6 +17,7 @@ public class ShelterJobTests : System.IDisposable
 	[Fact]
 	public void TheDayOpensOnTheDefaultSaveWithTheFirstFactionAndItsOrders()
 	{
+		using var errors = new LoggedErrors();
 		ShelterService shelter = ShelterKitchen.Start();
 
 		Assert.True(GameManager.DuringGame);
@@ -30,11 +31,13 @@ public class ShelterJobTests : System.IDisposable
 		Assert.Equal(8, faction.Radiation);
 		Assert.False(shelter.FactionsService.GetFaction(2).IsActive);
 		Assert.Equal(3, faction.Orders.Count(o => o.State == FactionOrderState.Available));
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void TheCaravanSellsWhatTheCashCoversRefusesTheRestAndItsParcelArrives()
 	{
+		using var errors = new LoggedErrors();
 		ShelterService shelter = ShelterKitchen.Start();
 		GUICaravanTradeWindow window = ShelterKitchen.CaravanTradeWindow();
 		window.OnSummaryBegin();
@@ -70,13 +73,14 @@ public class ShelterJobTests : System.IDisposable
 		shelter.ShelterTimeManager.UpdateDayTime(2f);
 		Assert.Equal(ParcelState.Pending, parcel.ParcelState);
 		Assert.Same(parcel, Assert.Single(shelter.Parcels.PendingParcels));
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void InTheSandboxTheCaravanSellsEachPricedLiquidWhichComesInTheBoxAtTheDoorAndPoursIntoAPot()
 	{
-		ShelterService shelter = ShelterKitchen.Start(sandbox: true);
 		using var errors = new LoggedErrors();
+		ShelterService shelter = ShelterKitchen.Start(sandbox: true);
 		var door = ShelterKitchen.ParcelChute().GetComponent<CS.InteractableDoor.InteractableDoorController>();
 		GUICaravanTradeWindow window = ShelterKitchen.CaravanTradeWindow();
 		window.OnSummaryBegin();
@@ -137,6 +141,7 @@ public class ShelterSaveTests : System.IDisposable
 	[Fact]
 	public void TheDayEndsIntoTheNextWithAQuickSaveThatLoadsBack()
 	{
+		using var errors = new LoggedErrors();
 		ShelterService shelter = ShelterKitchen.Start();
 		int day = shelter.ShelterTimeManager.CurrentDay;
 		PlayerStats.Me.ChangeCash(-45f, PlayerStats.CashType.TRADE);
@@ -166,5 +171,6 @@ public class ShelterSaveTests : System.IDisposable
 		Assert.Equal(6, shelter.FactionsService.CurrentFaction.Radiation);
 		Assert.True(shelter.LimitedProductManager.TryGetProductCount(4004, out int meat));
 		Assert.Equal(3, meat);
+		Assert.Empty(errors.All);
 	}
 }

@@ -15,6 +15,7 @@ public class ShelterJobWeaponTests : System.IDisposable
 	[Fact]
 	public void TheRifleTakenFromItsHolderReloadsAndItsShotKillsTheRatItIsAimedAtAndItsMeatIsCollected()
 	{
+		using var errors = new LoggedErrors();
 		ShelterService shelter = ShelterKitchen.Start();
 		MutantSpawnPoint point = Object.FindObjectsOfType<MutantSpawnPoint>().First(p => !p.forFlyingMutants);
 		shelter.LimitedProductManager.TryGetProductCount(4004, out int meat);
@@ -36,6 +37,7 @@ public class ShelterJobWeaponTests : System.IDisposable
 		Assert.False(rat.IsAlive);
 		Assert.True(shelter.LimitedProductManager.TryGetProductCount(4004, out int collected));
 		Assert.Equal(meat + 1, collected);
+		Assert.Empty(errors.All);
 	}
 
 	/// <summary>The rifle as the kitchen scene holds it: its parts, upgrades and animator, on its holder.</summary>
@@ -84,6 +86,7 @@ public class ShelterJobWeaponTests : System.IDisposable
 	[Fact]
 	public void LoadingAmmoIntoTheRifleTakesItFromStockAndBothCountsSurviveASave()
 	{
+		using var errors = new LoggedErrors();
 		ShelterService shelter = ShelterKitchen.Start();
 		WeaponManager weapons = shelter.WeaponManager;
 
@@ -101,5 +104,6 @@ public class ShelterJobWeaponTests : System.IDisposable
 		Assert.Equal(4, weapons.CurrentHeldAmmo(WeaponManager.WeaponType.Rifle));
 		Assert.Equal(4, weapons.CurrentAvailableAmmo(WeaponManager.WeaponType.Rifle));
 		Assert.Equal(0, weapons.CurrentHeldAmmo(WeaponManager.WeaponType.None));
+		Assert.Empty(errors.All);
 	}
 }

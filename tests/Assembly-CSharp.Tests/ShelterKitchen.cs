@@ -77,7 +77,7 @@ internal static class ShelterKitchen
 		// The player's moves take the scene's time, so what a carried container holds goes with it.
 		Set(new GameObject("ActionsManager").AddComponent<ActionsManager>(), "defaultSpeedMod", 0.5f);
 		new GameObject("Physics").AddComponent<PhysicManager>();
-		var guiKitchen = new GameObject("GUIKitchen").AddComponent<CS.GUI.GUIKitchen>();
+		var guiKitchen = new GameObject("GUIKitchen", typeof(RectTransform)).AddComponent<CS.GUI.GUIKitchen>();
 		guiKitchen.enabled = false;
 		var pause = new GameObject("Pause");
 		pause.SetActive(false);

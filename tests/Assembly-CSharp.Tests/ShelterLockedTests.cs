@@ -9,6 +9,7 @@ public class ShelterLockedTests
 	{
 		GamingPlatformManager.Reset();
 		UnityEngine.EngineLoop.Reset();
+		using var errors = new LoggedErrors();
 		Assert.Equal(0, Program.Main());
 		Assert.True(UnityEngine.EngineLoop.StepUntil(() => Game.Configurations.Initialized, Program.MaxFrames));
 
@@ -17,5 +18,6 @@ public class ShelterLockedTests
 		Assert.NotNull(Game.Configurations.Common.Kitchens.GetKitchenData("ShelterKitchen"));
 		Assert.False(Game.AssetBundles.IsAssetBundleLoaded("shelter_productgroups"));
 		Assert.DoesNotContain(Game.Configurations.Common.Products.AllProducts, p => p.id == 4001);
+		Assert.Empty(errors.All);
 	}
 }

@@ -11,6 +11,7 @@ public class ShelterTests : System.IDisposable
 	[Fact]
 	public void LoreEntriesUnlockInConfiguredOrderUntilNoneAreLeft()
 	{
+		using var errors = new LoggedErrors();
 		ShelterService shelter = ShelterKitchen.Start();
 		Assert.True(shelter.Lore.TryGetLocationById(1, out LocationLore lore));
 
@@ -20,5 +21,6 @@ public class ShelterTests : System.IDisposable
 		Assert.True(lore.UnlockNextEntry());
 		Assert.False(lore.UnlockNextEntry());
 		Assert.Equal(new[] { "shelter_lore_location_1_entry_1", "shelter_lore_location_1_entry_2" }, shelter.Lore.GetUnlockedLocationLoreEntries(1));
+		Assert.Empty(errors.All);
 	}
 }

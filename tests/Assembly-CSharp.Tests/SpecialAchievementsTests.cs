@@ -36,6 +36,7 @@ public class SpecialAchievementsTests
 	public void EveryShippedDailyQuestDoneUnlocksTheQuestAchievementOnlyAfterTheLast()
 	{
 		GamingPlatformManager.Reset();
+		using var errors = new LoggedErrors();
 		CareerScene.Play();
 		string[] quests = Game.Configurations.Common.DailyQuests.DailyQuestsDictionary.Values.SelectMany(q => q).Select(q => q.ID).Distinct().ToArray();
 		Assert.True(quests.Length >= 2);
@@ -55,5 +56,6 @@ public class SpecialAchievementsTests
 		AchievementsManager.Me.ExecuteEvent(AchievementsManager.Action.Quest, quests[0]);
 		Assert.True(Unlocked("DONE_ALL_QUEST"));
 		GamingPlatformManager.Reset();
+		Assert.Empty(errors.All);
 	}
 }

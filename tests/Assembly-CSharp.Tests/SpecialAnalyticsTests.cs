@@ -12,6 +12,7 @@ public class SpecialAnalyticsTests
 	{
 		EngineLoop.Reset();
 		typeof(Initialization.GameInitializer).GetProperty("Initialized").GetSetMethod(true).Invoke(null, new object[] { false });
+		using var errors = new LoggedErrors();
 		Assert.Equal(0, Program.Main());
 		var go = new GameObject("Play button");
 		go.SetActive(false);
@@ -26,5 +27,6 @@ public class SpecialAnalyticsTests
 		var sent = Assert.Single(Analytics.SentEvents);
 		Assert.Equal("gui_button_click", sent.Key);
 		Assert.Equal("play", sent.Value["button"]);
+		Assert.Empty(errors.All);
 	}
 }

@@ -63,6 +63,7 @@ public class SpecialChristmasDinnerStartTests
 	[Fact]
 	public void TwoGuestsOrderTheShippedWinterDishesAreServedAndTheDinnerIsSummedUp()
 	{
+		using var errors = new LoggedErrors();
 		SpecialModeScene.Start(DinnerRoom);
 
 		GameManager.Me.StartChristmasDinner(ChristmasDinnerConfigurationData.Instance.KitchenID, new ChristmasDinnerData(10f, 2, false, false));
@@ -115,5 +116,6 @@ public class SpecialChristmasDinnerStartTests
 		Assert.True(EngineLoop.StepUntil(() => board != null, 5));
 		Assert.Equal(total, board.Scores.Single().Score.ToString());
 		summary.CloseWindow();
+		Assert.Empty(errors.All);
 	}
 }

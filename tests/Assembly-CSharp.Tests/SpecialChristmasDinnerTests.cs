@@ -8,6 +8,7 @@ public class SpecialChristmasDinnerTests
 	public void DinnerClockCountsDownTheConfiguredMinutesAndRingsOnceAtZero()
 	{
 		EngineLoop.Reset();
+		using var errors = new LoggedErrors();
 		Assert.Equal(0, Program.Main());
 		ChristmasDinnerManager.ChristmasDinnerData = new ChristmasDinnerData(0.05f, 2, false, false);
 		var clock = new GameObject("DinnerClock").AddComponent<ChristmasDinnerTimeModule>();
@@ -26,5 +27,6 @@ public class SpecialChristmasDinnerTests
 		EngineLoop.Step(30);
 		Assert.Equal(1, rings);
 		Assert.Equal(0f, clock.CurrentTimeInSeconds);
+		Assert.Empty(errors.All);
 	}
 }

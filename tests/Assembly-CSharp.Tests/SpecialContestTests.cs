@@ -33,6 +33,7 @@ public class SpecialContestTests
 	[Fact]
 	public void AContestDayOfWellServedDishesPlacesOnThePodiumAndGivesTheContestsTrophyOfThatPlace()
 	{
+		using var errors = new LoggedErrors();
 		Contest contest = ContestDay(1);
 		for (int i = 0; i < 10; i++)
 		{
@@ -48,11 +49,13 @@ public class SpecialContestTests
 		Assert.Equal(Player.Me.HandSpawnPoint.transform.position, trophy.transform.position);
 		Assert.Same(trophy.textures[place - 1], trophy.GetComponent<MeshRenderer>().material.GetTexture("_MainTex"));
 		Assert.Equal((PrizeType)(place - 1), contest.acquiredPrize);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void AContestDayOfOneDishPlacesLastAndGivesTheRatTrophyAtThePlayersHand()
 	{
+		using var errors = new LoggedErrors();
 		Contest contest = ContestDay(1);
 		SpecialModeScene.ServeNextOrder();
 
@@ -65,5 +68,6 @@ public class SpecialContestTests
 		Contest rat = EventsManager.Me.Contests.Select(c => EventsManager.Me.GetContest(c.ID)).Single(c => c.rewardID == Constants.Me.contestInfos.ratRewardID);
 		Assert.Equal(PrizeType.Gold, rat.acquiredPrize);
 		Assert.Equal(PrizeType.None, contest.acquiredPrize);
+		Assert.Empty(errors.All);
 	}
 }

@@ -30,21 +30,23 @@ public class SpecialDlcTests
 		try
 		{
 			EngineLoop.Reset();
+			using var errors = new LoggedErrors();
 			Assert.Equal(0, Program.Main());
 			Assert.True(Game.Configurations.Common.Initialized);
 			Assert.False(Game.Configurations.Pizza.Initialized);
 
 			bool done = false;
-			Game.AssetBundles.LoadAssetBundle("pizza_kitchen", () => done = true);
+			Game.AssetBundles.LoadAssetBundle("pizza_prefabs", () => done = true);
 			Assert.True(EngineLoop.StepUntil(() => done, 10));
-			Assert.False(Game.AssetBundles.IsLoadingAssetBundle("pizza_kitchen"));
-			Assert.False(Game.AssetBundles.IsAssetBundleLoaded("pizza_kitchen"));
+			Assert.False(Game.AssetBundles.IsLoadingAssetBundle("pizza_prefabs"));
+			Assert.False(Game.AssetBundles.IsAssetBundleLoaded("pizza_prefabs"));
 
 			GamingPlatformManager.InAppPurchases.SetDlcOwnedForTests(DLCService.PIZZA_DLC_NAME, true);
 			done = false;
-			Game.AssetBundles.LoadAssetBundle("pizza_kitchen", () => done = true);
-			Assert.True(Game.AssetBundles.IsLoadingAssetBundle("pizza_kitchen"));
+			Game.AssetBundles.LoadAssetBundle("pizza_prefabs", () => done = true);
+			Assert.True(Game.AssetBundles.IsLoadingAssetBundle("pizza_prefabs"));
 			Assert.True(EngineLoop.StepUntil(() => done, 60));
+			Assert.Empty(errors.All);
 		}
 		finally
 		{
@@ -59,6 +61,7 @@ public class SpecialDlcTests
 		try
 		{
 			EngineLoop.Reset();
+			using var errors = new LoggedErrors();
 			Assert.Equal(0, Program.Main());
 			var parts = new GameObject("Parts");
 			parts.SetActive(false);
@@ -74,6 +77,11 @@ public class SpecialDlcTests
 			Set(tutorial, "valueText", Part<Text>(parts.transform));
 			Set(tutorial, "leftButton", Part<Button>(parts.transform));
 			Set(tutorial, "rightButton", Part<Button>(parts.transform));
+			// Its bars, one cloned from the stylesheet's bar for each value.
+			var style = ScriptableObject.CreateInstance<GUIStylesheet>();
+			style.image = new GameObject("Bar").AddComponent<Image>();
+			Set(tutorial, "stylesheet", style);
+			Set(tutorial, "barsParent", Part<RectTransform>(parts.transform));
 			Set(panel, "gameModeData", data);
 			Set(panel, "content", Part<CanvasGroup>(parts.transform));
 			Set(panel, "banner", Part<Image>(parts.transform));
@@ -102,6 +110,7 @@ public class SpecialDlcTests
 			panel.Show();
 			Assert.Equal("Play", playLabel.text);
 			Assert.True(tutorial.interactable);
+			Assert.Empty(errors.All);
 		}
 		finally
 		{

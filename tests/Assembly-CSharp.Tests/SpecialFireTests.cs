@@ -11,9 +11,11 @@ public class SpecialFireTests
 	{
 		EngineLoop.Reset();
 		typeof(Initialization.GameInitializer).GetProperty("Initialized").GetSetMethod(true).Invoke(null, new object[] { false });
+		using var errors = new LoggedErrors();
 		Assert.Equal(0, Program.Main());
 		new GameObject("TickTock").AddComponent<TickTock>();
-		var manager = new GameObject("Fire manager").AddComponent<FireManager>();
+		// The scene's fire manager with the fire data that it holds.
+		var manager = CareerScene.Make<FireManager>("Fire manager", ("_data", Resources.Load<FireData>("FireData/FireData")));
 		FireData data = manager.Data;
 
 		// A burnt product: its thermal area is on, held by a stove's heat, and its fire sits on it.
@@ -49,5 +51,6 @@ public class SpecialFireTests
 		EngineLoop.Step(Mathf.CeilToInt(data.IncreaseHeatTriggersTime * 60f) * 2);
 		Assert.Equal(data.MaxHeatTriggerRadius, sphere.radius, 3);
 		Assert.Equal(data.IncreaseHeatPower * data.MaxHeatTriggerRadius, fireHeat.constHeat, 2);
+		Assert.Empty(errors.All);
 	}
 }

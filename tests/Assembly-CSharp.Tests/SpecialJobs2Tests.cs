@@ -13,6 +13,7 @@ public class SpecialJobs2Tests
 	[Fact]
 	public void AYelperVisitingAOneStarKitchenTakesAnOrderAndGivesItTheShippedModifiers()
 	{
+		using var errors = new LoggedErrors();
 		CareerScene.Play();
 		PlayerStats.Me.fameLevel = 1;
 
@@ -26,6 +27,7 @@ public class SpecialJobs2Tests
 		Assert.Equal(1.2f, order.modifiers.profitModifier);
 		Assert.Equal(1.66f, order.modifiers.fameModifierSuccess);
 		Assert.False(EventsManager.Me.AnyEventsWithoutRecipes);
+		Assert.Empty(errors.All);
 	}
 
 	// The PelneLor kitchen's objects: the challenge's manager, its clock and star overlay with the
@@ -61,6 +63,7 @@ public class SpecialJobs2Tests
 	[Fact]
 	public void APelneLorChallengeOrdersItsDishesCountsStarsForADishAndAPickedUpStarAndEndsWhenTheClockRunsOut()
 	{
+		using var errors = new LoggedErrors();
 		SpecialModeScene.Start(PelneLorRoom);
 		GamingPlatformManager.InAppPurchases.SetDlcOwnedForTests(DLCService.PELNELOR_DLC_NAME, true);
 
@@ -74,7 +77,6 @@ public class SpecialJobs2Tests
 
 		// A plate with a chicken breast served at the counter: scored from what is on it, its stars counted,
 		// and the next order comes; the counter takes the next plate.
-		using var errors = new LoggedErrors();
 		Container plate = Career2CheckoutTests.Utensil(100, new Vector3(1f, 0f, 0f));
 		Career2CheckoutTests.Put(plate, Career2CheckoutTests.Part(3, new Vector3(2f, 0f, 0f)));
 		Recipes.RecipeScoreData score = Career2CheckoutTests.Serve(CheckoutStand.Me.SpawnPoint, plate, PelneLorUI.Me.CheckoutWindow);
@@ -107,9 +109,10 @@ public class SpecialJobs2Tests
 	[Fact]
 	public void TheChaosToolsFirecrackerModeShootsALitFirecrackerThatBlowsUpAndPushesWhatIsNear()
 	{
+		using var errors = new LoggedErrors();
 		CareerScene.Sandbox();
 		GamingPlatformManager.InAppPurchases.SetDlcOwnedForTests(DLCService.CHAOS_TOOL_DLC_NAME, true);
-		SpecialModeScene.Add<FireManager>("Fire");
+		CareerScene.Make<FireManager>("Fire", ("_data", Resources.Load<FireData>("FireData/FireData")));
 		GUIKitchen.Me.customCursors = SpecialModeScene.Add<CustomCursorsController>("Cursors");
 		GUIKitchen.Me.customCursors.enabled = false;
 		var tip = SpecialModeScene.Add<SpawnPoint>("Chaos tool tip");
@@ -133,6 +136,7 @@ public class SpecialJobs2Tests
 		// Lit as it leaves the tip, it blows up (on the fuse or on hitting the cup) and is gone.
 		Assert.True(EngineLoop.StepUntil(() => firecracker == null, 400));
 		Assert.True(body.velocity.magnitude > 0f);
+		Assert.Empty(errors.All);
 	}
 
 	// The sandbox's arcade machine, clicked to start the Cooking Ninja minigame (its tutorial hint
@@ -170,6 +174,7 @@ public class SpecialJobs2Tests
 	[Fact]
 	public void TheSandboxsCookingNinjaMachineStartsTheMinigameOnAClickAndASlicedItemScores()
 	{
+		using var errors = new LoggedErrors();
 		CookingNinjaMinigameManager manager = StartCookingNinja();
 		try
 		{
@@ -183,13 +188,14 @@ public class SpecialJobs2Tests
 			// The player steps away from the machine.
 			ContextStrategyController.Me.CloseCurrentContext();
 		}
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void ACookingNinjaGameIsOverWhenItsBombIsSlicedAndItsExitLeavesTheMachine()
 	{
-		CookingNinjaMinigameManager manager = StartCookingNinja();
 		using var errors = new LoggedErrors();
+		CookingNinjaMinigameManager manager = StartCookingNinja();
 		Thrown(NinjaSliceable.SliceableType.Regular).Slice(Vector3.right, 1f, false);
 
 		Thrown(NinjaSliceable.SliceableType.Bomb).Slice(Vector3.right, 1f, false);
@@ -208,6 +214,7 @@ public class SpecialJobs2Tests
 	[Fact]
 	public void TheSuperhotMenuShowsATileForEachShippedRecipeWithThePlayersBestScoreFromItsBoard()
 	{
+		using var errors = new LoggedErrors();
 		SpecialModeScene.Start();
 		SpecialModeScene.Add<UnityEngine.EventSystems.EventSystem>("Event system");
 		var recipes = Game.Configurations.Common.Recipes.GetRecipesByContentID("superhot");
@@ -228,5 +235,6 @@ public class SpecialJobs2Tests
 		Assert.Equal(recipes.Select(r => r.ID), tiles.Select(t => t.Recipe.ID));
 		Assert.Equal("4200", SpecialModeScene.Get<AutoLocalizedText>(tiles[0], "txtPersonalScore").text);
 		Assert.Equal("-", SpecialModeScene.Get<AutoLocalizedText>(tiles[1], "txtPersonalScore").text);
+		Assert.Empty(errors.All);
 	}
 }

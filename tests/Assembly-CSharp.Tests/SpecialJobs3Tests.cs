@@ -20,6 +20,7 @@ public class SpecialJobs3Tests
 	[Fact]
 	public void AJurorsDishEarningTheNextStarIsAnnouncedAndRewardedWithTheStarsMilestoneExperienceAndPlaque()
 	{
+		using var errors = new LoggedErrors();
 		SpecialModeScene.Start(FameRoom);
 		GameManager.Me.StartBaseCareer("BaseKitchen", 0, false);
 		Assert.True(EngineLoop.StepUntil(() => GameManager.DuringGame, 2000));
@@ -43,12 +44,14 @@ public class SpecialJobs3Tests
 		Assert.Equal(Constants.Me.StarEarnedExpeirence, stats.SummedDailyExp);
 		Assert.Equal(1, plaque.id);
 		Assert.Equal(Player.Me.HandSpawnPoint.transform.position, plaque.transform.position);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void TheGameModesLeaderboardsOpensAScreenOfTheRecipesWithABoardAndAPickedOneStartsItsRun()
 	{
 		PlayerPrefs.SetInt("tutorialLeaderboards", 0);
+		using var errors = new LoggedErrors();
 		SpecialModeScene.Start(SpecialModeScene.LeaderboardsRoom);
 		SpecialModeScene.Add<UnityEngine.EventSystems.EventSystem>("Event system");
 		var recipes = Game.Configurations.Common.Recipes.GetRecipesByContentID(new List<string> { "base", "pelnelor" });
@@ -78,5 +81,6 @@ public class SpecialJobs3Tests
 		Assert.Equal(recipes[1].ID, LeaderboardsManager.Me.CurrentRecipe.ID);
 		// The order comes in after the countdown.
 		Assert.True(EngineLoop.StepUntil(() => RecipesManager.Me.currentRecipes.Contains(LeaderboardsManager.Me.CurrentRecipe), 2000));
+		Assert.Empty(errors.All);
 	}
 }

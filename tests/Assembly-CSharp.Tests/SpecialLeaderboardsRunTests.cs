@@ -22,6 +22,7 @@ public class SpecialLeaderboardsRunTests
 	{
 		PlayerPrefs.SetInt("tutorialLeaderboards", 0);
 		PlayerPrefs.SetInt("perksLeaderboards", 0);
+		using var errors = new LoggedErrors();
 		SpecialModeScene.Start(RunRoom);
 		// A recipe of the content that the leaderboards screen offers.
 		Recipe recipe = Game.Configurations.Common.Recipes.GetRecipesByContentID(new System.Collections.Generic.List<string> { "base", "pelnelor" }).Last();
@@ -38,7 +39,6 @@ public class SpecialLeaderboardsRunTests
 		Assert.InRange(LeaderboardsManager.GameTime, 1.5f, 2.5f);
 
 		// The dish served as its recipe asks comes out of the checkout, which scores it for the run.
-		using var errors = new LoggedErrors();
 		CheckoutStand.Me.BringOutOrder(LeaderboardsManager.Me.CurrentRecipe, SpecialModeScene.Plate(LeaderboardsManager.Me.CurrentRecipe));
 		var summary = SpecialModeScene.Get<GUILeaderboardsSummary>(LeaderboardsUI.Me, "summary");
 		Assert.True(EngineLoop.StepUntil(() => summary.IsActive, 300));

@@ -143,6 +143,7 @@ public class SpecialLocalizationTests
 		PlayerPrefs.SetInt("Hintorial_" + HintorialType.Start, 0);
 		Localization.language = "English";
 		GUIHintorialWindow hints = null;
+		using var errors = new LoggedErrors();
 		SpecialModeScene.Start(() =>
 		{
 			// The kitchen GUI's hint window, registered as the GUI's start registers it.
@@ -175,6 +176,7 @@ public class SpecialLocalizationTests
 		{
 			Localization.language = "English";
 		}
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]

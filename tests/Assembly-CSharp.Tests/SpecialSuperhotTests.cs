@@ -80,8 +80,8 @@ public class SpecialSuperhotTests
 	public void ARunStartedFromItsPlayButtonTakesThePenaltyWhenAThrownItemHitsThePlayer()
 	{
 		PlayerPrefs.SetInt("SuperhotTutorialSelectionPrefID", 0);
-		SpecialModeScene.Start(CardboardRoom);
 		using var errors = new LoggedErrors();
+		SpecialModeScene.Start(CardboardRoom);
 		Recipe recipe = Game.Configurations.Common.Recipes.GetRecipesByContentID("superhot").First();
 		GUISuperhotElement tile = MenuTile(recipe);
 

@@ -10,9 +10,11 @@ public class StartTests
 	{
 		EngineLoop.Reset();
 
+		using var errors = new LoggedErrors();
 		Assert.Equal(0, Program.Main());
 		Assert.True(GameInitializer.Initialized);
 		Assert.NotNull(Game.Configurations);
 		Assert.NotNull(Game.KitchenServices);
+		Assert.Empty(errors.All);
 	}
 }

@@ -248,6 +248,7 @@ public class SushiCutTests : IDisposable
 	[InlineData(true, 3011)]
 	public void TheKnifeCutsASalmonFilletOnTheFishBoardIntoTheStripsOrTheSlicesThatTheRecipesTake(bool turnedForSlices, int cut)
 	{
+		using var errors = new LoggedErrors();
 		StartKitchen();
 		FishCuttingBoard board = FishBoard();
 		ProductPart fillet = FilletOnBoard(board);
@@ -258,6 +259,7 @@ public class SushiCutTests : IDisposable
 		Assert.All(board.parts, p => Assert.True(p.GetComponent<SushiSlicedProductState>().IsValid));
 		Assert.False(ContextStrategyController.Me.IsCurrentContextMode);
 		Assert.Null(knife.transform.parent);
+		Assert.Empty(errors.All);
 	}
 
 	/// <summary>
@@ -317,6 +319,7 @@ public class SushiCutTests : IDisposable
 	[Fact]
 	public void TheKnifeCutsARolledMakiOnTheRollingMatIntoPiecesThatShareItsRiceAndFilling()
 	{
+		using var errors = new LoggedErrors();
 		StartKitchen();
 		(RollingMat mat, Maki roll) = RolledMat();
 
@@ -340,11 +343,13 @@ public class SushiCutTests : IDisposable
 		EngineLoop.Step();
 		Input.SetMouseButton(1, false);
 		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode && Stand.LockedStand == Player.Me, 600));
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void ADayEndedWithMakiPiecesOnTheMatIsSavedAndLoadedBackWithThem()
 	{
+		using var errors = new LoggedErrors();
 		StartKitchen();
 		(RollingMat mat, Maki roll) = RolledMat();
 		List<Maki> pieces = CutRoll(mat, roll);
@@ -358,7 +363,6 @@ public class SushiCutTests : IDisposable
 		ActionsManager.Me.Throw(knife);
 		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null, 600));
 		UnityEngine.Object.DestroyImmediate(knife.gameObject);
-		using var errors = new LoggedErrors();
 		SushiGameService sushi = Game.CurrentSushiGameService;
 		sushi.DayFlow.EndDay();
 		Assert.True(EngineLoop.StepUntil(() => CS.GUI.GUIKitchen.Me.sushi.DaySummary.IsActive, 600));
@@ -387,6 +391,7 @@ public class SushiCutTests : IDisposable
 	[Fact]
 	public void EachShopItemIsBoughtOnThePhoneArrivesInTheParcelAtTheDoorAndTheSalmonFilletIsCutOnTheBoard()
 	{
+		using var errors = new LoggedErrors();
 		StartKitchen();
 		SushiGameService sushi = Game.CurrentSushiGameService;
 		// The tuna supplier comes with the second level, which the player sees in its popup.
@@ -397,7 +402,6 @@ public class SushiCutTests : IDisposable
 		Baking.GUI.PhoneUI.PhoneController phone = SushiKitchen.Phone();
 		CS.InteractableDoor.InteractableDoorController door = SushiKitchen.Door();
 		FishCuttingBoard board = FishBoard();
-		using var errors = new LoggedErrors();
 		try
 		{
 			// The player opens the shop app and, tab by tab, puts one of each listed item in the cart, then buys the cart.

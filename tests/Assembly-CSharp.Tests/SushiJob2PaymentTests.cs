@@ -14,6 +14,7 @@ public class SushiJob2PaymentTests : IDisposable
 	[Fact]
 	public void ASetIsPricedAtEachElementsIdealRecipeRewardTimesItsCount()
 	{
+		using var errors = new LoggedErrors();
 		SushiKitchen.StartGame();
 		var recipes = Game.Configurations.Sushi.Recipes;
 		Assert.True(recipes.TryGetSetRecipe(3150, out SushiSet salmonSet));
@@ -22,5 +23,6 @@ public class SushiJob2PaymentTests : IDisposable
 		Assert.Equal(13f, SushiDishMoneyMethods.CalculateReward(recipes.GetSushiRecipe(3101)), 3);
 		Assert.Equal(12f, SushiDishMoneyMethods.CalculateReward(recipes.GetSushiRecipe(3103)), 3);
 		Assert.Equal(2 * 13f + 12f, SushiDishMoneyMethods.CalculateReward(salmonSet), 3);
+		Assert.Empty(errors.All);
 	}
 }

@@ -25,8 +25,8 @@ public class SushiJob3DaySaveTests : IDisposable
 		Environment.SetEnvironmentVariable("HOME", folder);
 		try
 		{
-			SushiGameService sushi = SushiKitchen.Start();
 			using var errors = new LoggedErrors();
+			SushiGameService sushi = SushiKitchen.Start();
 			sushi.PlayerStats.AddExp(120);
 			WI.PlayerStats.Me.ForceSetCash(345f);
 			sushi.DayFlow.EndDay();

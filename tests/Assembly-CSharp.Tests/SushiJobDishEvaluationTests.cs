@@ -32,6 +32,7 @@ public class SushiJobDishEvaluationTests : System.IDisposable
 	[Fact]
 	public void ANigiriIsScoredFromItsThermalsAndItsMistakesAgainstTheRecipeItMatches()
 	{
+		using var errors = new LoggedErrors();
 		SushiKitchen.StartGame();
 		SushiRecipe salmonNigiri = Game.Configurations.Sushi.Recipes.GetSushiRecipe(3101);
 		SushiRecipe salmonMaki = Game.Configurations.Sushi.Recipes.GetSushiRecipe(3103);
@@ -52,11 +53,13 @@ public class SushiJobDishEvaluationTests : System.IDisposable
 		Assert.Equal(70f, boiled.FinalScore, 3);
 		Assert.Equal(100f, clean.FinalScore, 3);
 		Assert.Equal(80f, cleanNigiri.CalculateScore().FinalScore, 3);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void AMassOffByLessThanEitherToleranceCostsNothingAndFarOffIsCritical()
 	{
+		using var errors = new LoggedErrors();
 		SushiKitchen.StartGame();
 
 		Assert.Equal(0f, DishEvaluationCalculations.CalculateMassPenalty(101.5f, 100f, out bool smallCritical));
@@ -66,5 +69,6 @@ public class SushiJobDishEvaluationTests : System.IDisposable
 		Assert.False(smallCritical);
 		Assert.False(moderateCritical);
 		Assert.True(farCritical);
+		Assert.Empty(errors.All);
 	}
 }

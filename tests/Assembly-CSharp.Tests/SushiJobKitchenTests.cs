@@ -431,6 +431,7 @@ public class SushiJobKitchenTests : IDisposable
 	{
 		GamingPlatformManager.Reset();
 		EngineLoop.Reset();
+		using var errors = new LoggedErrors();
 		Assert.Equal(0, Program.Main());
 		Assert.True(EngineLoop.StepUntil(() => Game.Configurations.Initialized, Program.MaxFrames));
 
@@ -438,11 +439,13 @@ public class SushiJobKitchenTests : IDisposable
 		Assert.Null(Game.Configurations.Sushi.Recipes.SushiRecipes);
 		Assert.Empty(Game.Configurations.Common.Products.GetProductGroupsByContentID("sushi"));
 		Assert.False(Game.AssetBundles.IsAssetBundleLoaded("sushi_prefabs"));
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void TheDayOpensWithCustomersOrderingTheShippedSetsAndARegularWithAPreferredIngredient()
 	{
+		using var errors = new LoggedErrors();
 		SushiGameService sushi = SushiKitchen.Start();
 		var orders = new List<int>();
 		sushi.Orders.OrderCreated += orders.Add;
@@ -459,11 +462,13 @@ public class SushiJobKitchenTests : IDisposable
 		Assert.Equal(2, Spawned<SpecialCustomerBehaviourData>(controllers[1]).Count());
 		// The regular customer prefers a fish cut of an unlocked recipe: salmon for nigiri or for maki.
 		Assert.Contains(Spawned<RegularCustomerBehaviourData>(controllers[0]).First().preferredIngredientId, new[] { 3011, 3012 });
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void GachaDrawsSpendTheStartingPointsOnUnlockingOrUpgradingShippedRecipesUntilThePointsRunOut()
 	{
+		using var errors = new LoggedErrors();
 		Assert.Equal(5, SushiKitchen.Start(tutorial: true).PlayerStats.GachaPoints);
 		SushiGameService sushi = SushiKitchen.Start();
 		Assert.Equal(10, sushi.PlayerStats.GachaPoints);
@@ -485,11 +490,13 @@ public class SushiJobKitchenTests : IDisposable
 		int unlocks = results.Count(x => x.Type == GachaResultType.Unlock);
 		Assert.Equal(2, upgrades + unlocks);
 		Assert.Equal(unlocks > 0, sushi.Notifications.HasBadge(BadgeType.SushiRecipe, 3105));
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void AGuaranteedPrizeUnlocksWhatIsLeftToUnlockAndThenUpgradesByTheConfiguredAmount()
 	{
+		using var errors = new LoggedErrors();
 		SushiGameService sushi = SushiKitchen.Start();
 		var lottery = new GachaLottery();
 		int before = new[] { 3101, 3103 }.Sum(sushi.Recipes.GetRecipeUpgradeLevel);
@@ -504,11 +511,13 @@ public class SushiJobKitchenTests : IDisposable
 		Assert.Equal(GachaResultType.Upgrade, upgrade.Type);
 		Assert.Equal(before + 1 + 2, new[] { 3101, 3103, 3105 }.Sum(sushi.Recipes.GetRecipeUpgradeLevel));
 		Assert.Null(lottery.Run(5, false).Recipe);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void ALevelUpUnlocksTheTunaNigiriAndThePhonesRecipeBadgeAndNotificationsFollow()
 	{
+		using var errors = new LoggedErrors();
 		SushiGameService sushi = SushiKitchen.Start();
 		var counterObject = new GameObject("RecipesAppBadge");
 		var count = new GameObject("Count").AddComponent<TMPro.TextMeshProUGUI>();
@@ -547,6 +556,7 @@ public class SushiJobKitchenTests : IDisposable
 		}, 600));
 		Assert.Contains(Localization.Get("sushi_notification_levelUp_title"), titles);
 		Assert.Contains(Localization.Get("sushi_notification_recipe_title"), titles);
+		Assert.Empty(errors.All);
 	}
 
 	/// <summary>
@@ -575,6 +585,7 @@ public class SushiJobKitchenTests : IDisposable
 	[Fact]
 	public void AServedDishIsEvaluatedAndPaidAndADishThatIsNotTheOrderedSetOrIsBurntIsRefused()
 	{
+		using var errors = new LoggedErrors();
 		SushiGameService sushi = SushiKitchen.Start();
 		SushiKitchen.SkipPhase();
 		var plate = new GameObject("Plate").AddComponent<Container>();
@@ -600,14 +611,15 @@ public class SushiJobKitchenTests : IDisposable
 		plate.parts[0].stats.thermalGoodness.CreateArea(true);
 		plate.parts[0].stats.thermalGoodness.SetAverageValue(GoodnesType.ThermalBoiling, 200f);
 		Assert.False(sushi.DishServe.TryServeRegularDish(3010, plate, out _));
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void ASalmonStripServedAloneIsAnAddonScoredByTheShippedWeightsAndPaid()
 	{
+		using var errors = new LoggedErrors();
 		SushiGameService sushi = SushiKitchen.Start();
 		SushiKitchen.SkipPhase();
-		using var errors = new LoggedErrors();
 		var plate = new GameObject("Plate").AddComponent<Container>();
 		plate.parts.Add(Piece(3012, 20f, plate.transform));
 		float cash = WI.PlayerStats.Me.Cash;
@@ -623,6 +635,7 @@ public class SushiJobKitchenTests : IDisposable
 	[Fact]
 	public void ANigiriShapedFromSeasonedRiceWithWasabiAndASalmonSliceIsTheShippedSalmonNigiriAndIsPaid()
 	{
+		using var errors = new LoggedErrors();
 		SushiGameService sushi = SushiKitchen.Start();
 		SushiKitchen.SkipPhase();
 		ProductGroup rice = ProductsManager.Me.GetProductGroup(Game.Configurations.Sushi.Rice.SeasonedCookedRinsedRiceId);
@@ -646,11 +659,13 @@ public class SushiJobKitchenTests : IDisposable
 		plate.parts.Add(nigiri);
 
 		ServedAsRecipe(sushi, plate, 3101);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void APieceOfAMakiRolledFromSeasonedRiceAndASalmonStripIsTheShippedSalmonMakiAndIsPaid()
 	{
+		using var errors = new LoggedErrors();
 		SushiGameService sushi = SushiKitchen.Start();
 		SushiKitchen.SkipPhase();
 		var plate = new GameObject("Plate").AddComponent<Container>();
@@ -669,11 +684,13 @@ public class SushiJobKitchenTests : IDisposable
 		Assert.Equal(MakiSize.OneIngredient, Game.Configurations.Sushi.SushiMaki.GetMakiSizeByProductId(maki.ID));
 		Assert.Equal(6, Game.Configurations.Sushi.MakiCuts.GetNumberOfCutProductsForNumberIngredients(1));
 		ServedAsRecipe(sushi, plate, 3103);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void AtTheDaysEndTheSummaryShowsTheDayAndTheNextDayStartsAfterASave()
 	{
+		using var errors = new LoggedErrors();
 		SushiGameService sushi = SushiKitchen.Start();
 		var plate = new GameObject("Plate").AddComponent<Container>();
 		plate.parts.Add(Piece(3011, 20f, plate.transform));
@@ -693,11 +710,13 @@ public class SushiJobKitchenTests : IDisposable
 
 		Assert.Equal(2, sushi.SushiTime.CurrentDay);
 		Assert.True(saved);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void UnlockingTheLegendaryRecipeUnlocksTheGachaGuruAndEveryRecipeTheSushiMaster()
 	{
+		using var errors = new LoggedErrors();
 		SushiGameService sushi = SushiKitchen.Start();
 		Assert.False(Unlocked("DLC_SUSHI_GACHA_GURU"));
 
@@ -710,5 +729,6 @@ public class SushiJobKitchenTests : IDisposable
 			sushi.Recipes.UnlockRecipe(recipe.RecipeId);
 		}
 		Assert.True(Unlocked("DLC_SUSHI_SUSHI_MASTER"));
+		Assert.Empty(errors.All);
 	}
 }

@@ -168,8 +168,8 @@ public class SushiRiceAndMatTests : IDisposable
 	[Fact]
 	public void ShelfRiceIsRinsedAtTheSinkCookedInTheRiceCookerAndSeasonedInTheOkeIntoTheRiceTheRecipesUse()
 	{
-		SushiKitchen.Start();
 		using var errors = new LoggedErrors();
+		SushiKitchen.Start();
 		SushiRiceConfiguration riceConfig = Game.Configurations.Sushi.Rice;
 
 		// The rice cooker of the kitchen: its pot, the cook button and the lid's cooked rice filling.
@@ -448,8 +448,8 @@ public class SushiRiceAndMatTests : IDisposable
 	[Fact]
 	public void OnTheRollingMatSeasonedRiceIsSpreadOnNoriASalmonStripPlacedAndRolledIntoTheConfiguredMaki()
 	{
-		SushiKitchen.Start();
 		using var errors = new LoggedErrors();
+		SushiKitchen.Start();
 		KitchenAids();
 		RollingMat mat = Mat(new Vector3(0.1f, 0f, 0f));
 		RollingMatContent content = mat.GetComponentInChildren<RollingMatContent>();

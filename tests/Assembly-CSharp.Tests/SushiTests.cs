@@ -17,6 +17,7 @@ public class SushiTests : System.IDisposable
 	[Fact]
 	public void AMixIsIdentifiedAsTheFirstShippedCompositionWhoseSharesAndMassFit()
 	{
+		using var errors = new LoggedErrors();
 		SushiKitchen.StartGame();
 		SushiRiceConfiguration rice = Game.Configurations.Sushi.Rice;
 		List<IngredientCompositionDefinition> cooking = rice.RiceCookingCompositions;
@@ -29,6 +30,7 @@ public class SushiTests : System.IDisposable
 		// A tenth of vinegar seasons cooked rinsed rice.
 		Assert.Equal(rice.SeasonedCookedRinsedRiceId, IngredientCompositionHelpers.IdentifyComposition(rice.RiceMixingCompositions, new Dictionary<int, float> { { 3003, 450f }, { 3008, 50f } }).ID);
 		Assert.Equal(0.5f, cooking[0].GetIngredients()[3000], 4);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
