@@ -38,6 +38,7 @@ public class PizzaJobs3Tests : System.IDisposable
 		PizzaWorld.Part<PhysicManager>(kitchen, "Physics");
 		PizzaWorld.Part<CustomOutlineManager>(kitchen, "Outlines");
 		PizzaWorld.Part<Hintorial>(kitchen, "Hintorial");
+		PizzaWorld.Part<RepairCompanyList>(kitchen, "RepairCompanies");
 		PizzaWorld.Part<RepairMode>(kitchen, "RepairMode");
 		// The panel of control hints.
 		var hints = new GameObject("Tutorial", typeof(RectTransform));

@@ -133,16 +133,15 @@ public class PizzaModeTests : System.IDisposable
 	public void APizzeriaDayIsSavedAndLoadedBackWithItsPrestigeAndDay()
 	{
 		using var errors = new LoggedErrors();
-		// The kitchen's recipes manager, whose serving time the save's thumbnail records.
-		System.Action<Transform> kitchen = k => PizzaWorld.Part<RecipesManager>(k, "Recipes");
-		PizzaService service = PizzaWorld.Start(false, kitchen);
+		// The kitchen of the day's end, whose cameras and recipes manager the save's picture and thumbnail are taken from.
+		PizzaService service = PizzaWorld.Start(false, PizzaDayEndTests.DayEndKitchen);
 		service.PlayerStats.AddPrestige(60);
 		service.PizzaDayFlow.NextPhase();
 		int day = service.PizzaTime.CurrentDay;
 		Assert.True(service.PizzaDayFlow.CanEndDay);
 
 		Game.SaveLoadManager.QuickSave();
-		PizzaService next = PizzaWorld.Start(false, kitchen);
+		PizzaService next = PizzaWorld.Start(false, PizzaDayEndTests.DayEndKitchen);
 		Assert.Equal(0, next.PlayerStats.Prestige);
 		Game.SaveLoadManager.Load(Path.Combine(Game.Saves.SavePath, "[Pizza] quicksave"), false).ApplyLoad();
 

@@ -87,8 +87,7 @@ public class PizzaProgressTests : System.IDisposable
 	public void AfterTheBaseQuestsEachCategoryOffersItsTierThenItsChallengeAndTiersRiseWithCompletions()
 	{
 		using var errors = new LoggedErrors();
-		// The kitchen's skill system, which the level-up that the quests' prestige brings offers its perks from.
-		PizzaService service = PizzaWorld.Start(false, kitchen => SkillSystemWith(InactiveHolder().AddComponent<RerollQuestPizzaPerk>()));
+		PizzaService service = PizzaWorld.Start();
 		var tiers = new List<int>();
 		service.QuestsManager.QuestCategoryTierChanged += (category, tier) => tiers.Add(tier);
 
@@ -191,7 +190,7 @@ public class PizzaProgressTests : System.IDisposable
 	public void PrestigeRaisesTheLevelAndTierOnlyWhenAThresholdIsCrossed()
 	{
 		using var errors = new LoggedErrors();
-		PizzaService service = PizzaWorld.Start(false, kitchen => SkillSystemWith(InactiveHolder().AddComponent<RerollQuestPizzaPerk>()));
+		PizzaService service = PizzaWorld.Start();
 		var levels = new List<int>();
 		service.PlayerStats.PrestigeLevelChanged += level => levels.Add(level.Level);
 
