@@ -92,6 +92,11 @@ public class PizzaCheckoutTests : System.IDisposable
 		Set(list, "contentParent", Part<RectTransform>(delivery.transform));
 		OrderDeliveryDetailsView details = View<OrderDeliveryDetailsView>(a);
 		ArchivedOrderSummaryView summary = View<ArchivedOrderSummaryView>(a, ("archivedOrderElement", Row<ArchivedOrderElement>()));
+		// The popup that a result shows while the pointer is on it.
+		HoverPopup popup = Part<HoverPopup>(summary.transform);
+		Set(popup, "titleLabel", Part<AutoLocalizedTextMeshProUGUI>(popup.transform));
+		Set(popup, "descriptionLabel", Part<AutoLocalizedTextMeshProUGUI>(popup.transform));
+		Set(summary, "hoverPopup", popup);
 		foreach (string panel in new[] { "doughInfo", "sauceInfo", "cheeseInfoSmall", "cuttingInfo" })
 		{
 			Set(summary, panel, Results<OrderResultPanelSimple>(summary.transform));
@@ -289,6 +294,54 @@ public class PizzaCheckoutTests : System.IDisposable
 		Assert.True(PhoneController.Me.GetView<OrdersApp, ArchivedOrderSummaryView>().Active);
 		Assert.Same(order, Assert.Single(service.OrdersManager.OrdersHistory));
 		Assert.Equal(OrderSummaryData.ScoreType.Gold, service.OrdersSummaryManager.GetHistory(1)[0].GetScoreForSource(OrderSummaryData.ScoreSourceType.Dough));
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void ARawABurntAndASpoiledPizzaHandedOutShowWhyTheirDoughFailedOnThePhonesOrderSummaryInEnglishAndPolish()
+	{
+		using var errors = new LoggedErrors();
+		PizzaService service = PizzaWorld.Start(false, CheckoutKitchen);
+		PizzaOrderTemplate bianca = Game.Configurations.Pizza.Orders.GetOrderByID(1003);
+		PizzaBase burnt = PizzaWorld.Pizza(PizzaWorld.NapoliDough(), 2, 115f);
+		PizzaWorld.Bake(burnt, 10f);
+		PizzaWorld.Bake(burnt, 70f);
+		PizzaCheckoutWindow window = Object.FindObjectOfType<PizzaCheckoutWindow>();
+		ArchivedOrderSummaryView summary = PhoneController.Me.GetView<OrdersApp, ArchivedOrderSummaryView>();
+		var shown = new List<string>();
+		try
+		{
+			foreach (PizzaBase pizza in new[] { PizzaWorld.Pizza(PizzaWorld.NapoliDough(), 2, 0f), burnt, PizzaWorld.Pizza(PizzaWorld.Dough(85f, 15f, 10f), 2, 100f) })
+			{
+				// Handed out on a plate through the checkout for an order chosen on the phone, which then shows its summary.
+				PizzaOrder order = service.OrdersManager.StartOrder(bianca, new List<int> { PizzaWorld.Napoli }, new List<int> { PizzaWorld.Marinara }, new List<int>(), false);
+				PizzaPlate plate = Plate();
+				Assert.True(plate.MovableAttached(pizza));
+				ActionsManager.Me.Drop(window.CheckoutSpawnpoint, null, false, plate);
+				Assert.True(EngineLoop.StepUntil(() => window.IsInCheckoutProcess, 600));
+				System.Linq.Enumerable.Single(PhoneController.Me.GetView<OrdersApp, OrderDeliveryView>().GetComponentsInChildren<DeliveryOrderElement>(), row => row.Order == order).DeliveryButton.onClick.Invoke();
+				Assert.True(EngineLoop.StepUntil(() => !window.IsInCheckoutProcess && summary.Active, 2000));
+				// The pointer on the first result of the dough's row.
+				PizzaOrderResultElement result = Get<OrderResultPanelSimple>(summary, "doughInfo").ResultInfo.ResultsSet[0];
+				foreach (string language in new[] { "English", "Polish" })
+				{
+					Localization.language = language;
+					result.OnPointerEnter(null);
+					shown.Add(Get<AutoLocalizedTextMeshProUGUI>(summary.HoverPopup, "titleLabel").text + ": " + Get<AutoLocalizedTextMeshProUGUI>(summary.HoverPopup, "descriptionLabel").text);
+				}
+			}
+		}
+		finally
+		{
+			Localization.language = "English";
+		}
+
+		Assert.Equal(new[]
+		{
+			"Raw dough: The base went out raw: it hardly took any heat in the oven.", "Surowe ciasto: Spód wyszedł surowy: prawie nie nagrzał się w piecu.",
+			"Burnt dough: The base burnt in the oven.", "Spalone ciasto: Spód spalił się w piecu.",
+			"Spoiled dough: The dough was spoiled by a wrong mix.", "Zepsute ciasto: Ciasto zepsuły złe proporcje składników."
+		}, shown);
 		Assert.Empty(errors.All);
 	}
 }

@@ -180,6 +180,64 @@ public class SpecialLocalizationTests
 	}
 
 	[Fact]
+	public void TheContestSummaryNamesTheElevenRivalsAndTheKitchenAndTheTVsDaySkipButtonNamesEachPhaseInEnglishAndPolish()
+	{
+		using var errors = new LoggedErrors();
+		GUIContestSummary summary = null;
+		CS.GUI.TV.TVUIDaySkipping skip = null;
+		SpecialModeScene.Start(() =>
+		{
+			// The kitchen GUI's contest summary and the TV's day-skip panel (hidden until the TV shows it).
+			var panel = new GameObject("Panel");
+			panel.SetActive(false);
+			summary = (GUIContestSummary)CareerScene.Widget(typeof(GUIContestSummary), "ContestSummary", GUIKitchen.Me.transform);
+			GUIKitchen.Me.contestSummary = summary;
+			skip = CareerScene.Make<CS.GUI.TV.TVUIDaySkipping>("DaySkip", ("panel", panel), ("btnSkipTime", SpecialModeScene.Add<Button>("Skip")),
+				("text", SpecialModeScene.Add<AutoLocalizedText>("Label")), ("time", SpecialModeScene.Add<TMPro.TextMeshProUGUI>("Time")), ("tvBottomBar", new GameObject("Bar")),
+				("pinRecipesHint", new GameObject("Pin hint")), ("clock", new GameObject("Clock")), ("recipesViewport", SpecialModeScene.Add<RectTransform>("Recipes")));
+		});
+		var shown = new Dictionary<string, List<string>>();
+		try
+		{
+			GameManager.Me.StartBaseCareer("BaseKitchen", 0, false);
+			Assert.True(EngineLoop.StepUntil(() => GameManager.DuringGame && Game.CurrentClassicGameService.StandardTime.timeRunning, 2000));
+			foreach (string language in new[] { "English", "Polish" })
+			{
+				Localization.language = language;
+				var rivals = new SortedSet<string>();
+				string kitchen = null;
+				// Contest days with the kitchen fifth: the podium's rivals are drawn from the eleven, then the kitchen's row.
+				UnityEngine.Random.InitState(38);
+				for (int day = 0; day < 40; day++)
+				{
+					summary.PrepareContestSummary(5, new List<float> { 9f, 8f, 7f, 4f }, new WI.PlayerStats.DayHistory(), null);
+					List<GameObject> lines = SpecialModeScene.Get<List<GameObject>>(summary, "spawnedLines");
+					rivals.UnionWith(lines.Take(3).Select(line => SpecialModeScene.Get<AutoLocalizedText>(line.GetComponent<GUIContestSummaryLine>(), "txtRestaurantName").text));
+					kitchen = SpecialModeScene.Get<AutoLocalizedText>(lines.Last().GetComponent<GUIContestSummaryLine>(), "txtRestaurantName").text;
+				}
+				shown[language] = rivals.Append(kitchen).ToList();
+				foreach (DayTimeType phase in new[] { DayTimeType.Preparation, DayTimeType.Serve, DayTimeType.Clean })
+				{
+					skip.Show(phase);
+					shown[language].Add(SpecialModeScene.Get<AutoLocalizedText>(skip, "text").text);
+				}
+			}
+		}
+		finally
+		{
+			Localization.language = "English";
+		}
+
+		Assert.Equal(11 + 1 + 3, shown["English"].Count);
+		Assert.Equal(shown["English"].Count, shown["Polish"].Count);
+		Assert.Empty(shown["English"].Intersect(shown["Polish"]));
+		Assert.All(shown["English"].Concat(shown["Polish"]), text => Assert.DoesNotContain("_", text));
+		Assert.Equal(new[] { "Your kitchen", "Skip the preparation", "Close the restaurant early", "Skip the cleaning" }, shown["English"].Skip(11));
+		Assert.Equal(new[] { "Twoja kuchnia", "Pomiń przygotowania", "Zamknij restaurację wcześniej", "Pomiń sprzątanie" }, shown["Polish"].Skip(11));
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
 	public void EveryIntercomMessageThatTheShippedEventsNameHasItsEnglishAndPolishText()
 	{
 		EngineLoop.Reset();

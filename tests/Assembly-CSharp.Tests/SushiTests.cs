@@ -66,4 +66,37 @@ public class SushiTests : System.IDisposable
 		Assert.Equal(new[] { 4, 8 }, loaded.Dishes.OrderIds);
 		Assert.Equal(new[] { 15 }, loaded.Dishes.RegularDishIds);
 	}
+
+	[Fact]
+	public void ASpecialCustomersOrderIsAcceptedAndDeclinedWithTheHintsThatThePanelShowsInEnglishAndPolish()
+	{
+		using var errors = new LoggedErrors();
+		SushiKitchen.Start();
+		// The kitchen GUI's panel of control hints.
+		CS.GUI.GUIKitchen.Me.photoMode = (CS.GUI.GUIPhotoModeBase)CareerScene.Widget(typeof(CS.GUI.GUIPhotoModeBase), "PhotoMode", CS.GUI.GUIKitchen.Me.transform);
+		CS.GUI.GUIKitchen.Me.tutorial = (CS.GUI.GUITutorial)CareerScene.Widget(typeof(CS.GUI.GUITutorial), "Tutorial", CS.GUI.GUIKitchen.Me.transform);
+		Sushi.Configuration.SushiCustomersConfiguration customers = Game.Configurations.Sushi.Customers;
+		var shown = new List<string>();
+		try
+		{
+			foreach (string language in new[] { "English", "Polish" })
+			{
+				Localization.language = language;
+				// The hovered customer's pending order asks for the accept and decline keys, as its behaviour reads them.
+				Game.Input.LeftClick.GetButtonDown(true, customers.AcceptActionHintLocKey);
+				Game.Input.SortPrevious.GetButtonDown(true, customers.DeclineActionHintLocKey);
+				foreach (CS.GUI.GUIInputTutorial hint in SpecialModeScene.Get<GameObject>(CS.GUI.GUIKitchen.Me.tutorial, "gridObject").GetComponentsInChildren<CS.GUI.GUIInputTutorial>())
+				{
+					shown.Add(SpecialModeScene.Get<AutoLocalizedText>(hint, "label").text);
+				}
+			}
+		}
+		finally
+		{
+			Localization.language = "English";
+		}
+
+		Assert.Equal(new[] { "Decline the order", "Accept the order", "Odrzuć zamówienie", "Przyjmij zamówienie" }, shown);
+		Assert.Empty(errors.All);
+	}
 }
