@@ -401,7 +401,7 @@ namespace Shelter.Mutants
             }
             
             availableSpawnPoint = spawnPoint;
-            return true;
+            return spawnPoint != null;
         }
 
         Mutant GetMutantPrefab(MutantType mutantType)
