@@ -68,7 +68,7 @@ public class SushiTests : System.IDisposable
 	}
 
 	[Fact]
-	public void ASpecialCustomersOrderIsAcceptedAndDeclinedWithTheHintsThatThePanelShowsInEnglishAndPolish()
+	public void TheSpecialCustomersAcceptAndDeclineHintsShowTheirTextsOnTheHintPanelInEnglishAndPolish()
 	{
 		using var errors = new LoggedErrors();
 		SushiKitchen.Start();
