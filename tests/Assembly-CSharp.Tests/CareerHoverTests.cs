@@ -62,6 +62,7 @@ public class CareerHoverTests
 	[Fact]
 	public void AHoveredProductShowsItsNameAndItsShippedPrice()
 	{
+		using var errors = new LoggedErrors();
 		CareerScene.Play();
 		GUIHoverProduct panel = HoverWindow();
 		Product chicken = ProductsManager.Me.ProductsInScene.First(p => p.ID == 3);
@@ -75,6 +76,7 @@ public class CareerHoverTests
 		Assert.Equal(Localization.Get("product_3"), panel.header.nameLabel.text);
 		Assert.Equal(6f, panel.price.DisplayedPrice);
 		Assert.Equal("6", panel.GetComponentsInChildren<Text>(true).First(t => t.name == "Cost").text);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]

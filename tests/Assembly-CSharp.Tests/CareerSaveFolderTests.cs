@@ -13,12 +13,13 @@ public class CareerSaveFolderTests
 	public void ACareerSavedByTheGameIsListedAndContinuedWithItsCashAndFameAndAPhotoGoesToTheScreenshotsFolder()
 	{
 		string home = Environment.GetEnvironmentVariable("HOME");
-		string folder = Path.Combine(Path.GetTempPath(), "career-saves-" + Guid.NewGuid().ToString("N"));
+		string folder = Path.Combine(TestDataFolder.Home, "career-saves-" + Guid.NewGuid().ToString("N"));
 		// The game keeps its saves and photos under the documents folder of the user's home.
-		Directory.CreateDirectory(Path.Combine(folder, "Documents"));
+		TestDataFolder.MakeHome(folder);
 		Environment.SetEnvironmentVariable("HOME", folder);
 		try
 		{
+			using var errors = new LoggedErrors();
 			CareerScene.Play();
 			PlayerStats.Me.ForceSetCash(777f);
 			PlayerStats.Me.ChangeFame(55);
@@ -56,6 +57,9 @@ public class CareerSaveFolderTests
 
 			Assert.Equal(Path.Combine(Game.Saves.BaseGameDataDirectory, "Screenshots"), Path.GetDirectoryName(photo));
 			Assert.True(File.Exists(photo));
+			// Nothing is logged but the analytics manager's report, as the kitchen is left for the save, that the
+			// kitchen's GUI went before the recipe menu's service that it lets go of.
+			Assert.All(errors.All, error => Assert.StartsWith("GUIMenuSelection singleton is null", error));
 		}
 		finally
 		{

@@ -245,6 +245,7 @@ public class SushiCutTests : IDisposable
 	[InlineData(true, 3011)]
 	public void TheKnifeCutsASalmonFilletOnTheFishBoardIntoTheStripsOrTheSlicesThatTheRecipesTake(bool turnedForSlices, int cut)
 	{
+		using var errors = new LoggedErrors();
 		StartKitchen();
 		FishCuttingBoard board = FishBoard();
 		ProductPart fillet = FilletOnBoard(board);
@@ -255,6 +256,7 @@ public class SushiCutTests : IDisposable
 		Assert.All(board.parts, p => Assert.True(p.GetComponent<SushiSlicedProductState>().IsValid));
 		Assert.False(ContextStrategyController.Me.IsCurrentContextMode);
 		Assert.Null(knife.transform.parent);
+		Assert.Empty(errors.All);
 	}
 
 	/// <summary>
@@ -314,6 +316,7 @@ public class SushiCutTests : IDisposable
 	[Fact]
 	public void TheKnifeCutsARolledMakiOnTheRollingMatIntoPiecesThatShareItsRiceAndFilling()
 	{
+		using var errors = new LoggedErrors();
 		StartKitchen();
 		(RollingMat mat, Maki roll) = RolledMat();
 
@@ -337,11 +340,13 @@ public class SushiCutTests : IDisposable
 		EngineLoop.Step();
 		Input.SetMouseButton(1, false);
 		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode && Stand.LockedStand == Player.Me, 600));
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
 	public void ADayEndedWithMakiPiecesOnTheMatIsSavedAndLoadedBackWithThem()
 	{
+		using var errors = new LoggedErrors();
 		StartKitchen();
 		(RollingMat mat, Maki roll) = RolledMat();
 		List<Maki> pieces = CutRoll(mat, roll);
@@ -355,7 +360,6 @@ public class SushiCutTests : IDisposable
 		ActionsManager.Me.Throw(knife);
 		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null, 600));
 		UnityEngine.Object.DestroyImmediate(knife.gameObject);
-		using var errors = new LoggedErrors();
 		SushiGameService sushi = Game.CurrentSushiGameService;
 		sushi.DayFlow.EndDay();
 		Assert.True(EngineLoop.StepUntil(() => CS.GUI.GUIKitchen.Me.sushi.DaySummary.IsActive, 600));
@@ -384,6 +388,7 @@ public class SushiCutTests : IDisposable
 	[Fact]
 	public void EachShopItemIsBoughtOnThePhoneArrivesInTheParcelAtTheDoorAndTheSalmonFilletIsCutOnTheBoard()
 	{
+		using var errors = new LoggedErrors();
 		StartKitchen();
 		SushiGameService sushi = Game.CurrentSushiGameService;
 		// The tuna supplier comes with the second level, which the player sees in its popup.
@@ -394,7 +399,6 @@ public class SushiCutTests : IDisposable
 		Baking.GUI.PhoneUI.PhoneController phone = SushiKitchen.Phone();
 		CS.InteractableDoor.InteractableDoorController door = SushiKitchen.Door();
 		FishCuttingBoard board = FishBoard();
-		using var errors = new LoggedErrors();
 		try
 		{
 			// The player opens the shop app and, tab by tab, puts one of each listed item in the cart, then buys the cart.

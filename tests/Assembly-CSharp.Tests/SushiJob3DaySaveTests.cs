@@ -20,13 +20,13 @@ public class SushiJob3DaySaveTests : IDisposable
 	{
 		// The game keeps its saves under the documents folder of the user's home: a folder of this test's own.
 		string home = Environment.GetEnvironmentVariable("HOME");
-		string folder = Path.Combine(Path.GetTempPath(), "sushi-saves-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(Path.Combine(folder, "Documents"));
+		string folder = Path.Combine(TestDataFolder.Home, "sushi-saves-" + Guid.NewGuid().ToString("N"));
+		TestDataFolder.MakeHome(folder);
 		Environment.SetEnvironmentVariable("HOME", folder);
 		try
 		{
-			SushiGameService sushi = SushiKitchen.Start();
 			using var errors = new LoggedErrors();
+			SushiGameService sushi = SushiKitchen.Start();
 			sushi.PlayerStats.AddExp(120);
 			WI.PlayerStats.Me.ForceSetCash(345f);
 			sushi.DayFlow.EndDay();
