@@ -17,6 +17,20 @@ public class PhoneBase : SpawnPoint
 	}
 
 	/// <summary>
+	/// Repair mode, on while the phone is in hand, keeps spawn points from taking clicks; the phone
+	/// is still put back here.
+	/// </summary>
+	public override void OnLeftClick()
+	{
+		if (Player.Me.ActiveMovable is Phone)
+		{
+			DetermineWhatToDoWithMovable(Player.Me.ActiveMovable, null);
+			return;
+		}
+		base.OnLeftClick();
+	}
+
+	/// <summary>
 	/// Puts the phone back on this base at once, with no move animation. A phone in the player's
 	/// hand is taken only when takeFromHand is set.
 	/// </summary>
