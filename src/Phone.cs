@@ -1,5 +1,4 @@
 using CS.GUI;
-using UnityEngine;
 
 /// <summary>
 /// The kitchen phone, taken from its PhoneBase and put back on it. Repair mode is on while it is in
@@ -23,20 +22,40 @@ public class Phone : DummyMovable
 	public override void RegisterToSpawnPoint(SpawnPoint spawnPoint)
 	{
 		base.RegisterToSpawnPoint(spawnPoint);
-		if (spawnPoint.InHand)
-		{
-			RepairMode.Me.TurnOn();
-		}
-		else
-		{
-			RepairMode.Me.TurnOff();
-		}
+		SetRepairMode(spawnPoint.InHand);
 	}
 
 	public override void OnThrow()
 	{
 		base.OnThrow();
-		RepairMode.Me.TurnOff();
+		SetRepairMode(false);
+	}
+
+	/// <summary>
+	/// The phone stays in the scene, so its save holds only its pose and id, as the TV's does.
+	/// </summary>
+	public override MovableSave SaveMovable()
+	{
+		return InSceneDummyMovableSave.Set(this);
+	}
+
+	/// <summary>
+	/// Repair mode is switched only when it changes, so a phone put on its base while repair mode
+	/// is off leaves the kitchen's clicks as they are.
+	/// </summary>
+	private void SetRepairMode(bool inHand)
+	{
+		if (inHand != RepairMode.Me.IsActive)
+		{
+			if (inHand)
+			{
+				RepairMode.Me.TurnOn();
+			}
+			else
+			{
+				RepairMode.Me.TurnOff();
+			}
+		}
 	}
 
 	public void Pick(PhonebookEntry entry)
