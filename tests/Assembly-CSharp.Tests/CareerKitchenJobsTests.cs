@@ -17,7 +17,7 @@ public class CareerKitchenJobsTests
 	}
 
 	// A kitchen stand worn down to the given condition, on the clickable layer, before the player.
-	private static Repairable WornStand(Vector3 position, float hp)
+	internal static Repairable WornStand(Vector3 position, float hp)
 	{
 		var stand = new GameObject("Stove") { layer = LayerMask.NameToLayer("Clickable"), tag = "Repairable" };
 		stand.SetActive(false);

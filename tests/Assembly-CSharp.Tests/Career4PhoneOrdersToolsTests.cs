@@ -1,0 +1,85 @@
+using System.Collections.Generic;
+using System.Linq;
+using CS.GUI;
+using UnityEngine;
+using UnityEngine.UI;
+using WI;
+using Xunit;
+
+[Collection("Engine")]
+public class Career4PhoneOrdersToolsTests
+{
+	// The kitchen's phone on its base, as the scene holds it, with its call window in the kitchen GUI.
+	private static (PhoneBase, Phone) PhoneOnItsBase(Vector3 position)
+	{
+		int clickable = LayerMask.NameToLayer("Clickable");
+		var destinations = new List<MovableDestination> { MovableDestination.UniqueID };
+		PhoneBase phoneBase = CareerScene.Make<PhoneBase>("PhoneBase", ("movableDestinations", destinations), ("uniqueId", new List<int> { 1 }));
+		phoneBase.gameObject.layer = clickable;
+		phoneBase.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.02f, 0.2f);
+		phoneBase.transform.position = position;
+		var go = new GameObject("Phone") { layer = clickable };
+		go.SetActive(false);
+		go.transform.position = position;
+		go.AddComponent<BoxCollider>().size = new Vector3(0.1f, 0.2f, 0.1f);
+		go.AddComponent<Rigidbody>();
+		var prediction = new GameObject("CollisionPrediction") { layer = LayerMask.NameToLayer("PredictCollision") };
+		prediction.transform.SetParent(go.transform, false);
+		prediction.AddComponent<Rigidbody>().isKinematic = true;
+		var shape = prediction.AddComponent<BoxCollider>();
+		shape.size = new Vector3(0.1f, 0.2f, 0.1f);
+		shape.isTrigger = true;
+		prediction.AddComponent<CollisionPredictionController>();
+		go.AddComponent<MovablePhysics>();
+		Phone phone = go.AddComponent<Phone>();
+		CareerScene.Set(phone, "uniqueId", 1);
+		CareerScene.Set(phone, "movableDestinations", destinations);
+		go.AddComponent<RegisterToSpawnPoint>().spawnPoint = phoneBase;
+		go.SetActive(true);
+		var call = (GUIPhoneCallWindow)CareerScene.Widget(typeof(GUIPhoneCallWindow), "PhoneCall", GUIKitchen.Me.transform);
+		CareerScene.Set(call, "buttons", new List<GUIBasicButton>());
+		GUIKitchen.Me.phoneCall = call;
+		Assert.True(EngineLoop.StepUntil(() => phoneBase.spawn == (IMovable)phone, 300));
+		return (phoneBase, phone);
+	}
+
+	[Fact]
+	public void ThePhoneTakenFromItsBaseCallsARepairOfABrokenStoveAndPutBackEndsRepairMode()
+	{
+		using var errors = new LoggedErrors();
+		CareerScene.Play();
+		(PhoneBase phoneBase, Phone phone) = PhoneOnItsBase(new Vector3(-2f, 0.5f, 2f));
+		Repairable stove = CareerKitchenJobsTests.WornStand(new Vector3(2f, 0.5f, 2f), 5000f);
+		float cash = PlayerStats.Me.Cash;
+
+		PlayerInput.ClickOn(phone);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)phone && !phone.IsMoving, 300));
+		Assert.True(RepairMode.Me.IsActive);
+		// The special action calls from the phone in hand: its call window opens, and a right click closes it.
+		Input.SetKey(KeyCode.F, true);
+		EngineLoop.Step();
+		Input.SetKey(KeyCode.F, false);
+		EngineLoop.Step();
+		Assert.True(GUIKitchen.Me.phoneCall.IsActive);
+		PlayerInput.Click(1);
+		Assert.False(GUIKitchen.Me.phoneCall.IsActive);
+
+		// Aimed at the broken stove, the wheel picks the second company, which the click hires.
+		PlayerInput.AimAt(stove);
+		Assert.Equal(RepairMode.IconMode.Repair, RepairMode.Me.iconMode);
+		Input.SetAxis("Mouse ScrollWheel", -1f);
+		EngineLoop.Step();
+		Input.SetAxis("Mouse ScrollWheel", 0f);
+		EngineLoop.Step(20);
+		PlayerInput.Click();
+		Assert.True(stove.DuringRepair);
+		Assert.Equal(2, RepairCompanyList.Me.SelectedToHire.ID);
+		Assert.Equal(cash - 375f, PlayerStats.Me.Cash);
+
+		PlayerInput.ClickOn(phoneBase);
+		Assert.True(EngineLoop.StepUntil(() => phoneBase.spawn == (IMovable)phone && !phone.IsMoving, 300));
+		Assert.Null(Player.Me.ActiveMovable);
+		Assert.False(RepairMode.Me.IsActive);
+		Assert.Empty(errors.All);
+	}
+}
