@@ -82,4 +82,20 @@ public class Career4PhoneOrdersToolsTests
 		Assert.False(RepairMode.Me.IsActive);
 		Assert.Empty(errors.All);
 	}
+
+	[Fact]
+	public void TheChickenRecipeIsOrderedOnAnOrdinaryDayAndOnItsContestsDay()
+	{
+		using var errors = new LoggedErrors();
+		CareerScene.Play();
+		SpecialModeScene.PassPreparation();
+		Assert.True(EngineLoop.StepUntil(() => RecipesManager.Me.currentRecipes.Any(r => r.ID == 1), 20000));
+
+		// The chicken contest's day draws only its own recipes, the chicken with tomato among them.
+		CareerScene.Play(contestId: 2);
+		Assert.True(EventsManager.Me.ContestDay);
+		SpecialModeScene.PassPreparation();
+		Assert.True(EngineLoop.StepUntil(() => RecipesManager.Me.currentRecipes.Any(r => r.ID == 1), 20000));
+		Assert.Empty(errors.All);
+	}
 }
