@@ -129,9 +129,10 @@ public class AnalyticsManager : LanleTix.Singleton<AnalyticsManager>, ISaveable
 
     public void UnsubscribeRecipeMenuEvents()
     {
+        // The service is switched off in the loading scene, after the kitchen's menu window has gone
+        // with its scene, and its events with it.
         if (GUIKitchen.Me.BasicCustomMenu.IsNull())
         {
-            Debug.LogError("GUIMenuSelection singleton is null, early return");
             return;
         }
 
