@@ -98,4 +98,48 @@ public class Career4PhoneOrdersToolsTests
 		Assert.True(EngineLoop.StepUntil(() => RecipesManager.Me.currentRecipes.Any(r => r.ID == 1), 20000));
 		Assert.Empty(errors.All);
 	}
+
+	[Fact]
+	public void TheKitchensToolsPutOnTheCountersAreWhereTheyWereWhenTheQuickSaveIsLoaded()
+	{
+		using var errors = new LoggedErrors();
+		CareerScene.Play();
+		// The phone stays on its base, a scene object that the save holds by its place.
+		PhoneOnItsBase(new Vector3(-2f, 0.5f, 2f));
+		// The sponge and the hand blender come with the kitchen; each is put on a counter.
+		List<MovableTool> tools = Object.FindObjectsOfType<MovableTool>().OrderBy(t => t.id).ToList();
+		Assert.Equal(new[] { 13, 202 }, tools.Select(t => t.id));
+		var places = new Dictionary<int, Vector3>();
+		foreach (MovableTool tool in tools)
+		{
+			TableSpawnPoint counter = CareerScene.Make<TableSpawnPoint>("Counter " + tool.id);
+			counter.gameObject.layer = LayerMask.NameToLayer("Clickable");
+			counter.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.1f, 0.6f);
+			counter.transform.position = new Vector3(tool.id == 13 ? -1f : 1f, 0f, 2f);
+			PlayerInput.ClickOn(tool);
+			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)tool && !tool.IsMoving, 300));
+			PlayerInput.ClickOn(counter);
+			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !tool.IsMoving, 300));
+			places[tool.id] = tool.transform.position;
+			Assert.True(Vector3.Distance(counter.transform.position, places[tool.id]) < 0.5f);
+		}
+
+		// The quick save key, a frame after the last put-down has given the clicks back.
+		EngineLoop.Step();
+		Input.SetKey(KeyCode.F5, true);
+		EngineLoop.Step();
+		Input.SetKey(KeyCode.F5, false);
+		bool loaded = false;
+		GameManager.Me.SaveLoaded += () => loaded = true;
+		GameManager.Me.LoadGame(Game.SaveLoadManager.GetLastSave().path, false);
+		Assert.True(EngineLoop.StepUntil(() => loaded && GameManager.DuringGame, 2000));
+
+		List<MovableTool> loadedTools = Object.FindObjectsOfType<MovableTool>().OrderBy(t => t.id).ToList();
+		Assert.Equal(new[] { 13, 202 }, loadedTools.Select(t => t.id));
+		foreach (MovableTool tool in loadedTools)
+		{
+			Assert.Equal(places[tool.id], tool.transform.position);
+		}
+		Assert.Empty(errors.All);
+	}
 }
