@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CS.GUI;
 using UnityEngine;
-using UnityEngine.UI;
 using WI;
 using Xunit;
 
@@ -74,6 +73,7 @@ public class Career4PhoneOrdersToolsTests
 		PlayerInput.Click();
 		Assert.True(stove.DuringRepair);
 		Assert.Equal(2, RepairCompanyList.Me.SelectedToHire.ID);
+		// Half the condition missing, at 5 a percent times the second company's price.
 		Assert.Equal(cash - 375f, PlayerStats.Me.Cash);
 
 		PlayerInput.ClickOn(phoneBase);
