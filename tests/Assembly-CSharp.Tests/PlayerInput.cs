@@ -36,6 +36,16 @@ internal static class PlayerInput
 			EngineLoop.Step();
 			Input.SetAxis("Mouse X", 0f);
 			Input.SetAxis("Mouse Y", 0f);
+			// With the camera's smoothing on, the look eases toward the turn: the player lets it settle.
+			while (look.smooth)
+			{
+				Vector3 before = eye.forward;
+				EngineLoop.Step();
+				if (Vector3.Angle(before, eye.forward) < 0.01f)
+				{
+					break;
+				}
+			}
 		}
 		EngineLoop.Step();
 	}
