@@ -684,7 +684,7 @@ public class MovablePhysics : MonoBehaviour
 				continue;
 			}
 			Collider triggerCollider = trigger.GetComponent<Collider>();
-			bool overlaps = triggerCollider != null && colliders.Any(c => c != null && c.enabled && c.bounds.Intersects(triggerCollider.bounds));
+			bool overlaps = triggerCollider != null && colliders.Any(c => c != null && c.bounds.Intersects(triggerCollider.bounds));
 			if (!overlaps && MovableBackup != null)
 			{
 				trigger.Detach(this, MovableBackup, null);
