@@ -34,6 +34,15 @@ public class PizzaJobs3Tests : System.IDisposable
 	private static void PouringKitchen(Transform kitchen)
 	{
 		PizzaDayEndTests.DayEndKitchen(kitchen);
+		HandsKitchen(kitchen);
+	}
+
+	/// <summary>
+	/// What the player's hands reach in the kitchen: the quality settings, gravity state, outlines,
+	/// hints, repair mode, the panel of control hints and the pouring monitor.
+	/// </summary>
+	internal static void HandsKitchen(Transform kitchen)
+	{
 		PizzaWorld.Part<QualityManager>(kitchen, "Quality");
 		PizzaWorld.Part<PhysicManager>(kitchen, "Physics");
 		PizzaWorld.Part<CustomOutlineManager>(kitchen, "Outlines");
