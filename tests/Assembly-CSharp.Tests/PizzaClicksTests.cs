@@ -5,7 +5,6 @@ using Pizza;
 using Pizza.Decoration;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 using static PizzaWorld;
 
 /// <summary>
@@ -40,6 +39,20 @@ internal static class PizzaKitchen
 		PizzaCheckoutTests.CheckoutKitchen(kitchen);
 		PizzaJobs3Tests.HandsKitchen(kitchen);
 		Part<RepairCompanyList>(kitchen, "RepairCompanies");
+		// The kitchen's skills, with the quick steps of the player's run.
+		GameObject skills = Part<Transform>(kitchen, "Skills").gameObject;
+		skills.SetActive(false);
+		PizzaSkillSystem skillSystem = skills.AddComponent<PizzaSkillSystem>();
+		Set(skillSystem, "perks", new List<BasicPerk> { skills.AddComponent<QuickSteps>() });
+		Set(skillSystem, "skills", new List<BasicSkill>());
+		Set(skillSystem, "perkDataCollection", System.Activator.CreateInstance(typeof(PizzaSkillSystem).GetField("perkDataCollection", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).FieldType));
+		skills.SetActive(true);
+		// The player walks and looks around, the camera on the player's eyes.
+		Player player = kitchen.GetComponentInChildren<Player>(true);
+		player.enabled = true;
+		player.normalStandHeight = 1.6f;
+		player.cameraPoint.localPosition = new Vector3(0f, 1.6f, 0f);
+		kitchen.GetComponentInChildren<Camera>().transform.SetParent(player.cameraPoint, false);
 		CS.GUI.GUIKitchen gui = CS.GUI.GUIKitchen.Me;
 		// The hover window with the panels of the pizza kitchen's objects.
 		var hover = new GameObject("HoverWindow", typeof(RectTransform));
@@ -51,7 +64,9 @@ internal static class PizzaKitchen
 		{
 			Set(gui.hoverWindow, field, CareerScene.Widget(panel, field, hover.transform));
 		}
-		Set(Get<Pizza.GUI.Hovers.ProductHover>(gui.hoverWindow, "pizzaProductHover"), "propertyIcons", Enumerable.Range(0, 3).Select(i => Part<UnityEngine.UI.Image>(hover.transform, "Property")).ToList());
+		var productHover = Get<Pizza.GUI.Hovers.ProductHover>(gui.hoverWindow, "pizzaProductHover");
+		Set(productHover, "propertyIcons", Enumerable.Range(0, 3).Select(i => Part<UnityEngine.UI.Image>(hover.transform, "Property")).ToList());
+		Set(Get<GUIHoverProductThermalState>(productHover, "thermal"), "temperatureColors", new Color[System.Enum.GetValues(typeof(TemperatureRange)).Length]);
 		Set(Get<Pizza.GUI.Hovers.OvenHover>(gui.hoverWindow, "pizzaOvenHover"), "spotTexts", Enumerable.Range(0, 2).Select(i => Part<AutoLocalizedTextMeshProUGUI>(hover.transform, "Spot")).ToList());
 		hover.SetActive(true);
 		gui.pizzaDecorateWindow = (Pizza.GUI.PizzaDecorateWindow)CareerScene.Widget(typeof(Pizza.GUI.PizzaDecorateWindow), "DecorateWindow", gui.transform);
@@ -273,6 +288,28 @@ internal static class PizzaKitchen
 	}
 
 	/// <summary>
+	/// A switch of a machine with its knob's body at its place on the machine.
+	/// </summary>
+	public static void Lever(Switch lever, Vector3 localPosition)
+	{
+		lever.transform.localPosition = localPosition;
+		lever.gameObject.layer = 9;
+		lever.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.1f, 0.1f, 0.1f);
+	}
+
+	/// <summary>
+	/// The checkout hatch of the kitchen at its place, the plates' spot on its counter.
+	/// </summary>
+	public static PizzaCheckoutWindow Hatch(Vector3 position)
+	{
+		PizzaCheckoutWindow window = Object.FindObjectOfType<PizzaCheckoutWindow>();
+		window.transform.position = position;
+		window.CheckoutSpawnpoint.gameObject.layer = 9;
+		window.CheckoutSpawnpoint.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.05f, 0.5f);
+		return window;
+	}
+
+	/// <summary>
 	/// A pizza table spot at the given place.
 	/// </summary>
 	public static PizzaTableSpawnPoint Table(Vector3 position)
@@ -389,261 +426,163 @@ internal static class PizzaKitchen
 [Collection("Engine")]
 public class PizzaClicksTests : System.IDisposable
 {
-	private readonly ITestOutputHelper output;
-
-	public PizzaClicksTests(ITestOutputHelper output)
-	{
-		this.output = output;
-	}
-
 	public void Dispose()
 	{
 		GamingPlatformManager.Reset();
 	}
 
-	// Exploration stand-ins for the shared PlayerInput helper.
-	private static void Aim(Component target)
+	/// <summary>
+	/// The player takes each product's part from its shelf and puts it in the sauce machine, then
+	/// presses its start button; the sauce is cooked into the machine's bemar.
+	/// </summary>
+	private static void MakeSauce(PizzaSauceMachine machine, PushButton start, params Product[] shelves)
 	{
-		Transform eye = Camera.main.transform;
-		eye.SetParent(null);
-		eye.position = target.transform.position + new Vector3(0f, 0.8f, -0.8f);
-		eye.LookAt(target.transform.position);
-		EngineLoop.Step(2);
-	}
-
-	private static void Click(int button = 0)
-	{
-		Input.SetMouseButton(button, true);
-		EngineLoop.Step();
-		Input.SetMouseButton(button, false);
-		EngineLoop.Step();
-	}
-
-	private static void ClickOn(Component target, int button = 0)
-	{
-		Aim(target);
-		Click(button);
-	}
-
-	private void Dump(LoggedErrors errors)
-	{
-		foreach (var group in errors.All.GroupBy(e => string.Join("\n", e.Split('\n').Take(4))))
+		foreach (Product shelf in shelves)
 		{
-			output.WriteLine(group.Count() + " x " + group.Key);
+			PlayerInput.ClickOn(shelf);
+			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActivePart != null && !Player.Me.ActivePart.IsMoving, 300));
+			PlayerInput.ClickOn(machine);
+			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ContextStrategyController.Me.IsCurrentContextMode, 600));
 		}
-		errors.All.Clear();
+		PlayerInput.ClickOn(start);
+		Assert.True(machine.IsRunning);
+		Assert.True(EngineLoop.StepUntil(() => !machine.IsRunning, 2000));
+	}
+
+	private static void Take(IMovable movable)
+	{
+		PlayerInput.ClickOn((Component)movable);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == movable && !movable.IsMoving, 300));
+	}
+
+	/// <summary>
+	/// The player carries what stands somewhere to the spot.
+	/// </summary>
+	private static void Carry(IMovable movable, SpawnPoint to)
+	{
+		Take(movable);
+		PlayerInput.ClickOn(to);
+		Assert.True(EngineLoop.StepUntil(() => movable.OwnerSpawnPoint == to && !movable.IsMoving, 300));
+	}
+
+	/// <summary>
+	/// At the decoration stand, the player takes the ladle from the bemar of sauce and spreads it
+	/// on the pizza, then leaves the stand.
+	/// </summary>
+	private static void Ladle(PizzaDecorationStand stand, BemarBase bemar, PizzaBase pizza)
+	{
+		PlayerInput.ClickOn(bemar);
+		Assert.True(EngineLoop.StepUntil(() => stand.FlowManager.CurrentDecorationView != null && !Get<bool>(stand.FlowManager, "viewChanging"), 300));
+		Assert.True(PlayerInput.Hold(0, () => pizza.PizzaIngredientsComponent.PizzaSauceStats != null, 300));
+		Leave(stand);
+	}
+
+	private static void Leave(PizzaDecorationStand stand)
+	{
+		PlayerInput.Click(1);
+		Assert.True(EngineLoop.StepUntil(() => !stand.FlowManager.IsRunning && Stand.LockedStand == Player.Me && !Player.Me.locking, 300));
+		EngineLoop.Step(60);
 	}
 
 	[Fact]
-	public void Explore()
+	public void AWholePizzaIsMadeByThePlayersClicksFromADoughOfTheMachineToAScoredOrder()
 	{
 		using var errors = new LoggedErrors();
 		PizzaService service = PizzaWorld.Start(false, PizzaKitchen.Kitchen);
-		((KitchenInputService)Game.KitchenServices.KitchenInput).clickableLayer = (1 << 8) | (1 << 9);
-		PizzaDecorationStand stand = PizzaKitchen.DecorationStand(new Vector3(0f, 0f, 2f), out PizzaDecorationSpot spot, out DrawerSpawnPoint[] bemarSpots);
-		PizzaTableSpawnPoint table = PizzaKitchen.Table(new Vector3(2f, 0f, 2f));
-		foreach (string id in new[] { "1901", "1902", "1903" }) Game.AssetBundles.LoadAsset<GameObject>(AssetBundleType.PARTS, id).layer = 8;
-		PizzaDough dough = service.PizzaGenerator.GenerateDough(Napoli, 2);
-		dough.gameObject.layer = 8;
-		dough.transform.position = table.transform.position + Vector3.up * 0.05f;
-		table.RegisterMovable(dough, false, false);
+		PizzaDoughMachine doughMachine = PizzaJobs3Tests.DoughMachine(out PizzaDoughMachineMixerContainer bowl, out Switch block, out Switch mix);
+		PizzaKitchen.Lever(block, new Vector3(-0.3f, 0.8f, 0.4f));
+		PizzaKitchen.Lever(mix, new Vector3(0.3f, 0.8f, 0.4f));
+		PizzaDecorationStand stand = PizzaKitchen.DecorationStand(new Vector3(0f, 0.9f, 3f), out PizzaDecorationSpot spot, out DrawerSpawnPoint[] bemarSpots);
+		PizzaSauceMachine sauceMachine = PizzaKitchen.SauceMachine(new Vector3(-1.6f, 1.1f, 4.2f), out BemarBase bemar, out PushButton start);
+		Product tomato = PizzaKitchen.Shelf(Tomato, new Vector3(-4f, 1f, -1f));
+		Product basil = PizzaKitchen.Shelf(Basil, new Vector3(-5f, 1f, 1.5f));
+		TableSpawnPoint peelCounter = PizzaKitchen.Counter(new Vector3(2f, 0.9f, 1f));
+		PizzaPeel peel = PizzaKitchen.Peel(peelCounter);
+		PizzaOvenStand oven = PizzaKitchen.Oven(new Vector3(0f, 1.1f, -4f), out PizzaOven fire);
+		fire.SetFuel(200f);
+		TableSpawnPoint plateCounter = PizzaKitchen.Counter(new Vector3(-2f, 0.9f, -2f));
+		PizzaPlate plate = PizzaKitchen.Plate(plateCounter);
+		Bell bell = PizzaKitchen.OrderBell(new Vector3(1.5f, 1.2f, -1.5f));
+		PizzaCheckoutWindow window = PizzaKitchen.Hatch(new Vector3(-4f, 0.9f, -3f));
+		var doughs = new List<PizzaDough>();
+		doughMachine.DoughMade += doughs.Add;
 		EngineLoop.Step(5);
-		Dump(errors);
 
-		ClickOn(dough);
-		EngineLoop.StepUntil(() => Player.Me.ActiveMovable != null && !dough.IsMoving, 300);
-		output.WriteLine($"in hand: {Player.Me.ActiveMovable}");
-		ClickOn(spot);
-		EngineLoop.StepUntil(() => spot.CurrentPizzaDough != null && !dough.IsMoving, 300);
-		output.WriteLine($"on spot: {spot.CurrentPizzaDough}");
-		ClickOn(dough);
-		EngineLoop.StepUntil(() => stand.FlowManager.IsRunning && !stand.locking, 300);
-		output.WriteLine($"flow running: {stand.FlowManager.IsRunning} locked {Stand.LockedStand}");
-		EngineLoop.Step(60);
-		Input.SetMouseButton(0, true);
-		bool rolled = EngineLoop.StepUntil(() => spot.CurrentPizza != null, 600);
-		Input.SetMouseButton(0, false);
-		output.WriteLine($"rolled: {rolled} {spot.CurrentPizza}");
-		EngineLoop.Step(150);
-		output.WriteLine($"view {stand.FlowManager.CurrentDecorationView} canexit {stand.FlowManager.CurrentDecorationView?.CanExitView} sys {stand.FlowManager.PizzaDecorationViewController.CurrentInputSystem} pin {stand.FlowManager.PizzaDecorationViewController.RollingPin.CanRoll} locking {stand.locking}");
-		Click(1); EngineLoop.Step(60);
-		output.WriteLine($"flow running after right click: {stand.FlowManager.IsRunning} locked {Stand.LockedStand}");
-		Dump(errors);
+		// An order is taken at the bell.
+		PlayerInput.ClickOn(bell);
+		PizzaOrder order = Assert.Single(service.OrdersManager.CurrentOrders);
 
-		PizzaSauceMachine machine = PizzaKitchen.SauceMachine(new Vector3(-2f, 0.5f, 2f), out BemarBase bemar, out PushButton start);
-		Product tomato = PizzaKitchen.Shelf(Tomato, new Vector3(-4f, 0.5f, 0f));
-		Product basil = PizzaKitchen.Shelf(Basil, new Vector3(-6f, 0.5f, 0f));
-		tomato.gameObject.layer = 8; basil.gameObject.layer = 8;
-		EngineLoop.Step(5);
-		foreach (Product product in new[] { tomato, basil, basil })
-		{
-			ClickOn(product);
-			EngineLoop.StepUntil(() => Player.Me.ActiveMovable != null && !Player.Me.ActiveMovable.IsMoving, 300);
-			output.WriteLine($"in hand: {Player.Me.ActiveMovable}");
-			ClickOn(machine);
-			EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ContextStrategyController.Me.IsUseContextControll, 600);
-			EngineLoop.Step(30);
-			output.WriteLine($"machine holds {machine.Container.CurrentQuantityUnits} hand {Player.Me.ActiveMovable} inside {machine.MainSpawnPoint.spawn} lid {Get<PizzaSauceMachineVisuals>(machine, "machineVisuals").IsAnimatingLid} ctx {ContextStrategyController.Me.IsCurrentContextMode} avail {ContextStrategyController.Me.CanExecuteAvailableContext()} hovered {Game.KitchenServices.KitchenInput.CurrentHovered} cur {ContextStrategyController.Me.CurrentContext} enter {string.Join(",", ContextStrategyController.Me.EnterStrategiesToExecute?.Select(x => x.Strategy.Name + x.Strategy.IsComplete) ?? new string[0])} upd {string.Join(",", ContextStrategyController.Me.StrategiesToExecute?.Select(x => x.Strategy.Name + x.Strategy.IsComplete) ?? new string[0])} exit {string.Join(",", ContextStrategyController.Me.ExitStrategiesToExecute?.Select(x => x.Strategy.Name + x.Strategy.IsComplete) ?? new string[0])}");
-			Dump(errors);
-		}
-		ClickOn(start);
-		bool made = EngineLoop.StepUntil(() => !bemar.IsEmpty && !machine.IsRunning, 2000);
-		output.WriteLine($"sauce: {made} {bemar.BemarContains.CurrentContainsID} {bemar.BemarContains.CurrentGramsWeight}");
-		Dump(errors);
-		ClickOn(bemar);
-		EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)bemar && !bemar.IsMoving, 300);
-		output.WriteLine($"bemar in hand: {Player.Me.ActiveMovable}");
-		ClickOn(bemarSpots[0]);
-		EngineLoop.StepUntil(() => bemar.OwnerSpawnPoint == bemarSpots[0] && !bemar.IsMoving, 300);
-		output.WriteLine($"bemar on stand: {bemar.OwnerSpawnPoint} in stand {bemar.IsInDecorationStand}");
-		Dump(errors);
-		Aim(bemar);
-		foreach (RaycastHit hit in Physics.RaycastAll(Camera.main.transform.position, Camera.main.transform.forward, 3f, (1 << 8) | (1 << 9)))
-		{
-			output.WriteLine($"hit {hit.collider.name} {hit.distance} trig {hit.collider.isTrigger} en {hit.collider.enabled} layer {hit.collider.gameObject.layer}");
-		}
-		output.WriteLine($"clickEnabled {((KitchenInputService)Game.KitchenServices.KitchenInput).ClickEnabled} locked {Game.KitchenServices.KitchenInput.ClickLocked} bemar collider {bemar.GetComponent<BoxCollider>().enabled} {bemar.GetComponent<BoxCollider>().isTrigger} {bemar.GetComponent<BoxCollider>().bounds} layer {bemar.gameObject.layer} cols {string.Join(",", bemar.GetComponents<Collider>().Select(c => c.GetType().Name + c.isTrigger + c.enabled))} pos {bemar.transform.position} cam {Camera.main.transform.position}");
-		output.WriteLine($"hovered {Game.KitchenServices.KitchenInput.CurrentHovered} empty {bemar.IsEmpty} ready {bemar.IsInDecorationStandReadyToEnterDecoration} pizza {spot.CurrentPizza} hasany {stand.FlowManager.HasAnyPizza}");
-		Click();
-		EngineLoop.StepUntil(() => stand.FlowManager.IsRunning && !stand.locking, 300);
-		EngineLoop.Step(60);
-		output.WriteLine($"flow: {stand.FlowManager.IsRunning} provider {stand.FlowManager.CurrentInputProvider} sys {stand.FlowManager.PizzaDecorationViewController.CurrentInputSystem}");
-		Input.SetMouseButton(0, true);
-		EngineLoop.StepUntil(() => spot.CurrentPizza.PizzaIngredientsComponent.PizzaSauceStats != null, 300);
-		EngineLoop.Step(30);
-		Input.SetMouseButton(0, false);
-		output.WriteLine($"sauce on pizza: {spot.CurrentPizza.PizzaIngredientsComponent.PizzaSauceStats?.RecipeID} bemar {bemar.BemarContains.CurrentGramsWeight}");
-		EngineLoop.Step(30);
-		Click(1);
-		EngineLoop.StepUntil(() => !stand.FlowManager.IsRunning, 300);
-		EngineLoop.Step(60);
-		output.WriteLine($"flow after exit: {stand.FlowManager.IsRunning} {Stand.LockedStand}");
-		Dump(errors);
-		Aim(basil);
+		// The mixer's bowl is filled by hand; the player closes its cage and starts it.
+		PizzaJobs3Tests.FillBowl(bowl);
+		PlayerInput.ClickOn(block);
+		Assert.True(EngineLoop.StepUntil(() => !block.LockState, 600));
+		PlayerInput.ClickOn(mix);
+		Assert.True(EngineLoop.StepUntil(() => doughs.Count > 0 && doughMachine.MachineState.HasFlag(PizzaDoughMachineState.Idle), 6000));
+
+		// A dough is taken from the belt, laid on the decoration stand and rolled with the pin.
+		PizzaDough dough = doughs[0];
+		Carry(dough, spot);
+		PlayerInput.ClickOn(dough);
+		Assert.True(EngineLoop.StepUntil(() => stand.FlowManager.IsRunning && !stand.locking, 300));
+		Assert.True(PlayerInput.Hold(0, () => spot.CurrentPizza != null, 600));
+		EngineLoop.Step(120);
+		Leave(stand);
+		PizzaBase pizza = spot.CurrentPizza;
+
+		// Marinara: a tomato and two basil leaves cooked in the sauce machine into its bemar, which
+		// is carried to the stand's frame; the ladle spreads it on the pizza.
+		MakeSauce(sauceMachine, start, tomato, basil, basil);
+		Carry(bemar, bemarSpots[0]);
+		Ladle(stand, bemar, pizza);
+
+		// Basil leaves from the herbs on the shelf are laid on it.
+		PlayerInput.AimAt(basil);
 		Input.SetKey(KeyCode.F, true);
 		EngineLoop.Step();
 		Input.SetKey(KeyCode.F, false);
-		EngineLoop.StepUntil(() => stand.FlowManager.IsRunning && !stand.locking, 300);
-		EngineLoop.Step(60);
-		output.WriteLine($"basil flow: {stand.FlowManager.IsRunning} provider {stand.FlowManager.CurrentInputProvider} sys {stand.FlowManager.PizzaDecorationViewController.CurrentInputSystem}");
-		var cur = CS.GUI.GUIKitchen.Me.WorldSpaceVirtualCursor;
-		bool hitCenter = RaycastHelpers.TryHitFromPosition(Camera.main.transform.position, Camera.main.transform.forward, float.MaxValue, LayerMask.GetMask("Ingredient"), null, out PizzaBase pc, out Vector3 hpc, true, true);
-		bool hitCursor = RaycastHelpers.TryHitFromScreenPosition(cur.transform.position, float.MaxValue, LayerMask.GetMask("Ingredient"), null, out PizzaBase pcur, out Vector3 hcur, true, true);
-		output.WriteLine($"screen {Screen.width}x{Screen.height} cursor {cur.transform.position} active {cur.gameObject.activeInHierarchy} center {hitCenter} {hpc} cursorhit {hitCursor} {hcur} cam {Camera.main.transform.position} {Camera.main.transform.forward} pizza {spot.CurrentPizza.transform.position} layer {spot.CurrentPizza.gameObject.layer} clamp {spot.CurrentPizza.PizzaIngredientsComponent.PizzaSizeClampDistance}");
-		var holo = Get<IPizzaDecorationProduct>(stand.FlowManager.PizzaDecorationViewController.GetInputSystem<PizzaDecorationHologramComponent>(), "hologramDecorationProduct");
-		var holoSys = stand.FlowManager.PizzaDecorationViewController.GetInputSystem<PizzaDecorationHologramComponent>();
-		output.WriteLine($"green {Get<Renderer>(holoSys, "hologramRenderer")?.material == Get<Material>(holoSys, "greenHologram")} canupdate {holoSys.CanUpdate} viewChanging {Get<bool>(stand.FlowManager, "viewChanging")} view {stand.FlowManager.CurrentDecorationView} lockd {Stand.LockedStand} cur {stand.FlowManager.PizzaDecorationViewController.CurrentInputSystem}");
-		output.WriteLine($"hologram {holo?.ProductGameObject} at {holo?.ProductGameObject.transform.position} bounds {holo?.MainCollider?.bounds}");
+		Assert.True(EngineLoop.StepUntil(() => stand.FlowManager.CurrentDecorationView != null && !Get<bool>(stand.FlowManager, "viewChanging"), 300));
 		for (int i = 0; i < 3; i++)
 		{
-			Input.SetMouseButton(0, true);
-			EngineLoop.Step();
-			output.WriteLine($"down {Game.Input.LeftClick.GetButtonDown()} held {Game.Input.LeftClick.GetButton()} herbs {Object.FindObjectsOfType<PizzaDecorationHerbProduct>().Length} sys {stand.FlowManager.PizzaDecorationViewController.CurrentInputSystem} running {stand.FlowManager.IsRunning}");
-			Input.SetMouseButton(0, false);
-			EngineLoop.Step();
+			PlayerInput.Click();
 			EngineLoop.Step(20);
 		}
-		EngineLoop.Step(120);
-		output.WriteLine($"herbs in scene {Object.FindObjectsOfType<PizzaDecorationHerbProduct>().Length} attached {spot.CurrentPizza.PizzaIngredientsComponent.AttachedProducts.Count()}");
-		output.WriteLine($"toppings: {string.Join(",", spot.CurrentPizza.PizzaIngredientsComponent.GroupProductsByID().Select(p => p.Key + "x" + p.Value.Count))}");
-		Click(1);
-		EngineLoop.StepUntil(() => !stand.FlowManager.IsRunning, 300);
-		EngineLoop.Step(60);
-		Dump(errors);
+		Leave(stand);
 
-		TableSpawnPoint peelTable = PizzaKitchen.Counter(new Vector3(2f, 0f, 0f));
-		PizzaPeel peel = PizzaKitchen.Peel(peelTable);
-		PizzaOvenStand ovenStand = PizzaKitchen.Oven(new Vector3(0f, 0.5f, -3f), out PizzaOven oven);
-		oven.SetFuel(200f);
-		TableSpawnPoint plateTable = PizzaKitchen.Counter(new Vector3(-2f, 0f, -1f));
-		PizzaPlate plate = PizzaKitchen.Plate(plateTable);
-		EngineLoop.Step(5);
-		Dump(errors);
-		PizzaBase pizza = spot.CurrentPizza;
-		ClickOn(peel);
-		EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)peel && !peel.IsMoving, 300);
-		output.WriteLine($"peel in hand: {Player.Me.ActiveMovable}");
-		ClickOn(pizza);
-		EngineLoop.StepUntil(() => peel.AttachedPizza != null && !ContextStrategyController.Me.IsCurrentContextMode, 300);
-		output.WriteLine($"pizza on peel: {peel.AttachedPizza} ctx {ContextStrategyController.Me.IsCurrentContextMode} spot pizza {spot.CurrentPizza}");
-		Dump(errors);
-		Aim(ovenStand);
-		output.WriteLine($"before oven: hovered {Game.KitchenServices.KitchenInput.CurrentHovered} attached {peel.AttachedPizza} angle {Vector3.Angle(peel.MainSpawnPoint.transform.up, Vector3.up)}");
-		Click();
-		EngineLoop.StepUntil(() => Stand.LockedStand == ovenStand && !ovenStand.locking, 300);
-		EngineLoop.Step(10);
-		output.WriteLine($"oven locked {Stand.LockedStand} peel {ovenStand.PizzaOvenFlowManager.PizzaPeel}");
-		Click();
-		EngineLoop.StepUntil(() => ovenStand.PizzaOvenFlowManager.AnyPizzaInOven && !ovenStand.PizzaOvenFlowManager.InputBlocked, 300);
-		output.WriteLine($"in oven {ovenStand.PizzaOvenFlowManager.AnyPizzaInOven} heat {pizza.PizzaHeatTakerComponent.TakenHeat}");
-		Dump(errors);
-		EngineLoop.StepUntil(() => !pizza.PizzaHeatTakerComponent.IsRaw, 3000);
-		output.WriteLine($"baked heat {pizza.PizzaHeatTakerComponent.TakenHeat} raw {pizza.PizzaHeatTakerComponent.IsRaw}");
-		Click();
-		EngineLoop.StepUntil(() => peel.AttachedPizza != null && !ovenStand.PizzaOvenFlowManager.InputBlocked, 300);
-		Click(1);
-		EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)peel && Stand.LockedStand == Player.Me, 300);
-		EngineLoop.Step(60);
-		output.WriteLine($"peel back in hand {Player.Me.ActiveMovable} pizza {peel.AttachedPizza} heat {pizza.PizzaHeatTakerComponent.TakenHeat}");
-		Dump(errors);
-		Aim(plate);
-		output.WriteLine($"before plate: hovered {Game.KitchenServices.KitchenInput.CurrentHovered} peel {peel.transform.position} hand {Player.Me.MainSpawnPoint.transform.position}");
-		Click();
-		for (int f = 0; f < 12; f++)
-		{
-			output.WriteLine($" f{f} peel {peel.transform.position} pizza {pizza.transform.position} attached {peel.AttachedPizza} ctx {ContextStrategyController.Me.IsCurrentContextMode} cur {ContextStrategyController.Me.CurrentContext}");
-			EngineLoop.Step(5);
-		}
-		EngineLoop.StepUntil(() => peel.AttachedPizza == null && !ContextStrategyController.Me.IsCurrentContextMode, 300);
-		EngineLoop.Step(60);
-		output.WriteLine($"plate has pizza {plate.HasPizza} pizza pos {pizza.transform.position} plate {plate.transform.position} parent {pizza.transform.parent} owner {pizza.OwnerSpawnPoint} attached {pizza.AttachedMovable}");
-		Dump(errors);
-		Bell bell = PizzaKitchen.OrderBell(new Vector3(3f, 1f, -2f));
-		EngineLoop.Step(2);
-		ClickOn(bell);
-		EngineLoop.Step(10);
-		PizzaOrder order = service.OrdersManager.CurrentOrders.FirstOrDefault();
-		output.WriteLine($"order {order?.ID} enabled {bell.OrderingEnabled}");
-		Aim(peelTable);
-		output.WriteLine($"before peel down: hovered {Game.KitchenServices.KitchenInput.CurrentHovered} ctx {ContextStrategyController.Me.IsCurrentContextMode} moving {peel.IsMoving} something {ActionsManager.Me.SomethingIsMoving} click {((KitchenInputService)Game.KitchenServices.KitchenInput).ClickEnabled} spot {peelTable.spawn} check {ActionsManager.Me.CheckMove(peel, peelTable, out MoveCode code)} {code} dest {SpawnPoint.CheckDestination(peel, peelTable)}");
-		ActionsManager.Me.PredictCollision(peel, peelTable, v => output.WriteLine("predicted " + v));
-		Click();
-		EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !peel.IsMoving, 300);
-		output.WriteLine($"peel down: {peel.OwnerSpawnPoint} hand {Player.Me.ActiveMovable}");
-		ClickOn(plate);
-		EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)plate && !plate.IsMoving, 300);
-		output.WriteLine($"plate in hand: {Player.Me.ActiveMovable} has pizza {plate.HasPizza} pizza {pizza.transform.position} parent {pizza.transform.parent} plate {plate.transform.position}");
-		Dump(errors);
-		for (int f = 0; f < 6; f++)
-		{
-			output.WriteLine($" g{f} movables {plate.MovablesRecursive.Count} pizza {pizza.transform.position} parent {pizza.transform.parent} layer {pizza.gameObject.layer} cols {string.Join(",", pizza.PhysicsController.colliders.Select(c => c.GetType().Name + c.enabled + c.isTrigger + c.bounds.center))} trig {plate.GetComponentInChildren<ContainsTrigger>().GetComponent<Collider>().bounds.center} {plate.GetComponentInChildren<ContainsTrigger>().isActiveAndEnabled}");
-			EngineLoop.Step(10);
-		}
-		PizzaCheckoutWindow window = Object.FindObjectOfType<PizzaCheckoutWindow>();
-		window.CheckoutSpawnpoint.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.05f, 0.5f);
-		window.CheckoutSpawnpoint.gameObject.layer = 9;
-		window.transform.position = new Vector3(-3f, 0.5f, -3f);
-		EngineLoop.Step(2);
-		PizzaOrder checkedOut = null;
-		window.PizzaCheckedOut += (o, p) => checkedOut = o;
-		Aim(window.CheckoutSpawnpoint);
-		output.WriteLine($"before checkout: hovered {Game.KitchenServices.KitchenInput.CurrentHovered} check {ActionsManager.Me.CheckMove(plate, window.CheckoutSpawnpoint, out MoveCode code2)} {code2} plate moving {plate.IsMoving} orders {service.OrdersManager.CurrentOrders.Count} movables {string.Join(",", plate.MovablesRecursive)} inproc {window.IsInCheckoutProcess} svc {Game.Services.TryGetService<PizzaService>(out var psvc)} {psvc?.OrdersManager?.CurrentOrders?.Count}");
-		Click();
-		EngineLoop.StepUntil(() => window.IsInCheckoutProcess, 600);
-		output.WriteLine($"checkout: {window.IsInCheckoutProcess}");
-		Dump(errors);
+		// The peel takes the pizza to the oven, where it bakes, and back out.
+		Take(peel);
+		PlayerInput.ClickOn(pizza);
+		Assert.True(EngineLoop.StepUntil(() => peel.AttachedPizza == pizza && !ContextStrategyController.Me.IsCurrentContextMode, 300));
+		PlayerInput.ClickOn(oven);
+		Assert.True(EngineLoop.StepUntil(() => Stand.LockedStand == oven && !oven.locking, 300));
+		PlayerInput.Click();
+		Assert.True(EngineLoop.StepUntil(() => oven.PizzaOvenFlowManager.AnyPizzaInOven && !oven.PizzaOvenFlowManager.InputBlocked, 300));
+		Assert.True(EngineLoop.StepUntil(() => !pizza.PizzaHeatTakerComponent.IsRaw, 3000));
+		PlayerInput.Click();
+		Assert.True(EngineLoop.StepUntil(() => peel.AttachedPizza == pizza && !oven.PizzaOvenFlowManager.InputBlocked, 300));
+		PlayerInput.Click(1);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)peel && Stand.LockedStand == Player.Me && !Player.Me.locking, 300));
+
+		// The peel lays it on a plate; the peel is put aside and the plate is carried to the
+		// checkout hatch, where the phone hands it out for the bell's order.
+		PlayerInput.ClickOn(plate);
+		Assert.True(EngineLoop.StepUntil(() => plate.HasPizza && !ContextStrategyController.Me.IsCurrentContextMode, 300));
+		PlayerInput.ClickOn(peelCounter);
+		Assert.True(EngineLoop.StepUntil(() => peel.OwnerSpawnPoint == peelCounter && !peel.IsMoving, 300));
+		float cash = WI.PlayerStats.Me.Cash;
+		PizzaOrder handedOut = null;
+		window.PizzaCheckedOut += (o, p) => handedOut = o;
+		Carry(plate, window.CheckoutSpawnpoint);
+		Assert.True(window.IsInCheckoutProcess);
 		var delivery = Baking.GUI.PhoneUI.PhoneController.Me.GetView<Pizza.GUI.PhoneUI.OrdersApp, Pizza.GUI.PhoneUI.OrderDeliveryView>();
-		var row = delivery.GetComponentsInChildren<Pizza.GUI.PhoneUI.DeliveryOrderElement>().FirstOrDefault(r => r.Order == order);
-		output.WriteLine($"delivery {delivery.Active} row {row}");
-		row?.DeliveryButton.onClick.Invoke();
-		EngineLoop.StepUntil(() => checkedOut != null, 2000);
-		output.WriteLine($"checked out {checkedOut?.ID} reward {order?.Reward} history {service.OrdersManager.OrdersHistory.Count}");
-		if (checkedOut != null)
-		{
-			OrderSummaryData summary = service.OrdersSummaryManager.GetHistory(1)[0];
-			output.WriteLine($"dough {summary.GetScoreForSource(OrderSummaryData.ScoreSourceType.Dough)} sauce {summary.GetScoreForSource(OrderSummaryData.ScoreSourceType.Sauce)}");
-		}
-		Dump(errors);
-		Dump(errors);
+		delivery.GetComponentsInChildren<Pizza.GUI.PhoneUI.DeliveryOrderElement>().Single(row => row.Order == order).DeliveryButton.onClick.Invoke();
+		Assert.True(EngineLoop.StepUntil(() => handedOut != null, 2000));
+
+		Assert.Empty(errors.All);
+		Assert.Same(order, handedOut);
+		Assert.Equal(Marinara, pizza.PizzaIngredientsComponent.PizzaSauceStats.RecipeID);
+		Assert.Equal(3, pizza.PizzaIngredientsComponent.GroupProductsByID()[Basil].Count);
+		Assert.Same(order, Assert.Single(service.OrdersManager.OrdersHistory));
+		Assert.Equal(cash + order.Reward, WI.PlayerStats.Me.Cash);
+		Assert.NotEqual(OrderSummaryData.ScoreType.None, service.OrdersSummaryManager.GetHistory(1)[0].GetScoreForSource(OrderSummaryData.ScoreSourceType.Dough));
 	}
 }

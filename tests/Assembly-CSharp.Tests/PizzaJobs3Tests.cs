@@ -69,7 +69,7 @@ public class PizzaJobs3Tests : System.IDisposable
 	/// The dough machine of the kitchen scene: its mixer bowl (a contents trigger and a water surface),
 	/// its three switches, the lamps, the timer and the conveyor belt that carries the portions away.
 	/// </summary>
-	private static PizzaDoughMachine DoughMachine(out PizzaDoughMachineMixerContainer bowl, out Switch block, out Switch mix)
+	internal static PizzaDoughMachine DoughMachine(out PizzaDoughMachineMixerContainer bowl, out Switch block, out Switch mix)
 	{
 		var machineObject = new GameObject("DoughMachine");
 		machineObject.SetActive(false);
@@ -91,6 +91,7 @@ public class PizzaJobs3Tests : System.IDisposable
 		surface.isTrigger = true;
 		surface.size = new Vector3(0.36f, 0.01f, 0.36f);
 		MeshRenderer water = surface.gameObject.AddComponent<MeshRenderer>();
+		water.sharedMaterial = new Material((Shader)null);
 		WaterSurface waterSurface = surface.gameObject.AddComponent<WaterSurface>();
 		PizzaWorld.Set(waterSurface, "surfaceRenderer", water);
 		PizzaWorld.Set(waterSurface, "wallsRenderer", water);
@@ -148,15 +149,12 @@ public class PizzaJobs3Tests : System.IDisposable
 		product.transform.position = new Vector3(5f, 0f, 5f);
 	}
 
-	[Fact]
-	public void SaltWaterAndFlourPutInTheMixerByHandAreMixedIntoAGradedNapoliDoughOnTheBelt()
+	/// <summary>
+	/// Salt, water and flour of the pantry put in the mixer's bowl by hand, in a Napoli dough's
+	/// ratios.
+	/// </summary>
+	internal static void FillBowl(PizzaDoughMachineMixerContainer bowl)
 	{
-		PizzaWorld.Start(false, PouringKitchen);
-		PizzaDoughMachine machine = DoughMachine(out PizzaDoughMachineMixerContainer bowl, out Switch block, out Switch mix);
-		var made = new List<PizzaDough>();
-		machine.DoughMade += made.Add;
-		EngineLoop.Step(5);
-
 		// Six spoons of salt, shaken from the shaker.
 		var salt = (InfiniteSpiceProduct)Take(PizzaWorld.Salt, bowl);
 		salt.transform.rotation = Quaternion.Euler(180f, 0f, 0f);
@@ -174,6 +172,18 @@ public class PizzaJobs3Tests : System.IDisposable
 		InfiniteProduct flour = Take(PizzaWorld.Flour, bowl, 0.3f);
 		((InfiniteFluidProduct)flour).OpenCloseBottle();
 		Pour(flour, () => bowl.PartsTotalMass >= 1.5f * bowl.FluidsQuantity);
+	}
+
+	[Fact]
+	public void SaltWaterAndFlourPutInTheMixerByHandAreMixedIntoAGradedNapoliDoughOnTheBelt()
+	{
+		PizzaWorld.Start(false, PouringKitchen);
+		PizzaDoughMachine machine = DoughMachine(out PizzaDoughMachineMixerContainer bowl, out Switch block, out Switch mix);
+		var made = new List<PizzaDough>();
+		machine.DoughMade += made.Add;
+		EngineLoop.Step(5);
+
+		FillBowl(bowl);
 		float mass = bowl.PartsTotalMass + bowl.FluidsMass;
 
 		// The cage closes on the bowl, then the mixer runs.
