@@ -62,7 +62,10 @@ internal static class PizzaKitchen
 		Set(gui.hoverWindow, "canvasGroup", hover.AddComponent<CanvasGroup>());
 		foreach ((string field, System.Type panel) in new[] { ("toolWindow", typeof(Pizza.GUI.Hovers.ToolHover)), ("tasteWindow", typeof(CS.GUI.GUIHoverTaste)), ("pizzaProductHover", typeof(Pizza.GUI.Hovers.ProductHover)), ("pizzaContainerHover", typeof(Pizza.GUI.Hovers.ContainerHover)), ("pizzaBemarHover", typeof(Pizza.GUI.Hovers.BemarHover)), ("pizzaBemarDrawerHover", typeof(Pizza.GUI.Hovers.BemarDrawerHover)), ("pizzaTermomixHover", typeof(Pizza.GUI.Hovers.TermomixHover)), ("pizzaPizzaHover", typeof(Pizza.GUI.Hovers.PizzaHover)), ("pizzaOvenHover", typeof(Pizza.GUI.Hovers.OvenHover)) })
 		{
-			Set(gui.hoverWindow, field, CareerScene.Widget(panel, field, hover.transform));
+			// Each panel is hidden until it shows what the player looks at.
+			Component widget = CareerScene.Widget(panel, field, hover.transform);
+			widget.gameObject.SetActive(false);
+			Set(gui.hoverWindow, field, widget);
 		}
 		var productHover = Get<Pizza.GUI.Hovers.ProductHover>(gui.hoverWindow, "pizzaProductHover");
 		Set(productHover, "propertyIcons", Enumerable.Range(0, 3).Select(i => Part<UnityEngine.UI.Image>(hover.transform, "Property")).ToList());
@@ -105,6 +108,8 @@ internal static class PizzaKitchen
 		GameObject machineObject = Obj("SauceMachine", null, position);
 		Transform m = machineObject.transform;
 		PizzaSauceMachine machine = Body<PizzaSauceMachine>(machineObject, new Vector3(0.5f, 0.4f, 0.5f));
+		// The kitchen's stands have ids of their own, the player's stand 0.
+		machine.id = 1;
 		machineObject.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.PizzaSauceMachine;
 		GameObject spotObject = Obj("BemarSpot", m, new Vector3(0f, -0.1f, -0.4f));
 		PizzaMachineBemarSpawnPoint spot = Body<PizzaMachineBemarSpawnPoint>(spotObject, new Vector3(0.3f, 0.02f, 0.2f));
@@ -174,6 +179,7 @@ internal static class PizzaKitchen
 		Set(peel, "peelColliders", new Collider[] { blade });
 		Set(peel, "onFloorRotation", peelObject.transform);
 		Set(peel, "angleToDropPizza", 60f);
+		peel.canDump = true;
 		bladeSpot.SetActive(true);
 		peelObject.SetActive(true);
 		peel.PhysicsController.SetupPredictingCollisions();
@@ -322,6 +328,17 @@ internal static class PizzaKitchen
 	}
 
 	/// <summary>
+	/// The kitchen's bin.
+	/// </summary>
+	public static TrashSpawnPoint Bin(Vector3 position)
+	{
+		GameObject bin = Obj("Bin", null, position);
+		TrashSpawnPoint trash = Body<TrashSpawnPoint>(bin, new Vector3(0.4f, 0.6f, 0.4f));
+		bin.SetActive(true);
+		return trash;
+	}
+
+	/// <summary>
 	/// A spot of a plain kitchen counter at the given place.
 	/// </summary>
 	public static TableSpawnPoint Counter(Vector3 position)
@@ -377,6 +394,11 @@ internal static class PizzaKitchen
 		sauce.SetActive(true);
 		slices.SetActive(true);
 
+		GameObject bemarsViewObject = Obj("BemarsView", s, Vector3.zero, 0);
+		Transform bemarsCamera = Obj("BemarsCameraPlace", s, new Vector3(0f, 0.6f, 0.3f), 0).transform;
+		bemarsCamera.localRotation = Quaternion.Euler(60f, 0f, 0f);
+		Set(bemarsViewObject.AddComponent<PizzaDecorationCameraComponentBase>(), "viewCameraTransform", bemarsCamera);
+		PizzaDecorationBemarsViewController bemarsView = bemarsViewObject.AddComponent<PizzaDecorationBemarsViewController>();
 		GameObject ladleObject = Obj("Ladle", s, new Vector3(-0.6f, 0.2f, 0f), 0);
 		PizzaDecorationLadleComponent ladle = ladleObject.AddComponent<PizzaDecorationLadleComponent>();
 		GameObject ladleMesh = Obj("LadleMesh", ladleObject.transform, Vector3.zero, 0);
@@ -413,9 +435,11 @@ internal static class PizzaKitchen
 
 		Set(flow, "decorationStand", stand);
 		Set(flow, "decorationSpots", new List<PizzaDecorationSpot> { spot });
-		Set(flow, "views", new List<PizzaDecorationFlowManager.DecorationViewSettings> { new PizzaDecorationFlowManager.DecorationViewSettings { View = view } });
+		Set(flow, "views", new List<PizzaDecorationFlowManager.DecorationViewSettings> { new PizzaDecorationFlowManager.DecorationViewSettings { View = view }, new PizzaDecorationFlowManager.DecorationViewSettings { View = bemarsView } });
 		pinObject.SetActive(true);
 		viewObject.SetActive(true);
+		bemarsCamera.gameObject.SetActive(true);
+		bemarsViewObject.SetActive(true);
 		ladleObject.SetActive(true);
 		frameObject.SetActive(true);
 		standObject.SetActive(true);
@@ -584,5 +608,192 @@ public class PizzaClicksTests : System.IDisposable
 		Assert.Same(order, Assert.Single(service.OrdersManager.OrdersHistory));
 		Assert.Equal(cash + order.Reward, WI.PlayerStats.Me.Cash);
 		Assert.NotEqual(OrderSummaryData.ScoreType.None, service.OrdersSummaryManager.GetHistory(1)[0].GetScoreForSource(OrderSummaryData.ScoreSourceType.Dough));
+	}
+
+	/// <summary>
+	/// The kitchen with its decoration stand and sauce machine, which the stands' service knows
+	/// from the scene's load.
+	/// </summary>
+	private static void SauceKitchen(Transform kitchen)
+	{
+		PizzaKitchen.Kitchen(kitchen);
+		PizzaKitchen.DecorationStand(new Vector3(0f, 0.9f, 3f), out _, out _);
+		PizzaKitchen.SauceMachine(new Vector3(-1.6f, 1.1f, 4.2f), out _, out _);
+	}
+
+	[Fact]
+	public void ASavedKitchenLoadsBackWithItsBemarOfSauceInTheDecorationStandsFrame()
+	{
+		using var errors = new LoggedErrors();
+		PizzaWorld.Start(false, SauceKitchen);
+		PizzaSauceMachine machine = Object.FindObjectOfType<PizzaSauceMachine>();
+		BemarBase bemar = machine.CurrentAttachedBemar;
+		Product basil = PizzaKitchen.Shelf(Basil, new Vector3(-5f, 1f, 1.5f));
+		MakeSauce(machine, machine.GetComponentInChildren<PushButton>(), PizzaKitchen.Shelf(Tomato, new Vector3(-4f, 1f, -1f)), basil, basil);
+		DrawerSpawnPoint frameSpot = Object.FindObjectsOfType<DrawerSpawnPoint>().Single(spot => spot.id == 1);
+		Carry(bemar, frameSpot);
+		Vector3 place = bemar.transform.position;
+
+		// The kitchen is saved as at the day's end, and loaded into the kitchen of the next game.
+		Game.SaveLoadManager.QuickSave();
+		CookingSave save = Game.SaveLoadManager.Load(Game.Saves.SavePath + "/[Pizza] quicksave", false);
+		PizzaWorld.Start(false, SauceKitchen);
+		save.ApplyLoad();
+		EngineLoop.Step(5);
+
+		Assert.Empty(errors.All);
+		BemarBase loaded = Object.FindObjectsOfType<BemarBase>().Single(b => !b.IsEmpty);
+		Assert.Equal(PizzaKitchen.Bemar, loaded.id);
+		Assert.True(Vector3.Distance(place, loaded.transform.position) < 0.001f);
+		Assert.Equal(Marinara, loaded.BemarContains.PizzaSauceStats.RecipeID);
+		Assert.Equal(BemarInsidesType.Sauce, loaded.BemarContains.CurrentInsidesType);
+		Assert.Equal(100f, loaded.BemarContains.CurrentGramsWeight);
+		Assert.NotNull(loaded.GetComponentInChildren<BemarInsideSauceController>());
+		Assert.True(loaded.BemarDarwer.IsAttachedToDrawer);
+	}
+
+	[Fact]
+	public void ASauceThatMatchesNoRecipeIsLadledFromItsBemarOntoAPizzaThatBakes()
+	{
+		using var errors = new LoggedErrors();
+		PizzaWorld.Start(false, PizzaKitchen.Kitchen);
+		PizzaDecorationStand stand = PizzaKitchen.DecorationStand(new Vector3(0f, 0.9f, 3f), out PizzaDecorationSpot spot, out DrawerSpawnPoint[] bemarSpots);
+		PizzaSauceMachine machine = PizzaKitchen.SauceMachine(new Vector3(-1.6f, 1.1f, 4.2f), out BemarBase bemar, out PushButton start);
+		Product tomato = PizzaKitchen.Shelf(Tomato, new Vector3(-4f, 1f, -1f));
+		Product basil = PizzaKitchen.Shelf(Basil, new Vector3(-5f, 1f, 1.5f));
+		// A rolled pizza waits on the decoration stand.
+		PizzaBase pizza = PizzaWorld.Pizza(NapoliDough(), 2, 0f);
+		pizza.transform.position = spot.transform.position + Vector3.up * 0.02f;
+		spot.RegisterMovable(pizza, false, false);
+
+		// Far too much basil for any recipe: the homemade sauce.
+		MakeSauce(machine, start, tomato, basil, basil, basil, basil, basil, basil);
+		Carry(bemar, bemarSpots[0]);
+		Ladle(stand, bemar, pizza);
+		PizzaWorld.Bake(pizza, 100f);
+
+		Assert.Empty(errors.All);
+		Assert.Equal(-1, pizza.PizzaIngredientsComponent.PizzaSauceStats.RecipeID);
+		Assert.NotNull(bemar.GetComponentInChildren<BemarInsideSauceController>());
+		Assert.False(pizza.PizzaHeatTakerComponent.IsRaw);
+	}
+
+	[Fact]
+	public void APotOfTomatoAndBasilIsTippedIntoTheSauceMachineUnderItsLid()
+	{
+		using var errors = new LoggedErrors();
+		PizzaWorld.Start(false, PizzaKitchen.Kitchen);
+		PizzaSauceMachine machine = PizzaKitchen.SauceMachine(new Vector3(-1.6f, 1.1f, 4.2f), out BemarBase bemar, out PushButton start);
+		Product tomato = PizzaKitchen.Shelf(Tomato, new Vector3(-4f, 1f, -1f));
+		Product basil = PizzaKitchen.Shelf(Basil, new Vector3(-5f, 1f, 1.5f));
+		TableSpawnPoint counter = PizzaKitchen.Counter(new Vector3(-2.5f, 0.9f, 1.5f));
+		var pot = Object.Instantiate(Game.AssetBundles.LoadAsset<GameObject>(AssetBundleType.CONTAINERS, "102")).GetComponent<Container>();
+		pot.transform.position = counter.transform.position + Vector3.up * 0.05f;
+		counter.RegisterMovable(pot, false, false);
+		EngineLoop.Step(5);
+
+		// A tomato and two basil leaves are put in the pot, and the pot is held over the machine.
+		foreach (Product shelf in new[] { tomato, basil, basil })
+		{
+			PlayerInput.ClickOn(shelf);
+			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActivePart != null && !Player.Me.ActivePart.IsMoving, 300));
+			PlayerInput.ClickOn(pot);
+			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null, 300));
+		}
+		Assert.True(EngineLoop.StepUntil(() => pot.Parts.Count == 3, 300));
+		Take(pot);
+		PlayerInput.ClickOn(machine);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 600));
+		PlayerInput.ClickOn(start);
+		Assert.True(EngineLoop.StepUntil(() => !bemar.IsEmpty && !machine.IsRunning, 2000));
+
+		Assert.Empty(errors.All);
+		Assert.Empty(pot.Parts);
+		Assert.Equal(Marinara, bemar.BemarContains.PizzaSauceStats.RecipeID);
+		Assert.Equal(1100f, machine.Container.CurrentQuantityUnits, 1);
+	}
+
+	[Fact]
+	public void TheBemarInHandTakesTheSauceOfAnotherBemar()
+	{
+		using var errors = new LoggedErrors();
+		PizzaWorld.Start(false, PizzaKitchen.Kitchen);
+		PizzaSauceMachine machine = PizzaKitchen.SauceMachine(new Vector3(-1.6f, 1.1f, 4.2f), out BemarBase full, out PushButton start);
+		MakeSauce(machine, start, PizzaKitchen.Shelf(Tomato, new Vector3(-4f, 1f, -1f)), PizzaKitchen.Shelf(Basil, new Vector3(-5f, 1f, 1.5f)), PizzaKitchen.Shelf(Basil, new Vector3(-5f, 1f, 1.5f)));
+		Carry(full, PizzaKitchen.Counter(new Vector3(-2.5f, 0.9f, 2.5f)));
+		BemarBase empty = PizzaKitchen.PlaceBemar(PizzaKitchen.Counter(new Vector3(-2.5f, 0.9f, 1.5f)));
+
+		Take(empty);
+		PlayerInput.ClickOn(full);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 300));
+
+		Assert.Empty(errors.All);
+		Assert.True(full.IsEmpty);
+		Assert.Equal(Marinara, empty.BemarContains.CurrentContainsID);
+		Assert.Equal(100f, empty.BemarContains.CurrentGramsWeight);
+	}
+
+	[Fact]
+	public void TheBinEmptiesTheBemarInHandAndTakesThePizzaFromThePeel()
+	{
+		using var errors = new LoggedErrors();
+		PizzaWorld.Start(false, PizzaKitchen.Kitchen);
+		PizzaSauceMachine machine = PizzaKitchen.SauceMachine(new Vector3(-1.6f, 1.1f, 4.2f), out BemarBase bemar, out PushButton start);
+		MakeSauce(machine, start, PizzaKitchen.Shelf(Tomato, new Vector3(-4f, 1f, -1f)), PizzaKitchen.Shelf(Basil, new Vector3(-5f, 1f, 1.5f)), PizzaKitchen.Shelf(Basil, new Vector3(-5f, 1f, 1.5f)));
+		TrashSpawnPoint bin = PizzaKitchen.Bin(new Vector3(-2.5f, 0.3f, 1.5f));
+		PizzaTableSpawnPoint table = PizzaKitchen.Table(new Vector3(0f, 0.9f, 1.5f));
+		PizzaBase pizza = PizzaWorld.Pizza(NapoliDough(), 2, 0f);
+		pizza.transform.position = table.transform.position + Vector3.up * 0.05f;
+		table.RegisterMovable(pizza, false, false);
+		PizzaPeel peel = PizzaKitchen.Peel(PizzaKitchen.Counter(new Vector3(1f, 0.9f, 0.5f)));
+
+		// The bemar of sauce is emptied at the bin and stays in the hand.
+		Take(bemar);
+		PlayerInput.ClickOn(bin);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 300));
+		Assert.True(bemar.IsEmpty);
+		Assert.Same(bemar, Player.Me.ActiveMovable);
+		PlayerInput.ClickOn(machine.BemarSpawnPoint);
+		Assert.True(EngineLoop.StepUntil(() => bemar.OwnerSpawnPoint == machine.BemarSpawnPoint && !bemar.IsMoving, 300));
+
+		// The peel picks up the pizza and drops it in the bin.
+		Take(peel);
+		PlayerInput.ClickOn(pizza);
+		Assert.True(EngineLoop.StepUntil(() => peel.AttachedPizza == pizza && !ContextStrategyController.Me.IsCurrentContextMode, 300));
+		PlayerInput.ClickOn(bin);
+		Assert.True(EngineLoop.StepUntil(() => pizza == null || pizza.OwnerSpawnPoint == bin && !pizza.IsMoving, 300));
+
+		Assert.Empty(errors.All);
+		Assert.True(peel.AttachedPizza == null);
+		Assert.Same(peel, Player.Me.ActiveMovable);
+	}
+
+	[Fact]
+	public void TheDoughsHoverNamesItAndAHomemadeDoughShowsItsTintedIcon()
+	{
+		using var errors = new LoggedErrors();
+		PizzaService service = PizzaWorld.Start(false, PizzaKitchen.Kitchen);
+		PizzaTableSpawnPoint table = PizzaKitchen.Table(new Vector3(0f, 0.9f, 1.5f));
+		PizzaTableSpawnPoint other = PizzaKitchen.Table(new Vector3(1.5f, 0.9f, 1.5f));
+		PizzaDough napoli = service.PizzaGenerator.GenerateDough(Napoli, 1);
+		PizzaDough homemade = service.PizzaGenerator.GenerateDough(new Dictionary<int, float> { { Flour, 52f }, { Water, 48f }, { Salt, 12f } }, 1);
+		foreach ((PizzaDough dough, SpawnPoint spot) in new[] { (napoli, (SpawnPoint)table), (homemade, other) })
+		{
+			dough.transform.position = spot.transform.position + Vector3.up * 0.05f;
+			spot.RegisterMovable(dough, false, false);
+		}
+		var hover = (Pizza.GUI.Hovers.ToolHover)Get<CS.GUI.GUIHoverToolBase>(CS.GUI.GUIKitchen.Me.hoverWindow, "toolWindow");
+		object icon = Get<object>(hover, "customDoughIcon");
+
+		PlayerInput.AimAt(napoli);
+		Assert.True(EngineLoop.StepUntil(() => hover.gameObject.activeSelf, 120));
+		Assert.Equal("Pizza dough", hover.toolName.text);
+		Assert.False(Get<GameObject>(icon, "customIcon").activeSelf);
+		PlayerInput.AimAt(homemade);
+		Assert.True(EngineLoop.StepUntil(() => Get<GameObject>(icon, "customIcon").activeSelf, 120));
+
+		Assert.Empty(errors.All);
+		Assert.Equal("Pizza dough", hover.toolName.text);
+		Assert.Equal("doughPizzaRecipe_Homemade", Get<UnityEngine.UI.Image>(icon, "targetImage").sprite.name);
 	}
 }
