@@ -158,6 +158,9 @@ public class PizzaDayEndTests : System.IDisposable
 		GUIPizzaCustomMenuRecipeButton napoli = System.Linq.Enumerable.Single(Object.FindObjectsOfType<GUIPizzaCustomMenuRecipeButton>(), button => button.OrderTemplate.OrderID == 1001);
 		Assert.NotNull(Get<Image>(napoli, "doughIcon").sprite);
 		Assert.NotNull(Get<Image>(napoli, "sauceIcon").sprite);
+		// The pepperoni pizza asks for any cheese, and its ingredient's tooltip says so.
+		GUIPizzaCustomMenuRecipeButton pepperoni = System.Linq.Enumerable.Single(Object.FindObjectsOfType<GUIPizzaCustomMenuRecipeButton>(), button => button.OrderTemplate.OrderID == 1002);
+		Assert.Contains("Any cheese", System.Linq.Enumerable.Select(Get<List<GUITooltipHandlerTextDisplayer>>(pepperoni, "tooltipHandlers"), tooltip => Get<string>(tooltip, "desiredText")));
 		Get<Button>(GUIKitchen.Me.PizzaCustomMenu, "finalizeMenuButton").onClick.Invoke();
 		Assert.True(EngineLoop.StepUntil(() => !service.PizzaDayFlow.DuringNextDayCoroutine, 1200));
 
