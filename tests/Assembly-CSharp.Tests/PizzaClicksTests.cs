@@ -450,8 +450,15 @@ internal static class PizzaKitchen
 [Collection("Engine")]
 public class PizzaClicksTests : System.IDisposable
 {
+	public PizzaClicksTests()
+	{
+		// The player starts with no key or button held, whatever an earlier test left pressed.
+		Input.ResetAll();
+	}
+
 	public void Dispose()
 	{
+		Input.ResetAll();
 		GamingPlatformManager.Reset();
 	}
 

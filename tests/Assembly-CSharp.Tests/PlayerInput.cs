@@ -27,15 +27,24 @@ internal static class PlayerInput
 			EngineLoop.Step();
 		}
 		MouseLook look = Player.Me.m_MouseLook;
+		// With the game's smooth look on, the view eases toward where the mouse turned it, in the fixed steps
+		// (two in some frames): the mouse moves half the way each time and waits for the view to settle.
+		float share = look.smooth ? 0.5f : 1f;
 		for (int i = 0; i < 100 && Vector3.Angle(eye.forward, point - eye.position) > 0.05f; i++)
 		{
 			Vector3 local = Quaternion.Inverse(Player.Me.transform.rotation) * (point - eye.position);
 			float pitch = -Mathf.Atan2(local.y, new Vector2(local.x, local.z).magnitude) * Mathf.Rad2Deg;
-			Input.SetAxis("Mouse X", Mathf.Atan2(local.x, local.z) * Mathf.Rad2Deg / look.XSensitivity);
-			Input.SetAxis("Mouse Y", Mathf.DeltaAngle(pitch, eye.localEulerAngles.x) / look.YSensitivity);
+			Input.SetAxis("Mouse X", share * Mathf.Atan2(local.x, local.z) * Mathf.Rad2Deg / look.XSensitivity);
+			Input.SetAxis("Mouse Y", share * Mathf.DeltaAngle(pitch, eye.localEulerAngles.x) / look.YSensitivity);
 			EngineLoop.Step();
 			Input.SetAxis("Mouse X", 0f);
 			Input.SetAxis("Mouse Y", 0f);
+			for (int still = 0, frames = 0; look.smooth && still < 5 && frames < 600; frames++)
+			{
+				Quaternion last = eye.rotation;
+				EngineLoop.Step();
+				still = Quaternion.Angle(last, eye.rotation) < 0.01f ? still + 1 : 0;
+			}
 		}
 		EngineLoop.Step();
 	}
