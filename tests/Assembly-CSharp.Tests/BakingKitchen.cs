@@ -27,6 +27,8 @@ internal static class BakingKitchen
 		GamingPlatformManager.Reset();
 		GamingPlatformManager.InAppPurchases.SetDlcOwnedForTests(DLCService.BAKING_DLC_NAME, true);
 		EngineLoop.Reset();
+		// A new process starts unpaused, whatever window the last test's kitchen left open.
+		typeof(GameManager).GetField("paused", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 		typeof(Initialization.GameInitializer).GetProperty("Initialized").GetSetMethod(true).Invoke(null, new object[] { false });
 		Assert.Equal(0, Program.Main());
 		Assert.True(EngineLoop.StepUntil(() => Game.KitchenServices.Initialized, Program.MaxFrames));
@@ -115,6 +117,18 @@ internal static class BakingKitchen
 		{
 			part.transform.SetParent(machine.transform);
 		}
+		// The player puts the bowl and the attachment on their places and turns the switch.
+		float height = 0f;
+		foreach (Component part in new Component[] { bowlPlace, toolPlace, sw })
+		{
+			part.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.15f, 0.05f, 0.15f);
+			part.gameObject.layer = LayerMask.NameToLayer("Clickable");
+			part.transform.localPosition = new Vector3(0f, height += 0.2f, 0f);
+		}
+		toolPlace.transform.localPosition += new Vector3(0.3f, 0f, 0f);
+		sw.transform.localPosition += new Vector3(-0.3f, 0f, 0f);
+		bowlPlace.movableDestinations = new List<MovableDestination> { MovableDestination.Any };
+		toolPlace.movableDestinations = new List<MovableDestination> { MovableDestination.Any };
 		sw.type = SwitchType.VALUE;
 		sw.modeCount = 1;
 		sw.maxValue = 1f;
@@ -130,12 +144,14 @@ internal static class BakingKitchen
 	}
 
 	/// <summary>
-	/// The machine's bowl, with the place where a kneaded dough lies, the trigger of its contents
-	/// that poured ingredients land in, and its surface with its material.
+	/// The machine's bowl (four litres), with the place where a kneaded dough lies, the trigger of
+	/// its contents that poured ingredients land in, and its surface with its material; the four
+	/// points of its rim that its fluid leaks over when it is tipped, and the spout that pours it.
 	/// </summary>
 	public static KneadingMachineContainer Bowl()
 	{
-		Inactive("Mixing bowl", out GameObject bowl);
+		Inactive("Mixing bowl", out GameObject bowl).AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.1f, 0.3f);
+		bowl.layer = LayerMask.NameToLayer("Clickable");
 		var place = new GameObject("Dough").AddComponent<SpawnPoint>();
 		place.transform.SetParent(bowl.transform);
 		var contents = new GameObject("Contents");
@@ -145,16 +161,47 @@ internal static class BakingKitchen
 		contents.AddComponent<ContainsTrigger>();
 		var surface = new GameObject("Surface");
 		surface.transform.SetParent(bowl.transform);
+		surface.transform.localPosition = new Vector3(0f, -0.04f, 0f);
 		surface.AddComponent<BoxCollider>().isTrigger = true;
+		surface.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.001f, 0.4f);
 		WaterSurface water = surface.AddComponent<WaterSurface>();
 		water.surfaceRenderer = surface.AddComponent<MeshRenderer>();
 		water.surfaceRenderer.sharedMaterial = new Material(Shader.Find("Standard"));
 		water.wallsRenderer = water.surfaceRenderer;
 		water.leakPoints = new List<WaterSurfaceLeakPoint>();
+		foreach (Vector3 rim in new[] { Vector3.right, Vector3.forward, Vector3.left, Vector3.back })
+		{
+			var point = new GameObject("Rim").AddComponent<WaterSurfaceLeakPoint>();
+			point.transform.SetParent(bowl.transform);
+			point.transform.localPosition = rim * 0.16f + new Vector3(0f, 0.06f, 0f);
+			water.leakPoints.Add(point);
+		}
+		for (int i = 0; i < 4; i++)
+		{
+			water.leakPoints[i].NeighnourLeakPoints = new[] { water.leakPoints[(i + 1) % 4], water.leakPoints[(i + 3) % 4] };
+		}
+		// The rim's height over the empty surface is the height of a full bowl.
+		var middle = new GameObject("Rim middle");
+		middle.transform.SetParent(bowl.transform);
+		middle.transform.localPosition = new Vector3(0f, 0.06f, 0f);
+		Set(water, "middleLeakPoint", middle);
+		var spout = new GameObject("Spout");
+		spout.transform.SetParent(bowl.transform);
+		Set(spout.AddComponent<WaterSurfaceLeakController>(), "customParticleType", VFXType.None);
+		var body = new GameObject("Body");
+		body.transform.SetParent(bowl.transform);
+		body.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.1f, 0.3f);
+		body.AddComponent<MovableBackup>();
+		// On the bowl's layer: what it pours does not land on its own body.
+		body.layer = LayerMask.NameToLayer("Clickable");
+		bowl.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.KneadingMachineContainer;
 		KneadingMachineContainer container = bowl.AddComponent<KneadingMachineContainer>();
+		container.normalBody = body;
 		container.spawnPoints = new List<SpawnPoint> { place };
 		container.builtInTools = new List<Tool>();
 		container.water = water;
+		container.BottomCollider = body.GetComponent<BoxCollider>();
+		Set(container, "fluidsMaxVolume", 4000f);
 		Set(container, "particle", bowl.AddComponent<ParticleSystem>());
 		Set(container, "dustParticles", new List<ParticleSystem>());
 		bowl.SetActive(true);
@@ -163,20 +210,30 @@ internal static class BakingKitchen
 
 	/// <summary>
 	/// The dough dispenser (three litres, a tool the player carries) with the mould of the given
-	/// form set on it. Its animator stands in each state that its animations end in.
+	/// form set on it, and its funnel that batter is poured into from above. Its animator stands in
+	/// each state that its animations end in.
 	/// </summary>
 	public static BakingDoughDispenser DoughDispenser(int formID)
 	{
-		Inactive("Dough dispenser", out GameObject dispenser).AddComponent<BoxCollider>();
+		// It stands on its nozzle.
+		Inactive("Dough dispenser", out GameObject dispenser).AddComponent<BoxCollider>().size = new Vector3(0.15f, 0.3f, 0.15f);
+		dispenser.GetComponent<BoxCollider>().center = new Vector3(0f, 0.15f, 0f);
+		dispenser.layer = LayerMask.NameToLayer("Clickable");
 		dispenser.AddComponent<Rigidbody>();
 		dispenser.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.DoughDispenserTool;
 		var parts = new List<Transform>();
-		foreach (string name in new[] { "Attachment", "Dough", "Cake", "Pour" })
+		foreach (string name in new[] { "Attachment", "Dough", "Cake", "Pour", "Funnel" })
 		{
 			var part = new GameObject(name);
 			part.transform.SetParent(dispenser.transform);
 			parts.Add(part.transform);
 		}
+		// Batter is poured in from above, into its funnel.
+		parts[3].localPosition = new Vector3(0f, 0.45f, 0f);
+		parts[4].localPosition = new Vector3(0f, 0.32f, 0f);
+		BoxCollider funnel = parts[4].gameObject.AddComponent<BoxCollider>();
+		funnel.size = new Vector3(0.15f, 0.04f, 0.15f);
+		funnel.isTrigger = true;
 		BakingDoughDispenserVisuals visuals = dispenser.AddComponent<BakingDoughDispenserVisuals>();
 		Set(visuals, "targetAnimator", dispenser.AddComponent<Animator>());
 		Set(visuals, "cakeProduceAnimationName", "Produce");
@@ -190,7 +247,7 @@ internal static class BakingKitchen
 		Set(doughDispenser, "cakeSpawnPosition", parts[2]);
 		Set(doughDispenser, "batterPourPosition", parts[3]);
 		Set(doughDispenser, "visualsController", visuals);
-		Set(doughDispenser, "virtualSphereHitValidColliders", new List<Collider>());
+		Set(doughDispenser, "virtualSphereHitValidColliders", new List<Collider> { funnel });
 		dispenser.SetActive(true);
 		doughDispenser.SetAttachmentImmediate(Mould(formID));
 		return doughDispenser;
@@ -202,6 +259,7 @@ internal static class BakingKitchen
 	public static BakingDoughDispenserAttachment Mould(int formID)
 	{
 		Inactive("Mould " + formID, out GameObject mould).AddComponent<BoxCollider>();
+		mould.layer = LayerMask.NameToLayer("Clickable");
 		mould.AddComponent<Rigidbody>();
 		mould.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.DoughDispenserAttachment;
 		BakingDoughDispenserAttachment attachment = mould.AddComponent<BakingDoughDispenserAttachment>();
@@ -320,6 +378,7 @@ internal static class BakingKitchen
 	public static InteractableDoorController Door()
 	{
 		Inactive("Door", out GameObject door).AddComponent<BoxCollider>();
+		door.layer = LayerMask.NameToLayer("Clickable");
 		var area = new GameObject("Doorstep");
 		area.transform.SetParent(door.transform);
 		area.transform.position = Player.Me.transform.position;
@@ -344,6 +403,192 @@ internal static class BakingKitchen
 		EngineLoop.FrameTime = 1f / 60f;
 		door.OnLeftClick();
 		return Assert.IsType<Parcel.ParcelBox>(Player.Me.ActiveMovable);
+	}
+
+	/// <summary>
+	/// A place on the kitchen's counter, which takes anything put down on it.
+	/// </summary>
+	public static SpawnPoint Counter(Vector3 position)
+	{
+		Inactive("Counter", out GameObject counter).AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.02f, 0.3f);
+		counter.layer = LayerMask.NameToLayer("Clickable");
+		counter.transform.position = position;
+		SpawnPoint place = counter.AddComponent<SpawnPoint>();
+		place.movableDestinations = new List<MovableDestination> { MovableDestination.Any };
+		counter.SetActive(true);
+		return place;
+	}
+
+	/// <summary>
+	/// A covering dispenser of the decoration side, filled with the given shipped covering.
+	/// </summary>
+	public static CakeCoveringDispenser CoveringDispenser(string covering, Vector3 position)
+	{
+		Inactive("Covering dispenser", out GameObject dispenser).AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.3f, 0.2f);
+		dispenser.layer = LayerMask.NameToLayer("Clickable");
+		dispenser.transform.position = position;
+		dispenser.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.CakeCoveringDispenser;
+		CakeCoveringDispenser component = dispenser.AddComponent<CakeCoveringDispenser>();
+		Set(component, "setDefaultCakeCovering", true);
+		Set(component, "defaultCakeCoveringName", covering);
+		Set(component, "particleSystem", dispenser.AddComponent<ParticleSystem>());
+		dispenser.SetActive(true);
+		return component;
+	}
+
+	/// <summary>
+	/// A loose products dispenser of the decoration side, filled with the given shipped product.
+	/// </summary>
+	public static LooseProductsDispenser ToppingDispenser(int productID, Vector3 position)
+	{
+		Inactive("Topping dispenser", out GameObject dispenser).AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.3f, 0.2f);
+		dispenser.layer = LayerMask.NameToLayer("Clickable");
+		dispenser.transform.position = position;
+		dispenser.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.ToppingDispenser;
+		LooseProductsDispenser component = dispenser.AddComponent<LooseProductsDispenser>();
+		LooseProductsDispenserVisuals visuals = dispenser.AddComponent<LooseProductsDispenserVisuals>();
+		Set(visuals, "ownerDispenser", component);
+		Set(visuals, "virtualParticleSpawnPosition", dispenser.transform);
+		Set(component, "dispenserType", LooseProductsDispenserType.DecorationSide);
+		Set(component, "setDefaultProductID", true);
+		Set(component, "defaultLooseProductID", productID);
+		Set(component, "allowDecorationProducts", true);
+		Set(component, "dispenserVisuals", visuals);
+		Set(component, "productSpawnPosition", dispenser.transform);
+		dispenser.SetActive(true);
+		return component;
+	}
+
+	/// <summary>
+	/// The deep fryer: its oil fill button and switch, which lowers its basket into the oil (a
+	/// thermal area) and heats it; the basket, up and open, has two slots with their sensors. Its
+	/// clicks are reported as the fryer's use.
+	/// </summary>
+	public static BakingDeepFryerBasket DeepFryer(Vector3 position)
+	{
+		Inactive("Deep fryer", out GameObject fryer).transform.position = position;
+		fryer.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+		GameObject Part(string name, Transform parent, Vector3 local, Vector3 size, bool trigger = false)
+		{
+			var part = new GameObject(name);
+			part.transform.SetParent(parent);
+			part.transform.localPosition = local;
+			if (size != Vector3.zero)
+			{
+				BoxCollider box = part.AddComponent<BoxCollider>();
+				box.size = size;
+				box.isTrigger = trigger;
+				part.layer = LayerMask.NameToLayer(trigger ? "Default" : "Clickable");
+			}
+			return part;
+		}
+		Switch sw = Part("Switch", fryer.transform, new Vector3(0.35f, 0.1f, 0f), new Vector3(0.08f, 0.08f, 0.08f)).AddComponent<Switch>();
+		sw.type = SwitchType.VALUE;
+		sw.modeCount = 1;
+		sw.maxValue = 1f;
+		FrierHeater heater = fryer.AddComponent<FrierHeater>();
+		heater.spawnPoints = new List<SpawnPoint>();
+		heater.builtInTools = new List<Tool>();
+		heater.sw = sw;
+		heater.frierRenderer = fryer.GetComponent<MeshRenderer>();
+		heater.lightIndicator = Part("Light", fryer.transform, Vector3.zero, Vector3.zero).AddComponent<MeshRenderer>();
+		heater.lightIndicator.sharedMaterial = new Material(Shader.Find("Standard"));
+		heater.Oil = Part("Oil", fryer.transform, Vector3.zero, Vector3.zero);
+		heater.OilHeat = Part("Oil heat", fryer.transform, Vector3.zero, Vector3.zero);
+		heater.BakingHeat = Part("Baking heat", fryer.transform, Vector3.zero, Vector3.zero);
+		Set(heater, "oilEmptyPositionTransform", Part("Oil empty", fryer.transform, new Vector3(0f, -0.2f, 0f), Vector3.zero).transform);
+		Set(heater, "oilFillPositionTransform", Part("Oil full", fryer.transform, Vector3.zero, Vector3.zero).transform);
+		Set(heater, "oilFillTime", 0.5f);
+		Set(heater, "fillPositionAnimationCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f));
+		heater.ProductsInOil = new List<GameObject>();
+		Set(Part("Fill", fryer.transform, new Vector3(0.35f, 0.25f, 0f), new Vector3(0.08f, 0.08f, 0.08f)).AddComponent<FrierButton>(), "thisFrier", heater);
+		Set(Part("Oil area", fryer.transform, new Vector3(0f, -0.3f, 0f), new Vector3(0.4f, 0.2f, 0.3f), true).AddComponent<BakingDeepFryerThermalArea>(), "ownerFrierHeater", heater);
+
+		GameObject basket = Part("Basket", fryer.transform, Vector3.zero, new Vector3(0.4f, 0.05f, 0.3f));
+		basket.AddComponent<Rigidbody>().isKinematic = true;
+		basket.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.DeepFryerBasket;
+		Transform view = Part("View", fryer.transform, new Vector3(0f, 0.6f, -0.5f), Vector3.zero).transform;
+		view.rotation = Quaternion.Euler(45f, 0f, 0f);
+		basket.GetComponent<ContextObjectData>().DefaultCameraSettings = view;
+		Type record = typeof(BakingDeepFryerBasket).GetNestedType("DoughSlotRecord", BindingFlags.NonPublic);
+		var records = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(record));
+		foreach (float x in new[] { -0.1f, 0.1f })
+		{
+			GameObject slot = Part("Slot", basket.transform, new Vector3(x, 0.03f, 0f), Vector3.zero);
+			BakingFormDoughSlot doughSlot = slot.AddComponent<BakingFormDoughSlot>();
+			Set(doughSlot, "cakeSpawnPosition", Part("Cake", slot.transform, Vector3.zero, Vector3.zero).transform);
+			Set(doughSlot, "thermalBakingSensor", Part("Sensor", slot.transform, Vector3.zero, new Vector3(0.1f, 0.1f, 0.1f), true).AddComponent<BakingThermalSensor>());
+			Set(doughSlot, "inputComponent", slot.AddComponent<BakingFormDoughSlotInputComponent>());
+			Set(doughSlot.GetComponent<BakingFormDoughSlotInputComponent>(), "ownerSlot", doughSlot);
+			GameObject check = Part("Check", slot.transform, new Vector3(0f, 0.05f, 0f), new Vector3(0.08f, 0.04f, 0.08f), true);
+			BakingDeepFryerBasketSlotTrigger trigger = check.AddComponent<BakingDeepFryerBasketSlotTrigger>();
+			Set(trigger, "triggerBoxCollider", check.GetComponent<BoxCollider>());
+			Set(trigger, "commonParentToIgnoreCollisions", basket.transform);
+			Set(trigger, "layersToCheckCollision", (LayerMask)LayerMask.GetMask("Ingredient", "Clickable"));
+			Set(trigger, "triggerCheckSecondsIntervals", 0.1f);
+			object entry = Activator.CreateInstance(record, true);
+			Set(entry, "doughSlot", doughSlot);
+			Set(entry, "doughSlotTrigger", trigger);
+			records.Add(entry);
+		}
+		GameObject cover = Part("Cover", basket.transform, new Vector3(0f, 0.1f, 0f), Vector3.zero);
+		cover.AddComponent<Rigidbody>().isKinematic = true;
+		BakingDeepFryerBasketCollisionChecker checker = basket.AddComponent<BakingDeepFryerBasketCollisionChecker>();
+		Set(checker, "coverMovementCollisionCheckBoxCollider", Part("Cover check", basket.transform, new Vector3(0f, 0.1f, 0f), new Vector3(0.01f, 0.01f, 0.01f), true).GetComponent<BoxCollider>());
+		Set(checker, "commonParentToIgnoreCollisions", fryer.transform);
+		Set(checker, "coverCloseCollidersToIgnore", new List<Collider>());
+		BakingDeepFryerBasketVisuals visuals = basket.AddComponent<BakingDeepFryerBasketVisuals>();
+		Set(visuals, "coverRigidbody", cover.GetComponent<Rigidbody>());
+		Set(visuals, "basketTransform", basket.transform);
+		Set(visuals, "collisionChecker", checker);
+		Set(visuals, "coverOpenedTransformSetup", Part("Cover opened", fryer.transform, Vector3.zero, Vector3.zero).transform);
+		Set(visuals, "coverClosedTransformSetup", Part("Cover closed", fryer.transform, Vector3.zero, Vector3.zero).transform);
+		Set(visuals, "basketTopPosition", Part("Top", fryer.transform, Vector3.zero, Vector3.zero).transform);
+		Set(visuals, "basketBottomPosition", Part("Bottom", fryer.transform, new Vector3(0f, -0.3f, 0f), Vector3.zero).transform);
+		Set(visuals, "movementAnimationSeconds", 0.5f);
+		Set(checker, "coverOpenedTransformSetup", visuals.GetType().GetField("coverOpenedTransformSetup", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(visuals));
+		Set(checker, "coverClosedTransformSetup", visuals.GetType().GetField("coverClosedTransformSetup", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(visuals));
+		BakingDeepFryerBasket component = basket.AddComponent<BakingDeepFryerBasket>();
+		Set(component, "visualsController", visuals);
+		Set(component, "ownerFrierHeater", heater);
+		Set(component, "activationSwitch", sw);
+		Set(component, "doughSlotCollection", records);
+		BakingDeepFryerEventsController events = fryer.AddComponent<BakingDeepFryerEventsController>();
+		Set(events, "allSwitches", new List<Switch> { sw });
+		Set(events, "allBaskets", new List<BakingDeepFryerBasket> { component });
+		Set(events, "allFrierButtons", new List<FrierButton> { fryer.GetComponentInChildren<FrierButton>(true) });
+		fryer.SetActive(true);
+		return component;
+	}
+
+	/// <summary>
+	/// The figurines drawer of the decoration side, with two slots, filled with the given shipped
+	/// bundle as the kitchen's save leaves it.
+	/// </summary>
+	public static FigurinesDrawer FigurinesDrawer(int bundleID, Vector3 position)
+	{
+		Inactive("Figurines drawer", out GameObject drawer).AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.05f, 0.3f);
+		drawer.layer = LayerMask.NameToLayer("Clickable");
+		drawer.transform.position = position;
+		drawer.AddComponent<Rigidbody>().isKinematic = true;
+		drawer.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.DecorationSpawner;
+		var slots = new List<Transform>();
+		foreach (float x in new[] { -0.1f, 0.1f })
+		{
+			var slot = new GameObject("Slot");
+			slot.transform.SetParent(drawer.transform);
+			slot.transform.localPosition = new Vector3(x, 0.08f, 0f);
+			slots.Add(slot.transform);
+		}
+		var block = new GameObject("Block");
+		block.transform.SetParent(drawer.transform);
+		FigurinesDrawer component = drawer.AddComponent<FigurinesDrawer>();
+		Set(component, "figurinesDrawerSpawnData", new FigurinesDrawerSpawnData { FigurinesDrawerColumns = new List<FigurinesDrawerRow> { new FigurinesDrawerRow { FigurinesSlots = slots } } });
+		Set(component, "_playerBlockCollider", block);
+		Set(component, "_doors", new List<Door>());
+		drawer.SetActive(true);
+		component.SetBundletID(bundleID);
+		return component;
 	}
 
 	private static T UI<T>(string name, GameObject parent) where T : Component
@@ -388,15 +633,21 @@ internal static class BakingKitchen
 		fps.GetComponent<FpsCamera>().PostProcessSettings.profile = ScriptableObject.CreateInstance<UnityEngine.PostProcessing.PostProcessingProfile>();
 		fps.GetComponent<FpsCamera>().uiCamera = new GameObject("UICamera").AddComponent<Camera>();
 		fps.GetComponent<FpsCamera>().overlayEffectsCamera = new GameObject("OverlayCamera").AddComponent<Camera>();
+		fps.GetComponent<FpsCamera>().overlayEffectsCamera.gameObject.AddComponent<UnityStandardAssets.CinematicEffects.DepthOfField>();
 		fps.SetActive(true);
 		new GameObject("Achievements").AddComponent<AchievementsManager>();
 		new GameObject("Hintorial").AddComponent<Hintorial>();
 		new GameObject("RepairCompanies").AddComponent<RepairCompanyList>();
 		new GameObject("Repair").AddComponent<RepairMode>();
 		new GameObject("Products").AddComponent<BakingProductsManager>();
+		new GameObject("Statistics").AddComponent<BakingStatisticCounter>();
 		new GameObject("Recipes").AddComponent<RecipesManager>();
 		new GameObject("Events").AddComponent<EventsManager>();
-		new GameObject("Tutorial").AddComponent<BakingSceneTutorialFlow>();
+		// The tutorial's scene flow walks through no steps here.
+		Inactive("Tutorial", out GameObject flow).AddComponent<BakingSceneTutorialFlow>();
+		Set(flow.GetComponent<BakingSceneTutorialFlow>(), "flowSteps", new List<BaseBakingSceneTutorialFlowStep>());
+		Set(flow.GetComponent<BakingSceneTutorialFlow>(), "flowGameObject", new GameObject("Flow"));
+		flow.SetActive(true);
 		new GameObject("Actions").AddComponent<ActionsManager>();
 		new GameObject("Outlines").AddComponent<CustomOutlineManager>();
 		new GameObject("PhotoMode").AddComponent<PhotoModeEffects>();
@@ -425,8 +676,14 @@ internal static class BakingKitchen
 		Set(ovenHover, "temperatureLabel", UI<TMPro.TextMeshProUGUI>("Temperature", ovenHover.gameObject));
 		Set(ovenHover, "timeLabel", UI<TMPro.TextMeshProUGUI>("Time", ovenHover.gameObject));
 		Set(gui.hoverWindow, "bakingOvenHover", ovenHover);
+		foreach (string panel in new[] { "bakingCakeHover", "bakingProductHover", "cakeCoveringDispenserWindow", "cakeCoveringToolWindow", "looseProductsDispenserHover", "figurineHover", "bakingContainerHover", "tasteWindow", "doughDispenserWindow", "bakingDoughHover" })
+		{
+			Set(gui.hoverWindow, panel, Panel(typeof(GUIHoverWindow).GetField(panel, BindingFlags.Instance | BindingFlags.NonPublic).FieldType, panel, hover.transform));
+		}
+		Set(gui.hoverWindow, "toolWindow", Panel(typeof(Baking.GUI.Hovers.ToolHover), "Tool", hover.transform));
 		hover.SetActive(true);
 		new GameObject("Physics").AddComponent<PhysicManager>();
+		TutorialViews(gui);
 		gui.pouring = (GUIPouringMonitor)CareerScene.Widget(typeof(GUIPouringMonitor), "Pouring", gui.transform);
 
 		Inactive("Skills", out GameObject skills).AddComponent<BakingSkillSystem>();
@@ -443,13 +700,129 @@ internal static class BakingKitchen
 		var eyes = new GameObject("Eyes");
 		eyes.transform.SetParent(player.transform);
 		hand.transform.SetParent(player.transform);
+		// The player stands on the floor and looks from his eyes, with his hand before him.
+		eyes.transform.localPosition = new Vector3(0f, 1.6f, 0f);
+		hand.transform.localPosition = new Vector3(0f, 1.3f, 0.4f);
+		camera.transform.SetParent(eyes.transform, false);
 		Player stand = player.AddComponent<Player>();
 		stand.spawnPoints = new List<SpawnPoint> { hand.AddComponent<PlayerHandSpawnPoint>() };
 		stand.m_MouseLook = new MouseLook();
+		stand.normalStandHeight = eyes.transform.localPosition.y;
 		Set(stand, "cameraPoint", eyes.transform);
 		stand.playerDefaultPosition = new GameObject("Door").transform;
 		stand.rightHand = hand.transform;
 		player.SetActive(true);
+	}
+
+	/// <summary>
+	/// The baking tutorial's views: the hint (offered, then shown with its description; its
+	/// animations end in the states they play), the intro (a screen, a slide show of two slides,
+	/// a screen) and the tutorials window; and the trackers that offer the shipped hints.
+	/// </summary>
+	private static void TutorialViews(CS.GUI.GUIKitchen gui)
+	{
+		var tutorials = (UIBakingTutorials)Panel(typeof(UIBakingTutorials), "Tutorials", gui.transform);
+		Set(new GameObject("BakingUI").AddComponent<BakingUI>(), "bakingTutorials", tutorials);
+		UIBakingTutorialNormalView hint = tutorials.TutorialView;
+		Set(hint, "viewAnimator", hint.gameObject.AddComponent<Animator>());
+		foreach (string animation in new[] { "showTutorialAvailableAnimation", "showTutorialFromAvailableAnimation", "hideTutorialAvailableAnimation", "showTutorialImmediateAnimation", "hideTutorialAnimation" })
+		{
+			object pair = Activator.CreateInstance(typeof(UIBakingTutorialNormalView).GetField(animation, BindingFlags.Instance | BindingFlags.NonPublic).FieldType, true);
+			Set(pair, "key", animation);
+			Set(pair, "value", animation);
+			Set(hint, animation, pair);
+		}
+		Set(hint, "tutorialAvailableMessageUpKey", "DLC_CC_tutorial_available");
+		Set(hint, "tutorialAvailableMessageUpFormat", "{0}");
+		Set(hint, "tutorialAvailableMessageBottomFormat", "{0}");
+		hint.gameObject.SetActive(false);
+		var intro = PizzaWorld.Get<UIBakingTutorialInitialView>(tutorials, "tutorialInitialView");
+		Set(intro, "hintLabelsToUpdateWithSprites", new List<AutoLocalizedTextMeshProUGUI>());
+		var slides = PizzaWorld.Get<GUISlideShow>(intro, "introductionSlideShow");
+		Set(slides, "slides", new List<GameObject> { UI<RectTransform>("Slide", slides.gameObject).gameObject, UI<RectTransform>("Slide", slides.gameObject).gameObject });
+		Set(slides, "pageCounter", null);
+		foreach (GameObject part in new[] { slides.gameObject, PizzaWorld.Get<GameObject>(intro, "beforeSlideShowScreen"), PizzaWorld.Get<GameObject>(intro, "afterSlideShowScreen") })
+		{
+			part.SetActive(false);
+		}
+		gui.bakingTutorialsWindow = (GUIBakingTutorialsWindow)Panel(typeof(GUIBakingTutorialsWindow), "Tutorials window", gui.transform);
+		gui.bakingTutorialsWindow.gameObject.SetActive(false);
+
+		Inactive("Tutorial trackers", out GameObject trackers);
+		void Hint(Type tracker, string tutorial, params string[] triggers)
+		{
+			Component component = trackers.GetComponent(tracker) ?? trackers.AddComponent(tracker);
+			foreach (string trigger in triggers)
+			{
+				var data = new BakingTutorialTriggerData();
+				Set(data, "tutorialConfigurationData", Game.Configurations.Baking.Tutorial.FindTutorialData(tutorial));
+				Set(component, trigger, data);
+			}
+		}
+		Hint(typeof(KneadingMachineBakingTutorialTracker), "kneading", "firstTimeTurnOnKneadingMachineWithoutAttachmentTrigger", "kneadingMachineToolBrokenTrigger");
+		Hint(typeof(BakingFormsTutorialTracker), "forms", "formingDoughOrBatterTrigger", "bakingFormsAndTimesTrigger");
+		Hint(typeof(BakingOthersTutorialTracker), "oven", "ovenUsageTrigger");
+		Hint(typeof(BakingFryingToolsTutorialTracker), "deep_fryer", "deepFryerUsageTrigger");
+		Hint(typeof(DispensersBakingTutorialTracker), "dispensers", "setupLooseProductsDispenserTrigger", "setupToppingDustingDispenserTrigger", "setupCoveringDispenserTrigger", "cakeCoveringDispenserCustomizableTrigger", "setupFigurineDispenserTrigger", "setupProductSpawnerTrigger");
+		Hint(typeof(BakingDecorationTutorialTracker), "decorating", "cakeStackedTrigger", "firstTimeHoldSpatulaWithCoveringTrigger", "enteredToppingContextTrigger", "enteredTracingContextTrigger", "enteredDecorationItemContextTrigger", "lastDecorationStepPerformedWithItemPlacedTrigger", "cakeComplexityIncreasedTutorialTrigger");
+		Hint(typeof(BakingSpecialOrdersTutorialTracker), "special_orders", "firstSpecialOrderAppearedTrigger", "firstTimeOpenedSpecialOrdersTrigger", "firstTimeOpeneSpecialOrdersDetailsTrigger", "checkoutFirstSpecialOrderTrigger");
+		trackers.SetActive(true);
+	}
+
+	/// <summary>
+	/// A GUI panel as its prefab gives it (see CareerScene.Widget), with the parts of its plain
+	/// serialized fields too: their templates and parts are children, their assets blank.
+	/// </summary>
+	private static Component Panel(Type type, string name, Transform parent, int depth = 3)
+	{
+		Component panel = CareerScene.Widget(type, name, parent);
+		foreach (MonoBehaviour part in panel.GetComponentsInChildren<MonoBehaviour>(true))
+		{
+			Parts(part, part.transform, depth - 1);
+		}
+		return panel;
+	}
+
+	private static object Parts(object owner, Transform parent, int depth)
+	{
+		for (Type t = owner.GetType(); t != null && t.Assembly == typeof(BakingService).Assembly; t = t.BaseType)
+		{
+			foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				Type type = field.FieldType;
+				object value = field.GetValue(owner);
+				if (!field.IsPublic && !field.IsDefined(typeof(SerializeField)))
+				{
+					continue;
+				}
+				if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract && value == null)
+				{
+					field.SetValue(owner, ScriptableObject.CreateInstance(type));
+				}
+				else if (type == typeof(TMPro.TMP_Text) && value == null)
+				{
+					field.SetValue(owner, Panel(typeof(TMPro.TextMeshProUGUI), field.Name, parent, depth));
+				}
+				else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && value == null && !(owner is Component) && depth > 0)
+				{
+					field.SetValue(owner, Panel(type, field.Name, parent, depth));
+				}
+				else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && typeof(Component).IsAssignableFrom(type.GetGenericArguments()[0]) && (value == null || ((System.Collections.IList)value).Count == 0) && depth > 0)
+				{
+					var parts = (System.Collections.IList)Activator.CreateInstance(type);
+					for (int i = 0; i < 3; i++)
+					{
+						parts.Add(Panel(type.GetGenericArguments()[0], field.Name, parent, depth));
+					}
+					field.SetValue(owner, parts);
+				}
+				else if (type.IsDefined(typeof(SerializableAttribute)) && type.Assembly == typeof(BakingService).Assembly && !type.IsEnum && depth > 0)
+				{
+					field.SetValue(owner, Parts(value ?? Activator.CreateInstance(type), parent, depth));
+				}
+			}
+		}
+		return owner;
 	}
 
 	private static GameObject Inactive(string name, out GameObject gameObject)

@@ -48,7 +48,15 @@ internal static class SushiKitchen
 		Set(musicManager, "menuMusic", music.AddComponent<AudioSource>());
 		music.SetActive(true);
 		UnityEngine.Object.DontDestroyOnLoad(music);
-		SceneManager.RegisterSceneBuilder(KitchenId, scene => BuildKitchen());
+		SceneManager.RegisterSceneBuilder(KitchenId, scene =>
+		{
+			BuildKitchen();
+			if (tutorial)
+			{
+				// What the tutorial's triggers watch: the stations, the door and the phone with its tutorial app.
+				SushiJob4Tests.TutorialStations();
+			}
+		});
 
 		GameManager.Me.StartSushi(KitchenId, tutorial, false);
 		Assert.True(EngineLoop.StepUntil(() => GameManager.DuringGame && GUIKitchen.Me != null && GUIKitchen.Me.sushi.NotificationPopup.IsActive, 600));
@@ -101,7 +109,17 @@ internal static class SushiKitchen
 		new GameObject("PhotoModeEffects").AddComponent<PhotoModeEffects>();
 		new GameObject("AchievementsManager").AddComponent<AchievementsManager>();
 		new GameObject("EventsManager").AddComponent<EventsManager>();
-		new GameObject("SkillSystem").AddComponent<SushiSkillSystem>();
+		// The kitchen's hints, outlines and repair mode (with the shipped companies), which the player's actions ask about.
+		new GameObject("Hintorial").AddComponent<Hintorial>();
+		new GameObject("Outlines").AddComponent<CustomOutlineManager>();
+		GameObject repair = Inactive("Repair");
+		repair.AddComponent<RepairCompanyList>().AvibleCompany.AddRange(Resources.LoadAll<RepairCompany>("RepairCompanies").OrderBy(c => c.ID));
+		repair.AddComponent<RepairMode>().repairableMask = LayerMask.GetMask("Clickable");
+		repair.SetActive(true);
+		// The skill system with the player's running perk, which the player asks about each frame.
+		GameObject skills = Inactive("SkillSystem");
+		Set(skills.AddComponent<SushiSkillSystem>(), "perks", new List<BasicPerk> { skills.AddComponent<QuickSteps>() });
+		skills.SetActive(true);
 		GameObject mat = Inactive("RollingMat");
 		var rollingMat = mat.AddComponent<RollingMat>();
 		rollingMat.enabled = false;
@@ -115,17 +133,30 @@ internal static class SushiKitchen
 		player.AddComponent<CharacterController>();
 		player.tag = "Player";
 		var hand = Part<PlayerHandSpawnPoint>(player.transform);
+		// The hand holds things in front of the player, clear of the player's body.
+		hand.transform.localPosition = new Vector3(0.2f, 1.2f, 0.6f);
 		var playerStand = player.AddComponent<Player>();
 		playerStand.enabled = false;
+		// The player comes to life once the kitchen is loaded.
+		setter.activeAfterLoad.Add(playerStand);
 		Set(playerStand, "spawnPoints", new List<SpawnPoint> { hand });
 		playerStand.m_MouseLook = new MouseLook();
 		playerStand.playerDefaultPosition = new GameObject("Player Start").transform;
-		Set(playerStand, "cameraPoint", new GameObject("Eyes").transform);
+		// The camera looks from the player's eyes, so that the player's look turns it.
+		var eyes = new GameObject("Eyes").transform;
+		eyes.SetParent(player.transform);
+		eyes.localPosition = new Vector3(0f, 1.6f, 0f);
+		setter.mainCam.transform.SetParent(eyes, false);
+		Set(playerStand, "cameraPoint", eyes);
+		playerStand.normalStandHeight = eyes.localPosition.y;
 		player.SetActive(true);
+		float shelf = -2.4f;
 		foreach (int id in new[] { 3000, 3010, 6002 })
 		{
-			// The shelves hold the rice, the fish and the nori that the kitchen sells.
-			new GameObject("product_" + id).AddComponent<Product>().group = Game.Configurations.Common.Products.GetProductByID(id);
+			// The shelf behind the player holds the rice, the fish and the nori that the kitchen sells.
+			GameObject product = UnityEngine.Object.Instantiate(Game.AssetBundles.LoadAsset<GameObject>(AssetBundleType.PRODUCTS, id.ToString()));
+			product.transform.position = new Vector3(shelf += 1.2f, 0.5f, -3f);
+			product.GetComponent<Product>().group = Game.Configurations.Common.Products.GetProductByID(id);
 		}
 
 		GameObject gui = Inactive("GUIKitchen");
@@ -156,7 +187,17 @@ internal static class SushiKitchen
 		Set(notifications, "myCanvas", notifications.gameObject.AddComponent<Canvas>());
 		Set(sushiGui, "notificationsController", notifications);
 		Set(sushiGui, "daySummary", DaySummary(gui.transform));
+		// The throw's bar, photo mode, control hints, the repair panel and the hover window with the Sushi panels.
+		kitchenGui.throwProgressBar = (GUIRangeProgressBar)CareerScene.Widget(typeof(GUIRangeProgressBar), "ThrowProgress", gui.transform);
+		kitchenGui.photoMode = (GUIPhotoModeBase)CareerScene.Widget(typeof(GUIPhotoModeBase), "PhotoMode", gui.transform);
+		kitchenGui.tutorial = (GUITutorial)CareerScene.Widget(typeof(GUITutorial), "Tutorial", gui.transform);
+		kitchenGui.repairMode = (GUIRepairMode)CareerScene.Widget(typeof(GUIRepairMode), "RepairMode", gui.transform);
+		gui.AddComponent<RectTransform>();
 		gui.SetActive(true);
+		kitchenGui.hoverWindow = CareerScene.HoverWindow(("sushiProductHover", typeof(Sushi.GUI.Hovers.GUISushiProductHover)), ("sushiLimitedProductHover", typeof(Sushi.GUI.Hovers.GUISushiHoverLimitedProduct)),
+			("sushiContainerHover", typeof(Sushi.GUI.Hovers.GUISushiContainerHover)), ("toolWindow", typeof(GUIHoverTool)));
+		// The container panel's row is the template that its rows are cloned from.
+		SpecialModeScene.Get<Component>(SpecialModeScene.Get<object>(kitchenGui.hoverWindow, "sushiContainerHover"), "productPrefab").gameObject.SetActive(false);
 
 		GameObject checkout = Inactive("SushiCheckoutStand");
 		var stand = checkout.AddComponent<SushiCheckoutStand>();
@@ -203,7 +244,9 @@ internal static class SushiKitchen
 		Set(controller, "contentParent", Part<RectTransform>(phone.transform));
 		Set(controller, "phoneAnimator", phone.AddComponent<Animator>());
 		Set(controller, "arrowFillMask", Part<UnityEngine.UI.Image>(phone.transform));
-		var cursor = Part<WorldSpaceVirtualCursor>(phone.transform);
+		var cursorObject = new GameObject("VirtualCursor", typeof(RectTransform));
+		cursorObject.transform.SetParent(phone.transform);
+		var cursor = cursorObject.AddComponent<WorldSpaceVirtualCursor>();
 		Set(cursor, "cursorImageTransform", Part<RectTransform>(cursor.transform));
 		Set(controller, "virtualCursor", cursor);
 
@@ -238,7 +281,39 @@ internal static class SushiKitchen
 		Set(cart, "clearButton", Button(cart.transform, "Clear"));
 		Set(app, "defaultAppView", shop);
 		Set(app, "allAppViews", new List<Baking.GUI.PhoneUI.MobileAppView> { shop, cart });
-		Set(controller, "apps", new List<Baking.GUI.PhoneUI.MobileApp> { app });
+		// The tutorial app, which plays a tutorial's video with its subtitles.
+		var tutorials = Part<Sushi.GUI.Phone.Tutorial.TutorialApp>(phone.transform);
+		tutorials.gameObject.AddComponent<CanvasGroup>();
+		Set(tutorials, "appData", ScriptableObject.CreateInstance<Baking.GUI.PhoneUI.MobileAppData>());
+		var tutorialViewObject = new GameObject("TutorialView", typeof(RectTransform));
+		tutorialViewObject.transform.SetParent(tutorials.transform);
+		var tutorialView = tutorialViewObject.AddComponent<Sushi.GUI.Phone.Tutorial.TutorialAppView>();
+		Set(tutorialView, "staticContent", Part<RectTransform>(tutorialViewObject.transform));
+		Set(tutorialView, "movableContent", Part<RectTransform>(tutorialViewObject.transform));
+		Set(tutorialView, "videoPlayer", tutorialView.gameObject.AddComponent<UnityEngine.Video.VideoPlayer>());
+		var tutorialList = (Sushi.GUI.Phone.Tutorial.GUIListView)CareerScene.Widget(typeof(Sushi.GUI.Phone.Tutorial.GUIListView), "List", tutorialView.transform);
+		var categories = new Sushi.GUI.Phone.Tutorial.CategoriesListPanel();
+		Set(categories, "parentBehaviour", tutorialList);
+		Set(categories, "objectPrefab", CareerScene.Widget(typeof(Sushi.GUI.Phone.Tutorial.GUICategoryButton), "Category", templates));
+		Set(categories, "contentParent", Part<RectTransform>(tutorialList.transform));
+		Set(tutorialList, "categoriesListPanel", categories);
+		var grids = new Sushi.GUI.Phone.Tutorial.TutorialGridsController();
+		Set(grids, "contentParent", Part<RectTransform>(tutorialList.transform));
+		Set(grids, "gridTemplate", CareerScene.Widget(typeof(Sushi.GUI.Phone.Tutorial.GUITutorialsGrid), "Grid", templates));
+		Set(grids, "blockTemplate", CareerScene.Widget(typeof(Sushi.GUI.Phone.Tutorial.GUITutorialBlock), "Block", templates));
+		Set(tutorialList, "gridsController", grids);
+		Set(tutorialView, "listView", tutorialList);
+		var fullView = (Sushi.GUI.Phone.Tutorial.GUIFullView)CareerScene.Widget(typeof(Sushi.GUI.Phone.Tutorial.GUIFullView), "Video", tutorialView.transform);
+		var subtitles = fullView.GetComponentInChildren<Shelter.GUI.GUISubtitles>(true);
+		subtitles.gameObject.SetActive(false);
+		var subtitlesVisibility = subtitles.gameObject.AddComponent<CS.GUI.CanvasGroupVisibilityControllerMono>();
+		Set(subtitlesVisibility, "canvasGroup", subtitles.gameObject.AddComponent<CanvasGroup>());
+		Set(subtitles, "subtitleVisibilityController", subtitlesVisibility);
+		subtitles.gameObject.SetActive(true);
+		Set(tutorialView, "fullView", fullView);
+		Set(tutorials, "defaultAppView", tutorialView);
+		Set(tutorials, "allAppViews", new List<Baking.GUI.PhoneUI.MobileAppView> { tutorialView });
+		Set(controller, "apps", new List<Baking.GUI.PhoneUI.MobileApp> { app, tutorials });
 		phone.SetActive(true);
 		return controller;
 	}
@@ -298,6 +373,7 @@ internal static class SushiKitchen
 	public static CS.InteractableDoor.InteractableDoorController Door()
 	{
 		GameObject door = Inactive("Door");
+		door.layer = LayerMask.NameToLayer("Clickable");
 		door.AddComponent<BoxCollider>();
 		var doorstep = new GameObject("Doorstep");
 		doorstep.transform.SetParent(door.transform);
@@ -363,9 +439,17 @@ internal static class SushiKitchen
 	private static SushiCheckoutSlot Slot(Transform stand, int id)
 	{
 		var slot = Part<SushiCheckoutSlot>(stand);
+		// The counter's places stand a metre apart.
+		slot.transform.localPosition = new Vector3(id, 0f, 0f);
 		Set(slot, "uniqueId", id);
 		Set(slot, "navMeshAgentTarget", slot.transform);
-		Set(slot, "slotSpawnPoints", new List<SushiCheckoutSpawnPoint>());
+		// The counter's place for the customer's plate, numbered as the game's checkouts are.
+		var place = Part<SushiCheckoutSpawnPoint>(slot.transform);
+		place.id = id < 3 ? SushiConsts.REGULAR_CHECKOUTS_IDS[id - 1] : SushiConsts.SPECIAL_CHECKOUTS_IDS[id - 3];
+		var plate = Part<SpawnPoint>(place.transform);
+		plate.movableDestinations.Add(MovableDestination.SushiMainPlate);
+		place.spawnPoints = new List<SpawnPoint> { plate };
+		Set(slot, "slotSpawnPoints", new List<SushiCheckoutSpawnPoint> { place });
 		return slot;
 	}
 
@@ -438,6 +522,28 @@ public class SushiJobKitchenTests : IDisposable
 		Assert.Null(Game.Configurations.Sushi.Recipes.SushiRecipes);
 		Assert.Empty(Game.Configurations.Common.Products.GetProductGroupsByContentID("sushi"));
 		Assert.False(Game.AssetBundles.IsAssetBundleLoaded("sushi_prefabs"));
+	}
+
+	[Fact]
+	public void TheShippedFishOnTheShelfAFilletAPlateAndTheKnifeAreHoveredAndTakenInHandThroughTheRay()
+	{
+		using var errors = new LoggedErrors();
+		SushiKitchen.Start();
+		Product fish = ProductsManager.Me.ProductsInScene.First(p => p.ID == 3010);
+		ProductPart fillet = Career2CheckoutTests.Part(3010, new Vector3(1f, 0f, 2f));
+		Container plate = Game.KitchenServices.ObjectsFactory.CreateContainer(100, new Vector3(-1f, 0f, 2f), Vector3.one, Quaternion.identity);
+		Tool knife = Game.KitchenServices.ObjectsFactory.CreateTool(201, new Vector3(0f, 0f, 2f), Quaternion.identity, Vector3.one);
+
+		PlayerInput.AimAt(fish);
+		Assert.Same(fish, Game.KitchenServices.KitchenInput.CurrentHovered);
+		PlayerInput.Click();
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable is ProductPart part && part.ID == 3010 && !part.IsMoving, 300));
+		CareerHoverTests.Throw();
+		foreach (Component thing in new Component[] { fillet, plate, knife })
+		{
+			CareerHoverTests.HoverTakeAndThrow(thing);
+		}
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
