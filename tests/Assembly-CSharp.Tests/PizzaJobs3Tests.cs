@@ -34,6 +34,15 @@ public class PizzaJobs3Tests : System.IDisposable
 	private static void PouringKitchen(Transform kitchen)
 	{
 		PizzaDayEndTests.DayEndKitchen(kitchen);
+		HandsKitchen(kitchen);
+	}
+
+	/// <summary>
+	/// What the player's hands reach in the kitchen: the quality settings, gravity state, outlines,
+	/// hints, repair mode, the panel of control hints and the pouring monitor.
+	/// </summary>
+	internal static void HandsKitchen(Transform kitchen)
+	{
 		PizzaWorld.Part<QualityManager>(kitchen, "Quality");
 		PizzaWorld.Part<PhysicManager>(kitchen, "Physics");
 		PizzaWorld.Part<CustomOutlineManager>(kitchen, "Outlines");
@@ -62,7 +71,7 @@ public class PizzaJobs3Tests : System.IDisposable
 	/// The dough machine of the kitchen scene: its mixer bowl (a contents trigger and a water surface),
 	/// its three switches, the lamps, the timer and the conveyor belt that carries the portions away.
 	/// </summary>
-	private static PizzaDoughMachine DoughMachine(out PizzaDoughMachineMixerContainer bowl, out Switch block, out Switch mix)
+	internal static PizzaDoughMachine DoughMachine(out PizzaDoughMachineMixerContainer bowl, out Switch block, out Switch mix)
 	{
 		var machineObject = new GameObject("DoughMachine");
 		machineObject.SetActive(false);
@@ -142,16 +151,12 @@ public class PizzaJobs3Tests : System.IDisposable
 		product.transform.position = new Vector3(5f, 0f, 5f);
 	}
 
-	[Fact]
-	public void SaltWaterAndFlourPutInTheMixerByHandAreMixedIntoAGradedNapoliDoughOnTheBelt()
+	/// <summary>
+	/// Salt, water and flour of the pantry put in the mixer's bowl by hand, in a Napoli dough's
+	/// ratios.
+	/// </summary>
+	internal static void FillBowl(PizzaDoughMachineMixerContainer bowl)
 	{
-		using var errors = new LoggedErrors();
-		PizzaWorld.Start(false, PouringKitchen);
-		PizzaDoughMachine machine = DoughMachine(out PizzaDoughMachineMixerContainer bowl, out Switch block, out Switch mix);
-		var made = new List<PizzaDough>();
-		machine.DoughMade += made.Add;
-		EngineLoop.Step(5);
-
 		// Six spoons of salt, shaken from the shaker.
 		var salt = (InfiniteSpiceProduct)Take(PizzaWorld.Salt, bowl);
 		salt.transform.rotation = Quaternion.Euler(180f, 0f, 0f);
@@ -169,6 +174,19 @@ public class PizzaJobs3Tests : System.IDisposable
 		InfiniteProduct flour = Take(PizzaWorld.Flour, bowl, 0.3f);
 		((InfiniteFluidProduct)flour).OpenCloseBottle();
 		Pour(flour, () => bowl.PartsTotalMass >= 1.5f * bowl.FluidsQuantity);
+	}
+
+	[Fact]
+	public void SaltWaterAndFlourPutInTheMixerByHandAreMixedIntoAGradedNapoliDoughOnTheBelt()
+	{
+		using var errors = new LoggedErrors();
+		PizzaWorld.Start(false, PouringKitchen);
+		PizzaDoughMachine machine = DoughMachine(out PizzaDoughMachineMixerContainer bowl, out Switch block, out Switch mix);
+		var made = new List<PizzaDough>();
+		machine.DoughMade += made.Add;
+		EngineLoop.Step(5);
+
+		FillBowl(bowl);
 		float mass = bowl.PartsTotalMass + bowl.FluidsMass;
 
 		// The cage closes on the bowl, then the mixer runs.
