@@ -120,10 +120,10 @@ namespace Pizza
             if (doughIsCreated)
             {
                 var recipe = Game.Configurations.Pizza.Recipes.GetRecipe(doughTypeID, type);
-                // The null check is on RecipeName, but the value stored is RecipeNameLocID.
+                // The recipe's id stands where a homemade grade's name does (PizzaDoughRecipe.HomemadeIcon).
                 if (recipe.RecipeName != null)
                 {
-                    pizzaType = recipe.RecipeNameLocID;
+                    pizzaType = recipe.ID.ToString();
                 }
                 else
                 {

@@ -125,7 +125,7 @@ public class PizzaModeTests : System.IDisposable
 		Assert.Equal(2, bases.Count);
 		Assert.Equal(new[] { PizzaSize.Small, PizzaSize.Medium }, bases.Select(pizza => pizza.PizzaSize).OrderBy(size => size));
 		Assert.All(doughs, dough => Assert.True(dough == null));
-		Assert.All(bases, pizza => Assert.Equal("doughPizzaRecipe_1001", pizza.PizzaDoughStats.DoughType));
+		Assert.All(bases, pizza => Assert.Equal("1001", pizza.PizzaDoughStats.DoughType));
 		Assert.All(bases, pizza => Assert.True(pizza.PizzaHeatTakerComponent.IsRaw));
 	}
 
