@@ -15,12 +15,7 @@ namespace Baking
 
             /// There are product-type specific methods, use them
             if ( stats.type == ProductType.Liquid )
-            {
-                // The mixture the liquid becomes in the container knows it by its taste, as a
-                // poured liquid is known (quantity times 100).
-                stats.AddTakenTaste( stats.productID, stats.quantity * 100 );
                 container.AddFluidToContainer( stats, stats.quantity, stats.temperature );
-            }
             else if ( stats.type == ProductType.Spice )
                 container.AddVirtualProductToContainer( stats, stats.quantity );
             else // Incase the product is more than a generic solid - spawn it
