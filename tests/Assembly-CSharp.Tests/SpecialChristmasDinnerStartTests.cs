@@ -50,14 +50,53 @@ public class SpecialChristmasDinnerStartTests
 
 		// The guests' manager and the seats wake after the other modules (their execution order).
 		SpecialModeScene.Add<ChristmasDinnerGuestsManager>("Guests");
+		// Each seat stands at the table, its plate's place on the table in front of the guest.
 		for (int i = 0; i < 2; i++)
 		{
 			var seat = new GameObject("Seat " + i);
 			seat.SetActive(false);
-			SpecialModeScene.Add<TableSpawnPoint>("Plate place " + i).transform.SetParent(seat.transform);
+			seat.transform.position = new Vector3(i * 2f - 1f, 0.3f, 3f);
+			var place = SpecialModeScene.Add<SpawnPoint>("Plate place " + i);
+			place.gameObject.layer = 9;
+			place.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.1f, 0.6f);
+			place.transform.SetParent(seat.transform);
+			place.transform.localPosition = new Vector3(0f, -0.6f, -1f);
 			CareerScene.Set(seat.AddComponent<ChristmasDinnerGuestSeat>(), "id", i);
 			seat.SetActive(true);
 		}
+	}
+
+	[Fact]
+	public void TheGuestIsClickedToTakeTheOrderAndIsServedAPlateByClicks()
+	{
+		using var errors = new LoggedErrors();
+		SpecialModeScene.Start(DinnerRoom);
+		GameManager.Me.StartChristmasDinner(ChristmasDinnerConfigurationData.Instance.KitchenID, new ChristmasDinnerData(10f, 1, false, false));
+		Assert.True(EngineLoop.StepUntil(() => GameManager.DuringGame, 2000));
+		EngineLoop.Step(3);
+		ChristmasDinnerGuest guest = ChristmasDinnerManager.Me.ChristmasDinnerModules.Get<ChristmasDinnerGuestsManager>().ChristmasDinnerGuests.Single();
+		var ordering = ChristmasDinnerManager.Me.ChristmasDinnerModules.Get<ChristmasDinnerOrderingWindowManager>();
+
+		PlayerInput.ClickOn(guest);
+		Assert.True(ordering.ChristmasDinnerOrderingWindowUI.IsActive);
+		EngineLoop.Step();
+		ChristmasDinnerOrderUI dish = ordering.ChristmasDinnerOrderUIs.First();
+		dish.SetChristmasDinnerOrderActive();
+		SpecialModeScene.Get<Button>(ordering.ChristmasDinnerOrderingWindowUI, "orderButton").onClick.Invoke();
+		Assert.Equal(dish.Recipe.ID, guest.Recipe.ID);
+		EngineLoop.Step(10);
+
+		// A plate is taken from the floor and put at the guest's place, and the guest eats.
+		Container plate = Career2CheckoutTests.Utensil(100, new Vector3(0f, 0f, 1.5f));
+		EngineLoop.Step(2);
+		PlayerInput.ClickOn(plate);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveContainer == plate && !plate.IsMoving, 300));
+		PlayerInput.ClickOn(guest.Seat.DinnerSpawnPoint);
+		var summary = SpecialModeScene.Get<ChristmasDinnerSummaryUI>(ChristmasDinnerManager.Me.ChristmasDinnerModules.Get<ChristmasDinnerUI>(), "summary");
+		Assert.True(EngineLoop.StepUntil(() => summary.IsActive, 600));
+		Assert.True(guest.FinishedConsuming);
+		summary.CloseWindow();
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]

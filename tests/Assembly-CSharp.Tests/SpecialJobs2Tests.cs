@@ -150,35 +150,51 @@ public class SpecialJobs2Tests
 		popup.gameObject.SetActive(false);
 		GUIKitchen.Me.cookingNinjaUI = CareerScene.Make<CookingNinjaUI>("Cooking ninja UI",
 			("currentScoreText", SpecialModeScene.Add<TMPro.TextMeshProUGUI>("Score")), ("bestScoreText", SpecialModeScene.Add<TMPro.TextMeshProUGUI>("Best")), ("popup", popup));
-		var machine = new GameObject("Arcade machine");
+		var machine = new GameObject("Arcade machine") { layer = 9 };
 		machine.SetActive(false);
-		machine.AddComponent<BoxCollider>();
+		machine.transform.position = new Vector3(0f, 1f, 2f);
+		machine.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
 		machine.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.CookingNinjaMinigameTrigger;
 		var manager = machine.AddComponent<CookingNinjaMinigameManager>();
 		var trigger = machine.AddComponent<CookingNinjaMinigameTrigger>();
 		machine.SetActive(true);
 		EngineLoop.Step();
 
-		trigger.OnLeftClick();
+		// The mouse rests at the top of the screen, above the thrown objects.
+		Input.SetMousePosition(new Vector3(Screen.width / 2f, Screen.height - 1f, 0f));
+		PlayerInput.ClickOn(trigger);
 		return manager;
 	}
 
-	// The next thrown object of the type.
-	private static NinjaSliceable Thrown(NinjaSliceable.SliceableType type)
+	private static NinjaSliceable.SliceableType Type(NinjaSliceable item)
+	{
+		return SpecialModeScene.Get<NinjaSliceable.SliceableType>(item, "type");
+	}
+
+	// The next thrown object of the type with no other object beside it, which the mouse swipes
+	// down across and back up.
+	private static void SwipeAcross(NinjaSliceable.SliceableType type)
 	{
 		NinjaSliceable item = null;
-		Assert.True(EngineLoop.StepUntil(() => (item = Object.FindObjectsOfType<NinjaSliceable>().FirstOrDefault(s => SpecialModeScene.Get<NinjaSliceable.SliceableType>(s, "type") == type)) != null, 1200));
-		return item;
+		float X(NinjaSliceable s) => Camera.main.WorldToScreenPoint(s.transform.position).x;
+		Assert.True(EngineLoop.StepUntil(() => (item = Object.FindObjectsOfType<NinjaSliceable>().FirstOrDefault(s => Type(s) == type
+			&& Object.FindObjectsOfType<NinjaSliceable>().All(o => o == s || Mathf.Abs(X(o) - X(s)) > Screen.height / 6f))) != null, 1200));
+		Vector3 point = Camera.main.WorldToScreenPoint(item.transform.position);
+		foreach (float y in new[] { Screen.height - 1f, point.y - Screen.height / 8f, Screen.height - 1f })
+		{
+			Input.SetMousePosition(new Vector3(point.x, y, 0f));
+			EngineLoop.Step();
+		}
 	}
 
 	[Fact]
-	public void TheSandboxsCookingNinjaMachineStartsTheMinigameOnAClickAndASlicedItemScores()
+	public void TheSandboxsCookingNinjaMachineStartsTheMinigameOnAClickAndAMouseSwipeAcrossAThrownFruitScoresIt()
 	{
 		using var errors = new LoggedErrors();
 		CookingNinjaMinigameManager manager = StartCookingNinja();
 		try
 		{
-			Thrown(NinjaSliceable.SliceableType.Regular).Slice(Vector3.right, 1f, false);
+			SwipeAcross(NinjaSliceable.SliceableType.Regular);
 
 			Assert.Equal(1, manager.CurrentScore);
 			Assert.Equal("1", SpecialModeScene.Get<TMPro.TextMeshProUGUI>(GUIKitchen.Me.cookingNinjaUI, "currentScoreText").text);
@@ -192,13 +208,13 @@ public class SpecialJobs2Tests
 	}
 
 	[Fact]
-	public void ACookingNinjaGameIsOverWhenItsBombIsSlicedAndItsExitLeavesTheMachine()
+	public void ACookingNinjaGameIsOverWhenTheMouseSwipesAcrossItsBombAndItsExitLeavesTheMachine()
 	{
 		using var errors = new LoggedErrors();
 		CookingNinjaMinigameManager manager = StartCookingNinja();
-		Thrown(NinjaSliceable.SliceableType.Regular).Slice(Vector3.right, 1f, false);
+		SwipeAcross(NinjaSliceable.SliceableType.Regular);
 
-		Thrown(NinjaSliceable.SliceableType.Bomb).Slice(Vector3.right, 1f, false);
+		SwipeAcross(NinjaSliceable.SliceableType.Bomb);
 
 		// The game-over popup is up, the thrown objects are cleared and the score is kept as the best.
 		var popup = SpecialModeScene.Get<CS.GUI.Popups.GUIPopup>(GUIKitchen.Me.cookingNinjaUI, "popup");
