@@ -81,6 +81,10 @@ public class Career2DayFlowTests
 		PizzaWorld.Get<Button>(GUIKitchen.Me.BasicCustomMenu, "rejectBuildingMenuButton").onClick.Invoke();
 		Assert.True(EngineLoop.StepUntil(() => !Game.CurrentClassicGameService.DayFlow.DuringNextDayCoroutine, 1200));
 		Assert.Empty(errors.All);
+		// The day end's last message names the new day, counted from one.
+		string dayEnd = PizzaWorld.Get<AutoLocalizedText>(GUIKitchen.Me.dayend, "dayText").text;
+		Assert.DoesNotContain("DAYEND", dayEnd);
+		Assert.Contains((day + 2).ToString(), dayEnd);
 
 		Assert.False(GUIKitchen.Me.daySummary.IsActive);
 		Assert.Equal(day + 1, PlayerStats.Me.DayNum);

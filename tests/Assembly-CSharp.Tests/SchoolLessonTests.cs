@@ -1,5 +1,8 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using CS.CookingSchool;
+using CS.GUI;
 using UnityEngine;
 using Xunit;
 
@@ -58,6 +61,38 @@ public class SchoolLessonTests
 		Assert.Equal("task dish served", lesson.CurrentTask.name);
 		served.SetActive(true);
 		Assert.True(EngineLoop.StepUntil(() => lesson.Finished, 60));
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void TheSchoolMenuShowsEachLessonsCardWithItsTitleAndDescription()
+	{
+		using var errors = new LoggedErrors();
+		SpecialModeScene.Start();
+		SpecialModeScene.Add<UnityEngine.EventSystems.EventSystem>("Event system");
+		// The menu's school window with its card prefab (kept outside the live scene) and the icons of lessons 1 and 2.
+		var prefabs = new GameObject("Prefabs");
+		prefabs.SetActive(false);
+		var card = (GUICookSchoolElement)CareerScene.Widget(typeof(GUICookSchoolElement), "Card", prefabs.transform);
+		var icons = new IdSpriteDictionary();
+		CareerScene.Set(icons, "list", new List<IdSprite> { new IdSprite { Id = 1 }, new IdSprite { Id = 2 } });
+		icons.OnAfterDeserialize();
+		var content = SpecialModeScene.Add<RectTransform>("Lessons");
+		var school = CareerScene.Make<GUICookSchool>("Cook school", ("elementPrefab", card), ("contentParent", content), ("classesIcons", icons));
+
+		school.Show(() => { }, null);
+		EngineLoop.Step(2);
+
+		GUICookSchoolElement[] cards = content.GetComponentsInChildren<GUICookSchoolElement>();
+		Assert.Equal(new[] { 1, 2 }, cards.Select(c => c.LessonID));
+		foreach (GUICookSchoolElement shown in cards)
+		{
+			foreach (string text in new[] { "title", "description" })
+			{
+				Assert.DoesNotContain("cookschool_", SpecialModeScene.Get<AutoLocalizedText>(shown, text).text);
+				Assert.NotEmpty(SpecialModeScene.Get<AutoLocalizedText>(shown, text).text);
+			}
+		}
 		Assert.Empty(errors.All);
 	}
 }
