@@ -646,7 +646,8 @@ namespace UnityEngine
 			owner.coroutines.Add(c);
 			coroutines.Add(c);
 			c.Advance();
-			return c;
+			// As in Unity, a routine that ends without yielding gives no coroutine.
+			return c.done ? null : c;
 		}
 
 		private static void StopCoroutinesOf(MonoBehaviour mb)

@@ -53,8 +53,9 @@ namespace Shelter.GUI.Hovers
                 factionIcon.sprite = faction.Icon;
             }
 
-            // Without choices the dish is not assigned yet, so neither message is shown.
-            bool assigned = dish.CheckoutChoices != null;
+            // Only an order or a quest requirement has anything to meet: a dish not assigned yet or
+            // assigned to a simple trade shows neither message.
+            bool assigned = dish.CheckoutChoices?.SpecialOrder != null || dish.CheckoutChoices?.QuestRequirement != null;
             requirementsMetObject.SetActive(assigned && dish.DoesMeetAssignedRequirements);
             requirementsNotMetObject.SetActive(assigned && !dish.DoesMeetAssignedRequirements);
         }
