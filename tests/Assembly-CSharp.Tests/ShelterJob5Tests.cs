@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Shelter;
 using Shelter.Farm;
 using UnityEngine;
@@ -56,6 +57,60 @@ public class ShelterJob5Tests : System.IDisposable
 		Assert.Equal(cash + summary.TotalProfit, PlayerStats.Me.Cash);
 		// The faction's radiation of 8 is pulled towards the dish's.
 		Assert.InRange(shelter.CheckoutService.GetPredictedFactionRadiation(faction, score), score.Radiation, 7);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void ARatStewBoiledInThePotIsTakenOffTheHotPlateAndCarriedToTheCounterWhereTheDaysEndTradesIt()
+	{
+		using var errors = new LoggedErrors();
+		ShelterService shelter = ShelterKitchen.Start();
+		// On the kitchen's worktops.
+		HeaterSpawnPoint hotPlate = ShelterKitchen.HotPlate(new Vector3(0f, 0.8f, -2f));
+		ShelterCheckoutSpawnPoint counter = ShelterKitchen.Counter(new Vector3(3f, 0.8f, -2f));
+		Container pot = Game.KitchenServices.ObjectsFactory.CreateContainer(4600, new Vector3(1f, 0.8f, -4f), Vector3.one, Quaternion.identity);
+		ShelterKitchen.PutInPot(pot, 4004, 4002);
+
+		// Put on the hot plate, boiled by the knob turned on and off, taken off and put on the counter.
+		ShelterKitchen.CarryPot(pot, hotPlate);
+		Assert.True(EngineLoop.StepUntil(() => hotPlate.spawn == (IMovable)pot, 300));
+		PlayerInput.ClickOn(hotPlate.sw);
+		Assert.True(EngineLoop.StepUntil(() => pot.Parts.All(part => part.stats.thermalGoodness.GetAverageValue(GoodnesType.ThermalBoiling) >= 100f), 3000));
+		PlayerInput.ClickOn(hotPlate.sw);
+		ShelterKitchen.CarryPot(pot, counter);
+		Assert.True(EngineLoop.StepUntil(() => counter.CurrentlySlottedDish != null, 300));
+		Assert.Equal(4502, counter.CurrentlySlottedDish.Score.Recipe.ID);
+		Assert.Null(counter.CurrentlySlottedDish.CheckoutChoices.SpecialOrder);
+		float cash = PlayerStats.Me.Cash;
+
+		shelter.DayFlow.EndDay();
+		Assert.True(EngineLoop.StepUntil(() => !shelter.DayFlow.DuringNextDayCoroutine, 6000));
+		Assert.True(PlayerStats.Me.Cash > cash);
+		Assert.Null(counter.CurrentlySlottedDish);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void EachShelterRecipeServedAtTheSandboxCounterOpensItsReviewAndIsTakenAway()
+	{
+		using var errors = new LoggedErrors();
+		ShelterService shelter = ShelterKitchen.Start(sandbox: true);
+		ShelterCheckoutSpawnPoint counter = ShelterKitchen.Counter(new Vector3(3f, 0.8f, -2f));
+		Shelter.GUI.SandboxDishReview review = Shelter.GUI.GUIShelter.Me.SandboxDishReview;
+		var served = new List<int>();
+		int[][] dishes = { new[] { 4001 }, new[] { 4004, 4002 }, new[] { 4005, 4002 }, new[] { 4006, 4001 } };
+		for (int i = 0; i < dishes.Length; i++)
+		{
+			Container pot = Game.KitchenServices.ObjectsFactory.CreateContainer(4600, new Vector3(1f, 0.8f, -4f - 4f * i), Vector3.one, Quaternion.identity);
+			ShelterKitchen.PutInPot(pot, dishes[i]);
+			served.Add(shelter.CheckoutService.CalculateDishScore(pot).Recipe.ID);
+			ShelterKitchen.CarryPot(pot, counter);
+			Assert.True(EngineLoop.StepUntil(() => review.IsActive, 300));
+			review.transform.Find("closeButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			Assert.True(EngineLoop.StepUntil(() => pot == null, 300));
+		}
+
+		Assert.Equal(new[] { 4501, 4502, 4503, 4504 }, served);
 		Assert.Empty(errors.All);
 	}
 

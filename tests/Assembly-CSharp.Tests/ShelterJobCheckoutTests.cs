@@ -106,6 +106,40 @@ public class ShelterJobCheckoutTests : System.IDisposable
 	}
 
 	[Fact]
+	public void ADishOnASimpleTradeAndOneOnASpecialOrderEachShowTheirHoverAtTheCounter()
+	{
+		using var errors = new LoggedErrors();
+		ShelterService shelter = ShelterKitchen.Start();
+		FactionOrder order = shelter.FactionsService.CurrentFaction.Orders[0];
+		Assert.True(shelter.FactionsService.ActivateFactionOrder(order));
+		var hover = CS.GUI.GUIKitchen.Me.hoverWindow.GetComponentInChildren<Shelter.GUI.Hovers.CheckoutDishHover>(true);
+		var dishes = new List<ShelterCheckoutDish>();
+		for (int i = 0; i < 2; i++)
+		{
+			ShelterCheckoutSpawnPoint counter = ShelterKitchen.Counter(new UnityEngine.Vector3(3f, 0.8f, -2f + 2f * i));
+			Container pot = Game.KitchenServices.ObjectsFactory.CreateContainer(4600, new UnityEngine.Vector3(1f, 0.8f, -4f - 4f * i), UnityEngine.Vector3.one, UnityEngine.Quaternion.identity);
+			ShelterKitchen.PutInPot(pot, 4001);
+			ShelterKitchen.CarryPot(pot, counter);
+			// The checkout window opens on the counter: the first dish goes to a simple trade, the second to the order.
+			var selection = Shelter.GUI.GUIShelter.Me.Checkout.Selection;
+			Assert.True(UnityEngine.EngineLoop.StepUntil(() => selection.IsActive, 300));
+			string button = i == 0 ? "SimpleTrade" : "GUICheckoutOrderSelection/Order/assignButton";
+			selection.transform.Find(button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			PlayerInput.Click(1);
+			Assert.True(UnityEngine.EngineLoop.StepUntil(() => !Shelter.GUI.GUIShelter.Me.Checkout.IsActive, 300));
+			dishes.Add(counter.CurrentlySlottedDish);
+
+			// The player looks at the dish on the counter.
+			PlayerInput.AimAt(counter);
+			Assert.True(UnityEngine.EngineLoop.StepUntil(() => hover.IsShown && hover.HoveredDish == counter.CurrentlySlottedDish, 300));
+		}
+
+		Assert.Null(dishes[0].CheckoutChoices.SpecialOrder);
+		Assert.Same(order, dishes[1].CheckoutChoices.SpecialOrder);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
 	public void LaxativeSpoilsADishAndStoneEssenceCostsAStar()
 	{
 		using var errors = new LoggedErrors();

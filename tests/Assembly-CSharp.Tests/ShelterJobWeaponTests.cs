@@ -40,6 +40,29 @@ public class ShelterJobWeaponTests : System.IDisposable
 		Assert.Empty(errors.All);
 	}
 
+	[Fact]
+	public void TheRifleReloadsWhenTheClickFindsItsMagazineEmptyAndTheNextClickFires()
+	{
+		using var errors = new LoggedErrors();
+		ShelterService shelter = ShelterKitchen.Start();
+		Rifle rifle = RifleOnItsHolder();
+		shelter.WeaponManager.AddHeldAmmo(WeaponManager.WeaponType.Rifle, 10);
+		PlayerInput.ClickOn(rifle);
+		Assert.True(EngineLoop.StepUntil(() => rifle.LoadedAmmo == 5, Program.MaxFrames));
+
+		// Five shots, each clicked once the last is over, then the click on the empty magazine.
+		for (int i = 0; i < 6; i++)
+		{
+			PlayerInput.Click();
+			Assert.True(EngineLoop.StepUntil(() => rifle.CurrentState == Rifle.State.Free, 600));
+		}
+		Assert.Equal(5, rifle.LoadedAmmo);
+		PlayerInput.Click();
+
+		Assert.Equal(4, rifle.LoadedAmmo);
+		Assert.Empty(errors.All);
+	}
+
 	/// <summary>The rifle as the kitchen scene holds it: its parts, upgrades and animator, on its holder.</summary>
 	internal static Rifle RifleOnItsHolder()
 	{

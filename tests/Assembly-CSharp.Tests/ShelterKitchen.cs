@@ -99,7 +99,7 @@ internal static class ShelterKitchen
 		guiKitchen.hoverWindow = hover.AddComponent<CS.GUI.GUIHoverWindow>();
 		Set(guiKitchen.hoverWindow, "canvasGroup", hover.AddComponent<CanvasGroup>());
 		Set(guiKitchen.hoverWindow, "toolWindow", CareerScene.Widget(typeof(CS.GUI.GUIHoverTool), "ToolHover", hover.transform));
-		foreach (string panel in new[] { "shelterProductHover", "shelterContainerHover", "shelterPlantPotHover", "shelterBoosterHover", "shelterRifleHover", "shelterMonster" })
+		foreach (string panel in new[] { "shelterProductHover", "shelterContainerHover", "shelterPlantPotHover", "shelterBoosterHover", "shelterRifleHover", "shelterMonster", "shelterCheckoutDishHover" })
 		{
 			System.Type type = typeof(CS.GUI.GUIHoverWindow).GetField(panel, BindingFlags.Instance | BindingFlags.NonPublic).FieldType;
 			Set(guiKitchen.hoverWindow, panel, CareerScene.Widget(type, panel, hover.transform));
@@ -218,10 +218,14 @@ internal static class ShelterKitchen
 		templates.SetActive(false);
 		var checkout = Part<Shelter.GUI.GUIShelterCheckout>(root, "Checkout");
 		var selection = Part<Shelter.GUI.GUICheckoutSelection>(templates, "Selection");
-		Set(selection, "selectSimpleTradeButton", Part<UnityEngine.UI.Button>(selection.gameObject));
+		Set(selection, "selectSimpleTradeButton", Part<UnityEngine.UI.Button>(selection.gameObject, "SimpleTrade"));
 		Set(selection, "simpleTradeInfoButton", Part<UnityEngine.UI.Button>(selection.gameObject));
 		var orders = Part<Shelter.GUI.GUICheckoutOrderSelection>(selection.gameObject);
-		Set(orders, "elements", new List<Shelter.GUI.GUICheckoutSelectionElement>());
+		// One order's card, with the button that assigns the dish to the order.
+		Set(orders, "elements", new List<Shelter.GUI.GUICheckoutSelectionElement>
+		{
+			(Shelter.GUI.GUICheckoutSelectionElement)CareerScene.Widget(typeof(Shelter.GUI.GUICheckoutSelectionElement), "Order", orders.transform)
+		});
 		var questChoices = Part<Shelter.GUI.GUICheckoutQuestSelection>(selection.gameObject);
 		Set(questChoices, "elements", new List<Shelter.GUI.GUICheckoutSelectionElement>());
 		var radiationQuest = Part<Shelter.GUI.GUICheckoutRadiationQuest>(selection.gameObject);
@@ -242,6 +246,12 @@ internal static class ShelterKitchen
 		Set(checkout, "selectionPanels", selection);
 		Set(checkout, "checkoutInfo", info);
 		Set(checkout, "backdropFader", Fader(checkout.gameObject));
+		var animator = Part<Shelter.GUI.GUIWindowAnimator>(checkout.gameObject);
+		foreach (string clip in new[] { "showClip", "hideClip" })
+		{
+			Set(animator, clip, new AnimationClip());
+		}
+		Set(checkout, "animator", animator);
 		Set(gui, "checkout", checkout);
 		var dayStart = Part<Shelter.GUI.GUIDayStart>(root, "DayStart");
 		foreach (string text in new[] { "dayLabelText", "dayNumberText", "compositeLabelText" })
@@ -255,6 +265,7 @@ internal static class ShelterKitchen
 		Set(dayStart, "animator", Part<Shelter.SimpleAnimator>(dayStart.gameObject));
 		Set(dayStart, "showClip", new AnimationClip());
 		Set(gui, "dayStart", dayStart);
+		Set(gui, "sandboxDishReview", CareerScene.Widget(typeof(Shelter.GUI.SandboxDishReview), "SandboxDishReview", root.transform));
 		var saving = Part<GUISavingInfo>(root, "SavingInfo");
 		Set(saving, "fader", saving.gameObject.AddComponent<CanvasGroup>());
 		var hoverObject = new GameObject("PlantPotHover", typeof(RectTransform));
@@ -542,6 +553,13 @@ internal static class ShelterKitchen
 		hotPlate.sw.type = SwitchType.VALUE;
 		hotPlate.sw.modeCount = 1;
 		hotPlate.sw.maxValue = 1f;
+		// The plate's top, where the pot is put, and the knob beside it.
+		root.layer = hotPlate.sw.gameObject.layer = LayerMask.NameToLayer("Clickable");
+		var top = root.AddComponent<BoxCollider>();
+		top.center = new Vector3(0f, -0.05f, 0f);
+		top.size = new Vector3(0.4f, 0.05f, 0.4f);
+		hotPlate.sw.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.05f, 0.05f, 0.05f);
+		hotPlate.sw.transform.localPosition = new Vector3(0.3f, 0f, 0f);
 		Set(hotPlate, "switchParticles", Part<ParticleSystem>(root));
 		var heat = Part<SphereCollider>(root, "Heat");
 		heat.radius = 0.05f;
@@ -550,6 +568,48 @@ internal static class ShelterKitchen
 		root.transform.position = position;
 		root.SetActive(true);
 		return hotPlate;
+	}
+
+	/// <summary>The checkout counter, where the player puts a dish for the day's trade.</summary>
+	internal static Shelter.ShelterCheckoutSpawnPoint Counter(Vector3 position)
+	{
+		var counter = new GameObject("Counter") { layer = LayerMask.NameToLayer("Clickable") };
+		counter.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.1f, 0.6f);
+		counter.transform.position = position;
+		return counter.AddComponent<Shelter.ShelterCheckoutSpawnPoint>();
+	}
+
+	/// <summary>
+	/// The player takes a part of each product, laid out before the pot, and puts it in the pot.
+	/// </summary>
+	internal static void PutInPot(Container pot, params int[] products)
+	{
+		for (int i = 0; i < products.Length; i++)
+		{
+			Product product = ProductsManager.Me.CreateProduct(products[i], pot.transform.position + new Vector3(-2f, 0f, 1.5f * i), Vector3.one);
+			PlayerInput.ClickOn(product);
+			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable is ProductPart held && !held.IsMoving, 300));
+			var part = (ProductPart)Player.Me.ActiveMovable;
+			AimAtRim(pot);
+			PlayerInput.Click();
+			Assert.True(EngineLoop.StepUntil(() => pot.Parts.Contains(part) && Player.Me.ActiveMovable == null, 300));
+		}
+	}
+
+	/// <summary>The player looks at the pot's near rim, beside what it holds, and takes the pot and puts it on the point.</summary>
+	internal static void CarryPot(Container pot, SpawnPoint to)
+	{
+		AimAtRim(pot);
+		PlayerInput.Click();
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)pot && !pot.IsMoving, 300));
+		PlayerInput.ClickOn(to);
+	}
+
+	private static void AimAtRim(Container pot)
+	{
+		Vector3 toPlayer = Camera.main.transform.position - pot.transform.position;
+		toPlayer.y = 0f;
+		PlayerInput.AimAt(pot.transform.position + toPlayer.normalized * 0.12f);
 	}
 
 	private static void PlantPotObject(int id)

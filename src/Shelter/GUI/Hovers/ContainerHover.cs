@@ -137,13 +137,14 @@ public class ContainerHover : CS.GUI.GUIObjectHover
             return;
         }
 
+		// Shown before the rows refresh, as their bars start coroutines.
+		gameObject.SetActive(true);
+
         // The handler is added on every Show and removed only in Hide when not paused, so repeated
         // Show calls without such a Hide stack the same handler.
         fold.Refreshing += Fold_Refreshing;
         fold.Fold = true;
         fold.Refresh ();
-
-		gameObject.SetActive(true);
 
         // The container is assigned and the skewer cleared before ClearWindow and filling, because
         // RefreshShowIngredients picks the source by which of the two is non-null.
