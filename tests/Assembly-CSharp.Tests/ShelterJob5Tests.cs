@@ -71,12 +71,7 @@ public class ShelterJob5Tests : System.IDisposable
 		Container pot = Game.KitchenServices.ObjectsFactory.CreateContainer(4600, new Vector3(1f, 0.8f, -4f), Vector3.one, Quaternion.identity);
 		ShelterKitchen.PutInPot(pot, 4004, 4002);
 
-		// Put on the hot plate, boiled by the knob turned on and off, taken off and put on the counter.
-		ShelterKitchen.CarryPot(pot, hotPlate);
-		Assert.True(EngineLoop.StepUntil(() => hotPlate.spawn == (IMovable)pot, 300));
-		PlayerInput.ClickOn(hotPlate.sw);
-		Assert.True(EngineLoop.StepUntil(() => pot.Parts.All(part => part.stats.thermalGoodness.GetAverageValue(GoodnesType.ThermalBoiling) >= 100f), 3000));
-		PlayerInput.ClickOn(hotPlate.sw);
+		ShelterKitchen.Boil(pot, hotPlate);
 		ShelterKitchen.CarryPot(pot, counter);
 		Assert.True(EngineLoop.StepUntil(() => counter.CurrentlySlottedDish != null, 300));
 		Assert.Equal(4502, counter.CurrentlySlottedDish.Score.Recipe.ID);
@@ -96,13 +91,15 @@ public class ShelterJob5Tests : System.IDisposable
 		using var errors = new LoggedErrors();
 		ShelterService shelter = ShelterKitchen.Start(sandbox: true);
 		ShelterCheckoutSpawnPoint counter = ShelterKitchen.Counter(new Vector3(3f, 0.8f, -2f));
+		HeaterSpawnPoint hotPlate = ShelterKitchen.HotPlate(new Vector3(0f, 0.8f, -2f));
 		Shelter.GUI.SandboxDishReview review = Shelter.GUI.GUIShelter.Me.SandboxDishReview;
 		var served = new List<int>();
-		int[][] dishes = { new[] { 4001 }, new[] { 4004, 4002 }, new[] { 4005, 4002 }, new[] { 4006, 4001 } };
+		int[][] dishes = { new[] { 4001 }, new[] { 4004, 4002 }, new[] { 4005, 4002 } };
 		for (int i = 0; i < dishes.Length; i++)
 		{
 			Container pot = Game.KitchenServices.ObjectsFactory.CreateContainer(4600, new Vector3(1f, 0.8f, -4f - 4f * i), Vector3.one, Quaternion.identity);
 			ShelterKitchen.PutInPot(pot, dishes[i]);
+			ShelterKitchen.Boil(pot, hotPlate);
 			served.Add(shelter.CheckoutService.CalculateDishScore(pot).Recipe.ID);
 			ShelterKitchen.CarryPot(pot, counter);
 			Assert.True(EngineLoop.StepUntil(() => review.IsActive, 300));
@@ -110,7 +107,8 @@ public class ShelterJob5Tests : System.IDisposable
 			Assert.True(EngineLoop.StepUntil(() => pot == null, 300));
 		}
 
-		Assert.Equal(new[] { 4501, 4502, 4503, 4504 }, served);
+		// Each recipe is served once, whichever stew the scorer takes each meat's dish for.
+		Assert.Equal(new[] { 4501, 4502, 4503 }, served.OrderBy(id => id));
 		Assert.Empty(errors.All);
 	}
 

@@ -112,6 +112,11 @@ internal static class ShelterKitchen
 				text.SetValue(widget, Part<TMPro.TextMeshProUGUI>(widget.gameObject, text.Name));
 			}
 		}
+		StarSetups(hover);
+		foreach (GUIHoverProductThermalState thermal in hover.GetComponentsInChildren<GUIHoverProductThermalState>(true))
+		{
+			Set(thermal, "temperatureColors", new[] { Color.blue, Color.cyan, Color.yellow, Color.red });
+		}
 		hover.SetActive(true);
 		// The bar of the throw's force, shown while the throw key is held.
 		guiKitchen.throwProgressBar = (GUIRangeProgressBar)CareerScene.Widget(typeof(GUIRangeProgressBar), "ThrowProgress", guiKitchen.transform);
@@ -188,6 +193,23 @@ internal static class ShelterKitchen
 		return part.AddComponent<T>();
 	}
 
+	// The stars' pictures of each count, zero to five, on every stars row under the root.
+	private static void StarSetups(GameObject root)
+	{
+		System.Type setup = typeof(Shelter.GUI.GUIShelterStars).GetNestedType("StarSetup", BindingFlags.NonPublic);
+		foreach (Shelter.GUI.GUIShelterStars stars in root.GetComponentsInChildren<Shelter.GUI.GUIShelterStars>(true))
+		{
+			var setups = (System.Collections.IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(setup));
+			for (int count = 0; count <= 5; count++)
+			{
+				object entry = System.Activator.CreateInstance(setup, true);
+				Set(entry, "starsCount", count);
+				setups.Add(entry);
+			}
+			Set(stars, "setups", setups);
+		}
+	}
+
 	private static GUIFader Fader(GameObject parent)
 	{
 		var fader = new GameObject("Fader");
@@ -226,8 +248,11 @@ internal static class ShelterKitchen
 		{
 			(Shelter.GUI.GUICheckoutSelectionElement)CareerScene.Widget(typeof(Shelter.GUI.GUICheckoutSelectionElement), "Order", orders.transform)
 		});
+		Set(orders, "emptyListPlaceholder", Part<Transform>(orders.gameObject, "Empty").gameObject);
 		var questChoices = Part<Shelter.GUI.GUICheckoutQuestSelection>(selection.gameObject);
 		Set(questChoices, "elements", new List<Shelter.GUI.GUICheckoutSelectionElement>());
+		Set(questChoices, "questName", Part<AutoLocalizedTextMeshProUGUI>(questChoices.gameObject));
+		Set(questChoices, "elementsParent", Part<Transform>(questChoices.gameObject, "Elements").gameObject);
 		var radiationQuest = Part<Shelter.GUI.GUICheckoutRadiationQuest>(selection.gameObject);
 		Set(radiationQuest, "assignButton", Part<UnityEngine.UI.Button>(radiationQuest.gameObject));
 		Set(radiationQuest, "infoButton", Part<UnityEngine.UI.Button>(radiationQuest.gameObject));
@@ -266,6 +291,7 @@ internal static class ShelterKitchen
 		Set(dayStart, "showClip", new AnimationClip());
 		Set(gui, "dayStart", dayStart);
 		Set(gui, "sandboxDishReview", CareerScene.Widget(typeof(Shelter.GUI.SandboxDishReview), "SandboxDishReview", root.transform));
+		StarSetups(root);
 		var saving = Part<GUISavingInfo>(root, "SavingInfo");
 		Set(saving, "fader", saving.gameObject.AddComponent<CanvasGroup>());
 		var hoverObject = new GameObject("PlantPotHover", typeof(RectTransform));
@@ -603,6 +629,16 @@ internal static class ShelterKitchen
 		PlayerInput.Click();
 		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)pot && !pot.IsMoving, 300));
 		PlayerInput.ClickOn(to);
+	}
+
+	/// <summary>The pot put on the hot plate is boiled by the knob turned on until what it holds is done, and off.</summary>
+	internal static void Boil(Container pot, HeaterSpawnPoint hotPlate)
+	{
+		CarryPot(pot, hotPlate);
+		Assert.True(EngineLoop.StepUntil(() => hotPlate.spawn == (IMovable)pot, 300));
+		PlayerInput.ClickOn(hotPlate.sw);
+		Assert.True(EngineLoop.StepUntil(() => pot.Parts.All(part => part.stats.thermalGoodness.GetAverageValue(GoodnesType.ThermalBoiling) >= 100f), 3000));
+		PlayerInput.ClickOn(hotPlate.sw);
 	}
 
 	private static void AimAtRim(Container pot)
