@@ -78,7 +78,16 @@ public class ShelterJob5Tests : System.IDisposable
 		Assert.Null(counter.CurrentlySlottedDish.CheckoutChoices.SpecialOrder);
 		float cash = PlayerStats.Me.Cash;
 
-		shelter.DayFlow.EndDay();
+		// The player ends the day at the clock.
+		var clockObject = new GameObject("Clock") { layer = LayerMask.NameToLayer("Clickable") };
+		clockObject.SetActive(false);
+		var clock = clockObject.AddComponent<ShelterClock>();
+		ShelterKitchen.Set(clock, "timeDisplay", ShelterKitchen.Part<TMPro.TextMeshPro>(clockObject, "Display"));
+		clockObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.05f);
+		clockObject.transform.position = new Vector3(-3f, 1.5f, -2f);
+		clockObject.SetActive(true);
+		PlayerInput.ClickOn(clock);
+		Shelter.GUI.GUIShelter.Me.SmallPopup.transform.Find("Accept").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 		Assert.True(EngineLoop.StepUntil(() => !shelter.DayFlow.DuringNextDayCoroutine, 6000));
 		Assert.True(PlayerStats.Me.Cash > cash);
 		Assert.Null(counter.CurrentlySlottedDish);

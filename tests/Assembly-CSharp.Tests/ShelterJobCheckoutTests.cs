@@ -132,6 +132,8 @@ public class ShelterJobCheckoutTests : System.IDisposable
 			// The player looks at the dish on the counter.
 			PlayerInput.AimAt(counter);
 			Assert.True(UnityEngine.EngineLoop.StepUntil(() => hover.IsShown && hover.HoveredDish == counter.CurrentlySlottedDish, 300));
+			// Only the order has requirements, met or not.
+			Assert.Equal(i == 1, hover.transform.Find("requirementsMetObject").gameObject.activeSelf || hover.transform.Find("requirementsNotMetObject").gameObject.activeSelf);
 		}
 
 		Assert.Null(dishes[0].CheckoutChoices.SpecialOrder);
