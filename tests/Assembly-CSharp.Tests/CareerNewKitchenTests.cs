@@ -102,14 +102,14 @@ public class CareerNewKitchenTests
 	}
 
 	// A product taken from the pantry: the player clicks it on its shelf and has it in hand.
-	private static void TakeFromThePantry(int id)
+	internal static void TakeFromThePantry(int id)
 	{
 		PlayerInput.ClickOn(Object.FindObjectsOfType<Product>().First(p => p.ID == id));
 		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable != null && !Player.Me.ActiveMovable.IsMoving, 300));
 	}
 
 	// A free place on the counter, where the player puts what is in hand.
-	private static SpawnPoint Place(Vector3 position)
+	internal static SpawnPoint Place(Vector3 position)
 	{
 		var place = new GameObject("Counter place").AddComponent<SpawnPoint>();
 		place.gameObject.layer = LayerMask.NameToLayer("Clickable");

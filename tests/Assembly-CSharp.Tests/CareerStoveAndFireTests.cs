@@ -77,6 +77,37 @@ public class CareerStoveAndFireTests
 	}
 
 	[Fact]
+	public void AChickenBreastClickedIntoOilPouredIntoThePanOnALitBurnerFriesThrough()
+	{
+		using var errors = new LoggedErrors();
+		CareerScene.Play();
+		// The frying pan on a lit burner of the counter, and a free place for the bottle.
+		Container pan = Career2CheckoutTests.Utensil(101, new Vector3(0f, 0f, 3f));
+		Flame(new Vector3(0f, -0.06f, 3f), 0.05f).constHeat = 2000f;
+		SpawnPoint bottlePlace = CareerNewKitchenTests.Place(new Vector3(1.5f, 0f, 3f));
+
+		// Olive oil poured into the pan by a click and the mouse's tilt; the bottle put down.
+		CareerNewKitchenTests.TakeFromThePantry(6);
+		PlayerInput.ClickOn(pan);
+		Input.SetAxis("Mouse Y", -10f);
+		EngineLoop.Step(10);
+		Input.SetAxis("Mouse Y", 0f);
+		Assert.True(PlayerInput.Hold(0, () => pan.FluidsQuantity >= 15f, 600));
+		PlayerInput.Click(1);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 300));
+		PlayerInput.ClickOn(bottlePlace);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 300));
+
+		// The chicken breast clicked into the oil is heated by the oil's heat trigger and fries through.
+		CareerNewKitchenTests.TakeFromThePantry(3);
+		var chicken = (ProductPart)Player.Me.ActiveMovable;
+		PlayerInput.ClickOn(pan);
+		Assert.True(EngineLoop.StepUntil(() => chicken.stats.thermalGoodness.GetAverageValue(GoodnesType.ThermalFrying) >= 100f, 2000));
+		Assert.IsType<WaterHeatTrigger>(chicken.PhysicsController.CurrentHeatTrigger);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
 	public void AnAreaSetOnFireByAFlameGoesOutWhenTheExtinguishersSprayReachesIt()
 	{
 		using var errors = new LoggedErrors();
