@@ -243,6 +243,25 @@ public class CareerNewKitchenTests
 	}
 
 	[Fact]
+	public void ATomatoClickedOntoAPlateThatHoldsAChickenBreastStaysOnItWithIt()
+	{
+		using var errors = new LoggedErrors();
+		CareerScene.Play();
+		Container plate = Career2CheckoutTests.Utensil(Plate, new Vector3(0f, 0f, 2f));
+		foreach (int id in new[] { ChickenBreast, Tomato })
+		{
+			TakeFromThePantry(id);
+			PlayerInput.ClickOn(plate);
+			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && plate.Parts.Any(p => p.ID == id && !p.IsMoving), 300));
+			PlayerInput.Click(1);
+			Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 300));
+		}
+		EngineLoop.Step(60);
+		Assert.Equal(new[] { Tomato, ChickenBreast }, plate.Parts.Select(p => p.ID).OrderBy(id => id));
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
 	public void InPelneLorAnEmptyPlateAndThenADishBothGoThroughTheCounter()
 	{
 		using var errors = new LoggedErrors();
