@@ -9,6 +9,8 @@ public class CareerMixAndFluidTests
 {
 	private const int Tomato = 1;
 	private const int Potato = 2;
+	private const int OliveOil = 6;
+	private const int Salt = 7;
 	private const int MixingBowl = 104;
 
 	// The kitchen's food processor: its base takes the mixing bowl, its switch runs what sits on it.
@@ -57,6 +59,66 @@ public class CareerMixAndFluidTests
 		Assert.Equal(quantity, bowl.FluidsQuantity, 1);
 		((MixerStand)mixerBase.Owner).StopBlend();
 		Assert.False(bowl.MixActive);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void OliveOilAndSaltInHandClickedOnTheMixingBowlArePouredIntoIt()
+	{
+		using var errors = new LoggedErrors();
+		CareerScene.Play();
+		// The bowl and a free place on the counter, lower than the hand.
+		Container bowl = Career2CheckoutTests.Utensil(MixingBowl, new Vector3(0f, -0.5f, 3f));
+		SpawnPoint bottlePlace = CareerNewKitchenTests.Place(new Vector3(1.5f, -0.5f, 3f));
+
+		// The oil tipped over the bowl by the mouse while the click is held, then set upright and put down.
+		CareerNewKitchenTests.TakeFromThePantry(OliveOil);
+		PlayerInput.ClickOn(bowl);
+		Input.SetAxis("Mouse Y", -10f);
+		EngineLoop.Step(10);
+		Input.SetAxis("Mouse Y", 0f);
+		Assert.True(PlayerInput.Hold(0, () => bowl.FluidsQuantity >= 15f, 600));
+		PlayerInput.Click(1);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 300));
+		PlayerInput.ClickOn(bottlePlace);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 300));
+
+		// The salt shaken over it while the click is held.
+		CareerNewKitchenTests.TakeFromThePantry(Salt);
+		PlayerInput.ClickOn(bowl);
+		Assert.True(PlayerInput.Hold(0, () => bowl.GetFluid().takenFlavours.ContainsKey(Salt), 300));
+		Assert.Equal(Constants.Me.fluidInfos.MixtureID, bowl.GetFluid().productID);
+		Assert.True(bowl.GetFluid().takenFlavours.ContainsKey(OliveOil));
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void TheHandBlenderLoweredIntoTheMixingBowlBlendsWhatIsInItIntoTheMixture()
+	{
+		using var errors = new LoggedErrors();
+		CareerScene.Play();
+		var bowl = (MixContainer)Career2CheckoutTests.Utensil(MixingBowl, new Vector3(0f, 0f, 3f));
+		CareerNewKitchenTests.TakeFromThePantry(Tomato);
+		var tomato = (ProductPart)Player.Me.ActiveMovable;
+		float quantity = tomato.stats.quantity;
+		PlayerInput.ClickOn(bowl);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && bowl.Parts.Contains(tomato) && !tomato.IsMoving, 300));
+
+		// The blender in hand clicked on the bowl goes over it and in, running; the key lowers it to the bottom.
+		Blender blender = Object.FindObjectOfType<Blender>();
+		PlayerInput.ClickOn(blender);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)blender && !blender.IsMoving, 300));
+		PlayerInput.ClickOn(bowl);
+		Assert.True(EngineLoop.StepUntil(() => blender.MixActive, 300));
+		Input.SetKey(KeyCode.LeftBracket, true);
+		EngineLoop.Step(60);
+		Input.SetKey(KeyCode.LeftBracket, false);
+		Assert.True(EngineLoop.StepUntil(() => bowl.Parts.Count == 0, 1000));
+
+		ProductPartStats mixture = bowl.GetFluid();
+		Assert.Equal(Constants.Me.fluidInfos.MixtureID, mixture.productID);
+		Assert.Equal(new[] { Tomato }, mixture.takenFlavours.Keys);
+		Assert.Equal(quantity, bowl.FluidsQuantity, 1);
 		Assert.Empty(errors.All);
 	}
 
