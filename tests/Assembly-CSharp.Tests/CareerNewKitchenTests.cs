@@ -102,14 +102,14 @@ public class CareerNewKitchenTests
 	}
 
 	// A product taken from the pantry: the player clicks it on its shelf and has it in hand.
-	private static void TakeFromThePantry(int id)
+	internal static void TakeFromThePantry(int id)
 	{
 		PlayerInput.ClickOn(Object.FindObjectsOfType<Product>().First(p => p.ID == id));
 		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable != null && !Player.Me.ActiveMovable.IsMoving, 300));
 	}
 
 	// A free place on the counter, where the player puts what is in hand.
-	private static SpawnPoint Place(Vector3 position)
+	internal static SpawnPoint Place(Vector3 position)
 	{
 		var place = new GameObject("Counter place").AddComponent<SpawnPoint>();
 		place.gameObject.layer = LayerMask.NameToLayer("Clickable");
@@ -240,6 +240,25 @@ public class CareerNewKitchenTests
 		Assert.True(EngineLoop.StepUntil(() => plate == null || score != null, 600));
 		CheckoutStand.OnBringOutOrder -= brought;
 		return score;
+	}
+
+	[Fact]
+	public void ATomatoClickedOntoAPlateThatHoldsAChickenBreastStaysOnItWithIt()
+	{
+		using var errors = new LoggedErrors();
+		CareerScene.Play();
+		Container plate = Career2CheckoutTests.Utensil(Plate, new Vector3(0f, 0f, 2f));
+		foreach (int id in new[] { ChickenBreast, Tomato })
+		{
+			TakeFromThePantry(id);
+			PlayerInput.ClickOn(plate);
+			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && plate.Parts.Any(p => p.ID == id && !p.IsMoving), 300));
+			PlayerInput.Click(1);
+			Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 300));
+		}
+		EngineLoop.Step(60);
+		Assert.Equal(new[] { Tomato, ChickenBreast }, plate.Parts.Select(p => p.ID).OrderBy(id => id));
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
