@@ -788,6 +788,7 @@ namespace Baking
     public void SetIsInForm(BakingFormDoughSlot newSlot)
     {
       Slot = newSlot;
+      AttachedMovable = newSlot?.OwnerContainerBakingForm as IMovable;
       IsInFormChanged?.Invoke(IsInForm);
     }
 

@@ -13,6 +13,7 @@ public class BakingJobByHandTests : IDisposable
 {
 	public void Dispose()
 	{
+		EngineLoop.FrameTime = 1f / 60f;
 		GamingPlatformManager.Reset();
 	}
 
@@ -315,6 +316,113 @@ public class BakingJobByHandTests : IDisposable
 		EngineLoop.Step(240);
 		Assert.True(cookie.StackingComponent.StackBlockedByItem);
 		Assert.Equal(180f, thermometer.transform.Find("Pointer").localEulerAngles.z, 1);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void EachDryIngredientIsPouredIntoABowlAndFlourSugarEggWhiteAndMilkPouredIntoOneAreKneadedIntoASpongeBatter()
+	{
+		using var errors = new LoggedErrors();
+		BakingService baking = BakingKitchen.Enter();
+		KneadingMachineStand machine = BakingKitchen.KneadingMachine();
+		machine.transform.position = At(1.2f);
+		KneadingMachineContainer bowl = Put(BakingKitchen.Bowl(), 0f);
+		KneadingMachineContainer other = Put(BakingKitchen.Bowl(), 0.6f);
+		var hook = Put(Game.KitchenServices.ObjectsFactory.CreateDummy(2401, Vector3.zero, Quaternion.identity), -0.6f);
+		bool batter = false;
+		baking.KneadingMachineEvents.KneadingMachineBatterMade += stand => batter = true;
+		EngineLoop.Step(30);
+
+		// Each bag is tipped over a bowl until the bowl holds what the player wanted of it.
+		void Pour(int id, KneadingMachineContainer into, float milliliters)
+		{
+			Product bag = LanleTix.TemporalSingleton<ProductsManager>.Me.CreateProduct(id, BakingKitchen.Counter(At(free -= 0.6f)), false);
+			bag.transform.position = At(free);
+			EngineLoop.Step(10);
+			Take(bag);
+			int full = ((InfiniteProduct)bag).Quantity;
+			PlayerInput.ClickOn(into);
+			Assert.True(EngineLoop.StepUntil(() => ((InfiniteProduct)bag).Quantity <= full - milliliters, 600));
+			Leave();
+			PutDown();
+			EngineLoop.Step(60);
+			Assert.Contains(into.GetConainerContentsBakingStats(), stats => stats.ProductID == id);
+		}
+		foreach (int id in new[] { 2004, 2006, 2007, 2008, 2009 })
+		{
+			Pour(id, other, 5f);
+		}
+		foreach (var ingredient in new Dictionary<int, float> { { 2002, 60f }, { 2003, 30f }, { 2000, 30f }, { 2005, 30f } })
+		{
+			Pour(ingredient.Key, bowl, ingredient.Value);
+		}
+
+		// The hook goes on the machine, then the bowl, and the switch is turned.
+		Take(hook);
+		PutDown(machine.GetComponentsInChildren<SpawnPoint>()[1]);
+		Take(bowl);
+		PutDown(machine.MainSpawnPoint);
+		PlayerInput.ClickOn(machine.GetComponentInChildren<Switch>());
+		Assert.True(EngineLoop.StepUntil(() => batter, 300));
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void SpongeBatterPouredFromTheBowlIntoTheRoundFormBakesInTheOven()
+	{
+		using var errors = new LoggedErrors();
+		BakingKitchen.Enter();
+		BakingOvenController oven = BakingKitchen.Oven();
+		oven.transform.position = At(2.4f);
+		SpawnPoint shelf = BakingKitchen.Counter(At(2.4f));
+		var round = Put((ContainerBakingForm)Game.KitchenServices.ObjectsFactory.CreateContainer(2100, Vector3.zero, Vector3.one, Quaternion.identity), 0f);
+		// A bowl of sponge batter as the kneading machine leaves it.
+		KneadingMachineContainer bowl = Put(BakingKitchen.Bowl(), -1.2f);
+		var sponge = new Dictionary<int, float> { { 2002, 400f }, { 2003, 200f }, { 2000, 200f }, { 2005, 200f } };
+		ProductPartStats batter = sponge.Select(ingredient =>
+		{
+			ProductGroup product = Game.Configurations.Common.Products.AllProducts.First(group => group.id == ingredient.Key);
+			return product.stats.CloneToPartStats(product.id, product.type, ingredient.Value);
+		}).ToList().CreateFluid(true);
+		bowl.AddFluidToContainer(batter, batter.quantity, batter.temperature);
+		EngineLoop.Step(30);
+
+		// The bowl is held over the form and tipped until it is empty.
+		Take(bowl);
+		PlayerInput.ClickOn(round);
+		Input.SetKey(KeyCode.Keypad8, true);
+		Assert.True(EngineLoop.StepUntil(() => bowl.FluidsQuantity == 0f && round.DoughSlot.CurrentCake != null, 600));
+		Input.SetKey(KeyCode.Keypad8, false);
+		Leave();
+		PutDown();
+		Cake cake = round.DoughSlot.CurrentCake;
+		Assert.Equal(new List<int> { 1 }, cake.GetCakeDoughLayersIDs());
+		Assert.Equal(1000f, cake.MillilitersVolume, 1);
+
+		// The form goes into the hot oven and the sponge bakes.
+		Take(round);
+		PutDown(shelf);
+		oven.TemperatureInteractable.SwitchComponent.ChangeMode(true);
+		oven.TimerInteractable.ResetCounting(3600f);
+		EngineLoop.FrameTime = 1f;
+		Assert.True(EngineLoop.StepUntil(() => cake.IsBaked(), 3600));
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void TheRoundFormWithASpongeInItIsTakenInHandAndEmptiedIntoTheBin()
+	{
+		using var errors = new LoggedErrors();
+		BakingKitchen.Enter();
+		TrashSpawnPoint bin = PizzaKitchen.Bin(At(1.2f));
+		var round = Put((ContainerBakingForm)Game.KitchenServices.ObjectsFactory.CreateContainer(2100, Vector3.zero, Vector3.one, Quaternion.identity), 0f);
+		round.DoughSlot.AddIngredients(new Dictionary<int, float> { { 2002, 400f }, { 2003, 200f }, { 2000, 200f }, { 2005, 200f } });
+		EngineLoop.Step(30);
+
+		Take(round);
+		PlayerInput.ClickOn(bin);
+		Assert.True(EngineLoop.StepUntil(() => round.DoughSlot.CurrentCake == null, 120));
+		Assert.Same(round, Player.Me.ActiveMovable);
 		Assert.Empty(errors.All);
 	}
 
