@@ -426,6 +426,33 @@ public class BakingJobByHandTests : IDisposable
 		Assert.Empty(errors.All);
 	}
 
+	[Fact]
+	public void TheCookieTrayWithACookieIsTakenByAClickPutIntoTheOvenAndTheCookieBakes()
+	{
+		using var errors = new LoggedErrors();
+		BakingKitchen.Enter();
+		BakingOvenController oven = BakingKitchen.Oven();
+		oven.transform.position = At(2.4f);
+		SpawnPoint shelf = BakingKitchen.Counter(At(2.4f));
+		var tray = (DummyBakingForm)Put(Game.KitchenServices.ObjectsFactory.CreateDummy(2102, Vector3.zero, Quaternion.identity), 0f);
+		tray.transform.position += new Vector3(0f, 0.02f, 0f);
+		var shortcrust = new Dictionary<int, float> { { 2002, 250f }, { 2004, 150f }, { 2001, 100f } };
+		RawDough dough = BakingProductStats.GetBakingProductStats(shortcrust).KneadDough(BakingKitchen.Counter(At(-0.6f)));
+		dough.transform.position = At(-0.6f);
+		EngineLoop.Step(30);
+		Take(dough);
+		PlayerInput.ClickOn(tray);
+		Cake cookie = tray.DoughSlots.Select(slot => slot.CurrentCake).Single(cake => cake != null);
+
+		Take(tray);
+		PutDown(shelf);
+		oven.TemperatureInteractable.SwitchComponent.ChangeMode(true);
+		oven.TimerInteractable.ResetCounting(3600f);
+		EngineLoop.FrameTime = 1f;
+		Assert.True(EngineLoop.StepUntil(() => cookie.IsBaked(), 3600));
+		Assert.Empty(errors.All);
+	}
+
 	private float free = -2.4f;
 
 	private static Vector3 At(float x)
