@@ -443,6 +443,7 @@ public class BakingJobByHandTests : IDisposable
 		Take(dough);
 		PlayerInput.ClickOn(tray);
 		Cake cookie = tray.DoughSlots.Select(slot => slot.CurrentCake).Single(cake => cake != null);
+		PutDown();
 
 		Take(tray);
 		PutDown(shelf);
