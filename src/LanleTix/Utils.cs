@@ -267,7 +267,7 @@ namespace LanleTix
 		};
 
 		/// <summary>
-		/// Serializes every field of the object, public or not, as a binary formatter does.
+		/// Serializes every field of the object, public or not, and its type, as a binary formatter does.
 		/// </summary>
 		public static byte[] ObjectToByteArray(this object obj)
 		{
@@ -276,7 +276,7 @@ namespace LanleTix
 				return null;
 			}
 
-			return Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(obj, obj.GetType(), binarySettings));
+			return Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(obj, typeof(object), binarySettings));
 		}
 
 		public static T ByteArrayToObject<T>(this byte[] bytes)

@@ -454,6 +454,44 @@ public class BakingJobByHandTests : IDisposable
 		Assert.Empty(errors.All);
 	}
 
+	[Fact]
+	public void ASpongeFilledAndCoveredByThePlayerIsQuickSavedAndComesBackOnLoadWithItsDecorations()
+	{
+		using var errors = new LoggedErrors();
+		BakingKitchen.Enter();
+		Cake sponge = Put(BakingKitchen.BakedSponge(), 0f);
+		var fillingSyringe = Put(Tool(2404), -0.6f);
+		Product jam = LanleTix.TemporalSingleton<ProductsManager>.Me.CreateProduct(2010, BakingKitchen.Counter(At(-1.2f)), false);
+		var spatula = Put(Tool(2402), 0.6f);
+		CakeCoveringDispenser icing = BakingKitchen.CoveringDispenser("chocolate_icing", At(1.2f));
+		EngineLoop.Step(30);
+		Take(fillingSyringe);
+		Use(jam);
+		Use(sponge);
+		PutDown();
+		Take(spatula);
+		Use(icing);
+		PlayerInput.ClickOn(sponge.DecorationComponent.TopCovering);
+		Assert.True(EngineLoop.StepUntil(() => sponge.DecorationComponent.TopCovering.CoveringApplied, 120));
+		EngineLoop.Step(60);
+		PutDown();
+
+		EngineLoop.Step();
+		Input.SetKey(KeyCode.F5, true);
+		EngineLoop.Step();
+		Input.SetKey(KeyCode.F5, false);
+		bool loaded = false;
+		GameManager.Me.SaveLoaded += () => loaded = true;
+		GameManager.Me.LoadGame(Game.SaveLoadManager.GetLastSave().path, false);
+		Assert.True(EngineLoop.StepUntil(() => loaded && GameManager.DuringGame, 2000));
+
+		Cake cake = Assert.Single(UnityEngine.Object.FindObjectsOfType<Cake>());
+		Assert.Equal(2010, cake.FillingProductID);
+		Assert.Equal(new[] { "chocolate_icing" }, cake.DecorationComponent.GetCoveringsNames());
+		// Nothing but the analytics manager's report that the kitchen's GUI went before the menu it lets go of.
+		Assert.All(errors.All, error => Assert.StartsWith("GUIMenuSelection singleton is null", error));
+	}
+
 	private float free = -2.4f;
 
 	private static Vector3 At(float x)
