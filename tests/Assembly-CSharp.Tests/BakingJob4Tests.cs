@@ -60,13 +60,17 @@ public class BakingJob4Tests : IDisposable
 		EngineLoop.Step();
 		Assert.Null(Player.Me.ActiveMovable);
 		Assert.Null(door.CurrentAvailableInteraction);
-		Assert.True(ActionsManager.Me.Pick(cake));
-		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)cake && door.IsAnyInteraction, 600));
+		// The cake stands on the counter: the player takes it and clicks the door with it.
+		BakingKitchen.Counter(new Vector3(0f, 0.9f, 2f)).RegisterMovable(cake);
+		cake.transform.position = new Vector3(0f, 0.9f, 2f);
+		EngineLoop.Step(30);
+		PlayerInput.ClickOn(cake);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)cake && !cake.IsMoving, 600));
 		float bucks = 0f;
 		PlayerStats.Me.OnCashChanged += (delta, type) => bucks += type == PlayerStats.CashType.SPECIALORDERS ? delta : 0f;
 		int perkPoints = baking.PlayerStats.PerkPoints;
 
-		door.OnLeftClick();
+		PlayerInput.ClickOn(door);
 		EngineLoop.Step();
 
 		Assert.True(cake == null);

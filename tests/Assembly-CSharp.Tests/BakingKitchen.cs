@@ -52,6 +52,10 @@ internal static class BakingKitchen
 	public static void EndDay()
 	{
 		Game.CurrentGameService.DayFlow.EndDay();
+		// The player closes the day summary with its forward button.
+		var summary = Game.KitchenServices.ObjectContainer.GetObject<Baking.GUI.DaySummary.BakingDaySummaryView>();
+		Assert.True(EngineLoop.StepUntil(() => summary.IsActive, 3000));
+		((TMPButton)typeof(MultiScreenView).GetField("forwardBtn", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(summary)).onClick.Invoke();
 		Assert.True(EngineLoop.StepUntil(() => !Game.CurrentGameService.DayFlow.DuringNextDayCoroutine, 3000));
 	}
 
@@ -705,6 +709,15 @@ internal static class BakingKitchen
 		Set(gui.hoverWindow, "toolWindow", Panel(typeof(Baking.GUI.Hovers.ToolHover), "Tool", hover.transform));
 		hover.SetActive(true);
 		new GameObject("Physics").AddComponent<PhysicManager>();
+		// The day summary with one screen (its figures are not built here) and its back and forward buttons.
+		Component summary = Panel(typeof(Baking.GUI.DaySummary.BakingDaySummaryView), "Day summary", gui.transform);
+		Set(summary, "windowsInAppearingOrder", new List<ConditionalAppearanceWindow> { UI<ConditionalAppearanceWindow>("Screen", summary.gameObject) });
+		foreach (string button in new[] { "backBtn", "forwardBtn" })
+		{
+			TMPButton part = UI<TMPButton>(button, summary.gameObject);
+			Set(part, "targetText", UI<AutoLocalizedTextMeshProUGUI>("Text", part.gameObject));
+			Set(summary, button, part);
+		}
 		TutorialViews(gui);
 		gui.pouring = (GUIPouringMonitor)CareerScene.Widget(typeof(GUIPouringMonitor), "Pouring", gui.transform);
 
