@@ -24,7 +24,7 @@ public class SushiJob4Tests : IDisposable
 		GamingPlatformManager.Reset();
 	}
 
-	private static void Clickable(GameObject root)
+	internal static void Clickable(GameObject root)
 	{
 		foreach (Transform part in root.GetComponentsInChildren<Transform>(true))
 		{
@@ -33,7 +33,7 @@ public class SushiJob4Tests : IDisposable
 	}
 
 	// A place on the kitchen's counter to put things down on.
-	private static SpawnPoint Spot(Vector3 position)
+	internal static SpawnPoint Spot(Vector3 position)
 	{
 		var spot = new GameObject("Spot").AddComponent<SpawnPoint>();
 		spot.transform.position = position;
@@ -43,7 +43,7 @@ public class SushiJob4Tests : IDisposable
 	}
 
 	// A product of the shop's on the kitchen's shelf, as the pantry holds it.
-	private static Clickable Shelf(int id, Vector3 position)
+	internal static Clickable Shelf(int id, Vector3 position)
 	{
 		GameObject product = UnityEngine.Object.Instantiate(Game.AssetBundles.LoadAsset<GameObject>(AssetBundleType.PRODUCTS, id.ToString()));
 		product.transform.position = position;
@@ -54,7 +54,7 @@ public class SushiJob4Tests : IDisposable
 	}
 
 	// A bowl of the kitchen's (M.Bowl), on the clickable layer, its parts known to it as the scene bakes them.
-	private static T Bowl<T>(string name, Vector3 position, ContextObjectsTypes type, bool fluids = false) where T : Container
+	internal static T Bowl<T>(string name, Vector3 position, ContextObjectsTypes type, bool fluids = false) where T : Container
 	{
 		GameObject bowlObject = M.Inactive(name, position);
 		T bowl = M.Bowl<T>(bowlObject, type);
@@ -66,7 +66,7 @@ public class SushiJob4Tests : IDisposable
 		return bowl;
 	}
 
-	private static T Ready<T>(T bowl) where T : Container
+	internal static T Ready<T>(T bowl) where T : Container
 	{
 		bowl.gameObject.SetActive(true);
 		MovableBackup.AddBackup(bowl.gameObject);
@@ -93,7 +93,7 @@ public class SushiJob4Tests : IDisposable
 		return data.CustomContextObjects.Single(x => x.name == name);
 	}
 
-	private static void Take(Component movable)
+	internal static void Take(Component movable)
 	{
 		PlayerInput.ClickOn(movable);
 		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == movable.GetComponent<IMovable>() && !ActionsManager.Me.SomethingIsMoving, 600));
@@ -101,7 +101,7 @@ public class SushiJob4Tests : IDisposable
 	}
 
 	// The player clicks a product on the shelf and a piece of it comes to the hand.
-	private static ProductPart TakeFrom(Clickable shelf, int id)
+	internal static ProductPart TakeFrom(Clickable shelf, int id)
 	{
 		PlayerInput.ClickOn(shelf);
 		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable is ProductPart part && part.ID == id && !part.IsMoving, 600));
@@ -109,7 +109,7 @@ public class SushiJob4Tests : IDisposable
 		return (ProductPart)Player.Me.ActiveMovable;
 	}
 
-	private static void PutDown(SpawnPoint spot)
+	internal static void PutDown(SpawnPoint spot)
 	{
 		PlayerInput.ClickOn(spot);
 		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 600));
@@ -118,14 +118,14 @@ public class SushiJob4Tests : IDisposable
 
 	// The player takes the shelf's bottle, clicks the container with it and holds the click while it pours, until the
 	// container holds the quantity; then the bottle is put back.
-	private static void Pour(int bottleId, Container into, float quantity, SpawnPoint shelf)
+	internal static void Pour(int bottleId, Container into, float quantity, SpawnPoint shelf)
 	{
 		// The shelf's bottle stands in its holder once the bundles are loaded.
 		var bottle = UnityEngine.Object.FindObjectsOfType<InfiniteFluidProduct>().Single(b => b.ID == bottleId);
 		Take(bottle);
 		PlayerInput.ClickOn(into);
 		Assert.True(ContextStrategyController.Me.IsCurrentContextMode);
-		Assert.True(PlayerInput.Hold(0, () => into.FluidsQuantity >= quantity, 3000));
+		Assert.True(PlayerInput.Hold(0, () => into.FluidsQuantity >= quantity, 6000));
 		M.Wait(1f);
 		PlayerInput.Click(1);
 		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 600));
@@ -680,12 +680,14 @@ public class SushiJob4Tests : IDisposable
 		Assert.Empty(errors.All);
 	}
 
-	// The kitchen's rice cooker: its pot and visuals.
-	private static RiceCooker RiceCooker(Vector3 position)
+	// The kitchen's rice cooker: its pot (where what is put in the cooker lands) with the water's surface, its visuals and
+	// the cook button.
+	internal static RiceCooker RiceCooker(Vector3 position)
 	{
 		GameObject cookerObject = M.Inactive("RiceCooker", position);
 		cookerObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
 		RiceCookerContainer pot = M.Bowl<RiceCookerContainer>(M.Inactive("Pot", position), ContextObjectsTypes.SushiRiceCooker);
+		M.Surface(pot);
 		pot.transform.SetParent(cookerObject.transform, true);
 		RiceCookerVisuals visuals = cookerObject.AddComponent<RiceCookerVisuals>();
 		SushiKitchen.Set(visuals, "cookedRiceVisualizationParent", cookerObject.transform);
@@ -693,12 +695,113 @@ public class SushiJob4Tests : IDisposable
 		SushiKitchen.Set(cooker, "container", pot);
 		SushiKitchen.Set(cooker, "machineVisuals", visuals);
 		SushiKitchen.Set(cooker, "cookerRenderer", cookerObject.AddComponent<MeshRenderer>());
-		cooker.spawnPoints = new List<SpawnPoint>();
+		cooker.spawnPoints = new List<SpawnPoint> { pot.GetComponentInChildren<SpawnPoint>(true) };
 		cookerObject.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.SushiRiceCooker;
+		PushButton cookButton = M.Child<PushButton>(cookerObject, "CookButton", new Vector3(0.2f, 0f, -0.2f));
+		cookButton.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.06f, 0.06f, 0.06f);
+		cookButton.OnClick = new UnityEvent();
+		RiceCookerInputController input = cookerObject.AddComponent<RiceCookerInputController>();
+		SushiKitchen.Set(input, "owner", cooker);
+		SushiKitchen.Set(input, "cookRiceButton", cookButton);
 		Clickable(cookerObject);
 		cookerObject.SetActive(true);
 		pot.gameObject.SetActive(true);
 		return cooker;
+	}
+
+	[Fact]
+	public void ShelfRiceIsRinsedInTheColanderCookedInTheRiceCookerAndSeasonedInTheOkeIntoTheRiceTheRecipesUse()
+	{
+		using var errors = new LoggedErrors();
+		SushiKitchen.Start();
+		M.KitchenAids();
+		SushiRiceConfiguration riceConfig = Game.Configurations.Sushi.Rice;
+		RiceCooker cooker = RiceCooker(new Vector3(0f, 0.8f, 1f));
+		// The oke with its mixing animator, and the mixing spoon beside it.
+		GameObject okeObject = M.Inactive("Oke", new Vector3(1.2f, 0.8f, 1f));
+		RiceMixingAnimator mixing = okeObject.AddComponent<RiceMixingAnimator>();
+		Shelter.SimpleAnimator spoonAnimator = M.Child<Shelter.SimpleAnimator>(okeObject, "SpoonAnimator", Vector3.up);
+		SushiKitchen.Set(mixing, "spoonAnimator", spoonAnimator);
+		SushiKitchen.Set(mixing, "spoonAnimationClip", new AnimationClip { name = "SpoonMix" });
+		SushiKitchen.Set(mixing, "mixingToolParent", spoonAnimator.transform);
+		SushiKitchen.Set(mixing, "scaledSpoonParent", spoonAnimator.transform);
+		SushiKitchen.Set(mixing, "spoonAnimationScaleForBlobSetups", new List<float> { 1f, 1.5f });
+		SushiKitchen.Set(mixing, "ricePosition", M.Child<Transform>(okeObject, "RicePosition", new Vector3(0f, 0.05f, 0f)));
+		SushiKitchen.Set(mixing, "moveSpeed", 1f);
+		SushiKitchen.Set(mixing, "rotateSpeed", 360f);
+		SushiOke oke = M.Bowl<SushiOke>(okeObject, ContextObjectsTypes.SushiOke);
+		M.Surface(oke);
+		SushiKitchen.Set(oke, "riceMixingAnimator", mixing);
+		Clickable(okeObject);
+		Ready(oke);
+		GameObject spoonObject = M.Inactive("MixingSpoon", new Vector3(2.4f, 0.8f, 1f));
+		spoonObject.AddComponent<BoxCollider>().size = new Vector3(0.05f, 0.05f, 0.25f);
+		spoonObject.AddComponent<Rigidbody>();
+		spoonObject.AddComponent<SushiMixingSpoon>();
+		spoonObject.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.SushiMixingSpoon;
+		Clickable(spoonObject);
+		spoonObject.SetActive(true);
+		// The sink, whose tap's switch runs the water, and the colander beside it.
+		GameObject sinkObject = M.Inactive("Sink", new Vector3(-1.2f, 0.8f, 1f));
+		sinkObject.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.1f, 0.5f);
+		sinkObject.AddComponent<WorkStand>().spawnPoints = new List<SpawnPoint>();
+		sinkObject.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.Sink;
+		SinkTap tap = M.Child<SinkTap>(sinkObject, "Tap", Vector3.up);
+		tap.sw1 = M.Child<Switch>(tap.gameObject, "Switch", Vector3.zero);
+		tap.fluid = M.Child<VirtualProductTransporter>(tap.gameObject, "Water", new Vector3(0f, -0.5f, 0f));
+		SushiKitchen.Set(tap, "fluidProductID", 3007);
+		Clickable(sinkObject);
+		sinkObject.SetActive(true);
+		Container colander = Ready(Bowl<Container>("Colander", new Vector3(-2.4f, 0.8f, 1f), ContextObjectsTypes.SushiRiceColander));
+		Clickable rices = Shelf(riceConfig.BaseRiceId, new Vector3(-1.2f, 0.5f, -1f));
+		Shelf(3007, new Vector3(-2.4f, 0.5f, -1f));
+		Shelf(3008, new Vector3(-3.6f, 0.5f, -1f));
+		SpawnPoint shelf = Spot(new Vector3(-3.6f, 0.8f, 1f));
+		SpawnPoint counter = Spot(new Vector3(3.6f, 0.8f, 1f));
+		SpawnPoint rack = Spot(new Vector3(-4.8f, 0.8f, 1f));
+		SpawnPoint side = Spot(new Vector3(4.8f, 0.8f, 1f));
+		EngineLoop.Step(3);
+
+		// Rice from the shelf goes into the colander, which is rinsed under the sink's tap and put down.
+		ProductPart rice = TakeFrom(rices, riceConfig.BaseRiceId);
+		float quantity = rice.stats.quantity;
+		PlayerInput.ClickOn(colander);
+		Assert.True(EngineLoop.StepUntil(() => colander.Parts.Contains(rice) && !rice.IsMoving, 600));
+		M.Wait(0.3f);
+		Take(colander);
+		PlayerInput.ClickOn(sinkObject.GetComponent<WorkStand>());
+		Assert.True(EngineLoop.StepUntil(() => rice.ID == riceConfig.RinsedRiceId && !ContextStrategyController.Me.IsCurrentContextMode, 1200));
+		PutDown(rack);
+		// The rinsed rice goes into the cooker, with as much water, and the cook button starts it.
+		Take(rice);
+		PlayerInput.ClickOn(cooker);
+		RiceCookerContainer pot = cooker.GetComponentInChildren<RiceCookerContainer>();
+		Assert.True(EngineLoop.StepUntil(() => pot.Parts.Contains(rice) && Player.Me.ActiveMovable == null, 600));
+		M.Wait(0.3f);
+		Pour(3007, pot, quantity, shelf);
+		PushButton cookButton = cooker.GetComponentInChildren<PushButton>();
+		PlayerInput.ClickOn(cookButton);
+		Assert.True(cooker.IsRunning);
+		Assert.True(EngineLoop.StepUntil(() => cooker.HasCookedRice, 2000));
+		Assert.Equal(riceConfig.CookedRinsedRiceId, cooker.CurrentCookedRiceId);
+		Assert.Equal(2 * quantity, cooker.CurrentCookedRiceQuantity, 3);
+
+		// Holding the oke, the player clicks the cooker: a blob of the cooked rice lands in the oke.
+		Take(oke);
+		PlayerInput.ClickOn(cooker);
+		Assert.True(EngineLoop.StepUntil(() => oke.parts.Count == 1, 300));
+		Assert.Equal(riceConfig.CookedRinsedRiceId, oke.parts[0].ID);
+		PutDown(counter);
+		// A pour of rice vinegar on it, and the spoon mixes it into the seasoned rice that the recipes are made of.
+		Pour(3008, oke, 25f, side);
+		Take(spoonObject.GetComponent<SushiMixingSpoon>());
+		// The player clicks the oke's rim, beside the rice.
+		PlayerInput.AimAt(oke.transform.position + new Vector3(0f, 0f, -0.14f));
+		Assert.Same(oke, Game.KitchenServices.KitchenInput.CurrentHovered);
+		PlayerInput.Click();
+		Assert.True(EngineLoop.StepUntil(() => oke.parts.Count == 1 && oke.parts[0].ID == riceConfig.SeasonedCookedRinsedRiceId && !ContextStrategyController.Me.IsCurrentContextMode, 1000));
+		Assert.Equal(riceConfig.SeasonedCookedRinsedRiceId, riceConfig.ProperRiceRecipe.BaseProductId);
+		Assert.Empty(errors.All);
 	}
 
 	// What the sushi tutorial's triggers watch beside the kitchen's mat, nigiri stand and counter: the rice cooker,
