@@ -316,7 +316,7 @@ public class SushiJob4Tests : IDisposable
 		M.Wait(0.3f);
 		PlayerInput.ClickOn(mat);
 		Assert.True(EngineLoop.StepUntil(() => mat.IsRunning, 300));
-		M.PointAndClick(mat.RunningLogic.InteractionsSystem, rice);
+		M.PointAndClick(mat.RunningLogic, rice);
 		M.Press(KeyCode.F);
 		Assert.True(content.RiceHolder.HasAnyRice);
 		PlayerInput.Click(1);

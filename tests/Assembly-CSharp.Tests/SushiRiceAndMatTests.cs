@@ -120,14 +120,20 @@ public class SushiRiceAndMatTests : IDisposable
 		SushiKitchen.Set(CS.GUI.GUIKitchen.Me.hoverWindow, "canvasRect", hover.GetComponent<RectTransform>());
 		hover.SetActive(true);
 		CS.GUI.GUIKitchen.Me.crosshairHider = CS.GUI.GUIKitchen.Me.gameObject.AddComponent<CS.GUI.GUICrosshairHider>();
-		// The cursor that the player moves over a stand, on the kitchen GUI's canvas.
+		// The cursor that the player moves over a stand, on the kitchen GUI's canvas, which covers the screen; the
+		// cursor's place is measured from the canvas's top left corner.
+		CS.GUI.GUIKitchen.Me.gameObject.AddComponent<Canvas>().renderMode = RenderMode.ScreenSpaceOverlay;
 		var scaler = CS.GUI.GUIKitchen.Me.gameObject.AddComponent<UnityEngine.UI.CanvasScaler>();
+		scaler.uiScaleMode = UnityEngine.UI.CanvasScaler.ScaleMode.ScaleWithScreenSize;
 		scaler.referenceResolution = new Vector2(1920f, 1080f);
 		SushiKitchen.Set(CS.GUI.GUIKitchen.Me, "scaler", scaler);
 		var cursor = new GameObject("VirtualCursor", typeof(RectTransform));
 		cursor.SetActive(false);
-		cursor.transform.SetParent(CS.GUI.GUIKitchen.Me.transform);
-		SushiKitchen.Set(cursor.AddComponent<CS.GUI.WorldSpaceVirtualCursor>(), "cursorImageTransform", new GameObject("CursorImage").transform);
+		cursor.transform.SetParent(CS.GUI.GUIKitchen.Me.transform, false);
+		((RectTransform)cursor.transform).anchorMin = ((RectTransform)cursor.transform).anchorMax = new Vector2(0f, 1f);
+		var virtualCursor = cursor.AddComponent<CS.GUI.WorldSpaceVirtualCursor>();
+		virtualCursor.screenSpace = true;
+		SushiKitchen.Set(virtualCursor, "cursorImageTransform", new GameObject("CursorImage").transform);
 		cursor.SetActive(true);
 		// The phone (no apps needed here), which stays shut while the player works at a stand, unless the kitchen has its own.
 		if (Baking.GUI.PhoneUI.PhoneController.Me != null)
@@ -253,6 +259,7 @@ public class SushiRiceAndMatTests : IDisposable
 		SushiKitchen.Set(content, "productSlots", new List<RollingMatProductSlot> { slot });
 
 		NoriRiceSpreadingTool tool = Child<NoriRiceSpreadingTool>(mat, "SpreadingTool", new Vector3(0.25f, 0.05f, 0f));
+		tool.gameObject.layer = LayerMask.NameToLayer("IngredientArea");
 		tool.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.05f, 0.05f, 0.2f);
 		NoriRiceSurfaceStampTool stamp = Child<NoriRiceSurfaceStampTool>(tool.gameObject, "Stamp", Vector3.zero);
 		foreach (string material in new[] { "copyStampMaterial", "cutStampMaterial", "pasteStampMaterial" })
@@ -288,7 +295,10 @@ public class SushiRiceAndMatTests : IDisposable
 		SushiKitchen.Set(rollingMat, "rollingMatContents", new List<RollingMatContent> { content });
 		SushiKitchen.Set(rollingMat, "noriSpreadingToolDefaultSetup", Child<Transform>(mat, "ToolRest", new Vector3(0.25f, 0.05f, 0f)));
 		SushiKitchen.Set(rollingMat, "cameraMovePoint", Child<Transform>(mat, "CameraMovePoint", new Vector3(0f, 0.5f, -0.3f)));
-		SushiKitchen.Set(rollingMat, "cameraPoint", Child<Transform>(mat, "CameraPoint", new Vector3(0f, 0.5f, -0.3f)));
+		// The player looks down at the mat from in front of it.
+		Transform cameraPoint = Child<Transform>(mat, "CameraPoint", new Vector3(0f, 0.5f, -0.3f));
+		cameraPoint.rotation = Quaternion.LookRotation(new Vector3(0f, -0.5f, 0.3f));
+		SushiKitchen.Set(rollingMat, "cameraPoint", cameraPoint);
 		SushiKitchen.Set(rollingMat, "spawnPoint", Child<MakiStandSpawnPoint>(mat, "MakiSpot", new Vector3(0f, 0.02f, 0.15f)));
 		SushiKitchen.Set(rollingMat, "placementHologram", hologram);
 		SushiKitchen.Set(rollingMat, "productsProvider", provider);
@@ -320,10 +330,22 @@ public class SushiRiceAndMatTests : IDisposable
 		}
 	}
 
-	// What the mat does in the frame of the click with what the cursor points at.
-	internal static void PointAndClick(StandInteractionsSystem interactions, Clickable pointedAt)
+	// The player moves the mouse until the stand's cursor is over what is pointed at on the screen, and clicks.
+	internal static void PointAndClick(SushiStandVirtualCursorController stand, Clickable pointedAt)
 	{
-		Press(KeyCode.Mouse0, () => interactions.TryExecute(pointedAt));
+		Vector3 point = pointedAt.GetComponentsInChildren<Collider>().First(c => !c.isTrigger).bounds.center;
+		for (int i = 0; i < 10 && stand.CurrentHoveredClickable != pointedAt; i++)
+		{
+			Vector2 move = (Vector2)Camera.main.WorldToScreenPoint(point) - CS.GUI.GUIKitchen.Me.WorldSpaceVirtualCursor.GetPositionOnScreen();
+			Input.SetAxis("Mouse X", move.x);
+			Input.SetAxis("Mouse Y", move.y);
+			EngineLoop.Step();
+			Input.SetAxis("Mouse X", 0f);
+			Input.SetAxis("Mouse Y", 0f);
+			EngineLoop.Step();
+		}
+		Assert.Same(pointedAt, stand.CurrentHoveredClickable);
+		Press(KeyCode.Mouse0);
 	}
 
 	[Fact]
@@ -332,32 +354,32 @@ public class SushiRiceAndMatTests : IDisposable
 		using var errors = new LoggedErrors();
 		SushiKitchen.Start();
 		KitchenAids();
-		RollingMat mat = Mat(new Vector3(0.1f, 0f, 0f));
+		RollingMat mat = Mat(new Vector3(0f, 0.8f, 1f));
+		mat.gameObject.layer = LayerMask.NameToLayer("Clickable");
 		RollingMatContent content = mat.GetComponentInChildren<RollingMatContent>();
 		StandInteractionsSystem interactions = mat.RunningLogic.InteractionsSystem;
 		SushiRiceConfiguration riceConfig = Game.Configurations.Sushi.Rice;
 
 		// Holding a sheet of nori from the shelf, the player clicks the mat: the nori lies on it.
-		ProductPart nori = Career2CheckoutTests.Part(6002, new Vector3(1f, 0f, -2f));
-		Hold(nori);
-		Click(mat);
+		SushiJob4Tests.TakeFrom(SushiJob4Tests.Shelf(6002, new Vector3(-1.2f, 0.5f, -1f)), 6002);
+		PlayerInput.ClickOn(mat);
 		Assert.True(EngineLoop.StepUntil(() => content.HasNoriSet && Player.Me.ActiveMovable == null, 300));
 
 		// Seasoned rice from the oke and a salmon strip from the board lie beside the mat: the blob as the
 		// spoon leaves it, and a cut piece that holds the strip's stats as the knife hands them to it.
 		BlobProductPart rice = null;
-		BlobProductHelpers.TryCreateBlob(riceConfig.SeasonedCookedRinsedRiceId, 100f, new Vector3(0.4f, 0f, 0f), Quaternion.identity, blob => rice = blob);
-		ProductPart strip = Career2CheckoutTests.Part(6002, new Vector3(0.3f, 0f, 0.2f));
+		BlobProductHelpers.TryCreateBlob(riceConfig.SeasonedCookedRinsedRiceId, 100f, new Vector3(0.35f, 0.8f, 0.9f), Quaternion.identity, blob => rice = blob);
+		ProductPart strip = Career2CheckoutTests.Part(6002, new Vector3(-0.3f, 0.8f, 1.15f));
 		ProductGroup salmon = ProductsManager.Me.GetProductGroup(3012);
 		strip.stats = salmon.stats.CloneToPartStats(salmon.id, salmon.type, 20f);
 		Assert.True(EngineLoop.StepUntil(() => rice != null, 300));
 		Wait(0.3f);
 
 		// With empty hands the player clicks the mat and works on it with the cursor.
-		Click(mat);
+		PlayerInput.ClickOn(mat);
 		Assert.True(EngineLoop.StepUntil(() => mat.IsRunning, 300));
 		// Pointing at the rice, the player takes it onto the nori a portion at a time.
-		PointAndClick(interactions, rice);
+		PointAndClick(mat.RunningLogic, rice);
 		Assert.IsType<PlaceRiceBlobOnNoriInteraction>(interactions.CurrentActiveInteraction);
 		for (int portion = 0; portion < content.RiceHolder.RequiredRiceCount; portion++)
 		{
@@ -367,7 +389,7 @@ public class SushiRiceAndMatTests : IDisposable
 		Assert.Equal(100f - 20f * content.RiceHolder.RequiredRiceCount, rice.Quantity, 3);
 
 		// Pointing at the spreading tool, the player spreads the rice, pressing it down and moving it over the nori.
-		PointAndClick(interactions, mat.RiceSpreadingTool);
+		PointAndClick(mat.RunningLogic, mat.RiceSpreadingTool);
 		var spread = Assert.IsType<SpreadRiceOnNoriInteraction>(interactions.CurrentActiveInteraction);
 		Assert.True(EngineLoop.StepUntil(() => mat.RiceSpreadingTool.IsActive, 300));
 		Hold(KeyCode.Mouse0, true);
@@ -386,7 +408,7 @@ public class SushiRiceAndMatTests : IDisposable
 		Assert.True(content.RiceHolder.RiceSurface.IsRiceSpreadEnoughToPutIngredients());
 
 		// Pointing at the salmon strip, the player lays it in the row.
-		PointAndClick(interactions, strip);
+		PointAndClick(mat.RunningLogic, strip);
 		Assert.IsType<PlaceProductOnNoriInteraction>(interactions.CurrentActiveInteraction);
 		Press(KeyCode.F);
 		Assert.True(EngineLoop.StepUntil(() => content.ProductSlots[0].IsFullyFilled() && !interactions.CurrentActiveInteraction.IsExecuting, 300));
