@@ -212,25 +212,77 @@ public class SushiJob4Tests : IDisposable
 		Assert.Empty(errors.All);
 	}
 
+	// The kitchen's nigiri stand: a slot with its hologram, the cursor that the player works with, the provider of what
+	// lies around the stand, and the camera point that looks down at it.
+	internal static NigiriCreationStand NigiriStand(Vector3 position)
+	{
+		GameObject standObject = M.Inactive("NigiriStand", position);
+		standObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.05f, 0.3f);
+		standObject.layer = 9;
+		NigiriCreationStand stand = standObject.AddComponent<NigiriCreationStand>();
+		stand.spawnPoints = new List<SpawnPoint>();
+		var slots = standObject.AddComponent<Spawnpoints.SlotSpawnPointManager>();
+		BoxCollider slotCollider = M.Child<BoxCollider>(standObject, "Slot", new Vector3(0f, 0.03f, 0f));
+		slotCollider.size = new Vector3(0.08f, 0.02f, 0.08f);
+		var slot = slotCollider.gameObject.AddComponent<Spawnpoints.SlotSpawnPoint>();
+		SushiKitchen.Set(slots, "spawnPoints", new List<Spawnpoints.SlotSpawnPoint> { slot });
+		var hologram = new NigiriCreationSlotHologramData();
+		SushiKitchen.Set(hologram, "slot", slot);
+		SushiKitchen.Set(hologram, "hologramObject", M.Child<Clickable>(standObject, "Hologram", new Vector3(0f, 0.03f, 0f)));
+		hologram.HologramObject.gameObject.SetActive(false);
+		var interaction = standObject.AddComponent<NigiriStandInteractionComponent>();
+		SushiKitchen.Set(interaction, "stand", stand);
+		RollingMatProductsProvider provider = M.Child<RollingMatProductsProvider>(standObject, "Products", Vector3.zero);
+		SushiKitchen.Set(provider, "checkingAreaBounds", new Bounds(Vector3.zero, new Vector3(1f, 0.5f, 1f)));
+		SushiKitchen.Set(provider, "checkingLayers", (LayerMask)LayerMask.GetMask("Ingredient"));
+		SushiKitchen.Set(stand, "slotSpawnPointManager", slots);
+		SushiKitchen.Set(stand, "interactionComponent", interaction);
+		SushiKitchen.Set(stand, "areaProductsProvider", provider);
+		SushiKitchen.Set(stand, "spawners", new List<Product>());
+		SushiKitchen.Set(stand, "slotHolograms", new List<NigiriCreationSlotHologramData> { hologram });
+		stand.cameraPoint = M.Child<Transform>(standObject, "CameraPoint", new Vector3(0f, 0.5f, -0.3f));
+		stand.cameraPoint.rotation = Quaternion.LookRotation(new Vector3(0f, -0.5f, 0.3f));
+		standObject.SetActive(true);
+		return stand;
+	}
+
 	[Fact]
-	public void AFinishedNigiriIsTakenByAClickAndPutOnAPlateWhoseContentsTakeIt()
+	public void AtTheNigiriStandThePlayerShapesANigiriOfSeasonedRiceLaysASalmonSliceOnItAndTakesItToAPlate()
 	{
 		using var errors = new LoggedErrors();
 		SushiKitchen.Start();
 		M.KitchenAids();
-		Container plate = Ready(Bowl<Container>("Plate", new Vector3(1f, 0.8f, 1f), ContextObjectsTypes.Plate));
-		// The nigiri as the stand makes it from a blob of seasoned rice (NigiriCreateState).
-		ProductGroup rice = ProductsManager.Me.GetProductGroup(Game.Configurations.Sushi.Rice.SeasonedCookedRinsedRiceId);
-		ProductPartStats cookedRice = rice.stats.CloneToPartStats(rice.id, rice.type, 20f);
-		cookedRice.thermalGoodness.CreateArea(true);
-		Nigiri nigiri = SushiHelpers.SpawnNigiri(new Vector3(0f, 0.8f, 1f), cookedRice);
-		EngineLoop.Step(5);
+		NigiriCreationStand stand = NigiriStand(new Vector3(0f, 0.8f, 1f));
+		Container plate = Ready(Bowl<Container>("Plate", new Vector3(1.2f, 0.8f, 1f), ContextObjectsTypes.Plate));
+		// Seasoned rice from the oke and a salmon slice from the board lie beside the stand.
+		BlobProductPart rice = null;
+		BlobProductHelpers.TryCreateBlob(Game.Configurations.Sushi.Rice.SeasonedCookedRinsedRiceId, 100f, new Vector3(0.3f, 0.8f, 0.9f), Quaternion.identity, blob => rice = blob);
+		ProductPart slice = Career2CheckoutTests.Part(3011, new Vector3(-0.3f, 0.8f, 1.1f));
+		Assert.True(EngineLoop.StepUntil(() => rice != null, 300));
+		M.Wait(0.3f);
+
+		// With empty hands the player clicks the stand and presses the key that makes a nigiri of the rice in its slot.
+		PlayerInput.ClickOn(stand);
+		Assert.True(EngineLoop.StepUntil(() => stand.InteractionStateMachine != null, 300));
+		M.Press(KeyCode.F);
+		Assert.True(EngineLoop.StepUntil(() => stand.InteractionComponent.GetSelectedNigiri() != null, 300));
+		Nigiri nigiri = stand.InteractionComponent.GetSelectedNigiri();
+		// The key held shapes it.
+		M.Hold(KeyCode.F, true);
+		Assert.True(EngineLoop.StepUntil(() => nigiri.HasProperShape, 600));
+		M.Hold(KeyCode.F, false);
+		// Pointing at the slice, the player lays it on the nigiri, and leaves the stand.
+		M.PointAndClick(stand.InteractionComponent, slice);
+		M.Press(KeyCode.F);
+		Assert.True(EngineLoop.StepUntil(() => nigiri.AttachedProducts.Count == 1, 300));
+		PlayerInput.Click(1);
+		Assert.True(EngineLoop.StepUntil(() => stand.InteractionStateMachine == null && Stand.LockedStand == Player.Me, 600));
+		M.Wait(1f);
 
 		Take(nigiri);
 		PlayerInput.ClickOn(plate);
-
 		Assert.True(EngineLoop.StepUntil(() => plate.Parts.Contains(nigiri) && !nigiri.IsMoving, 600));
-		Assert.Equal(8, nigiri.gameObject.layer);
+		Assert.Equal(3011, nigiri.AttachedProducts[0].ProductPartStats.productID);
 		Assert.IsType<Sushi.DishEvaluation.DishNigiri>(Sushi.DishEvaluation.DishEvaluationMethods.GetDishData(plate).DishElements.Single());
 		Assert.Empty(errors.All);
 	}

@@ -112,6 +112,10 @@ public class SushiRiceAndMatTests : IDisposable
 		// The nigiri stand's panel has a row for the stand's one slot.
 		Component nigiriRow = CareerScene.Widget(typeof(Sushi.GUI.Hovers.GUISushiNigiriStationHoverElement), "Row", hover.transform);
 		SushiKitchen.Set(SpecialModeScene.Get<object>(CS.GUI.GUIKitchen.Me.hoverWindow, "nigiriStationHover"), "listElements", new List<Sushi.GUI.Hovers.GUISushiNigiriStationHoverElement> { (Sushi.GUI.Hovers.GUISushiNigiriStationHoverElement)nigiriRow });
+		// The nigiri's panel has a row for its topping.
+		Component toppingRow = CareerScene.Widget(typeof(Sushi.GUI.Hovers.GUISushiContainerHoverListElement), "Topping", hover.transform);
+		toppingRow.gameObject.SetActive(false);
+		SushiKitchen.Set(SpecialModeScene.Get<object>(CS.GUI.GUIKitchen.Me.hoverWindow, "nigiriHover"), "listElements", new List<Sushi.GUI.Hovers.GUISushiContainerHoverListElement> { (Sushi.GUI.Hovers.GUISushiContainerHoverListElement)toppingRow });
 		foreach (Sushi.GUI.Hovers.GUISushiMakiStationHoverRiceAndNoriSection section in hover.GetComponentsInChildren<Sushi.GUI.Hovers.GUISushiMakiStationHoverRiceAndNoriSection>(true))
 		{
 			SushiKitchen.Set(section, "defaultRiceIdForIcon", Game.Configurations.Sushi.Rice.SeasonedCookedRinsedRiceId);
