@@ -246,18 +246,13 @@ public class SushiJob4Tests : IDisposable
 		return stand;
 	}
 
-	[Fact]
-	public void AtTheNigiriStandThePlayerShapesANigiriOfSeasonedRiceLaysASalmonSliceOnItAndTakesItToAPlate()
+	// At the stand, the player makes a nigiri of the seasoned rice that lies beside it, shapes it, lays the salmon slice
+	// that lies beside it on it, and takes it to the plate.
+	private static Nigiri MakeNigiri(NigiriCreationStand stand, Container plate)
 	{
-		using var errors = new LoggedErrors();
-		SushiKitchen.Start();
-		M.KitchenAids();
-		NigiriCreationStand stand = NigiriStand(new Vector3(0f, 0.8f, 1f));
-		Container plate = Ready(Bowl<Container>("Plate", new Vector3(1.2f, 0.8f, 1f), ContextObjectsTypes.Plate));
-		// Seasoned rice from the oke and a salmon slice from the board lie beside the stand.
 		BlobProductPart rice = null;
-		BlobProductHelpers.TryCreateBlob(Game.Configurations.Sushi.Rice.SeasonedCookedRinsedRiceId, 100f, new Vector3(0.3f, 0.8f, 0.9f), Quaternion.identity, blob => rice = blob);
-		ProductPart slice = Career2CheckoutTests.Part(3011, new Vector3(-0.3f, 0.8f, 1.1f));
+		BlobProductHelpers.TryCreateBlob(Game.Configurations.Sushi.Rice.SeasonedCookedRinsedRiceId, 100f, stand.transform.position + new Vector3(0.3f, 0f, -0.1f), Quaternion.identity, blob => rice = blob);
+		ProductPart slice = Career2CheckoutTests.Part(3011, stand.transform.position + new Vector3(-0.3f, 0f, 0.1f));
 		Assert.True(EngineLoop.StepUntil(() => rice != null, 300));
 		M.Wait(0.3f);
 
@@ -282,8 +277,77 @@ public class SushiJob4Tests : IDisposable
 		Take(nigiri);
 		PlayerInput.ClickOn(plate);
 		Assert.True(EngineLoop.StepUntil(() => plate.Parts.Contains(nigiri) && !nigiri.IsMoving, 600));
+		M.Wait(0.3f);
+		return nigiri;
+	}
+
+	[Fact]
+	public void AtTheNigiriStandThePlayerShapesANigiriOfSeasonedRiceLaysASalmonSliceOnItAndTakesItToAPlate()
+	{
+		using var errors = new LoggedErrors();
+		SushiKitchen.Start();
+		M.KitchenAids();
+		Container plate = Ready(Bowl<Container>("Plate", new Vector3(1.2f, 0.8f, 1f), ContextObjectsTypes.Plate));
+
+		Nigiri nigiri = MakeNigiri(NigiriStand(new Vector3(0f, 0.8f, 1f)), plate);
+
 		Assert.Equal(3011, nigiri.AttachedProducts[0].ProductPartStats.productID);
 		Assert.IsType<Sushi.DishEvaluation.DishNigiri>(Sushi.DishEvaluation.DishEvaluationMethods.GetDishData(plate).DishElements.Single());
+		Assert.Empty(errors.All);
+	}
+
+	// The player lays the plate in hand at the counter's place and locks it with the special action key.
+	private static void Serve(SushiCheckoutSpawnPoint place)
+	{
+		PlayerInput.ClickOn(place);
+		Assert.True(EngineLoop.StepUntil(() => place.GetMainPlate() != null && Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 600));
+		M.Wait(0.3f);
+		M.Press(KeyCode.F);
+		Assert.True(place.IsDishLocked);
+	}
+
+	[Fact]
+	public void AnEmptyPlateLaidAndLockedAtTheCounterIsRefusedAndTheNigiriThePlayerMadeOnItIsTakenByARegularWhoLikesSalmonAndPaid()
+	{
+		using var errors = new LoggedErrors();
+		SushiGameService sushi = SushiKitchen.Start();
+		M.KitchenAids();
+		SushiKitchen.SkipPhase();
+		SushiCheckoutStand counter = UnityEngine.Object.FindObjectOfType<SushiCheckoutStand>();
+		SushiCheckoutSlot slot = counter.RegularCheckoutSlots[0];
+		SushiCheckoutSpawnPoint place = slot.SlotSpawnPoints[0];
+		place.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.05f, 0.4f);
+		place.gameObject.layer = 9;
+		SushiPlateContainer plate = Bowl<SushiPlateContainer>("SushiPlate", new Vector3(1.2f, 0.8f, 1f), ContextObjectsTypes.Plate);
+		SushiKitchen.Set(plate, "movableDestinations", new List<MovableDestination> { MovableDestination.SushiMainPlate });
+		Ready(plate);
+		NigiriCreationStand stand = NigiriStand(new Vector3(0f, 0.8f, 1f));
+		RegularDishServeResult served = null;
+		sushi.DishServe.RegularDishServed += result => served = result;
+		float cash = WI.PlayerStats.Me.Cash;
+
+		// An empty plate: the regular customer who comes to it buys nothing, and it stays.
+		Take(plate);
+		Serve(place);
+		Assert.True(EngineLoop.StepUntil(() => slot.IsOccupied, 20000));
+		Assert.True(EngineLoop.StepUntil(() => !slot.IsOccupied, 20000));
+		Assert.Same(plate, place.GetMainPlate());
+		Assert.Null(served);
+		// The player unlocks it and takes it back, puts a nigiri on it and lays it there again.
+		PlayerInput.AimAt(place);
+		M.Press(KeyCode.F);
+		Assert.False(place.IsDishLocked);
+		Take(plate);
+		PutDown(Spot(new Vector3(1.2f, 0.8f, 1f)));
+		MakeNigiri(stand, plate);
+		Take(plate);
+		Serve(place);
+
+		// A regular customer who likes salmon (the slice's or the strip's, as each customer's taste is drawn) takes it and pays.
+		Assert.True(EngineLoop.StepUntil(() => served != null, 100000));
+		Assert.Null(place.GetMainPlate());
+		Assert.True(served.DishEvaluationData.Score > 0f);
+		Assert.Equal(cash + served.MoneyReward, WI.PlayerStats.Me.Cash, 3);
 		Assert.Empty(errors.All);
 	}
 
