@@ -348,6 +348,7 @@ public class SushiJob4Tests : IDisposable
 		Assert.Null(place.GetMainPlate());
 		Assert.True(served.DishEvaluationData.Score > 0f);
 		Assert.Equal(cash + served.MoneyReward, WI.PlayerStats.Me.Cash, 3);
+		Assert.Equal(served.ExpReward, sushi.PlayerStats.TotalExp);
 		Assert.Empty(errors.All);
 	}
 

@@ -210,10 +210,18 @@ internal static class SushiKitchen
 		GameObject npcs = Inactive("SushiNPCManager");
 		var provider = Part<SushiCustomersProvider>(npcs.transform);
 		Set(provider, "pointsOfInterestsChains", new List<SushiCustomersProvider.PointsOfInterestsChain>());
-		Set(provider, "spawnSourcePositions", new List<Transform> { new GameObject("Street West").transform });
-		Set(provider, "spawnDestinationPositions", new List<Transform> { new GameObject("Street East").transform });
+		// The street passes in front of the counter, where the regular customers turn to it.
+		Transform west = new GameObject("Street West").transform;
+		west.position = new Vector3(-10f, 0f, 98f);
+		Transform east = new GameObject("Street East").transform;
+		east.position = new Vector3(10f, 0f, 98f);
+		Set(provider, "spawnSourcePositions", new List<Transform> { west });
+		Set(provider, "spawnDestinationPositions", new List<Transform> { east });
 		var regular = Part<SushiRegularCustomersController>(npcs.transform);
-		Set(regular, "checkoutActiveArea", regular.gameObject.AddComponent<BoxCollider>());
+		BoxCollider checkoutArea = regular.gameObject.AddComponent<BoxCollider>();
+		checkoutArea.center = new Vector3(0f, 0f, 98f);
+		checkoutArea.size = new Vector3(6f, 2f, 2f);
+		Set(regular, "checkoutActiveArea", checkoutArea);
 		Set(regular, "uniqueId", 1);
 		var special = Part<SushiSpecialCustomersController>(npcs.transform);
 		Set(special, "uniqueId", 2);
