@@ -428,6 +428,9 @@ public class SushiRiceAndMatTests : IDisposable
 		Assert.Equal(3012, Assert.Single(maki.AttachedProducts).ProductId);
 		Assert.All(maki.RiceProducts, portion => Assert.Equal(riceConfig.SeasonedCookedRinsedRiceId, portion.ProductId));
 		Assert.False(content.HasNoriSet);
+		// The player takes the roll off the mat by a click.
+		Wait(1f);
+		SushiJob4Tests.Take(maki);
 		Assert.Empty(errors.All);
 	}
 }
