@@ -12,8 +12,8 @@ using M = SushiRiceAndMatTests;
 
 /// <summary>
 /// The sushi kitchen's stations played through the player's input on the shipped data: the cutting machine, the
-/// nigiri, the customers at the counter, soy sauce, clearing the mat, tempura, tamagoyaki, the wasabi grater and the
-/// paper towel of the oil drain tray.
+/// nigiri stand, the customers at the counter and a dish paid there, soy sauce, clearing the mat, tempura, tamagoyaki,
+/// the wasabi grater, the paper towel of the oil drain tray and the rice from the shelf to the oke.
 /// </summary>
 [Collection("Engine")]
 public class SushiJob4Tests : IDisposable

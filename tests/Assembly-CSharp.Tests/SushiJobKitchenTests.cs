@@ -212,9 +212,9 @@ internal static class SushiKitchen
 		Set(provider, "pointsOfInterestsChains", new List<SushiCustomersProvider.PointsOfInterestsChain>());
 		// The street passes in front of the counter, where the regular customers turn to it.
 		Transform west = new GameObject("Street West").transform;
-		west.position = new Vector3(-10f, 0f, 98f);
+		west.position = new Vector3(-30f, 0f, 98f);
 		Transform east = new GameObject("Street East").transform;
-		east.position = new Vector3(10f, 0f, 98f);
+		east.position = new Vector3(30f, 0f, 98f);
 		Set(provider, "spawnSourcePositions", new List<Transform> { west });
 		Set(provider, "spawnDestinationPositions", new List<Transform> { east });
 		var regular = Part<SushiRegularCustomersController>(npcs.transform);

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using Sushi;
 using UnityEngine;
-using UnityEngine.Events;
 using Xunit;
 
 using Object = UnityEngine.Object;
@@ -161,21 +160,6 @@ public class SushiRiceAndMatTests : IDisposable
 	{
 		float start = Time.time;
 		Assert.True(EngineLoop.StepUntil(() => Time.time > start + seconds, 600));
-	}
-
-	internal static void Hold(IMovable movable)
-	{
-		Assert.True(ActionsManager.Me.Pick(movable));
-		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == movable && !ActionsManager.Me.SomethingIsMoving, 300));
-	}
-
-	internal static void Click(Clickable clickable)
-	{
-		// What the raycast from the player's eyes hits.
-		var kitchenInput = (KitchenInputService)Game.KitchenServices.KitchenInput;
-		kitchenInput.hoveredClickable = clickable;
-		kitchenInput.hoveredCustomOutlineClickable = clickable;
-		clickable.OnLeftClick();
 	}
 
 	// An entry of a private serialized list, as the scene holds it.
