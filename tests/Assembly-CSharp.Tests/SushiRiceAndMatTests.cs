@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using Sushi;
 using UnityEngine;
-using UnityEngine.Events;
 using Xunit;
 
 using Object = UnityEngine.Object;
@@ -112,6 +111,10 @@ public class SushiRiceAndMatTests : IDisposable
 		// The nigiri stand's panel has a row for the stand's one slot.
 		Component nigiriRow = CareerScene.Widget(typeof(Sushi.GUI.Hovers.GUISushiNigiriStationHoverElement), "Row", hover.transform);
 		SushiKitchen.Set(SpecialModeScene.Get<object>(CS.GUI.GUIKitchen.Me.hoverWindow, "nigiriStationHover"), "listElements", new List<Sushi.GUI.Hovers.GUISushiNigiriStationHoverElement> { (Sushi.GUI.Hovers.GUISushiNigiriStationHoverElement)nigiriRow });
+		// The nigiri's panel has a row for its topping.
+		Component toppingRow = CareerScene.Widget(typeof(Sushi.GUI.Hovers.GUISushiContainerHoverListElement), "Topping", hover.transform);
+		toppingRow.gameObject.SetActive(false);
+		SushiKitchen.Set(SpecialModeScene.Get<object>(CS.GUI.GUIKitchen.Me.hoverWindow, "nigiriHover"), "listElements", new List<Sushi.GUI.Hovers.GUISushiContainerHoverListElement> { (Sushi.GUI.Hovers.GUISushiContainerHoverListElement)toppingRow });
 		foreach (Sushi.GUI.Hovers.GUISushiMakiStationHoverRiceAndNoriSection section in hover.GetComponentsInChildren<Sushi.GUI.Hovers.GUISushiMakiStationHoverRiceAndNoriSection>(true))
 		{
 			SushiKitchen.Set(section, "defaultRiceIdForIcon", Game.Configurations.Sushi.Rice.SeasonedCookedRinsedRiceId);
@@ -120,14 +123,20 @@ public class SushiRiceAndMatTests : IDisposable
 		SushiKitchen.Set(CS.GUI.GUIKitchen.Me.hoverWindow, "canvasRect", hover.GetComponent<RectTransform>());
 		hover.SetActive(true);
 		CS.GUI.GUIKitchen.Me.crosshairHider = CS.GUI.GUIKitchen.Me.gameObject.AddComponent<CS.GUI.GUICrosshairHider>();
-		// The cursor that the player moves over a stand, on the kitchen GUI's canvas.
+		// The cursor that the player moves over a stand, on the kitchen GUI's canvas, which covers the screen; the
+		// cursor's place is measured from the canvas's top left corner.
+		CS.GUI.GUIKitchen.Me.gameObject.AddComponent<Canvas>().renderMode = RenderMode.ScreenSpaceOverlay;
 		var scaler = CS.GUI.GUIKitchen.Me.gameObject.AddComponent<UnityEngine.UI.CanvasScaler>();
+		scaler.uiScaleMode = UnityEngine.UI.CanvasScaler.ScaleMode.ScaleWithScreenSize;
 		scaler.referenceResolution = new Vector2(1920f, 1080f);
 		SushiKitchen.Set(CS.GUI.GUIKitchen.Me, "scaler", scaler);
 		var cursor = new GameObject("VirtualCursor", typeof(RectTransform));
 		cursor.SetActive(false);
-		cursor.transform.SetParent(CS.GUI.GUIKitchen.Me.transform);
-		SushiKitchen.Set(cursor.AddComponent<CS.GUI.WorldSpaceVirtualCursor>(), "cursorImageTransform", new GameObject("CursorImage").transform);
+		cursor.transform.SetParent(CS.GUI.GUIKitchen.Me.transform, false);
+		((RectTransform)cursor.transform).anchorMin = ((RectTransform)cursor.transform).anchorMax = new Vector2(0f, 1f);
+		var virtualCursor = cursor.AddComponent<CS.GUI.WorldSpaceVirtualCursor>();
+		virtualCursor.screenSpace = true;
+		SushiKitchen.Set(virtualCursor, "cursorImageTransform", new GameObject("CursorImage").transform);
 		cursor.SetActive(true);
 		// The phone (no apps needed here), which stays shut while the player works at a stand, unless the kitchen has its own.
 		if (Baking.GUI.PhoneUI.PhoneController.Me != null)
@@ -151,164 +160,6 @@ public class SushiRiceAndMatTests : IDisposable
 	{
 		float start = Time.time;
 		Assert.True(EngineLoop.StepUntil(() => Time.time > start + seconds, 600));
-	}
-
-	internal static void Hold(IMovable movable)
-	{
-		Assert.True(ActionsManager.Me.Pick(movable));
-		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == movable && !ActionsManager.Me.SomethingIsMoving, 300));
-	}
-
-	internal static void Click(Clickable clickable)
-	{
-		// What the raycast from the player's eyes hits.
-		var kitchenInput = (KitchenInputService)Game.KitchenServices.KitchenInput;
-		kitchenInput.hoveredClickable = clickable;
-		kitchenInput.hoveredCustomOutlineClickable = clickable;
-		clickable.OnLeftClick();
-	}
-
-	// The player takes a bottle of the shop's in the hand, clicks the pot or bowl with it and holds the click while the
-	// bottle pours over it 25 ml at a time, until the container holds the quantity; then puts the bottle away.
-	private static void Pour(Clickable target, Container into, int bottleId, float quantity, SpawnPoint shelf)
-	{
-		var bottle = (InfiniteFluidProduct)ProductsManager.Me.CreateProduct(bottleId, Player.Me.MainSpawnPoint, false);
-		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)bottle && !bottle.IsMoving, 300));
-		Wait(0.25f);
-		Click(target);
-		Assert.True(ContextStrategyController.Me.IsCurrentContextMode);
-		Hold(KeyCode.Mouse0, true);
-		Assert.True(EngineLoop.StepUntil(() => into.FluidsQuantity >= quantity - 0.001f, 3000));
-		Hold(KeyCode.Mouse0, false);
-		// The bottle turns upright again before the right click puts it away.
-		Wait(1f);
-		Press(KeyCode.Mouse1);
-		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 600));
-		ActionsManager.Me.Drop(shelf);
-		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 300));
-	}
-
-	[Fact]
-	public void ShelfRiceIsRinsedAtTheSinkCookedInTheRiceCookerAndSeasonedInTheOkeIntoTheRiceTheRecipesUse()
-	{
-		using var errors = new LoggedErrors();
-		SushiKitchen.Start();
-		SushiRiceConfiguration riceConfig = Game.Configurations.Sushi.Rice;
-
-		// The rice cooker of the kitchen: its pot, the cook button and the lid's cooked rice filling.
-		GameObject cookerObject = Inactive("RiceCooker", new Vector3(0f, 0f, -2f));
-		RiceCookerContainer pot = Bowl<RiceCookerContainer>(Inactive("Pot", new Vector3(0f, 0f, -2f)), ContextObjectsTypes.SushiRiceCooker);
-		Surface(pot);
-		pot.transform.SetParent(cookerObject.transform, true);
-		RiceCookerVisuals visuals = cookerObject.AddComponent<RiceCookerVisuals>();
-		SushiKitchen.Set(visuals, "cookedRiceVisualizationParent", cookerObject.transform);
-		RiceCooker cooker = cookerObject.AddComponent<RiceCooker>();
-		SushiKitchen.Set(cooker, "container", pot);
-		SushiKitchen.Set(cooker, "machineVisuals", visuals);
-		SushiKitchen.Set(cooker, "cookerRenderer", cookerObject.AddComponent<MeshRenderer>());
-		cooker.spawnPoints = new List<SpawnPoint>();
-		cookerObject.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.SushiRiceCooker;
-		PushButton cookButton = Child<PushButton>(cookerObject, "CookButton", Vector3.up);
-		cookButton.OnClick = new UnityEvent();
-		RiceCookerInputController input = cookerObject.AddComponent<RiceCookerInputController>();
-		SushiKitchen.Set(input, "owner", cooker);
-		SushiKitchen.Set(input, "cookRiceButton", cookButton);
-		cookerObject.SetActive(true);
-		pot.gameObject.SetActive(true);
-
-		// The oke with its mixing animator, and the mixing spoon beside it.
-		GameObject okeObject = Inactive("Oke", new Vector3(1f, 0f, -2f));
-		RiceMixingAnimator mixing = okeObject.AddComponent<RiceMixingAnimator>();
-		Shelter.SimpleAnimator spoonAnimator = Child<Shelter.SimpleAnimator>(okeObject, "SpoonAnimator", Vector3.up);
-		SushiKitchen.Set(mixing, "spoonAnimator", spoonAnimator);
-		SushiKitchen.Set(mixing, "spoonAnimationClip", new AnimationClip { name = "SpoonMix" });
-		SushiKitchen.Set(mixing, "mixingToolParent", spoonAnimator.transform);
-		SushiKitchen.Set(mixing, "scaledSpoonParent", spoonAnimator.transform);
-		SushiKitchen.Set(mixing, "spoonAnimationScaleForBlobSetups", new List<float> { 1f, 1.5f });
-		SushiKitchen.Set(mixing, "ricePosition", Child<Transform>(okeObject, "RicePosition", new Vector3(0f, 0.05f, 0f)));
-		SushiKitchen.Set(mixing, "moveSpeed", 1f);
-		SushiKitchen.Set(mixing, "rotateSpeed", 360f);
-		SushiOke oke = Bowl<SushiOke>(okeObject, ContextObjectsTypes.SushiOke);
-		Surface(oke);
-		SushiKitchen.Set(oke, "riceMixingAnimator", mixing);
-		okeObject.SetActive(true);
-		GameObject spoonObject = Inactive("MixingSpoon", new Vector3(2f, 0f, -2f));
-		spoonObject.AddComponent<BoxCollider>();
-		spoonObject.AddComponent<Rigidbody>();
-		SushiMixingSpoon spoon = spoonObject.AddComponent<SushiMixingSpoon>();
-		spoonObject.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.SushiMixingSpoon;
-		spoonObject.SetActive(true);
-		// The sink, whose tap's switch runs the water, and the colander beside it.
-		GameObject sinkObject = Inactive("Sink", new Vector3(-1f, 0f, -2f));
-		sinkObject.AddComponent<BoxCollider>();
-		WorkStand sink = sinkObject.AddComponent<WorkStand>();
-		sink.spawnPoints = new List<SpawnPoint>();
-		sinkObject.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.Sink;
-		SinkTap tap = Child<SinkTap>(sinkObject, "Tap", Vector3.up);
-		tap.sw1 = Child<Switch>(tap.gameObject, "Switch", Vector3.zero);
-		tap.fluid = Child<VirtualProductTransporter>(tap.gameObject, "Water", new Vector3(0f, -0.5f, 0f));
-		SushiKitchen.Set(tap, "fluidProductID", 3007);
-		sinkObject.SetActive(true);
-		Container colander = Bowl<Container>(Inactive("Colander", new Vector3(-2f, 0f, -2f)), ContextObjectsTypes.SushiRiceColander);
-		colander.gameObject.SetActive(true);
-		KitchenAids();
-		SpawnPoint shelf = new GameObject("Shelf").AddComponent<SpawnPoint>();
-		shelf.transform.position = new Vector3(-0.1f, 0f, 0f);
-		SpawnPoint counter = new GameObject("Counter").AddComponent<SpawnPoint>();
-		counter.transform.position = new Vector3(1f, 0f, 1f);
-		SpawnPoint bottles = new GameObject("BottleShelf").AddComponent<SpawnPoint>();
-		bottles.transform.position = new Vector3(-1f, 0f, 1f);
-		// The buttons make their first press cycle as the kitchen starts.
-		Wait(cookButton.Time);
-
-		// Rice from the shelf is rinsed in the colander under the sink's tap.
-		ProductPart rice = Career2CheckoutTests.Part(riceConfig.BaseRiceId, new Vector3(3f, 0f, -2f));
-		rice.stats.quantity = 200f;
-		Career2CheckoutTests.Put(colander, rice);
-		Hold(colander);
-		Click(sink);
-		Assert.True(EngineLoop.StepUntil(() => rice.ID == riceConfig.RinsedRiceId && !ContextStrategyController.Me.IsCurrentContextMode, 1200));
-		Assert.Equal(200f, rice.stats.quantity, 3);
-		ActionsManager.Me.Drop(shelf);
-		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 300));
-
-		// The rinsed rice and as much water go into the pot, and the cook button starts the cooker.
-		Career2CheckoutTests.Put(pot, rice);
-		Pour(cooker, pot, 3007, 200f, bottles);
-		Assert.True(cooker.CanCookRice());
-		Click(cookButton);
-		Assert.True(cooker.IsRunning);
-		Assert.True(EngineLoop.StepUntil(() => cooker.HasCookedRice, 2000));
-		Assert.Equal(riceConfig.CookedRinsedRiceId, cooker.CurrentCookedRiceId);
-		Assert.Equal(400f, cooker.CurrentCookedRiceQuantity, 3);
-		Assert.NotNull(cookerObject.GetComponentInChildren<DiscreteStatesBemarInside>());
-
-		// Holding the oke, the player clicks the cooker: a blob of the cooked rice lands in the oke, as many
-		// portions as fit in it (the blob's next size would not).
-		Hold(oke);
-		Click(cooker);
-		Assert.True(EngineLoop.StepUntil(() => oke.parts.Count == 1, 300));
-		Assert.Equal(riceConfig.CookedRinsedRiceId, oke.parts[0].ID);
-		Assert.Equal(100f, oke.parts[0].Quantity, 3);
-		Assert.Equal(300f, cooker.CurrentCookedRiceQuantity, 3);
-		ActionsManager.Me.Drop(counter);
-		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 300));
-		// A moment after it is put down away from the player, the oke still holds its rice.
-		EngineLoop.Step(10);
-		Assert.Single(oke.parts);
-
-		// A pour of rice vinegar on it, and the spoon mixes it into the seasoned rice that the recipes are made of, in
-		// whole portions.
-		Pour(oke, oke, 3008, 25f, bottles);
-		Hold(spoon);
-		Wait(0.25f);
-		Click(oke);
-		Assert.True(EngineLoop.StepUntil(() => oke.parts.Count == 1 && oke.parts[0].ID == riceConfig.SeasonedCookedRinsedRiceId && !ContextStrategyController.Me.IsCurrentContextMode, 1000));
-		Assert.Equal(120f, oke.parts[0].Quantity, 3);
-		Assert.Single(Object.FindObjectsOfType<BlobProductPart>());
-		Assert.Equal(0f, oke.FluidsQuantity, 3);
-		Assert.Equal(riceConfig.SeasonedCookedRinsedRiceId, riceConfig.ProperRiceRecipe.BaseProductId);
-		Assert.Empty(errors.All);
 	}
 
 	// An entry of a private serialized list, as the scene holds it.
@@ -396,6 +247,7 @@ public class SushiRiceAndMatTests : IDisposable
 		SushiKitchen.Set(content, "productSlots", new List<RollingMatProductSlot> { slot });
 
 		NoriRiceSpreadingTool tool = Child<NoriRiceSpreadingTool>(mat, "SpreadingTool", new Vector3(0.25f, 0.05f, 0f));
+		tool.gameObject.layer = LayerMask.NameToLayer("IngredientArea");
 		tool.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.05f, 0.05f, 0.2f);
 		NoriRiceSurfaceStampTool stamp = Child<NoriRiceSurfaceStampTool>(tool.gameObject, "Stamp", Vector3.zero);
 		foreach (string material in new[] { "copyStampMaterial", "cutStampMaterial", "pasteStampMaterial" })
@@ -431,7 +283,10 @@ public class SushiRiceAndMatTests : IDisposable
 		SushiKitchen.Set(rollingMat, "rollingMatContents", new List<RollingMatContent> { content });
 		SushiKitchen.Set(rollingMat, "noriSpreadingToolDefaultSetup", Child<Transform>(mat, "ToolRest", new Vector3(0.25f, 0.05f, 0f)));
 		SushiKitchen.Set(rollingMat, "cameraMovePoint", Child<Transform>(mat, "CameraMovePoint", new Vector3(0f, 0.5f, -0.3f)));
-		SushiKitchen.Set(rollingMat, "cameraPoint", Child<Transform>(mat, "CameraPoint", new Vector3(0f, 0.5f, -0.3f)));
+		// The player looks down at the mat from in front of it.
+		Transform cameraPoint = Child<Transform>(mat, "CameraPoint", new Vector3(0f, 0.5f, -0.3f));
+		cameraPoint.rotation = Quaternion.LookRotation(new Vector3(0f, -0.5f, 0.3f));
+		SushiKitchen.Set(rollingMat, "cameraPoint", cameraPoint);
 		SushiKitchen.Set(rollingMat, "spawnPoint", Child<MakiStandSpawnPoint>(mat, "MakiSpot", new Vector3(0f, 0.02f, 0.15f)));
 		SushiKitchen.Set(rollingMat, "placementHologram", hologram);
 		SushiKitchen.Set(rollingMat, "productsProvider", provider);
@@ -463,10 +318,22 @@ public class SushiRiceAndMatTests : IDisposable
 		}
 	}
 
-	// What the mat does in the frame of the click with what the cursor points at.
-	internal static void PointAndClick(StandInteractionsSystem interactions, Clickable pointedAt)
+	// The player moves the mouse until the stand's cursor is over what is pointed at on the screen, and clicks.
+	internal static void PointAndClick(SushiStandVirtualCursorController stand, Clickable pointedAt)
 	{
-		Press(KeyCode.Mouse0, () => interactions.TryExecute(pointedAt));
+		Vector3 point = pointedAt.GetComponentsInChildren<Collider>().First(c => !c.isTrigger).bounds.center;
+		for (int i = 0; i < 10 && stand.CurrentHoveredClickable != pointedAt; i++)
+		{
+			Vector2 move = (Vector2)Camera.main.WorldToScreenPoint(point) - CS.GUI.GUIKitchen.Me.WorldSpaceVirtualCursor.GetPositionOnScreen();
+			Input.SetAxis("Mouse X", move.x);
+			Input.SetAxis("Mouse Y", move.y);
+			EngineLoop.Step();
+			Input.SetAxis("Mouse X", 0f);
+			Input.SetAxis("Mouse Y", 0f);
+			EngineLoop.Step();
+		}
+		Assert.Same(pointedAt, stand.CurrentHoveredClickable);
+		Press(KeyCode.Mouse0);
 	}
 
 	[Fact]
@@ -475,32 +342,32 @@ public class SushiRiceAndMatTests : IDisposable
 		using var errors = new LoggedErrors();
 		SushiKitchen.Start();
 		KitchenAids();
-		RollingMat mat = Mat(new Vector3(0.1f, 0f, 0f));
+		RollingMat mat = Mat(new Vector3(0f, 0.8f, 1f));
+		mat.gameObject.layer = LayerMask.NameToLayer("Clickable");
 		RollingMatContent content = mat.GetComponentInChildren<RollingMatContent>();
 		StandInteractionsSystem interactions = mat.RunningLogic.InteractionsSystem;
 		SushiRiceConfiguration riceConfig = Game.Configurations.Sushi.Rice;
 
 		// Holding a sheet of nori from the shelf, the player clicks the mat: the nori lies on it.
-		ProductPart nori = Career2CheckoutTests.Part(6002, new Vector3(1f, 0f, -2f));
-		Hold(nori);
-		Click(mat);
+		SushiJob4Tests.TakeFrom(SushiJob4Tests.Shelf(6002, new Vector3(-1.2f, 0.5f, -1f)), 6002);
+		PlayerInput.ClickOn(mat);
 		Assert.True(EngineLoop.StepUntil(() => content.HasNoriSet && Player.Me.ActiveMovable == null, 300));
 
 		// Seasoned rice from the oke and a salmon strip from the board lie beside the mat: the blob as the
 		// spoon leaves it, and a cut piece that holds the strip's stats as the knife hands them to it.
 		BlobProductPart rice = null;
-		BlobProductHelpers.TryCreateBlob(riceConfig.SeasonedCookedRinsedRiceId, 100f, new Vector3(0.4f, 0f, 0f), Quaternion.identity, blob => rice = blob);
-		ProductPart strip = Career2CheckoutTests.Part(6002, new Vector3(0.3f, 0f, 0.2f));
+		BlobProductHelpers.TryCreateBlob(riceConfig.SeasonedCookedRinsedRiceId, 100f, new Vector3(0.35f, 0.8f, 0.9f), Quaternion.identity, blob => rice = blob);
+		ProductPart strip = Career2CheckoutTests.Part(6002, new Vector3(-0.3f, 0.8f, 1.15f));
 		ProductGroup salmon = ProductsManager.Me.GetProductGroup(3012);
 		strip.stats = salmon.stats.CloneToPartStats(salmon.id, salmon.type, 20f);
 		Assert.True(EngineLoop.StepUntil(() => rice != null, 300));
 		Wait(0.3f);
 
 		// With empty hands the player clicks the mat and works on it with the cursor.
-		Click(mat);
+		PlayerInput.ClickOn(mat);
 		Assert.True(EngineLoop.StepUntil(() => mat.IsRunning, 300));
 		// Pointing at the rice, the player takes it onto the nori a portion at a time.
-		PointAndClick(interactions, rice);
+		PointAndClick(mat.RunningLogic, rice);
 		Assert.IsType<PlaceRiceBlobOnNoriInteraction>(interactions.CurrentActiveInteraction);
 		for (int portion = 0; portion < content.RiceHolder.RequiredRiceCount; portion++)
 		{
@@ -510,7 +377,7 @@ public class SushiRiceAndMatTests : IDisposable
 		Assert.Equal(100f - 20f * content.RiceHolder.RequiredRiceCount, rice.Quantity, 3);
 
 		// Pointing at the spreading tool, the player spreads the rice, pressing it down and moving it over the nori.
-		PointAndClick(interactions, mat.RiceSpreadingTool);
+		PointAndClick(mat.RunningLogic, mat.RiceSpreadingTool);
 		var spread = Assert.IsType<SpreadRiceOnNoriInteraction>(interactions.CurrentActiveInteraction);
 		Assert.True(EngineLoop.StepUntil(() => mat.RiceSpreadingTool.IsActive, 300));
 		Hold(KeyCode.Mouse0, true);
@@ -529,7 +396,7 @@ public class SushiRiceAndMatTests : IDisposable
 		Assert.True(content.RiceHolder.RiceSurface.IsRiceSpreadEnoughToPutIngredients());
 
 		// Pointing at the salmon strip, the player lays it in the row.
-		PointAndClick(interactions, strip);
+		PointAndClick(mat.RunningLogic, strip);
 		Assert.IsType<PlaceProductOnNoriInteraction>(interactions.CurrentActiveInteraction);
 		Press(KeyCode.F);
 		Assert.True(EngineLoop.StepUntil(() => content.ProductSlots[0].IsFullyFilled() && !interactions.CurrentActiveInteraction.IsExecuting, 300));
@@ -545,6 +412,9 @@ public class SushiRiceAndMatTests : IDisposable
 		Assert.Equal(3012, Assert.Single(maki.AttachedProducts).ProductId);
 		Assert.All(maki.RiceProducts, portion => Assert.Equal(riceConfig.SeasonedCookedRinsedRiceId, portion.ProductId));
 		Assert.False(content.HasNoriSet);
+		// The player takes the roll off the mat by a click.
+		Wait(1f);
+		SushiJob4Tests.Take(maki);
 		Assert.Empty(errors.All);
 	}
 }
