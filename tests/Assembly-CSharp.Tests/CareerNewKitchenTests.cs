@@ -170,8 +170,9 @@ public class CareerNewKitchenTests
 		PlayerInput.ClickOn(bottlePlace);
 		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null, 300));
 
-		// Baked through in the oven, the tray goes to the checkout for the order.
+		// Baked through in the oven, where its oil heats, the tray goes to the checkout for the order.
 		Assert.True(EngineLoop.StepUntil(() => tray.Parts.All(p => p.stats.thermalGoodness.GetAverageValue(GoodnesType.ThermalBaking) >= 100f), 3000));
+		Assert.True(tray.FluidsTemperature > 50f);
 		PlayerInput.ClickOn(tray);
 		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveContainer == tray && !tray.IsMoving, 300));
 		Recipes.RecipeScoreData score = null;
@@ -185,10 +186,11 @@ public class CareerNewKitchenTests
 		Assert.True(EngineLoop.StepUntil(() => score != null, 600));
 		CheckoutStand.OnBringOutOrder -= brought;
 
-		// The oil is scored as the recipe's oil: the poured mixture, its olive oil taste as asked.
+		// The oil is scored as the recipe's oil: the poured mixture, its olive oil taste as asked (the hot oil and the
+		// carrots have taken each other's taste, which the recipe does not ask for).
 		ProductDetailedScore oil = score.dishComponentsScores.Single().productsDetails.Single(d => d.ProductID == Constants.Me.fluidInfos.MixtureID);
 		Assert.InRange(oil.ProductQuantity, 20f, 25f);
-		Assert.Equal(1f, oil.TasteDetails.Score);
+		Assert.Equal(1f, oil.TasteDetails.GetTasteValue(OliveOil));
 		Assert.Empty(score.mistakes.unwantedProductsIDs);
 		Assert.Empty(errors.All);
 	}
