@@ -13,7 +13,7 @@ public class CareerCatalogueTests
 		Career2Kitchen.Start();
 		CommonConfiguration common = Game.Configurations.Common;
 
-		Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7, 9000 }, common.Products.AllProducts.Select(p => p.id).OrderBy(id => id));
+		Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7, 8, 9000 }, common.Products.AllProducts.Select(p => p.id).OrderBy(id => id));
 		Assert.Contains(common.Products.AllProducts, p => p.type == ProductType.Liquid);
 		Assert.Contains(common.Products.AllProducts, p => p.type == ProductType.Spice);
 		Assert.Equal(5, common.Recipes.GetRecipesByContentID("base").Count);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -104,6 +105,63 @@ public class CareerStoveAndFireTests
 		PlayerInput.ClickOn(pan);
 		Assert.True(EngineLoop.StepUntil(() => chicken.stats.thermalGoodness.GetAverageValue(GoodnesType.ThermalFrying) >= 100f, 2000));
 		Assert.IsType<WaterHeatTrigger>(chicken.PhysicsController.CurrentHeatTrigger);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void APotatoInWaterRunIntoThePotFromTheSinksTapBoilsOnALitBurner()
+	{
+		using var errors = new LoggedErrors();
+		CareerScene.Play();
+		// The sink: its place under the tap, whose switch runs the career's water (8); a lit burner with its place.
+		var sink = new GameObject("Sink");
+		sink.SetActive(false);
+		sink.transform.position = new Vector3(-1.5f, 0f, 3f);
+		SinkSpawnPoint basin = new GameObject("Basin").AddComponent<SinkSpawnPoint>();
+		basin.transform.SetParent(sink.transform, false);
+		basin.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.05f, 0.3f);
+		sink.AddComponent<SinkStand>().spawnPoints = new List<SpawnPoint> { basin };
+		var tap = new GameObject("Tap");
+		tap.transform.SetParent(sink.transform, false);
+		tap.transform.localPosition = new Vector3(0f, 0.5f, 0f);
+		SinkTap water = tap.AddComponent<SinkTap>();
+		water.quantityPerSphere = 5f;
+		CareerScene.Set(water, "fluidProductID", 8);
+		water.fluid = new GameObject("Water").AddComponent<VirtualProductTransporter>();
+		water.fluid.transform.SetParent(tap.transform, false);
+		water.sw1 = new GameObject("Switch").AddComponent<Switch>();
+		water.sw1.transform.SetParent(tap.transform, false);
+		water.sw1.transform.localPosition = new Vector3(0.3f, 0f, 0f);
+		water.sw1.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.05f, 0.05f, 0.05f);
+		water.sw1.modeCount = 1;
+		foreach (Transform part in sink.GetComponentsInChildren<Transform>(true))
+		{
+			part.gameObject.layer = LayerMask.NameToLayer("Clickable");
+		}
+		sink.SetActive(true);
+		Flame(new Vector3(1.5f, -0.06f, 3f), 0.05f).constHeat = 2000f;
+		SpawnPoint burner = CareerNewKitchenTests.Place(new Vector3(1.5f, 0f, 3f));
+		Container pot = Career2CheckoutTests.Utensil(102, new Vector3(0f, 0f, 3f));
+
+		// The pot taken to the sink, the tap turned on and off by its switch, and the pot put on the burner.
+		PlayerInput.ClickOn(pot);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)pot && !pot.IsMoving, 300));
+		PlayerInput.ClickOn(basin);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 300));
+		PlayerInput.ClickOn(water.sw1);
+		Assert.True(EngineLoop.StepUntil(() => pot.FluidsQuantity >= 500f, 2000));
+		PlayerInput.ClickOn(water.sw1);
+		PlayerInput.ClickOn(pot);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)pot && !pot.IsMoving, 300));
+		PlayerInput.ClickOn(burner);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 300));
+
+		// The potato clicked into the water is heated by the water's heat trigger and boils.
+		CareerNewKitchenTests.TakeFromThePantry(2);
+		var potato = (ProductPart)Player.Me.ActiveMovable;
+		PlayerInput.ClickOn(pot);
+		Assert.True(EngineLoop.StepUntil(() => potato.stats.thermalGoodness.GetAverageValue(GoodnesType.ThermalBoiling) >= 100f, 3000));
+		Assert.IsType<WaterHeatTrigger>(potato.PhysicsController.CurrentHeatTrigger);
 		Assert.Empty(errors.All);
 	}
 
