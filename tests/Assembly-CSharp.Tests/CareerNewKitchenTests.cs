@@ -245,6 +245,30 @@ public class CareerNewKitchenTests
 	}
 
 	[Fact]
+	public void EachUtensilTakenInHandIsPutOnACounterByAClick()
+	{
+		using var errors = new LoggedErrors();
+		CareerScene.Play();
+		foreach (int id in new[] { Plate, FryingPan, 102, BakingTray, MixingBowl, CuttingBoard })
+		{
+			Container utensil = Career2CheckoutTests.Utensil(id, new Vector3(0f, 0f, 3f));
+			TableSpawnPoint counter = CareerScene.Make<TableSpawnPoint>("Counter");
+			counter.gameObject.layer = LayerMask.NameToLayer("Clickable");
+			counter.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.1f, 0.6f);
+			counter.transform.position = new Vector3(1.5f, 0f, 3f);
+			PlayerInput.ClickOn(utensil);
+			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)utensil && !utensil.IsMoving, 300));
+			PlayerInput.ClickOn(counter);
+			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !utensil.IsMoving, 300), "utensil " + id);
+			Assert.Same(counter, utensil.OwnerSpawnPoint);
+			Object.Destroy(utensil.gameObject);
+			Object.Destroy(counter.gameObject);
+			EngineLoop.Step(2);
+		}
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
 	public void ATomatoClickedOntoAPlateThatHoldsAChickenBreastStaysOnItWithIt()
 	{
 		using var errors = new LoggedErrors();
