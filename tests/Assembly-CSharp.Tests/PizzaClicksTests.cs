@@ -47,11 +47,12 @@ internal static class PizzaKitchen
 		Set(skillSystem, "skills", new List<BasicSkill>());
 		Set(skillSystem, "perkDataCollection", System.Activator.CreateInstance(typeof(PizzaSkillSystem).GetField("perkDataCollection", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).FieldType));
 		skills.SetActive(true);
-		// The player walks and looks around, the camera on the player's eyes.
+		// The player walks and looks around, the camera on the player's eyes, with his hand before him.
 		Player player = kitchen.GetComponentInChildren<Player>(true);
 		player.enabled = true;
 		player.normalStandHeight = 1.6f;
 		player.cameraPoint.localPosition = new Vector3(0f, 1.6f, 0f);
+		player.MainSpawnPoint.transform.localPosition = new Vector3(0f, 1.3f, 0.4f);
 		kitchen.GetComponentInChildren<Camera>().transform.SetParent(player.cameraPoint, false);
 		CS.GUI.GUIKitchen gui = CS.GUI.GUIKitchen.Me;
 		// The hover window with the panels of the pizza kitchen's objects.
@@ -60,7 +61,7 @@ internal static class PizzaKitchen
 		hover.transform.SetParent(gui.transform);
 		gui.hoverWindow = hover.AddComponent<CS.GUI.GUIHoverWindow>();
 		Set(gui.hoverWindow, "canvasGroup", hover.AddComponent<CanvasGroup>());
-		foreach ((string field, System.Type panel) in new[] { ("toolWindow", typeof(Pizza.GUI.Hovers.ToolHover)), ("tasteWindow", typeof(CS.GUI.GUIHoverTaste)), ("pizzaProductHover", typeof(Pizza.GUI.Hovers.ProductHover)), ("pizzaContainerHover", typeof(Pizza.GUI.Hovers.ContainerHover)), ("pizzaBemarHover", typeof(Pizza.GUI.Hovers.BemarHover)), ("pizzaBemarDrawerHover", typeof(Pizza.GUI.Hovers.BemarDrawerHover)), ("pizzaTermomixHover", typeof(Pizza.GUI.Hovers.TermomixHover)), ("pizzaPizzaHover", typeof(Pizza.GUI.Hovers.PizzaHover)), ("pizzaOvenHover", typeof(Pizza.GUI.Hovers.OvenHover)) })
+		foreach ((string field, System.Type panel) in new[] { ("toolWindow", typeof(Pizza.GUI.Hovers.ToolHover)), ("tasteWindow", typeof(CS.GUI.GUIHoverTaste)), ("pizzaProductHover", typeof(Pizza.GUI.Hovers.ProductHover)), ("pizzaContainerHover", typeof(Pizza.GUI.Hovers.ContainerHover)), ("pizzaBemarHover", typeof(Pizza.GUI.Hovers.BemarHover)), ("pizzaBemarDrawerHover", typeof(Pizza.GUI.Hovers.BemarDrawerHover)), ("pizzaTermomixHover", typeof(Pizza.GUI.Hovers.TermomixHover)), ("pizzaPizzaHover", typeof(Pizza.GUI.Hovers.PizzaHover)), ("pizzaOvenHover", typeof(Pizza.GUI.Hovers.OvenHover)), ("pizzaMixerHover", typeof(Pizza.GUI.Hovers.MixerHover)) })
 		{
 			// Each panel is hidden until it shows what the player looks at.
 			Component widget = CareerScene.Widget(panel, field, hover.transform);
@@ -92,11 +93,22 @@ internal static class PizzaKitchen
 	}
 
 	/// <summary>
-	/// A shipped product of the pizza pantry standing on its shelf.
+	/// A shipped product of the pizza pantry standing on its shelf, as the scene holds it: an
+	/// infinite one makes the product that stands in its holder, once the bundles are loaded.
 	/// </summary>
 	public static Product Shelf(int id, Vector3 position)
 	{
-		return ProductsManager.Me.CreateProduct(id, position, Vector3.one);
+		GameObject shelf = Object.Instantiate(Game.AssetBundles.LoadAsset<GameObject>(AssetBundleType.PRODUCTS, id.ToString()));
+		shelf.transform.position = position;
+		shelf.SetActive(false);
+		shelf.AddComponent<ProductGroupSetter>().groupToSet = ProductsManager.Me.GetProductGroup(id);
+		shelf.SetActive(true);
+		if (!(shelf.GetComponent<Product>() is InfiniteProduct))
+		{
+			return shelf.GetComponent<Product>();
+		}
+		Assert.True(EngineLoop.StepUntil(() => shelf == null, 60));
+		return (Product)Object.FindObjectsOfType<HolderSpawnPoint>().Single(holder => holder.transform.position == position).spawn;
 	}
 
 	/// <summary>

@@ -28,16 +28,6 @@ public class PizzaJobs3Tests : System.IDisposable
 	}
 
 	/// <summary>
-	/// The kitchen of the day-end tests with what pouring needs: the menu's quality settings (the pour
-	/// effects), the kitchen's gravity state and the GUI's pouring monitor.
-	/// </summary>
-	private static void PouringKitchen(Transform kitchen)
-	{
-		PizzaDayEndTests.DayEndKitchen(kitchen);
-		HandsKitchen(kitchen);
-	}
-
-	/// <summary>
 	/// What the player's hands reach in the kitchen: the quality settings, gravity state, outlines,
 	/// hints, repair mode, the panel of control hints and the pouring monitor.
 	/// </summary>
@@ -76,22 +66,23 @@ public class PizzaJobs3Tests : System.IDisposable
 		var machineObject = new GameObject("DoughMachine");
 		machineObject.SetActive(false);
 		Transform m = machineObject.transform;
-		m.position = new Vector3(3f, 0f, -3f);
+		m.position = new Vector3(3f, 1.1f, -3f);
 		PizzaDoughMachine machine = machineObject.AddComponent<PizzaDoughMachine>();
 
 		var bowlObject = new GameObject("MixerBowl");
 		bowlObject.transform.SetParent(m, false);
 		BoxCollider body = Child<BoxCollider>(bowlObject.transform, "Body", Vector3.zero);
-		body.size = new Vector3(0.4f, 0.05f, 0.4f);
-		body.gameObject.AddComponent<MovableBackup>();
+		body.size = new Vector3(0.62f, 0.05f, 0.62f);
+		body.gameObject.AddComponent<MovableBackup>().parent = bowlObject.transform;
+		body.gameObject.layer = 9;
 		bowlObject.AddComponent<Rigidbody>().isKinematic = true;
 		BoxCollider contents = Child<BoxCollider>(bowlObject.transform, "Contents", new Vector3(0f, 0.1f, 0f));
 		contents.isTrigger = true;
-		contents.size = new Vector3(0.38f, 0.2f, 0.38f);
+		contents.size = new Vector3(0.6f, 0.2f, 0.6f);
 		contents.gameObject.AddComponent<ContainsTrigger>();
 		BoxCollider surface = Child<BoxCollider>(bowlObject.transform, "Water", new Vector3(0f, 0.02f, 0f));
 		surface.isTrigger = true;
-		surface.size = new Vector3(0.36f, 0.01f, 0.36f);
+		surface.size = new Vector3(0.58f, 0.01f, 0.58f);
 		MeshRenderer water = surface.gameObject.AddComponent<MeshRenderer>();
 		water.sharedMaterial = new Material((Shader)null);
 		WaterSurface waterSurface = surface.gameObject.AddComponent<WaterSurface>();
@@ -102,7 +93,10 @@ public class PizzaJobs3Tests : System.IDisposable
 		bowl.water = waterSurface;
 		PizzaWorld.Set(bowl, "spawnPoints", new List<SpawnPoint> { Child<SpawnPoint>(bowlObject.transform, "SpawnPoint", Vector3.zero) });
 		PizzaWorld.Set(bowl, "fluidsMaxVolume", 2000f);
-		bowlObject.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.PizzaDoughMachine;
+		ContextObjectData context = bowlObject.AddComponent<ContextObjectData>();
+		context.Type = ContextObjectsTypes.PizzaDoughMachine;
+		// What is poured is held over the bowl.
+		context.StartObjectPosition = Child<Transform>(bowlObject.transform, "PourStart", new Vector3(0f, 0.5f, 0f));
 
 		PizzaWorld.Set(machine, "mixerContainer", bowl);
 		PizzaWorld.Set(machine, "conveyorBelt", Child<PizzaDoughMachineConveyorBelt>(m, "Belt", new Vector3(1f, 0f, 0f)));
@@ -128,60 +122,59 @@ public class PizzaJobs3Tests : System.IDisposable
 	}
 
 	/// <summary>
-	/// A product of the pizza pantry taken into the hand, held over the bowl.
-	/// </summary>
-	private static InfiniteProduct Take(int id, Container over, float height = 0.5f)
-	{
-		var product = (InfiniteProduct)ProductsManager.Me.CreateProduct(id, Player.Me.MainSpawnPoint, false);
-		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)product && !product.IsMoving, 300));
-		product.transform.position = over.transform.position + new Vector3(0f, height, 0f);
-		return product;
-	}
-
-	/// <summary>
-	/// Turned over the bowl until it holds the amount, then set upright again.
-	/// </summary>
-	private static void Pour(InfiniteProduct product, System.Func<bool> enough)
-	{
-		product.transform.rotation = Quaternion.Euler(180f, 0f, 0f);
-		var bowlDbg = Object.FindObjectOfType<PizzaDoughMachineMixerContainer>();
-		Assert.True(EngineLoop.StepUntil(enough, 600));
-		product.transform.rotation = Quaternion.identity;
-		EngineLoop.Step(30);
-		product.transform.position = new Vector3(5f, 0f, 5f);
-	}
-
-	/// <summary>
-	/// Salt, water and flour of the pantry put in the mixer's bowl by hand, in a Napoli dough's
-	/// ratios.
+	/// The player pours salt, water and flour from the pantry's shelf into the mixer's bowl, in a
+	/// Napoli dough's ratios, each held over the bowl by its click and tipped while the click is
+	/// held; the flour bag is opened in the hand first. Each is then put down on a counter.
 	/// </summary>
 	internal static void FillBowl(PizzaDoughMachineMixerContainer bowl)
 	{
-		// Six spoons of salt, shaken from the shaker.
-		var salt = (InfiniteSpiceProduct)Take(PizzaWorld.Salt, bowl);
-		salt.transform.rotation = Quaternion.Euler(180f, 0f, 0f);
-		for (int i = 0; i < 6; i++)
+		var pours = new (int id, System.Func<bool> enough)[]
 		{
-			salt.StartAddAmount(salt.quantityPerSphere);
-			Assert.True(EngineLoop.StepUntil(() => !salt.AddingStart || bowl.virtualProductPartStats.Sum(s => s.quantity) >= 5f * (i + 1), 300));
-			EngineLoop.Step(20);
+			(PizzaWorld.Salt, () => bowl.virtualProductPartStats.Where(s => s.productID == PizzaWorld.Salt).Sum(s => s.quantity) >= 30f),
+			(PizzaWorld.Water, () => bowl.FluidsQuantity >= 100f),
+			(PizzaWorld.Flour, () => bowl.PartsTotalMass >= 1.5f * bowl.FluidsQuantity),
+		};
+		Vector3 shelf = bowl.transform.position + new Vector3(2.2f, 0.2f, -1f);
+		foreach ((int id, System.Func<bool> enough) in pours)
+		{
+			shelf.z += 0.5f;
+			var product = (InfiniteProduct)PizzaKitchen.Shelf(id, shelf);
+			TableSpawnPoint counter = PizzaKitchen.Counter(shelf + new Vector3(0.8f, -0.1f, 0f));
+			PlayerInput.ClickOn(product);
+			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)product && !product.IsMoving, 300));
+			if (id == PizzaWorld.Flour)
+			{
+				Input.SetKey(KeyCode.F, true);
+				EngineLoop.Step();
+				Input.SetKey(KeyCode.F, false);
+				Assert.True(EngineLoop.StepUntil(() => product.IsOpened, 300));
+			}
+			PlayerInput.ClickOn(bowl);
+			Assert.True(ContextStrategyController.Me.IsCurrentContextMode);
+			// Holding the click, the player draws the mouse back: it tips to its steepest.
+			Input.SetMouseButton(0, true);
+			EngineLoop.Step(30);
+			Input.SetAxis("Mouse Y", -10f);
+			EngineLoop.Step(10);
+			Input.SetAxis("Mouse Y", 0f);
+			Assert.True(EngineLoop.StepUntil(enough, 3000));
+			Input.SetMouseButton(0, false);
+			PlayerInput.Click(1);
+			Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 600));
+			EngineLoop.Step(60);
+			PlayerInput.ClickOn(counter);
+			Assert.True(EngineLoop.StepUntil(() => product.OwnerSpawnPoint == counter && !product.IsMoving, 600));
 		}
-		salt.transform.position = new Vector3(5f, 0f, 5f);
-		// The water jug, then the opened flour bag, turned over the bowl.
-		InfiniteProduct water = Take(PizzaWorld.Water, bowl);
-		Pour(water, () => bowl.FluidsQuantity >= 100f);
-		// The bag's mouth is held down in the bowl: thrown flour is not carried by the engine here.
-		InfiniteProduct flour = Take(PizzaWorld.Flour, bowl, 0.3f);
-		((InfiniteFluidProduct)flour).OpenCloseBottle();
-		Pour(flour, () => bowl.PartsTotalMass >= 1.5f * bowl.FluidsQuantity);
 	}
 
 	[Fact]
-	public void SaltWaterAndFlourPutInTheMixerByHandAreMixedIntoAGradedNapoliDoughOnTheBelt()
+	public void SaltWaterAndFlourPouredFromTheShelfIntoTheMixerAreMixedByItsLeversIntoAGradedNapoliDoughTakenFromTheBelt()
 	{
 		using var errors = new LoggedErrors();
-		PizzaWorld.Start(false, PouringKitchen);
+		PizzaWorld.Start(false, PizzaKitchen.Kitchen);
 		PizzaDoughMachine machine = DoughMachine(out PizzaDoughMachineMixerContainer bowl, out Switch block, out Switch mix);
+		PizzaKitchen.Lever(block, new Vector3(-0.3f, 0.8f, 0.4f));
+		PizzaKitchen.Lever(mix, new Vector3(0.3f, 0.8f, 0.4f));
 		var made = new List<PizzaDough>();
 		machine.DoughMade += made.Add;
 		EngineLoop.Step(5);
@@ -190,12 +183,14 @@ public class PizzaJobs3Tests : System.IDisposable
 		float mass = bowl.PartsTotalMass + bowl.FluidsMass;
 
 		// The cage closes on the bowl, then the mixer runs.
-		block.OnLeftClick();
+		PlayerInput.ClickOn(block);
 		Assert.True(EngineLoop.StepUntil(() => !block.LockState, 600));
-		Assert.True(machine.CanMix());
-		mix.OnLeftClick();
+		PlayerInput.ClickOn(mix);
 		Assert.True(machine.MachineState.HasFlag(PizzaDoughMachineState.Mixing));
 		Assert.True(EngineLoop.StepUntil(() => made.Count > 0 && machine.MachineState.HasFlag(PizzaDoughMachineState.Idle), 6000));
+		// The first portion is taken from the belt.
+		PlayerInput.ClickOn(made[0]);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)made[0] && !made[0].IsMoving, 300));
 
 		// The mix is portioned by the shipped dough sizes, the largest first, and every portion is a
 		// perfect Napoli dough.
