@@ -672,7 +672,7 @@ public class PizzaClicksTests : System.IDisposable
 	}
 
 	[Fact]
-	public void ASauceThatMatchesNoRecipeIsLadledFromItsBemarOntoAPizzaThatBakes()
+	public void ASauceThatMatchesNoRecipeIsLadledFromItsBemarWhichIsTakenBackOutOfTheFrameAndThePizzaBakes()
 	{
 		using var errors = new LoggedErrors();
 		PizzaWorld.Start(false, PizzaKitchen.Kitchen);
@@ -689,6 +689,14 @@ public class PizzaClicksTests : System.IDisposable
 		MakeSauce(machine, start, tomato, basil, basil, basil, basil, basil, basil);
 		Carry(bemar, bemarSpots[0]);
 		Ladle(stand, bemar, pizza);
+		// The bemar is taken out of the frame by the pick key and put back in the machine.
+		PlayerInput.AimAt(bemar);
+		Input.SetKey(KeyCode.F, true);
+		EngineLoop.Step();
+		Input.SetKey(KeyCode.F, false);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)bemar && !bemar.IsMoving, 300));
+		PlayerInput.ClickOn(machine.BemarSpawnPoint);
+		Assert.True(EngineLoop.StepUntil(() => bemar.OwnerSpawnPoint == machine.BemarSpawnPoint && !bemar.IsMoving, 300));
 		PizzaWorld.Bake(pizza, 100f);
 
 		Assert.Empty(errors.All);
@@ -814,5 +822,22 @@ public class PizzaClicksTests : System.IDisposable
 		Assert.Empty(errors.All);
 		Assert.Equal("Pizza dough", hover.toolName.text);
 		Assert.Equal("doughPizzaRecipe_Homemade", Get<UnityEngine.UI.Image>(icon, "targetImage").sprite.name);
+	}
+	[Fact]
+	public void EachProductOnThePantrysShelfShowsItsHoverWhenLookedAt()
+	{
+		using var errors = new LoggedErrors();
+		PizzaWorld.Start(false, PizzaKitchen.Kitchen);
+		int[] shelf = { Flour, Water, Salt, Tomato, Basil, Garlic, Pepperoni, 1042, 1500 };
+		Product[] products = shelf.Select((id, i) => PizzaKitchen.Shelf(id, new Vector3(-8f + 2f * i, 1f, 6f))).ToArray();
+		var hover = Get<Pizza.GUI.Hovers.ProductHover>(CS.GUI.GUIKitchen.Me.hoverWindow, "pizzaProductHover");
+
+		foreach (Product product in products)
+		{
+			PlayerInput.AimAt(product);
+			Assert.True(EngineLoop.StepUntil(() => hover.gameObject.activeSelf && hover.HoveredProduct == product, 120), product.name);
+		}
+
+		Assert.Empty(errors.All);
 	}
 }
