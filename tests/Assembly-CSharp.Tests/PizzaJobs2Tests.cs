@@ -17,22 +17,7 @@ public class PizzaJobs2Tests : System.IDisposable
 	}
 
 	/// <summary>
-	/// An empty bemar of the kitchen, standing in a machine's bemar spot.
-	/// </summary>
-	private static BemarBase Bemar(SpawnPoint spot)
-	{
-		var bemarObject = new GameObject("Bemar");
-		bemarObject.SetActive(false);
-		BemarBase bemar = bemarObject.AddComponent<BemarBase>();
-		bemarObject.AddComponent<BemarContainsComponent>();
-		PizzaWorld.Set(bemarObject.AddComponent<BemarVisualComponent>(), "insidesRendererRoot", bemarObject.transform);
-		bemarObject.SetActive(true);
-		spot.spawn = bemar;
-		return bemar;
-	}
-
-	/// <summary>
-	/// A cutter of the kitchen, set to slice or to grate, with an empty bemar in its spot.
+	/// A cutter of the kitchen, set to slice or to grate, with the kitchen's empty bemar in its spot.
 	/// </summary>
 	private static CutterMachine Cutter(BemarInsidesType mode, out BemarBase bemar)
 	{
@@ -49,7 +34,7 @@ public class PizzaJobs2Tests : System.IDisposable
 		PizzaWorld.Set(cutter, "emptyContentButton", PizzaWorld.Part<PushButton>(cutter.transform, "Empty"));
 		PizzaWorld.Set(cutter, "startActionButton", PizzaWorld.Part<PushButton>(cutter.transform, "Start"));
 		cutterObject.SetActive(true);
-		bemar = Bemar(spot);
+		bemar = PizzaKitchen.PlaceBemar(spot);
 		return cutter;
 	}
 
@@ -123,7 +108,7 @@ public class PizzaJobs2Tests : System.IDisposable
 		PizzaWorld.Set(machine, "machineVisuals", PizzaWorld.Part<PizzaSauceMachineVisuals>(machineObject.transform, "Visuals"));
 		PizzaWorld.Set(machine, "transferProductPartsSpawnPoint", PizzaWorld.Part<SpawnPoint>(machineObject.transform, "Inside"));
 		machineObject.SetActive(true);
-		BemarBase bemar = Bemar(spot);
+		BemarBase bemar = PizzaKitchen.PlaceBemar(spot);
 		PizzaSauceStats made = null;
 		machine.MakeSauceEnd += (sauce, quantity) => made = sauce;
 
