@@ -61,7 +61,7 @@ internal static class PizzaKitchen
 		hover.transform.SetParent(gui.transform);
 		gui.hoverWindow = hover.AddComponent<CS.GUI.GUIHoverWindow>();
 		Set(gui.hoverWindow, "canvasGroup", hover.AddComponent<CanvasGroup>());
-		foreach ((string field, System.Type panel) in new[] { ("toolWindow", typeof(Pizza.GUI.Hovers.ToolHover)), ("tasteWindow", typeof(CS.GUI.GUIHoverTaste)), ("pizzaProductHover", typeof(Pizza.GUI.Hovers.ProductHover)), ("pizzaContainerHover", typeof(Pizza.GUI.Hovers.ContainerHover)), ("pizzaBemarHover", typeof(Pizza.GUI.Hovers.BemarHover)), ("pizzaBemarDrawerHover", typeof(Pizza.GUI.Hovers.BemarDrawerHover)), ("pizzaTermomixHover", typeof(Pizza.GUI.Hovers.TermomixHover)), ("pizzaPizzaHover", typeof(Pizza.GUI.Hovers.PizzaHover)), ("pizzaOvenHover", typeof(Pizza.GUI.Hovers.OvenHover)), ("pizzaMixerHover", typeof(Pizza.GUI.Hovers.MixerHover)) })
+		foreach ((string field, System.Type panel) in new[] { ("toolWindow", typeof(Pizza.GUI.Hovers.ToolHover)), ("tasteWindow", typeof(CS.GUI.GUIHoverTaste)), ("pizzaProductHover", typeof(Pizza.GUI.Hovers.ProductHover)), ("pizzaContainerHover", typeof(Pizza.GUI.Hovers.ContainerHover)), ("pizzaBemarHover", typeof(Pizza.GUI.Hovers.BemarHover)), ("pizzaBemarDrawerHover", typeof(Pizza.GUI.Hovers.BemarDrawerHover)), ("pizzaTermomixHover", typeof(Pizza.GUI.Hovers.TermomixHover)), ("pizzaPizzaHover", typeof(Pizza.GUI.Hovers.PizzaHover)), ("pizzaOvenHover", typeof(Pizza.GUI.Hovers.OvenHover)), ("pizzaMixerHover", typeof(Pizza.GUI.Hovers.MixerHover)), ("pizzaCutterHover", typeof(Pizza.GUI.Hovers.CutterHover)) })
 		{
 			// Each panel is hidden until it shows what the player looks at.
 			Component widget = CareerScene.Widget(panel, field, hover.transform);
@@ -165,6 +165,56 @@ internal static class PizzaKitchen
 		machineObject.SetActive(true);
 		bemar = PlaceBemar(spot);
 		return machine;
+	}
+
+	/// <summary>
+	/// The slicing cutter of the kitchen: its body, the product slot under its lid (whose open and
+	/// close clips tell the slot that the lid moved), its start button and the shipped bemar in its
+	/// bemar spot.
+	/// </summary>
+	public static CutterMachine Cutter(Vector3 position, out BemarBase bemar, out PushButton start)
+	{
+		GameObject cutterObject = Obj("Cutter", null, position);
+		Transform c = cutterObject.transform;
+		CutterMachine cutter = Body<CutterMachine>(cutterObject, new Vector3(0.4f, 0.3f, 0.4f));
+		CutterMachineProductSpawnPoint slot = Obj("ProductSlot", c, new Vector3(0f, 0.2f, 0f), 0).AddComponent<CutterMachineProductSpawnPoint>();
+		CutterMachineAnimationController lid = Obj("Lid", c, new Vector3(0f, 0.3f, 0f), 0).AddComponent<CutterMachineAnimationController>();
+		AnimationClip Clip(string name, string endEvent)
+		{
+			var clip = new AnimationClip { name = name, length = 0.3f };
+			clip.AddEvent(new AnimationEvent { functionName = endEvent, time = 0.3f });
+			return clip;
+		}
+		var lidAnimation = new RuntimeAnimatorController { defaultState = "Closed", animationClips = new[] { new AnimationClip { name = "Closed", isLooping = true }, Clip("Open", "OnLiftComplete"), Clip("Close", "OnLowerComplete") } };
+		lidAnimation.AddTransition("OpenAnimationTrigger", "Open");
+		lidAnimation.AddTransition("CloseAnimationTrigger", "Close");
+		Animator lidAnimator = lid.gameObject.AddComponent<Animator>();
+		lidAnimator.runtimeAnimatorController = lidAnimation;
+		Set(lid, "cutterMachineCapAnimator", lidAnimator);
+		Set(slot, "cutterMachine", cutter);
+		Set(slot, "cutterMachineAnimationController", lid);
+		GameObject spotObject = Obj("BemarSpot", c, new Vector3(0f, -0.1f, -0.4f));
+		SpawnPoint spot = Body<SpawnPoint>(spotObject, new Vector3(0.3f, 0.02f, 0.2f));
+		GameObject buttonObject = Obj("StartButton", c, new Vector3(0.3f, 0f, -0.3f));
+		start = Body<PushButton>(buttonObject, new Vector3(0.05f, 0.05f, 0.05f));
+		start.OnClick = new UnityEngine.Events.UnityEvent();
+		start.OnClick.AddListener(cutter.Cut);
+		MeshRenderer light = buttonObject.AddComponent<MeshRenderer>();
+		light.sharedMaterial = new Material((Shader)null);
+		Set(cutter, "productCuttingMode", BemarInsidesType.Sliced);
+		Set(cutter, "cutterMachineProductSpawnPoint", slot);
+		Set(cutter, "bemarSpawnPoint", spot);
+		Set(cutter, "timeText", Part<UnityEngine.UI.Text>(c, "Time"));
+		Set(cutter, "buttonRenderer", light);
+		Set(cutter, "emptyContentButton", Part<PushButton>(c, "Empty"));
+		Set(cutter, "startActionButton", start);
+		foreach (Transform part in c)
+		{
+			part.gameObject.SetActive(true);
+		}
+		cutterObject.SetActive(true);
+		bemar = PlaceBemar(spot);
+		return cutter;
 	}
 
 	/// <summary>
@@ -839,5 +889,37 @@ public class PizzaClicksTests : System.IDisposable
 		}
 
 		Assert.Empty(errors.All);
+	}
+	[Fact]
+	public void PepperoniSlicedByTheCutterIsLaidOnAPizzaFromItsBemarInTheFrame()
+	{
+		using var errors = new LoggedErrors();
+		PizzaWorld.Start(false, PizzaKitchen.Kitchen);
+		PizzaDecorationStand stand = PizzaKitchen.DecorationStand(new Vector3(0f, 0.9f, 3f), out PizzaDecorationSpot spot, out DrawerSpawnPoint[] bemarSpots);
+		CutterMachine cutter = PizzaKitchen.Cutter(new Vector3(-2f, 1.1f, 4f), out BemarBase bemar, out PushButton start);
+		Product pepperoni = PizzaKitchen.Shelf(Pepperoni, new Vector3(-4f, 1f, 1.5f));
+		PizzaBase pizza = PizzaWorld.Pizza(NapoliDough(), 2, 0f);
+		pizza.transform.position = spot.transform.position + Vector3.up * 0.02f;
+		spot.RegisterMovable(pizza, false, false);
+
+		// A pepperoni goes in under the cutter's lid, and its start button slices it into the bemar.
+		PlayerInput.ClickOn(pepperoni);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActivePart != null && !Player.Me.ActivePart.IsMoving, 300));
+		PlayerInput.ClickOn(cutter);
+		Assert.True(EngineLoop.StepUntil(() => cutter.CurrentProductID == Pepperoni && Player.Me.ActiveMovable == null, 600));
+		EngineLoop.Step(30);
+		PlayerInput.ClickOn(start);
+		Assert.True(EngineLoop.StepUntil(() => !bemar.IsEmpty && !cutter.IsRunning, 2000));
+
+		// The bemar goes in the frame, and a slice of it is laid on the pizza.
+		Carry(bemar, bemarSpots[0]);
+		PlayerInput.ClickOn(bemar);
+		Assert.True(EngineLoop.StepUntil(() => stand.FlowManager.CurrentDecorationView != null && !Get<bool>(stand.FlowManager, "viewChanging"), 300));
+		PlayerInput.Click();
+		EngineLoop.Step(20);
+		Leave(stand);
+
+		Assert.Empty(errors.All);
+		Assert.Single(pizza.PizzaIngredientsComponent.GroupProductsByID()[SlicedPepperoni]);
 	}
 }
