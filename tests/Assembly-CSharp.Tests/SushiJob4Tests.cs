@@ -889,7 +889,20 @@ public class SushiJob4Tests : IDisposable
 		PlayerInput.ClickOn(sinkObject.GetComponent<WorkStand>());
 		Assert.True(EngineLoop.StepUntil(() => rice.ID == riceConfig.RinsedRiceId && !ContextStrategyController.Me.IsCurrentContextMode, 1200));
 		PutDown(rack);
-		// The rinsed rice goes into the cooker, with as much water, and the cook button starts it.
+		// The colander clicked on the cooker is tipped over it by the keys (in the game the rice falls out and is led
+		// into the cooker; the stand-in has no gravity, so it stays) and put back; the rice goes in by hand. As much
+		// water follows, and the cook button starts it.
+		PlayerInput.AimAt(colander.transform.position + new Vector3(0f, 0f, -0.14f));
+		PlayerInput.Click();
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == colander && !ActionsManager.Me.SomethingIsMoving, 600));
+		PlayerInput.ClickOn(cooker);
+		Input.SetKey(KeyCode.Keypad8, true);
+		EngineLoop.Step(50);
+		Input.SetKey(KeyCode.Keypad8, false);
+		Assert.True(Vector3.Angle(colander.transform.up, Vector3.up) > 80f);
+		PlayerInput.Click(1);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 300));
+		PutDown(rack);
 		Take(rice);
 		PlayerInput.ClickOn(cooker);
 		RiceCookerContainer pot = cooker.GetComponentInChildren<RiceCookerContainer>();
