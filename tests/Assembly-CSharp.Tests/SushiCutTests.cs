@@ -57,8 +57,17 @@ public class SushiCutTests : IDisposable
 	/// </summary>
 	private static KnifeBetter KnifeInHand()
 	{
+		KnifeBetter knife = Knife(Vector3.zero);
+		Assert.True(ActionsManager.Me.Pick(knife));
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)knife && !knife.IsMoving, 600));
+		return knife;
+	}
+
+	internal static KnifeBetter Knife(Vector3 place)
+	{
 		var knifeObject = new GameObject("SushiKnife");
 		knifeObject.SetActive(false);
+		knifeObject.transform.position = place;
 		knifeObject.AddComponent<BoxCollider>().size = new Vector3(0.03f, 0.02f, 0.25f);
 		knifeObject.AddComponent<MeshRenderer>();
 		knifeObject.AddComponent<Rigidbody>();
@@ -83,8 +92,6 @@ public class SushiCutTests : IDisposable
 		Activate();
 		knifeObject.SetActive(true);
 		EngineLoop.Step();
-		Assert.True(ActionsManager.Me.Pick(knife));
-		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)knife && !knife.IsMoving, 600));
 		return knife;
 	}
 

@@ -115,6 +115,10 @@ public class SushiRiceAndMatTests : IDisposable
 		Component toppingRow = CareerScene.Widget(typeof(Sushi.GUI.Hovers.GUISushiContainerHoverListElement), "Topping", hover.transform);
 		toppingRow.gameObject.SetActive(false);
 		SushiKitchen.Set(SpecialModeScene.Get<object>(CS.GUI.GUIKitchen.Me.hoverWindow, "nigiriHover"), "listElements", new List<Sushi.GUI.Hovers.GUISushiContainerHoverListElement> { (Sushi.GUI.Hovers.GUISushiContainerHoverListElement)toppingRow });
+		// The roll's panel has a row for its filling.
+		Component fillingRow = CareerScene.Widget(typeof(Sushi.GUI.Hovers.GUISushiContainerHoverListElement), "Filling", hover.transform);
+		fillingRow.gameObject.SetActive(false);
+		SushiKitchen.Set(SpecialModeScene.Get<object>(CS.GUI.GUIKitchen.Me.hoverWindow, "makiRollHover"), "listElements", new List<Sushi.GUI.Hovers.GUISushiContainerHoverListElement> { (Sushi.GUI.Hovers.GUISushiContainerHoverListElement)fillingRow });
 		foreach (Sushi.GUI.Hovers.GUISushiMakiStationHoverRiceAndNoriSection section in hover.GetComponentsInChildren<Sushi.GUI.Hovers.GUISushiMakiStationHoverRiceAndNoriSection>(true))
 		{
 			SushiKitchen.Set(section, "defaultRiceIdForIcon", Game.Configurations.Sushi.Rice.SeasonedCookedRinsedRiceId);
@@ -197,7 +201,7 @@ public class SushiRiceAndMatTests : IDisposable
 	{
 		GameObject mat = Inactive("RollingMat", position);
 		mat.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.02f, 0.4f);
-		mat.AddComponent<ContextObjectData>();
+		mat.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.RollingMat;
 		RollingMat rollingMat = mat.AddComponent<RollingMat>();
 
 		GameObject contentObject = Child<Transform>(mat, "Content", Vector3.zero).gameObject;
@@ -287,7 +291,11 @@ public class SushiRiceAndMatTests : IDisposable
 		Transform cameraPoint = Child<Transform>(mat, "CameraPoint", new Vector3(0f, 0.5f, -0.3f));
 		cameraPoint.rotation = Quaternion.LookRotation(new Vector3(0f, -0.5f, 0.3f));
 		SushiKitchen.Set(rollingMat, "cameraPoint", cameraPoint);
-		SushiKitchen.Set(rollingMat, "spawnPoint", Child<MakiStandSpawnPoint>(mat, "MakiSpot", new Vector3(0f, 0.02f, 0.15f)));
+		mat.GetComponent<ContextObjectData>().DefaultCameraSettings = cameraPoint;
+		MakiStandSpawnPoint makiSpot = Child<MakiStandSpawnPoint>(mat, "MakiSpot", new Vector3(0f, 0.02f, 0.15f));
+		SushiKitchen.Set(makiSpot, "mat", rollingMat);
+		SushiKitchen.Set(makiSpot, "width", 0.3f);
+		SushiKitchen.Set(rollingMat, "spawnPoint", makiSpot);
 		SushiKitchen.Set(rollingMat, "placementHologram", hologram);
 		SushiKitchen.Set(rollingMat, "productsProvider", provider);
 		SushiKitchen.Set(rollingMat, "runningLogic", runningLogic);
@@ -412,8 +420,18 @@ public class SushiRiceAndMatTests : IDisposable
 		Assert.Equal(3012, Assert.Single(maki.AttachedProducts).ProductId);
 		Assert.All(maki.RiceProducts, portion => Assert.Equal(riceConfig.SeasonedCookedRinsedRiceId, portion.ProductId));
 		Assert.False(content.HasNoriSet);
-		// The player takes the roll off the mat by a click.
+		// Holding the sushi knife, the player clicks the roll: the mat is locked for cutting it.
 		Wait(1f);
+		KnifeBetter knife = SushiCutTests.Knife(new Vector3(-0.6f, 0.8f, 1f));
+		SushiJob4Tests.Clickable(knife.gameObject);
+		SushiJob4Tests.Take(knife);
+		PlayerInput.ClickOn(maki);
+		Assert.True(EngineLoop.StepUntil(() => Stand.LockedStand == mat && !mat.locking && ContextStrategyController.Me.IsCurrentContextMode, 600));
+		// Done with it, the player steps back and takes the roll off the mat by a click.
+		PlayerInput.Click(1);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode && Stand.LockedStand == Player.Me, 600));
+		Wait(0.5f);
+		SushiJob4Tests.PutDown(SushiJob4Tests.Spot(new Vector3(-1.2f, 0.8f, 1f)));
 		SushiJob4Tests.Take(maki);
 		Assert.Empty(errors.All);
 	}
