@@ -147,6 +147,8 @@ internal static class SushiKitchen
 		eyes.SetParent(player.transform);
 		eyes.localPosition = new Vector3(0f, 1.6f, 0f);
 		setter.mainCam.transform.SetParent(eyes, false);
+		// The hand's body, which it moves by when it follows a point.
+		hand.gameObject.AddComponent<Rigidbody>().isKinematic = true;
 		Set(playerStand, "cameraPoint", eyes);
 		playerStand.normalStandHeight = eyes.localPosition.y;
 		player.SetActive(true);

@@ -291,7 +291,10 @@ public class SushiRiceAndMatTests : IDisposable
 		Transform cameraPoint = Child<Transform>(mat, "CameraPoint", new Vector3(0f, 0.5f, -0.3f));
 		cameraPoint.rotation = Quaternion.LookRotation(new Vector3(0f, -0.5f, 0.3f));
 		SushiKitchen.Set(rollingMat, "cameraPoint", cameraPoint);
-		mat.GetComponent<ContextObjectData>().DefaultCameraSettings = cameraPoint;
+		// To cut a roll the player looks down at it from before the mat, the knife held over it.
+		Transform cutCameraPoint = Child<Transform>(mat, "CutCameraPoint", new Vector3(-0.17f, 0.8f, -0.32f));
+		cutCameraPoint.rotation = Quaternion.Euler(30f, 0f, 0f);
+		mat.GetComponent<ContextObjectData>().DefaultCameraSettings = cutCameraPoint;
 		MakiStandSpawnPoint makiSpot = Child<MakiStandSpawnPoint>(mat, "MakiSpot", new Vector3(0f, 0.02f, 0.15f));
 		SushiKitchen.Set(makiSpot, "mat", rollingMat);
 		SushiKitchen.Set(makiSpot, "width", 0.3f);
@@ -420,19 +423,27 @@ public class SushiRiceAndMatTests : IDisposable
 		Assert.Equal(3012, Assert.Single(maki.AttachedProducts).ProductId);
 		Assert.All(maki.RiceProducts, portion => Assert.Equal(riceConfig.SeasonedCookedRinsedRiceId, portion.ProductId));
 		Assert.False(content.HasNoriSet);
-		// Holding the sushi knife, the player clicks the roll: the mat is locked for cutting it.
+		// Holding the sushi knife, the player clicks the roll: the mat is locked for cutting, the knife held over the
+		// roll, and the special action cuts it in two.
 		Wait(1f);
 		KnifeBetter knife = SushiCutTests.Knife(new Vector3(-0.6f, 0.8f, 1f));
+		// The hand follows a point before the camera, as the look turns.
+		Player.Me.HandSpawnPoint.followThis = Child<Transform>(Camera.main.gameObject, "HandPoint", new Vector3(0.2f, -0.4f, 0.6f));
 		SushiJob4Tests.Clickable(knife.gameObject);
 		SushiJob4Tests.Take(knife);
 		PlayerInput.ClickOn(maki);
-		Assert.True(EngineLoop.StepUntil(() => Stand.LockedStand == mat && !mat.locking && ContextStrategyController.Me.IsCurrentContextMode, 600));
-		// Done with it, the player steps back and takes the roll off the mat by a click.
-		PlayerInput.Click(1);
+		Assert.True(EngineLoop.StepUntil(() => Stand.LockedStand == mat && !mat.locking, 600));
+		Wait(1f);
+		Press(KeyCode.F);
+		Assert.True(EngineLoop.StepUntil(() => mat.MakiSpawnPoint.Movables.Count == 2 && !knife.DuringCut, 600));
+		List<Maki> pieces = mat.MakiSpawnPoint.Movables.Cast<Maki>().ToList();
+		Assert.Equal(20f + 20f * content.RiceHolder.RequiredRiceCount, pieces.Sum(x => x.stats.quantity), 3);
+		// The player steps back, puts the knife down and takes a piece off the mat by a click.
+		Press(KeyCode.Mouse1);
 		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode && Stand.LockedStand == Player.Me, 600));
 		Wait(0.5f);
 		SushiJob4Tests.PutDown(SushiJob4Tests.Spot(new Vector3(-1.2f, 0.8f, 1f)));
-		SushiJob4Tests.Take(maki);
+		SushiJob4Tests.Take(pieces[1]);
 		Assert.Empty(errors.All);
 	}
 }
