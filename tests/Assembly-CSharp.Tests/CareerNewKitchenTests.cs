@@ -245,23 +245,32 @@ public class CareerNewKitchenTests
 	}
 
 	[Fact]
-	public void EachUtensilTakenInHandIsPutOnACounterByAClick()
+	public void EachUtensilAndProductTakenInHandIsPutOnACounterByAClick()
 	{
 		using var errors = new LoggedErrors();
 		CareerScene.Play();
-		foreach (int id in new[] { Plate, FryingPan, 102, BakingTray, MixingBowl, CuttingBoard })
+		// The utensils, then a tomato and the oil bottle taken from the pantry.
+		foreach (int id in new[] { Plate, FryingPan, 102, BakingTray, MixingBowl, CuttingBoard, Tomato, OliveOil })
 		{
-			Container utensil = Career2CheckoutTests.Utensil(id, new Vector3(0f, 0f, 3f));
 			TableSpawnPoint counter = CareerScene.Make<TableSpawnPoint>("Counter");
 			counter.gameObject.layer = LayerMask.NameToLayer("Clickable");
 			counter.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.1f, 0.6f);
 			counter.transform.position = new Vector3(1.5f, 0f, 3f);
-			PlayerInput.ClickOn(utensil);
-			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)utensil && !utensil.IsMoving, 300));
+			if (id == Tomato || id == OliveOil)
+			{
+				TakeFromThePantry(id);
+			}
+			else
+			{
+				Container utensil = Career2CheckoutTests.Utensil(id, new Vector3(0f, 0f, 3f));
+				PlayerInput.ClickOn(utensil);
+				Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)utensil && !utensil.IsMoving, 300));
+			}
+			IMovable held = Player.Me.ActiveMovable;
 			PlayerInput.ClickOn(counter);
-			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !utensil.IsMoving, 300), "utensil " + id);
-			Assert.Same(counter, utensil.OwnerSpawnPoint);
-			Object.Destroy(utensil.gameObject);
+			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !held.IsMoving, 300), "item " + id);
+			Assert.Same(counter, held.OwnerSpawnPoint);
+			Object.Destroy(held.gameObject);
 			Object.Destroy(counter.gameObject);
 			EngineLoop.Step(2);
 		}
