@@ -296,12 +296,32 @@ public class SushiJob4Tests : IDisposable
 		Assert.Empty(errors.All);
 	}
 
-	// The player lays the plate in hand at the counter's place and locks it with the special action key.
-	private static void Serve(SushiCheckoutSpawnPoint place)
+	// A sushi plate of the kitchen's, which goes to the counter; its body is seen (what lies on it is stacked by its bounds).
+	internal static SushiPlateContainer SushiPlate(Vector3 position)
+	{
+		SushiPlateContainer plate = Bowl<SushiPlateContainer>("SushiPlate", position, ContextObjectsTypes.Plate);
+		plate.normalBody.AddComponent<MeshRenderer>();
+		SushiKitchen.Set(plate, "movableDestinations", new List<MovableDestination> { MovableDestination.SushiMainPlate });
+		return Ready(plate);
+	}
+
+	// The counter's first slot for regular customers; its first place takes clicks.
+	internal static SushiCheckoutSlot CounterSlot()
+	{
+		SushiCheckoutSlot slot = UnityEngine.Object.FindObjectOfType<SushiCheckoutStand>().RegularCheckoutSlots[0];
+		slot.SlotSpawnPoints[0].gameObject.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.05f, 0.4f);
+		slot.SlotSpawnPoints[0].gameObject.layer = 9;
+		return slot;
+	}
+
+	// The player lays the plate in hand at the counter's place and, looking at its rim beside what lies on it, locks it
+	// with the special action key.
+	internal static void Serve(SushiCheckoutSpawnPoint place)
 	{
 		PlayerInput.ClickOn(place);
 		Assert.True(EngineLoop.StepUntil(() => place.GetMainPlate() != null && Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 600));
 		M.Wait(0.3f);
+		PlayerInput.AimAt(place.GetMainPlate().transform.position + new Vector3(0.13f, 0f, 0f));
 		M.Press(KeyCode.F);
 		Assert.True(place.IsDishLocked);
 	}
@@ -313,14 +333,9 @@ public class SushiJob4Tests : IDisposable
 		SushiGameService sushi = SushiKitchen.Start();
 		M.KitchenAids();
 		SushiKitchen.SkipPhase();
-		SushiCheckoutStand counter = UnityEngine.Object.FindObjectOfType<SushiCheckoutStand>();
-		SushiCheckoutSlot slot = counter.RegularCheckoutSlots[0];
+		SushiCheckoutSlot slot = CounterSlot();
 		SushiCheckoutSpawnPoint place = slot.SlotSpawnPoints[0];
-		place.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.05f, 0.4f);
-		place.gameObject.layer = 9;
-		SushiPlateContainer plate = Bowl<SushiPlateContainer>("SushiPlate", new Vector3(1.2f, 0.8f, 1f), ContextObjectsTypes.Plate);
-		SushiKitchen.Set(plate, "movableDestinations", new List<MovableDestination> { MovableDestination.SushiMainPlate });
-		Ready(plate);
+		SushiPlateContainer plate = SushiPlate(new Vector3(1.2f, 0.8f, 1f));
 		NigiriCreationStand stand = NigiriStand(new Vector3(0f, 0.8f, 1f));
 		RegularDishServeResult served = null;
 		sushi.DishServe.RegularDishServed += result => served = result;

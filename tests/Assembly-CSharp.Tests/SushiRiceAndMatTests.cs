@@ -348,7 +348,7 @@ public class SushiRiceAndMatTests : IDisposable
 	}
 
 	[Fact]
-	public void OnTheRollingMatSeasonedRiceIsSpreadOnNoriASalmonStripPlacedAndRolledIntoTheConfiguredMaki()
+	public void OnTheRollingMatSeasonedRiceIsSpreadOnNoriASalmonStripPlacedAndRolledIntoTheConfiguredMakiWhosePiecesArePlatedServedAndPaid()
 	{
 		using var errors = new LoggedErrors();
 		SushiKitchen.Start();
@@ -438,12 +438,30 @@ public class SushiRiceAndMatTests : IDisposable
 		Assert.True(EngineLoop.StepUntil(() => mat.MakiSpawnPoint.Movables.Count == 2 && !knife.DuringCut, 600));
 		List<Maki> pieces = mat.MakiSpawnPoint.Movables.Cast<Maki>().ToList();
 		Assert.Equal(20f + 20f * content.RiceHolder.RequiredRiceCount, pieces.Sum(x => x.stats.quantity), 3);
-		// The player steps back, puts the knife down and takes a piece off the mat by a click.
+		// The player steps back, puts the knife down and takes the pieces off the mat onto a sushi plate by clicks (a piece
+		// is a Maki, which no relation joins to the plate: the click drops it on the plate's spawn point).
 		Press(KeyCode.Mouse1);
 		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode && Stand.LockedStand == Player.Me, 600));
 		Wait(0.5f);
 		SushiJob4Tests.PutDown(SushiJob4Tests.Spot(new Vector3(-1.2f, 0.8f, 1f)));
-		SushiJob4Tests.Take(pieces[1]);
+		SushiPlateContainer plate = SushiJob4Tests.SushiPlate(new Vector3(1.2f, 0.8f, 1f));
+		foreach (Maki piece in pieces)
+		{
+			SushiJob4Tests.Take(piece);
+			PlayerInput.ClickOn(plate);
+			Assert.True(EngineLoop.StepUntil(() => plate.Parts.Contains(piece) && !piece.IsMoving, 600));
+		}
+		// In the serving phase the plate laid and locked at a customer's place is taken by a regular who likes salmon and paid.
+		SushiKitchen.SkipPhase();
+		RegularDishServeResult served = null;
+		Game.CurrentSushiGameService.DishServe.RegularDishServed += result => served = result;
+		float cash = WI.PlayerStats.Me.Cash;
+		SushiJob4Tests.Take(plate);
+		SushiJob4Tests.Serve(SushiJob4Tests.CounterSlot().SlotSpawnPoints[0]);
+		Assert.True(EngineLoop.StepUntil(() => served != null, 100000));
+		Assert.Equal(2, served.DishEvaluationData.ElementEvaluationDataCollection.Count);
+		Assert.True(served.DishEvaluationData.Score > 0f);
+		Assert.Equal(cash + served.MoneyReward, WI.PlayerStats.Me.Cash, 3);
 		Assert.Empty(errors.All);
 	}
 }
