@@ -15,6 +15,7 @@ public class CareerNewKitchenTests
 	private const int Carrot = 4;
 	private const int FryingPan = 101;
 	private const int OliveOil = 6;
+	private const int Salt = 7;
 	private const int CuttingBoard = 21;
 	private const int Plate = 100;
 	private const int BakingTray = 103;
@@ -249,14 +250,14 @@ public class CareerNewKitchenTests
 	{
 		using var errors = new LoggedErrors();
 		CareerScene.Play();
-		// The utensils, then a tomato and the oil bottle taken from the pantry.
-		foreach (int id in new[] { Plate, FryingPan, 102, BakingTray, MixingBowl, CuttingBoard, Tomato, OliveOil })
+		// The utensils, then a tomato, the oil bottle and the salt taken from the pantry.
+		foreach (int id in new[] { Plate, FryingPan, 102, BakingTray, MixingBowl, CuttingBoard, Tomato, OliveOil, Salt })
 		{
 			TableSpawnPoint counter = CareerScene.Make<TableSpawnPoint>("Counter");
 			counter.gameObject.layer = LayerMask.NameToLayer("Clickable");
 			counter.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.1f, 0.6f);
 			counter.transform.position = new Vector3(1.5f, 0f, 3f);
-			if (id == Tomato || id == OliveOil)
+			if (id == Tomato || id == OliveOil || id == Salt)
 			{
 				TakeFromThePantry(id);
 			}
