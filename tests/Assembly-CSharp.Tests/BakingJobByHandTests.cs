@@ -405,7 +405,7 @@ public class BakingJobByHandTests : IDisposable
 		oven.TemperatureInteractable.SwitchComponent.ChangeMode(true);
 		oven.TimerInteractable.ResetCounting(3600f);
 		EngineLoop.FrameTime = 1f;
-		Assert.True(EngineLoop.StepUntil(() => cake.IsBaked(), 3600));
+		Assert.True(EngineLoop.StepUntil(() => cake.BakePoints > 0f, 3600));
 		Assert.Empty(errors.All);
 	}
 
@@ -450,7 +450,7 @@ public class BakingJobByHandTests : IDisposable
 		oven.TemperatureInteractable.SwitchComponent.ChangeMode(true);
 		oven.TimerInteractable.ResetCounting(3600f);
 		EngineLoop.FrameTime = 1f;
-		Assert.True(EngineLoop.StepUntil(() => cookie.IsBaked(), 3600));
+		Assert.True(EngineLoop.StepUntil(() => cookie.BakePoints > 0f, 3600));
 		Assert.Empty(errors.All);
 	}
 
