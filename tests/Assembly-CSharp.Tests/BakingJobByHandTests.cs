@@ -476,14 +476,7 @@ public class BakingJobByHandTests : IDisposable
 		EngineLoop.Step(60);
 		PutDown();
 
-		EngineLoop.Step();
-		Input.SetKey(KeyCode.F5, true);
-		EngineLoop.Step();
-		Input.SetKey(KeyCode.F5, false);
-		bool loaded = false;
-		GameManager.Me.SaveLoaded += () => loaded = true;
-		GameManager.Me.LoadGame(Game.SaveLoadManager.GetLastSave().path, false);
-		Assert.True(EngineLoop.StepUntil(() => loaded && GameManager.DuringGame, 2000));
+		Career4PhoneOrdersToolsTests.QuickSaveAndLoad();
 
 		Cake cake = Assert.Single(UnityEngine.Object.FindObjectsOfType<Cake>());
 		Assert.Equal(2010, cake.FillingProductID);

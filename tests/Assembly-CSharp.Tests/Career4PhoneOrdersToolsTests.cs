@@ -125,14 +125,7 @@ public class Career4PhoneOrdersToolsTests
 		}
 
 		// The quick save key, a frame after the last put-down has given the clicks back.
-		EngineLoop.Step();
-		Input.SetKey(KeyCode.F5, true);
-		EngineLoop.Step();
-		Input.SetKey(KeyCode.F5, false);
-		bool loaded = false;
-		GameManager.Me.SaveLoaded += () => loaded = true;
-		GameManager.Me.LoadGame(Game.SaveLoadManager.GetLastSave().path, false);
-		Assert.True(EngineLoop.StepUntil(() => loaded && GameManager.DuringGame, 2000));
+		QuickSaveAndLoad();
 
 		List<MovableTool> loadedTools = Object.FindObjectsOfType<MovableTool>().OrderBy(t => t.id).ToList();
 		Assert.Equal(new[] { 13, 202 }, loadedTools.Select(t => t.id));
@@ -142,5 +135,20 @@ public class Career4PhoneOrdersToolsTests
 		}
 		// Nothing but the analytics manager's report that the kitchen's GUI went before the recipe menu it lets go of.
 		Assert.All(errors.All, error => Assert.StartsWith("GUIMenuSelection singleton is null", error));
+	}
+
+	/// <summary>
+	/// The quick save key, a frame after the last put-down has given the clicks back, then the game loaded from that save.
+	/// </summary>
+	internal static void QuickSaveAndLoad()
+	{
+		EngineLoop.Step();
+		Input.SetKey(KeyCode.F5, true);
+		EngineLoop.Step();
+		Input.SetKey(KeyCode.F5, false);
+		bool loaded = false;
+		GameManager.Me.SaveLoaded += () => loaded = true;
+		GameManager.Me.LoadGame(Game.SaveLoadManager.GetLastSave().path, false);
+		Assert.True(EngineLoop.StepUntil(() => loaded && GameManager.DuringGame, 2000));
 	}
 }

@@ -179,17 +179,7 @@ internal static class PizzaKitchen
 		CutterMachine cutter = Body<CutterMachine>(cutterObject, new Vector3(0.4f, 0.3f, 0.4f));
 		CutterMachineProductSpawnPoint slot = Obj("ProductSlot", c, new Vector3(0f, 0.2f, 0f), 0).AddComponent<CutterMachineProductSpawnPoint>();
 		CutterMachineAnimationController lid = Obj("Lid", c, new Vector3(0f, 0.3f, 0f), 0).AddComponent<CutterMachineAnimationController>();
-		AnimationClip Clip(string name, string endEvent)
-		{
-			var clip = new AnimationClip { name = name, length = 0.3f };
-			clip.AddEvent(new AnimationEvent { functionName = endEvent, time = 0.3f });
-			return clip;
-		}
-		var lidAnimation = new RuntimeAnimatorController { defaultState = "Closed", animationClips = new[] { new AnimationClip { name = "Closed", isLooping = true }, Clip("Open", "OnLiftComplete"), Clip("Close", "OnLowerComplete") } };
-		lidAnimation.AddTransition("OpenAnimationTrigger", "Open");
-		lidAnimation.AddTransition("CloseAnimationTrigger", "Close");
-		Animator lidAnimator = lid.gameObject.AddComponent<Animator>();
-		lidAnimator.runtimeAnimatorController = lidAnimation;
+		Animator lidAnimator = SushiJob4Tests.LidAnimator(lid);
 		Set(lid, "cutterMachineCapAnimator", lidAnimator);
 		Set(slot, "cutterMachine", cutter);
 		Set(slot, "cutterMachineAnimationController", lid);

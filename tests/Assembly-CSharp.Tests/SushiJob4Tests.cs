@@ -132,15 +132,9 @@ public class SushiJob4Tests : IDisposable
 		PutDown(shelf);
 	}
 
-	// The kitchen's cutting machine: the product slot under its lid, the container slot, the start and empty buttons.
-	internal static SushiCuttingMachine CuttingMachine(Vector3 position)
+	// A cutting machine's lid animator: its open and close clips end with the events that tell the machine the lid moved.
+	internal static Animator LidAnimator(CutterMachineAnimationController lid)
 	{
-		GameObject machineObject = M.Inactive("CuttingMachine", position);
-		machineObject.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.3f, 0.3f);
-		SushiCuttingMachine machine = machineObject.AddComponent<SushiCuttingMachine>();
-		SushiCuttingMachineProductSpawnPoint productSlot = M.Child<SushiCuttingMachineProductSpawnPoint>(machineObject, "ProductSlot", new Vector3(0f, 0.2f, 0f));
-		CutterMachineAnimationController lid = M.Child<CutterMachineAnimationController>(machineObject, "Lid", new Vector3(0f, 0.3f, 0f));
-		// The lid's animator: its open and close clips end with the events that tell the machine the lid moved.
 		AnimationClip Clip(string name, string endEvent)
 		{
 			var clip = new AnimationClip { name = name, length = 0.3f };
@@ -152,6 +146,18 @@ public class SushiJob4Tests : IDisposable
 		lidAnimation.AddTransition("CloseAnimationTrigger", "Close");
 		Animator lidAnimator = lid.gameObject.AddComponent<Animator>();
 		lidAnimator.runtimeAnimatorController = lidAnimation;
+		return lidAnimator;
+	}
+
+	// The kitchen's cutting machine: the product slot under its lid, the container slot, the start and empty buttons.
+	internal static SushiCuttingMachine CuttingMachine(Vector3 position)
+	{
+		GameObject machineObject = M.Inactive("CuttingMachine", position);
+		machineObject.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.3f, 0.3f);
+		SushiCuttingMachine machine = machineObject.AddComponent<SushiCuttingMachine>();
+		SushiCuttingMachineProductSpawnPoint productSlot = M.Child<SushiCuttingMachineProductSpawnPoint>(machineObject, "ProductSlot", new Vector3(0f, 0.2f, 0f));
+		CutterMachineAnimationController lid = M.Child<CutterMachineAnimationController>(machineObject, "Lid", new Vector3(0f, 0.3f, 0f));
+		Animator lidAnimator = LidAnimator(lid);
 		SushiKitchen.Set(lid, "cutterMachineCapAnimator", lidAnimator);
 		SushiKitchen.Set(productSlot, "cutterMachine", machine);
 		SushiKitchen.Set(productSlot, "cutterMachineAnimationController", lid);
