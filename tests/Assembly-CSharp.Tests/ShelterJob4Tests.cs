@@ -63,8 +63,8 @@ public class ShelterJob4Tests : System.IDisposable
 		ShelterService shelter = ShelterKitchen.Start();
 		var chute = ShelterKitchen.ParcelChute();
 		var door = chute.GetComponent<CS.InteractableDoor.InteractableDoorController>();
-		// Potatoes are kept on a stock shelf (two there from a harvest); beans are not.
-		shelter.LimitedProductManager.Add(4001, 2);
+		// Potatoes are kept on a stock shelf, which a new game starts with some on; beans are not.
+		Assert.True(shelter.LimitedProductManager.TryGetProductCount(4001, out int stocked));
 		var prices = Game.Configurations.Common.Prices;
 		shelter.Trade.AddBoughtItem(prices.GetPriceData(4001, AssetBundleType.PRODUCTS), 3);
 		shelter.Trade.AddBoughtItem(prices.GetPriceData(4003, AssetBundleType.PRODUCTS), 2);
@@ -96,7 +96,7 @@ public class ShelterJob4Tests : System.IDisposable
 
 		Assert.Equal(ParcelState.Received, parcel.ParcelState);
 		Assert.True(shelter.LimitedProductManager.TryGetProductCount(4001, out int potatoes));
-		Assert.Equal(5, potatoes);
+		Assert.Equal(stocked + 3, potatoes);
 		Assert.Equal(10, shelter.WeaponManager.CurrentAvailableAmmo(WeaponManager.WeaponType.Rifle));
 		Assert.Equal(boosters + 2, shelter.Farm.GetBoosterCount(Booster.Types.C60));
 		Assert.Equal(2, seedlings.ItemCount);

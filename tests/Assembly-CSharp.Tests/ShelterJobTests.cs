@@ -35,6 +35,30 @@ public class ShelterJobTests : System.IDisposable
 	}
 
 	[Fact]
+	public void ANewGamesStashGivesAPotatoAndRatMeatByClicksFromTheDefaultSavesStock()
+	{
+		using var errors = new LoggedErrors();
+		ShelterService shelter = ShelterKitchen.Start();
+
+		foreach (int id in new[] { 4001, 4004 })
+		{
+			LimitedProduct stash = ShelterKitchen.Stash(id, new UnityEngine.Vector3(-2f, 1f, id == 4001 ? 1f : -1f));
+			UnityEngine.EngineLoop.Step();
+			Assert.True(shelter.LimitedProductManager.TryGetProductCount(id, out int stock));
+			Assert.True(stock > 0);
+			Assert.True(stash.GetComponent<UnityEngine.BoxCollider>().enabled);
+			PlayerInput.ClickOn(stash);
+			Assert.True(UnityEngine.EngineLoop.StepUntil(() => Player.Me.ActiveMovable is ProductPart held && !held.IsMoving, 300));
+			var part = (ProductPart)Player.Me.ActiveMovable;
+			Assert.Equal(id, part.ID);
+			Assert.Equal(stock - 1, stash.Count);
+			ActionsManager.Me.Throw(part);
+			UnityEngine.EngineLoop.Step();
+		}
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
 	public void TheCaravanSellsWhatTheCashCoversRefusesTheRestAndItsParcelArrives()
 	{
 		using var errors = new LoggedErrors();
@@ -146,6 +170,7 @@ public class ShelterSaveTests : System.IDisposable
 		int day = shelter.ShelterTimeManager.CurrentDay;
 		PlayerStats.Me.ChangeCash(-45f, PlayerStats.CashType.TRADE);
 		shelter.FactionsService.CurrentFaction.Radiation = 6;
+		shelter.LimitedProductManager.TryGetProductCount(4004, out int stocked);
 		shelter.LimitedProductManager.Add(4004, 3);
 
 		string path = System.IO.Path.Combine(Game.Saves.SavePath, "[Shelter] quicksave");
@@ -170,7 +195,7 @@ public class ShelterSaveTests : System.IDisposable
 		Assert.Equal(255f, PlayerStats.Me.Cash);
 		Assert.Equal(6, shelter.FactionsService.CurrentFaction.Radiation);
 		Assert.True(shelter.LimitedProductManager.TryGetProductCount(4004, out int meat));
-		Assert.Equal(3, meat);
+		Assert.Equal(stocked + 3, meat);
 		Assert.Empty(errors.All);
 	}
 }

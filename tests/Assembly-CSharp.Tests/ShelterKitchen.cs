@@ -99,7 +99,7 @@ internal static class ShelterKitchen
 		guiKitchen.hoverWindow = hover.AddComponent<CS.GUI.GUIHoverWindow>();
 		Set(guiKitchen.hoverWindow, "canvasGroup", hover.AddComponent<CanvasGroup>());
 		Set(guiKitchen.hoverWindow, "toolWindow", CareerScene.Widget(typeof(CS.GUI.GUIHoverTool), "ToolHover", hover.transform));
-		foreach (string panel in new[] { "shelterProductHover", "shelterContainerHover", "shelterPlantPotHover", "shelterBoosterHover", "shelterRifleHover", "shelterMonster", "shelterCheckoutDishHover" })
+		foreach (string panel in new[] { "shelterProductHover", "shelterLimitedProduct", "shelterContainerHover", "shelterPlantPotHover", "shelterBoosterHover", "shelterRifleHover", "shelterMonster", "shelterCheckoutDishHover" })
 		{
 			System.Type type = typeof(CS.GUI.GUIHoverWindow).GetField(panel, BindingFlags.Instance | BindingFlags.NonPublic).FieldType;
 			Set(guiKitchen.hoverWindow, panel, CareerScene.Widget(type, panel, hover.transform));
@@ -497,6 +497,35 @@ internal static class ShelterKitchen
 		Set(frame, "selectables", new List<UnityEngine.UI.Selectable>());
 		Set(list, "highlightableFrame", frame);
 		return list;
+	}
+
+	/// <summary>
+	/// A stash dispenser of a product kept in stock: its models of a few and of many, which the stock shows, the
+	/// collider that the player clicks, and the setter that gives it the product's group.
+	/// </summary>
+	internal static LimitedProduct Stash(int id, Vector3 position)
+	{
+		var root = new GameObject("Stash" + id) { layer = LayerMask.NameToLayer("Clickable") };
+		root.SetActive(false);
+		var detector = root.AddComponent<BoxCollider>();
+		detector.size = new Vector3(0.4f, 0.3f, 0.4f);
+		var switcher = root.AddComponent<SpawnerModelSwitcher>();
+		System.Type threshold = typeof(SpawnerModelSwitcher).GetNestedType("Thresholds", BindingFlags.NonPublic);
+		var thresholds = (System.Collections.IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(threshold));
+		foreach (int count in new[] { 1, 5 })
+		{
+			object entry = System.Activator.CreateInstance(threshold, true);
+			Set(entry, "countThreshold", count);
+			Set(entry, "desiredObject", Part<MeshRenderer>(root, "Model" + count).gameObject);
+			thresholds.Add(entry);
+		}
+		Set(switcher, "thresholdsInfo", thresholds);
+		Set(switcher, "clickDetector", detector);
+		var stash = root.AddComponent<LimitedProduct>();
+		root.AddComponent<ProductGroupSetter>().groupToSet = ProductsManager.Me.GetProductGroup(id);
+		root.transform.position = position;
+		root.SetActive(true);
+		return stash;
 	}
 
 	/// <summary>
