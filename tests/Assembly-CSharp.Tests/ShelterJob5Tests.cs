@@ -78,19 +78,44 @@ public class ShelterJob5Tests : System.IDisposable
 		Assert.Null(counter.CurrentlySlottedDish.CheckoutChoices.SpecialOrder);
 		float cash = PlayerStats.Me.Cash;
 
-		// The player ends the day at the clock.
-		var clockObject = new GameObject("Clock") { layer = LayerMask.NameToLayer("Clickable") };
-		clockObject.SetActive(false);
-		var clock = clockObject.AddComponent<ShelterClock>();
-		ShelterKitchen.Set(clock, "timeDisplay", ShelterKitchen.Part<TMPro.TextMeshPro>(clockObject, "Display"));
-		clockObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.05f);
-		clockObject.transform.position = new Vector3(-3f, 1.5f, -2f);
-		clockObject.SetActive(true);
-		PlayerInput.ClickOn(clock);
-		Shelter.GUI.GUIShelter.Me.SmallPopup.transform.Find("Accept").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-		Assert.True(EngineLoop.StepUntil(() => !shelter.DayFlow.DuringNextDayCoroutine, 6000));
+		ShelterKitchen.EndDayAtTheClock(shelter);
 		Assert.True(PlayerStats.Me.Cash > cash);
 		Assert.Null(counter.CurrentlySlottedDish);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void EachShippedRecipeCookedByThePlayerIsTakenForItselfAndPaysItsOwnProfitAtTheDaysEnd()
+	{
+		using var errors = new LoggedErrors();
+		ShelterService shelter = ShelterKitchen.Start();
+		// The second faction's hunts reward the player with the armadillo stew and the vulture soup.
+		foreach (Configuration.RecipesRewardNode reward in shelter.FactionsService.GetFaction(2).SortedQuests.SelectMany(quest => quest.Rewards).OfType<Configuration.RecipesRewardNode>())
+		{
+			reward.Apply();
+		}
+		HeaterSpawnPoint hotPlate = ShelterKitchen.HotPlate(new Vector3(0f, 0.8f, -2f));
+		// Boiled potatoes, rat stew with carrots, armadillo stew and vulture soup, each of one part of its products.
+		int[][] dishes = { new[] { 4001 }, new[] { 4004, 4002 }, new[] { 4005, 4002 }, new[] { 4006, 4001 } };
+		var counters = new List<ShelterCheckoutSpawnPoint>();
+		for (int i = 0; i < dishes.Length; i++)
+		{
+			ShelterCheckoutSpawnPoint counter = ShelterKitchen.Counter(new Vector3(3f, 0.8f, -2f - 2f * i));
+			Container pot = Game.KitchenServices.ObjectsFactory.CreateContainer(4600, new Vector3(1f, 0.8f, -4f - 4f * i), Vector3.one, Quaternion.identity);
+			ShelterKitchen.PutInPot(pot, dishes[i]);
+			ShelterKitchen.Boil(pot, hotPlate);
+			ShelterKitchen.CarryPot(pot, counter);
+			Assert.True(EngineLoop.StepUntil(() => counter.CurrentlySlottedDish != null, 300));
+			counters.Add(counter);
+		}
+
+		Assert.Equal(new[] { 4501, 4502, 4503, 4504 }, counters.Select(counter => counter.CurrentlySlottedDish.Score.Recipe.ID));
+		// What the day's end pays for the dishes: each its own recipe's profit, with the pot and the stars' tip.
+		List<CheckoutDishSummary> summaries = shelter.CheckoutService.CalculateSlottedDishSummaries().ToList();
+		Assert.All(summaries, summary => Assert.True(summary.BaseRecipeProfit >= summary.Recipe.Profit));
+		float cash = PlayerStats.Me.Cash;
+		ShelterKitchen.EndDayAtTheClock(shelter);
+		Assert.Equal(cash + summaries.Sum(summary => summary.TotalProfit), PlayerStats.Me.Cash);
 		Assert.Empty(errors.All);
 	}
 
@@ -116,8 +141,7 @@ public class ShelterJob5Tests : System.IDisposable
 			Assert.True(EngineLoop.StepUntil(() => pot == null, 300));
 		}
 
-		// Each recipe is served once, whichever stew the scorer takes each meat's dish for.
-		Assert.Equal(new[] { 4501, 4502, 4503 }, served.OrderBy(id => id));
+		Assert.Equal(new[] { 4501, 4502, 4503 }, served);
 		Assert.Empty(errors.All);
 	}
 

@@ -625,6 +625,21 @@ internal static class ShelterKitchen
 		return hotPlate;
 	}
 
+	/// <summary>The player ends the day at the kitchen's clock, confirms, and the next day begins.</summary>
+	internal static void EndDayAtTheClock(Shelter.ShelterService shelter)
+	{
+		var clockObject = new GameObject("Clock") { layer = LayerMask.NameToLayer("Clickable") };
+		clockObject.SetActive(false);
+		var clock = clockObject.AddComponent<Shelter.ShelterClock>();
+		Set(clock, "timeDisplay", Part<TMPro.TextMeshPro>(clockObject, "Display"));
+		clockObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.05f);
+		clockObject.transform.position = new Vector3(-3f, 1.5f, -2f);
+		clockObject.SetActive(true);
+		PlayerInput.ClickOn(clock);
+		Shelter.GUI.GUIShelter.Me.SmallPopup.transform.Find("Accept").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		Assert.True(EngineLoop.StepUntil(() => !shelter.DayFlow.DuringNextDayCoroutine, 6000));
+	}
+
 	/// <summary>The checkout counter, where the player puts a dish for the day's trade.</summary>
 	internal static Shelter.ShelterCheckoutSpawnPoint Counter(Vector3 position)
 	{
