@@ -455,6 +455,57 @@ public class BakingJobByHandTests : IDisposable
 	}
 
 	[Fact]
+	public void TheTrayOfTwoCookiesIsTakenByAClickAndABakedCookieTakenOffItWithTheSpecialActionIsSoldAtTheCheckout()
+	{
+		using var errors = new LoggedErrors();
+		BakingKitchen.Enter();
+		var tray = (DummyBakingForm)Put(Game.KitchenServices.ObjectsFactory.CreateDummy(2102, Vector3.zero, Quaternion.identity), 0f);
+		tray.transform.position += new Vector3(0f, 0.02f, 0f);
+		Component checkout = BakingKitchen.Checkout();
+		checkout.transform.position = At(1.2f);
+		var shortcrust = new Dictionary<int, float> { { 2002, 500f }, { 2004, 300f }, { 2001, 200f } };
+		RawDough dough = BakingProductStats.GetBakingProductStats(shortcrust).KneadDough(BakingKitchen.Counter(At(-0.6f)));
+		dough.transform.position = At(-0.6f);
+		float pastryCash = 0f;
+		WI.PlayerStats.Me.OnCashChanged += (delta, type) => pastryCash += type == WI.PlayerStats.CashType.PASTRY ? delta : 0f;
+		EngineLoop.Step(30);
+
+		// The dough makes two cookies on the tray, which are baked to the point.
+		Take(dough);
+		PlayerInput.ClickOn(tray);
+		PlayerInput.Click();
+		PutDown();
+		List<Cake> cookies = tray.DoughSlots.Select(slot => slot.CurrentCake).Where(cake => cake != null).ToList();
+		Assert.Equal(2, cookies.Count);
+		cookies.ForEach(cookie => cookie.ModifyBakePoints(180f, cookie.BakingParameters.PreferredSecondsTime));
+
+		// A click on the tray of two cookies takes it.
+		Take(tray);
+		PutDown();
+
+		// The special action with a cookie in view takes it off the tray, and it is put on the checkout.
+		SpawnPoint[] places = checkout.GetComponentsInChildren<SpawnPoint>();
+		for (int i = 0; i < 2; i++)
+		{
+			PlayerInput.AimAt(cookies[i]);
+			Input.SetKey(KeyCode.F, true);
+			EngineLoop.Step();
+			Input.SetKey(KeyCode.F, false);
+			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)cookies[i] && !cookies[i].IsMoving, 300));
+			PutDown(places[i]);
+		}
+		Assert.All(tray.DoughSlots, slot => Assert.Null(slot.CurrentCake));
+
+		// A client buys them at the day's end.
+		UnityEngine.Random.InitState(8);
+		BakingKitchen.EndDay();
+
+		Assert.True(cookies[0] == null && cookies[1] == null);
+		Assert.True(pastryCash > 0f);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
 	public void ASpongeFilledAndCoveredByThePlayerIsQuickSavedAndComesBackOnLoadWithItsDecorations()
 	{
 		using var errors = new LoggedErrors();
@@ -481,6 +532,41 @@ public class BakingJobByHandTests : IDisposable
 		Cake cake = Assert.Single(UnityEngine.Object.FindObjectsOfType<Cake>());
 		Assert.Equal(2010, cake.FillingProductID);
 		Assert.Equal(new[] { "chocolate_icing" }, cake.DecorationComponent.GetCoveringsNames());
+		// Nothing but the analytics manager's report that the kitchen's GUI went before the menu it lets go of.
+		Assert.All(errors.All, error => Assert.StartsWith("GUIMenuSelection singleton is null", error));
+	}
+
+	[Fact]
+	public void ABakeryWithARawDoughASpongeInItsFormAndTwoCookiesOnTheTrayIsQuickSavedAndLoadsBackInPlay()
+	{
+		using var errors = new LoggedErrors();
+		BakingKitchen.Enter();
+		var tray = (DummyBakingForm)Put(Game.KitchenServices.ObjectsFactory.CreateDummy(2102, Vector3.zero, Quaternion.identity), 0f);
+		tray.transform.position += new Vector3(0f, 0.02f, 0f);
+		var round = Put((ContainerBakingForm)Game.KitchenServices.ObjectsFactory.CreateContainer(2100, Vector3.zero, Vector3.one, Quaternion.identity), 0.6f);
+		round.DoughSlot.AddIngredients(new Dictionary<int, float> { { 2002, 400f }, { 2003, 200f }, { 2000, 200f }, { 2005, 200f } });
+		var shortcrust = new Dictionary<int, float> { { 2002, 500f }, { 2004, 300f }, { 2001, 200f } };
+		RawDough dough = BakingProductStats.GetBakingProductStats(shortcrust).KneadDough(BakingKitchen.Counter(At(-0.6f)));
+		dough.transform.position = At(-0.6f);
+		EngineLoop.Step(30);
+
+		// Two cookies of the dough go on the tray; the rest of the dough is put down.
+		Take(dough);
+		PlayerInput.ClickOn(tray);
+		PlayerInput.Click();
+		PutDown();
+		Assert.Equal(2, tray.DoughSlots.Count(slot => slot.CurrentCake != null));
+		Vector3 doughPlace = dough.transform.position;
+
+		Career4PhoneOrdersToolsTests.QuickSaveAndLoad();
+
+		Assert.Equal(doughPlace, Assert.Single(UnityEngine.Object.FindObjectsOfType<RawDough>()).transform.position);
+		round = UnityEngine.Object.FindObjectOfType<ContainerBakingForm>();
+		Assert.True(round.DoughSlot.CurrentCake.transform.IsChildOf(round.transform));
+		tray = UnityEngine.Object.FindObjectOfType<DummyBakingForm>();
+		Assert.Equal(2, tray.DoughSlots.Count(slot => slot.CurrentCake != null && slot.CurrentCake.transform.IsChildOf(tray.transform)));
+		// Play goes on: the form is taken by a click.
+		Take(round);
 		// Nothing but the analytics manager's report that the kitchen's GUI went before the menu it lets go of.
 		Assert.All(errors.All, error => Assert.StartsWith("GUIMenuSelection singleton is null", error));
 	}

@@ -275,7 +275,7 @@ internal static class BakingKitchen
 
 	/// <summary>
 	/// The shop counter (its classes are internal to the game): one level with two places for
-	/// cakes, which the clients buy at the day's end.
+	/// cakes side by side, which the player puts cakes on and the clients buy at the day's end.
 	/// </summary>
 	public static Component Checkout(params Cake[] cakes)
 	{
@@ -287,7 +287,11 @@ internal static class BakingKitchen
 		{
 			var place = new GameObject("Place");
 			place.transform.SetParent(level.transform);
+			place.transform.localPosition = new Vector3(0.3f * i, 0f, 0f);
+			place.AddComponent<BoxCollider>().size = new Vector3(0.25f, 0.02f, 0.25f);
+			place.layer = LayerMask.NameToLayer("Clickable");
 			places.Add(place.AddComponent<SpawnPoint>());
+			places[i].movableDestinations = new List<MovableDestination> { MovableDestination.Any };
 		}
 		Component levelPlaces = level.AddComponent(Internal("Checkout.BakingCheckoutLevel"));
 		Set(levelPlaces, "spawnpoints", places);
