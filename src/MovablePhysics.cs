@@ -149,10 +149,17 @@ public class MovablePhysics : MonoBehaviour
 		set => canBreak = value;
 	}
 
+	/// <summary>
+	/// A product part's temperature is its stats' temperature, which its dish is scored by.
+	/// </summary>
 	public float Temperature
 	{
 		get
 		{
+			if (Movable is ProductPart part && part.stats != null)
+			{
+				return part.stats.temperature;
+			}
 			if (!temperatureSet)
 			{
 				temperature = RoomTemperature;
@@ -162,6 +169,10 @@ public class MovablePhysics : MonoBehaviour
 		}
 		set
 		{
+			if (Movable is ProductPart part && part.stats != null)
+			{
+				part.stats.temperature = value;
+			}
 			temperature = value;
 			temperatureSet = true;
 		}
@@ -337,7 +348,7 @@ public class MovablePhysics : MonoBehaviour
 		float tickTime = Game.KitchenServices.Stands.SimTickTime;
 		if (HeatTaken(out float heat, out GoodnesType _))
 		{
-			Temperature += heat * tickTime;
+			Temperature = Mathf.Min(100f, Temperature + heat * tickTime);
 		}
 		else if (temperatureReduction && Temperature > RoomTemperature)
 		{
