@@ -160,7 +160,6 @@ public class Career2CheckoutTests
 		ProductPart chicken = Part(ChickenBreast, new Vector3(2f, 0f, 0f));
 		Put(pan, chicken);
 		Assert.True(EngineLoop.StepUntil(() => chicken.stats.thermalGoodness.GetAverageValue(GoodnesType.ThermalFrying) >= 100f, 2000));
-		chicken.stats.temperature = 60f;
 		Put(plate, chicken);
 		Assert.DoesNotContain(chicken, pan.Parts);
 
@@ -203,6 +202,32 @@ public class Career2CheckoutTests
 		Assert.True(empty.stars < score.stars);
 		Assert.True(stats.Cash - cash < 40f + score.tip + score.containerCost);
 		Assert.True(stats.fame - fame < stats.GetFameDelta(order, score.stars));
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void AChickenFriedByThePlayerStopsAtAHundredDegreesAsTheOilDoesAndServedAtOnceIsScoredByItsHeat()
+	{
+		using var errors = new LoggedErrors();
+		CareerScene.Play();
+		Counter(new Vector3(-1.5f, 0f, 3f));
+		Order(ChickenWithTomato).currentTime = 60f;
+		Container plate = Utensil(Plate, new Vector3(1.5f, 0f, 4f));
+		Container pan = Utensil(FryingPan, new Vector3(0f, 0f, 3f));
+		CareerStoveAndFireTests.Flame(new Vector3(0f, -0.06f, 3f), 0.05f).constHeat = 2000f;
+		ProductPart chicken = CareerStoveAndFireTests.FryChickenInOil(pan, CareerNewKitchenTests.Place(new Vector3(1.5f, 0f, 3f)));
+
+		// Left in the hot oil, the chicken heats no further than the oil.
+		EngineLoop.Step(30);
+		Assert.Equal(100f, pan.FluidsTemperature);
+		Assert.Equal(100f, chicken.PhysicsController.Temperature);
+
+		// Put on the plate (a hot part slips out of a hand without heat-proof gloves) and served at once, it is
+		// scored by its temperature.
+		Put(plate, chicken);
+		RecipeScoreData score = CareerNewKitchenTests.Serve(plate);
+		Recipes.Scoring.ProductDetailedScore fried = score.dishComponentsScores.SelectMany(c => c.productsDetails).Single(d => d.ProductID == ChickenBreast);
+		Assert.True(fried.TemperatureDetails.Score > 0f);
 		Assert.Empty(errors.All);
 	}
 

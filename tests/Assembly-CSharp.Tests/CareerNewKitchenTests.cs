@@ -228,7 +228,7 @@ public class CareerNewKitchenTests
 	}
 
 	// The player takes the plate, puts it on the counter and picks the order on the tablet that comes up.
-	private static Recipes.RecipeScoreData Serve(Container plate)
+	internal static Recipes.RecipeScoreData Serve(Container plate)
 	{
 		PlayerInput.ClickOn(plate);
 		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveContainer == plate && !plate.IsMoving, 300));

@@ -85,9 +85,15 @@ public class CareerStoveAndFireTests
 		// The frying pan on a lit burner of the counter, and a free place for the bottle.
 		Container pan = Career2CheckoutTests.Utensil(101, new Vector3(0f, 0f, 3f));
 		Flame(new Vector3(0f, -0.06f, 3f), 0.05f).constHeat = 2000f;
-		SpawnPoint bottlePlace = CareerNewKitchenTests.Place(new Vector3(1.5f, 0f, 3f));
+		ProductPart chicken = FryChickenInOil(pan, CareerNewKitchenTests.Place(new Vector3(1.5f, 0f, 3f)));
+		Assert.IsType<WaterHeatTrigger>(chicken.PhysicsController.CurrentHeatTrigger);
+		Assert.Empty(errors.All);
+	}
 
-		// Olive oil poured into the pan by a click and the mouse's tilt; the bottle put down.
+	// Olive oil poured into the pan by a click and the mouse's tilt, the bottle put down on its place, and a chicken
+	// breast from the pantry clicked into the oil, which heats it until it is fried through.
+	internal static ProductPart FryChickenInOil(Container pan, SpawnPoint bottlePlace)
+	{
 		CareerNewKitchenTests.TakeFromThePantry(6);
 		PlayerInput.ClickOn(pan);
 		Input.SetAxis("Mouse Y", -10f);
@@ -99,13 +105,11 @@ public class CareerStoveAndFireTests
 		PlayerInput.ClickOn(bottlePlace);
 		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 300));
 
-		// The chicken breast clicked into the oil is heated by the oil's heat trigger and fries through.
 		CareerNewKitchenTests.TakeFromThePantry(3);
 		var chicken = (ProductPart)Player.Me.ActiveMovable;
 		PlayerInput.ClickOn(pan);
 		Assert.True(EngineLoop.StepUntil(() => chicken.stats.thermalGoodness.GetAverageValue(GoodnesType.ThermalFrying) >= 100f, 2000));
-		Assert.IsType<WaterHeatTrigger>(chicken.PhysicsController.CurrentHeatTrigger);
-		Assert.Empty(errors.All);
+		return chicken;
 	}
 
 	[Fact]
