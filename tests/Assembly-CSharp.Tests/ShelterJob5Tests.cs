@@ -42,9 +42,9 @@ public class ShelterJob5Tests : System.IDisposable
 
 		ShelterCheckoutDishScore score = shelter.CheckoutService.CalculateDishScore(pot);
 		Assert.Equal(4501, score.Recipe.ID);
-		// Three stars for the quality and one for the recipe's own radiation.
+		// Four stars for the quality (the potatoes, boiled hot, are served hot) and one for the recipe's own radiation.
 		Assert.True(score.IsRecipeRadiationCorrect);
-		Assert.Equal(4, score.Stars);
+		Assert.Equal(5, score.Stars);
 		Assert.Equal(new[] { 4001 }, score.UsedProducts);
 
 		ShelterFaction faction = shelter.FactionsService.CurrentFaction;
