@@ -320,14 +320,17 @@ public class SushiJob4Tests : IDisposable
 		return slot;
 	}
 
-	// The player lays the plate in hand at the counter's place and, looking at its rim beside what lies on it, locks it
-	// with the special action key.
+	// The player lays the plate in hand at the counter's place and, looking at its rim on the player's side (the look
+	// comes to it before it passes over anything that lies on the plate), locks it with the special action key.
 	internal static void Serve(SushiCheckoutSpawnPoint place)
 	{
 		PlayerInput.ClickOn(place);
 		Assert.True(EngineLoop.StepUntil(() => place.GetMainPlate() != null && Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 600));
 		M.Wait(0.3f);
-		PlayerInput.AimAt(place.GetMainPlate().transform.position + new Vector3(0.13f, 0f, 0f));
+		Vector3 plate = place.GetMainPlate().transform.position;
+		Vector3 towardPlayer = Camera.main.transform.position - plate;
+		towardPlayer.y = 0f;
+		PlayerInput.AimAt(plate + towardPlayer.normalized * 0.13f);
 		M.Press(KeyCode.F);
 		Assert.True(place.IsDishLocked);
 	}
