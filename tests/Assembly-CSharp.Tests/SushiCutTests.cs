@@ -393,7 +393,7 @@ public class SushiCutTests : IDisposable
 	}
 
 	[Fact]
-	public void EachShopItemIsBoughtOnThePhoneArrivesInTheParcelAtTheDoorAndTheSalmonFilletIsCutOnTheBoard()
+	public void EachShopItemIsBoughtOnThePhoneTheRiceAndSalmonFilletGoIntoTheirStashesAtTheDoorTheRestInTheParcelAndTheFilletIsCutOnTheBoard()
 	{
 		using var errors = new LoggedErrors();
 		StartKitchen();
@@ -406,6 +406,9 @@ public class SushiCutTests : IDisposable
 		Baking.GUI.PhoneUI.PhoneController phone = SushiKitchen.Phone();
 		CS.InteractableDoor.InteractableDoorController door = SushiKitchen.Door();
 		FishCuttingBoard board = FishBoard();
+		// A new game's stashes of rice and salmon fillet hold none.
+		SushiLimitedProduct[] stashes = { SushiJob4Tests.Stash(3000, new Vector3(-1f, 0.8f, -1f)), SushiJob4Tests.Stash(3010, new Vector3(1f, 0.8f, -1f)) };
+		Assert.All(stashes, x => Assert.True(sushi.LimitedProductManager.TryGetProductCount(x.ID, out int none) && none == 0));
 		try
 		{
 			// The player opens the shop app and, tab by tab, puts one of each listed item in the cart, then buys the cart.
@@ -447,6 +450,15 @@ public class SushiCutTests : IDisposable
 				box.OnLeftClick();
 				Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable != null && !ActionsManager.Me.SomethingIsMoving, 600));
 				unpacked.Add(Player.Me.ActiveMovable);
+				ActionsManager.Me.Throw(Player.Me.ActiveMovable);
+				Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 600));
+			}
+			// The rice and the fillet went into their stashes' stock at the door: the player takes each from its stash by a click.
+			foreach (SushiLimitedProduct stash in stashes)
+			{
+				Assert.Equal(parcel.ItemsInParcel.Single(x => x.PriceData.Id == stash.ID).Quantity, stash.Count);
+				unpacked.Add(SushiJob4Tests.TakeFrom(stash, stash.ID));
+				Assert.Equal(0, stash.Count);
 				ActionsManager.Me.Throw(Player.Me.ActiveMovable);
 				Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 600));
 			}

@@ -53,6 +53,25 @@ public class SushiJob4Tests : IDisposable
 		return product.GetComponent<Clickable>();
 	}
 
+	// A stash of the kitchen's, as the scene holds it: the product's dispenser that counts its stock, whose model shows and
+	// whose click detector takes clicks while there is stock.
+	internal static SushiLimitedProduct Stash(int id, Vector3 position)
+	{
+		GameObject stash = M.Inactive("Stash", position);
+		stash.layer = 9;
+		GameObject model = M.Child<Transform>(stash, "Model", Vector3.zero).gameObject;
+		BoxCollider clickDetector = stash.AddComponent<BoxCollider>();
+		clickDetector.size = new Vector3(0.3f, 0.2f, 0.3f);
+		var models = stash.AddComponent<SpawnerModelSwitcher>();
+		SushiKitchen.Set(models, "thresholdsInfo", M.Entries(typeof(SpawnerModelSwitcher), "Thresholds",
+			M.Entry(typeof(SpawnerModelSwitcher), "Thresholds", ("countThreshold", 1), ("desiredObject", model))));
+		SushiKitchen.Set(models, "clickDetector", clickDetector);
+		var product = stash.AddComponent<SushiLimitedProduct>();
+		stash.AddComponent<ProductGroupSetter>().groupToSet = ProductsManager.Me.GetProductGroup(id);
+		stash.SetActive(true);
+		return product;
+	}
+
 	// A bowl of the kitchen's (M.Bowl), on the clickable layer, its parts known to it as the scene bakes them.
 	internal static T Bowl<T>(string name, Vector3 position, ContextObjectsTypes type, bool fluids = false) where T : Container
 	{
