@@ -440,18 +440,17 @@ public class SushiCutTests : IDisposable
 			EngineLoop.FrameTime = 1f;
 			Assert.True(EngineLoop.StepUntil(() => door.CurrentAvailableInteraction is SushiDoorParcelInteraction, 60));
 			EngineLoop.FrameTime = 1f / 60f;
-			door.OnLeftClick();
-			var box = Assert.IsType<Parcel.ParcelBox>(Player.Me.ActiveMovable);
-			ActionsManager.Me.Throw(box);
-			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null, 600));
+			PlayerInput.ClickOn(door);
+			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable is Parcel.ParcelBox held && !held.IsMoving, 600));
+			var box = (Parcel.ParcelBox)Player.Me.ActiveMovable;
+			CareerHoverTests.Throw();
 			var unpacked = new List<IMovable>();
 			while (box != null)
 			{
-				box.OnLeftClick();
+				PlayerInput.ClickOn(box);
 				Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable != null && !ActionsManager.Me.SomethingIsMoving, 600));
 				unpacked.Add(Player.Me.ActiveMovable);
-				ActionsManager.Me.Throw(Player.Me.ActiveMovable);
-				Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 600));
+				CareerHoverTests.Throw();
 			}
 			// The rice and the fillet went into their stashes' stock at the door: the player takes each from its stash by a click.
 			foreach (SushiLimitedProduct stash in stashes)
@@ -459,8 +458,7 @@ public class SushiCutTests : IDisposable
 				Assert.Equal(parcel.ItemsInParcel.Single(x => x.PriceData.Id == stash.ID).Quantity, stash.Count);
 				unpacked.Add(SushiJob4Tests.TakeFrom(stash, stash.ID));
 				Assert.Equal(0, stash.Count);
-				ActionsManager.Me.Throw(Player.Me.ActiveMovable);
-				Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 600));
+				CareerHoverTests.Throw();
 			}
 			Assert.Equal(priced, unpacked.Select(x => x is ProductPart part ? part.ID : ((InfiniteProduct)x).ID).OrderBy(x => x));
 

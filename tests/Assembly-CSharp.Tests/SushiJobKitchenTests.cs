@@ -378,13 +378,15 @@ internal static class SushiKitchen
 	}
 
 	/// <summary>
-	/// The kitchen's door, where the parcels are taken in while the player stands in its trigger, around the player's place.
+	/// The kitchen's door, a step from the player's place, where the parcels are taken in while the player stands in its
+	/// trigger, around the player's place.
 	/// </summary>
 	public static CS.InteractableDoor.InteractableDoorController Door()
 	{
 		GameObject door = Inactive("Door");
 		door.layer = LayerMask.NameToLayer("Clickable");
 		door.AddComponent<BoxCollider>();
+		door.transform.position = Player.Me.transform.position + new Vector3(-1.5f, 0f, 0f);
 		var doorstep = new GameObject("Doorstep");
 		doorstep.transform.SetParent(door.transform);
 		doorstep.transform.position = Player.Me.transform.position;
