@@ -393,7 +393,7 @@ public class SushiCutTests : IDisposable
 	}
 
 	[Fact]
-	public void EachShopItemIsBoughtOnThePhoneArrivesInTheParcelAtTheDoorAndTheSalmonFilletIsCutOnTheBoard()
+	public void EachShopItemIsBoughtOnThePhoneTheRiceAndSalmonFilletGoIntoTheirStashesAtTheDoorTheRestInTheParcelAndTheFilletIsCutOnTheBoard()
 	{
 		using var errors = new LoggedErrors();
 		StartKitchen();
@@ -406,6 +406,9 @@ public class SushiCutTests : IDisposable
 		Baking.GUI.PhoneUI.PhoneController phone = SushiKitchen.Phone();
 		CS.InteractableDoor.InteractableDoorController door = SushiKitchen.Door();
 		FishCuttingBoard board = FishBoard();
+		// A new game's stashes of rice and salmon fillet hold none.
+		SushiLimitedProduct[] stashes = { SushiJob4Tests.Stash(3000, new Vector3(-1f, 0.8f, -1f)), SushiJob4Tests.Stash(3010, new Vector3(1f, 0.8f, -1f)) };
+		Assert.All(stashes, x => Assert.True(sushi.LimitedProductManager.TryGetProductCount(x.ID, out int none) && none == 0));
 		try
 		{
 			// The player opens the shop app and, tab by tab, puts one of each listed item in the cart, then buys the cart.
@@ -437,18 +440,25 @@ public class SushiCutTests : IDisposable
 			EngineLoop.FrameTime = 1f;
 			Assert.True(EngineLoop.StepUntil(() => door.CurrentAvailableInteraction is SushiDoorParcelInteraction, 60));
 			EngineLoop.FrameTime = 1f / 60f;
-			door.OnLeftClick();
-			var box = Assert.IsType<Parcel.ParcelBox>(Player.Me.ActiveMovable);
-			ActionsManager.Me.Throw(box);
-			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null, 600));
+			PlayerInput.ClickOn(door);
+			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable is Parcel.ParcelBox held && !held.IsMoving, 600));
+			var box = (Parcel.ParcelBox)Player.Me.ActiveMovable;
+			CareerHoverTests.Throw();
 			var unpacked = new List<IMovable>();
 			while (box != null)
 			{
-				box.OnLeftClick();
+				PlayerInput.ClickOn(box);
 				Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable != null && !ActionsManager.Me.SomethingIsMoving, 600));
 				unpacked.Add(Player.Me.ActiveMovable);
-				ActionsManager.Me.Throw(Player.Me.ActiveMovable);
-				Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 600));
+				CareerHoverTests.Throw();
+			}
+			// The rice and the fillet went into their stashes' stock at the door: the player takes each from its stash by a click.
+			foreach (SushiLimitedProduct stash in stashes)
+			{
+				Assert.Equal(parcel.ItemsInParcel.Single(x => x.PriceData.Id == stash.ID).Quantity, stash.Count);
+				unpacked.Add(SushiJob4Tests.TakeFrom(stash, stash.ID));
+				Assert.Equal(0, stash.Count);
+				CareerHoverTests.Throw();
 			}
 			Assert.Equal(priced, unpacked.Select(x => x is ProductPart part ? part.ID : ((InfiniteProduct)x).ID).OrderBy(x => x));
 

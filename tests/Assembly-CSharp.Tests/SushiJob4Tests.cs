@@ -53,6 +53,25 @@ public class SushiJob4Tests : IDisposable
 		return product.GetComponent<Clickable>();
 	}
 
+	// A stash of the kitchen's, as the scene holds it: the product's dispenser that counts its stock, whose model shows and
+	// whose click detector takes clicks while there is stock.
+	internal static SushiLimitedProduct Stash(int id, Vector3 position)
+	{
+		GameObject stash = M.Inactive("Stash", position);
+		stash.layer = 9;
+		GameObject model = M.Child<Transform>(stash, "Model", Vector3.zero).gameObject;
+		BoxCollider clickDetector = stash.AddComponent<BoxCollider>();
+		clickDetector.size = new Vector3(0.3f, 0.2f, 0.3f);
+		var models = stash.AddComponent<SpawnerModelSwitcher>();
+		SushiKitchen.Set(models, "thresholdsInfo", M.Entries(typeof(SpawnerModelSwitcher), "Thresholds",
+			M.Entry(typeof(SpawnerModelSwitcher), "Thresholds", ("countThreshold", 1), ("desiredObject", model))));
+		SushiKitchen.Set(models, "clickDetector", clickDetector);
+		var product = stash.AddComponent<SushiLimitedProduct>();
+		stash.AddComponent<ProductGroupSetter>().groupToSet = ProductsManager.Me.GetProductGroup(id);
+		stash.SetActive(true);
+		return product;
+	}
+
 	// A bowl of the kitchen's (M.Bowl), on the clickable layer, its parts known to it as the scene bakes them.
 	internal static T Bowl<T>(string name, Vector3 position, ContextObjectsTypes type, bool fluids = false) where T : Container
 	{
@@ -320,14 +339,17 @@ public class SushiJob4Tests : IDisposable
 		return slot;
 	}
 
-	// The player lays the plate in hand at the counter's place and, looking at its rim beside what lies on it, locks it
-	// with the special action key.
+	// The player lays the plate in hand at the counter's place and, looking at its rim on the player's side (the look
+	// comes to it before it passes over anything that lies on the plate), locks it with the special action key.
 	internal static void Serve(SushiCheckoutSpawnPoint place)
 	{
 		PlayerInput.ClickOn(place);
 		Assert.True(EngineLoop.StepUntil(() => place.GetMainPlate() != null && Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 600));
 		M.Wait(0.3f);
-		PlayerInput.AimAt(place.GetMainPlate().transform.position + new Vector3(0.13f, 0f, 0f));
+		Vector3 plate = place.GetMainPlate().transform.position;
+		Vector3 towardPlayer = Camera.main.transform.position - plate;
+		towardPlayer.y = 0f;
+		PlayerInput.AimAt(plate + towardPlayer.normalized * 0.13f);
 		M.Press(KeyCode.F);
 		Assert.True(place.IsDishLocked);
 	}
