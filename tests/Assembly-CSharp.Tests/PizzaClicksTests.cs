@@ -881,7 +881,7 @@ public class PizzaClicksTests : System.IDisposable
 		Assert.Empty(errors.All);
 	}
 	[Fact]
-	public void PepperoniSlicedByTheCutterIsLaidOnAPizzaFromItsBemarInTheFrame()
+	public void PepperoniSlicedByTheCutterIsLaidOnAPizzaSliceBySliceFromItsBemarInTheFrame()
 	{
 		using var errors = new LoggedErrors();
 		PizzaWorld.Start(false, PizzaKitchen.Kitchen);
@@ -901,15 +901,19 @@ public class PizzaClicksTests : System.IDisposable
 		PlayerInput.ClickOn(start);
 		Assert.True(EngineLoop.StepUntil(() => !bemar.IsEmpty && !cutter.IsRunning, 2000));
 
-		// The bemar goes in the frame, and a slice of it is laid on the pizza.
+		// The bemar goes in the frame, and three slices of it are laid on the pizza, one a click.
 		Carry(bemar, bemarSpots[0]);
 		PlayerInput.ClickOn(bemar);
 		Assert.True(EngineLoop.StepUntil(() => stand.FlowManager.CurrentDecorationView != null && !Get<bool>(stand.FlowManager, "viewChanging"), 300));
-		PlayerInput.Click();
-		EngineLoop.Step(20);
+		for (int i = 0; i < 3; i++)
+		{
+			PlayerInput.Click();
+			EngineLoop.Step(20);
+		}
 		Leave(stand);
 
 		Assert.Empty(errors.All);
-		Assert.Single(pizza.PizzaIngredientsComponent.GroupProductsByID()[SlicedPepperoni]);
+		Assert.Equal(3, pizza.PizzaIngredientsComponent.GroupProductsByID()[SlicedPepperoni].Count);
+		Assert.Equal(Pepperoni, bemar.BemarContains.CurrentContainsID);
 	}
 }
