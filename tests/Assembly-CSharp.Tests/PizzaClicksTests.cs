@@ -881,6 +881,40 @@ public class PizzaClicksTests : System.IDisposable
 		Assert.Empty(errors.All);
 	}
 	[Fact]
+	public void TheCheeseBlocksOnTheShelfShowTheirPricesAndArePaidWhenTaken()
+	{
+		using var errors = new LoggedErrors();
+		PizzaService service = PizzaWorld.Start(false, PizzaKitchen.Kitchen);
+		// Parmesan, picked at a level-up, brings its block to the shelf.
+		service.Progress.PickIngredientsToUnlock(new List<int> { 1051 });
+		CutterMachine grater = PizzaKitchen.Cutter(new Vector3(-2f, 1.1f, 4f), out _, out _);
+		Set(grater, "productCuttingMode", BemarInsidesType.Grated);
+		Product[] blocks = { PizzaKitchen.Shelf(1500, new Vector3(-4f, 1f, 1.5f)), PizzaKitchen.Shelf(1501, new Vector3(-4f, 1f, -0.5f)) };
+		var hover = Get<Pizza.GUI.Hovers.ProductHover>(CS.GUI.GUIKitchen.Me.hoverWindow, "pizzaProductHover");
+		var prices = new List<string>();
+		float cash = WI.PlayerStats.Me.Cash;
+
+		// Each block is looked at and taken from the shelf; the mozzarella goes in the grater.
+		foreach (Product block in blocks)
+		{
+			if (Player.Me.ActiveMovable != null)
+			{
+				PlayerInput.ClickOn(grater);
+				Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 600));
+			}
+			PlayerInput.AimAt(block);
+			Assert.True(EngineLoop.StepUntil(() => hover.gameObject.activeSelf && hover.HoveredProduct == block, 120));
+			prices.Add(Get<TMPro.TMP_Text>(hover, "priceValue").text);
+			PlayerInput.Click();
+			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActivePart != null && !Player.Me.ActivePart.IsMoving, 300));
+		}
+
+		Assert.Empty(errors.All);
+		Assert.Equal(new[] { "6", "9" }, prices);
+		Assert.Equal(cash - 15f, WI.PlayerStats.Me.Cash);
+	}
+
+	[Fact]
 	public void PepperoniSlicedByTheCutterIsLaidOnAPizzaSliceBySliceFromItsBemarInTheFrame()
 	{
 		using var errors = new LoggedErrors();
