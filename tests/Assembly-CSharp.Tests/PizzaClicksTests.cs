@@ -442,9 +442,35 @@ internal static class PizzaKitchen
 		sauce.AddComponent<PizzaDecorationSauceComponent>();
 		GameObject slices = Obj("SliceSystem", viewObject.transform, Vector3.zero, 0);
 		slices.AddComponent<PizzaDecorationHologramComponent>();
+		// The topping system sprinkles a grated bemar from its tool over the pizza: the tool's
+		// sight, its sensor of the pizza's topping mask and the parent of the sprinkled particles.
+		GameObject toppings = Obj("ToppingSystem", viewObject.transform, Vector3.zero, 0);
+		GameObject toolObject = Obj("ToppingTool", null, Vector3.zero, 0);
+		GameObject sight = Obj("Sight", toolObject.transform, Vector3.zero, 0);
+		sight.AddComponent<Projector>().material = new Material((Shader)null);
+		GameObject particles = Obj("Particles", toolObject.transform, Vector3.zero, 0);
+		PizzaToppingDecorationToolSensor sensor = Obj("Sensor", toolObject.transform, Vector3.zero, 0).AddComponent<PizzaToppingDecorationToolSensor>();
+		Set(sensor, "toppingMaskColliderRayLength", 2f);
+		Set(sensor, "toppingMaskColliderLayerMask", (LayerMask)LayerMask.GetMask("Ingredient"));
+		Set(sensor, "toppingMaskColliderRaycastTransform", particles.transform);
+		PizzaToppingDecorationTool tool = toolObject.AddComponent<PizzaToppingDecorationTool>();
+		Set(tool, "toolMaximumGramsCapacity", 500f);
+		Set(tool, "sightController", sight.AddComponent<SightController>());
+		Set(tool, "spawnerRadiusToParticleCount", AnimationCurve.Linear(0f, 2f, 0.3f, 12f));
+		Set(tool, "pizzaToppingDecorationToolSensor", sensor);
+		Set(tool, "particleToppingParent", particles);
+		foreach (Transform part in toolObject.transform)
+		{
+			part.gameObject.SetActive(true);
+		}
+		toolObject.SetActive(true);
+		toolObject.transform.SetParent(toppings.transform, false);
+		toolObject.transform.localPosition = new Vector3(0f, 0.3f, 0f);
+		toppings.AddComponent<PizzaDecorationToppingComponent>();
 		rolling.SetActive(true);
 		sauce.SetActive(true);
 		slices.SetActive(true);
+		toppings.SetActive(true);
 
 		GameObject bemarsViewObject = Obj("BemarsView", s, Vector3.zero, 0);
 		Transform bemarsCamera = Obj("BemarsCameraPlace", s, new Vector3(0f, 0.6f, 0.3f), 0).transform;
@@ -530,6 +556,21 @@ public class PizzaClicksTests : System.IDisposable
 		PlayerInput.ClickOn(start);
 		Assert.True(machine.IsRunning);
 		Assert.True(EngineLoop.StepUntil(() => !machine.IsRunning, 2000));
+	}
+
+	/// <summary>
+	/// The player puts the shelf's product in under the cutter's lid and presses its start button;
+	/// the product is cut into the cutter's bemar.
+	/// </summary>
+	private static void Cut(Product shelf, CutterMachine cutter, PushButton start, BemarBase bemar)
+	{
+		PlayerInput.ClickOn(shelf);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActivePart != null && !Player.Me.ActivePart.IsMoving, 300));
+		PlayerInput.ClickOn(cutter);
+		Assert.True(EngineLoop.StepUntil(() => cutter.CurrentProductID == shelf.ID && Player.Me.ActiveMovable == null, 600));
+		EngineLoop.Step(30);
+		PlayerInput.ClickOn(start);
+		Assert.True(EngineLoop.StepUntil(() => !bemar.IsEmpty && !cutter.IsRunning, 2000));
 	}
 
 	private static void Take(IMovable movable)
@@ -927,13 +968,7 @@ public class PizzaClicksTests : System.IDisposable
 		spot.RegisterMovable(pizza, false, false);
 
 		// A pepperoni goes in under the cutter's lid, and its start button slices it into the bemar.
-		PlayerInput.ClickOn(pepperoni);
-		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActivePart != null && !Player.Me.ActivePart.IsMoving, 300));
-		PlayerInput.ClickOn(cutter);
-		Assert.True(EngineLoop.StepUntil(() => cutter.CurrentProductID == Pepperoni && Player.Me.ActiveMovable == null, 600));
-		EngineLoop.Step(30);
-		PlayerInput.ClickOn(start);
-		Assert.True(EngineLoop.StepUntil(() => !bemar.IsEmpty && !cutter.IsRunning, 2000));
+		Cut(pepperoni, cutter, start, bemar);
 
 		// The bemar goes in the frame, and three slices of it are laid on the pizza, one a click.
 		Carry(bemar, bemarSpots[0]);
@@ -949,5 +984,43 @@ public class PizzaClicksTests : System.IDisposable
 		Assert.Empty(errors.All);
 		Assert.Equal(3, pizza.PizzaIngredientsComponent.GroupProductsByID()[SlicedPepperoni].Count);
 		Assert.Equal(Pepperoni, bemar.BemarContains.CurrentContainsID);
+	}
+
+	[Fact]
+	public void MozzarellaGratedByThePlayerIsSprinkledOnAPizzaWhoseCheeseScoresForACheeseOrder()
+	{
+		using var errors = new LoggedErrors();
+		PizzaService service = PizzaWorld.Start(false, PizzaKitchen.Kitchen);
+		PizzaDecorationStand stand = PizzaKitchen.DecorationStand(new Vector3(0f, 0.9f, 3f), out PizzaDecorationSpot spot, out DrawerSpawnPoint[] bemarSpots);
+		CutterMachine grater = PizzaKitchen.Cutter(new Vector3(-2f, 1.1f, 4f), out BemarBase bemar, out PushButton start);
+		Set(grater, "productCuttingMode", BemarInsidesType.Grated);
+		Product block = PizzaKitchen.Shelf(1500, new Vector3(-4f, 1f, 1.5f));
+		PizzaBase pizza = PizzaWorld.Pizza(NapoliDough(), 2, 0f);
+		pizza.transform.position = spot.transform.position + Vector3.up * 0.02f;
+		spot.RegisterMovable(pizza, false, false);
+		PizzaOrder order = service.OrdersManager.StartOrder(Game.Configurations.Pizza.Orders.GetOrderByID(1002), new List<int> { Napoli }, new List<int> { Marinara }, new List<int> { SlicedPepperoni, Mozzarella }, false);
+		OrderSummaryData result = null;
+		service.OrdersSummaryManager.OnCollectOrder += (o, summary, p) => result = summary;
+
+		// The mozzarella block is grated into the bemar, which goes in the frame; each click
+		// sprinkles a pinch of it on the pizza.
+		Cut(block, grater, start, bemar);
+		Carry(bemar, bemarSpots[0]);
+		PlayerInput.ClickOn(bemar);
+		Assert.True(EngineLoop.StepUntil(() => stand.FlowManager.CurrentDecorationView != null && !Get<bool>(stand.FlowManager, "viewChanging"), 300));
+		for (int i = 0; i < 2; i++)
+		{
+			PlayerInput.Click();
+			EngineLoop.Step(20);
+		}
+		Leave(stand);
+		Assert.True(EngineLoop.StepUntil(() => pizza.PizzaIngredientsComponent.GroupProductsByID().ContainsKey(Mozzarella), 600));
+		// The pizza bakes in the oven and is handed out for the order.
+		PizzaWorld.Bake(pizza, 100f);
+		Assert.True(service.OrdersManager.EndOrder(order, pizza));
+
+		Assert.Empty(errors.All);
+		Assert.True(pizza.PizzaIngredientsComponent.GroupProductsByID()[Mozzarella].Count > 3);
+		Assert.NotEqual(OrderSummaryData.ScoreType.None, result.Score.Find(cell => cell.SourceType == OrderSummaryData.ScoreSourceType.Cheese).Score);
 	}
 }
