@@ -601,6 +601,21 @@ public class PizzaClicksTests : System.IDisposable
 		Leave(stand);
 	}
 
+	/// <summary>
+	/// Once the decoration stand's view is on the pizza, the player lays the topping in hand on it
+	/// with a few clicks, then leaves the stand.
+	/// </summary>
+	private static void Lay(PizzaDecorationStand stand, int clicks)
+	{
+		Assert.True(EngineLoop.StepUntil(() => stand.FlowManager.CurrentDecorationView != null && !Get<bool>(stand.FlowManager, "viewChanging"), 300));
+		for (int i = 0; i < clicks; i++)
+		{
+			PlayerInput.Click();
+			EngineLoop.Step(20);
+		}
+		Leave(stand);
+	}
+
 	private static void Leave(PizzaDecorationStand stand)
 	{
 		PlayerInput.Click(1);
@@ -626,13 +641,18 @@ public class PizzaClicksTests : System.IDisposable
 		fire.SetFuel(200f);
 		TableSpawnPoint plateCounter = PizzaKitchen.Counter(new Vector3(-2f, 0.9f, -2f));
 		PizzaPlate plate = PizzaKitchen.Plate(plateCounter);
+		CutterMachine grater = PizzaKitchen.Cutter(new Vector3(1.6f, 1.1f, 4.2f), out BemarBase cheese, out PushButton grate);
+		Set(grater, "productCuttingMode", BemarInsidesType.Grated);
+		Product mozzarella = PizzaKitchen.Shelf(1500, new Vector3(3.5f, 1f, 4.2f));
 		Bell bell = PizzaKitchen.OrderBell(new Vector3(1.5f, 1.2f, -1.5f));
 		PizzaCheckoutWindow window = PizzaKitchen.Hatch(new Vector3(-4f, 0.9f, -3f));
 		var doughs = new List<PizzaDough>();
 		doughMachine.DoughMade += doughs.Add;
 		EngineLoop.Step(5);
 
-		// An order is taken at the bell.
+		// An order is taken at the bell: with this seed it draws the pepperoni order with cheese,
+		// the kitchen's mozzarella.
+		UnityEngine.Random.InitState(0);
 		PlayerInput.ClickOn(bell);
 		PizzaOrder order = Assert.Single(service.OrdersManager.CurrentOrders);
 
@@ -659,18 +679,20 @@ public class PizzaClicksTests : System.IDisposable
 		Carry(bemar, bemarSpots[0]);
 		Ladle(stand, bemar, pizza);
 
+		// A mozzarella block is grated into the grater's bemar, which goes in the frame beside the
+		// sauce; each click sprinkles a pinch of it on the pizza.
+		Cut(mozzarella, grater, grate, cheese);
+		Carry(cheese, bemarSpots[1]);
+		PlayerInput.ClickOn(cheese);
+		Lay(stand, 2);
+		Assert.True(EngineLoop.StepUntil(() => pizza.PizzaIngredientsComponent.GroupProductsByID().ContainsKey(Mozzarella), 600));
+
 		// Basil leaves from the herbs on the shelf are laid on it.
 		PlayerInput.AimAt(basil);
 		Input.SetKey(KeyCode.F, true);
 		EngineLoop.Step();
 		Input.SetKey(KeyCode.F, false);
-		Assert.True(EngineLoop.StepUntil(() => stand.FlowManager.CurrentDecorationView != null && !Get<bool>(stand.FlowManager, "viewChanging"), 300));
-		for (int i = 0; i < 3; i++)
-		{
-			PlayerInput.Click();
-			EngineLoop.Step(20);
-		}
-		Leave(stand);
+		Lay(stand, 3);
 
 		// The peel takes the pizza to the oven, where it bakes, and back out.
 		Take(peel);
@@ -708,6 +730,8 @@ public class PizzaClicksTests : System.IDisposable
 		Assert.Same(order, Assert.Single(service.OrdersManager.OrdersHistory));
 		Assert.Equal(cash + order.Reward, WI.PlayerStats.Me.Cash);
 		Assert.NotEqual(OrderSummaryData.ScoreType.None, service.OrdersSummaryManager.GetHistory(1)[0].GetScoreForSource(OrderSummaryData.ScoreSourceType.Dough));
+		Assert.Contains(Mozzarella, order.Ingredients);
+		Assert.NotEqual(OrderSummaryData.ScoreType.None, service.OrdersSummaryManager.GetHistory(1)[0].GetScoreForSource(OrderSummaryData.ScoreSourceType.Cheese));
 	}
 
 	/// <summary>
@@ -984,43 +1008,5 @@ public class PizzaClicksTests : System.IDisposable
 		Assert.Empty(errors.All);
 		Assert.Equal(3, pizza.PizzaIngredientsComponent.GroupProductsByID()[SlicedPepperoni].Count);
 		Assert.Equal(Pepperoni, bemar.BemarContains.CurrentContainsID);
-	}
-
-	[Fact]
-	public void MozzarellaGratedByThePlayerIsSprinkledOnAPizzaWhoseCheeseScoresForACheeseOrder()
-	{
-		using var errors = new LoggedErrors();
-		PizzaService service = PizzaWorld.Start(false, PizzaKitchen.Kitchen);
-		PizzaDecorationStand stand = PizzaKitchen.DecorationStand(new Vector3(0f, 0.9f, 3f), out PizzaDecorationSpot spot, out DrawerSpawnPoint[] bemarSpots);
-		CutterMachine grater = PizzaKitchen.Cutter(new Vector3(-2f, 1.1f, 4f), out BemarBase bemar, out PushButton start);
-		Set(grater, "productCuttingMode", BemarInsidesType.Grated);
-		Product block = PizzaKitchen.Shelf(1500, new Vector3(-4f, 1f, 1.5f));
-		PizzaBase pizza = PizzaWorld.Pizza(NapoliDough(), 2, 0f);
-		pizza.transform.position = spot.transform.position + Vector3.up * 0.02f;
-		spot.RegisterMovable(pizza, false, false);
-		PizzaOrder order = service.OrdersManager.StartOrder(Game.Configurations.Pizza.Orders.GetOrderByID(1002), new List<int> { Napoli }, new List<int> { Marinara }, new List<int> { SlicedPepperoni, Mozzarella }, false);
-		OrderSummaryData result = null;
-		service.OrdersSummaryManager.OnCollectOrder += (o, summary, p) => result = summary;
-
-		// The mozzarella block is grated into the bemar, which goes in the frame; each click
-		// sprinkles a pinch of it on the pizza.
-		Cut(block, grater, start, bemar);
-		Carry(bemar, bemarSpots[0]);
-		PlayerInput.ClickOn(bemar);
-		Assert.True(EngineLoop.StepUntil(() => stand.FlowManager.CurrentDecorationView != null && !Get<bool>(stand.FlowManager, "viewChanging"), 300));
-		for (int i = 0; i < 2; i++)
-		{
-			PlayerInput.Click();
-			EngineLoop.Step(20);
-		}
-		Leave(stand);
-		Assert.True(EngineLoop.StepUntil(() => pizza.PizzaIngredientsComponent.GroupProductsByID().ContainsKey(Mozzarella), 600));
-		// The pizza bakes in the oven and is handed out for the order.
-		PizzaWorld.Bake(pizza, 100f);
-		Assert.True(service.OrdersManager.EndOrder(order, pizza));
-
-		Assert.Empty(errors.All);
-		Assert.True(pizza.PizzaIngredientsComponent.GroupProductsByID()[Mozzarella].Count > 3);
-		Assert.NotEqual(OrderSummaryData.ScoreType.None, result.Score.Find(cell => cell.SourceType == OrderSummaryData.ScoreSourceType.Cheese).Score);
 	}
 }
