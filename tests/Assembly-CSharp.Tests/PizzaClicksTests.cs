@@ -442,9 +442,35 @@ internal static class PizzaKitchen
 		sauce.AddComponent<PizzaDecorationSauceComponent>();
 		GameObject slices = Obj("SliceSystem", viewObject.transform, Vector3.zero, 0);
 		slices.AddComponent<PizzaDecorationHologramComponent>();
+		// The topping system sprinkles a grated bemar from its tool over the pizza: the tool's
+		// sight, its sensor of the pizza's topping mask and the parent of the sprinkled particles.
+		GameObject toppings = Obj("ToppingSystem", viewObject.transform, Vector3.zero, 0);
+		GameObject toolObject = Obj("ToppingTool", null, Vector3.zero, 0);
+		GameObject sight = Obj("Sight", toolObject.transform, Vector3.zero, 0);
+		sight.AddComponent<Projector>().material = new Material((Shader)null);
+		GameObject particles = Obj("Particles", toolObject.transform, Vector3.zero, 0);
+		PizzaToppingDecorationToolSensor sensor = Obj("Sensor", toolObject.transform, Vector3.zero, 0).AddComponent<PizzaToppingDecorationToolSensor>();
+		Set(sensor, "toppingMaskColliderRayLength", 2f);
+		Set(sensor, "toppingMaskColliderLayerMask", (LayerMask)LayerMask.GetMask("Ingredient"));
+		Set(sensor, "toppingMaskColliderRaycastTransform", particles.transform);
+		PizzaToppingDecorationTool tool = toolObject.AddComponent<PizzaToppingDecorationTool>();
+		Set(tool, "toolMaximumGramsCapacity", 500f);
+		Set(tool, "sightController", sight.AddComponent<SightController>());
+		Set(tool, "spawnerRadiusToParticleCount", AnimationCurve.Linear(0f, 2f, 0.3f, 12f));
+		Set(tool, "pizzaToppingDecorationToolSensor", sensor);
+		Set(tool, "particleToppingParent", particles);
+		foreach (Transform part in toolObject.transform)
+		{
+			part.gameObject.SetActive(true);
+		}
+		toolObject.SetActive(true);
+		toolObject.transform.SetParent(toppings.transform, false);
+		toolObject.transform.localPosition = new Vector3(0f, 0.3f, 0f);
+		toppings.AddComponent<PizzaDecorationToppingComponent>();
 		rolling.SetActive(true);
 		sauce.SetActive(true);
 		slices.SetActive(true);
+		toppings.SetActive(true);
 
 		GameObject bemarsViewObject = Obj("BemarsView", s, Vector3.zero, 0);
 		Transform bemarsCamera = Obj("BemarsCameraPlace", s, new Vector3(0f, 0.6f, 0.3f), 0).transform;
@@ -532,6 +558,21 @@ public class PizzaClicksTests : System.IDisposable
 		Assert.True(EngineLoop.StepUntil(() => !machine.IsRunning, 2000));
 	}
 
+	/// <summary>
+	/// The player puts the shelf's product in under the cutter's lid and presses its start button;
+	/// the product is cut into the cutter's bemar.
+	/// </summary>
+	private static void Cut(Product shelf, CutterMachine cutter, PushButton start, BemarBase bemar)
+	{
+		PlayerInput.ClickOn(shelf);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActivePart != null && !Player.Me.ActivePart.IsMoving, 300));
+		PlayerInput.ClickOn(cutter);
+		Assert.True(EngineLoop.StepUntil(() => cutter.CurrentProductID == shelf.ID && Player.Me.ActiveMovable == null, 600));
+		EngineLoop.Step(30);
+		PlayerInput.ClickOn(start);
+		Assert.True(EngineLoop.StepUntil(() => !bemar.IsEmpty && !cutter.IsRunning, 2000));
+	}
+
 	private static void Take(IMovable movable)
 	{
 		PlayerInput.ClickOn((Component)movable);
@@ -560,6 +601,21 @@ public class PizzaClicksTests : System.IDisposable
 		Leave(stand);
 	}
 
+	/// <summary>
+	/// Once the decoration stand's view is on the pizza, the player lays the topping in hand on it
+	/// with a few clicks, then leaves the stand.
+	/// </summary>
+	private static void Lay(PizzaDecorationStand stand, int clicks)
+	{
+		Assert.True(EngineLoop.StepUntil(() => stand.FlowManager.CurrentDecorationView != null && !Get<bool>(stand.FlowManager, "viewChanging"), 300));
+		for (int i = 0; i < clicks; i++)
+		{
+			PlayerInput.Click();
+			EngineLoop.Step(20);
+		}
+		Leave(stand);
+	}
+
 	private static void Leave(PizzaDecorationStand stand)
 	{
 		PlayerInput.Click(1);
@@ -585,13 +641,18 @@ public class PizzaClicksTests : System.IDisposable
 		fire.SetFuel(200f);
 		TableSpawnPoint plateCounter = PizzaKitchen.Counter(new Vector3(-2f, 0.9f, -2f));
 		PizzaPlate plate = PizzaKitchen.Plate(plateCounter);
+		CutterMachine grater = PizzaKitchen.Cutter(new Vector3(1.6f, 1.1f, 4.2f), out BemarBase cheese, out PushButton grate);
+		Set(grater, "productCuttingMode", BemarInsidesType.Grated);
+		Product mozzarella = PizzaKitchen.Shelf(1500, new Vector3(3.5f, 1f, 4.2f));
 		Bell bell = PizzaKitchen.OrderBell(new Vector3(1.5f, 1.2f, -1.5f));
 		PizzaCheckoutWindow window = PizzaKitchen.Hatch(new Vector3(-4f, 0.9f, -3f));
 		var doughs = new List<PizzaDough>();
 		doughMachine.DoughMade += doughs.Add;
 		EngineLoop.Step(5);
 
-		// An order is taken at the bell.
+		// An order is taken at the bell: with this seed it draws the pepperoni order with cheese,
+		// the kitchen's mozzarella.
+		UnityEngine.Random.InitState(0);
 		PlayerInput.ClickOn(bell);
 		PizzaOrder order = Assert.Single(service.OrdersManager.CurrentOrders);
 
@@ -618,18 +679,20 @@ public class PizzaClicksTests : System.IDisposable
 		Carry(bemar, bemarSpots[0]);
 		Ladle(stand, bemar, pizza);
 
+		// A mozzarella block is grated into the grater's bemar, which goes in the frame beside the
+		// sauce; each click sprinkles a pinch of it on the pizza.
+		Cut(mozzarella, grater, grate, cheese);
+		Carry(cheese, bemarSpots[1]);
+		PlayerInput.ClickOn(cheese);
+		Lay(stand, 2);
+		Assert.True(EngineLoop.StepUntil(() => pizza.PizzaIngredientsComponent.GroupProductsByID().ContainsKey(Mozzarella), 600));
+
 		// Basil leaves from the herbs on the shelf are laid on it.
 		PlayerInput.AimAt(basil);
 		Input.SetKey(KeyCode.F, true);
 		EngineLoop.Step();
 		Input.SetKey(KeyCode.F, false);
-		Assert.True(EngineLoop.StepUntil(() => stand.FlowManager.CurrentDecorationView != null && !Get<bool>(stand.FlowManager, "viewChanging"), 300));
-		for (int i = 0; i < 3; i++)
-		{
-			PlayerInput.Click();
-			EngineLoop.Step(20);
-		}
-		Leave(stand);
+		Lay(stand, 3);
 
 		// The peel takes the pizza to the oven, where it bakes, and back out.
 		Take(peel);
@@ -667,6 +730,8 @@ public class PizzaClicksTests : System.IDisposable
 		Assert.Same(order, Assert.Single(service.OrdersManager.OrdersHistory));
 		Assert.Equal(cash + order.Reward, WI.PlayerStats.Me.Cash);
 		Assert.NotEqual(OrderSummaryData.ScoreType.None, service.OrdersSummaryManager.GetHistory(1)[0].GetScoreForSource(OrderSummaryData.ScoreSourceType.Dough));
+		Assert.Contains(Mozzarella, order.Ingredients);
+		Assert.NotEqual(OrderSummaryData.ScoreType.None, service.OrdersSummaryManager.GetHistory(1)[0].GetScoreForSource(OrderSummaryData.ScoreSourceType.Cheese));
 	}
 
 	/// <summary>
@@ -881,7 +946,41 @@ public class PizzaClicksTests : System.IDisposable
 		Assert.Empty(errors.All);
 	}
 	[Fact]
-	public void PepperoniSlicedByTheCutterIsLaidOnAPizzaFromItsBemarInTheFrame()
+	public void TheCheeseBlocksOnTheShelfShowTheirPricesAndArePaidWhenTaken()
+	{
+		using var errors = new LoggedErrors();
+		PizzaService service = PizzaWorld.Start(false, PizzaKitchen.Kitchen);
+		// Parmesan, picked at a level-up, brings its block to the shelf.
+		service.Progress.PickIngredientsToUnlock(new List<int> { 1051 });
+		CutterMachine grater = PizzaKitchen.Cutter(new Vector3(-2f, 1.1f, 4f), out _, out _);
+		Set(grater, "productCuttingMode", BemarInsidesType.Grated);
+		Product[] blocks = { PizzaKitchen.Shelf(1500, new Vector3(-4f, 1f, 1.5f)), PizzaKitchen.Shelf(1501, new Vector3(-4f, 1f, -0.5f)) };
+		var hover = Get<Pizza.GUI.Hovers.ProductHover>(CS.GUI.GUIKitchen.Me.hoverWindow, "pizzaProductHover");
+		var prices = new List<string>();
+		float cash = WI.PlayerStats.Me.Cash;
+
+		// Each block is looked at and taken from the shelf; the mozzarella goes in the grater.
+		foreach (Product block in blocks)
+		{
+			if (Player.Me.ActiveMovable != null)
+			{
+				PlayerInput.ClickOn(grater);
+				Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 600));
+			}
+			PlayerInput.AimAt(block);
+			Assert.True(EngineLoop.StepUntil(() => hover.gameObject.activeSelf && hover.HoveredProduct == block, 120));
+			prices.Add(Get<TMPro.TMP_Text>(hover, "priceValue").text);
+			PlayerInput.Click();
+			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActivePart != null && !Player.Me.ActivePart.IsMoving, 300));
+		}
+
+		Assert.Empty(errors.All);
+		Assert.Equal(new[] { "6", "9" }, prices);
+		Assert.Equal(cash - 15f, WI.PlayerStats.Me.Cash);
+	}
+
+	[Fact]
+	public void PepperoniSlicedByTheCutterIsLaidOnAPizzaSliceBySliceFromItsBemarInTheFrame()
 	{
 		using var errors = new LoggedErrors();
 		PizzaWorld.Start(false, PizzaKitchen.Kitchen);
@@ -893,23 +992,21 @@ public class PizzaClicksTests : System.IDisposable
 		spot.RegisterMovable(pizza, false, false);
 
 		// A pepperoni goes in under the cutter's lid, and its start button slices it into the bemar.
-		PlayerInput.ClickOn(pepperoni);
-		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActivePart != null && !Player.Me.ActivePart.IsMoving, 300));
-		PlayerInput.ClickOn(cutter);
-		Assert.True(EngineLoop.StepUntil(() => cutter.CurrentProductID == Pepperoni && Player.Me.ActiveMovable == null, 600));
-		EngineLoop.Step(30);
-		PlayerInput.ClickOn(start);
-		Assert.True(EngineLoop.StepUntil(() => !bemar.IsEmpty && !cutter.IsRunning, 2000));
+		Cut(pepperoni, cutter, start, bemar);
 
-		// The bemar goes in the frame, and a slice of it is laid on the pizza.
+		// The bemar goes in the frame, and three slices of it are laid on the pizza, one a click.
 		Carry(bemar, bemarSpots[0]);
 		PlayerInput.ClickOn(bemar);
 		Assert.True(EngineLoop.StepUntil(() => stand.FlowManager.CurrentDecorationView != null && !Get<bool>(stand.FlowManager, "viewChanging"), 300));
-		PlayerInput.Click();
-		EngineLoop.Step(20);
+		for (int i = 0; i < 3; i++)
+		{
+			PlayerInput.Click();
+			EngineLoop.Step(20);
+		}
 		Leave(stand);
 
 		Assert.Empty(errors.All);
-		Assert.Single(pizza.PizzaIngredientsComponent.GroupProductsByID()[SlicedPepperoni]);
+		Assert.Equal(3, pizza.PizzaIngredientsComponent.GroupProductsByID()[SlicedPepperoni].Count);
+		Assert.Equal(Pepperoni, bemar.BemarContains.CurrentContainsID);
 	}
 }
