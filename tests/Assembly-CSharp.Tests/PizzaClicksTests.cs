@@ -997,13 +997,7 @@ public class PizzaClicksTests : System.IDisposable
 		// The bemar goes in the frame, and three slices of it are laid on the pizza, one a click.
 		Carry(bemar, bemarSpots[0]);
 		PlayerInput.ClickOn(bemar);
-		Assert.True(EngineLoop.StepUntil(() => stand.FlowManager.CurrentDecorationView != null && !Get<bool>(stand.FlowManager, "viewChanging"), 300));
-		for (int i = 0; i < 3; i++)
-		{
-			PlayerInput.Click();
-			EngineLoop.Step(20);
-		}
-		Leave(stand);
+		Lay(stand, 3);
 
 		Assert.Empty(errors.All);
 		Assert.Equal(3, pizza.PizzaIngredientsComponent.GroupProductsByID()[SlicedPepperoni].Count);
