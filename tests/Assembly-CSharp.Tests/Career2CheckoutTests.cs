@@ -222,9 +222,18 @@ public class Career2CheckoutTests
 		Assert.Equal(100f, pan.FluidsTemperature);
 		Assert.Equal(100f, chicken.PhysicsController.Temperature);
 
-		// Put on the plate (a hot part slips out of a hand without heat-proof gloves) and served at once, it is
-		// scored by its temperature.
-		Put(plate, chicken);
+		// With the heat-proof gloves unlocked as the perks screen unlocks a chosen perk (its list needs input icons that
+		// no data ships), the player takes the hot chicken from the pan and puts it on the plate, steps back out of the
+		// plate's context and serves it at once: it is scored by its temperature.
+		Assert.True(SkillSystem.TryGetPerkStatic(out HeatProofGloves gloves));
+		gloves.Unlock();
+		SkillSystem.Me.SaveBoughtPerkID(gloves.ID);
+		PlayerInput.ClickOn(chicken);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == chicken && !chicken.IsMoving, 300));
+		PlayerInput.ClickOn(plate);
+		Assert.True(EngineLoop.StepUntil(() => plate.Parts.Contains(chicken) && !chicken.IsMoving, 300));
+		PlayerInput.Click(1);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 300));
 		RecipeScoreData score = CareerNewKitchenTests.Serve(plate);
 		Recipes.Scoring.ProductDetailedScore fried = score.dishComponentsScores.SelectMany(c => c.productsDetails).Single(d => d.ProductID == ChickenBreast);
 		Assert.True(fried.TemperatureDetails.Score > 0f);
