@@ -459,22 +459,13 @@ public class BakingJobByHandTests : IDisposable
 	{
 		using var errors = new LoggedErrors();
 		BakingKitchen.Enter();
-		var tray = (DummyBakingForm)Put(Game.KitchenServices.ObjectsFactory.CreateDummy(2102, Vector3.zero, Quaternion.identity), 0f);
-		tray.transform.position += new Vector3(0f, 0.02f, 0f);
 		Component checkout = BakingKitchen.Checkout();
 		checkout.transform.position = At(1.2f);
-		var shortcrust = new Dictionary<int, float> { { 2002, 500f }, { 2004, 300f }, { 2001, 200f } };
-		RawDough dough = BakingProductStats.GetBakingProductStats(shortcrust).KneadDough(BakingKitchen.Counter(At(-0.6f)));
-		dough.transform.position = At(-0.6f);
 		float pastryCash = 0f;
 		WI.PlayerStats.Me.OnCashChanged += (delta, type) => pastryCash += type == WI.PlayerStats.CashType.PASTRY ? delta : 0f;
-		EngineLoop.Step(30);
 
 		// The dough makes two cookies on the tray, which are baked to the point.
-		Take(dough);
-		PlayerInput.ClickOn(tray);
-		PlayerInput.Click();
-		PutDown();
+		DummyBakingForm tray = TwoCookiesOnATray(out _);
 		List<Cake> cookies = tray.DoughSlots.Select(slot => slot.CurrentCake).Where(cake => cake != null).ToList();
 		Assert.Equal(2, cookies.Count);
 		cookies.ForEach(cookie => cookie.ModifyBakePoints(180f, cookie.BakingParameters.PreferredSecondsTime));
@@ -541,20 +532,11 @@ public class BakingJobByHandTests : IDisposable
 	{
 		using var errors = new LoggedErrors();
 		BakingKitchen.Enter();
-		var tray = (DummyBakingForm)Put(Game.KitchenServices.ObjectsFactory.CreateDummy(2102, Vector3.zero, Quaternion.identity), 0f);
-		tray.transform.position += new Vector3(0f, 0.02f, 0f);
 		var round = Put((ContainerBakingForm)Game.KitchenServices.ObjectsFactory.CreateContainer(2100, Vector3.zero, Vector3.one, Quaternion.identity), 0.6f);
 		round.DoughSlot.AddIngredients(new Dictionary<int, float> { { 2002, 400f }, { 2003, 200f }, { 2000, 200f }, { 2005, 200f } });
-		var shortcrust = new Dictionary<int, float> { { 2002, 500f }, { 2004, 300f }, { 2001, 200f } };
-		RawDough dough = BakingProductStats.GetBakingProductStats(shortcrust).KneadDough(BakingKitchen.Counter(At(-0.6f)));
-		dough.transform.position = At(-0.6f);
-		EngineLoop.Step(30);
 
 		// Two cookies of the dough go on the tray; the rest of the dough is put down.
-		Take(dough);
-		PlayerInput.ClickOn(tray);
-		PlayerInput.Click();
-		PutDown();
+		DummyBakingForm tray = TwoCookiesOnATray(out RawDough dough);
 		Assert.Equal(2, tray.DoughSlots.Count(slot => slot.CurrentCake != null));
 		Vector3 doughPlace = dough.transform.position;
 
@@ -572,6 +554,25 @@ public class BakingJobByHandTests : IDisposable
 	}
 
 	private float free = -2.4f;
+
+	/// <summary>
+	/// A cookie tray and a shortcrust dough on the counter: the player lays two cookies of the dough on the tray
+	/// and puts the rest of the dough down.
+	/// </summary>
+	private DummyBakingForm TwoCookiesOnATray(out RawDough dough)
+	{
+		var tray = (DummyBakingForm)Put(Game.KitchenServices.ObjectsFactory.CreateDummy(2102, Vector3.zero, Quaternion.identity), 0f);
+		tray.transform.position += new Vector3(0f, 0.02f, 0f);
+		var shortcrust = new Dictionary<int, float> { { 2002, 500f }, { 2004, 300f }, { 2001, 200f } };
+		dough = BakingProductStats.GetBakingProductStats(shortcrust).KneadDough(BakingKitchen.Counter(At(-0.6f)));
+		dough.transform.position = At(-0.6f);
+		EngineLoop.Step(30);
+		Take(dough);
+		PlayerInput.ClickOn(tray);
+		PlayerInput.Click();
+		PutDown();
+		return tray;
+	}
 
 	private static Vector3 At(float x)
 	{
