@@ -15,6 +15,7 @@ public class Career2CheckoutTests
 	private const int SaltedBoiledPotatoes = 2;
 	private const int Tomato = 1;
 	private const int ChickenBreast = 3;
+	private const int OliveOil = 6;
 	private const int Plate = 100;
 	private const int FryingPan = 101;
 
@@ -237,6 +238,12 @@ public class Career2CheckoutTests
 		RecipeScoreData score = CareerNewKitchenTests.Serve(plate);
 		Recipes.Scoring.ProductDetailedScore fried = score.dishComponentsScores.SelectMany(c => c.productsDetails).Single(d => d.ProductID == ChickenBreast);
 		Assert.True(fried.TemperatureDetails.Score > 0f);
+		// The chicken tastes of the oil it was fried in, a taste its recipe allows: no taste of it is unwanted, it
+		// tastes right, and the dish scores more than half.
+		Assert.True(chicken.stats.CondenseTastes()[OliveOil] > 0f);
+		Assert.DoesNotContain(fried.TasteDetails.Tastes, t => t.ScoreOutcomeType == Recipes.Scoring.ProductScoreOutcomeType.Unwanted);
+		Assert.True(fried.TasteDetails.Score > 0f);
+		Assert.True(score.finalScore > 0.5f);
 		Assert.Empty(errors.All);
 	}
 
