@@ -187,11 +187,16 @@ public class CareerNewKitchenTests
 		Assert.True(EngineLoop.StepUntil(() => score != null, 600));
 		CheckoutStand.OnBringOutOrder -= brought;
 
-		// The oil is scored as the recipe's oil: the poured mixture, its olive oil taste as asked (the hot oil and the
-		// carrots have taken each other's taste, which the recipe does not ask for).
+		// The oil is scored as the recipe's oil: the poured mixture, its olive oil taste as asked. The hot oil and the
+		// carrots have taken each other's taste, which the recipe itself brings together: no taste of either is unwanted.
 		ProductDetailedScore oil = score.dishComponentsScores.Single().productsDetails.Single(d => d.ProductID == Constants.Me.fluidInfos.MixtureID);
 		Assert.InRange(oil.ProductQuantity, 20f, 25f);
 		Assert.Equal(1f, oil.TasteDetails.GetTasteValue(OliveOil));
+		Assert.DoesNotContain(oil.TasteDetails.Tastes, t => t.ScoreOutcomeType == ProductScoreOutcomeType.Unwanted);
+		ProductDetailedScore[] carrots = score.dishComponentsScores.Single().productsDetails.Where(d => d.ProductID == Carrot).ToArray();
+		Assert.Equal(2, carrots.Length);
+		Assert.All(carrots, c => Assert.DoesNotContain(c.TasteDetails.Tastes, t => t.ScoreOutcomeType == ProductScoreOutcomeType.Unwanted));
+		Assert.All(carrots, c => Assert.Equal(1f, c.TasteDetails.Score01));
 		Assert.Empty(score.mistakes.unwantedProductsIDs);
 		Assert.Empty(errors.All);
 	}
