@@ -680,12 +680,18 @@ public class PizzaClicksTests : System.IDisposable
 		Ladle(stand, bemar, pizza);
 
 		// A mozzarella block is grated into the grater's bemar, which goes in the frame beside the
-		// sauce; each click sprinkles a pinch of it on the pizza.
+		// sauce; each click sprinkles a pinch of it on the pizza, and every piece that lands on the
+		// medium pizza's body, up to its edge, stays on it.
 		Cut(mozzarella, grater, grate, cheese);
 		Carry(cheese, bemarSpots[1]);
+		float grated = cheese.BemarContains.CurrentGramsWeight;
 		PlayerInput.ClickOn(cheese);
 		Lay(stand, 2);
 		Assert.True(EngineLoop.StepUntil(() => pizza.PizzaIngredientsComponent.GroupProductsByID().ContainsKey(Mozzarella), 600));
+		EngineLoop.Step(60);
+		Assert.Equal(PizzaSize.Medium, pizza.PizzaSize);
+		Assert.True(cheese.BemarContains.CurrentGramsWeight < grated);
+		Assert.Equal(grated - cheese.BemarContains.CurrentGramsWeight, pizza.PizzaIngredientsComponent.GroupProductsByID()[Mozzarella].Sum(piece => piece.GramsQuantity));
 
 		// Basil leaves from the herbs on the shelf are laid on it.
 		PlayerInput.AimAt(basil);
