@@ -734,6 +734,75 @@ public class PizzaClicksTests : System.IDisposable
 		Assert.NotEqual(OrderSummaryData.ScoreType.None, service.OrdersSummaryManager.GetHistory(1)[0].GetScoreForSource(OrderSummaryData.ScoreSourceType.Cheese));
 	}
 
+	[Fact]
+	public void TheMarinaraOrderOfTheBellIsServedAsItAsksWithBasilLeavesAndScoresAboveNoneOnItsIngredients()
+	{
+		using var errors = new LoggedErrors();
+		PizzaService service = PizzaWorld.Start(false, PizzaKitchen.Kitchen);
+		PizzaDecorationStand stand = PizzaKitchen.DecorationStand(new Vector3(0f, 0.9f, 3f), out PizzaDecorationSpot spot, out DrawerSpawnPoint[] bemarSpots);
+		PizzaSauceMachine sauceMachine = PizzaKitchen.SauceMachine(new Vector3(-1.6f, 1.1f, 4.2f), out BemarBase bemar, out PushButton start);
+		Product tomato = PizzaKitchen.Shelf(Tomato, new Vector3(-4f, 1f, -1f));
+		Product basil = PizzaKitchen.Shelf(Basil, new Vector3(-5f, 1f, 1.5f));
+		TableSpawnPoint peelCounter = PizzaKitchen.Counter(new Vector3(2f, 0.9f, 1f));
+		PizzaPeel peel = PizzaKitchen.Peel(peelCounter);
+		PizzaOvenStand oven = PizzaKitchen.Oven(new Vector3(0f, 1.1f, -4f), out PizzaOven fire);
+		fire.SetFuel(200f);
+		PizzaPlate plate = PizzaKitchen.Plate(PizzaKitchen.Counter(new Vector3(-2f, 0.9f, -2f)));
+		Bell bell = PizzaKitchen.OrderBell(new Vector3(1.5f, 1.2f, -1.5f));
+		PizzaCheckoutWindow window = PizzaKitchen.Hatch(new Vector3(-4f, 0.9f, -3f));
+		PizzaBase pizza = PizzaWorld.Pizza(NapoliDough(), 2, 0f);
+		pizza.transform.position = spot.transform.position + Vector3.up * 0.02f;
+		spot.RegisterMovable(pizza, false, false);
+		EngineLoop.Step(5);
+
+		// With this seed the bell draws the Marinara order, a medium one.
+		UnityEngine.Random.InitState(4);
+		PlayerInput.ClickOn(bell);
+		PizzaOrder order = Assert.Single(service.OrdersManager.CurrentOrders);
+
+		// The Marinara sauce is ladled on the rolled pizza, and basil leaves from the shelf are laid
+		// on it, with no cheese.
+		MakeSauce(sauceMachine, start, tomato, basil, basil);
+		Carry(bemar, bemarSpots[0]);
+		Ladle(stand, bemar, pizza);
+		PlayerInput.AimAt(basil);
+		Input.SetKey(KeyCode.F, true);
+		EngineLoop.Step();
+		Input.SetKey(KeyCode.F, false);
+		Lay(stand, 3);
+
+		// The peel bakes it in the oven and lays it on the plate, which is handed out at the hatch.
+		Take(peel);
+		PlayerInput.ClickOn(pizza);
+		Assert.True(EngineLoop.StepUntil(() => peel.AttachedPizza == pizza && !ContextStrategyController.Me.IsCurrentContextMode, 300));
+		PlayerInput.ClickOn(oven);
+		Assert.True(EngineLoop.StepUntil(() => Stand.LockedStand == oven && !oven.locking, 300));
+		PlayerInput.Click();
+		Assert.True(EngineLoop.StepUntil(() => oven.PizzaOvenFlowManager.AnyPizzaInOven && !oven.PizzaOvenFlowManager.InputBlocked, 300));
+		Assert.True(EngineLoop.StepUntil(() => !pizza.PizzaHeatTakerComponent.IsRaw, 3000));
+		PlayerInput.Click();
+		Assert.True(EngineLoop.StepUntil(() => peel.AttachedPizza == pizza && !oven.PizzaOvenFlowManager.InputBlocked, 300));
+		PlayerInput.Click(1);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)peel && Stand.LockedStand == Player.Me && !Player.Me.locking, 300));
+		PlayerInput.ClickOn(plate);
+		Assert.True(EngineLoop.StepUntil(() => plate.HasPizza && !ContextStrategyController.Me.IsCurrentContextMode, 300));
+		PlayerInput.ClickOn(peelCounter);
+		Assert.True(EngineLoop.StepUntil(() => peel.OwnerSpawnPoint == peelCounter && !peel.IsMoving, 300));
+		Carry(plate, window.CheckoutSpawnpoint);
+		var delivery = Baking.GUI.PhoneUI.PhoneController.Me.GetView<Pizza.GUI.PhoneUI.OrdersApp, Pizza.GUI.PhoneUI.OrderDeliveryView>();
+		delivery.GetComponentsInChildren<Pizza.GUI.PhoneUI.DeliveryOrderElement>().Single(row => row.Order == order).DeliveryButton.onClick.Invoke();
+		Assert.True(EngineLoop.StepUntil(() => service.OrdersManager.OrdersHistory.Count == 1, 2000));
+
+		Assert.Empty(errors.All);
+		Assert.Equal(1001, order.OrderId);
+		Assert.Equal(Marinara, pizza.PizzaIngredientsComponent.PizzaSauceStats.RecipeID);
+		Assert.Equal(new[] { Basil }, pizza.PizzaIngredientsComponent.GroupProductsByID().Keys);
+		OrderSummaryData summary = service.OrdersSummaryManager.GetHistory(1)[0];
+		Assert.NotEqual(OrderSummaryData.ScoreType.None, summary.GetScoreForSource(OrderSummaryData.ScoreSourceType.Ingredient));
+		Assert.NotEqual(OrderSummaryData.ScoreType.None, summary.GetPizzaScore());
+		Assert.Equal(new[] { Basil }, order.Ingredients);
+	}
+
 	/// <summary>
 	/// The kitchen with its decoration stand and sauce machine, which the stands' service knows
 	/// from the scene's load.
