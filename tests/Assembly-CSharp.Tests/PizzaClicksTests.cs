@@ -623,6 +623,35 @@ public class PizzaClicksTests : System.IDisposable
 		EngineLoop.Step(60);
 	}
 
+	/// <summary>
+	/// The peel takes the pizza to the oven, where it bakes, and back out, then lays it on the
+	/// plate; the peel is put aside and the plate is carried to the checkout hatch, where the
+	/// phone hands it out for the order.
+	/// </summary>
+	private static void BakeAndHandOut(PizzaBase pizza, PizzaPeel peel, TableSpawnPoint peelCounter, PizzaOvenStand oven, PizzaPlate plate, PizzaCheckoutWindow window, PizzaOrder order)
+	{
+		Take(peel);
+		PlayerInput.ClickOn(pizza);
+		Assert.True(EngineLoop.StepUntil(() => peel.AttachedPizza == pizza && !ContextStrategyController.Me.IsCurrentContextMode, 300));
+		PlayerInput.ClickOn(oven);
+		Assert.True(EngineLoop.StepUntil(() => Stand.LockedStand == oven && !oven.locking, 300));
+		PlayerInput.Click();
+		Assert.True(EngineLoop.StepUntil(() => oven.PizzaOvenFlowManager.AnyPizzaInOven && !oven.PizzaOvenFlowManager.InputBlocked, 300));
+		Assert.True(EngineLoop.StepUntil(() => !pizza.PizzaHeatTakerComponent.IsRaw, 3000));
+		PlayerInput.Click();
+		Assert.True(EngineLoop.StepUntil(() => peel.AttachedPizza == pizza && !oven.PizzaOvenFlowManager.InputBlocked, 300));
+		PlayerInput.Click(1);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)peel && Stand.LockedStand == Player.Me && !Player.Me.locking, 300));
+		PlayerInput.ClickOn(plate);
+		Assert.True(EngineLoop.StepUntil(() => plate.HasPizza && !ContextStrategyController.Me.IsCurrentContextMode, 300));
+		PlayerInput.ClickOn(peelCounter);
+		Assert.True(EngineLoop.StepUntil(() => peel.OwnerSpawnPoint == peelCounter && !peel.IsMoving, 300));
+		Carry(plate, window.CheckoutSpawnpoint);
+		Assert.True(window.IsInCheckoutProcess);
+		var delivery = Baking.GUI.PhoneUI.PhoneController.Me.GetView<Pizza.GUI.PhoneUI.OrdersApp, Pizza.GUI.PhoneUI.OrderDeliveryView>();
+		delivery.GetComponentsInChildren<Pizza.GUI.PhoneUI.DeliveryOrderElement>().Single(row => row.Order == order).DeliveryButton.onClick.Invoke();
+	}
+
 	[Fact]
 	public void AWholePizzaIsMadeByThePlayersClicksFromADoughOfTheMachineToAScoredOrder()
 	{
@@ -700,33 +729,10 @@ public class PizzaClicksTests : System.IDisposable
 		Input.SetKey(KeyCode.F, false);
 		Lay(stand, 3);
 
-		// The peel takes the pizza to the oven, where it bakes, and back out.
-		Take(peel);
-		PlayerInput.ClickOn(pizza);
-		Assert.True(EngineLoop.StepUntil(() => peel.AttachedPizza == pizza && !ContextStrategyController.Me.IsCurrentContextMode, 300));
-		PlayerInput.ClickOn(oven);
-		Assert.True(EngineLoop.StepUntil(() => Stand.LockedStand == oven && !oven.locking, 300));
-		PlayerInput.Click();
-		Assert.True(EngineLoop.StepUntil(() => oven.PizzaOvenFlowManager.AnyPizzaInOven && !oven.PizzaOvenFlowManager.InputBlocked, 300));
-		Assert.True(EngineLoop.StepUntil(() => !pizza.PizzaHeatTakerComponent.IsRaw, 3000));
-		PlayerInput.Click();
-		Assert.True(EngineLoop.StepUntil(() => peel.AttachedPizza == pizza && !oven.PizzaOvenFlowManager.InputBlocked, 300));
-		PlayerInput.Click(1);
-		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)peel && Stand.LockedStand == Player.Me && !Player.Me.locking, 300));
-
-		// The peel lays it on a plate; the peel is put aside and the plate is carried to the
-		// checkout hatch, where the phone hands it out for the bell's order.
-		PlayerInput.ClickOn(plate);
-		Assert.True(EngineLoop.StepUntil(() => plate.HasPizza && !ContextStrategyController.Me.IsCurrentContextMode, 300));
-		PlayerInput.ClickOn(peelCounter);
-		Assert.True(EngineLoop.StepUntil(() => peel.OwnerSpawnPoint == peelCounter && !peel.IsMoving, 300));
 		float cash = WI.PlayerStats.Me.Cash;
 		PizzaOrder handedOut = null;
 		window.PizzaCheckedOut += (o, p) => handedOut = o;
-		Carry(plate, window.CheckoutSpawnpoint);
-		Assert.True(window.IsInCheckoutProcess);
-		var delivery = Baking.GUI.PhoneUI.PhoneController.Me.GetView<Pizza.GUI.PhoneUI.OrdersApp, Pizza.GUI.PhoneUI.OrderDeliveryView>();
-		delivery.GetComponentsInChildren<Pizza.GUI.PhoneUI.DeliveryOrderElement>().Single(row => row.Order == order).DeliveryButton.onClick.Invoke();
+		BakeAndHandOut(pizza, peel, peelCounter, oven, plate, window, order);
 		Assert.True(EngineLoop.StepUntil(() => handedOut != null, 2000));
 
 		Assert.Empty(errors.All);
@@ -777,26 +783,7 @@ public class PizzaClicksTests : System.IDisposable
 		Input.SetKey(KeyCode.F, false);
 		Lay(stand, 3);
 
-		// The peel bakes it in the oven and lays it on the plate, which is handed out at the hatch.
-		Take(peel);
-		PlayerInput.ClickOn(pizza);
-		Assert.True(EngineLoop.StepUntil(() => peel.AttachedPizza == pizza && !ContextStrategyController.Me.IsCurrentContextMode, 300));
-		PlayerInput.ClickOn(oven);
-		Assert.True(EngineLoop.StepUntil(() => Stand.LockedStand == oven && !oven.locking, 300));
-		PlayerInput.Click();
-		Assert.True(EngineLoop.StepUntil(() => oven.PizzaOvenFlowManager.AnyPizzaInOven && !oven.PizzaOvenFlowManager.InputBlocked, 300));
-		Assert.True(EngineLoop.StepUntil(() => !pizza.PizzaHeatTakerComponent.IsRaw, 3000));
-		PlayerInput.Click();
-		Assert.True(EngineLoop.StepUntil(() => peel.AttachedPizza == pizza && !oven.PizzaOvenFlowManager.InputBlocked, 300));
-		PlayerInput.Click(1);
-		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)peel && Stand.LockedStand == Player.Me && !Player.Me.locking, 300));
-		PlayerInput.ClickOn(plate);
-		Assert.True(EngineLoop.StepUntil(() => plate.HasPizza && !ContextStrategyController.Me.IsCurrentContextMode, 300));
-		PlayerInput.ClickOn(peelCounter);
-		Assert.True(EngineLoop.StepUntil(() => peel.OwnerSpawnPoint == peelCounter && !peel.IsMoving, 300));
-		Carry(plate, window.CheckoutSpawnpoint);
-		var delivery = Baking.GUI.PhoneUI.PhoneController.Me.GetView<Pizza.GUI.PhoneUI.OrdersApp, Pizza.GUI.PhoneUI.OrderDeliveryView>();
-		delivery.GetComponentsInChildren<Pizza.GUI.PhoneUI.DeliveryOrderElement>().Single(row => row.Order == order).DeliveryButton.onClick.Invoke();
+		BakeAndHandOut(pizza, peel, peelCounter, oven, plate, window, order);
 		Assert.True(EngineLoop.StepUntil(() => service.OrdersManager.OrdersHistory.Count == 1, 2000));
 
 		Assert.Empty(errors.All);
