@@ -190,8 +190,10 @@ public class MovablePhysics : MonoBehaviour
 				{
 					continue;
 				}
-				// A main trigger wins over the others; among equals the hottest one heats.
-				if (best == null || (heatTrigger.main && !best.main) || (heatTrigger.main == best.main && heatTrigger.Heat > best.Heat))
+				// A main trigger wins over the others; among equals the hottest one heats, and at the same heat the one
+				// heating the container beats the container's own trigger that only passes that heat on.
+				if (best == null || (heatTrigger.main && !best.main) || (heatTrigger.main == best.main && (heatTrigger.Heat > best.Heat
+					|| (heatTrigger.Heat == best.Heat && best is ContainerHeatTrigger && !(heatTrigger is ContainerHeatTrigger)))))
 				{
 					best = heatTrigger;
 				}

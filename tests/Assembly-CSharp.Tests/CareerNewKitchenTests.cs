@@ -124,12 +124,14 @@ public class CareerNewKitchenTests
 	{
 		using var errors = new LoggedErrors();
 		CareerScene.Play();
-		// The checkout, the hot oven with the baking tray in it, the mixing bowl and two free places on the counter.
+		// The checkout, the baking tray on the counter, the hot oven with a free place in it, the mixing bowl and two
+		// free places on the counter.
 		CheckoutSpawnPoint checkout = Career2CheckoutTests.Counter(new Vector3(-1.5f, 0f, 3f));
 		Container tray = Game.KitchenServices.ObjectsFactory.CreateContainer(BakingTray, new Vector3(0f, 0f, 3f), Vector3.one, Quaternion.identity);
+		SpawnPoint ovenPlace = Place(new Vector3(0f, 0f, 4.5f));
 		var oven = new GameObject("Oven");
 		oven.SetActive(false);
-		oven.transform.position = tray.transform.position;
+		oven.transform.position = ovenPlace.transform.position;
 		var chamber = oven.AddComponent<BoxCollider>();
 		chamber.isTrigger = true;
 		chamber.size = new Vector3(0.5f, 0.4f, 0.5f);
@@ -161,6 +163,7 @@ public class CareerNewKitchenTests
 			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && tray.Parts.Count(p => p.ID == Carrot && !p.IsMoving) == i + 1, 300));
 		}
 		TakeFromThePantry(OliveOil);
+		IMovable bottle = Player.Me.ActiveMovable;
 		PlayerInput.ClickOn(tray);
 		Input.SetAxis("Mouse Y", -10f);
 		EngineLoop.Step(10);
@@ -169,10 +172,16 @@ public class CareerNewKitchenTests
 		PlayerInput.Click(1);
 		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 300));
 		PlayerInput.ClickOn(bottlePlace);
-		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null, 300));
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !bottle.IsMoving, 300));
 
-		// Baked through in the oven, where its oil heats, the tray goes to the checkout for the order.
+		// The tray with its carrots and oil carried into the oven, baked through there, where its oil heats, and taken
+		// to the checkout for the order.
+		PlayerInput.ClickOn(tray);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveContainer == tray && !tray.IsMoving, 300));
+		PlayerInput.ClickOn(ovenPlace);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !tray.IsMoving, 300));
 		Assert.True(EngineLoop.StepUntil(() => tray.Parts.All(p => p.stats.thermalGoodness.GetAverageValue(GoodnesType.ThermalBaking) >= 100f), 3000));
+		Assert.All(tray.Parts, p => Assert.Equal(0f, p.stats.thermalGoodness.GetAverageValue(GoodnesType.ThermalFrying)));
 		Assert.True(tray.FluidsTemperature > 50f);
 		PlayerInput.ClickOn(tray);
 		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveContainer == tray && !tray.IsMoving, 300));
@@ -197,6 +206,10 @@ public class CareerNewKitchenTests
 		Assert.Equal(2, carrots.Length);
 		Assert.All(carrots, c => Assert.DoesNotContain(c.TasteDetails.Tastes, t => t.ScoreOutcomeType == ProductScoreOutcomeType.Unwanted));
 		Assert.All(carrots, c => Assert.Equal(1f, c.TasteDetails.Score01));
+		// Baked as the recipe asks, the carrots' and the oil's heat carries no unwanted share.
+		Assert.All(carrots, c => Assert.Equal(1f, c.ThermalDetails.Score01));
+		Assert.DoesNotContain(oil.ThermalDetails.Thermals, t => t.ScoreOutcomeType == ProductScoreOutcomeType.Unwanted);
+		Assert.Equal(1f, oil.ThermalDetails.Score01);
 		Assert.Empty(score.mistakes.unwantedProductsIDs);
 		Assert.Empty(errors.All);
 	}
