@@ -51,6 +51,20 @@ public class CareerNewKitchenTests
 	{
 		using var errors = new LoggedErrors();
 		CareerScene.Play();
+		KnifeBetter knife = SliceATomato();
+
+		List<ProductPart> pieces = Object.FindObjectsOfType<ProductPart>().Where(p => p.ID == Tomato).ToList();
+		Assert.Equal(5, pieces.Count);
+		Assert.Equal(120f, pieces.Sum(p => p.stats.quantity), 1);
+		DishComponentQualityRequirements slices = Game.Configurations.Common.Recipes.FindRecipe(1).components.Single(c => c.name == "TomatoSlices").qualityRequirements.Single(r => r.productID == Tomato);
+		Assert.All(pieces, p => Assert.Equal(ProductScoreOutcomeType.Perfect, p.stats.GetTechnicalScore(slices, out _, out _).ScoreOutcomeType));
+		Assert.Same(knife, Player.Me.ActiveMovable);
+		Assert.Empty(errors.All);
+	}
+
+	// A tomato from the pantry sliced on the cutting board with the knife, which is returned in hand.
+	private static KnifeBetter SliceATomato()
+	{
 		// The cutting board, sold among the utensils, and the knife lie on the counter before the player.
 		Container board = Game.KitchenServices.ObjectsFactory.CreateContainer(CuttingBoard, new Vector3(0f, 0f, 3f), Vector3.one, Quaternion.identity);
 		KnifeBetter knife = (KnifeBetter)Game.KitchenServices.ObjectsFactory.CreateTool(201, new Vector3(0.6f, 0f, 3f), Quaternion.identity, Vector3.one);
@@ -92,14 +106,7 @@ public class CareerNewKitchenTests
 		// The right click takes the knife back into the hand.
 		PlayerInput.Click(1);
 		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 300));
-
-		List<ProductPart> pieces = Object.FindObjectsOfType<ProductPart>().Where(p => p.ID == Tomato).ToList();
-		Assert.Equal(5, pieces.Count);
-		Assert.Equal(120f, pieces.Sum(p => p.stats.quantity), 1);
-		DishComponentQualityRequirements slices = Game.Configurations.Common.Recipes.FindRecipe(1).components.Single(c => c.name == "TomatoSlices").qualityRequirements.Single(r => r.productID == Tomato);
-		Assert.All(pieces, p => Assert.Equal(ProductScoreOutcomeType.Perfect, p.stats.GetTechnicalScore(slices, out _, out _).ScoreOutcomeType));
-		Assert.Same(knife, Player.Me.ActiveMovable);
-		Assert.Empty(errors.All);
+		return knife;
 	}
 
 	// A product taken from the pantry: the player clicks it on its shelf and has it in hand.
@@ -301,17 +308,42 @@ public class CareerNewKitchenTests
 	{
 		using var errors = new LoggedErrors();
 		CareerScene.Play();
+		Career2CheckoutTests.Counter(new Vector3(-1.5f, 0f, 3f));
+		RecipesManager.Me.StartRecipe(RecipesManager.Me.GetRecipeTemplate(1), -1, false).currentTime = 60f;
 		Container plate = Career2CheckoutTests.Utensil(Plate, new Vector3(0f, 0f, 2f));
-		foreach (int id in new[] { ChickenBreast, Tomato })
+		SpawnPoint knifePlace = Place(new Vector3(1.5f, 0f, 3f));
+		// What is in hand clicked onto the plate, and the right click out of the plate's context.
+		void OntoThePlate(IMovable held)
 		{
-			TakeFromThePantry(id);
 			PlayerInput.ClickOn(plate);
-			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && plate.Parts.Any(p => p.ID == id && !p.IsMoving), 300));
+			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !held.IsMoving, 300));
 			PlayerInput.Click(1);
 			Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 300));
 		}
+
+		// A chicken breast onto the plate; then a tomato sliced on the board, the knife put down and the slices taken
+		// one by one (whichever lies under the look) onto the plate, where each is put down on the pile.
+		TakeFromThePantry(ChickenBreast);
+		OntoThePlate(Player.Me.ActiveMovable);
+		KnifeBetter knife = SliceATomato();
+		PlayerInput.ClickOn(knifePlace);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !knife.IsMoving, 300));
+		List<IMovable> slices = Object.FindObjectsOfType<ProductPart>().Where(p => p.ID == Tomato).ToList<IMovable>();
+		var moved = new List<IMovable>();
+		while (slices.FirstOrDefault(s => !moved.Contains(s)) is IMovable next)
+		{
+			PlayerInput.ClickOn(next.gameObject.transform);
+			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable is ProductPart && !Player.Me.ActiveMovable.IsMoving, 300));
+			moved.Add(Player.Me.ActiveMovable);
+			Assert.Contains(Player.Me.ActiveMovable, slices);
+			OntoThePlate(Player.Me.ActiveMovable);
+		}
 		EngineLoop.Step(60);
-		Assert.Equal(new[] { Tomato, ChickenBreast }, plate.Parts.Select(p => p.ID).OrderBy(id => id));
+		Assert.Equal(new[] { Tomato, Tomato, Tomato, Tomato, Tomato, ChickenBreast }, plate.Parts.Select(p => p.ID).OrderBy(id => id));
+
+		// Served for the order, the dish is scored with every slice.
+		Recipes.RecipeScoreData score = Serve(plate);
+		Assert.Equal(120f, score.dishComponentsScores.SelectMany(c => c.productsDetails).Where(d => d.ProductID == Tomato).Sum(d => d.ProductQuantity), 1);
 		Assert.Empty(errors.All);
 	}
 
