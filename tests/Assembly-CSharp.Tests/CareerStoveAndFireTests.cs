@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using Recipes.Scoring;
 using UnityEngine;
 using Xunit;
 
@@ -9,6 +11,8 @@ using Xunit;
 [Collection("Engine")]
 public class CareerStoveAndFireTests
 {
+	private const int Salt = 7;
+
 	internal static HeatTrigger Flame(Vector3 position, float radius)
 	{
 		var flame = new GameObject("Flame");
@@ -147,18 +151,20 @@ public class CareerStoveAndFireTests
 		SpawnPoint burner = CareerNewKitchenTests.Place(new Vector3(1.5f, 0f, 3f));
 		Container pot = Career2CheckoutTests.Utensil(102, new Vector3(0f, 0f, 3f));
 
+		void PutThePotOn(SpawnPoint place)
+		{
+			PlayerInput.ClickOn(pot);
+			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)pot && !pot.IsMoving, 300));
+			PlayerInput.ClickOn(place);
+			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 300));
+		}
+
 		// The pot taken to the sink, the tap turned on and off by its switch, and the pot put on the burner.
-		PlayerInput.ClickOn(pot);
-		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)pot && !pot.IsMoving, 300));
-		PlayerInput.ClickOn(basin);
-		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 300));
+		PutThePotOn(basin);
 		PlayerInput.ClickOn(water.sw1);
 		Assert.True(EngineLoop.StepUntil(() => pot.FluidsQuantity >= 500f, 2000));
 		PlayerInput.ClickOn(water.sw1);
-		PlayerInput.ClickOn(pot);
-		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)pot && !pot.IsMoving, 300));
-		PlayerInput.ClickOn(burner);
-		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 300));
+		PutThePotOn(burner);
 
 		// The potato clicked into the water is heated by the water's heat trigger and boils.
 		CareerNewKitchenTests.TakeFromThePantry(2);
@@ -166,6 +172,22 @@ public class CareerStoveAndFireTests
 		PlayerInput.ClickOn(pot);
 		Assert.True(EngineLoop.StepUntil(() => potato.stats.thermalGoodness.GetAverageValue(GoodnesType.ThermalBoiling) >= 100f, 3000));
 		Assert.IsType<WaterHeatTrigger>(potato.PhysicsController.CurrentHeatTrigger);
+
+		// Boiled, the pot is taken off the burner to the counter, lower than the hand, and the potato in it salted with
+		// the shaker while the click is held: the recipe's own 3 g. Scored against career recipe 2 it tastes right, its
+		// salt on target and the water it boiled in no unwanted taste; unsalted it tasted less.
+		PutThePotOn(CareerNewKitchenTests.Place(new Vector3(0f, -0.5f, 3f)));
+		DishComponentQualityRequirements boiled = Game.Configurations.Common.Recipes.FindRecipe(2).components.Single(c => c.name == "BoiledPotatoes").qualityRequirements.Single();
+		ProductDetailedTasteScore Taste() => potato.stats.GetTasteScore(boiled, potato.stats.GetThermalScore(boiled, out _, out _).Score, null, out _, out _);
+		float unsalted = Taste().Score;
+		CareerNewKitchenTests.TakeFromThePantry(Salt);
+		PlayerInput.ClickOn(potato);
+		Assert.True(PlayerInput.Hold(0, () => potato.virtualProductPartStats.Any(s => s.productID == Salt && s.quantity >= 3f), 600));
+		EngineLoop.Step(60);
+		ProductDetailedTasteScore salted = Taste();
+		Assert.Equal(1f, salted.Score);
+		Assert.DoesNotContain(salted.Tastes, t => t.ScoreOutcomeType == ProductScoreOutcomeType.Unwanted);
+		Assert.True(unsalted < salted.Score);
 		Assert.Empty(errors.All);
 	}
 
