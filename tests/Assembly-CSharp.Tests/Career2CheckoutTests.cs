@@ -223,18 +223,8 @@ public class Career2CheckoutTests
 		Assert.Equal(100f, pan.FluidsTemperature);
 		Assert.Equal(100f, chicken.PhysicsController.Temperature);
 
-		// With the heat-proof gloves unlocked as the perks screen unlocks a chosen perk (its list needs input icons that
-		// no data ships), the player takes the hot chicken from the pan and puts it on the plate, steps back out of the
-		// plate's context and serves it at once: it is scored by its temperature.
-		Assert.True(SkillSystem.TryGetPerkStatic(out HeatProofGloves gloves));
-		gloves.Unlock();
-		SkillSystem.Me.SaveBoughtPerkID(gloves.ID);
-		PlayerInput.ClickOn(chicken);
-		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == chicken && !chicken.IsMoving, 300));
-		PlayerInput.ClickOn(plate);
-		Assert.True(EngineLoop.StepUntil(() => plate.Parts.Contains(chicken) && !chicken.IsMoving, 300));
-		PlayerInput.Click(1);
-		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 300));
+		// The player takes the hot chicken from the pan onto the plate and serves it at once: it is scored by its temperature.
+		PutHotOnThePlate(chicken, plate);
 		RecipeScoreData score = CareerNewKitchenTests.Serve(plate);
 		Recipes.Scoring.ProductDetailedScore fried = score.dishComponentsScores.SelectMany(c => c.productsDetails).Single(d => d.ProductID == ChickenBreast);
 		Assert.True(fried.TemperatureDetails.Score > 0f);
@@ -245,6 +235,21 @@ public class Career2CheckoutTests
 		Assert.True(fried.TasteDetails.Score > 0f);
 		Assert.True(score.finalScore > 0.5f);
 		Assert.Empty(errors.All);
+	}
+
+	// With the heat-proof gloves unlocked as the perks screen unlocks a chosen perk (its list needs input icons that no
+	// data ships), the player takes the hot part in hand, puts it on the plate and steps back out of the plate's context.
+	internal static void PutHotOnThePlate(ProductPart hot, Container plate)
+	{
+		Assert.True(SkillSystem.TryGetPerkStatic(out HeatProofGloves gloves));
+		gloves.Unlock();
+		SkillSystem.Me.SaveBoughtPerkID(gloves.ID);
+		PlayerInput.ClickOn(hot);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == hot && !hot.IsMoving, 300));
+		PlayerInput.ClickOn(plate);
+		Assert.True(EngineLoop.StepUntil(() => plate.Parts.Contains(hot) && !hot.IsMoving, 300));
+		PlayerInput.Click(1);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 300));
 	}
 
 	[Fact]

@@ -245,7 +245,8 @@ public class CareerNewKitchenTests
 		Assert.Empty(errors.All);
 	}
 
-	// The player takes the plate, puts it on the counter and picks the order on the tablet that comes up.
+	// The player takes the plate, puts it on the counter and picks the order on the tablet that comes up (a timed run,
+	// Superhot or the leaderboards', sends the plate out for its one recipe without the tablet).
 	internal static Recipes.RecipeScoreData Serve(Container plate)
 	{
 		PlayerInput.ClickOn(plate);
@@ -254,10 +255,13 @@ public class CareerNewKitchenTests
 		System.Action<Recipes.RecipeScoreData> brought = s => score = s;
 		CheckoutStand.OnBringOutOrder += brought;
 		PlayerInput.ClickOn(CheckoutStand.Me.SpawnPoint);
-		Assert.True(EngineLoop.StepUntil(() => CheckoutStand.Me.Tablet.ActualPosition == CheckoutStandTablet.TabletPosition.Player && !CheckoutStand.Me.LockedAction, 300));
-		CheckoutStand.Me.Tablet.GUI.ShowRecipeChoice();
-		EngineLoop.Step();
-		CheckoutStand.Me.Tablet.GUI.recipeChoice.GetComponentsInChildren<CS.GUI.ScreenUI.TabletGUIRecipeChoiceButton>().Single().Click();
+		if (!GameManager.Me.GameState.HasFlag(GameState.SuperhotMode) && !GameManager.Me.GameState.HasFlag(GameState.Leaderboards))
+		{
+			Assert.True(EngineLoop.StepUntil(() => CheckoutStand.Me.Tablet.ActualPosition == CheckoutStandTablet.TabletPosition.Player && !CheckoutStand.Me.LockedAction, 300));
+			CheckoutStand.Me.Tablet.GUI.ShowRecipeChoice();
+			EngineLoop.Step();
+			CheckoutStand.Me.Tablet.GUI.recipeChoice.GetComponentsInChildren<CS.GUI.ScreenUI.TabletGUIRecipeChoiceButton>().Single().Click();
+		}
 		Assert.True(EngineLoop.StepUntil(() => plate == null || score != null, 600));
 		CheckoutStand.OnBringOutOrder -= brought;
 		return score;

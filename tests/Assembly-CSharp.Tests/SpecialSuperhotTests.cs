@@ -77,11 +77,13 @@ public class SpecialSuperhotTests
 	}
 
 	[Fact]
-	public void ARunStartedFromItsPlayButtonTakesThePenaltyWhenAThrownItemHitsThePlayer()
+	public void ARunStartedFromItsPlayButtonTakesThePenaltyWhenAThrownItemHitsThePlayerAndScoresTheChickenFriedInOilAndServed()
 	{
 		PlayerPrefs.SetInt("SuperhotTutorialSelectionPrefID", 0);
 		using var errors = new LoggedErrors();
 		SpecialModeScene.Start(CardboardRoom);
+		// The menu scene's quality settings beside the game manager, which give a pouring bottle its particles.
+		GameManager.Me.gameObject.AddComponent<QualityManager>();
 		Recipe recipe = Game.Configurations.Common.Recipes.GetRecipesByContentID("superhot").First();
 		GUISuperhotElement tile = MenuTile(recipe);
 
@@ -108,6 +110,23 @@ public class SpecialSuperhotTests
 		Assert.InRange(LeaderboardsManager.GameTime - time, penalty, penalty + 0.5f);
 		Assert.Null(item.GetComponent<SuperhotCardboardThrownMovable>());
 		Assert.True(item.GetComponent<Rigidbody>().useGravity);
+
+		// The player fries the recipe's chicken breast in the oil poured into the pan on a lit burner, puts it on a plate
+		// and sets the plate on the counter, which stops the clock and sends the dish out to be scored for the run.
+		Career2CheckoutTests.Counter(new Vector3(-1.5f, 0f, 3f));
+		Container plate = Career2CheckoutTests.Utensil(100, new Vector3(1.5f, 0f, 4f));
+		Container pan = Career2CheckoutTests.Utensil(101, new Vector3(0f, 0f, 3f));
+		CareerStoveAndFireTests.Flame(new Vector3(0f, -0.06f, 3f), 0.05f).constHeat = 2000f;
+		ProductPart chicken = CareerStoveAndFireTests.FryChickenInOil(pan, CareerNewKitchenTests.Place(new Vector3(1.5f, 0f, 3f)));
+		// It tastes of the oil it was fried in.
+		Assert.True(chicken.stats.CondenseTastes()[6] > 0f);
+		Career2CheckoutTests.PutHotOnThePlate(chicken, plate);
+		Recipes.RecipeScoreData score = CareerNewKitchenTests.Serve(plate);
+		Assert.True(EngineLoop.StepUntil(() => SpecialModeScene.Get<GUILeaderboardsSummary>(LeaderboardsUI.Me, "summary").IsActive, 300));
+		// The oil is a taste its recipe allows: no taste of the fried chicken is unwanted, and it tastes right.
+		Recipes.Scoring.ProductDetailedScore fried = score.dishComponentsScores.Single().productsDetails.Single();
+		Assert.DoesNotContain(fried.TasteDetails.Tastes, t => t.ScoreOutcomeType == Recipes.Scoring.ProductScoreOutcomeType.Unwanted);
+		Assert.Equal(1f, fried.TasteDetails.Score01);
 		Assert.Empty(errors.All);
 	}
 }
