@@ -313,7 +313,7 @@ public class CareerNewKitchenTests
 		using var errors = new LoggedErrors();
 		CareerScene.Play();
 		Career2CheckoutTests.Counter(new Vector3(-1.5f, 0f, 3f));
-		RecipesManager.Me.StartRecipe(RecipesManager.Me.GetRecipeTemplate(1), -1, false).currentTime = 60f;
+		RecipesManager.Me.StartRecipe(RecipesManager.Me.GetRecipeTemplate(1), -1, false);
 		Container plate = Career2CheckoutTests.Utensil(Plate, new Vector3(0f, 0f, 2f));
 		SpawnPoint knifePlace = Place(new Vector3(1.5f, 0f, 3f));
 		// What is in hand clicked onto the plate, and the right click out of the plate's context.
