@@ -70,25 +70,32 @@ public class CareerNewKitchenTests
 		KnifeBetter knife = (KnifeBetter)Game.KitchenServices.ObjectsFactory.CreateTool(201, new Vector3(0.6f, 0f, 3f), Quaternion.identity, Vector3.one);
 		Assert.IsType<SliceContainer>(board);
 
-		// A tomato from the pantry onto the board, then the knife in hand and a click on the board.
-		TakeFromThePantry(Tomato);
-		var tomato = (ProductPart)Player.Me.ActiveMovable;
+		// Four cuts, a fifth of the tomato apart.
+		CutOnTheBoard(Tomato, board, knife, 5);
+		return knife;
+	}
+
+	// A product from the pantry onto the board, then the knife in hand and a click on the board, and the part cut into
+	// equal pieces; the right click takes the knife back into the hand, and the pieces are returned.
+	internal static List<ProductPart> CutOnTheBoard(int id, Container board, KnifeBetter knife, int pieces)
+	{
+		TakeFromThePantry(id);
+		var part = (ProductPart)Player.Me.ActiveMovable;
 		PlayerInput.ClickOn(board);
-		Assert.True(EngineLoop.StepUntil(() => board.Parts.Contains(tomato) && !tomato.IsMoving, 300));
+		Assert.True(EngineLoop.StepUntil(() => board.Parts.Contains(part) && !part.IsMoving, 300));
 		PlayerInput.ClickOn(knife);
 		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)knife && !knife.IsMoving, 300));
 		PlayerInput.ClickOn(board);
 		Assert.True(EngineLoop.StepUntil(() => ContextStrategyController.Me.CurrentStrategy?.Context is ControlSquareStrategy, 300));
 
-		// Four cuts, a fifth of the tomato apart.
-		Bounds whole = tomato.GetComponent<MeshCollider>().bounds;
+		Bounds whole = part.GetComponent<MeshCollider>().bounds;
 		var cuts = new List<ProductPart>();
 		KnifeBetter.OnCut += cuts.Add;
 		try
 		{
-			for (int k = 1; k <= 4; k++)
+			for (int k = 1; k < pieces; k++)
 			{
-				float z = whole.min.z + whole.size.z * k / 5f;
+				float z = whole.min.z + whole.size.z * k / pieces;
 				float way = Mathf.Sign(z - knife.transform.position.z);
 				Input.SetAxis("Mouse Y", 0.25f * way);
 				Assert.True(EngineLoop.StepUntil(() => (knife.transform.position.z - z) * way >= 0f, 600));
@@ -103,10 +110,42 @@ public class CareerNewKitchenTests
 		{
 			KnifeBetter.OnCut -= cuts.Add;
 		}
-		// The right click takes the knife back into the hand.
 		PlayerInput.Click(1);
 		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 300));
-		return knife;
+		return knife.cuttedParts.Where(p => p != null).ToList();
+	}
+
+	// The hot oven: a free place in its baking chamber.
+	internal static SpawnPoint Oven(Vector3 position)
+	{
+		SpawnPoint ovenPlace = Place(position);
+		var oven = new GameObject("Oven");
+		oven.SetActive(false);
+		oven.transform.position = position;
+		var chamber = oven.AddComponent<BoxCollider>();
+		chamber.isTrigger = true;
+		chamber.size = new Vector3(0.5f, 0.4f, 0.5f);
+		HeatTrigger heat = oven.AddComponent<HeatTrigger>();
+		CareerScene.Set(heat, "thermalGoodnesType", GoodnesType.ThermalBaking);
+		heat.constHeat = 2000f;
+		oven.SetActive(true);
+		return ovenPlace;
+	}
+
+	// Olive oil from the pantry poured into the utensil by a click and the mouse's tilt until the grams are in, and the
+	// bottle put down on its place.
+	internal static void PourOil(Container into, float grams, SpawnPoint bottlePlace)
+	{
+		TakeFromThePantry(OliveOil);
+		PlayerInput.ClickOn(into);
+		Input.SetAxis("Mouse Y", -10f);
+		EngineLoop.Step(10);
+		Input.SetAxis("Mouse Y", 0f);
+		Assert.True(PlayerInput.Hold(0, () => into.FluidsQuantity >= grams, 600));
+		PlayerInput.Click(1);
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 300));
+		PlayerInput.ClickOn(bottlePlace);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 300));
 	}
 
 	// A product taken from the pantry: the player clicks it on its shelf and has it in hand.
@@ -135,17 +174,7 @@ public class CareerNewKitchenTests
 		// free places on the counter.
 		CheckoutSpawnPoint checkout = Career2CheckoutTests.Counter(new Vector3(-1.5f, 0f, 3f));
 		Container tray = Game.KitchenServices.ObjectsFactory.CreateContainer(BakingTray, new Vector3(0f, 0f, 3f), Vector3.one, Quaternion.identity);
-		SpawnPoint ovenPlace = Place(new Vector3(0f, 0f, 4.5f));
-		var oven = new GameObject("Oven");
-		oven.SetActive(false);
-		oven.transform.position = ovenPlace.transform.position;
-		var chamber = oven.AddComponent<BoxCollider>();
-		chamber.isTrigger = true;
-		chamber.size = new Vector3(0.5f, 0.4f, 0.5f);
-		HeatTrigger heat = oven.AddComponent<HeatTrigger>();
-		CareerScene.Set(heat, "thermalGoodnesType", GoodnesType.ThermalBaking);
-		heat.constHeat = 2000f;
-		oven.SetActive(true);
+		SpawnPoint ovenPlace = Oven(new Vector3(0f, 0f, 4.5f));
 		Container bowl = Game.KitchenServices.ObjectsFactory.CreateContainer(MixingBowl, new Vector3(3f, 0f, 3f), Vector3.one, Quaternion.identity);
 		SpawnPoint bowlPlace = Place(new Vector3(1.5f, 0f, 3f));
 		SpawnPoint bottlePlace = Place(new Vector3(1.5f, 0f, 4f));
@@ -169,17 +198,7 @@ public class CareerNewKitchenTests
 			PlayerInput.ClickOn(tray);
 			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && tray.Parts.Count(p => p.ID == Carrot && !p.IsMoving) == i + 1, 300));
 		}
-		TakeFromThePantry(OliveOil);
-		IMovable bottle = Player.Me.ActiveMovable;
-		PlayerInput.ClickOn(tray);
-		Input.SetAxis("Mouse Y", -10f);
-		EngineLoop.Step(10);
-		Input.SetAxis("Mouse Y", 0f);
-		Assert.True(PlayerInput.Hold(0, () => tray.FluidsQuantity >= 20f, 600));
-		PlayerInput.Click(1);
-		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 300));
-		PlayerInput.ClickOn(bottlePlace);
-		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !bottle.IsMoving, 300));
+		PourOil(tray, 20f, bottlePlace);
 
 		// The tray with its carrots and oil carried into the oven, baked through there, where its oil heats, and taken
 		// to the checkout for the order.

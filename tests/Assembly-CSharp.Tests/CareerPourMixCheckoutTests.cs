@@ -64,6 +64,14 @@ public class CareerPourMixCheckoutTests
 		Assert.Empty(errors.All);
 	}
 
+	// Clicked with the salt in hand, the part takes the shaker over it, turned over; the held click shakes it until the
+	// grams of salt are on it.
+	internal static void Shake(ProductPart part, float grams)
+	{
+		PlayerInput.ClickOn(part);
+		Assert.True(PlayerInput.Hold(0, () => part.virtualProductPartStats.Any(s => s.productID == Salt && s.quantity >= grams), 1800));
+	}
+
 	[Fact]
 	public void TheSaltInHandClickedOnAProductIsShakenOverItWhileTheClickIsHeldAndThePouringMonitorShowsTheProduct()
 	{
@@ -72,11 +80,7 @@ public class CareerPourMixCheckoutTests
 		InfiniteSpiceProduct salt = (InfiniteSpiceProduct)Bottle(Salt);
 		ProductPart tomato = Career2CheckoutTests.Part(Tomato, Before(salt));
 
-		// Clicked with the salt in hand, the tomato takes the shaker over it, turned over; the held click shakes it.
-		ShelterKitchen.Click(tomato);
-		Input.SetMouseButton(0, true);
-		Assert.True(EngineLoop.StepUntil(() => tomato.virtualProductPartStats.Any(s => s.productID == Salt), 300));
-		Input.SetMouseButton(0, false);
+		Shake(tomato, 0f);
 
 		Assert.True(tomato.virtualProductPartStats.First(s => s.productID == Salt).quantity > 0f);
 		IPouringWindow window = GUIKitchen.Me.pouring.ActiveWindow;

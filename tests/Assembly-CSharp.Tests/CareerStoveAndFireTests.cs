@@ -98,16 +98,7 @@ public class CareerStoveAndFireTests
 	// breast from the pantry clicked into the oil, which heats it until it is fried through.
 	internal static ProductPart FryChickenInOil(Container pan, SpawnPoint bottlePlace)
 	{
-		CareerNewKitchenTests.TakeFromThePantry(6);
-		PlayerInput.ClickOn(pan);
-		Input.SetAxis("Mouse Y", -10f);
-		EngineLoop.Step(10);
-		Input.SetAxis("Mouse Y", 0f);
-		Assert.True(PlayerInput.Hold(0, () => pan.FluidsQuantity >= 15f, 600));
-		PlayerInput.Click(1);
-		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode, 300));
-		PlayerInput.ClickOn(bottlePlace);
-		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 300));
+		CareerNewKitchenTests.PourOil(pan, 15f, bottlePlace);
 
 		CareerNewKitchenTests.TakeFromThePantry(3);
 		var chicken = (ProductPart)Player.Me.ActiveMovable;
@@ -116,15 +107,12 @@ public class CareerStoveAndFireTests
 		return chicken;
 	}
 
-	[Fact]
-	public void APotatoInWaterRunIntoThePotFromTheSinksTapBoilsOnALitBurner()
+	// The sink: its place under the tap, whose switch runs the career's water (8).
+	internal static (SinkSpawnPoint basin, Switch tap) Sink(Vector3 position)
 	{
-		using var errors = new LoggedErrors();
-		CareerScene.Play();
-		// The sink: its place under the tap, whose switch runs the career's water (8); a lit burner with its place.
 		var sink = new GameObject("Sink");
 		sink.SetActive(false);
-		sink.transform.position = new Vector3(-1.5f, 0f, 3f);
+		sink.transform.position = position;
 		SinkSpawnPoint basin = new GameObject("Basin").AddComponent<SinkSpawnPoint>();
 		basin.transform.SetParent(sink.transform, false);
 		basin.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.05f, 0.3f);
@@ -147,24 +135,39 @@ public class CareerStoveAndFireTests
 			part.gameObject.layer = LayerMask.NameToLayer("Clickable");
 		}
 		sink.SetActive(true);
+		return (basin, water.sw1);
+	}
+
+	// The pot taken in hand and put on the place.
+	internal static void PutThePotOn(Container pot, SpawnPoint place)
+	{
+		PlayerInput.ClickOn(pot);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)pot && !pot.IsMoving, 300));
+		PlayerInput.ClickOn(place);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 300));
+	}
+
+	// The pot taken to the sink, the tap turned on and off by its switch, and the pot put on the burner.
+	internal static void FillAtTheTap(Container pot, (SinkSpawnPoint basin, Switch tap) sink, SpawnPoint burner)
+	{
+		PutThePotOn(pot, sink.basin);
+		PlayerInput.ClickOn(sink.tap);
+		Assert.True(EngineLoop.StepUntil(() => pot.FluidsQuantity >= 500f, 2000));
+		PlayerInput.ClickOn(sink.tap);
+		PutThePotOn(pot, burner);
+	}
+
+	[Fact]
+	public void APotatoInWaterRunIntoThePotFromTheSinksTapBoilsOnALitBurner()
+	{
+		using var errors = new LoggedErrors();
+		CareerScene.Play();
+		// The sink; a lit burner with its place.
+		var sink = Sink(new Vector3(-1.5f, 0f, 3f));
 		Flame(new Vector3(1.5f, -0.06f, 3f), 0.05f).constHeat = 2000f;
 		SpawnPoint burner = CareerNewKitchenTests.Place(new Vector3(1.5f, 0f, 3f));
 		Container pot = Career2CheckoutTests.Utensil(102, new Vector3(0f, 0f, 3f));
-
-		void PutThePotOn(SpawnPoint place)
-		{
-			PlayerInput.ClickOn(pot);
-			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)pot && !pot.IsMoving, 300));
-			PlayerInput.ClickOn(place);
-			Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null && !ActionsManager.Me.SomethingIsMoving, 300));
-		}
-
-		// The pot taken to the sink, the tap turned on and off by its switch, and the pot put on the burner.
-		PutThePotOn(basin);
-		PlayerInput.ClickOn(water.sw1);
-		Assert.True(EngineLoop.StepUntil(() => pot.FluidsQuantity >= 500f, 2000));
-		PlayerInput.ClickOn(water.sw1);
-		PutThePotOn(burner);
+		FillAtTheTap(pot, sink, burner);
 
 		// The potato clicked into the water is heated by the water's heat trigger and boils.
 		CareerNewKitchenTests.TakeFromThePantry(2);
@@ -176,13 +179,12 @@ public class CareerStoveAndFireTests
 		// Boiled, the pot is taken off the burner to the counter, lower than the hand, and the potato in it salted with
 		// the shaker while the click is held: the recipe's own 3 g. Scored against career recipe 2 it tastes right, its
 		// salt on target and the water it boiled in no unwanted taste; unsalted it tasted less.
-		PutThePotOn(CareerNewKitchenTests.Place(new Vector3(0f, -0.5f, 3f)));
+		PutThePotOn(pot, CareerNewKitchenTests.Place(new Vector3(0f, -0.5f, 3f)));
 		DishComponentQualityRequirements boiled = Game.Configurations.Common.Recipes.FindRecipe(2).components.Single(c => c.name == "BoiledPotatoes").qualityRequirements.Single();
 		ProductDetailedTasteScore Taste() => potato.stats.GetTasteScore(boiled, potato.stats.GetThermalScore(boiled, out _, out _).Score, null, out _, out _);
 		float unsalted = Taste().Score;
 		CareerNewKitchenTests.TakeFromThePantry(Salt);
-		PlayerInput.ClickOn(potato);
-		Assert.True(PlayerInput.Hold(0, () => potato.virtualProductPartStats.Any(s => s.productID == Salt && s.quantity >= 3f), 600));
+		CareerPourMixCheckoutTests.Shake(potato, 3f);
 		EngineLoop.Step(60);
 		ProductDetailedTasteScore salted = Taste();
 		Assert.Equal(1f, salted.Score);

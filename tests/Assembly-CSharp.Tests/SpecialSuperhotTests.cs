@@ -82,8 +82,6 @@ public class SpecialSuperhotTests
 		PlayerPrefs.SetInt("SuperhotTutorialSelectionPrefID", 0);
 		using var errors = new LoggedErrors();
 		SpecialModeScene.Start(CardboardRoom);
-		// The menu scene's quality settings beside the game manager, which give a pouring bottle its particles.
-		GameManager.Me.gameObject.AddComponent<QualityManager>();
 		Recipe recipe = Game.Configurations.Common.Recipes.GetRecipesByContentID("superhot").First();
 		GUISuperhotElement tile = MenuTile(recipe);
 
