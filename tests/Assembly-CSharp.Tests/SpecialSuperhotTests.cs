@@ -120,11 +120,13 @@ public class SpecialSuperhotTests
 		Assert.True(chicken.stats.CondenseTastes()[6] > 0f);
 		Career2CheckoutTests.PutHotOnThePlate(chicken, plate);
 		Recipes.RecipeScoreData score = CareerNewKitchenTests.Serve(plate);
-		Assert.True(EngineLoop.StepUntil(() => SpecialModeScene.Get<GUILeaderboardsSummary>(LeaderboardsUI.Me, "summary").IsActive, 300));
+		var summary = SpecialModeScene.Get<GUILeaderboardsSummary>(LeaderboardsUI.Me, "summary");
+		Assert.True(EngineLoop.StepUntil(() => summary.IsActive, 300));
 		// The oil is a taste its recipe allows: no taste of the fried chicken is unwanted, and it tastes right.
 		Recipes.Scoring.ProductDetailedScore fried = score.dishComponentsScores.Single().productsDetails.Single();
 		Assert.DoesNotContain(fried.TasteDetails.Tastes, t => t.ScoreOutcomeType == Recipes.Scoring.ProductScoreOutcomeType.Unwanted);
 		Assert.Equal(1f, fried.TasteDetails.Score01);
+		summary.CloseWindow();
 		Assert.Empty(errors.All);
 	}
 }
