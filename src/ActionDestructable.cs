@@ -91,6 +91,7 @@ public class ActionDestructable : DestructibleComponent, ISaveable
     public override void OnRepairEnd()
     {
         base.OnRepairEnd();
+        isBreak = false;
         foreach (IDisableOnDestruction disableItem in DisableOnDestruction)
             disableItem.Unlock();
     }
@@ -186,6 +187,7 @@ public class ActionDestructable : DestructibleComponent, ISaveable
     public void SetBreak()
     {
         if (destructibleBase != null) destructibleBase.Destroy();
+        isBreak = true;
         // This uses the field, not the lazily filled property, so it relies on Start or a repair
         // having filled the list already.
         foreach (IDisableOnDestruction disableItem in disableOnDestruction)
@@ -229,7 +231,7 @@ public class ActionDestructable : DestructibleComponent, ISaveable
             // stand-state side effects repeat on load.
             if(isBreak)
                 actionDestructable.SetBreak();
-            if(!Game.KitchenServices.Stands.BrokenStands.Contains(actionDestructable.gameObject))
+            if(isBreak && !Game.KitchenServices.Stands.BrokenStands.Contains(actionDestructable.gameObject))
                 Game.KitchenServices.Stands.BrokenStands.Add(actionDestructable.gameObject);
         }
 
