@@ -655,13 +655,14 @@ public class ActionsManager : Singleton<ActionsManager>
             where.WhereTo, where.WhereTo.position, endRot, pivotOffset);
 
         // The object is unregistered before the start hooks run. If a hook vetoes the move, it
-        // stays unregistered, but it is still in the moving list.
+        // stays unregistered.
         UnpinMovingObjectFromCurrentSpawnPoint(what);
         MovingObjectStartEventsTrigger(what, where);
         // The object or the target can cancel the move before any tween starts; the unsuccessful
         // callback runs and IsMoving is reset.
         if (TargetSpawnPointUnsuccessfulEventTrigger(what, where))
         {
+            currentMovable.Remove(what);
             moveUnSuccessful?.Invoke();
             yield break;
         }
@@ -827,6 +828,9 @@ public class ActionsManager : Singleton<ActionsManager>
                 yield return new WaitForSecondsRealtime(PeriodTimeToUpdatePath);
             else
                 yield return new WaitForSeconds(PeriodTimeToUpdatePath);
+
+            if (isEnd)
+                yield break;
 
             // Killing the running tweener runs its OnKill handler, which destroys the previous
             // path before a new one is generated.
