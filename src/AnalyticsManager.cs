@@ -343,7 +343,7 @@ public class AnalyticsManager : LanleTix.Singleton<AnalyticsManager>, ISaveable
     {
         return new AnalyticsSave
         {
-            RealtimeFromLastFameLevelChangeEvent = Time.realtimeSinceStartup -
+            RealtimeFromLastFameLevelChangeEvent = RealtimeFromLastFameLevelChangeEvent + Time.realtimeSinceStartup -
                                                    LastRealtimeFromLastFameLevelChangeEvent,
             LastRealtimeFromLastFameLevelChangeEvent = Time.realtimeSinceStartup,
             OrdersCountFromLastFameLevelChangeEvent = OrdersCountFromLastFameLevelChangeEvent
