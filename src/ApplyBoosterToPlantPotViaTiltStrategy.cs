@@ -44,9 +44,9 @@ public class ApplyBoosterToPlantPotViaTiltStrategy : BaseContextStrategy {
 
         startPosition = SrcData.transform.position;
         startRotation = SrcData.transform.localRotation;
-        // The Quaternion x, y, z components are used here as if they were Euler angles, and w is
-        // dropped.
-        endRotation = Quaternion.Euler(startRotation.x, startRotation.y + Context_AngleY, startRotation.z + Context_AngleZ);
+        // The start rotation's Euler angles are offset by the configured tilt angles.
+        Vector3 startEuler = startRotation.eulerAngles;
+        endRotation = Quaternion.Euler(startEuler.x, startEuler.y + Context_AngleY, startEuler.z + Context_AngleZ);
 
         // Particles and sound are both triggered before the tilt starts, each delayed by the
         // booster's spawn time.
