@@ -280,6 +280,10 @@ namespace AssetBundles
 				if(IsLoadingAssetBundle(assetBundleName) || IsAssetBundleLoaded(assetBundleName))
 				{
 					LoadedAssetBundlesReferenceCount[assetBundleName] ++;
+					while(IsLoadingAssetBundle(assetBundleName))
+					{
+						yield return null;
+					}
 				}
 				else
 				{
@@ -299,7 +303,7 @@ namespace AssetBundles
 		{
 			LoadingAssetBundles.Add(assetBundleName);
 			// The name is registered before the async load starts. A request made meanwhile then
-			// sees it in LoadingAssetBundles and only increments the count.
+			// sees it in LoadingAssetBundles, increments the count and waits for this load.
 			LoadedAssetBundlesReferenceCount.Add(assetBundleName, 1);
 
 			AssetBundleCreateRequest assetBundleRequest = AssetBundle.LoadFromFileAsync(GetAssetBundlePath(assetBundleName));
