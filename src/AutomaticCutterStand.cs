@@ -50,6 +50,8 @@ public class AutomaticCutterStand : WorkStand
 
     private void AutomaticCutterCuttingControllerOnCuttingProcessEnd(List<ProductPart> productParts)
     {
+        recentlyCutProductParts.AddRange(productParts);
+
         if (wakingUpRigidbodiesCoroutine != null)
         {
             StopCoroutine(wakingUpRigidbodiesCoroutine);
