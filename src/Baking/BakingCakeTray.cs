@@ -123,12 +123,12 @@ namespace Baking
             // Add throws if the cake is already mirrored, so this must not run twice for one cake
             // without detaching first.
             this.cakesColliders.Add(cake, predictCoilder);
+            currentHeight += cake.PhysicsController.CurrentMesh.bounds.size.y * predictCoilder.gameObject.transform.localScale.y;
             foreach (KeyValuePair<Cake, MeshCollider> addedPredictCollider in cake.StackingComponent.StackBottomCake.StackingComponent.addedPredictColliders)
             {
-                // Height is accumulated before placement, so each stacked collider sits on the top
+                // Height is accumulated after placement, so each stacked collider sits on the top
                 // of the previous total. Example: mesh height 2 at scale 0.5 raises the next
                 // offset by 1.
-                currentHeight += addedPredictCollider.Key.PhysicsController.CurrentMesh.bounds.size.y * addedPredictCollider.Value.gameObject.transform.localScale.y;
                 addedPredictCollider.Key.StackingComponent.CakeStacked += this.CakeStacked;
                 addedPredictCollider.Key.StackingComponent.CakePopped += this.StackingComponent_CakePopped;
                 // Index 2 is z; because of the rotation, local z on the prediction controller acts
@@ -136,6 +136,7 @@ namespace Baking
                 horizontalPosition[2] = currentHeight;
                 predictCoilder = CollisionCheckHelpers.CopyPredictColliderToTarget(null, this.CPController.transform, addedPredictCollider.Value, horizontalPosition, rotation);
                 this.cakesColliders.Add(addedPredictCollider.Key, predictCoilder);
+                currentHeight += addedPredictCollider.Key.PhysicsController.CurrentMesh.bounds.size.y * addedPredictCollider.Value.gameObject.transform.localScale.y;
             }
             foreach (Cake cake2 in cake.StackingComponent.GetWholeStackCakes())
             {
@@ -198,15 +199,28 @@ namespace Baking
             }
             MeshCollider predictCoilder = CollisionCheckHelpers.CopyPredictColliderToTarget(original.transform, this.CPController.transform, original.GetComponent<MeshCollider>(), currentHorizontalPosition, rotation);
             this.cakesColliders.Add(cake, predictCoilder);
+            currentHeight += cake.PhysicsController.CurrentMesh.bounds.size.y * predictCoilder.gameObject.transform.localScale.y;
             foreach (KeyValuePair<Cake, MeshCollider> cakeCollider in cake.StackingComponent.addedPredictColliders)
             {
-                currentHeight += cakeCollider.Key.PhysicsController.CurrentMesh.bounds.size.y * cakeCollider.Value.gameObject.transform.localScale.y;
                 currentHorizontalPosition[2] = currentHeight;
                 predictCoilder = CollisionCheckHelpers.CopyPredictColliderToTarget(null, this.CPController.transform, cakeCollider.Value, currentHorizontalPosition, rotation);
                 this.cakesColliders.Add(cakeCollider.Key, predictCoilder);
+                currentHeight += cakeCollider.Key.PhysicsController.CurrentMesh.bounds.size.y * cakeCollider.Value.gameObject.transform.localScale.y;
+                this.MirrorDecorations(cakeCollider.Key);
             }
             cake.StackingComponent.CakeStacked += this.CakeStacked;
             cake.StackingComponent.CakePopped += this.StackingComponent_CakePopped;
+            this.MirrorDecorations(cake);
+        }
+
+        private void MirrorDecorations(Cake cake)
+        {
+            cake.DecorationComponent.Decorations.OnDecorationItemAdded += this.Decorations_OnDecorationItemAdded;
+            cake.DecorationComponent.Decorations.OnDecorationItemRemoved += this.Decorations_OnDecorationItemRemoved;
+            foreach (IDecorationItem decorationItem in cake.DecorationComponent.Decorations.AttachedItemsCollection)
+            {
+                this.GetDecorationPredictCollider(decorationItem, cake, decorationItem.gameObject.transform.localPosition);
+            }
         }
 
         /// <summary>
@@ -240,6 +254,12 @@ namespace Baking
             {
                 cake.StackingComponent.CakeStacked -= this.CakeStacked;
                 cake.StackingComponent.CakePopped -= this.StackingComponent_CakePopped;
+                cake.DecorationComponent.Decorations.OnDecorationItemAdded -= this.Decorations_OnDecorationItemAdded;
+                cake.DecorationComponent.Decorations.OnDecorationItemRemoved -= this.Decorations_OnDecorationItemRemoved;
+                foreach (IDecorationItem decorationItem in cake.DecorationComponent.Decorations.AttachedItemsCollection)
+                {
+                    this.RemovePredictCollider(decorationItem);
+                }
                 UnityEngine.Object.Destroy(this.cakesColliders[cake].gameObject);
                 this.cakesColliders.Remove(cake);
             }
