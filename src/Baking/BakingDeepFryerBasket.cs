@@ -218,6 +218,17 @@ namespace Baking
             CurrentBasketState = basketSave.basketState;
             CurrentBasketCoverState = basketSave.basketCoverState;
 
+            if (CurrentBasketCoverState == BasketCoverState.Closing || CurrentBasketState == BasketState.MovingDown)
+            {
+                CurrentBasketCoverState = BasketCoverState.Closed;
+                CurrentBasketState = BasketState.Down;
+            }
+            else if (CurrentBasketCoverState == BasketCoverState.Opening || CurrentBasketState == BasketState.MovingUp)
+            {
+                CurrentBasketState = BasketState.Up;
+                CurrentBasketCoverState = BasketCoverState.Opened;
+            }
+
             visualsController.SetTransforms(CurrentBasketState, CurrentBasketCoverState);
             foreach(var element in doughSlotCollection)
             {
