@@ -58,8 +58,10 @@ public class BakingFormDoughSlotCollection : MonoBehaviour
     {
         var slotsInRange = new List<T>();
         float aviableDoughVolume = dough.MillilitersVolume;
+        var orderedSlots = new List<BakingFormDoughSlot>(SlotCollection);
+        orderedSlots.Sort((a, b) => Vector3.Distance(a.transform.position, position).CompareTo(Vector3.Distance(b.transform.position, position)));
 
-        foreach (var slot in SlotCollection)
+        foreach (var slot in orderedSlots)
         {
             if (slot.CurrentCake != null)
             {
