@@ -177,7 +177,7 @@ public class BakingFormDoughSlotInputComponent : MonoBehaviour
     private void ProcessInput()
     {
         // With empty hands, the special action picks this slot's cake into the hand.
-        if (Player.Me.ActiveMovable == null && IsOwnerSlotHovered)
+        if (Player.Me.ActiveMovable == null && ownerSlot.CurrentCake != null && IsOwnerSlotHovered)
         {
             if (GetMinBakePointsReached(ownerSlot) && this.cakePickInput == CakePickInputType.SpecialAction && Game.Input.SpecialAction.GetButtonDown(true, "DLC_CC_tltp_pstrpckup"))
             {
