@@ -93,11 +93,10 @@ public class GasOvenHeater : Tool, IHeater
             if (variation != null && variation.IsPlaying)
             {
                 variation.FadeToVolume(1f,1);
-                MasterAudio.StopAllSoundsOfTransform(transform);
             }
             else
             {
-                MasterAudio.PlaySound3DAtTransform("OvenFan", transform);
+                variation = MasterAudio.PlaySound3DAtTransform("OvenFan", transform)?.ActingVariation;
 
             }
             mat.SetFloat("_EmissionToggle", 1);

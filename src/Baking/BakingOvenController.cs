@@ -137,11 +137,11 @@ namespace Baking
                 if (variation != null && variation.IsPlaying)
                 {
                     variation.FadeToVolume(1f, 1f);
-                    MasterAudio.StopAllSoundsOfTransform(transform);
                 }
                 else
                 {
-                    MasterAudio.PlaySound3DAtTransform("OvenFan", transform, 1f, null, 0f);
+                    var playResult = MasterAudio.PlaySound3DAtTransform("OvenFan", transform, 1f, null, 0f);
+                    variation = playResult?.ActingVariation;
                 }
 
                 timerInteractable?.StartCounting();
