@@ -209,6 +209,7 @@ namespace Baking
         public void SetDataFromSave(BakingPlayerStatsSave saveData)
         {
             LikePoints = saveData.likePoints;
+            CurrentTier = Game.Configurations.Baking.Common.PlayerTierRanges[LikePoints];
             PerkPoints = saveData.perkPoints;
             CurrentDayInitialPerkPointsValue = saveData.currentDayInitialPerkPointsValue;
             // Takes the saved dictionary reference as is. Types missing from the save are not
@@ -233,6 +234,7 @@ namespace Baking
             if (Game.CurrentBakingGameService.DayFlow != null)
                 Game.CurrentBakingGameService.DayFlow.DayStarted += OnDayStarted;
             Initialized = true;
+            initialized?.Invoke();
         }
 
         public void Deinitialize()
