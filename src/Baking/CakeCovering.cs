@@ -247,7 +247,7 @@ namespace Baking
             if(connectedCakeCovering == null)
             {
                 CakeCoveringType selfCakeCoveringType = CakeCoveringDefinitionInstance?.CakeCoveringType ?? CakeCoveringType.None;
-                meshToSet = FindInteractableMesh(selfCakeCoveringType);
+                meshToSet = FindSelfCoveringMesh(selfCakeCoveringType);
             }
             else
             {
@@ -338,6 +338,19 @@ namespace Baking
                 if(element.CakeCoveringTypeType == cakeCoveringType)
                 {
                     return element.CoveringInteractableMesh;
+                }
+            }
+            return null;
+        }
+
+        private Mesh FindSelfCoveringMesh(CakeCoveringType cakeCoveringType)
+        {
+            // The first entry with a matching own type wins, regardless of its connected type.
+            foreach(CoveringData element in coveringDataCollection)
+            {
+                if(element.CakeCoveringTypeType == cakeCoveringType)
+                {
+                    return element.CoveringMesh;
                 }
             }
             return null;
