@@ -219,6 +219,7 @@ namespace Baking
                 this.CurrentCoveringDefinitionInstance = null;
             }
             this.UpdateVisuals();
+            Game.Services.GetService<BakingService>()?.OthersEvents.NotifyCoveringDecorationToolChanged(this);
             // The pending flag is cleared only after the animation delay, which blocks both a new
             // spread and a removal until then.
             yield return new WaitForSeconds(this.delayForAnimationSetupCovering);
