@@ -128,9 +128,9 @@ namespace Baking
                     }
                     else if (outline != null && i >= count)
                     {
-                        // Destroy is deferred to the end of the frame, so GetComponent can still
-                        // return this outline within the same frame.
-                        UnityEngine.Object.Destroy(outline);
+                        // Removed at once, so GetComponent no longer returns this outline
+                        // within the same frame.
+                        UnityEngine.Object.DestroyImmediate(outline);
                     }
                 }
             }
@@ -143,7 +143,7 @@ namespace Baking
 
                     if (outline != null)
                     {
-                        UnityEngine.Object.Destroy(outline);
+                        UnityEngine.Object.DestroyImmediate(outline);
                     }
                 }
             }
