@@ -102,9 +102,9 @@ namespace Baking
             definition.isCustomizable = isCustomizable;
             definition.materialColorPropertyName = materialColorPropertyName;
             definition.defaultCustomizableColor = defaultCustomizableColor;
-            // The flag list is shared by reference, not copied, so AddBinaryHashtagsFlags on the
-            // copy also changes the source.
-            definition.binaryHashtagsFlags = binaryHashtagsFlags;
+            // The flag list is copied, so AddBinaryHashtagsFlags on the copy leaves the source
+            // untouched.
+            definition.binaryHashtagsFlags = new List<string>(binaryHashtagsFlags);
             definition.iconSprite = iconSprite;
 
             foreach (BakingHashtag hashtag in hashtags)
