@@ -155,7 +155,7 @@ namespace Baking
                 return false;
             }
 
-            if (OriginalDefinition.IsCustomizable && CakeCoveringColor != otherCakeCovering.CakeCoveringColor)
+            if (OriginalDefinition != null && OriginalDefinition.IsCustomizable && CakeCoveringColor != otherCakeCovering.CakeCoveringColor)
             {
                 return false;
             }
