@@ -279,6 +279,8 @@ namespace Baking
         {
             cakeCoveringDispenserVisuals?.Deinitialize();
 
+            CakeCoveringGlobalData.DefinitionInstanceRemoved -= CakeCoveringGlobalDataOnDefinitionInstanceRemoved;
+
             Game.KitchenServices?.ObjectContainer?.UnRegisterObject(this);
             Game.SaveLoadManager.UnregisterFromSave(this);
         }
