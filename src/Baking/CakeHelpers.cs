@@ -67,7 +67,7 @@ namespace Baking
             // 61, and baseResult is 11.
             float baseResult = Mathf.Abs((pointsRatioMinusfiticty >= 0 ? pointsRatio + (pointsRatioMinusfiticty * pointsRatioMinusfiticty) / c50 : pointsRatio - (pointsRatioMinusfiticty * pointsRatioMinusfiticty) / c50) - a);
             baseResult = baseResult >= 75 ? 75 : baseResult;
-            float heatPoints = cake.BakePoints / sphereRadiusByVolume;
+            float heatPoints = cake.TemperaturePenetration / sphereRadiusByVolume;
             // heatPoints is capped at 1, so this check is worth at most 25 points.
             float checkResult = (heatPoints > 1 ? 1 : heatPoints) * 25;
             float maximumPointsForCake = cVratio * cake.BakingParameters.MaximumBakePoints;
@@ -262,12 +262,20 @@ namespace Baking
             }
 
             FormDefinition formDefinition = Game.Configurations.Baking.FormDefinitions.GetFormDefinition(cakeCreationData.FormType, cakeCreationData.FormID);
+            if (formDefinition == null)
+            {
+                createdCake = null;
+                return false;
+            }
             int formCakeID = Game.Configurations.Baking.FormDefinitions.GetCakeId(cakeCreationData.FormType, cakeCreationData.FormID);
             float cakeVolume = CalculateWholeFormCakeVolume(cakeCreationData.FormType, cakeCreationData.FormID);
 
-            // CreateCake returns null if the prefab can't be loaded, and the lines below would
-            // then throw.
+            // CreateCake returns null if the prefab can't be loaded, and creation then fails.
             createdCake = CreateCake(formCakeID, cakeCreationData.Position, cakeCreationData.Rotation, AssetBundleType.DUMMY);
+            if (createdCake == null)
+            {
+                return false;
+            }
 
             // Setting the parent before the world position and rotation makes the requested world
             // pose hold whatever the parent's transform is.
