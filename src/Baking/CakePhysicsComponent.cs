@@ -325,6 +325,24 @@ namespace Baking
 
             DeintegratePhysicsColliders(cake);
             DeintegratePhysicsObjects(cake);
+
+            // Cakes still resting on the popped cake move with it; the popped cake now owns their copies and objects.
+            foreach (Cake c in cake.StackingComponent.GetAllCakesUpDirection())
+            {
+                if (c == cake || !IntegratedCakePhysicsColliders.ContainsKey(c.PhysicsComponent))
+                {
+                    continue;
+                }
+                List<Collider> colliders = IntegratedCakePhysicsColliders[c.PhysicsComponent];
+                IntegratedCakePhysicsColliders.Remove(c.PhysicsComponent);
+                colliders.ForEach(collider => collider.GetComponent<MovableBackup>().Attach(cake.transform));
+                cake.PhysicsComponent.IntegratedCakePhysicsColliders.Add(c.PhysicsComponent, colliders);
+                foreach (PhysicsObjectHierarchyData pod in c.PhysicsComponent.physicsObjectHierarchyDataCollection)
+                {
+                    pod.PhysicsObject.Detach();
+                    pod.PhysicsObject.Attach(cake.transform);
+                }
+            }
         }
 
         private void DeintegratePhysicsColliders(Cake cake)
