@@ -146,13 +146,20 @@ namespace Baking
                 DoughDefinition def = Game.Configurations.Baking.DoughDefinitions.FindDoughDefinition( RecipeDoughs[ i ] );
                 if ( def != null )
                 {
-                    // The weight is taken by dough index, not by component index, so it lines up
-                    // only when each component gives one dough; doughs beyond the weight list
-                    // default to 1.
+                    // The weight is that of the component that supplies the dough; it defaults
+                    // to 1 if no supplying component is found.
                     float weight = 1;
 
-                    if ( i < ComponentsWeights.Count )
-                        weight = ComponentsWeights[i];
+                    int doughEnd = 0;
+                    for ( int c = 0; c < recipeComponents.Count; c++ )
+                    {
+                        doughEnd += recipeComponents[ c ].Key.data.GetComponentDoughs().Count();
+                        if ( i < doughEnd )
+                        {
+                            weight = recipeComponents[ c ].Value;
+                            break;
+                        }
+                    }
 
                     foreach ( KeyValuePair<string, float> hash in def.GetDoughHashtags( weight ) )
                     {
