@@ -61,11 +61,10 @@ namespace Baking
 
         public bool CanStackCake(Cake cake, bool checkDecorationPhase = true)
         {
-            // Stacking is always judged at the top cake; the recursive call passes no flag, so the
-            // decoration phase is always checked there.
+            // Stacking is always judged at the top cake; the recursive call passes the flag on.
             if (StackTopCake != OwnerCake)
             {
-                return StackTopCake.StackingComponent.CanStackCake(cake);
+                return StackTopCake.StackingComponent.CanStackCake(cake, checkDecorationPhase);
             }
             
             if(OwnerCake.OwnerSpawnPoint != null && OwnerCake.OwnerSpawnPoint.BlockContext) return false;
@@ -192,9 +191,8 @@ namespace Baking
 
             if (StackTopCake != OwnerCake)
             {
-                // Forwards to StackCake on the top cake, which runs the animated path with its
-                // checks, not the immediate one.
-                StackTopCake.StackingComponent.StackCake(cake);
+                // Forwards to StackCakeImmediate on the top cake.
+                StackTopCake.StackingComponent.StackCakeImmediate(cake);
                 return;
             }
             
