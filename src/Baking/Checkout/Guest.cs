@@ -33,6 +33,10 @@ namespace Baking.Checkout
                 hashtagPool.Add(x);
             });
             AddHashtags(hashtagPool);
+            if (hashtagPool.Count > 0)
+            {
+                hashtag = hashtagPool[UnityEngine.Random.Range(0, hashtagPool.Count)];
+            }
 
         }
 
