@@ -8,7 +8,7 @@ namespace Baking.ClientRequirements
 
     public bool IsCakeMeetRequirement(Cake cake)
     {
-      if (Type == GetCakeType(cake))
+      if (Type == BakingClient.IdentifyCakeTypesByClient.Any || Type == GetCakeType(cake))
       {
         return true;
       }
