@@ -231,13 +231,13 @@ namespace Baking
                     {
                         foreach(var fluid  in product.Key.GetFluidIngredients(quantity))
                         {
-                            // Add throws if the same ingredient id comes twice across products.
-                            ingredients.Add(fluid.Key, fluid.Value);
+                            // Repeated ingredient ids across products are summed.
+                            InsertToDictionary(ingredients, fluid.Key, fluid.Value);
                         }
                     }
                     else
                     {
-                        ingredients.Add(product.Key.productID, product.Value * quantity);
+                        InsertToDictionary(ingredients, product.Key.productID, product.Value * quantity);
                     }
                 }
 
@@ -273,6 +273,7 @@ namespace Baking
                 return;
             }
 
+            doughBakingForm.AddIngredients(ingredients);
             virtualProductPartStats.Clear();
         }
         #endregion
