@@ -58,6 +58,7 @@ namespace Baking.Cream
         private Mesh InstantiateCombinedMesh(CombineInstance[] combineInstances)
         {
             Mesh mesh = new Mesh();
+            mesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
             mesh.CombineMeshes(combineInstances);
             return mesh;
         }
