@@ -29,7 +29,7 @@ namespace Baking.Cream
         /// The existing instance is reused and given the current tip's definition; a new one is
         /// made only the first time, and that needs a tip to be fitted.
         /// </summary>
-        public CreamDataDefinitionInstance CreamData => creamDataInstance = creamDataInstance?.SetupData(CurrentAttachement?.CreamData) ?? new CreamDataDefinitionInstance(CurrentAttachement.CreamData);
+        public CreamDataDefinitionInstance CreamData => creamDataInstance = creamDataInstance?.SetupData(CurrentAttachement?.CreamData) ?? (CurrentAttachement != null ? new CreamDataDefinitionInstance(CurrentAttachement.CreamData) : null);
         public SpawnPoint AttachementSpawnPoint => attachementSpawnPoint;
         public PastrySyringeAnimation PastrySyringeAnimation => pastrySyringeAnimation;
         /// <summary>
@@ -120,7 +120,10 @@ namespace Baking.Cream
                 if (CurrentAttachement != null)
                     currentCoroutine = StartCoroutine(DetachAttachement(attachement));
                 yield return new WaitUntil(() => currentCoroutine == null);
-                currentCoroutine = StartCoroutine(AttachAttachement(attachement));
+                if (CurrentAttachement == null)
+                    currentCoroutine = StartCoroutine(AttachAttachement(attachement));
+                else
+                    IsSettingAttachment = false;
             }
         }
 
@@ -179,6 +182,12 @@ namespace Baking.Cream
                 // null.
                 CurrentAttachement?.SetupMovablePhysics(true, false, null);
                 SetupCurrentAttachement(null);
+                Destroy(temporarySpawnPoint.gameObject);
+
+                currentCoroutine = null;
+            },
+            () =>
+            {
                 Destroy(temporarySpawnPoint.gameObject);
 
                 currentCoroutine = null;
