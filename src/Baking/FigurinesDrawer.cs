@@ -73,8 +73,7 @@ namespace Baking
 
         /// <summary>
         /// Slot order follows the spawn data's columns and slots; each slot takes the next ID from
-        /// the bundle. A bundle with fewer figures than slots empties the queue, and Dequeue then
-        /// throws.
+        /// the bundle. A bundle with fewer figures than slots leaves the remaining slots empty.
         /// </summary>
         private void SpawnFigurinesFromBundle()
         {
@@ -90,6 +89,8 @@ namespace Baking
             {
                 foreach (var slot in column.FigurinesSlots)
                 {
+                    if (IDsQueue.Count == 0)
+                        return;
                     var figuresAssetObject = Game.AssetBundles.LoadAsset<GameObject>(AssetBundleType.DUMMY, IDsQueue.Dequeue().ToString());
                     if (figuresAssetObject == null)
                     {
