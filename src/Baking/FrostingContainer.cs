@@ -116,16 +116,19 @@ namespace Baking
 
             if (currentRoutine != null)
             {
-                // Stopping the previous routine also drops its onEnd callback. A pending apply or
-                // empty is then never finished.
+                // Stopping the previous routine carries its onEnd callback over to the new one, so
+                // a pending apply or empty is still finished.
                 StopCoroutine(currentRoutine);
+                onEnd = pendingOnEnd + onEnd;
             }
+            pendingOnEnd = onEnd;
             currentRoutine = StartCoroutine(LidCoroutine(shouldOpen, onEnd));
         }
 
         #region Coroutines
 
         private Coroutine currentRoutine = null;
+        private System.Action pendingOnEnd = null;
 
         private void ChangeLidActiveState(bool newState)
         {
@@ -167,6 +170,7 @@ namespace Baking
             // The open state is derived from lid visibility: a hidden lid means open.
             IsOpened = !lidGameobject.activeSelf;
             movableBackup.RevertLayer();
+            pendingOnEnd = null;
             onEnd?.Invoke();
         }
         #endregion
@@ -292,8 +296,8 @@ namespace Baking
             {
                 return;
             }
-            // IsApplying blocks a second apply until the lid-open callback has run. Because a
-            // newer OpenClose call drops that callback, the flag would then stay set.
+            // IsApplying blocks a second apply until the lid-open callback has run. A newer
+            // OpenClose call carries that callback over, so the flag is still cleared.
             IsApplying = true;
             OpenClose(true, () =>
             {
