@@ -108,7 +108,11 @@ namespace Baking.GUI.DaySummary
                 else
                 {
                     // Rival rows are numbered by list index plus one, not by the cell's Position;
-                    // with more than 51 entries the index would go past the 50 rows made.
+                    // a row is added here when the list holds more rivals than the rows made so far.
+                    if (enumeratorIndex >= spawnedElements.Count)
+                    {
+                        spawnedElements.Add(Instantiate(prefabCPURankingRow, scrollRect.content));
+                    }
                     spawnedElements[enumeratorIndex].SetData(i + 1, rankingInfo[i].Name, rankingInfo[i].Points);
                     enumeratorIndex++;
                 }

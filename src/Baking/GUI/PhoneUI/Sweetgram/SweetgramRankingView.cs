@@ -29,8 +29,8 @@ namespace Baking.GUI.PhoneUI.Sweetgram
         {
             base.InitView();
             
-            // Rows are created once at init from the list size then; a longer list later would
-            // index past them.
+            // Rows are created at init from the list size then; OnShowView adds rows when the list
+            // grows later.
             long rankingCount = Game.Services.GetService<BakingService>().BakeryRanking.GetRankingList(out _).Count;
 
             for (int i = 0; i < 3 && i < rankingCount; i++) // ranking 1-3
@@ -58,11 +58,15 @@ namespace Baking.GUI.PhoneUI.Sweetgram
             {
                 if (i < 3)
                 {
+                    if (i >= ranking1_3Objects.Count)
+                        ranking1_3Objects.Add(Instantiate(ranking1_3Prefab, ranking1_3Parent));
                     // Reference equality marks the player's own entry for highlighting.
                     ranking1_3Objects[i].SetData(i + 1, rankingList[i].Name, rankingList[i].Points, rankingList[i] == currentRankingCell);
                 }
                 else
                 {
+                    if (i - 3 >= ranking4_50Objects.Count)
+                        ranking4_50Objects.Add(Instantiate(ranking4_50Prefab, ranking4_50Parent));
                     ranking4_50Objects[i-3].SetData(i + 1, rankingList[i].Name, rankingList[i].Points, rankingList[i] == currentRankingCell);
                 }
             }
