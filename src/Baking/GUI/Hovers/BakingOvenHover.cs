@@ -13,7 +13,7 @@ namespace Baking.GUI.Hovers
         [SerializeField] private TextMeshProUGUI timeLabel = default;
 
         /// <summary>
-        /// Null when Show was called with no oven. Update still reads it through UpdateValueLabel.
+        /// Null when Show was called with no oven. Update skips the label refresh while it is null.
         /// </summary>
         private BakingOvenController CurrentBakingOven { get; set; }
 
@@ -42,7 +42,8 @@ namespace Baking.GUI.Hovers
         {
             base.Update();
 
-            UpdateValueLabel();
+            if (CurrentBakingOven != null)
+                UpdateValueLabel();
         }
 
         /// <summary>
