@@ -52,7 +52,8 @@ namespace Baking.GUI.Hovers
         {
             base.Update();
 
-            UpdateValueLabel();
+            if (CurrentTemperatureInteractable != null)
+                UpdateValueLabel();
         }
 
         /// <summary>
