@@ -79,7 +79,8 @@ namespace Baking.GUI.Hovers
         protected override void Update()
         {
             base.Update();
-            UpdateValueLabel();
+            if (CurrentTimeInteractable != null)
+                UpdateValueLabel();
         }
 
         /// <summary>
