@@ -134,8 +134,6 @@ namespace Baking.GUI.Hovers
             if (this.HoveredDispenser == null)
                 return;
        
-            // Runs before ProductInDispenser is refreshed, so the current tab is filled from the
-            // previous product.
             Show();
 
             // A dispenser with no covering passes a null id. The returned definition is treated as
@@ -178,6 +176,7 @@ namespace Baking.GUI.Hovers
                 dispenserName.text = this.frostingDispenserLocID;
                 pricePanel.SetActive(false);
             }
+            ShowCurrentTab();
         }
 
         protected override void Update()

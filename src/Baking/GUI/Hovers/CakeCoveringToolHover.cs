@@ -124,6 +124,7 @@ namespace Baking.GUI.Hovers
                 headerShadow.SetActive(true);
                 productInfoContent.SetActive(false);
             }
+            ShowCurrentTab();
         }
 
         /// <summary>
@@ -160,6 +161,7 @@ namespace Baking.GUI.Hovers
                 headerShadow.SetActive(true);
                 productInfoContent.SetActive(false);
             }
+            ShowCurrentTab();
         }
 
         /// <summary>
@@ -231,6 +233,7 @@ namespace Baking.GUI.Hovers
                     }
                 }
             }
+            ShowCurrentTab();
         }
         /// <summary>
         /// The quantity comes from the caller, not the tool, and is formatted against the product
@@ -267,6 +270,7 @@ namespace Baking.GUI.Hovers
                 headerShadow.SetActive(true);
                 productInfoContent.SetActive(false);
             }
+            ShowCurrentTab();
         }
         /// <summary>
         /// Unlike the dispenser hover, tab input is not gated on open generic windows.

@@ -109,8 +109,6 @@ namespace Baking.GUI.Hovers
             HoveredDispenser = looseProductsDispenser;
             if (HoveredDispenser == null) { return; }
 
-            // The tabs are drawn before ProductInDispenser is updated, so they show the previous
-            // product until the tab next changes.
             Show();
             // Matches exact values only. The icon below uses HasFlag, so a combined value keeps
             // the old name but still gets the decoration icon.
@@ -155,6 +153,7 @@ namespace Baking.GUI.Hovers
             }
 
             dispenserIcon.sprite = HoveredDispenser.DispenserType.HasFlag(LooseProductsDispenserType.DecorationSide)? decorationDispenserSprite : normalDispenserSprite;
+            ShowCurrentTab();
         }
 
         protected override void Update()
