@@ -1,3 +1,4 @@
+using System.Globalization;
 using TMPro;
 using UnityEngine;
 
@@ -17,6 +18,6 @@ public class CakeHoverTagElement : MonoBehaviour
 	public void SetData(string tag, float intensity)
 	{
 		((TMP_Text)percentValue).text = ((intensity < 1f) ? "<1" : Mathf.Round(intensity).ToString("F0"));
-		((TMP_Text)tagName).text = string.Format(hashFormat, ((TMP_Text)tagName).fontSize * 0.875f) + Localization.GetBakingHashtag(tag);
+		((TMP_Text)tagName).text = string.Format(CultureInfo.InvariantCulture, hashFormat, ((TMP_Text)tagName).fontSize * 0.875f) + Localization.GetBakingHashtag(tag);
 	}
 }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using Newtonsoft.Json;
 using TMPro;
 using UnityEngine;
@@ -88,9 +89,9 @@ public class TextIconsBank : Singleton<TextIconsBank>
 
     public static string FormatSize(float sizeMultiplier, string text)
     {
-        // Example: a multiplier of 1.3 gives "<size=130%>…</size>". ToString uses the current
-        // culture, so some locales may produce a comma decimal.
-        return string.Format(sizePattern, (sizeMultiplier * 100).ToString(), text);
+        // Example: a multiplier of 1.3 gives "<size=130%>…</size>", with a dot decimal in every
+        // culture.
+        return string.Format(sizePattern, (sizeMultiplier * 100).ToString(CultureInfo.InvariantCulture), text);
     }
 
     public static string GetSprite(string spriteAssetName, string iconName)

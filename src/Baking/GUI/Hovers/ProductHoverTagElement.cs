@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using LanleTix;
@@ -18,7 +19,7 @@ namespace Baking.GUI.Hovers
             strengthIcon.sprite = icon;
             // The # sign is drawn at 87.5% of the label's font size, in front of the localized
             // hashtag.
-            tagName.text = string.Format(hashFormat, tagName.fontSize * 0.875f) + Localization.GetBakingHashtag(tag);
+            tagName.text = string.Format(CultureInfo.InvariantCulture, hashFormat, tagName.fontSize * 0.875f) + Localization.GetBakingHashtag(tag);
 
             // Text colour follows the intensity. The icon comes from the caller.
             tagName.color = Game.Configurations.Baking.HashtagsConfiguration.GetStrengthColor(intensity);
