@@ -108,12 +108,11 @@ namespace Baking.GUI.PhoneUI.Bakedex
         }
 
         /// <summary>
-        /// Filters are applied to AllRecipes, not to the not-unlocked subset that OnShowView lists,
-        /// so unlocked recipes can reappear after filtering.
+        /// Filters are applied to the same not-unlocked subset that OnShowView lists.
         /// </summary>
         protected void ApplyFilters()
         {
-            ShowFilteredRecipes(Game.Configurations.Baking.Recipes.AllRecipes);
+            ShowFilteredRecipes(Game.Configurations.Baking.Recipes.AllRecipes.Where(recipe => !Game.Services.GetService<BakingService>().ContentUnlock.IsUnlocked(ContentUnlockType.Recipe,recipe.ID)));
         }
 
         protected void ShowRecipeDetails(int id)
