@@ -33,6 +33,15 @@ namespace Baking.GUI.PhoneUI.CookBay
             Game.Services.GetService<BakingService>().ShopCart.OnShopCartChange += OnShopCartChange;
         }
 
+        private void OnDestroy()
+        {
+            var bakingService = Game.Services.GetService<BakingService>();
+            if (bakingService != null && bakingService.ShopCart != null)
+            {
+                bakingService.ShopCart.OnShopCartChange -= OnShopCartChange;
+            }
+        }
+
         public void SetData(global::Parcel.ParcelData parcel)
         {
             this.parcel = parcel;

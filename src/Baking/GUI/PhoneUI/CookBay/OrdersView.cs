@@ -35,6 +35,15 @@ namespace Baking.GUI.PhoneUI.CookBay
             Game.Services.GetService<BakingService>().ShopCart.OnShopCartChange += OnShopCartChange;
         }
 
+        private void OnDestroy()
+        {
+            var bakingService = Game.Services.GetService<BakingService>();
+            if (bakingService != null && bakingService.ShopCart != null)
+            {
+                bakingService.ShopCart.OnShopCartChange -= OnShopCartChange;
+            }
+        }
+
         protected override void OnShowView()
         {
             base.OnShowView();
