@@ -203,6 +203,7 @@ namespace Baking.GUI.PhoneUI
         public virtual void ForceShow()
         {
             OnShowView();
+            DOTween.Kill(movableContent);
             movableContent.anchoredPosition = new Vector2(0, movableContent.anchoredPosition.y);
             OnForceShow?.Invoke();
             Game.KitchenServices.MobileNotifications.OnToggleViewAction(this);
