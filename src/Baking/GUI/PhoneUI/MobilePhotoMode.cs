@@ -33,6 +33,7 @@ namespace Baking.GUI.PhoneUI
         public override void Show()
         {
             // Hides the phone while the camera is up; Hide shows it again.
+            PhotoTaken = false;
             PhoneController.Me.ToggleVisible(false);
             TemporalSingleton<PhotoOfTheDayManager>.Me.OnPhotoModeEnter();
             base.Show();
