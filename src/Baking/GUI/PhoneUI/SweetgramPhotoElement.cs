@@ -54,8 +54,8 @@ namespace Baking.GUI.PhoneUI
         public void SetData(PhotoOfTheDayDataComponent.PhotoOfTheDayPictureData data)
         {
             Data = data;
-            // Data may be null here, but SetPhotoOfTheDayButtonState below reads Data without a
-            // null check.
+            // Data may be null here; SetPhotoOfTheDayButtonState below treats a null Data as not
+            // the photo of the day.
             photo.sprite = LanleTix.TemporalSingleton<PhotoOfTheDayManager>.Me.
                 PhotoOfTheDayDataComponent.GetSpriteByReference(data?.ReferenceToPicture);
 
@@ -66,7 +66,7 @@ namespace Baking.GUI.PhoneUI
         {
             // Reflects the flag stored on the data record; call again after any tile changes the
             // photo of the day.
-            checkmark?.SetActive(Data.IsPhotoOfTheDay);
+            checkmark?.SetActive(Data != null && Data.IsPhotoOfTheDay);
         }
 
         private void OnDestroy()
