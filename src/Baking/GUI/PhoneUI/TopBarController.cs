@@ -98,8 +98,9 @@ namespace Baking.GUI.PhoneUI
             {
                 if (leftIcons[i].sprite == sprite)
                 {
-                    // Drops only the first match from the list; the instantiated Image object is
-                    // not destroyed here.
+                    // Drops only the first match from the list and destroys its instantiated
+                    // Image object.
+                    Destroy(leftIcons[i].gameObject);
                     leftIcons.RemoveAt(i);
                     return true;
                 }
