@@ -149,6 +149,16 @@ namespace Baking.GameplayFlow
             {
                 hashtagOccurencyDataCollection.Add(new HashtagCategoryOccurencyData(occurencySave));
             }
+            foreach (var categoryName in Game.Configurations.Baking
+                          .HashtagsConfiguration.GetHashtagsCategories())
+            {
+                if (FindHashtagCategoryOccurencyData(categoryName) == null)
+                {
+                    hashtagOccurencyDataCollection.Add(new HashtagCategoryOccurencyData(categoryName,
+                        Game.Configurations.Baking.HashtagsConfiguration.
+                            GetCategoryData(categoryName).AvailableHashtags.Keys));
+                }
+            }
         }
 
         /// <summary>
@@ -188,6 +198,8 @@ namespace Baking.GameplayFlow
                 // Runs after all usage is recorded, so the reset sees the whole day's picks.
                 hashtagOccurencyData.TryResetOccurrences();
             }
+
+            HashtagsSelected?.Invoke();
         }
 
         private void InsertCategoryHashtags(
