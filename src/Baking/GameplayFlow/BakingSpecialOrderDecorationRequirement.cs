@@ -171,12 +171,13 @@ namespace Baking.GameplayFlow
 
 		private bool DecorationsContainsSpecifiedHashtag(List<IFigurineDecorationItem> figurines)
 		{
+			int matchingCount = 0;
 			foreach (var figurine in figurines)
 			{
 				// Assumes every figurine ID resolves to data, because the result is not checked
 				// for null.
 				DecorationItemData figurineData = Game.Configurations.Baking.DecorationItems.FindDecorationItemData(figurine.ID);
-				if (figurineData.ContainsHashtag(requiredDecorationHashtag))
+				if (figurineData.ContainsHashtag(requiredDecorationHashtag) && ++matchingCount >= requiredDecorationCount)
 				{
 					return true;
 				}
