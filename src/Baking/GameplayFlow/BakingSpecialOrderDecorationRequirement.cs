@@ -101,8 +101,8 @@ namespace Baking.GameplayFlow
 		
 		public override int GetHashCode()
 		{
-			// The hashtag string is not part of the hash; equal objects still hash equally because
-			// of the base identity hash.
+			// The hashtag string is not part of the hash; instances with the same settings still
+			// hash equally, since the base hash depends only on the type.
 			return base.GetHashCode() ^ requiredDecorationCount ^ requiredSpecifiedDecorationID;
 		}
 		

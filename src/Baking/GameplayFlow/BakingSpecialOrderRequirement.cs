@@ -91,9 +91,9 @@ namespace Baking.GameplayFlow
 		
 		public override int GetHashCode()
 		{
-			// Uses the object's identity hash, so the derived hashes built on it differ between
-			// separate instances even when they are equal.
-			return base.GetHashCode();
+			// Uses the runtime type's hash, so equal instances share the same base hash that
+			// derived hashes build on.
+			return GetType().GetHashCode();
 		}
 	}
 }
