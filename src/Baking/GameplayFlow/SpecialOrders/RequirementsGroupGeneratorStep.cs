@@ -24,9 +24,11 @@ namespace Baking.GameplayFlow.SpecialOrders
             {
                 if (executedSteps.Contains(step))
                 {
-                    // Every chosen step sees the same currentRequirements, not the requirements
+                    // Every chosen step sees currentRequirements together with the requirements
                     // produced earlier in this group.
-                    result.AddRange(step.Requirement.CreateRequirementsInstances(currentRequirements));
+                    List<BakingSpecialOrderRequirement> stepRequirements = new List<BakingSpecialOrderRequirement>(currentRequirements);
+                    stepRequirements.AddRange(result);
+                    result.AddRange(step.Requirement.CreateRequirementsInstances(stepRequirements));
                 }
             }
             return result;
