@@ -12,6 +12,8 @@ namespace Baking
         {
             // Calculate stat data based on baking contents
             ProductPartStats stats = CreateSemiProcessedProductStats( bakingStats );
+            if ( stats == null )
+                return;
 
             /// There are product-type specific methods, use them
             if ( stats.type == ProductType.Liquid )
@@ -31,8 +33,8 @@ namespace Baking
             if ( productCandidate != null )
                 return productCandidate.stats.CloneToPartStats( productCandidate.id, productCandidate.type, bakingStats.Sum( stat => stat.Weight ) );
 
-            // Callers must handle null; HandleSemiProcessedProductCreation dereferences the result
-            // without checking.
+            // Callers must handle null; HandleSemiProcessedProductCreation spawns nothing in that
+            // case.
             return null;
         }
     }
