@@ -41,10 +41,9 @@ public class BakingDyeableObjectColorStrategy : BaseContextStrategy
         startPosition = SrcData.transform.position;
         startRotation = SrcData.transform.localRotation;
 
-        // The quaternion's x, y and z components are passed where Euler degrees are expected, so
-        // the configured angles are added to those components rather than to the source's Euler
-        // angles.
-        endRotation = Quaternion.Euler(startRotation.x, startRotation.y + Context_AngleY, startRotation.z + Context_AngleZ);
+        // The configured angles are added to the source's Euler angles.
+        Vector3 startEuler = startRotation.eulerAngles;
+        endRotation = Quaternion.Euler(startEuler.x, startEuler.y + Context_AngleY, startEuler.z + Context_AngleZ);
         // The end position is shifted so the spawn point, not the pivot, lands on the
         // destination's start position once rotated.
         endPosition = GetDestinationTransformSetup(destData.GetStartPosition(srcData.Type).position, endRotation);
