@@ -85,6 +85,8 @@ public class BakingSceneTutorialFlow : TemporalSingleton<BakingSceneTutorialFlow
 			// Cancel stops the running step first so its tweens or callback cannot advance the
 			// flow after the fade restores the scene.
 			CurrentStep.Stop();
+			IsWaitingForNextStepInput = false;
+			StepsToExecute.Clear();
 			// The scene swap runs while the screen is dark, and input unlock plus callbacks run
 			// after it brightens again, over 0.5 seconds.
 			GUIKitchen.Me.FadeController.FadeOutIn(FinishFlowFirstStep, FinishFlowLastStep, 0.5f);
