@@ -23,7 +23,7 @@ public abstract class BaseProductSlicer
                 slicedProductParts.RemoveAt(i);
                 i--;
 
-                if(!productPart.isActiveAndEnabled) // Prevent double-destroy of the same gameObject
+                if(productPart != null && !productPart.isActiveAndEnabled) // Prevent double-destroy of the same gameObject
                 {
                     GameObject.Destroy(productPart.gameObject);
                 }
