@@ -232,10 +232,9 @@ public class Benchmark : MonoBehaviour
     public float GetFPS => Singleton<FPSMeasureManager>.Me.CurrentFps;
 
     /// <summary>
-    /// Processor time is divided by 4, assuming four cores; on other core counts the percentage is
-    /// scaled wrongly.
+    /// Processor time averaged across all cores, as a percentage from 0 to 100.
     /// </summary>
-    public float GetCurrentCpuUsage() => cpuUsage.NextValue()/4;
+    public float GetCurrentCpuUsage() => cpuUsage.NextValue();
 
     public float GetCurrentRamUsage()
     {
