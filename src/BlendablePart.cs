@@ -127,9 +127,7 @@ public class BlendablePart : Clickable
             }
         }
 
-        // The array is replaced by a fresh one, so the caller's array passed as result is not
-        // filled in.
-        result = new sbyte[vertices.Length];
+        // The caller's array passed as result is filled in place.
         for (int i = 0; i < colors.Length; i++)
         {
             result[i] = -1;
@@ -210,6 +208,8 @@ public class BlendablePart : Clickable
         }
 
         // The new mesh needs its vertex-to-area map and colours rebuilt before it can be blended.
+        // Blending writes to the mesh, so the part takes its own copy of the new one.
+        createMeshInstance = true;
         SetupPartMesh();
         BlendTextures();
     }
@@ -333,11 +333,11 @@ public class BlendablePart : Clickable
     }
 
     /// <summary>
-    /// Destroys the mesh in partMesh even when it is the shared one.
+    /// Destroys the mesh in partMesh when it is this part's own copy; a shared mesh is left alone.
     /// </summary>
     protected virtual void OnDestroy()
     {
-        if (partMesh != null)
+        if (partMesh != null && createMeshInstance)
         {
             Destroy(partMesh);
         }
