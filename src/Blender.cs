@@ -133,9 +133,9 @@ public class Blender : MovableTool, IProductPartMixer
             isDroping = false;
 
             // On a drop the tool is tilted 45 degrees around the camera's right axis. The y value
-            // copies a quaternion component, not an angle.
+            // keeps the current yaw in degrees.
             Vector3 rot = Camera.main.transform.right * 45f;
-            rot.y = transform.localRotation.y;
+            rot.y = -transform.localEulerAngles.y;
             transform.DOLocalRotate(-rot, 0.3f);
         }
     }
