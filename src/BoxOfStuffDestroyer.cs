@@ -6,7 +6,7 @@ public class BoxOfStuffDestroyer : MonoBehaviour
     private void OnTriggerEnter(Collider coll)
     {
         // Triggers on any collider entering; only objects under a BoxOfStuff are handled.
-        var box = GetComponentInParent<BoxOfStuff>();
+        var box = coll.GetComponentInParent<BoxOfStuff>();
         if (box != null)
         {
             LanleTix.TemporalSingleton<BoxOfStuffSpawner>.Me.BoxDestroyed(box);
