@@ -16,12 +16,12 @@ namespace CS.ChaosTool {
 		}
 
 		private IEnumerator BulletCoroutine(Transform targetToFollow, Vector3 targetLocalPosition, Action onTargetReached, float speed) {
-			Vector3 targetPosition = Vector3.zero;
+			Vector3 targetPosition = targetToFollow != null ? targetToFollow.TransformPoint(targetLocalPosition) : targetLocalPosition;
 
 			do {
 				// With a tracked transform, the local point is re-projected every frame so the
 				// bullet follows a moving target.
-				targetPosition = targetToFollow?.TransformPoint(targetLocalPosition) ?? targetLocalPosition;
+				if (targetToFollow != null) targetPosition = targetToFollow.TransformPoint(targetLocalPosition);
 
 				// Here speed is SmoothDamp's smooth time, so a larger value means a slower bullet.
 				transform.position = Vector3.SmoothDamp(transform.position, targetPosition, ref bulletSpeedVec, speed);
