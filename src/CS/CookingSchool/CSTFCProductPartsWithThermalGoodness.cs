@@ -74,8 +74,7 @@ namespace CS.CookingSchool
                     {
                         continue;
                     }
-                    // Quests are finished only on the Any path, the only path that can return
-                    // true.
+                    // Quests are finished whenever the check returns true.
                     if (createQuests)
                     {
                         FinishQuests();
@@ -87,8 +86,16 @@ namespace CS.CookingSchool
                     return false;
                 }
             }
-            // With the all-parts rule this always returns false, even when every part matches.
-            return false;
+            // With the Any rule no part matched; with the all-parts rule every part matched.
+            if (howManyProductsCondition == RangeCondition.Any)
+            {
+                return false;
+            }
+            if (createQuests)
+            {
+                FinishQuests();
+            }
+            return true;
         }
 
         /// <summary>
