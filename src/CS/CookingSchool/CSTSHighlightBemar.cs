@@ -51,14 +51,13 @@ namespace CS.CookingSchool
          if (bemarBase == null)
             return false;
 
-         // Being outside the area always excludes a bemar. An empty bemar with emptyBemarOnly set
-         // returns true before the type, ID and stand filters are checked. Non-empty bemars still
-         // pass when every later filter is off.
+         // Being outside the area always excludes a bemar. With emptyBemarOnly set, a non-empty
+         // bemar is excluded; the type, ID and stand filters are still checked.
          if (highlightObjectsInArea && areaToCheck != null &&
              Utils.IsInside(bemarBase.transform.position, areaToCheck) == false)
             return false;
-         else if (emptyBemarOnly && bemarBase.IsEmpty)
-            return true;
+         else if (emptyBemarOnly && bemarBase.IsEmpty == false)
+            return false;
          else if (requireInsidesType == true && bemarBase.BemarContains.CurrentInsidesType != requiredInsidesType)
             return false;
          else if (requireConcreteID == true && bemarBase.BemarContains.CurrentContainsIDToCreate != requiredConcreteID)

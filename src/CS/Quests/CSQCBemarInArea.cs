@@ -69,10 +69,10 @@ namespace CS.Quests
             }
             
             // With emptyBemarOnly, an empty bemar passes at once and skips the type and ID checks;
-            // a full one goes on to those checks.
-            if (emptyBemarOnly && bemarBase.IsEmpty)
+            // a full one is rejected.
+            if (emptyBemarOnly)
             {
-                return true;
+                return bemarBase.IsEmpty;
             }
             
             // The type and ID checks are each applied only when their flag is set.

@@ -35,13 +35,15 @@ namespace CS.Quests
                 return false;
             }
             // An empty bemar passes straight away when emptyBemarOnly is set; a non-empty one
-            // still goes through the other filters instead of being rejected.
+            // is rejected.
             if (emptyBemarOnly)
             {
                 if (bemarBase.IsEmpty)
                 {
                     return true;
                 }
+
+                return false;
             }
             if (requireInsidesType && bemarBase.BemarContains.CurrentInsidesType != requiredInsidesType)
             {
