@@ -29,9 +29,12 @@ namespace CS.CookingSchool
         
         public void Apply()
         {
-            // The list is replaced on every run, so with selected it is always empty and nothing
-            // changes.
-            products = new List<ProductPart>();
+            // The list is rebuilt only when searching by ID; with selected the assigned list is
+            // used as is.
+            if (productsToAffect == SearchType.allWithID)
+            {
+                products = new List<ProductPart>();
+            }
             switch (productsToAffect)
             {
                 case SearchType.allWithID:
