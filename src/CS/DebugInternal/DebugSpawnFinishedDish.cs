@@ -154,13 +154,14 @@ namespace CS.DebugInternal
                     // over the product.
                     yield return new WaitUntil(() => deliveredProduct.IsNotNull());
 
-                    // Quantity is set to the target only when the requirement defines a cut part
-                    // quantity.
-                    deliveredProduct.stats.quantity = requirement.CutPartPerfectQuantity > 0 ? requirement.targetQuantity : deliveredProduct.stats.quantity;
+                    // Quantity is set to this piece's share of the target only when the requirement
+                    // defines a cut part quantity.
+                    float pieceTargetQuantity = requirement.targetQuantity / desiredAmount;
+                    deliveredProduct.stats.quantity = requirement.CutPartPerfectQuantity > 0 ? pieceTargetQuantity : deliveredProduct.stats.quantity;
 
                     foreach (var taste in requirement.tasteRequirements)
                     {
-                        float tasteQuantity = taste.targetTasteValuePerGram * requirement.targetQuantity;
+                        float tasteQuantity = taste.targetTasteValuePerGram * pieceTargetQuantity;
                         deliveredProduct.stats.AddTakenTaste(taste.productID, tasteQuantity);
                     }
 
