@@ -203,11 +203,11 @@ namespace CS.GUI
             // without hours.
             if(timeSpan.Hours > 0)
             {
-                timerLabel.text = timeSpan.ToString(standardTimerTextFormat);
+                timerLabel.text = timeSpan.ToString(standardTimerTextFormat.Replace("\\:", ":").Replace(":", "\\:"));
             }
             else
             {
-                timerLabel.text = timeSpan.ToString(noHoursTimerTextFormat);
+                timerLabel.text = timeSpan.ToString(noHoursTimerTextFormat.Replace("\\:", ":").Replace(":", "\\:"));
             }
         }
 
