@@ -96,7 +96,7 @@ namespace CS.GUI
         private Vector4 PaddingGetter() => ToVector4(targetGroup.padding);
         private void PaddingSetter(Vector4 values)
         {
-            RectOffset padding = targetGroup.padding;
+            RectOffset padding = new RectOffset();
             // Tweened floats are truncated toward zero, so padding moves in whole-pixel steps.
             padding.left = (int)values.x;
             padding.right = (int)values.y;
