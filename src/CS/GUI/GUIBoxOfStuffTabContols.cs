@@ -140,6 +140,7 @@ namespace CS.GUI
             window.SaveCurrentRowSelectionForStoreTab();
             List<PricesConfigurationData.PriceData> list = null;
             string kitchenLevel = GameManager.Me.KitchenID;
+            window.tutorialEmptyObject.SetActive(false);
             switch (id)
             {
                 case 0:
@@ -155,7 +156,7 @@ namespace CS.GUI
                 case 2:
                     // liquids
                     list = GetProductsAvailableInShop(PricesConfigurationData.ShopTab.Liquids);
-                    window.tutorialEmptyObject.SetActive(true);
+                    window.tutorialEmptyObject.SetActive(FirstPlayTutorial.BlockShop && list.Count == 0);
                     break;
 
                 case 3:
