@@ -113,9 +113,8 @@ namespace CS.GUI
 				CloseWindow();
 			}
 
-			// This runs every frame and sets interactable from emptiness alone. It overwrites the
-			// taken-name check made in HandleOnNameInputFieldChanged.
-			acceptSaveNameButton.interactable = !string.IsNullOrEmpty(nameInputField.text);
+			// This runs every frame and sets interactable from emptiness and the taken-name check.
+			acceptSaveNameButton.interactable = IsNameAcceptable(nameInputField.text);
 		}
 		
 		private void AttachToEvents()
@@ -153,10 +152,18 @@ namespace CS.GUI
 			nameTakenInfo.SetActive(nameUsed);
 		}
 
+		private bool IsNameAcceptable(string name)
+		{
+			return !string.IsNullOrEmpty(name) && !(UsedNames?.Contains(name) ?? false);
+		}
+
 		private void HandleOnAcceptButtonClicked()
 		{
-			// The accept key bypasses the button's interactable state, so it can submit a taken or
-			// empty name.
+			// The accept key bypasses the button's interactable state, so the name is checked here.
+			if (!IsNameAcceptable(nameInputField.text))
+			{
+				return;
+			}
 			NameSelectedCallback?.Invoke(nameInputField.text);
 			CloseWindow();
 		}
