@@ -82,7 +82,8 @@ namespace CS.GUI
     {
       var selectables = new List<Selectable>();
 
-      selectables.AddRange(mistakes.GetSelectables());
+      if (mistakes != null)
+        selectables.AddRange(mistakes.GetSelectables());
       selectables.Add(closeButton);
 
       // With a joystick, navigation and the selected button are set after fadeInTime in real time,
