@@ -367,19 +367,19 @@ namespace CS.GUI
                 yield return new WaitForSecondsRealtime(0.1f);
                 bottomButtonsLocked = false;
 
-                // When a refund is needed, OK stays hidden until Refund or DontRefund is chosen.
-                if (rh.refundNeeded)
+                // When a refund decision is pending, OK stays hidden until Refund or DontRefund is chosen.
+                if (!decidedAboutRefunding)
                 {
-                    refundButton.gameObject.SetActive(rh.refundNeeded);
-                    dontRefundButton.gameObject.SetActive(rh.refundNeeded);
+                    refundButton.gameObject.SetActive(true);
+                    dontRefundButton.gameObject.SetActive(true);
                 }
                 else
                 {
                     guestSuggestionButton.gameObject.SetActive(true);
                 }
 
-                okButton.gameObject.SetActive(!rh.refundNeeded);
-                refundStateIcon.gameObject.SetActive(rh.refundNeeded);
+                okButton.gameObject.SetActive(decidedAboutRefunding);
+                refundStateIcon.gameObject.SetActive(!decidedAboutRefunding);
                 refundStateIcon.sprite = warningIcon;
             }
             else
