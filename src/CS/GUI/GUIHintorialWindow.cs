@@ -163,9 +163,9 @@ namespace CS.GUI
 
         public void TrialUpdate()
         {
-            // Opens only when the new item is the sole one queued; later items wait and are shown
+            // Opens the oldest queued item when no window is showing; later items wait and are shown
             // by CloseWindow in order.
-            if (queue.Count == 1 && !IsActive && !GUIGenericWindow.AnyWindowActive)
+            if (queue.Count > 0 && !IsActive && !GUIGenericWindow.AnyWindowActive)
             {
                 // Hints are held back during photo mode; a missing photo mode singleton counts as
                 // not enabled.
