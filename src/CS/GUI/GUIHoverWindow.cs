@@ -1459,7 +1459,11 @@ namespace CS.GUI {
 				{
 					method = m;
 					parameters = prs;
-					break;
+					currentMostMatchingType = p;
+					if ( prs.Length == 1 )
+					{
+						break;
+					}
 				}
 				else if ( p.IsAssignableFrom( clickableType ) )
 				{
@@ -1467,7 +1471,7 @@ namespace CS.GUI {
 					// than it. With a Container and a Pipette overload, a Pipette target ends on
 					// Show( Pipette ) only if that overload is public; otherwise Show( Container )
 					// is used.
-					if ( currentMostMatchingType == null || currentMostMatchingType.IsAssignableFrom( p ) )
+					if ( currentMostMatchingType == null || ( currentMostMatchingType != p && currentMostMatchingType.IsAssignableFrom( p ) ) || ( currentMostMatchingType == p && prs.Length < parameters.Length ) )
 					{
 						currentMostMatchingType = p;
 						method = m;
