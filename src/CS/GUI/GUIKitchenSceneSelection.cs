@@ -60,6 +60,8 @@ namespace CS.GUI
 
 		void UpdateInfo(int value)
 		{
+			if (kitchenIDsToSelect.Length == 0)
+				return;
 			var gameMode = Game.Configurations.Common.Kitchens.GetKitchenData(kitchenIDsToSelect[value]);
 			// Uses the first game mode whose state is one of the given types; throws if none
 			// matches.
