@@ -91,9 +91,9 @@ namespace CS.GUI
 
             for (int i = 0; i < displayedSaves.Count; i++)
             {
-                // Copies each entry without its miniature, so the spawned elements never hold the
-                // loaded textures from GetSavesToDisplay.
-                InstantiateElement(new TutorialPhaseData(TitleLocalizationKeyPrefix, displayedSaves[i].ID, displayedSaves[i].name, displayedSaves[i].path));
+                // Copies each entry with its miniature, so the spawned elements hold the loaded
+                // textures from GetSavesToDisplay and ClearElements can destroy them.
+                InstantiateElement(new TutorialPhaseData(TitleLocalizationKeyPrefix, displayedSaves[i].ID, displayedSaves[i].name, displayedSaves[i].path, displayedSaves[i].miniature));
             }
 
             selectionController.InitDynamically(spawnedElements.Select(x => x.gameObject).ToList(), spawnedElements[0].gameObject, true);
