@@ -150,11 +150,18 @@ namespace CS.GUI
             }
 
             // The callback runs on completion and also on kill, so an interrupted fade still
-            // finishes the hide; it can run twice if a completed sequence is later killed.
+            // finishes the hide; it runs only once even if a completed sequence is later killed.
+            bool callbackInvoked = false;
+            Action invokeOnce = () =>
+            {
+                if (callbackInvoked) return;
+                callbackInvoked = true;
+                callback?.Invoke();
+            };
             callBackSequence
-               .OnComplete(() => callback?.Invoke());
+               .OnComplete(() => invokeOnce());
             callBackSequence
-               .OnKill(()     => callback?.Invoke());
+               .OnKill(()     => invokeOnce());
         }
 
         private void SetSoundsVolume(float menuMusicVolume, float videoPlayerVolume)
