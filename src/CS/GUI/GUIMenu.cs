@@ -201,8 +201,8 @@ namespace CS.GUI
         /// </summary>
         private void OnHide()
         {
-            // Invoked without a null check, so it throws if no listener is subscribed.
-            MenuWindowHidden(true);
+            // Invoked only if a listener is subscribed.
+            MenuWindowHidden?.Invoke(true);
         }
 
         private bool IsProperToShowInformationPopup()
