@@ -284,7 +284,7 @@ namespace CS.GUI
 					}
 					else
 					{
-						technicalReasons[i + unwantedProductsCount] = null;
+						technicalReasons[i + unwantedProductsCount] = new Recipes.Scoring.ComponentDetailedScore.BadTechnicDetails();
 					}
 
 					technicalProducts[i + unwantedProductsCount] = technical[i].Id.ToString();
