@@ -41,8 +41,10 @@ namespace CS.GUI
             while (NewsManager.Me == null)
                 yield return null;
 
-            // Skipped while a download is already in flight, so a second request is never started
+            // A download already in flight is awaited first, so a second request is never started
             // from here.
+            while (ignoreNullCheck && NewsManager.Me.Downloading)
+                yield return null;
             if (!NewsManager.Me.Downloading && ignoreNullCheck)
             {
                 if (NewsManager.Me.NewsList == null)
@@ -92,12 +94,12 @@ namespace CS.GUI
                 }
                 while (NewsManager.Me.Downloading);
 
-            // Retries pass ignoreNullCheck as false, so a retry only waits and re-checks NewsList;
-            // it never calls Download itself.
+            // Retries keep this run's ignoreNullCheck, so only the chain from Awake calls Download
+            // again; the chain from Start only waits and re-checks NewsList.
             if (NewsManager.Me.NewsList == null)
             {
                 Debug.Log("[GUINewsPack] Retrying news download...");
-                StartCoroutine(UpdateDownloadedNews(NewsManager.Me.downloadRetryDelay));
+                StartCoroutine(UpdateDownloadedNews(NewsManager.Me.downloadRetryDelay, ignoreNullCheck));
             }
         }
 
