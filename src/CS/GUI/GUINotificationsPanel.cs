@@ -163,17 +163,24 @@ namespace CS.GUI
 
             // A cancellation takes the slot of the overtime notice for the same recipe and breaks
             // that notice instead of pushing the stack down. If no such notice exists, it shows at
-            // the top without shifting the others.
+            // the top and pushes the others down.
             if (socket.notification is GUINotificationWithOrders {Type: OrderNotificationType.Cancelled} notification)
             {
+                bool replacedOvertime = false;
                 foreach (var check in spawnedSockets)
                 {
                     if (check.notification is GUINotificationWithOrders ordersNotification && ordersNotification.MyRecipe == notification.MyRecipe && ordersNotification.Type == OrderNotificationType.Overtime)
                     {
                         showPosition.y = check.transform.position.y;
                         check.notification.Break();
+                        replacedOvertime = true;
                         break;
                     }
+                }
+
+                if (!replacedOvertime)
+                {
+                    MoveExistingNotificationsDown(socket.HeightInWorldSpace);
                 }
             }
             else
