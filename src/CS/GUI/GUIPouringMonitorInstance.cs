@@ -59,7 +59,7 @@ namespace CS.GUI
 
 		public void Setup(Camera camera, RectTransform clampTo, GameObject trackedObject)
 		{
-			mainCamera = Camera.main;
+			mainCamera = camera != null ? camera : Camera.main;
 			this.clampTo = clampTo;
 			count = 0;
 			lastReportTime = Time.time;
