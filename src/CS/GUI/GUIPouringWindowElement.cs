@@ -138,8 +138,9 @@ namespace CS.GUI
 
             Show();
 
-            if (PouredProducts == null || PouredProducts.id != pouredProductId)
+            if (TargetProducts != null || PouredProducts == null || PouredProducts.id != pouredProductId)
             {
+                TargetProducts = null;
                 PouredProducts = ProductsManager.Me.GetProductGroup(pouredProductId);
             }
         }

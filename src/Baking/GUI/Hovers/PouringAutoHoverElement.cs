@@ -114,8 +114,11 @@ namespace Baking.GUI.Hovers
 		{
 			PouredAmount = -1f;
 
-			if (PouredProducts == null || PouredProducts.id != pouredProductId)
+			if (TargetProducts != null || PouredProducts == null || PouredProducts.id != pouredProductId)
+			{
+				TargetProducts = null;
 				PouredProducts = TemporalSingleton<ProductsManager>.Me.GetProductGroup(pouredProductId);
+			}
 			
 			Show();
 		}
