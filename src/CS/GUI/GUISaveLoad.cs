@@ -128,9 +128,9 @@ namespace CS.GUI
 
 			ReloadElements(!load);
 
-			// Assumes at least one row exists. In load mode with no save files, index 0 is out of
-			// range.
-			EventSystem.current.SetSelectedGameObject(spawnedElements[0].gameObject);
+			// In load mode with no save files there are no rows, so nothing is selected.
+			if (spawnedElements.Count > 0)
+				EventSystem.current.SetSelectedGameObject(spawnedElements[0].gameObject);
 		}
 
 		public override void Hide()
@@ -164,6 +164,7 @@ namespace CS.GUI
 			// first.
 			Game.Coroutines.StartWaitForNextFrame(() =>
 			{
+				if (spawnedElements.Count == 0) return;
 				selectionController.InitDynamically(spawnedElements.Select(x => x.gameObject).ToList(), spawnedElements[0].gameObject);
 				spawnedElements.Select(x => x.GetComponent<Selectable>()).ToArray().SetAutoNavigation(false, true);
 			});
