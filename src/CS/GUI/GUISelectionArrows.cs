@@ -159,9 +159,13 @@ namespace CS.GUI
         public void SetValues(string[] newValues)
         {
             textValues = newValues;
-            // Re-clamps the current index for the new array; text refreshes only through
-            // OnValueChanged.
+            // Re-clamps the current index for the new array and refreshes the label, also when the
+            // index stays the same.
             Value = Mathf.Clamp(currentValue, 0, textValues.Length - 1);
+            if (updateTextOnChangeValue)
+            {
+                UpdateText(Value);
+            }
         }
 
         public void ClearActions()
