@@ -173,9 +173,10 @@ namespace CS.GUI
             if (Mathf.Abs(LastScrollYValue - scrollData.y) > OnScrollValueDownload)
             {
                 IEnumerable<GUISuperhotElement> activeElements = SpawnedElements.Where(element => element.gameObject.activeInHierarchy);
-                // Integer division of the element count by the row length; e.g. 12 elements, 4 per
-                // row, y 0.5: ceil(3 - 5) * 4 = -8, and Skip treats a negative count as 0.
-                int olderElements = Mathf.CeilToInt((activeElements.Count() / NumberOfElementsInRow - scrollData.y / OnScrollValueDownload)) * NumberOfElementsInRow;
+                // Row index from the scroll position, top row at y 1 and last row at y 0; e.g. 12
+                // elements, 4 per row, y 0.5: round(0.5 * 2) * 4 = 4.
+                int rowCount = Mathf.CeilToInt(activeElements.Count() / (float)NumberOfElementsInRow);
+                int olderElements = Mathf.Clamp(Mathf.RoundToInt((1f - scrollData.y) * (rowCount - 1)), 0, Mathf.Max(rowCount - 1, 0)) * NumberOfElementsInRow;
                 LastScrollYValue = scrollData.y;
                 // Scroll fetches pass forceStop false.
                 FetchServerData(activeElements.Skip(olderElements).Take(NumberOfElementsInRow).Select(element => element.Recipe.ID).ToList(), false);
