@@ -19,16 +19,16 @@ namespace CS.GUI
 
         private void Awake()
         {
-            // The accept button is wired to decline and the decline button to accept; removal
+            // The accept button is wired to accept and the decline button to decline; removal
             // below uses the same pairs.
-            acceptButton.onClick.AddListener(DeclineTimeConstraint);
-            declineButton.onClick.AddListener(AcceptTimeConstraint);
+            acceptButton.onClick.AddListener(AcceptTimeConstraint);
+            declineButton.onClick.AddListener(DeclineTimeConstraint);
         }
 
         protected override void OnDestroy()
         {
-            acceptButton.onClick.RemoveListener(DeclineTimeConstraint);
-            declineButton.onClick.RemoveListener(AcceptTimeConstraint);
+            acceptButton.onClick.RemoveListener(AcceptTimeConstraint);
+            declineButton.onClick.RemoveListener(DeclineTimeConstraint);
             base.OnDestroy();
         }
 
