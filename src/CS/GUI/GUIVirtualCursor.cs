@@ -38,6 +38,8 @@ namespace CS.GUI
         protected Func<Vector2> resolutionGetter;
         protected Func<bool> lockCondition;
 
+        private bool shownBeforeStart;
+
 
         public virtual void Init(GraphicRaycaster raycaster, Func<bool> lockCondition = null)
         {
@@ -59,7 +61,8 @@ namespace CS.GUI
         {
             rekt = GetComponent<RectTransform>();
 
-            Hide();
+            if (!shownBeforeStart)
+                Hide();
         }
 
         protected virtual void OnDisable()
@@ -105,6 +108,8 @@ namespace CS.GUI
             {
                 rekt = GetComponent<RectTransform>();
             }
+
+            shownBeforeStart = true;
 
             if (!gameObject.activeSelf)
             {
