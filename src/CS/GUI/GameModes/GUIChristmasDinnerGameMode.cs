@@ -49,9 +49,9 @@ namespace CS.GUI.GameModes
 
             base.Show();
             cardboardsNumberSelection.value = PlayerPrefs.GetInt(CardboardNumberPrefID, configurationData.DefaultCardboardsNumber);
-            // The stored float is the slider step, not the game time, while its default is
-            // DefaultGameTime with no division, unlike the bounds above.
-            gameTimeSelection.value = PlayerPrefs.GetFloat(GameTimeSelectionPrefID, configurationData.DefaultGameTime);
+            // The stored float is the slider step, not the game time, and its default is
+            // DefaultGameTime divided the same way as the bounds above.
+            gameTimeSelection.value = PlayerPrefs.GetFloat(GameTimeSelectionPrefID, configurationData.DefaultGameTime / SettingsValueMultiplier);
             tutorialSelection.Value = PlayerPrefs.GetInt(TutorialSelectionPrefID, 1);
 
             if (Game.Input.JoystickControl && Game.Input.UIAccept.GetButton())
