@@ -40,6 +40,11 @@ namespace CS.GUI
         #region Methods
         public override void ModifyMesh(VertexHelper vh)
         {
+            if (!IsActive())
+            {
+                return;
+            }
+
             UIVertex vertex = new UIVertex();
             for (int i = 0; i < vh.currentVertCount; i++)
             {
