@@ -75,9 +75,9 @@ namespace CS.GUI.Popups
                 switch(autoAction)
                 {
                     case AutomaticAction.Last:
-                        // If nothing was stored under the action key, LastAction is null and this
-                        // throws.
-                        LastAction.Invoke();
+                        // If nothing was stored under the action key, LastAction is null and no
+                        // action runs.
+                        if(LastAction != null) LastAction.Invoke();
                         break;
                     case AutomaticAction.Accept:
                         AcceptAction();
