@@ -217,7 +217,7 @@ namespace CS.GUI.Popups
         {
             // Empty action names fall back to the defaults; note the keyboard accept default is
             // "Run", while DefaultKeyboardAcceptInput is not used here.
-            if (targetButton.InputButton != null)
+            if (targetButton != null && targetButton.InputButton != null)
             {
                 if(!keyboardActionName.Equals(string.Empty))
                 {
