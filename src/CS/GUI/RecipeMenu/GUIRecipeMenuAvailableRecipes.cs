@@ -183,6 +183,8 @@ namespace CS.GUI.RecipeMenu
         private void ClearTextFilter()
         {
             currentSearchValue = string.Empty;
+            if (inputField != null)
+                inputField.text = string.Empty;
             ApplyNewFilter();
         }
 
@@ -500,6 +502,7 @@ namespace CS.GUI.RecipeMenu
                 filteringInfo.SetActive(false);
             }
 
+            activeRecipes = spawnedRecipes.Where(x => x.gameObject.activeSelf).ToList();
             SelectDefaultButton();
         }
 
