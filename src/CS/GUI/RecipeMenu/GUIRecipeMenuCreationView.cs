@@ -145,9 +145,8 @@ namespace CS.GUI.RecipeMenu
             }
             else
             {
-                // Add-all checks enabled while remove-all checks interactable, so the two
-                // shortcuts gate on different button states.
-                if (Game.Input.RecipeMenuAddAllRecipes.GetButtonDown() && addAllButton.enabled)
+                // Both shortcuts gate on their button's interactable state.
+                if (Game.Input.RecipeMenuAddAllRecipes.GetButtonDown() && addAllButton.interactable)
                 {
                     OnAddAllButtonClicked();
                 }
