@@ -161,7 +161,7 @@ namespace CS.GUI.RecipeMenu
                 if (recipeMenuSelectionButton.Recipe.IsUpgradable() &&
                     Game.Configurations.Common.Recipes
                     .GetRecipesByContentID(LanleTix.Singleton<GameManager>.Me.CurrentContentIDs)
-                    .FirstOrDefault(x => x.ID == recipeMenuSelectionButton.Recipe.UpgradeID).CanBeUnlocked())
+                    .FirstOrDefault(x => x.ID == recipeMenuSelectionButton.Recipe.UpgradeID)?.CanBeUnlocked() == true)
                 {
                     if (Game.Input.RecipeBuy.GetButtonDown(true, "ui_customMenu_hint_upgradeDish",
                         customPrefab: customPrefab,

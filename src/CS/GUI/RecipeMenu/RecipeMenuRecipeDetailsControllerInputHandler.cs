@@ -44,13 +44,13 @@ namespace CS.GUI.RecipeMenu
             }
             else if (recipeDetailedInfo.Recipe.IsUpgradable())
             {
-                // Assumes the upgrade ID resolves within the current content set; when it does
-                // not, FirstOrDefault gives null before CanBeUnlocked is called.
+                // The upgrade ID may not resolve within the current content set; when it does
+                // not, FirstOrDefault gives null and no upgrade hint is shown.
                 var upgradedRecipe = Game.Configurations.Common.Recipes
                                                    .GetRecipesByContentID(LanleTix.Singleton<GameManager>.Me.CurrentContentIDs)
                                                    .FirstOrDefault(x => x.ID == recipeDetailedInfo.Recipe.UpgradeID);
 
-                if (upgradedRecipe.CanBeUnlocked())
+                if (upgradedRecipe != null && upgradedRecipe.CanBeUnlocked())
                 {
                     if (Game.Input.RecipeBuy.GetButtonDown(true, "ui_customMenu_hint_upgradeDish", customPrefab, customParent, false))
                     {
