@@ -238,7 +238,7 @@ namespace CS.GUI.RecipeMenu
             var menuItemsManager = Game.Services.GetService<ClassicGameService>().MenuService.MenuItemsManager;
 
             // has upgrade and is unlocked - we will display it right away
-            if (this.Recipe.UpgradeID != -1 && menuItemsManager.AvailableRecipes.Contains(upgrade.ID))
+            if (this.Recipe.UpgradeID != -1 && upgrade != null && menuItemsManager.AvailableRecipes.Contains(upgrade.ID))
             {
                 recipeToShow = allRecipes.FirstOrDefault(x => x.ID == this.Recipe.UpgradeID);
             }
