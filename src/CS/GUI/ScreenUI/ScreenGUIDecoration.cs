@@ -515,7 +515,7 @@ namespace CS.GUI.ScreenUI
 			}
 			else
 			{
-				SelectDecoButton(spawnedButtons.FirstOrDefault(x => x.IsInteractable));
+				SelectDecoButton(spawnedButtons.FirstOrDefault(x => x.gameObject.activeSelf && x.IsInteractable));
 			}
 		}
 		#endregion
