@@ -195,13 +195,21 @@ namespace CS.GUI.ScreenUI
 		}
 
 		/// <summary>
-		/// Restores pending flags from a save; the matching day-end handlers are not subscribed
-		/// here.
+		/// Restores pending flags from a save and subscribes the matching day-end handlers.
 		/// </summary>
 		public void SetSaveData(bool isChangingCustomMenuState, bool isChangingRelaxModeState)
 		{
 			customMenuToggle.SetIsChangingToggleState(isChangingCustomMenuState);
 			relaxModeToggle.SetIsChangingToggleState(isChangingRelaxModeState);
+			if (Game.CurrentGameService.DayFlow is StandardDayFlowManager dayManager)
+			{
+				dayManager.EndOfDayBegan -= ChangeCustomMenuState;
+				dayManager.EndOfDayBegan -= ChangeRelaxModeState;
+				if (isChangingCustomMenuState)
+					dayManager.EndOfDayBegan += ChangeCustomMenuState;
+				if (isChangingRelaxModeState)
+					dayManager.EndOfDayBegan += ChangeRelaxModeState;
+			}
 		}
 	}
 
