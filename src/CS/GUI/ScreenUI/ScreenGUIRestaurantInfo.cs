@@ -70,7 +70,7 @@ namespace CS.GUI.ScreenUI
             var allKitchensIds = ProductsManager.Me.GetAvailableProductsIDs();
             // Ignored products are removed from all three groups before counting, so they count in
             // neither the numerator nor the total.
-            var allBasicProducts = products.Where(x => !x.type.IsProduct()).Select(x => x.id).Except(GUIKitchen.Me.boxOfStuff.productsToIgnore);
+            var allBasicProducts = products.Where(x => x.type.IsProduct()).Select(x => x.id).Except(GUIKitchen.Me.boxOfStuff.productsToIgnore);
             var allLiquids = products.Where(x => x.type.Is(ProductType.Liquid)).Select(x => x.id).Except(GUIKitchen.Me.boxOfStuff.productsToIgnore);
             var allSpices = products.Where(x => x.type.Is(ProductType.Spice)).Select(x => x.id).Except(GUIKitchen.Me.boxOfStuff.productsToIgnore);
 
