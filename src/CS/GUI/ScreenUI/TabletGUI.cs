@@ -200,6 +200,7 @@ namespace CS.GUI.ScreenUI
             recipeChoice.Hide();
             battery.SetActive(true);
             CurrentMode = Mode.MainMenu;
+            DishAnalyzerPerkIsActive = false;
         }
 
         /// <summary>
