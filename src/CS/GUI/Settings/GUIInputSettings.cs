@@ -83,8 +83,6 @@ namespace CS.GUI.Settings
             inputMapper.options.holdDurationToMapKeyboardModifierKeyAsPrimary = 0.1f;
             inputMapper.options.isElementAllowedCallback = OnIsElementAllowed;
 
-            LoadSelectedLayout();
-
             ReInput.ControllerConnectedEvent += OnControllerChanged;
             ReInput.ControllerDisconnectedEvent += OnControllerChanged;
             inputMapper.InputMappedEvent += OnInputMapped;
@@ -136,6 +134,7 @@ namespace CS.GUI.Settings
         
             layoutDropdown.ClearOptions();
             layoutDropdown.AddOptions(keyboardLayouts);
+            LoadSelectedLayout();
             layoutDropdown.onValueChanged.AddListener(OnLayoutChanged);
 
             btnReset.onClick.RemoveAllListeners();
@@ -174,6 +173,8 @@ namespace CS.GUI.Settings
                 if (map == null)
                 {
                     row.Button.SetText(sinstantiatedNameText);
+                    row.Button.onClick.RemoveAllListeners();
+                    row.Button.GetComponent<RightClickHandler>().onRight.RemoveAllListeners();
                     continue;
                 }
 
