@@ -178,7 +178,7 @@ namespace CS.GUI.Settings
 
         private void SetVSync(VSyncType vSyncType)
         {
-            QualitySettings.vSyncCount = 0;
+            QualitySettings.vSyncCount = vSyncType == VSyncType.EveryVBlank ? 1 : vSyncType == VSyncType.SecondVBlank ? 2 : 0;
         }
 
         private float GetCameraSmoothValue()
