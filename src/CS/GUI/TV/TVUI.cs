@@ -269,6 +269,8 @@ namespace CS.GUI.TV
                 return;
             }
 
+            if (locker.activeSelf) { locker.SetActive(false); }
+
             if( desktop.activeInHierarchy && PlayerInRange )
             {
                 if (!cursorSprite.gameObject.activeSelf)
