@@ -90,6 +90,7 @@ namespace CS.GUI.TV
 
             Game.Coroutines.StartWaitForEndOfFrame( () => {
                 SetSpecialIcon(r, false);
+                SetGraphics(false, Modified);
             });
 
             RefreshIconElements(isTimeConstrained);
