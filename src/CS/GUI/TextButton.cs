@@ -113,7 +113,7 @@ namespace CS.GUI
 			{
 				// AutoLocalizedText receives a localization key, not display text. Other texts are
 				// set verbatim.
-				albl.text = Localization.Get(text);
+				albl.text = text;
 			}
 			else
 			{
