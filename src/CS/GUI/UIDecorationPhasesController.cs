@@ -232,6 +232,7 @@ namespace CS.GUI
 
         private void UpdateElements()
         {
+            var isActivePhaseFound = false;
             foreach (UIDecorationPhaseElement phaseElement in decorationPhaseElements)
             {
                 var isCurrentPhaseDone = false;
@@ -272,6 +273,7 @@ namespace CS.GUI
 
                 if (isCurrentPhaseDone)
                 {
+                    isActivePhaseFound = true;
                     phaseElement.SwitchToCleanProgressStatus();
                     phaseElement.SwitchToActivePresentation();
                 }
@@ -281,9 +283,12 @@ namespace CS.GUI
                 }
                 else
                 {
-                    // Clears the description when the element is not active. This runs before
-                    // later elements, so the last element decides the final text.
-                    SetPhaseDescription();
+                    // Clears the description when the element is not active, unless an earlier
+                    // element was the active phase and already set the text.
+                    if (!isActivePhaseFound)
+                    {
+                        SetPhaseDescription();
+                    }
                     
                     phaseElement.SwitchToCleanProgressStatus();
                     phaseElement.SwitchToInactivePresentation();
