@@ -216,9 +216,9 @@ namespace CS.Gallarix
       /// </summary>
       private bool IsPointInsideArea(Vector2 pointA)
       {
-         // The ray's far end is the centre offset by the max corner. This places it outside the
-         // bounding box only when the max corner lies away from the origin.
-         var areaCentreStart = new Vector2(AreaCentre.x, AreaCentre.z) + new Vector2(spawnMaximum.x, spawnMaximum.z);
+         // The ray's far end is placed beyond the max corner, so it always lies outside the
+         // bounding box.
+         var areaCentreStart = new Vector2(spawnMaximum.x, spawnMaximum.z) + new Vector2(spawnMaximum.x - spawnMinimum.x, spawnMaximum.z - spawnMinimum.z) + Vector2.one;
          var numberOfIntersections = 0;
          for (var i = 0; i < spawnAreaEdgesPositions.Count; i++)
          {
