@@ -162,6 +162,11 @@ namespace CS
             InitializeMembers();
 
         }
+
+        private void OnDestroy()
+        {
+            ActionsManager.OnPickUp -= HandleOnPickUp;
+        }
         #endregion
 
         private void InitializeMembers()
