@@ -43,8 +43,8 @@ namespace CS.Quests
 
         private void DetachFromEvents()
         {
-            // This reads GUIKitchen.Me without a null check, unlike Apply.
-            if (GUI.GUIKitchen.Me.boxOfStuff != null)
+            // This checks GUIKitchen.Me for null, like Apply.
+            if (GUI.GUIKitchen.Me != null && GUI.GUIKitchen.Me.boxOfStuff != null)
             {
                 GUI.GUIKitchen.Me.boxOfStuff.WindowOpened -= HandleBoxOfStuffOnOpenWindow;
             }
