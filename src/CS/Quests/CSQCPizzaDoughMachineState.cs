@@ -51,9 +51,9 @@ namespace CS.Quests
 
         private void HandleOnStateChanged(PizzaDoughMachineState machineState)
         {
-            // && binds tighter than ||, so the HasFlag test applies even when requireExactState is
-            // true.
-            if(requireExactState == true && machineState == requiredMachineState || machineState.HasFlag(requiredMachineState))
+            // The exact comparison applies when requireExactState is true; otherwise the HasFlag
+            // test applies.
+            if(requireExactState == true ? machineState == requiredMachineState : machineState.HasFlag(requiredMachineState))
             {
                 DetachFromEvents();
                 FinishQuests();
