@@ -54,13 +54,13 @@ namespace CS.Quests
 
 		private void HandleOnBemarAttached(Pizza.BemarBase bemarBase)
 		{
-			// Only empty bemars finish the step from the event; a filled one keeps it waiting.
+			// When an empty bemar is required, a filled one keeps the step waiting.
 			if (bemarBase.IsNull())
 			{
 				return;
 			}
 
-			if (bemarBase.IsEmpty == false)
+			if (requireEmptyBemar == true && bemarBase.IsEmpty == false)
 			{
 				return;
 			}
