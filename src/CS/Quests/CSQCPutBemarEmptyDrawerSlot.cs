@@ -191,6 +191,8 @@ namespace CS.Quests
 				{
 					return true;
 				}
+
+				return false;
 			}
 
 			if (requireInsidesType == true)
