@@ -75,8 +75,8 @@ namespace CS.Quests
 
         void UpdateContainers(Clickable c)
         {
-            // Any bought container is added, whatever its id.
-            if(c is Container)
+            // A bought container is added only when its id matches mainContainerId.
+            if(c is Container && (c as Container).id == mainContainerId)
             {
                 containers.Add(c as Container);
             }
