@@ -19,8 +19,8 @@ namespace CS.Quests
         {
             if (!string.IsNullOrEmpty(CustomLocalizationKey))
             {
-                // The custom key is passed on as is, not looked up in Localization.
-                base.ReloadDescription(CustomLocalizationKey);
+                // The custom key is looked up in Localization.
+                base.ReloadDescription(Localization.Get(CustomLocalizationKey));
                 return;
             }
 
