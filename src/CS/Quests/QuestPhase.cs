@@ -27,6 +27,7 @@ namespace CS.Quests
         private float nextCheckTime;
         private IEnumerator timelyCheck;
         private bool started;
+        private bool phaseEnded;
 
         public bool Finished
         {
@@ -138,8 +139,10 @@ namespace CS.Quests
 
         void CheckPhaseEnd()
         {
-            if (Finished)
+            if (Finished && !phaseEnded)
             {
+                phaseEnded = true;
+
                 // timelyCheck is driven by Update, not StartCoroutine, so this call does not stop
                 // it.
                 StopCoroutine(timelyCheck);
