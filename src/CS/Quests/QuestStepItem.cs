@@ -122,6 +122,8 @@ namespace CS.Quests
         {
             Visible = true;
             fader.DOFade(done ? 0.5f : 1, done ? fadeDuration * 0.5f : fadeDuration);
+            questDoneInactiveObjects.ForEach(x => x?.SetActive(!done));
+            questDoneActiveObjects.ForEach(x => x?.SetActive(done));
         }
 
         public void Hide()
