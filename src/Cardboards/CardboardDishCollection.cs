@@ -144,6 +144,11 @@ namespace Cardboards
 				}
 			}
 
+			if (startIndex == -1)
+			{
+				return null;
+			}
+
 			// The int overload of Range excludes max, so the +1 makes endIndex reachable:
 			// Range(1,4) picks 1, 2 or 3.
 			var randomIndex = UnityEngine.Random.Range(startIndex, endIndex + 1);
