@@ -78,18 +78,19 @@ namespace Cardboards
 
         /// <summary>
         /// This is also reachable from the inspector context menu, so it can run more than once and
-        /// add to BreakfastPhaseTime each time.
+        /// recompute BreakfastPhaseTime each time.
         /// </summary>
         [ContextMenu("BeginBreakfastPhase")]
         public void BeginBreakfastPhase()
         {
+            BreakfastPhaseTime = TimeSpan.Zero;
             foreach (var cardboardCustomer in AvailableCardboardCustomers)
             {
                 // SelectedBreakfastDish is read right after this call, so it must be set by it or
                 // the next line throws.
                 cardboardCustomer.SelectBreakfastDish(DishesProvider, CreateDummyDishGenerationData());
 
-                // Phase times are never reset, so calling this again adds onto the previous total.
+                // Phase times are reset when a phase begins, so calling this again starts a new total.
                 // With a multiplier of 2, recipes of 60 and 90 give 300 seconds.
                 BreakfastPhaseTime +=
                     TimeSpan.FromSeconds(cardboardCustomer.SelectedBreakfastDish.SourceRecipe.EstimatedTime *
@@ -102,12 +103,13 @@ namespace Cardboards
         [ContextMenu("BeginDinnerPhase")]
         public void BeginDinnerPhase()
         {
+            DinnerPhaseTime = TimeSpan.Zero;
             foreach (var cardboardCustomer in AvailableCardboardCustomers)
             {
                 cardboardCustomer.SelectDinnerDish(DishesProvider, CreateDummyDishGenerationData());
 
 
-                // DinnerPhaseTime also keeps adding across repeated calls, the same as breakfast.
+                // DinnerPhaseTime is also reset on each call, the same as breakfast.
                 DinnerPhaseTime +=
                     TimeSpan.FromSeconds(cardboardCustomer.SelectedDinnerDish.SourceRecipe.EstimatedTime *
                                          dinnerPhaseDishEstimatedTimeMultiplier);
@@ -119,11 +121,12 @@ namespace Cardboards
         [ContextMenu("BeginSupperPhase")]
         public void BeginSupperPhase()
         {
+            SupperPhaseTime = TimeSpan.Zero;
             foreach (var cardboardCustomer in AvailableCardboardCustomers)
             {
                 cardboardCustomer.SelectSupperDish(DishesProvider, CreateDummyDishGenerationData());
 
-                // SupperPhaseTime also keeps adding across repeated calls, the same as breakfast.
+                // SupperPhaseTime is also reset on each call, the same as breakfast.
                 SupperPhaseTime +=
                     TimeSpan.FromSeconds(cardboardCustomer.SelectedSupperDish.SourceRecipe.EstimatedTime *
                                          supperPhaseDishEstimatedTimeMultiplier);
