@@ -145,8 +145,8 @@ namespace Cardboards
 
 
         /// <summary>
-        /// Goes through every product ProductsManager knows, of every type, so fluids and spices
-        /// that the recipe lacks also come back here.
+        /// Goes through every product ProductsManager knows, of every type, and keeps only the
+        /// concrete products that the recipe lacks.
         /// </summary>
         public static List<ProductGroup> GetConcreteProductsNotIncludedInRecipe(Recipe recipe)
         {
@@ -166,7 +166,7 @@ namespace Cardboards
                     }
                 }
 
-                if (!productIsIncludedInRecipe)
+                if (!productIsIncludedInRecipe && ProductFulfillSearchFilters(LanleTix.TemporalSingleton<ProductsManager>.Me.Products[i], new RecipeProductSearchFilters(true, false, false)))
                     notIncludedProducts.Add(LanleTix.TemporalSingleton<ProductsManager>.Me.Products[i]);
             }
 
@@ -188,8 +188,8 @@ namespace Cardboards
         }
 
         /// <summary>
-        /// Goes through every product of every type, so concrete products and spices that the
-        /// recipe lacks also come back here.
+        /// Goes through every product of every type and keeps only the fluids that the
+        /// recipe lacks.
         /// </summary>
         public static List<ProductGroup> GetFluidProductsNotIncludedInRecipe(Recipe recipe)
         {
@@ -209,7 +209,7 @@ namespace Cardboards
                     }
                 }
 
-                if (!productIsIncludedInRecipe)
+                if (!productIsIncludedInRecipe && ProductFulfillSearchFilters(LanleTix.TemporalSingleton<ProductsManager>.Me.Products[i], new RecipeProductSearchFilters(false, true, false)))
                     notIncludedProducts.Add(LanleTix.TemporalSingleton<ProductsManager>.Me.Products[i]);
             }
 
@@ -229,7 +229,7 @@ namespace Cardboards
 
 
         /// <summary>
-        /// Goes through every product of every type, so non-spice products also come back here.
+        /// Goes through every product of every type and keeps only the spices the recipe lacks.
         /// </summary>
         public static List<ProductGroup> GetSeasoningProductsNotIncludedInRecipe(Recipe recipe)
         {
@@ -249,7 +249,7 @@ namespace Cardboards
                     }
                 }
 
-                if (!seasoningIsIncludedInRecipe)
+                if (!seasoningIsIncludedInRecipe && ProductFulfillSearchFilters(LanleTix.TemporalSingleton<ProductsManager>.Me.Products[i], new RecipeProductSearchFilters(false, false, true)))
                     notIncludedSeasonings.Add(LanleTix.TemporalSingleton<ProductsManager>.Me.Products[i]);
             }
 
