@@ -205,7 +205,7 @@ public class CheckoutPhotoMode : MonoBehaviour
 	{
 		Active = true;
 		whiteFade.color = shownFadeColor;
-		yield return new WaitForSeconds(fadeOutDelay);
+		yield return new WaitForSecondsRealtime(fadeOutDelay);
 		yield return StartCoroutine(FadeToColor(whiteFade, hiddenFadeColor, fadeOutTime));
 		OnDone?.Invoke();
 	}
