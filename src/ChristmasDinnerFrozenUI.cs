@@ -85,6 +85,7 @@ public class ChristmasDinnerFrozenUI: MonoBehaviour, IChristmasDinnerModule
 
         // Start a new coroutine to simulate a smooth transition of the float value
         currentCoroutine = StartCoroutine(Frosting(frozenColorAlpha, unfrozenColorAlpha, duration));
+        isFrozen = false;
     }
 
     /// <summary>
@@ -100,6 +101,7 @@ public class ChristmasDinnerFrozenUI: MonoBehaviour, IChristmasDinnerModule
 
         // Start a new coroutine to simulate a smooth transition of the float value
         currentCoroutine = StartCoroutine(Frosting(unfrozenColorAlpha, frozenColorAlpha, duration));
+        isFrozen = true;
     }
     
     /// <summary>
