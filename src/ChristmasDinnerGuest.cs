@@ -131,8 +131,8 @@ public class ChristmasDinnerGuest : MonoBehaviour
 
     private void SpawnPointMovableUnregistered(IMovable movable)
     {
-        // The unregistered movable is stored as well, so the field is not cleared on removal.
-        this.movable = movable;
+        // The field is cleared on removal; listeners still receive the removed movable.
+        this.movable = null;
         OnUnregisterChristmasDinner?.Invoke(new ChristmasDinnerDishData(UniqueID, movable, recipe));
     }
     
