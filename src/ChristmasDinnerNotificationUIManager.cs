@@ -80,6 +80,26 @@ public class ChristmasDinnerNotificationUIManager : MonoBehaviour, IChristmasDin
         }
     }
 
+    private void OnDestroy()
+    {
+        if (christmasDinnerGuestsManager != null)
+        {
+            christmasDinnerGuestsManager.OnCreateAllChristmasDinnerGuest -= OnCreateAllChristmasDinnerGuest;
+            christmasDinnerGuestsManager.OnPutChristmasDinnerDish -= OnPutChristmasDinnerDish;
+            christmasDinnerGuestsManager.OnTakeChristmasDinnerDish -= OnTakeChristmasDinnerDish;
+        }
+        if (christmasDinnerOrderingWindowUI != null)
+        {
+            christmasDinnerOrderingWindowUI.OnOpenWindow -= ChristmasDinnerOrderingWindowUIOnOpenWindow;
+            christmasDinnerOrderingWindowUI.OnCloseWindow -= ChristmasDinnerOrderingWindowUIOnCloseWindow;
+        }
+        if (GUIKitchen.Me != null && GUIKitchen.Me.pauseMenu != null)
+        {
+            GUIKitchen.Me.pauseMenu.WindowClosed -= ChristmasDinnerOrderingWindowUIOnCloseWindow;
+            GUIKitchen.Me.pauseMenu.WindowOpened -= ChristmasDinnerOrderingWindowUIOnOpenWindow;
+        }
+    }
+
     private void InitializeEventsHandlers()
     {
         christmasDinnerGuestsManager = LanleTix.TemporalSingleton<ChristmasDinnerManager>.Me
