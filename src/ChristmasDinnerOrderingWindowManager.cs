@@ -173,6 +173,9 @@ public class ChristmasDinnerOrderingWindowManager : MonoBehaviour, IChristmasDin
         // Deselecting first fires each card's exit handler, hiding hover info before cards may be
         // deactivated.
         foreach (var item in VisibleOrders) item.OrderButtonEventHandler?.OnDeselect(null);
+        UnselectAllOrderUIs();
+        SelectedChristmasDinnerOrderUI = null;
+        OnDinnerChanged?.Invoke(false);
 
         VisibleOrders.Clear();
         isInFilteringMode = filterToggleValue;
