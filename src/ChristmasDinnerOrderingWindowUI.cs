@@ -68,8 +68,8 @@ public class ChristmasDinnerOrderingWindowUI : GUIGenericWindow
                 // A gamepad hides the cursor while the window is open. The else branch restores
                 // the cursor for mouse input.
                 Game.KitchenServices.KitchenInput.SetCursor(true, false);
-                if (Game.Input.UIAccept.GetButtonDown(false, ""))
-                    orderButton?.onClick?.Invoke();
+                if (Game.Input.UIAccept.GetButtonDown(false, "") && orderButton != null && orderButton.interactable)
+                    orderButton.onClick?.Invoke();
 
                 if (Game.Input.UICancel.GetButtonDown(false, ""))
                     exitButton?.onClick?.Invoke();
