@@ -156,11 +156,11 @@ public class Clickable : MonoBehaviour, IClickable
             {
                 if (obj == null) continue;
 
-                // On/off mode only activates the object and never adds or removes Outline
-                // components.
+                // On/off mode only activates or deactivates the object and never adds or removes
+                // Outline components.
                 if (onOffOutline == true)
                 {
-                    obj.SetActive(true);
+                    obj.SetActive(shouldBeEnabled);
                     continue;
                 }
                 var outlines = obj.GetComponents<Outline>().ToList();
