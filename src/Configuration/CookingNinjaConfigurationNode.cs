@@ -62,13 +62,12 @@ namespace Configuration
             List<NinjaSliceable> prefabsForSpawning = null;
 
             /// <summary>
-            /// The initializer reads Physics.gravity when the object is constructed, so a new asset
-            /// starts at the project's gravity magnitude (9.81 with the default setting); once
-            /// saved, the stored value stays even if project gravity later changes.
+            /// A new asset starts at the default gravity magnitude (9.81); once saved, the stored
+            /// value stays even if project gravity later changes.
             /// </summary>
             [Header("General Settings")]
             [SerializeField]
-            private float gravityMagnitude = Physics.gravity.magnitude;
+            private float gravityMagnitude = 9.81f;
 
             [Tooltip("width of the line centered at the bottom edge of game plane. Objects can only spawn from this line.")]
             [SerializeField]
