@@ -5,7 +5,8 @@ using UnityEngine;
 namespace Configuration
 {
     /// <summary>
-    /// One tier's points band; PlayerTiersCollection treats both thresholds as exclusive.
+    /// One tier's points band; PlayerTiersCollection treats MinThreshold as inclusive and
+    /// MaxThreshold as exclusive.
     /// </summary>
     [Serializable]
     public class PlayerTierRange

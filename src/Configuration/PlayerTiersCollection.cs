@@ -37,9 +37,9 @@ namespace Configuration
         {
             get
             {
-                // Both bounds are exclusive, so points equal to a MinThreshold or MaxThreshold
-                // never match here.
-                var result = playerTierRanges.SingleOrDefault(value => points > value.MinThreshold && points < value.MaxThreshold);
+                // MinThreshold is inclusive and MaxThreshold exclusive, so a shared threshold
+                // matches the higher range.
+                var result = playerTierRanges.SingleOrDefault(value => points >= value.MinThreshold && points < value.MaxThreshold);
                 if (result == null)
                 {
                     // Min and Max throw on an empty list, so at least one range must be
@@ -48,8 +48,8 @@ namespace Configuration
                     {
                         if (points <= playerTierRanges.Max(value => value.MaxThreshold))
                         {
-                            // Boundary values inside the overall span fall back to Tier1; for
-                            // example, with ranges 0–100 and 100–200, exactly 100 gives Tier1.
+                            // Values inside the overall span that match no range, such as the
+                            // highest MaxThreshold itself, fall back to Tier1.
                             return BakeryRankingTier.Tier1;
                         }
                         else

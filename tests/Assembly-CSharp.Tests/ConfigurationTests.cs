@@ -57,7 +57,7 @@ public class ConfigurationTests
 
 		Assert.Equal(BakeryRankingTier.Tier2, tiers[150]);
 		Assert.Equal(BakeryRankingTier.Tier3, tiers[299]);
-		Assert.Equal(BakeryRankingTier.Tier1, tiers[200]);
+		Assert.Equal(BakeryRankingTier.Tier3, tiers[200]);
 		Assert.Equal(BakeryRankingTier.Tier1, tiers[-5]);
 		Assert.Equal(BakeryRankingTier.Tier4, tiers[301]);
 		Assert.Equal(200, tiers[BakeryRankingTier.Tier2].MaxThreshold);
