@@ -79,8 +79,8 @@ namespace Configuration
 			TryFetchDataFromConfigurationNodes();
 
 			// The load in TryFetchDataFromConfigurationNodes may still be pending, so AllProducts
-			// can be empty at this point; the hierarchy only covers products added before the
-			// callback runs.
+			// can be empty at this point; the hierarchy is built again once the products have
+			// loaded.
 			ProductGroupHierarchy = ProductGroupHelpers.BuildHierarchy(AllProducts);
 		}
 
@@ -136,9 +136,11 @@ namespace Configuration
 		public List<ProductsCategory> GetProductsCategoriesByContentID(string contentID)
 		{
 			List<ProductsCategory> productCategoriesCollection = new List<ProductsCategory>();
-			// TryGetValue overwrites the new list with null on a miss, so unknown content ids
-			// return null.
-			ProductCategoriesByContentID.TryGetValue(contentID, out productCategoriesCollection);
+			// Unknown content ids return an empty list.
+			if (!ProductCategoriesByContentID.TryGetValue(contentID, out productCategoriesCollection))
+			{
+				productCategoriesCollection = new List<ProductsCategory>();
+			}
 
 			return productCategoriesCollection;
 		}
@@ -284,6 +286,8 @@ namespace Configuration
 			{
 				AllProducts.AddRange(productGroups.Value);
 			}
+
+			ProductGroupHierarchy = ProductGroupHelpers.BuildHierarchy(AllProducts);
 
 			// Cleared after the call so a repeated load callback cannot start initialization
 			// twice.
