@@ -425,9 +425,8 @@ public class Constants : ScriptableObjectExtended<Constants>
     /// <param name="experience">Experience.</param>
     public int GetExperienceLevel(int experience)
     {
-        // Only experience strictly above the last threshold is capped here; an exact match falls
-        // through to the search below.
-        if (ExperienceLevelsThreshold.Last().LevelMinExp < experience)
+        // Experience at or above the last threshold is capped here at the top level.
+        if (ExperienceLevelsThreshold.Last().LevelMinExp <= experience)
         {
             return ExperienceLevelsThreshold.Last().Level;
         }
