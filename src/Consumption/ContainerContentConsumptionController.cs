@@ -130,7 +130,7 @@ namespace Consumption
         {
             // Keeps running past the estimate while pieces wait to be consumed, since slicing can
             // produce more pieces than estimated.
-            while (CurrentAnimationTime < EstimatedConsumptionTimeInSeconds || ProductsToConsume.Count > 0)
+            while (CurrentAnimationTime < EstimatedConsumptionTimeInSeconds || ProductsToConsume.Count > 0 || ProductsToSlice.Count > 0)
             {
                 UpdateConsumptionByTime();
                 
