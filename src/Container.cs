@@ -2029,6 +2029,7 @@ public class Container : WorkStand, IInstantiable<Container>, IFluidContainer, I
         float drinkableAmount = Constants.Me.fluidInfos.tasteContentValue;
         var mixture = this.virtualProductPartStats.Find(p => p.productID == Constants.Me.fluidInfos.MixtureID);
 
+        bool tasted = false;
         // The keys are copied because the dictionary is changed inside the loop.
         foreach (var flavourId in new List<int>(mixture.takenFlavours.Keys))
         {
@@ -2043,17 +2044,22 @@ public class Container : WorkStand, IInstantiable<Container>, IFluidContainer, I
                     mixture.takenFlavours.Remove(flavourId);
                 }
 
-                // Quantity and height drop by the drinkable amount once per flavour that is not
-                // batter, not once per tasting.
-                mixture.quantity -= drinkableAmount;
-                this.water.ChangeHeight(-drinkableAmount);
+                tasted = true;
+            }
+        }
 
-                if (mixture.quantity <= 0)
-                {
-                    this.virtualProductPartStats.Remove(mixture);
-                    this.water.Active = false;
-                    this.SetFluidsTemperature(0.0f);
-                }
+        // Quantity and height drop by the drinkable amount once per tasting, when a flavour
+        // that is not batter was tasted.
+        if (tasted)
+        {
+            mixture.quantity -= drinkableAmount;
+            this.water.ChangeHeight(-drinkableAmount);
+
+            if (mixture.quantity <= 0)
+            {
+                this.virtualProductPartStats.Remove(mixture);
+                this.water.Active = false;
+                this.SetFluidsTemperature(0.0f);
             }
         }
     }
@@ -2312,8 +2318,8 @@ public class Container : WorkStand, IInstantiable<Container>, IFluidContainer, I
             return;
         }
 
-        // This reads the cloned collider object directly, so it expects a clone to exist.
-        if (this.ContainsTrigger != null && ContainsTrigger.OverrideParent == this._clonedColliders.transform)
+        // The override parent is cleared only when it points at an existing clone.
+        if (this.ContainsTrigger != null && this._clonedColliders != null && ContainsTrigger.OverrideParent == this._clonedColliders.transform)
         {
             this.ContainsTrigger.OverrideParent = null;
         }
