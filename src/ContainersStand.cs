@@ -127,8 +127,8 @@ public class ContainersStand : Clickable
 
     public override void OnHover(bool over, bool beforeClick, bool lookForRange = true)
     {
-        // With no held container nothing is shown and the base hover is skipped.
-        if (Player.Me.ActiveContainer == null)
+        // With no held container nothing is shown and the base hover is skipped on enter.
+        if (over && Player.Me.ActiveContainer == null)
         {
             return;
         }
@@ -224,13 +224,16 @@ public class ContainersStand : Clickable
 
     /// <summary>
     /// Only called after CanTakeContainerFromPlayer, which needs a fitting container, not a free
-    /// slot; with every slot full the drop gets null.
+    /// slot; with every slot full nothing is dropped.
     /// </summary>
     private void TakeContainerFromPlayer()
     {
         SpawnPoint spawnPoint = GetFirstEmptySpawnPoint();
 
-        ActionsManager.Me.Drop(spawnPoint);
+        if (spawnPoint != null)
+        {
+            ActionsManager.Me.Drop(spawnPoint);
+        }
     }
 
     private void GiveContainerToPlayer()
