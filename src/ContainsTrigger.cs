@@ -62,13 +62,12 @@ public class ContainsTrigger : MonoBehaviour
     }
 
     /// <summary>
-    /// worldTriggersBounds starts from an empty Bounds at the world origin, so its extents also
-    /// reach back to the origin.
+    /// worldTriggersBounds starts from the first trigger's bounds and encapsulates the rest.
     /// </summary>
     public void SetTriggers()
     {
         Triggers = GetComponents<Collider>().Where(value => value.isTrigger).ToArray();
-        worldTriggersBounds = new Bounds();
+        worldTriggersBounds = Triggers.Length > 0 ? Triggers[0].bounds : new Bounds();
         foreach (Collider triggersCollider in Triggers)
         {
             worldTriggersBounds.Encapsulate(triggersCollider.bounds);
