@@ -52,7 +52,7 @@ public class Contest : ScriptableObjectExtended<Contest> {
             // is allowed.
             if (EventsManager.Me.LastContestDay != -1 && EventsManager.Me.LastContestID != -1 && EventsManager.Me.LastContestID == ID)
                 greaterInterval = (PlayerStats.Me.DayNum - EventsManager.Me.LastContestDay) >= Constants.Me.contestInfos.minSameInterval;
-            bool notCompleted = acquiredPrize != PrizeType.None;
+            bool notCompleted = acquiredPrize == PrizeType.None;
 
             return correctFame && isRecipes && greaterInterval && notCompleted;
         }
