@@ -28,15 +28,14 @@ public class BaseContextCameraData
 /// <summary>
 /// Holds the source, destination and time of a context.
 /// </summary>
-public class ContextAnalyticsData : MonoBehaviour
+public class ContextAnalyticsData
 {
     public ContextObjectData SrcData { get; private set; }
     public ContextObjectData DestData { get; private set; }
     public float Time { get; private set; }
 
     /// <summary>
-    /// Unity does not run constructors of MonoBehaviour components it creates, so these values are
-    /// set only when this constructor is called directly.
+    /// Sets the source, destination and time of the context.
     /// </summary>
     public ContextAnalyticsData(ContextObjectData scrData, ContextObjectData destData, float time)
     {
