@@ -118,11 +118,10 @@ public class ContextStrategyController : Singleton<ContextStrategyController>
             }
         }
 
-        // Inverted colliders are toggled, not set, so their state flips on every call no matter
-        // which value is passed in.
+        // Inverted colliders are set to the opposite of the value passed in.
         foreach (Collider collider in contextObject.InvertedClickableCollider.Where(x => x != null))
         {
-            collider.enabled = !collider.enabled;
+            collider.enabled = !value;
         }
     }
 
@@ -587,7 +586,6 @@ public class ContextStrategyController : Singleton<ContextStrategyController>
             if (item.Strategy.ExecuteInstant)
             {
                 InvokeExecuteContext(srcData, destData, item);
-                strategyExecuted = true;
                 continue;
             }
 
