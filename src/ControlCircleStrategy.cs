@@ -140,7 +140,7 @@ public class ControlCircleStrategy : BaseContextStrategy
     {
         if (!CanExecuteContext() || _movablePhysics == null) return;
 
-        if (shouldCenterObject && strategyData.Context.IsInitialized)
+        if (shouldCenterObject && strategyData != null && strategyData.Context.IsInitialized)
         {
             CenterObject();
         }
@@ -213,9 +213,9 @@ public class ControlCircleStrategy : BaseContextStrategy
         base.OnComplete();
         ContextStrategyController.Me.CurrentMovable = null;
 
-        // Re-arms centering for the next run, because ExecuteContext only sets the flag for some
+        // Clears centering for the next run, because ExecuteContext only sets the flag for some
         // types.
-        shouldCenterObject = true;
+        shouldCenterObject = false;
     }
 
     // Nowa metoda do wyśrodkowania obiektu
