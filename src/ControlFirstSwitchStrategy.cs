@@ -26,7 +26,7 @@ public class ControlFirstSwitchStrategy : BaseContextStrategy
 
         if (Game.Input.SpecialAction.GetButtonDown(true, "tut_switch"))
         {
-            firstSwitch.OnLeftClick();
+            if (firstSwitch != null) firstSwitch.OnLeftClick();
         }
     }
 }
