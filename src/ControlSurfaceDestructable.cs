@@ -14,6 +14,7 @@ public class ControlSurfaceDestructable : DestructibleBase
     [SerializeField] private Color damagedEmissionColor;
     [SerializeField] private Color destroyedEmmisionColor;
     [SerializeField] private float particleLifeTime;
+    private Sequence emissionSequence;
     /// <summary>
     /// HP is clamped to 0..MaxHP, and visuals and events change only when the state actually
     /// changes, not on every write.
@@ -31,6 +32,8 @@ public class ControlSurfaceDestructable : DestructibleBase
                 switch (ActualState)
                 {
                     case States.perfect:
+                        emissionSequence?.Kill();
+                        emissionSequence = null;
                         // Button emission colors are read before the material swap and reapplied
                         // after, so a swap does not reset the lit state of the buttons.
                         changedColors = GetBackupColorsFromButtons();
@@ -43,6 +46,7 @@ public class ControlSurfaceDestructable : DestructibleBase
                         // Loops forever, pulsing emission to white and back with 0.2 s steps after
                         // a 0.8 s delay.
                         Sequence seq = DOTween.Sequence();
+                        emissionSequence = seq;
                         seq.Append(MainMeshRenderer.material.DOColor(Color.white, "_EmissionColor", 0.2f));
                         seq.Append(MainMeshRenderer.material.DOColor(damagedEmissionColor, "_EmissionColor", 0.2f));
                         seq.SetDelay(0.8f);
@@ -53,13 +57,15 @@ public class ControlSurfaceDestructable : DestructibleBase
                         break;
 
                     case States.destroyed:
+                        emissionSequence?.Kill();
+                        emissionSequence = null;
                         DestroyParticles.ForEach(x => x.Play());
                         MainMeshRenderer.material.SetColor("_EmissionColor", destroyedEmmisionColor);
                         // Listeners run before the materials change, so they see the old
                         // materials.
                         OnDestroy?.Invoke();
                         changedColors = GetBackupColorsFromButtons();
-                        ChangeMaterials(damaged);
+                        ChangeMaterials(destroyed);
                         ApplySavedColorToButtons(changedColors);
                         break;
                 }
@@ -111,7 +117,7 @@ public class ControlSurfaceDestructable : DestructibleBase
             rend.material = mat;
         }
 
-        foreach (Renderer rend in buttons.Select(d => d.OwnRenderer))
+        foreach (Renderer rend in buttons.Where(d => d != null).Select(d => d.OwnRenderer))
         {
             if (rend != null)
                 rend.material = mat;
