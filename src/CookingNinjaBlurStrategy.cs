@@ -14,8 +14,8 @@ public class CookingNinjaBlurStrategy : BaseContextStrategy
     public float Context_Entry { get; set; }
 
     private DepthOfField depthOfField;
-    private float dofFocusPlaneBeforeMinigame;
-    private float dofRadiusBeforeMinigame;
+    private static float dofFocusPlaneBeforeMinigame;
+    private static float dofRadiusBeforeMinigame;
     private CookingNinjaConfigurationNode.CookingNinjaMinigameSettings minigameSettings;
 
     public override BaseContextStrategy ExecuteContext(ContextObjectData srcData, ContextObjectData destData,
@@ -27,10 +27,13 @@ public class CookingNinjaBlurStrategy : BaseContextStrategy
         Context_Entry = GetFloatPropertyValue(strategy, "Context_Entry");
 
         depthOfField = FpsCamera.Me.GetComponent<DepthOfField>();
-        // The focus plane and radius are captured on every run. The exit run restores the focus
-        // plane from its own capture and the radius from its own read.
-        dofFocusPlaneBeforeMinigame = depthOfField.focusPlane;
-        dofRadiusBeforeMinigame = depthOfField.Radious;
+        // The focus plane and radius are captured on entry runs only. The exit run, a new
+        // component, restores the values captured on entry, kept in static fields.
+        if (IsTruthy(Context_Entry))
+        {
+            dofFocusPlaneBeforeMinigame = depthOfField.focusPlane;
+            dofRadiusBeforeMinigame = depthOfField.Radious;
+        }
         minigameSettings = Game.Configurations.Common.CookingNinja.MinigameSettings;
 
         AnimateBackgroundBlur();
