@@ -34,9 +34,12 @@ public class CsimEventsAsset : ScriptableObject
 		events.RemoveAt(index);
 		if (index < events.Count)
 		{
-			for (int i = index; i < events.Count; i++)
+			for (int i = 0; i < events.Count; i++)
 			{
-				events[i].EventID = i;
+				if (i >= index)
+				{
+					events[i].EventID = i;
+				}
 				if (events[i].followinEventID > index)
 				{
 					events[i].followinEventID--;
@@ -198,7 +201,9 @@ public class CsimEvent
 		if (fameLevel < randomEventMaxEncounters.Count)
 		{
 			// Out-of-range levels are ignored.
-			randomEventMaxEncounters[fameLevel].Set(min, max);
+			XY entry = randomEventMaxEncounters[fameLevel];
+			entry.Set(min, max);
+			randomEventMaxEncounters[fameLevel] = entry;
 		}
 	}
 
