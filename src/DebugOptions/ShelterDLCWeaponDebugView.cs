@@ -20,10 +20,10 @@ namespace DebugOptions
         public string DebugName => "Weapon";
 
         /// <summary>
-        /// Reads the shelter service without a null check, unlike the other views, so it needs the
-        /// shelter service to exist whenever the buttons are drawn.
+        /// Checks the shelter service for null, like the other views, so the buttons are drawn only
+        /// while the shelter service exists.
         /// </summary>
-        public bool CanDraw => Game.CurrentShelterGameService.WeaponManager.CurrentWeapon is Rifle;
+        public bool CanDraw => Game.CurrentShelterGameService != null && Game.CurrentShelterGameService.WeaponManager.CurrentWeapon is Rifle;
 
         public void DrawContent()
         {
