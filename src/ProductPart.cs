@@ -681,7 +681,10 @@ public class ProductPart : BlendablePart, IMovable, IOwnerable, IClickable, IPro
 
 	private void RemoveProductFromCake()
 	{
-		DecorationItemsHelper.FindAttachedCake(this.AttachedMovableGlobalID)?.DecorationComponent.Decorations.RemoveItem(this);
+		Cake cake = DecorationItemsHelper.FindAttachedCake(this.AttachedMovableGlobalID);
+		cake?.DecorationComponent.Decorations.RemoveItem(this);
+		// The prediction collider is kept by the bottom cake of the stack.
+		cake?.StackingComponent.StackBottomCake.DecorationComponent.Decorations.DetachPridictCollisionCollider(this);
 		// Collider copies exist only while the part decorates a cake. Gravity is restored, the id
 		// is reset to int.MinValue and the copies are destroyed.
 		if (this.ColliderCopies != null && this.ColliderCopies.Count > 0)
