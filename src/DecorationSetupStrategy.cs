@@ -197,6 +197,29 @@ public class DecorationSetupStrategy : BaseContextStrategy
                 }
             }
 
+            BoxCollider box = sourceCollider as BoxCollider;
+            if (box != null)
+            {
+                ((BoxCollider)collider).size = box.size;
+                ((BoxCollider)collider).center = box.center;
+            }
+
+            SphereCollider sphere = sourceCollider as SphereCollider;
+            if (sphere != null)
+            {
+                ((SphereCollider)collider).radius = sphere.radius;
+                ((SphereCollider)collider).center = sphere.center;
+            }
+
+            CapsuleCollider capsule = sourceCollider as CapsuleCollider;
+            if (capsule != null)
+            {
+                ((CapsuleCollider)collider).radius = capsule.radius;
+                ((CapsuleCollider)collider).height = capsule.height;
+                ((CapsuleCollider)collider).direction = capsule.direction;
+                ((CapsuleCollider)collider).center = capsule.center;
+            }
+
             Collider colliderAsCollider = (Collider) collider;
             colliderAsCollider.isTrigger = true;
         
@@ -442,10 +465,10 @@ public class DecorationSetupStrategy : BaseContextStrategy
         var material = EvaluateHologramMaterial();
 
         // Assigning sharedMaterial only on change avoids churning material instances. Reading
-        // .material still makes an instance per renderer.
+        // .sharedMaterial makes no instance per renderer.
         for(int i = 0; i < hologramRenderingObjects.Count; i++)
         {
-            if (hologramRenderingObjects[i].Item1.material != material)
+            if (hologramRenderingObjects[i].Item1.sharedMaterial != material)
             {
                 hologramRenderingObjects[i].Item1.sharedMaterial = material;
             }
