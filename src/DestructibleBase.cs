@@ -304,6 +304,7 @@ public class DestructibleBase : DestructibleComponent, ICloneable, IStarEventHan
     {
         return (object) new DestructibleBase()
         {
+            MeshRenderersWithVisualDestruction = new MeshRenderer[0],
             CurrentHP = this.CurrentHP,
             MaxHP = this.MaxHP
         };
