@@ -67,9 +67,9 @@ public class DestructionRepair : MonoBehaviour
 
     int GetPositionInArrayByID(int ID)
     {
-        // The counter starts at -1 and is returned before being incremented, so a match at array
-        // index k yields k - 1. An ID that is not found returns the array length minus one.
-        var i = -1;
+        // The counter starts at 0 and is returned before being incremented, so a match at array
+        // index k yields k. An ID that is not found returns the array length.
+        var i = 0;
         foreach (var item in IDobjects) {
             if (item == ID) {
                 return i;
