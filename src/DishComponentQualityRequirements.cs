@@ -163,9 +163,8 @@ public class DishComponentQualityRequirements
     /// </summary>
     public string GenerateUniqueID()
     {
-        // The int is taken as the builder's capacity, not its text, so productID does not appear
-        // in the id.
-        System.Text.StringBuilder id = new System.Text.StringBuilder(productID);
+        // The id starts with productID written as text.
+        System.Text.StringBuilder id = new System.Text.StringBuilder(productID.ToString());
         this.cookingType.ForEach((GoodnessTypeValue type) =>
         {
             id.AppendFormat("{0}{1}", (int)type.goodnesType, type.reqValue);
