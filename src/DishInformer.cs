@@ -26,11 +26,12 @@ public class DishInformer : BaseCsimEventAction
 
     public override void Initialize(CsimEventAction cEvent)
     {
-        // The refund text is not read here, so S_DishRefund stays null unless it is set elsewhere.
+        // The refund text is read here together with the other dish texts.
         base.Initialize(cEvent);
         S_DishStart = cEvent.GetStringPropertyValue("S_DishStart");
         S_DishOneMinue = cEvent.GetStringPropertyValue("S_DishOneMinue");
         S_DishSuccess = cEvent.GetStringPropertyValue("S_DishSuccess");
+        S_DishRefund = cEvent.GetStringPropertyValue("S_DishRefund");
         S_DishFail = cEvent.GetStringPropertyValue("S_DishFail");
         S_DishOvertime = cEvent.GetStringPropertyValue("S_DishOvertime");
         needsRecipe = true;
