@@ -39,11 +39,15 @@ public class DoorThermalVision : MonoBehaviour
     private void Start()
     {
         ThermalVision perkStatic;
-        // The unlock event is hooked only if the perk is still locked, and skillIsUnlock starts
-        // false, so a perk that was already unlocked leaves this door's heat view off.
+        // The unlock event is hooked only if the perk is still locked; a perk that was already
+        // unlocked turns this door's heat view on at once.
         if ((bool)SkillSystem.TryGetPerkStatic<ThermalVision>(out perkStatic) && !perkStatic.IsUnlock)
         {
             perkStatic.OnPerkUnlock += SkillUnlock;
+        }
+        else if ((bool)SkillSystem.TryGetPerkStatic<ThermalVision>(out perkStatic) && perkStatic.IsUnlock)
+        {
+            skillIsUnlock = true;
         }
     }
 
