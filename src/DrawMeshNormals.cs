@@ -41,13 +41,15 @@ public class DrawMeshNormals : MonoBehaviour
         for (int i = 0; i < array.Length; i++)
         {
             Vector3 vector = array[i];
+            Vector3 normal = array2[i];
             if (transform != null)
             {
                 vector = transform.TransformPoint(vector);
+                normal = transform.worldToLocalMatrix.transpose.MultiplyVector(normal).normalized;
             }
-            // Normals stay in local space while the points are moved to world space, so the lines
-            // point the wrong way on rotated objects.
-            Debug.DrawLine(vector, vector + array2[i] * lineLengthMultiplier, Color.red);
+            // Normals are moved to world space with the inverse-transpose of the transform, matching
+            // the points.
+            Debug.DrawLine(vector, vector + normal * lineLengthMultiplier, Color.red);
         }
     }
 }
