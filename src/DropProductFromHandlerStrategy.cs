@@ -11,6 +11,7 @@ public class DropProductFromHandlerStrategy : BaseContextStrategy
 {
     private Tool _tool;
     private ToolProductHandler _productHandler;
+    private bool _releaseStarted;
 
     public override BaseContextStrategy ExecuteContext(ContextObjectData srcData, ContextObjectData destData, ContextStrategies strategy, Action callback = null)
     {
@@ -18,6 +19,7 @@ public class DropProductFromHandlerStrategy : BaseContextStrategy
 
         _tool = srcData.GetComponent<Tool>();
         _productHandler = srcData.GetComponent<ToolProductHandler>();
+        _releaseStarted = false;
 
         IsInitialized = true;
 
@@ -40,10 +42,13 @@ public class DropProductFromHandlerStrategy : BaseContextStrategy
     {
         if(!CanExecuteContext())
             return;
-        // Update runs every frame while the strategy is active, so a new coroutine can start each
-        // frame until the return to default stops it.
+        // Update runs every frame while the strategy is active, so the release and its coroutine
+        // are started only once per execution.
         if (_tool is Fork)
         {
+            if (_releaseStarted)
+                return;
+            _releaseStarted = true;
             ((Fork) _tool).ReleaseProduct();
             ((Fork) _tool).OpenJawsWithoutRotation();
             StartCoroutine(EnableHandlerCollision());
