@@ -49,7 +49,7 @@ public class DummyMovableSpawner : Clickable
 	public override void OnLeftClick()
 	{
 		// The hand must be empty. A hidden presentation object also blocks buying.
-		if (Player.Me.HandSpawnPoint.spawn != null || !PresentationObject.activeSelf)
+		if (Player.Me.HandSpawnPoint.spawn != null || (PresentationObject != null && !PresentationObject.activeSelf))
 		{
 			return;
 		}
