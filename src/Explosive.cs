@@ -40,7 +40,8 @@ public class Explosive : MonoBehaviour, IStarEventHandler
         }
 
         // Drops the object from the player's hand first so it is not held while destroyed.
-        if(detachHand && Game.KitchenServices.KitchenInput.IsInPlayerHand(Player.Me.ActiveMovable))
+        if(detachHand && Game.KitchenServices.KitchenInput.IsInPlayerHand(Player.Me.ActiveMovable)
+            && System.Object.ReferenceEquals(Player.Me.ActiveMovable, GetComponentInParent<IMovable>()))
         {
             LanleTix.Singleton<ActionsManager>.Me.Throw(Player.Me.ActiveMovable, false);
         }
