@@ -36,4 +36,25 @@ public class BakingJobDayTests : IDisposable
 		Assert.Equal(3, baking.DayHashtags.TodayHashtags.Count);
 		Assert.Empty(errors.All);
 	}
+
+	[Fact]
+	public void ASavesLikePointsLoadIntoTheirTierWhosePerkPointsTheDayEndEarns()
+	{
+		using var errors = new LoggedErrors();
+		BakingPlayerStats stats = BakingKitchen.Enter().PlayerStats;
+		stats.GainReaction(SocialReactionType.Heart, SocialReactionSource.Sales, 50);
+		Assert.Equal(BakeryRankingTier.Tier2, stats.CurrentTier);
+		ISavePack save = stats.SaveYourself();
+
+		stats = BakingKitchen.Enter().PlayerStats;
+		Assert.Equal(BakeryRankingTier.Tier1, stats.CurrentTier);
+		save.AfterLoad();
+		int perkPoints = stats.PerkPoints;
+
+		Assert.Equal(150, stats.LikePoints);
+		Assert.Equal(BakeryRankingTier.Tier2, stats.CurrentTier);
+		BakingKitchen.EndDay();
+		Assert.Equal(perkPoints + 3, stats.PerkPoints);
+		Assert.Empty(errors.All);
+	}
 }
