@@ -233,4 +233,27 @@ public class CareerKitchenJobsTests
 		Assert.False(DecorationManager.Me.IsDecorationUnlocked(303));
 		Assert.Empty(errors.All);
 	}
+
+	[Fact]
+	public void AStandThatWearBreaksIsSavedBrokenAndAnIntactOneStaysOffTheBrokenListOnLoad()
+	{
+		using var errors = new LoggedErrors();
+		CareerScene.Play();
+		Transform eye = Camera.main.transform;
+		ActionDestructable worn = WornStand(eye.position + new Vector3(0f, 0f, 1f), 1f).gameObject.AddComponent<ActionDestructable>();
+		ActionDestructable intact = WornStand(eye.position + new Vector3(3f, 0f, 1f), 5000f).gameObject.AddComponent<ActionDestructable>();
+		worn.ID = 1;
+		intact.ID = 2;
+		worn.DamagePerSecond = 100f;
+		worn.CountOfActive = 1;
+
+		Assert.True(EngineLoop.StepUntil(() => worn.destructibleBase.IsDestroyed, 600));
+		Assert.Contains(worn.gameObject, Game.KitchenServices.Stands.BrokenStands);
+		Assert.True(((ActionDestructable.ActionDestructableSave)worn.SaveYourself()).isBreak);
+
+		intact.SaveYourself().AfterLoad();
+		Assert.False(intact.destructibleBase.IsDestroyed);
+		Assert.DoesNotContain(intact.gameObject, Game.KitchenServices.Stands.BrokenStands);
+		Assert.Empty(errors.All);
+	}
 }
