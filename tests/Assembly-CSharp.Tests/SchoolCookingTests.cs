@@ -161,6 +161,35 @@ public class SchoolCookingTests
 	}
 
 	[Fact]
+	public void TaskWaitingForEveryPartFriedEndsOnceTheLastPartIsFried()
+	{
+		CareerScene.Play();
+		CareerStoveAndFireTests.Flame(Vector3.zero, 0.05f).constHeat = 2000f;
+		Container pan = Career2CheckoutTests.Utensil(101, new Vector3(0f, 0.06f, 0f));
+		ProductPart first = Career2CheckoutTests.Part(3, new Vector3(2f, 0f, 0f));
+		ProductPart second = Career2CheckoutTests.Part(3, new Vector3(-2f, 0f, 0f));
+
+		var root = new GameObject("task");
+		root.SetActive(false);
+		var condition = Child(root, "condition").AddComponent<CSTFCProductPartsWithThermalGoodness>();
+		condition.productId = 3;
+		condition.goodnessType = GoodnesType.ThermalFrying;
+		condition.thermalGoodness = 50f;
+		condition.howManyProductsCondition = RangeCondition.All;
+		condition.createQuests = false;
+		var task = root.AddComponent<CookSchoolTask>();
+		task.Begin();
+
+		// The first chicken breast fries while the second still lies raw.
+		Career2CheckoutTests.Put(pan, first);
+		Assert.True(EngineLoop.StepUntil(() => first.stats.thermalGoodness.GetAverageValue(GoodnesType.ThermalFrying) > 50f, 2000));
+		Assert.False(task.IsFinished());
+
+		Career2CheckoutTests.Put(pan, second);
+		Assert.True(EngineLoop.StepUntil(() => task.IsFinished(), 2000));
+	}
+
+	[Fact]
 	public void TimeConditionPassesOnlyOnceItsTimeHasRunFromTheFirstCheck()
 	{
 		EngineLoop.Reset();
