@@ -88,6 +88,38 @@ public class SpecialChristmasDinnerStartTests
 		return held;
 	}
 
+	// The dinner's clock over the kitchen: its label, animator, warning background and controls, with no blink
+	// or pulse set.
+	private static ChristmasDinnerTimerUI Clock()
+	{
+		var records = typeof(ChristmasDinnerTimerUI).GetField("blinkDataCollection", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).FieldType;
+		var pulses = typeof(ChristmasDinnerTimerUI).GetField("pulseDataCollection", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).FieldType;
+		var clock = CareerScene.Make<ChristmasDinnerTimerUI>("Clock",
+			("timerLabel", SpecialModeScene.Add<Text>("Clock label")), ("timerAnimator", SpecialModeScene.Add<Animator>("Clock animator")),
+			("timeWarningImage", SpecialModeScene.Add<Image>("Clock warning")), ("controlsCanvasGroup", SpecialModeScene.Add<CanvasGroup>("Controls")),
+			("blinkDataCollection", System.Activator.CreateInstance(records)), ("pulseDataCollection", System.Activator.CreateInstance(pulses)));
+		clock.gameObject.SetActive(false);
+		return clock;
+	}
+
+	[Fact]
+	public void TheDinnersClockShowsTheMinutesAndSecondsLeft()
+	{
+		Text label = null;
+		SpecialModeScene.Start(() =>
+		{
+			DinnerRoom();
+			ChristmasDinnerTimerUI clock = Clock();
+			label = SpecialModeScene.Get<Text>(clock, "timerLabel");
+			CareerScene.Set(Object.FindObjectOfType<ChristmasDinnerUI>(), "timerUI", clock);
+		});
+		GameManager.Me.StartChristmasDinner(ChristmasDinnerConfigurationData.Instance.KitchenID, new ChristmasDinnerData(10f, 1, false, false));
+		Assert.True(EngineLoop.StepUntil(() => GameManager.DuringGame, 2000));
+		EngineLoop.Step(3);
+
+		Assert.Matches(@"^(10:00|09:\d\d)$", label.text);
+	}
+
 	[Fact]
 	public void TheGuestIsClickedToTakeTheOrderAndIsServedAPlateByClicks()
 	{
