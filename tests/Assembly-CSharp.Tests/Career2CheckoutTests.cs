@@ -207,6 +207,45 @@ public class Career2CheckoutTests
 	}
 
 	[Fact]
+	public void AnOrderPickedAfterTheDishAnalyzersListWasLeftWithBackGoesOutAndIsScored()
+	{
+		using var errors = new LoggedErrors();
+		CareerScene.Play();
+		// The dish analyzer among the career's perks (with an ID of its own), bought; the tablet's
+		// button for it has its picture.
+		var analyzer = SkillSystem.Me.gameObject.AddComponent<DishAnalyzerPerk>();
+		analyzer.ID = 2;
+		SpecialModeScene.Get<Dictionary<System.Type, BasicPerk>>(SkillSystem.Me, "perksByType").Add(typeof(DishAnalyzerPerk), analyzer);
+		analyzer.Unlock();
+		CheckoutSpawnPoint counter = Counter(new Vector3(-3f, 0f, -3f));
+		var analyzerButton = SpecialModeScene.Get<UnityEngine.UI.Button>(CheckoutStand.Me.Tablet.GUI, "dishAnalyzerBtn");
+		analyzerButton.image = analyzerButton.gameObject.AddComponent<UnityEngine.UI.Image>();
+		Mistakes(SpecialModeScene.Get<GUIMistakesV2>(GUIKitchen.Me.dishAnalyzerWindow, "mistakes"));
+		Order(ChickenWithTomato).currentTime = 60f;
+		Container plate = Utensil(Plate, new Vector3(1f, 0f, 0f));
+		plate.OnLeftClick();
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveContainer == plate && !plate.IsMoving, 300));
+		counter.OnLeftClick();
+		Assert.True(EngineLoop.StepUntil(() => CheckoutStand.Me.Tablet.ActualPosition == CheckoutStandTablet.TabletPosition.Player && !CheckoutStand.Me.LockedAction, 300));
+
+		// The player opens the dish analyzer's list of orders and leaves it with Back, unused.
+		Assert.True(analyzerButton.interactable);
+		analyzerButton.onClick.Invoke();
+		EngineLoop.Step(1);
+		PlayerInput.Click(1);
+		Assert.True(EngineLoop.StepUntil(() => CheckoutStand.Me.Tablet.GUI.CurrentMode == TabletGUI.Mode.MainMenu, 300));
+
+		// The order then picked on the tablet goes out and is scored; the analyzer stays unused.
+		CheckoutStand.Me.Tablet.GUI.ShowRecipeChoice();
+		EngineLoop.Step(1);
+		CheckoutStand.Me.Tablet.GUI.recipeChoice.GetComponentsInChildren<TabletGUIRecipeChoiceButton>().Single().Click();
+		Assert.True(EngineLoop.StepUntil(() => GUIKitchen.Me.finalWindow.IsActive, 600));
+		Assert.True(plate == null);
+		Assert.False(GUIKitchen.Me.dishAnalyzerWindow.IsActive);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
 	public void AChickenFriedByThePlayerStopsAtAHundredDegreesAsTheOilDoesAndServedAtOnceIsScoredByItsHeat()
 	{
 		using var errors = new LoggedErrors();
