@@ -256,4 +256,21 @@ public class CareerKitchenJobsTests
 		Assert.DoesNotContain(intact.gameObject, Game.KitchenServices.Stands.BrokenStands);
 		Assert.Empty(errors.All);
 	}
+
+	[Fact]
+	public void ADayWhoseExperienceLandsExactlyOnTheTopLevelsMinimumReachesTheTopLevel()
+	{
+		using var errors = new LoggedErrors();
+		CareerScene.Play();
+		PlayerStats stats = PlayerStats.Me;
+		Constants.LevelsInfo top = Constants.Me.ExperienceLevelsThreshold.Last();
+		int daily = LanleTix.Singleton<EventsManager>.Me.DaySkipped ? 0 : Constants.Me.DailyExperience;
+		stats.AddExperience(top.LevelMinExp - stats.experience - daily, PlayerStats.ExperienceType.Dish_Stars);
+
+		stats.NextDay();
+
+		Assert.Equal(top.LevelMinExp, stats.experience);
+		Assert.Equal(top.Level, stats.expLevel);
+		Assert.Empty(errors.All);
+	}
 }
