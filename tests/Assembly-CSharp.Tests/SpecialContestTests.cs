@@ -70,4 +70,19 @@ public class SpecialContestTests
 		Assert.Equal(PrizeType.None, contest.acquiredPrize);
 		Assert.Empty(errors.All);
 	}
+
+	[Fact]
+	public void TheShippedVegetableContestNotYetWonIsPossibleOnceTheCareerHasTheFameAndRecipesItAsks()
+	{
+		using var errors = new LoggedErrors();
+		CareerScene.Play();
+		// It asks fame level 1 and two of its recipes 2, 3 and 950; the start knows recipes 1, 2 and 3.
+		Contest contest = EventsManager.Me.GetContest(1);
+		Assert.Equal(PrizeType.None, contest.acquiredPrize);
+		Assert.False(contest.isPossible);
+		PlayerStats.Me.ChangeFameLevel(Constants.Me.GetFameLevelInfo(contest.minFameLevel), false);
+
+		Assert.True(contest.isPossible);
+		Assert.Empty(errors.All);
+	}
 }
