@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using BC.GamingPlatforms;
 using Baking;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -55,6 +57,25 @@ public class BakingJobDayTests : IDisposable
 		Assert.Equal(BakeryRankingTier.Tier2, stats.CurrentTier);
 		BakingKitchen.EndDay();
 		Assert.Equal(perkPoints + 3, stats.PerkPoints);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void ASaveWithoutTheUsageOfACategoryStillOpensTheNextDayWithAHashtagOfEachCategory()
+	{
+		using var errors = new LoggedErrors();
+		BakingService baking = BakingKitchen.Enter();
+		// A save that holds no usage of the "diet" category, as one made before it was configured.
+		ISavePack pack = baking.DayHashtags.SaveYourself();
+		pack.BeforeSave();
+		JsonSerializerSettings settings = Game.SaveLoadManager.Settings;
+		JObject save = JObject.Parse(JsonConvert.SerializeObject(pack, settings));
+		save["hashtagCategoryOccurencies"]["$values"].Single(category => (string)category["categoryName"] == "diet").Remove();
+		JsonConvert.DeserializeObject<ISavePack>(save.ToString(), settings).AfterLoad();
+
+		BakingKitchen.EndDay();
+
+		Assert.Equal(3, baking.DayHashtags.TodayHashtags.Count);
 		Assert.Empty(errors.All);
 	}
 }
