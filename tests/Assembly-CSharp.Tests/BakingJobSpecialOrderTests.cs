@@ -5,6 +5,7 @@ using BC.GamingPlatforms;
 using Baking;
 using Baking.GameplayFlow;
 using Newtonsoft.Json;
+using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
@@ -97,6 +98,28 @@ public class BakingJobSpecialOrderTests : IDisposable
 		Assert.Equal(40, portions.CalculatePenaltyPoints(null));
 		Assert.True(portions.CakeMeetsRequirement(cake));
 		Assert.Equal(0, portions.CalculatePenaltyPoints(cake));
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void AFigurinesRequirementIsMetOnlyByAsManyFigurinesWithItsHashtagAsItAsksFor()
+	{
+		using var errors = new LoggedErrors();
+		BakingKitchen.Enter();
+		// As the decoration step makes it for a count above one: two figurines tagged #tall.
+		var requirement = new BakingSpecialOrderDecorationRequirement(30, "#tall", 2);
+		Cake cake = BakingKitchen.BakedSponge();
+		Assert.False(requirement.CakeMeetsRequirement(cake));
+
+		var candle = new GameObject("Candle").AddComponent<DecorationItem>();
+		candle.id = 2800;
+		cake.DecorationComponent.Decorations.AddItem(candle);
+		Assert.False(requirement.CakeMeetsRequirement(cake));
+
+		var secondCandle = new GameObject("Candle").AddComponent<DecorationItem>();
+		secondCandle.id = 2800;
+		cake.DecorationComponent.Decorations.AddItem(secondCandle);
+		Assert.True(requirement.CakeMeetsRequirement(cake));
 		Assert.Empty(errors.All);
 	}
 }
