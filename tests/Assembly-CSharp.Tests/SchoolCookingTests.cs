@@ -163,6 +163,7 @@ public class SchoolCookingTests
 	[Fact]
 	public void TaskWaitingForEveryPartFriedEndsOnceTheLastPartIsFried()
 	{
+		using var errors = new LoggedErrors();
 		CareerScene.Play();
 		CareerStoveAndFireTests.Flame(Vector3.zero, 0.05f).constHeat = 2000f;
 		Container pan = Career2CheckoutTests.Utensil(101, new Vector3(0f, 0.06f, 0f));
@@ -187,6 +188,7 @@ public class SchoolCookingTests
 
 		Career2CheckoutTests.Put(pan, second);
 		Assert.True(EngineLoop.StepUntil(() => task.IsFinished(), 2000));
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]

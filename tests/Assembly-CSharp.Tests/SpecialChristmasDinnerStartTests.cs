@@ -105,6 +105,7 @@ public class SpecialChristmasDinnerStartTests
 	[Fact]
 	public void TheDinnersClockShowsTheMinutesAndSecondsLeft()
 	{
+		using var errors = new LoggedErrors();
 		Text label = null;
 		SpecialModeScene.Start(() =>
 		{
@@ -118,6 +119,7 @@ public class SpecialChristmasDinnerStartTests
 		EngineLoop.Step(3);
 
 		Assert.Matches(@"^(10:00|09:\d\d)$", label.text);
+		Assert.Empty(errors.All);
 	}
 
 	[Fact]
