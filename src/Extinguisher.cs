@@ -127,7 +127,10 @@ public class Extinguisher : DummyMovable
 		particles.EnableEmission(s);
 		if (s)
 		{
-			sprinkler.ActivateSprinkler();
+			if (sprinkler != null)
+			{
+				sprinkler.ActivateSprinkler();
+			}
 			MasterAudio.PlaySound3DFollowTransform("Fire_Extinguisher_Audio", base.transform);
 			// Killing the running tween first keeps a quick press/release from leaving two
 			// rotations fighting.
@@ -136,7 +139,10 @@ public class Extinguisher : DummyMovable
 		}
 		else
 		{
-			sprinkler.DeactivateSprinkler();
+			if (sprinkler != null)
+			{
+				sprinkler.DeactivateSprinkler();
+			}
 			MasterAudio.StopAllSoundsOfTransform(base.transform);
 			trigger.DOKill();
 			trigger.DOLocalRotate(triggerStartRot, 0.3f);
