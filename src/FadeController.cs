@@ -140,11 +140,12 @@ public class FadeController : MonoBehaviour
             // frames reach the target.
             timePassed = Mathf.Clamp(timePassed, 0.0f, time);
             
-            _fadeBackground.color = Color.Lerp(startingColor, color, timePassed / time);
+            float lerpFactor = time > 0f ? timePassed / time : 1f;
+            _fadeBackground.color = Color.Lerp(startingColor, color, lerpFactor);
 
             if (FadeIcon != null)
             {
-                FadeIcon.color = Color.Lerp(startingColorIcon, iconColor, timePassed / time);
+                FadeIcon.color = Color.Lerp(startingColorIcon, iconColor, lerpFactor);
             }
         }
         Game.KitchenServices.KitchenInput.IsLocked = false;
