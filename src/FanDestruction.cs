@@ -102,6 +102,7 @@ public class FanDestruction : MonoBehaviour, IDestructible, IStarEventHandler, I
 
     private void OnDestroy()
     {
+        Fans.Remove(this);
         Game.SaveLoadManager.UnregisterFromSave(this);
     }
 
