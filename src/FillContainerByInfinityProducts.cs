@@ -52,7 +52,7 @@ public class FillContainerByInfinityProducts : BaseContextStrategy
 	{
 		yield return new WaitForSeconds(Context_FillDumpTime);
 		yield return Fill(holdenContainer, targetInfinityProduct);
-		CompleteStrategy(strategy, callback);
+		callback?.Invoke();
 	}
 
 

@@ -37,8 +37,6 @@ public class TransferFluidStartegy : BaseContextStrategy
     {
         TransferOptions selectedTransferOption = holdedContainer.IsAnyFluid ? TransferOptions.Dump : TransferOptions.Fill;
 
-        // The completion lambda and the final CompleteStrategy call in TransferFluid both run
-        // after a transfer, so completion happens twice.
         StartCoroutine(TransferFluid(selectedTransferOption, holdedContainer, targetContainer, strategy, () => CompleteStrategy(strategy, callback)));
     }
 
@@ -63,7 +61,7 @@ public class TransferFluidStartegy : BaseContextStrategy
                 break;
         }
 
-        CompleteStrategy(strategy, callback);
+        callback?.Invoke();
     }
 
     private IEnumerator Fill(Container ladleContainer, Container targetContainer)
