@@ -15,6 +15,7 @@ public class FireSprinkler : MonoBehaviour
     #region particles
 
     float remainingTime = 0;
+    Coroutine stopRoutine;
 
     public ParticleSystem particles;
     private List<BoxCollider> boxColiders;
@@ -90,15 +91,27 @@ public class FireSprinkler : MonoBehaviour
             Debug.LogWarning("No particles assigned");
         }
 
+        if (stopRoutine != null)
+        {
+            StopCoroutine(stopRoutine);
+            stopRoutine = null;
+        }
+
         if (time > 0f)
         {
-            StartCoroutine(StopSprinkler(time));
+            stopRoutine = StartCoroutine(StopSprinkler(time));
         }
     }
     
     public void DeactivateSprinkler()
     {
         this.SprinklerActive = false;
+
+        if (stopRoutine != null)
+        {
+            StopCoroutine(stopRoutine);
+            stopRoutine = null;
+        }
         
         if (particles != null)
         {
@@ -130,6 +143,8 @@ public class FireSprinkler : MonoBehaviour
             remainingTime -= Time.deltaTime;
             yield return null;
         }
+
+        stopRoutine = null;
         
         DeactivateSprinkler();
     }
