@@ -67,9 +67,9 @@ public class FluidColorData
             // A zero sum when all weights or amounts are zero makes this a division by zero.
             var percentOfColor = colorEntries[i].Weight * colorEntries[i].Amount / weightSum;
 
-            mixedColor.r = (1 - percentOfColor) * mixedColor.r + colorEntries[i].Color.r * percentOfColor;
-            mixedColor.g = (1 - percentOfColor) * mixedColor.g + colorEntries[i].Color.g * percentOfColor;
-            mixedColor.b = (1 - percentOfColor) * mixedColor.b + colorEntries[i].Color.b * percentOfColor;
+            mixedColor.r += (colorEntries[i].Color.r - colorEntries[0].Color.r) * percentOfColor;
+            mixedColor.g += (colorEntries[i].Color.g - colorEntries[0].Color.g) * percentOfColor;
+            mixedColor.b += (colorEntries[i].Color.b - colorEntries[0].Color.b) * percentOfColor;
         }
 
         return mixedColor;
