@@ -136,6 +136,7 @@ public class GUIGameModePropertiesHelper
         // Each state removes its own handler and adds the opposite one, so one click toggles the
         // description.
         toggleDetailsButton.onClick.RemoveListener(ShrinkDescription);
+        toggleDetailsButton.onClick.RemoveListener(ExpandDescription);
         toggleDetailsButton.onClick.AddListener(ExpandDescription);
     }
 
