@@ -249,6 +249,10 @@ public class GUIHoverProduct : GUIObjectHover
 			}).ToList();
 		foreach (ProductPart other in others)
 		{
+			if (!other.IsNotNull() || other == pp)
+			{
+				continue;
+			}
 			List<SpicePart> list2 = (from x in other.virtualProductPartStats
 				select new SpicePart
 				{
