@@ -46,7 +46,7 @@ public class GUIHoverProductThermalState : MonoBehaviour
 	{
 		if ((bool)tracked)
 		{
-			UpdateTemperature(tracked);
+			UpdateTemperature(tracked, otherTracked);
 			GoodnessesUpdate();
 			// Samples the temperature every 3 seconds; UpdateTemperature compares against it to
 			// tell warming from cooling.
