@@ -77,6 +77,12 @@ public class GUIHoverWindowElement : MonoBehaviour
         Count = 0f;
     }
 
+    void OnDisable()
+    {
+        // Deactivation stops running coroutines, so the handle is cleared to let the blink start again.
+        blinkingRoutine = null;
+    }
+
     // Update is called once per frame
     void Update()
     {
