@@ -71,7 +71,8 @@ public class GUILeaderboardsPerksList : MonoBehaviour
                 entry.perkData = perk;
             }
 
-            entry.desc.text = entry.perkData.GetDescription();
+            if (entry.perkData != null)
+                entry.desc.text = entry.perkData.GetDescription();
             // Invariant culture keeps a point as the decimal separator, e.g. 12.5 shows as
             // "-12.5%".
             entry.percentage.text = "-" + datum.percentLoss.ToString(CultureInfo.InvariantCulture) + "%";
@@ -117,6 +118,7 @@ public class GUILeaderboardsPerksList : MonoBehaviour
         {
             // Presses only the entry that holds focus; nothing happens if no entry is selected.
             spawnedPerks.FirstOrDefault(value => value.IsSelected)?.OnSelectionStateChanged(ButtonSelectionState.Pressed);
+            RefreshDebuffSummary();
         }
     }
 
