@@ -166,6 +166,9 @@ public class GUIMoneyMonitor : MonoBehaviour
 	{
 		if (LanleTix.Singleton<GameManager>.Me.GameState.HasFlag(GameState.Sandbox))
 		{
+			currentCoroutineID++;
+			isAnimating = false;
+			SetText(newValue);
 			yield break;
 		}
 		isAnimating = true;
