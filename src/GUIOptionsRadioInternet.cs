@@ -32,6 +32,7 @@ public class GUIOptionsRadioInternet : MonoBehaviour
     GUIOptionsInternetStreamCell draggedCell;
     GameObject tempSeparator;
     int separatorIndex;
+    List<System.Collections.IEnumerator> pendingSaves = new List<System.Collections.IEnumerator>();
 
     private void Start()
     {
@@ -44,6 +45,14 @@ public class GUIOptionsRadioInternet : MonoBehaviour
     /// </summary>
     private void OnDisable()
     {
+        // Saves still waiting on their frames are run to the end before the cells go away.
+        foreach (var save in pendingSaves)
+        {
+            while (save.MoveNext()) { }
+        }
+
+        pendingSaves.Clear();
+
         foreach (var item in StreamList)
         {
             Destroy(item.gameObject);
@@ -96,7 +105,11 @@ public class GUIOptionsRadioInternet : MonoBehaviour
     public void Save()
     {
         if (gameObject.activeInHierarchy && StreamList.Count != 0)
-            StartCoroutine(SaveWithWaitingForPlugin());
+        {
+            var save = SaveWithWaitingForPlugin();
+            pendingSaves.Add(save);
+            StartCoroutine(save);
+        }
     }
 
     /// <summary>
