@@ -42,11 +42,11 @@ public class GUIShelterAnimatedIndicator : MonoBehaviour
     {
         if (state)
         {
-            indicatorAnimator.StartPlayback();
+            IndicatorAnimator.StartPlayback();
         }
         else
         {
-            indicatorAnimator.StopPlayback();
+            IndicatorAnimator.StopPlayback();
         }
 
         gameObject.SetActive(state);
