@@ -62,9 +62,9 @@ public class GUIShelterProductNotifications : MonoBehaviour
     public void AddNotificationToQueue(ShelterNotificationIds notification)
     {
         // A queued entry with the same Id absorbs the amount. Queued id 7 with amount 2, then id 7
-        // with amount 3, shows one "+5". Only Id is compared, not AssetBundleType, and notices
+        // with amount 3, shows one "+5". Both Id and AssetBundleType are compared, and notices
         // already shown never merge.
-        ShelterNotificationIds potentialExistantRepeatedNotification = pendingNotifications.ToArray().Where(element => element.Id == notification.Id).FirstOrDefault();
+        ShelterNotificationIds potentialExistantRepeatedNotification = pendingNotifications.ToArray().Where(element => element.Id == notification.Id && element.AssetBundleType == notification.AssetBundleType).FirstOrDefault();
 
         if (!potentialExistantRepeatedNotification.IsNull())
         {
