@@ -44,9 +44,9 @@ public class GameEndUI : CS.GUI.GUIGenericWindow
         
         animator.SetTrigger("Exit");
 
-        // Scaled wait that gives the exit animation time before the window closes; at time scale
-        // zero it never finishes.
-        yield return new WaitForSeconds(intercommExitTime);
+        // Realtime wait that gives the exit animation time before the window closes; it also
+        // finishes while time scale is zero.
+        yield return new WaitForSecondsRealtime(intercommExitTime);
 
         CloseWindow();
     }
