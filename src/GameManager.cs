@@ -238,7 +238,7 @@ public class GameManager : Singleton<GameManager>, ISaveable
         PlayerStats.Me.ChangeFameLevel(Constants.Me.GetFameLevelInfo(levelStart), false, false);
         if (levelStart > 0)
         {
-            PlayerStats.Me.fame = Mathf.CeilToInt((Constants.Me.GetFameLevelInfo(levelStart + 1).minFame - Constants.Me.GetFameLevelInfo(levelStart + 1).minFame) * 0.4f);
+            PlayerStats.Me.fame = Mathf.CeilToInt((Constants.Me.GetFameLevelInfo(levelStart + 1).minFame - Constants.Me.GetFameLevelInfo(levelStart).minFame) * 0.4f);
         }
 
         TemporalSingleton<ProductsManager>.Me.ResetProducts();
@@ -1132,10 +1132,10 @@ public class GameManager : Singleton<GameManager>, ISaveable
 
         CookingSave saveInstance = Game.SaveLoadManager.Load(filepath, fromResources);
 
-        // These reads assume the save loaded. A null saveInstance would throw here, even though
-        // the callback below checks for it.
-        var generalSaveData = saveInstance.FindSaveData<GameGeneralSaveData>();
-        var starsControllerSaveData = saveInstance.FindSaveData<StarsController.StarsControllerSave>();
+        // With a null saveInstance these reads give null, so the defaults below apply, and the
+        // callback below skips applying the save.
+        var generalSaveData = saveInstance?.FindSaveData<GameGeneralSaveData>();
+        var starsControllerSaveData = saveInstance?.FindSaveData<StarsController.StarsControllerSave>();
 
         var kitchenID = generalSaveData == null ? Game.Configurations.Common.Kitchens.DefaultKitchenId : generalSaveData.kitchenId;
 
@@ -1153,7 +1153,7 @@ public class GameManager : Singleton<GameManager>, ISaveable
         KitchenID = kitchenID;
 
         ClearUsedContentIDs();
-        saveInstance.FindSaveData<SandboxManager.SandboxManagerSave>();
+        saveInstance?.FindSaveData<SandboxManager.SandboxManagerSave>();
 
         // Content IDs stored in the save are restored as they are. "pelnelor" is added on top
         // whenever the dlc1 check passes, so a save made before that purchase still loads the
