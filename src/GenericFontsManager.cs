@@ -306,7 +306,12 @@ public class GenericFontManager<T_FontType> : LanleTix.Singleton<GenericFontMana
         // loading state.
         if (FontLoadCoroutine != null)
         {
-            TriggerUnloadFontPack(languageFontPack);
+            if (IsLoadingFontAssets)
+            {
+                var loadingDataCell = GetFontDataCell(LoadingLanguageName);
+                TriggerUnloadFontPack(fontsPerLanguageType.FirstOrDefault(x => x.languageType == loadingDataCell.LanguageType));
+                LoadingLanguageName = String.Empty;
+            }
             StopCoroutine(FontLoadCoroutine);
         }
 
@@ -329,8 +334,12 @@ public class GenericFontManager<T_FontType> : LanleTix.Singleton<GenericFontMana
         //Check if the collections are loaded, use an OR statement for test font case where asset buttons are available
         yield return new WaitUntil(() => AreFontCollectionAssetsLoaded(languageFontPack.sansFont) || AreFontCollectionAssetsLoaded(languageFontPack.serifFont));
 
-        //Unload the font assets
-        TriggerUnloadFontPack(languageFontPack);
+        //Unload the previous language's font assets
+        if (!String.IsNullOrEmpty(LoadedLanguageName))
+        {
+            var loadedDataCell = GetFontDataCell(LoadedLanguageName);
+            TriggerUnloadFontPack(fontsPerLanguageType.FirstOrDefault(x => x.languageType == loadedDataCell.LanguageType));
+        }
 
         // Switches lookups to the new language only after its bundles are ready, so
         // GetCurrentLanguageFont never sees a half-loaded pack.
