@@ -23,6 +23,8 @@ public class Goat : MonoBehaviour
 
     private bool _isAlert = false;
 
+    private bool isJumping = false;
+
     public void Alert()
     {
         IsAlert = true;
@@ -37,6 +39,12 @@ public class Goat : MonoBehaviour
     void Start()
     {
         wasSet = false;
+    }
+
+    void OnDisable()
+    {
+        // Coroutines stop when the object is deactivated, so allow a new jump on return.
+        isJumping = false;
     }
 
     void Update()
@@ -85,9 +93,9 @@ public class Goat : MonoBehaviour
 
         }
 
-        // This runs on every frame the agent stays on the link, so Jump can be started more than
-        // once before CompleteOffMeshLink runs.
-        if(nav.isOnOffMeshLink){
+        // Jump is started once per link; isJumping stays set until CompleteOffMeshLink runs.
+        if(nav.isOnOffMeshLink && !isJumping){
+            isJumping = true;
             StartCoroutine(Jump());
         }
     }
@@ -126,6 +134,7 @@ public class Goat : MonoBehaviour
 
         yield return new WaitForSeconds(0.2f);
         agent.CompleteOffMeshLink();
+        isJumping = false;
     }
 
     public bool IsAlert {
