@@ -59,7 +59,7 @@ public class Grid : TemporalSingleton<Grid>
                 var transformOffset2 = Vector3.forward * (y * nodeDiameter + nodeRadius);
 
                 var worldPoint = gridBotLeft + transformOffset + transformOffset2;
-                var sortedHits = Physics.RaycastAll(worldPoint + Vector3.up * 100f, Vector3.down, Mathf.Infinity).Where(value => GridTags.Contains(value.transform.tag));
+                var sortedHits = Physics.RaycastAll(worldPoint + Vector3.up * 100f, Vector3.down, Mathf.Infinity).Where(value => GridTags.Contains(value.transform.tag)).OrderByDescending(value => value.distance);
                 var bottomHit = sortedHits.FirstOrDefault();
                 var isWalkable = false;
                 int penalty = 0;
