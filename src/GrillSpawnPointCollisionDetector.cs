@@ -6,6 +6,8 @@ public class GrillSpawnPointCollisionDetector : MonoBehaviour
 {
 	[SerializeField] private List<MovablePhysics> collidingObjects;
 	
+	private readonly Dictionary<MovablePhysics, int> colliderCounts = new Dictionary<MovablePhysics, int>();
+	
 	public List<MovablePhysics> CollidingObjects => collidingObjects;
 	
 	/// <summary>
@@ -35,9 +37,14 @@ public class GrillSpawnPointCollisionDetector : MonoBehaviour
 		}
 		
 		// Each movable is kept once even if several of its colliders enter.
-		if (colliderMovable != null && !collidingObjects.Contains(colliderMovable))
+		if (colliderMovable != null)
 		{
-			collidingObjects.Add(colliderMovable);
+			colliderCounts.TryGetValue(colliderMovable, out int count);
+			colliderCounts[colliderMovable] = count + 1;
+			if (!collidingObjects.Contains(colliderMovable))
+			{
+				collidingObjects.Add(colliderMovable);
+			}
 		}
 	}
 	
@@ -51,7 +58,16 @@ public class GrillSpawnPointCollisionDetector : MonoBehaviour
 		
 		if (colliderMovable != null)
 		{
-			collidingObjects.Remove(colliderMovable);
+			colliderCounts.TryGetValue(colliderMovable, out int count);
+			if (count > 1)
+			{
+				colliderCounts[colliderMovable] = count - 1;
+			}
+			else
+			{
+				colliderCounts.Remove(colliderMovable);
+				collidingObjects.Remove(colliderMovable);
+			}
 		}
 	}
 }
