@@ -152,7 +152,13 @@ namespace HeightMapMeshDisplacement
             
             // Filters after copying, so later edits to objectsToDisplace do not affect the running
             // coroutine.
-            StartCoroutine(DisplaceObjects(objs.Where(x => !x.IgnoreDisplacement).ToList(), texToUse));
+            StartCoroutine(DisplaceObjectsAndRelease(objs.Where(x => !x.IgnoreDisplacement).ToList(), texToUse, blurredTex));
+        }
+
+        private IEnumerator DisplaceObjectsAndRelease(List<MeshHeightMapDisplacementData> toDisplace, RenderTexture displacementTex, RenderTexture toRelease)
+        {
+            yield return DisplaceObjects(toDisplace, displacementTex);
+            RenderTexture.ReleaseTemporary(toRelease);
         }
 
         #endregion
@@ -240,7 +246,7 @@ namespace HeightMapMeshDisplacement
         /// </summary>
         public IEnumerator DisplaceAllObjects(List<MeshHeightMapDisplacementData> objectsToDisplace, Action<bool, RenderTexture> onComplete)
         {
-            if (!ParamsAreConsistent())
+            if (objectsToDisplace == null || objectsToDisplace.Count == 0 || !ParamsAreConsistent())
             {
                 onComplete?.Invoke(false, null);
                 yield break;
@@ -290,9 +296,7 @@ namespace HeightMapMeshDisplacement
         {
             bool paramsConsistent = true;
 
-            if (BaseHeightMap == null ||
-                objectsToDisplace == null || 
-                objectsToDisplace.Count == 0)
+            if (BaseHeightMap == null)
             {
                 Debug.LogError("Not enough data to generate objects displacement. Leaving method." +
                                $"\n Base Height Map: {BaseHeightMap}," +
