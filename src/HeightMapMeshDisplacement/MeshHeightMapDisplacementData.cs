@@ -76,7 +76,7 @@ namespace HeightMapMeshDisplacement
         /// </summary>
         public void SetupMesh()
         {
-            if (ignoreDisplacement)
+            if (ignoreDisplacement || baseMesh == null)
                 return;
 
             // Only meshes whose name carries "(Clone)" are destroyed, which is how copies made by
