@@ -135,6 +135,11 @@ public sealed class HighlightedPathDots : HighlightedPath
                     // it keeps the dots evenly spaced across corners.
                     float distanceFromPreviosPoint = Vector3.Distance(Path[i], Path[i + 1]) - distance;
                     float countDotsPerStep = Mathf.Floor(distanceFromPreviosPoint / DistanceBetweenDots);
+                    if (distanceFromPreviosPoint < 0 && i == Path.Length - 2)
+                    {
+                        countDotsPerStep = 0;
+                        distance = Vector3.Distance(Path[i], Path[i + 1]);
+                    }
                     Vector3 normalPoint = Vector3.Normalize(Path[i + 1] - Path[i]);
 
                     for (float j = 0; j <= countDotsPerStep; j++)
@@ -162,7 +167,9 @@ public sealed class HighlightedPathDots : HighlightedPath
 
                     // Carry-over for the next segment. For example, with spacing 0.2 and a segment
                     // of 0.5, 0.5 % 0.2 is 0.1, so the next segment starts its dots 0.1 in.
-                    distance = DistanceBetweenDots - distanceFromPreviosPoint % DistanceBetweenDots;
+                    distance = distanceFromPreviosPoint < 0
+                        ? -distanceFromPreviosPoint
+                        : DistanceBetweenDots - distanceFromPreviosPoint % DistanceBetweenDots;
                 }
             }
 
