@@ -59,8 +59,9 @@ public class HotPlateHeater : Tool, IHeater {
             lightIndicatorTween.Kill();
             lightIndicatorTween = lightIndicatorMaterial.DOColor(Color.black, "_EmissionColor", 0.1f);
 
-            // Assumes the value 1 was seen once before, since _particle is created only there.
-            _particle.EnableEmission( false);
+            // _particle is created only once the value 1 has been seen.
+            if (_particle != null)
+                _particle.EnableEmission( false);
         }
 
         if (OnHeat != null)

@@ -86,7 +86,10 @@ public class ShelterHotPlateHeater : Tool, IHeater
         heaterTween.Kill();
         lightIndicatorTween = lightIndicatorMaterial.DOColor(Color.black, "_EmissionColor", heatingAnimationDuration);
         heaterTween = heaterMaterial.DOColor(Color.black, "_EmissionColor", heatingAnimationDuration);
-        particle.EnableEmission(false, recursiveParticles);
-        particle.EnableLights(false);
+        if (particle != null)
+        {
+            particle.EnableEmission(false, recursiveParticles);
+            particle.EnableLights(false);
+        }
     }
 }
