@@ -21,7 +21,7 @@ internal class IOpenableOpenCloseStrategy : BaseContextStrategy
         }
 
         IOpenable iOpenable = SrcData.GetComponent<IOpenable>();
-        IOpenable iOpenableDest = DestData.GetComponent<IOpenable>();
+        IOpenable iOpenableDest = DestData != null ? DestData.GetComponent<IOpenable>() : null;
 
         if (iOpenable != null)
         {
