@@ -458,9 +458,13 @@ public class InfiniteProduct : Product, IMovable, IOwnerable, IClickable, ISavea
 				EndAdd();
 			}
 		}
-		// Moves the emission origin to the lowest mouth every frame, so overridden spawn points
-		// will throw if they are all missing.
-		partSpawnPoint.position = GetLowestSpawnPoint().position;
+		// Moves the emission origin to the lowest mouth every frame, and leaves it in place when
+		// no overridden spawn point is available.
+		Transform lowestSpawnPoint = GetLowestSpawnPoint();
+		if (lowestSpawnPoint != null)
+		{
+			partSpawnPoint.position = lowestSpawnPoint.position;
+		}
 	}
 
 	private Transform GetLowestSpawnPoint()
@@ -475,7 +479,7 @@ public class InfiniteProduct : Product, IMovable, IOwnerable, IClickable, ISavea
 		float num = float.MaxValue;
 		foreach (Transform overriddenPartSpawnPointPosition in overriddenPartSpawnPointPositions)
 		{
-			if (overriddenPartSpawnPointPosition.position.y < num)
+			if (overriddenPartSpawnPointPosition != null && overriddenPartSpawnPointPosition.position.y < num)
 			{
 				result = overriddenPartSpawnPointPosition;
 				num = overriddenPartSpawnPointPosition.position.y;
@@ -811,9 +815,9 @@ public class InfiniteProduct : Product, IMovable, IOwnerable, IClickable, ISavea
 			}
 			else
 			{
-				// This is a toggle, not a forced activation, so a cap that is already active gets
-				// hidden while IsOpened is set to false.
-				capGameObject.SetActive(!capGameObject.activeSelf);
+				// The cap is always shown here, so a cap that is already active stays visible
+				// while IsOpened is set to false.
+				capGameObject.SetActive(true);
 				IsOpened = false;
 				HandleOpenCloseEvents(beforeOpen: false, null);
 			}
