@@ -114,7 +114,6 @@ public class InfiniteProductControlablePourStrategy : BaseContextStrategy {
 	protected virtual void TryPour() {
 		IsPerformingAction = true;
 		RequestRotateToPourSetup(delegate {
-			// When adding is already running nothing is started and IsPerformingAction stays true.
 			if (!InfiniteProduct.AddingStart) {
 				float pourQuantity = GetPourQuantity();
 				UpdateQuantityPerSphere();
@@ -122,6 +121,11 @@ public class InfiniteProductControlablePourStrategy : BaseContextStrategy {
 					RequestRotateToOriginalSetup(addDelay: true, delegate {
 						IsPerformingAction = false;
 					});
+				});
+			}
+			else {
+				RequestRotateToOriginalSetup(addDelay: false, delegate {
+					IsPerformingAction = false;
 				});
 			}
 		});

@@ -18,14 +18,15 @@ public class InfiniteSpawnProductControlablePourStrategy : InfiniteProductContro
 	}
 
 	/// <summary>
-	/// base.OnComplete is not called here, so the per-sphere quantity restore in the parent does
-	/// not run for this variant.
+	/// base.OnComplete is called here, so the per-sphere quantity restore in the parent also
+	/// runs for this variant.
 	/// </summary>
 	protected override void OnComplete() {
 		if (InfiniteSpawnProduct != null) {
 			InfiniteSpawnProduct.AllowSpawnPartialQuantityProduct = false;
 		}
 		InfiniteSpawnProduct = null;
+		base.OnComplete();
 	}
 
 	protected override void TryPour() {
@@ -42,6 +43,10 @@ public class InfiniteSpawnProductControlablePourStrategy : InfiniteProductContro
 						IsPerformingAction = false;
 					});
 				}));
+			} else {
+				RequestRotateToOriginalSetup(addDelay: false, delegate {
+					IsPerformingAction = false;
+				});
 			}
 		});
 	}
