@@ -36,9 +36,8 @@ public class InfiniteSpiceProduct : InfiniteProduct
 
         if (isSeasoningModesEnabled)
         {
-            // Starts on the second entry of the list, not on the one marked as default; with fewer
-            // than two entries no mode is set.
-            SetSeasoningIndex(1);
+            // Starts on the entry marked as default, or on the first entry if none is marked.
+            SwitchToSeasoningMode(seasoningModeDataCollection?.Find(x => x.IsDefaultMode) ?? seasoningModeDataCollection?.FirstOrDefault());
         }
     }
 
