@@ -32,6 +32,11 @@ namespace Initialization
 			{
 				initializable.Initialize(OnSingleElementInitialized);
 			}
+
+			if (ObjectsToInitialize.Count == 0)
+			{
+				OnSingleElementInitialized();
+			}
 		}
 
 		private void OnSingleElementInitialized()
@@ -46,9 +51,10 @@ namespace Initialization
 				}
 			}
 
-			// Can run more than once if elements report completion after all are already
-			// initialized.
-			CallbackToInvoke?.Invoke();
+			// Runs once; later completion reports find the callback already cleared.
+			var callback = CallbackToInvoke;
+			CallbackToInvoke = null;
+			callback?.Invoke();
 		}
 	}
 
