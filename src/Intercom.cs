@@ -303,7 +303,7 @@ public class Intercom : MonoBehaviour
         //now not displaying, but are in queue
         else
         {
-            if (!Locked && queue.Count > 0)
+            if (!Locked && queue.Count > 0 && !duringHiding)
             {
                 IntercomCommunicate c = DequeueProperCommunicate();
                 StartCoroutine(ShowNextCommunicateWithFullTopSlide(c));
@@ -534,6 +534,7 @@ public class Intercom : MonoBehaviour
     IEnumerator SlidePortrait(float start, float end, float time)
     {
         RectTransform rectTrans = portraitPic.transform as RectTransform;
+        IntercomCommunicate slidCommunicate = currentCommunicate;
         float startTime = IntercomTime;
         float timer = 0;
         float anim;
@@ -546,11 +547,14 @@ public class Intercom : MonoBehaviour
             yield return null;
         }
 
-        if (currentCommunicate?.priority >= 0)
+        if (slidCommunicate?.priority >= 0 && start != shownPortraitY)
         {
             yield return new WaitForSeconds(0.4f);
-            canSkipMessage = true;
-            ShowMessageSkipTooltip();
+            if (currentCommunicate == slidCommunicate && currentlyActiveTextPanel != null && currentlyActiveTextPanel == panelOnTop)
+            {
+                canSkipMessage = true;
+                ShowMessageSkipTooltip();
+            }
         }
 
         rectTrans.anchoredPosition = new Vector2(0, end);
