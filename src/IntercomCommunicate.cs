@@ -31,7 +31,7 @@ public class IntercomCommunicate
     /// Tags are therefore replaced from right to left, one match per loop.
     /// </summary>
     public const string SpriteRegex = "(.*)\\[sprite:(\\w+)[.](\\w+)\\](.*)$";
-    static Regex reg = new Regex("(.*)\\[sprite:(\\w+)[.](\\w+)\\](.*)$");
+    static Regex reg = new Regex("(.*)\\[sprite:(\\w+)[.](\\w+)\\](.*)$", RegexOptions.Singleline);
 
     public string CalculateText()
     {
