@@ -350,7 +350,7 @@ public class KitchenInputService : IKitchenInputService
     {
         get
         {
-            return Stand.LockedStand?.locking ?? Stand.LockedStand is IInputLocking ||
+            return (Stand.LockedStand?.locking ?? Stand.LockedStand is IInputLocking) ||
               GUIGenericWindow.AnyWindowActive ||
                    CameraLocking.BlockClick;
         }
@@ -381,7 +381,7 @@ public class KitchenInputService : IKitchenInputService
                 }
                 else
                 {
-                    LanleTix.Singleton<ActionsManager>.Me.Throw(Player.Me.ActiveMovable, true, 1f, false);
+                    LanleTix.Singleton<ActionsManager>.Me.Throw(Player.Me.ActiveMovable, true, throwForce, false);
                 }
             }
 
