@@ -284,6 +284,11 @@ public class KitchenSceneSetter : MonoBehaviour
 		}
 		yield return null;
 		yield return null;
+		foreach (var rend in reflectionRenderers)
+		{
+			if (rend != null)
+				rend.enabled = false;
+		}
 		foreach (var render in enabledRenderers)
 		{
 			if (render != null)
