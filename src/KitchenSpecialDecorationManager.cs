@@ -120,6 +120,7 @@ public class KitchenSpecialDecorationManager : KitchenDecoration
 			
 			Game.AssetBundles.DecreaseAssetBundleReferenceCount(_currentDecoration.AssetBundleName);
             Game.AssetBundles.UnloadUnusedAssetBundles();
+            _currentDecoration = null;
         }
 
         // Throws on a null save; an index past the end leaves nothing installed.
