@@ -586,7 +586,7 @@ public class KnifeBetter : MovableTool
 	private readonly List<ProductPart> suppressUntilContactCeases = new List<ProductPart>();
 
 	[NonSerialized]
-	public List<ProductPart> cuttedParts;
+	public List<ProductPart> cuttedParts = new List<ProductPart>();
 
 	private int selectId;
 
