@@ -140,7 +140,7 @@ public class LeaderboardsManager : MonoBehaviour
         int score = CalculateRecipeScore(rh.QualityScore);
 
         BC.GamingPlatforms.GamingPlatformManager.Leaderboards.SubmitScore(
-            new BC.GamingPlatforms.GPSimpleLeaderboardSubmit(recipeLeaderboardPrefix + rh.ID, score, BC.GamingPlatforms.GPLeaderboardScoreSaving.Lowest));
+            new BC.GamingPlatforms.GPSimpleLeaderboardSubmit(recipeLeaderboardPrefix + rh.ID, score, BC.GamingPlatforms.GPLeaderboardScoreSaving.Highest));
 
         // personalRecord stays -1 unless the leaderboard callback has already supplied the
         // player's entry.
@@ -176,10 +176,11 @@ public class LeaderboardsManager : MonoBehaviour
         {
             if (ParseRecipeLeaderboardKey(data.Id) == CurrentRecipe.ID)
             {
-                var first = System.Linq.Enumerable.FirstOrDefault(data.Scores);
-                // The record is taken only when the player holds the first returned entry.
+                var userId = BC.GamingPlatforms.GamingPlatformManager.UserInformation.GetUserId();
+                var first = System.Linq.Enumerable.FirstOrDefault(data.Scores, s => s != null && s.PlayerId == userId);
+                // The record is taken from the player's own returned entry, at any rank.
                 // Otherwise the handler stays subscribed and the record keeps -1.
-                if (first != null && first.PlayerId == BC.GamingPlatforms.GamingPlatformManager.UserInformation.GetUserId())
+                if (first != null)
                 {
                     Me.personalRecord = (int)first.Score;
                     BC.GamingPlatforms.GamingPlatformManager.Leaderboards.LeaderboardRequested -= LeaderboardCallback;
