@@ -125,6 +125,7 @@ public class LightDestruction : DestructibleComponent, IDestructible, ISaveable
 
     private void OnDestroy()
     {
+        Lights.Remove(this);
         Game.SaveLoadManager.UnregisterFromSave(this);
     }
 
@@ -211,11 +212,12 @@ public class LightDestruction : DestructibleComponent, IDestructible, ISaveable
         broken = true;
 
         GetComponent<Rigidbody>().AddExplosionForce(10, Vector3.down, 4);
-        particles.gameObject.SetActive(true);
-        // The particle object removes itself after playing, so breaking the light a second time
-        // finds no particles to show.
-        particles.gameObject.AddComponent<AutoDestroy>();
-        particles.Play();
+        var effect = Instantiate(particles, particles.transform.parent);
+        effect.gameObject.SetActive(true);
+        // A copy of the particle object plays and removes itself, so the original stays for
+        // later breaks.
+        effect.gameObject.AddComponent<AutoDestroy>();
+        effect.Play();
     }
 
     private IEnumerator Shaking()
@@ -291,7 +293,8 @@ public class LightDestruction : DestructibleComponent, IDestructible, ISaveable
 
             if (light != null && isBroken)
             {
-                // Only isBroken records set the pose. The broken flag itself is not restored.
+                // Only isBroken records set the pose and the broken flag.
+                light.Broken = true;
                 light.Condition = 0;
                 light.transform.position = position;
                 light.transform.rotation = Quaternion.Euler(rotation);
