@@ -241,8 +241,8 @@ public class LightSwitch : MonoBehaviour
 			}
 			yield return null;
 		}
-		// Always restores the component to on, even if the light was switched off meanwhile.
-		this.Change(c, true, time);
+		// Restores the component to on, or leaves it off if the light was switched off meanwhile.
+		this.Change(c, this.TurnedOn, time);
 		yield break;
 	}
 
