@@ -32,8 +32,8 @@ public static class LocalizationHelpers
             // Cuts out only the tag, from the end of the prefix to the start of the suffix, and
             // puts the icon in its place. The loop ends once no tag is left, and never ends if the
             // icon text contains a tag.
-            temp = temp.Remove(m.Groups[1].Length, m.Groups[4].Index - m.Groups[1].Length)
-                .Insert(m.Groups[1].Length, TextIconsBank.GetSpriteFromAsset(assetName, variableName, 1f));
+            temp = temp.Remove(m.Groups[1].Index + m.Groups[1].Length, m.Groups[4].Index - (m.Groups[1].Index + m.Groups[1].Length))
+                .Insert(m.Groups[1].Index + m.Groups[1].Length, TextIconsBank.GetSpriteFromAsset(assetName, variableName, 1f));
             m = reg.Match(temp);
         }
 
