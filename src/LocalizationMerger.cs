@@ -52,9 +52,10 @@ public class LocalizationMerger : MonoBehaviour
     [ContextMenu ("Load Localizations")]
     public void LoadLocalizations()
     {
-        // With no mistake patterns the regex is empty and matches every key, so every translated
-        // line goes down the multi-key branch.
-        Regex mistakeRegex = new Regex(LocalizationMistakesRegex()); 
+        // With no mistake patterns the regex never matches, so every translated line goes down the
+        // normal branch.
+        string mistakePattern = LocalizationMistakesRegex();
+        Regex mistakeRegex = new Regex(mistakePattern.Length > 0 ? mistakePattern : "(?!)"); 
         foreach (TextAsset loc in LocalizationFiles)
         {
             string[] lines = Regex.Split(loc.text, "\0");
