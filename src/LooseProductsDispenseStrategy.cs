@@ -21,11 +21,12 @@ public class LooseProductsDispenseStrategy : BaseContextStrategy {
 		ToppingDecorationTool = SrcData.GetComponent<ToppingDecorationTool>();
 		Container = SrcData.GetComponent<Container>();
 		LooseProductsDispenser = destData.GetComponent<LooseProductsDispenser>();
-		// When a component is missing the controller returns to its default strategy, but the code
-		// below still runs with whatever was found.
-		if (ToppingDecorationTool == null || Container == null || LooseProductsDispenser == null) {
+		// When the dispenser, or both source components, are missing the controller returns to its
+		// default strategy.
+		if ((ToppingDecorationTool == null && Container == null) || LooseProductsDispenser == null) {
 			callback?.Invoke();
 			LanleTix.Singleton<ContextStrategyController>.Me.ReturnToDefaultStrategy();
+			return this;
 		}
 		IsInitialized = true;
 		// A container takes precedence when the source has both components.
