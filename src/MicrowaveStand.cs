@@ -268,6 +268,7 @@ public class MicrowaveStand : WorkStand, IHeater
     {
         if (on)
         {
+            RunningSound(false);
             PlaySoundResult result = MasterAudio.PlaySound3DAtTransform("Microwave_Running_Loop", transform);
             if (result != null && result.ActingVariation != null)
             {
@@ -276,9 +277,9 @@ public class MicrowaveStand : WorkStand, IHeater
         }
         else
         {
-            // Only the last running loop is kept, so a loop started while an earlier one still
-            // plays leaves the earlier one going.
+            // Only one running loop is kept; it is faded out here and its handle dropped.
             if (variation != null) variation.FadeOutNow();
+            variation = null;
         }
     }
 
