@@ -112,10 +112,11 @@ public class MixContainer : Container, IProductPartMixer
             {
                 UnityEngine.Object.DestroyImmediate(stainsAlbedo);
                 stainsAlbedo = new RenderTexture(1024, 1024, 16);
+                stainsAlbedo.wrapMode = TextureWrapMode.Repeat;
 
-                // A new texture is created but the camera target is cleared, so later Render calls
-                // do not draw into it until a target is assigned again.
-                stainsCamera.targetTexture = null;
+                // A new texture is created and set as the camera target, so later Render calls
+                // draw into it.
+                stainsCamera.targetTexture = stainsAlbedo;
 
                 // Stains are parented under the camera, so this removes every stain already
                 // spawned.
