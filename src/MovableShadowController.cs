@@ -29,6 +29,7 @@ public class MovableShadowController : MonoBehaviour
 		if (movable.PhysicsController.useOnlyRenderersForMovableShadow)
 		{
 			gameObject = new GameObject();
+			gameObject.transform.SetPositionAndRotation(movable.gameObject.transform.position, movable.gameObject.transform.rotation);
 			foreach (Renderer renderer in movable.PhysicsController.Renderers)
 			{
 				GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(renderer.gameObject);
