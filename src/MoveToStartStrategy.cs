@@ -74,7 +74,7 @@ public class MoveToStartStrategy : BaseContextStrategy {
 			float z = srcBounds.size.z;
 			// Takes the median of the three sizes, so that for sizes 1, 3 and 2 the item is raised
 			// by 2.
-			float middleSize = (((!(x < y) || !(y < z)) && (!(z < y) || !(y < x))) ? ((!(y < x) || !(x < z)) && (!(z < x) || !(x < y)) ? z : x) : y);
+			float middleSize = (((!(x <= y) || !(y <= z)) && (!(z <= y) || !(y <= x))) ? ((!(y <= x) || !(x <= z)) && (!(z <= x) || !(x <= y)) ? z : x) : y);
 			endValue.y += middleSize;
 		}
 		else {
