@@ -82,6 +82,8 @@ public class ObjectsFactoryService : IObjectsFactoryService
 
                 return tool;
             }
+
+            GameObject.Destroy(tool.gameObject);
         }
 
         return null;
@@ -220,6 +222,8 @@ public class ObjectsFactoryService : IObjectsFactoryService
 
                     return dummy;
                 }
+
+                GameObject.Destroy(dummy.gameObject);
             }
         }
 
