@@ -163,11 +163,11 @@ public class ObjectsLauncherController : Clickable, ISaveable
 
 	public void InsertMovable(IMovable movable, Action finished = null, Action interrupted = null)
 	{
-		// A forbidden dummy reports finished at once but is still moved and animated below, so
-		// finished can fire twice.
+		// A forbidden dummy reports finished at once and is not moved or animated.
 		if (movable is DummyMovable dummyMovable && forbiddenDummyMovablesIds.Contains(dummyMovable.id))
 		{
 			finished?.Invoke();
+			return;
 		}
 		if (movable is Container container)
 		{
