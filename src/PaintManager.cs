@@ -100,7 +100,7 @@ public class PaintManager : LanleTix.Singleton<PaintManager>, ISaveable
 			Destroy(brushData, destroyDelay);
 		}
 
-		Destroy(particle, destroyDelay);
+		Destroy(particle.gameObject, destroyDelay);
 	}
 
 	public void Paint(PaintInfoData paintInfoData)
@@ -337,6 +337,9 @@ public class PaintManager : LanleTix.Singleton<PaintManager>, ISaveable
 		if (texture2d == null)
 		{
 			texture2d = ConvertToTexture2d(texture);
+			var rawData = texture2d.GetRawTextureData();
+			Object.Destroy(texture2d);
+			return rawData;
 		}
 
 		return texture2d.GetRawTextureData();
