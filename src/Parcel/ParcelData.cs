@@ -185,6 +185,10 @@ namespace Parcel
 			{
 				timeGetter = () => Game.CurrentShelterGameService.ShelterTimeManager.DayRealtimeSeconds;
 			}
+			else if (Singleton<GameManager>.Me.GameState.HasFlag(GameState.Sushi))
+			{
+				timeGetter = () => Game.CurrentSushiGameService.SushiTime.DayRealtimeSeconds;
+			}
 
 			RegisterSelfToUpdate();
 		}
