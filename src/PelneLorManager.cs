@@ -136,7 +136,8 @@ public class PelneLorManager : MonoBehaviour {
 		if( orderRoutine != null )
 			StopCoroutine( orderRoutine );
 
-		Me = null;
+		if( Me == this )
+			Me = null;
 
         // Awake-only instances never subscribed, so unsubscribing is skipped for them.
         if (!inited)
