@@ -341,10 +341,10 @@ public class PhotoModeCamera : MonoBehaviour
                             Vector3 size = boxCollider.size;
                             // 缩放。由于碰撞体可能有不同的缩放，这行代码确保了计算得到的相机能够正确地适应缩放后的碰撞体。
                             size.Scale(boxCollider.transform.lossyScale);
-                            // Tests each bound box in world space: center is rotated and offset by
+                            // Tests each bound box in world space: center is scaled, rotated and offset by
                             // the transform, half extents use the lossy-scaled size, so a size of
                             // 2 with scale 3 gives half extents of 3.
-                            foreach (Collider collider in Physics.OverlapBox(boxCollider.transform.position + boxCollider.transform.rotation * boxCollider.center, size / 2f, boxCollider.transform.rotation))
+                            foreach (Collider collider in Physics.OverlapBox(boxCollider.transform.TransformPoint(boxCollider.center), size / 2f, boxCollider.transform.rotation))
                             {
                                 // 如果有碰撞行为
                                 if (collider == this.mySphereColl)
