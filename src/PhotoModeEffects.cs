@@ -451,27 +451,26 @@ public class PhotoModeEffects : Singleton<PhotoModeEffects>
 		if (targetAspect > num3)
 		{
 			num2 = Mathf.FloorToInt((float)num2 * (num3 / targetAspect));
-			if (num2 > Screen.height)
+			if (num2 > renderTexture.height)
 			{
-				num2 = Screen.height;
+				num2 = renderTexture.height;
 			}
 			else
 			{
-				// The offset uses Screen.height, not the scaled height, so it is only centred when
-				// scale is 1.
-				y = (Screen.height - num2) / 2;
+				// The offset uses the scaled height, so the crop is centred for any scale.
+				y = (renderTexture.height - num2) / 2;
 			}
 		}
 		else if (targetAspect < num3)
 		{
 			num = Mathf.FloorToInt((float)num * (targetAspect / num3));
-			if (num > Screen.width)
+			if (num > renderTexture.width)
 			{
-				num = Screen.width;
+				num = renderTexture.width;
 			}
 			else
 			{
-				x = (Screen.width - num) / 2;
+				x = (renderTexture.width - num) / 2;
 			}
 		}
 		Texture2D texture2D = new Texture2D(num, num2, TextureFormat.RGB24, mipChain: false);
