@@ -40,20 +40,48 @@ public static class PhysicsUtils
 			// The radius takes one scale factor from lossyScale because the query sphere cannot be
 			// stretched per axis.
 			float multplier = ((Component)c).transform.lossyScale.MaxComponent();
-			return Physics.OverlapSphereNonAlloc(transform.position + transform.rotation * sphere.center, multplier * sphere.radius, results, layerMask, triggerInteraction);
+			return Physics.OverlapSphereNonAlloc(transform.TransformPoint(sphere.center), multplier * sphere.radius, results, layerMask, triggerInteraction);
 		} else if ((box = c as BoxCollider) != null){
 			Vector3 size = box.size;
 			// The half-extents are in world units: size (1, 2, 1) at lossyScale (2, 1, 1) becomes
 			// (2, 2, 1), so the half-extents are (1, 1, 0.5).
 			size.Scale(transform.lossyScale);
-			return Physics.OverlapBoxNonAlloc(transform.position + transform.rotation * box.center, size / 2, results, ((Component)c).transform.rotation, layerMask, triggerInteraction);
+			return Physics.OverlapBoxNonAlloc(transform.TransformPoint(box.center), size / 2, results, ((Component)c).transform.rotation, layerMask, triggerInteraction);
 		}
 		else if ((capsule = c as CapsuleCollider) != null)
 		{
 			Vector3 point1, point2;
-			// The capsule endpoints come back already in world space.
-			GetCapsuleColliderPoints(capsule, out point1, out point2);
-			return Physics.OverlapCapsuleNonAlloc(point1, point2, capsule.radius, results, layerMask, triggerInteraction);
+			// The capsule endpoints are built in world space from lossyScale: the radius takes the
+			// larger scale across the axis and the height the scale along it.
+			Vector3 scale = transform.lossyScale;
+			scale = new Vector3(Mathf.Abs(scale.x), Mathf.Abs(scale.y), Mathf.Abs(scale.z));
+			Vector3 axis;
+			float axisScale, radiusScale;
+			if (capsule.direction == CAPSULE_DIRECTION_X)
+			{
+				axis = Vector3.right;
+				axisScale = scale.x;
+				radiusScale = Mathf.Max(scale.y, scale.z);
+			}
+			else if (capsule.direction == CAPSULE_DIRECTION_Y)
+			{
+				axis = Vector3.up;
+				axisScale = scale.y;
+				radiusScale = Mathf.Max(scale.x, scale.z);
+			}
+			else
+			{
+				axis = Vector3.forward;
+				axisScale = scale.z;
+				radiusScale = Mathf.Max(scale.x, scale.y);
+			}
+			float radius = capsule.radius * radiusScale;
+			float offset = Mathf.Max(capsule.height * axisScale / 2f - radius, 0f);
+			Vector3 worldCenter = transform.TransformPoint(capsule.center);
+			axis = transform.rotation * axis;
+			point1 = worldCenter + axis * offset;
+			point2 = worldCenter - axis * offset;
+			return Physics.OverlapCapsuleNonAlloc(point1, point2, radius, results, layerMask, triggerInteraction);
 		}
 		else if ((mesh = c as MeshCollider) != null)
 		{
@@ -62,7 +90,7 @@ public static class PhysicsUtils
 			Bounds bounds = mesh.sharedMesh.bounds;
 			Vector3 size = bounds.size;
 			size.Scale(transform.lossyScale);
-			return Physics.OverlapBoxNonAlloc(transform.position + transform.rotation * bounds.center, size / 2, results, ((Component)c).transform.rotation, layerMask, triggerInteraction);
+			return Physics.OverlapBoxNonAlloc(transform.TransformPoint(bounds.center), size / 2, results, ((Component)c).transform.rotation, layerMask, triggerInteraction);
 		}
 		// Any other collider type reports no hits.
 		return 0;
