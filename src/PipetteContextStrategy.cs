@@ -116,8 +116,8 @@ public class PipetteContextStrategy : BaseContextStrategy
             GUIKitchen.Me.hoverWindow.ShowAdditive(heldPipette, GUIKitchen.Me.hoverWindow.CurrentDisplayed.transform);
         }
 
-        // CompleteStrategy also runs inside TransferFluid, so this callback only fires if
-        // TransferFluid invokes its callback, which the shown code never does.
+        // TransferFluid invokes this callback once the transfer and wait finish, and it
+        // completes the strategy.
         StartCoroutine(TransferFluid(transferOption, strategy, () =>
         {
             CompleteStrategy(strategy, callback);
@@ -169,7 +169,7 @@ public class PipetteContextStrategy : BaseContextStrategy
 
         yield return new WaitForSeconds(Context_FillDumpTime);
 
-        CompleteStrategy(strategy, callback);
+        if (callback != null) callback();
     }
 
     private IEnumerator FillFromInfiniteFluidProduct()
