@@ -421,9 +421,9 @@ namespace Pizza
 
 		protected virtual void OnTriggerEnter(Collider collider)
 		{
-			// This is a bitwise test of a layer index against the mask, not a 1 << layer check, so
-			// the result depends on the raw layer number.
-			if ((((Component)collider).gameObject.layer & onTriggerEnterIgnoreLayers) > 0)
+			// The layer's bit is tested against the mask, so colliders on any masked layer are
+			// ignored.
+			if (((1 << ((Component)collider).gameObject.layer) & onTriggerEnterIgnoreLayers) != 0)
 			{
 				return;
 			}
