@@ -76,6 +76,10 @@ namespace Pizza.Decoration
                         return true;
                     }
                 }
+                else
+                {
+                    UpdateHighlight(null);
+                }
             }
             else
             {
