@@ -113,7 +113,10 @@ namespace Pizza
             {
                 for (int i = 0; i < secondsAndPizza.Count; i++)
                 {
-                    secondsAndPizza[i].seconds++;
+                    if (!secondsAndPizza[i].ended)
+                    {
+                        secondsAndPizza[i].seconds++;
+                    }
                 }
 
                 OrdersManager om = Game.Services.GetService<PizzaService>().OrdersManager;
