@@ -86,12 +86,14 @@ namespace Pizza
             // Subscriptions go to the machines present at activation; machines added later are not
             // watched. Deactivate must find the same machines to unsubscribe cleanly.
             var sauceMachines = Game.KitchenServices?.ObjectContainer?.GetObjects<PizzaSauceMachine>(false);
-            foreach (var machine in sauceMachines)
-                machine.MakeSauceEnd += M_MakeSauceEnd;
+            if (sauceMachines != null)
+                foreach (var machine in sauceMachines)
+                    machine.MakeSauceEnd += M_MakeSauceEnd;
 
             var doughMachines = Game.KitchenServices?.ObjectContainer?.GetObjects<PizzaDoughMachine>(false);
-            foreach (var machine in doughMachines)
-                machine.DoughMade += M_MakeDoughEnd;
+            if (doughMachines != null)
+                foreach (var machine in doughMachines)
+                    machine.DoughMade += M_MakeDoughEnd;
 
             // Subscriptions happen before the reset check, so a restored quest still listens while
             // keeping its loaded value.
@@ -109,12 +111,14 @@ namespace Pizza
             Game.CurrentPizzaGameService.PizzaDayFlow.OnPhaseChanged -= Me_PhaseChanged;
 
             var sauceMachines = Game.KitchenServices?.ObjectContainer?.GetObjects<PizzaSauceMachine>(false);
-            foreach (var machine in sauceMachines)
-                machine.MakeSauceEnd -= M_MakeSauceEnd;
+            if (sauceMachines != null)
+                foreach (var machine in sauceMachines)
+                    machine.MakeSauceEnd -= M_MakeSauceEnd;
 
             var doughMachines = Game.KitchenServices?.ObjectContainer?.GetObjects<PizzaDoughMachine>(false);
-            foreach (var machine in doughMachines)
-                machine.DoughMade -= M_MakeDoughEnd;
+            if (doughMachines != null)
+                foreach (var machine in doughMachines)
+                    machine.DoughMade -= M_MakeDoughEnd;
         }
 
         void OrdersManager_OrderEnded(PizzaOrder order, OrderSummaryData orderSummaryData, PizzaBase pizzaBase)
