@@ -29,6 +29,7 @@ namespace Pizza.GUI.Hovers
     private static readonly Color DISABLED_DRAWER_PRESET_COLOR = new Color(0.37f, 0.33f, 0.30f);
     private DrawerSpawnPoint[] bemarSpawnPoints;
     private List<BemarBase> insertedBemars = new List<BemarBase>();
+    private BemarsFrame subscribedFrame;
 
     /// <summary>
     /// Rows are pooled: a row marked free is reused before a new one is instantiated, so rows are
@@ -56,7 +57,7 @@ namespace Pizza.GUI.Hovers
       fold.Refreshing += Fold_Refreshing;
       // Dereferences bemarsFrame, so a frame has to be assigned before Start runs; otherwise this
       // throws.
-      bemarsFrame.VirtualDrawer.UpdateDrawerSpawnPoints += UpdateHover;
+      SubscribeToFrame(bemarsFrame);
     }
 
     protected override void Update()
@@ -83,7 +84,18 @@ namespace Pizza.GUI.Hovers
     protected virtual void OnDestroy()
     {
       fold.Refreshing -= Fold_Refreshing;
-      bemarsFrame.VirtualDrawer.UpdateDrawerSpawnPoints -= UpdateHover;
+      if (!(subscribedFrame is null))
+        subscribedFrame.VirtualDrawer.UpdateDrawerSpawnPoints -= UpdateHover;
+    }
+
+    private void SubscribeToFrame(BemarsFrame frame)
+    {
+      if (ReferenceEquals(subscribedFrame, frame))
+        return;
+      if (!(subscribedFrame is null))
+        subscribedFrame.VirtualDrawer.UpdateDrawerSpawnPoints -= UpdateHover;
+      frame.VirtualDrawer.UpdateDrawerSpawnPoints += UpdateHover;
+      subscribedFrame = frame;
     }
 
     private void UpdateHover()
@@ -139,6 +151,7 @@ namespace Pizza.GUI.Hovers
 
       gameObject.SetActive(true);
       bemarsFrame = bemarFrame;
+      SubscribeToFrame(bemarFrame);
       // Rows are freed before being refilled, so rows left from an earlier frame are reused
       // instead of stacking up.
       ClearWindow();
@@ -172,6 +185,7 @@ namespace Pizza.GUI.Hovers
           continue;
 
         GUIBemarHoverWindowElement newRow = FreeRow;
+        newRow.IsFree = false;
 
         // The order matters: a sauce check has to come before the empty check, so a sauce
         // container is always shown as a sauce.
@@ -185,8 +199,7 @@ namespace Pizza.GUI.Hovers
     }
 
     /// <summary>
-    /// PrepareRow is the only path that marks a row as used, so rows filled by the sauce and empty
-    /// handlers keep IsFree set.
+    /// Each row taken from the pool is marked as used before any handler fills it.
     /// </summary>
     private void ProcessBemar(GUIBemarHoverWindowElement newRow, BemarBase insertedBemar)
     {
