@@ -140,7 +140,7 @@ namespace Pizza.GUI.Hovers
             // RefreshShowIngredients(false). The rows filled just above are then cleared and
             // filled again.
             fold.Refresh();
-            tooglePanel.SetActive(visibleProducts.Count > 0);
+            tooglePanel.SetActive(HoveredPizza.PizzaIngredientsComponent.AttachedProducts.Any());
             header.SetTrackedPizza(HoveredPizza);
             // atShow is not read; the rows are rebuilt whenever the fold is open.
             RefreshShowIngredients(true);
