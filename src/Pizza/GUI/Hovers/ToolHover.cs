@@ -29,6 +29,7 @@ namespace Pizza.GUI.Hovers
             
             PresentationUtils.GetIcon(tool, out UnityEngine.Sprite sprite, out UnityEngine.Sprite _);
             toolIcon.sprite = sprite;
+            customDoughIcon.SetActive(false, true);
 
             // Passing null to the dough details keeps them from showing stale dough data for a
             // plain tool.
