@@ -42,11 +42,14 @@ namespace Pizza.GUI.PhoneUI
             base.OnEnable();
             // Unregistered in OnDisable, so only an enabled tab reacts to orders ending.
             OrdersManager?.RegisterOrderEndedEventHandler(RemoveActiveOrderElement);
-            // Dereferences OrdersManager directly, so this tab needs a PizzaService to be present.
-            var anyOrder = OrdersManager.CurrentOrders.Count > 0;
+            // Without a PizzaService the tab shows the empty-state panel.
+            var anyOrder = OrdersManager != null && OrdersManager.CurrentOrders.Count > 0;
             scrollView.SetActive(anyOrder);
             noOrdersPanel.SetActive(!anyOrder);
-            activeOrders.UpdateView(OrdersManager.CurrentOrders.ToList());
+            if (OrdersManager != null)
+            {
+                activeOrders.UpdateView(OrdersManager.CurrentOrders.ToList());
+            }
             // Any reroll perk state change rebuilds the list so reroll buttons show the current
             // availability.
             if (SkillSystem.TryGetPerkStatic<RerollOrderPizzaPerk>(out var reroll))
