@@ -152,12 +152,12 @@ namespace Pizza.GUI.PhoneUI
         }
 
         /// <summary>
-        /// The handler fires for every checked-out pizza, so it acts only if this order is both
-        /// pinned and the one served.
+        /// The handler fires for every checked-out pizza, so it acts only if the served order is
+        /// the pinned one.
         /// </summary>
         private void UnpinSelf(PizzaOrder order, PizzaBase pizza)
         {
-            if (OrderIsPinned && order == PizzaOrder)
+            if (PhoneController.Me.PinnedElement == order)
             {
                 PhoneController.Me.UnpinCurrentElement();
                 UnregisterFromCheckout();
