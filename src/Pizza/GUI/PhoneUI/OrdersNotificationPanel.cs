@@ -118,7 +118,7 @@ namespace Pizza.GUI.PhoneUI {
                     Game.Coroutines.StopCoroutine(renotificationRoutine);
                 }
 
-                Game.Coroutines.StartCoroutine(ReNotifyRoutine());
+                renotificationRoutine = Game.Coroutines.StartCoroutine(ReNotifyRoutine());
             }
         }
 
