@@ -47,8 +47,7 @@ namespace Pizza.GUI.PhoneUI
 
 			TryInitializeMissingIngredients(ingredientsData);
 
-			// Pooled elements are reused by index; extra ones are deactivated only if already
-			// inactive and then removed.
+			// Pooled elements are reused by index; extra ones are deactivated and then removed.
 			for (var i = 0; i < ingredientsData.Count; i++)
 			{
 				ingredientFilterElements[i].SetData(TemporalSingleton<ProductsManager>.Me.GetProductGroup(ingredientsData[i].ProductID));
@@ -56,6 +55,10 @@ namespace Pizza.GUI.PhoneUI
 			}
 			if (ingredientsData.Count < ingredientFilterElements.Count)
 			{
+				for (var i = ingredientsData.Count; i < ingredientFilterElements.Count; i++)
+				{
+					ingredientFilterElements[i].gameObject.SetActive(false);
+				}
 				DestroyUnnecessaryElements();
 			}
 
