@@ -52,14 +52,14 @@ namespace Pizza.GUI.PhoneUI
 		public override void Show(bool fromRight)
 		{
 			base.Show(fromRight);
-			// Uses the field, not Filters, so it is null unless Start has already run the getter.
-			filters.Show();
+			// Uses Filters, so the component is fetched even if Start has not run yet.
+			Filters.Show();
 		}
 
 		public override void Hide(bool toRight)
 		{
 			base.Hide(toRight);
-			filters.Hide();
+			Filters.Hide();
 		}
 
 		private void ShowPreviousView()
