@@ -226,9 +226,9 @@ namespace Pizza.GUI.PhoneUI
 
 			var currentTier = questsManager.GetQuestCategoryTier(category);
 			var progressInTier = questsManager.GetQuestCategoryProgressInTier(category);
-			// Progress 0 is treated as a just-finished tier: the left badge shows the previous
-			// tier and the bar is drawn full.
-			var completed = progressInTier == 0;
+			// Progress 0 above tier zero is treated as a just-finished tier: the left badge shows
+			// the previous tier and the bar is drawn full.
+			var completed = progressInTier == 0 && currentTier > 0;
 
 			// Count checks guard the sprite lookups; out-of-range tiers keep the old sprite.
 			if (tierSprites.Count > (completed ? currentTier - 1 : currentTier))
