@@ -149,7 +149,10 @@ namespace Pizza.GUI.PhoneUI
                 }
                 // Forces the layout so the hint resizes to the new remaining-uses text in the same
                 // frame.
-                LayoutRebuilder.ForceRebuildLayoutImmediate(rerollHintGameObject.transform as RectTransform);
+                if (rerollHintGameObject != null)
+                {
+                    LayoutRebuilder.ForceRebuildLayoutImmediate(rerollHintGameObject.transform as RectTransform);
+                }
             }
             else
             {
