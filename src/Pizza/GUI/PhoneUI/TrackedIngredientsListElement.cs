@@ -66,7 +66,7 @@ namespace Pizza.GUI.PhoneUI
 
             ingredientCurrentQuantityLabel.text = PresentationUtils.GetProductCountString(
                 out var ingredientCurrentQuantityTypeLabelValue,trackedIngredientQuantity, 
-                productGroup.type == ProductType.Liquid, productGroup.type.Is(ProductType.Spice));
+                productGroup.type.Is(ProductType.Liquid), productGroup.type.Is(ProductType.Spice));
             
             ingredientCurrentQuantityTypeLabel.text = ingredientCurrentQuantityTypeLabelValue;
             
