@@ -29,9 +29,9 @@ namespace Pizza.GUI
         {
             gameObject.SetActive(true);
 
-            // Plain TextMeshPro text does not localize by itself, so the key is translated here
-            // before assignment.
-            elementName.text = Localization.Get(element.DecorateNameKey);
+            // The auto-localized label translates the key by itself, so the key is assigned
+            // as it is.
+            elementName.text = element.DecorateNameKey;
             icon.sprite = element.DecorateIcon;
             
             if (element.DecorateUseCustomIcon)
