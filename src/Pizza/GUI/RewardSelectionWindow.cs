@@ -269,7 +269,7 @@ namespace Pizza.GUI
 			active = (showRecipe || showIngredients || showPerks);
 			// Next is shown while a step remains. Confirm replaces it on the last step.
 			nextButton.gameObject.SetActive(active);
-			nextButton.interactable = (currentPanel.RewardsSelected && active && !NextButtonLocked);
+			nextButton.interactable = (currentPanel != null && currentPanel.RewardsSelected && active && !NextButtonLocked);
 			confirmButton.gameObject.SetActive(!active);
         }
 	}
