@@ -77,6 +77,7 @@ namespace Pizza
 			// The tooltip is reparented to the custom menu while shown so that the button's layout
 			// does not clip or move it.
 			tooltipParentWhenEnabled = GUIKitchen.Me.PizzaCustomMenu.transform;
+			base.OnEnable();
 			
 			infoTooltipHandler.InjectHoverAction(HandleMoreInfoHover);
 			infoTooltipHandler.InjectHoverExitAction(HandleMoreInfoHoverExit);
@@ -297,10 +298,9 @@ namespace Pizza
 			
 			var pizzaOrdersConfiguration = Game.Configurations.Pizza.Orders;
 			
-			// The loop runs only over the masks, so icons past the mask count keep their earlier
-			// active state. If there are more masks than icons or tooltip handlers, indexing
-			// throws.
-			for (int i = 0; i < requiredRandomIngredients.Count; i++)
+			// The loop runs over every icon slot, so icons past the mask count are hidden. If
+			// there are more masks than tooltip handlers, indexing throws.
+			for (int i = 0; i < ingredientIcons.Count; i++)
 			{
 				bool validRequiredIngredientsIndex = i < requiredRandomIngredientsCount;
 
@@ -412,7 +412,7 @@ namespace Pizza
 			
 			var pizzaOrdersConfiguration = Game.Configurations.Pizza.Orders;
 			
-			for (int i = 0; i < requiredRandomIngredients.Count; i++)
+			for (int i = 0; i < targetDataCells.Count; i++)
 			{
 				bool validRequiredIngredientsIndex = i < requiredRandomIngredientsCount;
 
