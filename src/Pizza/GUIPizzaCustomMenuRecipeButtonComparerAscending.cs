@@ -7,8 +7,8 @@ namespace Pizza
 {
 	/// <summary>
 	/// Sorts active buttons before inactive ones and promoted before unpromoted, then by localized
-	/// name from A to Z, ignoring case. If both are inactive, x is placed after y no matter which
-	/// is which.
+	/// name from A to Z, ignoring case. If both are inactive, they are ordered among themselves by
+	/// the same rules.
 	/// </summary>
 	public class GUIPizzaCustomMenuRecipeButtonComparerAscending : IComparer<GUIPizzaCustomMenuRecipeButton>
 	{
@@ -18,8 +18,8 @@ namespace Pizza
 			if (ReferenceEquals(y, null)) return 1;
 			if (ReferenceEquals(x, null)) return -1;
 
-			if (x.gameObject.activeSelf == false) return 1;
-			if (y.gameObject.activeSelf == false) return -1;
+			if (x.gameObject.activeSelf == false && y.gameObject.activeSelf) return 1;
+			if (y.gameObject.activeSelf == false && x.gameObject.activeSelf) return -1;
 
 			if (x.IsPromoted && !y.IsPromoted) return -1;
 			if (!x.IsPromoted && y.IsPromoted) return 1;
