@@ -7,8 +7,7 @@ namespace Pizza
 {
 	/// <summary>
 	/// Sorts active buttons before inactive ones and promoted before unpromoted, then by localized
-	/// name from Z to A. If both buttons are inactive, the result depends on which one is x, so the
-	/// order is not consistent.
+	/// name from Z to A. If both buttons are inactive, they are ordered by the remaining rules.
 	/// </summary>
 	public class GUIPizzaCustomMenuRecipeButtonComparerDescending : IComparer<GUIPizzaCustomMenuRecipeButton>
 	{
@@ -18,8 +17,8 @@ namespace Pizza
 			if (ReferenceEquals(y, null)) return 1;
 			if (ReferenceEquals(x, null)) return -1;
 
-			if (x.gameObject.activeSelf == false) return 1;
-			if (y.gameObject.activeSelf == false) return -1;
+			if (!x.gameObject.activeSelf && y.gameObject.activeSelf) return 1;
+			if (x.gameObject.activeSelf && !y.gameObject.activeSelf) return -1;
 
 			if (x.IsPromoted && !y.IsPromoted) return -1;
 			if (!x.IsPromoted && y.IsPromoted) return 1;
