@@ -191,9 +191,9 @@ namespace Pizza
                 }
             }
 
-            // Strictly greater: with sauceToMake 10, earlier batches of 4 and 3 plus a new 3 total
-            // 10 and do not complete the quest.
-            if (quantity > sauceToMake)
+            // Greater or equal: with sauceToMake 10, earlier batches of 4 and 3 plus a new 3 total
+            // 10 and complete the quest.
+            if (quantity >= sauceToMake)
             {
                 Complete();
                 return;
