@@ -229,16 +229,17 @@ namespace Pizza
 
 		public bool RerollOrder(PizzaOrder order, out PizzaOrder newOrder)
 		{        
-			// The perk is consumed only after every other check passes, so a failed precondition
-			// never spends it.
-			if (!Game.Services.TryGetService<PizzaService>(out var service) || service.RecipesManager == null || service.PlayerStats == null || !currentOrders.Contains(order) || !SkillSystem.TryGetPerkStatic<RerollOrderPizzaPerk>(out var rerollPerk) || !rerollPerk.Use())
+			// The perk is consumed only once a new order is started, so a failed precondition or
+			// draw never spends it.
+			if (!Game.Services.TryGetService<PizzaService>(out var service) || service.RecipesManager == null || service.PlayerStats == null || !currentOrders.Contains(order) || !SkillSystem.TryGetPerkStatic<RerollOrderPizzaPerk>(out var rerollPerk) || !rerollPerk.CanBeUse)
 			{
 				newOrder = null;
 				return false;
 			}
 
 			// The old order is removed before drawing so its slot is free. If the draw fails, it
-			// is not put back, even though the perk was already used.
+			// is put back at its previous position.
+			int oldIndex = currentOrders.IndexOf(order);
 			currentOrders.Remove(order);
 			if (DrawAndStartOrder(
 				service.PlayerStats.GetPlayerTier(),
@@ -246,12 +247,14 @@ namespace Pizza
 				service.RecipesManager.GetKnownAndUsableSauceRecipes(),
 				PizzaProductsManager.Me.GetAvailableAndUsableProductsIDs(), true, out _, out newOrder, order.ID))
 			{
+				rerollPerk.Use();
 				newOrder.Debug();
 
 				OrderRerolled?.Invoke(order, newOrder);
 			    return true;
 		    }
 
+		    currentOrders.Insert(oldIndex, order);
 		    newOrder = null;
 		    return false;
 		}
