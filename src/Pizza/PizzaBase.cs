@@ -581,8 +581,9 @@ namespace Pizza
                     combiner.CombineMeshes(pizza);
                 }
 
+                var onComplete = onCompleteTransformation;
                 Complete();
-                onCompleteTransformation?.Invoke(true);
+                onComplete?.Invoke(true);
             }
 
             IEnumerator DisplaceGroups(List<IPizzaDecorationProduct> toDisplace)
