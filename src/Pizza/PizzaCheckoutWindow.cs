@@ -195,10 +195,15 @@ namespace Pizza
         void EndOrder()
         {
             var pizzaServices = Game.Services;
-            // A rejected order ends the checkout with no payment, and the plate and references
-            // stay in place; with no pizza service the order is still paid.
+            // A rejected order ends the checkout with no payment, and the plate is discarded and
+            // the references cleared; with no pizza service the order is still paid.
             if(pizzaServices.TryGetService<PizzaService>(out var pizzaService) && !pizzaService.OrdersManager.EndOrder(currentPizzaOrder, currentPizza))
+            {
+                DestroyContainerWithParts(currentPizzaPlate);
+                currentPizzaPlate = null;
+                currentPizza = null;
                 return;
+            }
 
             PlayerStats.Me.ChangeCash(currentPizzaOrder.Reward, PlayerStats.CashType.PROFIT);
             
