@@ -21,6 +21,7 @@ namespace Pizza
         public static int GetPizzaVolumeLevelFromSize(PizzaSize pizzaSize, int defaultValue = 1)
         {
             var sizeData = Game.Configurations?.Pizza?.PizzaDoughInfo?.doughVolumeLevelToPizzaSize;
+            if (sizeData == null) return defaultValue;
             foreach (var kvSize in sizeData)
             {
                 if (kvSize.Value == pizzaSize) return kvSize.Key;
