@@ -42,9 +42,9 @@ namespace Pizza
             if (rigidbody == null)
                 return;
 
-            // Offset is taken from the collider's attached rigidbody, which may differ from the
-            // rigidbody being moved.
-            rigidbody.MovePosition(other.attachedRigidbody.position + MoveDirection);
+            // Offset is taken from the rigidbody being moved, which may differ from the
+            // collider's attached rigidbody.
+            rigidbody.MovePosition(rigidbody.position + MoveDirection);
         }
 
         private void OnTriggerExit(Collider other)
