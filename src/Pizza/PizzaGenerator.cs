@@ -88,7 +88,7 @@ namespace Pizza
             catch (Exception e)
             {
                 Debug.LogException(e);
-                Debug.LogError(string.Format("Missing pizza dough with ID: {0}, from asset bundle: {1}", doughAssetDataCell.ID, doughAssetDataCell.AssetBundleType));
+                Debug.LogError(string.Format("Missing pizza dough with ID: {0}, from asset bundle: {1}", doughAssetDataCell?.ID, doughAssetDataCell?.AssetBundleType));
             }
 
             if (loadedDoughObject == null)
