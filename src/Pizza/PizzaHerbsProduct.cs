@@ -41,8 +41,8 @@ namespace Pizza
 				)
 				{
 					// The result is read through the chained null checks, so a missing container
-					// or flow manager throws here.
-					return (Game.KitchenServices?.ObjectContainer?.GetObject<PizzaDecorationFlowManager>()).HasAnyPizza;
+					// or flow manager yields false here.
+					return Game.KitchenServices?.ObjectContainer?.GetObject<PizzaDecorationFlowManager>()?.HasAnyPizza == true;
 				}
 
 				return false;
