@@ -107,20 +107,20 @@ namespace Pizza
         }
 
         /// <summary>
-        /// Only the last alternatives group that has an id missing from the pizza is merged with
-        /// the order; earlier matches are overwritten. If no group matches, the result is empty,
-        /// and every pizza ingredient then counts as unwanted.
+        /// Every alternatives group that has an id missing from the pizza is merged with the
+        /// order. If no group matches, only the ordered ingredients are accepted, and anything
+        /// else on the pizza counts as unwanted.
         /// </summary>
         private static List<int> RetrieveAlternativeIngredientsIds(List<int> orderIngredients, List<int> pizzaIngredients)
         {
-            List<int> alternativeIds = new List<int>();
+            List<int> alternativeIds = new List<int>(orderIngredients);
             var productIds = Game.Configurations.Pizza.Products.ProductsAlternativesIds;
 
             for (int i = 0; i < productIds.Count; i++)
             {
                 if (productIds[i].ProductAlternativesIds.Except(pizzaIngredients).Count() > 0)
                 {
-                    alternativeIds = orderIngredients.Union(productIds[i].ProductAlternativesIds).ToList();
+                    alternativeIds = alternativeIds.Union(productIds[i].ProductAlternativesIds).ToList();
                 }
             }
 
@@ -162,9 +162,9 @@ namespace Pizza
 
             OrderSummaryDataIngredientScoreCell result = InitializeResult();
 
-            // Distinct keeps the order ingredients unique, which GetIngredientScoreSetup needs to
-            // avoid a duplicate key.
-            List<int> listOfOrderIngredients = GetListExcludingCheese(pizzaOrder.Ingredients).Distinct().ToList();
+            // Repeated ids mark extra portions, so they are kept here; GetIngredientScoreSetup is
+            // given distinct ids to avoid a duplicate key.
+            List<int> listOfOrderIngredients = GetListExcludingCheese(pizzaOrder.Ingredients).ToList();
             
             if (SkillSystem.TryGetPerkStatic<MaxIngredientsScorePizzaPerk>(out var perk) && perk.IsUnlock)
             {
@@ -181,7 +181,7 @@ namespace Pizza
 
             // All per-ingredient entries start false; ScoreIngredient turns on only the checks
             // that pass.
-            result.ingredientScores = GetIngredientScoreSetup(listOfOrderIngredients, false, INGREDIENTS_PRESENT, INGREDIENTS_PROPER_WEIGHT, INGREDIENTS_PROPER_COMPOSITION);
+            result.ingredientScores = GetIngredientScoreSetup(listOfOrderIngredients.Distinct(), false, INGREDIENTS_PRESENT, INGREDIENTS_PROPER_WEIGHT, INGREDIENTS_PROPER_COMPOSITION);
 
             if (groupedProductsByID.Count > 0)
             {
@@ -215,11 +215,25 @@ namespace Pizza
             {
                 ScoreIngredient(orderIngredients, pizzaIngredients, ingredientsGroup, groupedProductsByID, result, ref numberOfTotallyFailedIngredients, ref ingredientsScore);
             }
-            // Averages over ordered ingredients, not placed ones; each ingredient contributes 1 to
-            // 3. For example, with two ordered items scoring 3 and 1, the average is 2. An order
-            // with no ingredients other than cheese divides by zero, which gives infinity or NaN
-            // in float math.
-            ingredientsScore /= orderIngredients.Count;
+
+            // Ordered ingredients whose present entry is still unset were never placed.
+            foreach (List<StringWithScore> scores in result.ingredientScores.Values)
+            {
+                if (!scores.Find(data => data.Key == INGREDIENTS_PRESENT).Value)
+                {
+                    numberOfTotallyFailedIngredients++;
+                    result.StagesResult.First(x => x.Key.Equals(INGREDIENTS_PRESENT)).SetValue(false);
+                }
+            }
+
+            // Averages over distinct ordered ingredients, not placed ones; each ingredient
+            // contributes 1 to 3. For example, with two ordered items scoring 3 and 1, the average
+            // is 2. An order with no ingredients other than cheese keeps the sum, which is 0.
+            int numberOfOrderedIngredients = orderIngredients.Distinct().Count();
+            if (numberOfOrderedIngredients > 0)
+            {
+                ingredientsScore /= numberOfOrderedIngredients;
+            }
 
             result.Score = Game.Configurations.Pizza.Constants.PizzaIngredientsScoringConstants.GetCappedScore(ingredientsScore, numberOfTotallyFailedIngredients);
             return result;
@@ -236,7 +250,7 @@ namespace Pizza
         private OrderSummaryDataScoreCell GeneratePerfectResultByPerk(OrderSummaryDataIngredientScoreCell result, List<int> orderIngredients)
         {
             result.Score = ScoreType.Gold;
-            result.ingredientScores = GetIngredientScoreSetup(orderIngredients, true, CHEF_KNOWS_BEST, CHEF_KNOWS_BEST, CHEF_KNOWS_BEST);
+            result.ingredientScores = GetIngredientScoreSetup(orderIngredients.Distinct(), true, CHEF_KNOWS_BEST, CHEF_KNOWS_BEST, CHEF_KNOWS_BEST);
 
             return result;
         }
@@ -291,10 +305,17 @@ namespace Pizza
             // The entry list is shared with result.ingredientScores, so the SetValue calls below
             // change the stored result.
             List<StringWithScore> ingredientToScore = GetIngredientToScore(ingredientsGroup, groupedProductsByID, result);
+
+            // Accepted alternatives with no ordered entry to fill add nothing to the score.
+            if (ingredientToScore.Count == 0)
+            {
+                return;
+            }
+
             float ingredientScore = 1;
             var ingredientsQuantity = ingredientsGroup.Value.Sum(data => data.GramsQuantity);
 
-            ingredientScore = ScoreQuantity(ingredientsGroup, result, listOfAlternateIngredientIds, ingredientsQuantity, ingredientScore, ingredientToScore);
+            ingredientScore = ScoreQuantity(ingredientsGroup, result, orderIngredients, ingredientsQuantity, ingredientScore, ingredientToScore);
 
             ingredientScore = ScoreDistribution(ingredientsGroup, result, ingredientScore, ingredientToScore);
 
@@ -312,12 +333,22 @@ namespace Pizza
 
             var productsAlternativesIds = Game.Configurations.Pizza.Products.ProductsAlternativesIds;
             
-            // Only the last alternatives group's lookup is kept. With no groups configured, the
-            // list stays empty and Find returns null.
+            // The last alternatives group's lookup that finds scored entries is kept. Otherwise
+            // the ingredient's own entries are used, or the list stays empty if it was not ordered.
             for (int i = 0; i < productsAlternativesIds.Count; i++)
             {
-                ingredientToScore = RetrieveDesiredElements(i, groupedProductsByID, ingredientsGroup, result);
+                List<StringWithScore> desiredElements = RetrieveDesiredElements(i, groupedProductsByID, ingredientsGroup, result);
 
+                if (desiredElements != null)
+                {
+                    ingredientToScore = desiredElements;
+                    ingredientToScore.Find(data => data.Key == INGREDIENTS_PRESENT).SetValue(true);
+                }
+            }
+
+            if (ingredientToScore.Count == 0 && result.ingredientScores.TryGetValue(ingredientsGroup.Key, out var ownScores))
+            {
+                ingredientToScore = ownScores;
                 ingredientToScore.Find(data => data.Key == INGREDIENTS_PRESENT).SetValue(true);
             }
 
@@ -363,7 +394,7 @@ namespace Pizza
         /// <summary>
         /// When the group belongs to alternative set i, it uses the first scored id in the last
         /// matching set, so an alternative fills in the ordered item's entries. Otherwise it
-        /// indexes directly, which throws if the key was never scored.
+        /// looks the key up directly. Either way it returns null when no entry was scored.
         /// </summary>
         private static List<StringWithScore> RetrieveDesiredElements(int i, Dictionary<int, List<IPizzaDecorationProduct>> groupedProductsByID, KeyValuePair<int, List<IPizzaDecorationProduct>> ingredientsGroup, OrderSummaryDataIngredientScoreCell result)
         {
@@ -391,7 +422,7 @@ namespace Pizza
             }
             else
             {
-                stringsWithScores = result.ingredientScores[ingredientsGroup.Key];
+                result.ingredientScores.TryGetValue(ingredientsGroup.Key, out stringsWithScores);
             }
 
             return stringsWithScores;
