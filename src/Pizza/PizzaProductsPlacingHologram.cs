@@ -63,10 +63,12 @@ namespace Pizza
 
         private void UpdateHolograms()
         {
-            // The delayed update can arrive after Deinitialize; then it does nothing and the flag
-            // stays set.
+            // The delayed update can arrive after Deinitialize; then it only clears the flag.
             if (PizzaToCheck == null || PizzaToCheck.PizzaIngredientsComponent == null)
+            {
+                WillUpdateHolograms = false;
                 return;
+            }
 
             foreach (var product in PizzaToCheck.PizzaIngredientsComponent.AttachedProducts)
             {
