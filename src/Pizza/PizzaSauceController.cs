@@ -588,6 +588,28 @@ namespace Pizza
                 // explicitly.
                 this.computeBuffer.Release();
             }
+
+            if (this.combineMaskMaterial != null)
+            {
+                Destroy(this.combineMaskMaterial);
+            }
+
+            this.ReleaseRenderTexture(this.brushMaskRenderTexture);
+            this.ReleaseRenderTexture(this.PaintedMaskRenderTexture);
+            this.ReleaseRenderTexture(this.resultMaskRenderTexture);
+        }
+
+        /// <summary>
+        /// Releases and destroys a render texture created by this component.
+        /// </summary>
+        /// <param name="renderTexture">The render texture.</param>
+        private void ReleaseRenderTexture(RenderTexture renderTexture)
+        {
+            if (renderTexture != null)
+            {
+                renderTexture.Release();
+                Destroy(renderTexture);
+            }
         }
     }
 
