@@ -208,7 +208,7 @@ namespace Pizza {
 			{
 				Game.Coroutines.StartWaitForPredicate(delegate()
 				{
-					return this.machineVisuals.IsAnimatingLid;
+					return !this.machineVisuals.IsAnimatingLid;
 				}, delegate()
 				{
 					this.OpenClose(open, onEnd);
