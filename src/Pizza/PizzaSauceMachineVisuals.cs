@@ -83,13 +83,13 @@ namespace Pizza {
 		}
 		
 		/// <summary>
-		/// Formats total minutes and total seconds, not the seconds part; for example 75 seconds
-		/// gives 1.25 and 75.
+		/// Formats whole minutes and the seconds part; for example 75 seconds
+		/// gives 1 and 15.
 		/// </summary>
 		public void SetProcessingRemainingTime(float remainingSeconds) {
 			if (this.processingRemainingTimeLabel != null) {
 				TimeSpan time = TimeSpan.FromSeconds(remainingSeconds);
-				this.processingRemainingTimeLabel.text = string.Format(this.processingRemainingTimeLabelFormat, time.TotalMinutes, time.TotalSeconds);
+				this.processingRemainingTimeLabel.text = string.Format(this.processingRemainingTimeLabelFormat, (int)time.TotalMinutes, time.Seconds);
 			}
 		}
 
