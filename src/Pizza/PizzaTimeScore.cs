@@ -42,9 +42,9 @@ namespace Pizza
 
             var timeTick = Game.Configurations.Pizza.Orders.ScoreTimeTick;
             // Score drops by one per elapsed tick from three; e.g. a tick of 30 seconds and 60
-            // seconds elapsed gives 3 - 2 = 1. Past 90 seconds the value goes negative before the
+            // seconds elapsed gives 3 - 2 = 1. Past 90 seconds the value is held at zero before the
             // cast to ScoreType.
-            var calculate = this.stagesCount - (pizzaOrder.TimeFromStartInSeconds / Mathf.RoundToInt(timeTick));
+            var calculate = Mathf.Max(0, this.stagesCount - (pizzaOrder.TimeFromStartInSeconds / Mathf.RoundToInt(timeTick)));
             var scoreCell = new OrderSummaryDataScoreCell();
             scoreCell.SourceType = OrderSummaryData.ScoreSourceType.Time;
             scoreCell.Score = (OrderSummaryData.ScoreType) calculate;
