@@ -212,9 +212,15 @@ namespace Pizza
 		{
 			if (SkillSystem.TryGetPerkStatic<RerollQuestPizzaPerk>(out var perk))
 			{
-				if (perk.Use())
+				PizzaQuest quest = GetActiveQuest(category);
+				if (perk.CanBeUse)
 				{
-					CompleteQuestInternal(GetActiveQuest(category), true);
+					CompleteQuestInternal(quest, true);
+					// The perk is spent only when the quest was replaced.
+					if (GetActiveQuest(category) != quest)
+					{
+						perk.Use();
+					}
 				}
 			}
 		}
@@ -248,6 +254,11 @@ namespace Pizza
 				}
 
 				PizzaQuest nextQuest = PickNextQuestForCategory(quest.Category, reroll ? quest.Id : -1);
+
+				if (nextQuest == null && reroll && quest.Category != PizzaQuestCategory.Base)
+				{
+					ActivateQuest(quest);
+				}
 
 				if (nextQuest != null && reroll)
 				{
