@@ -105,7 +105,7 @@ namespace Pizza
                 SpawnPoint ownerSpawnPoint = doughToRoll?.OwnerSpawnPoint;
                 ownerSpawnPoint?.UnregisterMovable(doughToRoll, false);
                 
-                if (pizzaTransformation != null)
+                if (doughToRoll != null)
                 {
                     // apply rolled dough as RawPizza
                     PizzaBase outputPizza =
