@@ -145,6 +145,7 @@ namespace Pizza.Saves
                 // JPG at quality 90 is lossy, so a restored height map will not match the saved
                 // one bit for bit.
                 var jpgData = ImageConversion.EncodeToJPG(texture, 90);
+                GameObject.Destroy(texture);
                 binary.HeightMapData = jpgData;
             }
 
