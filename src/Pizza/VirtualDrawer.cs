@@ -15,6 +15,7 @@ namespace Pizza
         private DrawerSpawnPoint[] drawerBemarSpawnPoints;
         private int currentPresetID = 0;
         private List<DrawerPreset> drawerPresets;
+        private bool isApplyingPreset;
 
         public void InitializeNecessaryComponents(DrawerSpawnPoint[] drawerSpawnPoints)
         {
@@ -273,7 +274,8 @@ namespace Pizza
         {
             // Clearing happens only while something is hovered, so removals caused by swapping
             // presets leave the stored preset intact.
-            if (Game.KitchenServices.KitchenInput.CurrentHovered != null || Game.KitchenServices.KitchenInput.LastHovered != null)
+            if (!isApplyingPreset && drawerPresets[currentPresetID].VirtualDrawerSpots[id].Bemar.IsNotNull()
+                && (Game.KitchenServices.KitchenInput.CurrentHovered != null || Game.KitchenServices.KitchenInput.LastHovered != null))
             {
                 drawerPresets[currentPresetID].VirtualDrawerSpots[id].Bemar.BemarDarwer.DetachFromDrawer();
 
@@ -305,8 +307,16 @@ namespace Pizza
 
         void ApplyDrawerPreset()
         {
-            DisableUnwantedBemars();
-            EnableBemars();
+            isApplyingPreset = true;
+            try
+            {
+                DisableUnwantedBemars();
+                EnableBemars();
+            }
+            finally
+            {
+                isApplyingPreset = false;
+            }
         }
 
         void EnableBemars()
