@@ -36,9 +36,9 @@ namespace Pizza
             {
                 if (DoPourPredicate == null || DoPourPredicate.Invoke())
                 {
-                    // Each sphere takes quantityPerSphere, clamped to what remains. With 0.3 left
+                    // Each sphere takes quantityPerSphere, clamped to what remains unless endless. With 0.3 left
                     // and 0.5 per sphere, the last sphere carries 0.3.
-                    var quantity = quantityPerSphere <= this.Quantity ? quantityPerSphere : this.Quantity;
+                    var quantity = infinite || quantityPerSphere <= this.Quantity ? quantityPerSphere : this.Quantity;
 
                     // Subtracted before spawning, so the pouring report and OnQuantityLoss both
                     // see the amount this sphere carries.
