@@ -217,10 +217,9 @@ public class PizzaCheeseContentProcessingCamera : MonoBehaviour
         var temporaryRT1Id = new RenderTargetIdentifier(temporaryRT1);
         var temporaryRT2Id = new RenderTargetIdentifier(temporaryRT2);
         // These track which temporary holds the newest result once the loop ends. With one
-        // iteration or fewer the loop never runs, both stay on RT1, and the final passes read and
-        // write the same texture.
+        // iteration or fewer the loop never runs, the result stays in RT1 and RT2 is the other one.
         var orderedContentRTId1 = temporaryRT1Id;
-        var orderedContentRTId2 = temporaryRT1Id;
+        var orderedContentRTId2 = temporaryRT2Id;
 
         // Set on the material when the buffer is built, not when it runs, so it uses whatever
         // texture the minimum-height camera exposes at that moment.
