@@ -274,11 +274,17 @@ public class PizzaCheeseSurface : MonoBehaviour
 
     private void HandleOnDecorationItemRemoved(IPizzaDecorationProduct decorationItem)
     {
-        // Cheese removed before melting falls through to the minimum-height branch, and the
-        // melting and thermal handlers stay subscribed.
-        if (decorationItem is IPizzaDecorationCheeseProduct cheeseProduct && cheeseProduct.IsMelting)
+        // Cheese drops its melting and thermal handlers, and leaves the cheese camera only if it
+        // was registered there by melting.
+        if (decorationItem is IPizzaDecorationCheeseProduct cheeseProduct)
         {
-            cheeseCameraController.RemoveCheeseRenderer(cheeseProduct.CheeseSurfaceMeshRenderer);
+            cheeseProduct.MeltingBegan -= HandleOnCheeseProductMeltingBegan;
+            cheeseProduct.ThermalGoodnessRatioChanged -= HandleOnCheeseProductThermalGoodnessRatioChanged;
+
+            if (cheeseProduct.IsMelting)
+            {
+                cheeseCameraController.RemoveCheeseRenderer(cheeseProduct.CheeseSurfaceMeshRenderer);
+            }
         }
         else if (decorationItem != null)
         {
