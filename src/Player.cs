@@ -277,7 +277,7 @@ public class Player : WorkStand
 
         // Without a container or skewer in hand, scrolling works only on something hovered that
         // allows range multi-select right now.
-        if (ActiveContainer == null && !ActiveMovable.IsNot<Skewer>())
+        if (ActiveContainer == null && ActiveMovable.IsNot<Skewer>())
         {
             if (rms == null || !rms.CanRangeMultiSelectStateWise(null))
             {
