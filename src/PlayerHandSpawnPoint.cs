@@ -87,7 +87,8 @@ public class PlayerHandSpawnPoint : SpawnPoint
 	private void FixedUpdate()
 	{
 		// These flags are reset each physics step and only MovaHand sets them again. So the undo
-		// check below sees move as false until MovaHand has run.
+		// check below uses the move value from the previous step.
+		bool wasMoving = this.move;
 		this.move = false;
 		this.reverse = false;
 		this.forward = false;
@@ -110,7 +111,7 @@ public class PlayerHandSpawnPoint : SpawnPoint
 		{
 			// If the hand collision asked to undo, the last position and rotation are restored
 			// instead of applying new input.
-			if (this.move && this.handCollision != null && this.handCollision.undoMove)
+			if (wasMoving && this.handCollision != null && this.handCollision.undoMove)
 			{
 				this.handPosition = this.lastPos;
 				this.handRotate = this.lastRot;
