@@ -83,6 +83,7 @@ public class PlayerMovableChangedBakingTutorialTracker : BaseBakingTutorialTrack
 		TryCompletePickUpToppingToolWithContent(movable as IToppingTool);
 		TryCompletePickUpDecorationFigurine(movable as IFigurineDecorationItem);
 		TryCompletePickUpSyringeToolAttachment(movable as ISyringeAttachement);
+		TryCompletePickUpMeasuringCupTrigger(movable as MeasuringCup);
 		TryCompletePickUpSyringeTool(movable as ISyringeTool);
 		TryCompletePickUpYolkSplitterElementTrigger(movable);
 		TryCompletePickUpFromWithBakedCake(movable);
