@@ -438,7 +438,7 @@ public static class PresentationUtils
 
     /// <summary>
     /// Returns 0 before marginLeft and 1 after 1 - marginRight. Between those it is sin of a phase
-    /// stretched by 1 + margins, offset by marginLeft used directly as radians.
+    /// running from 0 to PI/2 across the span between the margins.
     /// </summary>
     public static float Sin01WithMargins(float t, float marginLeft, float marginRight)
     {
@@ -450,8 +450,8 @@ public static class PresentationUtils
         {
             return 1;
         }
-        float realLenght = 1 + marginLeft + marginRight;
-        return Mathf.Sin(marginLeft + t * Mathf.PI * 0.5f * realLenght);
+        float realLenght = 1 - marginLeft - marginRight;
+        return Mathf.Sin((t - marginLeft) / realLenght * Mathf.PI * 0.5f);
     }
 
     public static float CosSquare01(float t)
