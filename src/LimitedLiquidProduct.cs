@@ -39,6 +39,8 @@ public class LimitedLiquidProduct : LimitedProduct
                 if (created != null)
                 {
                     TryCreateProduct(created, point);
+                    if (created is Component probe)
+                        Destroy(probe.gameObject);
                 }
             }
         }

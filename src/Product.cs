@@ -253,6 +253,8 @@ public class Product : Clickable, IInstantiable<Product>, SoundGenerator, ICost 
 				if(movable != null)
 				{
 					TryCreateProduct(movable, whereToCreate);
+					if (movable is Component probe)
+						GameObject.Destroy(probe.transform.root.gameObject);
 				}
 			}
 		}

@@ -30,7 +30,11 @@ public class SushiLimitedLiquidProduct : SushiLimitedProduct {
             {
                 var createdProduct = InstantiateTemplate();
                 if (createdProduct != null)
+                {
                     TryCreateProduct(createdProduct, slot);
+                    if (createdProduct is Component probe)
+                        Destroy(probe.gameObject);
+                }
             }
         }
     }

@@ -46,6 +46,7 @@ namespace Baking.ProductSpawner
                 if(infiniteProduct != null)
                 {
                     TryCreateProduct(infiniteProduct, spawn);
+                    Destroy(infiniteProduct.gameObject);
                 }
             }
         }
