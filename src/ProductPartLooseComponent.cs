@@ -77,7 +77,7 @@ public class ProductPartLooseComponent : MonoBehaviour
 
     public void SetSurfaceDeformationRendererEnabled(bool enabled, bool scaleRenderer = false)
     {
-        if (scaleRenderer)
+        if (scaleRenderer && this.surfaceDeformationRenderer != null)
         {
             // Kill any running scale tween first so two tweens never fight over the same
             // transform.
@@ -95,8 +95,8 @@ public class ProductPartLooseComponent : MonoBehaviour
             }
         }
         
-        // Enabling still runs when scaling was skipped, but the scaling branch above touches the
-        // renderer without this null check.
+        // Enabling still runs when scaling was skipped; both branches check the renderer for
+        // null.
         if (this.surfaceDeformationRenderer != null)
         {
             this.surfaceDeformationRenderer.enabled = enabled;
