@@ -124,7 +124,7 @@ public class ProductPartMeltingComponent : MonoBehaviour
             
         foreach (RaycastHit raycastHit in raycastHits)
         {
-            if (raycastHit.point.y >= hit.point.y 
+            if ((!hitFound || raycastHit.point.y >= hit.point.y)
                 && raycastHit.collider.GetComponentInParent<ProductPart>() != this.targetProductPart
                 && raycastHit.collider.GetComponent<PaintData>() != null)
             {
