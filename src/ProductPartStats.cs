@@ -256,8 +256,8 @@ public class ProductPartStats
 
     public ProductPartStats CloneMass(float gramMass)
     {
-        // The proportion is quantity divided by the given mass.
-        return Clone(quantity / gramMass);
+        // The proportion is the given mass divided by quantity.
+        return Clone(gramMass / quantity);
     }
 
     public ProductPartStats Clone(float proportion)
