@@ -253,6 +253,7 @@ public abstract class ProductsManager : TemporalSingleton<ProductsManager>
                 }
                 return product;
             }
+            UnityEngine.Object.Destroy(product.gameObject);
         }
 
         return null;
