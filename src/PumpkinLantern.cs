@@ -79,7 +79,8 @@ public class PumpkinLantern : DummyMovable
     /// </summary>
     public void InitializeFromSave(CoverState coverState, Candle attachedCandle)
     {
-        CurrentCoverState = coverState;
+        CurrentCoverState = coverState == CoverState.Opening ? CoverState.Opened :
+                            coverState == CoverState.Closing ? CoverState.Closed : coverState;
         if (CurrentCoverState == CoverState.Opened || CurrentCoverState == CoverState.Opening)
         {
             OpenCoverImmediate();
@@ -95,8 +96,8 @@ public class PumpkinLantern : DummyMovable
 
     public void OpenCoverImmediate()
     {
-        // Even the immediate paths refuse to cut into a running animation, so a load during an
-        // animation keeps the old state.
+        // Even the immediate paths refuse to cut into a running animation; a load folds the state
+        // to an end state first.
         if (IsCoverAnimating)
         {
             return;
