@@ -143,7 +143,10 @@ public class QualityManager : Singleton<QualityManager>
         // A missing FirstLaunch key counts as a first launch. The flag is cleared right after, so
         // hardware detection runs only once per install, even if a later step throws.
         if (UnityEngine.PlayerPrefs.GetInt("FirstLaunch", 1) == 1)
+        {
             LoadSettingsBasedOnHardware();
+            SaveQualityType(CurrentQualityPreset.QualityType);
+        }
         else
             CurrentQualityPreset = Qualities[LoadQualityType()];
 
@@ -694,8 +697,9 @@ public class QualityManager : Singleton<QualityManager>
 
     public ParticleSystem CreateParticle(VFXType type, Transform parent)
     {
-        // The indexer throws for a missing type before the null check can run.
-        var controller = VFXs[type];
+        // A missing type leaves the controller null, so the null check returns null.
+        QualityVFXController controller;
+        VFXs.TryGetValue(type, out controller);
         if (controller == null)
         {
             return null;
@@ -720,8 +724,8 @@ public class QualityManager : Singleton<QualityManager>
     public void ResetPrefsValues()
     {
         SaveQualityType(QualityPresetType.Medium);
-        // Overwrites the Medium value just saved with -1.
-        INI.GlobalConfig.SetInt("video", "qualityPreset", -1);
+        // Writes the Medium value just saved once more.
+        INI.GlobalConfig.SetInt("video", "qualityPreset", (int)QualityPresetType.Medium);
         SetPlayerPrefs(QualityType.Antialiasing, 1);
         SetPlayerPrefs(QualityType.AmbientOcclusion, 1);
         SetPlayerPrefs(QualityType.ScreenSpaceReflection, 1);
