@@ -132,6 +132,8 @@ public class QualityVFXController : MonoBehaviour
             isValidForAll = true;
             foreach (var particleSystem in NestedParticleSystems)
             {
+                if (particleSystem == null)
+                    continue;
                 if (!predicate(particleSystem))
                 {
                     isValidForAll = false;
