@@ -85,7 +85,7 @@ public class RadioMP3Player : MonoBehaviour
 
             for (int i = 0; i < SongNameCells.Length; i++)
             {
-                SongNameCells[i].localPosition = new Vector2(SongNameCells[i].localPosition.x, SongNameCells[i].localPosition.y + moveDirection);
+                SongNameCells[i].localPosition = new Vector2(SongNameCells[i].localPosition.x, SongNameCells[i].localPosition.y - moveDirection);
             }
         }
 
