@@ -44,6 +44,7 @@ public class RadioOwnMusicMenager : MonoBehaviour
 		// list is unchanged.
 		TargetRadio.uAudio.LoadFile(MusicPaths[Game.Settings.Radio.OwnMusicLastSelectedSongIndex]);
 		TargetRadio.uAudio.Play(TimeSpan.FromSeconds(0));
+		CurrentSongSecondsTime = 0f;
 
 		Working = true;
         
