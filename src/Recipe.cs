@@ -120,7 +120,10 @@ public class Recipe : ScriptableObjectExtended<Recipe>, JsonSerializable
             get
             {
                 if (baseFameGain == -1)
-                    baseFameGain = DishWork / 1000 * Complexity / 100 * ((1 + Mathf.Min(UnlockCost * 2, 6)) / 7) * UpgradeTier * UpgradeTier == MaxRecipeUpgradeTier ? 1.125f : 1;
+                {
+                    baseFameGain = 0;
+                    baseFameGain = DishWork / 1000 * Complexity / 100 * ((1 + Mathf.Min(UnlockCost * 2, 6)) / 7f) * UpgradeTier * (UpgradeTier == MaxRecipeUpgradeTier ? 1.125f : 1);
+                }
 
                 return baseFameGain;
             }
