@@ -59,7 +59,8 @@ public class RecipeLeaderboardDataFetcher
         
         performOnSingleDataFetch = onComplete;
         // The handler unsubscribes itself once every request has been delivered. If no request is
-        // accepted, that point is never reached and the handler stays subscribed.
+        // accepted, the check after the loop unsubscribes it.
+        GamingPlatformManager.Leaderboards.LeaderboardRequested -= HandleRecipeLeaderboardData;
         GamingPlatformManager.Leaderboards.LeaderboardRequested += HandleRecipeLeaderboardData;
 
         foreach (var leaderBoardID in leaderecipeIds)
@@ -92,6 +93,8 @@ public class RecipeLeaderboardDataFetcher
                 }
             }
         }
+
+        CheckIfAllDataFetched();
     }
 
     public RecipeLeaderboardData GetRecipeLeaderboardData(int recipeID)
