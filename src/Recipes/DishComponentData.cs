@@ -294,9 +294,9 @@ namespace Recipes
 
         public void CalculateResults(bool shouldOverride = false)
         {
-            // Last throws if every action is a serve or reserve action, so the null check does not
-            // cover that case.
-            var lastActionStats = data.actions.Last(x => !(x is RecipesComponentData.ServeAction) && !(x is RecipesComponentData.ReserveAction));
+            // Serve and reserve actions are skipped; if no other action exists, nothing is
+            // calculated.
+            var lastActionStats = data.actions.LastOrDefault(x => !(x is RecipesComponentData.ServeAction) && !(x is RecipesComponentData.ReserveAction));
             if (lastActionStats != null)
             {
                 lastActionStats.CountResult();
