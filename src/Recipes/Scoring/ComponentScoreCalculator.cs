@@ -120,9 +120,9 @@ namespace Recipes.Scoring
 
             foreach (DishComponentQualityRequirements dishRequirement in dishcomponent.qualityRequirements)
             {            
-                // Compared by main ID only, so a requirement met through an alternative product
-                // also gets a failed entry.
-                if(!detailScore.productsDetails.Any(detail => detail.ProductID == dishRequirement.productID))
+                // Compared by main ID or an alternative, matching the rule used when reading the
+                // products above.
+                if(!detailScore.productsDetails.Any(detail => (detail.ProductID == dishRequirement.productID) != dishRequirement.alternativeProductsID.Contains(detail.ProductID)))
                 {
                     ProductDetailedScore productDetailedScore = new ProductDetailedScore(dishRequirement.productID, 0);
                     productDetailedScore.FailAll(dishRequirement);
