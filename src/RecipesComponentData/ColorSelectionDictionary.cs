@@ -15,6 +15,7 @@ namespace RecipesComponentData
 
         public void OnAfterDeserialize()
         {
+            OnBeforeSerialize();
         }
 
         public void OnBeforeSerialize()
