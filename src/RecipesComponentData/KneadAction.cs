@@ -152,7 +152,8 @@ namespace RecipesComponentData
                             return;
                         }
                 }
-                else
+
+                if (!(kneedRes == KneadingResult.Dough && isBindingProductsPrecentgeOverMinimum))
                 {
                     // With enough binding products anything but a loose result counts as a blend;
                     // otherwise the blend evaluator decides by checking for a liquid output.
