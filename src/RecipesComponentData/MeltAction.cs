@@ -83,7 +83,7 @@ namespace RecipesComponentData
                 with.XValues = new[]
                 {
                     "product_" + p.productID,
-                    "[" + p.quantity + "g]",
+                    "[" + allProducts.Concat(prepWork).Where(d => d.HashedID == p.HashedID).Sum(d => d.quantity) + "g]",
                     heatingTime.ToString()
                 };
                 with.XValuesColors = new TextColor[]
