@@ -626,7 +626,7 @@ namespace RecipesComponentData
         }
 
         /// <summary>
-        /// The loop's sum is not part of the return value; only the base workload is returned.
+        /// The loop's sum for liquids and spices is added to the base workload.
         /// </summary>
         public override float GetWorkLoad()
         {
@@ -643,7 +643,7 @@ namespace RecipesComponentData
                         break;
                 }
             }
-            return base.GetWorkLoad();
+            return result + base.GetWorkLoad();
         }
 
         /// <summary>
