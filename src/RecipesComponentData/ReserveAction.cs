@@ -35,6 +35,8 @@ namespace RecipesComponentData
         public override List<InstructionPart> GetInstructions()
         {
             var instructions = new List<InstructionPart>();
+            if (!InputPrepWork.Any())
+                return instructions;
             var reservePart = new InstructionPart
             {
                 LocId = "desc_Reserve",
