@@ -25,8 +25,7 @@ public class Refrigerator : ProductsStorageBase, ISaveable
     private HingeDestructable _hingeDestructable;
     
     /// <summary>
-    /// Never set to true in this class, so CheckingDoorBlocker ends at once unless it is set from
-    /// elsewhere.
+    /// Set to true when CheckingDoorBlocker starts and cleared once a door is gone.
     /// </summary>
     private bool _shouldCheckBlocker;
     public bool SaveInDefaultSave => true;
@@ -62,6 +61,7 @@ public class Refrigerator : ProductsStorageBase, ISaveable
         {
             StopCoroutine(_checkingDoorBlocker);
         }
+        _shouldCheckBlocker = true;
         _checkingDoorBlocker = StartCoroutine(CheckingDoorBlocker());
     }
 
