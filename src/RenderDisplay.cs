@@ -29,7 +29,13 @@ public class RenderDisplay : MonoBehaviour
         {
             width = Screen.width;
             height = Screen.height;
+            RenderTexture oldTexture = texture;
             SetUpTexture();
+            if (oldTexture != null)
+            {
+                oldTexture.Release();
+                Destroy(oldTexture);
+            }
         }
     }
 
