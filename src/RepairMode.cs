@@ -136,11 +136,12 @@ public class RepairMode : Singleton<RepairMode> {
         StartRepair(r);
     }
     public void StartRepairWithCustomCost(Repairable r, float price) {
-        PlayerStats.Me.ChangeCash(price, PlayerStats.CashType.REPAIR); // z kasy gracza
+        PlayerStats.Me.ChangeCash(-price, PlayerStats.CashType.REPAIR); // z kasy gracza
 
         if (!GameManager.Me.GameState.HasFlag(GameState.Sandbox)) {
             AchievementsManager.Me.ExecuteEvent(AchievementsManager.Action.Repair, price);
         }
+        StartRepair(r);
     }
 
     /// <summary>
