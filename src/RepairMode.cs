@@ -151,6 +151,8 @@ public class RepairMode : Singleton<RepairMode> {
     private void StartRepair(Repairable r)
     {
         CountOfRepair[RepairCompanyList.Me.SelectedCompanyID]++;
+        // Sets the hired company first, so an instant repair frees the slot taken above.
+        r.SelectedCompany = RepairCompanyList.Me.SelectedToHire;
         if (GameManager.Me.GameState.HasFlag(GameState.Sandbox)) // testowy
         {
             r.InstantRepair();
@@ -159,9 +161,6 @@ public class RepairMode : Singleton<RepairMode> {
         {
             r.StartRepair(RepairCompanyList.Me.SelectedToHire); // naprawia prawdziwiee
         }
-        // Sets the company again after an instant repair, so a later save or stop uses the hired
-        // one.
-        r.SelectedCompany = RepairCompanyList.Me.SelectedToHire;
         
         var stand = r.GetComponent<WorkStand>();
         if (stand != null && OnRepair != null)

@@ -128,6 +128,8 @@ public class Repairable : Clickable, ISaveable {
         if (OnEndRepair.IsNotNull()) {
             OnEndRepair?.Invoke();
         }
+
+        SelectedCompany = null;
     }
 
     private float ProgressRepair() {
@@ -181,6 +183,7 @@ public class Repairable : Clickable, ISaveable {
         destructibleBase.IsDestroyed = false;
         Game.KitchenServices.Stands.UpdateStandState(gameObject, StandState.Fixed);
         destructibleBase.UpdateState();
+        SelectedCompany = null;
     }
 
     ISavePack ISaveable.SaveYourself() {
@@ -221,7 +224,10 @@ public class Repairable : Clickable, ISaveable {
             if (isRepairing) {
                 var company = RepairCompanyList.Me.AvibleCompany.FirstOrDefault(d => d.ID == companyID);
                 if (company.IsNotNull()) {
-                    repairable.StartRepair(company);
+                    RepairMode.Me.CountOfRepair[RepairCompanyList.Me.AvibleCompany.IndexOf(company)]++;
+                    if (!repairable.StartRepair(company)) {
+                        RepairMode.Me.CountOfRepair[RepairCompanyList.Me.AvibleCompany.IndexOf(company)]--;
+                    }
                 }
             }
 
