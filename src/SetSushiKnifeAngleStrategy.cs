@@ -99,9 +99,9 @@ public class SetSushiKnifeAngleStrategy : BaseContextStrategy
         if (contextKnifeController.CurrentRotationMode == SushiKnifeRotationMode.Right &&
             Game.Input.RotateKnifeLeft.GetButtonDown(true, ROTATE_LEFT_HINT_ID))
         {
-            // From Right, this request only reaches None, because RotateToDirection always passes
-            // through None between the two side angles.
-            RotateToDirection(SushiKnifeRotationMode.Left, null);
+            // From Right, the left input only brings the knife back to None, the middle angle
+            // between the two side angles.
+            RotateToDirection(SushiKnifeRotationMode.None, null);
         }
 
         else if (contextKnifeController.CurrentRotationMode == SushiKnifeRotationMode.None &&
@@ -121,11 +121,12 @@ public class SetSushiKnifeAngleStrategy : BaseContextStrategy
     {
         if (contextKnifeController.CurrentRotationMode == targetRotDir)
         {
+            finishedCallback?.Invoke();
             return;
         }
 
         // The knife moves one step at a time: from None it goes straight to the target, from Left
-        // or Right it goes back to None first. Going from Left to Right therefore needs two calls.
+        // or Right it goes back to None first and then continues on to the target.
         SushiKnifeRotationMode modeToSwitchOn = contextKnifeController.CurrentRotationMode == SushiKnifeRotationMode.None
             ? targetRotDir
             : SushiKnifeRotationMode.None;
@@ -135,6 +136,11 @@ public class SetSushiKnifeAngleStrategy : BaseContextStrategy
         contextKnifeController.SwitchKnifeRotation(modeToSwitchOn, Context_RotationTime, () =>
         {
             blockRotate = false;
+            if (modeToSwitchOn != targetRotDir)
+            {
+                RotateToDirection(targetRotDir, finishedCallback);
+                return;
+            }
             finishedCallback?.Invoke();
         });
     }
