@@ -153,7 +153,7 @@ public class ShelfDestruction : MonoBehaviour
     {
         public void AfterLoad()
         {
-            var destruction = ShelfList.Find(sh => sh.BreakableID == id);
+            var destruction = ShelfList.Find(sh => sh != null && sh.BreakableID == id);
             if (destruction != null)
             {
                 if (isBroken)
