@@ -142,6 +142,7 @@ namespace Shelter
 			// The cap stays on the "InMove" layer for the whole animation and gets its layer back
 			// before onEnd runs.
 			mb.RevertLayer();
+			currentCapRoutine = null;
 			onEnd?.Invoke();
 		}
 
