@@ -196,16 +196,14 @@ public class GUICaravanTradeWindow : GUIShelterDaySummaryScreen
         Game.CurrentShelterGameService.Trade.ProductUnlocked -= HandleOnProductUnlocked;
 
         // Bought goods go into spawners first; whatever remains is turned into a parcel. If
-        // nothing remains, the early return skips marking incoming parcels as delivered.
+        // nothing remains, no parcel is created.
         if (Game.CurrentShelterGameService.Trade.CheckItemCount())
         {
             Game.CurrentShelterGameService.Trade.TransferAvailableBoughtItemsIntoSpawners();
-            if (Game.CurrentShelterGameService.Trade.BoughtItems.Count == 0)
+            if (Game.CurrentShelterGameService.Trade.BoughtItems.Count != 0)
             {
-                base.OnSummaryEnd();
-                return;
+                Game.CurrentShelterGameService.Trade.ConvertBoughtItemsIntoParcel();
             }
-            Game.CurrentShelterGameService.Trade.ConvertBoughtItemsIntoParcel();
         }
 
         // Every incoming parcel is marked delivered, including one just created above.
