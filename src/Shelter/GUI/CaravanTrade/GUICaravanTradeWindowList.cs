@@ -269,7 +269,7 @@ namespace Shelter.GUI.CaravanTrade
 
 		private bool TrySelectPreviousElement(int beginIndex)
 		{
-			for (int i = beginIndex; i >= 0; i--)
+			for (int i = Math.Min(beginIndex, SpawnedElements.Count - 1); i >= 0; i--)
 			{
 				if (SpawnedElements[i].gameObject.activeSelf)
 				{
