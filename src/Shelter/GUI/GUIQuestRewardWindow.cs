@@ -179,11 +179,17 @@ namespace Shelter.GUI
 
         public override void CloseWindow()
         {
+            if(isClosing)
+            {
+                return;
+            }
             isClosing = true;
+            animationInProgress = true;
             // isClosing is cleared and the base window closed only after the hide animation ends.
             windowAnimator.PlayHide(() =>
             {
                 isClosing = false;
+                animationInProgress = false;
                 base.CloseWindow();
             });
         }
@@ -195,6 +201,7 @@ namespace Shelter.GUI
         public void CloseInstant()
         {
             isClosing = false;
+            animationInProgress = false;
             windowAnimator.HideInstant();
             base.CloseWindow();
         }
