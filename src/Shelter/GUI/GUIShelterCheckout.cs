@@ -178,9 +178,8 @@ namespace Shelter.GUI {
                 if (!skipValid || !dishReq.DoesDishMeetRecipeSourceCriteria(dishScore)) {
                     string recipeLocId = Game.CurrentShelterGameService.FactionsService.GetFaction(dishReq.RecipeSourceFactionId)
                                               ?.GetNameLocalizationdId();
-                    // The recipe-source row is marked using the recipe criteria check, not the
-                    // recipe-source one.
-                    GetNextElement(requirementElements, ref availableElementCounter).SetRecipeType(recipeLocId, dontShowMistakes || dishReq.DoesDishMeetRecipeCriteria(dishScore));
+                    // The recipe-source row is marked using the recipe-source criteria check.
+                    GetNextElement(requirementElements, ref availableElementCounter).SetRecipeType(recipeLocId, dontShowMistakes || dishReq.DoesDishMeetRecipeSourceCriteria(dishScore));
                 }
             }
 
