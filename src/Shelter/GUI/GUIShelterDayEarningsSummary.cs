@@ -202,6 +202,7 @@ namespace Shelter.GUI
 
             // Everything that FirstTimeOpenAnimation fades or plays in is reset to hidden here so
             // it can enter again.
+            frameContentLayoutGroup.enabled = true;
             emptyListPlaceholderCanvasGroup.alpha = 0;
             scrollbarCanvasGroup.alpha = 0;
             PrepareElements(specialOrdersHeaderElements);
