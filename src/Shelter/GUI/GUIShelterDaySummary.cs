@@ -100,7 +100,7 @@ namespace Shelter.GUI
                 }
                 // The back press also needs a linked previous screen, since PrevButton can be
                 // interactable on the first screen.
-                if(Game.Input.ShelterDaySummaryBack.GetButtonDown() && PrevButton.IsInteractable() && currentScreen.PreviousScreen != null)
+                if(Game.Input.ShelterDaySummaryBack.GetButtonDown() && PrevButton.IsInteractable() && currentScreen != null && currentScreen.PreviousScreen != null)
                 {
                     PrevButton.onClick?.Invoke();
                 }
