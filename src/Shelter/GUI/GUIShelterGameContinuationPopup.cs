@@ -47,7 +47,7 @@ namespace Shelter.GUI
         {
             // Mouse users go through the buttons. Only the joystick polls the accept and cancel
             // inputs and scrolls the view.
-            if (!Game.Input.JoystickControl)
+            if (!Game.Input.JoystickControl || isInputBlocked)
             {
                 return;
             }
@@ -70,8 +70,9 @@ namespace Shelter.GUI
             base.OpenWindow();
             ReloadMessage(currentMessageId);
             Game.KitchenServices.KitchenInput.SetCursor(Game.Input.JoystickControl, !Game.Input.JoystickControl);
-            // Input stays blocked until the show animation finishes. With no animator, nothing
-            // here unblocks it.
+            // Input stays blocked until the show animation finishes; with no animator it is not
+            // blocked at all.
+            isInputBlocked = windowAnimator != null;
             windowAnimator?.PlayShow(() =>
             {
                 isInputBlocked = false;
@@ -80,6 +81,7 @@ namespace Shelter.GUI
 
         private void ContinuePlaying()
         {
+            isInputBlocked = true;
             CloseWindow();
             // Run on the shared coroutine host, because closing the window may deactivate this
             // object.
