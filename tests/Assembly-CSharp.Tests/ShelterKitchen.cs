@@ -323,6 +323,7 @@ internal static class ShelterKitchen
 		Set(welcome, "popupTitleMsg", Part<AutoLocalizedTextMeshProUGUI>(root));
 		Set(welcome, "popupImage", Part<UnityEngine.UI.Image>(root));
 		Set(welcome, "closeButton", Part<UnityEngine.UI.Button>(welcome.gameObject, "Close"));
+		Set(welcome, "msgScrollView", Part<UnityEngine.UI.ScrollRect>(welcome.gameObject));
 		Set(gui, "welcomePopup", welcome);
 		var smallPopup = Part<Shelter.GUI.GUIShelterSmallPopup>(root, "SmallPopup");
 		Set(smallPopup, "acceptButton", Part<UnityEngine.UI.Button>(smallPopup.gameObject, "Accept"));
@@ -788,6 +789,7 @@ internal static class ShelterKitchen
 		Set(popup, "popupTitleMsg", Part<AutoLocalizedTextMeshProUGUI>(popup.gameObject, "Title"));
 		Set(popup, "popupImage", Part<UnityEngine.UI.Image>(popup.gameObject, "Image"));
 		Set(popup, "closeButton", Part<UnityEngine.UI.Button>(popup.gameObject, "Close"));
+		Set(popup, "msgScrollView", Part<UnityEngine.UI.ScrollRect>(popup.gameObject));
 		popup.gameObject.SetActive(false);
 		Set(tutorial, "shelterPopup", popup);
 		var dayFive = Part<CS.Quests.QuestPhase>(root, "DayFive");

@@ -32,7 +32,7 @@ namespace Shelter.GUI
 		protected ScrollRect msgScrollView;
 		/// <summary>
 		/// Starts blocked, so the close input and scrolling are ignored until the show animation
-		/// reports it has finished.
+		/// reports it has finished, or until Show runs when no animator is assigned.
 		/// </summary>
 		protected bool isInputBlocked = true;
 
@@ -82,6 +82,10 @@ namespace Shelter.GUI
 				{
 					isInputBlocked = false;
 				});
+			}
+			else
+			{
+				isInputBlocked = false;
 			}
 		}
 
