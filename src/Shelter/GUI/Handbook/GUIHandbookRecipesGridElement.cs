@@ -118,7 +118,7 @@ namespace Shelter.GUI.Handbook
 				
 				radiationLabel.text = data.RecipeRadiation.ToString();
 				// Ranks are shown 1-based, so rank 0 is shown as I.
-				recipeRankLabel.text = ShelterPresentationUtils.NumberToRoman(faction.Rank + 1);
+				recipeRankLabel.text = faction != null ? ShelterPresentationUtils.NumberToRoman(faction.Rank + 1) : string.Empty;
 				recipeIconImage.sprite = Recipe.image; 
 			}
 
