@@ -268,21 +268,22 @@ namespace Shelter.GUI.Handbook {
         }
 
         private void SetupGridElementsNavigation() {
-            for (int i = 0; i < activeElements.Count; i++) {
+            List<GUIHandbookTutorialsGridElement> visibleElements = activeElements.Where(x => x.gameObject.activeSelf).ToList();
+            for (int i = 0; i < visibleElements.Count; i++) {
                 // Up and down wrap around: with 3 elements, up from index 0 goes to 2 and down
-                // from 2 goes to 0. Hidden elements are still linked.
-                int elementIndexUp = i - 1 < 0 ? activeElements.Count - 1 : i - 1;
+                // from 2 goes to 0. Hidden elements are skipped.
+                int elementIndexUp = i - 1 < 0 ? visibleElements.Count - 1 : i - 1;
                 // Inside the loop Count is at least 1, so the modulo never divides by zero.
-                int elementIndexDown = (i + 1) % activeElements.Count;
+                int elementIndexDown = (i + 1) % visibleElements.Count;
                 
-                var selectableUp = elementIndexUp >= 0 && elementIndexUp < activeElements.Count ? activeElements[elementIndexUp].Selectable : null;
-                var selectableDown = elementIndexDown >= 0 && elementIndexDown < activeElements.Count ? activeElements[elementIndexDown].Selectable : null;
+                var selectableUp = elementIndexUp >= 0 && elementIndexUp < visibleElements.Count ? visibleElements[elementIndexUp].Selectable : null;
+                var selectableDown = elementIndexDown >= 0 && elementIndexDown < visibleElements.Count ? visibleElements[elementIndexDown].Selectable : null;
 
                 // When controls exist above the grid, up from the first element goes to the first
                 // of them instead of wrapping.
                 selectableUp = i == 0 && upSelectables.Count > 0 ? upSelectables[0] : selectableUp;
 
-                activeElements[i].Selectable.navigation = new Navigation {
+                visibleElements[i].Selectable.navigation = new Navigation {
                     mode = Navigation.Mode.Explicit,
                     selectOnUp = selectableUp,
                     selectOnRight = null,
@@ -295,8 +296,8 @@ namespace Shelter.GUI.Handbook {
             // it keeps its old target.
             for (int i = 0; i < upSelectables.Count; i++) {
                 var nav = upSelectables[i].navigation;
-                if (activeElements.Count > 0) {
-                    nav.selectOnDown = activeElements[0].Selectable;
+                if (visibleElements.Count > 0) {
+                    nav.selectOnDown = visibleElements[0].Selectable;
                 }
 
                 upSelectables[i].navigation = nav;
