@@ -120,8 +120,13 @@ namespace Shelter.GUI
 
 		private bool IsOwnershipCorrect(UIShelterTutorialCaravanTradeListElementHighlightData.OwnershipType ownership)
 		{
-			// Only the Caravan and Player values can match here; any other ownership value returns
-			// false.
+			// Any matches every element; Caravan and Player must match the element's ownership, and
+			// any other ownership value returns false.
+			if (ownership == UIShelterTutorialCaravanTradeListElementHighlightData.OwnershipType.Any)
+			{
+				return true;
+			}
+
 			if (ownership == UIShelterTutorialCaravanTradeListElementHighlightData.OwnershipType.Caravan && caravanTradeListElement.Data.Ownership == ShopItemOwnership.Caravan)
 			{
 				return true;
