@@ -110,13 +110,14 @@ namespace Shelter
 
         private void RerollProducts(IReadOnlyList<int> availableProducts)
         {
-            if (availableProducts.Count < MIN_PROD_COUNT)
+            int eligibleCount = availableProducts.Where(x => x != requiredSpice).Distinct().Count();
+            if (eligibleCount < MIN_PROD_COUNT)
             {
                 Debug.LogError("Insufficient available products count!");
                 return;
             }
 
-            int productsCount = UnityEngine.Random.Range(MIN_PROD_COUNT, Mathf.Min(MAX_PROD_COUNT, availableProducts.Count));
+            int productsCount = UnityEngine.Random.Range(MIN_PROD_COUNT, Mathf.Min(MAX_PROD_COUNT, eligibleCount));
             // Cleared only after the count check passes, so an early return keeps old products.
             products.Clear();
             while (products.Count != productsCount)
