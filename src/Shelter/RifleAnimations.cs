@@ -208,7 +208,7 @@ namespace Shelter
             {
                 if (idleAnimationCoroutine != null)
                 {
-                    StopCoroutine(idleAnimationCoroutine);
+                    Game.Coroutines.StopCoroutine(idleAnimationCoroutine);
                     idleAnimationCoroutine = null;
                 }
             }
@@ -258,7 +258,7 @@ namespace Shelter
 
             if (idleAnimationCoroutine != null)
             {
-                StopCoroutine(idleAnimationCoroutine);
+                Game.Coroutines.StopCoroutine(idleAnimationCoroutine);
                 idleAnimationCoroutine = null;
             }
 
@@ -359,14 +359,14 @@ namespace Shelter
         private IEnumerator MoveIndicatorToDesiredRotation(float desiredRotaEulerY, float transitionTime)
         {
             float timer = 0f;
-            // The start angle comes from eulerAngles, so it is 0..360; a target of -0.7 from 359.3
-            // sweeps nearly a full turn.
+            // The start angle comes from eulerAngles, so it is 0..360; the angle lerp takes the
+            // shortest way to the target.
             float baseRotaEulerY = indicatorParent.localRotation.eulerAngles.y;
             while (timer < transitionTime)
             {
                 indicatorParent.localRotation =
                     Quaternion.Euler(new Vector3(0.0f,
-                        Mathf.Lerp(baseRotaEulerY, desiredRotaEulerY, timer / transitionTime)));
+                        Mathf.LerpAngle(baseRotaEulerY, desiredRotaEulerY, timer / transitionTime)));
                 timer += Time.deltaTime;
                 yield return null;
             }
@@ -416,7 +416,7 @@ namespace Shelter
 
             if (idleAnimationCoroutine != null)
             {
-                StopCoroutine(idleAnimationCoroutine);
+                Game.Coroutines.StopCoroutine(idleAnimationCoroutine);
                 idleAnimationCoroutine = null;
             }
 
