@@ -84,7 +84,14 @@ namespace Shelter
 				}
 			}
             // Saves before the summary applies dish effects and before the day moves on.
-            Game.SaveLoadManager.QuickSave();
+            try
+            {
+                Game.SaveLoadManager.QuickSave();
+            }
+            catch (Exception e)
+            {
+                Debug.LogError("Save at end of day was not performed due to error.\n" + e.StackTrace);
+            }
             OnStartDayEndingProcess();
 
             yield return LockGameplay();
