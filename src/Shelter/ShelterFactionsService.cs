@@ -95,7 +95,10 @@ namespace Shelter
                     // null and throws on the rank assignment.
                     var newFaction = GetFaction(faction.Config.UnlockedFactionIds[j]);
                     newFaction.Rank = faction.Rank + 1;
-                    activeAtStart.Add(newFaction);
+                    if (!activeAtStart.Contains(newFaction))
+                    {
+                        activeAtStart.Add(newFaction);
+                    }
                 }
             }
 
