@@ -119,7 +119,7 @@ namespace Shelter
 
         private void InvokeCallbacks(List<Action> callbacks)
         {
-            foreach (var callback in callbacks)
+            foreach (var callback in callbacks.ToArray())
             {
                 callback?.Invoke();
             }
@@ -175,8 +175,9 @@ namespace Shelter
         private void OnAnimationCompleted()
         {
             enabled = false;
-            InvokeCallbacks(finishedCallbacks);
+            var callbacks = new List<Action>(finishedCallbacks);
             ClearCallbacks();
+            InvokeCallbacks(callbacks);
         }
 
         private bool IsPlaybackComplete()
