@@ -60,13 +60,17 @@ namespace Shelter
 
             if (isFlying)
             {
-                // isFlying toggles on each bounds crossing: colliders go off when the object
-                // reaches the edge and on again once it is back inside.
+                // isFlying stays set until the object is back inside: colliders go off while the
+                // object is at the edge and on again once it is back inside.
                 if (transform.position.x <= minPosX || transform.position.z <= minPosZ ||
                     transform.position.x >= maxPosX || transform.position.z >= maxPosZ)
                 {
-                    isFlying = false;
                     SetDesiredCollidersState(false);
+                }
+                else
+                {
+                    isFlying = false;
+                    SetDesiredCollidersState(true);
                 }
             }
             else
@@ -74,7 +78,7 @@ namespace Shelter
                 if (transform.position.x >= minPosX && transform.position.z >= minPosZ &&
                     transform.position.x <= maxPosX && transform.position.z <= maxPosZ)
                 {
-                    isFlying = true;
+                    isFlying = false;
                     SetDesiredCollidersState(true);
                 }
             }
