@@ -71,18 +71,17 @@ namespace Shelter.Tutorial
             // Destroyed Unity objects compare equal to null, so they are removed before the loop.
             containersToCheck.RemoveAll(x => x == null);
             
-            // Every branch inside the loop returns, so only the first tracked container is ever
-            // looked at. A later matching container is never reached.
+            // Each tracked container is looked at in turn; the first matching one ends the check.
             foreach (var c in containersToCheck)
             {
                 if (c == null)
-                    return false;
-                if (!containersIDs.Contains(c.id)) return false;
-                if (!c.ContainerHasSkewerWithProducts(productsOnSkewer)) return false;
+                    continue;
+                if (!containersIDs.Contains(c.id)) continue;
+                if (!c.ContainerHasSkewerWithProducts(productsOnSkewer)) continue;
                 return true;
             }
 
-            // Reached only when nothing is tracked.
+            // Reached when no tracked container matches.
             return false;
         }
 
