@@ -233,4 +233,28 @@ public class CareerStoveAndFireTests
 		Assert.Null(area.currentHeatTrigger);
 		Assert.Empty(errors.All);
 	}
+
+	[Fact]
+	public void ASprinklerReleasedAndPressedAgainKeepsSprayingPastTheTimerABigFireStartedItWith()
+	{
+		using var errors = new LoggedErrors();
+		CareerScene.Play();
+		FireData data = Resources.Load<FireData>("FireData/FireData");
+		CareerScene.Make<FireManager>("Fire", ("_data", data));
+		var spray = new GameObject("StopFire");
+		spray.AddComponent<BoxCollider>().isTrigger = true;
+		var sprinkler = spray.AddComponent<FireSprinkler>();
+		sprinkler.particles = spray.AddComponent<ParticleSystem>();
+		EngineLoop.Step(3);
+
+		// Started on the fire data's timer as a big fire does, then released and pressed again.
+		sprinkler.ActivateSprinkler(data.SprinklersWorkingTime);
+		EngineLoop.Step(3);
+		sprinkler.DeactivateSprinkler();
+		sprinkler.ActivateSprinkler();
+		EngineLoop.Step(Mathf.CeilToInt(data.SprinklersWorkingTime / EngineLoop.FrameTime) + 60);
+
+		Assert.True(sprinkler.SprinklerActive);
+		Assert.Empty(errors.All);
+	}
 }
