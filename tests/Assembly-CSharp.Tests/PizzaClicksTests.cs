@@ -990,6 +990,28 @@ public class PizzaClicksTests : System.IDisposable
 		Assert.Equal("Pizza dough", hover.toolName.text);
 		Assert.Equal("doughPizzaRecipe_Homemade", Get<UnityEngine.UI.Image>(icon, "targetImage").sprite.name);
 	}
+
+	[Fact]
+	public void ThePeelsHoverAfterAHomemadeDoughHidesTheDoughsTintedIcon()
+	{
+		using var errors = new LoggedErrors();
+		PizzaService service = PizzaWorld.Start(false, PizzaKitchen.Kitchen);
+		PizzaTableSpawnPoint table = PizzaKitchen.Table(new Vector3(0f, 0.9f, 1.5f));
+		PizzaDough homemade = service.PizzaGenerator.GenerateDough(new Dictionary<int, float> { { Flour, 52f }, { Water, 48f }, { Salt, 12f } }, 1);
+		homemade.transform.position = table.transform.position + Vector3.up * 0.05f;
+		table.RegisterMovable(homemade, false, false);
+		PizzaPeel peel = PizzaKitchen.Peel(PizzaKitchen.Counter(new Vector3(1.5f, 0.9f, 1.5f)));
+		var hover = (Pizza.GUI.Hovers.ToolHover)Get<CS.GUI.GUIHoverToolBase>(CS.GUI.GUIKitchen.Me.hoverWindow, "toolWindow");
+		object icon = Get<object>(hover, "customDoughIcon");
+
+		PlayerInput.AimAt(homemade);
+		Assert.True(EngineLoop.StepUntil(() => Get<GameObject>(icon, "customIcon").activeSelf, 120));
+		PlayerInput.AimAt(peel);
+		Assert.True(EngineLoop.StepUntil(() => CS.GUI.GUIKitchen.Me.hoverWindow.CurrentDisplayed == peel && hover.gameObject.activeSelf, 120));
+
+		Assert.Empty(errors.All);
+		Assert.False(Get<GameObject>(icon, "customIcon").activeSelf);
+	}
 	[Fact]
 	public void EachProductOnThePantrysShelfShowsItsHoverWhenLookedAt()
 	{
