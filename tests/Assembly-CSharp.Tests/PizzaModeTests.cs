@@ -235,6 +235,25 @@ public class PizzaModeTests : System.IDisposable
 	}
 
 	[Fact]
+	public void AnOrderedToppingLeftOffThePizzaFailsTheToppingsPresenceStage()
+	{
+		using var errors = new LoggedErrors();
+		PizzaService service = PizzaWorld.Start();
+		PizzaSauceStats marinara = PizzaHelpers.CreateSauce(new Dictionary<int, float> { { PizzaWorld.Tomato, 80f }, { PizzaWorld.Basil, 20f } }, out _);
+		var order = new PizzaOrder(1002, 0, PizzaSize.Medium, PizzaWorld.Napoli, PizzaWorld.Marinara, new List<int> { PizzaWorld.SlicedPepperoni, PizzaWorld.SlicedMushroom, PizzaWorld.Mozzarella }, 40f, 6);
+
+		// The mushrooms are left off.
+		PizzaBase pizza = Topped(service, marinara, PizzaWorld.SlicedPepperoni, PizzaWorld.Mozzarella);
+		Assert.True(EngineLoop.StepUntil(() => pizza.PizzaIngredientsComponent.GroupProductsByID().Count == 2, 600));
+		var score = (PizzaIngredientsScoring.OrderSummaryDataIngredientScoreCell)new PizzaIngredientsScoring(pizza).GetScore(order);
+
+		Assert.True(score.ingredientScores[PizzaWorld.SlicedPepperoni][0].Value);
+		Assert.False(score.ingredientScores[PizzaWorld.SlicedMushroom][0].Value);
+		Assert.False(score.StagesResult[0].Value);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
 	public void AServedOrderCompletesTheFirstQuestAndItsPrestigeMovesTheBattlePassBar()
 	{
 		using var errors = new LoggedErrors();
