@@ -135,6 +135,24 @@ public class PizzaProgressTests : System.IDisposable
 	}
 
 	[Fact]
+	public void RerollingTheOnlyQuestOfItsCategoryKeepsItActiveAndThePerkUnspent()
+	{
+		using var errors = new LoggedErrors();
+		PizzaService service = PizzaWorld.Start();
+		RerollQuestPizzaPerk perk = AddPerk<RerollQuestPizzaPerk>(InactiveHolder(), 31, 1);
+		SkillSystemWith(perk);
+		service.QuestsManager.GetActiveQuest(PizzaQuestCategory.Base).Complete();
+		Assert.Equal(1011, service.QuestsManager.GetActiveQuest(PizzaQuestCategory.Quantity).Id);
+
+		// No other quantity quest is shipped.
+		service.QuestsManager.RerollQuest(PizzaQuestCategory.Quantity);
+
+		Assert.Equal(1011, service.QuestsManager.GetActiveQuest(PizzaQuestCategory.Quantity)?.Id);
+		Assert.Equal(1, perk.UsageLeft);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
 	public void TheChefKnowsBestPerkGivesEveryOrderedToppingGoldOnlyWhileUnlocked()
 	{
 		using var errors = new LoggedErrors();
