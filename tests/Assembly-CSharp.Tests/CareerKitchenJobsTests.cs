@@ -86,6 +86,35 @@ public class CareerKitchenJobsTests
 	}
 
 	[Fact]
+	public void InTheSandboxAStandRepairedAgainByAnotherCompanyFreesThatCompanysRepairSlot()
+	{
+		using var errors = new LoggedErrors();
+		CareerScene.Sandbox();
+		Transform eye = Camera.main.transform;
+		Repairable stove = WornStand(eye.position + new Vector3(0f, 0f, 1f), 5000f);
+		RepairMode.Me.TurnOn();
+		EngineLoop.Step(2);
+
+		// The first company repairs the stove at once.
+		Click();
+		Assert.Equal(stove.destructibleBase.MaxHP, stove.destructibleBase.CurrentHP);
+
+		// Worn down again, it is repaired by the next company, chosen with the wheel.
+		stove.destructibleBase.CurrentHP = 5000f;
+		EngineLoop.Step(2);
+		Input.SetAxis("Mouse ScrollWheel", -1f);
+		EngineLoop.Step();
+		Input.SetAxis("Mouse ScrollWheel", 0f);
+		EngineLoop.Step(20);
+		Click();
+
+		Assert.Equal(2, RepairCompanyList.Me.SelectedToHire.ID);
+		Assert.Equal(stove.destructibleBase.MaxHP, stove.destructibleBase.CurrentHP);
+		Assert.All(RepairMode.Me.CountOfRepair, count => Assert.Equal(0, count));
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
 	public void AProductInHandClickedOnTheBinIsThrownAway()
 	{
 		using var errors = new LoggedErrors();
