@@ -131,7 +131,7 @@ namespace Shelter.Tutorial
                 {
                     bool skewerHasProducts = skewer.CheckSkewerProducts(productsIDs);
 
-                    hasValidSkewer &= skewerHasProducts;
+                    hasValidSkewer = skewerHasProducts;
                     if (skewerHasProducts)
                     {
                         break;
@@ -164,7 +164,7 @@ namespace Shelter.Tutorial
                 {
                     bool skewerHasProductThermals = skewer.CheckSkewerProductThermals(productThermals);
 
-                    hasValidSkewer &= skewerHasProductThermals;
+                    hasValidSkewer = skewerHasProductThermals;
                     if (skewerHasProductThermals)
                     {
                         break;
@@ -196,7 +196,7 @@ namespace Shelter.Tutorial
                 foreach (var skewer in skewers)
                 {
                     bool skewerHasProductTastes = skewer.CheckSkewerProductsTastes(productsTaste);
-                    hasValidSkewer &= skewerHasProductTastes;
+                    hasValidSkewer = skewerHasProductTastes;
                     if (skewerHasProductTastes)
                     {
                         break;
