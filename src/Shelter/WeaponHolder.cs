@@ -62,15 +62,15 @@ namespace Shelter
             }
 
             // After any click, a registered weapon that has drifted 5 cm or more from the holder
-            // is pulled back if the hand holds no weapon; currentWeapon must be registered first,
-            // or the distance check throws.
+            // is pulled back if the hand holds no weapon and currentWeapon has been registered.
             if (CanMoveRifleToBase())
                 MoveRifleToBase();
         }
 
         private bool CanMoveRifleToBase()
         {
-            return (Player.Me.ActiveMovable.IsNull() || !(Player.Me.ActiveMovable as IWeapon != null)) &&
+            return currentWeapon != null &&
+                   (Player.Me.ActiveMovable.IsNull() || !(Player.Me.ActiveMovable as IWeapon != null)) &&
                    (Vector3.Distance(currentWeapon.gameObject.transform.position, transform.position) >= 0.05f);
         }
 
