@@ -16,6 +16,7 @@ public class SinkTap : Tool
     protected float waterTemperature = 0.0f;
     [SerializeField] int fluidProductID = 1; 
     bool isVisualOnlyMode = false;
+    bool isWaterRunning = false;
 
     public virtual bool WaterShouldRun
     {
@@ -81,8 +82,9 @@ public class SinkTap : Tool
     {
         ChangeTemeperature();
         // Temperature is updated first so the particles are created with the current value.
-        if (WaterShouldRun)
+        if (WaterShouldRun && !isWaterRunning)
         {
+            isWaterRunning = true;
             ProductPartStats fluid = LanleTix.TemporalSingleton<ProductsManager>.Me.GetProductGroup(fluidProductID).stats.CloneToPartStats(fluidProductID, ProductType.Liquid, 1);
 
             if (_ssfFluid == null)
@@ -110,6 +112,7 @@ public class SinkTap : Tool
         if (!WaterShouldRun)
         {
             this.fluid.StopCreate();
+            isWaterRunning = false;
             fluid.currentProducts.Clear();
             
             // Stops the start and loop sounds before the end sound plays.
