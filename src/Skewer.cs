@@ -196,10 +196,10 @@ public class Skewer : MovableTool
 		Quaternion rotation = productPart.transform.rotation;
 		productPart.transform.rotation = Quaternion.identity;
 		float num = Mathf.Min(productPart.myRenderer.bounds.size.x, productPart.myRenderer.bounds.size.y, productPart.myRenderer.bounds.size.z);
-		// This early return leaves the part at identity rotation, unlike the path below, which
-		// restores the saved rotation first.
+		// Both paths restore the saved rotation before returning.
 		if (customSkewerSettings != null && customSkewerSettings.CustomSize != Vector3.zero)
 		{
+			productPart.transform.rotation = rotation;
 			// Example: CustomSize.z of 0.1 with endPoint false gives 0.1 * 0.5 * 0.97 = 0.0485
 			// above the attach point, the centre of the part; with endPoint true it gives 0.097,
 			// the far face where the next part starts.
@@ -394,12 +394,15 @@ public class Skewer : MovableTool
 		// detached.
 		BoxCollider obj = createdMaskCollider.Pop();
 		GameObject gameObject = copiedPredictionMeshColliders.Last();
-		GameObject gameObject2 = copiedMeshColliders.Last();
+		GameObject gameObject2 = copiedMeshColliders.LastOrDefault();
 		copiedPredictionMeshColliders.Remove(gameObject);
 		copiedMeshColliders.Remove(gameObject2);
 		UnityEngine.Object.Destroy(obj);
 		UnityEngine.Object.Destroy(gameObject);
-		UnityEngine.Object.Destroy(gameObject2);
+		if (gameObject2 != null)
+		{
+			UnityEngine.Object.Destroy(gameObject2);
+		}
 		SkewerProductPartVirtualSphereHandler component = productPart.gameObject.GetComponent<SkewerProductPartVirtualSphereHandler>();
 		if (component != null)
 		{
