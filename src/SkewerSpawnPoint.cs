@@ -23,9 +23,9 @@ public class SkewerSpawnPoint : SpawnPoint
 
     public bool CanInteractWithHeldMovable()
     {
-        // Allowed when nothing overlaps the slot, or when the overlap belongs to the held movable
-        // itself.
-        return !collisionDetector.CollidingObjects.Any() || collisionDetector.IsRegisteredColliderContainsInObject(Player.Me.ActiveMovable.gameObject);
+        // Allowed when nothing overlaps the slot, when the hands are empty, or when the overlap
+        // belongs to the held movable itself.
+        return !collisionDetector.CollidingObjects.Any() || Player.Me.ActiveMovable == null || collisionDetector.IsRegisteredColliderContainsInObject(Player.Me.ActiveMovable.gameObject);
     }
 
     public override void RegisterMovable(IMovable toRegister, bool copy, bool pay, bool playSound = true, bool fromSave = false)
