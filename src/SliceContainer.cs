@@ -49,9 +49,9 @@ public class SliceContainer : Container
     public Vector3 FindPoint(Vector3 c, float r)
     {
         var dir = c - Player.Me.transform.position;
-        // Adding 90 degrees to the player's heading puts the result on a side of the point, not
+        // Rotating the right axis by the player's heading puts the result on a side of the point, not
         // between the player and it.
-        var ang = Quaternion.FromToRotation(Vector3.forward, dir).eulerAngles.y + 90f;
+        var ang = Quaternion.FromToRotation(Vector3.forward, dir).eulerAngles.y;
         return c + Quaternion.AngleAxis(ang, Vector3.up) * Vector3.right * r;
     }
 
