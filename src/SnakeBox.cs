@@ -39,6 +39,7 @@ public class SnakeBox : MonoBehaviour
 		s.AppendInterval(1f);
 		s.Append(base.transform.DOMove(fristPoint.position, durationFirst));
 		s.Append(base.transform.DOLocalMoveY(heightJump, durationJump));
+		float exclamationStart = s.Duration(false) + exclamationTime;
 		// Shows the exclamation at the top of the hop, before its fade is inserted.
 		s.AppendCallback(delegate
 		{
@@ -46,12 +47,12 @@ public class SnakeBox : MonoBehaviour
 		});
 		s.Append(base.transform.DOLocalMoveY(0f, durationJump));
 		s.Append(base.transform.DOPath(path.Select((Transform t) => t.position).ToArray(), time, PathType.CatmullRom).SetLookAt(lookPoint).SetEase(ease));
-		// Inserted tweens run at absolute sequence time, in parallel with the movement, not after
-		// the path.
-		s.Insert(exclamationTime, exclamation.DOFade(1f, exclamationDuration));
-		s.Insert(exclamationTime, ((Graphic)exclamation).rectTransform.DOScaleX(0.9f, exclamationDuration));
+		// Inserted tweens run at exclamationTime after the exclamation is shown, in parallel with the
+		// movement, not after the path.
+		s.Insert(exclamationStart, exclamation.DOFade(1f, exclamationDuration));
+		s.Insert(exclamationStart, ((Graphic)exclamation).rectTransform.DOScaleX(0.9f, exclamationDuration));
 		// The scale returns to 1 after the squash and the image is then hidden.
-		s.Insert(exclamationTime + exclamationDuration, ((Graphic)exclamation).rectTransform.DOScaleX(1f, 0.1f).OnComplete(delegate
+		s.Insert(exclamationStart + exclamationDuration, ((Graphic)exclamation).rectTransform.DOScaleX(1f, 0.1f).OnComplete(delegate
 		{
 			exclamation.enabled = false;
 		}));
