@@ -36,7 +36,9 @@ public class SpawnerModelSwitcher : MonoBehaviour
                 thresholdsInfo[i].desiredObject.SetActive(false);
             } else {
                 thresholdsInfo[i].desiredObject.SetActive(count >= thresholdsInfo[i].countThreshold);
-                thresholdsInfo[i+1].desiredObject.SetActive(false);
+                for (int j = i+1; j < thresholdsInfo.Count; j++) {
+                    thresholdsInfo[j].desiredObject.SetActive(false);
+                }
                 clickDetector.enabled = count >= thresholdsInfo[i].countThreshold;
 
                 return;
