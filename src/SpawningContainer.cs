@@ -73,7 +73,7 @@ public class SpawningContainer : Container
         {
             base.Set(movable);
 
-            if (movable is SpawningContainer spawningContainer)
+            if (movable is SpawningContainer spawningContainer && !spawningContainer.spawnedProductPart.IsNull())
             {
                 // The save holds only the part's GlobalId; it is matched against loaded parts to
                 // restore the link.
