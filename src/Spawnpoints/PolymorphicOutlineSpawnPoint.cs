@@ -17,6 +17,8 @@ namespace Spawnpoints
         [SerializeField]
         private MeshFilter meshForOutline;
 
+        private Mesh generatedOutlineMesh;
+
         /// <summary>
         /// A missing MeshFilter only logs a warning. RefreshMeshForOutline then returns early, so
         /// the outline keeps its static mesh.
@@ -64,7 +66,13 @@ namespace Spawnpoints
                 return;
             }
 
-            meshForOutline.mesh = GetMeshForOutline(movableInHand);
+            if (generatedOutlineMesh != null)
+            {
+                Destroy(generatedOutlineMesh);
+            }
+
+            generatedOutlineMesh = GetMeshForOutline(movableInHand);
+            meshForOutline.mesh = generatedOutlineMesh;
         }
 
         /// <summary>
@@ -120,6 +128,11 @@ namespace Spawnpoints
             // Merged into a single submesh with transforms applied and no lightmap data, since the
             // result is used only for outline shape.
             finalMesh.CombineMeshes(combine, true, true, false);
+
+            for (int i = 0; i < skinnedMeshRenderers.Length; i++)
+            {
+                Destroy(combine[meshFilters.Length + i].mesh);
+            }
 
             // Restore original Movable position
             movableInHand.gameObject.transform.position = movablePositionOriginal;
