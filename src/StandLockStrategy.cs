@@ -35,7 +35,7 @@ public class StandLockStrategy : BaseContextStrategy
 		_dstClickable = DestData.GetComponent<IClickable>();
 
 		// With no forced temporary stand and a destination of none of these types, it is marked
-		// finished but execution still continues into the lock below.
+		// finished; only a movable tool, which gets a temporary stand, goes on into the lock below.
 		if (Mathf.Approximately(Context_ForceCreateTemporaryStand, 0f) && 
 			((_dstClickable as ProductPart) == null && 
 				(_dstClickable as Stand) == null && 
@@ -45,6 +45,10 @@ public class StandLockStrategy : BaseContextStrategy
 		    ))
 		{
 			Initialize(true);
+			if ((_dstClickable as MovableTool) == null)
+			{
+				return this;
+			}
 		}
 
 		// Created before GetCameraPoint because flexible settings write their position into this
