@@ -66,10 +66,12 @@ public class StandardDayFlowManager : DayFlowManager
 
         GUIKitchen.Me.BlockPauseMenu(true);
 
-        // In sandbox the coroutine stops here, so DuringNextDayCoroutine stays true and the pause
-        // menu stays blocked.
+        // In sandbox the coroutine stops here, after releasing the pause menu and the running flag.
         if (LanleTix.Singleton<GameManager>.Me.GameState.HasFlag(GameState.Sandbox))
 		{
+			GUIKitchen.Me.BlockPauseMenu(false);
+			DuringNextDayCoroutine = false;
+			EndOfDayEnded?.Invoke();
 			yield break;
 		}
 
