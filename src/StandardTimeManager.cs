@@ -314,7 +314,7 @@ public class StandardTimeManager : TimeManager
 		int hour = Hour;
 		Hour = timeOfDay.Hours;
 		UpdateAllRegisteredEvents();
-		if (!LanleTix.Singleton<GameManager>.Me.GameState.HasFlag(GameState.Sandbox) && withoutCheckNextDayCondition && Hour < hour)
+		if (!LanleTix.Singleton<GameManager>.Me.GameState.HasFlag(GameState.Sandbox) && !withoutCheckNextDayCondition && Hour < hour)
 		{
 			Raise(TimeEventType.NextDay);
 		}
