@@ -88,9 +88,9 @@ public class StandsStartStateManager : MonoBehaviour
 		}
 		for (int i = 0; i < Stands.Count; i++)
 		{
-			// Catches every stand that is locked or never repaired, so the unlocked-but-unrepaired
-			// branch below is never reached; such stands also end up locked.
-			if (!Unlocked[i] || !RepairedAtLeastOnce[i])
+			// Catches every stand that is still locked; unlocked stands fall through to the
+			// branches below.
+			if (!Unlocked[i])
 			{
 				Stands[i].repairable.LockedByStandStartState = true;
 				Stands[i].repairable.destructibleBase.CurrentHP = 0f;
