@@ -307,8 +307,11 @@ public class StudioAccessories : DummyMovable
 			hardBox.gameObject.SetActive(value: true);
 			hardBox.transform.SetParent(base.transform);
 			hardBox.Init();
-			// Needs lightPart to be non-null at this point.
-			hardBox.SetNewParent(lightPart.transform);
+			// Reparented onto the light part only when one exists.
+			if (lightPart != null)
+			{
+				hardBox.SetNewParent(lightPart.transform);
+			}
 		}
 		base.transform.position = StartPositions;
 		base.transform.rotation = StartRotation;
