@@ -92,9 +92,9 @@ public class StudioAccessorisesPart : DummyMovable
 	protected virtual void OnHpChanged()
 	{
 		var percentHpValue = studioAccessories.PercentHpValue;
-		// Detach fires whenever health is at or below the threshold, so repeated hits call it
-		// again; the sound flag keeps the crash sound to one play.
-		if (percentHpValueToDetach >= percentHpValue)
+		// Detach fires once health is at or below the threshold while the part is attached; the
+		// sound flag keeps the crash sound to one play.
+		if (!isSaperate && percentHpValueToDetach >= percentHpValue)
 		{
 			Detach();
 		}

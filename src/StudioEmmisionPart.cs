@@ -62,8 +62,8 @@ public class StudioEmmisionPart : StudioAccessorisesPart
 
     protected override void OnHpChanged()
     {
-        // The base already detaches at the threshold; the check below calls Detach a second time
-        // for the same health value.
+        // The base already detaches at the threshold; the check below only calls Detach while the
+        // part is still attached.
         base.OnHpChanged();
 
         if (hingeJoint != null)
@@ -73,7 +73,7 @@ public class StudioEmmisionPart : StudioAccessorisesPart
 
         var percentHpValue = studioAccessories.PercentHpValue;
 
-        if (percentHpValueToDetach >= percentHpValue)
+        if (!isSaperate && percentHpValueToDetach >= percentHpValue)
         {
             Detach();
         }
