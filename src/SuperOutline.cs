@@ -38,9 +38,9 @@ public class SuperOutline : MonoBehaviour
             
             if (outlines.Length > 2)
             {
-                while (gameObject.GetComponents<Outline>().Length > 2)
+                for (int i = 2; i < outlines.Length; i++)
                 {
-                    Destroy(gameObject.GetComponent<Outline>());
+                    Destroy(outlines[i]);
                 }
             }
 
