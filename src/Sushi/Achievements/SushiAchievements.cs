@@ -27,6 +27,7 @@ namespace Sushi.Achievements
 			this.AssertInitialized();
 
 			achievementTrackers.ForEach(x => x.Deinit());
+			achievementTrackers.Clear();
 
 			Initialized = false;
 		}
