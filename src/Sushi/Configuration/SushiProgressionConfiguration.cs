@@ -88,16 +88,13 @@ namespace Sushi.Configuration
                 recipesUnlockedByLevelUps.AddRangeDistinct(data.UnlockedRecipes);
             }
 
-            // Orders suppliers by belt. Any supplier without a belt compares equal to all others,
-            // and List.Sort is not stable, so their relative order is not kept.
+            // Orders suppliers by belt. Any supplier without a belt is ordered as MasteryBelt.None,
+            // and List.Sort is not stable, so the relative order of suppliers with equal belts is not kept.
             Suppliers.Sort((a, b) =>
             {
-                if (TryGetBeltBySupplier(a.Id, out var beltA) && TryGetBeltBySupplier(b.Id, out var beltB))
-                {
-                    return beltA.CompareTo(beltB);
-                }
-                
-                return 0;
+                var beltA = TryGetBeltBySupplier(a.Id, out var foundA) ? foundA : MasteryBelt.None;
+                var beltB = TryGetBeltBySupplier(b.Id, out var foundB) ? foundB : MasteryBelt.None;
+                return beltA.CompareTo(beltB);
             });
 
             BeltConfigs.Sort((x, y) => ((int)x.Belt).CompareTo((int) y.Belt));
