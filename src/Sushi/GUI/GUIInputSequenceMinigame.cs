@@ -51,6 +51,14 @@ namespace Sushi.GUI
 				guiPool = new SingleObjectPool<GUIInputSequenceMinigameElement>(0, elementTemplate, elementsParent);
 			}
 
+			if (this.minigame != null)
+			{
+				this.minigame.SequenceElementSuccess -= MinigameOnSequenceElementSuccess;
+				this.minigame.SequenceElementFail -= MinigameOnSequenceElementFail;
+			}
+
+			ClearActiveElements();
+
 			this.minigame = minigame ?? throw new ArgumentNullException(nameof(minigame));
 
 			minigame.SequenceElementSuccess += MinigameOnSequenceElementSuccess;
