@@ -26,7 +26,7 @@ namespace Sushi.GUI {
         public bool IsInitialized { get; private set; }
 
         /// <summary>
-        /// Thresholds are read as ascending values in 0..1; each one needs an active and an
+        /// Thresholds are read as ascending values in 0..1; each segment needs an active and an
         /// inactive colour, or init is aborted.
         /// </summary>
         public void Init(IReadOnlyList<float> thresholds) {
@@ -35,7 +35,8 @@ namespace Sushi.GUI {
                 return;
             }
 
-            if (thresholds.Count > activeColors.Length || thresholds.Count > inactiveColors.Length) {
+            int segmentCount = thresholds.Count + ((thresholds.Count == 0 || thresholds[thresholds.Count - 1] < 1) ? 1 : 0);
+            if (segmentCount > activeColors.Length || segmentCount > inactiveColors.Length) {
                 Debug.LogError("Missing colors! Aborting init.");
                 return;
             }
@@ -75,7 +76,7 @@ namespace Sushi.GUI {
             }
 
             // Values past the last threshold go into the trailing segment; it exists only if the
-            // last threshold is below 1, and the colour check does not count it.
+            // last threshold is below 1, and the colour check counts it.
             UpdateHandle(thresholds.Count, Mathf.InverseLerp(rangeMin, 1, value));
         }
 
