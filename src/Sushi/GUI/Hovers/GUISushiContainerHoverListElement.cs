@@ -21,9 +21,7 @@ namespace Sushi.GUI.Hovers {
 
             Quantity = data.QuantityInKg;
             ProductParts = data.Parts;
-            // A null mixture leaves the previous value from an earlier use of this pooled row.
-            if (data.Mixture != null)
-                Mixture = data.Mixture;
+            Mixture = data.Mixture;
 
             quantityTextUGUI.text = GetQuantityString(data.ProductGroup, Quantity);
 
