@@ -77,9 +77,9 @@ namespace Sushi.GUI.Phone.Gacha
 
         private void OnTweenComplete()
         {
-            // Glows at Count - 1 when animated, while SetLevel glows at Count. The two paths pick
-            // glow at different levels.
-            if(level == levelImages.Count - 1) // at "super" level
+            // Glows at Count when animated, as SetLevel does. The two paths pick
+            // glow at the same level.
+            if(level == levelImages.Count) // at "super" level
             {
                 SetSprite(glowingSprite);
             }
