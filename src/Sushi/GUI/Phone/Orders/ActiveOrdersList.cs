@@ -113,16 +113,38 @@ namespace Sushi.GUI.Phone.Orders
 
         public void RemoveActive(int orderId)
         {
+            if (!HasTile(activeTiles, orderId))
+            {
+                return;
+            }
+
             Remove(activeTiles, orderId);
-            // The count drops even when no tile held this order id, so repeated or unknown removes
-            // put the count out of step with the tiles.
+            // The count drops only when a tile held this order id.
             activeTileCount--;
         }
 
         public void RemovePending(int orderId)
         {
+            if (!HasTile(pendingTiles, orderId))
+            {
+                return;
+            }
+
             Remove(pendingTiles, orderId);
             pendingTileCount--;
+        }
+
+        private bool HasTile(IReadOnlyList<GUIOrderTile> list, int orderId)
+        {
+            for (int i = 0; i < list.Count; i++)
+            {
+                if (list[i].HasOrder && list[i].OrderId == orderId)
+                {
+                    return true;
+                }
+            }
+
+            return false;
         }
 
         private void Remove(IReadOnlyList<GUIOrderTile> list, int orderId)
