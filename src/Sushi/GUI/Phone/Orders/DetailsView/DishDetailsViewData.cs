@@ -54,18 +54,19 @@ namespace Sushi.GUI.Phone.Orders.DetailsView
 
         /// <summary>
         /// The order's set and duration are looked up by unique id. If the order is not found,
-        /// orderData is left at its default value.
+        /// no set is passed on.
         /// </summary>
         public static DishDetailsViewData FromOrderServeResult(OrderDishServeResult serveResult)
         {
             int orderId = serveResult.OrderUniqueId;
-            Game.CurrentSushiGameService.Orders.TryGetOrderData(orderId, out SushiOrderData orderData);
+            SushiSet set = Game.CurrentSushiGameService.Orders.TryGetOrderData(orderId, out SushiOrderData orderData)
+                ? orderData.Set : null;
             Game.CurrentSushiGameService.Orders.TryGetOrderDuration(orderId, out float duration);
 
             var componentsData = CreateComponentsData(serveResult.DishEvaluationData.ElementEvaluationDataCollection);
 
-            return new DishDetailsViewData(orderData.Set.LocalizationId, serveResult.DishEvaluationData.Score,
-                serveResult.ExpReward, duration, (int)serveResult.MoneyReward, componentsData, orderData.Set);
+            return new DishDetailsViewData(set?.LocalizationId, serveResult.DishEvaluationData.Score,
+                serveResult.ExpReward, duration, (int)serveResult.MoneyReward, componentsData, set);
         }
 
         /// <summary>
