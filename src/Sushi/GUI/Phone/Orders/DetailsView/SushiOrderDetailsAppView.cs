@@ -134,11 +134,11 @@ namespace Sushi.GUI.Phone.Orders.DetailsView
 		}
 
 		/// <summary>
-		/// Joystick shortcut for the info button. It does not check CanDisplayRecipeDetails.
+		/// Joystick shortcut for the info button. It only works when CanDisplayRecipeDetails is set.
 		/// </summary>
 		private void Update()
 		{
-			if(Active && Game.Input.JoystickControl && Game.Input.UIAccept.GetButtonDown(true, "DLC_Sushi_Gacha_Input_ShowDetails"))
+			if(Active && data.CanDisplayRecipeDetails && Game.Input.JoystickControl && Game.Input.UIAccept.GetButtonDown(true, "DLC_Sushi_Gacha_Input_ShowDetails"))
 			{
 				ShowRecipeInfo();
 			}
