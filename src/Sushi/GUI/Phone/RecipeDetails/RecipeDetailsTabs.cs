@@ -48,9 +48,10 @@ namespace Sushi.GUI.Phone.RecipeDetails
                 return;
             }
 
-            // Each active tab is given 1/n of the width at its own index, e.g. 2 active tabs give
-            // 0.5 each.
+            // Each active tab is given 1/n of the width at its position among active tabs, e.g. 2
+            // active tabs give 0.5 each.
             float unit = 1f / activeButtons;
+            int slot = 0;
 
             for (int i = 0; i < tabButtons.Count; i++)
             {
@@ -62,8 +63,9 @@ namespace Sushi.GUI.Phone.RecipeDetails
 
                     UnityEngine.RectTransform tabRT = tab.transform as UnityEngine.RectTransform;
 
-                    tabRT.anchorMin = tabRT.anchorMin.With(x: (i * unit));
-                    rt.anchorMax = rt.anchorMax.With(x: (i + 1) * unit);
+                    tabRT.anchorMin = tabRT.anchorMin.With(x: (slot * unit));
+                    rt.anchorMax = rt.anchorMax.With(x: (slot + 1) * unit);
+                    slot++;
                 }
             }
         }
