@@ -319,9 +319,8 @@ namespace Sushi.GUI.Phone
             }
             else if (data.DisplayInstructionsTab)
             {
-                // This is the position in availableTabs, e.g. 0 when only instructions are shown,
-                // and 1 when both are.
-                tabIndex = availableTabs.IndexOf(INSTRUCTIONS_TAB);
+                // This is the tab id, not its position in availableTabs.
+                tabIndex = INSTRUCTIONS_TAB;
             }
 
             // If the tab is already selected no change event fires, so the tab is drawn here by
