@@ -144,6 +144,8 @@ namespace Sushi
 
                 if (recipesByRarity.TryGetValue(recipeRarity, out var rarityData))
                 {
+                    rarityData.unavailableRecipes.Remove(recipe);
+                    rarityData.lockedAvailableRecipes.Remove(recipe);
                     rarityData.unlockedNotMaxedRecipes.Add(recipe);
                 }
             }
