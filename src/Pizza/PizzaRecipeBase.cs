@@ -160,7 +160,7 @@ namespace Pizza
 			debugLog += $"Secondary mass %: {secondaryIngredientsMassPercentage} | wanted %: {secondaryIngredientsTargetData.IngredientsTargetMass}\n";
 			debugLog += $"Error weighted value: {weightedError} | margin: {secondaryIngredientsTargetData.IngredientsTargetMassMarginError}\n";
 
-			return weightedError <= secondaryIngredientsTargetData.IngredientsTargetMassMarginError;
+			return !float.IsNaN(secondaryIngredientsMassPercentage) && weightedError <= secondaryIngredientsTargetData.IngredientsTargetMassMarginError;
 		}
 
 		public bool IsKeyIngredient(int ingredientKey)

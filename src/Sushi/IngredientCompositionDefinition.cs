@@ -136,7 +136,7 @@ namespace Sushi
             debugLog += $"Error weighted value: {errorMarginValue} | margin: {secondaryIngredientsTargetData.IngredientsTargetMassMarginError}\n";
             // The tolerance is already subtracted above and compared again here, so the effective
             // allowance is twice the tolerance.
-            return errorMarginValue <= secondaryIngredientsTargetData.IngredientsTargetMassMarginError;
+            return !float.IsNaN(currentSecondaryIngredientsMassPercentage) && errorMarginValue <= secondaryIngredientsTargetData.IngredientsTargetMassMarginError;
         }
 
         public bool IsKeyIngredient(int ingredientId)
