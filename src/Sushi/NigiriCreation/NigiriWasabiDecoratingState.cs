@@ -65,7 +65,7 @@ namespace Sushi.NigiriCreation
             // that does. Example: with 5 g per portion, a 4 g blob is skipped.
             BlobProductPart nextWasabi = wasabiBlob.stats.quantity >= GramsPerDecoration
                 ? wasabiBlob
-                : wasabiProvider.GetFirstOrDefault(x => x.stats.quantity >= GramsPerDecoration) as BlobProductPart;
+                : wasabiProvider?.GetFirstOrDefault(x => x.stats.quantity >= GramsPerDecoration) as BlobProductPart;
 
             if (nextWasabi != null && NigiriStandHelpers.CanUseComponentOnStand(
                 NigiriComponent.ComponentType.Wasabi, Stand))
