@@ -195,6 +195,11 @@ namespace Sushi
             {
                 if(loopValue && i == stand.SlotSpawnPointManager.SpawnPoints.Count)
                 {
+                    if (currentNigiriSpawnPointIndex == INVALID_INDEX)
+                    {
+                        break;
+                    }
+
                     i = INVALID_INDEX;
                     continue;
                 }
