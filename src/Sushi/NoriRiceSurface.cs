@@ -24,13 +24,13 @@ namespace Sushi
         public NoriRiceSurfacePropertiesChecker PropertiesChecker { get; private set; }
 
         /// <summary>
-        /// Paints into the given surface's heightmap but marks this surface's checker dirty.
+        /// Paints into the given surface's heightmap and marks that surface's checker dirty.
         /// </summary>
         public void AddRiceBlobToSurface(NoriRiceSurface riceSurface, Vector3 position, Quaternion rotation)
         {
             riceBlobPaintBrush.transform.SetPositionAndRotation(position, rotation);
             riceBlobPaintBrush.DrawMeshOnRT(riceSurface.SurfaceSkinnedMeshRenderer, riceSurface.HeightmapRT);
-            PropertiesChecker.SetDirty();
+            riceSurface.PropertiesChecker.SetDirty();
         }
 
         /// <summary>
@@ -47,8 +47,8 @@ namespace Sushi
 
         public Vector3 GetActiveAreaWorldCenterPosition()
         {
-            // The rect center is used as local x and y, not as x and z as in the clamp and gizmo.
-            return transform.TransformPoint(activeAreaRect.center);
+            // The rect center is used as local x and z, as in the clamp and gizmo.
+            return transform.TransformPoint(new Vector3(activeAreaRect.center.x, 0.0f, activeAreaRect.center.y));
         }
 
         /// <summary>
