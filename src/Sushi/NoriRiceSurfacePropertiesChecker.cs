@@ -125,12 +125,13 @@ namespace Sushi
            
             LastCalculatedSurfaceCoverRatio = ratioInVisibleMask;
 
-            foreach (var callback in onCompleteExternalCallbacks)
-                callback?.Invoke(ratioInVisibleMask);
-            
-            // Cleared only after every callback has run. A callback that requests again during
-            // this loop would change the list while it is being enumerated.
+            // Copied and cleared before any callback runs. A callback that requests again during
+            // this loop adds to the emptied list and is served by the next read-back.
+            var callbacks = onCompleteExternalCallbacks.ToArray();
             onCompleteExternalCallbacks.Clear();
+
+            foreach (var callback in callbacks)
+                callback?.Invoke(ratioInVisibleMask);
         }
         
         private int GetResult(ComputeBuffer computeBuffer)
