@@ -250,12 +250,13 @@ namespace Sushi
             
             if (open)
             {
+                IsOpened = true;
                 machineVisuals.TriggerOpenLid(onEnd);
             }
             else
             {
                 // IsOpened is cleared only after the close animation finishes. The open branch
-                // never sets IsOpened here.
+                // sets IsOpened before its animation starts.
                 machineVisuals.TriggerCloseLid(() =>
                 {
                     IsOpened = false;
