@@ -84,9 +84,9 @@ namespace Sushi
         }
 
         /// <summary>
-        /// Only the two moving states need work here, because MoveTo callbacks are not part of the
-        /// saved data. Waiting and reacting states resume through UpdateStateMachine. Invalid or
-        /// unknown states throw.
+        /// Only the two moving states and Leaving need work here, because MoveTo callbacks are not
+        /// part of the saved data. Waiting and reacting states resume through UpdateStateMachine.
+        /// Invalid or unknown states throw.
         /// </summary>
         private void HandleStateInitialization()
         {
@@ -100,6 +100,10 @@ namespace Sushi
                     break;
                 case SpecialCustomerBehaviourData.State.HeadingToFinalDestination:
                     OnStateChangedToMoveToFinalDestination();
+                    break;
+                case SpecialCustomerBehaviourData.State.Leaving:
+                    Game.Coroutines.StartWaitForPredicate(() => owner.NavAgent.isActiveAndEnabled,
+                        OnStateChangedToMoveToFinalDestination);
                     break;
                 case SpecialCustomerBehaviourData.State.WaitingForOrderAcceptance:
                 case SpecialCustomerBehaviourData.State.WaitingForOrder:
@@ -126,9 +130,12 @@ namespace Sushi
 
         public void OnCurrentDayPhaseChanged(SushiDayPhase sushiDayPhase)
         {
-            // The Cleanup phase dismisses the guest whatever the current state is: the order is
-            // declined and the guest stands up.
-            if (sushiDayPhase == SushiDayPhase.Cleanup)
+            // Without time-limited orders, the Cleanup phase dismisses a guest that has not yet
+            // been served: the order is declined and the guest stands up.
+            if (sushiDayPhase == SushiDayPhase.Cleanup && !AreOrdersTimeLimited &&
+                (CurrentState == SpecialCustomerBehaviourData.State.ApproachingCheckout ||
+                 CurrentState == SpecialCustomerBehaviourData.State.WaitingForOrderAcceptance ||
+                 CurrentState == SpecialCustomerBehaviourData.State.WaitingForOrder))
             {
                 Dismiss();
                 return;
