@@ -299,7 +299,7 @@ namespace Sushi
 			// Swaps back to an obstacle while seated, so walking customers path around it.
 			NavAgent.enabled = false;
 			NavObstacle.enabled = true;
-			transform.DOMoveY(yOffsetOnSitting, yOffsetAnimationDuration);
+			transform.DOMoveY(defaultGroundLevelOffset + yOffsetOnSitting, yOffsetAnimationDuration);
 		}
 
 		private void UpdateAnimationSpeed()
