@@ -281,7 +281,7 @@ namespace Sushi
 
         private static bool CheckCollectionsNonNull(SaveData saveData)
         {
-            var hasNonNull = saveData.behavioursData != null && saveData.prefabIds != null && saveData.positions != null && saveData.rotations != null;
+            var hasNonNull = saveData.behavioursData != null && saveData.prefabIds != null && saveData.positions != null && saveData.rotations != null && saveData.speeds != null;
             if (!hasNonNull)
             {
                 Debug.LogError(
@@ -295,9 +295,9 @@ namespace Sushi
         {
             // For example, lengths 3, 3, 2 and 3 give min 2 and max 3, and the save is rejected.
             var min = Mathf.Min(saveData.prefabIds.Length, saveData.positions.Length, saveData.rotations.Length,
-                saveData.behavioursData.Length);
+                saveData.behavioursData.Length, saveData.speeds.Length);
             var max = Mathf.Max(saveData.prefabIds.Length, saveData.positions.Length, saveData.rotations.Length,
-                saveData.behavioursData.Length);
+                saveData.behavioursData.Length, saveData.speeds.Length);
             
             if (min != max)
             {

@@ -105,8 +105,8 @@ namespace Sushi
             // and a saved -3 s becomes 0.
             tryPickupDishCooldownTimer = Mathf.Clamp(saveData.servingCollectUnlockTime, 0, maxCollectDelay);
 
-            // The checks guarantee that positions, prefabIds, rotations and behavioursData all
-            // have this length.
+            // The checks guarantee that positions, prefabIds, rotations, speeds and behavioursData
+            // all have this length.
             int npcsCount = saveData.positions.Length;
             for (int npcIndex = 0; npcIndex < npcsCount; npcIndex++)
             {
@@ -204,7 +204,7 @@ namespace Sushi
         private static bool CheckCollectionsNonNull(SaveData saveData)
         {
             bool isNull = saveData.behavioursData == null || saveData.prefabIds == null ||
-                          saveData.positions == null || saveData.rotations == null;
+                          saveData.positions == null || saveData.rotations == null || saveData.speeds == null;
             if (isNull)
             {
                 Debug.LogError($"Error occurred during load of {nameof(SushiRegularCustomersController)}. " +
@@ -215,20 +215,19 @@ namespace Sushi
         }
 
         /// <summary>
-        /// The lengths must all match because LoadNpc reads every array at the same index. The
-        /// speeds array is not part of this check.
+        /// The lengths must all match because LoadNpc reads every array at the same index.
         /// </summary>
         private static bool CheckCollectionSizes(SaveData saveData)
         {
             int min = new[]
             {
                 saveData.prefabIds.Length, saveData.positions.Length, saveData.rotations.Length,
-                saveData.behavioursData.Length
+                saveData.behavioursData.Length, saveData.speeds.Length
             }.Min();
             int max = new[]
             {
                 saveData.prefabIds.Length, saveData.positions.Length, saveData.rotations.Length,
-                saveData.behavioursData.Length
+                saveData.behavioursData.Length, saveData.speeds.Length
             }.Max();
             if (min != max)
             {
