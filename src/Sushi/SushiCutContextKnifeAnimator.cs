@@ -14,6 +14,7 @@ namespace Sushi
         [SerializeField] string idleStateName;
 
         Action finishedCallback;
+        int cutId;
         
         public bool IsAnimating { get; private set; }
         
@@ -29,8 +30,11 @@ namespace Sushi
             // Forces the state change now, so the predicate does not see the previous state and
             // finish at once.
             animator.Update(0f);
+            int id = ++cutId;
             Game.Coroutines.StartWaitForPredicate(IsPerformingCorrectCut, () =>
             {
+                if (id != cutId)
+                    return;
                 IsAnimating = false;
                 finishedCallback?.Invoke();
             });
@@ -45,8 +49,11 @@ namespace Sushi
             IsAnimating = true;
             animator.Play(incorrectCutStateName);
             animator.Update(0f);
+            int id = ++cutId;
             Game.Coroutines.StartWaitForPredicate(IsPerformingIncorrectCut, () =>
             {
+                if (id != cutId)
+                    return;
                 IsAnimating = false;
                 finishedCallback?.Invoke();
             });
