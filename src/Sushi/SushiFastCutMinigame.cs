@@ -161,7 +161,6 @@ namespace Sushi
             sequence.OnComplete(() =>
             {
                 IsBusy = false;
-                CutFinished?.Invoke();
                 finishedCallback?.Invoke();
             });
         }
