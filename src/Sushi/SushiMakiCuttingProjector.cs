@@ -31,7 +31,7 @@ namespace Sushi {
         public void SetWidth(float meters) {
             float leftProjectorWidth = leftProjector.orthographicSize * leftProjector.aspectRatio;
             float rightProjectorWidth = rightProjector.orthographicSize * rightProjector.aspectRatio;
-            float middleWidth = meters - (leftProjectorWidth + rightProjectorWidth);
+            float middleWidth = meters - 2f * (leftProjectorWidth + rightProjectorWidth);
 
             if (middleWidth < 0f) {
                 middleWidth = 0f;
