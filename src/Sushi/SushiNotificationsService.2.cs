@@ -277,7 +277,7 @@ namespace Sushi
             // Currently, we don't want to show notification after purchasing anything - player has to buy
             // new recipes etc. to progress anyways.
 
-            if (parcelData.SenderId == "sushiShop")
+            if (parcelData.SenderId != "sushiShop")
             {
                 NotificationsController.ShowGenericNotification("orderAtTheDoor");
             }
