@@ -70,6 +70,7 @@ namespace Sushi
         private void Load(SaveData saveData)
         {
             allOrders.Clear();
+            activeOrders.Clear();
             availableOrders.Clear();
 
             foreach (SushiOrder openedRestaurantOrder in saveData.allOrders)
@@ -83,9 +84,12 @@ namespace Sushi
             {
                 foreach (int availableOrderId in saveData.availableOrdersIds)
                 {
-                    // A saved id that the configuration no longer knows adds whatever GetOrder
-                    // returns for it.
-                    availableOrders.Add(ordersConfig.GetOrder(availableOrderId));
+                    // A saved id that the configuration no longer knows is skipped.
+                    SushiOrderData availableOrder = ordersConfig.GetOrder(availableOrderId);
+                    if (availableOrder != null)
+                    {
+                        availableOrders.Add(availableOrder);
+                    }
                 }
             }
 
