@@ -83,7 +83,7 @@ namespace Sushi
             foreach (var errorFlag in sortable)
             {
                 // Check if there is an error on the value.
-                if (!error.HasFlag(errorFlag) || errorFlag == RiceCookerError.None)
+                if (!error.HasFlag(errorFlag))
                 {
                     continue;
                 }
