@@ -61,10 +61,10 @@ namespace Sushi
         }
 
         /// <summary>
-        /// Strictly greater, so the last portion can never be taken: with 10 left and a weight of
-        /// 10 this returns false.
+        /// True while something is held and at least the amount remains: with 10 left and a weight
+        /// of 10 this returns true.
         /// </summary>
-        public bool CanTakeProduct(int amount) { return currentCapacity > amount; }
+        public bool CanTakeProduct(int amount) { return currentCapacity > 0 && currentCapacity >= amount; }
         public bool CanTakeProduct() { return CanTakeProduct(singleProductWeight); }
         public void DecreaseProductWeight() { DecreaseProductWeight(singleProductWeight); }
 
