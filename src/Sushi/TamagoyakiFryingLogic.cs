@@ -120,7 +120,7 @@ namespace Sushi
 
         public bool CanAddLiquid()
         {
-            return IsTemperatureWithinMixAddingRange() && !HasLiquid && !IsDone;
+            return IsActive && IsTemperatureWithinMixAddingRange() && !HasLiquid && !IsDone;
         }
 
         /// <summary>
