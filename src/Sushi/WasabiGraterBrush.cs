@@ -24,11 +24,11 @@ namespace Sushi {
         }
 
         /// <summary>
-        /// Distance is measured from this transform's local position, which this method never
-        /// moves, while painting moves the separate mesh object.
+        /// Distance is measured from the mesh object's local position, which this method moves to
+        /// the new position after each step.
         /// </summary>
         public void MoveToLocalPosition(Vector3 newLocalPosition) {
-            Vector3 previousPosition = transform.localPosition;
+            Vector3 previousPosition = brushMeshObject.transform.localPosition;
             float distance =
                 Vector3.Distance(previousPosition, newLocalPosition);
             accumulatedDistance += distance;
@@ -36,6 +36,7 @@ namespace Sushi {
             if (accumulatedDistance >= distanceBetweenPaints) {
                 PaintUsingCurrentPath(previousPosition, newLocalPosition);
             }
+            brushMeshObject.transform.localPosition = newLocalPosition;
         }
 
         private void PaintUsingCurrentPath(
@@ -106,7 +107,7 @@ namespace Sushi {
                 false);
 
             visuals.UpdateMaterials();
-            brushBuffer.Release();
+            RenderTexture.ReleaseTemporary(brushBuffer);
         }
 
         /// <summary>

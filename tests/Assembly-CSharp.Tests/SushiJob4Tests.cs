@@ -723,8 +723,13 @@ public class SushiJob4Tests : IDisposable
 		SushiKitchen.Set(visuals, "paintData", paint);
 		WasabiGraterContextController controller = M.Child<WasabiGraterContextController>(graterObject, "Context", Vector3.zero);
 		WasabiGraterBrush brush = M.Child<WasabiGraterBrush>(controller.gameObject, "Brush", Vector3.zero);
+		// The kitchen's paint manager, which stamps the brush marks on the grater.
+		new GameObject("Paint").AddComponent<PaintManager>();
 		SushiKitchen.Set(brush, "brushMeshObject", M.Child<Transform>(brush.gameObject, "BrushMesh", Vector3.zero).gameObject);
-		SushiKitchen.Set(brush, "brushData", ScriptableObject.CreateInstance<BrushData>());
+		var brushData = ScriptableObject.CreateInstance<BrushData>();
+		brushData.MaskTexture = new Texture2D(8, 8);
+		brushData.MaskNormal = new Texture2D(8, 8);
+		SushiKitchen.Set(brush, "brushData", brushData);
 		SushiKitchen.Set(brush, "distanceBetweenPaints", 0.01f);
 		SushiKitchen.Set(brush, "visuals", visuals);
 		WasabiGraterHandle handle = M.Child<WasabiGraterHandle>(controller.gameObject, "Handle", Vector3.zero);
@@ -749,6 +754,7 @@ public class SushiJob4Tests : IDisposable
 		{
 			mesh.sharedMaterial = new Material((Shader)null);
 		}
+		paint.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("StandardWithMask"));
 		graterObject.layer = 9;
 		graterObject.SetActive(true);
 		Component window = CareerScene.Widget(typeof(Sushi.GUI.GUISushiGrating), "Grating", CS.GUI.GUIKitchen.Me.transform);
