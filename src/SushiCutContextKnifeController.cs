@@ -60,6 +60,7 @@ public class SushiCutContextKnifeController : MonoBehaviour
 
     public void Deinit()
     {
+        attachedKnife.gameObject.transform.DOKill();
         attachedKnife.gameObject.transform.SetParent(null);
         correctCutPossibleIndicator.SetActive(false);
         incorrectCutPossibleIndicator.SetActive(false);
