@@ -19,11 +19,11 @@ public class SushiFluidStrategy : BaseContextStrategy
         {
             var containComp = bemarInstance.BemarContains;
             
-            // When overflow is enabled the maximum equals the current weight, so the free space is
-            // zero.
+            // When overflow is enabled the maximum leaves room for the whole offered quantity, so
+            // nothing is held back.
             bool isAddedAmountUnlimited = containComp.ProductVolumeOverflowEnabled;
             float maxAddableAmount = isAddedAmountUnlimited
-                ? containComp.CurrentGramsWeight
+                ? containComp.CurrentGramsWeight + productInstance.Quantity
                 : containComp.CurrentContainsMaximumGramsWeight;
             float remainingFreeSpaceRange = maxAddableAmount - containComp.CurrentGramsWeight;
             
