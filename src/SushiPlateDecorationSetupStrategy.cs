@@ -223,6 +223,11 @@ public class SushiPlateDecorationSetupStrategy : BaseContextStrategy
             if (biggest == null || GetMeshArea(filter.sharedMesh) > GetMeshArea(biggest))
                 biggest = filter.sharedMesh;
 
+        if (biggest == null)
+            foreach (var skinned in decoration.GetComponentsInChildren<SkinnedMeshRenderer>())
+                if (biggest == null || GetMeshArea(skinned.sharedMesh) > GetMeshArea(biggest))
+                    biggest = skinned.sharedMesh;
+
         AddBoxColliderToSweepTest(biggest.bounds.size, biggest.bounds.center);
     }
 
@@ -418,7 +423,7 @@ public class SushiPlateDecorationSetupStrategy : BaseContextStrategy
         var material = EvaluateHologramMaterial();
 
         for (int i = 0; i < hologramRenderingObjects.Count; i++)
-            if (hologramRenderingObjects[i].Item1.material != material)
+            if (hologramRenderingObjects[i].Item1.sharedMaterial != material)
                 hologramRenderingObjects[i].Item1.sharedMaterial = material;
     }
 
