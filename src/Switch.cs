@@ -258,6 +258,7 @@ public class Switch : Tool, IDisableOnDestruction, ISaveable
             mode = 0;
         }
         
+        SetValue();
         SetMode(true);
     }
 
@@ -414,7 +415,7 @@ public class Switch : Tool, IDisableOnDestruction, ISaveable
 
         // smoothRotateStartAngle carries the last reached angle between runs, so each tween starts
         // where the previous one stopped.
-        while (Mathf.Abs(a - smoothRotateStartAngle) > 0.001f)
+        while (Mathf.Abs(Mathf.DeltaAngle(smoothRotateStartAngle, a)) > 0.001f)
         {
             smoothRotateStartAngle = Mathf.SmoothDampAngle(smoothRotateStartAngle, a, ref vel, smoothRotateTime);
             Vector3 r = new Vector3(smoothRotateStartAngle, smoothRotateStartAngle, smoothRotateStartAngle);
