@@ -30,6 +30,7 @@ public class TMPButton : Button
         normalColor = Color.white,
         highlightedColor = Color.white,
         pressedColor = Color.white,
+        selectedColor = Color.white,
         disabledColor = Color.grey,
         colorMultiplier = 1.0f,
         fadeDuration = 0f
@@ -81,7 +82,7 @@ public class TMPButton : Button
                 targetColor = TextColors.disabledColor;
                 break;
             default:
-                targetColor = Color.black;
+                targetColor = TextColors.selectedColor;
                 break;
         }
 

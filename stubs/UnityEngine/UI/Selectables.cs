@@ -132,6 +132,9 @@ namespace UnityEngine.UI
 		private Color m_PressedColor;
 
 		[SerializeField]
+		private Color m_SelectedColor;
+
+		[SerializeField]
 		private Color m_DisabledColor;
 
 		[SerializeField]
@@ -173,6 +176,18 @@ namespace UnityEngine.UI
 			set
 			{
 				m_PressedColor = value;
+			}
+		}
+
+		public Color selectedColor
+		{
+			get
+			{
+				return m_SelectedColor;
+			}
+			set
+			{
+				m_SelectedColor = value;
 			}
 		}
 
