@@ -38,6 +38,15 @@ namespace TextMeshProExtensions.Link
 				System.Array.Copy(vertexColors, vertexIndex, copyBuffer, 0, 4);
 
 				textVertColorsCopy.Add(copyBuffer);
+
+				// Writes the hover color into the character's vertices.
+				if (thisCharInfo.isVisible)
+				{
+					for (int j = 0; j < 4; j++)
+					{
+						vertexColors[vertexIndex + j] = color;
+					}
+				}
 			}
 		}
 
