@@ -82,9 +82,10 @@ public class TickTock : MonoBehaviour
         }
         catch (System.Exception e)
         {
-            // An exception stops the slice, and the next frame resumes at the failing item, so a
-            // failing item is retried every frame.
+            // An exception stops the slice, and the next frame resumes after the failing item, so a
+            // failing item is retried on the next pass over the list.
             UnityEngine.Debug.LogError("Exception caught in TickTock loop: " + e.Message);
+            i++;
         }
 
         lastIndex = i;
