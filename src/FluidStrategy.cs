@@ -43,7 +43,7 @@ public class FluidStrategy : BaseContextStrategy
 			Context_RotateTime = GetFloatPropertyValue(strategy, "Context_RotateTime");
 		}
 		_infiniteProduct = SrcData.GetComponent<ITiltableProduct>();
-		_startRotation = SrcData.transform.localEulerAngles;
+		if (_rotateTween == null && !_isRotated) _startRotation = SrcData.transform.localEulerAngles;
 		// The control circle strategy is found so it can be blocked while the player is tilting.
 		_strategy = LanleTix.Singleton<ContextStrategyController>.Me.StrategiesToExecute.Find(x => x.Context is ControlCircleStrategy);
 

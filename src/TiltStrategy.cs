@@ -40,7 +40,7 @@ public class TiltStrategy : BaseContextStrategy
         _product = srcData.GetComponent<InfiniteProduct>();
         _tiltHandler = srcData.GetComponent<ITiltHandler>();
 
-        _startRotation = SrcData.transform.localEulerAngles;
+        if (_rotateTween == null && !_isRotated) _startRotation = SrcData.transform.localEulerAngles;
 
         // Guards against starting a second rotation while one is running or after the item is
         // already tilted, so repeated calls keep the first start pose as the target base.
@@ -145,12 +145,12 @@ public class TiltStrategy : BaseContextStrategy
                 _tiltHandler.OnTiltEnd();
             }
 
-            // This return tween, unlike the forward one, sets no update mode, so it follows the
-            // default time scale.
+            // This return tween uses the same update mode as the forward one.
             _rotateTween = DOTween
                 .To(() => SrcData.transform.localRotation, value => SrcData.transform.localRotation = value,
                 _startRotation, Context_RotateTime)
                 .SetOptions(false)
+                .SetUpdate(LanleTix.Singleton<ContextStrategyController>.Me.UseUnscaledTime)
                 .OnComplete(() =>
                 {
                     _rotateTween = null;
