@@ -36,7 +36,7 @@ public abstract class TimeManager : ITimeService, Initialization.IInitializable,
     /// <summary>
     /// Interface version of timeRunning field
     /// </summary>
-    [HideInInspector]
+    [field: HideInInspector]
     public bool timeRunning { get; set; } = true;
 
     public bool Initialized { get; private set; }
@@ -89,14 +89,14 @@ public abstract class TimeManager : ITimeService, Initialization.IInitializable,
     /// Only time-related fields are used</param>
     protected void UpdateEvents(TimeSpan hour)
     {
-        // The checks are nested: a minute change is only noticed when the second also changed, and
-        // an hour change only when the minute also changed. Events are raised from largest to
+        // The checks are nested: a change of a larger unit also counts as a change of every smaller
+        // unit, so their events are raised too. Events are raised from largest to
         // smallest unit, but NextDay comes before NextHour.
-        if (Second != hour.Seconds)
+        if (Second != hour.Seconds || Minute != hour.Minutes || Hour != hour.Hours)
         {
             Second = hour.Seconds;
 
-            if (Minute != hour.Minutes)
+            if (Minute != hour.Minutes || Hour != hour.Hours)
             {
                 Minute = hour.Minutes;
 
