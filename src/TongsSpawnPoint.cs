@@ -10,7 +10,7 @@ public class TongsSpawnPoint : SpawnPoint
     {
         base.Awake();
         // TryGetComponent is given true and may return null. RegisterMovable calls CloseJaws on it
-        // without a check.
+        // only when it is present.
         myTool = gameObject.TryGetComponent<Fork>(true);
     }
 
@@ -18,7 +18,10 @@ public class TongsSpawnPoint : SpawnPoint
     {
         base.RegisterMovable(toRegister, copy, pay, playSound, fromSave);
 
-        myTool.CloseJaws();
+        if (myTool != null)
+        {
+            myTool.CloseJaws();
+        }
     }
 
     protected override bool CheckMove(IMovable movable)
