@@ -11,7 +11,7 @@ using LanleTix;
 public class ToolProductHandler : MonoBehaviour
 {
     private MovableTool _tool = null;
-    [SerializeField] public ProductPart CurrentProductPart { get; private set; }
+    [field: SerializeField] public ProductPart CurrentProductPart { get; private set; }
 
     public bool CanCollisionEnter { get; set; }
 
