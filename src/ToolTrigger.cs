@@ -23,6 +23,7 @@ public class ToolTrigger : MonoBehaviour
     bool isInitizlized;
     Coroutine checkMovablesByDistanceCoroutine;
     Coroutine _detachCoroutine;
+    Collider _detachCollider;
 
 
     /// <summary>
@@ -160,10 +161,11 @@ public class ToolTrigger : MonoBehaviour
     private void OnTriggerExit(Collider other)
     {
 
-        if (_detachCoroutine != null)
+        if (_detachCoroutine != null && _detachCollider == other)
         {
             StopCoroutine(_detachCoroutine);
         }
+        _detachCollider = other;
         _detachCoroutine = StartCoroutine(Detach(other));
     }
 
