@@ -105,7 +105,7 @@ public class ToolsManager : TemporalSingleton<ToolsManager>
         if (t)
         {
             // A paid tool is only returned when cash covers its cost; otherwise null, and the
-            // instance already made by GetInstance is not removed here.
+            // instance already made by GetInstance is destroyed.
             if (!pay || (pay && PlayerStats.Me.Cash >= t.Cost))
             {
                 t.transform.position = position;
@@ -118,6 +118,7 @@ public class ToolsManager : TemporalSingleton<ToolsManager>
                 }
                 return t;
             }
+            Object.Destroy(t.gameObject);
         }
 
         return null;
