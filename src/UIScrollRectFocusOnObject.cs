@@ -195,8 +195,8 @@ public class UIScrollRectFocusOnObject : MonoBehaviour
                                                                      targetVerticalNormalizedPosition,
                                                                      Time.deltaTime * smoothFactor);
 
-            targetScrollRect.horizontalNormalizedPosition = Mathf.Lerp(targetHorizontalNormalizedPosition,
-                                                                       currentHorizontalPosition,
+            targetScrollRect.horizontalNormalizedPosition = Mathf.Lerp(currentHorizontalPosition,
+                                                                       targetHorizontalNormalizedPosition,
                                                                        Time.deltaTime * smoothFactor);
 
             lastSetVerticalPosition = targetScrollRect.verticalNormalizedPosition;
