@@ -21,13 +21,13 @@ public class ValueChangeInfo : MonoBehaviour
 
 	public void SetData(int value)
 	{
-		// Zero hides the whole element; nothing else resets its active state, so later non-zero
-		// values stay hidden.
+		// Zero hides the whole element; a later non-zero value shows it again.
 		if (value == 0)
 		{
 			base.gameObject.SetActive(value: false);
 			return;
 		}
+		base.gameObject.SetActive(value: true);
 		// Sign is carried by the plus and minus objects; for example -3 shows "3" in the error
 		// colour with minus active.
 		tmpValue.text = Mathf.Abs(value).ToString();
