@@ -135,11 +135,15 @@ public class VirtualProductTransporter : MonoBehaviour
         // Resets the per-sphere share to the whole new total, so the next sphere carries
         // everything left, e.g. 0.3 remaining plus 0.5 added makes one sphere of 0.8.
         quantityPerSphere = this.Quantity;
-        // Every call starts new coroutines; the id check in Co_FixedUpdate stops the older update
-        // loop.
-        updateCorutine = StartCoroutine(Co_FixedUpdate());
+        // Every call outside visuals-only mode starts new coroutines; the id check in Co_FixedUpdate
+        // stops the older update loop.
         createSpheres = true;
-        createCorutine = StartCoroutine(CreateSpheresCoroutine(desiredType));
+        virtualSphereTypes = desiredType;
+        if (!isVisualsOnly)
+        {
+            updateCorutine = StartCoroutine(Co_FixedUpdate());
+            createCorutine = StartCoroutine(CreateSpheresCoroutine(desiredType));
+        }
     }
     public void SetParticleSystem(ParticleSystem particleSystem)
     {
@@ -167,6 +171,7 @@ public class VirtualProductTransporter : MonoBehaviour
         createSpheres = true;
         // Visuals-only mode keeps flags set so SwitchModeToVisualDefault can resume sphere
         // creation.
+        virtualSphereTypes = desiredType;
         if (!isVisualsOnly)
         {
             createCorutine = StartCoroutine(CreateSpheresCoroutine(desiredType));
