@@ -1121,13 +1121,13 @@ namespace WI
             if (jurorDish != null)
             {
                 recipes.Remove(jurorDish);
+                num--;
                 juroreRecipeScore = jurorDish.finalScore;
             }
             // Weighted mean of the day's dish scores, juror dish counted jurorWeight times, scaled
             // by 5. Example: three ordinary dishes scoring 0.8, 0.6, 0.7 plus a juror dish at 0.9
-            // with jurorWeight 2 gives (2.1 + 1.8) / (4 + 2) * 5 = 3.25. The divisor uses num
-            // taken before the juror dish was removed, so the juror dish adds one to the count on
-            // top of its weight.
+            // with jurorWeight 2 gives (2.1 + 1.8) / (3 + 2) * 5 = 3.9. The divisor uses num
+            // reduced by the removed juror dish, so the juror dish counts only through its weight.
             var finalResults = ((recipes.Sum(p => p.finalScore) + juroreRecipeScore * Constants.Me.contestInfos.jurorWeight) / (((1.0f * num) + Constants.Me.contestInfos.jurorWeight)) * 5);
             // Each rival score is its base plus a random offset in roughly [-0.99, 1) times its
             // range, so the podium thresholds move every contest and the same dish score can land
