@@ -19,7 +19,7 @@ public class WaterSurface : MonoBehaviour
     private float _startHeightOffset;
     private float maxFluidHeight;
     private Material surfaceMaterial;
-    private Material WallsMaterial => wallsRenderer != null ? wallsRenderer.sharedMaterial : null;
+    private Material WallsMaterial => wallsRenderer != null ? wallsRenderer.material : null;
     public ParticleSystem BoilingParticles;
     public ParticleSystem SteamParticles;
     public ParticleSystem SparkParticles;
@@ -269,7 +269,7 @@ public class WaterSurface : MonoBehaviour
                 }
                 // The container's leak result, the product mix, is handed to the receiving
                 // container along with the capped quantity.
-                maxLeakInsideContainer.WaterSurface.OnLeakOtherInsideFromSource(ownerContainer.OnFluidLeak(spillValue, leakController), overflowedQuantity, ownerContainer);
+                maxLeakInsideContainer.WaterSurface.OnLeakOtherInsideFromSource(ownerContainer.OnFluidLeak(overflowedQuantity, leakController), overflowedQuantity, ownerContainer);
             }
             
             maxLeakInside = 0;
@@ -316,8 +316,8 @@ public class WaterSurface : MonoBehaviour
         int greasyLiquidsCount = container.virtualProductPartStats.Where(value => value.type.Is(ProductType.Liquid)).Count
                                 (value =>  value.takenFlavours.Any(x => GreasyFluidID.Any(y => x.Key == y)));
         
-        // Single throws unless the container holds exactly one liquid product.
-        int liquidProductFlavoursCount =  container.virtualProductPartStats.Single(value => value.type.Is(ProductType.Liquid)).takenFlavours.Count;        
+        // Total flavour count over all liquid products; zero when there is no liquid.
+        int liquidProductFlavoursCount =  container.virtualProductPartStats.Where(value => value.type.Is(ProductType.Liquid)).Sum(value => value.takenFlavours.Count);        
         bool isWaterClean = liquidProductFlavoursCount > 0 && liquidProductFlavoursCount - greasyLiquidsCount > 0;
 
         if (container.Heat > 0)
