@@ -113,8 +113,8 @@ public class WaterSurfaceLeakController : MonoBehaviour
 		// Normal of the vertical plane holding world up and the container's up axis, so the plane
 		// follows the container's tilt.
 		Vector3 normal = Vector3.Cross(point - position, point2 - position);
-		// Plane offset d in n·x + d = 0; its size is used below as the tilt measure that gates
-		// movement.
+		// Plane offset d in n·x + d = 0; the normal's length, the sine of the tilt, gates movement
+		// below.
 		float num3 = 0f - (normal.x * position.x + normal.y * position.y + normal.z * position.z);
 		float num4 = normal.x * vector.x + normal.y * vector.y + normal.z * vector.z;
 		// An edge parallel to the plane gives a zero denominator; 1 stands in so the division
@@ -129,7 +129,7 @@ public class WaterSurfaceLeakController : MonoBehaviour
 		Quaternion rotation = Quaternion.Lerp(srcLeakPoint.transform.rotation, destLeakPoint.transform.rotation, value01);
 		// Below the threshold the spout keeps its last pose, which stops jitter when the container
 		// is nearly upright.
-		if (Mathf.Abs(num3) > LeakThreshold)
+		if (normal.magnitude > LeakThreshold)
 		{
 			transform.position = position3;
 			transform.rotation = rotation;
@@ -140,10 +140,9 @@ public class WaterSurfaceLeakController : MonoBehaviour
 	{
 		// The brush is looked up once and cached; stains always use the pour-water effect,
 		// whatever customParticleType holds.
-		if (qualityVFXController == null)
+		if (leakParticleSystemBrush == null)
 		{
-			qualityVFXController = Singleton<QualityManager>.Me.GetVFX(VFXType.PourWater);
-			leakParticleSystemBrush = leakParticleSystemBrush ?? qualityVFXController.GetComponentInChildren<Brush>();
+			leakParticleSystemBrush = Singleton<QualityManager>.Me.GetVFX(VFXType.PourWater).GetComponentInChildren<Brush>();
 		}
 		if (leakParticleSystemBrush != null)
 		{
