@@ -25,7 +25,7 @@ public class WindowController : Singleton<WindowController>, ISaveable
 			}
 			foreach (ProjectorSave projector in projectors)
 			{
-				WindowController.Me.SpawnProjector(projector.position, projector.fov, projector.localRotation);
+				WindowController.Me.spawnedProjectors.Add(WindowController.Me.SpawnProjector(projector.position, projector.fov, projector.localRotation));
 			}
 			try
 			{
