@@ -75,7 +75,7 @@ public class ShelterJobFarmTests : System.IDisposable
 		Assert.True(pot.IsFull);
 		Assert.Equal(1, fullCount);
 		Assert.Equal(100f, pot.CurrentQuantityUnits);
-		Assert.Equal(90f, pot.CurrentIngredients[7]);
+		Assert.Equal(80f, pot.CurrentIngredients[7]);
 
 		pot.Empty();
 		Assert.False(pot.IsFull);

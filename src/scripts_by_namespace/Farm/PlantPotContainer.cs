@@ -81,6 +81,7 @@ namespace Shelter.Farm
             // pot stays full.
             if (CurrentQuantityUnits + quantity > maximumQuantityUnits)
             {
+                quantity = maximumQuantityUnits - CurrentQuantityUnits;
                 CurrentQuantityUnits = maximumQuantityUnits;
                 OnFull?.Invoke ();
             }
@@ -94,8 +95,7 @@ namespace Shelter.Farm
                 return;
             }
 
-            // quantity always equals allQuantity here, so every ingredient is stored in full, even
-            // the part that went past the cap.
+            // Each ingredient is scaled by the share of the poured amount that fit under the cap.
             var leftQuantityPercentage = quantity / allQuantity;
             foreach (KeyValuePair<int, float> product in ingredients)
             {
