@@ -153,6 +153,46 @@ public class CareerKitchenJobsTests
 	}
 
 	[Fact]
+	public void ATomatoTakenOffTheSkewerInHandWithTheSpecialActionIsPutOnTheCounter()
+	{
+		using var errors = new LoggedErrors();
+		CareerScene.Play();
+		// A skewer on the counter with a tomato on it, and a free counter.
+		var root = new GameObject("Skewer") { layer = LayerMask.NameToLayer("Clickable") };
+		root.SetActive(false);
+		root.transform.position = new Vector3(-1f, 0f, 2f);
+		root.AddComponent<Rigidbody>();
+		root.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.02f, 0.02f);
+		root.AddComponent<BoxCollider>().isTrigger = true;
+		root.AddComponent<MovablePhysics>();
+		var skewer = root.AddComponent<Skewer>();
+		CareerScene.Set(skewer, "attachPoint", new GameObject("AttachPoint").transform);
+		CareerScene.Set(skewer, "productGlidePoint", new GameObject("GlidePoint").AddComponent<SpawnPoint>());
+		root.SetActive(true);
+		ProductPart tomato = Career2CheckoutTests.Part(1, new Vector3(-1f, 0.2f, 2f));
+		EngineLoop.Step(2);
+		skewer.InstantAttachProductPart(tomato);
+		TableSpawnPoint counter = CareerScene.Make<TableSpawnPoint>("Counter");
+		counter.gameObject.layer = LayerMask.NameToLayer("Clickable");
+		counter.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.1f, 0.6f);
+		counter.transform.position = new Vector3(1f, 0f, 2f);
+
+		Assert.True(ActionsManager.Me.Pick(skewer));
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)skewer && !skewer.IsMoving, 300));
+		// Aimed at the counter, the special action takes the tomato off onto it.
+		PlayerInput.AimAt(counter);
+		Input.SetKey(KeyCode.F, true);
+		EngineLoop.Step();
+		Input.SetKey(KeyCode.F, false);
+
+		Assert.True(EngineLoop.StepUntil(() => !ActionsManager.Me.SomethingIsMoving, 300));
+		Assert.Empty(skewer.AttachedProducts);
+		Assert.Null(tomato.OwnerSkewer);
+		Assert.True(Vector3.Distance(counter.transform.position, tomato.transform.position) < 0.5f);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
 	public void AShippedPanWithAProductIsCarriedOnACloneOfItsBodyAndPutDownOnACounterKeepsIt()
 	{
 		using var errors = new LoggedErrors();
