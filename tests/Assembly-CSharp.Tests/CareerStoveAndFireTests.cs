@@ -257,4 +257,47 @@ public class CareerStoveAndFireTests
 		Assert.True(sprinkler.SprinklerActive);
 		Assert.Empty(errors.All);
 	}
+
+	[Fact]
+	public void ASkewerOnTheGrillIsTakenOffWithAnEmptyHandByAClickOnItsPlace()
+	{
+		using var errors = new LoggedErrors();
+		CareerScene.Play();
+		// The grill's skewer place, whose detector feels what lies on it, and a skewer put on it.
+		var heater = new GameObject("Grill");
+		heater.SetActive(false);
+		heater.AddComponent<MeshRenderer>();
+		GrillHeater grill = heater.AddComponent<GrillHeater>();
+		grill.rend = heater.GetComponent<MeshRenderer>();
+		heater.SetActive(true);
+		var detector = new GameObject("Detector").AddComponent<GrillSpawnPointCollisionDetector>();
+		CareerScene.Set(detector, "collidingObjects", new List<MovablePhysics>());
+		detector.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+		detector.transform.position = new Vector3(0f, 0f, 2f);
+		SkewerSpawnPoint place = CareerScene.Make<SkewerSpawnPoint>("Skewer place", ("collisionDetector", detector), ("ownerGrillHater", grill));
+		place.gameObject.layer = LayerMask.NameToLayer("Clickable");
+		place.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.05f, 0.6f);
+		place.transform.position = detector.transform.position;
+		var root = new GameObject("Skewer") { layer = LayerMask.NameToLayer("Clickable") };
+		root.SetActive(false);
+		root.AddComponent<Rigidbody>();
+		root.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.02f, 0.02f);
+		root.AddComponent<BoxCollider>().isTrigger = true;
+		root.AddComponent<MovablePhysics>();
+		root.AddComponent<ContextObjectData>().Type = ContextObjectsTypes.Skewer;
+		var skewer = root.AddComponent<GrillSkewer>();
+		CareerScene.Set(skewer, "attachPoint", new GameObject("AttachPoint").transform);
+		root.transform.position = place.transform.position;
+		root.SetActive(true);
+		place.RegisterMovable(skewer, false, false);
+		Assert.True(EngineLoop.StepUntil(() => detector.CollidingObjects.Count > 0, 10));
+
+		// The click lands on the place beside the skewer.
+		PlayerInput.AimAt(place.transform.position + new Vector3(0.25f, 0f, 0f));
+		PlayerInput.Click();
+
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)skewer && !skewer.IsMoving, 300));
+		Assert.Null(place.spawn);
+		Assert.Empty(errors.All);
+	}
 }
