@@ -588,6 +588,41 @@ public class SushiJob4Tests : IDisposable
 		Assert.Empty(errors.All);
 	}
 
+	[Fact]
+	public void ABatterDipStartedRightAfterTheFlourRollShowsItsOwnKeysOnTheMinigameWindow()
+	{
+		using var errors = new LoggedErrors();
+		SushiKitchen.Start();
+		M.KitchenAids();
+		MinigameWindow();
+		Clickable flour = Shelf(6201, new Vector3(-1.2f, 0.5f, -1f));
+		Clickable shrimps = Shelf(3040, new Vector3(-2.4f, 0.5f, -1f));
+		Shelf(6111, new Vector3(-3.6f, 0.5f, -1f));
+		TempuraContainer flourBowl = TempuraBowl(new Vector3(0f, 0.8f, 1f));
+		TempuraContainer batterBowl = TempuraBowl(new Vector3(1.2f, 0.8f, 1f));
+		SpawnPoint shelf = Spot(new Vector3(-3.6f, 0.8f, 1f));
+		EngineLoop.Step(3);
+		TakeFrom(flour, 6201);
+		PlayerInput.ClickOn(flourBowl);
+		Assert.True(EngineLoop.StepUntil(() => flourBowl.Parts.Any(p => p.ID == 6201), 600));
+		M.Wait(0.3f);
+		Pour(6111, batterBowl, 25f, shelf);
+		TakeFrom(shrimps, 3040);
+		PlayerInput.ClickOn(flourBowl);
+		PlaySequence(KeyCode.D, KeyCode.W);
+
+		// The batter bowl clicked while the flour's window is still closing: it shows the dip's keys.
+		PlayerInput.ClickOn(batterBowl);
+		Assert.True(EngineLoop.StepUntil(() => ContextStrategyController.Me.IsCurrentContextMode, 60));
+		Sushi.GUI.GUIInputSequenceMinigame window = CS.GUI.GUIKitchen.Me.sushi.InputSequenceMinigame;
+		var dip = (Sushi.Minigames.InputSequenceMinigame)typeof(Sushi.GUI.GUIInputSequenceMinigame)
+			.GetField("minigame", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window);
+		Func<List<Sushi.GUI.GUIInputSequenceMinigameElement>> shown = () => window.GetComponentsInChildren<Sushi.GUI.GUIInputSequenceMinigameElement>()
+			.Where(e => e.TargetData != null).ToList();
+		Assert.True(EngineLoop.StepUntil(() => shown().Count > 0 && shown().All(e => dip.Sequence.Contains(e.TargetData)), 120));
+		Assert.Empty(errors.All);
+	}
+
 	// The kitchen's tamagoyaki pan on a lit burner: its own heat trigger, the oil's (which heats while the pan holds
 	// oil), the omelette's frying with its visuals, and where the rolled omelette lands.
 	private static TamagoyakiPan Pan(Vector3 position)
