@@ -431,6 +431,29 @@ public class SushiJob4Tests : IDisposable
 	}
 
 	[Fact]
+	public void AtClosingTimeACustomerAlreadyWalkingOffIsNotSentBackToStandUp()
+	{
+		using var errors = new LoggedErrors();
+		SushiKitchen.Start();
+		M.KitchenAids();
+		SushiKitchen.SkipPhase();
+		Assert.True(EngineLoop.StepUntil(() => SpecialCustomers().Count == 2 && SpecialCustomers().All(x => x.currentState == SpecialCustomerBehaviourData.State.WaitingForOrderAcceptance), 8000));
+		SpecialCustomerBehaviourData order = SpecialCustomers()[0];
+		SushiCustomer customer = UnityEngine.Object.FindObjectsOfType<SushiCustomer>().Single(c => Vector3.Distance(c.transform.position.With(y: 0f), order.targetCheckoutSlot.NavMeshAgentTarget.position.With(y: 0f)) < 0.5f);
+		PlayerInput.AimAt(customer.SushiCustomerClickable);
+		M.Press(KeyCode.LeftBracket);
+		Assert.True(EngineLoop.StepUntil(() => order.currentState == SpecialCustomerBehaviourData.State.HeadingToFinalDestination, 300));
+
+		// The kitchen closes while the declined customer walks off.
+		SushiKitchen.SkipPhase();
+		Assert.Equal(SushiDayPhase.Cleanup, Game.CurrentSushiGameService.SushiTime.CurrentPhase);
+		EngineLoop.Step(3);
+
+		Assert.NotEqual(SpecialCustomerBehaviourData.State.Leaving, order.currentState);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
 	public void SoySauceFromTheShelfPoursIntoTheAdditionsBowlToTheBowlsMeasure()
 	{
 		using var errors = new LoggedErrors();
