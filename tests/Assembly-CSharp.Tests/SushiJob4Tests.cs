@@ -430,10 +430,8 @@ public class SushiJob4Tests : IDisposable
 		Assert.Empty(errors.All);
 	}
 
-	[Fact]
-	public void AtClosingTimeACustomerAlreadyWalkingOffIsNotSentBackToStandUp()
+	private static SpecialCustomerBehaviourData AimAtTheFirstSeatedSpecialCustomer()
 	{
-		using var errors = new LoggedErrors();
 		SushiKitchen.Start();
 		M.KitchenAids();
 		SushiKitchen.SkipPhase();
@@ -441,6 +439,14 @@ public class SushiJob4Tests : IDisposable
 		SpecialCustomerBehaviourData order = SpecialCustomers()[0];
 		SushiCustomer customer = UnityEngine.Object.FindObjectsOfType<SushiCustomer>().Single(c => Vector3.Distance(c.transform.position.With(y: 0f), order.targetCheckoutSlot.NavMeshAgentTarget.position.With(y: 0f)) < 0.5f);
 		PlayerInput.AimAt(customer.SushiCustomerClickable);
+		return order;
+	}
+
+	[Fact]
+	public void AtClosingTimeACustomerAlreadyWalkingOffIsNotSentBackToStandUp()
+	{
+		using var errors = new LoggedErrors();
+		SpecialCustomerBehaviourData order = AimAtTheFirstSeatedSpecialCustomer();
 		M.Press(KeyCode.LeftBracket);
 		Assert.True(EngineLoop.StepUntil(() => order.currentState == SpecialCustomerBehaviourData.State.HeadingToFinalDestination, 300));
 
@@ -450,6 +456,25 @@ public class SushiJob4Tests : IDisposable
 		EngineLoop.Step(3);
 
 		Assert.NotEqual(SpecialCustomerBehaviourData.State.Leaving, order.currentState);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void AGameSavedWhileADeclinedCustomerStandsUpLoadsBackAndTheCustomerWalksOff()
+	{
+		using var errors = new LoggedErrors();
+		SpecialCustomerBehaviourData order = AimAtTheFirstSeatedSpecialCustomer();
+		// The game is saved while the customer stands up, and loaded back.
+		M.Press(KeyCode.LeftBracket, () =>
+		{
+			Assert.Equal(SpecialCustomerBehaviourData.State.Leaving, order.currentState);
+			Game.SaveLoadManager.QuickSave();
+		});
+		bool loaded = false;
+		GameManager.Me.SaveLoaded += () => loaded = true;
+		GameManager.Me.LoadGame(Game.SaveLoadManager.GetLastSave().path, false);
+		Assert.True(EngineLoop.StepUntil(() => loaded && GameManager.DuringGame, 2000));
+		Assert.True(EngineLoop.StepUntil(() => SpecialCustomers().Any(x => x.currentState == SpecialCustomerBehaviourData.State.HeadingToFinalDestination), 600));
 		Assert.Empty(errors.All);
 	}
 
