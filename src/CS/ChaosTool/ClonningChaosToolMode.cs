@@ -167,7 +167,7 @@ namespace CS.ChaosTool
             if (SavedPrototypes.Count > 0){
                 MasterAudio.PlaySound3DAtTransform(loadedMovableSound, transform);
                 if (movable != null)
-                    ((IClickable)movable).OnHover(true, false, false);
+                    movable.OnHover(true, false, false);
                 // Highlights the source object, then removes the highlight after highlightTime.
                 DisableHoverAfterTime(movable);
                 filling = true;
@@ -186,7 +186,7 @@ namespace CS.ChaosTool
 
         private IEnumerator HoverDisabling(IMovable movable){
             yield return new WaitForSeconds(highlightTime);
-            ((IClickable)movable).OnHover(false, false, true);
+            movable.OnHover(false, false, true);
         }
 
         public override void HandleHover(Clickable clickable, bool over){

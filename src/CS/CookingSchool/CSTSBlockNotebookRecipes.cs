@@ -21,7 +21,7 @@ namespace CS.CookingSchool
         {
             // The recipes screen is found as a sibling under the perks screen's parent; inactive
             // objects are included in the search.
-            ScreenGUIRecipes componentInChildren = ((Component)Resources.FindObjectsOfTypeAll<ScreenGUIPerks>().FirstOrDefault()).transform.parent.GetComponentInChildren<ScreenGUIRecipes>(true);
+            ScreenGUIRecipes componentInChildren = Resources.FindObjectsOfTypeAll<ScreenGUIPerks>().FirstOrDefault().transform.parent.GetComponentInChildren<ScreenGUIRecipes>(true);
             componentInChildren.List.SetButtonsClickable(exceptRecipes, clickable);
             componentInChildren.List.SetButtonsBuyable(exceptRecipes, buyable);
         }

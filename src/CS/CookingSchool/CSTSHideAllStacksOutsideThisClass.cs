@@ -16,7 +16,7 @@ namespace CS.CookingSchool
             {
                 if (!componentsInChildren.Contains(stack))
                 {
-                    ((Component)stack).gameObject.SetActive(false);
+                    stack.gameObject.SetActive(false);
                 }
             }
         }

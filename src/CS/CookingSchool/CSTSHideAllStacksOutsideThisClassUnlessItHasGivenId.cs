@@ -18,7 +18,7 @@ namespace CS.CookingSchool
             {
                 if (!componentsInChildren.Contains(stack) && !allowedIds.Contains(stack.idToCreate))
                 {
-                    ((Component)stack).gameObject.SetActive(false);
+                    stack.gameObject.SetActive(false);
                 }
             }
         }

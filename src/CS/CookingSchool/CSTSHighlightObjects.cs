@@ -62,7 +62,7 @@ namespace CS.CookingSchool
                 {
                     // The area filter applies only when it is turned on and an area collider is
                     // set.
-                    if (!highlightObjectsInArea || !(areaToCheck != null) || LanleTix.Utils.IsInside(((Component)item).transform.position, areaToCheck))
+                    if (!highlightObjectsInArea || !(areaToCheck != null) || LanleTix.Utils.IsInside(item.transform.position, areaToCheck))
                     {
                         // The custom outline id is swapped in only while showing, then restored,
                         // so the object keeps its own id.
@@ -94,7 +94,7 @@ namespace CS.CookingSchool
 					where x.ID == pack.id
 					select x;
 				}
-				return from x in (from x in ((Component)this).transform.GetComponentsInChildren<Product>().ToList()
+				return from x in (from x in this.transform.GetComponentsInChildren<Product>().ToList()
 				where x.@group != null
 				select x)
 				where x.ID == pack.id

@@ -406,7 +406,7 @@ namespace CS.GUI
 				{
 					// Matching uses reference equality, so it only works while the list is rebuilt
 					// from the same PriceData instances.
-					if ((object)guiboxOfStuffButton.PriceData == obj)
+					if (guiboxOfStuffButton.PriceData == obj)
 					{
 						flag = true;
 						base.StartCoroutine(this.FocusOnRow(guiboxOfStuffButton, true));
@@ -650,10 +650,10 @@ namespace CS.GUI
 			float y = rectTransform.sizeDelta.y;
 			float minHeight = this.buttonTemplate.GetComponent<LayoutElement>().minHeight;
 			int count = this.spawnedElements.Count;
-			float num = (float)this.spawnedElements.Count * minHeight;
+			float num = this.spawnedElements.Count * minHeight;
 			// Height is rows × minHeight plus (rows−1) × spacing, e.g. 5 rows of 80 with 10
 			// spacing give 440. With no rows the result is negative, −spacing.
-			num += (float)(count - 1) * rectTransform.GetComponent<HorizontalOrVerticalLayoutGroup>().spacing;
+			num += (count - 1) * rectTransform.GetComponent<HorizontalOrVerticalLayoutGroup>().spacing;
 			if (num != y)
 			{
 				rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, num);

@@ -175,7 +175,7 @@ namespace CS.GUI
 		/// Ratio of real to reference height, e.g. a 2160 high screen against a 1080 reference
 		/// gives 2.
 		/// </summary>
-		public float Scale => (float)Screen.height / scaler.referenceResolution.y;
+		public float Scale => Screen.height / scaler.referenceResolution.y;
 
 		/// <summary>
 		/// Reference width scaled to the current aspect, e.g. 1920x1080 reference on a 2560x1080
@@ -183,7 +183,7 @@ namespace CS.GUI
 		/// </summary>
 		public float actualWidth => referenceWidth * AspectRatio / (referenceWidth / referenceHeight);
 
-		public float AspectRatio => (float)Screen.width / (float)Screen.height;
+		public float AspectRatio => Screen.width / (float)Screen.height;
 
 		public Color ActiveTextColor => activeTextColor;
 
@@ -271,12 +271,12 @@ namespace CS.GUI
 		{
 			// Converts screen pixels to reference units by height only, e.g. 200 px on a 2160 high
 			// screen with a 1080 reference becomes 100.
-			return worldPosition * (referenceHeight / (float)Screen.height);
+			return worldPosition * (referenceHeight / Screen.height);
 		}
 
 		public Vector2 GUIPositionToWorldPosition(Vector2 guiPosition)
 		{
-			return guiPosition / (referenceHeight / (float)Screen.height);
+			return guiPosition / (referenceHeight / Screen.height);
 		}
 
 		public Vector2 MousePositionToScaledPosition(Vector2 mousePosition)

@@ -207,7 +207,7 @@ namespace CS.GUI
 				// 0.5.
 				for (int j = 0; j < 4; j++)
 				{
-					PresentationUtils.SetAlpha(array2[j], 1f - (float)j * 0.1f);
+					PresentationUtils.SetAlpha(array2[j], 1f - j * 0.1f);
 				}
 				yield return new WaitForSecondsRealtime(0.08f);
 			}

@@ -86,7 +86,7 @@ namespace CS.GUI.RecipeMenu
                               menuItemsManager.AvailableRecipes.Contains(recipeMenuSelectionButton.Recipe.UpgradeID);
             // A recipe counts as switchable when it is not already the most downgraded version in
             // its chain.
-            bool isVersionSwitchable = recipeMenuSelectionButton.Recipe != (Recipe)recipeMenuSelectionButton
+            bool isVersionSwitchable = recipeMenuSelectionButton.Recipe != recipeMenuSelectionButton
                 .GetMostDowngradedRecipeVersion(recipeMenuSelectionButton.Recipe);
 
             if (hasUpgrade || isVersionSwitchable)
@@ -176,7 +176,7 @@ namespace CS.GUI.RecipeMenu
             
             bool hasUpgrade = recipeMenuSelectionButton.Recipe.UpgradeID != -1 &&
                               menuItemsManager.AvailableRecipes.Contains(recipeMenuSelectionButton.Recipe.UpgradeID);
-            bool isVersionSwitchable = recipeMenuSelectionButton.Recipe != (Recipe)recipeMenuSelectionButton
+            bool isVersionSwitchable = recipeMenuSelectionButton.Recipe != recipeMenuSelectionButton
                 .GetMostDowngradedRecipeVersion(recipeMenuSelectionButton.Recipe);
 
             if (hasUpgrade || isVersionSwitchable)

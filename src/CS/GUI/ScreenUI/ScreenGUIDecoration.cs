@@ -101,7 +101,7 @@ namespace CS.GUI.ScreenUI
 
 		public void DeselectButtonAction()
 		{
-			SelectDecoButton((ScreenGUIButtonOfDecorationChoice)null);
+			SelectDecoButton(null);
 		}
 		#endregion
         #region Unity methods

@@ -55,13 +55,13 @@ namespace CS.GUI.ScreenUI
             {
                 // Unlocked dishes are known plus upgraded recipes, over the full recipe list.
                 txtUnlockedDishes.text = (RecipesManager.Me.knownRecipes.Count + RecipesManager.Me.upgradedRecipes.Count).ToString() + "/" + RecipesManager.Me.GetRecipes().Count.ToString();
-                imgUnlockedDishes.fillAmount = (float)(RecipesManager.Me.knownRecipes.Count + RecipesManager.Me.upgradedRecipes.Count) / (float)RecipesManager.Me.GetRecipes().Count;
+                imgUnlockedDishes.fillAmount = (RecipesManager.Me.knownRecipes.Count + RecipesManager.Me.upgradedRecipes.Count) / (float)RecipesManager.Me.GetRecipes().Count;
             }
             else
             {
                 // Sandbox shows every dish as unlocked.
                 txtUnlockedDishes.text = RecipesManager.Me.GetRecipes().Count.ToString() + "/" + RecipesManager.Me.GetRecipes().Count.ToString();
-                imgUnlockedDishes.fillAmount = (float)(RecipesManager.Me.GetRecipes().Count) / (float)RecipesManager.Me.GetRecipes().Count;
+                imgUnlockedDishes.fillAmount = RecipesManager.Me.GetRecipes().Count / (float)RecipesManager.Me.GetRecipes().Count;
             }
 
 
@@ -96,13 +96,13 @@ namespace CS.GUI.ScreenUI
 
 
             txtUnlockedProducts.text = kitchenBasicProducts.Count().ToString() + "/" + allBasicProducts.Count().ToString();
-            imgUnlockedProducts.fillAmount = (float)kitchenBasicProducts.Count() / (float)allBasicProducts.Count();
+            imgUnlockedProducts.fillAmount = kitchenBasicProducts.Count() / (float)allBasicProducts.Count();
 
             txtUnlockedLiquids.text = kitchenLiquids.Count().ToString() + "/" + allLiquids.Count().ToString();
-            imgUnlockedLiquids.fillAmount = (float)kitchenLiquids.Count() / (float)allLiquids.Count();
+            imgUnlockedLiquids.fillAmount = kitchenLiquids.Count() / (float)allLiquids.Count();
 
             txtUnlockedSpices.text = kitchenSpices.Count().ToString() + "/" + allSpices.Count().ToString();
-            imgUnlockedSpices.fillAmount = (float)kitchenSpices.Count() / (float)allSpices.Count();
+            imgUnlockedSpices.fillAmount = kitchenSpices.Count() / (float)allSpices.Count();
 
 
             if (GameManager.Me.GameStateHasFlag(GameState.Sandbox) == false)
@@ -110,12 +110,12 @@ namespace CS.GUI.ScreenUI
                 // The decoration total is the level count of the first kitchen scene decoration
                 // times five.
                 txtUnlockedDecos.text = DecorationManager.Me.GetBoughtDecorations().Count.ToString() + "/" + (DecorationManager.Me.KitchenSceneDecorations[0].levels.Count * 5).ToString();
-                imgUnlockedDecos.fillAmount = (float)DecorationManager.Me.GetBoughtDecorations().Count / (float)(DecorationManager.Me.KitchenSceneDecorations[0].levels.Count * 5);
+                imgUnlockedDecos.fillAmount = DecorationManager.Me.GetBoughtDecorations().Count / (float)(DecorationManager.Me.KitchenSceneDecorations[0].levels.Count * 5);
             }
             else
             {
                 txtUnlockedDecos.text = (DecorationManager.Me.KitchenSceneDecorations[0].levels.Count * 5).ToString() + "/" + (DecorationManager.Me.KitchenSceneDecorations[0].levels.Count * 5).ToString();
-                imgUnlockedDecos.fillAmount = (float)(DecorationManager.Me.KitchenSceneDecorations[0].levels.Count * 5) / (float)(DecorationManager.Me.KitchenSceneDecorations[0].levels.Count * 5);
+                imgUnlockedDecos.fillAmount = DecorationManager.Me.KitchenSceneDecorations[0].levels.Count * 5 / (float)(DecorationManager.Me.KitchenSceneDecorations[0].levels.Count * 5);
             }
 
 

@@ -105,14 +105,14 @@ namespace CS.GUI.ScreenUI
 					RefreshButtons();
 				};
 			}
-			if ((UnityEngine.Object)(object)inputField != (UnityEngine.Object)null)
+			if ((UnityEngine.Object)(object)inputField != null)
 			{
-				((UnityEvent<string>)inputField.onValueChanged).AddListener(OnSearchValueChanged);
-				((UnityEvent<string>)inputField.onSelect).AddListener(GamepadInputHandler.OpenWindow);
+				inputField.onValueChanged.AddListener(OnSearchValueChanged);
+				inputField.onSelect.AddListener(GamepadInputHandler.OpenWindow);
 			}
-			if ((UnityEngine.Object)(object)clearTextButton != (UnityEngine.Object)null)
+			if ((UnityEngine.Object)(object)clearTextButton != null)
 			{
-				((UnityEvent)clearTextButton.onClick).AddListener(ClearTextFilter);
+				clearTextButton.onClick.AddListener(ClearTextFilter);
 			}
 		}
 
@@ -140,13 +140,13 @@ namespace CS.GUI.ScreenUI
 		{
 			if (((UnityEngine.Object)(object)inputField).IsNotNull())
 			{
-				((UnityEvent<string>)inputField.onValueChanged).RemoveListener(OnSearchValueChanged);
+				inputField.onValueChanged.RemoveListener(OnSearchValueChanged);
 			}
 			if (((UnityEngine.Object)(object)clearTextButton).IsNotNull())
 			{
-				((UnityEvent)clearTextButton.onClick).RemoveListener(ClearTextFilter);
+				clearTextButton.onClick.RemoveListener(ClearTextFilter);
 			}
-			if (((object)GamepadInputHandler).IsNotNull())
+			if (GamepadInputHandler.IsNotNull())
 			{
 				GamepadInputHandler.WindowClosed -= OnGamepadInputReceived;
 			}
@@ -343,7 +343,7 @@ namespace CS.GUI.ScreenUI
 			// An inactive button is reused before a new one is instantiated. This is why all
 			// pooled buttons are hidden before spawning.
 			SandboxRecipeButton sandboxRecipeButton = lstRecipeButtons.FirstOrDefault((SandboxRecipeButton x) => !((Component)(object)x).gameObject.activeSelf);
-			if ((UnityEngine.Object)(object)sandboxRecipeButton == (UnityEngine.Object)null)
+			if ((UnityEngine.Object)(object)sandboxRecipeButton == null)
 			{
 				sandboxRecipeButton = UnityEngine.Object.Instantiate(prefabRecipeButton, rtContentParent);
 				lstRecipeButtons.Add(sandboxRecipeButton);

@@ -200,7 +200,7 @@ namespace CS.GUI.ScreenUI
         private void SetPlayerFameBar()
         {
             // Fame level 5 fills the bar; each level adds a fifth.
-            fameFilled.fillAmount = (float)PlayerStats.Me.fameLevel * 0.2f;
+            fameFilled.fillAmount = PlayerStats.Me.fameLevel * 0.2f;
         }
 
         #endregion

@@ -289,18 +289,18 @@ namespace CS.GUI.ScreenUI
 			// sprite shown reflects the first failing check.
 			if (SelectedSkillItem.IsNull())
 			{
-				((Selectable)btnUpgrade).interactable = false;
-				((Selectable)btnUpgrade).image.sprite = sNoSkillPointsBtn;
+				btnUpgrade.interactable = false;
+				btnUpgrade.image.sprite = sNoSkillPointsBtn;
 			}
 			else if (SelectedSkillItem.Skill.UpgradeLevel == 3)
 			{
-				((Selectable)btnUpgrade).interactable = false;
-				((Selectable)btnUpgrade).image.sprite = sNoSkillPointsBtn;
+				btnUpgrade.interactable = false;
+				btnUpgrade.image.sprite = sNoSkillPointsBtn;
 			}
 			else if (PlayerStats.Me.fameLevel < SelectedSkillItem.Skill.MinimalFameLevel)
 			{
-				((Selectable)btnUpgrade).interactable = false;
-				((Selectable)btnUpgrade).image.sprite = sNoFameBtn;
+				btnUpgrade.interactable = false;
+				btnUpgrade.image.sprite = sNoFameBtn;
 			}
 			else
 			{
@@ -308,12 +308,12 @@ namespace CS.GUI.ScreenUI
 				// least 2 points to upgrade.
 				if (TemporalSingleton<SkillSystem>.Me.SkillPoints > SelectedSkillItem.Skill.UpgradeLevel)
 				{
-					((Selectable)btnUpgrade).interactable = true;
-					((Selectable)btnUpgrade).image.sprite = sCanUpgradeBtn;
+					btnUpgrade.interactable = true;
+					btnUpgrade.image.sprite = sCanUpgradeBtn;
 					return;
 				}
-				((Selectable)btnUpgrade).interactable = false;
-				((Selectable)btnUpgrade).image.sprite = sNoSkillPointsBtn;
+				btnUpgrade.interactable = false;
+				btnUpgrade.image.sprite = sNoSkillPointsBtn;
 			}
 		}
 
@@ -374,14 +374,14 @@ namespace CS.GUI.ScreenUI
 
 		private void RefreshTooltipTriggers()
 		{
-			((Behaviour)(object)tipUpgrade).enabled = !((Selectable)btnUpgrade).interactable;
-			((Behaviour)(object)tipReset).enabled = !((Selectable)btnReset).interactable;
+			((Behaviour)(object)tipUpgrade).enabled = !btnUpgrade.interactable;
+			((Behaviour)(object)tipReset).enabled = !btnReset.interactable;
 			((Behaviour)(object)tipResetAccept).enabled = PlayerStats.Me.Cash < 1000 * TemporalSingleton<SkillSystem>.Me.ResetCount;
 		}
 
 		private void RefreshResetButton()
 		{
-			((Selectable)btnReset).interactable = TemporalSingleton<SkillSystem>.Me.GetSpentSkillPoints() > 0;
+			btnReset.interactable = TemporalSingleton<SkillSystem>.Me.GetSpentSkillPoints() > 0;
 		}
 
 		private void SelectSkill(GUISkillItem skillItem)
