@@ -232,8 +232,8 @@ namespace CS.ChaosTool {
 		/// Only the combat pose is set here. The off pose is applied in ChangeModeRotateEnd, after
 		/// the dial animation.
 		/// </summary>
-		private void ChaosTool_CombatEnabled(bool obj) {
-			if (obj) {
+		private void ChaosTool_CombatEnabled(bool isCombatEnabled) {
+			if (isCombatEnabled) {
 				Player.Me.HandSpawnPoint.itemPivotTarget = combatHandOffset;
 				chaosTool.PhysicsController.usePlayerRotation = false;
 

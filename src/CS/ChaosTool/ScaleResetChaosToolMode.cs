@@ -59,8 +59,8 @@ namespace CS.ChaosTool
             if (ShouldAllowResetScale() && Game.Input.ChaosGunShootAlt2.GetButtonDown(true, "chaostool_resetsize"))
             {
                 // The lambda supplies the raycast distance of 20.
-                Clickable clickable = Game.KitchenServices.KitchenInput.Raycast(out Vector3 vector3, () => 20);
-                HandleLeftClick(clickable, vector3);
+                Clickable clickable = Game.KitchenServices.KitchenInput.Raycast(out Vector3 hitPoint, () => 20);
+                HandleLeftClick(clickable, hitPoint);
             }
         }
 

@@ -36,18 +36,18 @@ namespace CS.CookingSchool
             }
             foreach (ProductPart item in source)
             {
-                bool flag = temperatureCondition == InequalityCondition.GreaterThan ? (item.Temperature > temperature) : (item.Temperature < temperature);
+                bool meetsCondition = temperatureCondition == InequalityCondition.GreaterThan ? (item.Temperature > temperature) : (item.Temperature < temperature);
                 // Under Any, the first matching part passes; otherwise the first failing part
                 // fails.
                 if (howManyProductsCondition == RangeCondition.Any)
                 {
-                    if (!flag)
+                    if (!meetsCondition)
                     {
                         continue;
                     }
                     return true;
                 }
-                if (!flag)
+                if (!meetsCondition)
                 {
                     return false;
                 }

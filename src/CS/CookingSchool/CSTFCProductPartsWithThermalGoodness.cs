@@ -67,10 +67,10 @@ namespace CS.CookingSchool
                 float averageValue = part.stats.thermalGoodness.GetAverageValue(goodnessType);
                 // Equal compares floats exactly; any value other than Equal or GreaterThan is
                 // treated as less-than.
-                bool flag = (temperatureCondition == EqualityCondition.Equal) ? (averageValue == thermalGoodness) : ((temperatureCondition != EqualityCondition.GreaterThan) ? (averageValue < thermalGoodness) : (averageValue > thermalGoodness));
+                bool meetsCondition = (temperatureCondition == EqualityCondition.Equal) ? (averageValue == thermalGoodness) : ((temperatureCondition != EqualityCondition.GreaterThan) ? (averageValue < thermalGoodness) : (averageValue > thermalGoodness));
                 if (howManyProductsCondition == RangeCondition.Any)
                 {
-                    if (!flag)
+                    if (!meetsCondition)
                     {
                         continue;
                     }
@@ -81,7 +81,7 @@ namespace CS.CookingSchool
                     }
                     return true;
                 }
-                if (!flag)
+                if (!meetsCondition)
                 {
                     return false;
                 }

@@ -31,16 +31,16 @@ namespace CS.CookingSchool
             foreach (ProductPart item in list)
             {
                 float averageValue = item.stats.thermalGoodness.GetAverageValue(goodnessType);
-                bool flag = temperatureCondition == InequalityCondition.GreaterThan ? (averageValue > thermalGoodness) : (averageValue < thermalGoodness);
+                bool meetsCondition = temperatureCondition == InequalityCondition.GreaterThan ? (averageValue > thermalGoodness) : (averageValue < thermalGoodness);
                 if (howManyProductsCondition == RangeCondition.Any)
                 {
-                    if (!flag)
+                    if (!meetsCondition)
                     {
                         continue;
                     }
                     return true;
                 }
-                if (!flag)
+                if (!meetsCondition)
                 {
                     return false;
                 }

@@ -16,12 +16,12 @@ namespace CS.CookingSchool
 
         public void Apply()
         {
-            ScreenGUIButtonOfDecorationChoice[] array = Object.FindObjectsOfType<ScreenGUIButtonOfDecorationChoice>();
-            foreach (ScreenGUIButtonOfDecorationChoice screenGUIButtonOfDecorationChoice in array)
+            ScreenGUIButtonOfDecorationChoice[] decorationButtons = Object.FindObjectsOfType<ScreenGUIButtonOfDecorationChoice>();
+            foreach (ScreenGUIButtonOfDecorationChoice decorationButton in decorationButtons)
             {
                 // Every button not in exceptIds becomes non-interactable; the on field plays no
                 // part.
-                screenGUIButtonOfDecorationChoice.SetInteractable(exceptIds.Contains(screenGUIButtonOfDecorationChoice.DecoID));
+                decorationButton.SetInteractable(exceptIds.Contains(decorationButton.DecoID));
             }
         }
     }

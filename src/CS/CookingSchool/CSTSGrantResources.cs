@@ -63,12 +63,12 @@ namespace CS.CookingSchool
         private void UpFameLevel()
         {
             FameInfo fameLevelInfo = Constants.Me.GetFameLevelInfo(PlayerStats.Me.fameLevel + 1);
-            FameInfo fameLevelInfo2 = Constants.Me.GetFameLevelInfo(PlayerStats.Me.fameLevel + 2);
+            FameInfo levelAfterNextInfo = Constants.Me.GetFameLevelInfo(PlayerStats.Me.fameLevel + 2);
             if (fameLevelInfo.level <= Constants.Me.fameInfos.Count - 2)
             {
                 // Example: next minFame 100, the one after 200, current fame 80: gain 20 + 50,
                 // giving 150.
-                PlayerStats.Me.ChangeFame(fameLevelInfo.minFame - PlayerStats.Me.fame + Mathf.CeilToInt((fameLevelInfo2.minFame - fameLevelInfo.minFame) * 0.5f));
+                PlayerStats.Me.ChangeFame(fameLevelInfo.minFame - PlayerStats.Me.fame + Mathf.CeilToInt((levelAfterNextInfo.minFame - fameLevelInfo.minFame) * 0.5f));
             }
             else
             {

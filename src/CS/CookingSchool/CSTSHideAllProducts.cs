@@ -9,10 +9,10 @@ namespace CS.CookingSchool
     {
         public void Apply()
         {
-            ProductsStorageBase[] array = Object.FindObjectsOfType<ProductsStorageBase>();
-            for (int i = 0; i < array.Length; i++)
+            ProductsStorageBase[] storages = Object.FindObjectsOfType<ProductsStorageBase>();
+            for (int i = 0; i < storages.Length; i++)
             {
-                array[i].HideAllProducts();
+                storages[i].HideAllProducts();
             }
         }
     }

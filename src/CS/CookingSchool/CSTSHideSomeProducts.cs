@@ -11,10 +11,10 @@ namespace CS.CookingSchool
 
         public void Apply()
         {
-            ProductsStorageBase[] array = Object.FindObjectsOfType<ProductsStorageBase>();
-            for (int i = 0; i < array.Length; i++)
+            ProductsStorageBase[] storages = Object.FindObjectsOfType<ProductsStorageBase>();
+            for (int i = 0; i < storages.Length; i++)
             {
-                array[i].HideSomeProducts(productsToHide);
+                storages[i].HideSomeProducts(productsToHide);
             }
         }
     }

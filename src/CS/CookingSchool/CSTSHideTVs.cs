@@ -9,12 +9,12 @@ namespace CS.CookingSchool
     {
         public void Apply()
         {
-            TVDestruction[] array = Object.FindObjectsOfType<TVDestruction>();
-            foreach (TVDestruction tVDestruction in array)
+            TVDestruction[] tvDestructions = Object.FindObjectsOfType<TVDestruction>();
+            foreach (TVDestruction tvDestruction in tvDestructions)
             {
-                if ((bool)tVDestruction.uiObject)
+                if ((bool)tvDestruction.uiObject)
                 {
-                    tVDestruction.uiObject.SetActive(false);
+                    tvDestruction.uiObject.SetActive(false);
                 }
             }
         }

@@ -16,25 +16,25 @@ namespace CS.CookingSchool
 
         public void Apply()
         {
-            GUIBoxOfStuffButton[] array = Object.FindObjectsOfType<GUIBoxOfStuffButton>();
-            foreach (GUIBoxOfStuffButton gUIBoxOfStuffButton in array)
+            GUIBoxOfStuffButton[] boxOfStuffButtons = Object.FindObjectsOfType<GUIBoxOfStuffButton>();
+            foreach (GUIBoxOfStuffButton boxOfStuffButton in boxOfStuffButtons)
             {
                 // With blockOthers, the matching button is made interactable again and the others
                 // are disabled.
                 if (blockOthers)
                 {
-                    if (gUIBoxOfStuffButton.LabelID != itemID)
+                    if (boxOfStuffButton.LabelID != itemID)
                     {
-                        gUIBoxOfStuffButton.button.interactable = false;
+                        boxOfStuffButton.button.interactable = false;
                     }
                     else
                     {
-                        gUIBoxOfStuffButton.button.interactable = true;
+                        boxOfStuffButton.button.interactable = true;
                     }
                 }
-                if (gUIBoxOfStuffButton.LabelID == itemID)
+                if (boxOfStuffButton.LabelID == itemID)
                 {
-                    gUIBoxOfStuffButton.Highlight(on);
+                    boxOfStuffButton.Highlight(on);
                 }
             }
         }

@@ -19,9 +19,9 @@ namespace CS.CookingSchool
 
         public void Apply()
         {
-            ScreenGUIButtonOfDecorationChoice[] array = Object.FindObjectsOfType<ScreenGUIButtonOfDecorationChoice>();
+            ScreenGUIButtonOfDecorationChoice[] decorationButtons = Object.FindObjectsOfType<ScreenGUIButtonOfDecorationChoice>();
             // First throws when no such button exists in the scene.
-            array.Where((ScreenGUIButtonOfDecorationChoice x) => x.DecoID == decorationID).First().SetHighlight(on);
+            decorationButtons.Where((ScreenGUIButtonOfDecorationChoice x) => x.DecoID == decorationID).First().SetHighlight(on);
         }
     }
 }

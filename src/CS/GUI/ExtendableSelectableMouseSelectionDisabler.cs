@@ -30,9 +30,9 @@ namespace CS.GUI
             Game.Input.OnControllerChanged -= OnControllerChanged;
         }
 
-        private void OnControllerChanged(ControllerType obj)
+        private void OnControllerChanged(ControllerType controllerType)
         {
-            selectable.AllowSelection = ControllerType.Mouse!=(obj);
+            selectable.AllowSelection = ControllerType.Mouse!=(controllerType);
         }
     }
 }

@@ -197,7 +197,7 @@ namespace CS.GUI
 			this.spawnedElements.Clear();
 		}
 
-		private void MeOnOnControllerChanged(ControllerType obj)
+		private void MeOnOnControllerChanged(ControllerType controllerType)
 		{
 			KitchenServices kitchenServices = Game.KitchenServices;
 			IKitchenInputService kitchenInput = (kitchenServices != null) ? kitchenServices.KitchenInput : null;
@@ -205,7 +205,7 @@ namespace CS.GUI
 			{
 				return;
 			}
-			kitchenInput.SetCursor(obj == ControllerType.Joystick, obj != ControllerType.Joystick);
+			kitchenInput.SetCursor(controllerType == ControllerType.Joystick, controllerType != ControllerType.Joystick);
 		}
 
 		public void React(GUIBoxOfStuffButton button)
@@ -316,10 +316,10 @@ namespace CS.GUI
 					{
 						GamingPlatformManager.StatsAchievements.UnlockAchievement("BUY_TOOL");
 						MasterAudio.PlaySound("Purchasing", 1f, null, 0f, null, null, false, false);
-						Action<Clickable> onBuy2 = GUIBoxOfStuff.OnBuy;
-						if (onBuy2 != null)
+						Action<Clickable> onBuy = GUIBoxOfStuff.OnBuy;
+						if (onBuy != null)
 						{
-							onBuy2(tool);
+							onBuy(tool);
 						}
 					}
 				}
@@ -340,10 +340,10 @@ namespace CS.GUI
 						if (product != null)
 						{
 							MasterAudio.PlaySound("Purchasing", 1f, null, 0f, null, null, false, false);
-							Action<Clickable> onBuy3 = GUIBoxOfStuff.OnBuy;
-							if (onBuy3 != null)
+							Action<Clickable> onBuy = GUIBoxOfStuff.OnBuy;
+							if (onBuy != null)
 							{
-								onBuy3(product);
+								onBuy(product);
 							}
 						}
 					}
@@ -357,10 +357,10 @@ namespace CS.GUI
 				if (dummyMovable != null)
 				{
 					MasterAudio.PlaySound("Purchasing", 1f, null, 0f, null, null, false, false);
-					Action<Clickable> onBuy4 = GUIBoxOfStuff.OnBuy;
-					if (onBuy4 != null)
+					Action<Clickable> onBuy = GUIBoxOfStuff.OnBuy;
+					if (onBuy != null)
 					{
-						onBuy4(dummyMovable);
+						onBuy(dummyMovable);
 					}
 				}
 			}
@@ -398,17 +398,17 @@ namespace CS.GUI
 			{
 				return;
 			}
-			object obj = this.lastRecordedContentsOfStoreTabs[currentTab];
-			bool flag = false;
-			if (obj != null)
+			object lastRecordedContent = this.lastRecordedContentsOfStoreTabs[currentTab];
+			bool rowFound = false;
+			if (lastRecordedContent != null)
 			{
 				foreach (GUIBoxOfStuffButton guiboxOfStuffButton in this.spawnedElements)
 				{
 					// Matching uses reference equality, so it only works while the list is rebuilt
 					// from the same PriceData instances.
-					if (guiboxOfStuffButton.PriceData == obj)
+					if (guiboxOfStuffButton.PriceData == lastRecordedContent)
 					{
-						flag = true;
+						rowFound = true;
 						base.StartCoroutine(this.FocusOnRow(guiboxOfStuffButton, true));
 						break;
 					}
@@ -416,31 +416,31 @@ namespace CS.GUI
 			}
 			// With no remembered row, the saved scroll is restored and the first row gets focus
 			// without being selected.
-			if (!flag)
+			if (!rowFound)
 			{
 				float value = this.lastRecordedScrollValuesOfStoreTabs[currentTab];
 				this.scroll.value = value;
-				int num = 0;
-				if (num < this.spawnedElements.Count)
+				int firstRowIndex = 0;
+				if (firstRowIndex < this.spawnedElements.Count)
 				{
-					base.StartCoroutine(this.FocusOnRow(this.spawnedElements[num], false));
+					base.StartCoroutine(this.FocusOnRow(this.spawnedElements[firstRowIndex], false));
 				}
 			}
 		}
 
 		private GUIBoxOfStuffButton SpawnButton(string stringID, Action<GUIBoxOfStuffButton> action, Predicate<GUIBoxOfStuffButton> checker, PricesConfigurationData.PriceData priceData)
 		{
-			GUIBoxOfStuffButton component = UnityEngine.Object.Instantiate<GUIBoxOfStuffButton>(this.buttonTemplate).GetComponent<GUIBoxOfStuffButton>();
-			component.transform.SetParent(this.contentPanel, false);
-			component.SetData(stringID, action, checker, priceData);
-			this.spawnedElements.Add(component);
-			return component;
+			GUIBoxOfStuffButton button = UnityEngine.Object.Instantiate<GUIBoxOfStuffButton>(this.buttonTemplate).GetComponent<GUIBoxOfStuffButton>();
+			button.transform.SetParent(this.contentPanel, false);
+			button.SetData(stringID, action, checker, priceData);
+			this.spawnedElements.Add(button);
+			return button;
 		}
 
 		public void ShowList(List<PricesConfigurationData.PriceData> pricesDataCollection)
 		{
 			this.Clear();
-			int num = -1;
+			int lastIndex = -1;
 			if (pricesDataCollection != null)
 			{
 				foreach (PricesConfigurationData.PriceData priceData in pricesDataCollection)
@@ -448,7 +448,7 @@ namespace CS.GUI
 					// Shelter virtual shop items never get a row.
 					if (!(Game.Configurations.Common.Prices.GetContent(priceData) is Shelter.ShelterVirtualShopItem))
 					{
-						this.SpawnButton(this.GetName(priceData.AssetBundleType, priceData.Id), new Action<GUIBoxOfStuffButton>(this.React), new Predicate<GUIBoxOfStuffButton>(this.CanPurchaseTheObjectInThisRow), priceData).Index = ++num;
+						this.SpawnButton(this.GetName(priceData.AssetBundleType, priceData.Id), new Action<GUIBoxOfStuffButton>(this.React), new Predicate<GUIBoxOfStuffButton>(this.CanPurchaseTheObjectInThisRow), priceData).Index = ++lastIndex;
 					}
 				}
 			}
@@ -579,35 +579,35 @@ namespace CS.GUI
 					{
 						Navigation navigation = this.spawnedElements[j].button.navigation;
 						navigation.mode = Navigation.Mode.Explicit;
-						int num = (j + 1) % count;
+						int downIndex = (j + 1) % count;
 						// Down goes to the next interactable row and up to the previous one. With
 						// none, a row points to itself, so navigation stops at both ends instead
 						// of wrapping.
-						GUIBoxOfStuffButton guiboxOfStuffButton = this.spawnedElements.FirstOrDefault((GUIBoxOfStuffButton x) => x.Index > j && x.button.IsInteractable());
-						if (guiboxOfStuffButton != null)
+						GUIBoxOfStuffButton nextInteractable = this.spawnedElements.FirstOrDefault((GUIBoxOfStuffButton x) => x.Index > j && x.button.IsInteractable());
+						if (nextInteractable != null)
 						{
-							num = guiboxOfStuffButton.Index % count;
+							downIndex = nextInteractable.Index % count;
 						}
 						else
 						{
-							num = j;
+							downIndex = j;
 						}
-						int num2 = (j - 1) % count;
-						GUIBoxOfStuffButton guiboxOfStuffButton2 = this.spawnedElements.LastOrDefault((GUIBoxOfStuffButton x) => x.Index < j && x.button.IsInteractable());
-						if (guiboxOfStuffButton2 != null)
+						int upIndex = (j - 1) % count;
+						GUIBoxOfStuffButton previousInteractable = this.spawnedElements.LastOrDefault((GUIBoxOfStuffButton x) => x.Index < j && x.button.IsInteractable());
+						if (previousInteractable != null)
 						{
-							num2 = guiboxOfStuffButton2.Index % count;
+							upIndex = previousInteractable.Index % count;
 						}
 						else
 						{
-							num2 = j;
+							upIndex = j;
 						}
-						if (num2 < 0)
+						if (upIndex < 0)
 						{
-							num2 += count;
+							upIndex += count;
 						}
-						navigation.selectOnDown = this.spawnedElements[num].button;
-						navigation.selectOnUp = this.spawnedElements[num2].button;
+						navigation.selectOnDown = this.spawnedElements[downIndex].button;
+						navigation.selectOnUp = this.spawnedElements[upIndex].button;
 						this.spawnedElements[j].button.navigation = navigation;
 					}
 					int num3 = j + 1;
@@ -629,19 +629,19 @@ namespace CS.GUI
 
 		public void SwitchSorting(bool isRight = true)
 		{
-			List<GUIBoxOfStuff.SortMode> list = Enum.GetValues(typeof(GUIBoxOfStuff.SortMode)).OfType<GUIBoxOfStuff.SortMode>().ToList<GUIBoxOfStuff.SortMode>();
-			int num = list.IndexOf(GUIBoxOfStuff.currentSortMode);
+			List<GUIBoxOfStuff.SortMode> sortModes = Enum.GetValues(typeof(GUIBoxOfStuff.SortMode)).OfType<GUIBoxOfStuff.SortMode>().ToList<GUIBoxOfStuff.SortMode>();
+			int sortModeIndex = sortModes.IndexOf(GUIBoxOfStuff.currentSortMode);
 			if (!isRight)
 			{
-				num--;
+				sortModeIndex--;
 			}
 			else
 			{
-				num++;
+				sortModeIndex++;
 			}
 			// Wraps around at both ends, e.g. stepping right from PriceDescending gives Name.
-			num = ((num > list.Count - 1) ? 0 : ((num < 0) ? (list.Count - 1) : num));
-			this.SetSortMode(list[num]);
+			sortModeIndex = ((sortModeIndex > sortModes.Count - 1) ? 0 : ((sortModeIndex < 0) ? (sortModes.Count - 1) : sortModeIndex));
+			this.SetSortMode(sortModes[sortModeIndex]);
 		}
 
 		private void UpdateSize()
@@ -650,13 +650,13 @@ namespace CS.GUI
 			float y = rectTransform.sizeDelta.y;
 			float minHeight = this.buttonTemplate.GetComponent<LayoutElement>().minHeight;
 			int count = this.spawnedElements.Count;
-			float num = this.spawnedElements.Count * minHeight;
+			float contentHeight = this.spawnedElements.Count * minHeight;
 			// Height is rows × minHeight plus (rows−1) × spacing, e.g. 5 rows of 80 with 10
 			// spacing give 440. With no rows the result is negative, −spacing.
-			num += (count - 1) * rectTransform.GetComponent<HorizontalOrVerticalLayoutGroup>().spacing;
-			if (num != y)
+			contentHeight += (count - 1) * rectTransform.GetComponent<HorizontalOrVerticalLayoutGroup>().spacing;
+			if (contentHeight != y)
 			{
-				rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, num);
+				rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, contentHeight);
 			}
 		}
 
@@ -664,11 +664,11 @@ namespace CS.GUI
 		{
 			// Rows are kept active up to 50 scaled units beyond the viewport, so they are already
 			// built when they scroll in.
-			float num = this.viewportTop.position.y + 50f * GUIKitchen.Me.Scale;
-			float num2 = this.viewportBottom.position.y - 50f * GUIKitchen.Me.Scale;
+			float visibleTop = this.viewportTop.position.y + 50f * GUIKitchen.Me.Scale;
+			float visibleBottom = this.viewportBottom.position.y - 50f * GUIKitchen.Me.Scale;
 			foreach (GUIBoxOfStuffButton guiboxOfStuffButton in this.spawnedElements)
 			{
-				guiboxOfStuffButton.SetVisible(guiboxOfStuffButton.transform.position.y < num && guiboxOfStuffButton.transform.position.y > num2);
+				guiboxOfStuffButton.SetVisible(guiboxOfStuffButton.transform.position.y < visibleTop && guiboxOfStuffButton.transform.position.y > visibleBottom);
 			}
 		}
 

@@ -241,9 +241,9 @@ namespace CS.GUI
 			LanleTix.Singleton<GameManager>.Me?.OpenMainMenu(onComplete);
 		}
 
-		public void BlockPauseMenu(bool val)
+		public void BlockPauseMenu(bool blocked)
 		{
-			pauseMenu.Blocked = val;
+			pauseMenu.Blocked = blocked;
 		}
 
 		public void PhotoMode(bool enabled)

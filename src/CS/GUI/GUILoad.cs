@@ -119,21 +119,21 @@ namespace CS.GUI
 			}
 			// Steps back through the dots with wraparound, e.g. index 1 with 5 dots and offset 3
 			// gives 1 - 3 + 5 = 3.
-			int num = currentDotIndex - indexInProcession;
-			if (num < 0)
+			int dotIndex = currentDotIndex - indexInProcession;
+			if (dotIndex < 0)
 			{
-				num += dots.Length;
+				dotIndex += dots.Length;
 			}
 			// The clamps only matter when the offset exceeds the dot count.
-			if (num < 0)
+			if (dotIndex < 0)
 			{
-				num = 0;
+				dotIndex = 0;
 			}
-			if (num > dots.Length - 1)
+			if (dotIndex > dots.Length - 1)
 			{
-				num = dots.Length - 1;
+				dotIndex = dots.Length - 1;
 			}
-			return dots[num];
+			return dots[dotIndex];
 		}
 
 		protected override void Init()
@@ -190,7 +190,7 @@ namespace CS.GUI
 				currentDotIndex %= dots.Length;
 				// Five highlighted dots are read, so at least one dot must exist or these are
 				// null.
-				Image[] array2 = new Image[5]
+				Image[] highlightedDots = new Image[5]
 				{
 					GetHighlightedDot(0),
 					GetHighlightedDot(1),
@@ -198,16 +198,16 @@ namespace CS.GUI
 					GetHighlightedDot(3),
 					GetHighlightedDot(4)
 				};
-				array2[0].transform.localScale = TripleScale(1.6f);
-				array2[1].transform.localScale = TripleScale(1.4f);
-				array2[2].transform.localScale = TripleScale(1.32f);
-				array2[3].transform.localScale = TripleScale(1.24f);
-				array2[4].transform.localScale = TripleScale(1.16f);
+				highlightedDots[0].transform.localScale = TripleScale(1.6f);
+				highlightedDots[1].transform.localScale = TripleScale(1.4f);
+				highlightedDots[2].transform.localScale = TripleScale(1.32f);
+				highlightedDots[3].transform.localScale = TripleScale(1.24f);
+				highlightedDots[4].transform.localScale = TripleScale(1.16f);
 				// Only the first four get raised alpha, from 1 down to 0.7; the fifth stays at
 				// 0.5.
 				for (int j = 0; j < 4; j++)
 				{
-					PresentationUtils.SetAlpha(array2[j], 1f - j * 0.1f);
+					PresentationUtils.SetAlpha(highlightedDots[j], 1f - j * 0.1f);
 				}
 				yield return new WaitForSecondsRealtime(0.08f);
 			}

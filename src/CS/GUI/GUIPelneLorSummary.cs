@@ -130,9 +130,9 @@ namespace CS.GUI
     }
     
     
-    private void MeOnOnControllerChanged(ControllerType obj)
+    private void MeOnOnControllerChanged(ControllerType controllerType)
     {
-      if (obj == ControllerType.Joystick)
+      if (controllerType == ControllerType.Joystick)
         if(exitButton.enabled)
           EventSystem.current.SetSelectedGameObject(exitButton.gameObject);
     }

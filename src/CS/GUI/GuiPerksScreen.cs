@@ -154,49 +154,49 @@ namespace CS.GUI
 			// One skip item per point: the serialized one plus PerkPoints minus one copies.
 			for (int i = 0; i < TemporalSingleton<SkillSystem>.Me.PerkPoints - 1; i++)
 			{
-				GUIPerkItem gUIPerkItem = UnityEngine.Object.Instantiate(skillpointsPerk, content);
-				gUIPerkItem.SetClickAction(SelectPerk);
-				spawnedPerkItems.Add(gUIPerkItem);
-				spawnedSkillPointsPerkItems.Add(gUIPerkItem);
+				GUIPerkItem skipItem = UnityEngine.Object.Instantiate(skillpointsPerk, content);
+				skipItem.SetClickAction(SelectPerk);
+				spawnedPerkItems.Add(skipItem);
+				spawnedSkillPointsPerkItems.Add(skipItem);
 			}
 			foreach (BasicPerk item in TemporalSingleton<SkillSystem>.Me.GetAllAvailbleToUnlockPerks())
 			{
-				GUIPerkItem gUIPerkItem2 = UnityEngine.Object.Instantiate(prefabPerkItem, content);
-				gUIPerkItem2.SetData(item);
-				gUIPerkItem2.SetClickAction(SelectPerk);
-				spawnedPerkItems.Add(gUIPerkItem2);
+				GUIPerkItem perkItem = UnityEngine.Object.Instantiate(prefabPerkItem, content);
+				perkItem.SetData(item);
+				perkItem.SetClickAction(SelectPerk);
+				spawnedPerkItems.Add(perkItem);
 			}
 		}
 
 		private void SetPadNavigation()
 		{
-			List<GUIPerkItem> list = new List<GUIPerkItem>();
-			list.Add(skillpointsPerk);
+			List<GUIPerkItem> navigableItems = new List<GUIPerkItem>();
+			navigableItems.Add(skillpointsPerk);
 			// The skip item is listed twice here, because spawnedPerkItems already starts with it.
-			list.AddRange(spawnedPerkItems);
+			navigableItems.AddRange(spawnedPerkItems);
 			// Navigation assumes a two-column grid: right and left step by one, down and up by
 			// two.
-			for (int i = 0; i < list.Count; i++)
+			for (int i = 0; i < navigableItems.Count; i++)
 			{
 				Navigation navigation = default(Navigation);
 				navigation.mode = Navigation.Mode.Explicit;
-				if (i + 1 < list.Count)
+				if (i + 1 < navigableItems.Count)
 				{
-					navigation.selectOnRight = list[i + 1].MyButton;
+					navigation.selectOnRight = navigableItems[i + 1].MyButton;
 				}
-				if (i + 2 < list.Count)
+				if (i + 2 < navigableItems.Count)
 				{
-					navigation.selectOnDown = list[i + 2].MyButton;
+					navigation.selectOnDown = navigableItems[i + 2].MyButton;
 				}
 				if (i - 1 >= 0)
 				{
-					navigation.selectOnLeft = list[i - 1].MyButton;
+					navigation.selectOnLeft = navigableItems[i - 1].MyButton;
 				}
 				if (i - 2 >= 0)
 				{
-					navigation.selectOnUp = list[i - 2].MyButton;
+					navigation.selectOnUp = navigableItems[i - 2].MyButton;
 				}
-				list[i].MyButton.navigation = navigation;
+				navigableItems[i].MyButton.navigation = navigation;
 			}
 		}
 
@@ -242,15 +242,15 @@ namespace CS.GUI
 			{
 				return;
 			}
-			GUIPerkItem gUIPerkItem = selectedPerks[0];
-			gUIPerkItem.SetSelected(state: false);
-			selectedPerks.Remove(gUIPerkItem);
+			GUIPerkItem oldestSelected = selectedPerks[0];
+			oldestSelected.SetSelected(state: false);
+			selectedPerks.Remove(oldestSelected);
 			selectedPerks.Add(perkItem);
-			foreach (GUIPerkItem spawnedPerkItem2 in spawnedPerkItems)
+			foreach (GUIPerkItem spawnedPerkItem in spawnedPerkItems)
 			{
-				if (spawnedPerkItem2 == perkItem)
+				if (spawnedPerkItem == perkItem)
 				{
-					spawnedPerkItem2.SetSelected(state: true);
+					spawnedPerkItem.SetSelected(state: true);
 					break;
 				}
 			}
@@ -258,16 +258,16 @@ namespace CS.GUI
 
 		private void UpdateScrollView(RectTransform top, RectTransform bottom)
 		{
-			float num = bottom.position.y - rtBottom.position.y;
-			float num2 = top.position.y - rtTop.position.y;
+			float bottomOverflow = bottom.position.y - rtBottom.position.y;
+			float topOverflow = top.position.y - rtTop.position.y;
 			// Shifts content when the item leaves the viewport band by more than 10 units.
-			if (num < -10f)
+			if (bottomOverflow < -10f)
 			{
-				content.transform.Translate(new Vector3(0f, 0f - num));
+				content.transform.Translate(new Vector3(0f, 0f - bottomOverflow));
 			}
-			else if (num2 > 10f)
+			else if (topOverflow > 10f)
 			{
-				content.transform.Translate(new Vector3(0f, 0f - num2));
+				content.transform.Translate(new Vector3(0f, 0f - topOverflow));
 			}
 		}
 
@@ -313,10 +313,10 @@ namespace CS.GUI
 			}
 		}
 
-		private void MeOnOnControllerChanged(ControllerType obj)
+		private void MeOnOnControllerChanged(ControllerType controllerType)
 		{
 			// Switching to a gamepad focuses the first item so navigation has a start point.
-			if (obj == ControllerType.Joystick && spawnedPerkItems.Any())
+			if (controllerType == ControllerType.Joystick && spawnedPerkItems.Any())
 			{
 				EventSystem.current.SetSelectedGameObject(spawnedPerkItems.First().gameObject);
 			}

@@ -73,7 +73,7 @@ namespace CS.Gallarix
             StopAllCoroutines();
         }
 
-        private void HandleOnBringOutOrder(RecipeScoreData obj)
+        private void HandleOnBringOutOrder(RecipeScoreData scoreData)
         {
             StopAllCoroutines();
         }

@@ -172,7 +172,7 @@ namespace CS.Gallarix
          StopAllCoroutines();
       }
 
-      private void HandleOnBringOutOrder(Recipes.RecipeScoreData obj)
+      private void HandleOnBringOutOrder(Recipes.RecipeScoreData scoreData)
       {
          StopAllCoroutines();
       }

@@ -60,11 +60,11 @@ namespace CS.Quests
 					}
 					else
 					{
-						foreach (var f in prod.takenFlavours)
+						foreach (var takenFlavour in prod.takenFlavours)
 						{
 							// The flavour value is compared with fluidQuantity scaled by 100, so
 							// 0.5 needs a flavour value of at least 50.
-							if (f.Key == fluidId && f.Value >= fluidQuantity * 100.0f)
+							if (takenFlavour.Key == fluidId && takenFlavour.Value >= fluidQuantity * 100.0f)
 							{
 								FinishQuests();
 								// The buy events are released only on this path; the mixture path

@@ -57,13 +57,13 @@ namespace CS.Quests
             // Children that are finale elements run in SetupAtFinish; all others run at start.
             foreach (var elem in GetComponentsInChildren<ICookSchoolTaskSetupElement>(true))
             {
-                var f = elem as ICookSchoolTaskSetupOrFinaleElement;
+                var setupOrFinaleElement = elem as ICookSchoolTaskSetupOrFinaleElement;
 
-                if (f == null || !f.AtFinale)
+                if (setupOrFinaleElement == null || !setupOrFinaleElement.AtFinale)
                 {
                     setup.Add(elem);
                 }
-                else if(f.AtFinale)
+                else if(setupOrFinaleElement.AtFinale)
                 {
                     finale.Add(elem);
                 }
@@ -101,14 +101,14 @@ namespace CS.Quests
 
                         // Shows the star target at half scale minus the Contacts perk: targetID 7
                         // with the perk gives (7 - 1) * 0.5 = 3.0.
-                        var val = (i - contactsLevel) * 0.5f;
+                        var starTarget = (i - contactsLevel) * 0.5f;
 
 
-                        UIMarker = QuestsPanel.Me.ReportStandardQuest(null, textIDs, new string[] { val.ToString("F1") });
+                        UIMarker = QuestsPanel.Me.ReportStandardQuest(null, textIDs, new string[] { starTarget.ToString("F1") });
 
                         if (intercomController != null)
                         {
-                            intercomController.SetTextParams(new string[] { val.ToString("F1") });
+                            intercomController.SetTextParams(new string[] { starTarget.ToString("F1") });
                         }
 
                         break;

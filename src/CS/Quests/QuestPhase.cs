@@ -86,9 +86,9 @@ namespace CS.Quests
         public void EndCurrentStep()
         {
             // Iterates a copy because EndStep removes from CurrentSteps.
-            var list = new List<QuestStep>(CurrentSteps);
+            var stepsCopy = new List<QuestStep>(CurrentSteps);
 
-            list.ForEach(x =>
+            stepsCopy.ForEach(x =>
             {
                 x.ForceComplete();
                 EndStep(x);

@@ -71,13 +71,13 @@ namespace CS.Quests
             // start disabled.
             foreach (var elem in GetComponentsInChildren<ICookSchoolTaskSetupElement>(true))
             {
-                var f = elem as ICookSchoolTaskSetupOrFinaleElement;
+                var setupOrFinaleElement = elem as ICookSchoolTaskSetupOrFinaleElement;
 
-                if (f == null || !f.AtFinale)
+                if (setupOrFinaleElement == null || !setupOrFinaleElement.AtFinale)
                 {
                     setup.Add(elem);
                 }
-                else if(f.AtFinale)
+                else if(setupOrFinaleElement.AtFinale)
                 {
                     finale.Add(elem);
                 }

@@ -47,7 +47,7 @@ namespace CS.GUI.GameModes
             sceneSelection.Arrows.OnValueChanged += Arrows_OnValueChanged;
         }
 
-        private void Arrows_OnValueChanged(int obj)
+        private void Arrows_OnValueChanged(int value)
         {
             // Changing the kitchen can show or hide the tutorial row, so navigation is rebuilt and
             // focus kept on the third visible entry.

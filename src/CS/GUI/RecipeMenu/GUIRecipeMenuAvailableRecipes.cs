@@ -624,21 +624,21 @@ namespace CS.GUI.RecipeMenu
             filteringGameObject.SetActive(!upper);
         }
 
-        private void RecipeMenuSelectionButton_ButtonDeselected(RecipeMenuSelectionButton obj)
+        private void RecipeMenuSelectionButton_ButtonDeselected(RecipeMenuSelectionButton button)
         {
             // Navigation is cleared on deselect and rebuilt on select, so stale links are never
             // used after filtering changes the grid.
-            obj.SetupNavigation(null, null, null, null);
+            button.SetupNavigation(null, null, null, null);
         }
 
-        private void RecipeMenuSelectionButton_ButtonSelected(RecipeMenuSelectionButton obj)
+        private void RecipeMenuSelectionButton_ButtonSelected(RecipeMenuSelectionButton button)
         {
-            lastSelected = obj;
+            lastSelected = button;
             // Navigation is wired after a short delay, so a held direction does not jump again
             // straight away.
             DOTween.Sequence()
                 .AppendInterval(navigationDelay)
-                .OnComplete(() => { SetNavigationForButton(activeRecipes, obj); });
+                .OnComplete(() => { SetNavigationForButton(activeRecipes, button); });
         }
 
         #endregion

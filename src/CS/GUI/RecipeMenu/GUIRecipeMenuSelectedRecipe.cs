@@ -85,7 +85,7 @@ namespace CS.GUI.RecipeMenu
             Game.Input.OnControllerChanged += OnControllerChanged;
         }
 
-        private void OnControllerChanged(ControllerType obj)
+        private void OnControllerChanged(ControllerType controllerType)
         {
             // The row itself is selectable only under joystick control, so mouse users interact
             // through its child buttons instead.

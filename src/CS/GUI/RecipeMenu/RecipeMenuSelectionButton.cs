@@ -289,7 +289,7 @@ namespace CS.GUI.RecipeMenu
             };
         }
 
-        private void Input_OnControllerChanged(Rewired.ControllerType obj)
+        private void Input_OnControllerChanged(Rewired.ControllerType controllerType)
         {
             UpdateActionButtonsVisibility();
         }

@@ -172,21 +172,21 @@ namespace CS.GUI.ScreenUI
 
 		private void RefreshButtons()
 		{
-			List<Recipes.RecipePackage> list = new List<Recipes.RecipePackage>();
+			List<Recipes.RecipePackage> checkedPackages = new List<Recipes.RecipePackage>();
 			foreach (KeyValuePair<Recipes.RecipePackage, bool> appliedFilter in AppliedFilters)
 			{
 				if (appliedFilter.Value)
 				{
-					list.Add(appliedFilter.Key);
+					checkedPackages.Add(appliedFilter.Key);
 				}
 			}
 			foreach (SandboxRecipeButton lstRecipeButton in lstRecipeButtons)
 			{
 				// A button passes the package filter if its package is among the checked filters,
 				// or if no filter is checked at all.
-				bool flag = (!list.Contains(lstRecipeButton.Recipe.RecipePackageType)) ? AppliedFilters.None((KeyValuePair<Recipes.RecipePackage, bool> x) => x.Value) : true;
-				bool flag2 = DoesElementMatchSearch(lstRecipeButton.Recipe, GetSearchKeys());
-				bool active = flag && flag2;
+				bool passesPackageFilter = (!checkedPackages.Contains(lstRecipeButton.Recipe.RecipePackageType)) ? AppliedFilters.None((KeyValuePair<Recipes.RecipePackage, bool> x) => x.Value) : true;
+				bool matchesSearch = DoesElementMatchSearch(lstRecipeButton.Recipe, GetSearchKeys());
+				bool active = passesPackageFilter && matchesSearch;
 				((Component)(object)lstRecipeButton).gameObject.SetActive(active);
 			}
 		}
@@ -196,18 +196,18 @@ namespace CS.GUI.ScreenUI
 			// Splitting on single spaces leaves empty pieces for repeated spaces, so those are
 			// dropped here. i is stepped back after each removal so the next piece is not skipped.
 			// For example, "  Tomato  soup" gives ["tomato", "soup"].
-			List<string> list = new List<string>(currentSearchValue.Split(' '));
-			for (int i = 0; i < list.Count; i++)
+			List<string> searchKeys = new List<string>(currentSearchValue.Split(' '));
+			for (int i = 0; i < searchKeys.Count; i++)
 			{
-				if (string.IsNullOrWhiteSpace(list[i]))
+				if (string.IsNullOrWhiteSpace(searchKeys[i]))
 				{
-					list.RemoveAt(i);
+					searchKeys.RemoveAt(i);
 					i--;
 					continue;
 				}
-				list[i] = list[i].ToLowerInvariant();
+				searchKeys[i] = searchKeys[i].ToLowerInvariant();
 			}
-			return list;
+			return searchKeys;
 		}
 
 		private bool DoesElementMatchSearch(Recipe targetRecipe, IReadOnlyList<string> searchKeys)
@@ -221,9 +221,9 @@ namespace CS.GUI.ScreenUI
 			// recipe name or in any ingredient group name.
 			foreach (string searchKey in searchKeys)
 			{
-				bool num = Localization.Get(targetRecipe).ToLowerInvariant().Contains(searchKey);
-				bool flag = AnyTranslatedNeededProductContainsString(targetRecipe, searchKey);
-				if (!num && !flag)
+				bool nameMatches = Localization.Get(targetRecipe).ToLowerInvariant().Contains(searchKey);
+				bool productMatches = AnyTranslatedNeededProductContainsString(targetRecipe, searchKey);
+				if (!nameMatches && !productMatches)
 				{
 					return false;
 				}
@@ -234,15 +234,15 @@ namespace CS.GUI.ScreenUI
 		private bool AnyTranslatedNeededProductContainsString(Recipe targetRecipe, string searchKey)
 		{
 			List<int> recipeNeededProducts = targetRecipe.GetRecipeNeededProducts(true);
-			List<string> list = new List<string>();
+			List<string> productGroupNames = new List<string>();
 			foreach (int item in recipeNeededProducts)
 			{
 				string text = Localization.Get(ProductsManager.Me.GetProductGroup(item));
-				list.Add(text.ToLowerInvariant());
+				productGroupNames.Add(text.ToLowerInvariant());
 			}
-			foreach (string item2 in list)
+			foreach (string productGroupName in productGroupNames)
 			{
-				if (item2.Contains(searchKey))
+				if (productGroupName.Contains(searchKey))
 				{
 					return true;
 				}
@@ -264,8 +264,8 @@ namespace CS.GUI.ScreenUI
 			}
 			// Keys are copied first because assigning through the indexer while enumerating Keys
 			// would invalidate the enumerator.
-			List<Recipes.RecipePackage> list = new List<Recipes.RecipePackage>(AppliedFilters.Keys);
-			foreach (Recipes.RecipePackage item in list)
+			List<Recipes.RecipePackage> packages = new List<Recipes.RecipePackage>(AppliedFilters.Keys);
+			foreach (Recipes.RecipePackage item in packages)
 			{
 				AppliedFilters[item] = false;
 			}
@@ -291,10 +291,10 @@ namespace CS.GUI.ScreenUI
 		{
 			List<Recipe> sortedRecipes = GetSortedRecipes();
 			int count = 0;
-			foreach (Recipe recipe2 in sortedRecipes)
+			foreach (Recipe sortedRecipe in sortedRecipes)
 			{
 				// The click delegate captures this recipe, so each button opens its own details.
-				Recipe recipe = recipe2;
+				Recipe recipe = sortedRecipe;
 				count++;
 				SandboxRecipeButton sandboxRecipeButton = PrepareButton();
 				sandboxRecipeButton.SetData(recipe, delegate
@@ -314,7 +314,7 @@ namespace CS.GUI.ScreenUI
 		private List<Recipe> GetSortedRecipes()
 		{
 			List<Recipe> recipes = RecipesManager.Me.GetRecipes();
-			List<Recipe> list = new List<Recipe>();
+			List<Recipe> sortedRecipes = new List<Recipe>();
 			// Recipes whose content ID is listed come first, in list order. Recipes with unlisted
 			// IDs follow in the order the recipe manager returns them.
 			foreach (string sortOrderId in contentIDSortOrder)
@@ -323,19 +323,19 @@ namespace CS.GUI.ScreenUI
 				{
 					if (recipe.GetContentID() == sortOrderId)
 					{
-						list.Add(recipe);
+						sortedRecipes.Add(recipe);
 					}
 				}
 			}
 			// The Contains check keeps already-placed recipes from being added a second time.
-			foreach (Recipe recipe2 in recipes)
+			foreach (Recipe recipe in recipes)
 			{
-				if (!list.Contains(recipe2))
+				if (!sortedRecipes.Contains(recipe))
 				{
-					list.Add(recipe2);
+					sortedRecipes.Add(recipe);
 				}
 			}
-			return list;
+			return sortedRecipes;
 		}
 
 		private SandboxRecipeButton PrepareButton()

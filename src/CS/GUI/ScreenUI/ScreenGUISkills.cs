@@ -179,10 +179,10 @@ namespace CS.GUI.ScreenUI
 		{
 			foreach (BasicSkill item in TemporalSingleton<SkillSystem>.Me.GetAllAccessibleSkills())
 			{
-				GUISkillItem gUISkillItem = UnityEngine.Object.Instantiate(prefabSkillItem, rtContent);
-				gUISkillItem.SetData(item, true);
-				gUISkillItem.SetClickAction(SelectSkill);
-				spawnedSkillItems.Add(gUISkillItem);
+				GUISkillItem skillItem = UnityEngine.Object.Instantiate(prefabSkillItem, rtContent);
+				skillItem.SetData(item, true);
+				skillItem.SetClickAction(SelectSkill);
+				spawnedSkillItems.Add(skillItem);
 			}
 		}
 
@@ -276,8 +276,8 @@ namespace CS.GUI.ScreenUI
 		{
 			// Only visible items are refreshed. Items on hidden tabs are refreshed when
 			// ResetSkillsAction refreshes all of them.
-			IEnumerable<GUISkillItem> enumerable = spawnedSkillItems.Where((GUISkillItem x) => ((Component)(object)x).gameObject.activeSelf);
-			foreach (GUISkillItem item in enumerable)
+			IEnumerable<GUISkillItem> visibleItems = spawnedSkillItems.Where((GUISkillItem x) => ((Component)(object)x).gameObject.activeSelf);
+			foreach (GUISkillItem item in visibleItems)
 			{
 				item.RefreshSkillItem();
 			}
@@ -366,8 +366,8 @@ namespace CS.GUI.ScreenUI
 				goAdditionalResetInfo.SetActive(true);
 				// This uses the same 1000 × ResetCount cost as the accept check and tooltip, so
 				// all three must change together.
-				string text3 = (1000 * TemporalSingleton<SkillSystem>.Me.ResetCount).ToString();
-				text = Localization.Get("skills_reset_description1").Replace("[X]", text3).Replace("[C]", Singleton<TextIconsBank>.Me.textIconMoney) + "\n" + Localization.Get("skills_reset_description2");
+				string resetCost = (1000 * TemporalSingleton<SkillSystem>.Me.ResetCount).ToString();
+				text = Localization.Get("skills_reset_description1").Replace("[X]", resetCost).Replace("[C]", Singleton<TextIconsBank>.Me.textIconMoney) + "\n" + Localization.Get("skills_reset_description2");
 			}
 			resetDescriptionLabel.text = text;
 		}

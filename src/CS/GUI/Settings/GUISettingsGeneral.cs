@@ -74,7 +74,7 @@ namespace CS.GUI.Settings
             Localization.OnLanguageChange -= LocalizationOnOnLanguageChange;
         }
 
-        private void LocalizationOnOnLanguageChange(string obj)
+        private void LocalizationOnOnLanguageChange(string language)
         {
             // A value at or above 144 is shown as "unlimited". The text is rebuilt here so that
             // word follows the new language.
