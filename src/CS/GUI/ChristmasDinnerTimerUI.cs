@@ -187,8 +187,7 @@ namespace CS.GUI
             float alphaStrength = Mathf.Clamp((secondsLeftToShowTimeWarningImage - CurrentTimeInSeconds) / timeWarningImageFadingSeconds, 0.0f, 1.0f);
 
             Color imageColor = timeWarningImage.color;
-            float sourceAlpha = alphaStrength;
-            imageColor.a = sourceAlpha;
+            imageColor.a = alphaStrength;
             timeWarningImage.color = imageColor;
         }
 

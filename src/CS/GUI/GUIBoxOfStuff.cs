@@ -418,8 +418,7 @@ namespace CS.GUI
 			// without being selected.
 			if (!rowFound)
 			{
-				float value = this.lastRecordedScrollValuesOfStoreTabs[currentTab];
-				this.scroll.value = value;
+				this.scroll.value = this.lastRecordedScrollValuesOfStoreTabs[currentTab];
 				int firstRowIndex = 0;
 				if (firstRowIndex < this.spawnedElements.Count)
 				{
@@ -610,8 +609,7 @@ namespace CS.GUI
 						navigation.selectOnUp = this.spawnedElements[upIndex].button;
 						this.spawnedElements[j].button.navigation = navigation;
 					}
-					int num3 = j + 1;
-					j = num3;
+					j++;
 				}
 			}
 			// Scrolls back to the still-selected row after a re-sort.

@@ -179,8 +179,7 @@ namespace CS.GUI
 		{
 			while (true)
 			{
-				Image[] array = dots;
-				foreach (Image image in array)
+				foreach (Image image in dots)
 				{
 					image.transform.localScale = Vector3.one;
 					PresentationUtils.SetAlpha(image, 0.5f);

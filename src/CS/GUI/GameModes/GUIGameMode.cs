@@ -161,8 +161,7 @@ namespace CS.GUI.GameModes
                 nav.selectOnDown = (i < selectables.Count - 1) ? selectables[i + 1] : null;
                 // Left and right are cleared so those inputs stay free for the option arrows.
                 nav.selectOnRight = null;
-                Selectable selectable = null;
-                nav.selectOnLeft = selectable;
+                nav.selectOnLeft = null;
                 selectables[i].navigation = nav;
             }
         }
