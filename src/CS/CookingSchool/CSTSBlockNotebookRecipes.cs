@@ -21,9 +21,9 @@ namespace CS.CookingSchool
         {
             // The recipes screen is found as a sibling under the perks screen's parent; inactive
             // objects are included in the search.
-            ScreenGUIRecipes componentInChildren = Resources.FindObjectsOfTypeAll<ScreenGUIPerks>().FirstOrDefault().transform.parent.GetComponentInChildren<ScreenGUIRecipes>(true);
-            componentInChildren.List.SetButtonsClickable(exceptRecipes, clickable);
-            componentInChildren.List.SetButtonsBuyable(exceptRecipes, buyable);
+            ScreenGUIRecipes recipesScreen = Resources.FindObjectsOfTypeAll<ScreenGUIPerks>().FirstOrDefault().transform.parent.GetComponentInChildren<ScreenGUIRecipes>(true);
+            recipesScreen.List.SetButtonsClickable(exceptRecipes, clickable);
+            recipesScreen.List.SetButtonsBuyable(exceptRecipes, buyable);
         }
     }
 }

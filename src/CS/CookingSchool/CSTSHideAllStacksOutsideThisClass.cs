@@ -11,10 +11,10 @@ namespace CS.CookingSchool
         public void Apply()
         {
             // Needs a CookSchoolClass among this object's parents.
-            Stack[] componentsInChildren = base.GetComponentInParent<CookSchoolClass>().GetComponentsInChildren<Stack>();
+            Stack[] classStacks = base.GetComponentInParent<CookSchoolClass>().GetComponentsInChildren<Stack>();
             foreach (Stack stack in Object.FindObjectsOfType<Stack>())
             {
-                if (!componentsInChildren.Contains(stack))
+                if (!classStacks.Contains(stack))
                 {
                     stack.gameObject.SetActive(false);
                 }

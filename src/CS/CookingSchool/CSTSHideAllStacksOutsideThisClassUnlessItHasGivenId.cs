@@ -13,10 +13,10 @@ namespace CS.CookingSchool
 
         public void Apply()
         {
-            Stack[] componentsInChildren = base.GetComponentInParent<CookSchoolClass>().GetComponentsInChildren<Stack>();
+            Stack[] classStacks = base.GetComponentInParent<CookSchoolClass>().GetComponentsInChildren<Stack>();
             foreach (Stack stack in Object.FindObjectsOfType<Stack>())
             {
-                if (!componentsInChildren.Contains(stack) && !allowedIds.Contains(stack.idToCreate))
+                if (!classStacks.Contains(stack) && !allowedIds.Contains(stack.idToCreate))
                 {
                     stack.gameObject.SetActive(false);
                 }

@@ -143,7 +143,7 @@ namespace CS.GUI
 
 		private WorldSpaceVirtualCursor worldSpaceVirtualCursor;
 
-		private UIOutlineController uIOutlineController;
+		private UIOutlineController uiOutlineController;
 
 		public static GUIKitchen Me { get; private set; }
 
@@ -193,11 +193,11 @@ namespace CS.GUI
 		{
 			get
 			{
-				if (uIOutlineController == null)
+				if (uiOutlineController == null)
 				{
-					uIOutlineController = new UIOutlineController();
+					uiOutlineController = new UIOutlineController();
 				}
-				return uIOutlineController;
+				return uiOutlineController;
 			}
 		}
 

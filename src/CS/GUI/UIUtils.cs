@@ -128,20 +128,20 @@ namespace CS.GUI
             yield return null;
             for (int i = 0; i < groupsAwaitingDisable.Count; i++)
             {
-                LayoutGroup lg = groupsAwaitingDisable[i];
+                LayoutGroup layoutGroup = groupsAwaitingDisable[i];
 
                 // Skips groups destroyed in the meantime. Their paired element is not re-enabled.
-                if (lg == null)
+                if (layoutGroup == null)
                 {
                     continue;
                 }
 
-                lg.enabled = false;
-                LayoutElement le = layoutElements[i];
-                if (le != null)
+                layoutGroup.enabled = false;
+                LayoutElement layoutElement = layoutElements[i];
+                if (layoutElement != null)
                 {
-                    CopyLayoutElementProperties(lg, le);
-                    le.enabled = true;
+                    CopyLayoutElementProperties(layoutGroup, layoutElement);
+                    layoutElement.enabled = true;
                 }
             }
 
