@@ -293,7 +293,7 @@ namespace Baking
         /// <summary>
         /// One portion per guest.
         /// </summary>
-        public float MinimalPortionCount => (float)guests.Count;
+        public float MinimalPortionCount => guests.Count;
 
         /// <summary>
         /// Rolled once and then cached, with -1 marking the value as unset; until then guests count
@@ -314,8 +314,8 @@ namespace Baking
             get
             {
                 // Before GenerateMaxPortionCount runs, the maximum equals the guest count.
-                if ((double)this.maximalPortionCount == -1.0)
-                    return (float)this.guests.Count;
+                if (this.maximalPortionCount == -1.0)
+                    return this.guests.Count;
                 return this.maximalPortionCount;
             }
         }
@@ -351,28 +351,28 @@ namespace Baking
             {
                 case IdentifyCakeTypesByClient.Cake:
                     if (guestNumber < 5)
-                        this.maximalPortionCount = (float)(2 * guestNumber);
+                        this.maximalPortionCount = 2 * guestNumber;
                     else if (guestNumber < 9)
-                        this.maximalPortionCount = (float)Mathf.Min(12, 2 * guestNumber);
+                        this.maximalPortionCount = Mathf.Min(12, 2 * guestNumber);
                     else if (guestNumber < 13)
-                        this.maximalPortionCount =(float) Mathf.Min(17f,  1.5f * guestNumber);
+                        this.maximalPortionCount = Mathf.Min(17f,  1.5f * guestNumber);
                     else
-                        this.maximalPortionCount = (float)(2 * guestNumber - 8);
+                        this.maximalPortionCount = 2 * guestNumber - 8;
                     break;
                 case IdentifyCakeTypesByClient.Cookies:
-                    this.maximalPortionCount = (float)(this.guests.Count + 1);
+                    this.maximalPortionCount = this.guests.Count + 1;
                     break;
                 default:
                     if (guestNumber == 1)
-                        this.maximalPortionCount = (float)(2 * guestNumber);
+                        this.maximalPortionCount = 2 * guestNumber;
                     else if (guestNumber < 5)
-                        this.maximalPortionCount = (float)(guestNumber + 2);
+                        this.maximalPortionCount = guestNumber + 2;
                     else if (guestNumber < 10)
-                        this.maximalPortionCount = (float)(guestNumber + 3);
+                        this.maximalPortionCount = guestNumber + 3;
                     else if (guestNumber < 20)
-                        this.maximalPortionCount = (float)(guestNumber + 4);
+                        this.maximalPortionCount = guestNumber + 4;
                     else
-                        this.maximalPortionCount = (float)Mathf.Max(24, guestNumber + 1);
+                        this.maximalPortionCount = Mathf.Max(24, guestNumber + 1);
                     break;
             }
 

@@ -64,7 +64,7 @@ namespace Baking
 
         public bool IsSettingAttachment { get; private set; }
 
-        private IRawDough CurrentRawDough => currentRawDough as IRawDough;
+        private IRawDough CurrentRawDough => currentRawDough;
 
         /// <summary>
         /// Pouring the dough held by the player. Clicks stay disabled while the cover is open,

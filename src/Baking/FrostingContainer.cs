@@ -209,7 +209,7 @@ namespace Baking
             // The change is capped at the free space but has no lower bound, so negative values
             // remove portions. For example, with max 4, count 3 and 2 to add, 1 is added. The
             // float is truncated toward zero.
-            int canBeFilledWith = (int)Mathf.Min((float)maxNumberOfCoverings - CurrentPortionCount, toAdd);
+            int canBeFilledWith = (int)Mathf.Min(maxNumberOfCoverings - CurrentPortionCount, toAdd);
 
             CurrentPortionCount += canBeFilledWith;
 

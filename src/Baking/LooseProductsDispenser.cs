@@ -89,13 +89,13 @@ namespace Baking
 				SetLooseProductID(-1);
 			// Registration lets a loaded save pack find this dispenser by UniqueID, and the save
 			// manager collect it.
-			Game.KitchenServices?.ObjectContainer?.RegisterObject(this as LooseProductsDispenser);
+			Game.KitchenServices?.ObjectContainer?.RegisterObject(this);
 			Game.SaveLoadManager.RegisterToSave(this);
 		}
 
         private void OnDestroy()
         {
-			Game.KitchenServices?.ObjectContainer?.UnRegisterObject(this as LooseProductsDispenser);
+			Game.KitchenServices?.ObjectContainer?.UnRegisterObject(this);
 			Game.SaveLoadManager.UnregisterFromSave(this);
 		}
 
@@ -172,7 +172,7 @@ namespace Baking
 				shouldDisplayOnHover = false;
 			}
 
-			Game.Services.GetService<BakingService>()?.DispensersEvents?.NotifyLooseProductDispenserHovered(this as LooseProductsDispenser);
+			Game.Services.GetService<BakingService>()?.DispensersEvents?.NotifyLooseProductDispenserHovered(this);
 		}
 
         public override void OnLeftClick()
@@ -191,7 +191,7 @@ namespace Baking
                 }
             }
 
-            Game.Services.GetService<BakingService>()?.DispensersEvents?.NotifyLooseProductDispenserClicked(this as LooseProductsDispenser);
+            Game.Services.GetService<BakingService>()?.DispensersEvents?.NotifyLooseProductDispenserClicked(this);
         }
 
         public void SetLooseProductID(int looseProductID)
@@ -326,13 +326,13 @@ namespace Baking
                 if (Game.KitchenServices.KitchenInput.hoveredClickable == this &&
                     Game.Input.SpecialAction.GetButtonDown(true, "DLC_CC_UI_setupdspr"))
                 {
-                    Game.Services.GetService<BakingService>()?.DispensersEvents?.NotifyLooseProductDispenserSetupOpened(this as LooseProductsDispenser);
+                    Game.Services.GetService<BakingService>()?.DispensersEvents?.NotifyLooseProductDispenserSetupOpened(this);
                     Game.UIFacade.ShowLooseProductsDispenserSetup(LooseProductID, dispenserType, (int newLooseProductID) =>
                     {
                         // The callback applies the new product, notifies listeners and refreshes
                         // the hover window with the new data.
                         SetLooseProductID(newLooseProductID);
-                        Game.Services.GetService<BakingService>()?.DispensersEvents?.NotifyLooseProductDispenserChanged(this as LooseProductsDispenser);
+                        Game.Services.GetService<BakingService>()?.DispensersEvents?.NotifyLooseProductDispenserChanged(this);
                         sendInfoToHoverWindow();
                     });
                 }

@@ -262,7 +262,7 @@ namespace Baking
             if (MillilitersVolume <= 0.5f)
             {
                 if (Player.Me.ActiveMovable == (IMovable)this)
-                    ActionsManager.Me.Throw((IMovable)this);
+                    ActionsManager.Me.Throw(this);
 
                 Destroy(gameObject);
             }

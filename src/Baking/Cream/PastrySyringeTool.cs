@@ -212,7 +212,7 @@ namespace Baking.Cream
         /// </summary>
         private void TryMoveAttachement(ISyringeAttachement attachement, SpawnPoint spawnPoint, Action callback, Action moveUnsuccessful = null)
         {
-            IMovable movable = (IMovable)attachement;
+            IMovable movable = attachement;
             
             if (attachement != null)
                 ActionsManager.Me.Move(movable, spawnPoint, () => { callback?.Invoke(); }, () => { moveUnsuccessful?.Invoke(); });

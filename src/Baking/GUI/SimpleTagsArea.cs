@@ -30,7 +30,7 @@ namespace Baking.GUI
 			{
 				if (Localization.asianLanguages.Any((string x) => x == Localization.language))
 				{
-					return (int)((float)targetLineLength * 0.65f);
+					return (int)(targetLineLength * 0.65f);
 				}
 				return targetLineLength;
 			}

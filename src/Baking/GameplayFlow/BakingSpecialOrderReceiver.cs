@@ -24,8 +24,8 @@ namespace Baking.GameplayFlow
 			int num3 = Mathf.Clamp(score - num2, 0, score);
 			// Example: 20 portions give 16 reactions scored one by one with random spread, plus 10
 			// scored at the customer score.
-			int baseOrderPortion = Mathf.RoundToInt((float)num * 0.8f);
-			int additionalOrderPortion = Mathf.RoundToInt((float)num * 0.5f);
+			int baseOrderPortion = Mathf.RoundToInt(num * 0.8f);
+			int additionalOrderPortion = Mathf.RoundToInt(num * 0.5f);
 			int num4 = bakingSpecialOrder.BakeBucksReward;
 			// A customer score of zero forfeits both bake bucks and perk points.
 			num4 = ((num3 != 0) ? num4 : 0);

@@ -198,7 +198,7 @@ namespace Baking.GameplayFlow
 			// Scales the configured hours by the minimum real seconds over the day's real length.
 			// For example, 2 hours, a 600 second day and a 300 second minimum give 2/600*300 = 1
 			// in-game hour.
-			float fitCheckoutSpanInDayDuration = (float)hoursSpanForCheckout / dayTotalRealSecondsDuration;
+			float fitCheckoutSpanInDayDuration = hoursSpanForCheckout / dayTotalRealSecondsDuration;
 			float minimumSecondsDurationForOrderCheckout = Game.Configurations.Baking.SpecialOrders.OrderCheckoutMinimumSecondsDuration;
 
 			float realSecondsOrderCheckoutDuration = fitCheckoutSpanInDayDuration * minimumSecondsDurationForOrderCheckout;

@@ -117,11 +117,11 @@ namespace Baking.GUI.DaySummary
 							CookiesPreferences = data.PastriesWasBought
 								? data.CakeType.HasFlag(IdentifyCakeTypesByClient.Cookies) ||
 								  data.CakeType.HasFlag(IdentifyCakeTypesByClient.Any)
-								: (bool?)null,
+								: null,
 							CakePreferences = data.PastriesWasBought
 								? data.CakeType.HasFlag(IdentifyCakeTypesByClient.Cake) ||
 								  data.CakeType.HasFlag(IdentifyCakeTypesByClient.Any)
-								: (bool?)null,
+								: null,
 							Income = $"{(int)data.Income}",
 							Score = $"{data.Score}",
 							SocialQualityReactions = data.SocialQualityReactions,
