@@ -56,9 +56,9 @@ namespace Baking
             return result;
         }
 
-        private void StackingComponent_CakePopped(Cake obj)
+        private void StackingComponent_CakePopped(Cake poppedCake)
         {
-            this.RemovePredictCollider(obj);
+            this.RemovePredictCollider(poppedCake);
         }
 
         public override bool MovableDetached(IMovable movable)
@@ -78,12 +78,12 @@ namespace Baking
                 // dictionary being indexed.
                 for (int i = this.cakesColliders.Count - 1; i >= 0; i--)
                 {
-                    Cake cake2 = this.cakesColliders.Keys.ElementAt(i);
-                    cake2.StackingComponent.CakeStacked -= this.CakeStacked;
-                    cake2.StackingComponent.CakePopped -= this.StackingComponent_CakePopped;
-                    cake2.DecorationComponent.Decorations.OnDecorationItemAdded -= this.Decorations_OnDecorationItemAdded;
-                    cake2.DecorationComponent.Decorations.OnDecorationItemRemoved -= this.Decorations_OnDecorationItemRemoved;
-                    this.RemovePredictCollider(cake2);
+                    Cake mirroredCake = this.cakesColliders.Keys.ElementAt(i);
+                    mirroredCake.StackingComponent.CakeStacked -= this.CakeStacked;
+                    mirroredCake.StackingComponent.CakePopped -= this.StackingComponent_CakePopped;
+                    mirroredCake.DecorationComponent.Decorations.OnDecorationItemAdded -= this.Decorations_OnDecorationItemAdded;
+                    mirroredCake.DecorationComponent.Decorations.OnDecorationItemRemoved -= this.Decorations_OnDecorationItemRemoved;
+                    this.RemovePredictCollider(mirroredCake);
                 }
                 // Decoration colliders are all dropped; they are rebuilt from scratch on the next
                 // attach.
@@ -138,45 +138,45 @@ namespace Baking
                 this.cakesColliders.Add(addedPredictCollider.Key, predictCoilder);
                 currentHeight += addedPredictCollider.Key.PhysicsController.CurrentMesh.bounds.size.y * addedPredictCollider.Value.gameObject.transform.localScale.y;
             }
-            foreach (Cake cake2 in cake.StackingComponent.GetWholeStackCakes())
+            foreach (Cake stackCake in cake.StackingComponent.GetWholeStackCakes())
             {
-                cake2.DecorationComponent.Decorations.OnDecorationItemAdded += this.Decorations_OnDecorationItemAdded;
-                cake2.DecorationComponent.Decorations.OnDecorationItemRemoved += this.Decorations_OnDecorationItemRemoved;
+                stackCake.DecorationComponent.Decorations.OnDecorationItemAdded += this.Decorations_OnDecorationItemAdded;
+                stackCake.DecorationComponent.Decorations.OnDecorationItemRemoved += this.Decorations_OnDecorationItemRemoved;
                 // Handlers are attached to every cake in the stack so decorations added later are
                 // mirrored too.
-                if (cake2.DecorationComponent.Decorations.AttachedItemsCollection.Count() > 0)
+                if (stackCake.DecorationComponent.Decorations.AttachedItemsCollection.Count() > 0)
                 {
-                    foreach (IDecorationItem decorationItem in cake2.DecorationComponent.Decorations.AttachedItemsCollection)
+                    foreach (IDecorationItem decorationItem in stackCake.DecorationComponent.Decorations.AttachedItemsCollection)
                     {
-                        this.GetDecorationPredictCollider(decorationItem, cake2, decorationItem.gameObject.transform.localPosition);
+                        this.GetDecorationPredictCollider(decorationItem, stackCake, decorationItem.gameObject.transform.localPosition);
                     }
                 }
             }
         }
 
-        private void Decorations_OnDecorationItemAdded(IDecorationItem obj)
+        private void Decorations_OnDecorationItemAdded(IDecorationItem decorationItem)
         {
             float height = 0f;
             // Only the cake that actually holds the decoration gets a collider; the point is
             // converted into that cake's local space.
             foreach (Cake cake in this.attachedCake.StackingComponent.GetWholeStackCakes())
             {
-                if (cake.DecorationComponent.Decorations.AttachedItemsCollection.Contains(obj))
+                if (cake.DecorationComponent.Decorations.AttachedItemsCollection.Contains(decorationItem))
                 {
-                    Vector3 inverseTransformed = cake.gameObject.transform.InverseTransformPoint(obj.gameObject.transform.position.x, obj.gameObject.transform.position.y, obj.gameObject.transform.position.z);
+                    Vector3 inverseTransformed = cake.gameObject.transform.InverseTransformPoint(decorationItem.gameObject.transform.position.x, decorationItem.gameObject.transform.position.y, decorationItem.gameObject.transform.position.z);
                     // The x and z components are swapped to match the rotated collider space; the
                     // passed height is ignored, because the stack height is computed later.
-                    this.GetDecorationPredictCollider(obj, cake, new Vector3(inverseTransformed.z, height, inverseTransformed.x));
+                    this.GetDecorationPredictCollider(decorationItem, cake, new Vector3(inverseTransformed.z, height, inverseTransformed.x));
                 }
             }
         }
 
-        private void Decorations_OnDecorationItemRemoved(IDecorationItem obj)
+        private void Decorations_OnDecorationItemRemoved(IDecorationItem decorationItem)
         {
-            if (this.decorationsColliders.ContainsKey(obj))
+            if (this.decorationsColliders.ContainsKey(decorationItem))
             {
-                UnityEngine.Object.Destroy(this.decorationsColliders[obj].gameObject);
-                this.decorationsColliders.Remove(obj);
+                UnityEngine.Object.Destroy(this.decorationsColliders[decorationItem].gameObject);
+                this.decorationsColliders.Remove(decorationItem);
             }
         }
 

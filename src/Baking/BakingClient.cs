@@ -99,17 +99,17 @@ namespace Baking
             selectedCakesCollection = new ClientCakesCollections();
             
             bool hitMinimal = false;
-            List<Cake> serv = GetSelectedCakesBasedOn(ref hitMinimal, ref shouldBought);
+            List<Cake> selectedCakes = GetSelectedCakesBasedOn(ref hitMinimal, ref shouldBought);
             
             while (hitMinimal && !shouldBought && AvailableCakes.Count > 0)
             {
                 AvailableCakes.RemoveAt(0);
-                serv = GetSelectedCakesBasedOn(ref hitMinimal, ref shouldBought);
+                selectedCakes = GetSelectedCakesBasedOn(ref hitMinimal, ref shouldBought);
             }
             
             if (shouldBought)
             {
-                selectedCakesCollection.cakes = serv;
+                selectedCakesCollection.cakes = selectedCakes;
             }
             else
             {
@@ -119,9 +119,9 @@ namespace Baking
             selectedCakesCollection.bakingClient = this;
             // The log is still written when the client does not buy, as long as some cake was
             // tried.
-            if (serv.Count > 0)
+            if (selectedCakes.Count > 0)
             {
-                GenerateLog(serv, shouldBought);
+                GenerateLog(selectedCakes, shouldBought);
             }
         }
 

@@ -120,9 +120,9 @@ namespace Baking
         /// When the saved covering shown here is deleted, the dispenser reverts to a fresh default.
         /// Matching is by name only.
         /// </summary>
-        private void CakeCoveringGlobalDataOnDefinitionInstanceRemoved(CakeCoveringDefinitionInstance obj)
+        private void CakeCoveringGlobalDataOnDefinitionInstanceRemoved(CakeCoveringDefinitionInstance removedInstance)
         {
-            if (CurrentCoveringDefinition != null && obj.UniqueName == CurrentCoveringDefinition.UniqueName)
+            if (CurrentCoveringDefinition != null && removedInstance.UniqueName == CurrentCoveringDefinition.UniqueName)
             {
                 SetCakeCoveringDefinitionInstance(new CakeCoveringDefinitionInstance(defaultCakeCoveringName));
             }

@@ -153,8 +153,8 @@ namespace Baking
         {
             var ratioValue = (0.5f + layerHeight / formMaxH / 2);
 
-            var r1 = formPrefTime * doughTimeRatio;
-            return (ratioValue * r1).RoundedToTheNearestTenth();
+            var fullPreferredTime = formPrefTime * doughTimeRatio;
+            return (ratioValue * fullPreferredTime).RoundedToTheNearestTenth();
         }
 
         public static BakingParameters CalculateCakeBakingParameters(Cake cake)

@@ -188,10 +188,10 @@ namespace Baking
         /// A parameterless constructor is kept for serialization.
         /// </summary>
         public BakingRecipeComponentWithWeight() { }
-        public BakingRecipeComponentWithWeight( BakingRecipeComponent component, float val)
+        public BakingRecipeComponentWithWeight( BakingRecipeComponent component, float weight)
         {
             this.key = component;
-            this.value = val;
+            this.value = weight;
         }
     }
 }

@@ -56,12 +56,12 @@ namespace Baking
 
         protected virtual void Start()
         {
-            foreach (var auloal in hintLabelsToUpdateWithSprites)
+            foreach (var hintLabelToUpdate in hintLabelsToUpdateWithSprites)
             {
                 // The label text is the key at this point. It has to be saved before it is
                 // overwritten with the localized text.
-                hintLabelsKeys.Add(auloal.text);
-                auloal.text = LocalizationHelpers.GetTextFilledWithSprites(Localization.Get(auloal.text));
+                hintLabelsKeys.Add(hintLabelToUpdate.text);
+                hintLabelToUpdate.text = LocalizationHelpers.GetTextFilledWithSprites(Localization.Get(hintLabelToUpdate.text));
             }
         }
 

@@ -46,62 +46,62 @@ namespace Baking.Checkout
         /// </summary>
         public static float CookiesPortionCount(List<Cake> cakes)
         {
-            float p = 0;
+            float portionCount = 0;
 
-            foreach (var c in cakes)
+            foreach (var cake in cakes)
             {
-                if (c.CurrentPortionCount <= CheckoutAttributes.PortionCakeTypeThreshold)
+                if (cake.CurrentPortionCount <= CheckoutAttributes.PortionCakeTypeThreshold)
                 {
-                    p += c.CurrentPortionCount;
+                    portionCount += cake.CurrentPortionCount;
                 }
             }
 
-            return p;
+            return portionCount;
         }
 
         public static int CookiesCount(List<Cake> cakes)
         {
-            var p = 0;
+            var count = 0;
 
-            foreach (var c in cakes)
+            foreach (var cake in cakes)
             {
-                if (c.CurrentPortionCount <= CheckoutAttributes.PortionCakeTypeThreshold)
+                if (cake.CurrentPortionCount <= CheckoutAttributes.PortionCakeTypeThreshold)
                 {
-                    p++;
+                    count++;
                 }
             }
 
-            return p;
+            return count;
         }
 
         public static float CakesPortionCount(List<Cake> cakes)
         {
-            var p = 0f;
+            var portionCount = 0f;
 
-            foreach (var c in cakes)
+            foreach (var cake in cakes)
             {
-                if (c.CurrentPortionCount > CheckoutAttributes.PortionCakeTypeThreshold)
+                if (cake.CurrentPortionCount > CheckoutAttributes.PortionCakeTypeThreshold)
                 {
-                    p += c.WholeStackCurrentPortionCount;
+                    portionCount += cake.WholeStackCurrentPortionCount;
                 }
             }
 
-            return p;
+            return portionCount;
         }
 
         public static int CakesCount(List<Cake> cakes)
         {
-            var p = 0;
+            var count = 0;
 
-            foreach (var c in cakes)
+            foreach (var cake in cakes)
             {
-                if (c.CurrentPortionCount > CheckoutAttributes.PortionCakeTypeThreshold)
+                if (cake.CurrentPortionCount > CheckoutAttributes.PortionCakeTypeThreshold)
                 {
-                    p++;
+                    count++;
                 }
             }
 
-            return p;
+            return count;
         }
 
         public static float PortionCount(List<Cake> cakes)

@@ -122,9 +122,9 @@ namespace Baking.Checkout
             Game.SaveLoadManager.UnregisterFromSave(this);
         }
 
-        void AchievementCheck(IMovable obj)
+        void AchievementCheck(IMovable movable)
         {
-            Cake cake = obj.gameObject?.GetComponent<Cake>();
+            Cake cake = movable.gameObject?.GetComponent<Cake>();
             List<CakeRecipe> recipes= Game.Configurations.Baking.Recipes.AllRecipes;
             if (cake == null)
                 return;

@@ -77,20 +77,20 @@ namespace Baking.GUI
 			List<Dictionary<string, string>> tagLineData = SimpleTagsArea.GetTagLineData(tags, TargetLineLength, maxTagsPerLine, bestFit);
 			for (int i = 0; i < tagLineData.Count; i++)
 			{
-				foreach (KeyValuePair<string, string> item2 in tagLineData[i])
+				foreach (KeyValuePair<string, string> lineTag in tagLineData[i])
 				{
-					TextMeshProUGUI item = UnityEngine.Object.Instantiate(tagPrefab, tagLines[i]);
+					TextMeshProUGUI spawnedTag = UnityEngine.Object.Instantiate(tagPrefab, tagLines[i]);
 					// Tags in customDataTags get CustomTagFormat; a null list means every tag uses
 					// the defaults.
-					if (customDataTags != null && customDataTags.Contains(item2.Key))
+					if (customDataTags != null && customDataTags.Contains(lineTag.Key))
 					{
-						item.text = string.Format(CustomTagFormat, item2.Value);
+						spawnedTag.text = string.Format(CustomTagFormat, lineTag.Value);
 					}
 					else
 					{
-						item.text = string.Format(DefaultTagFormat, item2.Value);
+						spawnedTag.text = string.Format(DefaultTagFormat, lineTag.Value);
 					}
-					spawnedTags.Add(item);
+					spawnedTags.Add(spawnedTag);
 				}
 			}
 			RectTransform[] array = tagLines;
@@ -143,16 +143,16 @@ namespace Baking.GUI
 
 			public static List<string> GetTestTags(int count)
 			{
-				List<string> list = new List<string>();
-				while (list.Count < count)
+				List<string> pickedTags = new List<string>();
+				while (pickedTags.Count < count)
 				{
 					string tag = testTags.RandomElement();
-					if (!list.Any((string x) => x == tag))
+					if (!pickedTags.Any((string x) => x == tag))
 					{
-						list.Add(tag);
+						pickedTags.Add(tag);
 					}
 				}
-				return list;
+				return pickedTags;
 			}
 		}
 	}

@@ -53,11 +53,11 @@ namespace Baking.GUI
 			List<Dictionary<string, string>> tagLineData = GetTagLineData(tags, TargetLineLength, maxTagsPerLine, bestFit);
 			for (int i = 0; i < tagLineData.Count; i++)
 			{
-				foreach (KeyValuePair<string, string> item2 in tagLineData[i])
+				foreach (KeyValuePair<string, string> lineTag in tagLineData[i])
 				{
-					SimpleTag item = UnityEngine.Object.Instantiate(tagPrefab, tagLines[i]);
-					item.SetText(item2.Key, item2.Value);
-					spawnedTags.Add(item);
+					SimpleTag spawnedTag = UnityEngine.Object.Instantiate(tagPrefab, tagLines[i]);
+					spawnedTag.SetText(lineTag.Key, lineTag.Value);
+					spawnedTags.Add(spawnedTag);
 				}
 			}
 			// Runs after spawning so only lines that received a tag stay active; an empty tag list
@@ -86,13 +86,13 @@ namespace Baking.GUI
 		/// </summary>
 		public static List<Dictionary<string, string>> SortTags(Dictionary<string, string> tags, int targetLineLength, int maxTagsPerLine)
 		{
-			List<Dictionary<string, string>> list = new List<Dictionary<string, string>>();
+			List<Dictionary<string, string>> lines = new List<Dictionary<string, string>>();
 			while (tags.Count > 0)
 			{
 				Dictionary<string, string> tagsForLine = GetTagsForLine(tags, targetLineLength, maxTagsPerLine);
-				list.Add(tagsForLine);
+				lines.Add(tagsForLine);
 			}
-			return list;
+			return lines;
 		}
 
 		/// <summary>
@@ -101,22 +101,22 @@ namespace Baking.GUI
 		/// </summary>
 		public static List<Dictionary<string, string>> SplitTags(Dictionary<string, string> tags, int targetLineLength, int maxTagsPerLine)
 		{
-			List<Dictionary<string, string>> list = new List<Dictionary<string, string>>();
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
+			List<Dictionary<string, string>> lines = new List<Dictionary<string, string>>();
+			Dictionary<string, string> currentLine = new Dictionary<string, string>();
 			foreach (KeyValuePair<string, string> tag in tags)
 			{
 				// A tag longer than the whole budget still goes onto an empty line by itself, so
 				// no tag is dropped.
-				if (dictionary.Count == maxTagsPerLine || (dictionary.Count > 0 && dictionary.Sum((KeyValuePair<string, string> x) => x.Value.Length) + tag.Value.Length > targetLineLength))
+				if (currentLine.Count == maxTagsPerLine || (currentLine.Count > 0 && currentLine.Sum((KeyValuePair<string, string> x) => x.Value.Length) + tag.Value.Length > targetLineLength))
 				{
-					list.Add(dictionary);
-					dictionary = new Dictionary<string, string>();
+					lines.Add(currentLine);
+					currentLine = new Dictionary<string, string>();
 				}
-				dictionary.Add(tag.Key, tag.Value);
+				currentLine.Add(tag.Key, tag.Value);
 			}
 			// The last line is always added, so an empty input yields one empty line.
-			list.Add(dictionary);
-			return list;
+			lines.Add(currentLine);
+			return lines;
 		}
 
 		public static List<Dictionary<string, string>> GetTagLineData(List<string> tags, int targetLineLength, int maxTagsPerLine, bool bestFit = true)
@@ -141,29 +141,29 @@ namespace Baking.GUI
 		/// </summary>
 		private static Dictionary<string, string> GetTagsForLine(Dictionary<string, string> tags, int targetLineLength, int maxTagsPerLine)
 		{
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
-			List<int> list = tags.Select((KeyValuePair<string, string> x) => x.Value.Length).SumClosestLowerThan(targetLineLength).ToList();
-			bool flag = false;
+			Dictionary<string, string> tagsForLine = new Dictionary<string, string>();
+			List<int> chosenLengths = tags.Select((KeyValuePair<string, string> x) => x.Value.Length).SumClosestLowerThan(targetLineLength).ToList();
+			bool isFallback = false;
 			// No combination fits, meaning every remaining tag is too long, so the first tag gets
 			// a line to itself; otherwise SortTags would loop forever.
-			if (list.Count == 0)
+			if (chosenLengths.Count == 0)
 			{
-				flag = true;
-				list.Add(tags.First().Value.Length);
+				isFallback = true;
+				chosenLengths.Add(tags.First().Value.Length);
 			}
-			int num = 0;
+			int index = 0;
 			// With the fallback, maxTagsPerLine is ignored, which is harmless because the list
 			// holds one entry.
-			while (num < list.Count() && (num < maxTagsPerLine || flag))
+			while (index < chosenLengths.Count() && (index < maxTagsPerLine || isFallback))
 			{
 				// Matches by length only, so among tags of equal length the first one left in the
 				// dictionary is taken; removing it lets a repeated length pick the next.
-				KeyValuePair<string, string> keyValuePair = tags.First((KeyValuePair<string, string> x) => x.Value.Length == list[num]);
-				dictionary.TryAdd(keyValuePair.Key, keyValuePair.Value);
+				KeyValuePair<string, string> keyValuePair = tags.First((KeyValuePair<string, string> x) => x.Value.Length == chosenLengths[index]);
+				tagsForLine.TryAdd(keyValuePair.Key, keyValuePair.Value);
 				tags.Remove(keyValuePair.Key);
-				num++;
+				index++;
 			}
-			return dictionary;
+			return tagsForLine;
 		}
 
 		[ContextMenu("Clear")]
@@ -200,17 +200,17 @@ namespace Baking.GUI
 
 			public static List<string> GetTestTags(int count)
 			{
-				List<string> list = new List<string>();
+				List<string> pickedTags = new List<string>();
 				// Never ends if count is larger than the number of distinct test tags.
-				while (list.Count < count)
+				while (pickedTags.Count < count)
 				{
 					string tag = testTags.RandomElement();
-					if (!list.Any((string x) => x == tag))
+					if (!pickedTags.Any((string x) => x == tag))
 					{
-						list.Add(tag);
+						pickedTags.Add(tag);
 					}
 				}
-				return list;
+				return pickedTags;
 			}
 		}
 	}

@@ -137,15 +137,15 @@ namespace Baking.GameplayFlow
 		/// </summary>
 		public List<T> GetOrderRequirements<T>() where T : BakingSpecialOrderRequirement
 		{
-			List<T> list = new List<T>();
+			List<T> requirements = new List<T>();
 			foreach (BakingSpecialOrderRequirement orderRequirement in orderRequirements)
 			{
 				if (orderRequirement is T)
 				{
-					list.Add(orderRequirement as T);
+					requirements.Add(orderRequirement as T);
 				}
 			}
-			return list;
+			return requirements;
 		}
 
 		/// <summary>
@@ -197,14 +197,14 @@ namespace Baking.GameplayFlow
 		/// </summary>
 		private int CalculateBakeBucksReward()
 		{
-			int num = 0;
+			int reward = 0;
 			BakingSpecialOrderRequirement bakingSpecialOrderRequirement = orderRequirements.Find((BakingSpecialOrderRequirement element) => element is BakingSpecialOrderStackSizeRequirement);
-			num = ((!(bakingSpecialOrderRequirement == null)) ? bakingSpecialOrderRequirement.CalculateBakeBucksReward() : 200);
+			reward = ((!(bakingSpecialOrderRequirement == null)) ? bakingSpecialOrderRequirement.CalculateBakeBucksReward() : 200);
 			foreach (BakingSpecialOrderRequirement orderRequirement in orderRequirements)
 			{
-				num += orderRequirement.CalculateBakeBucksReward();
+				reward += orderRequirement.CalculateBakeBucksReward();
 			}
-			return num;
+			return reward;
 		}
 	}
 }

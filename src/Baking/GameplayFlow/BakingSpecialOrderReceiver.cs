@@ -15,40 +15,40 @@ namespace Baking.GameplayFlow
 
 		public static BakingSpecialOrderCheckoutData RateSpecialOrder(IBakingSpecialOrderRead bakingSpecialOrder, Cake cake)
 		{
-			List<BakingSpecialOrderRequirement> list = GetFailedRequirements(bakingSpecialOrder, cake);
+			List<BakingSpecialOrderRequirement> failedRequirements = GetFailedRequirements(bakingSpecialOrder, cake);
 			int score = GetOverallCakeBakedScore(cake);
-			int num = GetOverallCakePortionCount(cake);
-			int num2 = GetOrderPenaltyPoints(list, cake);
+			int portionCount = GetOverallCakePortionCount(cake);
+			int penaltyPoints = GetOrderPenaltyPoints(failedRequirements, cake);
 			// Penalties lower the score but never below 0 or above the baked score. Example: score
 			// 70 with 85 penalty points gives 0.
-			int num3 = Mathf.Clamp(score - num2, 0, score);
+			int customerScore = Mathf.Clamp(score - penaltyPoints, 0, score);
 			// Example: 20 portions give 16 reactions scored one by one with random spread, plus 10
 			// scored at the customer score.
-			int baseOrderPortion = Mathf.RoundToInt(num * 0.8f);
-			int additionalOrderPortion = Mathf.RoundToInt(num * 0.5f);
-			int num4 = bakingSpecialOrder.BakeBucksReward;
+			int baseOrderPortion = Mathf.RoundToInt(portionCount * 0.8f);
+			int additionalOrderPortion = Mathf.RoundToInt(portionCount * 0.5f);
+			int bakeBucksReward = bakingSpecialOrder.BakeBucksReward;
 			// A customer score of zero forfeits both bake bucks and perk points.
-			num4 = ((num3 != 0) ? num4 : 0);
+			bakeBucksReward = ((customerScore != 0) ? bakeBucksReward : 0);
 			// Perk points come from the player's current tier, not from the order's stored perk
 			// reward.
 			int perkPointsRewardForSpecialOrder = Game.Configurations.Baking.Perks.GetPerkPointsRewardForSpecialOrder(Game.Services.GetService<BakingService>().PlayerStats.CurrentTier);
-			perkPointsRewardForSpecialOrder = ((num3 != 0) ? perkPointsRewardForSpecialOrder : 0);
-			BakingSpecialOrderCheckoutData bakingSpecialOrderCheckoutData = new BakingSpecialOrderCheckoutData(bakingSpecialOrder.OrderUniqueID, list);
+			perkPointsRewardForSpecialOrder = ((customerScore != 0) ? perkPointsRewardForSpecialOrder : 0);
+			BakingSpecialOrderCheckoutData bakingSpecialOrderCheckoutData = new BakingSpecialOrderCheckoutData(bakingSpecialOrder.OrderUniqueID, failedRequirements);
 			// Reactions are produced even for a zero score, so a missed order with no cake still
 			// gets 16 + 10 reactions from the null-cake portion count.
-			bakingSpecialOrderCheckoutData.SetOrderReactions(GetOrderReactions(num3, baseOrderPortion, additionalOrderPortion));
-			bakingSpecialOrderCheckoutData.SetRewards(num4, perkPointsRewardForSpecialOrder);
+			bakingSpecialOrderCheckoutData.SetOrderReactions(GetOrderReactions(customerScore, baseOrderPortion, additionalOrderPortion));
+			bakingSpecialOrderCheckoutData.SetRewards(bakeBucksReward, perkPointsRewardForSpecialOrder);
 			bakingSpecialOrderCheckoutData.SetOrderCakeBaseScore(score);
-			bakingSpecialOrderCheckoutData.SetOrderCakeCustomerScore(num3);
+			bakingSpecialOrderCheckoutData.SetOrderCakeCustomerScore(customerScore);
 			bakingSpecialOrderCheckoutData.SetCakeDelivered(cake != null);
 			return bakingSpecialOrderCheckoutData;
 		}
 
 		private static Dictionary<SocialReactionType, int> GetOrderReactions(int baseCakeScore, int baseOrderPortion, int additionalOrderPortion)
 		{
-			Dictionary<SocialReactionType, int> dictionary = new Dictionary<SocialReactionType, int>();
+			Dictionary<SocialReactionType, int> reactionCounts = new Dictionary<SocialReactionType, int>();
 			// One batch of additionalOrderPortion reactions uses the unmodified score.
-			IncreaseReactionCountByCakeScore(ref dictionary, baseCakeScore, additionalOrderPortion);
+			IncreaseReactionCountByCakeScore(ref reactionCounts, baseCakeScore, additionalOrderPortion);
 			int orderBaseCakeScoreFluctuation = Game.Configurations.Baking.SpecialOrders.OrderBaseCakeScoreFluctuation;
 			for (int i = 0; i < baseOrderPortion; i++)
 			{
@@ -56,9 +56,9 @@ namespace Baking.GameplayFlow
 				// f-1. The clamp keeps the result within 0 to 100.
 				int cakeScore = baseCakeScore + Random.Range(-orderBaseCakeScoreFluctuation, orderBaseCakeScoreFluctuation);
 				cakeScore = Mathf.Clamp(cakeScore, 0, 100);
-				IncreaseReactionCountByCakeScore(ref dictionary, cakeScore, 1);
+				IncreaseReactionCountByCakeScore(ref reactionCounts, cakeScore, 1);
 			}
-			return dictionary;
+			return reactionCounts;
 		}
 
 		private static void IncreaseReactionCountByCakeScore(ref Dictionary<SocialReactionType, int> target, int cakeScore, int reactionCount)
@@ -76,26 +76,26 @@ namespace Baking.GameplayFlow
 
 		private static List<BakingSpecialOrderRequirement> GetFailedRequirements(IBakingSpecialOrderRead bakingSpecialOrder, Cake cake)
 		{
-			List<BakingSpecialOrderRequirement> list = new List<BakingSpecialOrderRequirement>();
+			List<BakingSpecialOrderRequirement> failedRequirements = new List<BakingSpecialOrderRequirement>();
 			foreach (BakingSpecialOrderRequirement orderRequirement in bakingSpecialOrder.OrderRequirements)
 			{
 				// Each requirement judges the cake itself, including a null cake.
 				if (!orderRequirement.CakeMeetsRequirement(cake))
 				{
-					list.Add(orderRequirement);
+					failedRequirements.Add(orderRequirement);
 				}
 			}
-			return list;
+			return failedRequirements;
 		}
 
 		private static int GetOrderPenaltyPoints(List<BakingSpecialOrderRequirement> failedRequirements, Cake cake)
 		{
-			int num = 0;
+			int penaltyPoints = 0;
 			foreach (BakingSpecialOrderRequirement failedRequirement in failedRequirements)
 			{
-				num += failedRequirement.CalculatePenaltyPoints(cake);
+				penaltyPoints += failedRequirement.CalculatePenaltyPoints(cake);
 			}
-			return num;
+			return penaltyPoints;
 		}
 
 		private static int GetOverallCakeBakedScore(Cake cake)

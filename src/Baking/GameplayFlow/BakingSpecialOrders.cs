@@ -137,8 +137,8 @@ namespace Baking.GameplayFlow
 			if (CurrentCheckoutSpecialOrder != null)
 			{
 				IBakingSpecialOrder failedOrder = CurrentCheckoutSpecialOrder;
-				BakingSpecialOrderCheckoutData item = BakingSpecialOrderReceiver.RateSpecialOrder(CurrentCheckoutSpecialOrder, null);
-				SpecialOrdersCheckoutDataCollection.Add(item);
+				BakingSpecialOrderCheckoutData checkoutData = BakingSpecialOrderReceiver.RateSpecialOrder(CurrentCheckoutSpecialOrder, null);
+				SpecialOrdersCheckoutDataCollection.Add(checkoutData);
 				CurrentCheckoutSpecialOrder.SetOrderFailed();
 				CurrentCheckoutSpecialOrder = null;
 				PhoneController.Me.ForceOpenApp<GUI.PhoneUI.PastryExpress.PastryExpressApp, SpecialOrdersView>();
@@ -185,21 +185,21 @@ namespace Baking.GameplayFlow
 
 		private void CheckoutSpecialOrder(IBakingSpecialOrder bakingSpecialOrder, Cake cake)
 		{
-			BakingSpecialOrderCheckoutData item = BakingSpecialOrderReceiver.RateSpecialOrder(bakingSpecialOrder, cake);
-			SpecialOrdersCheckoutDataCollection.Add(item);
+			BakingSpecialOrderCheckoutData checkoutData = BakingSpecialOrderReceiver.RateSpecialOrder(bakingSpecialOrder, cake);
+			SpecialOrdersCheckoutDataCollection.Add(checkoutData);
 			// Customer score zero marks the order failed and gives no cash or perk points;
 			// reactions are granted either way.
-			if (item.OrderCakeCustomerScore == 0)
+			if (checkoutData.OrderCakeCustomerScore == 0)
 			{
 				bakingSpecialOrder.SetOrderFailed();
 			}
 			else
 			{
 				bakingSpecialOrder.SetOrderCompleted();
-				PlayerStats.Me.ChangeCash(item.OrderBakeBucks, PlayerStats.CashType.SPECIALORDERS);
-				Game.Services.GetService<BakingService>().PlayerStats.ChangePerkPoints(item.OrderPerkPoints);
+				PlayerStats.Me.ChangeCash(checkoutData.OrderBakeBucks, PlayerStats.CashType.SPECIALORDERS);
+				Game.Services.GetService<BakingService>().PlayerStats.ChangePerkPoints(checkoutData.OrderPerkPoints);
 			}
-			foreach (KeyValuePair<SocialReactionType, int> orderReaction in item.OrderReactions)
+			foreach (KeyValuePair<SocialReactionType, int> orderReaction in checkoutData.OrderReactions)
 			{
 				Game.Services.GetService<BakingService>().PlayerStats.GainReaction(orderReaction.Key, SocialReactionSource.SpecialOrders, orderReaction.Value);
 			}
@@ -211,10 +211,10 @@ namespace Baking.GameplayFlow
 			{
 				// Appearance time is a random fraction of the day's length in seconds. Example:
 				// ratio 0.25 of a 600-second day gives 150.
-				float num = Game.CurrentBakingGameService.BakingTime.DayTotalSecondsDuration * Game.Configurations.Baking.SpecialOrders.GetOrderRandomAppearanceTimeRatio();
-				if (OrdersCollection.InsertSpecialOrderToAppear(item, num))
+				float secondsToAppear = Game.CurrentBakingGameService.BakingTime.DayTotalSecondsDuration * Game.Configurations.Baking.SpecialOrders.GetOrderRandomAppearanceTimeRatio();
+				if (OrdersCollection.InsertSpecialOrderToAppear(item, secondsToAppear))
 				{
-					UnityEngine.Debug.Log($"Adding new special order which will appear after {num} seconds.\n{item.GetDescription()}");
+					UnityEngine.Debug.Log($"Adding new special order which will appear after {secondsToAppear} seconds.\n{item.GetDescription()}");
 				}
 			}
 		}
@@ -233,12 +233,12 @@ namespace Baking.GameplayFlow
 
 		private void AppearOrders()
 		{
-			float num = (float)Game.CurrentBakingGameService.BakingTime.CurrentDayRealTimeSpan.TotalSeconds;
-			if (OrdersCollection.HasAnyOrderToAppear(num))
+			float currentDaySeconds = (float)Game.CurrentBakingGameService.BakingTime.CurrentDayRealTimeSpan.TotalSeconds;
+			if (OrdersCollection.HasAnyOrderToAppear(currentDaySeconds))
 			{
 				// Looked up again on each tick; every order due at or before this second appears
 				// now.
-				foreach (IBakingSpecialOrder item in OrdersCollection.FindSpecialOrdersToAppear(num))
+				foreach (IBakingSpecialOrder item in OrdersCollection.FindSpecialOrdersToAppear(currentDaySeconds))
 				{
 					AppearOrder(item);
 				}
@@ -299,10 +299,10 @@ namespace Baking.GameplayFlow
 		{
 			foreach (IBakingSpecialOrder item in OrdersGenerator.GenerateSpecialOrders(AllSpecialOrdersRead, 1))
 			{
-				float num = Game.CurrentBakingGameService.BakingTime.DayTotalSecondsDuration * Game.Configurations.Baking.SpecialOrders.GetOrderRandomAppearanceTimeRatio();
-				if (OrdersCollection.InsertSpecialOrderToAppear(item, num))
+				float secondsToAppear = Game.CurrentBakingGameService.BakingTime.DayTotalSecondsDuration * Game.Configurations.Baking.SpecialOrders.GetOrderRandomAppearanceTimeRatio();
+				if (OrdersCollection.InsertSpecialOrderToAppear(item, secondsToAppear))
 				{
-					UnityEngine.Debug.Log($"Adding new special order which will appear after {num} seconds.\n{item.GetDescription()}");
+					UnityEngine.Debug.Log($"Adding new special order which will appear after {secondsToAppear} seconds.\n{item.GetDescription()}");
 				}
 			}
 		}

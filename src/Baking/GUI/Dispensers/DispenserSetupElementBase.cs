@@ -47,7 +47,7 @@ namespace Baking.GUI.Dispensers
             }
         }
 
-        private void PlaySound(GUISelectionAnimatorLocker obj)
+        private void PlaySound(GUISelectionAnimatorLocker locker)
         {
             if (!string.IsNullOrEmpty(selectSound))
             {

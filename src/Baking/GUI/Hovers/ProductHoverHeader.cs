@@ -182,9 +182,9 @@ namespace Baking.GUI.Hovers
             {
                 // The green bar covers 0 to 100 heat and the red bar covers 100 to 200. For
                 // example, heat 150 gives green 1.5, clamped to full, and red 0.5.
-                float val = heat * 0.01f;
-                greenBar.fillAmount = val;
-                redBar.fillAmount = val - 1.0f;
+                float heatFraction = heat * 0.01f;
+                greenBar.fillAmount = heatFraction;
+                redBar.fillAmount = heatFraction - 1.0f;
             }
         }
     }

@@ -29,8 +29,8 @@ namespace Baking.GUI.PhoneUI
 		{
 			// Fades toward full or zero alpha at fadeSpeed per second; unscaled time keeps it
 			// running while the game is paused.
-			float num = (Visible ? 1 : (-1));
-			fadeController.alpha = Mathf.Clamp01(fadeController.alpha + num * Time.unscaledDeltaTime * fadeSpeed);
+			float fadeDirection = (Visible ? 1 : (-1));
+			fadeController.alpha = Mathf.Clamp01(fadeController.alpha + fadeDirection * Time.unscaledDeltaTime * fadeSpeed);
 		}
 	}
 }

@@ -251,15 +251,15 @@ namespace Baking.GUI.PhoneUI
 		/// </summary>
 		public int GetNotificationsInApp()
 		{
-			int num = 0;
+			int count = 0;
 			foreach (Type notificationParent in global::Game.KitchenServices.MobileNotifications.NotificationParents)
 			{
 				if (allAppViews.Any((MobileAppView x) => x.GetType() == notificationParent))
 				{
-					num++;
+					count++;
 				}
 			}
-			return num;
+			return count;
 		}
 
 		protected virtual void OnOpenApp()

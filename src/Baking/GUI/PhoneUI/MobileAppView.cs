@@ -72,7 +72,7 @@ namespace Baking.GUI.PhoneUI
             Game.Input.OnControllerChanged -= OnControllerChanged;
         }
 
-        private void OnControllerChanged(ControllerType obj)
+        private void OnControllerChanged(ControllerType controllerType)
         {
             // Inactive views ignore controller switches so only the shown view drives the virtual
             // cursor.

@@ -167,7 +167,7 @@ namespace Baking.GUI.PhoneUI
             Game.Input.OnControllerChanged -= OnControllerChanged;
         }
 
-        private void OnControllerChanged(ControllerType obj)
+        private void OnControllerChanged(ControllerType controllerType)
         {
             CheckController();
         }
