@@ -93,8 +93,7 @@ namespace Baking.GUI
 					spawnedTags.Add(spawnedTag);
 				}
 			}
-			RectTransform[] array = tagLines;
-			foreach (RectTransform rectTransform in array)
+			foreach (RectTransform rectTransform in tagLines)
 			{
 				rectTransform.gameObject.SetActive(rectTransform.childCount > 0);
 			}

@@ -62,8 +62,7 @@ namespace Baking.GUI
 			}
 			// Runs after spawning so only lines that received a tag stay active; an empty tag list
 			// hides every line.
-			RectTransform[] array = tagLines;
-			foreach (RectTransform rectTransform in array)
+			foreach (RectTransform rectTransform in tagLines)
 			{
 				rectTransform.gameObject.SetActive(rectTransform.childCount > 0);
 			}
