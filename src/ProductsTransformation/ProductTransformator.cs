@@ -87,7 +87,7 @@ namespace ProductsTransformation
         #region CreateObjectMethods
         private static Product CreateProductObject(int id, SpawnPoint sp)
         {
-            return (Product)TemporalSingleton<ProductsManager>.Me.CreateProduct(id, sp, false);
+            return TemporalSingleton<ProductsManager>.Me.CreateProduct(id, sp, false);
         }
 
         private static Product CreateInfiniteProduct(int id, SpawnPoint sp)
@@ -99,7 +99,7 @@ namespace ProductsTransformation
 
         private static Container CreateContainerObject(int id, SpawnPoint sp)
         {
-            return (Container)Game.KitchenServices.ObjectsFactory.CreateContainer(id,sp,false,false,false);
+            return Game.KitchenServices.ObjectsFactory.CreateContainer(id,sp,false,false,false);
         }
 
         private static Tool CreateToolObject(int id, SpawnPoint sp)
@@ -114,22 +114,22 @@ namespace ProductsTransformation
 
         private static Product CreateProductObject(int id, Vector3 position, Quaternion rotation)
         {
-            return (Product)TemporalSingleton<ProductsManager>.Me.CreateProduct(id, position, Vector3.one, rotation, false);
+            return TemporalSingleton<ProductsManager>.Me.CreateProduct(id, position, Vector3.one, rotation, false);
         }
 
         private static Product CreateProductObject(int id, SpawnPoint spawnPoint, Vector3 position, Quaternion rotation)
         {
-            return (Product)TemporalSingleton<ProductsManager>.Me.CreateProduct(id, spawnPoint, position, Vector3.one, rotation, false, true);
+            return TemporalSingleton<ProductsManager>.Me.CreateProduct(id, spawnPoint, position, Vector3.one, rotation, false, true);
         }
 
         private static Container CreateContainerObject(int id, Vector3 position, Quaternion rotation)
         {
-            return (Container)Game.KitchenServices.ObjectsFactory.CreateContainer(id, position, Vector3.one, rotation, false, false);
+            return Game.KitchenServices.ObjectsFactory.CreateContainer(id, position, Vector3.one, rotation, false, false);
         }
 
         private static Tool CreateToolObject(int id, Vector3 position, Quaternion rotation)
         {
-            return (Tool)Game.KitchenServices.ObjectsFactory.CreateTool(id, position, rotation, Vector3.one, false);
+            return Game.KitchenServices.ObjectsFactory.CreateTool(id, position, rotation, Vector3.one, false);
         }
 
         private static InfiniteProduct CreateInfiniteProduct(int id, Vector3 position, Quaternion rotation)
@@ -140,7 +140,7 @@ namespace ProductsTransformation
 
         private static DummyMovable CreateDummyMovableObject(int id, Vector3 position, Quaternion rotation)
         {
-            return (DummyMovable)Game.KitchenServices.ObjectsFactory.CreateDummy(id, position, rotation, false);
+            return Game.KitchenServices.ObjectsFactory.CreateDummy(id, position, rotation, false);
         }
         #endregion
 

@@ -402,7 +402,7 @@ namespace Spawnpoints
             }
             CanBeMoved = !taken;
             // Raises the result by half the item's height so its base rests on the surface.
-            position.y += ((IMovable)tempMovable).LocalSpaceBounds.extents.y;
+            position.y += tempMovable.LocalSpaceBounds.extents.y;
             return position;
         }
         

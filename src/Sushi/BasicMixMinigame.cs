@@ -104,7 +104,7 @@ namespace Sushi
             // Completion compares a fraction against the configured percentage, so the config
             // value is expected in 0..1; with 12 segments and 0.75, nine marked segments complete
             // it.
-            return (float)processedSegmentsCount / (float)minigameSegments.Count >= config.ProcessedSegmentsCompletePercentage;
+            return processedSegmentsCount / (float)minigameSegments.Count >= config.ProcessedSegmentsCompletePercentage;
         }
         
         /// <summary>

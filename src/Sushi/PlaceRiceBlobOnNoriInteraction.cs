@@ -41,7 +41,7 @@ namespace Sushi
 
             riceConfiguration = Game.Configurations.Sushi.Rice;
             activeContent = rollingMat.GetActiveContent();
-            sushiRiceBlob = ((Component)hoveredClickable).GetComponent<BlobProductPart>();
+            sushiRiceBlob = hoveredClickable.GetComponent<BlobProductPart>();
 
             ActivateRiceBlobSpotToInteract();
         }

@@ -89,7 +89,7 @@ namespace Sushi
             currentIngredients.Clear();
             foreach (var partInContainer in parts)
             {
-                currentIngredients.SafeAdd(partInContainer.ID, (float)partInContainer.Quantity);
+                currentIngredients.SafeAdd(partInContainer.ID, partInContainer.Quantity);
             }
             
             foreach (var virtualPart in virtualProductPartStats)

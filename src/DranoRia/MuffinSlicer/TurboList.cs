@@ -110,7 +110,7 @@ namespace DranoRia.MuffinSlicer
 					return Vector3.zero;
 				else
 				{
-					float fcount = (float)count;
+					float fcount = count;
 					return aggregatedFigures / fcount;
 				}
 			}

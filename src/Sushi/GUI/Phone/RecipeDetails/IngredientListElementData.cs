@@ -33,7 +33,7 @@ namespace Sushi.GUI.Phone.RecipeDetails
         public bool IsClickable => recipe != null && parentData != null;
         public bool HasAmount => amount > 0;
         public string AmountString =>
-            PresentationUtils.ProductQuantityToString((float)amount, quantityType);
+            PresentationUtils.ProductQuantityToString(amount, quantityType);
 
         public IngredientListElementData(UnityEngine.Sprite icon, string locId, int amount,
             ProductQuantityType quantityType)
