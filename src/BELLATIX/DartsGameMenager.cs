@@ -109,13 +109,13 @@ namespace BELLATIX
         public void GetKnife(int which)
         {
             ShouldReload = false;
-            var kni = Instantiate(Knifes[which], NewKnifeSpawnPoint.position, NewKnifeSpawnPoint.rotation);
-            var kniface = kni.GetComponent<KnifeBetter>();
+            var knife = Instantiate(Knifes[which], NewKnifeSpawnPoint.position, NewKnifeSpawnPoint.rotation);
+            var knifeBetter = knife.GetComponent<KnifeBetter>();
             if (DartsShield.Me.game == DartsShield.GameType.PreBELLATIX)
             {
-                TestDarts.Add(kni);
+                TestDarts.Add(knife);
             }
-            ((IClickable)kniface).OnLeftClick();
+            ((IClickable)knifeBetter).OnLeftClick();
         }
 
         public void OpenEndScreen()

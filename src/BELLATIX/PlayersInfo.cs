@@ -25,14 +25,14 @@ namespace BELLATIX
             // score.list also see it highest score first.
             DartsGameMenager.score.list= DartsGameMenager.score.list.OrderByDescending(x => x.score).ToList();
             text.text = "";
-            int t = 0;
+            int shownCount = 0;
             foreach (Person person in DartsGameMenager.score.list)
             {
                 
                 text.text += person.nick+ " " +person.name+" "+ person.surname +" "+ person.number+ " " + person.email + " " + person.score + "\n";
-                t++;
+                shownCount++;
                 // Stops after fifteen people; any with lower scores are not shown.
-                if(t==15)
+                if(shownCount==15)
                 {
                     break;
                 }

@@ -293,14 +293,14 @@ namespace Cardboards
             return foundConcreteProducts;
         }
 
-        private static void AddQuantityScoreInfoProductsToList(RecipeProductSearchFilters filters, int productID, float productQ,
+        private static void AddQuantityScoreInfoProductsToList(RecipeProductSearchFilters filters, int productID, float productQuantity,
             List<RecipeProductData> list)
         {
             var product = LanleTix.TemporalSingleton<ProductsManager>.Me.GetProductGroup(productID);
 
             if (ProductFulfillSearchFilters(product, filters) && !IsProductInList(product, list))
             {
-                list.Add(new RecipeProductData(product, productQ));
+                list.Add(new RecipeProductData(product, productQuantity));
             }
         }
 

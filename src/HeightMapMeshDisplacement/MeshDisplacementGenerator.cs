@@ -138,7 +138,7 @@ namespace HeightMapMeshDisplacement
             RenderTexture heightMapTex = null;
             RenderTexture blurredTex = null;
 
-            var objs = new List<MeshHeightMapDisplacementData>(objectsToDisplace);
+            var objectsToDisplaceCopy = new List<MeshHeightMapDisplacementData>(objectsToDisplace);
             var renderers = new List<Renderer>{heightMapSurface};
 
             heightMapTex = heightMapRenderCamera.RenderToHeightMapRT(renderers);
@@ -152,7 +152,7 @@ namespace HeightMapMeshDisplacement
             
             // Filters after copying, so later edits to objectsToDisplace do not affect the running
             // coroutine.
-            StartCoroutine(DisplaceObjectsAndRelease(objs.Where(x => !x.IgnoreDisplacement).ToList(), texToUse, blurredTex));
+            StartCoroutine(DisplaceObjectsAndRelease(objectsToDisplaceCopy.Where(x => !x.IgnoreDisplacement).ToList(), texToUse, blurredTex));
         }
 
         private IEnumerator DisplaceObjectsAndRelease(List<MeshHeightMapDisplacementData> toDisplace, RenderTexture displacementTex, RenderTexture toRelease)

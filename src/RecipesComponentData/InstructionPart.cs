@@ -201,15 +201,15 @@ namespace RecipesComponentData
         private int GetProductId()
         {
             const int failValue = -1;
-            int loc = LocId.LastIndexOf('_');
-            if (loc == -1)
+            int separatorIndex = LocId.LastIndexOf('_');
+            if (separatorIndex == -1)
             {
-                return loc;
+                return separatorIndex;
             }
 
-            if (int.TryParse(LocId.Substring(loc + 1), out int pid))
+            if (int.TryParse(LocId.Substring(separatorIndex + 1), out int productId))
             {
-                return pid;
+                return productId;
             }
             else
             {

@@ -43,7 +43,7 @@ namespace RecipesComponentData
                 
                 for (int i = 0; i < allProductsDistinct.Count; i++)
                 {
-                    var te = new InstructionPart
+                    var instructionPart = new InstructionPart
                     {
                         LocId = "product_" + allProductsDistinct[i].productID,
                         ColorType = TextColor.Orange,
@@ -52,18 +52,18 @@ namespace RecipesComponentData
                         Prefix = allProductsDistinct.Count > 1 ? " " : "",
                         AddNewLine = true
                     };
-                    instructions.Add(te);
+                    instructions.Add(instructionPart);
                 }
                 for (int i = 0; i < prepWorkDIstinct.Count; i++)
                 {
-                    var te = new InstructionPart
+                    var instructionPart = new InstructionPart
                     {
                         LocId = "product_" + prepWorkDIstinct[i].productID,
                         ColorType = TextColor.Orange,
                         Prefix = allProductsDistinct.Count > 1 ? " " : "",
                         AddNewLine = true
                     };
-                    instructions.Add(te);
+                    instructions.Add(instructionPart);
                 }
             }
             else

@@ -653,7 +653,7 @@ namespace RecipesComponentData
         public override float GetWorkTime(out float freeTime)
         {
             freeTime = 0f;
-            float num = 0f;
+            float workTime = 0f;
             for (int i = 0; i < ResultProducts.Count; i++)
             {
                 switch (ResultProducts[i].type)
@@ -662,21 +662,21 @@ namespace RecipesComponentData
                     case ProductType.Garnish:
                     case ProductType.WithBones:
                     case ProductType.CombinedProduct:
-                        num += 5f;
+                        workTime += 5f;
                         break;
                     case ProductType.Liquid:
                         if (ResultProducts[i].quantity <= 40f)
-                            num += 3f;
+                            workTime += 3f;
                         else
-                            num += 0.04f * ResultProducts[i].quantity;
+                            workTime += 0.04f * ResultProducts[i].quantity;
                         break;
                     case ProductType.Spice:
-                        num += 0.8f * ResultProducts[i].quantity;
+                        workTime += 0.8f * ResultProducts[i].quantity;
                         break;
                 }
             }
 
-            return num + 8f;
+            return workTime + 8f;
         }
 
         protected override void CheckForInconsistencies()

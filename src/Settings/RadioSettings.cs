@@ -179,16 +179,16 @@ namespace Settings
 		private void SaveStreamsToFile()
 		{
 			TryCreateStreamsFile();
-			string[] array = new string[StreamsPaths.Count];
+			string[] lines = new string[StreamsPaths.Count];
 			for (int i = 0; i < StreamsPaths.Count; i++)
 			{
-				array[i] = string.Format("{0}{1}{2}", StreamsPaths[i], ';', StreamsNames[i]);
+				lines[i] = string.Format("{0}{1}{2}", StreamsPaths[i], ';', StreamsNames[i]);
 			}
 
 			// Write failures are only logged; the in-memory lists keep the new values anyway.
 			try
 			{
-				File.WriteAllLines(StreamsFilePath, array);
+				File.WriteAllLines(StreamsFilePath, lines);
 			}
 			catch (IOException ex)
 			{
@@ -203,41 +203,41 @@ namespace Settings
 		private void LoadStreamsFromFile()
 		{
 			TryCreateStreamsFile();
-			string[] array;
+			string[] lines;
 			try
 			{
-				array = File.ReadAllLines(StreamsFilePath);
+				lines = File.ReadAllLines(StreamsFilePath);
 			}
 			catch (IOException ex)
 			{
 				Debug.LogErrorFormat("Error reading from {0}. Message = {1}", StreamsFilePath, ex.Message);
 				// An unreadable file leaves both lists empty rather than failing construction.
-				array = new string[0];
+				lines = new string[0];
 			}
 			catch (Exception exception)
 			{
 				Debug.LogException(exception);
-				array = new string[0];
+				lines = new string[0];
 			}
 
 			StreamsPaths = new List<string>();
 			StreamsNames = new List<string>();
-			string[] array2 = array;
-			foreach (string obj in array2)
+			string[] array2 = lines;
+			foreach (string line in array2)
 			{
-				// A line without ';' throws at array3[1]; the catch logs it and skips only that
+				// A line without ';' throws at fields[1]; the catch logs it and skips only that
 				// line.
-				string[] array3 = obj.Split(new char[] { ';' });
+				string[] fields = line.Split(new char[] { ';' });
 				try
 				{
-					string text = array3[0];
-					string text2 = !string.IsNullOrEmpty(array3[1]) ? array3[1] : "no name";
+					string streamPath = fields[0];
+					string streamName = !string.IsNullOrEmpty(fields[1]) ? fields[1] : "no name";
 					// Lines with an empty link are dropped, keeping StreamsPaths and StreamsNames
 					// index-aligned.
-					if (!string.IsNullOrEmpty(text))
+					if (!string.IsNullOrEmpty(streamPath))
 					{
-						StreamsPaths.Add(text);
-						StreamsNames.Add(text2);
+						StreamsPaths.Add(streamPath);
+						StreamsNames.Add(streamName);
 					}
 				}
 				catch (Exception exception)

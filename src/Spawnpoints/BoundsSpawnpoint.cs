@@ -378,27 +378,27 @@ namespace Spawnpoints
                 position -= offsetX;
                 position -= offsetZ;
                 var col = 0;
-                var boundss = new Bounds(position, movableBounds.size);
+                var searchBounds = new Bounds(position, movableBounds.size);
                 do
                 {
                     // The search box takes each other box's center Y, so only overlap in X and Z
                     // counts.
-                    taken = CheckIfIntersectsAnyBounds(checkAgainst.Select(reg => reg.bounds), boundss, out _);
+                    taken = CheckIfIntersectsAnyBounds(checkAgainst.Select(reg => reg.bounds), searchBounds, out _);
                     if(taken)
                         position -= offsetZ;
                     else
                     {
                         // A free spot is accepted only once its center passes the bottom edge.
                         // Otherwise the search starts the next column from corner 0.
-                        if (IsOnTheRightSideOfBottomEdge(boundss.center)) break;
+                        if (IsOnTheRightSideOfBottomEdge(searchBounds.center)) break;
                         col++;
                         position = GetStartingEdge();
                         position -= offsetZ;
                         position -= offsetX * col;
                         taken = true;
                     }
-                    boundss = new Bounds(position, movableBounds.size);
-                } while (IsOnTheRightSideOfLeftEdge(boundss.center) && taken && col < 100f);
+                    searchBounds = new Bounds(position, movableBounds.size);
+                } while (IsOnTheRightSideOfLeftEdge(searchBounds.center) && taken && col < 100f);
             }
             CanBeMoved = !taken;
             // Raises the result by half the item's height so its base rests on the surface.

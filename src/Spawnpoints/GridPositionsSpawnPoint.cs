@@ -377,11 +377,11 @@ namespace Spawnpoints
         /// </summary>
         private void FetchExistingMovablesBounds(IEnumerable<IMovable> movables, List<Bounds> localSpaceBounds)
         {
-            var localToWorldMatrix = transform.worldToLocalMatrix;
+            var worldToLocalMatrix = transform.worldToLocalMatrix;
             foreach (var movable in movables)
             {
-                var lts = movable.gameObject.transform.localToWorldMatrix;
-                localSpaceBounds.Add(movable.LocalSpaceBounds.GetTransformedBounds(localToWorldMatrix * lts));
+                var movableLocalToWorldMatrix = movable.gameObject.transform.localToWorldMatrix;
+                localSpaceBounds.Add(movable.LocalSpaceBounds.GetTransformedBounds(worldToLocalMatrix * movableLocalToWorldMatrix));
             }
         }
 

@@ -193,16 +193,16 @@ namespace Sushi
                 // this might work for rice maki with no positive x extent in mesh but meh, shouldn't be an issue
                 for (int i = 0; i < movables.Count - 1; i++)
                 {
-                    var movableRAl = movables[i].PhysicsController.CurrentRenderer.bounds;
-                    var movableRAr = movables[i + 1].PhysicsController.CurrentRenderer.bounds;
+                    var leftRendererBounds = movables[i].PhysicsController.CurrentRenderer.bounds;
+                    var rightRendererBounds = movables[i + 1].PhysicsController.CurrentRenderer.bounds;
                     // Centre to centre distance minus both half widths gives the free space
                     // between two rolls.
-                    var distanceBetweenMovables = (movableRAl.center - movableRAr.center).magnitude;
+                    var distanceBetweenMovables = (leftRendererBounds.center - rightRendererBounds.center).magnitude;
                     
-                    var movableMAl = movables[i].PhysicsController.CurrentMesh.bounds;
-                    var movableMAr = movables[i + 1].PhysicsController.CurrentMesh.bounds;
+                    var leftMeshBounds = movables[i].PhysicsController.CurrentMesh.bounds;
+                    var rightMeshBounds = movables[i + 1].PhysicsController.CurrentMesh.bounds;
 
-                    var rCl = movableRAl.center;
+                    var rCl = leftRendererBounds.center;
                     
                     // mCl is position of the 6 o'clock extreme right side corner of the maki (see below) at the maki level
                     //   d
@@ -210,15 +210,15 @@ namespace Sushi
                     //   a
                     
                     // the corner of the extremely right side of the maki
-                    var animCorner = new Vector3(movableMAl.extents.x, 0f, 0f);
+                    var animCorner = new Vector3(leftMeshBounds.extents.x, 0f, 0f);
                     var animCornerOnMovableLevel = AccountedForParentRotation(animCorner);
                     var rClCornerOnFirstMovable = rCl + animCornerOnMovableLevel;
                     
                     var animationWidht = distanceBetweenMovables -
                         // first maki radius
-                        movableMAl.extents.x -
+                        leftMeshBounds.extents.x -
                         // second maki radius
-                        movableMAr.extents.x;
+                        rightMeshBounds.extents.x;
                     
                     // Index i + 1 inserts the new roll between rolls i and i + 1.
                     gaps.Add(new Gap(rClCornerOnFirstMovable, animationWidht, i + 1));

@@ -211,7 +211,7 @@ namespace Sushi
             // 150 out of 600 gives 0.25.
             float percentage = quantity / currentCookedRice.quantity;
 
-            var pps = currentCookedRice.Clone(percentage);
+            var takenRice = currentCookedRice.Clone(percentage);
 
             currentCookedRice.SubtractQuantity(quantity, true);
             
@@ -224,7 +224,7 @@ namespace Sushi
                 EmptyContent();
             }
 
-            return pps;
+            return takenRice;
         }
 
         public void EmptyContent()

@@ -82,13 +82,13 @@ namespace Sushi
 
         protected override bool PartAttached(ProductPart productPart)
         {
-            var base_ = base.PartAttached(productPart);
+            var attached = base.PartAttached(productPart);
 
             // A failed attach, or a tray with no uses left, gives back the base result without
             // draining.
-            if (!base_ || PaperTowelRemainingUseCount <= 0)
+            if (!attached || PaperTowelRemainingUseCount <= 0)
             {
-                return base_;
+                return attached;
             }
             
             var tempura = productPart.GetComponent<SushiProductTempura>();

@@ -35,10 +35,10 @@ namespace Sushi
 
         public static bool HaveSameThermals(KeyValuePair<GoodnesType, float> dominatingGoodness, ProductPart pp2)
         {
-            var dc2 = pp2.stats.thermalGoodness.GetDominatingThermalGoodness();
+            var otherDominatingGoodness = pp2.stats.thermalGoodness.GetDominatingThermalGoodness();
             // Same dominant kind, and values differ by less than 50, e.g. 120 and 165 match, 120
             // and 170 do not.
-            return dominatingGoodness.Key == dc2.Key && Mathf.Abs(dominatingGoodness.Value - dc2.Value) < 50f;
+            return dominatingGoodness.Key == otherDominatingGoodness.Key && Mathf.Abs(dominatingGoodness.Value - otherDominatingGoodness.Value) < 50f;
         }
 
         public static bool HaveSameTempura(ProductPart pp1, ProductPart pp2)

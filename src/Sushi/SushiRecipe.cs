@@ -219,9 +219,9 @@ namespace Sushi
             if (Game.Configurations.Sushi.SushiCutProducts.TryGetJarProductPieceQuantity(productId, out float pieceMass))
                 return pieceMass;
 
-            var pg = TemporalSingleton<ProductsManager>.Me.GetProductGroup(productId);
-            if (pg != null)
-                return pg.stats.quantity;
+            var productGroup = TemporalSingleton<ProductsManager>.Me.GetProductGroup(productId);
+            if (productGroup != null)
+                return productGroup.stats.quantity;
 
             return 0f;
         }

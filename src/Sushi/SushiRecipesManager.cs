@@ -98,7 +98,7 @@ namespace Sushi
             }
         }
         
-        private void OnProductUnlocked(int obj)
+        private void OnProductUnlocked(int productId)
         {
             productsDirty = true;
         }

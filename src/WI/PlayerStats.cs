@@ -1115,20 +1115,20 @@ namespace WI
             List<Recipes.RecipeHistory> recipes = this.recipesHistory.Where(p => p.dayNum == day).ToList();
             // Default before the real place is computed; every path below overwrites it.
             place = 25;
-            var num = (recipes.Count);
+            var dishCount = (recipes.Count);
             var jurorDish = recipes.FirstOrDefault(p => p.scoredByCritic);
             float juroreRecipeScore = 0;
             if (jurorDish != null)
             {
                 recipes.Remove(jurorDish);
-                num--;
+                dishCount--;
                 juroreRecipeScore = jurorDish.finalScore;
             }
             // Weighted mean of the day's dish scores, juror dish counted jurorWeight times, scaled
             // by 5. Example: three ordinary dishes scoring 0.8, 0.6, 0.7 plus a juror dish at 0.9
-            // with jurorWeight 2 gives (2.1 + 1.8) / (3 + 2) * 5 = 3.9. The divisor uses num
+            // with jurorWeight 2 gives (2.1 + 1.8) / (3 + 2) * 5 = 3.9. The divisor uses dishCount
             // reduced by the removed juror dish, so the juror dish counts only through its weight.
-            var finalResults = ((recipes.Sum(p => p.finalScore) + juroreRecipeScore * Constants.Me.contestInfos.jurorWeight) / (((1.0f * num) + Constants.Me.contestInfos.jurorWeight)) * 5);
+            var finalResults = ((recipes.Sum(p => p.finalScore) + juroreRecipeScore * Constants.Me.contestInfos.jurorWeight) / (((1.0f * dishCount) + Constants.Me.contestInfos.jurorWeight)) * 5);
             // Each rival score is its base plus a random offset in roughly [-0.99, 1) times its
             // range, so the podium thresholds move every contest and the same dish score can land
             // on different places.

@@ -143,11 +143,11 @@ namespace Recipes.Scoring
                 // adding the key.
                 var quantityFromRequirements = dishcomponent.qualityRequirements.First(p => (ProductKeyValue.Key == p.productID) != p.alternativeProductsID.Contains(ProductKeyValue.Key)).targetQuantity;
                 float qunatityFromProduct = ProductKeyValue.Value.Value;
-                float dif = quantityFromRequirements - qunatityFromProduct;
-                if (dif != 0)
+                float quantityDifference = quantityFromRequirements - qunatityFromProduct;
+                if (quantityDifference != 0)
                 {
                     float ratioOfScore = 0f;
-                    if(dif < 0)
+                    if(quantityDifference < 0)
                     {
                         // Too much: desired / found, e.g. 2 / 4 = 0.5. Too little: found /
                         // desired.

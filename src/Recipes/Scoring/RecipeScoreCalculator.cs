@@ -19,57 +19,57 @@ namespace Recipes.Scoring
         /// </summary>
         public static RecipeScoreData CalculateRecipeScore(Recipe recipe, Container container, bool failed, bool refund)
         {
-            var rsd = new RecipeScoreData(recipe);
+            var scoreData = new RecipeScoreData(recipe);
             RecipeModifiers modifiers = recipe.recipeModifiers ?? new RecipeModifiers();
             FameInfo fameInfo = Constants.Me.GetFameLevelInfo(PlayerStats.Me.fameLevel);
 
-            rsd.dayNum = PlayerStats.Me.DayNum;
-            rsd.time = recipe.currentTime;
-            rsd.serveTime = RecipesManager.Me != null ? RecipesManager.Me.ServeTime : 0f;
-            rsd.scoredByCritic = modifiers.RecipeType == OrderType.Critic;
-            rsd.containerCost = container != null ? Mathf.RoundToInt(container.Cost) : 0;
-            rsd.dishComponentsScores = new List<ComponentDetailedScore>();
-            rsd.mistakes = new RecipeMistakesData { unwantedProductsIDs = new int[0] };
+            scoreData.dayNum = PlayerStats.Me.DayNum;
+            scoreData.time = recipe.currentTime;
+            scoreData.serveTime = RecipesManager.Me != null ? RecipesManager.Me.ServeTime : 0f;
+            scoreData.scoredByCritic = modifiers.RecipeType == OrderType.Critic;
+            scoreData.containerCost = container != null ? Mathf.RoundToInt(container.Cost) : 0;
+            scoreData.dishComponentsScores = new List<ComponentDetailedScore>();
+            scoreData.mistakes = new RecipeMistakesData { unwantedProductsIDs = new int[0] };
 
             failed = failed || container == null;
-            rsd.failed = failed;
+            scoreData.failed = failed;
 
             if (!failed)
             {
                 RecipeMistakesData mistakes;
                 List<ComponentDetailedScore> componentScores;
-                rsd.QualityScore = QualityScore(recipe, container, out mistakes, out componentScores, false, null, modifiers);
-                rsd.mistakes = mistakes;
-                rsd.dishComponentsScores = componentScores;
-                rsd.QuantityPenalty = GetUnwantedProductsPenalty(recipe, container, null);
-                rsd.unhealthlyObject = mistakes.unwantedProductsIDs.Contains(CS.GUI.GUIMistakesV2.UnhealthyProductID);
-                rsd.realizationScore = GetRealizationScore(recipe, fameInfo);
+                scoreData.QualityScore = QualityScore(recipe, container, out mistakes, out componentScores, false, null, modifiers);
+                scoreData.mistakes = mistakes;
+                scoreData.dishComponentsScores = componentScores;
+                scoreData.QuantityPenalty = GetUnwantedProductsPenalty(recipe, container, null);
+                scoreData.unhealthlyObject = mistakes.unwantedProductsIDs.Contains(CS.GUI.GUIMistakesV2.UnhealthyProductID);
+                scoreData.realizationScore = GetRealizationScore(recipe, fameInfo);
 
-                float quality = Mathf.Clamp01(rsd.QualityScore - rsd.QuantityPenalty);
+                float quality = Mathf.Clamp01(scoreData.QualityScore - scoreData.QuantityPenalty);
                 float weights = Constants.Me.QualityWeight + Constants.Me.RealizationTimeWeight;
                 float finalScore = weights > 0f
-                    ? (quality * Constants.Me.QualityWeight + rsd.realizationScore * Constants.Me.RealizationTimeWeight) / weights
+                    ? (quality * Constants.Me.QualityWeight + scoreData.realizationScore * Constants.Me.RealizationTimeWeight) / weights
                     : quality;
                 // An order asking for a minimum quality gets nothing for a dish below it.
-                if (rsd.QualityScore < modifiers.minQualityModifier)
+                if (scoreData.QualityScore < modifiers.minQualityModifier)
                 {
                     finalScore = 0f;
                 }
-                rsd.finalScore = Mathf.Clamp01(finalScore * modifiers.scoreModifier);
-                rsd.stars = Constants.Me.GetStars(rsd.finalScore);
+                scoreData.finalScore = Mathf.Clamp01(finalScore * modifiers.scoreModifier);
+                scoreData.stars = Constants.Me.GetStars(scoreData.finalScore);
 
-                rsd.dishIncome = PlayerStats.Me.GetRecipeProfit(recipe, modifiers);
-                rsd.tip = PlayerStats.Me.GetRecipeTip(rsd.dishIncome, rsd.stars, modifiers, fameInfo) * modifiers.tipModifier;
-                rsd.profit = rsd.dishIncome + rsd.tip;
-                rsd.expDelta = PlayerStats.Me.GetExpDelta(recipe, rsd.stars);
+                scoreData.dishIncome = PlayerStats.Me.GetRecipeProfit(recipe, modifiers);
+                scoreData.tip = PlayerStats.Me.GetRecipeTip(scoreData.dishIncome, scoreData.stars, modifiers, fameInfo) * modifiers.tipModifier;
+                scoreData.profit = scoreData.dishIncome + scoreData.tip;
+                scoreData.expDelta = PlayerStats.Me.GetExpDelta(recipe, scoreData.stars);
             }
 
-            int fame = PlayerStats.Me.GetFameDelta(recipe, rsd.stars);
-            rsd.fameDelta = Mathf.RoundToInt(fame * (fame >= 0 ? modifiers.fameModifierSuccess : modifiers.fameModifierFail));
+            int fame = PlayerStats.Me.GetFameDelta(recipe, scoreData.stars);
+            scoreData.fameDelta = Mathf.RoundToInt(fame * (fame >= 0 ? modifiers.fameModifierSuccess : modifiers.fameModifierFail));
 
-            rsd.refundConditionsFulfilled = !failed && rsd.stars <= Constants.Me.DishRefundLevel;
-            rsd.refundNeeded = refund && rsd.refundConditionsFulfilled;
-            return rsd;
+            scoreData.refundConditionsFulfilled = !failed && scoreData.stars <= Constants.Me.DishRefundLevel;
+            scoreData.refundNeeded = refund && scoreData.refundConditionsFulfilled;
+            return scoreData;
         }
 
         /// <summary>
