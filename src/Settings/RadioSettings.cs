@@ -222,8 +222,7 @@ namespace Settings
 
 			StreamsPaths = new List<string>();
 			StreamsNames = new List<string>();
-			string[] array2 = lines;
-			foreach (string line in array2)
+			foreach (string line in lines)
 			{
 				// A line without ';' throws at fields[1]; the catch logs it and skips only that
 				// line.

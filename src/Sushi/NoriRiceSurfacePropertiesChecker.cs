@@ -137,8 +137,7 @@ namespace Sushi
         private int GetResult(ComputeBuffer computeBuffer)
         {
             computeBuffer.GetData(cachedArray);
-            var result = cachedArray[0];
-            return result;
+            return cachedArray[0];
         }
         
         private void DispatchForSetup(Texture checkingTexture, Vector4 maskVector, ComputeBuffer resultBuffer)

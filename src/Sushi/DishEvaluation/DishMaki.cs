@@ -193,8 +193,7 @@ namespace Sushi.DishEvaluation
 			// Only the mass of the fillings is compared to the ideal; the rice is left out.
 			float attachedProductsMass = attachedProducts.Sum(x => x.Quantity);
 			float idealAttachedProductsMass = DishEvaluationCalculations.CalculateMakiPortionPreferredMass(makiProductData.ProductId, attachedProducts);
-			float result = DishEvaluationCalculations.CalculateMassPenalty(attachedProductsMass, idealAttachedProductsMass, out isCriticalError);
-			return result;
+			return DishEvaluationCalculations.CalculateMassPenalty(attachedProductsMass, idealAttachedProductsMass, out isCriticalError);
 		}
 	}
 }
