@@ -159,7 +159,7 @@ namespace Sushi
                 var upgradeLevel = recipesManager.GetRecipeUpgradeLevel(recipe.RecipeId);
                 // Upgrade level 5 is treated as maxed: the recipe leaves every pool and is never
                 // drawn again.
-                if (upgradeLevel == 5)
+                if (upgradeLevel == SushiRecipesManager.MAX_UPGRADE_LEVEL)
                 {
                     rarityData.unavailableRecipes.RemoveAt(x);
                     continue;
@@ -184,7 +184,7 @@ namespace Sushi
             {
                 var recipe = rarityData.lockedAvailableRecipes[x];
                 var upgradeLevel = recipesManager.GetRecipeUpgradeLevel(recipe.RecipeId);
-                if (upgradeLevel == 5)
+                if (upgradeLevel == SushiRecipesManager.MAX_UPGRADE_LEVEL)
                 {
                     rarityData.lockedAvailableRecipes.RemoveAt(x);
                     continue;
@@ -204,7 +204,7 @@ namespace Sushi
             {
                 var recipe = rarityData.unlockedNotMaxedRecipes[x];
                 var upgradeLevel = recipesManager.GetRecipeUpgradeLevel(recipe.RecipeId);
-                if (upgradeLevel != 5)
+                if (upgradeLevel != SushiRecipesManager.MAX_UPGRADE_LEVEL)
                 {
                     continue;
                 }

@@ -55,7 +55,7 @@ namespace Sushi.GUI.Phone.Orders
             {
                 // Index 1 is the regular list, so the hint names the custom list as the one to
                 // switch to, and the other way round.
-                var switchButtonDefaultValue = currentListIndex == 1 ? "DLC_Sushi_Orders_Custom" : "DLC_Sushi_Orders_Standard";
+                var switchButtonDefaultValue = currentListIndex == REGULAR_LIST_IDX ? "DLC_Sushi_Orders_Custom" : "DLC_Sushi_Orders_Standard";
                 if (Game.Input.UICancel2.GetButtonDown(true, switchButtonDefaultValue))
                 {
                     SwitchList();
