@@ -244,9 +244,9 @@ namespace Sushi
             {
                 if (spawnPoint.spawn != null)
                 {
-                    var c = (Container)spawnPoint.spawn;
-                    c.CanBeClicked = !isDishLocked;
-                    c.containerInCheckout = isDishLocked;
+                    var container = (Container)spawnPoint.spawn;
+                    container.CanBeClicked = !isDishLocked;
+                    container.containerInCheckout = isDishLocked;
                 }
             }
 

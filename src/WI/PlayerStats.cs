@@ -327,7 +327,7 @@ namespace WI
             {
                 reward = Game.Configurations.MenuSelectionSettings.RewardsMultiplier;
             }
-            var rep = SumStars(orders.ToList());
+            var starsSum = SumStars(orders.ToList());
             var expMulti = 1f;
             if (SkillSystem.TryGetSkillStatic(out BetterExpReward skill))
             {
@@ -336,7 +336,7 @@ namespace WI
             // Star experience: each dish gives floor(stars / 2), times the skill's per-star value
             // and the promotion multiplier, truncated. Example: dishes with 5 and 8 stars give 2 +
             // 4 = 6, with expMulti 1.5 and reward 1 that is 9.
-            AddExperience((int)(rep * expMulti * reward), ExperienceType.Dish_Stars);
+            AddExperience((int)(starsSum * expMulti * reward), ExperienceType.Dish_Stars);
 
             // The snapshot must be built before ResetDailyStats. dailyCash is stored by reference,
             // which works because ResetDailyStats assigns a new dictionary rather than clearing
@@ -1065,8 +1065,8 @@ namespace WI
 
         public float GetRecipeProfit(int id)
         {
-            var r = RecipesManager.Me.GetRecipeTemplate(id);
-            return GetRecipeProfit(r);
+            var recipe = RecipesManager.Me.GetRecipeTemplate(id);
+            return GetRecipeProfit(recipe);
         }
 
         public float GetRecipeProfit(Recipe r, RecipeModifiers recipeModifiers = null)
