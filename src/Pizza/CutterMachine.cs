@@ -423,11 +423,11 @@ namespace Pizza
 		{
 			// The layer's bit is tested against the mask, so colliders on any masked layer are
 			// ignored.
-			if (((1 << ((Component)collider).gameObject.layer) & onTriggerEnterIgnoreLayers) != 0)
+			if (((1 << collider.gameObject.layer) & onTriggerEnterIgnoreLayers) != 0)
 			{
 				return;
 			}
-			ProductPart productPart = MovableBackup.TryGetComponent<ProductPart>(((Component)collider).gameObject, includeDisabled: true);
+			ProductPart productPart = MovableBackup.TryGetComponent<ProductPart>(collider.gameObject, includeDisabled: true);
 			// This skips parts already counted and the part the player is holding, so one piece is
 			// not added twice.
 			if (productPart != null && !productPartsInsideCutter.Contains(productPart) && Player.Me.ActivePart != productPart)
@@ -534,7 +534,7 @@ namespace Pizza
 
 		private void HandleOnMovableUnregistered(IMovable obj)
 		{
-			((Component)bemarSpawnPoint).gameObject.SetActive(true);
+			bemarSpawnPoint.gameObject.SetActive(true);
 			if (bemarAttached == null)
 			{
 				this.BemarDetached?.Invoke();
@@ -543,7 +543,7 @@ namespace Pizza
 
 		private void HandleOnMovableRegistered(IMovable obj)
 		{
-			((Component)bemarSpawnPoint).gameObject.SetActive(false);
+			bemarSpawnPoint.gameObject.SetActive(false);
 			if (bemarAttached != null)
 			{
 				this.BemarAttached?.Invoke(bemarAttached);

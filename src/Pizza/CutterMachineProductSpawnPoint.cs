@@ -57,7 +57,7 @@ namespace Pizza
 			// checked by CutterMachineStrategyContextCheck.
 			if (Player.Me.ActiveMovable is InfiniteProduct infiniteProduct)
 			{
-				ContextObjectData component = ((Component)infiniteProduct).GetComponent<ContextObjectData>();
+				ContextObjectData component = infiniteProduct.GetComponent<ContextObjectData>();
 				ContextObjectData component2 = GetComponent<ContextObjectData>();
 				ContextStrategyController.Me.Execute(component, component2);
 			}

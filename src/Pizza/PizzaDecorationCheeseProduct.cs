@@ -93,7 +93,7 @@ namespace Pizza
 			// Reading the property here creates the material instance before the first heat update
 			// writes to it.
 			this.CheeseSurfaceMaterialInstance.SetFloat("_MaterialIndex",
-				(float)Game.Services.GetService<PizzaService>().CheeseResourcesManager.GetCheeseTypeMaterialIndex(this.cheeseType));
+				Game.Services.GetService<PizzaService>().CheeseResourcesManager.GetCheeseTypeMaterialIndex(this.cheeseType));
 		}
 
 		protected override void OnDestroy()
