@@ -65,8 +65,8 @@ namespace Pizza
 
             if (prefab != null)
             {
-                GameObject obj = Instantiate(prefab, insidesRendererRoot.position, insidesRendererRoot.rotation, insidesRendererRoot);
-                bemarInsideController = obj != null ? obj.GetComponent<IBemarInside>() : null;
+                GameObject bemarInside = Instantiate(prefab, insidesRendererRoot.position, insidesRendererRoot.rotation, insidesRendererRoot);
+                bemarInsideController = bemarInside != null ? bemarInside.GetComponent<IBemarInside>() : null;
                 bemarInsideController?.SetActiveVisual(gramsWeight / FullWeight);
             }
         }

@@ -236,20 +236,20 @@ namespace Pizza
 				result = PizzaMachineProductAddResult.Ok;
 				return true;
 			}
-			bool flag = CurrentProductID == productID;
+			bool isSameProduct = CurrentProductID == productID;
 			// Both flags are folded into one result, so a heavier part of another product reports
 			// DifferentProduct | WrongMass.
-			bool flag2 = CurrentProductGramsWeight + gramsWeight <= MaximumGramsWeight;
+			bool fitsWeight = CurrentProductGramsWeight + gramsWeight <= MaximumGramsWeight;
 			result = PizzaMachineProductAddResult.Ok;
-			if (!flag)
+			if (!isSameProduct)
 			{
 				result |= PizzaMachineProductAddResult.DifferentProduct;
 			}
-			if (!flag2)
+			if (!fitsWeight)
 			{
 				result |= PizzaMachineProductAddResult.WrongMass;
 			}
-			return flag && flag2;
+			return isSameProduct && fitsWeight;
 		}
 
 		public void AddProduct(ProductPart pp)
@@ -316,7 +316,7 @@ namespace Pizza
 			}
 			else if (CurrentProductGramsWeight > 0f)
 			{
-				bool flag = false;
+				bool anyBatchFits = false;
 				// Cutting is possible if at least one stored batch fits into the bemar, clamped to
 				// the room it has left. The same test is repeated in Cut and in CuttingRoutine, so
 				// the three must stay in step.
@@ -327,11 +327,11 @@ namespace Pizza
 					float grams = Mathf.Min(gramsQuantity, gramsWeightCanTake);
 					if (bemarAttached.BemarContains.CanAddProduct(CurrentProductID, grams, ProductCuttingMode))
 					{
-						flag = true;
+						anyBatchFits = true;
 						break;
 					}
 				}
-				if (!flag)
+				if (!anyBatchFits)
 				{
 					error |= PizzaMachineError.CantAddAnyProductToBemar;
 				}
@@ -354,7 +354,7 @@ namespace Pizza
 				return;
 			}
 			int currentProductID = CurrentProductID;
-			int num = 0;
+			int batchesThatFit = 0;
 			for (int i = 0; i < ProductsInsideMachine.Count; i++)
 			{
 				float gramsQuantity = ProductsInsideMachine[i].GramsQuantity;
@@ -362,10 +362,10 @@ namespace Pizza
 				float grams = Mathf.Min(gramsQuantity, gramsWeightCanTake);
 				if (bemarAttached.BemarContains.CanAddProduct(currentProductID, grams, ProductCuttingMode))
 				{
-					num++;
+					batchesThatFit++;
 				}
 			}
-			if (num > 0)
+			if (batchesThatFit > 0)
 			{
 				float time = cuttingSecondsTime;
 				// With the perk unlocked the time is halved, for example from 5 s to 2.5 s.
@@ -455,15 +455,15 @@ namespace Pizza
 			{
 				float gramsQuantity = ProductsInsideMachine[i].GramsQuantity;
 				float gramsWeightCanTake = bemarAttached.BemarContains.GramsWeightCanTake;
-				float num = Mathf.Min(gramsQuantity, gramsWeightCanTake);
+				float grams = Mathf.Min(gramsQuantity, gramsWeightCanTake);
 				// The bemar can fill up partway through the loop. Batches that no longer fit stay
 				// in the machine.
-				if (!bemarAttached.BemarContains.CanAddProduct(currentProductID, num, ProductCuttingMode))
+				if (!bemarAttached.BemarContains.CanAddProduct(currentProductID, grams, ProductCuttingMode))
 				{
 					continue;
 				}
-				bemarAttached.BemarContains.TryAddIngredient(currentProductID, num, ProductCuttingMode, out var gramAdded, BemarContainsComponent.AddType.FromCutter);
-				if (num >= gramsQuantity)
+				bemarAttached.BemarContains.TryAddIngredient(currentProductID, grams, ProductCuttingMode, out var gramAdded, BemarContainsComponent.AddType.FromCutter);
+				if (grams >= gramsQuantity)
 				{
 					// When a batch is fully taken it is removed and i is stepped back, so the next
 					// batch is not skipped.
@@ -472,10 +472,10 @@ namespace Pizza
 				}
 				else
 				{
-					ProductsInsideMachine[i].GramsQuantity -= num;
+					ProductsInsideMachine[i].GramsQuantity -= grams;
 				}
 				UpdateGramsQuantity();
-				this.ProductCut?.Invoke(currentProductID, num, productCuttingMode);
+				this.ProductCut?.Invoke(currentProductID, grams, productCuttingMode);
 			}
 			UpdateTimeText();
 			UpdateElementsByActiveState(active: false);
@@ -505,13 +505,13 @@ namespace Pizza
 		{
 			if (ActionRemainingTime > 0f)
 			{
-				float a = ActionRemainingTime;
+				float previousRemainingTime = ActionRemainingTime;
 				// The clamp upper bound is the current value, so the result only falls and stops
 				// at 0.
 				ActionRemainingTime = Mathf.Clamp(ActionRemainingTime - Time.deltaTime, 0f, ActionRemainingTime);
 				// The text is refreshed only when the whole-second display changes, for example
 				// 4.02 to 3.98 ticks 5 to 4.
-				if (Mathf.CeilToInt(ActionRemainingTime) != Mathf.CeilToInt(a))
+				if (Mathf.CeilToInt(ActionRemainingTime) != Mathf.CeilToInt(previousRemainingTime))
 				{
 					UpdateTimeText();
 				}
@@ -521,10 +521,10 @@ namespace Pizza
 		private void UpdateTimeText()
 		{
 			// Example: 125 s is shown as 02:05.
-			int num = Mathf.CeilToInt(Mathf.Clamp(ActionRemainingTime, 0f, ActionRemainingTime));
-			int num2 = num / 60;
-			int num3 = num - num2 * 60;
-			timeText.text = num2.ToString("D2") + ":" + num3.ToString("D2");
+			int totalSeconds = Mathf.CeilToInt(Mathf.Clamp(ActionRemainingTime, 0f, ActionRemainingTime));
+			int minutes = totalSeconds / 60;
+			int seconds = totalSeconds - minutes * 60;
+			timeText.text = minutes.ToString("D2") + ":" + seconds.ToString("D2");
 		}
 
 		private bool TryFindSlicedProductData(int id, out SlicedProductData slicedProductData)

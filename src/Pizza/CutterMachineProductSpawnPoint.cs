@@ -57,9 +57,9 @@ namespace Pizza
 			// checked by CutterMachineStrategyContextCheck.
 			if (Player.Me.ActiveMovable is InfiniteProduct infiniteProduct)
 			{
-				ContextObjectData component = infiniteProduct.GetComponent<ContextObjectData>();
-				ContextObjectData component2 = GetComponent<ContextObjectData>();
-				ContextStrategyController.Me.Execute(component, component2);
+				ContextObjectData sourceData = infiniteProduct.GetComponent<ContextObjectData>();
+				ContextObjectData destinationData = GetComponent<ContextObjectData>();
+				ContextStrategyController.Me.Execute(sourceData, destinationData);
 			}
 			else
 			{
@@ -144,12 +144,12 @@ namespace Pizza
 			if (currentProductID != int.MinValue)
 			{
 				result = PizzaMachineProductAddResult.Ok;
-				bool flag = partsThatCanBeChopped.Any((ProductPart element) => cutterMachine.CanAddProduct(element));
-				if (!flag)
+				bool anyPartFits = partsThatCanBeChopped.Any((ProductPart element) => cutterMachine.CanAddProduct(element));
+				if (!anyPartFits)
 				{
 					result = PizzaMachineProductAddResult.ContainerDifferentProduct;
 				}
-				return flag;
+				return anyPartFits;
 			}
 			HashSet<int> uniqueProducts = new HashSet<int>();
 			partsThatCanBeChopped.ForEach(delegate (ProductPart element)
@@ -157,12 +157,12 @@ namespace Pizza
 				uniqueProducts.Add(element.ID);
 			});
 			result = PizzaMachineProductAddResult.Ok;
-			bool flag2 = uniqueProducts.Count == 1 && uniqueProducts.Any((int element) => cutterMachine.IsProductValidForCuttingType(element));
-			if (!flag2)
+			bool isSingleValidProduct = uniqueProducts.Count == 1 && uniqueProducts.Any((int element) => cutterMachine.IsProductValidForCuttingType(element));
+			if (!isSingleValidProduct)
 			{
 				result = PizzaMachineProductAddResult.ContainerProductNotValid;
 			}
-			return flag2;
+			return isSingleValidProduct;
 		}
 
 		private bool IsProductInSliceConfiguration(int id)

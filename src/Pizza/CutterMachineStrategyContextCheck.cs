@@ -10,22 +10,22 @@ namespace Pizza
 	{
 		public static bool CheckStrategyContextObjects(ContextObjectData srcObjectData, ContextObjectData dstObjectData)
 		{
-			CutterMachineProductSpawnPoint component = ((Component)dstObjectData)?.GetComponent<CutterMachineProductSpawnPoint>();
-			if (component == null)
+			CutterMachineProductSpawnPoint productSpawnPoint = ((Component)dstObjectData)?.GetComponent<CutterMachineProductSpawnPoint>();
+			if (productSpawnPoint == null)
 			{
 				return true;
 			}
-			InfiniteProduct component2 = ((Component)srcObjectData)?.GetComponent<InfiniteProduct>();
+			InfiniteProduct infiniteProduct = ((Component)srcObjectData)?.GetComponent<InfiniteProduct>();
 			// A full machine rejects infinite products outright, before the weight check runs.
-			if (component.CutterMachine.IsFull && component2 != null)
+			if (productSpawnPoint.CutterMachine.IsFull && infiniteProduct != null)
 			{
 				return false;
 			}
-			if (component2 != null && !component.CutterMachine.IsProductValidForCuttingType(component2.ID))
+			if (infiniteProduct != null && !productSpawnPoint.CutterMachine.IsProductValidForCuttingType(infiniteProduct.ID))
 			{
 				return false;
 			}
-			if (!component.CutterMachine.IsFull && component2 != null && !component.CutterMachine.CanAddProduct(component2.ID, component2.stats.quantity))
+			if (!productSpawnPoint.CutterMachine.IsFull && infiniteProduct != null && !productSpawnPoint.CutterMachine.CanAddProduct(infiniteProduct.ID, infiniteProduct.stats.quantity))
 			{
 				return false;
 			}

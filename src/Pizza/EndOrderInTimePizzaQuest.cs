@@ -184,11 +184,11 @@ namespace Pizza
             
             if (endedSelection.Count() >= ordersToEnd)
             {
-                var rt = endedSelection.Take(ordersToEnd);
+                var fastestOrders = endedSelection.Take(ordersToEnd);
 
-                var min = rt.Min(o => o.seconds);
+                var min = fastestOrders.Min(o => o.seconds);
 
-                var max = rt.Max(o => o.seconds);
+                var max = fastestOrders.Max(o => o.seconds);
 
                 // The spread of their tick counts is compared, not their raw times; with
                 // ordersToEnd 3, seconds 10, 14 and 20 give a spread of 10, which passes only if

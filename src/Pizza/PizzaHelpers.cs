@@ -287,11 +287,11 @@ namespace Pizza
         private static PizzaDoughState EvaluateResult(PizzaDoughState resultA, PizzaDoughState resultB)
         {
             var enumValues = Enum.GetValues(typeof(PizzaDoughState));
-            foreach (var val in enumValues)
+            foreach (var state in enumValues)
             {
-                if (resultA == (PizzaDoughState)val || resultB == (PizzaDoughState)val)
+                if (resultA == (PizzaDoughState)state || resultB == (PizzaDoughState)state)
                 {
-                    return (PizzaDoughState)val;
+                    return (PizzaDoughState)state;
                 }
             }
 

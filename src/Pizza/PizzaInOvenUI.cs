@@ -145,8 +145,8 @@ namespace Pizza
         /// </summary>
         private void SetPosition(PizzaBase pizza, RectTransform panelRectTransform)
         {
-            Vector2 v2 = cam.WorldToScreenPoint(pizza.transform.position);
-            panelRectTransform.position = v2 + panelOffsetFromPizza;
+            Vector2 screenPosition = cam.WorldToScreenPoint(pizza.transform.position);
+            panelRectTransform.position = screenPosition + panelOffsetFromPizza;
         }
     }
 }

@@ -133,17 +133,17 @@ namespace Pizza
             // there.
             IReadOnlyList<int> cheeseIds = Game.Configurations.Common.Products.GetProductsCategoriesByContentID("pizza").Find(value => value.GroupName == "Cheese").ProductsIDs;
 
-            List<int> list = new List<int>();
+            List<int> ingredientsWithoutCheese = new List<int>();
 
             foreach (int orderIngredient in orderIngredients)
             {
                 if (!cheeseIds.Contains(orderIngredient))
                 {
-                    list.Add(orderIngredient);
+                    ingredientsWithoutCheese.Add(orderIngredient);
                 }
             }
 
-            return list;
+            return ingredientsWithoutCheese;
         }
 
         /// <summary>

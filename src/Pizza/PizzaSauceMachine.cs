@@ -457,9 +457,9 @@ namespace Pizza {
 
 			public override void AfterLoad() {
 				base.AfterLoad();
-				PizzaSauceMachine component = Game.KitchenServices.Stands.GetWorkStand(this.id) as PizzaSauceMachine;
-				if (component.IsNotNull()) {
-					component.ApplySave(this);
+				PizzaSauceMachine sauceMachine = Game.KitchenServices.Stands.GetWorkStand(this.id) as PizzaSauceMachine;
+				if (sauceMachine.IsNotNull()) {
+					sauceMachine.ApplySave(this);
 					return;
 				}
 				Debug.LogError(string.Format("Failed to load PizzaSauceMachine of id {0}.", this.id));

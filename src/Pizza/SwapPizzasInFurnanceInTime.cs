@@ -68,15 +68,15 @@ namespace Pizza
             }
         }
 
-        private void OnPizzaAddedToFurnance(PizzaBase obj)
+        private void OnPizzaAddedToFurnance(PizzaBase pizza)
         {
             questCheckers.ForEach((checker) =>
             {
-                checker.PizzaPutIn(obj);
+                checker.PizzaPutIn(pizza);
             });
         }
 
-        private void OnPizzaTakenOutOfFurnance(PizzaBase obj)
+        private void OnPizzaTakenOutOfFurnance(PizzaBase pizza)
         {
             // The checker is created before the broadcast, so the pizza that triggered it is
             // counted by that new checker too.
@@ -85,7 +85,7 @@ namespace Pizza
 
             questCheckers.ForEach((checker) =>
             {
-                checker.PizzaTakenOut(obj);
+                checker.PizzaTakenOut(pizza);
             });
         }
         

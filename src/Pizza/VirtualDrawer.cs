@@ -329,12 +329,12 @@ namespace Pizza
 
                 if (bemar.IsNotNull())
                 {
-                    GameObject obj = bemar.gameObject;
-                    obj.SetActive(true);
+                    GameObject bemarObject = bemar.gameObject;
+                    bemarObject.SetActive(true);
                     // Position is set before parenting, so the warmer keeps its world position at
                     // WhereTo under the spawn point.
-                    obj.transform.position = drawerSpawnPoint.WhereTo.position;
-                    obj.transform.SetParent(drawerSpawnPoint.transform);
+                    bemarObject.transform.position = drawerSpawnPoint.WhereTo.position;
+                    bemarObject.transform.SetParent(drawerSpawnPoint.transform);
                     drawerSpawnPoint.spawn = bemar;
                     drawerSpawnPoint.colliderToDisable.enabled = false;
                 }

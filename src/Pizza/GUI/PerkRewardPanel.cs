@@ -153,17 +153,17 @@ namespace Pizza.GUI
 
         private void RefreshAfterPerk()
         {
-            bool flag = PickedPerkID > 0;
-            perkIconBackground.sprite = (flag ? perkSelectedBackground : perkNotSelectedBackground);
-            perkIcon.enabled = flag;
+            bool perkPicked = PickedPerkID > 0;
+            perkIconBackground.sprite = (perkPicked ? perkSelectedBackground : perkNotSelectedBackground);
+            perkIcon.enabled = perkPicked;
             // The preview icon is shown whenever a perk is picked, but its sprite changes only if
             // the perk resolves. Otherwise it keeps the previous sprite.
-            if (flag && SkillSystem.TryGetPerkStatic<BasicPerk>(PickedPerkID, out var perk))
+            if (perkPicked && SkillSystem.TryGetPerkStatic<BasicPerk>(PickedPerkID, out var perk))
             {
                 perkIcon.sprite = PizzaSkillSystem.Me.GetPerkSprite(perk);
             }
-			nextButton.interactable = (flag && ((NextButtonLockedCheck!=null) ? (!NextButtonLockedCheck()) : true));
-			confirmButton.interactable = flag && ((ConfirmButtonLockedCheck != null) ? (!ConfirmButtonLockedCheck()) : true);
+			nextButton.interactable = (perkPicked && ((NextButtonLockedCheck!=null) ? (!NextButtonLockedCheck()) : true));
+			confirmButton.interactable = perkPicked && ((ConfirmButtonLockedCheck != null) ? (!ConfirmButtonLockedCheck()) : true);
         }
 
         private void MeOnOnControllerChanged(ControllerType type)

@@ -146,11 +146,11 @@ namespace Pizza.GUI
             }
         }
 
-        private void InputSystem_Triggered(bool obj)
+        private void InputSystem_Triggered(bool triggered)
         {
             // Refreshes only when the trigger is released, i.e. the callback value is false, not
             // on press.
-            if (obj == false)
+            if (triggered == false)
             {
                 Refresh();
             }

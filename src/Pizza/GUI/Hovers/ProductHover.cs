@@ -107,7 +107,7 @@ namespace Pizza.GUI.Hovers
             {
                 // HoveredPart takes priority over HoveredProduct when both are set.
                 var productID = HoveredPart != null ? HoveredPart.ID : HoveredProduct.ID;
-                var array = new[]
+                var insidesTypesAvailable = new[]
                 {
                     Game.Configurations.Pizza.SlicedProducts.TryFindSlicedProductData(productID, BemarInsidesType.Grated,
                         out var data),
@@ -121,7 +121,7 @@ namespace Pizza.GUI.Hovers
                 // at least three entries.
                 for (var i = 0; i < 3; i++)
                 {
-                    propertyIcons[i].color = array[i] ? propertyEnabledColor : propertyDisabledColor;
+                    propertyIcons[i].color = insidesTypesAvailable[i] ? propertyEnabledColor : propertyDisabledColor;
                 }
             }
             else

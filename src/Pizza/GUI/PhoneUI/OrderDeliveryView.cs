@@ -93,9 +93,9 @@ namespace Pizza.GUI.PhoneUI
             RemoveDeliveryOrderElement(order);
         }
 
-        private void MeOnOnControllerChanged(ControllerType obj)
+        private void MeOnOnControllerChanged(ControllerType controllerType)
         {
-            if (obj == ControllerType.Joystick && availableOrders.DisplayedElements.Any())
+            if (controllerType == ControllerType.Joystick && availableOrders.DisplayedElements.Any())
             {
                 EventSystem.current.SetSelectedGameObject(availableOrders.DisplayedElements.First().InfoButton.gameObject);
             }

@@ -313,9 +313,9 @@ namespace Pizza.GUI.PhoneUI
         /// On switching to a joystick, focus goes to the pin button so navigation has a starting
         /// point.
         /// </summary>
-        private void MeOnOnControllerChanged(ControllerType obj)
+        private void MeOnOnControllerChanged(ControllerType controllerType)
         {
-            if (obj == ControllerType.Joystick)
+            if (controllerType == ControllerType.Joystick)
             {
                 EventSystem.current.SetSelectedGameObject(pinButton.gameObject);
             }

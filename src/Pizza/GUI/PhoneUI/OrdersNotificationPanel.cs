@@ -263,8 +263,8 @@ namespace Pizza.GUI.PhoneUI {
         /// the same point, so it only waits fullViewNotifyTime), then slides it back.
         /// </summary>
         public void ShowQuestNotificationInFullView() {
-            var q = Game.Services.GetService<PizzaService>().QuestsManager;
-            questElementUpper.Refresh(q, q.LastCompletedQuest);
+            var questsManager = Game.Services.GetService<PizzaService>().QuestsManager;
+            questElementUpper.Refresh(questsManager, questsManager.LastCompletedQuest);
 
             // Killing with complete set to true snaps a running sequence to its end, so initPos is
             // read back at the resting position and a repeat call does not drift.

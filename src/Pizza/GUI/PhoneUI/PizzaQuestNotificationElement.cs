@@ -152,10 +152,10 @@ namespace Pizza.GUI.PhoneUI
 					goRT.anchoredPosition = new Vector2(barMarkXOffset + (progress + 1) * partDistance, 0f);
 				}
 
-				var bfs = new BarFillSize();
-				bfs.progress = progress;
-				bfs.size = (progress * partDistance);
-				newBarFillSizes.Add(bfs);
+				var barFillSize = new BarFillSize();
+				barFillSize.progress = progress;
+				barFillSize.size = (progress * partDistance);
+				newBarFillSizes.Add(barFillSize);
 			}
 
 			// The loop stops at N-1, so the full-tier entry is appended separately.

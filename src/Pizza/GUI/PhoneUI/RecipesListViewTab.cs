@@ -82,11 +82,11 @@ namespace Pizza.GUI.PhoneUI
             }
         }
 
-        private void OnControllerChanged(ControllerType obj)
+        private void OnControllerChanged(ControllerType controllerType)
         {
             // Switching to a joystick gives focus back to the first row, as mouse use may have
             // cleared it.
-            if (obj == ControllerType.Joystick && recipesList.DisplayedElements.Any())
+            if (controllerType == ControllerType.Joystick && recipesList.DisplayedElements.Any())
             {
                 UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(recipesList.DisplayedElements.First().DetailsButton.gameObject);
             }
