@@ -225,8 +225,7 @@ namespace Pizza.Decoration
 
             if (IsProperMove(localMoveDirection))
             {
-                var result = viewCameraTransform.position + moveDirection; 
-                return result;
+                return viewCameraTransform.position + moveDirection;
             }
             
             // A rejected step returns the position from before the snap, so the camera stays put.
