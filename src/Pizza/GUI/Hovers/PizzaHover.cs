@@ -14,7 +14,7 @@ namespace Pizza.GUI.Hovers
     /// </summary>
     public class PizzaHover : GUIObjectHover
     {
-        private const PizzaSize DefaultPizzaSize = (PizzaSize)4;
+        private const PizzaSize DefaultPizzaSize = PizzaSize.Big;
 
         [SerializeField] private AutoLocalizedTextMeshProUGUI headerText;
         [SerializeField] private Image headerIcon;
