@@ -175,7 +175,7 @@ public class PlantPot : Clickable
 	{
 		// Child components get their owner before this pot registers with the farm, so they are
 		// wired by the time a save is applied.
-		IPlantPotComponent[] plantPotComponents = ((Component)this).GetComponentsInChildren<IPlantPotComponent>();
+		IPlantPotComponent[] plantPotComponents = this.GetComponentsInChildren<IPlantPotComponent>();
 		for (int i = 0; i < plantPotComponents.Length; i++)
 		{
 			plantPotComponents[i].SetOwner(this);

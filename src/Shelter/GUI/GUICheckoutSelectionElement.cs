@@ -100,7 +100,7 @@ namespace Shelter.GUI {
             if (requirement != null) {
                 // The assignment number is passed along so the same quest requirement can be
                 // filled by several dishes and each slot is told apart.
-                checkoutPoint.SetChoices(container, score, new ShelterCheckoutChoices((FactionQuestRequirement)requirement, assignmentNumber));
+                checkoutPoint.SetChoices(container, score, new ShelterCheckoutChoices(requirement, assignmentNumber));
                 Clicked?.Invoke(this);
             }
         }
@@ -112,7 +112,7 @@ namespace Shelter.GUI {
             }
 
             if (requirement != null) {
-                LanleTix.TemporalSingleton<GUIShelter>.Me.Checkout.ShowInfo((FactionQuestRequirement)requirement, score);
+                LanleTix.TemporalSingleton<GUIShelter>.Me.Checkout.ShowInfo(requirement, score);
                 Clicked?.Invoke(this);
             }
         }

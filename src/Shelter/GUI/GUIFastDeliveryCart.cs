@@ -139,7 +139,7 @@ namespace Shelter.GUI
 				// Splits the seconds into m:ss. For example, f = 125.6 gives 2 minutes and
 				// round(5.6) = 6, so "2:06". Rounding can reach 60, so 119.7 shows "1:60".
 				int num2 = Mathf.FloorToInt(f / 60f);
-				int num3 = Mathf.RoundToInt(f - (float)(num2 * 60));
+				int num3 = Mathf.RoundToInt(f - num2 * 60);
 				timeTillDeliveryText.text = $"{num2:0}:{num3:00}";
 			}
 			else

@@ -708,7 +708,7 @@ namespace Shelter.Mutants
 
         public ISavePack SaveYourself()
         {
-            return (ISavePack) new ShelterMutantSpawnersManagerSave().Set(this);
+            return new ShelterMutantSpawnersManagerSave().Set(this);
         }
 
         /// <summary>

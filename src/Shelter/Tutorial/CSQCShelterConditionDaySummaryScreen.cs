@@ -20,7 +20,7 @@ namespace Shelter.Tutorial
             if (GUIShelter.Me.DaySummary == null || GUIShelter.Me.DaySummary.CurrentScreen == null)
                 return false;
 
-            return ((ShelterDaySummaryViewType)requiredDaySummaryScreen).HasFlag(GUIShelter.Me.DaySummary.CurrentScreen.ViewType);
+            return requiredDaySummaryScreen.HasFlag(GUIShelter.Me.DaySummary.CurrentScreen.ViewType);
         }
     }
 }
