@@ -313,10 +313,10 @@ namespace Shelter
         /// Product ids are appended without a duplicate check, so one id can be listed more than
         /// once. The Remove calls elsewhere drop only one copy at a time.
         /// </summary>
-        private void ProductsManager_ProductUnlocked(int obj)
+        private void ProductsManager_ProductUnlocked(int productId)
         {
-            recentlyUnlockedProducts.Add(obj);
-            ProductUnlocked?.Invoke(obj);
+            recentlyUnlockedProducts.Add(productId);
+            ProductUnlocked?.Invoke(productId);
         }
 
         public void ClearRecentlyUnlockedItems()

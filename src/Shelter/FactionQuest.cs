@@ -135,9 +135,9 @@ namespace Shelter
             return result;
         }
 
-        private void Requirement_StateChanged(FactionQuestRequirement obj)
+        private void Requirement_StateChanged(FactionQuestRequirement requirement)
         {
-            RequirementStateChanged?.Invoke(this, obj);
+            RequirementStateChanged?.Invoke(this, requirement);
         }
 
         public Save CreateSave()

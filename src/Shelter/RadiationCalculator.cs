@@ -51,9 +51,9 @@ namespace Shelter
             {
                 AddProductIds(pp, idCache);
             }
-            foreach (var pps in container.virtualProductPartStats)
+            foreach (var partStats in container.virtualProductPartStats)
             {
-                AddProductIds(pps, idCache);
+                AddProductIds(partStats, idCache);
             }
             int result = Calculate(idCache);
 
@@ -76,12 +76,12 @@ namespace Shelter
             return result;
         }
         
-        public static int Calculate(ProductPartStats pps)
+        public static int Calculate(ProductPartStats partStats)
         {
-            if(pps == null)
+            if(partStats == null)
                 return 0;
             
-            AddProductIds(pps, idCache);
+            AddProductIds(partStats, idCache);
             int result = Calculate(idCache);
             
             idCache.Clear();
@@ -113,13 +113,13 @@ namespace Shelter
             pp.virtualProductPartStats.Remove(pp.stats);
         }
 
-        private static void AddProductIds(ProductPartStats pps, List<int> productIds)
+        private static void AddProductIds(ProductPartStats partStats, List<int> productIds)
         {
             // Flavours at or below 0.1 are treated as traces and add no product. Each ID is
             // counted only once.
             const float minAmount = 0.1f;
 
-            foreach (var flavor in pps.takenFlavours)
+            foreach (var flavor in partStats.takenFlavours)
             {
                 if(flavor.Value <= minAmount)
                     continue;
@@ -130,8 +130,8 @@ namespace Shelter
                 productIds.Add(flavor.Key);
             }
 
-            if (!productIds.Contains(pps.productID))
-                productIds.Add(pps.productID);
+            if (!productIds.Contains(partStats.productID))
+                productIds.Add(partStats.productID);
         }
 
         /// <summary>

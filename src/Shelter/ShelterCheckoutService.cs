@@ -464,10 +464,10 @@ namespace Shelter
                 }
             }
 
-            void AddFromPart(ProductPartStats pps)
+            void AddFromPart(ProductPartStats partStats)
             {
-                Add(pps.productID);
-                foreach (var flavour in pps.takenFlavours)
+                Add(partStats.productID);
+                foreach (var flavour in partStats.takenFlavours)
                 {
                     // Flavours taken in amounts at or below 0.01 are treated as traces and are not
                     // listed.

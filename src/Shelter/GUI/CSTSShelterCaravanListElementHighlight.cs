@@ -28,9 +28,9 @@ namespace Shelter.GUI
             }
         }
 
-        private void UITutorialHighlightBaseOnElementHighlighted(UITutorialHighlightBase obj)
+        private void UITutorialHighlightBaseOnElementHighlighted(UITutorialHighlightBase highlight)
         {
-            if (obj is UIShelterTutorialCaravanTradeListElementHighlight elementHighlight)
+            if (highlight is UIShelterTutorialCaravanTradeListElementHighlight elementHighlight)
             {
                 UITutorialHighlightBase.ElementHighlighted -= UITutorialHighlightBaseOnElementHighlighted;
                 SnapTo(elementHighlight);

@@ -56,20 +56,20 @@ public class GUIDayStart : MonoBehaviour
         string text = Localization.Get("shelter_newDay_popup");
         // If the localized string has no {0} placeholder, the format leaves it unchanged. That is
         // the cue to use the separate label and number fields instead of the composite one.
-        string text2 = string.Format(text, CurrentDay);
-        bool flag = text2 != text;
-        if (flag)
+        string formattedText = string.Format(text, CurrentDay);
+        bool hasDayPlaceholder = formattedText != text;
+        if (hasDayPlaceholder)
         {
-            compositeLabelText.text = text2;
+            compositeLabelText.text = formattedText;
         }
         else
         {
             dayLabelText.text = text;
             dayNumberText.text = CurrentDay.ToString();
         }
-        dayLabelGO.SetActive(!flag);
-        dayNumberGO.SetActive(!flag);
-        compositeLabelGO.SetActive(flag);
+        dayLabelGO.SetActive(!hasDayPlaceholder);
+        dayNumberGO.SetActive(!hasDayPlaceholder);
+        compositeLabelGO.SetActive(hasDayPlaceholder);
         // Restarting cancels a pending banner, so calling Show twice in a row plays only once.
         StopAllCoroutines();
         StartCoroutine(ShowHideCoroutine(displayTime));

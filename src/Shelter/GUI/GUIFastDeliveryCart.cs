@@ -99,7 +99,7 @@ namespace Shelter.GUI
 		/// While a parcel is waiting or ready, cart edits leave the timer and content as they are.
 		/// Only the Ordering state reflects the cart.
 		/// </summary>
-		private void CartOnItemRemoved(GUICaravanTradeListElementData obj)
+		private void CartOnItemRemoved(GUICaravanTradeListElementData removedItem)
 		{
 			if (CurrentState == State.Ordering)
 			{
@@ -108,7 +108,7 @@ namespace Shelter.GUI
 			}
 		}
 
-		private void CartOnItemAdded(GUICaravanTradeListElementData obj)
+		private void CartOnItemAdded(GUICaravanTradeListElementData addedItem)
 		{
 			if (CurrentState == State.Ordering)
 			{
@@ -127,20 +127,20 @@ namespace Shelter.GUI
 				timeTillDeliveryText.enabled = false;
 				return;
 			}
-			int num = 0;
+			int totalQuantity = 0;
 			foreach (GUICaravanTradeListElementWithPriceData item in cart.Items)
 			{
-				num += item.Quantity;
+				totalQuantity += item.Quantity;
 			}
 			// In sandbox the estimate is always "0:00" whatever the quantity.
 			if (!LanleTix.Singleton<GameManager>.Me.GameState.HasFlag(GameState.Sandbox))
 			{
-				float f = CaravanTradeService.CalculatePackageDeliveryTime(num);
+				float f = CaravanTradeService.CalculatePackageDeliveryTime(totalQuantity);
 				// Splits the seconds into m:ss. For example, f = 125.6 gives 2 minutes and
 				// round(5.6) = 6, so "2:06". Rounding can reach 60, so 119.7 shows "1:60".
-				int num2 = Mathf.FloorToInt(f / 60f);
-				int num3 = Mathf.RoundToInt(f - num2 * 60);
-				timeTillDeliveryText.text = $"{num2:0}:{num3:00}";
+				int minutes = Mathf.FloorToInt(f / 60f);
+				int seconds = Mathf.RoundToInt(f - minutes * 60);
+				timeTillDeliveryText.text = $"{minutes:0}:{seconds:00}";
 			}
 			else
 			{

@@ -63,8 +63,8 @@ public class GUIHighlightableFrame : MonoBehaviour
 		RectTransform rectTransform = (mouseHighlightArea != null) ? mouseHighlightArea : background.transform as RectTransform;
 		// Input.mousePosition is in screen space, so this test matches only where screen and world
 		// coordinates line up, as in a Screen Space Overlay canvas.
-		Vector2 v = rectTransform.InverseTransformPoint(Input.mousePosition);
-		if (rectTransform.rect.Contains(v))
+		Vector2 localMousePosition = rectTransform.InverseTransformPoint(Input.mousePosition);
+		if (rectTransform.rect.Contains(localMousePosition))
 		{
 			Highlight();
 		}

@@ -122,12 +122,12 @@ namespace Shelter.GUI
 
 		private void UpdateScale()
 		{
-			float value = Vector3.Distance(Camera.transform.position, plantPot.transform.position);
+			float distanceToCamera = Vector3.Distance(Camera.transform.position, plantPot.transform.position);
 			// t runs 0 to 1 across the distance range: near gives maxScale, far gives minScale. If
 			// minDistance equals maxDistance this divides by zero.
-			float t = (Mathf.Clamp(value, minDistance, maxDistance) - minDistance) / (maxDistance - minDistance);
-			float num = Mathf.Lerp(minScale, maxScale, 1f - t);
-			base.transform.localScale = new Vector3(num, num, num);
+			float t = (Mathf.Clamp(distanceToCamera, minDistance, maxDistance) - minDistance) / (maxDistance - minDistance);
+			float scale = Mathf.Lerp(minScale, maxScale, 1f - t);
+			base.transform.localScale = new Vector3(scale, scale, scale);
 		}
 
 		public void UpdateVisibilityAndPosition()
@@ -141,13 +141,13 @@ namespace Shelter.GUI
 			// Compares against the vertical fieldOfView and also requires the point to be inside
 			// the viewport. The angle rejects points behind the camera, whose viewport coordinates
 			// can still fall in the 0 to 1 range.
-			float num = Vector3.Angle(Camera.transform.forward, plantPot.transform.position - Camera.transform.position);
-			Vector2 vector = Camera.WorldToViewportPoint(WorldPosition);
-			IsInView = (num <= Camera.fieldOfView && vector.x >= 0f && vector.x <= 1f && vector.y >= 0f && vector.y <= 1f);
+			float angleToCamera = Vector3.Angle(Camera.transform.forward, plantPot.transform.position - Camera.transform.position);
+			Vector2 viewportPoint = Camera.WorldToViewportPoint(WorldPosition);
+			IsInView = (angleToCamera <= Camera.fieldOfView && viewportPoint.x >= 0f && viewportPoint.x <= 1f && viewportPoint.y >= 0f && viewportPoint.y <= 1f);
 			if (IsInView)
 			{
-				Vector2 vector2 = Camera.ViewportToScreenPoint(vector);
-				RectTransformUtility.ScreenPointToWorldPointInRectangle(base.transform as RectTransform, vector2, null, out var worldPoint);
+				Vector2 screenPoint = Camera.ViewportToScreenPoint(viewportPoint);
+				RectTransformUtility.ScreenPointToWorldPointInRectangle(base.transform as RectTransform, screenPoint, null, out var worldPoint);
 				base.transform.position = worldPoint;
 			}
 		}

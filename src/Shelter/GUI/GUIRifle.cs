@@ -150,12 +150,12 @@ namespace Shelter.GUI
             }
         }
 
-        private void WeaponManager_HeldAmmoChanged(WeaponManager.WeaponType arg1, int arg2)
+        private void WeaponManager_HeldAmmoChanged(WeaponManager.WeaponType weaponType, int heldAmmo)
         {
-            if (arg1 == WeaponManager.WeaponType.Rifle)
+            if (weaponType == WeaponManager.WeaponType.Rifle)
             {
-                ammoInHandText.text = arg2.ToString();
-                if (arg2 == 0)
+                ammoInHandText.text = heldAmmo.ToString();
+                if (heldAmmo == 0)
                 {
                     BlinkTextRed(ammoInHandText);
                     // The icon takes only the gradient's top-left colour, because an Image has no
@@ -174,10 +174,10 @@ namespace Shelter.GUI
             }
         }
 
-        private void Rifle_LoadedAmmoChanged(int obj)
+        private void Rifle_LoadedAmmoChanged(int loadedAmmo)
         {
-            currentAmmoText.text = obj.ToString();
-            if (obj == 0)
+            currentAmmoText.text = loadedAmmo.ToString();
+            if (loadedAmmo == 0)
             {
                 BlinkTextRed(currentAmmoText);
                 currentAmmoIcon.DOColor(badColor.topLeft, colorAnimationTime);
@@ -220,9 +220,9 @@ namespace Shelter.GUI
             }
         }
         
-        private void Rifle_UpgradeAdded(Rifle.Upgrade obj)
+        private void Rifle_UpgradeAdded(Rifle.Upgrade upgrade)
         {
-            if (obj == Rifle.Upgrade.Magazine)
+            if (upgrade == Rifle.Upgrade.Magazine)
             {
                 UpdateMagazineSize();
             }
@@ -233,7 +233,7 @@ namespace Shelter.GUI
             magazineSizeText.text = HeldRifle.MagazineSize.ToString();
         }
 
-        private void Rifle_StateChanged(Rifle.State obj)
+        private void Rifle_StateChanged(Rifle.State state)
         {
             // Without the scope upgrade, zoom states never show the overlay.
             if (!HeldRifle.HasUpgrade(Rifle.Upgrade.Scope))
@@ -244,7 +244,7 @@ namespace Shelter.GUI
 
             var showScopeObject = true;
 
-            if (obj == Rifle.State.ZoomingIn)
+            if (state == Rifle.State.ZoomingIn)
             {
                 // The overlay fades to opaque over half the zoom time, the model and scope swap
                 // while it hides them, then it fades back. Example: ZoomTime 0.4 gives 0.2 s each
@@ -258,7 +258,7 @@ namespace Shelter.GUI
                     })
                     .Append(scopeCanvasGroupFadeOverlay.DOFade(0, HeldRifle.ZoomTime / 2));
             }
-            else if (obj == Rifle.State.ZoomingOut)
+            else if (state == Rifle.State.ZoomingOut)
             {
                 DOTween.Sequence()
                     .Append(scopeCanvasGroupFadeOverlay.DOFade(1, HeldRifle.ZoomTime / 2))
@@ -269,7 +269,7 @@ namespace Shelter.GUI
                     })
                     .Append(scopeCanvasGroupFadeOverlay.DOFade(0, HeldRifle.ZoomTime / 2));
             }
-            else if (obj == Rifle.State.Zooming || obj == Rifle.State.ShootingWithZoom)
+            else if (state == Rifle.State.Zooming || state == Rifle.State.ShootingWithZoom)
             {
                 scopeCanvasGroup.alpha = 1;
             }
@@ -303,19 +303,19 @@ namespace Shelter.GUI
             hitIndicatorTween.Insert(hitAnimTime * 2, hitIndicator.DOFade(0, hitAnimTime)); 
         }
 
-        private void WeaponManager_onEquipWeapon(IWeapon obj)
+        private void WeaponManager_onEquipWeapon(IWeapon weapon)
         {
             // A property pattern, so a null weapon or any non-rifle is ignored.
-            if (obj is {WeaponType: WeaponManager.WeaponType.Rifle})
+            if (weapon is {WeaponType: WeaponManager.WeaponType.Rifle})
             {
-                HeldRifle = (Rifle) obj;
+                HeldRifle = (Rifle) weapon;
                 Show();
             }
         }
 		
-        private void WeaponManager_onUnequipWeapon(IWeapon obj)
+        private void WeaponManager_onUnequipWeapon(IWeapon weapon)
         {
-            if (obj is {WeaponType: WeaponManager.WeaponType.Rifle})
+            if (weapon is {WeaponType: WeaponManager.WeaponType.Rifle})
             {
                 // Hide must run before clearing HeldRifle, because it unsubscribes through that
                 // reference.

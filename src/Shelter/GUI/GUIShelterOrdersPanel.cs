@@ -45,10 +45,10 @@ namespace Shelter.GUI
             Game.CurrentShelterGameService.FactionsService.OrderActivated -= FactionsServiceOnOrderActivated;
         }
 
-        private void FactionsServiceOnOrderActivated(FactionOrder obj)
+        private void FactionsServiceOnOrderActivated(FactionOrder order)
         {
             GUIOrdersPanelClock clock = GetNext();
-            clock.Set(obj);
+            clock.Set(order);
             clock.gameObject.SetActive(true);
             UpdateMinimized();
         }

@@ -120,9 +120,9 @@ namespace Shelter.GUI
 			factionsService.CanTakeMoreOrdersChanged -= FactionsService_CanTakeMoreOrdersChanged;
 		}
 
-		private void FactionsService_CanTakeMoreOrdersChanged(bool obj)
+		private void FactionsService_CanTakeMoreOrdersChanged(bool canTakeMoreOrders)
 		{
-			AcceptButton.interactable = obj;
+			AcceptButton.interactable = canTakeMoreOrders;
 		}
 
 		public void SetData(FactionOrder factionOrder, bool isReadOnlyMode)

@@ -77,7 +77,7 @@ namespace Shelter.InteractableDoor
 			}
 		}
 
-		private void ParcelData_ParcelStateChanged(ParcelData obj)
+		private void ParcelData_ParcelStateChanged(ParcelData parcel)
 		{
 			UpdateState();
 		}

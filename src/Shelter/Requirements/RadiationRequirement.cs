@@ -54,22 +54,22 @@ namespace Shelter.Requirements
         /// <summary>
         /// Any comparison type not listed leaves Progress unchanged.
         /// </summary>
-        private void Faction_RadiationChanged(ShelterFaction arg1, int arg2)
+        private void Faction_RadiationChanged(ShelterFaction faction, int radiation)
         {
             switch (comparisonType)
             {
                 case ComparisonType.Equal:
                     // With value 3, Equal completes only at exactly 3. GreaterEqual completes at 3
                     // or more, and LessEqual at 3 or less.
-                    SetCompleted(arg2 == value);
+                    SetCompleted(radiation == value);
                     break;
                 
                 case ComparisonType.GreaterEqual:
-                    SetCompleted(arg2 >= value);
+                    SetCompleted(radiation >= value);
                     break;
                 
                 case ComparisonType.LessEqual:
-                    SetCompleted(arg2 <= value);
+                    SetCompleted(radiation <= value);
                     break;
             }
         }

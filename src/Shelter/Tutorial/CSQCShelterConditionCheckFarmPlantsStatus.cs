@@ -48,21 +48,21 @@ namespace Shelter.Tutorial
 
             foreach (var data in plantsData)
             {
-                int value = 0;
+                int matchingPots = 0;
                 if (data.RequireSeedlingId)
                 {
                     // When a seedling id is required, a pot in the right state but with no
                     // seedling or another seedling is not counted.
-                    value = sService.Farm.PlantPots.Count(value => value.CurrentState == data.State && value.Seedling != null && value.Seedling.id == data.RequiredSeedlingId);
+                    matchingPots = sService.Farm.PlantPots.Count(pot => pot.CurrentState == data.State && pot.Seedling != null && pot.Seedling.id == data.RequiredSeedlingId);
                 }
                 else
                 {
-                    value = sService.Farm.PlantPots.Count(value => value.CurrentState == data.State);
+                    matchingPots = sService.Farm.PlantPots.Count(pot => pot.CurrentState == data.State);
                 }
                 
                 // Value is a minimum, not an exact count. For example, a value of 2 passes with 3
                 // matching pots.
-                if (value < data.Value)
+                if (matchingPots < data.Value)
                     return false;
             }
 

@@ -51,10 +51,10 @@ namespace Shelter.Tutorial
         /// Bought containers are added without checking their id against containersIds, so any
         /// bought container can complete the step.
         /// </summary>
-        private void UpdateContainerList(Clickable obj)
+        private void UpdateContainerList(Clickable boughtItem)
         {
             
-            if(obj is Container c)
+            if(boughtItem is Container c)
             {
                 containersToCheck.Add(c);
             }

@@ -85,9 +85,9 @@ namespace Shelter.Tutorial
             return false;
         }
 
-        private void UpdateContainerList(Clickable obj)
+        private void UpdateContainerList(Clickable boughtItem)
         {
-            if (obj is Container c)
+            if (boughtItem is Container c)
             {
                 containersToCheck.Add(c);
             }

@@ -45,9 +45,9 @@ namespace Shelter.Tutorial
             CustomSpawner.OnSpawn -= AddSkewer;
         }
 
-        private void AddSkewer(Clickable obj)
+        private void AddSkewer(Clickable clickable)
         {
-            if (obj is Skewer s)
+            if (clickable is Skewer s)
             {
                 skewersToCheck.Add(s);
             }

@@ -33,10 +33,10 @@ namespace Shelter.Tutorial
             Stack.OnBuy += UpdateContainer;
         }
 
-        private void UpdateContainer(Clickable obj)
+        private void UpdateContainer(Clickable boughtItem)
         {
             // Unlike the scene search, bought containers are filtered by id here too.
-            if (obj is Container c && containerID.Contains(c.id))
+            if (boughtItem is Container c && containerID.Contains(c.id))
             {
                 containersToCheck.Add(c);
             }

@@ -85,9 +85,9 @@ namespace Shelter.Tutorial
             Stack.OnBuy -= HandleOnBuy;
         }
 
-        private void HandleOnBuy(Clickable obj)
+        private void HandleOnBuy(Clickable boughtItem)
         {
-            if (obj is Container container)
+            if (boughtItem is Container container)
                 TryOutlineContainer(container);
         }
 

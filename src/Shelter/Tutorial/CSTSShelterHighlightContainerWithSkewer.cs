@@ -32,9 +32,9 @@ namespace Shelter.Tutorial
             Stack.OnBuy += UpdateOutlineOnContainers;
         }
 
-        private void UpdateOutlineOnContainers(Clickable obj)
+        private void UpdateOutlineOnContainers(Clickable boughtItem)
         {
-            if (obj is Container cont)
+            if (boughtItem is Container cont)
             {
                 OutlineContainer(cont);
             }

@@ -33,10 +33,10 @@ namespace Shelter.Tutorial
 			}
 		}
 
-		private void HandleDetailsTriggered(bool obj)
+		private void HandleDetailsTriggered(bool isDisplayingDetails)
 		{
 			// Opening recipe details hides the indicator, and closing them shows it again.
-			this.TriggerIndicator(!obj);
+			this.TriggerIndicator(!isDisplayingDetails);
 		}
 
 		private void OnDisable()

@@ -19,9 +19,9 @@ namespace Shelter.Tutorial
 			ParcelData.ParcelStateChanged -= this.ParcelDataOnParcelStateChanged;
 		}
 
-		private void ParcelDataOnParcelStateChanged(ParcelData obj)
+		private void ParcelDataOnParcelStateChanged(ParcelData parcel)
 		{
-			if (obj.SenderId == "SHELTER_C" && obj.ParcelState == ParcelState.Pending)
+			if (parcel.SenderId == "SHELTER_C" && parcel.ParcelState == ParcelState.Pending)
 			{
 				this.CompleteTutorial();
 			}

@@ -67,7 +67,7 @@ namespace Shelter.Tutorial
             }
         }
 
-        private void OnPhaseEnd(QuestPhase obj)
+        private void OnPhaseEnd(QuestPhase phase)
         {
             // Unsubscribes first so that a later Day5 does not add a second handler.
             mainPhase.OnPhaseEnd -= OnPhaseEnd;

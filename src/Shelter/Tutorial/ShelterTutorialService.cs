@@ -239,7 +239,7 @@ namespace Shelter.Tutorial
             if (ids.Length == 0)
                 return int.MinValue;
 
-            return System.Array.Find(ids, data => data.ID == System.Linq.Enumerable.Min(System.Linq.Enumerable.Select(ids, obj => obj.ID))).ID;
+            return System.Array.Find(ids, data => data.ID == System.Linq.Enumerable.Min(System.Linq.Enumerable.Select(ids, phase => phase.ID))).ID;
         }
 
         /// <summary>

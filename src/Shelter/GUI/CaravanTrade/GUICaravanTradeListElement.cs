@@ -185,7 +185,7 @@ namespace Shelter.GUI.CaravanTrade
 
 		private void Data_DataChanged(GUICaravanTradeListElementData data) { UpdateGUI(Data); }
 
-		private void CaravanTradeService_CaravanMoneyChanged(float obj) { UpdatePriceBg(); }
+		private void CaravanTradeService_CaravanMoneyChanged(float caravanMoney) { UpdatePriceBg(); }
 
 		private void PlayerStats_OnCashChanged(float moneyDelta, PlayerStats.CashType cashType) { UpdatePriceBg(); }
 

@@ -130,9 +130,9 @@ namespace Shelter.GUI.CaravanTrade
 			Hide();
 		}
 
-		private void CountChanged(float arg0)
+		private void CountChanged(float newValue)
 		{
-			int count = Mathf.RoundToInt(arg0);
+			int count = Mathf.RoundToInt(newValue);
 			countText.text = count.ToString();
 			totalValue.text = (count * costPerItem).ToString();
 		}

@@ -298,11 +298,11 @@ public class GUICaravanTradeWindow : GUIShelterDaySummaryScreen
     /// <summary>
     /// Only one list may hold a selection; a null selection leaves the other list untouched.
     /// </summary>
-    private void List_SelectedElementChanged(GUICaravanTradeWindowList arg1, GUICaravanTradeListElement arg2)
+    private void List_SelectedElementChanged(GUICaravanTradeWindowList list, GUICaravanTradeListElement selectedElement)
     {
-        if (arg2 != null)
+        if (selectedElement != null)
         {
-            if (playerInventoryList == arg1)
+            if (playerInventoryList == list)
             {
                 caravanInventoryList.SelectedElement = null;
             }
@@ -315,12 +315,12 @@ public class GUICaravanTradeWindow : GUIShelterDaySummaryScreen
         }
     }
 
-    private void List_BeforeRemoveElement(GUICaravanTradeWindowList arg1, GUICaravanTradeListElement arg2)
+    private void List_BeforeRemoveElement(GUICaravanTradeWindowList list, GUICaravanTradeListElement element)
     {
         UpdateShopElementsNavigation();
     }
 
-    private void List_ElementsInteractableChanged(GUICaravanTradeWindowList arg1)
+    private void List_ElementsInteractableChanged(GUICaravanTradeWindowList list)
     {
         UpdateShopElementsNavigation();
     }
@@ -387,42 +387,42 @@ public class GUICaravanTradeWindow : GUIShelterDaySummaryScreen
     /// Events from inactive tabs are ignored; their elements are rebuilt by UpdateVisibleItems when
     /// the tab becomes active.
     /// </summary>
-    private void Tab_ElementRemoved(GUICaravanTradeWindowTab tab, GUICaravanTradeListElementData arg1)
+    private void Tab_ElementRemoved(GUICaravanTradeWindowTab tab, GUICaravanTradeListElementData removedElement)
     {
         if (tabs.ActiveTab != tab)
         {
             return;
         }
 
-        if (arg1.Ownership == ShopItemOwnership.Player)
+        if (removedElement.Ownership == ShopItemOwnership.Player)
         {
-            playerInventoryList.RemoveElement(arg1);
+            playerInventoryList.RemoveElement(removedElement);
         }
         else
         {
-            caravanInventoryList.RemoveElement(arg1);
+            caravanInventoryList.RemoveElement(removedElement);
         }
 
         UpdateShopElementsNavigation();
     }
 
-    private void Tab_ElementAdded(GUICaravanTradeWindowTab tab, GUICaravanTradeListElementData arg1)
+    private void Tab_ElementAdded(GUICaravanTradeWindowTab tab, GUICaravanTradeListElementData addedElement)
     {
         if (tabs.ActiveTab != tab)
         {
             return;
         }
 
-        if (arg1.Ownership == ShopItemOwnership.Player)
+        if (addedElement.Ownership == ShopItemOwnership.Player)
         {
             // New elements receive the current search text so they respect the active filter, and
             // the list is re-sorted because the add may not keep order.
-            playerInventoryList.AddElement(arg1, searchInput.text);
+            playerInventoryList.AddElement(addedElement, searchInput.text);
             playerInventoryList.SortItems();
         }
         else
         {
-            caravanInventoryList.AddElement(arg1, searchInput.text);
+            caravanInventoryList.AddElement(addedElement, searchInput.text);
             caravanInventoryList.SortItems();
         }
 
@@ -430,7 +430,7 @@ public class GUICaravanTradeWindow : GUIShelterDaySummaryScreen
         SetFirstElementAsSelected();
     }
 
-    private void SearchStringChanged(string arg0)
+    private void SearchStringChanged(string searchString)
     {
         playerInventoryList.FilterItems(searchInput.text);
         caravanInventoryList.FilterItems(searchInput.text);

@@ -395,26 +395,26 @@ namespace Shelter.GUI.CaravanTrade
 		/// deselects the previous element when another is selected, so at most one element stays
 		/// selected.
 		/// </summary>
-		private void Element_IsSelectedChanged(GUICaravanTradeListElement arg1, bool arg2)
+		private void Element_IsSelectedChanged(GUICaravanTradeListElement element, bool isSelected)
 		{
 			// Match selected nulls.
-			if (SelectedElement == arg1 && !arg2)
+			if (SelectedElement == element && !isSelected)
 			{
 				selectedElement = null;
 				SelectedElementChanged?.Invoke(this, null);
 			}
 
 			// Update selected element.
-			if (arg2 && arg1 != selectedElement)
+			if (isSelected && element != selectedElement)
 			{
 				if (SelectedElement != null)
 				{
 					SelectedElement.IsSelected = false;
 				}
 
-				selectedElement = arg1;
+				selectedElement = element;
 				
-				SelectedElementChanged?.Invoke(this, arg1);
+				SelectedElementChanged?.Invoke(this, element);
 			}
 
 			UpdatePanelHighlight();

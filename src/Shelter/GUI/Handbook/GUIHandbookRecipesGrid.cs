@@ -221,11 +221,11 @@ namespace Shelter.GUI.Handbook
 			activeElements.ForEach(x => x.SetSelected(false));
 		}
 
-		private void HandleOnLanguageChange(string obj)
+		private void HandleOnLanguageChange(string language)
 		{
 			foreach (GUIHandbookRecipesGridElementData gridElementData in elementsData)
 			{
-				gridElementData.HandleOnLanguageChange(obj);
+				gridElementData.HandleOnLanguageChange(language);
 			}
 		}
 
