@@ -132,8 +132,8 @@ namespace Shelter.GUI
 
 		public void UpdateVisibilityAndPosition()
 		{
-			// Any scene type other than 0 hides the marker.
-			if (Game.CurrentShelterGameService.EnvironmentSceneService.CurrentEnvironmentSceneData.SceneType != 0)
+			// Any scene type other than Indoor hides the marker.
+			if (Game.CurrentShelterGameService.EnvironmentSceneService.CurrentEnvironmentSceneData.SceneType != Shelter.EnvironmentScene.EnvironmentSceneType.Indoor)
 			{
 				IsInView = false;
 				return;
