@@ -40,16 +40,16 @@ namespace Shelter
         /// Shared scratch lists. Each public Calculate clears them before returning, so the calls
         /// must not interleave or re-enter.
         /// </summary>
-        private static List<ProductPart> ppCache = new List<ProductPart>();
+        private static List<ProductPart> partCache = new List<ProductPart>();
         private static List<int> idCache = new List<int>();
 
         public static int Calculate(Container container)
         {
-            container.GetPartsRecursive(ppCache);
+            container.GetPartsRecursive(partCache);
 
-            foreach (var pp in ppCache)
+            foreach (var part in partCache)
             {
-                AddProductIds(pp, idCache);
+                AddProductIds(part, idCache);
             }
             foreach (var partStats in container.virtualProductPartStats)
             {
@@ -57,18 +57,18 @@ namespace Shelter
             }
             int result = Calculate(idCache);
 
-            ppCache.Clear();
+            partCache.Clear();
             idCache.Clear();
 
             return result;
         }
 
-        public static int Calculate(ProductPart pp)
+        public static int Calculate(ProductPart part)
         {
-            if (pp == null)
+            if (part == null)
                 return 0;
 
-            AddProductIds(pp, idCache);
+            AddProductIds(part, idCache);
             int result = Calculate(idCache);
 
             idCache.Clear();
@@ -99,18 +99,18 @@ namespace Shelter
             return Game.Configurations.Shelter.Products.DefaultRadioactivity;
         }
 
-        private static void AddProductIds(ProductPart pp, List<int> productIds)
+        private static void AddProductIds(ProductPart part, List<int> productIds)
         {
             // The part's own stats are added for a moment so they are scanned together with its
             // virtual stats, then removed again so the list is left as it was found.
-            pp.virtualProductPartStats.Add(pp.stats);
+            part.virtualProductPartStats.Add(part.stats);
 
-            foreach (var stats in pp.virtualProductPartStats)
+            foreach (var stats in part.virtualProductPartStats)
             {
                 AddProductIds(stats, productIds);
             }
 
-            pp.virtualProductPartStats.Remove(pp.stats);
+            part.virtualProductPartStats.Remove(part.stats);
         }
 
         private static void AddProductIds(ProductPartStats partStats, List<int> productIds)

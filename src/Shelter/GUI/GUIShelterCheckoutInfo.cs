@@ -119,14 +119,14 @@ namespace Shelter.GUI {
             guiDishDetails.Mistakes.AllowInternalInputHandle = true;
             guiDishDetails.Mistakes.ShowInfo();
 
-            IEnumerable<Selectable> sel1 = guiDishDetails.Mistakes.TasteImages.Select(value => (Selectable)value);
-            IEnumerable<Selectable> sel2 = guiDishDetails.Mistakes.TechnicalImages.Select(value => (Selectable)value);
-            IEnumerable<Selectable> sel3 = guiDishDetails.Mistakes.TemperatureImages.Select(value => (Selectable)value);
+            IEnumerable<Selectable> tasteSelectables = guiDishDetails.Mistakes.TasteImages.Select(value => (Selectable)value);
+            IEnumerable<Selectable> technicalSelectables = guiDishDetails.Mistakes.TechnicalImages.Select(value => (Selectable)value);
+            IEnumerable<Selectable> temperatureSelectables = guiDishDetails.Mistakes.TemperatureImages.Select(value => (Selectable)value);
 
             List<Selectable> selectables = new List<Selectable>();
-            selectables.AddRange(sel1);
-            selectables.AddRange(sel2);
-            selectables.AddRange(sel3);
+            selectables.AddRange(tasteSelectables);
+            selectables.AddRange(technicalSelectables);
+            selectables.AddRange(temperatureSelectables);
             
             UpdateShopElementsNavigation(selectables);
             SetFirstElementAsActive(selectables);

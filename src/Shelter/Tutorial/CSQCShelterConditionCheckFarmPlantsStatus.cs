@@ -41,9 +41,9 @@ namespace Shelter.Tutorial
 
         public override bool Check()
         {
-            ShelterService sService = null;
+            ShelterService shelterService = null;
             // Without the shelter service there are no pots to count, so the step stays open.
-            if (!Game.Services.TryGetService(out sService))
+            if (!Game.Services.TryGetService(out shelterService))
                 return false;
 
             foreach (var data in plantsData)
@@ -53,11 +53,11 @@ namespace Shelter.Tutorial
                 {
                     // When a seedling id is required, a pot in the right state but with no
                     // seedling or another seedling is not counted.
-                    matchingPots = sService.Farm.PlantPots.Count(pot => pot.CurrentState == data.State && pot.Seedling != null && pot.Seedling.id == data.RequiredSeedlingId);
+                    matchingPots = shelterService.Farm.PlantPots.Count(pot => pot.CurrentState == data.State && pot.Seedling != null && pot.Seedling.id == data.RequiredSeedlingId);
                 }
                 else
                 {
-                    matchingPots = sService.Farm.PlantPots.Count(pot => pot.CurrentState == data.State);
+                    matchingPots = shelterService.Farm.PlantPots.Count(pot => pot.CurrentState == data.State);
                 }
                 
                 // Value is a minimum, not an exact count. For example, a value of 2 passes with 3

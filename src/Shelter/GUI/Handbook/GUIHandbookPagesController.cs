@@ -128,11 +128,11 @@ namespace Shelter.GUI.Handbook
 			
 			activeTweenCount = 0;
 			
-			var page1 = allPages.Find(x => x.RightSideConnectedView == view);
-			var page2 = allPages.Find(x => x.LeftSideConnectedView == view);
+			var leftPage = allPages.Find(x => x.RightSideConnectedView == view);
+			var rightPage = allPages.Find(x => x.LeftSideConnectedView == view);
 			
 			// Either side already matching counts as already shown, so no turn is animated.
-			if (page1 == currentLeftPage || page2 == currentRightPage)
+			if (leftPage == currentLeftPage || rightPage == currentRightPage)
 			{
 				return;
 			}
@@ -141,10 +141,10 @@ namespace Shelter.GUI.Handbook
 
 			// A positive offset means the target lies further into the book, so pages are turned
 			// from right to left.
-			var offset = allPages.IndexOf(page1) - currentLeftPageIndex;
+			var offset = allPages.IndexOf(leftPage) - currentLeftPageIndex;
 			
-			currentLeftPage = page1;
-			currentRightPage = page2;
+			currentLeftPage = leftPage;
+			currentRightPage = rightPage;
 			
 			if (offset > 0)
 			{
@@ -167,16 +167,16 @@ namespace Shelter.GUI.Handbook
 			
 			activeTweenCount = 0;
 
-			var page1 = allPages.Find(x => x.RightSideConnectedView == view);
-			var page2 = allPages.Find(x => x.LeftSideConnectedView == view);
+			var leftPage = allPages.Find(x => x.RightSideConnectedView == view);
+			var rightPage = allPages.Find(x => x.LeftSideConnectedView == view);
 			
-			if (page1 == currentLeftPage && page2 == currentRightPage)
+			if (leftPage == currentLeftPage && rightPage == currentRightPage)
 			{
 				return;
 			}
 			
-			currentLeftPage = page1;
-			currentRightPage = page2;
+			currentLeftPage = leftPage;
+			currentRightPage = rightPage;
 			
 			var currentLeftPageIndex = allPages.IndexOf(currentLeftPage);
 
