@@ -37,6 +37,6 @@ public class AnimationStartFrameSetter : MonoBehaviour
 
         animator.speed = animationTimeScale;
         // Play takes a normalized time, so frame 15 of 60 becomes 0.25.
-        animator.Play(currentState.shortNameHash, 0, (float)frameToStartFrom / (float)currentClipFrameCount);
+        animator.Play(currentState.shortNameHash, 0, frameToStartFrom / (float)currentClipFrameCount);
     }
 }

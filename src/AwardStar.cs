@@ -20,7 +20,7 @@ public class AwardStar : BaseCsimEventAction
         FameInfo fameLevelInfo2 = Constants.Me.GetFameLevelInfo(PlayerStats.Me.fameLevel + 1);
         // Fame becomes the new level's minimum plus 10% of the next level's minimum, e.g. 1000 +
         // 0.1*2000 = 1200.
-        PlayerStats.Me.ChangeFame(Mathf.FloorToInt((float)fameLevelInfo.minFame + (float)fameLevelInfo2.minFame * 0.1f) - PlayerStats.Me.fame);
+        PlayerStats.Me.ChangeFame(Mathf.FloorToInt(fameLevelInfo.minFame + fameLevelInfo2.minFame * 0.1f) - PlayerStats.Me.fame);
         IsFinished = true;
     }
 }

@@ -40,7 +40,7 @@ public class BakingDayFlowManager : DayFlowManager
       LanleTix.Singleton<AchievementsManager>.Me.ExecuteEvent(AchievementsManager.Action.NoRefundDay);
       RecipesManager.Me.active = false;
       // The two-second wait gives players a moment before clicks are disabled.
-      yield return (object) new WaitForSeconds(2f);
+      yield return new WaitForSeconds(2f);
       Game.KitchenServices.KitchenInput.DisableClick();
       yield return Game.Coroutines.StartCoroutine(this.CloseBoxOfStuff());
       yield return Game.Coroutines.StartCoroutine(this.CompleteCurrentStrategy());
@@ -101,7 +101,7 @@ public class BakingDayFlowManager : DayFlowManager
     private IEnumerator ShowBakingCheckout(System.Action onEnd = null)
     {
       BakingCheckoutStand checkoutStand = Game.KitchenServices?.ObjectContainer?.GetObject<BakingCheckoutStand>();
-      if ((Object) checkoutStand != (Object) null)
+      if (checkoutStand != null)
       {
         try
         {
@@ -109,25 +109,25 @@ public class BakingDayFlowManager : DayFlowManager
         }
         catch (System.Exception ex)
         {
-          Debug.LogError((object) ("[" + ex.Message + "]\n[" + ex.StackTrace + "]"));
+          Debug.LogError("[" + ex.Message + "]\n[" + ex.StackTrace + "]");
           // If checkout throws, the error is logged and the wait ends at once, so the day still
           // moves on.
           yield break;
         }
         while (!checkoutStand.IsFinished)
-          yield return (object) null;
+          yield return null;
       }
     }
 
     private IEnumerator ShowDayEndSummary()
     {
       BakingDaySummaryView summary = Game.KitchenServices?.ObjectContainer?.GetObject<BakingDaySummaryView>();
-      if ((Object) summary != (Object) null)
+      if (summary != null)
       {
         summary.OpenWindow();
         Game.KitchenServices.KitchenInput.SetCursor(false, !Game.Input.JoystickControl);
         while (!summary.Ended)
-          yield return (object) null;
+          yield return null;
       }
     }
 }

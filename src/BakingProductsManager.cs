@@ -40,12 +40,12 @@ public class BakingProductsManager : ProductsManager
         return;
       // Connected products unlock with notify false, so only the directly unlocked product raises
       // an event, and never in Sandbox.
-      if (notify && !LanleTix.Singleton<GameManager>.Me.GameState.HasFlag((Enum) GameState.Sandbox))
+      if (notify && !LanleTix.Singleton<GameManager>.Me.GameState.HasFlag(GameState.Sandbox))
         LanleTix.Singleton<EventsManager>.Me.CreateIntercomCustomEvent("EVENT_INGREDIENT_UNLOCKED", Speaker.Cook, Attitude.Positive, new string[1]
         {
-          "product_" + (object) id
+          "product_" + id
         });
-      foreach (Product product in this.productsInScene.Where<Product>((Func<Product, bool>) (p => (UnityEngine.Object) p != (UnityEngine.Object) null && (UnityEngine.Object) p.group != (UnityEngine.Object) null && p.group.id == id && !p.gameObject.activeSelf)).ToArray<Product>())
+      foreach (Product product in this.productsInScene.Where<Product>(p => p != null && p.group != null && p.group.id == id && !p.gameObject.activeSelf).ToArray<Product>())
         product.gameObject.SetActive(true);
     }
 
@@ -64,7 +64,7 @@ public class BakingProductsManager : ProductsManager
         this.UnlockProduct(unlockedAtStartProductsId);
       foreach (Product product in this.productsInScene)
       {
-        if ((UnityEngine.Object) product != (UnityEngine.Object) null && (UnityEngine.Object) product.group != (UnityEngine.Object) null)
+        if (product != null && product.group != null)
           product.gameObject.SetActive(this.IsProductUnlocked(product.group.id));
       }
     }

@@ -112,7 +112,7 @@ public class BakingSceneTutorialFlow : TemporalSingleton<BakingSceneTutorialFlow
 		Game.UIFacade.ShowBakingTutorialSceneFlowUI();
 		// Swapping in the flow object happens only when a player exists; without one the flow
 		// object keeps its current state.
-		if ((Object)Player.Me != (Object)null)
+		if (Player.Me != null)
 		{
 			Player.Me.gameObject.SetActive(value: false);
 			flowGameObject.SetActive(value: true);
@@ -132,7 +132,7 @@ public class BakingSceneTutorialFlow : TemporalSingleton<BakingSceneTutorialFlow
 	private void FinishFlowFirstStep()
 	{
 		Game.UIFacade.HideBakingTutorialSceneFlowUI();
-		if ((Object)Player.Me != (Object)null)
+		if (Player.Me != null)
 		{
 			Player.Me.gameObject.SetActive(value: true);
 			flowGameObject.SetActive(value: false);

@@ -44,7 +44,7 @@ public class BakingSceneTutorialFlowStep : BaseBakingSceneTutorialFlowStep
 	public override void TriggerStep(Action finishedCallback)
 	{
 		FinishedCallback = finishedCallback;
-		if ((Object)flowAnimator != (Object)null)
+		if (flowAnimator != null)
 		{
 			base.IsFinished = false;
 			flowAnimator.SetTrigger(stepTrigger);

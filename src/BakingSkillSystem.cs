@@ -13,7 +13,7 @@ public class BakingSkillSystem : SkillSystem
     {
       Sprite perkIcon = this.FindPerkBakingData(basicPerk)?.PerkIcon;
       if ((object) perkIcon == null)
-        perkIcon = (Sprite) null;
+        perkIcon = null;
       return perkIcon;
     }
 
@@ -55,19 +55,19 @@ public class BakingSkillSystem : SkillSystem
     public List<BasicPerk> GetBakingAvailablePerks()
     {
       // Only perks that have baking data, and so an icon, are offered.
-      return this.perks.FindAll((Predicate<BasicPerk>) (element => this.FindPerkBakingData(element) != null));
+      return this.perks.FindAll(element => this.FindPerkBakingData(element) != null);
     }
 
     protected override void Init()
     {
       base.Init();
       // DayFlow may not exist yet during Init, so the subscription waits until it does.
-      Game.Coroutines.StartWaitForPredicate((Func<bool>) (() => Game.CurrentBakingGameService?.DayFlow != null), (Action) (() =>
+      Game.Coroutines.StartWaitForPredicate(() => Game.CurrentBakingGameService?.DayFlow != null, () =>
       {
         if (Game.CurrentBakingGameService?.DayFlow == null)
           return;
         Game.CurrentBakingGameService.DayFlow.StartDayEndingProcess += new Action(this.HandleOnStartDayEndingProcess);
-      }));
+      });
     }
 
     protected override void OnSingletonDestroy()
@@ -87,7 +87,7 @@ public class BakingSkillSystem : SkillSystem
 
     private BakingSkillSystem.PerkBakingData FindPerkBakingData(BasicPerk basicPerk)
     {
-      return this.perkBakingDataCollection.Find((Predicate<BakingSkillSystem.PerkBakingData>) (element => (UnityEngine.Object) element.TargetPerk == (UnityEngine.Object) basicPerk));
+      return this.perkBakingDataCollection.Find(element => element.TargetPerk == basicPerk);
     }
 
     [Serializable]

@@ -17,7 +17,7 @@ public class BakingTimeManager : DateTimeTimeManager
       get
       {
         // If the tier has no config, the current wall-clock time of day is used as the day length.
-        return TimeSpan.FromSeconds(Game.Configurations.Baking.Common.BakingTimeManagerData.bakingTimeManagerLengthDatas.Find((Predicate<BakingTimeManagerLengthData>) (x => x.bakeryRankingTier == Game.Services.GetService<BakingService>().PlayerStats.CurrentTier))?.dayTimeInSeconds ?? DateTime.Now.TimeOfDay.TotalSeconds).Subtract(this.CurrentDayRealTimeSpan);
+        return TimeSpan.FromSeconds(Game.Configurations.Baking.Common.BakingTimeManagerData.bakingTimeManagerLengthDatas.Find(x => x.bakeryRankingTier == Game.Services.GetService<BakingService>().PlayerStats.CurrentTier)?.dayTimeInSeconds ?? DateTime.Now.TimeOfDay.TotalSeconds).Subtract(this.CurrentDayRealTimeSpan);
       }
     }
 
@@ -40,7 +40,7 @@ public class BakingTimeManager : DateTimeTimeManager
         return;
       // Find returns null when the current tier has no entry, and reading dayTimeInSeconds then
       // throws.
-      this.dayTotalSecondsDuration = Game.Configurations.Baking.Common.BakingTimeManagerData.bakingTimeManagerLengthDatas.Find((Predicate<BakingTimeManagerLengthData>) (x => x.bakeryRankingTier == Game.Services.GetService<BakingService>().PlayerStats.CurrentTier)).dayTimeInSeconds;
+      this.dayTotalSecondsDuration = Game.Configurations.Baking.Common.BakingTimeManagerData.bakingTimeManagerLengthDatas.Find(x => x.bakeryRankingTier == Game.Services.GetService<BakingService>().PlayerStats.CurrentTier).dayTimeInSeconds;
       this.currentDay = bakingSave.CurrentDay;
       // The clock is rebuilt from hours, minutes and seconds; 8h 30m 15s gives 30615 seconds.
       this.CurrentDaySpan = TimeSpan.FromSeconds((double) (bakingSave.Hours * 3600 + bakingSave.Minutes * 60 + bakingSave.Seconds));
@@ -60,7 +60,7 @@ public class BakingTimeManager : DateTimeTimeManager
     public override void PrepareNextDay()
     {
       base.PrepareNextDay();
-      this.dayTotalSecondsDuration = Game.Configurations.Baking.Common.BakingTimeManagerData.bakingTimeManagerLengthDatas.Find((Predicate<BakingTimeManagerLengthData>) (x => x.bakeryRankingTier == Game.Services.GetService<BakingService>().PlayerStats.CurrentTier)).dayTimeInSeconds;
+      this.dayTotalSecondsDuration = Game.Configurations.Baking.Common.BakingTimeManagerData.bakingTimeManagerLengthDatas.Find(x => x.bakeryRankingTier == Game.Services.GetService<BakingService>().PlayerStats.CurrentTier).dayTimeInSeconds;
       this.CurrentDaySpan = TimeSpan.FromHours((double) Game.Configurations.Baking.DayBeginHour);
       this.CurrentDayRealTimeSpan = TimeSpan.Zero;
       this.UpdateCurrentDateTime();
@@ -92,7 +92,7 @@ public class BakingTimeManager : DateTimeTimeManager
       this.UpdateCurrentDateTime();
       // Reaching the end hour ends the day, except in BakingSandbox; events fire only on the
       // frames where that does not happen.
-      if (!LanleTix.Singleton<GameManager>.Me.GameState.HasFlag((Enum) GameState.BakingSandbox) && this.CurrentDateTime.Hour >= Game.Configurations.Baking.Common.BakingTimeManagerData.EndDayHour)
+      if (!LanleTix.Singleton<GameManager>.Me.GameState.HasFlag(GameState.BakingSandbox) && this.CurrentDateTime.Hour >= Game.Configurations.Baking.Common.BakingTimeManagerData.EndDayHour)
         Game.CurrentGameService.DayFlow.EndDay();
       else if (currentDaySpan.Seconds != this.CurrentDateTime.Second)
       {
@@ -113,7 +113,7 @@ public class BakingTimeManager : DateTimeTimeManager
 
     protected override TimeManager.TimeManagerSave CreateSaveInstance()
     {
-      return (TimeManager.TimeManagerSave) new BakingTimeManager.BakingTimeManagerSave()
+      return new BakingTimeManager.BakingTimeManagerSave()
       {
         CurrentDay = this.CurrentDay,
         Seconds = this.CurrentDaySpan.Seconds,
@@ -126,12 +126,12 @@ public class BakingTimeManager : DateTimeTimeManager
       // The position of the day is mapped from 0 to 1. A zero-length day divides by zero and gives
       // NaN, which is then treated as hour 0.
       float t = (float) (this.CurrentDaySpan.Subtract(TimeSpan.FromHours((double) Game.Configurations.Baking.DayBeginHour)).TotalSeconds / TimeSpan.FromHours((double) (Game.Configurations.Baking.DayEndHour - Game.Configurations.Baking.DayBeginHour)).TotalSeconds);
-      float b = Mathf.Lerp((float) Game.Configurations.Baking.DayBeginHour, (float) Game.Configurations.Baking.DayEndHour, t);
+      float b = Mathf.Lerp(Game.Configurations.Baking.DayBeginHour, Game.Configurations.Baking.DayEndHour, t);
       if (float.IsNaN(b))
         b = 0.0f;
       // The day number is stored as days after DateTime.MinValue, so each day gets a different
       // date.
-      this.CurrentDateTime = DateTime.MinValue.AddDays((double) this.CurrentDay).AddHours((double) b);
+      this.CurrentDateTime = DateTime.MinValue.AddDays(this.CurrentDay).AddHours((double) b);
     }
 
     public void ResetDayTo0() => this.currentDay = 0;

@@ -17,7 +17,7 @@ public class CakeHoverTagElement : MonoBehaviour
 
 	public void SetData(string tag, float intensity)
 	{
-		((TMP_Text)percentValue).text = ((intensity < 1f) ? "<1" : Mathf.Round(intensity).ToString("F0"));
-		((TMP_Text)tagName).text = string.Format(CultureInfo.InvariantCulture, hashFormat, ((TMP_Text)tagName).fontSize * 0.875f) + Localization.GetBakingHashtag(tag);
+		percentValue.text = ((intensity < 1f) ? "<1" : Mathf.Round(intensity).ToString("F0"));
+		tagName.text = string.Format(CultureInfo.InvariantCulture, hashFormat, tagName.fontSize * 0.875f) + Localization.GetBakingHashtag(tag);
 	}
 }

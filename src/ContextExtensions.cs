@@ -13,7 +13,7 @@ public static class ContextExtensions
         List<ContextObjectsGroups> keys = new List<ContextObjectsGroups>();
         foreach (ContextObjectsGroups key in System.Enum.GetValues(typeof(ContextObjectsGroups)))
         {
-            if ((int)destGroup != 0 && ((int)destGroup & (int)key) != 0)
+            if (destGroup != 0 && ((int)destGroup & (int)key) != 0)
             {
                 keys.Add((ContextObjectsGroups)((int)destGroup & (int)key));
             }

@@ -800,7 +800,7 @@ public class CustomCursorsController : MonoBehaviour
 				}
 			}
 			FracturedDummyMovable fractured = currentHovered as FracturedDummyMovable;
-			if (fractured != null && movable != null && movable is Container && !(movable is Pipette) && SpawnPoint.CheckDestination((IMovable)fractured, (movable as Container).MainSpawnPoint))
+			if (fractured != null && movable != null && movable is Container && !(movable is Pipette) && SpawnPoint.CheckDestination(fractured, (movable as Container).MainSpawnPoint))
 			{
 				list.Add(CustomCursor.PickUp);
 			}
@@ -812,7 +812,7 @@ public class CustomCursorsController : MonoBehaviour
 			// The first branch passes doughSlot.CurrentCake, which may be null, to
 			// CheckDestination. The second branch lets empty hands pick up only when a cake is in
 			// the slot.
-			if (doughSlot != null && movable is Container && !(movable is Pipette) && SpawnPoint.CheckDestination((IMovable)doughSlot.CurrentCake, (movable as Container).MainSpawnPoint))
+			if (doughSlot != null && movable is Container && !(movable is Pipette) && SpawnPoint.CheckDestination(doughSlot.CurrentCake, (movable as Container).MainSpawnPoint))
 			{
 				list.Add(CustomCursor.PickUp);
 			}
@@ -1544,15 +1544,15 @@ public class CustomCursorsController : MonoBehaviour
 			}
 			// flag1 is true when the maki spawn point is empty. Cutting is offered only for a mat
 			// with no active content and something on it.
-			bool flag1 = Extensions.None((IEnumerable<IMovable>)rollingMatLocal.MakiSpawnPoint.Movables);
+			bool flag1 = Extensions.None(rollingMatLocal.MakiSpawnPoint.Movables);
 			ContextObjectData objectData = heldMovable.gameObject.GetComponent<ContextObjectData>();
-			ContextObjectData component = ((Component)rollingMatLocal).GetComponent<ContextObjectData>();
+			ContextObjectData component = rollingMatLocal.GetComponent<ContextObjectData>();
 			bool flag2 = LanleTix.Singleton<ContextStrategyController>.Me.IsAvailableContext(objectData, component, null);
 			if (!hasActiveContent && !flag1)
 			{
 				if (flag2)
 					return CustomCursor.Knife;
-				else if ((UnityEngine.Object)heldMovable.gameObject.GetComponent<SushiKnifeContextTrigger>() != (UnityEngine.Object)null)
+				else if (heldMovable.gameObject.GetComponent<SushiKnifeContextTrigger>() != null)
 					return CustomCursor.CantKnife;
 			}
 			if (heldMovable != null)
@@ -1621,9 +1621,9 @@ public class CustomCursorsController : MonoBehaviour
 				return CustomCursor.PickUp;
 			ContextObjectData objectData = heldMovable.gameObject.GetComponent<ContextObjectData>();
 			RollingMat rollingMat;
-			if (maki.CanStartCutting(out rollingMat) && LanleTix.Singleton<ContextStrategyController>.Me.IsAvailableContext(objectData, ((Component)rollingMat).GetComponent<ContextObjectData>(), null))
+			if (maki.CanStartCutting(out rollingMat) && LanleTix.Singleton<ContextStrategyController>.Me.IsAvailableContext(objectData, rollingMat.GetComponent<ContextObjectData>(), null))
 				return CustomCursor.Knife;
-			else if ((UnityEngine.Object)heldMovable.gameObject.GetComponent<KnifeBetter>() != (UnityEngine.Object)null)
+			else if (heldMovable.gameObject.GetComponent<KnifeBetter>() != null)
 				return CustomCursor.CantKnife;
 			else
 				return CustomCursor.None;
@@ -1692,7 +1692,7 @@ public class CustomCursorsController : MonoBehaviour
 			if (!(heldMovable is KnifeBetter))
 				return CustomCursor.None;
 			ContextObjectData heldData = heldMovable.gameObject.GetComponent<ContextObjectData>();
-			ContextObjectData boardData = ((Component)fishCuttingBoard).GetComponent<ContextObjectData>();
+			ContextObjectData boardData = fishCuttingBoard.GetComponent<ContextObjectData>();
 			bool contextAvailable = LanleTix.Singleton<ContextStrategyController>.Me.IsAvailableContext(heldData, boardData, null);
 			if (fishCuttingBoard.CanEnterStandardCutContext() && contextAvailable)
 				return CustomCursor.Knife;
@@ -1723,7 +1723,7 @@ public class CustomCursorsController : MonoBehaviour
 						return CustomCursor.BlockPuttingDown;
 					else
 					{
-						ICheckoutStandCursorProvider standCursor = checkout as ICheckoutStandCursorProvider;
+						ICheckoutStandCursorProvider standCursor = checkout;
 						if (standCursor != null && standCursor.CanBeginLaunch)
 							return CustomCursor.Checkout;
 						else
@@ -1888,7 +1888,7 @@ public class CustomCursorsController : MonoBehaviour
 				#endregion
 			}
 
-			if ((object)held is Container)
+			if (held is Container)
 			{
 				Container container = held as Container;
 				#region Wasabi Grater
@@ -2161,7 +2161,7 @@ public class CustomCursorsController : MonoBehaviour
 							}
 							else
 							{
-								bool flag2 = !SpawnPoint.CheckDestination((IMovable)pizzaPeel, spawnPoint) || (CanPredictCollision(spawnPoint, held) && anyCollisionPredicted);
+								bool flag2 = !SpawnPoint.CheckDestination(pizzaPeel, spawnPoint) || (CanPredictCollision(spawnPoint, held) && anyCollisionPredicted);
 								cursors.Add(flag2 ? CustomCursor.CheckoutNein : CustomCursor.Checkout);
 							}
 						}

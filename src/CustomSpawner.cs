@@ -155,7 +155,7 @@ public class CustomSpawner : Clickable
 			return false;
 		}
 		ContextObjectData component = activeMovable.gameObject.GetComponent<ContextObjectData>();
-		ContextObjectData component2 = ((Component)this).GetComponent<ContextObjectData>();
+		ContextObjectData component2 = this.GetComponent<ContextObjectData>();
 		if (LanleTix.Singleton<ContextStrategyController>.Me.IsAvailableContext(component, component2))
 		{
 			LanleTix.Singleton<ContextStrategyController>.Me.Execute(component, component2);
@@ -231,7 +231,7 @@ public class CustomSpawner : Clickable
 	{
 		if (!string.IsNullOrEmpty(putBackSound))
 		{
-			MasterAudio.PlaySound3DAtTransform(putBackSound, ((Component)this).transform);
+			MasterAudio.PlaySound3DAtTransform(putBackSound, this.transform);
 		}
 	}
 
@@ -242,7 +242,7 @@ public class CustomSpawner : Clickable
 	{
 		if (itemID == -1)
 		{
-			Debug.LogError("Spawner " + ((Object)((Component)this).gameObject).name + " is not setup");
+			Debug.LogError("Spawner " + this.gameObject.name + " is not setup");
 			return;
 		}
 		if (useCount)
@@ -268,7 +268,7 @@ public class CustomSpawner : Clickable
 			pay = false;
 			amountInSpawner--;
 		}
-		MasterAudio.PlaySound3DAtTransform(pickUpSound, ((Component)this).transform);
+		MasterAudio.PlaySound3DAtTransform(pickUpSound, this.transform);
 		switch (spawnerType)
 		{
 		case SpawnerType.Dummy:
