@@ -79,10 +79,10 @@ public class AchievementsManager : LanleTix.Singleton<AchievementsManager>
     {
         // Seeds each quest key with 0 so the completion check in ActionQuest finds every key
         // present.
-        foreach (var val in questIds)
+        foreach (var questId in questIds)
         {
-            if (!PlayerPrefs.HasKey("QuestDone_" + val))
-                PlayerPrefs.SetInt("QuestDone_" + val, 0);
+            if (!PlayerPrefs.HasKey("QuestDone_" + questId))
+                PlayerPrefs.SetInt("QuestDone_" + questId, 0);
         }
     }
 
@@ -278,10 +278,10 @@ public class AchievementsManager : LanleTix.Singleton<AchievementsManager>
     /// </summary>
     public void ResetAchievementPlayerPref()
     {
-        foreach (var val in questIds)
+        foreach (var questId in questIds)
         {
-            if (PlayerPrefs.HasKey("QuestDone_" + val))
-                PlayerPrefs.SetInt("QuestDone_" + val, 0);
+            if (PlayerPrefs.HasKey("QuestDone_" + questId))
+                PlayerPrefs.SetInt("QuestDone_" + questId, 0);
         }
 
         foreach (var i in cookSchoolIds)
@@ -461,9 +461,9 @@ public class AchievementsManager : LanleTix.Singleton<AchievementsManager>
                 List<RecipeHistory> thisDayRecipes = new List<RecipeHistory>();
                 // Counts today's dishes that needed no refund; at least four are needed for the
                 // day to count.
-                foreach (var val in PlayerStats.Me.recipesHistory)
-                    if (val.dayNum == PlayerStats.Me.DayNum && !val.refundNeeded)
-                        thisDayRecipes.Add(val);
+                foreach (var recipe in PlayerStats.Me.recipesHistory)
+                    if (recipe.dayNum == PlayerStats.Me.DayNum && !recipe.refundNeeded)
+                        thisDayRecipes.Add(recipe);
 
                 if (thisDayRecipes.Count >= 4)
                 {

@@ -69,10 +69,10 @@ public class ActionsManager : Singleton<ActionsManager>
         {
             for (int i = 0; i < container.Parts.Count; i++)
             {
-                var obj = container.Parts[i].gameObject;
-                if (!obj.IsNull())
+                var partObject = container.Parts[i].gameObject;
+                if (!partObject.IsNull())
                 {
-                    UnityEngine.Object.Destroy(obj);
+                    UnityEngine.Object.Destroy(partObject);
                 }
             }
         }

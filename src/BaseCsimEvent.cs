@@ -33,18 +33,18 @@ public class BaseCsimEvent
     /// </summary>
     public void Update(float pTime)
     {
-        bool flag = true;
+        bool allFinished = true;
         for (int i = 0; i < actions.Count; i++)
         {
             actions[i].Update(pTime);
             if (!actions[i].IsFinished)
             {
-                flag = false;
+                allFinished = false;
                 break;
             }
         }
         // An event with no actions is marked complete on its first update.
-        isCompleted = flag;
+        isCompleted = allFinished;
     }
 
     public void SetRecipe(Recipe r)

@@ -362,10 +362,10 @@ public class BlendablePart : Clickable
 
     public static void BlendTexturesToTarget(Color[] colors, Vector2[] uv2, float visualStepPercent, int visualStep)
     {
-        float val = visualStepPercent;
+        float stepProgress = visualStepPercent;
         // Progress is kept just below the next step, e.g. step 1 caps at 1.9999, so rounding never
         // reaches the next band.
-        val = Mathf.Clamp(val, 0f, visualStep + 1 - 0.0001f);
+        stepProgress = Mathf.Clamp(stepProgress, 0f, visualStep + 1 - 0.0001f);
 
         for (int i = 0; i < colors.Length; i++)
         {
@@ -376,7 +376,7 @@ public class BlendablePart : Clickable
             }
 
             colors[i] = _tmpColor[visualStep];
-            uv2[i] = new Vector2(val, 0f);
+            uv2[i] = new Vector2(stepProgress, 0f);
         }
     }
 
@@ -410,23 +410,23 @@ public class BlendablePart : Clickable
                 continue;
             }
 
-            float val = uv2[i].x;
+            float stepProgress = uv2[i].x;
             if (blendAllMesh)
             {
-                val = blendAllMeshValue;
+                stepProgress = blendAllMeshValue;
                 colors[i] = _tmpColor[blendAllMeshClass];
             }
             else
             {
                 // Vertices whose area has no data fall back to almost fully done in the last step
                 // colour.
-                val = blendedVertexValues.Count > vertexToAreaMap[i] ? blendedVertexValues[vertexToAreaMap[i]] : 0.99f;
+                stepProgress = blendedVertexValues.Count > vertexToAreaMap[i] ? blendedVertexValues[vertexToAreaMap[i]] : 0.99f;
                 colors[i] = blendedVertexClasses.Count > vertexToAreaMap[i]
                     ? _tmpColor[blendedVertexClasses[vertexToAreaMap[i]]]
                     : Color.blue;
             }
 
-            uv2[i] = new Vector2(val, 0f);
+            uv2[i] = new Vector2(stepProgress, 0f);
         }
 
         // Nothing is blended without a mesh or colours, or when there is neither a single area nor
@@ -509,10 +509,10 @@ public class BlendablePart : Clickable
         for (int i = 0; i < thermalAreaCheckers.Count; i++)
         {
             int visualStep;
-            float val = thermalAreaCheckers[i].thermalArea.GetVisualStepPercent(out visualStep);
-            val = Mathf.Clamp(val, 0f, visualStep + 1 - 0.0001f);
+            float stepProgress = thermalAreaCheckers[i].thermalArea.GetVisualStepPercent(out visualStep);
+            stepProgress = Mathf.Clamp(stepProgress, 0f, visualStep + 1 - 0.0001f);
             steps.Add(visualStep);
-            percent.Add(val);
+            percent.Add(stepProgress);
         }
     }
 

@@ -87,9 +87,9 @@ public class CheckoutPhotoMode : MonoBehaviour
 		Singleton<GameManager>.Me.PauseTime();
 		// A negative index, such as -1 from FindLastIndex when no slot holds a plate, falls back
 		// to the first camera point.
-		int num = ((CameraPointIndex >= 0) ? CameraPointIndex : 0);
+		int pointIndex = ((CameraPointIndex >= 0) ? CameraPointIndex : 0);
 		pivotBase.gameObject.SetActive(true);
-		pivotBase.SetParent(cameraPoints[num]);
+		pivotBase.SetParent(cameraPoints[pointIndex]);
 		pivotBase.localPosition = Vector3.zero;
 		base.gameObject.SetActive(true);
 		// With no delay and no fade time the mode switches at once; otherwise the coroutine owns
@@ -136,18 +136,18 @@ public class CheckoutPhotoMode : MonoBehaviour
 		{
 			return;
 		}
-		float axisRaw = Game.Input.MoveHorizontal.GetAxisRaw();
-		float axisRaw2 = Game.Input.MoveVertical.GetAxisRaw();
-		float num = 0f;
+		float horizontalInput = Game.Input.MoveHorizontal.GetAxisRaw();
+		float verticalInput = Game.Input.MoveVertical.GetAxisRaw();
+		float zoomInput = 0f;
 		// Scroll or the right stick are scaled by 0.005, so one scroll unit times zoomSpeed 1.5
 		// moves the camera 0.0075 along x.
-		num = ((!Game.Input.JoystickControl) ? (Game.Input.Scroll.GetAxisRaw() * 0.005f) : (Game.Input.CameraVertical.GetAxisRaw() * 0.005f));
+		zoomInput = ((!Game.Input.JoystickControl) ? (Game.Input.Scroll.GetAxisRaw() * 0.005f) : (Game.Input.CameraVertical.GetAxisRaw() * 0.005f));
 		Vector3 localPosition = cameraParent.localPosition;
-		if (axisRaw != 0f || axisRaw2 != 0f)
+		if (horizontalInput != 0f || verticalInput != 0f)
 		{
 			// Momentum builds at twice the stronger axis per second, so full stick reaches
 			// momentum 1 in half a second.
-			momentum += Mathf.Max(Mathf.Abs(axisRaw), Mathf.Abs(axisRaw2)) * Time.unscaledDeltaTime * 2f;
+			momentum += Mathf.Max(Mathf.Abs(horizontalInput), Mathf.Abs(verticalInput)) * Time.unscaledDeltaTime * 2f;
 			if (momentum > 1f)
 			{
 				momentum = 1f;
@@ -156,10 +156,10 @@ public class CheckoutPhotoMode : MonoBehaviour
 			{
 				momentum = 0f;
 			}
-			momentumY = axisRaw;
-			momentumZ = axisRaw2;
-			rotationY -= axisRaw * Time.unscaledDeltaTime * rotationSpeed * momentum;
-			rotationZ += axisRaw2 * Time.unscaledDeltaTime * rotationSpeed * momentum;
+			momentumY = horizontalInput;
+			momentumZ = verticalInput;
+			rotationY -= horizontalInput * Time.unscaledDeltaTime * rotationSpeed * momentum;
+			rotationZ += verticalInput * Time.unscaledDeltaTime * rotationSpeed * momentum;
 		}
 		else
 		{
@@ -177,7 +177,7 @@ public class CheckoutPhotoMode : MonoBehaviour
 			rotationY -= momentumY * Time.unscaledDeltaTime * rotationSpeed * momentum;
 			rotationZ += momentumZ * Time.unscaledDeltaTime * rotationSpeed * momentum;
 		}
-		localPosition.x -= num * zoomSpeed;
+		localPosition.x -= zoomInput * zoomSpeed;
 		// Clamping happens after both branches, so coasting can never push the angles or zoom past
 		// their limits.
 		rotationY = Mathf.Clamp(rotationY, rotationYMin, rotationYMax);

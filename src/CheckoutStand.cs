@@ -404,12 +404,12 @@ public class CheckoutStand : WorkStand, IInputLocking
 		}
 	}
 
-	private void TrySetTemperatureReduction(GameObject gb, bool value)
+	private void TrySetTemperatureReduction(GameObject movableObject, bool value)
 	{
-		MovablePhysics component = gb.GetComponent<MovablePhysics>();
-		if (component != null)
+		MovablePhysics physics = movableObject.GetComponent<MovablePhysics>();
+		if (physics != null)
 		{
-			component.temperatureReduction = value;
+			physics.temperatureReduction = value;
 		}
 	}
 }

@@ -81,20 +81,20 @@ public class CheckoutStandTablet : MonoBehaviour
 				GoTo(target);
 			});
 		}
-		Vector3 vector = Vector3.zero;
-		Vector3 endValue = Vector3.zero;
+		Vector3 endPosition = Vector3.zero;
+		Vector3 endRotation = Vector3.zero;
 		switch (target)
 		{
 		case TabletPosition.Stand:
-			vector = StandPosition;
-			endValue = StandRotation;
+			endPosition = StandPosition;
+			endRotation = StandRotation;
 			GUI.Back();
 			GUI.Unlock();
 			UIlock.SetActive(value: true);
 			break;
 		case TabletPosition.Player:
-			vector = TabletHandPoint.position;
-			endValue = TabletHandPoint.rotation.eulerAngles;
+			endPosition = TabletHandPoint.position;
+			endRotation = TabletHandPoint.rotation.eulerAngles;
 			GUI.LockOn();
 			UIlock.SetActive(value: false);
 			break;
@@ -104,8 +104,8 @@ public class CheckoutStandTablet : MonoBehaviour
 		}
 		// The tween uses a fixed 0.7 seconds, while the unlock waits for SwitchTime; both need to
 		// agree.
-		base.gameObject.transform.DOMove(vector, 0.7f).SetUpdate(Player.Me.UseUnscaledDeltaTime);
-		base.gameObject.transform.DORotate(endValue, 0.7f).SetUpdate(Player.Me.UseUnscaledDeltaTime);
+		base.gameObject.transform.DOMove(endPosition, 0.7f).SetUpdate(Player.Me.UseUnscaledDeltaTime);
+		base.gameObject.transform.DORotate(endRotation, 0.7f).SetUpdate(Player.Me.UseUnscaledDeltaTime);
 		actualPosition = target;
 		// LockedAction is cleared after SwitchTime in real seconds, whatever the time scale.
 		StartCoroutine(BackToStartValues());

@@ -28,13 +28,13 @@ public class CheckoutTranporter : MonoBehaviour
 			container.PhysicsController.CanBreak = false;
 			container.containerInCheckout = true;
 		}
-		List<Container> componentsInChildren = container.GetContainersRecursive(true);
-		foreach (Container container2 in componentsInChildren)
+		List<Container> containers = container.GetContainersRecursive(true);
+		foreach (Container nestedContainer in containers)
 		{
-			ContainsTrigger[] componentsInChildren2 = container2.GetComponentsInChildren<ContainsTrigger>();
-			foreach (ContainsTrigger obj in componentsInChildren2)
+			ContainsTrigger[] triggers = nestedContainer.GetComponentsInChildren<ContainsTrigger>();
+			foreach (ContainsTrigger trigger in triggers)
 			{
-				UnityEngine.Object.DestroyImmediate(obj);
+				UnityEngine.Object.DestroyImmediate(trigger);
 			}
 		}
 		StartCoroutine(Transport(r, container, path));
@@ -109,8 +109,8 @@ public class CheckoutTranporter : MonoBehaviour
 	/// </summary>
 	public void SetAllPartsAsKinematic(Container c)
 	{
-		List<Container> componentsInChildren = c.GetContainersRecursive(true);
-		foreach (Container container in componentsInChildren)
+		List<Container> containers = c.GetContainersRecursive(true);
+		foreach (Container container in containers)
 		{
 			List<IMovable> movables = container.movables;
 			foreach (IMovable movable in movables)
@@ -171,18 +171,18 @@ public class CheckoutTranporter : MonoBehaviour
 	/// </summary>
 	private void ChangeChildrenLayerRecursively(GameObject gb)
 	{
-		List<GameObject> list = new List<GameObject>();
+		List<GameObject> children = new List<GameObject>();
 		foreach (Transform item in gb.transform)
 		{
-			list.Add(item.gameObject);
+			children.Add(item.gameObject);
 		}
-		if (list.Count <= 0)
+		if (children.Count <= 0)
 		{
 			return;
 		}
-		foreach (GameObject item2 in list)
+		foreach (GameObject child in children)
 		{
-			ChangeChildrenLayerRecursively(item2);
+			ChangeChildrenLayerRecursively(child);
 		}
 	}
 }

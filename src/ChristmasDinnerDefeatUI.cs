@@ -63,9 +63,9 @@ public class ChristmasDinnerDefeatUI : GUIGenericWindow
     /// <summary>
     /// Re-selects restart when switching to a gamepad, since a mouse may have cleared focus.
     /// </summary>
-    private void MeOnOnControllerChanged(ControllerType obj)
+    private void MeOnOnControllerChanged(ControllerType controllerType)
     {
-        if (obj == ControllerType.Joystick)
+        if (controllerType == ControllerType.Joystick)
         {
             EventSystem.current.SetSelectedGameObject(restartButton.gameObject);
         }

@@ -51,7 +51,7 @@ public class ChristmasDinnerEventsListenerModule : MonoBehaviour, IChristmasDinn
         Deinitialize();
     }
 
-    private void HandleOnPutAllChrsitmasDinnerDishes(List<ChristmasDinnerDishData> obj)
+    private void HandleOnPutAllChrsitmasDinnerDishes(List<ChristmasDinnerDishData> dishes)
     {
         DisableInput();
     }

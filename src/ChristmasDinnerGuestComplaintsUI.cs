@@ -80,9 +80,9 @@ public class ChristmasDinnerGuestComplaintsUI : GUIGenericWindow
     /// Only a switch to a joystick moves focus back to OK. Mouse and keyboard need no selected
     /// element.
     /// </summary>
-    private void MeOnOnControllerChanged(ControllerType obj)
+    private void MeOnOnControllerChanged(ControllerType controllerType)
     {
-        if(obj == ControllerType.Joystick)
+        if(controllerType == ControllerType.Joystick)
         {
             UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(okButton.gameObject);
         }

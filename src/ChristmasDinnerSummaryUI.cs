@@ -62,9 +62,9 @@ public class ChristmasDinnerSummaryUI : GUIGenericWindow
         Game.Input.OnControllerChanged -= MeOnOnControllerChanged;
     }
 
-    private void MeOnOnControllerChanged(ControllerType obj)
+    private void MeOnOnControllerChanged(ControllerType controllerType)
     {
-        if (obj == ControllerType.Joystick)
+        if (controllerType == ControllerType.Joystick)
         {
             UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(exitButton.gameObject);
         }

@@ -73,7 +73,7 @@ public class ChristmasDinnerTimeModule : MonoBehaviour, IChristmasDinnerModule, 
         Deinitialize();
     }
 
-    private void HandleOnPutAllChrsitmasDinnerDishes(System.Collections.Generic.List<ChristmasDinnerDishData> obj)
+    private void HandleOnPutAllChrsitmasDinnerDishes(System.Collections.Generic.List<ChristmasDinnerDishData> dishes)
     {
         // Stops the countdown once every dish is served, so TimeReachedZero does not fire and the
         // time stays frozen.

@@ -152,18 +152,18 @@ public class Clickable : MonoBehaviour, IClickable
 
         if (meshes != null)
         {
-            foreach (GameObject obj in meshes)
+            foreach (GameObject mesh in meshes)
             {
-                if (obj == null) continue;
+                if (mesh == null) continue;
 
                 // On/off mode only activates or deactivates the object and never adds or removes
                 // Outline components.
                 if (onOffOutline == true)
                 {
-                    obj.SetActive(shouldBeEnabled);
+                    mesh.SetActive(shouldBeEnabled);
                     continue;
                 }
-                var outlines = obj.GetComponents<Outline>().ToList();
+                var outlines = mesh.GetComponents<Outline>().ToList();
                 if (shouldBeEnabled) // Outline on
                 {
                     // An outline is added only when none exists, so repeated calls do not stack
@@ -172,7 +172,7 @@ public class Clickable : MonoBehaviour, IClickable
                     {
                         // The colour comes from OutlineID, which ShowCustomOutline swaps
                         // temporarily.
-                        obj.AddComponent<Outline>().color = OutlineID;
+                        mesh.AddComponent<Outline>().color = OutlineID;
                         OutlineEffect outlineEffect = Camera.main.GetComponent<OutlineEffect>();
                         if (outlineEffect != null)
                             outlineEffect.alphaCutoff = OutlineAlphaCutoff;

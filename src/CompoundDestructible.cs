@@ -200,14 +200,14 @@ public class CompoundDestructible : DestructibleComponent, ISaveable
                 destructibleCompoundPartData.PartAttachedGameObject.SetActive(value: false);
                 // The asset is looked up by its numeric ID as a string. If the lookup returns
                 // null, the part is still hidden and marked as detached.
-                GameObject gameObject = Game.AssetBundles.LoadAsset<GameObject>(destructibleCompoundPartData.PartDetachedAssetBundleType, destructibleCompoundPartData.PartDetachedID.ToString());
-                if (gameObject != null)
+                GameObject detachedPrefab = Game.AssetBundles.LoadAsset<GameObject>(destructibleCompoundPartData.PartDetachedAssetBundleType, destructibleCompoundPartData.PartDetachedID.ToString());
+                if (detachedPrefab != null)
                 {
-                    GameObject gameObject2 = Instantiate(gameObject);
-                    gameObject2.name = gameObject.name;
-                    gameObject2.transform.position = destructibleCompoundPartData.PartDetachedSpawnPosition.transform.position;
-                    gameObject2.transform.rotation = destructibleCompoundPartData.PartDetachedSpawnPosition.transform.rotation;
-                    Game.KitchenServices.FracturedObjects.AddFracturedObject(gameObject2);
+                    GameObject detachedPart = Instantiate(detachedPrefab);
+                    detachedPart.name = detachedPrefab.name;
+                    detachedPart.transform.position = destructibleCompoundPartData.PartDetachedSpawnPosition.transform.position;
+                    detachedPart.transform.rotation = destructibleCompoundPartData.PartDetachedSpawnPosition.transform.rotation;
+                    Game.KitchenServices.FracturedObjects.AddFracturedObject(detachedPart);
                 }
                 destructibleCompoundPartData.DetachPerformed = true;
                 PlayDestroySound();

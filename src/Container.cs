@@ -216,15 +216,15 @@ public class Container : WorkStand, IInstantiable<Container>, IFluidContainer, I
     {
         get
         {
-            float num = 0f;
+            float totalDensity = 0f;
             foreach (var ppstats in this.virtualProductPartStats)
             {
                 if (ppstats.type.Is(ProductType.Liquid))
                 {
-                    num += ppstats.density;
+                    totalDensity += ppstats.density;
                 }
             }
-            return num;
+            return totalDensity;
         }
     }
 

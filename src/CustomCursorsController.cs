@@ -1542,15 +1542,15 @@ public class CustomCursorsController : MonoBehaviour
 				else
 					return CustomCursor.None;
 			}
-			// flag1 is true when the maki spawn point is empty. Cutting is offered only for a mat
+			// matIsEmpty is true when the maki spawn point is empty. Cutting is offered only for a mat
 			// with no active content and something on it.
-			bool flag1 = Extensions.None(rollingMatLocal.MakiSpawnPoint.Movables);
+			bool matIsEmpty = Extensions.None(rollingMatLocal.MakiSpawnPoint.Movables);
 			ContextObjectData objectData = heldMovable.gameObject.GetComponent<ContextObjectData>();
-			ContextObjectData component = rollingMatLocal.GetComponent<ContextObjectData>();
-			bool flag2 = LanleTix.Singleton<ContextStrategyController>.Me.IsAvailableContext(objectData, component, null);
-			if (!hasActiveContent && !flag1)
+			ContextObjectData matData = rollingMatLocal.GetComponent<ContextObjectData>();
+			bool canCut = LanleTix.Singleton<ContextStrategyController>.Me.IsAvailableContext(objectData, matData, null);
+			if (!hasActiveContent && !matIsEmpty)
 			{
-				if (flag2)
+				if (canCut)
 					return CustomCursor.Knife;
 				else if (heldMovable.gameObject.GetComponent<SushiKnifeContextTrigger>() != null)
 					return CustomCursor.CantKnife;
@@ -2156,13 +2156,13 @@ public class CustomCursorsController : MonoBehaviour
 							}
 							else if (pizzaPeel.AttachedPizza != null)
 							{
-								bool flag2 = !SpawnPoint.CheckDestination(pizzaPeel.AttachedPizza, spawnPoint) || (CanPredictCollision(spawnPoint, pizzaPeel.AttachedPizza) && anyCollisionPredicted);
-								cursors.Add(flag2 ? CustomCursor.PizzaPeelInterractNein : CustomCursor.PizzaPeelInteract);
+								bool refused = !SpawnPoint.CheckDestination(pizzaPeel.AttachedPizza, spawnPoint) || (CanPredictCollision(spawnPoint, pizzaPeel.AttachedPizza) && anyCollisionPredicted);
+								cursors.Add(refused ? CustomCursor.PizzaPeelInterractNein : CustomCursor.PizzaPeelInteract);
 							}
 							else
 							{
-								bool flag2 = !SpawnPoint.CheckDestination(pizzaPeel, spawnPoint) || (CanPredictCollision(spawnPoint, held) && anyCollisionPredicted);
-								cursors.Add(flag2 ? CustomCursor.CheckoutNein : CustomCursor.Checkout);
+								bool refused = !SpawnPoint.CheckDestination(pizzaPeel, spawnPoint) || (CanPredictCollision(spawnPoint, held) && anyCollisionPredicted);
+								cursors.Add(refused ? CustomCursor.CheckoutNein : CustomCursor.Checkout);
 							}
 						}
 						else if (held != null && !(Hovered is Stack))

@@ -154,11 +154,11 @@ public class CustomSpawner : Clickable
 		{
 			return false;
 		}
-		ContextObjectData component = activeMovable.gameObject.GetComponent<ContextObjectData>();
-		ContextObjectData component2 = this.GetComponent<ContextObjectData>();
-		if (LanleTix.Singleton<ContextStrategyController>.Me.IsAvailableContext(component, component2))
+		ContextObjectData heldData = activeMovable.gameObject.GetComponent<ContextObjectData>();
+		ContextObjectData spawnerData = this.GetComponent<ContextObjectData>();
+		if (LanleTix.Singleton<ContextStrategyController>.Me.IsAvailableContext(heldData, spawnerData))
 		{
-			LanleTix.Singleton<ContextStrategyController>.Me.Execute(component, component2);
+			LanleTix.Singleton<ContextStrategyController>.Me.Execute(heldData, spawnerData);
 			return true;
 		}
 		return false;
