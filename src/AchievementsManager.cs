@@ -382,11 +382,11 @@ public class AchievementsManager : LanleTix.Singleton<AchievementsManager>
         }
     }
 
-    private void ActionGetFameLevel(FameInfo fi)
+    private void ActionGetFameLevel(FameInfo fameInfo)
     {
         if (!GameManager.Me.GameState.HasFlag(GameState.Sandbox))
         {
-            GamingPlatformManager.StatsAchievements.UnlockAchievement($"FAME_LEVEL_{fi.level}");
+            GamingPlatformManager.StatsAchievements.UnlockAchievement($"FAME_LEVEL_{fameInfo.level}");
         }
     }
 

@@ -121,9 +121,9 @@ public class ActionDestructable : DestructibleComponent, ISaveable
         Game.SaveLoadManager.UnregisterFromSave(this);
     }
 
-    public void SetPrecipitationSmellOfDestruction(DestructibleBase.States st)
+    public void SetPrecipitationSmellOfDestruction(DestructibleBase.States state)
     {
-        if (st == DestructibleBase.States.unacceptable)
+        if (state == DestructibleBase.States.unacceptable)
         {
             HeatTriggers.ForEach(x => x.damaged = !x.damaged);
         }

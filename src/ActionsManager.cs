@@ -96,12 +96,12 @@ public class ActionsManager : Singleton<ActionsManager>
     {
         {
             SpawnPoint where = GetHandSpawnpoint();
-            SpawnpointWithMovablesList wss = where as SpawnpointWithMovablesList;
-            if (wss != null)
+            SpawnpointWithMovablesList listSpawnPoint = where as SpawnpointWithMovablesList;
+            if (listSpawnPoint != null)
             {
                 // A hand spawn point that takes a list handles the whole group at once, and no
                 // single picks run.
-                wss.HandleMovables(movables);
+                listSpawnPoint.HandleMovables(movables);
                 yield break;
             }
         }
@@ -189,9 +189,9 @@ public class ActionsManager : Singleton<ActionsManager>
         if (where is PlayerHandSpawnPoint && movable is ProductPart && ((ProductPart)movable).TemperatureRange == TemperatureRange.Hot)
         {
             Game.Services.GetService<Baking.BakingService>()?.OthersEvents?.NotifyHotProductPicked();
-            if (SkillSystem.TryGetPerkStatic<HeatProofGloves>(out HeatProofGloves hpg))
+            if (SkillSystem.TryGetPerkStatic<HeatProofGloves>(out HeatProofGloves gloves))
             {
-                if (!hpg.IsUnlock)
+                if (!gloves.IsUnlock)
                     return false;
             }
         }
@@ -244,11 +244,11 @@ public class ActionsManager : Singleton<ActionsManager>
             // restores them.
             if (movable is WorkStand)
             {
-                var sps = (movable as WorkStand).GetSpawnPoints();
-                for (int i = 0; i < sps.Count; i++)
+                var spawnPoints = (movable as WorkStand).GetSpawnPoints();
+                for (int i = 0; i < spawnPoints.Count; i++)
                 {
-                    if (sps[i] != null)
-                        sps[i].ClickAllowed = false;
+                    if (spawnPoints[i] != null)
+                        spawnPoints[i].ClickAllowed = false;
                 }
             }
 
@@ -788,16 +788,16 @@ public class ActionsManager : Singleton<ActionsManager>
         }
     }
 
-    private Vector3 DropToTrashOffset(ProductPart pp)
+    private Vector3 DropToTrashOffset(ProductPart part)
     {
         // The lift is a fixed 0.4 plus the container's height plus the part's height; e.g. a 0.2
         // container and a 0.1 part give 0.7 upward.
         const float TrashDropOffset = 0.4f;
         float dropHigh = TrashDropOffset;
-        var container = pp.Owner as Container;
+        var container = part.Owner as Container;
         if (container != null)
             dropHigh += container.LocalSpaceBounds.size.y;
-        dropHigh += pp.myRenderer.bounds.size.y;
+        dropHigh += part.myRenderer.bounds.size.y;
 
         return new Vector3(0, dropHigh, 0);
     }

@@ -105,8 +105,8 @@ public class AmbientManager : TemporalSingleton<AmbientManager> {
 
     void SetPersistentAmbientSounds()
     {
-        foreach (var pas in persistentAmbientSounds)
-            MasterAudio.PlaySound3DFollowTransformAndForget(pas, this.transform);
+        foreach (var ambientSound in persistentAmbientSounds)
+            MasterAudio.PlaySound3DFollowTransformAndForget(ambientSound, this.transform);
 
     }
 
@@ -119,8 +119,8 @@ public class AmbientManager : TemporalSingleton<AmbientManager> {
 
     void SetPersistentAmbientSoundsVolume(float volume)
     {
-        foreach (var pas in persistentAmbientSounds)
-            MasterAudio.SetGroupVolume(pas, volume);
+        foreach (var ambientSound in persistentAmbientSounds)
+            MasterAudio.SetGroupVolume(ambientSound, volume);
     }
 
     void PlayStartCitySound()
@@ -139,25 +139,25 @@ public class AmbientManager : TemporalSingleton<AmbientManager> {
         currentType = CitySoundTypes.Normal;
     }
 
-    void SetCitySoundByTime(ITimeService tm)
+    void SetCitySoundByTime(ITimeService timeService)
     {
         if (!playCitySounds)
             return;
 
         var localType = CitySoundTypes.Normal;
-        foreach (var rh in RushHourTime)
+        foreach (var rushHour in RushHourTime)
         {
             // Hour is compared against float bounds, so a fractional bound such as 15.5 lets hours
             // from 16 on match.
-            if(tm.Hour >= rh.x && tm.Hour < rh.y)
+            if(timeService.Hour >= rushHour.x && timeService.Hour < rushHour.y)
             {
                 localType = CitySoundTypes.Rush;
                 break;
             }
         }
-        foreach (var ch in CalmHourTime)
+        foreach (var calmHour in CalmHourTime)
         {
-            if (tm.Hour >= ch.x && tm.Hour < ch.y)
+            if (timeService.Hour >= calmHour.x && timeService.Hour < calmHour.y)
             {
                 localType = CitySoundTypes.Calm;
                 break;
