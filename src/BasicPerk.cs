@@ -132,8 +132,7 @@ public abstract class BasicPerk : MonoBehaviour
     {
         // true gives int.MinValue, which any fame level meets; false gives int.MaxValue, which
         // none can.
-        int tmp = desiredValue == true ? int.MinValue : int.MaxValue;
-        SetMinimalLevel(tmp);
+        SetMinimalLevel(desiredValue == true ? int.MinValue : int.MaxValue);
     }
 
 
