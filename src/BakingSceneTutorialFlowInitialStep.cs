@@ -54,10 +54,10 @@ public class BakingSceneTutorialFlowInitialStep : BaseBakingSceneTutorialFlowSte
 		movingObjectAnimationClip.SampleAnimation(animatorToDisable.gameObject, 0f);
 		Vector3 position = movingObject.transform.position;
 		Quaternion rotation = movingObject.transform.rotation;
-		Vector3 position2 = movingObjectInitialPosition.transform.position;
-		Quaternion rotation2 = movingObjectInitialPosition.transform.rotation;
-		movingObject.transform.position = position2;
-		movingObject.transform.rotation = rotation2;
+		Vector3 initialPosition = movingObjectInitialPosition.transform.position;
+		Quaternion initialRotation = movingObjectInitialPosition.transform.rotation;
+		movingObject.transform.position = initialPosition;
+		movingObject.transform.rotation = initialRotation;
 		animatorToDisable.enabled = false;
 		// Both tweens share delay and duration so position and rotation arrive together; only the
 		// move tween finishes the step.

@@ -125,13 +125,13 @@ public class BakingTimeManager : DateTimeTimeManager
     {
       // The position of the day is mapped from 0 to 1. A zero-length day divides by zero and gives
       // NaN, which is then treated as hour 0.
-      float t = (float) (this.CurrentDaySpan.Subtract(TimeSpan.FromHours((double) Game.Configurations.Baking.DayBeginHour)).TotalSeconds / TimeSpan.FromHours((double) (Game.Configurations.Baking.DayEndHour - Game.Configurations.Baking.DayBeginHour)).TotalSeconds);
-      float b = Mathf.Lerp(Game.Configurations.Baking.DayBeginHour, Game.Configurations.Baking.DayEndHour, t);
-      if (float.IsNaN(b))
-        b = 0.0f;
+      float dayProgress = (float) (this.CurrentDaySpan.Subtract(TimeSpan.FromHours((double) Game.Configurations.Baking.DayBeginHour)).TotalSeconds / TimeSpan.FromHours((double) (Game.Configurations.Baking.DayEndHour - Game.Configurations.Baking.DayBeginHour)).TotalSeconds);
+      float hour = Mathf.Lerp(Game.Configurations.Baking.DayBeginHour, Game.Configurations.Baking.DayEndHour, dayProgress);
+      if (float.IsNaN(hour))
+        hour = 0.0f;
       // The day number is stored as days after DateTime.MinValue, so each day gets a different
       // date.
-      this.CurrentDateTime = DateTime.MinValue.AddDays(this.CurrentDay).AddHours((double) b);
+      this.CurrentDateTime = DateTime.MinValue.AddDays(this.CurrentDay).AddHours((double) hour);
     }
 
     public void ResetDayTo0() => this.currentDay = 0;

@@ -321,8 +321,8 @@ public class CannedProduct : Product, IMovable, IOwnerable, IClickable, ISaveabl
 				}
 				else if (!(Vector3.Distance(dummyStartPos.position, productDummy.position) <= distanceLimit))
 				{
-					float y2 = (0f - productDummy.transform.up.y) * ejectionSpeed * Time.deltaTime;
-					productDummy.Translate(new Vector3(0f, y2, 0f));
+					float y = (0f - productDummy.transform.up.y) * ejectionSpeed * Time.deltaTime;
+					productDummy.Translate(new Vector3(0f, y, 0f));
 				}
 			}
 		}

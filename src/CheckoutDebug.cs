@@ -76,9 +76,9 @@ using Recipes.Scoring;
                 data.text = recipe.ID.ToString() + " : " + dc.ComponentBasicData.ComponentID.ToString();
                 dishcomponentDropdown.options.Add(data);
             }
-            Dropdown.OptionData data2 = new Dropdown.OptionData();
-            data2.text = "FinalScore: ";
-            dishcomponentDropdown.options.Add(data2);
+            Dropdown.OptionData finalScoreOption = new Dropdown.OptionData();
+            finalScoreOption.text = "FinalScore: ";
+            dishcomponentDropdown.options.Add(finalScoreOption);
             ChangeDishComponent();
         }
         /// <summary>

@@ -1091,8 +1091,8 @@ public class Container : WorkStand, IInstantiable<Container>, IFluidContainer, I
             }
             else
             {
-                ContextObjectData context2 = Player.Me.ActiveMovable.gameObject.GetComponent<ContextObjectData>();
-                ContextStrategyController.Me.Execute(context2, context);
+                ContextObjectData heldContext = Player.Me.ActiveMovable.gameObject.GetComponent<ContextObjectData>();
+                ContextStrategyController.Me.Execute(heldContext, context);
             }
         }
     }
