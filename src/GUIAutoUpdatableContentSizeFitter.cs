@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-// Token: 0x020000B6 RID: 182
 [RequireComponent(typeof(RectTransform))]
 [RequireComponent(typeof(LayoutGroup))]
 [RequireComponent(typeof(ContentSizeFitter))]
 [ExecuteInEditMode]
 public class GUIAutoUpdatableContentSizeFitter : MonoBehaviour
 {
-	// Token: 0x06000326 RID: 806 RVA: 0x0001C484 File Offset: 0x0001A684
 	private void Awake()
 	{
 		// Awake takes a first snapshot so Update compares against starting values rather than
@@ -24,7 +22,6 @@ public class GUIAutoUpdatableContentSizeFitter : MonoBehaviour
 		this.UpdateCurrentChildren();
 	}
 
-	// Token: 0x06000327 RID: 807 RVA: 0x0001C4E8 File Offset: 0x0001A6E8
 	private void Update()
 	{
 		// A change to this object's own size refreshes and returns early; the child snapshot is
@@ -41,7 +38,6 @@ public class GUIAutoUpdatableContentSizeFitter : MonoBehaviour
 		}
 	}
 
-	// Token: 0x06000328 RID: 808 RVA: 0x0001C553 File Offset: 0x0001A753
 	private void UpdateFitter()
 	{
 		this.myChildCount = this.GetActiveChildCount();
@@ -54,7 +50,6 @@ public class GUIAutoUpdatableContentSizeFitter : MonoBehaviour
 		}
 	}
 
-	// Token: 0x06000329 RID: 809 RVA: 0x0001C590 File Offset: 0x0001A790
 	private void ToggleCSF()
 	{
 		// The fitter runs for one frame, then is turned off and its resulting size is written back
@@ -68,7 +63,6 @@ public class GUIAutoUpdatableContentSizeFitter : MonoBehaviour
 		});
 	}
 
-	// Token: 0x0600032A RID: 810 RVA: 0x0001C5A4 File Offset: 0x0001A7A4
 	private void ToggleCSFInParents()
 	{
 		// Includes this object and every ancestor with the component, so nested fitters resize
@@ -80,7 +74,6 @@ public class GUIAutoUpdatableContentSizeFitter : MonoBehaviour
 		}
 	}
 
-	// Token: 0x0600032B RID: 811 RVA: 0x0001C5D4 File Offset: 0x0001A7D4
 	private int GetActiveChildCount()
 	{
 		int num = 0;
@@ -94,7 +87,6 @@ public class GUIAutoUpdatableContentSizeFitter : MonoBehaviour
 		return num;
 	}
 
-	// Token: 0x0600032C RID: 812 RVA: 0x0001C618 File Offset: 0x0001A818
 	private List<RectTransform> GetActiveChildrenTransforms()
 	{
 		List<RectTransform> list = new List<RectTransform>();
@@ -110,7 +102,6 @@ public class GUIAutoUpdatableContentSizeFitter : MonoBehaviour
 		return list;
 	}
 
-	// Token: 0x0600032D RID: 813 RVA: 0x0001C66C File Offset: 0x0001A86C
 	private void UpdateCurrentChildren()
 	{
 		this.childrenTransforms = this.GetActiveChildrenTransforms();
@@ -118,7 +109,6 @@ public class GUIAutoUpdatableContentSizeFitter : MonoBehaviour
 		this.childrenSizes = this.childrenTransforms.Select(x => x.sizeDelta).ToList<Vector2>();
 	}
 
-	// Token: 0x0600032E RID: 814 RVA: 0x0001C6F4 File Offset: 0x0001A8F4
 	private bool ChildrenChanged()
 	{
 		for (int i = 0; i < this.childrenTransforms.Count; i++)
@@ -150,35 +140,26 @@ public class GUIAutoUpdatableContentSizeFitter : MonoBehaviour
 		return false;
 	}
 
-	// Token: 0x04000590 RID: 1424
 	private RectTransform myTransform;
 
-	// Token: 0x04000591 RID: 1425
 	[SerializeField]
 	[ReadOnly]
 	private LayoutGroup layoutGroup;
 
-	// Token: 0x04000592 RID: 1426
 	[SerializeField]
 	[ReadOnly]
 	private ContentSizeFitter contentSizeFitter;
 
-	// Token: 0x04000593 RID: 1427
 	private int myChildCount;
 
-	// Token: 0x04000594 RID: 1428
 	private Rect myRect;
 
-	// Token: 0x04000595 RID: 1429
 	private Vector2 mySize;
 
-	// Token: 0x04000596 RID: 1430
 	[SerializeField]
 	private List<RectTransform> childrenTransforms;
 
-	// Token: 0x04000597 RID: 1431
 	private List<Rect> childrenRects;
 
-	// Token: 0x04000598 RID: 1432
 	private List<Vector2> childrenSizes;
 }

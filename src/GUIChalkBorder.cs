@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// Token: 0x0200004B RID: 75
 public class GUIChalkBorder : MonoBehaviour
 {
-	// Token: 0x0600012E RID: 302 RVA: 0x0000CCC4 File Offset: 0x0000AEC4
 	private void Update()
 	{
 		Rect rect = (base.transform as RectTransform).rect;
@@ -25,12 +23,9 @@ public class GUIChalkBorder : MonoBehaviour
 		}
 	}
 
-	// Token: 0x04000246 RID: 582
 	public List<RectTransform> borderRects;
 
-	// Token: 0x04000247 RID: 583
 	private float previousWidth = float.MinValue;
 
-	// Token: 0x04000248 RID: 584
 	private float previousHeight = float.MinValue;
 }

@@ -2,11 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-// Token: 0x0200004E RID: 78
 [ExecuteInEditMode]
 public class GUIContentMover : MonoBehaviour
 {
-	// Token: 0x06000132 RID: 306 RVA: 0x0000CE34 File Offset: 0x0000B034
 	public void InitFirstTime(List<GUIContentMover> neighbours, Transform tempParent, int count)
 	{
 		base.enabled = true;
@@ -19,7 +17,6 @@ public class GUIContentMover : MonoBehaviour
 		base.transform.Translate(-this.right * (1f + 0.1f * (float)count), Space.World);
 	}
 
-	// Token: 0x06000133 RID: 307 RVA: 0x0000CEA2 File Offset: 0x0000B0A2
 	public void InitNextTime(Transform tempParent)
 	{
 		this.realParent = base.transform.parent;
@@ -27,7 +24,6 @@ public class GUIContentMover : MonoBehaviour
 		this.updated = false;
 	}
 
-	// Token: 0x06000134 RID: 308 RVA: 0x0000CEC7 File Offset: 0x0000B0C7
 	public void InitNextTime(Transform tempParent, Transform realParent)
 	{
 		this.realParent = realParent;
@@ -35,20 +31,17 @@ public class GUIContentMover : MonoBehaviour
 		this.updated = false;
 	}
 
-	// Token: 0x06000135 RID: 309 RVA: 0x0000CEE2 File Offset: 0x0000B0E2
 	public void PreEnable()
 	{
 		this.preEnabled = true;
 	}
 
-	// Token: 0x06000136 RID: 310 RVA: 0x0000CEEB File Offset: 0x0000B0EB
 	public void Enable()
 	{
 		base.enabled = true;
 		this.preEnabled = false;
 	}
 
-	// Token: 0x06000137 RID: 311 RVA: 0x0000CEFC File Offset: 0x0000B0FC
 	private void Update()
 	{
 		this.updated = true;
@@ -91,7 +84,6 @@ public class GUIContentMover : MonoBehaviour
 		}
 	}
 
-	// Token: 0x06000138 RID: 312 RVA: 0x0000D050 File Offset: 0x0000B250
 	public void EndMove()
 	{
 		base.transform.SetParent(this.realParent);
@@ -101,31 +93,22 @@ public class GUIContentMover : MonoBehaviour
 		base.enabled = this.preEnabled = this.startedPushing = false;
 	}
 
-	// Token: 0x0400024A RID: 586
 	private Vector3 right = Vector3.right;
 
-	// Token: 0x0400024B RID: 587
 	[SerializeField]
 	private float speedFactor = 1f;
 
-	// Token: 0x0400024C RID: 588
 	private Vector3 realPosition;
 
-	// Token: 0x0400024D RID: 589
 	public Transform realParent;
 
-	// Token: 0x0400024E RID: 590
 	public bool startedPushing;
 
-	// Token: 0x0400024F RID: 591
 	public bool preEnabled;
 
-	// Token: 0x04000250 RID: 592
 	public bool updated;
 
-	// Token: 0x04000251 RID: 593
 	public bool endMove;
 
-	// Token: 0x04000252 RID: 594
 	private List<GUIContentMover> neighbours;
 }

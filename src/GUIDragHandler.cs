@@ -1,10 +1,8 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-// Token: 0x02000053 RID: 83
 public class GUIDragHandler : MonoBehaviour, IDragHandler, IEventSystemHandler
 {
-	// Token: 0x06000144 RID: 324 RVA: 0x0000D288 File Offset: 0x0000B488
 	public void OnDrag(PointerEventData eventData)
 	{
 		Vector3 position = base.transform.position;
@@ -31,6 +29,5 @@ public class GUIDragHandler : MonoBehaviour, IDragHandler, IEventSystemHandler
 		base.transform.position = position;
 	}
 
-	// Token: 0x04000265 RID: 613
 	public RectOffset margins;
 }

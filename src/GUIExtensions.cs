@@ -2,16 +2,13 @@ using System;
 using TMPro;
 using UnityEngine;
 
-// Token: 0x02000055 RID: 85
 public static class GUIExtensions
 {
-	// Token: 0x060001AF RID: 431 RVA: 0x000116AA File Offset: 0x0000F8AA
 	public static int GetGameObjectHierarchyDepth(this GameObject obj)
 	{
 		return obj.transform.GetGameObjectHierarchyDepth();
 	}
 
-	// Token: 0x060001B0 RID: 432 RVA: 0x000116B7 File Offset: 0x0000F8B7
 	public static int GetGameObjectHierarchyDepth(this Transform obj)
 	{
 		int num = 0;
@@ -24,7 +21,6 @@ public static class GUIExtensions
 		return num;
 	}
 
-	// Token: 0x060001B1 RID: 433 RVA: 0x000116D4 File Offset: 0x0000F8D4
 	public static string GetGameObjectPath(this GameObject obj)
 	{
 		string text = obj.name;
@@ -38,7 +34,6 @@ public static class GUIExtensions
 		return text;
 	}
 
-	// Token: 0x060001B2 RID: 434 RVA: 0x00011718 File Offset: 0x0000F918
 	public static string GetGameObjectPath(this Transform transform)
 	{
 		string text = transform.name;
@@ -50,7 +45,6 @@ public static class GUIExtensions
 		return text;
 	}
 
-	// Token: 0x060001B3 RID: 435 RVA: 0x00011754 File Offset: 0x0000F954
 	public static int AllIndexesOf(this string str, string value)
 	{
 		if (string.IsNullOrEmpty(value))
@@ -75,7 +69,6 @@ public static class GUIExtensions
 		return num;
 	}
 
-	// Token: 0x060001B4 RID: 436 RVA: 0x0001179E File Offset: 0x0000F99E
 	public static void SetVerticalGradient(this TextMeshProUGUI text, Color upperColor, Color lowerColor)
 	{
 		// A null target is ignored without error.
