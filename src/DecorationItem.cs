@@ -46,7 +46,7 @@ public class DecorationItem : DummyMovable, IPhysicsObject, IFigurineDecorationI
       {
         // Hit-tests are skipped only while the item sits on a cake and the player is holding
         // something; with empty hands it can be clicked to pull it off.
-        return this.AttachedMovableGlobalID != int.MinValue && (UnityEngine.Object) Player.Me.ActiveMovable != (UnityEngine.Object) null;
+        return this.AttachedMovableGlobalID != int.MinValue && (UnityEngine.Object) Player.Me.ActiveMovable != null;
       }
     }
 
@@ -70,7 +70,7 @@ public class DecorationItem : DummyMovable, IPhysicsObject, IFigurineDecorationI
     {
       base.OnLeftClick();
       // While the player holds a movable, the click does nothing beyond the base handling.
-      if ((UnityEngine.Object) Player.Me.ActiveMovable != (UnityEngine.Object) null)
+      if ((UnityEngine.Object) Player.Me.ActiveMovable != null)
         return;
       // Collider copies go first, so the cake no longer collides with the item's old shape once it
       // drops.
@@ -99,7 +99,7 @@ public class DecorationItem : DummyMovable, IPhysicsObject, IFigurineDecorationI
       {
         Collider collider = colliderCopy;
         collider.GetComponent<MovableBackup>()?.Detach();
-        UnityEngine.Object.Destroy((UnityEngine.Object) collider.gameObject);
+        UnityEngine.Object.Destroy(collider.gameObject);
       }
       this.ColliderCopies.Clear();
     }
@@ -120,8 +120,8 @@ public class DecorationItem : DummyMovable, IPhysicsObject, IFigurineDecorationI
     private void RemoveDecorationItemFromCake()
     {
       Cake cake = DecorationItemsHelper.FindAttachedCake(this.AttachedMovableGlobalID);
-      cake?.DecorationComponent.Decorations.RemoveItem((IDecorationItem) this);
-      cake?.StackingComponent.StackBottomCake.DecorationComponent.Decorations.DetachPridictCollisionCollider((IDecorationItem) this);
+      cake?.DecorationComponent.Decorations.RemoveItem(this);
+      cake?.StackingComponent.StackBottomCake.DecorationComponent.Decorations.DetachPridictCollisionCollider(this);
       this.AttachedMovableGlobalID = int.MinValue;
       if ((object) cake == null)
         return;
@@ -135,7 +135,7 @@ public class DecorationItem : DummyMovable, IPhysicsObject, IFigurineDecorationI
     /// </summary>
     public bool CanMakeExceptionForIgnoreRaycast()
     {
-      if (this.IsAttachedToMovable && (UnityEngine.Object) Player.Me.ActiveMovable == (UnityEngine.Object) null)
+      if (this.IsAttachedToMovable && (UnityEngine.Object) Player.Me.ActiveMovable == null)
         return true;
       return !this.IsAttachedToMovable;
     }

@@ -15,13 +15,13 @@ public static class DecorationItemsHelper
     {
       // Both int.MinValue, the detached marker, and 0 count as no cake.
       if (CakeGlobalID == int.MinValue || CakeGlobalID == 0)
-        return (Cake) null;
+        return null;
       List<Cake> objects = Game.KitchenServices?.ObjectContainer?.GetObjects<Cake>(false);
       // A missing container or service gives an empty search, so the result is null rather than an
       // exception.
       if (objects == null)
         objects = new List<Cake>();
-      return objects.Find((Predicate<Cake>) (cake => cake.GlobalId == CakeGlobalID));
+      return objects.Find(cake => cake.GlobalId == CakeGlobalID);
     }
 
     private static bool CanAttachToObject(int CakeGlobalID)
@@ -41,13 +41,13 @@ public static class DecorationItemsHelper
         return false;
       bool flag = false;
       Cake cake = DecorationItemsHelper.FindAttachedCake(CakeGlobalID);
-      if ((UnityEngine.Object) cake != (UnityEngine.Object) null)
+      if (cake != null)
       {
         DecorationSetPlaceStrategy.SetPlace(decorationItem.gameObject, cake, decorationItem.gameObject.transform.position);
         flag = true;
       }
       Rigidbody componentInChildren = decorationItem.gameObject.GetComponentInChildren<Rigidbody>();
-      if ((UnityEngine.Object) componentInChildren != (UnityEngine.Object) null)
+      if (componentInChildren != null)
       {
         componentInChildren.useGravity = false;
         componentInChildren.isKinematic = true;
@@ -72,18 +72,18 @@ public static class DecorationItemsHelper
       MovableBackup component = decorationItem.gameObject.GetComponent<MovableBackup>();
       // The layer defaults to 9 and is applied through MovableBackup only when that component
       // exists.
-      if ((UnityEngine.Object) component != (UnityEngine.Object) null)
+      if (component != null)
         component.SetLayer(layerToSet, new int[0], true);
       decorationItem.gameObject.transform.position = position;
       decorationItem.AttachedMovableGlobalID = movable.GlobalId;
-      if ((UnityEngine.Object) transformToAttachTo != (UnityEngine.Object) null)
+      if (transformToAttachTo != null)
         decorationItem.gameObject.transform.SetParent(transformToAttachTo);
       else
         decorationItem.gameObject.transform.SetParent(movable.gameObject.transform);
       if (copyColliders)
         decorationItem.CopyAllDecorationCollidersToIMovable(movable, transformToAttachTo);
       Rigidbody componentInChildren = decorationItem.gameObject.GetComponentInChildren<Rigidbody>();
-      if (!((UnityEngine.Object) componentInChildren != (UnityEngine.Object) null))
+      if (!(componentInChildren != null))
         return;
       componentInChildren.useGravity = false;
       componentInChildren.isKinematic = true;
@@ -103,7 +103,7 @@ public static class DecorationItemsHelper
       // This check runs after decorationItem.gameObject has already been read above.
       if (decorationItem == null)
       {
-        Debug.LogError((object) "Destination object doesn't have attached MovableBackup");
+        Debug.LogError("Destination object doesn't have attached MovableBackup");
       }
       else
       {
@@ -111,7 +111,7 @@ public static class DecorationItemsHelper
         List<Collider> colliderList = new List<Collider>();
         foreach (Component component in componentsInChildren)
         {
-          if ((UnityEngine.Object) component != (UnityEngine.Object) null && !((Collider) component).isTrigger)
+          if (component != null && !((Collider) component).isTrigger)
             colliderList.Add(DecorationItemsHelper.CreateColliderCopy((Collider) component, decorationItem, customParent));
         }
         DecorationItemsHelper.SetIgnoreCollision(decorationItem.gameObject, movable.gameObject, true);
@@ -171,8 +171,8 @@ public static class DecorationItemsHelper
         SphereCollider component = target.AddComponent<SphereCollider>();
         component.center = sphereCollider.center;
         component.radius = sphereCollider.radius;
-        component.isTrigger = ((Collider) sphereCollider).isTrigger;
-        return (Collider) component;
+        component.isTrigger = sphereCollider.isTrigger;
+        return component;
       }
       CapsuleCollider capsuleCollider;
       if ((capsuleCollider = sourceCollider as CapsuleCollider) != null)
@@ -182,8 +182,8 @@ public static class DecorationItemsHelper
         component.radius = capsuleCollider.radius;
         component.height = capsuleCollider.height;
         component.direction = capsuleCollider.direction;
-        component.isTrigger = ((Collider) capsuleCollider).isTrigger;
-        return (Collider) component;
+        component.isTrigger = capsuleCollider.isTrigger;
+        return component;
       }
       BoxCollider boxCollider;
       if ((boxCollider = sourceCollider as BoxCollider) != null)
@@ -191,17 +191,17 @@ public static class DecorationItemsHelper
         BoxCollider component = target.AddComponent<BoxCollider>();
         component.center = boxCollider.center;
         component.size = boxCollider.size;
-        component.isTrigger = ((Collider) boxCollider).isTrigger;
-        return (Collider) component;
+        component.isTrigger = boxCollider.isTrigger;
+        return component;
       }
       MeshCollider meshCollider;
       if ((meshCollider = sourceCollider as MeshCollider) == null)
-        return (Collider) null;
+        return null;
       MeshCollider component1 = target.AddComponent<MeshCollider>();
       component1.sharedMesh = meshCollider.sharedMesh;
       component1.convex = meshCollider.convex;
       component1.cookingOptions = meshCollider.cookingOptions;
-      component1.isTrigger = ((Collider) meshCollider).isTrigger;
-      return (Collider) component1;
+      component1.isTrigger = meshCollider.isTrigger;
+      return component1;
     }
 }

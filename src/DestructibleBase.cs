@@ -82,19 +82,19 @@ public class DestructibleBase : DestructibleComponent, ICloneable, IStarEventHan
                 {
                     // Accessing .materials gives per-renderer material instances, so the damage
                     // look stays on this object. Materials without "_Mask" are skipped.
-                    foreach (Material material in ((IEnumerable<Material>) meshRenderer.materials).Where<Material>((Func<Material, bool>) (x => x.HasProperty("_Mask"))))
+                    foreach (Material material in meshRenderer.materials.Where<Material>(x => x.HasProperty("_Mask")))
                         material.SetFloat("_Mask", 1f - this.PercentageCondition);
                 }
                 catch
                 {
-                    Debug.LogError((object) ("Can't find material with mask on: " + this.gameObject.name));
+                    Debug.LogError("Can't find material with mask on: " + this.gameObject.name);
                 }
             }
             // Door renderers get the same mask but have no try/catch, so a destroyed renderer left
             // in this list throws here.
             foreach (MeshRenderer renderer in this.DoorMeshRenderersWithVisualDestruction)
             {
-                foreach (Material material in ((IEnumerable<Material>) renderer.materials).Where<Material>((Func<Material, bool>) (x => x.HasProperty("_Mask"))))
+                foreach (Material material in renderer.materials.Where<Material>(x => x.HasProperty("_Mask")))
                     material.SetFloat("_Mask", 1f - this.PercentageCondition);
             }
         }
@@ -108,7 +108,7 @@ public class DestructibleBase : DestructibleComponent, ICloneable, IStarEventHan
     {
         if (DestructibleBase.DestructibleBases.Contains(this))
             DestructibleBase.DestructibleBases.Remove(this);
-        Game.SaveLoadManager.UnregisterFromSave((ISaveable) this);
+        Game.SaveLoadManager.UnregisterFromSave(this);
     }
 
     /// <summary>
@@ -120,12 +120,12 @@ public class DestructibleBase : DestructibleComponent, ICloneable, IStarEventHan
         base.Awake();
         if (this.enabled)
             DestructibleBase.DestructibleBases.Add(this);
-        Game.SaveLoadManager.RegisterToSave((ISaveable) this);
+        Game.SaveLoadManager.RegisterToSave(this);
         // Null entries are pruned once here so the mask loops in CurrentHP can assume live
         // renderers.
-        this.DoorMeshRenderersWithVisualDestruction.RemoveAll((Predicate<MeshRenderer>) (d => (UnityEngine.Object) d == (UnityEngine.Object) null));
-        List<MeshRenderer> list = ((IEnumerable<MeshRenderer>) this.MeshRenderersWithVisualDestruction).ToList<MeshRenderer>();
-        list.RemoveAll((Predicate<MeshRenderer>) (d => (UnityEngine.Object) d == (UnityEngine.Object) null));
+        this.DoorMeshRenderersWithVisualDestruction.RemoveAll(d => d == null);
+        List<MeshRenderer> list = this.MeshRenderersWithVisualDestruction.ToList<MeshRenderer>();
+        list.RemoveAll(d => d == null);
         this.MeshRenderersWithVisualDestruction = list.ToArray();
         // Points at itself so the shared collision code can always subtract from destructibleBase.
         this.destructibleBase = this;
@@ -140,7 +140,7 @@ public class DestructibleBase : DestructibleComponent, ICloneable, IStarEventHan
     private void Update()
     {
         // LockTime counts down in unscaled time. While it is above zero, collisions do no damage.
-        if ((double) this.LockTime <= 0.0)
+        if (this.LockTime <= 0.0)
             return;
         this.LockTime -= Time.unscaledDeltaTime;
     }
@@ -151,9 +151,9 @@ public class DestructibleBase : DestructibleComponent, ICloneable, IStarEventHan
             return;
         // Particles play only in the destroyed state and stop on any other state.
         if (state == DestructibleBase.States.destroyed)
-            this.DestroyParticles.ForEach((Action<ParticleSystem>) (x => x.Play()));
+            this.DestroyParticles.ForEach(x => x.Play());
         else
-            this.DestroyParticles.ForEach((Action<ParticleSystem>) (x => x.Stop()));
+            this.DestroyParticles.ForEach(x => x.Stop());
     }
 
     private void CheckIfRepairNeeded(DestructibleBase.States st, DestructibleBase.States prevst)
@@ -164,11 +164,11 @@ public class DestructibleBase : DestructibleComponent, ICloneable, IStarEventHan
         if (st == DestructibleBase.States.acceptable && prevst == DestructibleBase.States.good && !PlayerStats.Me.CheckMilestone(PlayerStats.Milestones.FirstRepairAdvisable))
         {
             WorkStand component = this.gameObject.GetComponent<WorkStand>();
-            if ((UnityEngine.Object) component != (UnityEngine.Object) null)
+            if (component != null)
             {
                 LanleTix.Singleton<EventsManager>.Me.CreateIntercomCustomEvent("EVENT_STANDS_REPAIR_ADVISED", Intercom.Speaker.Manager, Intercom.Attitude.Negative, new string[1]
                 {
-          "(" + Localization.Get((object) component, false) + ")"
+          "(" + Localization.Get(component, false) + ")"
                 }, false);
                 PlayerStats.Me.AchieveMilestone(PlayerStats.Milestones.FirstRepairAdvisable);
             }
@@ -180,7 +180,7 @@ public class DestructibleBase : DestructibleComponent, ICloneable, IStarEventHan
         if (st != DestructibleBase.States.unacceptable || prevst != DestructibleBase.States.acceptable)
             return;
         WorkStand component1 = this.gameObject.GetComponent<WorkStand>();
-        if ((UnityEngine.Object) component1 != (UnityEngine.Object) null)
+        if (component1 != null)
         {
             LanleTix.Singleton<EventsManager>.Me.CreateIntercomCustomEvent("EVENT_STANDS_REPAIR_NEEDED", Intercom.Speaker.Manager, Intercom.Attitude.Negative, new string[1]
             {
@@ -202,7 +202,7 @@ public class DestructibleBase : DestructibleComponent, ICloneable, IStarEventHan
 
     public void UnregisterDoors(MeshRenderer rend)
     {
-        this.DoorMeshRenderersWithVisualDestruction.RemoveAll((Predicate<MeshRenderer>) (d => (UnityEngine.Object) d == (UnityEngine.Object) rend));
+        this.DoorMeshRenderersWithVisualDestruction.RemoveAll(d => d == rend);
     }
 
     /// <summary>
@@ -239,7 +239,7 @@ public class DestructibleBase : DestructibleComponent, ICloneable, IStarEventHan
         if (!flag1)
             return;
         this.actualState = DestructibleBase.States.unspecificed;
-        Debug.LogError((object) ("Condition range values are wrong, check valid in Window->Constans. Current condition: " + this.PercentageCondition.ToString()));
+        Debug.LogError("Condition range values are wrong, check valid in Window->Constans. Current condition: " + this.PercentageCondition.ToString());
     }
 
     /// <summary>
@@ -250,13 +250,13 @@ public class DestructibleBase : DestructibleComponent, ICloneable, IStarEventHan
     {
         if (toCheck == DestructibleBase.States.unspecificed)
             return false;
-        DestructibleStatesInfo destructibleStatesInfo = ((IEnumerable<DestructibleStatesInfo>) Constants.Me.destructibleStatesInfo).FirstOrDefault<DestructibleStatesInfo>((Func<DestructibleStatesInfo, bool>) (d => d.state == toCheck));
-        return destructibleStatesInfo != null && (double) destructibleStatesInfo.Max >= (double) this.PercentageCondition * 100.0 && (double) destructibleStatesInfo.Min <= (double) this.PercentageCondition * 100.0;
+        DestructibleStatesInfo destructibleStatesInfo = Constants.Me.destructibleStatesInfo.FirstOrDefault<DestructibleStatesInfo>(d => d.state == toCheck);
+        return destructibleStatesInfo != null && destructibleStatesInfo.Max >= (double) this.PercentageCondition * 100.0 && destructibleStatesInfo.Min <= (double) this.PercentageCondition * 100.0;
     }
 
     public ISavePack SaveYourself()
     {
-        return (ISavePack) new DestructibleBase.DestructibleBaseSave().Set(this);
+        return new DestructibleBase.DestructibleBaseSave().Set(this);
     }
 
     private void OnCollisionEnter(Collision collision)
@@ -268,7 +268,7 @@ public class DestructibleBase : DestructibleComponent, ICloneable, IStarEventHan
     {
         // Damage needs a rigidbody, must be outside Baking, needs speed and mass strictly above
         // the Constants thresholds, and LockTime must be zero or less.
-        if (!((UnityEngine.Object) collisionRigidbody != (UnityEngine.Object) null) || LanleTix.Singleton<GameManager>.Me.GameState.HasFlag((Enum) GameState.Baking) || ((double) collisionRelativeVelocity.magnitude <= (double) Constants.Me.PowerNeededToMakeDamage || (double) collisionRigidbody.mass <= (double) Constants.Me.MassNeededToMakeDamage || (double) this.LockTime > 0.0))
+        if (!(collisionRigidbody != null) || LanleTix.Singleton<GameManager>.Me.GameState.HasFlag(GameState.Baking) || ((double) collisionRelativeVelocity.magnitude <= Constants.Me.PowerNeededToMakeDamage || (double) collisionRigidbody.mass <= Constants.Me.MassNeededToMakeDamage || this.LockTime > 0.0))
             return;
         // Damage is relative speed times mass times the multiplier. For example, speed 3, mass 2
         // and multiplier 1 remove 6 HP.
@@ -280,7 +280,7 @@ public class DestructibleBase : DestructibleComponent, ICloneable, IStarEventHan
 
     public void CollisionEnter(Collision collision)
     {
-        if (!((UnityEngine.Object) collision.rigidbody != (UnityEngine.Object) null) || LanleTix.Singleton<GameManager>.Me.GameState.HasFlag((Enum) GameState.Baking) || ((double) collision.relativeVelocity.magnitude <= (double) Constants.Me.PowerNeededToMakeDamage || (double) collision.rigidbody.mass <= (double) Constants.Me.MassNeededToMakeDamage || (double) this.LockTime > 0.0))
+        if (!(collision.rigidbody != null) || LanleTix.Singleton<GameManager>.Me.GameState.HasFlag(GameState.Baking) || ((double) collision.relativeVelocity.magnitude <= Constants.Me.PowerNeededToMakeDamage || (double) collision.rigidbody.mass <= Constants.Me.MassNeededToMakeDamage || this.LockTime > 0.0))
             return;
         this.destructibleBase.CurrentHP -= collision.relativeVelocity.magnitude * collision.rigidbody.mass * this.damagePerHitMultipler;
         if (this.OnHpChange != null)
@@ -292,7 +292,7 @@ public class DestructibleBase : DestructibleComponent, ICloneable, IStarEventHan
     {
         // Fires only in PelneLor with a StarsController present, and only at or below its
         // condition target.
-        if (LanleTix.Singleton<GameManager>.Me.GameState.HasFlag((Enum) GameState.PelneLor) && (UnityEngine.Object) LanleTix.TemporalSingleton<StarsController>.Me != (UnityEngine.Object) null && ((double) this.PercentageCondition <= (double) LanleTix.TemporalSingleton<StarsController>.Me.HPTargetToTriggerStarSpawn && this.OnStarEvent != null))
+        if (LanleTix.Singleton<GameManager>.Me.GameState.HasFlag(GameState.PelneLor) && LanleTix.TemporalSingleton<StarsController>.Me != null && ((double) this.PercentageCondition <= LanleTix.TemporalSingleton<StarsController>.Me.HPTargetToTriggerStarSpawn && this.OnStarEvent != null))
             this.OnStarEvent();
     }
 
@@ -302,7 +302,7 @@ public class DestructibleBase : DestructibleComponent, ICloneable, IStarEventHan
     /// </summary>
     public object Clone()
     {
-        return (object) new DestructibleBase()
+        return new DestructibleBase()
         {
             MeshRenderersWithVisualDestruction = new MeshRenderer[0],
             CurrentHP = this.CurrentHP,
@@ -361,15 +361,15 @@ public class DestructibleBase : DestructibleComponent, ICloneable, IStarEventHan
         /// </summary>
         public void AfterLoad()
         {
-            DestructibleBase destructibleBase = DestructibleBase.DestructibleBases.Find((Predicate<DestructibleBase>) (a => a.ID == this.id));
-            if (!((UnityEngine.Object) destructibleBase != (UnityEngine.Object) null))
+            DestructibleBase destructibleBase = DestructibleBase.DestructibleBases.Find(a => a.ID == this.id);
+            if (!(destructibleBase != null))
                 return;
             destructibleBase.CurrentHP = this.currentHP;
             destructibleBase.UpdateState();
             if (!this.destroyed)
                 return;
             ActionDestructable component = destructibleBase.GetComponent<ActionDestructable>();
-            if (!((UnityEngine.Object) component != (UnityEngine.Object) null))
+            if (!(component != null))
                 return;
             component.SetBreak();
         }
@@ -383,7 +383,7 @@ public class DestructibleBase : DestructibleComponent, ICloneable, IStarEventHan
         /// </summary>
         public bool BinaryData(out int id, out byte[] data)
         {
-            data = (byte[]) null;
+            data = null;
             id = int.MinValue;
             return false;
         }

@@ -24,7 +24,7 @@ public class DestructibleComponent : MonoBehaviour
     /// </summary>
     protected virtual void Awake()
     {
-        if (!LanleTix.Singleton<GameManager>.Me.GameState.HasFlag((System.Enum) GameState.Leaderboards))
+        if (!LanleTix.Singleton<GameManager>.Me.GameState.HasFlag(GameState.Leaderboards))
             return;
         this.enabled = false;
     }
@@ -42,7 +42,7 @@ public class DestructibleComponent : MonoBehaviour
             if (num < destructibleComponent.ID)
                 num = destructibleComponent.ID;
         }
-        foreach (DestructibleComponent destructibleComponent1 in ((IEnumerable<IGrouping<int, DestructibleComponent>>) ((IEnumerable<DestructibleComponent>) objectsOfType).GroupBy<DestructibleComponent, int>((System.Func<DestructibleComponent, int>) (x => x.ID)).Where<IGrouping<int, DestructibleComponent>>((System.Func<IGrouping<int, DestructibleComponent>, bool>) (c => ((IEnumerable<DestructibleComponent>) c).Count<DestructibleComponent>() > 1))).SelectMany<IGrouping<int, DestructibleComponent>, DestructibleComponent>((System.Func<IGrouping<int, DestructibleComponent>, IEnumerable<DestructibleComponent>>) (v => (IEnumerable<DestructibleComponent>) v)))
+        foreach (DestructibleComponent destructibleComponent1 in objectsOfType.GroupBy<DestructibleComponent, int>(x => x.ID).Where<IGrouping<int, DestructibleComponent>>(c => c.Count<DestructibleComponent>() > 1).SelectMany<IGrouping<int, DestructibleComponent>, DestructibleComponent>(v => v))
         {
             ++num;
             destructibleComponent1.ID = num;
@@ -76,13 +76,13 @@ public class DestructibleComponent : MonoBehaviour
     public virtual void OnRepairEnd()
     {
         this.IsBeingRepaired = false;
-        DarkTonic.MasterAudio.MasterAudio.PlaySound("RepairEnd", 1f, new float?(), 0.0f, (string) null, new double?(), false, false);
+        DarkTonic.MasterAudio.MasterAudio.PlaySound("RepairEnd", 1f, new float?(), 0.0f, null, new double?(), false, false);
     }
 
     [ContextMenu("Log duplicated DestructibleComponent IDs")]
     public void LogDuplicatedSwitchIds()
     {
-        List<DestructibleComponent> list = ((IEnumerable<DestructibleComponent>) Object.FindObjectsOfType<DestructibleComponent>()).ToList<DestructibleComponent>();
+        List<DestructibleComponent> list = Object.FindObjectsOfType<DestructibleComponent>().ToList<DestructibleComponent>();
         Dictionary<int, int> dictionary = new Dictionary<int, int>();
         foreach (DestructibleComponent destructibleComponent in list)
         {
@@ -97,9 +97,9 @@ public class DestructibleComponent : MonoBehaviour
         {
             if (keyValuePair.Value > 1)
             {
-                Debug.LogError((object) ("DUplicated DestructibleComponent ID with ID: " + keyValuePair.Key.ToString()));
-                foreach (DestructibleComponent destructibleComponent in ((IEnumerable<DestructibleComponent>) list).Where<DestructibleComponent>((System.Func<DestructibleComponent, bool>) (d => keyValuePair.Key == d.ID)))
-                    Debug.LogError((object) destructibleComponent.name);
+                Debug.LogError("DUplicated DestructibleComponent ID with ID: " + keyValuePair.Key.ToString());
+                foreach (DestructibleComponent destructibleComponent in list.Where<DestructibleComponent>(d => keyValuePair.Key == d.ID))
+                    Debug.LogError(destructibleComponent.name);
             }
         }
     }
@@ -111,8 +111,8 @@ public class DestructibleComponent : MonoBehaviour
     [ContextMenu("FindFirstFree DestructibleComponent ID")]
     public void FindFirstFreeTVDestructionID()
     {
-        List<DestructibleComponent> list = ((IEnumerable<DestructibleComponent>) Object.FindObjectsOfType<DestructibleComponent>()).ToList<DestructibleComponent>();
-        List<DestructibleComponent> destructibleComponentList = ((IEnumerable<DestructibleComponent>) list.OrderBy<DestructibleComponent, int>((System.Func<DestructibleComponent, int>) (p => p.ID))).ToList<DestructibleComponent>();
+        List<DestructibleComponent> list = Object.FindObjectsOfType<DestructibleComponent>().ToList<DestructibleComponent>();
+        List<DestructibleComponent> destructibleComponentList = list.OrderBy<DestructibleComponent, int>(p => p.ID).ToList<DestructibleComponent>();
         int num = 0;
         if (list.Count > 0)
         {
@@ -124,7 +124,7 @@ public class DestructibleComponent : MonoBehaviour
                 num = destructibleComponentList[index].ID + 1;
             }
         }
-        Debug.Log((object) ("Free id: " + num.ToString()));
+        Debug.Log("Free id: " + num.ToString());
     }
 
     public enum Reason

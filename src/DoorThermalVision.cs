@@ -41,11 +41,11 @@ public class DoorThermalVision : MonoBehaviour
         ThermalVision perkStatic;
         // The unlock event is hooked only if the perk is still locked; a perk that was already
         // unlocked turns this door's heat view on at once.
-        if ((bool)SkillSystem.TryGetPerkStatic<ThermalVision>(out perkStatic) && !perkStatic.IsUnlock)
+        if (SkillSystem.TryGetPerkStatic<ThermalVision>(out perkStatic) && !perkStatic.IsUnlock)
         {
             perkStatic.OnPerkUnlock += SkillUnlock;
         }
-        else if ((bool)SkillSystem.TryGetPerkStatic<ThermalVision>(out perkStatic) && perkStatic.IsUnlock)
+        else if (SkillSystem.TryGetPerkStatic<ThermalVision>(out perkStatic) && perkStatic.IsUnlock)
         {
             skillIsUnlock = true;
         }
@@ -56,7 +56,7 @@ public class DoorThermalVision : MonoBehaviour
         door.OnDoorOpen -= OnDoorOpen;
         door.OnDoorClose -= OnDoorClose;
         ThermalVision perkStatic;
-        if ((bool)SkillSystem.TryGetPerkStatic<ThermalVision>(out perkStatic) && !perkStatic.IsUnlock)
+        if (SkillSystem.TryGetPerkStatic<ThermalVision>(out perkStatic) && !perkStatic.IsUnlock)
         {
             perkStatic.OnPerkUnlock -= SkillUnlock;
         }

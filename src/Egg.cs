@@ -205,10 +205,10 @@ public class Egg : ProductPart
         switch(CurrentState)
         {
             case EggState.Coagulated:
-                SpawnEgg(EggType.Peeled, (SpawnPoint)Player.Me.HandSpawnPoint);
+                SpawnEgg(EggType.Peeled, Player.Me.HandSpawnPoint);
                 break;
             default:
-                SpawnEgg(EggType.Fried, (SpawnPoint)Player.Me.HandSpawnPoint);
+                SpawnEgg(EggType.Fried, Player.Me.HandSpawnPoint);
                 break;
         }
         MasterAudio.PlaySound3DAtTransformAndForget("Egg", this.transform, 1f, null, 0f, "SFX_EggBreak", null);

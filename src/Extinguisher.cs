@@ -172,7 +172,7 @@ public class Extinguisher : DummyMovable
 		{
 			Active = false;
 		}
-		if ((object)OwnerSpawnPoint is ExtinguisherSpawnPoint)
+		if (OwnerSpawnPoint is ExtinguisherSpawnPoint)
 		{
 			MasterAudio.PlaySound("ExtinguisherPick");
 		}

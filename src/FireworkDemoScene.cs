@@ -51,7 +51,7 @@ public class FireworkDemoScene : MonoBehaviour {
 			{
 
 				// Spawns a copy, so the selected prefab in the list is never played or moved.
-				ParticleSystem ps = Instantiate(mExplosionList[mCurrentIndex]) as ParticleSystem;
+				ParticleSystem ps = Instantiate(mExplosionList[mCurrentIndex]);
 				ps.transform.position = hit.point; 
 				ps.Play();
 			}

@@ -14,7 +14,7 @@ public class GUIContentMover : MonoBehaviour
 		base.transform.SetParent(tempParent);
 		// Each mover starts further left in proportion to count, 0.1 world units per step, so they
 		// arrive in turn.
-		base.transform.Translate(-this.right * (1f + 0.1f * (float)count), Space.World);
+		base.transform.Translate(-this.right * (1f + 0.1f * count), Space.World);
 	}
 
 	public void InitNextTime(Transform tempParent)

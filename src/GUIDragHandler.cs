@@ -10,21 +10,21 @@ public class GUIDragHandler : MonoBehaviour, IDragHandler, IEventSystemHandler
 		// to screen pixels.
 		position += new Vector3(eventData.delta.x, eventData.delta.y);
 		// The position is kept inside the screen minus the margins on each side.
-		if (position.x < (float)this.margins.left)
+		if (position.x < this.margins.left)
 		{
-			position.x = (float)this.margins.left;
+			position.x = this.margins.left;
 		}
-		if (position.x > (float)(Screen.width - this.margins.right))
+		if (position.x > Screen.width - this.margins.right)
 		{
-			position.x = (float)(Screen.width - this.margins.right);
+			position.x = Screen.width - this.margins.right;
 		}
-		if (position.y < (float)this.margins.bottom)
+		if (position.y < this.margins.bottom)
 		{
-			position.y = (float)this.margins.bottom;
+			position.y = this.margins.bottom;
 		}
-		if (position.y > (float)(Screen.height - this.margins.top))
+		if (position.y > Screen.height - this.margins.top)
 		{
-			position.y = (float)(Screen.height - this.margins.top);
+			position.y = Screen.height - this.margins.top;
 		}
 		base.transform.position = position;
 	}

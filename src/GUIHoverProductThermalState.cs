@@ -118,8 +118,8 @@ public class GUIHoverProductThermalState : MonoBehaviour
 		// Rising temperature leans toward the upper range, falling toward the lower, and steady
 		// uses the current range.
 		num7 = ((pp.Temperature - lastTemperature > 0f) ? num5 : ((!(pp.Temperature - lastTemperature < 0f)) ? b : num4));
-		float num8 = fuzzyTemperatureRange - (float)num4;
-		float num9 = Mathf.Abs(fuzzyTemperatureRange - (float)num6) * 0.7f;
+		float num8 = fuzzyTemperatureRange - num4;
+		float num9 = Mathf.Abs(fuzzyTemperatureRange - num6) * 0.7f;
 		// When the chosen range differs from the current one the color is blended between the
 		// neighbouring range colors; otherwise it eases 20% a frame toward the range color.
 		if (b != num7)

@@ -68,14 +68,14 @@ public class GUIPriceLabel : MonoBehaviour
 			(from x in costLabel.GetComponents<Outline>()
 			select x).ToList().ForEach(delegate(Outline x)
 			{
-				((Shadow)x).effectColor = (CanAfford ? canAffordColor : cantAffordColor);
+				x.effectColor = (CanAfford ? canAffordColor : cantAffordColor);
 			});
 			if (currencyIcon != null)
 			{
 				(from x in currencyIcon.GetComponents<Outline>()
 				select x).ToList().ForEach(delegate(Outline x)
 				{
-					((Shadow)x).effectColor = (CanAfford ? canAffordColor : cantAffordColor);
+					x.effectColor = (CanAfford ? canAffordColor : cantAffordColor);
 				});
 			}
 			if (moneyIcon != null)

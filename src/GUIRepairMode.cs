@@ -164,18 +164,18 @@ public class GUIRepairMode : MonoBehaviour
 			scrolling = true;
 			for (int i = 0; i < ShowedCompany.Count - 1; i++)
 			{
-				((Graphic)ShowedCompany[i]).rectTransform.anchoredPosition = StartPositions[i + 1];
-				((Transform)((Graphic)ShowedCompany[i]).rectTransform).localScale = StartScales[i + 1];
+				ShowedCompany[i].rectTransform.anchoredPosition = StartPositions[i + 1];
+				ShowedCompany[i].rectTransform.localScale = StartScales[i + 1];
 			}
 			// Every tween clears scrolling when done, so input stays locked until the first one
 			// finishes.
 			for (int j = 0; j < ShowedCompany.Count; j++)
 			{
-				((Graphic)ShowedCompany[j]).rectTransform.DOAnchorPos(StartPositions[j], AnimationTime).OnComplete(delegate
+				ShowedCompany[j].rectTransform.DOAnchorPos(StartPositions[j], AnimationTime).OnComplete(delegate
 				{
 					scrolling = false;
 				});
-				((Transform)((Graphic)ShowedCompany[j]).rectTransform).DOScale(StartScales[j], AnimationTime);
+				ShowedCompany[j].rectTransform.DOScale(StartScales[j], AnimationTime);
 			}
 		}
 	}
@@ -189,16 +189,16 @@ public class GUIRepairMode : MonoBehaviour
 			scrolling = true;
 			for (int num = ShowedCompany.Count - 1; num > 0; num--)
 			{
-				((Graphic)ShowedCompany[num]).rectTransform.anchoredPosition = StartPositions[num - 1];
-				((Transform)((Graphic)ShowedCompany[num]).rectTransform).localScale = StartScales[num - 1];
+				ShowedCompany[num].rectTransform.anchoredPosition = StartPositions[num - 1];
+				ShowedCompany[num].rectTransform.localScale = StartScales[num - 1];
 			}
 			for (int i = 0; i < ShowedCompany.Count; i++)
 			{
-				((Graphic)ShowedCompany[i]).rectTransform.DOAnchorPos(StartPositions[i], AnimationTime).OnComplete(delegate
+				ShowedCompany[i].rectTransform.DOAnchorPos(StartPositions[i], AnimationTime).OnComplete(delegate
 				{
 					scrolling = false;
 				});
-				((Transform)((Graphic)ShowedCompany[i]).rectTransform).DOScale(StartScales[i], AnimationTime);
+				ShowedCompany[i].rectTransform.DOScale(StartScales[i], AnimationTime);
 			}
 		}
 	}
@@ -223,8 +223,8 @@ public class GUIRepairMode : MonoBehaviour
 		int num = 0;
 		foreach (RawImage item in ShowedCompany)
 		{
-			StartPositions[num] = ((Graphic)item).rectTransform.anchoredPosition;
-			StartScales[num] = ((Transform)((Graphic)item).rectTransform).localScale;
+			StartPositions[num] = item.rectTransform.anchoredPosition;
+			StartScales[num] = item.rectTransform.localScale;
 			num++;
 		}
 	}

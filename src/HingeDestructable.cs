@@ -38,14 +38,14 @@ public class HingeDestructable : DestructibleComponent, ISaveable
         base.Awake();
         // Registered in ObjectContainer because save AfterLoad finds instances there by ID.
         Game.KitchenServices?.ObjectContainer?.RegisterObject<HingeDestructable>(this);
-        Game.SaveLoadManager.RegisterToSave((ISaveable) this);
+        Game.SaveLoadManager.RegisterToSave(this);
         this.destructibleBase = this.GetComponent<DestructibleBase>();
     }
 
     private void Start()
     {
-        this.Hinges.RemoveAll((Predicate<HingeInfo>) (d => d == null));
-        this.WorkingsDoors.RemoveAll((Predicate<GameObject>) (d => (UnityEngine.Object) d == (UnityEngine.Object) null));
+        this.Hinges.RemoveAll(d => d == null);
+        this.WorkingsDoors.RemoveAll(d => d == null);
         // Handlers are attached only for hinges present at Start. Hinges added later by repair are
         // not subscribed here.
         foreach (HingeInfo hinge in this.Hinges)
@@ -58,13 +58,13 @@ public class HingeDestructable : DestructibleComponent, ISaveable
     private void OnDestroy()
     {
         Game.KitchenServices?.ObjectContainer?.UnRegisterObject<HingeDestructable>(this);
-        Game.SaveLoadManager.UnregisterFromSave((ISaveable) this);
+        Game.SaveLoadManager.UnregisterFromSave(this);
     }
 
     public void UnregisterDoors(Door doorsTounregister)
     {
-        this.WorkingsDoors.RemoveAll((Predicate<GameObject>) (d => (UnityEngine.Object) d == (UnityEngine.Object) doorsTounregister.gameObject));
-        this.Hinges.RemoveAll((Predicate<HingeInfo>) (d => (UnityEngine.Object) d.door == (UnityEngine.Object) doorsTounregister));
+        this.WorkingsDoors.RemoveAll(d => d == doorsTounregister.gameObject);
+        this.Hinges.RemoveAll(d => d.door == doorsTounregister);
     }
 
     public void OnActionDoor()
@@ -74,16 +74,16 @@ public class HingeDestructable : DestructibleComponent, ISaveable
         this.destructibleBase.CurrentHP -= this.damagePerDoorAction;
         // Breaking is possible only below ThersholdToActivateDestroyChance percent. Range(0,101)
         // gives 0..100, so DestroyChance works as a percent.
-        if ((double) this.destructibleBase.PercentageCondition < (double) Constants.Me.ThersholdToActivateDestroyChance / 100.0 && UnityEngine.Random.Range(0, 101) < Constants.Me.DestroyChance)
+        if ((double) this.destructibleBase.PercentageCondition < Constants.Me.ThersholdToActivateDestroyChance / 100.0 && UnityEngine.Random.Range(0, 101) < Constants.Me.DestroyChance)
         {
             // Iterates backwards because Destruct may remove entries from Hinges through
             // UnregisterDoors.
             for (int index = this.Hinges.Count - 1; index >= 0; --index)
             {
                 DoorDestruction component = this.Hinges[index].door.GetComponent<DoorDestruction>();
-                if ((UnityEngine.Object) component == (UnityEngine.Object) null)
+                if (component == null)
                 {
-                    Debug.LogError((object) ("Attached door to HingeDestructable (GameObject: " + this.Hinges[index].door.name + ") isn't a DoorDestruction"));
+                    Debug.LogError("Attached door to HingeDestructable (GameObject: " + this.Hinges[index].door.name + ") isn't a DoorDestruction");
                     continue;
                 }
                 component.Destruct();
@@ -93,7 +93,7 @@ public class HingeDestructable : DestructibleComponent, ISaveable
 
     public ISavePack SaveYourself()
     {
-        return (ISavePack) new HingeDestructable.HingeDestructableSave().Set(this);
+        return new HingeDestructable.HingeDestructableSave().Set(this);
     }
 
     /// <summary>
@@ -114,18 +114,18 @@ public class HingeDestructable : DestructibleComponent, ISaveable
             Door component1 = workingsDoor.GetComponent<Door>();
             this.destructibleBase.DoorMeshRenderersWithVisualDestruction.Add(workingsDoor.GetComponentInChildren<MeshRenderer>());
             workingsDoor.SetActive(true);
-            if ((UnityEngine.Object) component1 != (UnityEngine.Object) null && ((IEnumerable<DoorAutoclose>) componentsInChildren).Any<DoorAutoclose>((Func<DoorAutoclose, bool>) (d => d.DoorId == component1.id)))
+            if (component1 != null && componentsInChildren.Any<DoorAutoclose>(d => d.DoorId == component1.id))
             {
-                DoorAutoclose doorAutoclose = ((IEnumerable<DoorAutoclose>) componentsInChildren).FirstOrDefault<DoorAutoclose>((Func<DoorAutoclose, bool>) (d => d.DoorId == component1.id));
-                if ((UnityEngine.Object) doorAutoclose != (UnityEngine.Object) null)
+                DoorAutoclose doorAutoclose = componentsInChildren.FirstOrDefault<DoorAutoclose>(d => d.DoorId == component1.id);
+                if (doorAutoclose != null)
                 {
                     doorAutoclose.door = component1;
-                    Collider collider = ((IEnumerable<Collider>) workingsDoor.GetComponents<Collider>()).FirstOrDefault<Collider>((Func<Collider, bool>) (c => c.isTrigger));
-                    if ((UnityEngine.Object) collider != (UnityEngine.Object) null)
+                    Collider collider = workingsDoor.GetComponents<Collider>().FirstOrDefault<Collider>(c => c.isTrigger);
+                    if (collider != null)
                         doorAutoclose.doorCollider = collider;
                 }
                 HingeJoint component2 = component1.GetComponent<HingeJoint>();
-                if ((UnityEngine.Object) component2 == (UnityEngine.Object) null)
+                if (component2 == null)
                     component2 = component1.gameObject.AddComponent<HingeJoint>();
                 this.Hinges.Add(new HingeInfo(component2, component1));
             }
@@ -150,7 +150,7 @@ public class HingeDestructable : DestructibleComponent, ISaveable
             foreach (HingeInfo hinge1 in hinge.Hinges)
             {
                 Door door = hinge1.door;
-                if ((UnityEngine.Object) door != (UnityEngine.Object) null)
+                if (door != null)
                     this.workingDoorIds.Add(door.id);
             }
             return this;
@@ -162,25 +162,25 @@ public class HingeDestructable : DestructibleComponent, ISaveable
         /// </summary>
         public void AfterLoad()
         {
-            List<HingeDestructable> objects = Game.KitchenServices?.ObjectContainer.GetObjects<HingeDestructable>((Func<HingeDestructable, bool>) (d => d.ID == this.ID), true);
+            List<HingeDestructable> objects = Game.KitchenServices?.ObjectContainer.GetObjects<HingeDestructable>(d => d.ID == this.ID, true);
             if (objects.Count > 1)
-                Debug.LogError((object) ("Duplicated HingeDestructable with ID: " + this.ID.ToString()));
-            HingeDestructable hinge = ((IEnumerable<HingeDestructable>) objects).FirstOrDefault<HingeDestructable>();
+                Debug.LogError("Duplicated HingeDestructable with ID: " + this.ID.ToString());
+            HingeDestructable hinge = objects.FirstOrDefault<HingeDestructable>();
             List<HingeInfo> list = new List<HingeInfo>();
-            if (!((UnityEngine.Object) hinge != (UnityEngine.Object) null))
+            if (!(hinge != null))
                 return;
             foreach (HingeInfo hinge1 in hinge.Hinges)
             {
                 if (!this.workingDoorIds.Contains(hinge1.door.id))
                     list.Add(hinge1);
             }
-            list.ForEach((Action<HingeInfo>) (p =>
+            list.ForEach(p =>
             {
-                Debug.LogError((object) string.Format("There was a problem with loading this save. Door {0} with id {1} is being turned off.", (object) p.door.name, (object) p.door.id));
+                Debug.LogError(string.Format("There was a problem with loading this save. Door {0} with id {1} is being turned off.", p.door.name, p.door.id));
                 hinge.UnregisterDoors(p.door);
                 p.door.gameObject.SetActive(false);
                 hinge.WorkingsDoors.Add(p.door.gameObject);
-            }));
+            });
         }
 
         public void BeforeSave()
@@ -190,7 +190,7 @@ public class HingeDestructable : DestructibleComponent, ISaveable
         public bool BinaryData(out int id, out byte[] data)
         {
             id = this.ID;
-            data = (byte[]) null;
+            data = null;
             return false;
         }
 

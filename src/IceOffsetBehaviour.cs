@@ -46,7 +46,7 @@ public class IceOffsetBehaviour : MonoBehaviour
         { // medium, delayed disappear
 
             // Maps counts from 501 to 999 onto about 0.001 to 0.499. For example, 750 gives 0.25.
-            fios.MaxFloat = (((float)triangleCount) / 1000.0f) - 0.5f;
+            fios.MaxFloat = (triangleCount / 1000.0f) - 0.5f;
         }
         else
         { // small, almost immediate disappear

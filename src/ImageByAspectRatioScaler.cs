@@ -30,7 +30,7 @@ public class ImageByAspectRatioScaler : MonoBehaviour
 
     public void Scale()
     {
-        float aspect = (float) Screen.width / (float) Screen.height;
+        float aspect = Screen.width / (float) Screen.height;
         if (aspect <= MinimumScalingAspect)
         {
             transform.localScale = new Vector3(StartScale,StartScale,1f);

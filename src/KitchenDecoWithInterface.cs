@@ -63,7 +63,7 @@ public class KitchenDecoWithInterface : IKitchenDecorationBase
 			{
 				num = skill.GetMultipler();
 			}
-			return Mathf.RoundToInt((float)Price * num);
+			return Mathf.RoundToInt(Price * num);
 		}
 	}
 

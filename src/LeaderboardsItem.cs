@@ -66,7 +66,7 @@ public class LeaderboardsItem : MonoBehaviour
                 var tool = Game.KitchenServices.ObjectsFactory.CreateTool(id, transform.position, transform.rotation, transform.localScale, false);
                 // The "as" cast yields null for a tool that is not a MovableTool, so listeners can
                 // receive null.
-                OnAfterSpawn?.Invoke((IMovable)(tool as MovableTool));
+                OnAfterSpawn?.Invoke(tool as MovableTool);
                 break;
         }
     }

@@ -113,7 +113,7 @@ public class LeaderboardsManager : MonoBehaviour
     public int CalculateRecipeScore(float recipeQualityScore)
     {
         return (int)Mathf.Clamp(
-            Mathf.Round(10000000 * recipeQualityScore * recipeQualityScore / (GameTime + 300) * (CurrentRecipe.FastTime / 300)) * (1 - (float)TemporalSingleton<SkillSystem>.Me.GetAllUnlockedPerks().Count * 0.1f)
+            Mathf.Round(10000000 * recipeQualityScore * recipeQualityScore / (GameTime + 300) * (CurrentRecipe.FastTime / 300)) * (1 - TemporalSingleton<SkillSystem>.Me.GetAllUnlockedPerks().Count * 0.1f)
             , 0f, 100000f);
     }
 

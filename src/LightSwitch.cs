@@ -199,7 +199,7 @@ public class LightSwitch : MonoBehaviour
 					}
 					// The 0.01 cap keeps the floor below the count. For example, a count of 3
 					// gives a range from 0 up to 2.99, so the index is 0, 1 or 2.
-					num = Mathf.FloorToInt(UnityEngine.Random.Range(0f, (float)num - 0.01f));
+					num = Mathf.FloorToInt(UnityEngine.Random.Range(0f, num - 0.01f));
 					if (num < this.lightIntensityToChange.Count)
 					{
 						base.StartCoroutine(this.Blink(this.lightIntensityToChange[num]));

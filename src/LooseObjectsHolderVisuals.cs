@@ -254,7 +254,7 @@ public class LooseObjectsHolderVisuals : MonoBehaviour
 
         if (looseObjectContainerTarget != null)
         {
-            CS.GUI.GUIKitchen.Me.pouring.ReportPouring((Clickable)looseObjectContainerTarget, looseComponent.TargetProductPart.stats.productID);
+            CS.GUI.GUIKitchen.Me.pouring.ReportPouring(looseObjectContainerTarget, looseComponent.TargetProductPart.stats.productID);
         }
 
         if(looseComponent.IsPowdery)
