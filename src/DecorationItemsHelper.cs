@@ -39,12 +39,12 @@ public static class DecorationItemsHelper
     {
       if (!DecorationItemsHelper.CanAttachToObject(CakeGlobalID))
         return false;
-      bool flag = false;
+      bool attached = false;
       Cake cake = DecorationItemsHelper.FindAttachedCake(CakeGlobalID);
       if (cake != null)
       {
         DecorationSetPlaceStrategy.SetPlace(decorationItem.gameObject, cake, decorationItem.gameObject.transform.position);
-        flag = true;
+        attached = true;
       }
       Rigidbody componentInChildren = decorationItem.gameObject.GetComponentInChildren<Rigidbody>();
       if (componentInChildren != null)
@@ -52,7 +52,7 @@ public static class DecorationItemsHelper
         componentInChildren.useGravity = false;
         componentInChildren.isKinematic = true;
       }
-      return flag;
+      return attached;
     }
 
     /// <summary>
@@ -197,11 +197,11 @@ public static class DecorationItemsHelper
       MeshCollider meshCollider;
       if ((meshCollider = sourceCollider as MeshCollider) == null)
         return null;
-      MeshCollider component1 = target.AddComponent<MeshCollider>();
-      component1.sharedMesh = meshCollider.sharedMesh;
-      component1.convex = meshCollider.convex;
-      component1.cookingOptions = meshCollider.cookingOptions;
-      component1.isTrigger = meshCollider.isTrigger;
-      return component1;
+      MeshCollider meshColliderCopy = target.AddComponent<MeshCollider>();
+      meshColliderCopy.sharedMesh = meshCollider.sharedMesh;
+      meshColliderCopy.convex = meshCollider.convex;
+      meshColliderCopy.cookingOptions = meshCollider.cookingOptions;
+      meshColliderCopy.isTrigger = meshCollider.isTrigger;
+      return meshColliderCopy;
     }
 }

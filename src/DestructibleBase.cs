@@ -179,12 +179,12 @@ public class DestructibleBase : DestructibleComponent, ICloneable, IStarEventHan
         // a band from one big hit skips it.
         if (st != DestructibleBase.States.unacceptable || prevst != DestructibleBase.States.acceptable)
             return;
-        WorkStand component1 = this.gameObject.GetComponent<WorkStand>();
-        if (component1 != null)
+        WorkStand workStand = this.gameObject.GetComponent<WorkStand>();
+        if (workStand != null)
         {
             LanleTix.Singleton<EventsManager>.Me.CreateIntercomCustomEvent("EVENT_STANDS_REPAIR_NEEDED", Intercom.Speaker.Manager, Intercom.Attitude.Negative, new string[1]
             {
-        "workstand_" + component1.id
+        "workstand_" + workStand.id
             }, false);
         }
         else
@@ -223,20 +223,20 @@ public class DestructibleBase : DestructibleComponent, ICloneable, IStarEventHan
     /// </summary>
     public virtual void UpdateState()
     {
-        bool flag1 = true;
+        bool noStateMatched = true;
         foreach (DestructibleBase.States state in Enum.GetValues(typeof (DestructibleBase.States)))
         {
             if (this.IsThisState(state))
             {
-                flag1 = false;
-                bool flag2 = state != this.actualState;
-                if (flag2 && this.onStateChange != null)
+                noStateMatched = false;
+                bool stateChanged = state != this.actualState;
+                if (stateChanged && this.onStateChange != null)
                     this.onStateChange(state, this.actualState);
-                if (flag2)
+                if (stateChanged)
                     this.actualState = state;
             }
         }
-        if (!flag1)
+        if (!noStateMatched)
             return;
         this.actualState = DestructibleBase.States.unspecificed;
         Debug.LogError("Condition range values are wrong, check valid in Window->Constans. Current condition: " + this.PercentageCondition.ToString());

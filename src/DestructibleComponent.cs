@@ -36,16 +36,16 @@ public class DestructibleComponent : MonoBehaviour
     public void GenerateUniqueID()
     {
         DestructibleComponent[] objectsOfType = Object.FindObjectsOfType<DestructibleComponent>();
-        int num = 0;
+        int highestId = 0;
         foreach (DestructibleComponent destructibleComponent in objectsOfType)
         {
-            if (num < destructibleComponent.ID)
-                num = destructibleComponent.ID;
+            if (highestId < destructibleComponent.ID)
+                highestId = destructibleComponent.ID;
         }
-        foreach (DestructibleComponent destructibleComponent1 in objectsOfType.GroupBy<DestructibleComponent, int>(x => x.ID).Where<IGrouping<int, DestructibleComponent>>(c => c.Count<DestructibleComponent>() > 1).SelectMany<IGrouping<int, DestructibleComponent>, DestructibleComponent>(v => v))
+        foreach (DestructibleComponent duplicate in objectsOfType.GroupBy<DestructibleComponent, int>(x => x.ID).Where<IGrouping<int, DestructibleComponent>>(c => c.Count<DestructibleComponent>() > 1).SelectMany<IGrouping<int, DestructibleComponent>, DestructibleComponent>(v => v))
         {
-            ++num;
-            destructibleComponent1.ID = num;
+            ++highestId;
+            duplicate.ID = highestId;
         }
     }
 
@@ -59,13 +59,13 @@ public class DestructibleComponent : MonoBehaviour
         HashSet<int> intSet = new HashSet<int>();
         foreach (DestructibleComponent destructibleComponent in objectsOfType)
             intSet.Add(destructibleComponent.ID);
-        int num;
+        int candidateId;
         do
         {
-            num = Random.Range(int.MinValue, -1);
+            candidateId = Random.Range(int.MinValue, -1);
         }
-        while (intSet.Contains(num));
-        this.ID = num;
+        while (intSet.Contains(candidateId));
+        this.ID = candidateId;
     }
 
     public virtual void OnRepairStart()
@@ -113,18 +113,18 @@ public class DestructibleComponent : MonoBehaviour
     {
         List<DestructibleComponent> list = Object.FindObjectsOfType<DestructibleComponent>().ToList<DestructibleComponent>();
         List<DestructibleComponent> destructibleComponentList = list.OrderBy<DestructibleComponent, int>(p => p.ID).ToList<DestructibleComponent>();
-        int num = 0;
+        int freeId = 0;
         if (list.Count > 0)
         {
-            num = destructibleComponentList[0].ID + 1;
+            freeId = destructibleComponentList[0].ID + 1;
             for (int index = 1; index < list.Count; ++index)
             {
-                if (destructibleComponentList[index].ID > num)
+                if (destructibleComponentList[index].ID > freeId)
                     break;
-                num = destructibleComponentList[index].ID + 1;
+                freeId = destructibleComponentList[index].ID + 1;
             }
         }
-        Debug.Log("Free id: " + num.ToString());
+        Debug.Log("Free id: " + freeId.ToString());
     }
 
     public enum Reason

@@ -10,8 +10,8 @@ public class DrawMeshNormals : MonoBehaviour
 
     private void OnDrawGizmosSelected()
     {
-        Vector3[] array = null;
-        Vector3[] array2 = null;
+        Vector3[] vertices = null;
+        Vector3[] normals = null;
         Transform transform = null;
         // Looks up the renderers only while both are null, and skips the lookup when neither
         // exists; a skinned mesh wins over a plain mesh filter.
@@ -22,34 +22,34 @@ public class DrawMeshNormals : MonoBehaviour
         }
         if (skmr != null)
         {
-            array = skmr.sharedMesh.vertices;
-            array2 = skmr.sharedMesh.normals;
+            vertices = skmr.sharedMesh.vertices;
+            normals = skmr.sharedMesh.normals;
             transform = skmr.transform;
         }
         else if (r != null)
         {
-            array = r.sharedMesh.vertices;
-            array2 = r.sharedMesh.normals;
+            vertices = r.sharedMesh.vertices;
+            normals = r.sharedMesh.normals;
             transform = r.transform;
         }
         // Stops if there is no mesh or the vertex and normal counts differ, because indexing would
         // go past the end.
-        if (array == null || array2 == null || array.Length != array2.Length)
+        if (vertices == null || normals == null || vertices.Length != normals.Length)
         {
             return;
         }
-        for (int i = 0; i < array.Length; i++)
+        for (int i = 0; i < vertices.Length; i++)
         {
-            Vector3 vector = array[i];
-            Vector3 normal = array2[i];
+            Vector3 vertex = vertices[i];
+            Vector3 normal = normals[i];
             if (transform != null)
             {
-                vector = transform.TransformPoint(vector);
+                vertex = transform.TransformPoint(vertex);
                 normal = transform.worldToLocalMatrix.transpose.MultiplyVector(normal).normalized;
             }
             // Normals are moved to world space with the inverse-transpose of the transform, matching
             // the points.
-            Debug.DrawLine(vector, vector + normal * lineLengthMultiplier, Color.red);
+            Debug.DrawLine(vertex, vertex + normal * lineLengthMultiplier, Color.red);
         }
     }
 }

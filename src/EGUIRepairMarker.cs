@@ -48,10 +48,10 @@ public class EGUIRepairMarker : MonoBehaviour
 
     private void RotateTowardsPlayer()
     {
-        Vector3 vector = Player.Me.transform.position - base.transform.position;
+        Vector3 toPlayer = Player.Me.transform.position - base.transform.position;
         // The angle is in degrees (57.29578 is 180/π) and turns about the down axis, so only the
         // timer faces the player.
-        float y = Mathf.Atan2(vector.z, vector.x) * 57.29578f;
+        float y = Mathf.Atan2(toPlayer.z, toPlayer.x) * 57.29578f;
         TimerObject.transform.rotation = Quaternion.AngleAxis(y, Vector3.down);
     }
 
@@ -65,9 +65,9 @@ public class EGUIRepairMarker : MonoBehaviour
         }
         // Shown as mm:ss with two-digit padding, e.g. 125 s gives "02:05". The value can go
         // negative after the countdown ends.
-        int num = (int)TimeToFullRepair / 60;
-        int num2 = (int)TimeToFullRepair % 60;
-        Timer.text = ((num >= 10) ? num.ToString() : ("0" + num)) + ":" + ((num2 >= 10) ? num2.ToString() : ("0" + num2));
+        int minutes = (int)TimeToFullRepair / 60;
+        int seconds = (int)TimeToFullRepair % 60;
+        Timer.text = ((minutes >= 10) ? minutes.ToString() : ("0" + minutes)) + ":" + ((seconds >= 10) ? seconds.ToString() : ("0" + seconds));
         progressCircle.fillAmount = destructibleBase.PercentageCondition;
         TimeToFullRepair -= Time.deltaTime;
     }
@@ -92,8 +92,8 @@ public class EGUIRepairMarker : MonoBehaviour
     {
         // Also finds inactive objects and prefab assets, so it is meant to be run from the editor
         // menu.
-        EGUIRepairMarker[] array = Resources.FindObjectsOfTypeAll<EGUIRepairMarker>();
-        foreach (EGUIRepairMarker eGUIRepairMarker in array)
+        EGUIRepairMarker[] markers = Resources.FindObjectsOfTypeAll<EGUIRepairMarker>();
+        foreach (EGUIRepairMarker eGUIRepairMarker in markers)
         {
             eGUIRepairMarker.SetIDFromBase();
         }

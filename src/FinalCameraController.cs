@@ -28,18 +28,18 @@ public class FinalCameraController : MonoBehaviour
 		{
 			return;
 		}
-		float num = Game.Input.CameraHorizontal.GetAxis() * hMult;
-		float num2 = Game.Input.CameraVertical.GetAxis() * vMult;
-		base.transform.Rotate(0f, num, 0f, Space.Self);
-		camRotationXPoint.Rotate(num2, 0f, 0f, Space.Self);
+		float yaw = Game.Input.CameraHorizontal.GetAxis() * hMult;
+		float pitch = Game.Input.CameraVertical.GetAxis() * vMult;
+		base.transform.Rotate(0f, yaw, 0f, Space.Self);
+		camRotationXPoint.Rotate(pitch, 0f, 0f, Space.Self);
 		Vector3 eulerAngles = base.transform.localRotation.eulerAngles;
 		// Yaw is limited by camPointYClamp.x and .y; pitch is limited by camPointXClamp in the
 		// same way.
 		eulerAngles.y = Utils.ClampAngle(eulerAngles.y, camPointYClamp.x, camPointYClamp.y);
 		base.transform.localRotation = Quaternion.Euler(eulerAngles);
-		Vector3 eulerAngles2 = camRotationXPoint.localRotation.eulerAngles;
-		eulerAngles2.x = Utils.ClampAngle(eulerAngles2.x, camPointXClamp.x, camPointXClamp.y);
-		camRotationXPoint.localRotation = Quaternion.Euler(eulerAngles2);
+		Vector3 pitchEulerAngles = camRotationXPoint.localRotation.eulerAngles;
+		pitchEulerAngles.x = Utils.ClampAngle(pitchEulerAngles.x, camPointXClamp.x, camPointXClamp.y);
+		camRotationXPoint.localRotation = Quaternion.Euler(pitchEulerAngles);
 		camPoint.LookAt(centerPoint);
 	}
 
@@ -47,9 +47,9 @@ public class FinalCameraController : MonoBehaviour
 	{
 		// Flattens the target into the parent's horizontal plane. Yaw is the negated signed angle
 		// from Vector3.back, and pitch is fixed at 30.
-		Vector3 vector = base.transform.parent.InverseTransformPoint(trans.position);
-		vector.y = 0f;
-		float yRot = (0f - Utils.AngleBetweenVectorsSigned(vector, Vector3.back));
+		Vector3 localTarget = base.transform.parent.InverseTransformPoint(trans.position);
+		localTarget.y = 0f;
+		float yRot = (0f - Utils.AngleBetweenVectorsSigned(localTarget, Vector3.back));
 		Set(30f, yRot);
 	}
 

@@ -11,14 +11,14 @@ public static class GUIExtensions
 
 	public static int GetGameObjectHierarchyDepth(this Transform obj)
 	{
-		int num = 0;
+		int depth = 0;
 		// A root object has depth 0; each parent adds 1.
 		while (obj.transform.parent != null)
 		{
-			num++;
+			depth++;
 			obj = obj.transform.parent;
 		}
-		return num;
+		return depth;
 	}
 
 	public static string GetGameObjectPath(this GameObject obj)
@@ -52,21 +52,21 @@ public static class GUIExtensions
 			// An empty search string would never advance the index, so it is rejected.
 			throw new ArgumentException("the string to find may not be empty", "value");
 		}
-		int num = 0;
-		int num2 = 0;
-		while (num2 < str.Length)
+		int count = 0;
+		int searchIndex = 0;
+		while (searchIndex < str.Length)
 		{
-			num2 = str.IndexOf(value, num2);
-			if (num2 == -1)
+			searchIndex = str.IndexOf(value, searchIndex);
+			if (searchIndex == -1)
 			{
 				break;
 			}
-			num++;
+			count++;
 			// Skipping past each match counts only non-overlapping ones: "aa" in "aaaa" gives 2,
 			// not 3.
-			num2 += value.Length;
+			searchIndex += value.Length;
 		}
-		return num;
+		return count;
 	}
 
 	public static void SetVerticalGradient(this TextMeshProUGUI text, Color upperColor, Color lowerColor)

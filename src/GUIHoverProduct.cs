@@ -174,12 +174,12 @@ public class GUIHoverProduct : GUIObjectHover
 		HoveredProduct = null;
 		// Total mass counts pp once; entries of others that are null or equal to pp are skipped so
 		// they are not added twice.
-		float num = pp.GetMass();
+		float totalMass = pp.GetMass();
 		foreach (ProductPart other in others)
 		{
 			if (other.IsNotNull() && other != pp)
 			{
-				num += other.GetMass();
+				totalMass += other.GetMass();
 			}
 		}
 		ProductGroup productGroup = LanleTix.TemporalSingleton<ProductsManager>.Me.GetProductGroup(pp.stats.productID);
@@ -195,7 +195,7 @@ public class GUIHoverProduct : GUIObjectHover
 		header.SetTrackedProductPart(pp, others);
 		stateBlock.SetActive(value: true);
 		// Mass shown is the combined total of pp and others, not pp alone.
-		quantityText.text = PresentationUtils.GetProductCountString(LanleTix.TemporalSingleton<ProductsManager>.Me.GetProductGroup(pp.stats.productID), num, "\n");
+		quantityText.text = PresentationUtils.GetProductCountString(LanleTix.TemporalSingleton<ProductsManager>.Me.GetProductGroup(pp.stats.productID), totalMass, "\n");
 		ShowSpices(pp, others);
 		if (Player.Me.ActiveMovable is Pipette pipette)
 		{
@@ -211,11 +211,11 @@ public class GUIHoverProduct : GUIObjectHover
 	{
 		var list = (from x in pp.virtualProductPartStats
 			select new { @group = LanleTix.TemporalSingleton<ProductsManager>.Me.GetProductGroup(x.productID), quantity = x.quantity }).ToList();
-		bool flag = list.Count > 0;
-		spiceBlock.SetActive(flag);
+		bool hasSpices = list.Count > 0;
+		spiceBlock.SetActive(hasSpices);
 		Transform parent = spiceList;
 		ClearSpices();
-		if (flag)
+		if (hasSpices)
 		{
 			spiceList.gameObject.SetActive(value: true);
 			spiceGrid.gameObject.SetActive(value: false);
@@ -273,11 +273,11 @@ public class GUIHoverProduct : GUIObjectHover
 				}
 			}
 		}
-		bool flag = list.Count > 0;
-		spiceBlock.SetActive(flag);
+		bool hasSpices = list.Count > 0;
+		spiceBlock.SetActive(hasSpices);
 		Transform parent = spiceList;
 		ClearSpices();
-		if (flag)
+		if (hasSpices)
 		{
 			spiceList.gameObject.SetActive(value: true);
 			spiceGrid.gameObject.SetActive(value: false);

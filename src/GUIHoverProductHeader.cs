@@ -58,24 +58,24 @@ public class GUIHoverProductHeader : MonoBehaviour
 			}
 			else
 			{
-				float num = trackedProductPart.GetMass();
-				float num2 = trackedProductPart.GetSummarizedHeat() * num;
+				float totalMass = trackedProductPart.GetMass();
+				float weightedHeat = trackedProductPart.GetSummarizedHeat() * totalMass;
 				foreach (ProductPart item in otherTracked)
 				{
 					if (item != null)
 					{
 						float mass = item.GetMass();
-						num += mass;
+						totalMass += mass;
 						item.GetSummarizedHeat();
-						num2 += item.GetSummarizedHeat() * mass;
+						weightedHeat += item.GetSummarizedHeat() * mass;
 					}
 				}
 				// A zero total mass leaves the heat sum undivided rather than dividing by zero.
-				if (num > 0f)
+				if (totalMass > 0f)
 				{
-					num2 /= num;
+					weightedHeat /= totalMass;
 				}
-				SetHeat(num2);
+				SetHeat(weightedHeat);
 			}
 		}
 		Color color = burntBackground.color;
@@ -116,15 +116,15 @@ public class GUIHoverProductHeader : MonoBehaviour
 	{
 		// Heat above 0.01 swaps the separator for a name background and switches the label to
 		// white.
-		bool flag = heat > 0.01f;
-		separator.gameObject.SetActive(!flag);
-		nameBackground.gameObject.SetActive(flag);
-		nameLabel.color = (flag ? Color.white : new Color(0.2f, 0.2f, 0.2f));
+		bool isHeated = heat > 0.01f;
+		separator.gameObject.SetActive(!isHeated);
+		nameBackground.gameObject.SetActive(isHeated);
+		nameLabel.color = (isHeated ? Color.white : new Color(0.2f, 0.2f, 0.2f));
 		// Heat 0 to 100 fills the green bar and 100 to 200 the red bar, e.g. heat 150 gives green
 		// 1.5 (clamped full by the Image) and red 0.5.
-		float num = heat * 0.01f;
-		greenBar.fillAmount = num;
-		redBar.fillAmount = num - 1f;
+		float fill = heat * 0.01f;
+		greenBar.fillAmount = fill;
+		redBar.fillAmount = fill - 1f;
 		// Above 199 the burnt overlay is fully opaque and the rim color is left unchanged.
 		if (heat > 199f)
 		{

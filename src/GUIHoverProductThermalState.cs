@@ -70,15 +70,15 @@ public class GUIHoverProductThermalState : MonoBehaviour
 				lastTemperature = pp.Temperature;
 				return;
 			}
-			float num = pp.Temperature;
+			float averageTemperature = pp.Temperature;
 			foreach (ProductPart other in others)
 			{
-				num += other.Temperature;
+				averageTemperature += other.Temperature;
 			}
 			// Plain average over 1 + others.Count parts, unweighted by mass, e.g. 20 and 80 give
 			// 50.
-			num /= 1 + others.Count;
-			SetTemperatureRange(ProductPart.GetTemperatureRange(num));
+			averageTemperature /= 1 + others.Count;
+			SetTemperatureRange(ProductPart.GetTemperatureRange(averageTemperature));
 			return;
 		}
 		productTemperatureImage.color = Color.grey;
@@ -86,51 +86,51 @@ public class GUIHoverProductThermalState : MonoBehaviour
 
 	private void UpdateTemperature(ProductPart pp, List<ProductPart> others = null)
 	{
-		float num = 0f;
+		float temperature = 0f;
 		if (others == null)
 		{
-			num = pp.Temperature;
+			temperature = pp.Temperature;
 		}
 		else
 		{
-			float num2 = pp.GetMass();
-			float num3 = pp.Temperature * num2;
+			float totalMass = pp.GetMass();
+			float weightedTemperature = pp.Temperature * totalMass;
 			foreach (ProductPart other in others)
 			{
 				float mass = other.GetMass();
-				num2 += mass;
-				num3 += other.Temperature * mass;
+				totalMass += mass;
+				weightedTemperature += other.Temperature * mass;
 			}
-			if (num2 > 0f)
+			if (totalMass > 0f)
 			{
-				num3 /= num2;
+				weightedTemperature /= totalMass;
 			}
-			num = num3;
+			temperature = weightedTemperature;
 		}
 		// The byte cast is used as an index into temperatureColors, so that array needs an entry
 		// for every range value.
-		byte b = (byte)ProductPart.GetTemperatureRange(num);
-		float fuzzyTemperatureRange = PresentationUtils.GetFuzzyTemperatureRange(num);
-		int num4 = Mathf.FloorToInt(fuzzyTemperatureRange);
-		int num5 = Mathf.CeilToInt(fuzzyTemperatureRange);
-		int num6 = Mathf.RoundToInt(fuzzyTemperatureRange);
-		int num7 = -1;
+		byte currentRange = (byte)ProductPart.GetTemperatureRange(temperature);
+		float fuzzyTemperatureRange = PresentationUtils.GetFuzzyTemperatureRange(temperature);
+		int lowerRange = Mathf.FloorToInt(fuzzyTemperatureRange);
+		int upperRange = Mathf.CeilToInt(fuzzyTemperatureRange);
+		int nearestRange = Mathf.RoundToInt(fuzzyTemperatureRange);
+		int leaningRange = -1;
 		// Rising temperature leans toward the upper range, falling toward the lower, and steady
 		// uses the current range.
-		num7 = ((pp.Temperature - lastTemperature > 0f) ? num5 : ((!(pp.Temperature - lastTemperature < 0f)) ? b : num4));
-		float num8 = fuzzyTemperatureRange - num4;
-		float num9 = Mathf.Abs(fuzzyTemperatureRange - num6) * 0.7f;
+		leaningRange = ((pp.Temperature - lastTemperature > 0f) ? upperRange : ((!(pp.Temperature - lastTemperature < 0f)) ? currentRange : lowerRange));
+		float rangeFraction = fuzzyTemperatureRange - lowerRange;
+		float blendSpread = Mathf.Abs(fuzzyTemperatureRange - nearestRange) * 0.7f;
 		// When the chosen range differs from the current one the color is blended between the
 		// neighbouring range colors; otherwise it eases 20% a frame toward the range color.
-		if (b != num7)
+		if (currentRange != leaningRange)
 		{
-			if (num4 >= 0 && num5 < temperatureColors.Length)
+			if (lowerRange >= 0 && upperRange < temperatureColors.Length)
 			{
-				Color color = temperatureColors[num4];
-				Color color2 = temperatureColors[num5];
-				Color a = Color.Lerp(color, color2, num8 - num9);
-				Color b2 = Color.Lerp(color, color2, num8 + num9);
-				productTemperatureImage.color = Color.Lerp(a, b2, num8);
+				Color lowerColor = temperatureColors[lowerRange];
+				Color upperColor = temperatureColors[upperRange];
+				Color lowerBlend = Color.Lerp(lowerColor, upperColor, rangeFraction - blendSpread);
+				Color upperBlend = Color.Lerp(lowerColor, upperColor, rangeFraction + blendSpread);
+				productTemperatureImage.color = Color.Lerp(lowerBlend, upperBlend, rangeFraction);
 			}
 			else
 			{
@@ -139,7 +139,7 @@ public class GUIHoverProductThermalState : MonoBehaviour
 		}
 		else
 		{
-			productTemperatureImage.color = Color.Lerp(productTemperatureImage.color, temperatureColors[b], 0.2f);
+			productTemperatureImage.color = Color.Lerp(productTemperatureImage.color, temperatureColors[currentRange], 0.2f);
 		}
 	}
 
@@ -168,9 +168,9 @@ public class GUIHoverProductThermalState : MonoBehaviour
 		for (int i = 0; i < goodnessOrder.Count && i < iconsOrder.Count; i++)
 		{
 			float averageVisualValue = tracked.stats.thermalGoodness.GetAverageVisualValue(goodnessOrder[i]);
-			bool flag = averageVisualValue > 0.001f;
-			iconsOrder[i].gameObject.SetActive(flag);
-			if (flag && blinkWhenHeating)
+			bool isActive = averageVisualValue > 0.001f;
+			iconsOrder[i].gameObject.SetActive(isActive);
+			if (isActive && blinkWhenHeating)
 			{
 				Color color;
 				Color color2;
@@ -181,11 +181,11 @@ public class GUIHoverProductThermalState : MonoBehaviour
 				if (averageVisualValue >= 180f)
 				{
 					// From 180 to 200 the blend factor rises quadratically, e.g. 190 gives 0.25.
-					float num = (averageVisualValue - 180f) / 20f;
-					num *= num;
-					float num2 = Mathf.Abs(num - Mathf.Round(num));
-					color = Color.Lerp(goodnessColors[1], goodnessColors[2], num - 0.3f * num2);
-					color2 = Color.Lerp(goodnessColors[1], goodnessColors[2], num + 0.3f * num2);
+					float blend = (averageVisualValue - 180f) / 20f;
+					blend *= blend;
+					float distanceFromWhole = Mathf.Abs(blend - Mathf.Round(blend));
+					color = Color.Lerp(goodnessColors[1], goodnessColors[2], blend - 0.3f * distanceFromWhole);
+					color2 = Color.Lerp(goodnessColors[1], goodnessColors[2], blend + 0.3f * distanceFromWhole);
 				}
 				else if (averageVisualValue >= 100.3f)
 				{

@@ -127,14 +127,14 @@ public class GUIMoneyMonitor : MonoBehaviour
 	/// </summary>
 	public void Change(float oldValue, float newValue)
 	{
-		float num = newValue - oldValue;
-		float num2 = Mathf.Clamp(Mathf.Abs(num) * 0.01f, 0f, maxMoneyScrollTime);
-		if (num < 0f)
+		float difference = newValue - oldValue;
+		float scrollTime = Mathf.Clamp(Mathf.Abs(difference) * 0.01f, 0f, maxMoneyScrollTime);
+		if (difference < 0f)
 		{
 			SetTextColor(negativeColor);
 			cookbuck.color = negativeColor;
 		}
-		else if (num > 0f)
+		else if (difference > 0f)
 		{
 			SetTextColor(positiveColor);
 			cookbuck.color = positiveColor;
@@ -147,7 +147,7 @@ public class GUIMoneyMonitor : MonoBehaviour
 		// Coroutines cannot start on an inactive object, so the final value is written directly.
 		if (base.isActiveAndEnabled)
 		{
-			StartCoroutine(Appear(oldValue, newValue, num2));
+			StartCoroutine(Appear(oldValue, newValue, scrollTime));
 		}
 		else
 		{
@@ -178,15 +178,15 @@ public class GUIMoneyMonitor : MonoBehaviour
 		float target = fadeInTime + visibleTime;
 		// A newer Appear raises the ID, which makes this one stop after its next frame and leaves
 		// the newer one to own the text.
-		long val = ++currentCoroutineID;
+		long coroutineId = ++currentCoroutineID;
 		while (time < target)
 		{
 			BumpVisibility();
-			float num = time / target;
-			SetText(Mathf.Lerp(oldValue, newValue, num));
+			float progress = time / target;
+			SetText(Mathf.Lerp(oldValue, newValue, progress));
 			time += Time.unscaledDeltaTime;
 			yield return new WaitForEndOfFrame();
-			if (val != currentCoroutineID)
+			if (coroutineId != currentCoroutineID)
 			{
 				yield break;
 			}

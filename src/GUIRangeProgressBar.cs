@@ -32,25 +32,25 @@ public class GUIRangeProgressBar : MonoBehaviour
 
 	public void CalculateProgress()
 	{
-		float num = 0f;
+		float fraction = 0f;
 		// An empty or reversed range counts as complete.
 		if (End <= Start)
 		{
-			num = 1f;
+			fraction = 1f;
 		}
 		else
 		{
-			num = (Value - Start) / (End - Start);
-			if (num < 0f)
+			fraction = (Value - Start) / (End - Start);
+			if (fraction < 0f)
 			{
-				num = 0f;
+				fraction = 0f;
 			}
-			else if (num > 1f)
+			else if (fraction > 1f)
 			{
-				num = 1f;
+				fraction = 1f;
 			}
 		}
-		Progress = num;
+		Progress = fraction;
 	}
 
 	public void UpdateProgressText()

@@ -187,10 +187,10 @@ public class GUIRepairMode : MonoBehaviour
 			companyList.SelectPrev();
 			RefreshIconCompanies();
 			scrolling = true;
-			for (int num = ShowedCompany.Count - 1; num > 0; num--)
+			for (int index = ShowedCompany.Count - 1; index > 0; index--)
 			{
-				ShowedCompany[num].rectTransform.anchoredPosition = StartPositions[num - 1];
-				ShowedCompany[num].rectTransform.localScale = StartScales[num - 1];
+				ShowedCompany[index].rectTransform.anchoredPosition = StartPositions[index - 1];
+				ShowedCompany[index].rectTransform.localScale = StartScales[index - 1];
 			}
 			for (int i = 0; i < ShowedCompany.Count; i++)
 			{
@@ -220,12 +220,12 @@ public class GUIRepairMode : MonoBehaviour
 	{
 		StartPositions = new Vector3[ShowedCompany.Count];
 		StartScales = new Vector3[ShowedCompany.Count];
-		int num = 0;
+		int index = 0;
 		foreach (RawImage item in ShowedCompany)
 		{
-			StartPositions[num] = item.rectTransform.anchoredPosition;
-			StartScales[num] = item.rectTransform.localScale;
-			num++;
+			StartPositions[index] = item.rectTransform.anchoredPosition;
+			StartScales[index] = item.rectTransform.localScale;
+			index++;
 		}
 	}
 }

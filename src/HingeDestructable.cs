@@ -111,23 +111,23 @@ public class HingeDestructable : DestructibleComponent, ISaveable
         DoorAutoclose[] componentsInChildren = this.GetComponentsInChildren<DoorAutoclose>();
         foreach (GameObject workingsDoor in this.WorkingsDoors)
         {
-            Door component1 = workingsDoor.GetComponent<Door>();
+            Door door = workingsDoor.GetComponent<Door>();
             this.destructibleBase.DoorMeshRenderersWithVisualDestruction.Add(workingsDoor.GetComponentInChildren<MeshRenderer>());
             workingsDoor.SetActive(true);
-            if (component1 != null && componentsInChildren.Any<DoorAutoclose>(d => d.DoorId == component1.id))
+            if (door != null && componentsInChildren.Any<DoorAutoclose>(d => d.DoorId == door.id))
             {
-                DoorAutoclose doorAutoclose = componentsInChildren.FirstOrDefault<DoorAutoclose>(d => d.DoorId == component1.id);
+                DoorAutoclose doorAutoclose = componentsInChildren.FirstOrDefault<DoorAutoclose>(d => d.DoorId == door.id);
                 if (doorAutoclose != null)
                 {
-                    doorAutoclose.door = component1;
+                    doorAutoclose.door = door;
                     Collider collider = workingsDoor.GetComponents<Collider>().FirstOrDefault<Collider>(c => c.isTrigger);
                     if (collider != null)
                         doorAutoclose.doorCollider = collider;
                 }
-                HingeJoint component2 = component1.GetComponent<HingeJoint>();
-                if (component2 == null)
-                    component2 = component1.gameObject.AddComponent<HingeJoint>();
-                this.Hinges.Add(new HingeInfo(component2, component1));
+                HingeJoint hingeJoint = door.GetComponent<HingeJoint>();
+                if (hingeJoint == null)
+                    hingeJoint = door.gameObject.AddComponent<HingeJoint>();
+                this.Hinges.Add(new HingeInfo(hingeJoint, door));
             }
         }
         this.WorkingsDoors.Clear();

@@ -26,19 +26,19 @@ public class InputAxis
     /// </summary>
     public bool GetButton(AxisRange axisContribution, bool showLabel = false, string labelLocID = "")
     {
-        float val = PlayerInput.GetAxisRaw(InputActionName);
+        float axisValue = PlayerInput.GetAxisRaw(InputActionName);
         bool btnVal = false;
 
         switch (axisContribution)
         {
             case AxisRange.Positive:
-                btnVal = (val > ButtonDeadZone) ? true : false;
+                btnVal = (axisValue > ButtonDeadZone) ? true : false;
                 break;
             case AxisRange.Negative:
-                btnVal = (val < -ButtonDeadZone) ? true : false;
+                btnVal = (axisValue < -ButtonDeadZone) ? true : false;
                 break;
             case AxisRange.Full:
-                btnVal = (Mathf.Abs(val) > ButtonDeadZone) ? true : false;
+                btnVal = (Mathf.Abs(axisValue) > ButtonDeadZone) ? true : false;
                 break;
         }
 
@@ -55,19 +55,19 @@ public class InputAxis
     {
         bool wasPressed = false;
 
-        float val = PlayerInput.GetAxisRaw(InputActionName);
+        float axisValue = PlayerInput.GetAxisRaw(InputActionName);
         float prevVal = PlayerInput.GetAxisRawPrev(InputActionName);
 
         switch (axisContribution)
         {
             case AxisRange.Positive:
-                wasPressed = (val > ButtonDeadZone && prevVal <= ButtonDeadZone) ? true : false;
+                wasPressed = (axisValue > ButtonDeadZone && prevVal <= ButtonDeadZone) ? true : false;
                 break;
             case AxisRange.Negative:
-                wasPressed = (val < -ButtonDeadZone && prevVal >= -ButtonDeadZone) ? true : false;
+                wasPressed = (axisValue < -ButtonDeadZone && prevVal >= -ButtonDeadZone) ? true : false;
                 break;
             case AxisRange.Full:
-                wasPressed = (Mathf.Abs(val) > ButtonDeadZone && Mathf.Abs(prevVal) <= ButtonDeadZone) ? true : false;
+                wasPressed = (Mathf.Abs(axisValue) > ButtonDeadZone && Mathf.Abs(prevVal) <= ButtonDeadZone) ? true : false;
                 break;
         }
 
@@ -84,19 +84,19 @@ public class InputAxis
     {
         bool wasReleased = false;
 
-        float val = PlayerInput.GetAxisRaw(InputActionName);
+        float axisValue = PlayerInput.GetAxisRaw(InputActionName);
         float prevVal = PlayerInput.GetAxisRawPrev(InputActionName);
 
         switch (axisContribution)
         {
             case AxisRange.Positive:
-                wasReleased = (val <= ButtonDeadZone && prevVal > ButtonDeadZone) ? true : false;
+                wasReleased = (axisValue <= ButtonDeadZone && prevVal > ButtonDeadZone) ? true : false;
                 break;
             case AxisRange.Negative:
-                wasReleased = (val >= -ButtonDeadZone && prevVal < -ButtonDeadZone) ? true : false;
+                wasReleased = (axisValue >= -ButtonDeadZone && prevVal < -ButtonDeadZone) ? true : false;
                 break;
             case AxisRange.Full:
-                wasReleased = (Mathf.Abs(val) <= ButtonDeadZone && Mathf.Abs(prevVal) > ButtonDeadZone) ? true : false;
+                wasReleased = (Mathf.Abs(axisValue) <= ButtonDeadZone && Mathf.Abs(prevVal) > ButtonDeadZone) ? true : false;
                 break;
         }
 

@@ -125,29 +125,29 @@ public class JurorExam : BaseCsimEventAction
 		{
 			Debug.Log("CONGRATS YOU JUST EARNED A STAR");
 			LanleTix.Singleton<EventsManager>.Me.CreateIntercomCustomEvent("EVENT_FAME_EXAM_SUCCESS", Intercom.Speaker.Manager, Intercom.Attitude.Neutral, null, false);
-			int num3 = Constants.Me.GetFameLevelInfo(fameLevel).minFame;
+			int newFame = Constants.Me.GetFameLevelInfo(fameLevel).minFame;
 			// If a level exists beyond the next one, the bonus is a fraction of that level's
 			// minFame. Otherwise it is a fraction of the next level's own minFame. E.g. minFame
 			// 100, following 200, add 0.25 gives fame 150.
 			if (Constants.Me.fameInfos.Count > fameLevel + 1)
 			{
-				num3 += Mathf.FloorToInt(Constants.Me.GetFameLevelInfo(fameLevel + 1).minFame * Constants.Me.JurorPassedNextLevelFameAdd);
+				newFame += Mathf.FloorToInt(Constants.Me.GetFameLevelInfo(fameLevel + 1).minFame * Constants.Me.JurorPassedNextLevelFameAdd);
 			}
 			else
 			{
-				num3 += Mathf.FloorToInt(num3 * Constants.Me.JurorPassedNextLevelFameAdd);
+				newFame += Mathf.FloorToInt(newFame * Constants.Me.JurorPassedNextLevelFameAdd);
 			}
 			// Sets fame to the computed total by passing the difference, then applies any level
 			// change from that result.
-			FameInfo fameChanged = PlayerStats.Me.ChangeFame(num3 - PlayerStats.Me.fame);
+			FameInfo fameChanged = PlayerStats.Me.ChangeFame(newFame - PlayerStats.Me.fame);
 			PlayerStats.Me.ChangeFameLevel(fameChanged, true, false);
 		}
 		else
 		{
 			// A failure resets fame to a percentage of the next level's minimum, e.g. 100 * 0.5 =
 			// 50, which can be a raise or a cut.
-			int num4 = Mathf.FloorToInt(Constants.Me.GetFameLevelInfo(fameLevel).minFame * Constants.Me.JurorFailedLevelPercentage);
-			PlayerStats.Me.ChangeFame(num4 - PlayerStats.Me.fame);
+			int newFame = Mathf.FloorToInt(Constants.Me.GetFameLevelInfo(fameLevel).minFame * Constants.Me.JurorFailedLevelPercentage);
+			PlayerStats.Me.ChangeFame(newFame - PlayerStats.Me.fame);
 			LanleTix.Singleton<EventsManager>.Me.CreateIntercomCustomEvent("EVENT_FAME_EXAM_FAILED", Intercom.Speaker.Manager, Intercom.Attitude.Neutral, null, false);
 		}
 		// Stores the net fame change from both branches on the judged dish.

@@ -247,17 +247,17 @@ public class KnifeBetter : MovableTool
 			List<ProductPart> parts = (forThis.Owner as SliceContainer).parts;
 			if (parts.Count > 0)
 			{
-				float num = 0f;
+				float tallestHalfHeight = 0f;
 				foreach (ProductPart productPart in parts)
 				{
 					// Uses the largest half-height of the parts, so the knife clears the tallest
 					// piece. For example, extents.y of 0.02 and 0.05 give an offset of 0.05.
-					if (productPart.myRenderer.bounds.extents.y > num)
+					if (productPart.myRenderer.bounds.extents.y > tallestHalfHeight)
 					{
-						num = productPart.myRenderer.bounds.extents.y;
+						tallestHalfHeight = productPart.myRenderer.bounds.extents.y;
 					}
 				}
-				this.prodHeightOffset = num;
+				this.prodHeightOffset = tallestHalfHeight;
 				return new Vector3(0f, this.prodHeightOffset, 0f);
 			}
 		}
@@ -282,10 +282,10 @@ public class KnifeBetter : MovableTool
 		}
 		// Starts below any real score, so any valid dart hit replaces it. A best score of -1 is
 		// treated below as no hit.
-		int num = -2;
+		int bestScore = -2;
 		DartsShield dartsShield = null;
-		bool flag = false;
-		Vector3 zero = Vector3.zero;
+		bool hitShield = false;
+		Vector3 impactPoint = Vector3.zero;
 		foreach (ContactPoint contactPoint in collision.contacts)
 		{
 			if (contactPoint.thisCollider == this.sphereEnd && contactPoint.otherCollider.gameObject.tag == "DartShield")
@@ -296,18 +296,18 @@ public class KnifeBetter : MovableTool
 					// Both axes must be within AcceptedAngle of perpendicular to the board. For
 					// example, 85 degrees gives |90-85| = 5, which passes when AcceptedAngle is
 					// above 5.
-					bool flag2 = Mathf.Abs(90f - Vector3.Angle(base.transform.forward, dartsShield.transform.up)) < dartsShield.AcceptedAngle;
-					bool flag3 = Mathf.Abs(90f - Vector3.Angle(base.transform.right, dartsShield.transform.forward)) < dartsShield.AcceptedAngle;
+					bool forwardPerpendicular = Mathf.Abs(90f - Vector3.Angle(base.transform.forward, dartsShield.transform.up)) < dartsShield.AcceptedAngle;
+					bool rightPerpendicular = Mathf.Abs(90f - Vector3.Angle(base.transform.right, dartsShield.transform.forward)) < dartsShield.AcceptedAngle;
 					// Among several tip contacts in one collision, the highest score wins.
-					if (flag2 && flag3)
+					if (forwardPerpendicular && rightPerpendicular)
 					{
-						flag = true;
-						Vector3 vector = contactPoint.otherCollider.ClosestPoint(this.sphereEnd.transform.position);
-						int num2 = dartsShield.CalculateHitValue(vector);
-						if (num2 > num)
+						hitShield = true;
+						Vector3 closestPoint = contactPoint.otherCollider.ClosestPoint(this.sphereEnd.transform.position);
+						int hitValue = dartsShield.CalculateHitValue(closestPoint);
+						if (hitValue > bestScore)
 						{
-							zero = vector;
-							num = num2;
+							impactPoint = closestPoint;
+							bestScore = hitValue;
 						}
 					}
 				}
@@ -317,22 +317,22 @@ public class KnifeBetter : MovableTool
 				CardboardHit component = contactPoint.otherCollider.gameObject.GetComponent<CardboardHit>();
 				if (component != null)
 				{
-					zero = contactPoint.otherCollider.ClosestPoint(this.sphereEnd.transform.position);
+					impactPoint = contactPoint.otherCollider.ClosestPoint(this.sphereEnd.transform.position);
 					this.EndThrow(true);
 					// The impact vector is pushed forward by punctureMod × throw force. For
 					// example, a force of 10 gives 0.05 × 10 = 0.5 units along forward.
-					component.OnKnifeHit(zero - this.sphereEnd.transform.position + base.transform.forward * this.punctureMod * this.lastThrowForce, base.gameObject);
+					component.OnKnifeHit(impactPoint - this.sphereEnd.transform.position + base.transform.forward * this.punctureMod * this.lastThrowForce, base.gameObject);
 				}
 			}
 		}
-		if (num == -1)
+		if (bestScore == -1)
 		{
-			flag = false;
+			hitShield = false;
 		}
-		if (flag)
+		if (hitShield)
 		{
-			this.EndThrow(flag);
-			DartsShield.Me.Hit(num, zero - this.sphereEnd.transform.position, base.gameObject);
+			this.EndThrow(hitShield);
+			DartsShield.Me.Hit(bestScore, impactPoint - this.sphereEnd.transform.position, base.gameObject);
 		}
 		// Any collision while thrown ends the throw two frames later. The check keeps this to one
 		// pending coroutine.
@@ -534,18 +534,18 @@ public class KnifeBetter : MovableTool
 		get
 		{
 			Transform transform = this.slicer.transform;
-			Vector3 vector = Vector3.Scale(this.slicer.size, this.slicer.transform.localScale);
+			Vector3 scaledSize = Vector3.Scale(this.slicer.size, this.slicer.transform.localScale);
 			// Multiplies the local scales from the slicer up to this object. The slicer's own
 			// scale is applied twice: once before the loop and once in the first pass. The slicer
 			// must sit below this transform, or the loop reaches the root and fails on a null
 			// parent.
 			do
 			{
-				vector = Vector3.Scale(vector, transform.localScale);
+				scaledSize = Vector3.Scale(scaledSize, transform.localScale);
 				transform = transform.parent;
 			}
 			while (transform.transform != base.transform);
-			return vector;
+			return scaledSize;
 		}
 	}
 
