@@ -81,17 +81,17 @@ public class DoorThermalVision : MonoBehaviour
                 // open door needs no heat view.
                 if (door.IsHovered && doorClose)
                 {
-                    int num = StandContainer.MovablesRecursive.Where((IMovable x) => x != null && x is ProductPart).Select((IMovable x) => x as ProductPart).Count();
+                    int productPartCount = StandContainer.MovablesRecursive.Where((IMovable x) => x != null && x is ProductPart).Select((IMovable x) => x as ProductPart).Count();
                     // Checked before the reset below, so the window opens only when no earlier
                     // hover is still counting down.
-                    bool flag = hoverShownCounter == 0;
-                    if (num > 0)
+                    bool noHoverPending = hoverShownCounter == 0;
+                    if (productPartCount > 0)
                     {
                         // Holds the window for 10 ticks (about one second) after food was last
                         // seen, so it does not flicker.
                         hoverShownCounter = 10;
                     }
-                    if (hoverShownCounter > 0 && flag)
+                    if (hoverShownCounter > 0 && noHoverPending)
                     {
                         hidden = false;
                         GUIKitchen.Me.hoverWindow.Show(StandContainer);

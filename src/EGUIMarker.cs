@@ -87,17 +87,17 @@ public class EGUIMarker : MonoBehaviour
         }
         // Scale grows with the square root of camera distance, times 0.4, clamped to 0.1 to 1; for
         // example at 4 m the scale is sqrt(4)*0.4 = 0.8.
-        float num = Mathf.Clamp(Mathf.Sqrt(magnitude) * 0.4f, minScale, maxScale);
-        base.transform.localScale = originalScale * num;
+        float scale = Mathf.Clamp(Mathf.Sqrt(magnitude) * 0.4f, minScale, maxScale);
+        base.transform.localScale = originalScale * scale;
         // Beyond 3 m the button is disabled and an open menu closes; the menu never opens here.
-        bool flag = magnitude < 3f;
+        bool isNear = magnitude < 3f;
         if (button != null)
         {
-            button.interactable = flag;
+            button.interactable = isNear;
         }
         if (menu != null)
         {
-            menu.SetActive(menu.activeSelf && flag);
+            menu.SetActive(menu.activeSelf && isNear);
         }
     }
 

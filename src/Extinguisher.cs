@@ -105,7 +105,7 @@ public class Extinguisher : DummyMovable
 		{
 			// The previous state is kept so Set runs only on a press or release edge, not every
 			// frame.
-			bool flag = leftKey;
+			bool wasLeftKey = leftKey;
 			if (!leftKey && Game.Input.LeftClick.GetButtonDown(true, "tut_extinguisherStopFireOn"))
 			{
 				leftKey = true;
@@ -114,7 +114,7 @@ public class Extinguisher : DummyMovable
 			{
 				leftKey = false;
 			}
-			if (leftKey != flag)
+			if (leftKey != wasLeftKey)
 			{
 				Set(leftKey);
 			}

@@ -19,8 +19,8 @@ public class FilterSearch<T, V> where V : struct, IEquatable<V>
 		{
 			if (!SearchValue.Equals(valueToCompare(element)))
 			{
-				bool? obj = ignoreFilterPredicate?.Invoke(element);
-				if (!(obj ?? false))
+				bool? isIgnored = ignoreFilterPredicate?.Invoke(element);
+				if (!(isIgnored ?? false))
 				{
 					continue;
 				}

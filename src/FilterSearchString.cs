@@ -22,12 +22,12 @@ public class FilterSearchString<T>
 
 	public string[] SearchStringsToLowerCase()
 	{
-		string[] array = new string[SearchStrings.Length];
+		string[] lowered = new string[SearchStrings.Length];
 		for (int i = 0; i < SearchStrings.Length; i++)
 		{
-			array[i] = SearchStrings[i].ToLowerInvariant();
+			lowered[i] = SearchStrings[i].ToLowerInvariant();
 		}
-		return array;
+		return lowered;
 	}
 
 	/// <summary>
@@ -65,8 +65,8 @@ public class FilterSearchString<T>
 			if (!canShow)
 			{
 				// The predicate can force an element to show even though it fails the filter.
-				bool? obj = ignoreFilterPredicate?.Invoke(element);
-				if (!(obj ?? false))
+				bool? isIgnored = ignoreFilterPredicate?.Invoke(element);
+				if (!(isIgnored ?? false))
 				{
 					continue;
 				}

@@ -13,8 +13,8 @@ public static class FilterSearchUtils
 		{
 			if (!filterValue.Equals(valueToCompare(input)))
 			{
-				bool? obj = ignoreFilterPredicate?.Invoke(input);
-				if (!(obj ?? false))
+				bool? isIgnored = ignoreFilterPredicate?.Invoke(input);
+				if (!(isIgnored ?? false))
 				{
 					continue;
 				}

@@ -76,15 +76,15 @@ public class GUIAutoUpdatableContentSizeFitter : MonoBehaviour
 
 	private int GetActiveChildCount()
 	{
-		int num = 0;
+		int activeCount = 0;
 		for (int i = 0; i < base.transform.childCount; i++)
 		{
 			if (base.transform.GetChild(i).gameObject.activeSelf)
 			{
-				num++;
+				activeCount++;
 			}
 		}
-		return num;
+		return activeCount;
 	}
 
 	private List<RectTransform> GetActiveChildrenTransforms()

@@ -211,9 +211,9 @@ public class GUIOptionsRadioInternet : MonoBehaviour
         {
             var childComppnentList = item.GetComponentsInChildren<Selectable>();
 
-            foreach (var item2 in childComppnentList)
+            foreach (var selectable in childComppnentList)
             {
-                item2.interactable = false;
+                selectable.interactable = false;
             }
         }
 
@@ -281,9 +281,9 @@ public class GUIOptionsRadioInternet : MonoBehaviour
         {
             var childComppnentList = item.GetComponentsInChildren<Selectable>();
 
-            foreach (var item2 in childComppnentList)
+            foreach (var selectable in childComppnentList)
             {
-                item2.interactable = true;
+                selectable.interactable = true;
             }
         }
 

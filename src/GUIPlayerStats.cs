@@ -95,7 +95,7 @@ public class GUIPlayerStats : MonoBehaviour
 		canvasGroup.alpha = 1f;
 		// Set only when fame data changes, so the fame bar is filled only then and not every
 		// frame.
-		bool flag = false;
+		bool fameChanged = false;
 		if (PlayerStats.Me.Cash != Cash)
 		{
 			Cash = PlayerStats.Me.Cash;
@@ -103,19 +103,19 @@ public class GUIPlayerStats : MonoBehaviour
 		if (PlayerStats.Me.fameLevel != FameLevel)
 		{
 			FameLevel = PlayerStats.Me.fameLevel;
-			flag = true;
+			fameChanged = true;
 		}
 		if (PlayerStats.Me.fame != famePoints)
 		{
 			famePoints = PlayerStats.Me.fame;
-			flag = true;
+			fameChanged = true;
 		}
 		// Experience points are tracked, but the experience bar is never filled here.
 		if (PlayerStats.Me.cookingPoints != expPoints)
 		{
 			expPoints = PlayerStats.Me.cookingPoints;
 		}
-		if (flag)
+		if (fameChanged)
 		{
 			// The bar spans from the current level's minimum fame to the next level's.
 			FameInfo fameLevelInfo = Constants.Me.GetFameLevelInfo(FameLevel);

@@ -50,21 +50,21 @@ public class GUIPriceLabel : MonoBehaviour
 	{
 		if (!LanleTix.Singleton<GameManager>.Me.GameState.HasFlag(GameState.Sandbox))
 		{
-			float num = 0f;
-			num = PresentationUtils.GetPrice(content);
-			DisplayedPrice = num;
+			float price = 0f;
+			price = PresentationUtils.GetPrice(content);
+			DisplayedPrice = price;
 			// A negative price shows "-" and always counts as not affordable.
-			if (num < 0f)
+			if (price < 0f)
 			{
 				costLabel.text = "-";
 			}
 			else
 			{
-				costLabel.text = num.ToString("F0") + appendix;
+				costLabel.text = price.ToString("F0") + appendix;
 			}
 			// Every Outline on the label, and on the currency icon if there is one, takes the
 			// afford or can't-afford colour.
-			CanAfford = num >= 0f && PresentationUtils.CanAfford(num);
+			CanAfford = price >= 0f && PresentationUtils.CanAfford(price);
 			(from x in costLabel.GetComponents<Outline>()
 			select x).ToList().ForEach(delegate(Outline x)
 			{

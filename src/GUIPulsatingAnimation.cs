@@ -38,8 +38,8 @@ public class GUIPulsatingAnimation : MonoBehaviour
 			if (limitAlpha)
 			{
 				// |sin| pulses between minAlpha and maxAlpha once per cycleTime.
-				float num = Mathf.Abs(Mathf.Sin(timePassed * Mathf.PI / cycleTime));
-				color.a = minAlpha + (maxAlpha - minAlpha) * num;
+				float pulse = Mathf.Abs(Mathf.Sin(timePassed * Mathf.PI / cycleTime));
+				color.a = minAlpha + (maxAlpha - minAlpha) * pulse;
 			}
 			else
 			{

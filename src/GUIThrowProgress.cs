@@ -30,11 +30,11 @@ public class GUIThrowProgress : GUIRangeProgressBar
 	private void UpdateMaxSprite(float time)
 	{
 		// Alpha moves between 0 and 0.7 and back, one way every 0.35 s.
-		float num = Mathf.PingPong(time * 2f, 0.7f);
-		if (flashingBar.color.a != num)
+		float alpha = Mathf.PingPong(time * 2f, 0.7f);
+		if (flashingBar.color.a != alpha)
 		{
 			Color color = flashingBar.color;
-			color.a = num;
+			color.a = alpha;
 			flashingBar.color = color;
 		}
 	}

@@ -104,9 +104,9 @@ public class HeaterSpawnPoint : SpawnPoint, IHeater {
         }
     }
 
-	private void Sw_OnSwitchValue(float obj) {
+	private void Sw_OnSwitchValue(float switchValue) {
 		// Heat scales the switch value by power, e.g. value 0.5 with power 300 gives 150.
-		Heat = obj * power;
+		Heat = switchValue * power;
 
 		if (OnHeat.IsNotNull())
 			OnHeat(Heat > 0);

@@ -36,10 +36,10 @@ public class HotPlateHeater : Tool, IHeater {
         sw.OnSwitchValue += Sw_OnSwitchValue; ;
     }
 
-    private void Sw_OnSwitchValue(float obj) {
+    private void Sw_OnSwitchValue(float switchValue) {
         // Only exactly 1 turns effects on; any value below 1 turns them off, yet OnHeat still
         // reports true for any value above 0.
-        if (obj == 1f)
+        if (switchValue == 1f)
         {
             if (_vFxController == null)
             {
@@ -54,7 +54,7 @@ public class HotPlateHeater : Tool, IHeater {
             _particle.EnableEmission( true);
         }
 
-        if (obj < 1f)
+        if (switchValue < 1f)
         {
             lightIndicatorTween.Kill();
             lightIndicatorTween = lightIndicatorMaterial.DOColor(Color.black, "_EmissionColor", 0.1f);
@@ -65,7 +65,7 @@ public class HotPlateHeater : Tool, IHeater {
         }
 
         if (OnHeat != null)
-            OnHeat(obj > 0f);
+            OnHeat(switchValue > 0f);
     }
 
 }

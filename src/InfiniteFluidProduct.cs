@@ -97,10 +97,10 @@ public class InfiniteFluidProduct : InfiniteProduct, ICollisionSoundable
         {
             // Steeper tilt gives a higher rate, reaching max by about 50 degrees. At 70 degrees
             // (90-70)^2/40^2=0.25. Pitch rises with the rate.
-            float val = Mathf.Lerp(minQuantityPerSphere, maxQuantityPerSphere, Mathf.Pow(90f - a, 2f) / Mathf.Pow(40f, 2f));
+            float quantityPerSphere = Mathf.Lerp(minQuantityPerSphere, maxQuantityPerSphere, Mathf.Pow(90f - a, 2f) / Mathf.Pow(40f, 2f));
             MasterAudio.ChangeVariationPitch(string.IsNullOrEmpty(customPuringSound) ? "BottlePuring" : customPuringSound, true,
-                                             "SFX_Bottle_Pouring", 0.7f+(float)(val / 200f));
-            virtualProductTransporter.ChangeQuantityPerSphere(Mathf.Clamp(val, minQuantityPerSphere, maxQuantityPerSphere));
+                                             "SFX_Bottle_Pouring", 0.7f+(float)(quantityPerSphere / 200f));
+            virtualProductTransporter.ChangeQuantityPerSphere(Mathf.Clamp(quantityPerSphere, minQuantityPerSphere, maxQuantityPerSphere));
             
         }
     }

@@ -476,13 +476,13 @@ public class InfiniteProduct : Product, IMovable, IOwnerable, IClickable, ISavea
 		Transform result = null;
 		// Picks the point with the smallest world y. An empty override list returns null, which
 		// turns off angle-based pouring in Update.
-		float num = float.MaxValue;
+		float lowestY = float.MaxValue;
 		foreach (Transform overriddenPartSpawnPointPosition in overriddenPartSpawnPointPositions)
 		{
-			if (overriddenPartSpawnPointPosition != null && overriddenPartSpawnPointPosition.position.y < num)
+			if (overriddenPartSpawnPointPosition != null && overriddenPartSpawnPointPosition.position.y < lowestY)
 			{
 				result = overriddenPartSpawnPointPosition;
-				num = overriddenPartSpawnPointPosition.position.y;
+				lowestY = overriddenPartSpawnPointPosition.position.y;
 			}
 		}
 		return result;
@@ -500,8 +500,8 @@ public class InfiniteProduct : Product, IMovable, IOwnerable, IClickable, ISavea
 		if (Template)
 		{
 			yield return StartCoroutine(Game.AssetBundles.WaitUntilAllBundlesLoaded());
-			InfiniteProduct obj = (InfiniteProduct)ProductsManager.Me.CreateProduct(ID, HolderSpawnPoint.CreateHolderSpawnPoint(this), false);
-			obj.PhysicsController.MoveRigidbody.IsKinematicExtended(true);
+			InfiniteProduct replacement = (InfiniteProduct)ProductsManager.Me.CreateProduct(ID, HolderSpawnPoint.CreateHolderSpawnPoint(this), false);
+			replacement.PhysicsController.MoveRigidbody.IsKinematicExtended(true);
 			UnityEngine.Object.DestroyImmediate(base.gameObject);
 		}
 		else
@@ -603,9 +603,9 @@ public class InfiniteProduct : Product, IMovable, IOwnerable, IClickable, ISavea
 		startAddEndCallback?.Invoke();
 	}
 
-	protected void VirtualProductTransporter_QuantityLoss(float obj)
+	protected void VirtualProductTransporter_QuantityLoss(float quantityTaken)
 	{
-		stats.quantity -= obj;
+		stats.quantity -= quantityTaken;
 	}
 
 	public override void OnLeftClick()

@@ -19,9 +19,9 @@ public class InfiniteProductSpawner : Product
 		// returns null.
 		if (pTemplate != null && partToSpawnCount == 1)
 		{
-			InfiniteProduct obj = UnityEngine.Object.Instantiate(pTemplate).GetComponent<InfiniteProduct>();
-			obj.stats = group.stats.Clone(obj);
-			return obj;
+			InfiniteProduct product = UnityEngine.Object.Instantiate(pTemplate).GetComponent<InfiniteProduct>();
+			product.stats = group.stats.Clone(product);
+			return product;
 		}
 		return null;
 	}

@@ -46,13 +46,13 @@ public class KitchenConsole : MonoBehaviour
 		{
 			// The form is "send Object Method": array[1] is the object and array[2] is the
 			// message. Extra words are ignored.
-			string[] array = input.Split(' ');
-			if (array.Length >= 3)
+			string[] words = input.Split(' ');
+			if (words.Length >= 3)
 			{
-				GameObject target = Utils.FindInactive(array[1]);
+				GameObject target = Utils.FindInactive(words[1]);
 				if ((bool)target)
 				{
-					target.SendMessage(array[2]);
+					target.SendMessage(words[2]);
 					// The console closes only when the target was found.
 					Show(show: false);
 				}

@@ -56,14 +56,14 @@ public class KitchenDecoWithInterface : IKitchenDecorationBase
 	{
 		get
 		{
-			float num = 1f;
+			float priceMultiplier = 1f;
 			// Without the skill the multiplier stays 1. Price 150 at 0.75 is 112.5, which
 			// RoundToInt makes 112 (half rounds to even).
 			if (SkillSystem.TryGetSkillStatic<BetterDecorationPrices>(out var skill))
 			{
-				num = skill.GetMultipler();
+				priceMultiplier = skill.GetMultipler();
 			}
-			return Mathf.RoundToInt(Price * num);
+			return Mathf.RoundToInt(Price * priceMultiplier);
 		}
 	}
 

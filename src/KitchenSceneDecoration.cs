@@ -75,8 +75,8 @@ public class KitchenSceneDecoration : KitchenDecoration
         // Levels are rebuilt from the templates on every Start, so anything serialized into levels
         // is discarded.
         levels.Clear();
-        foreach (KitchenDecorationScriptable obj in levelsObjects)
-            this.levels.Add(new KitchenSceneDecoration.DecorationLevel(obj));
+        foreach (KitchenDecorationScriptable levelObject in levelsObjects)
+            this.levels.Add(new KitchenSceneDecoration.DecorationLevel(levelObject));
     }
 
     /// <summary>
