@@ -92,8 +92,7 @@ public class EGUIRepairMarker : MonoBehaviour
     {
         // Also finds inactive objects and prefab assets, so it is meant to be run from the editor
         // menu.
-        EGUIRepairMarker[] markers = Resources.FindObjectsOfTypeAll<EGUIRepairMarker>();
-        foreach (EGUIRepairMarker eGUIRepairMarker in markers)
+        foreach (EGUIRepairMarker eGUIRepairMarker in Resources.FindObjectsOfTypeAll<EGUIRepairMarker>())
         {
             eGUIRepairMarker.SetIDFromBase();
         }

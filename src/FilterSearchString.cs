@@ -53,8 +53,7 @@ public class FilterSearchString<T>
 			{
 				compareValue = compareValue.ToLowerInvariant();
 			}
-			string[] array = searchStrings;
-			foreach (string text in array)
+			foreach (string text in searchStrings)
 			{
 				if (!compareValue.Contains(text))
 				{

@@ -62,8 +62,7 @@ public class FluidsColorsDataParent : MonoBehaviour
 		{
 			Object.Destroy(componentInChildren);
 		}
-		Rigidbody[] array = componentsInChildren;
-		foreach (Rigidbody rigidbody in array)
+		foreach (Rigidbody rigidbody in componentsInChildren)
 		{
 			rigidbody.isKinematic = true;
 		}

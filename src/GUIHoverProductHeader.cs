@@ -105,8 +105,7 @@ public class GUIHoverProductHeader : MonoBehaviour
 
 	public void SetContour(bool visible)
 	{
-		Outline[] components = productIcon.GetComponents<Outline>();
-		foreach (Outline obj in components)
+		foreach (Outline obj in productIcon.GetComponents<Outline>())
 		{
 			obj.enabled = visible;
 		}

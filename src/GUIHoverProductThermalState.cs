@@ -145,8 +145,7 @@ public class GUIHoverProductThermalState : MonoBehaviour
 
 	public void SetTemperature(ProductPart pp)
 	{
-		TemperatureRange temperatureRange = pp.TemperatureRange;
-		SetTemperatureRange(temperatureRange);
+		SetTemperatureRange(pp.TemperatureRange);
 	}
 
 	public void SetTemperatureRange(TemperatureRange tr)

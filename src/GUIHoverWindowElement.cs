@@ -232,8 +232,7 @@ public class GUIHoverWindowElement : MonoBehaviour
 
         HandleSettingName();
 
-        string productCountValue = PrepareValueToAssign();
-        productCount.text = productCountValue;
+        productCount.text = PrepareValueToAssign();
 
         bool showThermalBars = !group.type.Is(ProductType.Spice);
 

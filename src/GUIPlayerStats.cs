@@ -123,8 +123,7 @@ public class GUIPlayerStats : MonoBehaviour
 			int minFame = fameLevelInfo.minFame;
 			if (fameLevelInfo2 != null)
 			{
-				int minFame2 = fameLevelInfo2.minFame;
-				fameBar.Fill(minFame, minFame2, famePoints);
+				fameBar.Fill(minFame, fameLevelInfo2.minFame, famePoints);
 			}
 			else
 			{

@@ -236,8 +236,7 @@ public class LightSwitch : MonoBehaviour
 				{
 					break;
 				}
-				float num2 = time;
-				nextChange = Time.time + num2 * UnityEngine.Random.Range(0.3f, 1f);
+				nextChange = Time.time + time * UnityEngine.Random.Range(0.3f, 1f);
 			}
 			yield return null;
 		}
