@@ -105,9 +105,9 @@ public class GUIHoverProductHeader : MonoBehaviour
 
 	public void SetContour(bool visible)
 	{
-		foreach (Outline obj in productIcon.GetComponents<Outline>())
+		foreach (Outline outline in productIcon.GetComponents<Outline>())
 		{
-			obj.enabled = visible;
+			outline.enabled = visible;
 		}
 	}
 

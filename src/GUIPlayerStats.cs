@@ -119,11 +119,11 @@ public class GUIPlayerStats : MonoBehaviour
 		{
 			// The bar spans from the current level's minimum fame to the next level's.
 			FameInfo fameLevelInfo = Constants.Me.GetFameLevelInfo(FameLevel);
-			FameInfo fameLevelInfo2 = Constants.Me.GetFameLevelInfo(FameLevel + 1);
+			FameInfo nextFameLevelInfo = Constants.Me.GetFameLevelInfo(FameLevel + 1);
 			int minFame = fameLevelInfo.minFame;
-			if (fameLevelInfo2 != null)
+			if (nextFameLevelInfo != null)
 			{
-				fameBar.Fill(minFame, fameLevelInfo2.minFame, famePoints);
+				fameBar.Fill(minFame, nextFameLevelInfo.minFame, famePoints);
 			}
 			else
 			{
