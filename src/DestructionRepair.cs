@@ -24,7 +24,7 @@ public class DestructionRepair : MonoBehaviour
         }
     }
 
-    public int[] IDobjects = new int[28];
+    public int[] IDobjects = new int[CountOfRepairableObjects];
 
     public const int CountOfRepairableObjects = 28;
 

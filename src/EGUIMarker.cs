@@ -90,7 +90,7 @@ public class EGUIMarker : MonoBehaviour
         float scale = Mathf.Clamp(Mathf.Sqrt(magnitude) * 0.4f, minScale, maxScale);
         base.transform.localScale = originalScale * scale;
         // Beyond 3 m the button is disabled and an open menu closes; the menu never opens here.
-        bool isNear = magnitude < 3f;
+        bool isNear = magnitude < DistanceOfInteractability;
         if (button != null)
         {
             button.interactable = isNear;
