@@ -368,10 +368,10 @@ public class DestructibleBase : DestructibleComponent, ICloneable, IStarEventHan
             destructibleBase.UpdateState();
             if (!this.destroyed)
                 return;
-            ActionDestructable component = destructibleBase.GetComponent<ActionDestructable>();
-            if (!(component != null))
+            ActionDestructable actionDestructable = destructibleBase.GetComponent<ActionDestructable>();
+            if (!(actionDestructable != null))
                 return;
-            component.SetBreak();
+            actionDestructable.SetBreak();
         }
 
         public void BeforeSave()

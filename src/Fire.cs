@@ -229,11 +229,11 @@ public class Fire : MonoBehaviour
     [ContextMenu("Get thermal area checker")]
     public void GetThermalAreaChecker()
     {
-        var component = GetComponent<ThermalAreaChecker>();
-        if (component != null)
+        var thermalAreaChecker = GetComponent<ThermalAreaChecker>();
+        if (thermalAreaChecker != null)
         {
             ThermalAreaCheckers.Clear();
-            ThermalAreaCheckers.Add(component);
+            ThermalAreaCheckers.Add(thermalAreaChecker);
         }
     }
 }

@@ -93,10 +93,10 @@ public class GUIAutoUpdatableContentSizeFitter : MonoBehaviour
 		for (int i = 0; i < base.transform.childCount; i++)
 		{
 			// A plain cast throws if a child has a Transform instead of a RectTransform.
-			RectTransform component = (RectTransform)base.transform.GetChild(i);
-			if (component != null && component.gameObject.activeSelf)
+			RectTransform child = (RectTransform)base.transform.GetChild(i);
+			if (child != null && child.gameObject.activeSelf)
 			{
-				list.Add(component);
+				list.Add(child);
 			}
 		}
 		return list;

@@ -80,13 +80,13 @@ public class HingeDestructable : DestructibleComponent, ISaveable
             // UnregisterDoors.
             for (int index = this.Hinges.Count - 1; index >= 0; --index)
             {
-                DoorDestruction component = this.Hinges[index].door.GetComponent<DoorDestruction>();
-                if (component == null)
+                DoorDestruction doorDestruction = this.Hinges[index].door.GetComponent<DoorDestruction>();
+                if (doorDestruction == null)
                 {
                     Debug.LogError("Attached door to HingeDestructable (GameObject: " + this.Hinges[index].door.name + ") isn't a DoorDestruction");
                     continue;
                 }
-                component.Destruct();
+                doorDestruction.Destruct();
             }
         }
     }

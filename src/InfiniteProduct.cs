@@ -612,17 +612,17 @@ public class InfiniteProduct : Product, IMovable, IOwnerable, IClickable, ISavea
 	{
 		if (!IsTurnedDown())
 		{
-			ContextObjectData component = gameObject.GetComponent<ContextObjectData>();
-			if (component != null)
+			ContextObjectData contextObjectData = gameObject.GetComponent<ContextObjectData>();
+			if (contextObjectData != null)
 			{
 				if (Player.Me.ActiveMovable == null)
 				{
-					LanleTix.Singleton<ContextStrategyController>.Me.Execute(null, component);
+					LanleTix.Singleton<ContextStrategyController>.Me.Execute(null, contextObjectData);
 				}
 				else
 				{
 					ContextObjectData data = Player.Me.ActiveMovable.gameObject.GetComponent<ContextObjectData>();
-					LanleTix.Singleton<ContextStrategyController>.Me.Execute(data, component);
+					LanleTix.Singleton<ContextStrategyController>.Me.Execute(data, contextObjectData);
 				}
 			}
 		}

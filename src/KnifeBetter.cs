@@ -314,14 +314,14 @@ public class KnifeBetter : MovableTool
 			}
 			else if (contactPoint.thisCollider == this.sphereEnd && contactPoint.otherCollider.gameObject.tag == "CardBoard")
 			{
-				CardboardHit component = contactPoint.otherCollider.gameObject.GetComponent<CardboardHit>();
-				if (component != null)
+				CardboardHit cardboardHit = contactPoint.otherCollider.gameObject.GetComponent<CardboardHit>();
+				if (cardboardHit != null)
 				{
 					impactPoint = contactPoint.otherCollider.ClosestPoint(this.sphereEnd.transform.position);
 					this.EndThrow(true);
 					// The impact vector is pushed forward by punctureMod × throw force. For
 					// example, a force of 10 gives 0.05 × 10 = 0.5 units along forward.
-					component.OnKnifeHit(impactPoint - this.sphereEnd.transform.position + base.transform.forward * this.punctureMod * this.lastThrowForce, base.gameObject);
+					cardboardHit.OnKnifeHit(impactPoint - this.sphereEnd.transform.position + base.transform.forward * this.punctureMod * this.lastThrowForce, base.gameObject);
 				}
 			}
 		}
