@@ -193,7 +193,7 @@ public class ObjectsFactoryService : IObjectsFactoryService
         if(dummy != null)
         {
             if(dummy is DummyMovable)
-                spawnPoint.RegisterMovable((DummyMovable)dummy, copy, false, true, false);
+                spawnPoint.RegisterMovable(dummy, copy, false, true, false);
 
             return dummy;
         }

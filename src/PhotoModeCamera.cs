@@ -25,7 +25,7 @@ public class PhotoModeCamera : MonoBehaviour
         {
             if (boxCollider != null)
             {
-                PhotoModeCollider component = ((Component)boxCollider).GetComponent<PhotoModeCollider>();
+                PhotoModeCollider component = boxCollider.GetComponent<PhotoModeCollider>();
                 if (component != null && !customColliders.ContainsKey(boxCollider))
                 {
                     customColliders.Add(boxCollider, component);

@@ -398,9 +398,9 @@ public class PhotoModeEffects : Singleton<PhotoModeEffects>
 		Vector2 vector = GUIKitchen.Me.photoMode.PhotoSize;
 		// PhotoSize is given for a 1080-pixel-high screen. At 1440 it is scaled by 1.333, so
 		// 1600x900 becomes 2133x1200. The crop is taken from the centre of the screen.
-		vector *= (float)Screen.height / 1080f;
+		vector *= Screen.height / 1080f;
 		Texture2D screenShotTexture = new Texture2D((int)vector.x, (int)vector.y, TextureFormat.RGB24, mipChain: true);
-		screenShotTexture.ReadPixels(new Rect(((float)Screen.width - vector.x) / 2f, ((float)Screen.height - vector.y) / 2f, (int)vector.x, (int)vector.y), 0, 0);
+		screenShotTexture.ReadPixels(new Rect((Screen.width - vector.x) / 2f, (Screen.height - vector.y) / 2f, (int)vector.x, (int)vector.y), 0, 0);
 		screenShotTexture.Apply();
 		SetVisible(visible: true, immediate: true);
 		GUIKitchen.Me.photoMode.OnScreenshotTaken(screenShotTexture);
@@ -440,17 +440,17 @@ public class PhotoModeEffects : Singleton<PhotoModeEffects>
 	{
 		if (targetAspect <= 0f)
 		{
-			targetAspect = (float)Screen.width / (float)Screen.height;
+			targetAspect = Screen.width / (float)Screen.height;
 		}
-		int num = (int)((float)Screen.width * scale);
-		int num2 = (int)((float)Screen.height * scale);
+		int num = (int)(Screen.width * scale);
+		int num2 = (int)(Screen.height * scale);
 		RenderTexture renderTexture = new RenderTexture(num, num2, 24);
 		int x = 0;
 		int y = 0;
-		float num3 = (float)num / (float)num2;
+		float num3 = num / (float)num2;
 		if (targetAspect > num3)
 		{
-			num2 = Mathf.FloorToInt((float)num2 * (num3 / targetAspect));
+			num2 = Mathf.FloorToInt(num2 * (num3 / targetAspect));
 			if (num2 > renderTexture.height)
 			{
 				num2 = renderTexture.height;
@@ -463,7 +463,7 @@ public class PhotoModeEffects : Singleton<PhotoModeEffects>
 		}
 		else if (targetAspect < num3)
 		{
-			num = Mathf.FloorToInt((float)num * (targetAspect / num3));
+			num = Mathf.FloorToInt(num * (targetAspect / num3));
 			if (num > renderTexture.width)
 			{
 				num = renderTexture.width;

@@ -39,14 +39,14 @@ public static class PhysicsUtils
 		{
 			// The radius takes one scale factor from lossyScale because the query sphere cannot be
 			// stretched per axis.
-			float multplier = ((Component)c).transform.lossyScale.MaxComponent();
+			float multplier = c.transform.lossyScale.MaxComponent();
 			return Physics.OverlapSphereNonAlloc(transform.TransformPoint(sphere.center), multplier * sphere.radius, results, layerMask, triggerInteraction);
 		} else if ((box = c as BoxCollider) != null){
 			Vector3 size = box.size;
 			// The half-extents are in world units: size (1, 2, 1) at lossyScale (2, 1, 1) becomes
 			// (2, 2, 1), so the half-extents are (1, 1, 0.5).
 			size.Scale(transform.lossyScale);
-			return Physics.OverlapBoxNonAlloc(transform.TransformPoint(box.center), size / 2, results, ((Component)c).transform.rotation, layerMask, triggerInteraction);
+			return Physics.OverlapBoxNonAlloc(transform.TransformPoint(box.center), size / 2, results, c.transform.rotation, layerMask, triggerInteraction);
 		}
 		else if ((capsule = c as CapsuleCollider) != null)
 		{
@@ -90,7 +90,7 @@ public static class PhysicsUtils
 			Bounds bounds = mesh.sharedMesh.bounds;
 			Vector3 size = bounds.size;
 			size.Scale(transform.lossyScale);
-			return Physics.OverlapBoxNonAlloc(transform.TransformPoint(bounds.center), size / 2, results, ((Component)c).transform.rotation, layerMask, triggerInteraction);
+			return Physics.OverlapBoxNonAlloc(transform.TransformPoint(bounds.center), size / 2, results, c.transform.rotation, layerMask, triggerInteraction);
 		}
 		// Any other collider type reports no hits.
 		return 0;

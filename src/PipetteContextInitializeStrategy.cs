@@ -66,7 +66,7 @@ public class PipetteContextInitializeStrategy : BaseContextStrategy
 			}
 			else if (this.infiniteProduct != null)
 			{
-				GUIKitchen.Me.hoverWindow.Show((Product)this.infiniteProduct);
+				GUIKitchen.Me.hoverWindow.Show(this.infiniteProduct);
 			}
 
 			// The pipette info is added next to whichever hover is currently shown.

@@ -108,7 +108,7 @@ public class PipetteContextStrategy : BaseContextStrategy
             // Attact to object with infinite fluid product
             else if (targetFluidProduct != null)
             {
-                GUIKitchen.Me.hoverWindow.Show((Product)targetFluidProduct);
+                GUIKitchen.Me.hoverWindow.Show(targetFluidProduct);
                 transferOption = TransferOptions.FillFromInfiniteFluid;
             }
             // This runs even when no branch above matched, so it relies on the hover window

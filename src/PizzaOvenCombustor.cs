@@ -109,7 +109,7 @@ public class PizzaOvenCombustor : SpawnPoint
 			if (Player.Me.ActiveMovable is Firewood firewood)
 			{
 				// Wood that would push fuel over the maximum is refused, e.g. 195 + 10 > 200.
-				if ((float)owner.MaxFuelValue < owner.CurrentFuel + (float)firewood.FuelCount)
+				if ((float)owner.MaxFuelValue < owner.CurrentFuel + firewood.FuelCount)
 				{
 					return false;
 				}
@@ -194,7 +194,7 @@ public class PizzaOvenCombustor : SpawnPoint
 		{
 			onComplete?.Invoke();
 		});
-		MasterAudio.PlaySound3DAtTransform(openDoorSound, ((Component)this).transform);
+		MasterAudio.PlaySound3DAtTransform(openDoorSound, this.transform);
 	}
 
 	private void CloseDoors(Action onComplete = null)
@@ -203,7 +203,7 @@ public class PizzaOvenCombustor : SpawnPoint
 		{
 			onComplete?.Invoke();
 		});
-		MasterAudio.PlaySound3DAtTransform(closeDoorSound, ((Component)this).transform);
+		MasterAudio.PlaySound3DAtTransform(closeDoorSound, this.transform);
 	}
 
 	/// <summary>

@@ -93,7 +93,7 @@ public class PlayerMovableChangedBakingTutorialTracker : BaseBakingTutorialTrack
 	{
 		// The Object casts use Unity's null check, so a destroyed component counts as null as
 		// well.
-		if ((Object)container != (Object)null && ContainerHasLooseProducts(container))
+		if (container != null && ContainerHasLooseProducts(container))
 		{
 			CompleteTutorial(pickUpContainerWithLooseProductsTrigger);
 		}
@@ -145,7 +145,7 @@ public class PlayerMovableChangedBakingTutorialTracker : BaseBakingTutorialTrack
 
 	private void TryCompletePickUpKneadingMachineContainerTutorial(KneadingMachineContainer kneadingMachineContainer)
 	{
-		if ((Object)kneadingMachineContainer != (Object)null)
+		if (kneadingMachineContainer != null)
 		{
 			CompleteTutorial(pickUpKneadingMachineContainerTrigger);
 		}
@@ -153,7 +153,7 @@ public class PlayerMovableChangedBakingTutorialTracker : BaseBakingTutorialTrack
 
 	private void TryCompletePickUpEggTutorial(Egg egg)
 	{
-		if ((Object)egg != (Object)null)
+		if (egg != null)
 		{
 			CompleteTutorial(pickUpEggTrigger);
 		}
@@ -161,7 +161,7 @@ public class PlayerMovableChangedBakingTutorialTracker : BaseBakingTutorialTrack
 
 	private void TryCompletePickUpFillingToolWithoutFill(FillingDecorationTool fillingDecorationTool)
 	{
-		if ((Object)fillingDecorationTool != (Object)null && fillingDecorationTool.IsEmpty)
+		if (fillingDecorationTool != null && fillingDecorationTool.IsEmpty)
 		{
 			CompleteTutorial(pickUpFillingToolWithoutFillTrigger);
 		}
@@ -169,7 +169,7 @@ public class PlayerMovableChangedBakingTutorialTracker : BaseBakingTutorialTrack
 
 	private void TryCompletePickUpFillingToolWithFill(FillingDecorationTool fillingDecorationTool)
 	{
-		if ((Object)fillingDecorationTool != (Object)null && !fillingDecorationTool.IsEmpty)
+		if (fillingDecorationTool != null && !fillingDecorationTool.IsEmpty)
 		{
 			CompleteTutorial(pickUpFillingToolWithFillTrigger);
 		}
@@ -203,7 +203,7 @@ public class PlayerMovableChangedBakingTutorialTracker : BaseBakingTutorialTrack
 
 	private void TryCompletePickUpMeasuringCupTrigger(MeasuringCup measuringCup)
 	{
-		if ((Object)measuringCup != (Object)null)
+		if (measuringCup != null)
 		{
 			CompleteTutorial(pickUpMeasuringCupTrigger);
 		}
@@ -244,14 +244,14 @@ public class PlayerMovableChangedBakingTutorialTracker : BaseBakingTutorialTrack
 
 	private bool HasBakedCake(DummyBakingForm dummyBakingForm)
 	{
-		if ((Object)dummyBakingForm == (Object)null)
+		if (dummyBakingForm == null)
 		{
 			return false;
 		}
 		// A dummy form can hold several slots; one baked cake in any slot is enough.
 		foreach (BakingFormDoughSlot doughSlot in dummyBakingForm.DoughSlots)
 		{
-			if ((Object)doughSlot.CurrentCake != (Object)null && doughSlot.CurrentCake.IsBaked())
+			if (doughSlot.CurrentCake != null && doughSlot.CurrentCake.IsBaked())
 			{
 				return true;
 			}

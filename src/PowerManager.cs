@@ -25,7 +25,7 @@ public class PowerManager : LanleTix.TemporalSingleton<PowerManager>
             if (component != null && component.DependOnPower)
                 this.DependOnPowerGameObjects.Add(gameObject);
         }
-        Debug.Log((object) objectsOfTypeAll.Length);
+        Debug.Log(objectsOfTypeAll.Length);
     }
 
     private void Awake()
@@ -39,7 +39,7 @@ public class PowerManager : LanleTix.TemporalSingleton<PowerManager>
             IPossibleDependOnPower component = dependOnPower.GetComponent<IPossibleDependOnPower>();
             if (component == null)
             {
-                Debug.LogError((object) "IPossibleDependOnPower is missing on DependOnPowerGameObjects");
+                Debug.LogError("IPossibleDependOnPower is missing on DependOnPowerGameObjects");
                 // Stops at the first entry without the interface, so later entries are not
                 // collected.
                 break;

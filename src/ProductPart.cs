@@ -1235,11 +1235,11 @@ public class ProductPart : BlendablePart, IMovable, IOwnerable, IClickable, IPro
 				// Taken flavours are scaled by the integer quantity ratio against the source.
 				// Example: a source of quantity 100 and a slice of 29 keeps 0.29 of each flavour
 				// value. The source Quantity must be nonzero here.
-				part.stats.takenFlavours[keyValuePair.Key] *= (float)part.Quantity / (float)this.Quantity;
+				part.stats.takenFlavours[keyValuePair.Key] *= part.Quantity / (float)this.Quantity;
 			}
 			part.virtualProductPartStats.ForEach(delegate(ProductPartStats value)
 			{
-				value.quantity *= (float)part.Quantity / (float)this.Quantity;
+				value.quantity *= part.Quantity / (float)this.Quantity;
 			});
 			part.OnAfterKnifeCut(this);
 			part.UpdateBounds();

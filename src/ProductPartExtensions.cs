@@ -8,7 +8,7 @@ public static class ProductPartExtensions
         var tastes = new System.Collections.Generic.Dictionary<int, float>();
         // The part's own id counts with its quantity, and taken flavours are scaled down by 100
         // before merging.
-        tastes.SafeAdd(part.ID, (float)part.Quantity);
+        tastes.SafeAdd(part.ID, part.Quantity);
         tastes.Add(part.stats.CondenseTakenFlavoursQuantity());
         foreach (var vpps in part.virtualProductPartStats)
         {

@@ -41,7 +41,7 @@ public class RectTransformSizeControl : MonoBehaviour
 
 		public void OnEnable()
 		{
-			if (!((Object)CopySizeFrom == (Object)null))
+			if (!(CopySizeFrom == null))
 			{
 				layoutGroup = CopySizeFrom.GetComponent<HorizontalOrVerticalLayoutGroup>();
 				sizeFitter = CopySizeFrom.GetComponent<ContentSizeFitter>();
@@ -57,7 +57,7 @@ public class RectTransformSizeControl : MonoBehaviour
 			// With no source the size starts at zero, so SizeOffset alone sets it, clamped if
 			// enabled.
 			float num = 0f;
-			if ((Object)CopySizeFrom != (Object)null)
+			if (CopySizeFrom != null)
 			{
 				switch (SizeAxis)
 				{
@@ -65,9 +65,9 @@ public class RectTransformSizeControl : MonoBehaviour
 					// Preferred width is used only when a layout group controls child width and a
 					// fitter sizes to preferred size, since sizeDelta there may still be stale for
 					// this frame.
-					if ((Object)layoutGroup != (Object)null && layoutGroup.childControlWidth && (Object)sizeFitter != (Object)null && sizeFitter.horizontalFit == ContentSizeFitter.FitMode.PreferredSize)
+					if (layoutGroup != null && layoutGroup.childControlWidth && sizeFitter != null && sizeFitter.horizontalFit == ContentSizeFitter.FitMode.PreferredSize)
 					{
-						num = ((LayoutGroup)layoutGroup).preferredWidth;
+						num = layoutGroup.preferredWidth;
 					}
 					else
 					{
@@ -75,9 +75,9 @@ public class RectTransformSizeControl : MonoBehaviour
 					}
 					break;
 				case Axis2D.Y:
-					if ((Object)layoutGroup != (Object)null && layoutGroup.childControlHeight && (Object)sizeFitter != (Object)null && sizeFitter.verticalFit == ContentSizeFitter.FitMode.PreferredSize)
+					if (layoutGroup != null && layoutGroup.childControlHeight && sizeFitter != null && sizeFitter.verticalFit == ContentSizeFitter.FitMode.PreferredSize)
 					{
-						num = ((LayoutGroup)layoutGroup).preferredHeight;
+						num = layoutGroup.preferredHeight;
 					}
 					else
 					{

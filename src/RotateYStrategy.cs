@@ -32,7 +32,7 @@ public class RotateYStrategy : BaseContextStrategy
 		_movablePhysics = srcData.GetComponent<MovablePhysics>();
 
 		// Only the first cut strategy queued for execution is checked.
-		var data = (StrategyData)ContextStrategyController.Me.StrategiesToExecute.Find(x => x.Context is CutStrategy);
+		var data = ContextStrategyController.Me.StrategiesToExecute.Find(x => x.Context is CutStrategy);
 		if (data != null)
 		{
 			cutStrategy = (CutStrategy)data.Context;

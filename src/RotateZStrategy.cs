@@ -42,8 +42,8 @@ public class RotateZStrategy : BaseContextStrategy
 
 		// Looked up once so this strategy can block circle or square control and Y rotation while
 		// it drives the object.
-		_strategy = (StrategyData)ContextStrategyController.Me.StrategiesToExecute.Find(x => x.Context is ControlCircleStrategy || x.Context is ControlSquareStrategy);
-		_strategyY = (StrategyData)ContextStrategyController.Me.StrategiesToExecute.Find(x => x.Context is RotateYStrategy);
+		_strategy = ContextStrategyController.Me.StrategiesToExecute.Find(x => x.Context is ControlCircleStrategy || x.Context is ControlSquareStrategy);
+		_strategyY = ContextStrategyController.Me.StrategiesToExecute.Find(x => x.Context is RotateYStrategy);
 
 		Initialize(false);
 

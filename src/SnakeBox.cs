@@ -50,9 +50,9 @@ public class SnakeBox : MonoBehaviour
 		// Inserted tweens run at exclamationTime after the exclamation is shown, in parallel with the
 		// movement, not after the path.
 		s.Insert(exclamationStart, exclamation.DOFade(1f, exclamationDuration));
-		s.Insert(exclamationStart, ((Graphic)exclamation).rectTransform.DOScaleX(0.9f, exclamationDuration));
+		s.Insert(exclamationStart, exclamation.rectTransform.DOScaleX(0.9f, exclamationDuration));
 		// The scale returns to 1 after the squash and the image is then hidden.
-		s.Insert(exclamationStart + exclamationDuration, ((Graphic)exclamation).rectTransform.DOScaleX(1f, 0.1f).OnComplete(delegate
+		s.Insert(exclamationStart + exclamationDuration, exclamation.rectTransform.DOScaleX(1f, 0.1f).OnComplete(delegate
 		{
 			exclamation.enabled = false;
 		}));

@@ -29,7 +29,7 @@ public class SpecialStarGroup
 			{
 				// If maxStars is 0 the division gives infinity or NaN, which makes the group
 				// invalid or valid respectively.
-				return (float)SpawnSelectedStarsCount / (float)maxStars >= MaxPercentTargetValue;
+				return SpawnSelectedStarsCount / (float)maxStars >= MaxPercentTargetValue;
 			}
 			return false;
 		}

@@ -71,7 +71,7 @@ public class StandardTimeManager : TimeManager
 			foreach (DayTimeType dayTimeType in array)
 			{
 				int dayTypeTimeHour = Constants.Me.GetDayTypeTimeHour(dayTimeType);
-				if ((float)Hour < (float)dayTypeTimeHour && (float)dayTypeTimeHour < num)
+				if (Hour < (float)dayTypeTimeHour && dayTypeTimeHour < num)
 				{
 					result = dayTimeType;
 					num = dayTypeTimeHour;
@@ -87,7 +87,7 @@ public class StandardTimeManager : TimeManager
 	{
 		if (SkillSystem.TryGetSkillStatic<LongerCleaningPhaseTime>(out var outSkill))
 		{
-			((BasicSkill)outSkill).OnLevelUpgrade -= OverrideAccelerationValueOnSkillUpgrade;
+			outSkill.OnLevelUpgrade -= OverrideAccelerationValueOnSkillUpgrade;
 		}
 		SetIsRecipeTimeConstrained(null);
 		base.Deinitialize();
@@ -113,8 +113,8 @@ public class StandardTimeManager : TimeManager
 			UpdateTime(true);
 			if (SkillSystem.TryGetSkillStatic<LongerCleaningPhaseTime>(out var outSkill))
 			{
-				((BasicSkill)outSkill).OnLevelUpgrade -= OverrideAccelerationValueOnSkillUpgrade;
-				((BasicSkill)outSkill).OnLevelUpgrade += OverrideAccelerationValueOnSkillUpgrade;
+				outSkill.OnLevelUpgrade -= OverrideAccelerationValueOnSkillUpgrade;
+				outSkill.OnLevelUpgrade += OverrideAccelerationValueOnSkillUpgrade;
 			}
 		}
 	}
@@ -218,7 +218,7 @@ public class StandardTimeManager : TimeManager
 		// Only an explicit false stops the clock here, null or true never do. Time halts once the
 		// clock reaches 3 minutes before the Clean hour while recipes are still open, e.g. with
 		// Clean at 22 that is 1317 game minutes.
-		if (isRecipeTimeConstrained == false && isRecipeTimeConstrained.HasValue && LanleTix.TemporalSingleton<RecipesManager>.Me.currentRecipes.Count > 0 && (float)(Hour * 60 + Minute) >= (float)Constants.Me.GetDayTypeTimeHour(DayTimeType.Clean) * 60f - 3f)
+		if (isRecipeTimeConstrained == false && isRecipeTimeConstrained.HasValue && LanleTix.TemporalSingleton<RecipesManager>.Me.currentRecipes.Count > 0 && Hour * 60 + Minute >= Constants.Me.GetDayTypeTimeHour(DayTimeType.Clean) * 60f - 3f)
 		{
 			// This check repeats every tick until the clock stops, so several waiting routines can
 			// be started together. Each one sets timeRunning back to true once no recipes remain.
@@ -241,7 +241,7 @@ public class StandardTimeManager : TimeManager
 			// The phase only switches forward while the hour lies between the current phase's
 			// start and the next phase's start, so a skip or a load is not followed by another
 			// switch in the same tick.
-			if ((float)timeOfDay.Hours >= (float)Constants.Me.GetDayTypeTimeHour(GetCurrentDayTime) && (float)timeOfDay.Hours < (float)Constants.Me.GetDayTypeTimeHour(NextPhase) && GetCurrentDayTime != dayPhaseOfTime)
+			if (timeOfDay.Hours >= (float)Constants.Me.GetDayTypeTimeHour(GetCurrentDayTime) && timeOfDay.Hours < (float)Constants.Me.GetDayTypeTimeHour(NextPhase) && GetCurrentDayTime != dayPhaseOfTime)
 			{
 				currentDayTime = dayPhaseOfTime;
 				if (dayPhaseOfTime == DayTimeType.Serve)

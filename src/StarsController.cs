@@ -177,7 +177,7 @@ public class StarsController : TemporalSingleton<StarsController>, ISaveable
 		// RoundToInt(0.75) = 1.
 		if (recipeHistory.stars > 1.0)
 		{
-			GetStar(Mathf.RoundToInt((float)recipeHistory.stars / 2f));
+			GetStar(Mathf.RoundToInt(recipeHistory.stars / 2f));
 		}
 	}
 	/// <summary>

@@ -31,12 +31,12 @@ public class ValueChangeInfo : MonoBehaviour
 		// Sign is carried by the plus and minus objects; for example -3 shows "3" in the error
 		// colour with minus active.
 		tmpValue.text = Mathf.Abs(value).ToString();
-		((Graphic)tmpValue).color = ((value > 0) ? colors.highlightColor : colors.errorColor);
-		if ((Object)plus != (Object)null)
+		tmpValue.color = ((value > 0) ? colors.highlightColor : colors.errorColor);
+		if (plus != null)
 		{
 			plus.SetActive(value > 0);
 		}
-		if ((Object)minus != (Object)null)
+		if (minus != null)
 		{
 			minus.SetActive(value < 0f);
 		}

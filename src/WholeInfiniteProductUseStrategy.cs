@@ -111,7 +111,7 @@ public class WholeInfiniteProductUseStrategy : BaseContextStrategy
 
         // IsClosingContext makes sure only one delayed close is scheduled once the quantity
         // reaches zero.
-        if (Mathf.Approximately((float)InfiniteProduct.Quantity, 0) && !IsClosingContext)
+        if (Mathf.Approximately(InfiniteProduct.Quantity, 0) && !IsClosingContext)
         {
             IsClosingContext = true;
             Game.Coroutines.StartWaitForSeconds(

@@ -42,13 +42,13 @@ public class WindowController : Singleton<WindowController>, ISaveable
 					}
 					else
 					{
-						Debug.LogError((object)("LOAD: Missing Glass " + brokenGlass.id));
+						Debug.LogError("LOAD: Missing Glass " + brokenGlass.id);
 					}
 				}
 			}
 			catch
 			{
-				Debug.LogError((object)"Glass in window was not found");
+				Debug.LogError("Glass in window was not found");
 			}
 		}
 
@@ -270,7 +270,7 @@ public class WindowController : Singleton<WindowController>, ISaveable
 			TurnOnAllRenderersIfNotBroken();
 			break;
 		default:
-			Debug.LogError((object)"Wrong glass quality value in SetQuality");
+			Debug.LogError("Wrong glass quality value in SetQuality");
 			break;
 		}
 	}
