@@ -190,7 +190,7 @@ public class MicrowaveStand : WorkStand, IHeater
         StopBlink();
     }
 
-    private void TimeSwitch_OnSwitchMode(int obj)
+    private void TimeSwitch_OnSwitchMode(int timeMode)
     {
         // Skips one timer event after the door is replaced, so that change does not add time.
         if (ignoreSwitch)
@@ -204,15 +204,15 @@ public class MicrowaveStand : WorkStand, IHeater
         StopBlink();
     }
 
-    private void Door_OnSwitchMode(int obj)
+    private void Door_OnSwitchMode(int doorMode)
     {
         StopBlink();
-        doorText.DOText(obj == 1 ? "door op." : "", .5f);
+        doorText.DOText(doorMode == 1 ? "door op." : "", .5f);
     }
 
-    private void PowerSwitch_OnSwitchMode(int obj)
+    private void PowerSwitch_OnSwitchMode(int powerMode)
     {
-        switch (obj)
+        switch (powerMode)
         {
             case 0:
                 {

@@ -129,37 +129,37 @@ public class MixContainer : Container, IProductPartMixer
         private void AddStain()
         {
             var ind = UnityEngine.Random.Range(0, stainsTemplates.Count);
-            var obj = UnityEngine.Object.Instantiate(stainsTemplates[ind]);
+            var stain = UnityEngine.Object.Instantiate(stainsTemplates[ind]);
             var spawnHeightMinValue = spawnHeightMin.Evaluate((Time.time - startTime) * spawnRateTimeScale);
             var spawnHeightMaxValue = spawnHeightMax.Evaluate((Time.time - startTime) * spawnRateTimeScale);
             // The curve gives a height between 0 and 1 relative to the view; for example 0.7
             // becomes 0.2 above cameraHeight.
             var height = UnityEngine.Random.Range(spawnHeightMinValue, spawnHeightMaxValue) - 0.5f + cameraHeight;
 
-            obj.transform.position = new Vector3(UnityEngine.Random.Range(-0.5f, 0.5f), height, UnityEngine.Random.Range(-0.5f, 0.5f));
-            obj.transform.rotation = Quaternion.Euler(0, 180, UnityEngine.Random.Range(0, 360));
-            obj.transform.localScale *= UnityEngine.Random.Range(0.5f, 1f);
+            stain.transform.position = new Vector3(UnityEngine.Random.Range(-0.5f, 0.5f), height, UnityEngine.Random.Range(-0.5f, 0.5f));
+            stain.transform.rotation = Quaternion.Euler(0, 180, UnityEngine.Random.Range(0, 360));
+            stain.transform.localScale *= UnityEngine.Random.Range(0.5f, 1f);
 
             // The copies one unit to each side along X match the Repeat wrap mode, so a stain near
             // the edge continues across the seam.
-            var obj2 = UnityEngine.Object.Instantiate(obj);
-            obj2.transform.position = obj.transform.position - new Vector3(-1f, 0f, 0f);
+            var stainCopyRight = UnityEngine.Object.Instantiate(stain);
+            stainCopyRight.transform.position = stain.transform.position - new Vector3(-1f, 0f, 0f);
 
-            var obj3 = UnityEngine.Object.Instantiate(obj);
-            obj3.transform.position = obj.transform.position - new Vector3(1f, 0f, 0f);
+            var stainCopyLeft = UnityEngine.Object.Instantiate(stain);
+            stainCopyLeft.transform.position = stain.transform.position - new Vector3(1f, 0f, 0f);
 
             // The copies are parented to the first stain, so destroying the camera's children
             // removes all three.
-            obj.transform.SetParent(stainsCamera.transform, true);
-            obj2.transform.SetParent(obj.transform, true);
-            obj3.transform.SetParent(obj.transform, true);
+            stain.transform.SetParent(stainsCamera.transform, true);
+            stainCopyRight.transform.SetParent(stain.transform, true);
+            stainCopyLeft.transform.SetParent(stain.transform, true);
 
-            obj.SetLayerRecursive(layer);
+            stain.SetLayerRecursive(layer);
 
             Color colorRandom =  new Color(UnityEngine.Random.value, UnityEngine.Random.value, UnityEngine.Random.value);
-            obj.GetComponent<Renderer>().material.color = stainColor;
-            obj2.GetComponent<Renderer>().material.color = stainColor;
-            obj3.GetComponent<Renderer>().material.color = stainColor;
+            stain.GetComponent<Renderer>().material.color = stainColor;
+            stainCopyRight.GetComponent<Renderer>().material.color = stainColor;
+            stainCopyLeft.GetComponent<Renderer>().material.color = stainColor;
             stainsCamera.Render();
         }
         #endregion
@@ -248,9 +248,9 @@ public class MixContainer : Container, IProductPartMixer
     /// When the liquid turns inactive, the stains fade out; the first stain texture is cleared only
     /// after _FullHeight has tweened to zero.
     /// </summary>
-    private void Water_OnActive(bool obj)
+    private void Water_OnActive(bool isActive)
     {
-        if (!obj)
+        if (!isActive)
         {
             blenderGlassMaterial.SetTexture("_StainsAlbedo2", null);
 

@@ -71,10 +71,10 @@ public class MovableBackup : MonoBehaviour
 		{
 			base.transform.SetParent(to);
 			this.parent = to;
-			MovableBackup component = this.parent.gameObject.GetComponent<MovableBackup>();
-			if (component != null && !component.children.Contains(base.transform))
+			MovableBackup parentBackup = this.parent.gameObject.GetComponent<MovableBackup>();
+			if (parentBackup != null && !parentBackup.children.Contains(base.transform))
 			{
-				component.children.Add(base.transform);
+				parentBackup.children.Add(base.transform);
 			}
 		}
 	}
@@ -87,10 +87,10 @@ public class MovableBackup : MonoBehaviour
 	{
 		if (this.parent != null)
 		{
-			MovableBackup component = this.parent.gameObject.GetComponent<MovableBackup>();
-			if (component != null)
+			MovableBackup parentBackup = this.parent.gameObject.GetComponent<MovableBackup>();
+			if (parentBackup != null)
 			{
-				component.children.Remove(base.transform);
+				parentBackup.children.Remove(base.transform);
 			}
 			this.parent = null;
 		}
@@ -170,19 +170,19 @@ public class MovableBackup : MonoBehaviour
 	/// </summary>
 	public void SetLayer(int layer, int[] notWhenThis = null, bool changeChildren = true)
 	{
-		bool flag = true;
+		bool layerAllowed = true;
 		if (notWhenThis != null)
 		{
 			for (int i = 0; i < notWhenThis.Length; i++)
 			{
 				if (base.gameObject.layer == notWhenThis[i])
 				{
-					flag = false;
+					layerAllowed = false;
 					break;
 				}
 			}
 		}
-		if (flag && !this.layerIsImmutable)
+		if (layerAllowed && !this.layerIsImmutable)
 		{
 			base.gameObject.layer = layer;
 		}
@@ -261,43 +261,43 @@ public class MovableBackup : MonoBehaviour
 
 	public static bool IsAttached(MonoBehaviour c, Transform to)
 	{
-		MovableBackup component = c.GetComponent<MovableBackup>();
-		return component != null && component.IsAttached(to);
+		MovableBackup backup = c.GetComponent<MovableBackup>();
+		return backup != null && backup.IsAttached(to);
 	}
 
 	public static void Attach(MonoBehaviour c, Transform to)
 	{
-		MovableBackup component = c.GetComponent<MovableBackup>();
-		if (component != null)
+		MovableBackup backup = c.GetComponent<MovableBackup>();
+		if (backup != null)
 		{
-			component.Attach(to);
+			backup.Attach(to);
 		}
 	}
 
 	public static void Detach(MonoBehaviour c)
 	{
-		MovableBackup component = c.GetComponent<MovableBackup>();
-		if (component != null)
+		MovableBackup backup = c.GetComponent<MovableBackup>();
+		if (backup != null)
 		{
-			component.Detach();
+			backup.Detach();
 		}
 	}
 
 	public static void Attach(GameObject c, Transform to)
 	{
-		MovableBackup component = c.GetComponent<MovableBackup>();
-		if (component != null)
+		MovableBackup backup = c.GetComponent<MovableBackup>();
+		if (backup != null)
 		{
-			component.Attach(to);
+			backup.Attach(to);
 		}
 	}
 
 	public static void Detach(GameObject c)
 	{
-		MovableBackup component = c.GetComponent<MovableBackup>();
-		if (component != null)
+		MovableBackup backup = c.GetComponent<MovableBackup>();
+		if (backup != null)
 		{
-			component.Detach();
+			backup.Detach();
 		}
 	}
 
@@ -357,10 +357,10 @@ public class MovableBackup : MonoBehaviour
 		}
 		foreach (Transform transform in movable.NullParentWhenInHand.ToList<Transform>())
 		{
-			MovableBackup component = transform.GetComponent<MovableBackup>();
-			if (component != null)
+			MovableBackup backup = transform.GetComponent<MovableBackup>();
+			if (backup != null)
 			{
-				transform.SetParent(component.parent);
+				transform.SetParent(backup.parent);
 			}
 		}
 	}
@@ -383,10 +383,10 @@ public class MovableBackup : MonoBehaviour
 		{
 			addHere.Add(component);
 		}
-		MovableBackup component2 = go.GetComponent<MovableBackup>();
-		if (component2 != null)
+		MovableBackup backup = go.GetComponent<MovableBackup>();
+		if (backup != null)
 		{
-			using (List<Transform>.Enumerator enumerator = component2.Children.GetEnumerator())
+			using (List<Transform>.Enumerator enumerator = backup.Children.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
@@ -400,8 +400,8 @@ public class MovableBackup : MonoBehaviour
 		}
 		foreach (object obj in go.transform)
 		{
-			Transform transform2 = (Transform)obj;
-			MovableBackup._GetComponents<T>(addHere, transform2.gameObject);
+			Transform child = (Transform)obj;
+			MovableBackup._GetComponents<T>(addHere, child.gameObject);
 		}
 	}
 
@@ -421,12 +421,12 @@ public class MovableBackup : MonoBehaviour
 			{
 				return t;
 			}
-			MovableBackup component = gameObject.GetComponent<MovableBackup>();
-			if (component != null)
+			MovableBackup backup = gameObject.GetComponent<MovableBackup>();
+			if (backup != null)
 			{
-				if (component.parent != null)
+				if (backup.parent != null)
 				{
-					gameObject = component.parent.gameObject;
+					gameObject = backup.parent.gameObject;
 				}
 				else
 				{
@@ -535,8 +535,8 @@ public class MovableBackup : MonoBehaviour
 		{
 			foreach (object obj2 in value)
 			{
-				Transform value2 = (Transform)obj2;
-				this.SetValues(value2, true);
+				Transform child = (Transform)obj2;
+				this.SetValues(child, true);
 			}
 		}
 	}

@@ -32,9 +32,9 @@ public class MovableShadowController : MonoBehaviour
 			gameObject.transform.SetPositionAndRotation(movable.gameObject.transform.position, movable.gameObject.transform.rotation);
 			foreach (Renderer renderer in movable.PhysicsController.Renderers)
 			{
-				GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(renderer.gameObject);
-				gameObject2.transform.DestroyChildrenImmediate();
-				gameObject2.transform.SetParent(gameObject.transform);
+				GameObject rendererCopy = UnityEngine.Object.Instantiate<GameObject>(renderer.gameObject);
+				rendererCopy.transform.DestroyChildrenImmediate();
+				rendererCopy.transform.SetParent(gameObject.transform);
 			}
 		}
 		else
@@ -94,12 +94,12 @@ public class MovableShadowController : MonoBehaviour
 			if (this.projector != null && this.projector.material != null)
 			{
 				this.EnableSight();
-				float num = Vector3.Distance(base.transform.position.With(null, new float?(bounds.min.y - 0.01f), null), this.hit.point);
+				float distanceToGround = Vector3.Distance(base.transform.position.With(null, new float?(bounds.min.y - 0.01f), null), this.hit.point);
 				Color color = this.projector.material.GetColor("_Color");
 				// With MaxDistance 2, a distance of 0.5 gives 0.75, which clamps to 0.3. A
 				// distance of 1.6 gives 0.2, and 1.8 or more gives 0.1.
-				float num2 = Mathf.Clamp(1f - Mathf.Clamp01(num / this.MaxDistance), 0.1f, 0.3f);
-				Color value = color.With(-1f, -1f, -1f, num2);
+				float shadowAlpha = Mathf.Clamp(1f - Mathf.Clamp01(distanceToGround / this.MaxDistance), 0.1f, 0.3f);
+				Color value = color.With(-1f, -1f, -1f, shadowAlpha);
 				this.projector.material.SetColor("_Color", value);
 				return;
 			}

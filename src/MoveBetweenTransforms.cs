@@ -57,9 +57,9 @@ public class MoveBetweenTransforms : MonoBehaviour
 
 		public void TriggerObjects(bool value)
 		{
-			foreach (var obj in disableAtPosition)
+			foreach (var disabledObject in disableAtPosition)
 			{
-				obj.SetActive(value);
+				disabledObject.SetActive(value);
 			}
 		}
 	}

@@ -147,17 +147,17 @@ public class ObjectsLauncherController : Clickable, ISaveable
 		{
 			return;
 		}
-		ContextObjectData component = activeMovable.gameObject.GetComponent<ContextObjectData>();
-		ContextObjectData component2 = GetComponent<ContextObjectData>();
+		ContextObjectData heldContextData = activeMovable.gameObject.GetComponent<ContextObjectData>();
+		ContextObjectData launcherContextData = GetComponent<ContextObjectData>();
 		ContextStrategyController me = LanleTix.Singleton<ContextStrategyController>.Me;
 		// The context is tried with the held object as source first, then with the roles swapped.
-		if (me.IsAvailableContext(component, component2, null))
+		if (me.IsAvailableContext(heldContextData, launcherContextData, null))
 		{
-			me.Execute(component, component2);
+			me.Execute(heldContextData, launcherContextData);
 		}
-		else if (me.IsAvailableContext(component2, component, null))
+		else if (me.IsAvailableContext(launcherContextData, heldContextData, null))
 		{
-			me.Execute(component2, component);
+			me.Execute(launcherContextData, heldContextData);
 		}
 	}
 
@@ -375,10 +375,10 @@ public class ObjectsLauncherController : Clickable, ISaveable
 		Rigidbody moveRigidbody = movable.PhysicsController.MoveRigidbody;
 		// The drag is only replaced when overrideDrag is set.
 		moveRigidbody.drag = (overrideDrag ? overridenDrag : moveRigidbody.drag);
-		float num = UnityEngine.Random.Range(launchForcePerMassMultiplierRange.x, launchForcePerMassMultiplierRange.y);
+		float forcePerMass = UnityEngine.Random.Range(launchForcePerMassMultiplierRange.x, launchForcePerMassMultiplierRange.y);
 		// Scaling by mass gives the same launch speed whatever the weight: with range (1, 2) the
 		// speed change is 1 to 2 units along forward.
-		Vector3 force = launchSetup.forward * num * moveRigidbody.mass;
+		Vector3 force = launchSetup.forward * forcePerMass * moveRigidbody.mass;
 		moveRigidbody.AddForce(force, ForceMode.Impulse);
 		OnLaunch?.Invoke();
 	}

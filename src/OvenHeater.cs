@@ -87,34 +87,34 @@ public class OvenHeater : Tool, IHeater
 	{
 		// Heat is sampled before and after the change so OnHeat fires only on a real transition,
 		// not on every switch event.
-		bool flag = this.Heat > 0f;
+		bool wasHeating = this.Heat > 0f;
 		this.swDoorOpen = true;
-		bool flag2 = this.Heat > 0f;
-		if (flag != flag2)
+		bool isHeating = this.Heat > 0f;
+		if (wasHeating != isHeating)
 		{
-			this.OnHeat(flag2);
+			this.OnHeat(isHeating);
 		}
 	}
 
 	private void SwDoor_OnSwitchOn()
 	{
-		bool flag = this.Heat > 0f;
+		bool wasHeating = this.Heat > 0f;
 		this.swDoorOpen = false;
-		bool flag2 = this.Heat > 0f;
-		if (flag != flag2)
+		bool isHeating = this.Heat > 0f;
+		if (wasHeating != isHeating)
 		{
-			this.OnHeat(flag2);
+			this.OnHeat(isHeating);
 		}
 	}
 
-	private void SwMode_OnSwitchMode(int obj)
+	private void SwMode_OnSwitchMode(int switchMode)
 	{
-		bool flag = this.Heat > 0f;
-		this.swValueMode = obj;
-		bool flag2 = this.Heat > 0f;
-		if (flag != flag2)
+		bool wasHeating = this.Heat > 0f;
+		this.swValueMode = switchMode;
+		bool isHeating = this.Heat > 0f;
+		if (wasHeating != isHeating)
 		{
-			this.OnHeat(flag2);
+			this.OnHeat(isHeating);
 		}
 	}
 

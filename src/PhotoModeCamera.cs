@@ -25,10 +25,10 @@ public class PhotoModeCamera : MonoBehaviour
         {
             if (boxCollider != null)
             {
-                PhotoModeCollider component = boxCollider.GetComponent<PhotoModeCollider>();
-                if (component != null && !customColliders.ContainsKey(boxCollider))
+                PhotoModeCollider customCollider = boxCollider.GetComponent<PhotoModeCollider>();
+                if (customCollider != null && !customColliders.ContainsKey(boxCollider))
                 {
-                    customColliders.Add(boxCollider, component);
+                    customColliders.Add(boxCollider, customCollider);
                 }
             }
         }

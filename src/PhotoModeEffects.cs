@@ -395,12 +395,12 @@ public class PhotoModeEffects : Singleton<PhotoModeEffects>
 		// the UI.
 		yield return new WaitForEndOfFrame();
 		MasterAudio.PlaySound("ScreenShot");
-		Vector2 vector = GUIKitchen.Me.photoMode.PhotoSize;
+		Vector2 photoSize = GUIKitchen.Me.photoMode.PhotoSize;
 		// PhotoSize is given for a 1080-pixel-high screen. At 1440 it is scaled by 1.333, so
 		// 1600x900 becomes 2133x1200. The crop is taken from the centre of the screen.
-		vector *= Screen.height / 1080f;
-		Texture2D screenShotTexture = new Texture2D((int)vector.x, (int)vector.y, TextureFormat.RGB24, mipChain: true);
-		screenShotTexture.ReadPixels(new Rect((Screen.width - vector.x) / 2f, (Screen.height - vector.y) / 2f, (int)vector.x, (int)vector.y), 0, 0);
+		photoSize *= Screen.height / 1080f;
+		Texture2D screenShotTexture = new Texture2D((int)photoSize.x, (int)photoSize.y, TextureFormat.RGB24, mipChain: true);
+		screenShotTexture.ReadPixels(new Rect((Screen.width - photoSize.x) / 2f, (Screen.height - photoSize.y) / 2f, (int)photoSize.x, (int)photoSize.y), 0, 0);
 		screenShotTexture.Apply();
 		SetVisible(visible: true, immediate: true);
 		GUIKitchen.Me.photoMode.OnScreenshotTaken(screenShotTexture);
@@ -442,44 +442,44 @@ public class PhotoModeEffects : Singleton<PhotoModeEffects>
 		{
 			targetAspect = Screen.width / (float)Screen.height;
 		}
-		int num = (int)(Screen.width * scale);
-		int num2 = (int)(Screen.height * scale);
-		RenderTexture renderTexture = new RenderTexture(num, num2, 24);
+		int renderWidth = (int)(Screen.width * scale);
+		int renderHeight = (int)(Screen.height * scale);
+		RenderTexture renderTexture = new RenderTexture(renderWidth, renderHeight, 24);
 		int x = 0;
 		int y = 0;
-		float num3 = num / (float)num2;
-		if (targetAspect > num3)
+		float screenAspect = renderWidth / (float)renderHeight;
+		if (targetAspect > screenAspect)
 		{
-			num2 = Mathf.FloorToInt(num2 * (num3 / targetAspect));
-			if (num2 > renderTexture.height)
+			renderHeight = Mathf.FloorToInt(renderHeight * (screenAspect / targetAspect));
+			if (renderHeight > renderTexture.height)
 			{
-				num2 = renderTexture.height;
+				renderHeight = renderTexture.height;
 			}
 			else
 			{
 				// The offset uses the scaled height, so the crop is centred for any scale.
-				y = (renderTexture.height - num2) / 2;
+				y = (renderTexture.height - renderHeight) / 2;
 			}
 		}
-		else if (targetAspect < num3)
+		else if (targetAspect < screenAspect)
 		{
-			num = Mathf.FloorToInt(num * (targetAspect / num3));
-			if (num > renderTexture.width)
+			renderWidth = Mathf.FloorToInt(renderWidth * (targetAspect / screenAspect));
+			if (renderWidth > renderTexture.width)
 			{
-				num = renderTexture.width;
+				renderWidth = renderTexture.width;
 			}
 			else
 			{
-				x = (renderTexture.width - num) / 2;
+				x = (renderTexture.width - renderWidth) / 2;
 			}
 		}
-		Texture2D texture2D = new Texture2D(num, num2, TextureFormat.RGB24, mipChain: false);
+		Texture2D texture2D = new Texture2D(renderWidth, renderHeight, TextureFormat.RGB24, mipChain: false);
 		main.targetTexture = renderTexture;
 		uiCamera.targetTexture = renderTexture;
 		main.Render();
 		uiCamera.Render();
 		RenderTexture.active = renderTexture;
-		texture2D.ReadPixels(new Rect(x, y, num, num2), 0, 0);
+		texture2D.ReadPixels(new Rect(x, y, renderWidth, renderHeight), 0, 0);
 		texture2D.Apply();
 		main.targetTexture = null;
 		uiCamera.targetTexture = null;
@@ -492,32 +492,32 @@ public class PhotoModeEffects : Singleton<PhotoModeEffects>
 	{
 		// JPEG quality is 90. Only UnauthorizedAccessException is caught; other IO errors reach
 		// the caller.
-		byte[] array = tex.EncodeToJPG(90);
+		byte[] jpgBytes = tex.EncodeToJPG(90);
 		string path = Path.Combine(Game.Saves.BaseGameDataDirectory, "Screenshots");
 		string fileName = prefix + "screen." + DateTime.Now.ToString("yyyy-MM-dd.HH-mm-ss-ff");
 		Game.SaveLoadManager.CreateDirectoryIfNotExist(path);
-		string text = Path.Combine(path, fileName + Game.SaveLoadManager.ScreenshotExtension);
-		Debug.Log("SCREENSHOT SAVED TO " + text);
+		string filePath = Path.Combine(path, fileName + Game.SaveLoadManager.ScreenshotExtension);
+		Debug.Log("SCREENSHOT SAVED TO " + filePath);
 		try
 		{
-			File.WriteAllBytes(text, array);
+			File.WriteAllBytes(filePath, jpgBytes);
 		}
 		catch (UnauthorizedAccessException ex)
 		{
-			Debug.LogErrorFormat("Save .jpg exception in {0}.", text);
+			Debug.LogErrorFormat("Save .jpg exception in {0}.", filePath);
 			Debug.LogException(ex);
 		}
 		// The image is also handed to Steam even when the file write failed.
-		SteamGamingPlatform.SaveScreenshotInUserLibrary(text, tex);
-		return text;
+		SteamGamingPlatform.SaveScreenshotInUserLibrary(filePath, tex);
+		return filePath;
 	}
 
 	public static void SaveScreenshotToPath(Texture2D tex, string fullPath)
 	{
-		byte[] array = tex.EncodeToJPG(90);
+		byte[] jpgBytes = tex.EncodeToJPG(90);
 		try
 		{
-			File.WriteAllBytes(fullPath, array);
+			File.WriteAllBytes(fullPath, jpgBytes);
 		}
 		catch (UnauthorizedAccessException ex)
 		{

@@ -59,19 +59,19 @@ public class Pipette : Container
             // Picks the next capacity after the current one, wrapping to the first. With [1, 5,
             // 10] and 10 selected, the next is 1. If the current volume is not in the list,
             // IndexOf returns -1, so the first entry is offered.
-            int num = this.availableCapacities.IndexOf(this.SingleUseVolume) + 1;
-            if (num == this.availableCapacities.Count)
+            int nextIndex = this.availableCapacities.IndexOf(this.SingleUseVolume) + 1;
+            if (nextIndex == this.availableCapacities.Count)
             {
-                num = 0;
+                nextIndex = 0;
             }
-            int num2 = this.availableCapacities[num];
+            int nextCapacity = this.availableCapacities[nextIndex];
             string text = Localization.Get("DLC_Shelter_change_pipette_capacity_to");
             // The localized prompt carries an "[x]" placeholder that is replaced with the offered
             // volume in ml.
-            text = text.Replace("[x]", string.Format("{0} ml", num2));
+            text = text.Replace("[x]", string.Format("{0} ml", nextCapacity));
             if (Game.Input.SpecialAction.GetButtonDown(true, text))
             {
-                this.ChangeSingleUseVolume(num2);
+                this.ChangeSingleUseVolume(nextCapacity);
             }
             Clickable hoveredClickable = Game.KitchenServices.KitchenInput.hoveredClickable;
             if (hoveredClickable == null)

@@ -113,8 +113,8 @@ public class PizzaOven : MonoBehaviour, ISaveable
 			{
 				// Heat is read at 100 as the curve input, which goes beyond the 0..1 range used in
 				// CurrentHeat.
-				float num = pizzaOven.heatCurve.Evaluate(100f);
-				return 100f / num * Game.KitchenServices.Stands.startSimTickTime;
+				float curveValueAt100 = pizzaOven.heatCurve.Evaluate(100f);
+				return 100f / curveValueAt100 * Game.KitchenServices.Stands.startSimTickTime;
 			}
 		}
 		return 0f;

@@ -132,9 +132,9 @@ public class PlayerHandSpawnPoint : SpawnPoint
 			// snap the hand.
 			this.currentItemPivot = Vector3.SmoothDamp(this.currentItemPivot, this.itemPivotTarget, ref this.itemPivotSpeed, 0.1f);
 			Vector3 b = this.playerHandRigidbody.transform.TransformVector(this.currentItemPivot);
-			Vector3 vector = this.followThis.position + this.handPosition + b;
+			Vector3 targetPosition = this.followThis.position + this.handPosition + b;
 			Quaternion b2 = Quaternion.Slerp(this.playerHandRigidbody.rotation, turn * this.handRotate, this.lerpT);
-			this.playerHandRigidbody.MovePosition(vector);
+			this.playerHandRigidbody.MovePosition(targetPosition);
 			this.playerHandRigidbody.MoveRotation(b2);
 			// When the moved rigidbody sits on a child object, the item root is pinned to the
 			// follow point and turned with the hand.

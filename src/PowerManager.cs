@@ -21,8 +21,8 @@ public class PowerManager : LanleTix.TemporalSingleton<PowerManager>
         UnityEngine.Object[] objectsOfTypeAll = Resources.FindObjectsOfTypeAll(typeof (GameObject));
         foreach (GameObject gameObject in objectsOfTypeAll)
         {
-            IPossibleDependOnPower component = gameObject.GetComponent<IPossibleDependOnPower>();
-            if (component != null && component.DependOnPower)
+            IPossibleDependOnPower powerDependent = gameObject.GetComponent<IPossibleDependOnPower>();
+            if (powerDependent != null && powerDependent.DependOnPower)
                 this.DependOnPowerGameObjects.Add(gameObject);
         }
         Debug.Log(objectsOfTypeAll.Length);
@@ -36,15 +36,15 @@ public class PowerManager : LanleTix.TemporalSingleton<PowerManager>
         this.DependOnPowerObjects = new List<IPossibleDependOnPower>();
         foreach (GameObject dependOnPower in this.DependOnPowerGameObjects)
         {
-            IPossibleDependOnPower component = dependOnPower.GetComponent<IPossibleDependOnPower>();
-            if (component == null)
+            IPossibleDependOnPower powerDependent = dependOnPower.GetComponent<IPossibleDependOnPower>();
+            if (powerDependent == null)
             {
                 Debug.LogError("IPossibleDependOnPower is missing on DependOnPowerGameObjects");
                 // Stops at the first entry without the interface, so later entries are not
                 // collected.
                 break;
             }
-            this.DependOnPowerObjects.Add(component);
+            this.DependOnPowerObjects.Add(powerDependent);
         }
     }
 

@@ -25,19 +25,19 @@ public class ProductFlavour
 
 	public float Transport(float deltaTime)
 	{
-		float val = flavourToCatalystPerSecond * deltaTime;
+		float transported = flavourToCatalystPerSecond * deltaTime;
 		// Never gives more than remains, so the value does not go negative. Example: rate 1, 0.5 s
 		// takes 0.5.
-		if (val > flavourValue) val = flavourValue;
-		flavourValue -= val;
-		return val;
+		if (transported > flavourValue) transported = flavourValue;
+		flavourValue -= transported;
+		return transported;
 	}
 
 	public float TransportAll()
 	{
-		float val = flavourValue;
+		float transported = flavourValue;
 		flavourValue = 0;
-		return val;
+		return transported;
 	}
 
 	public float GetTasteTick (float deltaTime)

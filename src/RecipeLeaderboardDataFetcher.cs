@@ -117,13 +117,13 @@ public class RecipeLeaderboardDataFetcher
         }
     }
     
-    private void HandleRecipeLeaderboardData(GPLeaderboard obj)
+    private void HandleRecipeLeaderboardData(GPLeaderboard leaderboard)
     {
-        if (obj != null)
+        if (leaderboard != null)
         {
             // A result of -1 means the key is not a recipe board. It is still counted as delivered
             // below.
-            var parsedRecipeID = LeaderboardsManager.ParseRecipeLeaderboardKey(obj.Id);
+            var parsedRecipeID = LeaderboardsManager.ParseRecipeLeaderboardKey(leaderboard.Id);
             if (parsedRecipeID != -1)
             {
                 // Prevent multiple entries from being returned (when waiting has to be executed before keeping on getting more data)
@@ -143,11 +143,11 @@ public class RecipeLeaderboardDataFetcher
                 // Each field keeps the maximum seen across the responses.
                 var recipeInTheList = recipesData.First(d => d.recipeID == parsedRecipeID);
                 
-                if (obj.Scores.Count > 0)
+                if (leaderboard.Scores.Count > 0)
                 {
-                    if (obj.Scores.Any(score => score.PlayerId == GamingPlatformManager.UserInformation.GetUserId()))
+                    if (leaderboard.Scores.Any(score => score.PlayerId == GamingPlatformManager.UserInformation.GetUserId()))
                     {
-                        recipeInTheList.userScore = (int)obj.Scores.First(score =>
+                        recipeInTheList.userScore = (int)leaderboard.Scores.First(score =>
                             score.PlayerId == GamingPlatformManager.UserInformation.GetUserId()).Score;
                     }
                     
@@ -155,11 +155,11 @@ public class RecipeLeaderboardDataFetcher
                     // is never below the player's score.
                     int highestLocalScore = recipeInTheList.userScore;
 
-                    bool localFriendsExist = obj.Scores.Any(user => user.PlayerRelationToUser == GPUserRelation.Friend);
+                    bool localFriendsExist = leaderboard.Scores.Any(user => user.PlayerRelationToUser == GPUserRelation.Friend);
                         
                     if (localFriendsExist)
                     {
-                        highestLocalScore = (int)obj.Scores
+                        highestLocalScore = (int)leaderboard.Scores
                             .Where(user => user.PlayerRelationToUser == GPUserRelation.Friend)
                             .Max(userScores => userScores.Score);
                     }
@@ -167,7 +167,7 @@ public class RecipeLeaderboardDataFetcher
                     recipeInTheList.topLocalScore = Math.Max(recipeInTheList.topLocalScore, highestLocalScore);
                     
                     // The score is cast to int, so values past int range do not survive the cast.
-                    int highestGlobalScore = (int)obj.Scores.Max(userScores => userScores.Score);
+                    int highestGlobalScore = (int)leaderboard.Scores.Max(userScores => userScores.Score);
                     recipeInTheList.topGlobalScore = Math.Max(recipeInTheList.topGlobalScore, highestGlobalScore);
                 }
 

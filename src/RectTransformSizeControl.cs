@@ -56,7 +56,7 @@ public class RectTransformSizeControl : MonoBehaviour
 			}
 			// With no source the size starts at zero, so SizeOffset alone sets it, clamped if
 			// enabled.
-			float num = 0f;
+			float size = 0f;
 			if (CopySizeFrom != null)
 			{
 				switch (SizeAxis)
@@ -67,38 +67,38 @@ public class RectTransformSizeControl : MonoBehaviour
 					// this frame.
 					if (layoutGroup != null && layoutGroup.childControlWidth && sizeFitter != null && sizeFitter.horizontalFit == ContentSizeFitter.FitMode.PreferredSize)
 					{
-						num = layoutGroup.preferredWidth;
+						size = layoutGroup.preferredWidth;
 					}
 					else
 					{
-						num = CopySizeFrom.sizeDelta.x;
+						size = CopySizeFrom.sizeDelta.x;
 					}
 					break;
 				case Axis2D.Y:
 					if (layoutGroup != null && layoutGroup.childControlHeight && sizeFitter != null && sizeFitter.verticalFit == ContentSizeFitter.FitMode.PreferredSize)
 					{
-						num = layoutGroup.preferredHeight;
+						size = layoutGroup.preferredHeight;
 					}
 					else
 					{
-						num = CopySizeFrom.sizeDelta.y;
+						size = CopySizeFrom.sizeDelta.y;
 					}
 					break;
 				}
 			}
 			// Offset applies before clamping; a source of 80 with offset 20 and max 90 gives 90.
-			num += SizeOffset;
+			size += SizeOffset;
 			if (ClampSize)
 			{
-				num = Mathf.Clamp(num, MinSize, MaxSize);
+				size = Mathf.Clamp(size, MinSize, MaxSize);
 			}
 			switch (SizeAxis)
 			{
 			case Axis2D.X:
-				rectTransform.sizeDelta = new Vector2(num, rectTransform.sizeDelta.y);
+				rectTransform.sizeDelta = new Vector2(size, rectTransform.sizeDelta.y);
 				break;
 			case Axis2D.Y:
-				rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x, num);
+				rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x, size);
 				break;
 			}
 		}

@@ -68,14 +68,14 @@ public class RotateYStrategy : BaseContextStrategy
 
 		if (_rotY != _rotYTarget)
 		{
-			float num = _rotY;
+			float previousRotY = _rotY;
 			_rotY = Mathf.SmoothDampAngle(_rotY, _rotYTarget, ref _rotVelY, 0.01f);
 			// Only the per-frame delta is applied, so the rotation adds to whatever the rigidbody
 			// already has.
-			float num2 = _rotY - num;
+			float deltaY = _rotY - previousRotY;
 
 			Rigidbody chopParent = _movablePhysics.MoveRigidbody;
-			Quaternion quaternion = Quaternion.AngleAxis(num2, Vector3.up);
+			Quaternion quaternion = Quaternion.AngleAxis(deltaY, Vector3.up);
 			chopParent.MoveRotation(quaternion * chopParent.rotation);
 		}
 	}

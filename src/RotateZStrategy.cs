@@ -79,18 +79,18 @@ public class RotateZStrategy : BaseContextStrategy
 		// incremental.
 		_rotZTarget = _mousePosRotate.x * 360f;
 
-		float num = Mathf.SmoothDampAngle(_rotZ, _rotZTarget, ref _rotVelZ, 0.01f);
+		float smoothedRotZ = Mathf.SmoothDampAngle(_rotZ, _rotZTarget, ref _rotVelZ, 0.01f);
 		// The sign is old minus new, so positive input turns the object the negative way about the
 		// axis.
-		float num3 = _rotZ - num;
+		float deltaZ = _rotZ - smoothedRotZ;
 
-		_rotZ = num;
+		_rotZ = smoothedRotZ;
 
 		Rigidbody chopParent = _movablePhysics.MoveRigidbody;
 
 		Vector3 axis = IsRotatingX ? chopParent.transform.right : chopParent.transform.forward;
 
-		Quaternion quaternion = Quaternion.AngleAxis(num3, axis);
+		Quaternion quaternion = Quaternion.AngleAxis(deltaZ, axis);
 
 		chopParent.MoveRotation(quaternion * chopParent.rotation);
 

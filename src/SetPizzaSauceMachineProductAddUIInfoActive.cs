@@ -15,12 +15,12 @@ public class SetPizzaSauceMachineProductAddUIInfoActive : BaseContextStrategy
 
         Context_UIInfoActive = GetFloatPropertyValue(strategy, "Context_UIInfoActive");
 
-        var component = DestData.GetComponent<Pizza.PizzaSauceMachine>();
+        var sauceMachine = DestData.GetComponent<Pizza.PizzaSauceMachine>();
 
-        // A destination without the machine component is ignored and the strategy still finishes.
-        if (component != null)
+        // A destination without the machine sauceMachine is ignored and the strategy still finishes.
+        if (sauceMachine != null)
         {
-            component.ProductAddUIInfoActive = Context_UIInfoActive > 0;
+            sauceMachine.ProductAddUIInfoActive = Context_UIInfoActive > 0;
         }
 
         Initialize(true);

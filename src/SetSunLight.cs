@@ -33,21 +33,21 @@ public class SetSunLight : MonoBehaviour
 				item.material.SetColor("_EmissionColor", color);
 				DynamicGI.SetEmissive(item, color);
 			}
-			foreach (GameObject item2 in lights)
+			foreach (GameObject lightObject in lights)
 			{
-				item2.SetActive(value: true);
+				lightObject.SetActive(value: true);
 			}
 			return;
 		}
-		foreach (Renderer item3 in lightsElement)
+		foreach (Renderer lightRenderer in lightsElement)
 		{
-			Color color2 = Color.white * Mathf.LinearToGammaSpace(0f);
-			item3.material.SetColor("_EmissionColor", color2);
-			DynamicGI.SetEmissive(item3, color2);
+			Color offColor = Color.white * Mathf.LinearToGammaSpace(0f);
+			lightRenderer.material.SetColor("_EmissionColor", offColor);
+			DynamicGI.SetEmissive(lightRenderer, offColor);
 		}
-		foreach (GameObject item4 in lights)
+		foreach (GameObject lightObject in lights)
 		{
-			item4.SetActive(value: false);
+			lightObject.SetActive(value: false);
 		}
 	}
 }

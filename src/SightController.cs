@@ -115,13 +115,13 @@ public class SightController : MonoBehaviour, IInitializable
 			// On a miss the clip planes keep their last values.
 			if (hit.collider != null)
 			{
-				float num = Vector3.Distance(base.transform.position, hit.point);
+				float distance = Vector3.Distance(base.transform.position, hit.point);
 				// Clips a thin slab around the hit so only the surface under the object is lit;
 				// e.g. a hit at 1.0 with threshold 0.1 gives near 0.9 and far 1.1.
-				float num2 = num - projectorClipTreshold;
-				float num3 = num + projectorClipTreshold;
-				projector.nearClipPlane = num2;
-				projector.farClipPlane = num3;
+				float nearClip = distance - projectorClipTreshold;
+				float farClip = distance + projectorClipTreshold;
+				projector.nearClipPlane = nearClip;
+				projector.farClipPlane = farClip;
 			}
 			if (IsProperAngle())
 			{

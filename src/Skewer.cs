@@ -195,7 +195,7 @@ public class Skewer : MovableTool
 		// smallest axis is taken as the thickness along the stick.
 		Quaternion rotation = productPart.transform.rotation;
 		productPart.transform.rotation = Quaternion.identity;
-		float num = Mathf.Min(productPart.myRenderer.bounds.size.x, productPart.myRenderer.bounds.size.y, productPart.myRenderer.bounds.size.z);
+		float partThickness = Mathf.Min(productPart.myRenderer.bounds.size.x, productPart.myRenderer.bounds.size.y, productPart.myRenderer.bounds.size.z);
 		// Both paths restore the saved rotation before returning.
 		if (customSkewerSettings != null && customSkewerSettings.CustomSize != Vector3.zero)
 		{
@@ -206,7 +206,7 @@ public class Skewer : MovableTool
 			return attachPoint.position + attachPoint.up * (customSkewerSettings.CustomSize.z * (endPoint ? 1f : 0.5f) * 0.97f);
 		}
 		productPart.transform.rotation = rotation;
-		return attachPoint.position + attachPoint.up * (num * (endPoint ? 1f : 0.5f) * 0.97f);
+		return attachPoint.position + attachPoint.up * (partThickness * (endPoint ? 1f : 0.5f) * 0.97f);
 	}
 
 	/// <summary>
@@ -266,11 +266,11 @@ public class Skewer : MovableTool
 				// The target is computed after the glide, from the attach point as it is now, at
 				// half the part's thickness so the part's centre sits there.
 				Vector3 attachPoint = GetAttachPoint(productPart, false);
-				SpawnPoint obj = SpawnPoint.CreateTemporarySpawnPointDestroyedOnRegisterMovable(attachPoint);
-				obj.transform.SetParent(transform);
-				obj.transform.position = attachPoint;
-				obj.transform.rotation = GetTargetRotation(productPart);
-				Singleton<ActionsManager>.Me.Move(productPart, obj, delegate
+				SpawnPoint attachSpawnPoint = SpawnPoint.CreateTemporarySpawnPointDestroyedOnRegisterMovable(attachPoint);
+				attachSpawnPoint.transform.SetParent(transform);
+				attachSpawnPoint.transform.position = attachPoint;
+				attachSpawnPoint.transform.rotation = GetTargetRotation(productPart);
+				Singleton<ActionsManager>.Me.Move(productPart, attachSpawnPoint, delegate
 				{
 					ResetRotation(productPart);
 					DetachFromContainer(productPart);
@@ -392,22 +392,22 @@ public class Skewer : MovableTool
 		AttachedProducts.Remove(productPart);
 		// Stack.Pop throws when the stack is empty, so a part with no mask collider cannot be
 		// detached.
-		BoxCollider obj = createdMaskCollider.Pop();
-		GameObject gameObject = copiedPredictionMeshColliders.Last();
-		GameObject gameObject2 = copiedMeshColliders.LastOrDefault();
-		copiedPredictionMeshColliders.Remove(gameObject);
-		copiedMeshColliders.Remove(gameObject2);
-		UnityEngine.Object.Destroy(obj);
-		UnityEngine.Object.Destroy(gameObject);
-		if (gameObject2 != null)
+		BoxCollider maskCollider = createdMaskCollider.Pop();
+		GameObject predictionMeshCollider = copiedPredictionMeshColliders.Last();
+		GameObject meshCollider = copiedMeshColliders.LastOrDefault();
+		copiedPredictionMeshColliders.Remove(predictionMeshCollider);
+		copiedMeshColliders.Remove(meshCollider);
+		UnityEngine.Object.Destroy(maskCollider);
+		UnityEngine.Object.Destroy(predictionMeshCollider);
+		if (meshCollider != null)
 		{
-			UnityEngine.Object.Destroy(gameObject2);
+			UnityEngine.Object.Destroy(meshCollider);
 		}
-		SkewerProductPartVirtualSphereHandler component = productPart.gameObject.GetComponent<SkewerProductPartVirtualSphereHandler>();
-		if (component != null)
+		SkewerProductPartVirtualSphereHandler sphereHandler = productPart.gameObject.GetComponent<SkewerProductPartVirtualSphereHandler>();
+		if (sphereHandler != null)
 		{
-			component.Deinitialize();
-			UnityEngine.Object.Destroy(component);
+			sphereHandler.Deinitialize();
+			UnityEngine.Object.Destroy(sphereHandler);
 		}
 		if (customOutline.Contains(productPart.myRenderer))
 		{
@@ -490,9 +490,9 @@ public class Skewer : MovableTool
 		else
 		{
 			gameObject.tag = baseTag;
-			foreach (Transform item2 in base.transform)
+			foreach (Transform child in base.transform)
 			{
-				item2.gameObject.tag = baseTag;
+				child.gameObject.tag = baseTag;
 			}
 		}
 		if (CS.GUI.GUIGenericWindow.AnyWindowActive || AttachedProducts.Count <= 0)
@@ -612,19 +612,19 @@ public class Skewer : MovableTool
 		{
 			return;
 		}
-		ContextObjectData component = gameObject.GetComponent<ContextObjectData>();
+		ContextObjectData skewerContextData = gameObject.GetComponent<ContextObjectData>();
 		if (Player.Me.ActiveMovable == null || Player.Me.ActiveContainer != null)
 		{
 			if (OwnerSpawnPoint != null)
 			{
 				OwnerSpawnPoint.UnregisterMovable(this, false);
 			}
-			Singleton<ContextStrategyController>.Me.Execute(null, component);
+			Singleton<ContextStrategyController>.Me.Execute(null, skewerContextData);
 		}
 		else
 		{
-			ContextObjectData component2 = Player.Me.ActiveMovable.gameObject.GetComponent<ContextObjectData>();
-			Singleton<ContextStrategyController>.Me.Execute(component2, component);
+			ContextObjectData heldContextData = Player.Me.ActiveMovable.gameObject.GetComponent<ContextObjectData>();
+			Singleton<ContextStrategyController>.Me.Execute(heldContextData, skewerContextData);
 		}
 	}
 
@@ -653,17 +653,17 @@ public class Skewer : MovableTool
 	/// </summary>
 	public virtual bool IsCorrectRotation()
 	{
-		float num = Mathf.Abs(base.transform.localEulerAngles.x);
-		if (num > 180f)
+		float tiltX = Mathf.Abs(base.transform.localEulerAngles.x);
+		if (tiltX > 180f)
 		{
-			num = 360f - num;
+			tiltX = 360f - tiltX;
 		}
-		float num2 = Mathf.Abs(base.transform.localEulerAngles.z);
-		if (num2 > 180f)
+		float tiltZ = Mathf.Abs(base.transform.localEulerAngles.z);
+		if (tiltZ > 180f)
 		{
-			num2 = 360f - num2;
+			tiltZ = 360f - tiltZ;
 		}
-		if (Mathf.Abs(num) < 3f && Mathf.Abs(num2) < 3f)
+		if (Mathf.Abs(tiltX) < 3f && Mathf.Abs(tiltZ) < 3f)
 		{
 			return true;
 		}
@@ -672,14 +672,14 @@ public class Skewer : MovableTool
 
 	public bool CanPipetteBeUsed()
 	{
-		bool flag = true;
+		bool pointLowEnough = true;
 		if (pointTransform != null && handleTransform != null)
 		{
 			// Needs at least one part attached, and the point may be at most maxDeltaY above the
 			// handle.
-			flag = pointTransform.position.y - handleTransform.position.y < maxDeltaY;
+			pointLowEnough = pointTransform.position.y - handleTransform.position.y < maxDeltaY;
 		}
-		return AttachedProducts.Any() && flag;
+		return AttachedProducts.Any() && pointLowEnough;
 	}
 
 	private void ResetRotation(ProductPart productPart)
@@ -702,7 +702,7 @@ public class Skewer : MovableTool
 	/// </summary>
 	private void AddMaskBoxCollider(ProductPart productPart)
 	{
-		GameObject obj = new GameObject
+		GameObject maskObject = new GameObject
 		{
 			transform = 
 			{
@@ -710,13 +710,13 @@ public class Skewer : MovableTool
 				rotation = productPart.transform.rotation
 			}
 		};
-		obj.transform.SetParent(base.transform);
-		obj.layer = 9;
-		BoxCollider boxCollider = obj.AddComponent<BoxCollider>();
-		CustomSkewerSettings component = productPart.GetComponent<CustomSkewerSettings>();
-		if (component != null && component.CustomClickableBoxSize != Vector3.zero)
+		maskObject.transform.SetParent(base.transform);
+		maskObject.layer = 9;
+		BoxCollider boxCollider = maskObject.AddComponent<BoxCollider>();
+		CustomSkewerSettings customSettings = productPart.GetComponent<CustomSkewerSettings>();
+		if (customSettings != null && customSettings.CustomClickableBoxSize != Vector3.zero)
 		{
-			boxCollider.size = component.CustomClickableBoxSize;
+			boxCollider.size = customSettings.CustomClickableBoxSize;
 		}
 		else
 		{
@@ -737,19 +737,19 @@ public class Skewer : MovableTool
 		Collider[] componentsInChildren = productPart.GetComponentsInChildren<Collider>();
 		if (collisionPredictionController != null)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(collisionPredictionController, productPart.transform, true).gameObject;
-			Component[] components = gameObject.GetComponents<Component>();
-			gameObject.transform.position = copiedColliderPosition;
-			gameObject.transform.rotation = copiedColliderRotation;
-			gameObject.layer = 10;
-			gameObject.transform.SetParent(base.transform, true);
-			Collider[] components2 = gameObject.GetComponents<Collider>();
-			foreach (Collider obj in components2)
+			GameObject predictionCollider = UnityEngine.Object.Instantiate(collisionPredictionController, productPart.transform, true).gameObject;
+			Component[] components = predictionCollider.GetComponents<Component>();
+			predictionCollider.transform.position = copiedColliderPosition;
+			predictionCollider.transform.rotation = copiedColliderRotation;
+			predictionCollider.layer = 10;
+			predictionCollider.transform.SetParent(base.transform, true);
+			Collider[] copiedColliders = predictionCollider.GetComponents<Collider>();
+			foreach (Collider copiedCollider in copiedColliders)
 			{
-				obj.enabled = true;
-				obj.isTrigger = false;
+				copiedCollider.enabled = true;
+				copiedCollider.isTrigger = false;
 			}
-			copiedPredictionMeshColliders.Add(gameObject);
+			copiedPredictionMeshColliders.Add(predictionCollider);
 			// The copy keeps only Transform and Colliders, so it has no behaviour or physics of
 			// its own.
 			for (int i = 0; i < components.Length; i++)
@@ -760,10 +760,10 @@ public class Skewer : MovableTool
 					UnityEngine.Object.Destroy(component);
 				}
 			}
-			Rigidbody component3 = gameObject.GetComponent<Rigidbody>();
-			if (component3 != null)
+			Rigidbody copyRigidbody = predictionCollider.GetComponent<Rigidbody>();
+			if (copyRigidbody != null)
 			{
-				UnityEngine.Object.Destroy(component3);
+				UnityEngine.Object.Destroy(copyRigidbody);
 			}
 		}
 		for (int k = 0; k < componentsInChildren.Count(); k++)
@@ -777,16 +777,16 @@ public class Skewer : MovableTool
 
 	private void CopyMainMeshCollider(ProductPart productPart)
 	{
-		MeshCollider component = productPart.GetComponent<MeshCollider>();
-		if (component != null)
+		MeshCollider mainMeshCollider = productPart.GetComponent<MeshCollider>();
+		if (mainMeshCollider != null)
 		{
-			GameObject gameObject = new GameObject();
-			gameObject.transform.SetParent(base.transform);
-			gameObject.AddComponent<MeshCollider>().sharedMesh = component.sharedMesh;
-			gameObject.transform.position = productPart.transform.position;
-			gameObject.transform.rotation = productPart.transform.rotation;
-			gameObject.transform.localScale = productPart.transform.localScale;
-			copiedMeshColliders.Add(gameObject);
+			GameObject meshColliderCopy = new GameObject();
+			meshColliderCopy.transform.SetParent(base.transform);
+			meshColliderCopy.AddComponent<MeshCollider>().sharedMesh = mainMeshCollider.sharedMesh;
+			meshColliderCopy.transform.position = productPart.transform.position;
+			meshColliderCopy.transform.rotation = productPart.transform.rotation;
+			meshColliderCopy.transform.localScale = productPart.transform.localScale;
+			copiedMeshColliders.Add(meshColliderCopy);
 		}
 	}
 
@@ -797,17 +797,17 @@ public class Skewer : MovableTool
 	protected void ChangeRigidbodyStateFromAttachedPart(ProductPart productPart, bool state = false)
 	{
 		MovablePhysics physicsController = productPart.PhysicsController;
-		bool flag = false;
+		bool rigidbodyStateSet = false;
 		if (physicsController != null && physicsController.MoveRigidbody != null)
 		{
 			physicsController.MoveRigidbody.isKinematic = state;
 			physicsController.MoveRigidbody.useGravity = !state;
 			physicsController.BlockRigidbodyCreation = state;
-			flag = true;
+			rigidbodyStateSet = true;
 		}
 		// When PhysicsController or its MoveRigidbody is null, this branch still reads
 		// physicsController.MoveRigidbody.
-		if (!flag && productPart.GetComponentInChildren<Rigidbody>() != null)
+		if (!rigidbodyStateSet && productPart.GetComponentInChildren<Rigidbody>() != null)
 		{
 			physicsController.MoveRigidbody.isKinematic = state;
 			physicsController.MoveRigidbody.useGravity = !state;
@@ -854,10 +854,10 @@ public class Skewer : MovableTool
 	private void SetProductPartWithBones(ProductPart productPart)
 	{
 		RemoveRigidbodyFromBones(productPart);
-		UpdateTransform component = productPart.GetComponent<UpdateTransform>();
-		if (component != null)
+		UpdateTransform updateTransform = productPart.GetComponent<UpdateTransform>();
+		if (updateTransform != null)
 		{
-			UnityEngine.Object.Destroy(component);
+			UnityEngine.Object.Destroy(updateTransform);
 		}
 	}
 
@@ -872,21 +872,21 @@ public class Skewer : MovableTool
 	/// </summary>
 	private void RemoveRigidbodyFromBones(ProductPart productPart)
 	{
-		JointCorrections component = productPart.GetComponent<JointCorrections>();
-		if (!(component == null))
+		JointCorrections jointCorrections = productPart.GetComponent<JointCorrections>();
+		if (!(jointCorrections == null))
 		{
-			for (int i = 0; i < component.Bones.Count; i++)
+			for (int i = 0; i < jointCorrections.Bones.Count; i++)
 			{
-				component.Bones[i].transform.SetParent(productPart.gameObject.transform);
-				HingeJoint component2 = component.Bones[i].GetComponent<HingeJoint>();
-				if (component2 != null)
+				jointCorrections.Bones[i].transform.SetParent(productPart.gameObject.transform);
+				HingeJoint boneJoint = jointCorrections.Bones[i].GetComponent<HingeJoint>();
+				if (boneJoint != null)
 				{
-					UnityEngine.Object.Destroy(component2);
+					UnityEngine.Object.Destroy(boneJoint);
 				}
-				Rigidbody component3 = component.Bones[i].GetComponent<Rigidbody>();
-				if (component3 != null)
+				Rigidbody boneRigidbody = jointCorrections.Bones[i].GetComponent<Rigidbody>();
+				if (boneRigidbody != null)
 				{
-					UnityEngine.Object.Destroy(component3);
+					UnityEngine.Object.Destroy(boneRigidbody);
 				}
 			}
 			Rigidbody rigidbody = productPart.gameObject.AddComponent<Rigidbody>();
@@ -897,7 +897,7 @@ public class Skewer : MovableTool
 			productPart.PhysicsController.MoveRigidbody = rigidbody;
 			productPart.NullParentWhenInHand.Clear();
 			productPart.Rigidbodies.Clear();
-			UnityEngine.Object.Destroy(component);
+			UnityEngine.Object.Destroy(jointCorrections);
 			productPart.JointCorrection = null;
 			productPart.Rigidbodies.Add(productPart.PhysicsController.MoveRigidbody);
 		}
@@ -931,13 +931,13 @@ public class Skewer : MovableTool
 		Quaternion rotation = productPart.transform.rotation;
 		productPart.transform.rotation = Quaternion.identity;
 		Vector3 eulerAngles = Vector3.zero;
-		float num = Mathf.Min(productPart.myRenderer.bounds.size.x, productPart.myRenderer.bounds.size.y, productPart.myRenderer.bounds.size.z);
+		float smallestSize = Mathf.Min(productPart.myRenderer.bounds.size.x, productPart.myRenderer.bounds.size.y, productPart.myRenderer.bounds.size.z);
 		// On equal sizes, x wins over z and z over y.
-		if (num == productPart.myRenderer.bounds.size.x)
+		if (smallestSize == productPart.myRenderer.bounds.size.x)
 		{
 			eulerAngles = smallestXRotation;
 		}
-		else if (num == productPart.myRenderer.bounds.size.z)
+		else if (smallestSize == productPart.myRenderer.bounds.size.z)
 		{
 			eulerAngles = smallestZRotation;
 		}

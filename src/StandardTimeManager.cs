@@ -64,17 +64,17 @@ public class StandardTimeManager : TimeManager
 		{
 			DayTimeType result = DayTimeType.Preparation;
 			Constants.Me.GetDayTypeTimeHour(GetCurrentDayTime);
-			float num = 24f;
+			float nextPhaseHour = 24f;
 			// Picks the phase with the earliest start hour after the current hour. If none starts
 			// later, the result falls back to Preparation.
-			DayTimeType[] array = (DayTimeType[])Enum.GetValues(typeof(DayTimeType));
-			foreach (DayTimeType dayTimeType in array)
+			DayTimeType[] dayTimeTypes = (DayTimeType[])Enum.GetValues(typeof(DayTimeType));
+			foreach (DayTimeType dayTimeType in dayTimeTypes)
 			{
 				int dayTypeTimeHour = Constants.Me.GetDayTypeTimeHour(dayTimeType);
-				if (Hour < (float)dayTypeTimeHour && dayTypeTimeHour < num)
+				if (Hour < (float)dayTypeTimeHour && dayTypeTimeHour < nextPhaseHour)
 				{
 					result = dayTimeType;
-					num = dayTypeTimeHour;
+					nextPhaseHour = dayTypeTimeHour;
 				}
 			}
 			return result;
@@ -121,8 +121,8 @@ public class StandardTimeManager : TimeManager
 
 	public void OnRecipeTimeConstrainChanged()
 	{
-		bool flag = IsRecipeTimeConstrained.HasValue && IsRecipeTimeConstrained.Value;
-		RecipeTimeConstrainChanged?.Invoke(flag);
+		bool isConstrained = IsRecipeTimeConstrained.HasValue && IsRecipeTimeConstrained.Value;
+		RecipeTimeConstrainChanged?.Invoke(isConstrained);
 	}
 
 	protected override TimeManagerSave CreateSaveInstance()
@@ -227,8 +227,8 @@ public class StandardTimeManager : TimeManager
 		// Game seconds advance by real seconds times the current phase's acceleration. A missing
 		// phase key leaves TryGetValue's default of 0, which freezes the clock, not the 1 set
 		// above.
-		float num = timeInRealSecondsSinceLastCheck * TimeAcceleration;
-		Day = Day.AddSeconds(num);
+		float gameSeconds = timeInRealSecondsSinceLastCheck * TimeAcceleration;
+		Day = Day.AddSeconds(gameSeconds);
 		TimeSpan timeOfDay = Day.TimeOfDay;
 		if (timeOfDay.Hours >= Constants.Me.GetDayTypeTimeHour(DayTimeType.EndDay) && !FirstPlayTutorial.Active && !CookSchoolManager.Active)
 		{

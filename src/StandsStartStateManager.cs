@@ -118,9 +118,9 @@ public class StandsStartStateManager : MonoBehaviour
 		for (int i = 0; i < Unlocked.Length; i++)
 		{
 			SSSDataCell sSSDataCell = Stands[i];
-			bool flag = Unlocked[i];
+			bool wasUnlocked = Unlocked[i];
 			Unlocked[i] = true;
-			if (!flag)
+			if (!wasUnlocked)
 			{
 				sSSDataCell.repairable.LockedByStandStartState = false;
 				if (sSSDataCell.InstantRepairOnUnlock && sSSDataCell.RepairOnUnlock)
@@ -142,13 +142,13 @@ public class StandsStartStateManager : MonoBehaviour
 		{
 			return;
 		}
-		int num = Stands.IndexOf(sSSDataCell);
+		int standIndex = Stands.IndexOf(sSSDataCell);
 		// Cash is only checked, not reserved; the cost is deducted at the end after the repair has
 		// started.
-		if (Unlocked[num] && PlayerStats.Me.Cash >= sSSDataCell.FirstRepairCost)
+		if (Unlocked[standIndex] && PlayerStats.Me.Cash >= sSSDataCell.FirstRepairCost)
 		{
 			toRepair.LockedByStandStartState = false;
-			RepairedAtLeastOnce[num] = true;
+			RepairedAtLeastOnce[standIndex] = true;
 			// InstantRepairOnUnlock wins here even without RepairOnUnlock, unlike in UnlockAll
 			// where both flags are needed.
 			if (sSSDataCell.InstantRepairOnUnlock)
@@ -164,12 +164,12 @@ public class StandsStartStateManager : MonoBehaviour
 	}
 	public void InstantRepairAllOfStand()
 	{
-		int num = 0;
+		int standIndex = 0;
 		foreach (SSSDataCell stand in Stands)
 		{
 			// Indexes Unlocked by list position, so it assumes the array exists and matches Stands
 			// in length. RepairedAtLeastOnce is left unchanged.
-			Unlocked[num] = true;
+			Unlocked[standIndex] = true;
 			if (stand.repairable != null)
 			{
 				stand.repairable.LockedByStandStartState = false;
@@ -179,7 +179,7 @@ public class StandsStartStateManager : MonoBehaviour
 			{
 				Debug.LogError("SDC: " + stand.Name + " missing repairable component");
 			}
-			num++;
+			standIndex++;
 		}
 	}
 	/// <summary>

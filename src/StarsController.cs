@@ -144,8 +144,8 @@ public class StarsController : TemporalSingleton<StarsController>, ISaveable
 	public void SetSpawnerByFindAllStar()
 	{
 		StandardStarsPosition.Clear();
-		StarPickup[] array = UnityEngine.Object.FindObjectsOfType<StarPickup>();
-		foreach (StarPickup starPickup in array)
+		StarPickup[] starPickups = UnityEngine.Object.FindObjectsOfType<StarPickup>();
+		foreach (StarPickup starPickup in starPickups)
 		{
 			StandardStarsPosition.Add(starPickup.transform.position);
 		}
@@ -202,13 +202,13 @@ public class StarsController : TemporalSingleton<StarsController>, ISaveable
 	}
 	private bool DrawRandomStar()
 	{
-		bool flag = CanDrawSpecialStar();
-		bool flag2 = CanDrawStandardStar();
-		if (!flag && !flag2)
+		bool canDrawSpecial = CanDrawSpecialStar();
+		bool canDrawStandard = CanDrawStandardStar();
+		if (!canDrawSpecial && !canDrawStandard)
 		{
 			return false;
 		}
-		if (flag && flag2)
+		if (canDrawSpecial && canDrawStandard)
 		{
 			// When both sources are available, special stars are chosen about 60% of the time.
 			if (UnityEngine.Random.Range(0f, 1f) <= 0.6f)
@@ -220,7 +220,7 @@ public class StarsController : TemporalSingleton<StarsController>, ISaveable
 				DrawStandardStar();
 			}
 		}
-		else if (flag)
+		else if (canDrawSpecial)
 		{
 			DrawSpecialStar();
 		}
@@ -274,12 +274,12 @@ public class StarsController : TemporalSingleton<StarsController>, ISaveable
 	}
 	private int GetSpecialStarCount()
 	{
-		int num = 0;
+		int spawnPositionCount = 0;
 		foreach (SpecialStarGroup specialStarGroup in SpecialStarGroups)
 		{
-			num += specialStarGroup.SpawnPositionCount;
+			spawnPositionCount += specialStarGroup.SpawnPositionCount;
 		}
-		return num;
+		return spawnPositionCount;
 	}
 	private bool CanGanerateStars()
 	{

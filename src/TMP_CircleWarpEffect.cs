@@ -82,9 +82,9 @@ public class TMP_CircleWarpEffect : MonoBehaviour
     }
 
 
-    void ReactToTextChanged(Object obj)
+    void ReactToTextChanged(Object changedObject)
     {
-        TMP_Text temp = obj as TMP_Text;
+        TMP_Text temp = changedObject as TMP_Text;
 
         if (temp && text && temp == text && !isForceUpdatingMesh)
         {

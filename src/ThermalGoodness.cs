@@ -108,10 +108,10 @@ public class ThermalGoodness
         var requiredType = GoodnesType.ThermalBoiling;
         foreach (var type in GoodnessTypes.Array)
         {
-            var val = GetAverageValue(type);
-            if (val > max)
+            var averageValue = GetAverageValue(type);
+            if (averageValue > max)
             {
-                max = val;
+                max = averageValue;
                 requiredType = type;
             }
         }
@@ -182,10 +182,10 @@ public class ThermalGoodness
         var count = 0;
         foreach (var area in areas)
         {
-            var val = area.GetPointValue(type);
-            if (val > 0)
+            var pointValue = area.GetPointValue(type);
+            if (pointValue > 0)
             {
-                sum += val;
+                sum += pointValue;
                 count++;
             }
         }
@@ -291,16 +291,16 @@ public class ThermalGoodness
             {
                 if (!properTypes.Any(p => p.goodnesType == item))
                 {
-                    var val = GetThermalScoreFromValue(item);
+                    var penaltyScore = GetThermalScoreFromValue(item);
 
-                    if (val > 0)
+                    if (penaltyScore > 0)
                     {
-                        allThermalsResults.Add(Recipes.Scoring.ThermalsReceivedScore.Set(item, val, Recipes.Scoring.ProductScoreOutcomeType.Unwanted));
+                        allThermalsResults.Add(Recipes.Scoring.ThermalsReceivedScore.Set(item, penaltyScore, Recipes.Scoring.ProductScoreOutcomeType.Unwanted));
                     }
 
-                    ScoreValueLog += item.ToString() + " Unwanted! Penalty: " + val + "\n";
+                    ScoreValueLog += item.ToString() + " Unwanted! Penalty: " + penaltyScore + "\n";
 
-                    penaltyValue = penaltyValue + val;
+                    penaltyValue = penaltyValue + penaltyScore;
                 }
             }
         }
@@ -552,31 +552,31 @@ public class ThermalGoodness
                 }
 
 
-                var val = delta * (thresholdMet[thermalGoodnessType] ? tg.overMultiplierBoil * slowMultiplier : tg.underMultiplierBoil * hotMultiplier);
+                var heatChange = delta * (thresholdMet[thermalGoodnessType] ? tg.overMultiplierBoil * slowMultiplier : tg.underMultiplierBoil * hotMultiplier);
                 switch (thermalGoodnessType)
                 {
                     case GoodnesType.ThermalBoiling:
-                        val = delta * (thresholdMet[thermalGoodnessType] ? tg.overMultiplierBoil * slowMultiplier : tg.underMultiplierBoil * hotMultiplier);
+                        heatChange = delta * (thresholdMet[thermalGoodnessType] ? tg.overMultiplierBoil * slowMultiplier : tg.underMultiplierBoil * hotMultiplier);
                         break;
                     case GoodnesType.ThermalFrying:
-                        val = delta * (thresholdMet[thermalGoodnessType] ? tg.overMultiplierFry * slowMultiplier : tg.underMultiplierFry * hotMultiplier);
+                        heatChange = delta * (thresholdMet[thermalGoodnessType] ? tg.overMultiplierFry * slowMultiplier : tg.underMultiplierFry * hotMultiplier);
                         break;
                     case GoodnesType.ThermalBaking:
-                        val = delta * (thresholdMet[thermalGoodnessType] ? tg.overMultiplierBake * slowMultiplier : tg.underMultiplierBake * hotMultiplier);
+                        heatChange = delta * (thresholdMet[thermalGoodnessType] ? tg.overMultiplierBake * slowMultiplier : tg.underMultiplierBake * hotMultiplier);
                         break;
                     case GoodnesType.ThermalMicrowave:
-                        val = delta * (thresholdMet[thermalGoodnessType] ? tg.overMultiplierMicrovawe * slowMultiplier : tg.underMultiplierMicrovawe * hotMultiplier);
+                        heatChange = delta * (thresholdMet[thermalGoodnessType] ? tg.overMultiplierMicrovawe * slowMultiplier : tg.underMultiplierMicrovawe * hotMultiplier);
                         break;
                     case GoodnesType.ThermalDeepFrying:
-                        val = delta * (thresholdMet[thermalGoodnessType] ? tg.overMultiplierDeepFry * slowMultiplier : tg.underMultiplierDeepFry * hotMultiplier);
+                        heatChange = delta * (thresholdMet[thermalGoodnessType] ? tg.overMultiplierDeepFry * slowMultiplier : tg.underMultiplierDeepFry * hotMultiplier);
                         break;
                     case GoodnesType.ThermalGrilled:
-                        val = delta * (thresholdMet[thermalGoodnessType] ? tg.overMultiplierGrilled * slowMultiplier : tg.underMultiplierGrilled * hotMultiplier);
+                        heatChange = delta * (thresholdMet[thermalGoodnessType] ? tg.overMultiplierGrilled * slowMultiplier : tg.underMultiplierGrilled * hotMultiplier);
                         break;
                 }
 
-                pointValues[thermalGoodnessType] = pointValues[thermalGoodnessType] + val;
-                if(pointValues[thermalGoodnessType] + val < 0)
+                pointValues[thermalGoodnessType] = pointValues[thermalGoodnessType] + heatChange;
+                if(pointValues[thermalGoodnessType] + heatChange < 0)
                 {
                     pointValues[thermalGoodnessType] = 0;
                 }
@@ -598,7 +598,7 @@ public class ThermalGoodness
                 // move it.
                 if((thermalGoodnessType == GoodnesType.ThermalBoiling && visualValue <= 50) ||  thermalGoodnessType != GoodnesType.ThermalBoiling)
                 {
-                    visualValue += val;
+                    visualValue += heatChange;
                 }
 
                 if (visualValue > 120 && !visualThresholdMet)

@@ -137,7 +137,7 @@ public class WaterSurface : MonoBehaviour
 
     private float GetMiddleLeakPointOffset()
     {
-        float val = middleLeakPoint.transform.position.y;
+        float middleLeakPointHeight = middleLeakPoint.transform.position.y;
         Transform parentTransform = middleLeakPoint.transform.parent;
         // This walks up to the container, but stops at the last node below the root if the
         // container is never found.
@@ -150,8 +150,8 @@ public class WaterSurface : MonoBehaviour
             }
         }
 
-        val -= parentTransform.transform.position.y;
-        return val;
+        middleLeakPointHeight -= parentTransform.transform.position.y;
+        return middleLeakPointHeight;
     }
 
     private void OnDestroy()

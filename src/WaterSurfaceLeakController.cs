@@ -87,21 +87,21 @@ public class WaterSurfaceLeakController : MonoBehaviour
 		}
 		// The lowest leak point in world space becomes the source, and its lowest neighbour the
 		// destination; the spout is placed on the edge between them.
-		float num = float.MaxValue;
+		float lowestY = float.MaxValue;
 		foreach (WaterSurfaceLeakPoint leakPoint in leakPoints)
 		{
-			if (leakPoint.transform.position.y < num)
+			if (leakPoint.transform.position.y < lowestY)
 			{
-				num = leakPoint.transform.position.y;
+				lowestY = leakPoint.transform.position.y;
 				srcLeakPoint = leakPoint;
 			}
 		}
-		float num2 = float.MaxValue;
+		float lowestNeighbourY = float.MaxValue;
 		foreach (WaterSurfaceLeakPoint neighnourLeakPoint in srcLeakPoint.NeighnourLeakPoints)
 		{
-			if (neighnourLeakPoint.transform.position.y < num2)
+			if (neighnourLeakPoint.transform.position.y < lowestNeighbourY)
 			{
-				num2 = neighnourLeakPoint.transform.position.y;
+				lowestNeighbourY = neighnourLeakPoint.transform.position.y;
 				destLeakPoint = neighnourLeakPoint;
 			}
 		}
@@ -109,21 +109,21 @@ public class WaterSurfaceLeakController : MonoBehaviour
 		Vector3 point = movable.gameObject.transform.position + Vector3.up;
 		Vector3 point2 = movable.gameObject.transform.position + movable.gameObject.transform.up;
 		Vector3 position2 = srcLeakPoint.transform.position;
-		Vector3 vector = destLeakPoint.transform.position - position2;
+		Vector3 edge = destLeakPoint.transform.position - position2;
 		// Normal of the vertical plane holding world up and the container's up axis, so the plane
 		// follows the container's tilt.
 		Vector3 normal = Vector3.Cross(point - position, point2 - position);
 		// Plane offset d in n·x + d = 0; the normal's length, the sine of the tilt, gates movement
 		// below.
-		float num3 = 0f - (normal.x * position.x + normal.y * position.y + normal.z * position.z);
-		float num4 = normal.x * vector.x + normal.y * vector.y + normal.z * vector.z;
+		float planeOffset = 0f - (normal.x * position.x + normal.y * position.y + normal.z * position.z);
+		float edgeAlongNormal = normal.x * edge.x + normal.y * edge.y + normal.z * edge.z;
 		// An edge parallel to the plane gives a zero denominator; 1 stands in so the division
 		// stays finite.
-		num4 = (Mathf.Approximately(num4, 0f) ? 1f : num4);
+		edgeAlongNormal = (Mathf.Approximately(edgeAlongNormal, 0f) ? 1f : edgeAlongNormal);
 		// Fraction along the edge where it meets the plane, clamped to 0..1 so the spout stays on
 		// the edge. Example: source at 0, destination at 1, plane at 0.25 gives 0.25.
-		float value01 = Mathf.Clamp01(-(normal.x * position2.x + normal.y * position2.y + normal.z * position2.z + num3) / num4);
-		Vector3 position3 = position2 + value01 * vector;
+		float value01 = Mathf.Clamp01(-(normal.x * position2.x + normal.y * position2.y + normal.z * position2.z + planeOffset) / edgeAlongNormal);
+		Vector3 position3 = position2 + value01 * edge;
 		// Rotation is blended by the same fraction so orientation matches the position along the
 		// edge.
 		Quaternion rotation = Quaternion.Lerp(srcLeakPoint.transform.rotation, destLeakPoint.transform.rotation, value01);
@@ -187,9 +187,9 @@ public class WaterSurfaceLeakController : MonoBehaviour
 		if (!transporter.Active)
 		{
 			leakParticleSystem = transporter.SetParticle(qualityVFXController, base.transform, quantity, quantity, fluidContainer.FluidsTemperature, virtualSphereType, container);
-			QualityVFXController component = leakParticleSystem.GetComponent<QualityVFXController>();
-			component.SetupParticleSystemColor(liquidColor);
-			component.SetupPaintingParticle(liquidColor, (IsLeakedOnlyWater(leakInfo) ? BrushType.Water : BrushType.MapaPasta));
+			QualityVFXController vfxController = leakParticleSystem.GetComponent<QualityVFXController>();
+			vfxController.SetupParticleSystemColor(liquidColor);
+			vfxController.SetupPaintingParticle(liquidColor, (IsLeakedOnlyWater(leakInfo) ? BrushType.Water : BrushType.MapaPasta));
 			if (leakParticleSystem != null)
 			{
 				leakParticleSystem.EnableEmission(true, true);

@@ -16,7 +16,7 @@ public class WaterSurfaceLeakPoint : MonoBehaviour
 			return;
 		}
 		RaycastHit hitInfo;
-		bool flag = false;
+		bool leaksIntoOuterContainer = false;
 		// When this container sits inside another one that has liquid, any leak point below that
 		// surface sends the flow into it; only otherwise does this container's own surface leak.
 		Container containsTriggerContainer = OwnerContainer.PhysicsController.ContainsTriggerContainer;
@@ -26,10 +26,10 @@ public class WaterSurfaceLeakPoint : MonoBehaviour
 			if (water.waterSurfaceCollider.Raycast(new Ray(base.transform.position, Vector3.up), out hitInfo, 10f) && hitInfo.distance > 0.001f)
 			{
 				water.OnLeakOtherOutsideFromSource(hitInfo.distance, OwnerContainer);
-				flag = true;
+				leaksIntoOuterContainer = true;
 			}
 		}
-		if (!flag && OwnerSurface.waterSurfaceCollider.Raycast(new Ray(base.transform.position, Vector3.up), out hitInfo, 10f) && hitInfo.distance > 0f)
+		if (!leaksIntoOuterContainer && OwnerSurface.waterSurfaceCollider.Raycast(new Ray(base.transform.position, Vector3.up), out hitInfo, 10f) && hitInfo.distance > 0f)
 		{
 			// The rate is capped at a depth of 0.1 per frame.
 			OwnerSurface.OnLeakFromSource(Mathf.Clamp(hitInfo.distance, 0f, 0.1f));

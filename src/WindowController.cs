@@ -171,27 +171,27 @@ public class WindowController : Singleton<WindowController>, ISaveable
 		Vector3 positionOfHit = collision.transform.position;
 		// Impact strength is the velocity along the pane normal times the other body's mass.
 		// Example: 3 m/s head-on with 2 kg gives 6.
-		float num = Mathf.Abs(Vector3.Dot(collision.relativeVelocity, (glass.inFrontObject.position - glass.transform.position).normalized)) * other.mass;
+		float impactStrength = Mathf.Abs(Vector3.Dot(collision.relativeVelocity, (glass.inFrontObject.position - glass.transform.position).normalized)) * other.mass;
 		// Hits come at most once per minimumTimeBetweenHits, and impacts of 0.2 or less are
 		// ignored.
-		if (Time.time >= timeOfLastHit + minimumTimeBetweenHits && num > 0.2f)
+		if (Time.time >= timeOfLastHit + minimumTimeBetweenHits && impactStrength > 0.2f)
 		{
 			glass.TimesHit++;
 			// Only the first three hits add crack decals, so decals cannot pile up without limit.
 			if (glass.TimesHit <= 3)
 			{
-				SpawnProjector(glass, positionOfHit, num);
+				SpawnProjector(glass, positionOfHit, impactStrength);
 			}
-			if (num > 10f)
+			if (impactStrength > 10f)
 			{
 				// Strong impacts break the nearest 2 to 7 panes, floor(strength^0.7). Example: 20
 				// gives 8, clamped to 7.
-				foreach (WindowGlass item in glasses.OrderBy((WindowGlass x) => Vector3.Distance(x.transform.position, positionOfHit)).Take(Mathf.Clamp(Mathf.FloorToInt(Mathf.Pow(num, 0.7f)), 2, 7)))
+				foreach (WindowGlass item in glasses.OrderBy((WindowGlass x) => Vector3.Distance(x.transform.position, positionOfHit)).Take(Mathf.Clamp(Mathf.FloorToInt(Mathf.Pow(impactStrength, 0.7f)), 2, 7)))
 				{
 					item.Break(collision.relativeVelocity);
 				}
 			}
-			else if (num > 5f || glass.TimesHit > 3)
+			else if (impactStrength > 5f || glass.TimesHit > 3)
 			{
 				// A medium impact or a fourth hit breaks only the pane that was struck.
 				glass.Break(collision.relativeVelocity);
@@ -201,7 +201,7 @@ public class WindowController : Singleton<WindowController>, ISaveable
 				MasterAudio.PlaySound3DAtTransformAndForget("WindowCollision", base.transform);
 			}
 			timeOfLastHit = Time.time;
-			Game.KitchenServices.KitchenInput.ForceFeedbackImpulse(num / 4f, 0.3f);
+			Game.KitchenServices.KitchenInput.ForceFeedbackImpulse(impactStrength / 4f, 0.3f);
 		}
 	}
 
@@ -227,13 +227,13 @@ public class WindowController : Singleton<WindowController>, ISaveable
 
 	private Projector SpawnProjector(Vector3 position, float fov, Quaternion localRotation)
 	{
-		Projector component = Object.Instantiate(templateOfProjector).GetComponent<Projector>();
-		component.transform.SetParent(base.transform, false);
-		component.transform.position = position;
-		component.fieldOfView = fov;
-		component.transform.localRotation = localRotation;
-		component.material = breakMaterials.RandomElement();
-		return component;
+		Projector projector = Object.Instantiate(templateOfProjector).GetComponent<Projector>();
+		projector.transform.SetParent(base.transform, false);
+		projector.transform.position = position;
+		projector.fieldOfView = fov;
+		projector.transform.localRotation = localRotation;
+		projector.material = breakMaterials.RandomElement();
+		return projector;
 	}
 
 	private void TurnOffAllRenderers()
@@ -293,13 +293,13 @@ public class WindowController : Singleton<WindowController>, ISaveable
 		WindowGlass[] array = glasses;
 		foreach (WindowGlass windowGlass in array)
 		{
-			WindowControllerSave.GlassSave item2 = new WindowControllerSave.GlassSave
+			WindowControllerSave.GlassSave glassSave = new WindowControllerSave.GlassSave
 			{
 				broken = windowGlass.Broken,
 				id = windowGlass.id,
 				hits = windowGlass.TimesHit
 			};
-			windowControllerSave.brokenGlasses.Add(item2);
+			windowControllerSave.brokenGlasses.Add(glassSave);
 		}
 		return windowControllerSave;
 	}

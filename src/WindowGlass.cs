@@ -69,20 +69,20 @@ public class WindowGlass : MonoBehaviour
 		Transform[] componentsInChildren = _fracturedObject.GetComponentsInChildren<Transform>();
 		foreach (Transform transform in componentsInChildren)
 		{
-			Rigidbody component = transform.GetComponent<Rigidbody>();
-			if (component != null)
+			Rigidbody shardRigidbody = transform.GetComponent<Rigidbody>();
+			if (shardRigidbody != null)
 			{
-				component.AddForce(direction * 300f + Random.insideUnitSphere * 80f + new Vector3(0f, 80f, 0f));
+				shardRigidbody.AddForce(direction * 300f + Random.insideUnitSphere * 80f + new Vector3(0f, 80f, 0f));
 			}
 		}
 		// Colliders are turned off after forces are applied, so shards fall without striking other
 		// objects; they are destroyed after 5 seconds.
 		for (int i = 0; i < componentsInChildren.Length; i++)
 		{
-			Collider component2 = componentsInChildren[i].GetComponent<Collider>();
-			if (component2 != null)
+			Collider shardCollider = componentsInChildren[i].GetComponent<Collider>();
+			if (shardCollider != null)
 			{
-				component2.enabled = false;
+				shardCollider.enabled = false;
 			}
 		}
 		Object.Destroy(_fracturedObject, 5f);
