@@ -53,22 +53,19 @@ public class ShelterSkillSystem : SkillSystem
     public Sprite GetPerkLockedSprite(BasicPerk basicPerk)
     {
         var perkBakingData = FindPerkBakingData(basicPerk);
-        var result = perkBakingData?.LockedIcon;
-        return result;
+        return perkBakingData?.LockedIcon;
     }
 
     public Sprite GetPerkActiveSprite(BasicPerk basicPerk)
     {
         var perkBakingData = FindPerkBakingData(basicPerk);
-        var result = perkBakingData?.ActiveIcon;
-        return result;
+        return perkBakingData?.ActiveIcon;
     }
 
     public Sprite GetPerkInactiveSprite(BasicPerk basicPerk)
     {
         var perkBakingData = FindPerkBakingData(basicPerk);
-        var result = perkBakingData?.InactiveIcon;
-        return result;
+        return perkBakingData?.InactiveIcon;
     }
     
     public void UnlockAllPerks()
