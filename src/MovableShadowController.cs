@@ -83,22 +83,22 @@ public class MovableShadowController : MonoBehaviour
 		// Aims straight down at the same x/z before the height is set, so the aim doesn't depend
 		// on the old height.
 		this.shadowCamera.transform.LookAt(this.shadowCamera.transform.position.With(null, new float?(0f), null));
-		this.shadowCamera.transform.position = this.shadowCamera.transform.position.With(null, new float?(bounds.max.y + 0.01f), null);
+		this.shadowCamera.transform.position = this.shadowCamera.transform.position.With(null, new float?(bounds.max.y + CameraOffset), null);
 		this.projector.transform.LookAt(this.projector.transform.position.With(null, new float?(0f), null));
-		this.projector.transform.position = this.projector.transform.position.With(null, new float?(bounds.min.y - 0.01f), null);
+		this.projector.transform.position = this.projector.transform.position.With(null, new float?(bounds.min.y - CameraOffset), null);
 		// The ray starts just under the held object's bounds and casts along the projector's
 		// downward axis.
-		Physics.Raycast(base.transform.position.With(null, new float?(bounds.min.y - 0.0025f), null), this.projector.transform.forward, out this.hit, float.PositiveInfinity, this.layerMask);
+		Physics.Raycast(base.transform.position.With(null, new float?(bounds.min.y - RaycastOffset), null), this.projector.transform.forward, out this.hit, float.PositiveInfinity, this.layerMask);
 		if (this.hit.collider != null)
 		{
 			if (this.projector != null && this.projector.material != null)
 			{
 				this.EnableSight();
-				float distanceToGround = Vector3.Distance(base.transform.position.With(null, new float?(bounds.min.y - 0.01f), null), this.hit.point);
+				float distanceToGround = Vector3.Distance(base.transform.position.With(null, new float?(bounds.min.y - CameraOffset), null), this.hit.point);
 				Color color = this.projector.material.GetColor("_Color");
 				// With MaxDistance 2, a distance of 0.5 gives 0.75, which clamps to 0.3. A
 				// distance of 1.6 gives 0.2, and 1.8 or more gives 0.1.
-				float shadowAlpha = Mathf.Clamp(1f - Mathf.Clamp01(distanceToGround / this.MaxDistance), 0.1f, 0.3f);
+				float shadowAlpha = Mathf.Clamp(1f - Mathf.Clamp01(distanceToGround / this.MaxDistance), MinAlpha, MaxAlpha);
 				Color value = color.With(-1f, -1f, -1f, shadowAlpha);
 				this.projector.material.SetColor("_Color", value);
 				return;

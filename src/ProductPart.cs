@@ -770,7 +770,7 @@ public class ProductPart : BlendablePart, IMovable, IOwnerable, IClickable, IPro
 	{
 		get
 		{
-			return 501;
+			return SAVE_PRIORITY;
 		}
 	}
 
@@ -1777,15 +1777,15 @@ public class ProductPart : BlendablePart, IMovable, IOwnerable, IClickable, IPro
 	public static TemperatureRange GetTemperatureRange(float Temperature)
 	{
 		// Ranges: below 5 is cold, 5 to under 22 cool, 22 to under 50 warm, 50 and above hot.
-		if (Temperature < 5f)
+		if (Temperature < coolThreshold)
 		{
 			return TemperatureRange.Cold;
 		}
-		if (Temperature < 22f)
+		if (Temperature < warmThreshold)
 		{
 			return TemperatureRange.Cool;
 		}
-		if (Temperature < 50f)
+		if (Temperature < hotThreshold)
 		{
 			return TemperatureRange.Warm;
 		}

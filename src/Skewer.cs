@@ -203,10 +203,10 @@ public class Skewer : MovableTool
 			// Example: CustomSize.z of 0.1 with endPoint false gives 0.1 * 0.5 * 0.97 = 0.0485
 			// above the attach point, the centre of the part; with endPoint true it gives 0.097,
 			// the far face where the next part starts.
-			return attachPoint.position + attachPoint.up * (customSkewerSettings.CustomSize.z * (endPoint ? 1f : 0.5f) * 0.97f);
+			return attachPoint.position + attachPoint.up * (customSkewerSettings.CustomSize.z * (endPoint ? 1f : 0.5f) * attachPointScale);
 		}
 		productPart.transform.rotation = rotation;
-		return attachPoint.position + attachPoint.up * (partThickness * (endPoint ? 1f : 0.5f) * 0.97f);
+		return attachPoint.position + attachPoint.up * (partThickness * (endPoint ? 1f : 0.5f) * attachPointScale);
 	}
 
 	/// <summary>
@@ -663,7 +663,7 @@ public class Skewer : MovableTool
 		{
 			tiltZ = 360f - tiltZ;
 		}
-		if (Mathf.Abs(tiltX) < 3f && Mathf.Abs(tiltZ) < 3f)
+		if (Mathf.Abs(tiltX) < executeThresholdAngle && Mathf.Abs(tiltZ) < executeThresholdAngle)
 		{
 			return true;
 		}
@@ -711,7 +711,7 @@ public class Skewer : MovableTool
 			}
 		};
 		maskObject.transform.SetParent(base.transform);
-		maskObject.layer = 9;
+		maskObject.layer = createdMaskColliderID;
 		BoxCollider boxCollider = maskObject.AddComponent<BoxCollider>();
 		CustomSkewerSettings customSettings = productPart.GetComponent<CustomSkewerSettings>();
 		if (customSettings != null && customSettings.CustomClickableBoxSize != Vector3.zero)
@@ -741,7 +741,7 @@ public class Skewer : MovableTool
 			Component[] components = predictionCollider.GetComponents<Component>();
 			predictionCollider.transform.position = copiedColliderPosition;
 			predictionCollider.transform.rotation = copiedColliderRotation;
-			predictionCollider.layer = 10;
+			predictionCollider.layer = ingredientLayerID;
 			predictionCollider.transform.SetParent(base.transform, true);
 			Collider[] copiedColliders = predictionCollider.GetComponents<Collider>();
 			foreach (Collider copiedCollider in copiedColliders)
@@ -820,7 +820,7 @@ public class Skewer : MovableTool
 		MovableBackup movableBackup = productPart.GetComponent<MovableBackup>();
 		if (movableBackup != null)
 		{
-			movableBackup.SetLayer(27, new int[0], true);
+			movableBackup.SetLayer(attachedObjectLayerID, new int[0], true);
 		}
 	}
 
@@ -837,7 +837,7 @@ public class Skewer : MovableTool
 	{
 		productPart.thermalAreaCheckers.ForEach(delegate(ThermalAreaChecker x)
 		{
-			x.gameObject.layer = 10;
+			x.gameObject.layer = thermalCheckerAreaLayerID;
 		});
 	}
 

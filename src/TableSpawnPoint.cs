@@ -330,19 +330,19 @@ public class TableSpawnPoint : SpawnPoint
         {
             switch (dummyMovable.id)
             {
-                case 9:
+                case id_extingusiher:
                     MasterAudio.PlaySound3DAtTransform("ExtinguisherPut", dummyMovable.transform);
                     break;
-                case 916:
+                case id_television:
                     MasterAudio.PlaySound3DAtTransform("TelevisionPut", dummyMovable.transform);
                     break;
-                case 2004:
+                case id_kneadingToolBeater:
                     MasterAudio.PlaySound3DAtTransform("RegisterKneadingTool", dummyMovable.transform);
                     break;
-                case 2005:
+                case id_kneadingToolHook:
                     MasterAudio.PlaySound3DAtTransform("RegisterKneadingTool", dummyMovable.transform);
                     break;
-                case 2006:
+                case id_kneadingToolWhisk:
                     MasterAudio.PlaySound3DAtTransform("RegisterKneadingTool", dummyMovable.transform);
                     break;
                 case id_pizzaTable:
