@@ -53,14 +53,14 @@ public class OvenHeater : Tool, IHeater
 		// Reading .material gives this renderer its own material instance, so emission changes
 		// affect only this oven.
 		Material sharedMaterial = this.ovenRenderer.material;
-		Material sharedMaterial2 = (!this.ovenDiodeRenderer) ? null : this.ovenDiodeRenderer.material;
+		Material diodeMaterial = (!this.ovenDiodeRenderer) ? null : this.ovenDiodeRenderer.material;
 		if (on)
 		{
 			MasterAudio.PlaySound3DAtTransform("OvenFan", base.transform, 1f, null, 0f, null, null, false, false);
 			sharedMaterial.SetFloat("_EmissionToggle", 1f);
-			if (sharedMaterial2)
+			if (diodeMaterial)
 			{
-				sharedMaterial2.SetFloat("_EmissionToggle", 1f);
+				diodeMaterial.SetFloat("_EmissionToggle", 1f);
 			}
 		}
 		else
@@ -70,16 +70,16 @@ public class OvenHeater : Tool, IHeater
 				this.variation.FadeOutNow();
 			}
 			sharedMaterial.SetFloat("_EmissionToggle", 0f);
-			if (sharedMaterial2)
+			if (diodeMaterial)
 			{
-				sharedMaterial2.SetFloat("_EmissionToggle", 0f);
+				diodeMaterial.SetFloat("_EmissionToggle", 0f);
 			}
 			MasterAudio.StopAllSoundsOfTransform(base.transform);
 		}
 		this.ovenRenderer.material = sharedMaterial;
-		if (sharedMaterial2)
+		if (diodeMaterial)
 		{
-			this.ovenDiodeRenderer.material = sharedMaterial2;
+			this.ovenDiodeRenderer.material = diodeMaterial;
 		}
 	}
 

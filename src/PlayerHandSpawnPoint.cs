@@ -200,26 +200,26 @@ public class PlayerHandSpawnPoint : SpawnPoint
 		// and the advanced-control button held.
 		if (!GUIGenericWindow.AnyWindowActive && !Player.Me.IsMoving && !Game.KitchenServices.KitchenInput.IsLocked && !(this.spawn is Rifle) && Game.Input.AdvancedControls.GetButton(false, string.Empty))
 		{
-			float axis = Game.Input.StrategyHorizontal.GetAxis(false, string.Empty);
-			float axis2 = Game.Input.StrategyVertical.GetAxis(false, string.Empty);
-			float axis3 = Game.Input.CameraHorizontal.GetAxis(false, string.Empty);
-			float axis4 = Game.Input.CameraVertical.GetAxis(false, string.Empty);
-			Vector2 delta = new Vector2(axis, axis2);
-			Vector2 delta2 = new Vector2(axis3, axis4);
+			float strategyX = Game.Input.StrategyHorizontal.GetAxis(false, string.Empty);
+			float strategyY = Game.Input.StrategyVertical.GetAxis(false, string.Empty);
+			float cameraX = Game.Input.CameraHorizontal.GetAxis(false, string.Empty);
+			float cameraY = Game.Input.CameraVertical.GetAxis(false, string.Empty);
+			Vector2 strategyDelta = new Vector2(strategyX, strategyY);
+			Vector2 cameraDelta = new Vector2(cameraX, cameraY);
 			// A joystick rotates with one stick and moves with the other. With a mouse, holding
-			// right click turns the one axis pair into rotation, and otherwise it moves.
+			// right click turns the one strategyX pair into rotation, and otherwise it moves.
 			if (Game.Input.JoystickControl)
 			{
-				this.RotateInternal(delta2);
-				this.MoveInternal(delta, out forward);
+				this.RotateInternal(cameraDelta);
+				this.MoveInternal(strategyDelta, out forward);
 			}
 			else if (Game.Input.RightClick.GetButton(false, string.Empty))
 			{
-				this.RotateInternal(delta);
+				this.RotateInternal(strategyDelta);
 			}
 			else
 			{
-				this.MoveInternal(delta, out forward);
+				this.MoveInternal(strategyDelta, out forward);
 			}
 		}
 		else

@@ -463,9 +463,9 @@ public class ProductPart : BlendablePart, IMovable, IOwnerable, IClickable, IPro
 				}
 				this.singleThermalArea = this.stats.thermalGoodness.CreateArea(true);
 				this.singleThermalArea.SetVisualValue(visualValue);
-				foreach (GoodnesType key2 in GoodnessTypes.Array)
+				foreach (GoodnesType goodnessType in GoodnessTypes.Array)
 				{
-					this.singleThermalArea.SetPointValue(key2, averageValues[key2]);
+					this.singleThermalArea.SetPointValue(goodnessType, averageValues[goodnessType]);
 				}
 				this.singleThermalArea.areaCheckerId = 0;
 				this.singleThermalArea.active = true;
@@ -497,11 +497,11 @@ public class ProductPart : BlendablePart, IMovable, IOwnerable, IClickable, IPro
 		}
 		this.customOutline = validOutline;
 		List<Renderer> validInteractOutline = new List<Renderer>();
-		foreach (Renderer renderer2 in this.customInteractOutline)
+		foreach (Renderer outlineRenderer in this.customInteractOutline)
 		{
-			if (renderer2 != null && LanleTix.Utils.HasParent(renderer2.transform, base.transform, false))
+			if (outlineRenderer != null && LanleTix.Utils.HasParent(outlineRenderer.transform, base.transform, false))
 			{
-				validInteractOutline.Add(renderer2);
+				validInteractOutline.Add(outlineRenderer);
 			}
 		}
 		this.customInteractOutline = validInteractOutline;
@@ -1462,29 +1462,29 @@ public class ProductPart : BlendablePart, IMovable, IOwnerable, IClickable, IPro
 		// trigger.
 		if (colliders.Length - removedCount + replacedCount <= 1)
 		{
-			SphereCollider sphereCollider2 = base.gameObject.AddComponent<SphereCollider>();
-			BoxCollider boxCollider2 = base.gameObject.AddComponent<BoxCollider>();
-			boxCollider2.size = Vector3.Scale(this.boxContainsTriggerCutSizeMultiplier, boxCollider2.size);
-			sphereCollider2.radius *= this.sphereContainsTriggerCutSizeMultiplier;
-			Collider collider2 = null;
-			float boxVolume2 = boxCollider2.size.x * boxCollider2.size.y * boxCollider2.size.z;
-			float sphereVolume2 = 1.3333334f * sphereCollider2.radius * sphereCollider2.radius * sphereCollider2.radius * 3.1415927f;
-			if (boxVolume2 <= sphereVolume2)
+			SphereCollider triggerSphere = base.gameObject.AddComponent<SphereCollider>();
+			BoxCollider triggerBox = base.gameObject.AddComponent<BoxCollider>();
+			triggerBox.size = Vector3.Scale(this.boxContainsTriggerCutSizeMultiplier, triggerBox.size);
+			triggerSphere.radius *= this.sphereContainsTriggerCutSizeMultiplier;
+			Collider newContainsTrigger = null;
+			float triggerBoxVolume = triggerBox.size.x * triggerBox.size.y * triggerBox.size.z;
+			float triggerSphereVolume = 1.3333334f * triggerSphere.radius * triggerSphere.radius * triggerSphere.radius * 3.1415927f;
+			if (triggerBoxVolume <= triggerSphereVolume)
 			{
-				collider2 = boxCollider2;
-				UnityEngine.Object.Destroy(sphereCollider2);
+				newContainsTrigger = triggerBox;
+				UnityEngine.Object.Destroy(triggerSphere);
 			}
 			else
 			{
-				collider2 = sphereCollider2;
-				UnityEngine.Object.Destroy(boxCollider2);
+				newContainsTrigger = triggerSphere;
+				UnityEngine.Object.Destroy(triggerBox);
 			}
-			if (collider2 != null)
+			if (newContainsTrigger != null)
 			{
-				collider2.isTrigger = true;
-				movablePhysics.colliders.Add(collider2);
+				newContainsTrigger.isTrigger = true;
+				movablePhysics.colliders.Add(newContainsTrigger);
 				movablePhysics.myContainsTrigger = null;
-				movablePhysics.myContainsTrigger = collider2;
+				movablePhysics.myContainsTrigger = newContainsTrigger;
 			}
 		}
 		movablePhysics.Clear();
@@ -1535,9 +1535,9 @@ public class ProductPart : BlendablePart, IMovable, IOwnerable, IClickable, IPro
 			foreach (ThermalGoodness.ThermalGoodnessArea thermalGoodnessArea in this.stats.thermalGoodness.Areas)
 			{
 				index = 0;
-				foreach (GoodnesType key2 in GoodnessTypes.Array)
+				foreach (GoodnesType goodnessType in GoodnessTypes.Array)
 				{
-					float pointValue = thermalGoodnessArea.GetPointValue(key2);
+					float pointValue = thermalGoodnessArea.GetPointValue(goodnessType);
 					// Points within the averaging band count fully; outliers below or above use
 					// separate weights. This gives one weighted average per goodness type.
 					if (pointValue > averages[index] - averages[index] * Constants.Me.ThermalsInAveragePeriodCut && pointValue < averages[index] + averages[index] * Constants.Me.ThermalsInAveragePeriodCut)
@@ -1568,9 +1568,9 @@ public class ProductPart : BlendablePart, IMovable, IOwnerable, IClickable, IPro
 			this.stats.thermalGoodness.Areas.Clear();
 			this.stats.thermalGoodness.CreateArea(true);
 			index = 0;
-			foreach (GoodnesType key3 in GoodnessTypes.Array)
+			foreach (GoodnesType goodnessType in GoodnessTypes.Array)
 			{
-				this.stats.thermalGoodness.SetAverageValue(key3, sums[index], this.stats.thermalGoodness.Areas.Count);
+				this.stats.thermalGoodness.SetAverageValue(goodnessType, sums[index], this.stats.thermalGoodness.Areas.Count);
 				index++;
 			}
 		}

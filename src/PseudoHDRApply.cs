@@ -31,12 +31,12 @@ public class PseudoHDRApply : MonoBehaviour
             // Treats illumination as being in the range 0 to 1: at 1, bloom is 0 and exposure
             // settles at 0.7, and at 0 both keep their start values.
             settings.bloom.intensity = startIntensity * (1 - Illum);
-            ColorGradingModel.Settings settings2 = target.profile.colorGrading.settings;
-            settings2.basic.postExposure = 0.7f +  (startGrading - 0.7f) * (1 - Illum);
+            ColorGradingModel.Settings gradingSettings = target.profile.colorGrading.settings;
+            gradingSettings.basic.postExposure = 0.7f +  (startGrading - 0.7f) * (1 - Illum);
 
             // The settings are copies, so they must be assigned back for the changes to apply.
             target.profile.bloom.settings = settings;
-            target.profile.colorGrading.settings = settings2;
+            target.profile.colorGrading.settings = gradingSettings;
         }
     }
 }

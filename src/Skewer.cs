@@ -327,13 +327,13 @@ public class Skewer : MovableTool
 			productPart.TransformSkinnedIfNeeded();
 			if (paintData != null)
 			{
-				PaintData paintData2 = productPart.gameObject.AddComponent<PaintData>();
-				paintData2.Resolution = paintData.Resolution;
-				paintData2.Multiplier = paintData.Multiplier;
-				paintData2.Id = paintData.Id;
-				paintData2.ShouldDisableCollider = false;
-				paintData2.StainMask = paintData.StainMask;
-				paintData2.Mesh = productPart.GetComponent<MeshFilter>().mesh;
+				PaintData copiedPaintData = productPart.gameObject.AddComponent<PaintData>();
+				copiedPaintData.Resolution = paintData.Resolution;
+				copiedPaintData.Multiplier = paintData.Multiplier;
+				copiedPaintData.Id = paintData.Id;
+				copiedPaintData.ShouldDisableCollider = false;
+				copiedPaintData.StainMask = paintData.StainMask;
+				copiedPaintData.Mesh = productPart.GetComponent<MeshFilter>().mesh;
 			}
 			productPart.TransformProductPartAfterCut(1);
 		}

@@ -108,8 +108,8 @@ public class WaterSurfaceLeakController : MonoBehaviour
 		Vector3 position = movable.gameObject.transform.position;
 		Vector3 point = movable.gameObject.transform.position + Vector3.up;
 		Vector3 point2 = movable.gameObject.transform.position + movable.gameObject.transform.up;
-		Vector3 position2 = srcLeakPoint.transform.position;
-		Vector3 edge = destLeakPoint.transform.position - position2;
+		Vector3 srcPosition = srcLeakPoint.transform.position;
+		Vector3 edge = destLeakPoint.transform.position - srcPosition;
 		// Normal of the vertical plane holding world up and the container's up axis, so the plane
 		// follows the container's tilt.
 		Vector3 normal = Vector3.Cross(point - position, point2 - position);
@@ -122,8 +122,8 @@ public class WaterSurfaceLeakController : MonoBehaviour
 		edgeAlongNormal = (Mathf.Approximately(edgeAlongNormal, 0f) ? 1f : edgeAlongNormal);
 		// Fraction along the edge where it meets the plane, clamped to 0..1 so the spout stays on
 		// the edge. Example: source at 0, destination at 1, plane at 0.25 gives 0.25.
-		float value01 = Mathf.Clamp01(-(normal.x * position2.x + normal.y * position2.y + normal.z * position2.z + planeOffset) / edgeAlongNormal);
-		Vector3 position3 = position2 + value01 * edge;
+		float value01 = Mathf.Clamp01(-(normal.x * srcPosition.x + normal.y * srcPosition.y + normal.z * srcPosition.z + planeOffset) / edgeAlongNormal);
+		Vector3 spoutPosition = srcPosition + value01 * edge;
 		// Rotation is blended by the same fraction so orientation matches the position along the
 		// edge.
 		Quaternion rotation = Quaternion.Lerp(srcLeakPoint.transform.rotation, destLeakPoint.transform.rotation, value01);
@@ -131,7 +131,7 @@ public class WaterSurfaceLeakController : MonoBehaviour
 		// is nearly upright.
 		if (normal.magnitude > LeakThreshold)
 		{
-			transform.position = position3;
+			transform.position = spoutPosition;
 			transform.rotation = rotation;
 		}
 	}
