@@ -1420,7 +1420,7 @@ public class ProductPart : BlendablePart, IMovable, IOwnerable, IClickable, IPro
 					}
 					Collider collider = null;
 					float boxVolume = boxCollider.size.x * boxCollider.size.y * boxCollider.size.z;
-					float sphereVolume = 1.3333334f * sphereCollider.radius * sphereCollider.radius * sphereCollider.radius * 3.1415927f;
+					float sphereVolume = 1.3333334f * sphereCollider.radius * sphereCollider.radius * sphereCollider.radius * Mathf.PI;
 					if (boxVolume <= sphereVolume)
 					{
 						collider = boxCollider;
@@ -1468,7 +1468,7 @@ public class ProductPart : BlendablePart, IMovable, IOwnerable, IClickable, IPro
 			triggerSphere.radius *= this.sphereContainsTriggerCutSizeMultiplier;
 			Collider newContainsTrigger = null;
 			float triggerBoxVolume = triggerBox.size.x * triggerBox.size.y * triggerBox.size.z;
-			float triggerSphereVolume = 1.3333334f * triggerSphere.radius * triggerSphere.radius * triggerSphere.radius * 3.1415927f;
+			float triggerSphereVolume = 1.3333334f * triggerSphere.radius * triggerSphere.radius * triggerSphere.radius * Mathf.PI;
 			if (triggerBoxVolume <= triggerSphereVolume)
 			{
 				newContainsTrigger = triggerBox;
