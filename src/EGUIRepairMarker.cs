@@ -49,9 +49,9 @@ public class EGUIRepairMarker : MonoBehaviour
     private void RotateTowardsPlayer()
     {
         Vector3 toPlayer = Player.Me.transform.position - base.transform.position;
-        // The angle is in degrees (Mathf.Rad2Deg is 180/π) and turns about the down axis, so only the
+        // The angle is in degrees (57.29578 is 180/π) and turns about the down axis, so only the
         // timer faces the player.
-        float y = Mathf.Atan2(toPlayer.z, toPlayer.x) * Mathf.Rad2Deg;
+        float y = Mathf.Atan2(toPlayer.z, toPlayer.x) * 57.29578f;
         TimerObject.transform.rotation = Quaternion.AngleAxis(y, Vector3.down);
     }
 
