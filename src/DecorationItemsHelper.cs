@@ -46,11 +46,11 @@ public static class DecorationItemsHelper
         DecorationSetPlaceStrategy.SetPlace(decorationItem.gameObject, cake, decorationItem.gameObject.transform.position);
         attached = true;
       }
-      Rigidbody componentInChildren = decorationItem.gameObject.GetComponentInChildren<Rigidbody>();
-      if (componentInChildren != null)
+      Rigidbody rigidbody = decorationItem.gameObject.GetComponentInChildren<Rigidbody>();
+      if (rigidbody != null)
       {
-        componentInChildren.useGravity = false;
-        componentInChildren.isKinematic = true;
+        rigidbody.useGravity = false;
+        rigidbody.isKinematic = true;
       }
       return attached;
     }
@@ -82,11 +82,11 @@ public static class DecorationItemsHelper
         decorationItem.gameObject.transform.SetParent(movable.gameObject.transform);
       if (copyColliders)
         decorationItem.CopyAllDecorationCollidersToIMovable(movable, transformToAttachTo);
-      Rigidbody componentInChildren = decorationItem.gameObject.GetComponentInChildren<Rigidbody>();
-      if (!(componentInChildren != null))
+      Rigidbody rigidbody = decorationItem.gameObject.GetComponentInChildren<Rigidbody>();
+      if (!(rigidbody != null))
         return;
-      componentInChildren.useGravity = false;
-      componentInChildren.isKinematic = true;
+      rigidbody.useGravity = false;
+      rigidbody.isKinematic = true;
     }
 
     /// <summary>
@@ -99,7 +99,7 @@ public static class DecorationItemsHelper
       IMovable movable,
       Transform customParent = null)
     {
-      Collider[] componentsInChildren = decorationItem.gameObject.GetComponentsInChildren<Collider>();
+      Collider[] colliders = decorationItem.gameObject.GetComponentsInChildren<Collider>();
       // This check runs after decorationItem.gameObject has already been read above.
       if (decorationItem == null)
       {
@@ -109,7 +109,7 @@ public static class DecorationItemsHelper
       {
         decorationItem.AttachedMovableGlobalID = movable.GlobalId;
         List<Collider> colliderList = new List<Collider>();
-        foreach (Component component in componentsInChildren)
+        foreach (Component component in colliders)
         {
           if (component != null && !((Collider) component).isTrigger)
             colliderList.Add(DecorationItemsHelper.CreateColliderCopy((Collider) component, decorationItem, customParent));

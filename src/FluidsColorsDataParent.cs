@@ -52,17 +52,17 @@ public class FluidsColorsDataParent : MonoBehaviour
 	private void Initialize()
 	{
 		// Freezes the preview: no breaking, no UpdateTransform, all rigidbodies kinematic.
-		UpdateTransform componentInChildren = GetComponentInChildren<UpdateTransform>();
-		Rigidbody[] componentsInChildren = GetComponentsInChildren<Rigidbody>();
+		UpdateTransform updateTransform = GetComponentInChildren<UpdateTransform>();
+		Rigidbody[] rigidbodies = GetComponentsInChildren<Rigidbody>();
 		if (Container != null)
 		{
 			Container.PhysicsController.CanBreak = false;
 		}
-		if (componentInChildren != null)
+		if (updateTransform != null)
 		{
-			Object.Destroy(componentInChildren);
+			Object.Destroy(updateTransform);
 		}
-		foreach (Rigidbody rigidbody in componentsInChildren)
+		foreach (Rigidbody rigidbody in rigidbodies)
 		{
 			rigidbody.isKinematic = true;
 		}

@@ -108,15 +108,15 @@ public class HingeDestructable : DestructibleComponent, ISaveable
         this.IsBeingRepaired = true;
         if (this.WorkingsDoors.Count <= 0)
             return;
-        DoorAutoclose[] componentsInChildren = this.GetComponentsInChildren<DoorAutoclose>();
+        DoorAutoclose[] doorAutocloses = this.GetComponentsInChildren<DoorAutoclose>();
         foreach (GameObject workingsDoor in this.WorkingsDoors)
         {
             Door door = workingsDoor.GetComponent<Door>();
             this.destructibleBase.DoorMeshRenderersWithVisualDestruction.Add(workingsDoor.GetComponentInChildren<MeshRenderer>());
             workingsDoor.SetActive(true);
-            if (door != null && componentsInChildren.Any<DoorAutoclose>(d => d.DoorId == door.id))
+            if (door != null && doorAutocloses.Any<DoorAutoclose>(d => d.DoorId == door.id))
             {
-                DoorAutoclose doorAutoclose = componentsInChildren.FirstOrDefault<DoorAutoclose>(d => d.DoorId == door.id);
+                DoorAutoclose doorAutoclose = doorAutocloses.FirstOrDefault<DoorAutoclose>(d => d.DoorId == door.id);
                 if (doorAutoclose != null)
                 {
                     doorAutoclose.door = door;

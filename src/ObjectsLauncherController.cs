@@ -340,12 +340,12 @@ public class ObjectsLauncherController : Clickable, ISaveable
 	/// </summary>
 	private void IgnoreCollisionsWithMovable(IMovable movable)
 	{
-		Collider[] componentsInChildren = movable.gameObject.GetComponentsInChildren<Collider>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Collider[] colliders = movable.gameObject.GetComponentsInChildren<Collider>();
+		for (int i = 0; i < colliders.Length; i++)
 		{
 			for (int j = 0; j < selfColliders.Count; j++)
 			{
-				Physics.IgnoreCollision(componentsInChildren[i], selfColliders[j]);
+				Physics.IgnoreCollision(colliders[i], selfColliders[j]);
 			}
 		}
 	}

@@ -1223,7 +1223,7 @@ public class RecipesManager : TemporalSingleton<RecipesManager>, ISaveable
         bool ignoreScoresAndDiscard = false, bool discard = false, bool removeFromCurrent = true)
     {
         // Placeholder score returned when scoring is skipped.
-        RecipeScoreData rsd = new RecipeScoreData(r);
+        RecipeScoreData scoreData = new RecipeScoreData(r);
         if (removeFromCurrent)
         {
             currentRecipes.Remove(r);
@@ -1234,7 +1234,7 @@ public class RecipesManager : TemporalSingleton<RecipesManager>, ISaveable
         // Custom stars apply to the placeholder only. Normal scoring below builds a new score.
         if (customStars != -1)
         {
-            rsd.stars = customStars;
+            scoreData.stars = customStars;
         }
         // When nothing is cooking but daily orders are still pending, the schedule may be pulled
         // forward so the kitchen does not sit idle. Delays come from fame level 0.
@@ -1262,11 +1262,11 @@ public class RecipesManager : TemporalSingleton<RecipesManager>, ISaveable
                 refund = perk.IsUnlock;
             }
             
-            rsd = RecipeScoreCalculator.CalculateRecipeScore(r, c, failed, refund);
+            scoreData = RecipeScoreCalculator.CalculateRecipeScore(r, c, failed, refund);
 
             if (SkillSystem.TryGetSkillStatic<BetterFameOnStrike>(out var fameSkill))
             {
-                fameSkill.ReportEndRecipe(rsd.stars);
+                fameSkill.ReportEndRecipe(scoreData.stars);
             }
             
             float menuExpRewardMultipler = 1;
@@ -1291,36 +1291,36 @@ public class RecipesManager : TemporalSingleton<RecipesManager>, ISaveable
             {
                 if (SkillSystem.TryGetSkillStatic<BetterCookingPointGrantsFromRecipes>(out var skill))
                 {
-                    PlayerStats.Me.AddCookingPoints((int)(rsd.expDelta * menuExpRewardMultipler * skill.GetMultipler()));
+                    PlayerStats.Me.AddCookingPoints((int)(scoreData.expDelta * menuExpRewardMultipler * skill.GetMultipler()));
                 }
                 else
                 {
-                    PlayerStats.Me.AddCookingPoints((int)(rsd.expDelta *  menuExpRewardMultipler));
+                    PlayerStats.Me.AddCookingPoints((int)(scoreData.expDelta *  menuExpRewardMultipler));
                 }
             }
             
             
-            PlayerStats.Me.ChangeFame((int)((rsd.fameDelta) * menuFameRewardMultipler));
+            PlayerStats.Me.ChangeFame((int)((scoreData.fameDelta) * menuFameRewardMultipler));
             
             // Discarded orders are scored but never enter the history, so they do not count as
             // spawned today.
             if (!discard)
             {
-                var history = rsd.GetRecipeHistory();
+                var history = scoreData.GetRecipeHistory();
                 PlayerStats.Me.recipesHistory.Add(history);
 
                 if (!failed)
                     AchievementsManager.Me.ExecuteEvent(AchievementsManager.Action.RecipeDone, history);
             }
 
-            OnRecipeTrueEnd?.Invoke(rsd);
+            OnRecipeTrueEnd?.Invoke(scoreData);
         }
         // Runs for every ended order, scored or not.
         GUINotificationsPanel.Me?.CheckForOvertime(r);
 
-        this.OnRecipeEnd?.Invoke(rsd);
+        this.OnRecipeEnd?.Invoke(scoreData);
         
-        return rsd;
+        return scoreData;
     }
 
     public void GetDishOfTheDay(float maxTime)

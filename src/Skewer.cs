@@ -427,11 +427,11 @@ public class Skewer : MovableTool
 		Singleton<ActionsManager>.Me.Move(productPart, detatchPosition, delegate
 		{
 			ChangeRigidbodyStateFromAttachedPart(productPart);
-			Collider[] componentsInChildren = productPart.GetComponentsInChildren<Collider>();
+			Collider[] colliders = productPart.GetComponentsInChildren<Collider>();
 			productPart.OwnerSkewer = null;
-			for (int i = 0; i < componentsInChildren.Count(); i++)
+			for (int i = 0; i < colliders.Count(); i++)
 			{
-				componentsInChildren.ElementAt(i).enabled = true;
+				colliders.ElementAt(i).enabled = true;
 			}
 		});
 	}
@@ -734,7 +734,7 @@ public class Skewer : MovableTool
 	private void CopyColliders(ProductPart productPart, Vector3 copiedColliderPosition, Quaternion copiedColliderRotation)
 	{
 		CollisionPredictionController collisionPredictionController = productPart?.PhysicsController?.CPController;
-		Collider[] componentsInChildren = productPart.GetComponentsInChildren<Collider>();
+		Collider[] colliders = productPart.GetComponentsInChildren<Collider>();
 		if (collisionPredictionController != null)
 		{
 			GameObject predictionCollider = UnityEngine.Object.Instantiate(collisionPredictionController, productPart.transform, true).gameObject;
@@ -766,11 +766,11 @@ public class Skewer : MovableTool
 				UnityEngine.Object.Destroy(copyRigidbody);
 			}
 		}
-		for (int k = 0; k < componentsInChildren.Count(); k++)
+		for (int k = 0; k < colliders.Count(); k++)
 		{
-			if (componentsInChildren.ElementAt(k) != productPart.PhysicsController.myContainsTrigger)
+			if (colliders.ElementAt(k) != productPart.PhysicsController.myContainsTrigger)
 			{
-				componentsInChildren.ElementAt(k).enabled = false;
+				colliders.ElementAt(k).enabled = false;
 			}
 		}
 	}
@@ -843,11 +843,11 @@ public class Skewer : MovableTool
 
 	private void SetIgnoreCollisionWithStickCollider(GameObject gameObject)
 	{
-		Collider[] componentsInChildren = gameObject.GetComponentsInChildren<Collider>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Collider[] colliders = gameObject.GetComponentsInChildren<Collider>();
+		for (int i = 0; i < colliders.Length; i++)
 		{
-			Physics.IgnoreCollision(componentsInChildren[i], stickCollider);
-			Physics.IgnoreCollision(componentsInChildren[i], baseCollider);
+			Physics.IgnoreCollision(colliders[i], stickCollider);
+			Physics.IgnoreCollision(colliders[i], baseCollider);
 		}
 	}
 

@@ -66,8 +66,8 @@ public class WindowGlass : MonoBehaviour
 	private void SpreadGlass(Vector3 direction)
 	{
 		direction = direction.normalized;
-		Transform[] componentsInChildren = _fracturedObject.GetComponentsInChildren<Transform>();
-		foreach (Transform transform in componentsInChildren)
+		Transform[] shardTransforms = _fracturedObject.GetComponentsInChildren<Transform>();
+		foreach (Transform transform in shardTransforms)
 		{
 			Rigidbody shardRigidbody = transform.GetComponent<Rigidbody>();
 			if (shardRigidbody != null)
@@ -77,9 +77,9 @@ public class WindowGlass : MonoBehaviour
 		}
 		// Colliders are turned off after forces are applied, so shards fall without striking other
 		// objects; they are destroyed after 5 seconds.
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		for (int i = 0; i < shardTransforms.Length; i++)
 		{
-			Collider shardCollider = componentsInChildren[i].GetComponent<Collider>();
+			Collider shardCollider = shardTransforms[i].GetComponent<Collider>();
 			if (shardCollider != null)
 			{
 				shardCollider.enabled = false;
