@@ -61,18 +61,17 @@ public class CheckoutTranporter : MonoBehaviour
         // The flag is set before the first yield of the move, so a second waiting coroutine
         // resuming in the same frame sees it taken.
         inTransport = true;
-        Container container2 = container;
-        PrepareToTransport(container2.gameObject.GetComponent<Rigidbody>());
+        PrepareToTransport(container.gameObject.GetComponent<Rigidbody>());
         // Everything is made kinematic before the door steps run, so tweened movement is not
         // fought by physics.
-        container2.SetAllAsKinematic();
+        container.SetAllAsKinematic();
         CheckoutStand.Me.ExitCheckoutOnEndOrder();
-        SetAllPartsAsKinematic(container2);
+        SetAllPartsAsKinematic(container);
         foreach (TransportStep step in path.steps)
         {
             // Each step's tween is paired with a realtime wait of the same length, so steps run
             // one after another rather than overlapping.
-            container2.transform.DOMove(step.point.position, step.time).SetUpdate(Player.Me.UseUnscaledDeltaTime);
+            container.transform.DOMove(step.point.position, step.time).SetUpdate(Player.Me.UseUnscaledDeltaTime);
             if (step.ShouldOpen)
             {
                 CheckoutStand.Me.Door.Open();
@@ -85,7 +84,7 @@ public class CheckoutTranporter : MonoBehaviour
             yield return new WaitForSecondsRealtime(step.time);
         }
 
-        ChangeChildrenLayerRecursively(container2.gameObject);
+        ChangeChildrenLayerRecursively(container.gameObject);
         // The flag is cleared before BringOutOrder, so a waiting transport may start as soon as
         // this one hands off.
         inTransport = false;
