@@ -54,6 +54,7 @@ public class SaveLoadManager : ISaveLoadManager, IInitializable
         TypeNameHandling = TypeNameHandling.All,
         NullValueHandling = NullValueHandling.Ignore,
         ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+        SerializationBinder = new SaveSerializationBinder(),
     };
     
     public List<int> GlobalIds => globalIds;
@@ -743,5 +744,35 @@ public class VersionSave : ISavePack
 
     public void DeserializeBinary(Dictionary<int, byte[]> data)
     {
+    }
+}
+
+/// <summary>
+/// Lets the type names of a save file through only for the game's own types, the engine's value
+/// types (vectors, rotations), plain values, and the collections and arrays of these.
+/// </summary>
+public class SaveSerializationBinder : Newtonsoft.Json.Serialization.DefaultSerializationBinder
+{
+    public override Type BindToType(string assemblyName, string typeName)
+    {
+        Type type = base.BindToType(assemblyName, typeName);
+        if (!IsAllowed(type))
+            throw new JsonSerializationException($"Type '{typeName}, {assemblyName}' is not allowed in a save.");
+        return type;
+    }
+
+    private static bool IsAllowed(Type type)
+    {
+        if (type.IsArray)
+            return IsAllowed(type.GetElementType());
+        if (type.IsGenericType)
+        {
+            Type definition = type.GetGenericTypeDefinition();
+            if (definition.Assembly != typeof(SaveLoadManager).Assembly && definition.Namespace != "System.Collections.Generic")
+                return false;
+            return type.GetGenericArguments().All(IsAllowed);
+        }
+        return type.Assembly == typeof(SaveLoadManager).Assembly || type.Assembly == typeof(Vector3).Assembly && type.IsValueType
+            || type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal) || type == typeof(Type);
     }
 }

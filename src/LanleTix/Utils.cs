@@ -263,7 +263,8 @@ namespace LanleTix
 		{
 			ContractResolver = new FieldsContractResolver(),
 			ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
-			TypeNameHandling = TypeNameHandling.Auto
+			TypeNameHandling = TypeNameHandling.Auto,
+			SerializationBinder = new SaveSerializationBinder()
 		};
 
 		/// <summary>

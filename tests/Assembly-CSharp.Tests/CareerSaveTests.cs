@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
+using LanleTix;
+using Newtonsoft.Json;
 using UnityEngine;
 using WI;
 using Xunit;
@@ -55,6 +58,20 @@ public class CareerSaveTests
 		{
 			Directory.Delete(folder, true);
 		}
+	}
+
+	[Fact]
+	public void ASaveFileBringsBackOnlyTheGamesOwnTypes()
+	{
+		var manager = new SaveLoadManager();
+		string own = "{\"$type\":\"VersionSave, Assembly-CSharp\",\"version\":\"1.0.7\"}";
+		string other = "{\"$type\":\"System.Text.StringBuilder, System.Private.CoreLib\"}";
+
+		Assert.Equal("1.0.7", ((VersionSave)JsonConvert.DeserializeObject<object>(own, manager.Settings)).version);
+		Assert.Throws<JsonSerializationException>(() => JsonConvert.DeserializeObject<object>(other, manager.Settings));
+		// The save's binary entries are read the same way.
+		Assert.IsType<VersionSave>(Encoding.UTF8.GetBytes(own).ByteArrayToObject<object>());
+		Assert.Throws<JsonSerializationException>(() => Encoding.UTF8.GetBytes(other).ByteArrayToObject<object>());
 	}
 
 	[Fact]
