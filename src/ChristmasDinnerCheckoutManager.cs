@@ -54,9 +54,9 @@ public class ChristmasDinnerCheckoutManager : MonoBehaviour, IChristmasDinnerMod
 
     private void GetTotalLeaderboardScore(GPLeaderboard leaderboard)
     {
-        // The first entry of the reply is taken as the player's own score; with no entries the
-        // total stays 0.
-        var score = leaderboard.Scores.FirstOrDefault();
+        // The reply also holds global and friends' entries, so the player's own entry is taken;
+        // without one the total stays 0.
+        var score = leaderboard.Scores.FirstOrDefault(s => s.PlayerRelationToUser == GPUserRelation.Self);
         if (score != null)
         {
             totalLeaderboardScore = (int)score.Score;

@@ -1,3 +1,4 @@
+using BC.GamingPlatforms;
 using UnityEngine;
 using Xunit;
 
@@ -28,5 +29,21 @@ public class SpecialChristmasDinnerTests
 		Assert.Equal(1, rings);
 		Assert.Equal(0f, clock.CurrentTimeInSeconds);
 		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void TheDinnersStartingTotalIsThePlayersOwnEntryOfTheDailyBoard()
+	{
+		EngineLoop.Reset();
+		var checkout = new GameObject("Dinner checkout").AddComponent<ChristmasDinnerCheckoutManager>();
+		// The daily board's reply holds the global and friends' entries, the top player's first.
+		var board = new GPLeaderboard { Id = LeaderboardsManager.christmasLeaderboardName, CollectionType = GPLeaderboardCollectionType.GlobalAndDirectFriends, TimeSpan = GPLeaderboardTimeSpan.Day };
+		board.Scores.Add(new GPLeaderboardScore { PlayerId = "top", Score = 9000, Rank = 1, PlayerRelationToUser = GPUserRelation.None });
+		board.Scores.Add(new GPLeaderboardScore { PlayerId = "friend", Score = 700, Rank = 4, PlayerRelationToUser = GPUserRelation.Friend });
+		board.Scores.Add(new GPLeaderboardScore { PlayerId = "me", Score = 320, Rank = 12, PlayerRelationToUser = GPUserRelation.Self });
+
+		typeof(ChristmasDinnerCheckoutManager).GetMethod("GetTotalLeaderboardScore", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(checkout, new object[] { board });
+
+		Assert.Equal(320, SpecialModeScene.Get<int>(checkout, "totalLeaderboardScore"));
 	}
 }
