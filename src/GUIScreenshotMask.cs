@@ -26,16 +26,16 @@ public class GUIScreenshotMask : MonoBehaviour
 	public void CreateSnapshot(bool show)
 	{
 		AcquireImage();
-		// The capture is only retaken when the screen size changes, so later calls at the same
-		// size reuse the old image.
+		// The texture is only made anew when the screen size changes; each call captures the
+		// screen into it.
 		if (texture == null || texture.width != Screen.width || texture.height != Screen.height)
 		{
 			texture = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, mipChain: true);
-			// ReadPixels reads the active render target, so this has to run once rendering has
-			// finished.
-			texture.ReadPixels(new Rect(0f, 0f, Screen.width, Screen.height), 0, 0);
-			texture.Apply();
 		}
+		// ReadPixels reads the active render target, so this has to run once rendering has
+		// finished.
+		texture.ReadPixels(new Rect(0f, 0f, Screen.width, Screen.height), 0, 0);
+		texture.Apply();
 		image.texture = texture;
 		if (show)
 		{

@@ -44,4 +44,33 @@ public class UILineRendererTests
 		Assert.Equal(3f, (reader.Vertices[18].position + reader.Vertices[19].position).x / 2f, 3);
 		Assert.Equal(16f, (reader.Vertices[20].position + reader.Vertices[22].position).y / 2f, 3);
 	}
+
+	[Fact]
+	public void TheScreenshotMaskShowsWhatIsOnTheScreenAtEachSnapshot()
+	{
+		EngineLoop.Reset();
+		var mask = new GameObject("Mask", typeof(RectTransform), typeof(RawImage)).AddComponent<GUIScreenshotMask>();
+		var screen = new RenderTexture(Screen.width, Screen.height, 24);
+		RenderTexture previous = RenderTexture.active;
+		RenderTexture.active = screen;
+		try
+		{
+			foreach (Color shown in new[] { Color.red, Color.blue })
+			{
+				var frame = new Texture2D(1, 1);
+				frame.SetPixel(0, 0, shown);
+				frame.Apply();
+				Graphics.Blit(frame, screen);
+
+				mask.CreateSnapshot(true);
+
+				Assert.Equal(shown, mask.Snapshot.GetPixel(Screen.width / 2, Screen.height / 2));
+				Assert.Same(mask.Snapshot, mask.GetComponent<RawImage>().texture);
+			}
+		}
+		finally
+		{
+			RenderTexture.active = previous;
+		}
+	}
 }
