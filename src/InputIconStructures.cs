@@ -28,16 +28,12 @@ public class InputLibraryStringDictionary : Dictionary<InputLibrary, string>, IS
 
     /// <summary>
     /// Unity cannot serialize a Dictionary, so its contents live in the icons list. The dictionary
-    /// is rebuilt from the list only when the list is null; otherwise it is rebuilt before
-    /// serialization.
+    /// is rebuilt from the list after deserialization and before serialization.
     /// </summary>
     public void OnAfterDeserialize()
     {
-        // we can assume that if the field is null this struct was just created, so we need to create the dictionary
-        if (icons == null)
-        {
-            OnBeforeSerialize();
-        }
+        // a null field means this struct was just created; OnBeforeSerialize then creates an empty list
+        OnBeforeSerialize();
     }
 
     public void OnBeforeSerialize()
@@ -82,11 +78,8 @@ public class InputIconCollectionDictionary : Dictionary<string, InputLibraryStri
     
     public void OnAfterDeserialize()
     {
-        // we can assume that if the field is null this struct was just created, so we need to create the dictionary
-        if (iconsCollection == null)
-        {
-            OnBeforeSerialize();
-        }
+        // a null field means this struct was just created; OnBeforeSerialize then creates an empty list
+        OnBeforeSerialize();
     }
 
     public void OnBeforeSerialize()

@@ -220,4 +220,15 @@ public class InputControlsTests
 			Launch(true);
 		}
 	}
+
+	[Fact]
+	public void TheButtonIconsAreLookedUpByDeviceOnceLoaded()
+	{
+		string json = "{\"iconsCollection\":[{\"ID\":\"Space\",\"Dictionary\":{\"icons\":[{\"Type\":0,\"Text\":\"Key_Space\"},{\"Type\":1,\"Text\":\"XOne_A\"}]}}]}";
+
+		var icons = JsonUtility.FromJson<InputIconCollectionDictionary>(json);
+
+		Assert.Equal("Key_Space", icons["Space"][InputLibrary.KeyboardAndMouse]);
+		Assert.Equal("XOne_A", icons["Space"][InputLibrary.XOneController]);
+	}
 }
