@@ -585,7 +585,7 @@ public class SaveLoadManager : ISaveLoadManager, IInitializable
 
     public T Load<T>(string fileName)
     {
-        if (SaveFileExists(fileName))
+        if (SaveFileExists(Game.Saves.SavePath + "/" + fileName))
         {
             using (StreamReader sr = new StreamReader(Game.Saves.SavePath + "/" + fileName + saveFileExtension))
             {

@@ -61,6 +61,20 @@ public class CareerSaveTests
 	}
 
 	[Fact]
+	public void ObjectsWrittenToTheSavesFolderAreReadBackByName()
+	{
+		EngineLoop.Reset();
+		Assert.Equal(0, Program.Main());
+		var path = new TweenCamera.TweenSave { points = new List<Vector3> { new Vector3(1f, 2f, 3f) }, angles = new List<Vector3> { Vector3.zero }, times = new List<float> { 2.5f } };
+
+		Game.SaveLoadManager.SaveObjects("cam", JsonConvert.SerializeObject(path, Formatting.Indented, Game.SaveLoadManager.Settings));
+		TweenCamera.TweenSave loaded = Game.SaveLoadManager.Load<TweenCamera.TweenSave>("cam");
+
+		Assert.Equal(new Vector3(1f, 2f, 3f), loaded.points[0]);
+		Assert.Equal(2.5f, loaded.times[0]);
+	}
+
+	[Fact]
 	public void ASaveFileBringsBackOnlyTheGamesOwnTypes()
 	{
 		var manager = new SaveLoadManager();
