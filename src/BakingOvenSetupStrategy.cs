@@ -40,8 +40,6 @@ public class BakingOvenSetupStrategy : BaseContextStrategy
         // is not used.
         Game.Input.StrategyRotateHorizontal.GetButtonDown(AxisRange.Full, true, "DLC_CC_UI_switchcontrolls");
 
-        // Both directions call GetPreviousInteractable, so left and right currently move the same
-        // way.
         if (Game.Input.StrategyRotateHorizontal.GetButtonDown(AxisRange.Negative))
         {
             CurrentOvenInteractable?.SetHighlight(false);
@@ -51,7 +49,7 @@ public class BakingOvenSetupStrategy : BaseContextStrategy
         else if (Game.Input.StrategyRotateHorizontal.GetButtonDown(AxisRange.Positive))
         {
             CurrentOvenInteractable?.SetHighlight(false);
-            CurrentOvenInteractable = OvenController.GetPreviousInteractable(CurrentOvenInteractable);
+            CurrentOvenInteractable = OvenController.GetNextInteractable(CurrentOvenInteractable);
             CurrentOvenInteractable?.SetHighlight(true);
         }
     }
