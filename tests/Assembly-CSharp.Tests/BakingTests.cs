@@ -82,6 +82,28 @@ public class BakingTests : IDisposable
 	}
 
 	[Fact]
+	public void TheRankingDebugComponentSkipsADayAndLogsTheRankingOfTheBakerysOwnRanking()
+	{
+		using var errors = new LoggedErrors();
+		BakingService baking = BakingKitchen.Enter();
+		var debug = new GameObject("Ranking debug").AddComponent<BakeryRankingDebug>();
+		var logged = new List<string>();
+		Application.LogCallback record = (message, stackTrace, type) => logged.Add(message);
+		int position = baking.BakeryRanking.GetPlayerRankingPosition();
+		baking.PlayerStats.RankingPositionAtDayStart = 0;
+
+		debug.SkipDays();
+		Application.logMessageReceived += record;
+		debug.ShowRankingOnDebug();
+		Application.logMessageReceived -= record;
+
+		Assert.Equal(position, baking.PlayerStats.RankingPositionAtDayStart);
+		Assert.Equal(baking.BakeryRanking.GetRankingList(out BakeryRankingCell player).Count, logged.Count);
+		Assert.Contains(player.Position + ". " + player.Name + " " + player.Points, logged);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
 	public void CakeKeepsItsBottomLayerAndSearchesFromTheTop()
 	{
 		var cake = new CakeLayers();

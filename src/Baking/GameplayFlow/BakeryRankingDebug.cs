@@ -4,7 +4,7 @@ namespace Baking.GameplayFlow
 {
 	public class BakeryRankingDebug : MonoBehaviour
 	{
-		[SerializeField] private BakeryRanking bakeryRanking;
+		private BakeryRanking bakeryRanking => Game.Services.GetService<BakingService>().BakeryRanking;
 		/// <summary>
 		/// Each skipped day records the player's position and then advances every rival's points
 		/// once.
