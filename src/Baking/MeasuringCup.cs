@@ -493,11 +493,6 @@ namespace Baking
 
         private void AddVirtualProductToContainer(ProductPartStats newPPS, float pQuantity)
         {
-            // The mixture is taken out first, removing any fluid the cup already holds before the
-            // new one is added, so containerFluid is null below and the new liquid starts a fresh
-            // mixture.
-            ClearContaierFromFluid();
-
             ProductPartStats containerFluid = GetFluid();
 
             if (newPPS.type.Is(ProductType.Liquid))

@@ -104,6 +104,50 @@ public class BakingTests : IDisposable
 	}
 
 	[Fact]
+	public void MilkPouredIntoAMeasuringCupThatHoldsMilkJoinsItAndMixesItsTemperature()
+	{
+		using var errors = new LoggedErrors();
+		BakingKitchen.Enter();
+		MeasuringCup cup = MeasuringCup();
+		ProductGroup milk = ProductsManager.Me.GetProductGroup(2005);
+
+		cup.AddFluidToContainer(milk.stats.CloneToPartStats(milk.id, milk.type, 100f), 100f, 20f);
+		cup.AddFluidToContainer(milk.stats.CloneToPartStats(milk.id, milk.type, 50f), 50f, 80f);
+
+		Assert.Equal(150f, cup.FluidsQuantity, 3);
+		Assert.Single(cup.VirtualProductPartStats);
+		Assert.Equal(40f, cup.FluidsTemperature, 3);
+		Assert.True(cup.WaterSurface.Active);
+		Assert.Empty(errors.All);
+	}
+
+	/// <summary>
+	/// A measuring cup of half a litre with its fluid's surface.
+	/// </summary>
+	private static MeasuringCup MeasuringCup()
+	{
+		var gameObject = new GameObject("Measuring cup");
+		gameObject.SetActive(false);
+		gameObject.AddComponent<BoxCollider>().size = new Vector3(0.1f, 0.1f, 0.1f);
+		gameObject.AddComponent<Rigidbody>();
+		gameObject.AddComponent<MovablePhysics>();
+		gameObject.AddComponent<MovableBackup>();
+		var surface = new GameObject("Surface");
+		surface.transform.SetParent(gameObject.transform);
+		surface.AddComponent<BoxCollider>().isTrigger = true;
+		WaterSurface water = surface.AddComponent<WaterSurface>();
+		water.surfaceRenderer = surface.AddComponent<MeshRenderer>();
+		water.surfaceRenderer.sharedMaterial = new Material(Shader.Find("Standard"));
+		water.leakPoints = new List<WaterSurfaceLeakPoint>();
+		MeasuringCup cup = gameObject.AddComponent<MeasuringCup>();
+		BakingKitchen.Set(cup, "toolMaximumGramsCapacity", 500f);
+		BakingKitchen.Set(cup, "toppingDecorationToolVisuals", gameObject.AddComponent<ToppingDecorationToolVisuals>());
+		BakingKitchen.Set(cup, "waterSurface", water);
+		gameObject.SetActive(true);
+		return cup;
+	}
+
+	[Fact]
 	public void CakeKeepsItsBottomLayerAndSearchesFromTheTop()
 	{
 		var cake = new CakeLayers();
