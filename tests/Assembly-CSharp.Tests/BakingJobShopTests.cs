@@ -3,7 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using BC.GamingPlatforms;
 using Baking;
+using Baking.GUI.PhoneUI.CookBay;
+using CS.GUI;
 using Parcel;
+using UnityEngine;
+using UnityEngine.UI;
 using WI;
 using Xunit;
 using ShopTab = Configuration.PricesConfigurationData.ShopTab;
@@ -39,6 +43,21 @@ public class BakingJobShopTests : IDisposable
 	}
 
 	[Fact]
+	public void CookBaysShopListsTheShippedBakingProductsOnItsFirstTabAsSoonAsThePhoneHasInitializedIt()
+	{
+		using var errors = new LoggedErrors();
+		BakingService baking = BakingKitchen.Enter();
+		ShopView shop = Shop();
+
+		// As the phone's app does with each of its views once the game has initialized.
+		shop.Init();
+
+		var rows = shop.SpawnedShopElements.Where(row => row.gameObject.activeSelf).ToList();
+		Assert.Equal(baking.Shop.GetAvailableProducts(ShopTab.BakingProducts).Count, rows.Count);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
 	public void TheBakedexListsTheShippedRecipesWithTheirDoughsAndUnlocksOneForItsBakePoints()
 	{
 		using var errors = new LoggedErrors();
@@ -57,5 +76,39 @@ public class BakingJobShopTests : IDisposable
 		Assert.True(baking.ContentUnlock.IsUnlocked(ContentUnlockType.Recipe, 2601));
 		Assert.Equal(points - 50, PlayerStats.Me.cookingPoints);
 		Assert.Empty(errors.All);
+	}
+
+	/// <summary>
+	/// CookBay's shop view as its prefab gives it: its tabs (baking products, forms, tools, misc)
+	/// stand on the first, and its product row is a template.
+	/// </summary>
+	private static ShopView Shop()
+	{
+		var view = new GameObject("Shop", typeof(RectTransform));
+		view.SetActive(false);
+		ShopView shop = view.AddComponent<ShopView>();
+		var tabs = new List<GUISelectionAnimatorLocker>();
+		foreach (string tab in new[] { "Products", "Forms", "Tools", "Misc" })
+		{
+			var button = new GameObject(tab, typeof(RectTransform), typeof(Button), typeof(Animator));
+			button.transform.SetParent(view.transform);
+			tabs.Add(button.AddComponent<GUISelectionAnimatorLocker>());
+		}
+		var group = new GameObject("Tabs", typeof(RectTransform));
+		group.transform.SetParent(view.transform);
+		GUIButtonGroup tabGroup = group.AddComponent<GUIButtonGroup>();
+		BakingKitchen.Set(tabGroup, "buttons", tabs);
+		tabGroup.DefaultElement = tabs[0].GetComponent<Button>();
+		BakingKitchen.Set(shop, "tabs", tabGroup);
+		BakingKitchen.Set(shop, "inCartCount", CareerScene.Widget(typeof(TMPro.TextMeshProUGUI), "In cart", view.transform));
+		BakingKitchen.Set(shop, "spawningParent", CareerScene.Widget(typeof(RectTransform), "List", view.transform));
+		BakingKitchen.Set(shop, "scroll", CareerScene.Widget(typeof(Scrollbar), "Scroll", view.transform));
+		var templates = new GameObject("Templates");
+		templates.SetActive(false);
+		var row = (ProductElement)CareerScene.Widget(typeof(ProductElement), "Product", templates.transform);
+		BakingKitchen.Set(row, "purchaseControlsRoots", new List<GameObject> { CareerScene.Widget(typeof(RectTransform), "Purchase", row.transform).gameObject });
+		BakingKitchen.Set(shop, "productElementPrefab", row);
+		view.SetActive(true);
+		return shop;
 	}
 }

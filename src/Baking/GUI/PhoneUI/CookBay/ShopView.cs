@@ -44,9 +44,8 @@ namespace Baking.GUI.PhoneUI.CookBay
                 bakingService.ShopCart.OnShopCartChange += OnShopCartChange;
             }
             OnShopCartChange();
-            // Without force, this rebuild runs only if the tab changed since currentTab was stored
-            // above.
-            RefreshView();
+            // Forced, since the tab is unchanged since currentTab was stored above.
+            RefreshView(true);
         }
 
         private void UpdateView(List<PricesConfigurationData.PriceData> productsToDisplay)
@@ -103,7 +102,7 @@ namespace Baking.GUI.PhoneUI.CookBay
 
         private void RefreshView(bool force = false)
         {
-            // Skipped when the tab is unchanged, unless forced by a star toggle.
+            // Skipped when the tab is unchanged, unless forced by the first build or a star toggle.
             if (currentTab == tabs.SelectedIndex && !force) return;
             currentTab = tabs.SelectedIndex;
             UpdateView(GetCurrentTabPriceDataCollection());
