@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BC.GamingPlatforms;
 using Baking;
+using Baking.GUI.Hovers;
 using Baking.Interactions;
 using CS.InteractableDoor;
 using Parcel;
@@ -78,6 +79,27 @@ public class BakingJob5Tests : IDisposable
 		ProductPartStats batter = Assert.Single(spongeBowl.virtualProductPartStats);
 		Assert.True(batter.takenFlavours.ContainsKey(Game.Configurations.Baking.Common.BatterID));
 		Assert.Equal(1, Game.Configurations.Baking.DoughDefinitions.EvaluateDoughWithKnownRecipes(batter.GetFluidIngredients(batter.quantity)));
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void MilkPouredOnAPieceIsShownInThePouringWindowAsARowOfThePieceWithTheMilksIcon()
+	{
+		using var errors = new LoggedErrors();
+		BakingKitchen.Enter();
+		var monitor = (PouringWindowController)CareerScene.Widget(typeof(PouringWindowController), "Pouring", CS.GUI.GUIKitchen.Me.transform);
+		ProductPart tomato = Career2CheckoutTests.Part(1, new Vector3(1f, 0f, 1f));
+
+		// What a piece reports when milk pours on it.
+		monitor.ReportPouring(tomato, null, 2005);
+
+		var window = (PouringAutoHover)monitor.ActiveWindow;
+		PouringAutoHoverElement row = Assert.Single(window.transform.Find("contentParent").GetComponentsInChildren<PouringAutoHoverElement>());
+		Assert.Equal(1, row.TargetProducts.id);
+		Assert.Equal("Tomato", row.transform.Find("productName").GetComponent<AutoLocalizedTextMeshProUGUI>().text);
+		Transform milkIcon = row.transform.Find("pouredProductIcon");
+		Assert.True(milkIcon.gameObject.activeSelf);
+		Assert.Same(ProductsManager.Me.GetProductGroup(2005).GetIcon(), milkIcon.GetComponent<UnityEngine.UI.Image>().sprite);
 		Assert.Empty(errors.All);
 	}
 

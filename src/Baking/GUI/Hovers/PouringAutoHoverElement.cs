@@ -52,9 +52,8 @@ namespace Baking.GUI.Hovers
 			protected set
 			{
 				pouredProducts = value;
-				// Set TargetProducts before PouredProducts when both change, or the row briefly
-				// shows the poured product as its main entry; SetData assigns the poured product
-				// first, and the TargetProducts setter then overwrites the name and icon.
+				// Set TargetProducts before PouredProducts when both change, as SetData does, so the
+				// row shows the right main entry and the poured-product icon only for a target row.
 				if (TargetProducts == null)
 				{
 					targetProductIcon.sprite = pouredProducts.GetIcon();
@@ -97,8 +96,6 @@ namespace Baking.GUI.Hovers
 
 		public void SetData(ProductPart targetProduct, int pouredProductId)
 		{
-			PouredProducts = TemporalSingleton<ProductsManager>.Me.GetProductGroup(pouredProductId);
-
 			if (targetProduct != null)
 			{
 				SetProduct(targetProduct);
@@ -108,6 +105,8 @@ namespace Baking.GUI.Hovers
 			{
 				TargetProducts = null;
 			}
+
+			PouredProducts = TemporalSingleton<ProductsManager>.Me.GetProductGroup(pouredProductId);
 		}
 
 		public void SetFluidData(int pouredProductId)
