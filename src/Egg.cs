@@ -315,13 +315,11 @@ public class Egg : ProductPart
         {
             return;
         }
-        isCracked = true;
-        // The flag is set before the speed test, so only the first thrown collision is ever
-        // considered; a slow first hit leaves the egg intact for good.
         base.OnThrowCollision(collision);
         collision.gameObject.GetComponentInParent<ProductPart>();
         if (collision.relativeVelocity.magnitude > SpeedNeededToCrack)
         {
+            isCracked = true;
             // Destroy is deferred to the end of the frame, so the spawns and sounds below still
             // run with this transform valid.
             Destroy(this.gameObject);

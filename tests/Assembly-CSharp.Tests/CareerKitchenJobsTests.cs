@@ -342,4 +342,39 @@ public class CareerKitchenJobsTests
 		Assert.Equal(top.Level, stats.expLevel);
 		Assert.Empty(errors.All);
 	}
+
+	[Fact]
+	public void AnEggThrownGentlyAgainstTheWallStaysWholeAndBreaksWhenThrownHardAtItLater()
+	{
+		CareerScene.Play();
+		// A boiled egg lying on the counter, and a wall a little further on. The kitchen ships no egg
+		// products, so what the egg breaks into is not looked at.
+		var root = new GameObject("Egg");
+		root.SetActive(false);
+		root.transform.position = new Vector3(0f, 0f, 2f);
+		root.AddComponent<Rigidbody>();
+		root.AddComponent<BoxCollider>().size = new Vector3(0.05f, 0.06f, 0.05f);
+		root.AddComponent<MovablePhysics>();
+		var egg = root.AddComponent<Egg>();
+		CareerScene.Set(egg, "CurrentState", Egg.EggState.Coagulated);
+		root.SetActive(true);
+		var wall = new GameObject("Wall");
+		wall.transform.position = new Vector3(0f, 0f, 4f);
+		wall.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 0.1f);
+		EngineLoop.Step(2);
+
+		// Tossed softly, it reaches the wall slower than an egg breaks at.
+		ActionsManager.Me.Throw(egg, Vector3.forward, true, egg.SpeedNeededToCrack / 2f);
+		root.transform.position = wall.transform.position;
+		EngineLoop.Step(2);
+		Assert.True(egg != null);
+		root.transform.position = new Vector3(0f, 0f, 2f);
+		EngineLoop.Step(2);
+
+		// Thrown hard, it breaks on the wall.
+		ActionsManager.Me.Throw(egg, Vector3.forward, true, egg.SpeedNeededToCrack * 2f);
+		root.transform.position = wall.transform.position;
+		EngineLoop.Step(2);
+		Assert.True(egg == null);
+	}
 }
