@@ -119,8 +119,8 @@ public class PipetteSkewerStrategy : BaseContextStrategy
 
     #region Old skewer methods
     /// <summary>
-    /// Selects a product, pours one dose, waits, and repeats while fluid remains. Each repeat wraps
-    /// the callback in one more CompleteStrategy, so the last repeat completes once per level.
+    /// Selects a product, pours one dose, waits, and repeats while fluid remains; the last repeat
+    /// completes the strategy once.
     /// </summary>
     private IEnumerator HandlePouringSkewer(Pipette pipette, ContextStrategies strategy, Action callback)
     {
@@ -129,10 +129,7 @@ public class PipetteSkewerStrategy : BaseContextStrategy
         yield return new WaitForSeconds(Context_FillDumpTime);
         if (pipette.IsAnyFluid)
         {
-            StartCoroutine(HandlePouringSkewer(heldPipette, strategy, () => // do recursion
-            {
-                CompleteStrategy(strategy, callback);
-            }));
+            StartCoroutine(HandlePouringSkewer(heldPipette, strategy, callback)); // do recursion
         }
         else
         {
