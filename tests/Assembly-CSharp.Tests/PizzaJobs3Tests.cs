@@ -202,4 +202,25 @@ public class PizzaJobs3Tests : System.IDisposable
 		Assert.False(bowl.IsAnyFluid);
 		Assert.Empty(errors.All);
 	}
+
+	[Fact]
+	public void ToppingsOfASavedPizzaAreLoadedBackAttachedToThatPizza()
+	{
+		using var errors = new LoggedErrors();
+		PizzaService service = PizzaWorld.Start(false, PizzaDayEndTests.DayEndKitchen);
+		PizzaBase pizza = PizzaWorld.Pizza(PizzaWorld.NapoliDough(), 2, 0f);
+		pizza.PizzaIngredientsComponent.AddDecorationProduct(service.DecorationProductFactory.CreateProduct(PizzaWorld.SlicedPepperoni, null, pizza.transform.position + new Vector3(0.05f, 0.05f, 0f), Quaternion.identity));
+		Assert.True(EngineLoop.StepUntil(() => pizza.PizzaIngredientsComponent.AttachedProducts.Count == 1, 600));
+		int pizzaID = pizza.GlobalId;
+
+		Game.SaveLoadManager.QuickSave();
+		PizzaWorld.Start(false, PizzaDayEndTests.DayEndKitchen);
+		Game.SaveLoadManager.Load(System.IO.Path.Combine(Game.Saves.SavePath, "[Pizza] quicksave"), false).ApplyLoad();
+
+		PizzaBase loaded = Object.FindObjectOfType<PizzaBase>();
+		Assert.Equal(pizzaID, loaded.GlobalId);
+		IPizzaDecorationProduct topping = Assert.Single(loaded.PizzaIngredientsComponent.AttachedProducts);
+		Assert.Equal(pizzaID, topping.PizzaIDAttachedTo);
+		Assert.Empty(errors.All);
+	}
 }

@@ -98,6 +98,9 @@ namespace Pizza.Saves
         public override IMovable AfterLoadMovable()
         {
             createdPizzaInstance = (PizzaBase) base.AfterLoadMovable();
+            // The saved id is taken before the components are applied, so the toppings they add
+            // back are attached to it.
+            createdPizzaInstance.GlobalId = movableId;
             createdPizzaInstance.ApplySave(this);
             return createdPizzaInstance;
         }
