@@ -1,5 +1,7 @@
 using Shelter;
+using Shelter.EnvironmentScene;
 using Shelter.Lore;
+using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
@@ -21,6 +23,23 @@ public class ShelterTests : System.IDisposable
 		Assert.True(lore.UnlockNextEntry());
 		Assert.False(lore.UnlockNextEntry());
 		Assert.Equal(new[] { "shelter_lore_location_1_entry_1", "shelter_lore_location_1_entry_2" }, shelter.Lore.GetUnlockedLocationLoreEntries(1));
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
+	public void AnAreasWorldBoundsAreItsAuthoredBoundsScaledByItsTransform()
+	{
+		using var errors = new LoggedErrors();
+		ShelterKitchen.Start();
+		// The kitchen's indoors area is authored 10 by 5 by 10 around its unscaled root at the origin.
+		EnvironmentSceneBounds indoors = Object.FindObjectOfType<EnvironmentSceneBounds>();
+		Assert.Equal(new Vector3(10f, 5f, 10f), indoors.Bounds.size);
+		// A step past its wall is outside it.
+		Assert.False(indoors.Bounds.Contains(new Vector3(5.3f, 0f, 0f)));
+
+		indoors.transform.localScale = new Vector3(2f, 1f, 2f);
+		Assert.Equal(new Vector3(20f, 5f, 20f), indoors.Bounds.size);
+		Assert.True(indoors.Bounds.Contains(new Vector3(9.7f, 0f, 0f)));
 		Assert.Empty(errors.All);
 	}
 }

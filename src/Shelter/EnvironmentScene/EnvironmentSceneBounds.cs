@@ -9,11 +9,11 @@ namespace Shelter.EnvironmentScene
 			get
 			{
 				// Bounds is a struct, so this edits a copy and the serialized local bounds stay
-				// unchanged. The result is offset by the transform position and grows by the local
+				// unchanged. The result is offset by the transform position and scaled by the local
 				// scale.
 				var newBounds = bounds;
 				newBounds.center += transform.position;
-				newBounds.size += transform.localScale;
+				newBounds.size = Vector3.Scale(newBounds.size, transform.localScale);
 				
 				return newBounds;
 			}
