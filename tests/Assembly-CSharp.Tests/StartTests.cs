@@ -68,4 +68,37 @@ public class StartTests
 		Assert.False(StartMenu().gameObject.activeSelf);
 		Assert.Empty(errors.All);
 	}
+
+	// A game mode's panel, hidden as its Hide leaves it, opened by a click on its menu button: its option row and
+	// the play button below it are linked for up and down.
+	[Fact]
+	public void AGameModeOpenedFromItsMenuButtonLinksItsOptionRowsToThePlayButton()
+	{
+		using var errors = new LoggedErrors();
+		SpecialModeScene.Start();
+		SpecialModeScene.Add<UnityEngine.EventSystems.EventSystem>("Event system");
+		var mode = (GUIGameMode)CareerScene.Widget(typeof(GUIGameMode), "Mode", null);
+		var data = ScriptableObject.CreateInstance<GameModeData>();
+		data.nameLocID = "setting_on";
+		data.descriptionLocID = "setting_on";
+		data.localizedBannerSprites = new System.Collections.Generic.List<GameModeData.LocalizedSpriteRecord>();
+		CareerScene.Set(mode, "gameModeData", data);
+		var content = SpecialModeScene.Get<CanvasGroup>(mode, "content");
+		var row = (Button)CareerScene.Widget(typeof(Button), "Row", content.transform);
+		CareerScene.Set(mode, "selectables", new System.Collections.Generic.List<Selectable> { row });
+		content.gameObject.SetActive(false);
+		var menuButton = (GUIGameModeButton)CareerScene.Widget(typeof(GUIGameModeButton), "Mode button", null);
+		GUIGameMode selected = null;
+		mode.Init(menuButton, m => selected = m);
+
+		SpecialModeScene.Get<Button>(menuButton, "button").onClick.Invoke();
+
+		Assert.Same(mode, selected);
+		Assert.True(content.gameObject.activeSelf);
+		var play = SpecialModeScene.Get<TextButton>(mode, "playButton");
+		Assert.Same(play, row.navigation.selectOnDown);
+		Assert.Same(row, play.navigation.selectOnUp);
+		Assert.Empty(errors.All);
+	}
+
 }

@@ -80,13 +80,14 @@ namespace CS.GUI.GameModes
 
         public virtual void Show()
         {
+            // The content is shown first, so its option rows count as visible for the navigation.
+            content.gameObject.SetActive(true);
             SetNavigation();
             ReloadBanner();
             ReloadDescription();
             ReloadPlayButton();
             // Throws if Show runs before Init(button, callback) has set onSelectGameMode.
             onSelectGameMode();
-            content.gameObject.SetActive(true);
         }
 
         public void SetNavigation(int highlightSelection = 0)
