@@ -101,4 +101,32 @@ public class StartTests
 		Assert.Empty(errors.All);
 	}
 
+	// An option row of a mode's extra settings given new texts with the value it already holds shows the new text
+	// of that value, and tells its listener the value with the row's new index.
+	[Fact]
+	public void AnExtraSettingRowGivenNewTextsWithItsValueShowsTheNewText()
+	{
+		using var errors = new LoggedErrors();
+		SpecialModeScene.Start();
+		SpecialModeScene.Add<UnityEngine.EventSystems.EventSystem>("Event system");
+		var holder = new GameObject("Extra settings");
+		holder.SetActive(false);
+		var row = (GUISettingsArrowsCustomizable)CareerScene.Widget(typeof(GUISettingsArrowsCustomizable), "Row", holder.transform);
+		var style = ScriptableObject.CreateInstance<GUIStylesheet>();
+		style.image = new GameObject("Bar").AddComponent<Image>();
+		CareerScene.Set(row, "stylesheet", style);
+		row.TextValues = new[] { "setting_off", "setting_on" };
+		holder.SetActive(true);
+		var changes = new System.Collections.Generic.List<(int value, int index)>();
+		row.OnValueChangedWithPref += (value, index) => changes.Add((value, index));
+		var label = SpecialModeScene.Get<Text>(row, "valueText");
+
+		row.SetData("setting_on", 0, 1);
+		Assert.Equal(Localization.Get("setting_on"), label.text);
+		row.SetData("setting_off", 1, 1, new[] { "play", "boxofstuff_buy" });
+
+		Assert.Equal(Localization.Get("boxofstuff_buy"), label.text);
+		Assert.Equal((1, 1), changes[changes.Count - 1]);
+		Assert.Empty(errors.All);
+	}
 }

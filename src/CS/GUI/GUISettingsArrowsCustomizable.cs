@@ -30,9 +30,11 @@ namespace CS.GUI
             else
                 TextValues = defaultTextValues;
 
-            // If currentValue equals the old value, no UpdateValue happens here, and the label
-            // keeps showing the previous texts.
-            Value = currentValue;
+            // The setter skips an equal value, so the new texts are drawn here for it.
+            if (Value == currentValue)
+                UpdateValue();
+            else
+                Value = currentValue;
         }
 
         protected override void OnValueChanged() 
