@@ -279,13 +279,9 @@ namespace CS.GUI.ScreenUI
             EnableUIElements();
 
             RetrieveRecipes(out var recipes);
-            // The coroutine gets the same list object that FilterByAdvancedCriteria then trims.
-            // The routine runs up to its first yield inside StartCoroutine, so the first 12
-            // recipes are bound before any filtering takes place. Later recipes are read from the
-            // trimmed list, which is then treated as a different collection by the foreach;
-            // enumerating a List that changed can throw at the next MoveNext.
-            showRoutine = Game.Coroutines.StartCoroutine(ShowButtons(recipes));
+            // The coroutine gets the list only after both filters, so it shows what they kept.
             FilterByAdvancedCriteria(ref recipes);
+            showRoutine = Game.Coroutines.StartCoroutine(ShowButtons(recipes));
 
             // Locks the filters and shows the loading wheel; ShowButtons unlocks them one frame
             // after it finishes.
@@ -356,7 +352,8 @@ namespace CS.GUI.ScreenUI
         /// <summary>
         /// A slot stays only if its recipe is in the list and either no package filter is on or the
         /// recipe's package is one of the selected ones. Selected packages combine as OR. Buttons
-        /// that fail are hidden and their recipes are removed from the list.
+        /// that fail are hidden, and failing recipes are removed from the list, with or without a
+        /// button.
         /// </summary>
         private void FilterContentByGroups(ref List<Recipe> recipes)
         {
@@ -380,6 +377,7 @@ namespace CS.GUI.ScreenUI
                     recipes.Remove(slot.Recipe);
                 }
             }
+            recipes.RemoveAll(r => AppliedFilters.Any(x => x.Value) && !filterKeys.Contains(r.RecipePackageType));
         }
 
         private void FilterContentByName(ref List<Recipe> recipes)
