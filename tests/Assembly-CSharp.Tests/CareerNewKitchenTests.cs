@@ -271,6 +271,26 @@ public class CareerNewKitchenTests
 		Assert.Empty(errors.All);
 	}
 
+	[Fact]
+	public void ARightClickWhileTheHintFadesInLeavesItOpenAndTheGamePaused()
+	{
+		PlayerPrefs.DeleteKey("Hintorial_" + HintorialType.Start);
+		GUIHintorialWindow hint = null;
+		CareerScene.Play(kitchenExtras: () =>
+		{
+			hint = GUIKitchen.Me.hintorial = (GUIHintorialWindow)CareerScene.Widget(typeof(GUIHintorialWindow), "Hintorial", GUIKitchen.Me.transform);
+			hint.FadeIn = true;
+			hint.fadeInTime = 60f;
+			hint.Init();
+		});
+
+		// The welcome hint is still fading in when the right click comes: it stays, and so does the pause.
+		Assert.True(hint.IsActive);
+		PlayerInput.Click(1);
+		Assert.True(hint.IsActive);
+		Assert.Equal(0f, Time.timeScale);
+	}
+
 	// The player takes the plate, puts it on the counter and picks the order on the tablet that comes up (a timed run,
 	// Superhot or the leaderboards', sends the plate out for its one recipe without the tablet).
 	internal static Recipes.RecipeScoreData Serve(Container plate)

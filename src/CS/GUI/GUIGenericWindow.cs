@@ -36,7 +36,7 @@ namespace CS.GUI
 
         public event Action FadeOutEnded;
 
-        private Coroutine showHideCoroutine;
+        protected Coroutine showHideCoroutine;
         
         protected CanvasGroup CanvasGroup
         {

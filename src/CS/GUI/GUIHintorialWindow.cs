@@ -207,10 +207,15 @@ namespace CS.GUI
 
         /// <summary>
         /// The next queued hint opens straight away so time stays paused; unpausing happens only
-        /// once the queue is empty.
+        /// once the queue is empty. Like the base, a close during a show or hide transition is
+        /// ignored.
         /// </summary>
         public override void CloseWindow()
         {
+            if (this.showHideCoroutine != null)
+            {
+                return;
+            }
             base.CloseWindow();
             if (queue.Count > 0)
             {
