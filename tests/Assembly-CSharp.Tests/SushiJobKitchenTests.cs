@@ -584,6 +584,21 @@ public class SushiJobKitchenTests : IDisposable
 	}
 
 	[Fact]
+	public void TheOrdersArchiveShowsAServedOrdersTimeAndAnExpiredOrderAsExpired()
+	{
+		using var errors = new LoggedErrors();
+		SushiKitchen.Start();
+		var tile = (Sushi.GUI.Phone.Orders.GUIOrderDishTile)CareerScene.Widget(typeof(Sushi.GUI.Phone.Orders.GUIOrderDishTile), "Tile", null);
+		var time = SpecialModeScene.Get<AutoLocalizedTextMeshProUGUI>(tile, "timeLabel");
+
+		tile.SetData(0, new Sushi.GUI.Phone.Orders.OrderDishTileData(1, 83f));
+		Assert.Equal(Sushi.GUI.Phone.Orders.GUIOrderTile.FormatTime(83f), time.text);
+		tile.SetData(1, new Sushi.GUI.Phone.Orders.OrderDishTileData(2, -1f));
+		Assert.Equal("Expired", time.text);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
 	public void GachaDrawsSpendTheStartingPointsOnUnlockingOrUpgradingShippedRecipesUntilThePointsRunOut()
 	{
 		using var errors = new LoggedErrors();

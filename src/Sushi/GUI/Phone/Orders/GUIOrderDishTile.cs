@@ -31,13 +31,12 @@ namespace Sushi.GUI.Phone.Orders
             // A negative time marks an expired order, which OrderDishList creates with -1.
             if (data.OrderTime >= 0.0)
             {
-                timeLabel.LocalizeText = true;
+                timeLabel.LocalizeText = false;
                 timeLabel.text = GUIOrderTile.FormatTime(data.OrderTime);
             }
             else
             {
-                timeLabel.LocalizeText = false;
-                // The key is passed through with localization turned off on this label.
+                timeLabel.LocalizeText = true;
                 timeLabel.text = "DLC_Sushi_Orders_Expired";
             }
             dishRating.Show(data.Rating);
