@@ -504,6 +504,22 @@ public class SushiJob4Tests : IDisposable
 	}
 
 	[Fact]
+	public void ARowOfThePouringHoverOverAFilletShowsTheFilletsIcon()
+	{
+		using var errors = new LoggedErrors();
+		SushiKitchen.Start();
+		var row = (Sushi.GUI.Hovers.GUISushiPouringAutoHoverElement)CareerScene.Widget(typeof(Sushi.GUI.Hovers.GUISushiPouringAutoHoverElement), "Row", null);
+		var icon = SpecialModeScene.Get<UnityEngine.UI.Image>(row, "targetProductIcon");
+		// The row last showed another product, whose icon it still holds.
+		icon.sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), Vector2.zero);
+
+		row.SetData(Career2CheckoutTests.Part(3010, new Vector3(1f, 0f, 2f)), 3032);
+
+		Assert.Same(ProductsManager.Me.GetProductGroup(3010).icon, icon.sprite);
+		Assert.Empty(errors.All);
+	}
+
+	[Fact]
 	public void ClearingAMatWithRiceOnTheNoriHandsThePlayerTheShippedSquashedMaki()
 	{
 		using var errors = new LoggedErrors();

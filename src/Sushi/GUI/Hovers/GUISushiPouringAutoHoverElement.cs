@@ -21,8 +21,7 @@ public class GUISushiPouringAutoHoverElement : PouringAutoHoverElement
 
     protected override void SetProductIcon()
     {
-        // With a displayed part, the icon changes only for tempura; otherwise the current sprite
-        // is kept.
+        // With a displayed part in tempura, its override icon replaces the group icon.
         if (displayedProduct != null)
         {
             SushiProductTempura tempura = displayedProduct.GetComponent<SushiProductTempura>();
@@ -30,6 +29,10 @@ public class GUISushiPouringAutoHoverElement : PouringAutoHoverElement
             if (tempura != null && tempura.HasTempura)
             {
                 targetProductIcon.sprite = SushiPresentationUtils.GetTempuraOverrideIcon(displayedProduct.stats.productID);
+            }
+            else
+            {
+                base.SetProductIcon();
             }
         }
         else
