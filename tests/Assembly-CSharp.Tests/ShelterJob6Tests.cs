@@ -217,4 +217,23 @@ public class ShelterJob6Tests : System.IDisposable
 		Assert.True(EngineLoop.StepUntil(() => !tutorial.PopupActive, 60));
 		Assert.Empty(errors.All);
 	}
+
+	[Fact]
+	public void TheHandbooksNewestFirstSortPutsTheLatestUnlockedRecipeFirstAndTheOldestFirstSortTheEarliest()
+	{
+		using var errors = new LoggedErrors();
+		ShelterService shelter = ShelterKitchen.Start();
+		var order = shelter.FactionsService.RecipesInUnlockOrder;
+		RecipesManager.Me.UnlockRecipe(order[0], false, false, false);
+		RecipesManager.Me.UnlockRecipe(order[order.Count - 1], false, false, false);
+		var earliest = new Shelter.GUI.Handbook.GUIHandbookRecipesGridElementData(order[0]);
+		var latest = new Shelter.GUI.Handbook.GUIHandbookRecipesGridElementData(order[order.Count - 1]);
+		var cards = new System.Collections.Generic.List<Shelter.GUI.Handbook.GUIHandbookRecipesGridElementData> { earliest, latest };
+
+		cards.Sort(Shelter.GUI.Handbook.GUIHandbookRecipesGridSort.DateHighestToLowestSort);
+		Assert.Same(latest, cards[0]);
+		cards.Sort(Shelter.GUI.Handbook.GUIHandbookRecipesGridSort.DateLowestToHighestSort);
+		Assert.Same(earliest, cards[0]);
+		Assert.Empty(errors.All);
+	}
 }

@@ -26,9 +26,9 @@ namespace Shelter.GUI.Handbook
 			int firstIndex = DateOrderedRecipes.IndexOf(first.Recipe);
 			int secondIndex = DateOrderedRecipes.IndexOf(second.Recipe);
 			
-			// Ascending by unlock index, so "highest to lowest" yields the earliest unlocked
-			// recipe first. DateLowestToHighest reverses this.
-			return firstIndex.CompareTo(secondIndex);
+			// Descending by unlock index, so the latest unlocked recipe comes first.
+			// DateLowestToHighest reverses this.
+			return secondIndex.CompareTo(firstIndex);
 		}
 
 		public static int DateLowestToHighestSort(GUIHandbookRecipesGridElementData first, GUIHandbookRecipesGridElementData second)
@@ -46,7 +46,7 @@ namespace Shelter.GUI.Handbook
 			int firstIndex = DateOrderedRecipes.IndexOf(first.Recipe);
 			int secondIndex = DateOrderedRecipes.IndexOf(second.Recipe);
 			
-			return secondIndex.CompareTo(firstIndex);
+			return firstIndex.CompareTo(secondIndex);
 		}
 		
 		public static int NameAscendingSort(GUIHandbookRecipesGridElementData first, GUIHandbookRecipesGridElementData second)
