@@ -299,4 +299,17 @@ public class ShelterJob4Tests : System.IDisposable
 		Assert.Equal(Shelter.Mutants.MutantType.MutatedRat, lure.MutantToLure);
 		Assert.Empty(errors.All);
 	}
+
+	[Fact]
+	public void AQuestsCampRadiationRequirementOfAnExactLevelIsDescribedOnTheChecklist()
+	{
+		using var errors = new LoggedErrors();
+		ShelterService shelter = ShelterKitchen.Start();
+		FactionQuest quest = Assert.Single(shelter.FactionsService.ProgressQuests());
+		var exact = new Shelter.Requirements.RadiationRequirement(quest, 3, Shelter.Requirements.ComparisonType.Equal, -1);
+
+		Assert.StartsWith("Bring the radiation at ", exact.LocalizedDescription);
+		Assert.EndsWith(">3</color>", exact.LocalizedDescription);
+		Assert.Empty(errors.All);
+	}
 }

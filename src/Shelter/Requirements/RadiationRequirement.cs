@@ -96,6 +96,13 @@ namespace Shelter.Requirements
                             .Colors[RecipesComponentData.TextColor.Orange]),
                         value.ToString().FormatColor(RecipesComponentData.RecipeDescription
                             .Colors[RecipesComponentData.TextColor.Orange]));
+
+                case ComparisonType.Equal:
+                    return string.Format(Localization.Get("shelter_checklist_campRadiation_equal"),
+                        Owner.Faction.GetLocalizedName().FormatColor(RecipesComponentData.RecipeDescription
+                            .Colors[RecipesComponentData.TextColor.Orange]),
+                        value.ToString().FormatColor(RecipesComponentData.RecipeDescription
+                            .Colors[RecipesComponentData.TextColor.Orange]));
                 
                 default:
                     return "Invalid radiation requirement";
