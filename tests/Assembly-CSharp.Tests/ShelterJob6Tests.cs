@@ -236,4 +236,27 @@ public class ShelterJob6Tests : System.IDisposable
 		Assert.Same(earliest, cards[0]);
 		Assert.Empty(errors.All);
 	}
+
+	[Fact]
+	public void ATutorialStepForACookedPartOnASkewerIsNotMetByACookedPartInTheHand()
+	{
+		using var errors = new LoggedErrors();
+		ShelterKitchen.Start();
+		Product potatoes = ProductsManager.Me.CreateProduct(4001, new Vector3(-1f, 0f, -2f), Vector3.one);
+		EngineLoop.Step(2);
+		potatoes.OnLeftClick();
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable is ProductPart held && !held.IsMoving, 300));
+		var potato = (ProductPart)Player.Me.ActiveMovable;
+		potato.stats.thermalGoodness.SetAverageValue(GoodnesType.ThermalBoiling, 100f);
+		var step = new GameObject("step").AddComponent<Shelter.Tutorial.CSQCShelterConditionProductPartsWithThermalGoodnessOnSkewer>();
+		step.productId = potato.ID;
+		step.goodnessType = GoodnesType.ThermalBoiling;
+		step.thermalGoodness = 50f;
+		step.howManyProductsCondition = CS.CookingSchool.RangeCondition.Any;
+		step.createQuests = false;
+
+		Assert.Null(potato.OwnerSkewer);
+		Assert.False(step.Check());
+		Assert.Empty(errors.All);
+	}
 }

@@ -29,11 +29,11 @@ namespace Shelter.Tutorial
                 result &= goodCondition; 
                 result &= part.OwnerSkewer != null;
                 
-                // In OneOfThem mode the first part whose cooking level fits finishes the step,
-                // even if that part is not on a skewer.
+                // In OneOfThem mode the first part whose cooking level fits and that is on a
+                // skewer finishes the step.
                 if (howManyProductsCondition == RangeCondition.Any)
                 {
-                    if (!goodCondition) 
+                    if (!goodCondition || part.OwnerSkewer == null) 
                         continue;
 
                     if (createQuests)
