@@ -259,4 +259,23 @@ public class ShelterJob6Tests : System.IDisposable
 		Assert.False(step.Check());
 		Assert.Empty(errors.All);
 	}
+
+	[Fact]
+	public void ATutorialHintShownToStayIsNotHiddenByTheTimerOfTheTimedHintBeforeIt()
+	{
+		using var errors = new LoggedErrors();
+		ShelterKitchen.Start();
+		var tutorial = Shelter.Tutorial.ShelterTutorialController.Me;
+		var hint = ShelterKitchen.Part<Shelter.GUI.GUIHintView>(tutorial.gameObject, "Hint");
+		ShelterKitchen.Set(hint, "hintTitle", ShelterKitchen.Part<AutoLocalizedTextMeshProUGUI>(hint.gameObject, "Title"));
+		ShelterKitchen.Set(hint, "hintMsg", ShelterKitchen.Part<AutoLocalizedTextMeshProUGUI>(hint.gameObject, "Message"));
+		ShelterKitchen.Set(tutorial, "fullScreenHintView", hint);
+
+		tutorial.ShowHint("Watering", "shelter_tutorial_watering", false, 1);
+		EngineLoop.Step(30);
+		tutorial.ShowHint("Watering", "shelter_tutorial_watering", false);
+		EngineLoop.Step(90);
+		Assert.True(tutorial.HintActive);
+		Assert.Empty(errors.All);
+	}
 }

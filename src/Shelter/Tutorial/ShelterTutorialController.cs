@@ -51,14 +51,14 @@ namespace Shelter.Tutorial
             fullScreenHintView.Show(title, hintMsgID, canHide);
             // A zero value keeps the hint open until HideHint is called. The previous timer is
             // stopped so it cannot hide a newer hint early.
+            if (hideCoroutine != null)
+            {
+                StopCoroutine(hideCoroutine);
+                hideCoroutine = null;
+            }
+
             if (hideAfterSeconds > 0)
             {
-                if (hideCoroutine != null)
-                {
-                    StopCoroutine(hideCoroutine);
-                    hideCoroutine = null;
-                }
-
                 // WaitForSeconds uses scaled time, so a paused timescale delays the automatic
                 // hide.
                 hideCoroutine = StartCoroutine(HideHintCoroutine(hideAfterSeconds));
@@ -90,15 +90,15 @@ namespace Shelter.Tutorial
         {
             npcHintView.Show(positioning, useCompactMode, blockInputAndShowSkip, npcId, msgID, offset);
 
+            // Replaces any pending timer, so only the most recent NPC hint's timeout applies.
+            if (hideNPCHintCoroutine != null)
+            {
+                StopCoroutine(hideNPCHintCoroutine);
+                hideNPCHintCoroutine = null;
+            }
+
             if (hideAfterSeconds > 0)
             {
-                // Replaces any pending timer, so only the most recent NPC hint's timeout applies.
-                if (hideNPCHintCoroutine != null)
-                {
-                    StopCoroutine(hideNPCHintCoroutine);
-                    hideNPCHintCoroutine = null;
-                }
-
                 hideNPCHintCoroutine = StartCoroutine(HideNPCHintCoroutine(hideAfterSeconds));
             }
         }
