@@ -109,14 +109,17 @@ namespace Pizza.Decoration
 
             // The brush ray is cast down from the rotate target, not from the ladle position.
             var ray = new Ray(ladleNewRotation, Vector3.down);
-            pizzaBase.PizzaSauceController.Raycast(ray);
-            pizzaBase.PizzaSauceController.UpdateBrushMeshTransform();
+            if (pizzaBase != null)
+            {
+                pizzaBase.PizzaSauceController.Raycast(ray);
+                pizzaBase.PizzaSauceController.UpdateBrushMeshTransform();
+            }
 
             // Must be stored after the rotate target is computed, since that target uses the old
             // value.
             previousHitPoisition = ladleNewPosition;
 
-            if (sauceStats != null &&
+            if (sauceStats != null && pizzaBase != null &&
                 Game.Input.LeftClick.GetButton(true, "DLC_Pizza_spread_sauce_on_pizza"))
             {
                 TryAddSauceToPizza();
