@@ -53,7 +53,9 @@ namespace Pizza
                 pizzaOvenManager.PizzaRemovedFromFurnance += OnPizzaChangeInOven;
             }
 
-            ResetTimer();
+            // A countdown resumed by Load keeps its remaining time.
+            if (!IsRunning)
+                ResetTimer();
             // Checks the oven once at activation, since a pizza may already be inside and no add
             // event would arrive for it.
             OnPizzaChangeInOven(null);
@@ -184,6 +186,8 @@ namespace Pizza
 
             public PizzaQuestSave Set(KeepFurnanceBusyQuest keepFurnanceBusyQuest)
             {
+                questId = keepFurnanceBusyQuest.Id;
+                value = keepFurnanceBusyQuest.value;
                 RemainingTime = keepFurnanceBusyQuest.RemainingTime;
                 return this;
             }

@@ -222,4 +222,25 @@ public class PizzaProgressTests : System.IDisposable
 		Assert.Equal(1, service.PlayerStats.GetPlayerTier());
 		Assert.Equal(100, service.PlayerStats.DailyPrestige);
 	}
+
+	[Fact]
+	public void TheOvenQuestSavedMidCountdownIsLoadedBackWithTheTimeItHadLeft()
+	{
+		using var errors = new LoggedErrors();
+		PizzaService service = PizzaWorld.Start();
+		var quest = ScriptableObject.CreateInstance<KeepFurnanceBusyQuest>();
+		PizzaWorld.Set(quest, "id", 1099);
+		PizzaWorld.Set(quest, "wantedTime", 60f);
+		PizzaWorld.Get<List<PizzaQuest>>(service.QuestsManager, "quests").Add(quest);
+		PizzaWorld.Get<List<int>>(service.QuestsManager, "activeQuests").Add(quest.Id);
+		// The oven has been kept busy for 20 s of the minute when the day is saved.
+		PizzaWorld.Set(quest, "RemainingTime", 40f);
+
+		service.QuestsManager.SaveYourself().AfterLoad();
+		EngineLoop.Step(3);
+
+		Assert.True(quest.Active);
+		Assert.InRange(quest.RemainingTime, 39f, 40f);
+		Assert.Empty(errors.All);
+	}
 }
