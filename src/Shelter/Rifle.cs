@@ -722,8 +722,9 @@ namespace Shelter
 
             rifleAnimations.RifleUnequipped();
             // All coroutines stop here, including a shot in progress, so the state is set back to
-            // Free by hand. currentShotCoroutine is not cleared here.
+            // Free and the shot's lock is cleared by hand.
             StopAllCoroutines();
+            currentShotCoroutine = null;
             CurrentState = State.Free;
 
             foreach (var c in colliders)

@@ -63,6 +63,29 @@ public class ShelterJobWeaponTests : System.IDisposable
 		Assert.Empty(errors.All);
 	}
 
+	[Fact]
+	public void TheRifleThrownDuringAShotsCooldownFiresAgainWhenPickedUp()
+	{
+		using var errors = new LoggedErrors();
+		ShelterService shelter = ShelterKitchen.Start();
+		Rifle rifle = RifleOnItsHolder();
+		shelter.WeaponManager.AddHeldAmmo(WeaponManager.WeaponType.Rifle, 10);
+		PlayerInput.ClickOn(rifle);
+		Assert.True(EngineLoop.StepUntil(() => rifle.LoadedAmmo == 5, Program.MaxFrames));
+		PlayerInput.Click();
+		// Thrown with a tap of the throw key while the shot's cooldown still runs, then taken again.
+		Input.SetKey(KeyCode.G, true);
+		EngineLoop.Step();
+		Input.SetKey(KeyCode.G, false);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null, 60));
+		Assert.True(ActionsManager.Me.Pick(rifle));
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)rifle && rifle.CurrentState == Rifle.State.Free, Program.MaxFrames));
+		PlayerInput.Click();
+
+		Assert.Equal(3, rifle.LoadedAmmo);
+		Assert.Empty(errors.All);
+	}
+
 	/// <summary>The rifle as the kitchen scene holds it: its parts, upgrades and animator, on its holder.</summary>
 	internal static Rifle RifleOnItsHolder()
 	{
