@@ -45,4 +45,32 @@ public class ShelterJob3MutantsTests : System.IDisposable
 		Assert.Equal(5, spawners.GetMutantPopulation(MutantType.MutatedArmadillo));
 		Assert.Empty(errors.All);
 	}
+
+	[Fact]
+	public void ASaveLoadedWhileRatsHoldEveryGroundPointStillBringsBackItsVulture()
+	{
+		using var errors = new LoggedErrors();
+		ShelterKitchen.Start();
+		ShelterMutantSpawnersManager spawners = ShelterMutantSpawnersManager.Me;
+		// Past the first spawn attempt, by which the spawner knows the scene's spawn points.
+		float start = Time.time;
+		Assert.True(EngineLoop.StepUntil(() => Time.time - start > 61f, 2 * Program.MaxFrames));
+		foreach (MutantSpawnPoint point in Object.FindObjectsOfType<MutantSpawnPoint>())
+		{
+			if (!point.forFlyingMutants && !point.IsOccupied)
+			{
+				spawners.SpawnMutant(point, MutantType.MutatedRat);
+			}
+		}
+		var save = new ShelterMutantSpawnersManagerSave();
+		save.mutantsSpawnedSerializablePairs.Add(new ShelterMutantSpawnersManagerSave.MutantTypeAmountSerializablePair(MutantType.MutatedRat, 1));
+		save.mutantsSpawnedSerializablePairs.Add(new ShelterMutantSpawnersManagerSave.MutantTypeAmountSerializablePair(MutantType.MutatedVulture, 1));
+		save.mutantsPopulationsSerializablePairs.Add(new ShelterMutantSpawnersManagerSave.MutantTypeAmountSerializablePair(MutantType.MutatedVulture, 7));
+
+		save.AfterLoad();
+		EngineLoop.StepUntil(() => false, 300);
+
+		Assert.Equal(1, spawners.MutantsSpawned[MutantType.MutatedVulture]);
+		Assert.Empty(errors.All);
+	}
 }

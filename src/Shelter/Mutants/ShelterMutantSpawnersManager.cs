@@ -733,7 +733,8 @@ namespace Shelter.Mutants
 
         /// <summary>
         /// Points are chosen for the whole queue before any mutant is placed. A non-flying entry is
-        /// dropped, not queued, when no free ground point exists outside the chosen point's group.
+        /// dropped, not queued, when no free ground point exists, or none outside the chosen
+        /// point's group.
         /// Vultures take the first flying point regardless of occupancy.
         /// </summary>
         private void LoadSpawnedMutants(Dictionary<MutantType, int> spawnedMutants)
@@ -754,7 +755,7 @@ namespace Shelter.Mutants
                         availableSpawnPoint = mutantSpawnPoints.Where(x => !x.IsOccupied && !x.forFlyingMutants)
                             .RandomElement();
                         
-                        if (availableSpawnPoint != null &&
+                        if (availableSpawnPoint == null ||
                             !mutantSpawnPoints.Any(x => !x.IsOccupied && !x.forFlyingMutants && x.SpawnPointsGroup != availableSpawnPoint.SpawnPointsGroup))
                         {
                             Debug.LogWarning("There are no available spawners meeting the requirements");
