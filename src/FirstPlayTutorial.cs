@@ -247,6 +247,15 @@ public class FirstPlayTutorial : MonoBehaviour, ISaveable
             TemporalSingleton<RecipesManager>.Me.UnlockRecipe(recipe, false, false, false);
         }
 
+        foreach (int perkId in basicPerks)
+        {
+            if (SkillSystem.TryGetPerkStatic<BasicPerk>(perkId, out var perk) && !perk.IsUnlock)
+            {
+                TemporalSingleton<SkillSystem>.Me.SaveBoughtPerkID(perk.ID);
+                perk.Unlock();
+            }
+        }
+
         SetFirstPlayFinished(true);
     }
     
