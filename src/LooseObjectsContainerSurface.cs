@@ -201,8 +201,7 @@ public class LooseObjectsContainerSurface : MonoBehaviour
     
     private void UpdateTopClipPlanePosition()
     {
-        // The clip plane only moves while a leak point exists; with no leak it keeps whatever
-        // position it already has.
+        // The clip plane sits at its default position unless a leak point lies below it.
         float lowerBound = topClipPlaneDefaultTransform.position.y;
         
         // check for a leak point
@@ -216,9 +215,9 @@ public class LooseObjectsContainerSurface : MonoBehaviour
                 topClipPlaneTransform.position = leakController.DestinationLeakPoint.transform.position;
                 return;
             }
-            
-            topClipPlaneTransform.position = topClipPlaneDefaultTransform.position;
         }
+
+        topClipPlaneTransform.position = topClipPlaneDefaultTransform.position;
     }
     
     private void UpdateState()
