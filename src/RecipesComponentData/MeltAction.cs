@@ -113,9 +113,9 @@ namespace RecipesComponentData
             {
                 combPartes.Add(InputProducts[i].Clone());
             }
-            for (int i = 0; i < PreviousPrepWork.Count; i++)
+            for (int i = 0; i < InputPrepWork.Count; i++)
             {
-                combPartes.Add(PreviousPrepWork[i].Clone());
+                combPartes.Add(InputPrepWork[i].Clone());
             }
 
             ResultProducts = new List<ProductPartStats>();

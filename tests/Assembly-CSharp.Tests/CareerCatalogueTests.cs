@@ -138,4 +138,25 @@ public class CareerCatalogueTests
 		Assert.Equal(new[] { 9113 }, Shown());
 		Assert.Empty(errors.All);
 	}
+
+	[Fact]
+	public void AMeltStepMeltsThePrepWorkChosenAsItsInputAndNotTheOtherEarlierResults()
+	{
+		using var errors = new LoggedErrors();
+		Career2Kitchen.Start();
+		ProductPartStats Part(int id)
+		{
+			ProductPartStats part = Game.Configurations.Common.Products.GetProductByID(id).stats.CloneToPartStats(id, ProductType.Liquid, 50f);
+			part.MeltingSpeedOverTemperature = AnimationCurve.Constant(0f, 200f, 100f);
+			return part;
+		}
+		var melt = new RecipesComponentData.MeltAction { heatingTime = 1 };
+		melt.PreviousPrepWork = new System.Collections.Generic.List<ProductPartStats> { Part(1), Part(2) };
+		melt.InputPrepWork.Add(Part(2));
+
+		melt.CountResult();
+
+		Assert.Equal(50f, melt.ResultProducts[0].quantity, 0.01f);
+		Assert.Empty(errors.All);
+	}
 }
