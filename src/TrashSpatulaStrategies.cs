@@ -70,10 +70,8 @@ public class TrashSpatulaStrategies : BaseContextStrategy
             ActionsManager.Me.Move(movable, TrashSpawnPoint);
             // The short wait spaces out the trash moves, one movable every 0.1 seconds.
             yield return new WaitForSeconds(0.1f);
-            // Complete and CloseCurrentContext run inside the loop, so they fire after the first
-            // movable and again for each one after it.
-            Strategy.Complete();
-            ContextStrategyController.Me.CloseCurrentContext(callback);
         }
+        Strategy.Complete();
+        ContextStrategyController.Me.CloseCurrentContext(callback);
     }
 }

@@ -803,6 +803,33 @@ public class SushiJob4Tests : IDisposable
 		Assert.Empty(errors.All);
 	}
 
+	[Fact]
+	public void ASpatulaCarryingThreePiecesTippedIntoTheTrashEmptiesAllBeforeItsContextCloses()
+	{
+		using var errors = new LoggedErrors();
+		SushiKitchen.Start();
+		SpatulaController spatula = Spatula(new Vector3(2.4f, 0.8f, 1f));
+		var trash = new GameObject("Trash").AddComponent<TrashSpawnPoint>();
+		EngineLoop.Step(3);
+		ProductPart[] pieces = new ProductPart[3];
+		for (int i = 0; i < 3; i++)
+		{
+			pieces[i] = UnityEngine.Object.Instantiate(Game.AssetBundles.LoadAsset<GameObject>(AssetBundleType.PARTS, "1")).GetComponent<ProductPart>();
+			pieces[i].stats = Game.Configurations.Common.Products.GetProductByID(1).stats.CloneToPartStats(1, ProductType.Regular, 100f);
+			spatula.TTrigger.Movables.Add(pieces[i]);
+		}
+		var context = ScriptableObject.CreateInstance<ContextObjects>();
+		context.AddNewUpdateStrategy();
+		context.UpdateStrategies[0].Name = nameof(TrashSpatulaStrategies);
+
+		ContextStrategyController.Me.Execute(trash.ContextObjectData, spatula.GetComponent<ContextObjectData>(), context);
+
+		Assert.True(EngineLoop.StepUntil(() => !ContextStrategyController.Me.IsCurrentContextMode && !ActionsManager.Me.SomethingIsMoving, 600));
+		// Every piece went into the trash, which throws them away.
+		Assert.DoesNotContain(pieces, p => p != null);
+		Assert.Empty(errors.All);
+	}
+
 	// The kitchen's wasabi grater: the grating area, its handle and brush, and where the root lies while grated; and
 	// the grating window of the kitchen's GUI.
 	private static WasabiGrater Grater(Vector3 position)
