@@ -199,6 +199,7 @@ namespace Spawnpoints
         {
             // Get the empty spawn points
             int numMoved = 0;
+            int numCompleted = 0;
 
             // Movables are paired with empty slots in order. For example, with 3 movables and
             // empty slots at indices 1 and 4, two are moved and the method returns false.
@@ -217,7 +218,14 @@ namespace Spawnpoints
 
                 IMovable movableToMove = movables[numMoved];
 
-                TryMoveMovableToSlot(movableToMove, fromPosition, spawnPoint);
+                TryMoveMovableToSlot(movableToMove, fromPosition, spawnPoint, () =>
+                {
+                    // The callback runs once, when the last of all the movables has landed.
+                    if (++numCompleted == movables.Count)
+                    {
+                        onSuccessfulCompletion?.Invoke();
+                    }
+                });
 
                 numMoved++;
             }

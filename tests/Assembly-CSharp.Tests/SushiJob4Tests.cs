@@ -271,6 +271,38 @@ public class SushiJob4Tests : IDisposable
 		return stand;
 	}
 
+	[Fact]
+	public void MovingTwoPiecesIntoAStandsTwoSlotsTellsTheCallerOnceWhenBothHaveLanded()
+	{
+		using var errors = new LoggedErrors();
+		SushiKitchen.Start();
+		GameObject standObject = M.Inactive("Stand", new Vector3(0f, 0.8f, 1f));
+		var slots = standObject.AddComponent<Spawnpoints.SlotSpawnPointManager>();
+		SushiKitchen.Set(slots, "spawnPoints", new List<Spawnpoints.SlotSpawnPoint>
+		{
+			M.Child<Spawnpoints.SlotSpawnPoint>(standObject, "Slot 1", new Vector3(-0.1f, 0.03f, 0f)),
+			M.Child<Spawnpoints.SlotSpawnPoint>(standObject, "Slot 2", new Vector3(0.1f, 0.03f, 0f))
+		});
+		standObject.SetActive(true);
+		var pieces = new List<IMovable>();
+		for (int i = 0; i < 2; i++)
+		{
+			ProductPart piece = UnityEngine.Object.Instantiate(Game.AssetBundles.LoadAsset<GameObject>(AssetBundleType.PARTS, "1")).GetComponent<ProductPart>();
+			piece.stats = Game.Configurations.Common.Products.GetProductByID(1).stats.CloneToPartStats(1, ProductType.Regular, 100f);
+			pieces.Add(piece);
+		}
+		EngineLoop.Step(3);
+		int told = 0;
+
+		Assert.True(slots.TryMoveMovablesToSlots(pieces, null, () => told++));
+
+		Assert.True(EngineLoop.StepUntil(() => told > 0 && !ActionsManager.Me.SomethingIsMoving, 600));
+		EngineLoop.Step(3);
+		Assert.Equal(1, told);
+		Assert.Equal(2, slots.GetNumFilledSlots());
+		Assert.Empty(errors.All);
+	}
+
 	// At the stand, the player makes a nigiri of the seasoned rice that lies beside it, shapes it, lays the salmon slice
 	// that lies beside it on it, and takes it to the plate.
 	private static Nigiri MakeNigiri(NigiriCreationStand stand, Container plate)
