@@ -52,8 +52,8 @@ public class ObjectsLauncherAnimator : MonoBehaviour
 
     public void OpenLid(Action finished, Action interrupted = null)
     {
-        // Opening while any lid move runs reports the earlier move as interrupted and kills it, so
-        // its finished callback never runs.
+        // Opening while any lid move runs kills it and calls the callback that move left for this:
+        // an opening's interrupted, a closing's finished.
         if (currentLidSequence != null) {
             currentInterruptedCallback?.Invoke();
             currentLidSequence?.Kill();
@@ -80,6 +80,8 @@ public class ObjectsLauncherAnimator : MonoBehaviour
         if (currentLidSequence != null) {
             return;
         }
+
+        currentInterruptedCallback = finished;
 
         MasterAudio.PlaySound3DAtTransform(closeSound, transform, pitch: 1, delaySoundTime: closeSoundDelay);
         

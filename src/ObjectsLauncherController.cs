@@ -182,8 +182,8 @@ public class ObjectsLauncherController : Clickable, ISaveable
 		{
 			LanleTix.Singleton<ActionsManager>.Me.Move(movable, insertObjectSpawnPoint);
 		}
-		// The lid opens and then closes; finished is raised only after both, and interrupted only
-		// by the opening step.
+		// The lid opens and then closes; finished is raised once the closing ends (or a new opening
+		// cuts it short), and interrupted only by the opening step.
 		launcherAnimator.OpenLid(delegate
 		{
 			launcherAnimator.CloseLid(delegate
