@@ -247,6 +247,7 @@ namespace Shelter
             base.OnDestroy();
             Game.CurrentShelterGameService.WeaponManager.onEquipWeapon -= Equip;
             Game.CurrentShelterGameService.WeaponManager.onUnequipWeapon -= Unequip;
+            onShootingEnd -= StartZoomingOut;
         }
 
         public override void Update()
@@ -385,7 +386,8 @@ namespace Shelter
             {
                 // Releasing zoom mid-shot cannot leave the zoom at once; zoom-out is deferred
                 // until the shot ends. This runs every frame while the state lasts, so the handler
-                // can be added more than once.
+                // is removed before it is added, to be added only once.
+                onShootingEnd -= StartZoomingOut;
                 onShootingEnd += StartZoomingOut;
             }
         }
@@ -722,9 +724,10 @@ namespace Shelter
 
             rifleAnimations.RifleUnequipped();
             // All coroutines stop here, including a shot in progress, so the state is set back to
-            // Free and the shot's lock is cleared by hand.
+            // Free and the shot's lock and its put-off zoom-out are cleared by hand.
             StopAllCoroutines();
             currentShotCoroutine = null;
+            onShootingEnd -= StartZoomingOut;
             CurrentState = State.Free;
 
             foreach (var c in colliders)

@@ -86,6 +86,36 @@ public class ShelterJobWeaponTests : System.IDisposable
 		Assert.Empty(errors.All);
 	}
 
+	[Fact]
+	public void TheRifleThrownAfterTheZoomIsLetGoDuringAZoomedShotDoesNotZoomOutAfterItsNextPlainShot()
+	{
+		using var errors = new LoggedErrors();
+		ShelterService shelter = ShelterKitchen.Start();
+		Rifle rifle = RifleOnItsHolder();
+		shelter.WeaponManager.AddHeldAmmo(WeaponManager.WeaponType.Rifle, 10);
+		PlayerInput.ClickOn(rifle);
+		Assert.True(EngineLoop.StepUntil(() => rifle.LoadedAmmo == 5, Program.MaxFrames));
+		// Zoomed in with the right button held, a shot, the zoom let go for some frames of the shot, then a throw.
+		Input.SetMouseButton(1, true);
+		Assert.True(EngineLoop.StepUntil(() => rifle.CurrentState == Rifle.State.Zooming, 120));
+		PlayerInput.Click();
+		Input.SetMouseButton(1, false);
+		EngineLoop.Step(5);
+		Input.SetKey(KeyCode.G, true);
+		EngineLoop.Step();
+		Input.SetKey(KeyCode.G, false);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == null, 60));
+		Assert.True(ActionsManager.Me.Pick(rifle));
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)rifle && rifle.CurrentState == Rifle.State.Free, Program.MaxFrames));
+		var states = new List<Rifle.State>();
+		rifle.StateChanged += states.Add;
+		PlayerInput.Click();
+		EngineLoop.Step(120);
+
+		Assert.Equal(new[] { Rifle.State.Shooting, Rifle.State.Free }, states);
+		Assert.Empty(errors.All);
+	}
+
 	/// <summary>The rifle as the kitchen scene holds it: its parts, upgrades and animator, on its holder.</summary>
 	internal static Rifle RifleOnItsHolder()
 	{
