@@ -897,10 +897,10 @@ public class RecipesManager : TemporalSingleton<RecipesManager>, ISaveable
 
             float originalEstimatedTime = r.EstimatedTime;
             r.EstimatedTime *= r.recipeModifiers.timeModifier;
-            // Only the time removed by the modifier shifts later daily orders. For example,
-            // estimate 100 with modifier 0.8 becomes 80, delta 20, and starts from index 1 on move
-            // 20 seconds earlier.
-            float delta = originalEstimatedTime * (1 - r.recipeModifiers.timeModifier);
+            // Only the time removed or added by the modifier shifts later daily orders. For
+            // example, estimate 100 with modifier 0.8 becomes 80, delta 20, and starts from index 1
+            // on move 20 seconds earlier; with modifier 1.2 they move 20 seconds later.
+            float delta = originalEstimatedTime * Mathf.Abs(1 - r.recipeModifiers.timeModifier);
             if (r.recipeModifiers.timeModifier < 1)
             {
                 MoveDailyRecipes(-delta, 1);
