@@ -1516,8 +1516,8 @@ public class RecipesManager : TemporalSingleton<RecipesManager>, ISaveable
                 break;
             }
 
-            // Every start is created at time 0, and only the first one gets a delay after the
-            // shuffle.
+            // Every start is created at time 0 and gets its time after the shuffle: the first one
+            // after the start delay, each next one a random delay after the one before it.
             var newRStart = new RecipeStart(chosenRecipe, 0);
             timeLeft -= chosenRecipe.EstimatedTime;
             toAdd.Add(newRStart);
@@ -1530,8 +1530,9 @@ public class RecipesManager : TemporalSingleton<RecipesManager>, ISaveable
             
             for (int i = 1; i < toAdd.Count; i++)
             {
-                var _ = toAdd[i - 1];
+                var previous = toAdd[i - 1];
                 var delay = Random.Range(fi.firstRecipeMin, fi.firstRecipeMax);
+                toAdd[i].time = previous.time + delay;
             }
         }
         return toAdd;
