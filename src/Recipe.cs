@@ -480,11 +480,11 @@ public class Recipe : ScriptableObjectExtended<Recipe>, JsonSerializable
         public int GenerateID()
         {
             StringBuilder sb = new StringBuilder();
-            // Arguments are evaluated left to right. UnlockCost is read before baseFameGain, and
-            // computing it fills the cached baseFameGain and profit fields, so the raw fields are
-            // formatted after they are set. Any change to these values, the asset name or the
-            // component order changes the ID.
-            sb.AppendFormat("{0}{1}{2}{3}{4}{5}{6}{7}{8}", cookingPointsGained, UpgradeID, UpgradeTier, UnlockCost, UnlockFame, expAddQualityThreshold, Profit, baseFameGain, name);
+            // Arguments are evaluated left to right. CookingPointsGained and UnlockCost are read
+            // before baseFameGain, and computing them fills the cached baseFameGain and profit
+            // fields, so the raw fields are formatted after they are set. Any change to these
+            // values, the asset name or the component order changes the ID.
+            sb.AppendFormat("{0}{1}{2}{3}{4}{5}{6}{7}{8}", CookingPointsGained, UpgradeID, UpgradeTier, UnlockCost, UnlockFame, expAddQualityThreshold, Profit, baseFameGain, name);
             
             foreach (var d in components)
             {
