@@ -109,14 +109,14 @@ namespace Sushi
         }
         
         /// <summary>
-        /// Saved entries never overwrite ones created at initialization, since TryAdd skips
-        /// existing ids.
+        /// Saved entries replace ones created at initialization, so a start recipe keeps its saved
+        /// upgrade level.
         /// </summary>
         public void SetDataFromSave(SushiRecipesManagerSave saveData)
         {
             foreach (var data in saveData.unlockedRecipes)
             {
-                recipes.TryAdd(data.RecipeId, data);
+                recipes[data.RecipeId] = data;
             }
 
             unlockedSets.UnionWith(saveData.unlockedSets);

@@ -59,4 +59,37 @@ public class SushiJob3DaySaveTests : IDisposable
 			Directory.Delete(folder, true);
 		}
 	}
+
+	[Fact]
+	public void AStartRecipeUpgradedBeforeTheDayEndedIsLoadedBackAtItsUpgradedLevel()
+	{
+		string home = Environment.GetEnvironmentVariable("HOME");
+		string folder = Path.Combine(TestDataFolder.Home, "sushi-saves-" + Guid.NewGuid().ToString("N"));
+		TestDataFolder.MakeHome(folder);
+		Environment.SetEnvironmentVariable("HOME", folder);
+		try
+		{
+			using var errors = new LoggedErrors();
+			SushiGameService sushi = SushiKitchen.Start();
+			int recipeId = Game.Configurations.Sushi.Recipes.RecipesUnlockedAtStart[0].RecipeId;
+			// As a gacha draw of an unlocked recipe upgrades it.
+			Assert.Equal(3, sushi.Recipes.UpgradeRecipe(recipeId, 2));
+			sushi.DayFlow.EndDay();
+			Assert.True(EngineLoop.StepUntil(() => GUIKitchen.Me.sushi.DaySummary.IsActive, 600));
+			GUIKitchen.Me.sushi.DaySummary.CloseWindow();
+			Assert.True(EngineLoop.StepUntil(() => !sushi.SushiDayFlow.DuringNextDayCoroutine, 600));
+
+			bool loaded = false;
+			GameManager.Me.SaveLoaded += () => loaded = true;
+			GameManager.Me.LoadGame(Game.SaveLoadManager.GetLastSave().path, false);
+			Assert.True(EngineLoop.StepUntil(() => loaded && GameManager.DuringGame, 2000));
+			Assert.Equal(3, Game.CurrentSushiGameService.Recipes.GetRecipeUpgradeLevel(recipeId));
+			Assert.Empty(errors.All);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("HOME", home);
+			Directory.Delete(folder, true);
+		}
+	}
 }
