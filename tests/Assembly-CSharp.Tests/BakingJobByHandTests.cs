@@ -555,6 +555,36 @@ public class BakingJobByHandTests : IDisposable
 
 	private float free = -2.4f;
 
+	[Fact]
+	public void ThePastrySyringeSteeredPastTheEdgeOfACookieHidesItsSightWhereItLastPointedOnTheCookie()
+	{
+		using var errors = new LoggedErrors();
+		BakingKitchen.Enter();
+		DummyBakingForm tray = TwoCookiesOnATray(out _);
+		Cake cookie = tray.DoughSlots.Select(slot => slot.CurrentCake).First(cake => cake != null);
+		cookie.ModifyBakePoints(180f, cookie.BakingParameters.PreferredSecondsTime);
+		var pastrySyringe = (Baking.Cream.PastrySyringeTool)Put(Tool(2405), 1.2f);
+		EngineLoop.Step(30);
+		PlayerInput.AimAt(cookie);
+		Input.SetKey(KeyCode.F, true);
+		EngineLoop.Step();
+		Input.SetKey(KeyCode.F, false);
+		Assert.True(EngineLoop.StepUntil(() => Player.Me.ActiveMovable == (IMovable)cookie && !cookie.IsMoving, 300));
+		PutDown();
+
+		// The syringe over the cookie is steered sideways, past the cookie's edge.
+		Take(pastrySyringe);
+		PlayerInput.ClickOn(cookie);
+		EngineLoop.Step(60);
+		Input.SetAxis("Mouse X", 1f);
+		EngineLoop.Step(120);
+		Input.SetAxis("Mouse X", 0f);
+		EngineLoop.Step(2);
+		Assert.False(pastrySyringe.SightController.GetComponent<Projector>().enabled);
+		Assert.True(Vector3.Distance(pastrySyringe.SightController.transform.position, cookie.transform.position) < 0.1f);
+		Assert.Empty(errors.All);
+	}
+
 	/// <summary>
 	/// A cookie tray and a shortcrust dough on the counter: the player lays two cookies of the dough on the tray
 	/// and puts the rest of the dough down.

@@ -98,9 +98,8 @@ namespace Baking.Cream
                 }
             }
 
-            // A miss also returns a non-null default hit, so callers cannot test for null to
-            // detect it.
-            return didHit ? minDistanceRaycastHit : default(RaycastHit);
+            // A miss returns null.
+            return didHit ? minDistanceRaycastHit : null;
         }
 
         public void TryChangeAttachement(ISyringeAttachement attachement)
