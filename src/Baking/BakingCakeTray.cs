@@ -164,9 +164,8 @@ namespace Baking
                 if (cake.DecorationComponent.Decorations.AttachedItemsCollection.Contains(decorationItem))
                 {
                     Vector3 inverseTransformed = cake.gameObject.transform.InverseTransformPoint(decorationItem.gameObject.transform.position.x, decorationItem.gameObject.transform.position.y, decorationItem.gameObject.transform.position.z);
-                    // The x and z components are swapped to match the rotated collider space; the
-                    // passed height is ignored, because the stack height is computed later.
-                    this.GetDecorationPredictCollider(decorationItem, cake, new Vector3(inverseTransformed.z, height, inverseTransformed.x));
+                    // The passed height is ignored, because the stack height is computed later.
+                    this.GetDecorationPredictCollider(decorationItem, cake, new Vector3(inverseTransformed.x, height, inverseTransformed.z));
                 }
             }
         }
