@@ -291,6 +291,31 @@ public class CareerNewKitchenTests
 		Assert.Equal(0f, Time.timeScale);
 	}
 
+	[Fact]
+	public void AHintLeftOpenWhenTheKitchenGoesToTheMenuBlocksNoInputAfterIt()
+	{
+		PlayerPrefs.DeleteKey("Hintorial_" + HintorialType.Start);
+		using var errors = new LoggedErrors();
+		GUIHintorialWindow hint = null;
+		CareerScene.Play(kitchenExtras: () =>
+		{
+			hint = GUIKitchen.Me.hintorial = (GUIHintorialWindow)CareerScene.Widget(typeof(GUIHintorialWindow), "Hintorial", GUIKitchen.Me.transform);
+			// The hint holds the input while it is open.
+			hint.blockInput = true;
+			hint.Init();
+		});
+		Assert.True(hint.IsActive);
+		Assert.True(GUIGenericWindow.AnyWindowActive);
+
+		// The kitchen is left for the main menu with the welcome hint still open: the hint goes with the kitchen.
+		GUIKitchen.Me.QuitToMenu();
+		Assert.True(EngineLoop.StepUntil(() => hint == null, 2000));
+		Assert.False(GUIGenericWindow.AnyWindowActive);
+		// Nothing is logged but the analytics manager's report, as the kitchen is left, that the kitchen's GUI went before
+		// the recipe menu's service that it lets go of.
+		Assert.All(errors.All, error => Assert.StartsWith("GUIMenuSelection singleton is null", error));
+	}
+
 	// The player takes the plate, puts it on the counter and picks the order on the tablet that comes up (a timed run,
 	// Superhot or the leaderboards', sends the plate out for its one recipe without the tablet).
 	internal static Recipes.RecipeScoreData Serve(Container plate)

@@ -153,12 +153,13 @@ namespace CS.GUI
             }
         }
 
-        void OnDestroy()
+        protected override void OnDestroy()
         {
             foreach (HintorialType type in registered)
             {
                 Singleton<Hintorial>.Me.Deregister(type, ReceiveArgs);
             }
+            base.OnDestroy();
         }
 
         public void TrialUpdate()
