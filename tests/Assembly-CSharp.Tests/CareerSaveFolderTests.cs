@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using CS.GUI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -66,5 +67,59 @@ public class CareerSaveFolderTests
 			Environment.SetEnvironmentVariable("HOME", home);
 			Directory.Delete(folder, true);
 		}
+	}
+
+	[Fact]
+	public void ACopyOfASaveIsListedDirectlyBelowItsSource()
+	{
+		string home = Environment.GetEnvironmentVariable("HOME");
+		string folder = Path.Combine(TestDataFolder.Home, "career-saves-" + Guid.NewGuid().ToString("N"));
+		TestDataFolder.MakeHome(folder);
+		Environment.SetEnvironmentVariable("HOME", folder);
+		try
+		{
+			using var errors = new LoggedErrors();
+			CareerScene.Play();
+			Game.SaveLoadManager.Save("older");
+			File.SetLastWriteTime(Path.Combine(Game.Saves.SavePath, "older" + Game.SaveLoadManager.SaveFileExtension), DateTime.Now.AddHours(-1));
+			Game.SaveLoadManager.Save("newer");
+
+			// The load window lists the saves newest first; a click on a row selects it.
+			new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+			var window = (GUISaveLoad)CareerScene.Widget(typeof(GUISaveLoad), "SaveLoad", GUIKitchen.Me.transform);
+			var prefab = SpecialModeScene.Get<GUISaveLoadElement>(window, "elementPrefab");
+			// A row, as its prefab gives it, is a button with its selection animation.
+			prefab.gameObject.AddComponent<Animator>();
+			prefab.gameObject.AddComponent<GUISelectionAnimatorLocker>();
+			prefab.gameObject.AddComponent<Button>();
+			// The selected save's details show its difficulty.
+			var info = SpecialModeScene.Get<GUISaveInfo>(window, "saveInfo");
+			CareerScene.Set(SpecialModeScene.Get<GUIDifficultyLevel>(info, "difficultyLevel"), "normalSprites", new Sprite[1]);
+			window.Show(true, null, () => { });
+			EngineLoop.Step(2);
+			Transform content = SpecialModeScene.Get<Transform>(window, "contentParent");
+			Assert.Equal(new[] { "newer", "older" }, Rows(content));
+
+			// The player picks the newer save, copies it and names the copy.
+			content.GetChild(0).GetComponent<GUISaveLoadElement>().ClickAction();
+			SpecialModeScene.Get<Button>(window, "copyButton").onClick.Invoke();
+			var popup = SpecialModeScene.Get<CS.GUI.Popups.GUINewSaveNamePopup>(window, "newSaveNamePopup");
+			SpecialModeScene.Get<TMPro.TMP_InputField>(popup, "InputFieldObj").text = "copy";
+			SpecialModeScene.Get<Button>(popup, "btnAccept").onClick.Invoke();
+			EngineLoop.Step(2);
+
+			Assert.Equal(new[] { "newer", "copy", "older" }, Rows(content));
+			Assert.Empty(errors.All);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("HOME", home);
+			Directory.Delete(folder, true);
+		}
+	}
+
+	private static string[] Rows(Transform content)
+	{
+		return Enumerable.Range(0, content.childCount).Select(i => content.GetChild(i).GetComponent<GUISaveLoadElement>().Data.name).ToArray();
 	}
 }

@@ -392,9 +392,9 @@ namespace CS.GUI
 				spawnedElements.Insert(index, element);
 			}
 
-			// The sibling index is one less than the list index. This offset only lines up when
-			// contentParent holds an extra child in front of the rows.
-			element.transform.SetSiblingIndex(index - 1);
+			// The row is placed right after the row listed before it, so the rows keep the list's
+			// order whatever else contentParent holds.
+			element.transform.SetSiblingIndex(spawnedElements[index - 1].transform.GetSiblingIndex() + 1);
 
 			Game.Coroutines.StartWaitForNextFrame(() =>
 			{
