@@ -130,13 +130,14 @@ namespace CS.GUI
             rejectBuildingMenuButton.onClick.AddListener(OnRejectBuildingMenuButton);
         }
 
-        private void OnDestroy()
+        protected override void OnDestroy()
         {
             startContestButton.onClick.RemoveListener(OnStartContestButtonClick);
             rejectContestButton.onClick.RemoveListener(OnRejectContestButtonClick);
             finalizeMenuSelectionButton.onClick.RemoveListener(OnFinalizeMenuSelectionButton);
             startBuildingMenuButton.onClick.RemoveListener(OnStartBuildingMenuButton);
             rejectBuildingMenuButton.onClick.RemoveListener(OnRejectBuildingMenuButton);
+            base.OnDestroy();
         }
 
         /// <summary>

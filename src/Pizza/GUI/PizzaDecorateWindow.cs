@@ -65,7 +65,7 @@ namespace Pizza.GUI
             }
         }
 
-        void OnDestroy()
+        protected override void OnDestroy()
         {
             var flowManager = Game.KitchenServices?.ObjectContainer?.GetObject<PizzaDecorationFlowManager>();
             
@@ -88,6 +88,7 @@ namespace Pizza.GUI
             }
   
             PizzaDecorationSauceComponent.OnAddSauceToPizza -= PizzaDecorationSauceComponent_OnAddSauceToPizza;
+            base.OnDestroy();
         }
 
         private void PizzaDecorationViewController_CurrentInputSystemSet(IPizzaDecorationInputSystemComponent inputSystem)

@@ -108,7 +108,7 @@ namespace Pizza.GUI
             Game.KitchenServices?.ObjectContainer?.RegisterObject<RewardSelectionWindow>(this);
 		}
 
-		private void OnDestroy()
+		protected override void OnDestroy()
 		{
 			if(Game.Services.TryGetService(out PizzaService pizzaService) && pizzaService.Progress != null)
 			{
@@ -116,6 +116,7 @@ namespace Pizza.GUI
 			}
 
             Game.KitchenServices?.ObjectContainer?.UnRegisterObject<RewardSelectionWindow>(this);
+            base.OnDestroy();
         }
 
 		private void Update()

@@ -60,7 +60,7 @@ namespace Shelter.GUI
 			closeButton?.onClick.AddListener(CloseWindow);
 		}
 
-		private void OnDestroy()
+		protected override void OnDestroy()
 		{
 			Cart.ItemAdded -= Cart_ItemAdded;
 			Cart.ItemRemoved -= Cart_ItemRemoved;
@@ -70,6 +70,7 @@ namespace Shelter.GUI
 			{
 				tab.SelectionChanged -= Tab_SelectionChanged;
 			}
+			base.OnDestroy();
 		}
 
 		public override void OpenWindow()
